@@ -1,0 +1,61 @@
+using System.Collections.Generic;
+using App.Strings;
+using Core;
+using Effects2;
+using Menus;
+using Microsoft.Xna.Framework;
+
+namespace Abilities
+{
+    /// <summary>
+    /// Damages every target within range and shows explosion effects; does nothing when no target is in range.
+    /// </summary>
+    public class ProximityBlast : Ability
+    {
+        private const float Range = 800f;
+        private const float Damage = 0.3f;
+
+        public ProximityBlast()
+        {
+            Name = StringTable.GetString6772();
+            Description = StringTable.GetString6773();
+            Cooldown = 8;
+            Tint = new Color(255, 180, 80);
+        }
+
+        /// <summary>
+        /// Returns true only when at least one target was hit, so a miss can be treated as not
+        /// used.
+        /// </summary>
+        public override bool Trigger(Enemy p, List<d> e)
+        {
+            int num = 0;
+
+            foreach (var enemyBullet in e)
+            {
+                // A target is hit only if ksf is not null, A() is above zero, and it lies within
+                // Range, inclusive of the edge.
+                if (enemyBullet.ksf != null && enemyBullet.A() > 0 && Vector2.Distance(p.kfg, enemyBullet.kse) <= Range)
+                {
+                    enemyBullet.ksf.A(Damage, 3f);
+                    num++;
+
+                    // The particles are offset from each target's position by 150 on each axis.
+                    Vector2 effectPos = enemyBullet.kse + new Vector2(150f, 150f);
+                    GameSession.S().d().SpawnExplosionParticles(effectPos, 15, Tint, 0.8f);
+                }
+            }
+
+            // Without a hit, the central burst and the sound are skipped.
+            if (num == 0)
+            {
+                return false;
+            }
+
+            GameSession.S().d().SpawnExplosionParticles(p.kfg, 30, Tint, 1.2f);
+            AudioManager.PlaySoundAt(GameSession.S().hiz.E(), 2f, p.kfg, GameSession.S().hju.A(), 5000f);
+
+            return true;
+        }
+    }
+}

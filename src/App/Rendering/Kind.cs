@@ -1,0 +1,15 @@
+namespace App.Rendering
+{
+	public enum Kind
+	{
+		/// <summary>
+		/// Spark is 0 and is the default kind.
+		/// </summary>
+		Spark,
+		Smoke,
+		Ember,
+		Flash,
+		Ring,
+		Trail
+	}
+}

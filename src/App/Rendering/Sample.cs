@@ -1,0 +1,25 @@
+namespace App.Rendering
+{
+	/// <summary>
+	/// Min and Max bound Value, and Mode picks the easing curve from Weight. As a struct it copies
+	/// on assignment.
+	/// </summary>
+	public struct Sample
+	{
+		public bool Active;
+
+		public float Time;
+
+		public float Value;
+
+		public float Min;
+
+		public float Max;
+
+		public float Speed;
+
+		public float Phase;
+
+		public Weight Mode;
+	}
+}

@@ -1,0 +1,1042 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using App.Rendering;
+using App.Strings;
+using Effects2;
+using Hud;
+using Items;
+using Menus;
+using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Graphics;
+
+namespace Core;
+
+public partial class GameSession : Game
+{
+	private static void ApplyLevel(Building building, int level)
+	{
+		level = Math.Max(1, level);
+		int previousLevel = Math.Max(1, building.Lives);
+		if (building.Kind == StringTable.fb())
+		{
+			building.Regen(EnemySpawner.SaturatingAdd(building.Regen(), GameSession.ComputeThreshold(level) - GameSession.ComputeThreshold(previousLevel)));
+			building.ApplyDelta(GameSession.ScaleByLevel(750L, level) - GameSession.ScaleByLevel(750L, previousLevel));
+		}
+		else if (building.Kind == StringTable.fC())
+		{
+			building.ApplyDelta(GameSession.ScaleByLevel(2000L, level) - GameSession.ScaleByLevel(2000L, previousLevel));
+		}
+
+		// Written last, because previousLevel above is read from Lives.
+		building.Lives = level;
+	}
+
+	private void SetLevel(Building building, int level)
+	{
+		if (Math.Max(1, level) != Math.Max(1, building.Lives))
+		{
+			GameSession.ApplyLevel(building, level);
+			if (ActiveDialog?.ntm == true)
+			{
+				ActiveDialog.a(building.TilePoint(), level);
+			}
+		}
+	}
+
+	internal void SetLevelAt(Point cell, int level)
+	{
+		if (BuildingsByCell.TryGetValue(cell, out var building) && building?.HasHealth() == true && (building.Kind == StringTable.fb() || building.Kind == StringTable.fC()))
+		{
+			GameSession.ApplyLevel(building, level);
+		}
+	}
+
+	private void CacheTowerValue(Building building, Point cell)
+	{
+		// A null dialog lets this go on. Only a dialog whose ntm is false skips it.
+		if (!this.HasPlayerAgents() || building == null || building.Kind != StringTable.fb() || ActiveDialog?.ntm == false)
+		{
+			return;
+		}
+		int level = Math.Max(1, building.Lives);
+		CellOwners[cell] = building.CaptureSnapshot(GameSession.ComputeThreshold(level), GameSession.ScaleByLevel(750L, level));
+	}
+
+	private void ScaleNeighbors()
+	{
+		List<Building> sources = BuildingsByCell.Values.Where(IsNeighborBooster).ToList();
+		if (sources.Count == 0)
+		{
+			return;
+		}
+
+		foreach (Building source in sources)
+		{
+			int bonus = Math.Clamp(source.Level2, 1, 5);
+			Vector2 from = source.GetCenter2();
+			foreach (Building neighbor in BuildingsByCell.Values)
+			{
+				if (neighbor != null && neighbor.HasHealth() && neighbor != source && neighbor.Group == source.Group && Vector2.Distance(from, neighbor.GetCenter2()) <= source.ComputeDamage())
+				{
+					neighbor.Regen(neighbor.Regen() + bonus);
+				}
+			}
+		}
+	}
+
+	private void LoadEnemyOrder()
+	{
+		Array values = Enum.GetValues(typeof(LoreKey));
+		Particles = (from key in values.Cast<LoreKey>()
+			where key != LoreKey.bpj && key != LoreKey.bpk && key != LoreKey.bpx && key != LoreKey.bqk
+			orderby LoreSortKey(key)
+			select key).ToList();
+		RoomIndex = 0;
+	}
+
+	private void UpdateWaves(GameTime gameTime)
+	{
+		if (!this.IsNoDialog() && !this.GetIsReady() || IsGameOver2)
+		{
+			return;
+		}
+
+		// A ready session whose dialog has ntm false only runs the countdown and clears building
+		// counters. It never advances the turn, moves score or grants rewards.
+		bool isRemoteClient = GetIsReady() && ActiveDialog != null && !ActiveDialog.ntm;
+		if (BuildingsByCell == null)
+		{
+			return;
+		}
+
+		bool levelFinished = false;
+		// The deck is dealt once per stage that is a multiple of 5, including stage 0. IsDeckDealt
+		// is cleared again when the next countdown starts.
+		if (!isRemoteClient && ActionPanel != null && !ActionPanel.A() && !IsDeckDealt && stage % 5 == 0)
+		{
+			IsDeckDealt = true;
+			IsSaveLoading = true;
+			List<MenuItem2> items = (HasActiveLayout() ? ActionPanel.b() : ActionPanel.a());
+			ActionPanel.A(items);
+		}
+
+		if (IsSaveLoading && !IsNoDialog())
+		{
+			IsSaveLoading = false;
+			Messages.Add(StringTable.iI());
+			MessageTimes.Add(0f);
+		}
+
+		// Waves stay paused while IsSaveLoading is set and IsNoDialog holds. The flag is cleared
+		// only by the branch above, once IsNoDialog turns false.
+		if (IsSaveLoading && IsNoDialog())
+		{
+			return;
+		}
+
+		if (HasActiveLayout())
+		{
+			if (GetCurrentScreen() == null)
+			{
+				IsPendingStart = false;
+				return;
+			}
+
+			IsPendingStart = true;
+		}
+		else
+		{
+			bool hasHeadquarters = false;
+			if (GetIsReady())
+			{
+				foreach (Building building in BuildingsByCell.Values)
+				{
+					if (building.Kind == StringTable.fH() && building.HasHealth() && building.Group >= 0)
+					{
+						hasHeadquarters = true;
+						break;
+					}
+				}
+			}
+			else
+			{
+				int playerGroup = LocalPlayer.A();
+				foreach (Building building in BuildingsByCell.Values)
+				{
+					if (building.Kind == StringTable.fH() && building.HasHealth() && building.Group == playerGroup)
+					{
+						hasHeadquarters = true;
+						break;
+					}
+				}
+			}
+
+			if (!hasHeadquarters)
+			{
+				IsPendingStart = false;
+				return;
+			}
+
+			IsPendingStart = true;
+		}
+
+		if (IsLoading && ActiveDialog2 != null && ActiveDialog2.H())
+		{
+			return;
+		}
+
+		// IsCursorVisible holds a new countdown when auto-start is off. It is cleared only when
+		// the no-dialog-and-loading case does not apply.
+		if (IsCursorVisible)
+		{
+			if (IsNoDialog() && IsLoading)
+			{
+				return;
+			}
+
+			IsCursorVisible = false;
+		}
+
+		if (IsLoading)
+		{
+			TimeLimit -= gameTime.ElapsedGameTime.TotalSeconds;
+			if (TimeLimit <= 4.0 && !countdownWarned)
+			{
+				countdownWarned = true;
+				AudioManager.PlaySoundAt(EffectHost.B(), 1f, null, null, 5000f);
+			}
+
+			if (TimeLimit <= 0.0)
+			{
+				// In layout mode from stage 2 on, the countdown is held at zero until
+				// CommandBar.a(stage) is true. IsLoading stays set, so this runs again every
+				// frame. A present HintPanel is asked to start the stage instead of calling
+				// StartHeroWave directly.
+				if (HasActiveLayout() && CommandBar != null && stage >= 2 && !CommandBar.a(stage))
+				{
+					TimeLimit = 0.0;
+					if (HintPanel?.B() != true && !ShockwaveEffect.HasTargets() && !CommandBar.B())
+					{
+						if (HintPanel != null)
+						{
+							HintPanel.A(stage);
+							return;
+						}
+
+						StartHeroWave(stage);
+					}
+
+					return;
+				}
+
+				if (CommandBar?.B() == true)
+				{
+					TimeLimit = 0.0;
+					return;
+				}
+
+				foreach (Building building in BuildingsByCell.Values)
+				{
+					building.startTick = 0L;
+					building.endTick = 0L;
+					building.Duration = 0L;
+					building.ResetSpiritUse();
+					building.Streak = 0;
+				}
+
+				if (!isRemoteClient)
+				{
+					AdvanceTurn(stage);
+					IsLevelActive = true;
+					TotalScore += ScoreValue;
+					ScoreValue = 0;
+					RunWaveAsync(false);
+				}
+
+				IsLoading = false;
+				countdownWarned = false;
+			}
+
+			return;
+		}
+
+		if (isRemoteClient)
+		{
+			return;
+		}
+
+		if (!ActionTaken)
+		{
+			if (HasActiveLayout() && CanDamage && !Invulnerable)
+			{
+				return;
+			}
+
+			if (ScoreValue >= ActionLimit || HasUnlockedTile())
+			{
+				ActionTaken = true;
+				SpawnCooldown = 0f;
+				Messages.Add(StringTable.ii());
+				MessageTimes.Add(0f);
+			}
+
+			return;
+		}
+
+		SpawnCooldown += (float)gameTime.ElapsedGameTime.TotalSeconds;
+		levelFinished = ActiveLevel == null || !ActiveLevel.E();
+		// Outside layout mode, a level still running 120 seconds after the action is taken is
+		// ended by force.
+		if (!levelFinished && SpawnCooldown >= 120f && !HasActiveLayout())
+		{
+			ActiveLevel?.M();
+			levelFinished = true;
+		}
+
+		if (!levelFinished)
+		{
+			return;
+		}
+
+		int finishedStage = stage;
+		int baseReward = 1000;
+		if (HasBoard() && finishedStage >= 300)
+		{
+			EndRunTimeout();
+			return;
+		}
+
+		// A repeated stage keeps the stage number, gives no reward and only posts a message.
+		bool repeatStage = HasActiveLayout() && repeatWave;
+		if (!repeatStage)
+		{
+			stage++;
+		}
+
+		if (!repeatStage && HasActiveLayout() && LevelPlanner.IsMilestone(finishedStage))
+		{
+			ActiveDialog2?.l();
+		}
+
+		IsLoading = true;
+		IsCursorVisible = !EvvaBex.Settings.SettingsManager.Current.AutoStartWaves;
+		ActionTaken = false;
+		TimeLimit = (HasActiveLayout() ? 15 : 10);
+		IsLevelActive = false;
+		IsDeckDealt = false;
+		TickTimedEffect();
+		DecayEffects();
+		if (HasActiveLayout())
+		{
+			BoltEffects.Clear();
+			OrbEffects.Reset();
+			SpellEffects.ClearAll();
+			BossController.ResetBossState();
+			bool skipLobby = IsEndingSequence() && finishedStage >= 30;
+			// The lobby runs between stages, with ResetState as its callback. It is skipped after
+			// a repeat, in the ending sequence after stage 30, and when the new stage is a
+			// multiple of 5. In those cases ResetState runs at once.
+			if (!repeatStage && !skipLobby && stage % 5 != 0 && Lobby != null)
+			{
+				Lobby.A(stage, 1, new Action(ResetState), false);
+			}
+			else
+			{
+				ResetState();
+			}
+		}
+
+		Hud2?.B();
+		if (!repeatStage)
+		{
+			// The base reward is 1000 coins, which the hero may boost. If the boost returns 1200,
+			// the message shows 1200 with an extra 200.
+			int reward = ((HasActiveLayout() && player != null) ? player.BoostAttack(baseReward) : baseReward);
+			LocalPlayer.kwk += reward;
+			Messages.Add((reward == baseReward) ? (StringTable.iJ() + baseReward + StringTable.ij()) : (StringTable.iJ() + reward + StringTable.iK() + (reward - baseReward) + StringTable.cd()));
+			MessageTimes.Add(0f);
+			player?.LevelUp();
+			// Stage 0 gives no 5-point bonus.
+			if (finishedStage > 0 && (IsNoDialog() || GetIsReady()))
+			{
+				LocalPlayer.kvx += 5;
+				Messages.Add(StringTable.dT());
+				MessageTimes.Add(0f);
+			}
+		}
+		else
+		{
+			Messages.Add(StringTable.ik() + finishedStage + StringTable.iL());
+			MessageTimes.Add(0f);
+		}
+
+		if (GetIsReady() && ActiveDialog?.ntm == true)
+		{
+			ActiveDialog.A(finishedStage, stage, baseReward);
+		}
+	}
+
+	/// <summary>
+	/// A ready session with a dialog counts only ntm and IsLevelActive together. Otherwise an ntm
+	/// dialog always counts as running, and a dialog without ntm never does.
+	/// </summary>
+	private bool IsWaveRunning()
+	{
+		if (GetIsReady() && ActiveDialog != null)
+		{
+			return ActiveDialog.ntm && IsLevelActive;
+		}
+
+		if (ActiveDialog?.ntm == true)
+		{
+			return true;
+		}
+
+		if ((ActiveDialog == null || (ActiveDialog != null && ActiveDialog.ntm)) && IsLevelActive)
+		{
+			return true;
+		}
+
+		return false;
+	}
+
+	public void AddLane(Vector2 from, Vector2 to, long damage)
+	{
+		Projectile item = new Projectile(from, to, 1100f, 5500f, damage, textures.n(), null);
+		LocalPlayer.kxm.Add(item);
+	}
+
+	private bool IsBlocked(Building building)
+	{
+		if (building == null || Grid == null || Grid.kam == null)
+		{
+			return true;
+		}
+
+		int column = (int)(building.Position.X / (float)Grid.B());
+		int row = (int)(building.Position.Y / (float)Grid.B());
+		if (column < 0 || row < 0 || column >= Grid.kam.GetLength(0) || row >= Grid.kam.GetLength(1))
+		{
+			return false;
+		}
+
+		return Grid.kam[column, row] == TileKind.B;
+	}
+
+	public void DrawWorld()
+	{
+		// Dead buildings are collected here and taken out of BuildingsByCell only after all
+		// enumeration ends. Removing while enumerating the dictionary would throw.
+		List<Point> removed = DirtyCells;
+		removed.Clear();
+		Buildings.Clear();
+		if (GetPendingEntity() != null && GetPendingEntity().HasHealth() && !GetPendingEntity().IsMoving)
+		{
+			Point origin = GetPendingEntity().TilePoint();
+			TimeSpan elapsed = GetElapsedTime();
+			// The pulse swings between 0.7 and 1.0, with a period of about 2.1 s.
+			float pulse = (float)(Math.Sin((double)((float)elapsed.TotalSeconds * 3f)) * 0.15 + 0.85);
+			for (int i = 0; i < neighborOffsets.Length; i++)
+			{
+				Point offset = neighborOffsets[i];
+				Point cell = new Point(origin.X + offset.X, origin.Y + offset.Y);
+				if (cell.X < 0 || cell.Y < 0 || cell.X >= Grid.A() || cell.Y >= Grid.a())
+				{
+					continue;
+				}
+
+				if (BuildingsByCell.TryGetValue(cell, out var neighbor) && neighbor.HasHealth() && neighbor.PrimaryElement() != 0)
+				{
+					Color color = ElementSpread.ElementColor(neighbor.PrimaryElement());
+					if (IsoGrid.IsometricEnabled)
+					{
+						IsoGrid.DrawTileFitted(spriteBatch, textures.a(), cell.X, cell.Y, color * (0.35f * pulse));
+						continue;
+					}
+
+					Rectangle cellRect = new Rectangle(cell.X * Grid.B(), cell.Y * Grid.B(), Grid.B(), Grid.B());
+					spriteBatch.Draw(textures.A(), cellRect, color * (0.25f * pulse));
+					int border = 3;
+					spriteBatch.Draw(textures.A(), new Rectangle(cellRect.X, cellRect.Y, cellRect.Width, border), color * (0.6f * pulse));
+					spriteBatch.Draw(textures.A(), new Rectangle(cellRect.X, cellRect.Bottom - border, cellRect.Width, border), color * (0.6f * pulse));
+					spriteBatch.Draw(textures.A(), new Rectangle(cellRect.X, cellRect.Y, border, cellRect.Height), color * (0.6f * pulse));
+					spriteBatch.Draw(textures.A(), new Rectangle(cellRect.Right - border, cellRect.Y, border, cellRect.Height), color * (0.6f * pulse));
+				}
+				else if (IsoGrid.IsometricEnabled)
+				{
+					IsoGrid.DrawTileFitted(spriteBatch, textures.a(), cell.X, cell.Y, Color.White * (0.1f * pulse));
+				}
+				else
+				{
+					Rectangle emptyRect = new Rectangle(cell.X * Grid.B(), cell.Y * Grid.B(), Grid.B(), Grid.B());
+					spriteBatch.Draw(textures.A(), emptyRect, Color.White * (0.08f * pulse));
+				}
+			}
+		}
+
+		if (IsoGrid.IsometricEnabled && GetPendingEntity() != null && GetPendingEntity().HasHealth() && !GetPendingEntity().IsMoving)
+		{
+			IsoGrid.DrawTileAtPosition(spriteBatch, textures.a(), GetPendingEntity().Position.X, GetPendingEntity().Position.Y, Color.LimeGreen * 0.6f);
+		}
+
+		if (highlightedDestination.HasValue && LocalPlayer != null)
+		{
+			TimeSpan highlightTime = GetElapsedTime();
+			// The alpha swings between 0.35 and 0.65, with a period of about 1.6 s.
+			float glow = (float)(Math.Sin((double)((float)highlightTime.TotalSeconds * 4f)) * 0.5 + 0.5);
+			Color highlightColor = Color.Gold * (0.35f + 0.3f * glow);
+			foreach (Building building in BuildingsByCell.Values)
+			{
+				// Destination is in pixels and is turned into a cell before being compared with
+				// the highlighted cell.
+				if (building == null || !building.HasHealth() || building.Group != LocalPlayer.A() || !building.Destination.HasValue || !(new Point((int)(building.Destination.Value.X / (float)Grid.B()), (int)(building.Destination.Value.Y / (float)Grid.B())) == highlightedDestination.Value))
+				{
+					continue;
+				}
+
+				if (IsoGrid.IsometricEnabled)
+				{
+					IsoGrid.DrawTileAtPosition(spriteBatch, textures.a(), building.Position.X, building.Position.Y, highlightColor);
+				}
+				else
+				{
+					spriteBatch.Draw(textures.A(), new Rectangle((int)building.Position.X, (int)building.Position.Y, Grid.B(), Grid.B()), highlightColor);
+				}
+			}
+		}
+
+		DrawTimedMarkers(spriteBatch);
+		if (!IsoGrid.IsometricEnabled)
+		{
+			FenceRenderer.DrawLeadingEdges(spriteBatch);
+		}
+
+		if (ActiveLevel != null)
+		{
+			ActiveLevel.C(spriteBatch);
+		}
+
+		bool depthSorted = IsoGrid.IsometricEnabled && Grid != null;
+		float drawnDepth = float.NegativeInfinity;
+		if (depthSorted)
+		{
+			Sequences.Clear();
+			float inverseTileSize = 1f / (float)Grid.B();
+			int index = 0;
+			foreach (KeyValuePair<Point, Building> entry in BuildingsByCell)
+			{
+				if (entry.Value != null)
+				{
+					// The depth key is (X + Y) in tiles. Index records insertion order for the
+					// comparer.
+					Sequences.Add(new TileEntry
+					{
+						Weight = (entry.Value.Position.X + entry.Value.Position.Y) * inverseTileSize,
+						Index = index++,
+						Entry = entry
+					});
+				}
+			}
+
+			Sequences.Sort(pieceComparer);
+			TileEntries.Clear();
+			foreach (TileEntry sorted in Sequences)
+			{
+				TileEntries.Add(sorted.Entry);
+			}
+		}
+
+		if (depthSorted)
+		{
+			foreach (KeyValuePair<Point, Building> entry in TileEntries)
+			{
+				DrawBuildingEntry(entry, true, removed, ref drawnDepth);
+			}
+		}
+		else
+		{
+			foreach (KeyValuePair<Point, Building> entry in BuildingsByCell)
+			{
+				DrawBuildingEntry(entry, false, removed, ref drawnDepth);
+			}
+		}
+
+		if (!IsoGrid.IsometricEnabled)
+		{
+			FenceRenderer.DrawTrailingEdges(spriteBatch);
+		}
+
+		if (depthSorted)
+		{
+			// Draws the grid layers that lie deeper than the last building drawn.
+			Grid.A(spriteBatch, drawnDepth, float.PositiveInfinity);
+			drawnDepth = float.PositiveInfinity;
+		}
+
+		bool resetGlow = glowTimer <= 0f;
+		foreach (Building building in BuildingsByCell.Values)
+		{
+			if (building.HasHealth() && (IsBlocked(building) || building.HasProjectiles()))
+			{
+				building.FlushBlasts(spriteBatch);
+			}
+		}
+
+		if (resetGlow)
+		{
+			glowTimer = 0.85f;
+		}
+
+		foreach (Point cell in removed)
+		{
+			if (GetInstance().ActiveDialog != null)
+			{
+				GetInstance().ActiveDialog.A(cell);
+			}
+
+			BuildingsByCell.Remove(cell);
+		}
+	}
+
+	private void DrawBuildingEntry(KeyValuePair<Point, Building> entry, bool depthSorted, List<Point> removed, ref float drawnDepth)
+	{
+		if (!entry.Value.HasHealth())
+		{
+			Encounter?.A(entry.Value, entry.Key);
+			CacheTowerValue(entry.Value, entry.Key);
+			ApplyEffect(entry.Value, entry.Key);
+			// Items of a dead chest go back to the local inventory, up to 50 items. With 8 items
+			// and 45 already held, 5 come back and 3 are reported lost.
+			if (entry.Value.Kind == StringTable.fc() && entry.Value.Group == LocalPlayer.A() && entry.Value.Effects2.Count > 0)
+			{
+				int recovered = 0;
+				foreach (ItemDefinition item in entry.Value.Effects2)
+				{
+					if (LocalPlayer.g().Count >= 50)
+					{
+						break;
+					}
+
+					LocalPlayer.g().Add(item);
+					recovered++;
+				}
+
+				int lost = entry.Value.Effects2.Count - recovered;
+				entry.Value.Effects2.Clear();
+				Hud?.J();
+				Messages.Add((lost > 0) ? (StringTable.il() + entry.Value.FallbackLabel + StringTable.iM() + recovered + StringTable.iN() + lost + StringTable.@in()) : (StringTable.il() + entry.Value.FallbackLabel + StringTable.iM() + recovered + StringTable.im()));
+				MessageTimes.Add(0f);
+			}
+
+			PopupEffect.Spawn(entry.Value);
+			removed.Add(entry.Key);
+			if (entry.Value.Kind == StringTable.ee())
+			{
+				entry.Value.IncomeMultiplier = 1f;
+			}
+
+			// Losing the local player's headquarters ends the run and saves.
+			if (entry.Value.Kind == StringTable.fH() && entry.Value.Group == LocalPlayer.A())
+			{
+				Mode = Alignment.a;
+				ReturnToMenuAsync(false);
+				TrySave(IsGameOver2);
+			}
+		}
+		else
+		{
+			if (!IsBlocked(entry.Value))
+			{
+				return;
+			}
+
+			if (depthSorted)
+			{
+				// Grid layers between the previous building's depth and this one are drawn first,
+				// so buildings and grid interleave in depth order.
+				float depth = (entry.Value.Position.X + entry.Value.Position.Y) / (float)Grid.B();
+				if (depth > drawnDepth)
+				{
+					Grid.A(spriteBatch, drawnDepth, depth);
+					drawnDepth = depth;
+				}
+
+				Buildings.Add(entry.Value);
+				return;
+			}
+
+			DrawBuilding(entry.Value);
+		}
+	}
+
+	private void DrawBuilding(Building building)
+	{
+		building.Draw(spriteBatch);
+		if (building == GetPendingEntity())
+		{
+			if (IsoGrid.IsometricEnabled)
+			{
+				if (building.Kind != StringTable.fC())
+				{
+					IsoGrid.DrawTileAtPosition(spriteBatch, textures.a(), building.Position.X, building.Position.Y, Color.LimeGreen * 0.35f);
+				}
+			}
+			else
+			{
+				Rectangle destinationRectangle = new Rectangle((int)building.Position.X, (int)building.Position.Y, Grid.B(), Grid.B());
+				spriteBatch.Draw(textures.A(), destinationRectangle, Color.LimeGreen * 0.1f);
+			}
+		}
+	}
+
+	/// <summary>
+	/// Base kinds skip the board and walkable checks. An occupied cell is left as it is.
+	/// </summary>
+	public void AddTower(Point cell, string kind, int group, int index, bool amplify, float amount)
+	{
+		bool isBase = kind == StringTable.fb() || kind == StringTable.fC();
+		if (!isBase)
+		{
+			if (IsBoardCell(cell))
+			{
+				return;
+			}
+
+			if (IsWalkable(cell, group))
+			{
+				return;
+			}
+		}
+
+		if (CanSpawnEnemies() && kind == StringTable.HP())
+		{
+			return;
+		}
+
+		// While enemies can spawn, only auto-play may place buildings with a group of 0 or more.
+		if (CanSpawnEnemies() && !isAutoPlay && group >= 0)
+		{
+			return;
+		}
+
+		if (!BuildingsByCell.ContainsKey(cell))
+		{
+			Vector2 from = new Vector2(cell.X * Grid.B(), cell.Y * Grid.B());
+			Texture2D texture = TextureForKind(kind);
+			Building value = new Building((int)from.X, (int)from.Y, kind, texture, null);
+			value.Group = group;
+			value.TilePoint(cell);
+			value.CurrentIndex = index;
+			if (amplify)
+			{
+				value.Amplify(amount);
+			}
+
+			ExtendLifetime(value);
+			BuildingsByCell.Add(cell, value);
+		}
+	}
+
+	public void RegisterTower(Building building)
+	{
+		AnimationQueue.A(building);
+	}
+
+	internal bool HasPendingAction()
+	{
+		return AnimationQueue.A();
+	}
+
+	/// <summary>
+	/// Once IsBoardReady holds, this always returns true. Before that it returns true if any listed
+	/// panel reports true.
+	/// </summary>
+	internal bool AnyPanelOpen()
+	{
+		if (!IsBoardReady())
+		{
+			return AnimationQueue?.A() == true || ClickHandler?.A() == true || Collision?.A() == true || Economy?.A() == true || Hud3?.A() == true || OverlayMenu?.A() == true || Leaderboard?.B() == true || helmet?.a() == true || TutorialOverlay?.A() == true || AnimationPlayer?.A() == true || BannerOverlay?.E() == true || MusicPlayer?.A() == true || EventBanner?.A() == true || CommandBar?.B() == true || HintPanel?.B() == true || Sound?.A() == true || ScoreBoard?.A() == true || quests?.A() == true || ActionPanel?.A() == true || (Lobby?.a()).GetValueOrDefault();
+		}
+
+		return true;
+	}
+
+	public void QueueTower(Building building)
+	{
+		if (!HasBoard())
+		{
+			ClickHandler.A(building);
+		}
+	}
+
+	public void SpawnHero(EvvaBex.HeroClass heroClass, Building home)
+	{
+		if (Grid == null || (home == null && !HasActiveLayout()))
+		{
+			return;
+		}
+
+		if (CanSpawnEnemies())
+		{
+			Messages.Add(StringTable.Ei());
+			MessageTimes.Add(0f);
+			return;
+		}
+
+		Vector2 vector = ((home != null) ? HeroPosition(home) : Grid.@as());
+		player = new Caster(heroClass, vector, home);
+		player.SetLevel(LocalPlayer.A());
+		FallbackScreen = null;
+		// pendingHeroLevel is set by TryUpgradeHero and is used once. A value of 1 or less leaves
+		// the level unchanged.
+		if (pendingHeroLevel > 1)
+		{
+			player.SetLevel2(pendingHeroLevel);
+			pendingHeroLevel = 0;
+		}
+
+		if (HasActiveLayout())
+		{
+			ToastOverlay.Reset();
+			player.UnlockReadyAbilities(false);
+			Upgrade upgrade = ((player.AbilityKeys[0] != null) ? UpgradeCatalog.FindByName(player.AbilityKeys[0]) : null);
+			if (upgrade != null)
+			{
+				Messages.Add(StringTable.iO() + upgrade.Description + StringTable.io());
+				MessageTimes.Add(0f);
+			}
+		}
+
+		Messages.Add(StringTable.iO() + player.GetClassName() + StringTable.iP());
+		MessageTimes.Add(0f);
+		ActiveDialog?.A(LocalPlayer.A(), (byte)heroClass, vector);
+		ActiveDialog?.a(LocalPlayer.A(), player);
+		if (HasActiveLayout())
+		{
+			AnimationQueue.B();
+			SetAimMode(true);
+			// The opening wave is queued only once per session, and only before stage 2 while no
+			// level is active.
+			if (!openingWaveQueued && !IsLevelActive && stage <= 1)
+			{
+				openingWaveQueued = true;
+				int waveCount = (IsDoubleOpening() ? 2 : 1);
+				Messages.Add((waveCount > 1) ? StringTable.iQ() : StringTable.ip());
+				MessageTimes.Add(0f);
+				Lobby?.A(Math.Max(1, stage), waveCount, null, true);
+			}
+		}
+	}
+
+	/// <summary>
+	/// Costs 100000 coins. The hero's abilities go back to the inventory. Its level is kept in
+	/// pendingHeroLevel for the next SpawnHero.
+	/// </summary>
+	internal bool TryUpgradeHero()
+	{
+		Caster hero = GetCurrentScreen();
+		if (hero == null)
+		{
+			Messages.Add(StringTable.iq());
+			MessageTimes.Add(0f);
+			return false;
+		}
+
+		if (LocalPlayer.kwk < 100000)
+		{
+			Messages.Add(StringTable.iR() + 100000.ToString(StringTable.DO()) + StringTable.Bm());
+			MessageTimes.Add(0f);
+			return false;
+		}
+
+		LocalPlayer.kwk -= 100000;
+		pendingHeroLevel = hero.GetLevel2();
+		foreach (ItemDefinition item in hero.Abilities)
+		{
+			LocalPlayer.g().Add(item);
+		}
+
+		CloseOverlay();
+		player = null;
+		FallbackScreen = null;
+		Messages.Add(StringTable.iO() + hero.GetClassName() + StringTable.ir() + pendingHeroLevel + StringTable.iS());
+		MessageTimes.Add(0f);
+		return true;
+	}
+
+	/// <summary>
+	/// Returns the pixel center of the tile chosen from the cell below the home. With 64-pixel
+	/// tiles, tile (4,6) gives (288,416).
+	/// </summary>
+	internal Vector2 HeroPosition(Building home)
+	{
+		Point point = Grid.A(new Point(home.TilePoint().X, home.TilePoint().Y + 1), 12);
+		return new Vector2(point.X * Grid.B() + (float)Grid.B() / 2f, point.Y * Grid.B() + (float)Grid.B() / 2f);
+	}
+
+	public void PlaceHeroCandidate()
+	{
+		if (FallbackScreen != null)
+		{
+			if (HasActiveLayout())
+			{
+				Vector2 start = Grid.y();
+				FallbackScreen.Respawn(start);
+				player = FallbackScreen;
+				FallbackScreen = null;
+				SetAimMode(true);
+				Messages.Add(StringTable.iO() + player.GetClassName() + StringTable.@is());
+				MessageTimes.Add(0f);
+				return;
+			}
+
+			// A home that is dead or no longer registered is replaced by the first building that
+			// can host the hero. If none can, the hero stays pending.
+			Building home = FallbackScreen.GetCaster();
+			if (home == null || !home.HasHealth() || !BuildingsByCell.ContainsValue(home))
+			{
+				home = BuildingsByCell.Values.FirstOrDefault((Building building) => CanHostHero(building));
+				if (home == null)
+				{
+					return;
+				}
+
+				FallbackScreen.SetCaster(home);
+			}
+
+			Vector2 vector = HeroPosition(home);
+			FallbackScreen.Respawn(vector);
+			player = FallbackScreen;
+			FallbackScreen = null;
+			Messages.Add(StringTable.iO() + player.GetClassName() + StringTable.@is());
+			MessageTimes.Add(0f);
+			ActiveDialog?.A(LocalPlayer.A(), (byte)player.GetHeroClass(), vector);
+			ActiveDialog?.a(LocalPlayer.A(), player);
+		}
+	}
+
+	private void UpdateHeroAura(float elapsed)
+	{
+		Building source = auraSource;
+		if (!HasActiveLayout() || source == null || !source.HasHealth())
+		{
+			return;
+		}
+
+		Caster hero = player;
+		bool isCorrupted = BiomeData.CurrentBiome()?.liw ?? false;
+		// Without corruption the aura stops once elapsed ticks reach spawn ticks. With corruption
+		// it keeps working.
+		if (hero == null || hero.IsDead2() || (!isCorrupted && hero.GetElapsedTicks() >= hero.GetSpawnTicks()))
+		{
+			auraHealBuffer = 0f;
+			auraTextTimer = 0f;
+			return;
+		}
+
+		float tileSize = Grid.B();
+		Vector2 center = source.Position + new Vector2(tileSize / 2f, tileSize / 2f);
+		// Seven tiles. Squared distances avoid a square root.
+		float radius = 7f * tileSize;
+		if (Vector2.DistanceSquared(hero.Position, center) > radius * radius)
+		{
+			auraHealBuffer = 0f;
+			auraTextTimer = 0f;
+			return;
+		}
+
+		if (isCorrupted)
+		{
+			// Corruption drains 2% of the current value per second, but never below half of spawn
+			// ticks, with a minimum of 1. With 1000 spawn ticks the floor is 500.
+			long floor = Math.Max(1L, hero.GetSpawnTicks() / 2);
+			if (hero.GetElapsedTicks() <= floor)
+			{
+				return;
+			}
+
+			auraHealBuffer += (float)((double)hero.GetElapsedTicks() * 0.02) * elapsed;
+			long drained = (long)auraHealBuffer;
+			if (drained > 0)
+			{
+				auraHealBuffer -= drained;
+				hero.SetElapsedTicks(Math.Max(floor, hero.GetElapsedTicks() - drained));
+			}
+
+			auraTextTimer -= elapsed;
+			if (auraTextTimer <= 0f)
+			{
+				auraTextTimer = 1f;
+				FloatingTextManager.Show(StringTable.iT(), StringTable.it(), hero.Position, new Color(200, 80, 235), false, false, null, false, false, 1f, false, 0f);
+				ParticleSystem particleSystem = GetParticleSystem();
+				particleSystem?.SpawnUpwardParticles(hero.Position, 6, new Color(160, 60, 200), 0.7f, 1f);
+			}
+		}
+		else
+		{
+			// Heals 1000 per second. The fraction carries over: at 60 fps each frame adds about
+			// 16.67, so 16 is applied and 0.67 is kept.
+			auraHealBuffer += 1000f * elapsed;
+			long healed = (long)auraHealBuffer;
+			if (healed > 0)
+			{
+				auraHealBuffer -= healed;
+				hero.SetElapsedTicks(Math.Min(hero.GetSpawnTicks(), hero.GetElapsedTicks() + healed));
+			}
+
+			auraTextTimer -= elapsed;
+			if (auraTextTimer <= 0f)
+			{
+				auraTextTimer = 1f;
+				FloatingTextManager.Show(StringTable.iT(), StringTable.iU(), hero.Position, Color.LimeGreen, false, false, null, false, false, 1f, false, 0f);
+				GetParticleSystem()?.SpawnExplosionParticles(hero.Position, 8, new Color(120, 255, 150), 0.8f);
+			}
+		}
+	}
+
+	internal void ShowBlastEffect(Enemy enemy)
+	{
+		Building guard = GuardEnemy;
+		if (guard != null && IsInventoryOpen && IsLevelActive)
+		{
+			// Each call costs 10 coins while a guard exists, the inventory is open and a level is
+			// active. Coins never go below 0.
+			LocalPlayer.kwk = Math.Max(0, LocalPlayer.kwk - 10);
+			Vector2 center = guard.Position + new Vector2((float)Grid.B() / 2f, (float)Grid.B() / 2f);
+			// The running counter gives each popup its own key.
+			string key = StringTable.iu() + coinTextCounter++;
+			string text = StringTable.bZ() + 10 + StringTable.iV();
+			FloatingTextManager.Show(key, text, center + new Vector2(0f, -140f), new Color(255, 200, 60), false, false, null, false, false, 1.3f, false, 0f);
+			GetParticleSystem()?.SpawnGlowingExplosionParticles(center, 6, Color.Gold, 0.7f);
+		}
+	}
+
+	internal void StartHeroWave(int level)
+	{
+		if (!HasActiveLayout() || Grid == null || !Grid.n())
+		{
+			return;
+		}
+
+		if (player == null || player.IsDead2())
+		{
+			LevelPlanner.Slot[] slots = Lighting.c(level);
+			// Without a living hero, the first planned slot's lane is used, or lane 3 if there are
+			// no slots.
+			Lighting.b(level, (slots.Length != 0) ? slots[0].Lane : 3);
+			CommandBar?.A(Setting.A, level);
+			return;
+		}
+
+		BannerOverlay?.F();
+		MusicPlayer?.a();
+		EventBanner?.a();
+		ShockwaveEffect.Begin(level);
+		player.SetLevel2(Grid.s());
+		SetAimMode(true);
+		Camera2?.a(player.Position);
+		Messages.Add(LevelPlanner.IsMilestone(level) ? StringTable.iW() : StringTable.iv());
+		MessageTimes.Add(0f);
+	}
+}

@@ -1,0 +1,779 @@
+using System;
+using App.Rendering;
+using App.Strings;
+using EvvaBex;
+using EvvaBex.Settings;
+using Effects2;
+using Menus;
+using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Graphics;
+using Microsoft.Xna.Framework.Input;
+
+namespace Core
+{
+public partial class GameSession : Microsoft.Xna.Framework.Game
+{
+    /// <summary>
+    /// Draws one of several exclusive screens. Every early return ends its own batch and still
+    /// calls base.Draw so game components draw.
+    /// </summary>
+    protected override void Draw(GameTime gameTime)
+    {
+        this.DrawPanel();
+        base.GraphicsDevice.Clear(Color.Black);
+        this.ApplyRenderSettings();
+        // The scale is sampled before and after f(), so layout is redone only on frames where it
+        // differs.
+        float previousScale = this.GetUiScale();
+        this.f();
+        bool scaleChanged = previousScale != this.GetUiScale();
+        // Screen size is in UI units: viewport divided by scale, rounded. For example, 1920x1080
+        // at scale 1.5 gives 1280x720, and 1366 at 1.25 gives 1093.
+        this.ScreenWidth = (int)Math.Round((float)(base.GraphicsDevice.Viewport.Width / this.GetUiScale()));
+        this.ScreenHeight = (int)Math.Round((float)(base.GraphicsDevice.Viewport.Height / this.GetUiScale()));
+        // Sizes are computed before re-layout so the minimap and leaderboard receive the new
+        // dimensions.
+        if (scaleChanged)
+        {
+            this.LayoutItems();
+            this.Minimap?.A(this.ScreenWidth, this.ScreenHeight);
+            this.Leaderboard?.A(this.ScreenWidth, this.ScreenHeight);
+        }
+        if (this.hpz)
+        {
+            this.spriteBatch.Begin(SpriteSortMode.Deferred, null, null, null, null, null, new Matrix?(this.GetUiScaleMatrix()));
+            this.DrawLevelDialog();
+            this.spriteBatch.End();
+            this.hqe = true;
+            base.Draw(gameTime);
+            return;
+        }
+        if (this.Mode == Alignment.c && this.hpw != null && this.hpw.IsActive)
+        {
+            base.GraphicsDevice.Clear(Color.Black);
+            this.spriteBatch.Begin(SpriteSortMode.Deferred, null, null, null, null, null, new Matrix?(this.GetUiScaleMatrix()));
+            this.DrawBackdrop();
+            this.hpw.Draw(this.spriteBatch);
+            this.spriteBatch.End();
+            base.Draw(gameTime);
+            return;
+        }
+        if (this.Mode == Alignment.C && this.hpv != null && this.hpv.IsActive)
+        {
+            base.GraphicsDevice.Clear(new Color(20, 15, 30));
+            this.spriteBatch.Begin(SpriteSortMode.Deferred, null, null, null, null, null, new Matrix?(this.GetUiScaleMatrix()));
+            this.hpv.Draw(this.spriteBatch);
+            this.spriteBatch.End();
+            base.Draw(gameTime);
+            return;
+        }
+        if (this.hit && this.Mode == Alignment.a && this.HasExit() && this.InputController != null)
+        {
+            base.GraphicsDevice.Clear(Color.Black);
+            this.GetCamera().ResetRedraw();
+            this.spriteBatch.Begin(SpriteSortMode.Deferred, null, null, null, null, null, new Matrix?(this.GetUiScaleMatrix()));
+            this.InputController.A(this.spriteBatch);
+            this.BE();
+            this.spriteBatch.End();
+            base.Draw(gameTime);
+            return;
+        }
+        // Menu screen. Backdrop layers go under the light composite, while the logo, cards and
+        // portrait are drawn after it so they stay unlit.
+        if (!this.hit)
+        {
+            base.GraphicsDevice.Clear(Color.Black);
+            if (SettingsManager.Current.DynamicLighting)
+            {
+                this.GetCamera().ClearColor = new Color(74, 64, 98);
+                this.DrawLightPass();
+                this.GetCamera().RenderLightMap(base.GraphicsDevice, this.spriteBatch, this.ScreenWidth, this.ScreenHeight, null, new Action<SpriteBatch>(this.DrawLogoBloom));
+                this.GetCamera().ClearLights();
+                // The back buffer is cleared again after the light map pass so the menu starts on
+                // black.
+                base.GraphicsDevice.Clear(Color.Black);
+            }
+            else
+            {
+                // Whenever the light pass is skipped, the camera's redraw state is reset instead.
+                this.GetCamera().ResetRedraw();
+            }
+            this.spriteBatch.Begin(SpriteSortMode.Deferred, null, null, null, null, null, new Matrix?(this.GetUiScaleMatrix()));
+            this.DrawBackdrop();
+            this.DrawSparkles();
+            this.DrawOrbs();
+            this.DrawMotes();
+            this.spriteBatch.End();
+            this.GetCamera().Composite(this.spriteBatch, this.ScreenWidth, this.ScreenHeight, null, null, new Matrix?(this.GetUiScaleMatrix()));
+            this.spriteBatch.Begin(SpriteSortMode.Deferred, null, null, null, null, null, new Matrix?(this.GetUiScaleMatrix()));
+            this.DrawLogo();
+            this.DrawSlotCards();
+            this.DrawSelectedSlot();
+            this.DrawPortrait();
+            this.spriteBatch.End();
+            // Called between End and Begin, so it runs with no batch open.
+            this.GetParticleSystem().DrawMenuGlows(this.spriteBatch, this.glowTexture);
+            this.spriteBatch.Begin(SpriteSortMode.Deferred, null, null, null, null, null, new Matrix?(this.GetUiScaleMatrix()));
+            this.GetParticleSystem().Draw(this.spriteBatch);
+            if (this.SettingsDialog != null && this.settingsChanged)
+            {
+                this.SettingsDialog.A(this.spriteBatch, this.ScreenWidth, this.ScreenHeight);
+            }
+            if (this.hps != null && this.hpt)
+            {
+                this.hps.A(this.spriteBatch, this.ScreenWidth, this.ScreenHeight);
+            }
+            if (this.hpi != null && this.hpj)
+            {
+                this.hpi.A(this.spriteBatch, this.ScreenWidth, this.ScreenHeight);
+            }
+            if (this.hug != null && this.isWaitingInput)
+            {
+                this.hug.A(this.spriteBatch, this.ScreenWidth, this.ScreenHeight);
+            }
+            if (this.isConfirmShown && this.hpx != null && this.hpx.A())
+            {
+                this.hpx.A(this.spriteBatch);
+            }
+            if (this.hqi && this.hqh != null && this.hqh.A())
+            {
+                this.hqh.A(this.spriteBatch);
+            }
+            if (UpdateChecker.IsUpdatePending())
+            {
+                // Created once on first need and reused.
+                if (this.hpk == null)
+                {
+                    this.hpk = new global::Hud.GameOverDialog(this.Font, this.pixelTexture);
+                }
+                this.hpk.Draw(this.spriteBatch, this.ScreenWidth, this.ScreenHeight);
+            }
+            this.spriteBatch.End();
+            base.Draw(gameTime);
+            return;
+        }
+        bool hasWorld = this.hit && this.Grid != null && this.Camera2 != null;
+        bool useLighting = hasWorld && SettingsManager.Current.DynamicLighting;
+        bool useBloom = hasWorld && SettingsManager.Current.BloomEnabled;
+        // Effects load lazily from textures on first use. If the textures are not there yet, bloom
+        // stays off this frame and loading is retried next frame. Grading below follows the same
+        // rule.
+        if (useBloom && !this.Scoring.EffectsLoaded())
+        {
+            if (this.textures?.irq != null && this.textures.irr != null)
+            {
+                this.Scoring.SetEffects(this.textures.irq, this.textures.irr);
+            }
+        }
+        useBloom = (useBloom && this.Scoring.EffectsLoaded());
+        bool useGrading = hasWorld && SettingsManager.Current.ColorGradingEnabled;
+        if (useGrading && !this.Achievements.HasEffect() && this.textures?.irs != null)
+        {
+            this.Achievements.SetEffect(this.textures.irs);
+        }
+        useGrading = (useGrading && this.Achievements.HasEffect());
+        // Set whenever the texture exists, regardless of settings.
+        if (!ParticleBatch.HasEffect() && this.textures?.irt != null)
+        {
+            ParticleBatch.SetEffect(this.textures.irt);
+        }
+        // Relief needs lighting, the setting, isometric mode, no external projector and the relief
+        // texture. Camera blur follows the same flag.
+        bool useRelief = useLighting && SettingsManager.Current.TerrainReliefEnabled && IsoGrid.IsometricEnabled && !IsoGrid.ExternalProjectorEnabled && this.textures?.iru != null;
+        this.GetCamera().UseBlur = useRelief;
+        float deltaSeconds = (float)gameTime.ElapsedGameTime.TotalSeconds;
+        if (useGrading)
+        {
+            // Neutral outside ambient grids. Inside them, the grade follows the biome, with water
+            // kept neutral and unlisted biomes warm.
+            ColorGrader.ColorGrade grade = ColorGrader.Neutral;
+            if (this.Grid.IsAmbient())
+            {
+                switch (this.Grid.Biome)
+                {
+                    case RoguelikeBiome.Desert:
+                        grade = ColorGrader.Vivid;
+                        break;
+                    case RoguelikeBiome.Ice:
+                        grade = ColorGrader.Cool;
+                        break;
+                    case RoguelikeBiome.Water:
+                        grade = ColorGrader.Neutral;
+                        break;
+                    default:
+                        grade = ColorGrader.Warm;
+                        break;
+                }
+            }
+            // The target is set every frame and then advanced by the frame's elapsed seconds.
+            this.Achievements.SetTargetGrade(in grade);
+            this.Achievements.Interpolate(deltaSeconds);
+        }
+        if (useLighting)
+        {
+            Profiler.BeginSample(StringTable.eJ());
+            LightRenderer lights = this.GetCamera();
+            // With an active layout, the boss ambient colour wins, then the fixed dark colour when
+            // placing, then hyq, then the default. The result is brightened by 1.15 on every
+            // channel, e.g. (30, 24, 46) becomes about (34, 27, 52); alpha stays clamped at 255.
+            Color clearColor = !this.HasActiveLayout() ? this.LightingSource.ComputeTint(deltaSeconds, this.GetElapsedTime().TotalSeconds, this.hasLights) : ((BossController.GetAmbientColor() ?? (this.CanPlace ? new Color(7, 6, 14) : (this.hyq ?? new Color(30, 24, 46)))) * 1.15f);
+            lights.ClearColor = clearColor;
+            this.DrawLighting();
+            Action<SpriteBatch, GameCamera> drawEffects = null;
+            if (this.HasActiveLayout() && this.Grid != null)
+            {
+                drawEffects = new Action<SpriteBatch, GameCamera>(this.Grid.DrawEffectLayer);
+            }
+            this.GetCamera().Render(base.GraphicsDevice, this.spriteBatch, this.Camera2, base.GraphicsDevice.Viewport.Width, base.GraphicsDevice.Viewport.Height, null, drawEffects);
+            this.GetCamera().ClearLights();
+            Profiler.EndSample();
+            // The scene is drawn on black; the light map is combined later by Composite.
+            base.GraphicsDevice.Clear(Color.Black);
+        }
+        else
+        {
+            this.GetCamera().ResetRedraw();
+        }
+        // Ripples are cleared on both paths so they never carry into the next frame. Without
+        // grading, the distortion target is invalidated, so SetBlend below gets null.
+        if (useGrading && this.Camera2 != null)
+        {
+            RippleSystem.Render(base.GraphicsDevice, this.spriteBatch, this.Camera2, base.GraphicsDevice.Viewport.Width, base.GraphicsDevice.Viewport.Height, null);
+            RippleSystem.ClearRipples();
+        }
+        else
+        {
+            RippleSystem.Invalidate();
+            RippleSystem.ClearRipples();
+        }
+        if (useRelief && this.Camera2 != null)
+        {
+            Profiler.BeginSample(StringTable.ej());
+            this.Options.Render(base.GraphicsDevice, this.spriteBatch, this.Camera2, this.Grid, base.GraphicsDevice.Viewport.Width, base.GraphicsDevice.Viewport.Height, null);
+            Profiler.EndSample();
+        }
+        else
+        {
+            this.Options.EndFrame();
+        }
+        // The distortion target is passed only while the ripple system is dirty; otherwise the
+        // blend source is null.
+        this.Achievements.SetBlend((RippleSystem.IsDirty() ? RippleSystem.DistortionTarget() : null), 9f);
+        // Bloom and grading never both capture. When both are on, bloom captures the scene and
+        // later writes its result into the grading target from EnsureTarget, so grading runs last
+        // on the bloomed image.
+        if (useBloom)
+        {
+            this.Scoring.BeginCapture(base.GraphicsDevice, base.GraphicsDevice.Viewport.Width, base.GraphicsDevice.Viewport.Height);
+        }
+        else if (useGrading)
+        {
+            this.Achievements.BeginCapture(base.GraphicsDevice, base.GraphicsDevice.Viewport.Width, base.GraphicsDevice.Viewport.Height);
+        }
+        if (IsoGrid.ExternalProjectorEnabled && hasWorld && this.hiy != null)
+        {
+            Profiler.BeginSample(StringTable.eK());
+            this.hiy.Draw(base.GraphicsDevice, this.Camera2, this.Grid, (float)this.GetElapsedTime().TotalSeconds);
+            Profiler.EndSample();
+        }
+        Profiler.BeginSample(StringTable.ek());
+        if (this.Camera2 != null)
+        {
+            // The world batch uses point sampling and the camera transform; it is untransformed
+            // when there is no camera.
+            this.spriteBatch.Begin(SpriteSortMode.Deferred, null, SamplerState.PointClamp, null, null, null, new Matrix?(this.Camera2.Transform()));
+        }
+        else
+        {
+            this.spriteBatch.Begin(SpriteSortMode.Deferred, null, SamplerState.PointClamp, null, null, null, null);
+        }
+        // Profiler samples pair up on both paths. With a grid, the sample begun before the batch
+        // ends inside this block and a new one starts; without a grid, the EndSample after the
+        // block closes the first one.
+        if (this.Grid != null)
+        {
+            this.Grid.DrawMap(this.spriteBatch, this.Camera2);
+            this.Grid.DrawRoomTextures(this.spriteBatch, this.Camera2, this.textures.C());
+            if (this.Board != null)
+            {
+                this.DrawHoverOverlay();
+            }
+            Profiler.EndSample();
+            Profiler.BeginSample(StringTable.eL());
+            if (this.BuildingsByCell != null)
+            {
+                this.DrawWorld();
+                this.DrawCursorTile(this.spriteBatch);
+                this.DrawWaypoints(this.spriteBatch);
+            }
+            this.Grid?.DrawDecorations(this.spriteBatch, (float)this.GetElapsedTime().TotalSeconds);
+        }
+        Profiler.EndSample();
+        Profiler.BeginSample(StringTable.el());
+        Rectangle visibleBounds = this.Camera2.GetVisibleBounds();
+        foreach (LootBeacon beacon in this.Rewards)
+        {
+            beacon.Draw(this.spriteBatch, this.Font, visibleBounds);
+        }
+        for (int k = 0; k < this.Spawners.Count; k++)
+        {
+            this.Spawners[k].A(this.spriteBatch);
+        }
+        AmbientEffects.DrawAuraRings(this.spriteBatch);
+        this.ActiveLevel?.a(this.spriteBatch);
+        this.HitTester.A(this.spriteBatch);
+        OrbitalEffects.DrawShadows(this.spriteBatch);
+        Profiler.EndSample();
+        Profiler.BeginSample(StringTable.eM());
+        if (IsoGrid.IsometricEnabled && this.Grid != null)
+        {
+            this.Grid.BuildDrawQueue();
+            FenceRenderer.BuildSegments();
+            this.DrawWorld(gameTime);
+            this.Projectiles.Sort(this.entryComparer);
+            // Entries are drawn in comparer order. Each one's Scale is passed to AdvanceTime
+            // before it is drawn, and float.MaxValue after the loop passes every remaining value.
+            for (int j = 0; j < this.Projectiles.Count; j++)
+            {
+                this.AdvanceTime(this.Projectiles[j].Scale);
+                this.DrawCommand(this.spriteBatch, this.Projectiles[j]);
+            }
+            this.AdvanceTime(float.MaxValue);
+        }
+        else
+        {
+            if (this.LocalPlayer != null && !this.HasActiveLayout())
+            {
+                this.LocalPlayer.A(this.spriteBatch);
+                this.UpdateParticles(gameTime);
+            }
+            if (this.ActiveLevel != null)
+            {
+                foreach (Enemy enemy in this.ActiveLevel.d())
+                {
+                    enemy.Draw(this.spriteBatch);
+                }
+            }
+            this.player?.B(this.spriteBatch);
+            this.FallbackScreen?.B(this.spriteBatch);
+            if (this.ActiveDialog != null)
+            {
+                foreach (HeroActor actor in this.ActiveDialog.f().Values)
+                {
+                    actor.Draw(this.spriteBatch);
+                }
+            }
+            foreach (Hero hero in this.Agents)
+            {
+                hero.Draw(this.spriteBatch);
+            }
+            this.ActiveDialog2?.F()?.A(this.spriteBatch);
+            if (this.ActiveDialog != null)
+            {
+                foreach (HeroActor actor in this.ActiveDialog.G().Values)
+                {
+                    actor.Draw(this.spriteBatch);
+                }
+            }
+        }
+        this.ActiveLevel?.B(this.spriteBatch);
+        ChainLightning.DrawTrails(this.spriteBatch);
+        BonusHud.Draw(this.spriteBatch);
+        BoltEffects.Draw(this.spriteBatch);
+        OrbEffects.Draw(this.spriteBatch);
+        BossController.DrawBossEffects(this.spriteBatch);
+        ShockwaveEffect.Draw(this.spriteBatch);
+        this.HitTester.a(this.spriteBatch);
+        OrbitalEffects.DrawOrbitals(this.spriteBatch);
+        // Active projectiles are drawn once and then cleared, so they must be re-added every frame
+        // before Draw.
+        for (int l = 0; l < Projectile.ActiveProjectiles.Count; l++)
+        {
+            Projectile.ActiveProjectiles[l].Draw(this.spriteBatch);
+        }
+        Projectile.ActiveProjectiles.Clear();
+        PopupEffect.DrawAll(this.spriteBatch);
+        foreach (Building building in this.BuildingsByCell.Values)
+        {
+            building.DrawTitle(this.spriteBatch);
+            building.DrawHint(this.spriteBatch);
+            building.DrawLabel(this.spriteBatch);
+        }
+        Profiler.EndSample();
+        Profiler.BeginSample(StringTable.em());
+        // With the external projector, the particle system is drawn by hiy.DrawEffects after the
+        // batch ends, so it is skipped here to avoid drawing it twice.
+        if (!IsoGrid.ExternalProjectorEnabled)
+        {
+            this.GetParticleSystem().Draw(this.spriteBatch);
+        }
+        ParticleField.Draw(this.spriteBatch);
+        Sparkles.Draw(this.spriteBatch);
+        if (!IsoGrid.ExternalProjectorEnabled)
+        {
+            EmberField.DrawTarget(this.spriteBatch);
+        }
+        Profiler.EndSample();
+        Profiler.BeginSample(StringTable.eN());
+        this.player?.b(this.spriteBatch);
+        this.ActiveDialog2?.F()?.B(this.spriteBatch);
+        if (this.ActiveDialog != null)
+        {
+            foreach (HeroActor actor in this.ActiveDialog.f().Values)
+            {
+                actor.DrawCharge(this.spriteBatch);
+            }
+            foreach (HeroActor actor in this.ActiveDialog.G().Values)
+            {
+                actor.DrawCharge(this.spriteBatch);
+            }
+        }
+        foreach (Hero hero in this.Agents)
+        {
+            hero.DrawOverlay(this.spriteBatch);
+        }
+        FloatingTextManager.DrawWorld(this.spriteBatch, this.HudFont);
+        Profiler.EndSample();
+        Profiler.BeginSample(StringTable.en());
+        // The world batch must end here before device-level passes switch render targets.
+        this.spriteBatch.End();
+        Profiler.EndSample();
+        if (IsoGrid.ExternalProjectorEnabled && hasWorld && this.hiy != null)
+        {
+            Profiler.BeginSample(StringTable.eO());
+            this.hiy.DrawEffects(base.GraphicsDevice, this.GetParticleSystem(), (float)this.GetElapsedTime().TotalSeconds);
+            Profiler.EndSample();
+        }
+        // The relief texture and output are passed only while Options is rendering this frame;
+        // otherwise both are null.
+        if (this.GetCamera().A())
+        {
+            Profiler.BeginSample(StringTable.eo());
+            this.GetCamera().Composite(this.spriteBatch, base.GraphicsDevice.Viewport.Width, base.GraphicsDevice.Viewport.Height, this.Options.IsRendering() ? this.textures?.iru : null, this.Options.IsRendering() ? this.Options.OutputTexture() : null, null);
+            Profiler.EndSample();
+        }
+        Profiler.BeginSample(StringTable.eP());
+        // Trails and particle batches draw straight to the device after the light composite but
+        // before bloom resolves, so they land in any active capture and are bloomed and graded
+        // with the scene.
+        TrailRenderer.DrawTrails(base.GraphicsDevice, this.Camera2, base.GraphicsDevice.Viewport.Width, base.GraphicsDevice.Viewport.Height);
+        ParticleBatch.Draw(base.GraphicsDevice, this.Camera2, base.GraphicsDevice.Viewport.Width, base.GraphicsDevice.Viewport.Height);
+        Profiler.EndSample();
+        if (this.Scoring.IsCaptured())
+        {
+            Profiler.BeginSample(StringTable.ep());
+            // When grading is on, bloom outputs into the grading target instead of the back
+            // buffer, and Apply below finishes the chain.
+            this.Scoring.ApplyBloom(base.GraphicsDevice, this.spriteBatch, base.GraphicsDevice.Viewport.Width, base.GraphicsDevice.Viewport.Height, useGrading ? this.Achievements.EnsureTarget(base.GraphicsDevice, base.GraphicsDevice.Viewport.Width, base.GraphicsDevice.Viewport.Height) : null);
+            Profiler.EndSample();
+        }
+        if (useGrading)
+        {
+            Profiler.BeginSample(StringTable.eQ());
+            this.Achievements.Apply(base.GraphicsDevice, this.spriteBatch, base.GraphicsDevice.Viewport.Width, base.GraphicsDevice.Viewport.Height);
+            Profiler.EndSample();
+        }
+        Profiler.BeginSample(StringTable.eq());
+        // The UI batch works in scaled units, matching ScreenWidth and ScreenHeight.
+        this.spriteBatch.Begin(SpriteSortMode.Deferred, null, null, null, null, null, new Matrix?(this.GetUiScaleMatrix()));
+        AmbientEffects.DrawFrostOverlay(this.spriteBatch);
+        // The fraction is D()/c() in doubles, and c() > 0 guards the division; e.g. 30 of 120
+        // gives 0.25. Otherwise -1 is passed.
+        PulseOverlay.Draw(this.spriteBatch, this.textures?.A(), this.ScreenWidth, this.ScreenHeight, (this.HasActiveLayout() && this.hit && this.player != null && !this.player.z() && this.player.c() > 0L) ? (float)((double)this.player.D() / (double)this.player.c()) : -1f, this.GetElapsedTime().TotalSeconds);
+        if (this.hui && this.hit && !this.isDialogPending && this.textures?.A() != null)
+        {
+            Rectangle buttonBounds = this.GetBottomButtonBounds();
+            bool hovered = buttonBounds.Contains(ScaledMouse.GetScaledState().Position);
+            Rectangle frameBounds = buttonBounds;
+            // The gold frame extends 2 pixels past the button on each side.
+            frameBounds.Inflate(2, 2);
+            this.spriteBatch.Draw(this.textures.A(), frameBounds, Color.Gold * (hovered ? 0.9f : 0.55f));
+            this.spriteBatch.Draw(this.textures.A(), buttonBounds, (hovered ? new Color(90, 60, 150) : new Color(45, 32, 80)) * 0.95f);
+            string label = StringTable.eR();
+            Vector2 labelSize = this.Font.MeasureString(label);
+            // Centred, e.g. width 200 with a label 120 wide puts it 40 in from the left.
+            this.spriteBatch.DrawString(this.Font, label, new Vector2(buttonBounds.X + (buttonBounds.Width - labelSize.X) / 2f, buttonBounds.Y + (buttonBounds.Height - labelSize.Y) / 2f), hovered ? Color.White : new Color(230, 220, 255));
+        }
+        if (this.isDialogPending)
+        {
+            if (this.NameInputDialog != null && this.NameInputDialog.A())
+            {
+                this.NameInputDialog.A(this.spriteBatch, this.ScreenWidth, this.ScreenHeight, false);
+                // Settings are drawn over the name input when both are open.
+                if (this.SettingsDialog != null && this.settingsChanged)
+                {
+                    this.SettingsDialog.A(this.spriteBatch, this.ScreenWidth, this.ScreenHeight);
+                }
+            }
+            else
+            {
+                // Without the name dialog, the level is dimmed to 30% before the settings and name
+                // box are drawn.
+                this.spriteBatch.Draw(this.pixelTexture, new Rectangle(0, 0, this.ScreenWidth, this.ScreenHeight), Color.Black * 0.7f);
+                this.DrawSettings();
+                this.DrawNameBox();
+            }
+        }
+        if (this.Board != null)
+        {
+            this.Board.A(this.spriteBatch);
+            bool showQuest = this.IsNoDialog() || (this.GetIsReady() && this.ActiveDialog != null && this.ActiveDialog.ntm);
+            if (this.Quest != null && showQuest)
+            {
+                this.Quest.A(this.spriteBatch);
+                this.Quest.a(this.spriteBatch);
+            }
+            this.Leaderboard.A(this.spriteBatch);
+            this.Economy.A(this.spriteBatch);
+            this.Shop.a(this.spriteBatch);
+            this.Hud3.A(this.spriteBatch);
+            this.DrawHud();
+        }
+        // Sampled once, so both halves below agree within the frame. When actions can show, the
+        // unit card is drawn later above the panels, and not at all in paused mode.
+        bool canShowActions = this.Actions?.CanShow() ?? false;
+        if (!canShowActions)
+        {
+            this.Bf();
+            this.DrawUnitCard();
+            this.Actions?.DrawDropdownToggle(this.spriteBatch);
+        }
+        this.PositionNotice();
+        if (this.Mode == Alignment.a)
+        {
+            this.DrawPaused();
+        }
+        this.BF();
+        this.BE();
+        this.DrawAbilityButton();
+        this.DrawHotbar();
+        this.DrawSlotMeter();
+        this.DrawDialogPanel();
+        this.DrawBanner();
+        BossController.DrawBossHud(this.spriteBatch);
+        this.DrawMessage();
+        this.UpdateTurnState();
+        this.Board?.C(this.spriteBatch);
+        if (this.DraggedItem != null)
+        {
+            MouseState mouse = ScaledMouse.GetScaledState();
+            Texture2D icon = this.DraggedItem.Icon();
+            if (icon != null)
+            {
+                Vector2 position = new Vector2(mouse.X, mouse.Y);
+                this.spriteBatch.Draw(icon, position, Color.White);
+            }
+        }
+        this.ActionPanel?.A(this.spriteBatch, this.ScreenWidth, this.ScreenHeight);
+        this.Lobby?.A(this.spriteBatch);
+        this.quests?.A(this.spriteBatch, this.ScreenWidth, this.ScreenHeight);
+        this.BannerOverlay?.A(this.spriteBatch);
+        this.MusicPlayer?.A(this.spriteBatch);
+        this.EventBanner?.A(this.spriteBatch);
+        this.helmet?.A(this.spriteBatch);
+        this.AnimationPlayer?.A(this.spriteBatch);
+        this.CommandBar?.A(this.spriteBatch);
+        this.HintPanel?.A(this.spriteBatch);
+        this.hya?.A(this.spriteBatch);
+        this.OverlayMenu?.A(this.spriteBatch);
+        this.Sound?.A(this.spriteBatch);
+        this.ScoreBoard?.A(this.spriteBatch);
+        this.InfoPanel?.A(this.spriteBatch);
+        // The minimap draws here only without listeners. With listeners it is drawn later over a
+        // 55% dim, so it never appears twice.
+        if (this.Minimap != null && !this.HasActiveLayout() && !this.HasListeners() && SettingsManager.Current.ShowMinimap)
+        {
+            this.Minimap.A(this.spriteBatch, this.LocalPlayer.kwl);
+        }
+        this.AudioManager?.A(this.spriteBatch, this.ScreenWidth, this.ScreenHeight);
+        if (canShowActions && this.Mode != Alignment.a)
+        {
+            this.Bf();
+            if (this.Actions.IsFinished())
+            {
+                this.DrawUnitCard();
+            }
+            if (this.Actions.IsBlurring())
+            {
+                this.Actions.DrawBlur(this.spriteBatch);
+            }
+        }
+        // The HUD draws when there are no actions or the actions have finished.
+        if (this.Actions?.IsFinished() ?? true)
+        {
+            this.Hud?.A(this.spriteBatch);
+        }
+        this.Actions?.Draw(this.spriteBatch);
+        this.Actions?.Draw3(this.spriteBatch);
+        this.Actions?.DrawAnimated(this.spriteBatch);
+        this.Actions?.DrawFront(this.spriteBatch);
+        this.AnimationQueue.A(this.spriteBatch);
+        this.ClickHandler.A(this.spriteBatch);
+        this.Collision.A(this.spriteBatch);
+        this.ProcessPointerRelease();
+        this.Hud2?.A(this.spriteBatch, this.ScreenWidth, this.ScreenHeight);
+        Toasts.Draw(this.spriteBatch);
+        ToastOverlay.Draw(this.spriteBatch);
+        FloatingTextManager.DrawOverlay(this.spriteBatch, this.HudFont);
+        Profiler.EndSample();
+        Profiler.BeginSample(StringTable.er());
+        this.DrawSelectionBox(this.spriteBatch);
+        if (this.Minimap != null && !this.HasActiveLayout() && this.HasListeners())
+        {
+            this.spriteBatch.Draw(this.textures.A(), new Rectangle(0, 0, this.ScreenWidth, this.ScreenHeight), Color.Black * 0.55f);
+            this.Minimap.A(this.spriteBatch, this.LocalPlayer.kwl);
+        }
+        if (this.hnq != null && this.hnq.A() && !this.isDialogPending)
+        {
+            this.hnq.A(this.spriteBatch);
+        }
+        this.DrawBanner2();
+        if (SettingsManager.Current.ShowFps)
+        {
+            this.DrawFpsCounter(gameTime);
+        }
+        if (this.IsGameOver2 && this.Mode != Alignment.a && !this.isDialogPending)
+        {
+            this.DrawMenuOverlay();
+        }
+        // While the shop reports true, BE and the name input are drawn again so they sit above it.
+        if (this.Shop.A(this.spriteBatch))
+        {
+            this.BE();
+            if (this.isDialogPending && this.NameInputDialog != null && this.NameInputDialog.A())
+            {
+                this.NameInputDialog.A(this.spriteBatch, this.ScreenWidth, this.ScreenHeight, false);
+                if (this.SettingsDialog != null && this.settingsChanged)
+                {
+                    this.SettingsDialog.A(this.spriteBatch, this.ScreenWidth, this.ScreenHeight);
+                }
+            }
+        }
+        Profiler.EndSample();
+        Profiler.BeginSample(StringTable.eS());
+        // Myra's desktop renders after the batch ends, so its widgets sit above everything drawn
+        // here.
+        this.spriteBatch.End();
+        this.Desktop.Render();
+        Profiler.EndSample();
+        // The profiler frame closes only on the full path.
+        Profiler.EndFrame();
+        base.Draw(gameTime);
+    }
+
+    private void DrawFpsCounter(GameTime gameTime)
+    {
+        // Frames are counted over windows of at least 0.5 s, e.g. 31 frames in 0.516 s is about
+        // 60.1.
+        this.hrm++;
+        this.hrl += (float)gameTime.ElapsedGameTime.TotalSeconds;
+        if (this.hrl >= 0.5f)
+        {
+            this.hrn = (float)this.hrm / this.hrl;
+            this.hrm = 0;
+            this.hrl = 0f;
+            this.hro = null;
+        }
+        // The text is rebuilt and measured only when a window closes, not every frame.
+        if (this.hro == null)
+        {
+            this.hro = $"{StringTable.es()}{this.hrn.ToString(StringTable.DX())}";
+            this.hrp = this.Font.MeasureString(this.hro);
+        }
+        string text = this.hro;
+        Vector2 position = new Vector2(10f, 10f);
+        // Scaled by 0.8 to match the draw scale, with 5 pixels of horizontal and 3 of vertical
+        // padding around the text.
+        Vector2 size = this.hrp * 0.8f;
+        Rectangle bounds = new Rectangle((int)position.X - 5, (int)position.Y - 3, (int)size.X + 10, (int)size.Y + 6);
+        Color background = new Color(12, 10, 22) * 0.8f;
+        Color border = new Color(138, 43, 226) * 0.5f;
+        // Green at 55 or more, gold at 30 or more, red below.
+        Color textColor = (this.hrn >= 55f) ? new Color(100, 255, 100) : ((this.hrn >= 30f) ? new Color(255, 215, 0) : new Color(255, 80, 80));
+        Rectangle outline = bounds;
+        outline.Inflate(1, 1);
+        this.spriteBatch.Draw(this.pixelTexture, outline, border);
+        this.spriteBatch.Draw(this.pixelTexture, bounds, background);
+        this.spriteBatch.DrawString(this.Font, text, position, textColor, 0f, Vector2.Zero, 0.8f, SpriteEffects.None, 0f);
+    }
+
+    /// <summary>
+    /// Sets hnn only when a matching building exists; otherwise it keeps its last value.
+    /// </summary>
+    public void PositionNotice()
+    {
+        bool found = false;
+        foreach (Building building in this.GetInstance().BuildingsByCell.Values)
+        {
+            if (building.Kind == StringTable.eT())
+            {
+                found = true;
+                break;
+            }
+        }
+        if (found)
+        {
+            int screenWidth = this.GetInstance().ScreenWidth;
+            int screenHeight = this.GetInstance().ScreenHeight;
+            int width = 280;
+            int height = 50;
+            int margin = 20;
+            // Right margin 20, 100 above the bottom, e.g. 1280x720 gives (980, 570, 280, 50).
+            Rectangle bounds = new Rectangle(screenWidth - width - margin, screenHeight - height - 100, width, height);
+            this.GetInstance().hnn = bounds;
+        }
+    }
+
+    private void SetLabelText(ref TextAnchor anchor, string text)
+    {
+        // Text is stripped before measuring so the stored size matches what is drawn.
+        text = this.StripNonPrintable(text);
+        anchor.Text = text;
+        // Position receives the measured size of the text.
+        anchor.Position = this.Font.MeasureString(text);
+    }
+
+    private static string LocalizeBiomeName(LoreKey key)
+    {
+        string name;
+        switch (key)
+        {
+            case LoreKey.A:
+                name = StringTable.et();
+                break;
+            case LoreKey.a:
+                name = StringTable.bg();
+                break;
+            case LoreKey.B:
+                name = StringTable.bf();
+                break;
+            case LoreKey.b:
+                name = StringTable.bI();
+                break;
+            case LoreKey.C:
+                name = StringTable.eU();
+                break;
+            case LoreKey.c:
+                name = StringTable.bQ();
+                break;
+            case LoreKey.D:
+                name = StringTable.eu();
+                break;
+            case LoreKey.d:
+                name = StringTable.eV();
+                break;
+            case LoreKey.E:
+                name = StringTable.ev();
+                break;
+            case LoreKey.e:
+                name = StringTable.eW();
+                break;
+            default:
+                // Unmapped keys fall back to the enum name, which is not localized.
+                name = key.ToString();
+                break;
+        }
+        return name;
+    }
+}
+}

@@ -1,0 +1,15 @@
+namespace Epic.OnlineServices.Achievements
+{
+	/// <summary>
+	/// Names the local user whose unlocked achievement count is being requested.
+	/// </summary>
+	public struct GetUnlockedAchievementCountOptions
+	{
+		private ProductUserId m_UserId;
+		public ProductUserId LocalUserId
+		{
+			readonly get { return m_UserId; }
+			set { m_UserId = value; }
+		}
+	}
+}

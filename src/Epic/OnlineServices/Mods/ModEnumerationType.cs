@@ -1,0 +1,11 @@
+namespace Epic.OnlineServices.Mods
+{
+	/// <summary>
+	/// Zero is Installed.
+	/// </summary>
+	public enum ModEnumerationType : int
+	{
+		Installed = 0,
+		Available
+	}
+}

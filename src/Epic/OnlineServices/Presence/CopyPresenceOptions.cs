@@ -1,0 +1,39 @@
+namespace Epic.OnlineServices.Presence
+{
+	/// <summary>
+	/// Caller-facing options naming whose cached presence the local user copies.
+	/// </summary>
+	public struct CopyPresenceOptions
+	{
+		private EpicAccountId localUserId;
+
+		/// <summary>
+		/// The user whose presence is read, which can differ from localUserId.
+		/// </summary>
+		private EpicAccountId targetUserId;
+
+		[System.Runtime.CompilerServices.SpecialName]
+		public readonly EpicAccountId LocalUserId()
+		{
+			return localUserId;
+		}
+
+		[System.Runtime.CompilerServices.SpecialName]
+		public void LocalUserId(EpicAccountId value)
+		{
+			localUserId = value;
+		}
+
+		[System.Runtime.CompilerServices.SpecialName]
+		public readonly EpicAccountId TargetUserId()
+		{
+			return targetUserId;
+		}
+
+		[System.Runtime.CompilerServices.SpecialName]
+		public void TargetUserId(EpicAccountId value)
+		{
+			targetUserId = value;
+		}
+	}
+}

@@ -1,0 +1,12 @@
+namespace Hud
+{
+	public enum Option
+	{
+		/// <summary>
+		/// Left is 0 and is the default option.
+		/// </summary>
+		Left,
+		Middle,
+		Right
+	}
+}
