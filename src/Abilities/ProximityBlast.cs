@@ -42,7 +42,7 @@ namespace Abilities
 
                     // The particles are offset from each target's position by 150 on each axis.
                     Vector2 effectPos = enemyBullet.kse + new Vector2(150f, 150f);
-                    GameSession.S().d().SpawnExplosionParticles(effectPos, 15, Tint, 0.8f);
+                    GameSession.GetInstance().d().SpawnExplosionParticles(effectPos, 15, Tint, 0.8f);
                 }
             }
 
@@ -52,8 +52,8 @@ namespace Abilities
                 return false;
             }
 
-            GameSession.S().d().SpawnExplosionParticles(p.kfg, 30, Tint, 1.2f);
-            AudioManager.PlaySoundAt(GameSession.S().hiz.E(), 2f, p.kfg, GameSession.S().hju.A(), 5000f);
+            GameSession.GetInstance().d().SpawnExplosionParticles(p.kfg, 30, Tint, 1.2f);
+            AudioManager.PlaySoundAt(GameSession.GetInstance().hiz.E(), 2f, p.kfg, GameSession.GetInstance().hju.A(), 5000f);
 
             return true;
         }

@@ -22,7 +22,7 @@ namespace Core
             if (!(size <= 0f))
             {
                 EnsureTextures();
-                float time = (float)GameSession.Current().PlayTime().TotalSeconds;
+                float time = (float)GameSession.GetInstance().PlayTime().TotalSeconds;
                 // Pulse runs 0..1; only the low 8 bits of the seed shift its phase.
                 float pulse = 0.5f + 0.5f * (float)Math.Sin((double)(time * 2.2f + (float)(seed & 0xFF) * 0.245f));
                 Vector2 glowOrigin = new Vector2((float)glowTexture.Width / 2f, (float)glowTexture.Height / 2f);
@@ -97,7 +97,7 @@ namespace Core
                     streakData[i * 32 + j] = Color.White * (falloff * width);
                 }
             }
-            streakTexture = new Texture2D(GameSession.Current().GraphicsDevice, 32, 128);
+            streakTexture = new Texture2D(GameSession.GetInstance().GraphicsDevice, 32, 128);
             streakTexture.SetData(streakData);
             Color[] glowData = new Color[4096];
             for (int y = 0; y < 64; y++)
@@ -114,7 +114,7 @@ namespace Core
                     glowData[y * 64 + x] = Color.White * intensity;
                 }
             }
-            glowTexture = new Texture2D(GameSession.Current().GraphicsDevice, 64, 64);
+            glowTexture = new Texture2D(GameSession.GetInstance().GraphicsDevice, 64, 64);
             glowTexture.SetData(glowData);
         }
     }

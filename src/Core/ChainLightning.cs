@@ -216,7 +216,7 @@ internal static class ChainLightning
 	/// <param name="enemy">The enemy spawned by the game.</param>
 	public static void Attach(Enemy enemy)
 	{
-		Random random = GameSession.S().hhk;
+		Random random = GameSession.GetInstance().hhk;
 		ChainTarget target = new ChainTarget();
 		target.Enemy = enemy;
 		// Effects has 7 values and traits 6, so 3 distinct picks each always fill the array.
@@ -237,7 +237,7 @@ internal static class ChainLightning
 			target.cooldowns[i] = 2f + (float)random.NextDouble() * 4f;
 		}
 		targets.Add(target);
-		GameSession session = GameSession.S();
+		GameSession session = GameSession.GetInstance();
 		// hij and hik are filled in pairs, one message and one 0f, here and in Update; keep them
 		// paired.
 		session.hij.Add(StringTable.R() + string.Join(StringTable.r(), target.Effects) + StringTable.S() + string.Join(StringTable.r(), target.Traits));
@@ -326,7 +326,7 @@ internal static class ChainLightning
 	/// <param name="origin">The point the enemies move away from.</param>
 	public static void ChainFrom(Vector2 origin)
 	{
-		GameSession session = GameSession.S();
+		GameSession session = GameSession.GetInstance();
 		if (!session.bR() || targets.Count == 0)
 		{
 			return;
@@ -356,7 +356,7 @@ internal static class ChainLightning
 
 	private static void Blink(ChainTarget target, Vector2 destination)
 	{
-		GameSession session = GameSession.S();
+		GameSession session = GameSession.GetInstance();
 		TileMap map = session.hja;
 		// A P() of zero or less skips the clamp.
 		if (map != null && map.P() > 0f)
@@ -386,7 +386,7 @@ internal static class ChainLightning
 
 	private static void Implode(ChainTarget target, Caster caster)
 	{
-		GameSession session = GameSession.S();
+		GameSession session = GameSession.GetInstance();
 		ParticleSystem particleSystem = session.d();
 		Color flashColor = new Color(235, 70, 45);
 		Color dustColor = new Color(210, 175, 110);
@@ -503,7 +503,7 @@ internal static class ChainLightning
 		{
 			return;
 		}
-		GameSession session = GameSession.S();
+		GameSession session = GameSession.GetInstance();
 		if (!session.bR())
 		{
 			// Clears all state as soon as bR() is false.
@@ -658,7 +658,7 @@ internal static class ChainLightning
 				target.implodeFrom = target.Enemy.kfg;
 				target.implodeTo = caster.iyf;
 				target.strikeCooldown = 8f;
-				GameSession.S().d()?.SpawnImplosion(target.Enemy.kfg, 160f, 16, new Color(235, 70, 45));
+				GameSession.GetInstance().d()?.SpawnImplosion(target.Enemy.kfg, 160f, 16, new Color(235, 70, 45));
 			}
 			else
 			{
@@ -692,7 +692,7 @@ internal static class ChainLightning
 
 	private static bool TryUseEffect(ChainTarget target, int index, Caster caster, float dist)
 	{
-		GameSession session = GameSession.S();
+		GameSession session = GameSession.GetInstance();
 		ParticleSystem particleSystem = session.d();
 		Enemy enemy = target.Enemy;
 		ChainEffect effect = target.Effects[index];

@@ -85,7 +85,7 @@ namespace Core
 
         private void UpdateShake()
         {
-            float totalSeconds = (float) GameSession.S().D().TotalSeconds;
+            float totalSeconds = (float) GameSession.GetInstance().D().TotalSeconds;
             // Delta is capped at 0.1 s so a long pause or the first call, with lastShakeTime at
             // zero, cannot consume the whole shake in one frame.
             float num = MathHelper.Clamp(totalSeconds - this.lastShakeTime, 0.0f, 0.1f);
@@ -107,7 +107,7 @@ namespace Core
                     // Amplitude falls with the square of the remaining fraction: at half time left
                     // it is a quarter of the full intensity.
                     float num2 = this.shakeIntensity * x * x;
-                    Random random = GameSession.S().hhk;
+                    Random random = GameSession.GetInstance().hhk;
                     // Dividing by zoom keeps the shake the same size on screen; the 0.01 floor
                     // avoids dividing by zero or near-zero zoom.
                     this.shakeOffset = new Vector2(((float) random.NextDouble() * 2f - 1f) * num2, ((float) random.NextDouble() * 2f - 1f) * num2) / Math.Max(0.01f, this.Zoom);
@@ -127,13 +127,13 @@ namespace Core
             // keeps the start zoom positive.
             this.transitionStartZoom = Math.Max(0.02f, this.targetZoom * zoomFactor);
             this.Zoom = this.transitionStartZoom;
-            this.lastTransitionTime = (float) GameSession.S().D().TotalSeconds;
+            this.lastTransitionTime = (float) GameSession.GetInstance().D().TotalSeconds;
         }
 
         public void Update(Hero hero)
         {
-            this.viewportWidth = GameSession.S().GraphicsDevice.Viewport.Width;
-            this.viewportHeight = GameSession.S().GraphicsDevice.Viewport.Height;
+            this.viewportWidth = GameSession.GetInstance().GraphicsDevice.Viewport.Width;
+            this.viewportHeight = GameSession.GetInstance().GraphicsDevice.Viewport.Height;
             EvvaBex.Settings.GameSettings current = EvvaBex.Settings.SettingsManager.Current;
             float minZoom = current.MinZoom;
             float maxZoom = current.MaxZoom;
@@ -142,7 +142,7 @@ namespace Core
             int num = state.ScrollWheelValue - this.previousScrollValue;
             // Wheel input is ignored while CA() is true; the scroll baseline is still updated
             // below so the skipped delta is not applied later.
-            if (num != 0 && (!(GameSession.S()?.CA() ?? false)))
+            if (num != 0 && (!(GameSession.GetInstance()?.CA() ?? false)))
             {
                 this.targetZoom += (num > 0 ? zoomSpeed : -zoomSpeed);
                 this.targetZoom = MathHelper.Clamp(this.targetZoom, minZoom, maxZoom);
@@ -151,7 +151,7 @@ namespace Core
 
             if ((double) this.transitionElapsed >= 0.0)
             {
-                float totalSeconds = (float) GameSession.S().D().TotalSeconds;
+                float totalSeconds = (float) GameSession.GetInstance().D().TotalSeconds;
                 float num2 = MathHelper.Clamp(totalSeconds - this.lastTransitionTime, 0.0f, 0.1f);
                 this.lastTransitionTime = totalSeconds;
                 this.transitionElapsed += num2;
@@ -168,7 +168,7 @@ namespace Core
                 this.Zoom = MathHelper.Lerp(this.Zoom, this.targetZoom, 0.1f);
             // Edge scrolling only runs while not following, with the window active and the mouse
             // inside the viewport, so a cursor outside the window does not pan.
-            if (!this.FollowEnabled && GameSession.S().IsActive && (state.X >= 0 && state.Y >= 0 && state.X <= this.viewportWidth) && state.Y <= this.viewportHeight)
+            if (!this.FollowEnabled && GameSession.GetInstance().IsActive && (state.X >= 0 && state.Y >= 0 && state.X <= this.viewportWidth) && state.Y <= this.viewportHeight)
             {
                 Vector2 vector2 = Vector2.Zero;
                 bool flag = IsoGrid.ExternalProjectorEnabled;
@@ -198,7 +198,7 @@ namespace Core
                 vector = IsoGrid.ExternalProjectorEnabled ? hero.Position : (IsoGrid.IsometricEnabled ? IsoGrid.WorldToScreen(hero.Position.X, hero.Position.Y) : hero.Position);
             else
                 vector = this.panTarget;
-            float num5 = MathHelper.Clamp((float) GameSession.S().D().TotalSeconds - this.lastUpdateTime, 0.0f, 0.1f);
+            float num5 = MathHelper.Clamp((float) GameSession.GetInstance().D().TotalSeconds - this.lastUpdateTime, 0.0f, 0.1f);
             // With the external projector, smoothing is frame-rate independent: factor = 1 -
             // e^(-6*dt); at dt = 1/60 that is about 0.095 per frame, and a full 0.1 s step gives
             // about 0.45. Otherwise a fixed 0.1 per call is used, so follow speed depends on how
@@ -208,7 +208,7 @@ namespace Core
             this.UpdateShake();
             if (IsoGrid.ExternalProjectorEnabled)
             {
-                GameSession session = GameSession.S();
+                GameSession session = GameSession.GetInstance();
                 Caster caster = session.q() && session.hkj != null && !session.hkj.z() ? session.hkj : null;
                 object obj = caster == null ? (!this.FollowEnabled ? null : (object) hero) : (object) caster;
                 Vector2 vector2_1 = caster != null ? caster.iyf : hero.Position;
@@ -262,8 +262,8 @@ namespace Core
 
         public void RefreshTransform()
         {
-            this.viewportWidth = GameSession.S().GraphicsDevice.Viewport.Width;
-            this.viewportHeight = GameSession.S().GraphicsDevice.Viewport.Height;
+            this.viewportWidth = GameSession.GetInstance().GraphicsDevice.Viewport.Width;
+            this.viewportHeight = GameSession.GetInstance().GraphicsDevice.Viewport.Height;
             // Rebuilds the matrix without shake, for callers that need it outside Update.
             this.Transform = Matrix.CreateTranslation(new Vector3(-this.Position, 0.0f)) * Matrix.CreateScale(this.Zoom) * Matrix.CreateTranslation(new Vector3((float) this.viewportWidth / 2f, (float) this.viewportHeight / 2f, 0.0f));
         }
@@ -301,7 +301,7 @@ namespace Core
         /// </summary>
         private void ClampPanTarget()
         {
-            TileMap tileMap = GameSession.S()?.hja;
+            TileMap tileMap = GameSession.GetInstance()?.hja;
             if (tileMap == null)
                 return;
             float num1 = tileMap.A() * tileMap.B();
@@ -333,7 +333,7 @@ namespace Core
         }
 
         public Vector2 ScreenToWorld(Vector2 screenPosition) =>
-            Vector2.Transform(screenPosition * GameSession.F(), Matrix.Invert(this.Transform));
+            Vector2.Transform(screenPosition * GameSession.GetInstance(), Matrix.Invert(this.Transform));
 
         public Vector2 WorldToScreen(Vector2 worldPosition) =>
             Vector2.Transform(worldPosition, this.Transform);

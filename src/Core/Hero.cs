@@ -96,7 +96,7 @@ namespace Core
             Id = id;
             SpawnPosition = spawnPosition;
             Position = spawnPosition;
-            random = GameSession.S().hhk;
+            random = GameSession.GetInstance().hhk;
             sprite = new AnimatedSprite(Caster.a(heroClass));
 
             // Archer and any class not listed here take the default branch: 25 attack and ranged
@@ -219,8 +219,8 @@ namespace Core
             {
                 Loot.Add(item);
                 RecalculateStats();
-                GameSession.S().hij.Add(StringTable.cX() + DisplayName + StringTable.cx() + item.Name + StringTable.bS());
-                GameSession.S().hik.Add(0f);
+                GameSession.GetInstance().hij.Add(StringTable.cX() + DisplayName + StringTable.cx() + item.Name + StringTable.bS());
+                GameSession.GetInstance().hik.Add(0f);
             }
         }
 
@@ -294,9 +294,9 @@ namespace Core
                 deathFrameTimer = 0f;
                 deathFadeTimer = 0f;
                 deathFinished = false;
-                GameSession.S().hij.Add(StringTable.cX() + DisplayName + StringTable.cZ());
-                GameSession.S().hik.Add(0f);
-                GameSession.S().hkj?.E(10);
+                GameSession.GetInstance().hij.Add(StringTable.cX() + DisplayName + StringTable.cZ());
+                GameSession.GetInstance().hik.Add(0f);
+                GameSession.GetInstance().hkj?.E(10);
             }
         }
 
@@ -337,8 +337,8 @@ namespace Core
             IsChasing = chasePath != null && chasePath.Count > 0;
             if (IsChasing)
             {
-                GameSession.S().hij.Add(StringTable.cX() + DisplayName + StringTable.cz());
-                GameSession.S().hik.Add(0f);
+                GameSession.GetInstance().hij.Add(StringTable.cX() + DisplayName + StringTable.cz());
+                GameSession.GetInstance().hik.Add(0f);
             }
         }
 
@@ -361,7 +361,7 @@ namespace Core
             Point start = new Point((int)(from.X / map.B()), (int)(from.Y / map.B()));
             Point goal = new Point((int)(to.X / map.B()), (int)(to.Y / map.B()));
 
-            var structures = GameSession.S().hmr;
+            var structures = GameSession.GetInstance().hmr;
             // The start maps to itself so it is never queued again, and so the rebuild loop below
             // knows where to stop.
             var cameFrom = new Dictionary<Point, Point> { [start] = start };
@@ -453,8 +453,8 @@ namespace Core
             Enemy enemy = null;
             bool boss = false;
             Building building = null;
-            // While walking home, the hero ignores targets unless GameSession.S().CK() is true.
-            if (!returningHome || GameSession.S().CK())
+            // While walking home, the hero ignores targets unless GameSession.GetInstance().CK() is true.
+            if (!returningHome || GameSession.GetInstance().CK())
             {
                 (enemy, boss, building) = FindTarget(searchOrigin, map);
             }
@@ -462,7 +462,7 @@ namespace Core
             Vector2? moveTarget = null;
             if (enemy != null || boss || building != null)
             {
-                Vector2 targetPosition = enemy != null ? enemy.kfg : boss ? GameSession.S().hkj.iyf
+                Vector2 targetPosition = enemy != null ? enemy.kfg : boss ? GameSession.GetInstance().hkj.iyf
                     : building.lqz + new Vector2((map?.B() ?? 300) / 2f, (map?.B() ?? 300) / 2f);
                 float targetRadius = enemy != null ? enemy.a() * 0.5f
                     : (boss ? 60f : (map?.B() ?? 300) * 0.5f);
@@ -489,7 +489,7 @@ namespace Core
             }
             else if (IsChasing)
             {
-                if (!GameSession.S().CK())
+                if (!GameSession.GetInstance().CK())
                 {
                     IsChasing = false;
                     ReturnHome(map);
@@ -613,7 +613,7 @@ namespace Core
             Enemy nearestEnemy = null;
             float nearestEnemyDistance = SeekRadius;
 
-            foreach (Enemy enemy in GameSession.S().hjc.h().Values)
+            foreach (Enemy enemy in GameSession.GetInstance().hjc.h().Values)
             {
                 if (enemy.b() && enemy.kfd >= 0)
                 {
@@ -626,7 +626,7 @@ namespace Core
                 }
             }
 
-            Caster boss = GameSession.S().hkj;
+            Caster boss = GameSession.GetInstance().hkj;
             float bossDistance = (boss != null && !boss.z()) ? Vector2.Distance(origin, boss.iyf) : float.MaxValue;
 
             if (bossDistance <= SeekRadius && bossDistance < nearestEnemyDistance)
@@ -641,7 +641,7 @@ namespace Core
             float nearestBuildingDistance = SeekRadius;
             int tileSize = map?.B() ?? 300;
 
-            foreach (Building building in GameSession.S().hmr.Values)
+            foreach (Building building in GameSession.GetInstance().hmr.Values)
             {
                 if (building != null && building.W() && building.lqo >= 0)
                 {
@@ -683,8 +683,8 @@ namespace Core
             {
                 Vector2 target = pendingEnemy != null
                     ? pendingEnemy.kfg
-                    : (pendingBoss && GameSession.S().hkj != null
-                        ? GameSession.S().hkj.iyf
+                    : (pendingBoss && GameSession.GetInstance().hkj != null
+                        ? GameSession.GetInstance().hkj.iyf
                         : (pendingBuilding != null ? pendingBuilding.ah() : Position));
                 Caster.A(Position, target, Class == HeroClass.Holy ? Caster.jip : new Color(255, 120, 100));
             }
@@ -694,12 +694,12 @@ namespace Core
                 pendingEnemy.A(Attack, ElementType.None, null, false, null, 1f, false, null, false);
                 Caster.B(pendingEnemy.kfg, 0.7f);
             }
-            else if (pendingBoss && GameSession.S().hkj != null && !GameSession.S().hkj.z())
+            else if (pendingBoss && GameSession.GetInstance().hkj != null && !GameSession.GetInstance().hkj.z())
             {
-                if (Vector2.Distance(Position, GameSession.S().hkj.iyf) <= Range + 260f)
+                if (Vector2.Distance(Position, GameSession.GetInstance().hkj.iyf) <= Range + 260f)
                 {
-                    GameSession.S().hkj.A(Attack, null, null);
-                    Caster.B(GameSession.S().hkj.iyf, 0.7f);
+                    GameSession.GetInstance().hkj.A(Attack, null, null);
+                    Caster.B(GameSession.GetInstance().hkj.iyf, 0.7f);
                 }
             }
             else if (pendingBuilding != null && pendingBuilding.W())
@@ -759,17 +759,17 @@ namespace Core
                             Caster.A(enemy.kfg, light, 1f);
                         }
                         // The boss is struck only when no enemy was hit.
-                        if (hits == 0 && GameSession.S().hkj != null && !GameSession.S().hkj.z() && Vector2.Distance(Position, GameSession.S().hkj.iyf) <= 600f)
+                        if (hits == 0 && GameSession.GetInstance().hkj != null && !GameSession.GetInstance().hkj.z() && Vector2.Distance(Position, GameSession.GetInstance().hkj.iyf) <= 600f)
                         {
-                            GameSession.S().hkj.A((long)(Attack * 2.5f), null, null);
-                            Caster.A(Position, GameSession.S().hkj.iyf, light);
+                            GameSession.GetInstance().hkj.A((long)(Attack * 2.5f), null, null);
+                            Caster.A(Position, GameSession.GetInstance().hkj.iyf, light);
                         }
                     }
                     else if (secondarySkillCooldown <= 0f && Hp < MaxHp / 2)
                     {
                         secondarySkillCooldown = 30f;
                         Hp = Math.Min(MaxHp, Hp + (long)(MaxHp * 0.25f));
-                        GameSession.S().d()?.SpawnUpwardParticles(Position, 24, new Color(255, 245, 180), 2f, 1f);
+                        GameSession.GetInstance().d()?.SpawnUpwardParticles(Position, 24, new Color(255, 245, 180), 2f, 1f);
                     }
                     break;
                 }
@@ -787,9 +787,9 @@ namespace Core
                         {
                             leapTarget = victim.kfg;
                         }
-                        else if (GameSession.S().hkj != null && !GameSession.S().hkj.z() && Vector2.Distance(Position, GameSession.S().hkj.iyf) <= 600f)
+                        else if (GameSession.GetInstance().hkj != null && !GameSession.GetInstance().hkj.z() && Vector2.Distance(Position, GameSession.GetInstance().hkj.iyf) <= 600f)
                         {
-                            boss = GameSession.S().hkj;
+                            boss = GameSession.GetInstance().hkj;
                             leapTarget = boss.iyf;
                         }
                         // The cooldown is spent only when there is an enemy or a boss within 600
@@ -803,8 +803,8 @@ namespace Core
                             // The hero lands 120 units short of the target along the approach
                             // line, clamped against the session map rather than the map passed to
                             // Update.
-                            Vector2 landing = ClampMove(GameSession.S().hja, leapTarget.Value - direction * 120f);
-                            ParticleSystem particles = GameSession.S().d();
+                            Vector2 landing = ClampMove(GameSession.GetInstance().hja, leapTarget.Value - direction * 120f);
+                            ParticleSystem particles = GameSession.GetInstance().d();
                             particles?.SpawnImplosion(start, 180f, 24, glow);
                             particles?.SpawnTracerLine(start, landing, glow, 14);
                             Position = landing;
@@ -834,7 +834,7 @@ namespace Core
                             if (enemy.b()) enemy.kqx(0.4f, 2f);
                             hits++;
                         }
-                        Caster boss = GameSession.S().hkj;
+                        Caster boss = GameSession.GetInstance().hkj;
                         if (boss != null && !boss.z() && Vector2.Distance(Position, boss.iyf) <= 300f)
                         {
                             boss.A(Attack * 2L, null, null);
@@ -846,7 +846,7 @@ namespace Core
                         if (hits > 0)
                         {
                             secondarySkillCooldown = 18f;
-                            ParticleSystem particles = GameSession.S().d();
+                            ParticleSystem particles = GameSession.GetInstance().d();
                             particles?.SpawnImplosion(Position, 300f, 30, shade);
                             Caster.A(Position, glow, 1.6f);
                             Caster.a(Position, 300f, glow);
@@ -865,8 +865,8 @@ namespace Core
                         Vector2? leapTarget = null;
                         Enemy victim = target != null && target.b() ? target : null;
                         if (victim != null) leapTarget = victim.kfg;
-                        else if (GameSession.S().hkj != null && !GameSession.S().hkj.z() && Vector2.Distance(Position, GameSession.S().hkj.iyf) <= 600f)
-                            leapTarget = GameSession.S().hkj.iyf;
+                        else if (GameSession.GetInstance().hkj != null && !GameSession.GetInstance().hkj.z() && Vector2.Distance(Position, GameSession.GetInstance().hkj.iyf) <= 600f)
+                            leapTarget = GameSession.GetInstance().hkj.iyf;
                         if (leapTarget.HasValue)
                         {
                             primarySkillCooldown = 11f;
@@ -874,8 +874,8 @@ namespace Core
                             // This clamps toward the target itself, not short of it. The impact
                             // then hits every enemy within 260 units of where the hero actually
                             // lands.
-                            Vector2 landing = ClampMove(GameSession.S().hja, leapTarget.Value);
-                            ParticleSystem particles = GameSession.S().d();
+                            Vector2 landing = ClampMove(GameSession.GetInstance().hja, leapTarget.Value);
+                            ParticleSystem particles = GameSession.GetInstance().d();
                             particles?.SpawnImplosion(start, 150f, 14, ember);
                             particles?.SpawnTracerLine(start, landing, ember, 12);
                             Position = landing;
@@ -886,7 +886,7 @@ namespace Core
                                 enemy.A(damage, ElementType.None, null, false, null, 1f, false, null, false);
                                 if (enemy.b()) enemy.kqx(0.01f, 0.7f);
                             }
-                            Caster boss = GameSession.S().hkj;
+                            Caster boss = GameSession.GetInstance().hkj;
                             if (boss != null && !boss.z() && Vector2.Distance(landing, boss.iyf) <= 260f)
                             {
                                 boss.A(damage, null, null);
@@ -900,7 +900,7 @@ namespace Core
                     else if (secondarySkillCooldown <= 0f && Hp < MaxHp / 2)
                     {
                         secondarySkillCooldown = 22f;
-                        ParticleSystem particles = GameSession.S().d();
+                        ParticleSystem particles = GameSession.GetInstance().d();
                         Hp = Math.Min(MaxHp, Hp + (long)(MaxHp * 0.15f));
                         particles?.SpawnNovaPulse(Position, 380f, ember, 60, 460f, 30, 1.1f);
                         Caster.A(Position, ember, 1.5f);
@@ -943,7 +943,7 @@ namespace Core
 
         private IEnumerable<Enemy> EnemiesNear(Vector2 center, float radius)
         {
-            foreach (Enemy enemy in GameSession.S().hjc.h().Values)
+            foreach (Enemy enemy in GameSession.GetInstance().hjc.h().Values)
             {
                 // The same liveness and kfd checks as in FindTarget, so skills only touch enemies
                 // that can also be targeted.
@@ -997,10 +997,10 @@ namespace Core
 
         public void Draw(SpriteBatch spriteBatch)
         {
-            TileMap map = GameSession.S().hja;
+            TileMap map = GameSession.GetInstance().hja;
             // Under this condition, the hero is drawn only while standing on a TileKind.B cell,
             // and not at all outside the grid.
-            if (map?.kam != null && GameSession.S().hig == null)
+            if (map?.kam != null && GameSession.GetInstance().hig == null)
             {
                 var cell = new Point((int)(Position.X / map.B()), (int)(Position.Y / map.B()));
                 if (cell.X < 0 || cell.Y < 0 || cell.X >= map.A() || cell.Y >= map.a()) return;
@@ -1032,8 +1032,8 @@ namespace Core
         {
             if (IsDead) return;
 
-            TileMap map = GameSession.S().hja;
-            if (map?.kam != null && GameSession.S().hig == null)
+            TileMap map = GameSession.GetInstance().hja;
+            if (map?.kam != null && GameSession.GetInstance().hig == null)
             {
                 var cell = new Point((int)(Position.X / map.B()), (int)(Position.Y / map.B()));
                 if (cell.X < 0 || cell.Y < 0 || cell.X >= map.A() || cell.Y >= map.a()) return;
@@ -1045,8 +1045,8 @@ namespace Core
 
         private void DrawHealthBar(SpriteBatch spriteBatch, Vector2 anchor)
         {
-            Texture2D pixel = GameSession.S().hiv.A();
-            SpriteFont font = GameSession.S().hia;
+            Texture2D pixel = GameSession.GetInstance().hiv.A();
+            SpriteFont font = GameSession.GetInstance().hia;
             int left = (int)(anchor.X - 120f);
             int top = (int)(anchor.Y - 233.59f);
             float fill = MathHelper.Clamp((float)Hp / MaxHp, 0f, 1f);

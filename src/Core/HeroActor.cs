@@ -239,7 +239,7 @@ public class HeroActor
             }
             TrimAfterimages();
         }
-        ParticleSystem particleSystem = GameSession.S().d();
+        ParticleSystem particleSystem = GameSession.GetInstance().d();
         if (particleSystem != null)
         {
             Color glow = new Color(190, 120, 255);
@@ -287,7 +287,7 @@ public class HeroActor
             }
         }
         // Resetting the frame marker makes the next eligible tick emit at once.
-        if (IsDead || IsoGrid.ExternalProjectorEnabled || !GameSession.S().bR() || !sprite.IsPlaying())
+        if (IsDead || IsoGrid.ExternalProjectorEnabled || !GameSession.GetInstance().bR() || !sprite.IsPlaying())
         {
             afterimageTimer = 0f;
             lastAfterimageFrame = -1;
@@ -452,7 +452,7 @@ public class HeroActor
                 deathStarted = true;
                 string[] animationNames = sprite.Sheet().AnimationNames;
                 // The death animation is picked at random once per death.
-                deathAnimation = animationNames[GameSession.S().hhk.Next(animationNames.Length)];
+                deathAnimation = animationNames[GameSession.GetInstance().hhk.Next(animationNames.Length)];
                 deathFrame = 0;
                 deathTimer = 0f;
             }
@@ -509,7 +509,7 @@ public class HeroActor
         {
             return true;
         }
-        GameSession session = GameSession.S();
+        GameSession session = GameSession.GetInstance();
         // Highlight needs a valid slot, a non-null hig and a false w(), and applies when
         // AutoBuilder.A rejects this slot.
         return SlotIndex >= 0 && session.hig != null && !session.w() && !Menus.AutoBuilder.A(SlotIndex, session.hjb.A());
@@ -521,9 +521,9 @@ public class HeroActor
         {
             return;
         }
-        Texture2D glowTexture = GameSession.S().hiv.A();
-        Texture2D streakTexture = GameSession.S().hiv.n();
-        float time = (float)GameSession.S().D().TotalSeconds;
+        Texture2D glowTexture = GameSession.GetInstance().hiv.A();
+        Texture2D streakTexture = GameSession.GetInstance().hiv.n();
+        float time = (float)GameSession.GetInstance().D().TotalSeconds;
         foreach (Projectile item in projectiles)
         {
             Caster.A(spriteBatch, glowTexture, streakTexture, time, item.Position, item.Velocity, item.Scale, item.IsGlowing, item.Spin, item.TintColor, item.Trail, item.FrameCount, item.Age, item.Range, item.IsFading);

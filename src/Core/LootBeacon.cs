@@ -31,7 +31,7 @@ internal class LootBeacon {
         this.backgroundTexture = backgroundTexture;
 
         // Spawn effects are skipped when no session exists, but Update needs one.
-        ParticleSystem particles = GameSession.S()?.Projectiles;
+        ParticleSystem particles = GameSession.GetInstance()?.Projectiles;
         if (particles != null) {
             Color rarityColor = GetRarityColor(item.Rarity);
             particles.SpawnDivinePillar(position, 16, Color.White, rarityColor, height: 320f, width: 30f);
@@ -59,15 +59,15 @@ internal class LootBeacon {
 
         var trigger = 115f;
 
-        var p = GameSession.S().Player;
+        var p = GameSession.GetInstance().Player;
 
 
         // Pickup is tested against the bobbing position within 115 units; a full inventory makes
         // AddItem fail and the item stays, still counting down.
         if (Vector2.Distance(Position, p.Position) <= trigger && p.AddItem((ItemDefinition)Item)) {
-            GameSession.S().Messages.Add($"Unlocked [c={Item.Summarize()}]{Item.Name}[/c]!");
+            GameSession.GetInstance().Messages.Add($"Unlocked [c={Item.Summarize()}]{Item.Name}[/c]!");
 
-            GameSession.S().Timers.Add(0);
+            GameSession.GetInstance().Timers.Add(0);
 
             // Zeroing the timer marks the beacon expired so its owner can drop it.
             remainingTime = 0;

@@ -110,11 +110,11 @@ namespace Core
         {
             get
             {
-                if (GameSession.S()?.hjc == null)
+                if (GameSession.GetInstance()?.hjc == null)
                 {
                     return 400f;
                 }
-                return GameSession.S().hjc.ksq;
+                return GameSession.GetInstance().hjc.ksq;
             }
         }
 
@@ -126,7 +126,7 @@ namespace Core
             Body.lxi = this;
             this.Position = spawnPosition != null ? spawnPosition.Value : building.bO();
             if (spawnPosition != null)
-                this.laneIndex = GameSession.S().C(spawnPosition.Value);
+                this.laneIndex = GameSession.GetInstance().C(spawnPosition.Value);
             this.homePosition = this.Position;
             // 0.739 rad per instance, wrapped to [0, 2π), staggers each seeker's bob and idle sway
             // so a group does not move in lockstep.
@@ -138,7 +138,7 @@ namespace Core
 
         private void SyncBody()
         {
-            TileMap map = GameSession.S().hja;
+            TileMap map = GameSession.GetInstance().hja;
 
             // When no map is loaded a 300-unit tile is assumed, so the body can still be placed
             // before the map exists.
@@ -163,8 +163,8 @@ namespace Core
             FloatingTextManager.Show($"{StringTable.Dl()}{GetHashCode()}", '\0', dealt, hitPosition, critical ? Color.OrangeRed : Color.Khaki, true, false, null, false, false, 1f, critical);
             if (!this.IsAlive)
             {
-                GameSession.S().d().SpawnExplosionParticles(hitPosition, 22, Color.OrangeRed, 1f);
-                GameSession.S().d().SpawnExplosionParticles(hitPosition, 14, Color.Gray, 0.8f);
+                GameSession.GetInstance().d().SpawnExplosionParticles(hitPosition, 22, Color.OrangeRed, 1f);
+                GameSession.GetInstance().d().SpawnExplosionParticles(hitPosition, 14, Color.Gray, 0.8f);
                 attacker?.A(this.Position, this.VisualTop);
             }
         }
@@ -212,7 +212,7 @@ namespace Core
             if (wasCharging && !this.Body.aK())
             {
                 float spriteSize = IsoGrid.IsometricEnabled ? 144f : BaseSpriteSize;
-                GameSession.S().d().SpawnEnergyDissipation(Projectile.A(this.Position, this.HoverHeight), spriteSize * 0.32f, this.Body.aL(), 11);
+                GameSession.GetInstance().d().SpawnEnergyDissipation(Projectile.A(this.Position, this.HoverHeight), spriteSize * 0.32f, this.Body.aL(), 11);
             }
         }
 
@@ -254,7 +254,7 @@ namespace Core
             }
             this.targetSeeker = null;
 
-            TileMap map = GameSession.S().hja;
+            TileMap map = GameSession.GetInstance().hja;
             int tileSize = map.B();
             int width = map.kam.GetLength(0);
             int height = map.kam.GetLength(1);
@@ -289,7 +289,7 @@ namespace Core
 
             // Lane restriction applies only when the seeker was spawned at an explicit position
             // that gave it a lane (laneIndex stays -1 otherwise) and the session reports bj().
-            bool restrictToLane = this.laneIndex >= 0 && GameSession.S().bj();
+            bool restrictToLane = this.laneIndex >= 0 && GameSession.GetInstance().bj();
             Rectangle laneArea = default(Rectangle);
             Rectangle baseArea = default(Rectangle);
             float laneTileSize = 1f;
@@ -303,7 +303,7 @@ namespace Core
             }
             Building nearestBuilding = null;
             float bestBuildingDistance = float.MaxValue;
-            foreach (Building building in GameSession.S().hmr.Values)
+            foreach (Building building in GameSession.GetInstance().hmr.Values)
             {
                 // Buildings count only if they are alive, are not flagged lvg, and are not
                 // friendly. For team 0 and above they must also pass AutoBuilder.D; a negative
@@ -367,7 +367,7 @@ namespace Core
                 this.Body.aM();
                 return true;
             }
-            TileMap map = GameSession.S().hja;
+            TileMap map = GameSession.GetInstance().hja;
             int tileSize = map.B();
             int width = map.kam.GetLength(0);
             int height = map.kam.GetLength(1);
@@ -448,7 +448,7 @@ namespace Core
                     this.trail[index] = spark;
                 }
             }
-            ParticleSystem particleSystem = GameSession.S()?.d();
+            ParticleSystem particleSystem = GameSession.GetInstance()?.d();
             if (particleSystem == null)
             {
                 return;
@@ -557,7 +557,7 @@ namespace Core
                 {
                     // Seekers of team 0 and above are coloured as own when they match the local
                     // team (0 if unknown) and as allies otherwise. Negative teams are hostile.
-                    int localTeam = GameSession.S()?.hjb?.A() ?? 0;
+                    int localTeam = GameSession.GetInstance()?.hjb?.A() ?? 0;
                     if (this.Team != localTeam)
                     {
                         return AllyColor;
@@ -586,7 +586,7 @@ namespace Core
             // The outline width is divided by the sprite scale so it stays the same thickness on
             // screen. The scale is floored at 0.05 to keep the width finite.
             float outlineWidth = (3.6f + 10.2f * charge) / System.Math.Max(0.05f, scale);
-            effect.Parameters[StringTable.a()]?.SetValue((float)GameSession.S().D().TotalSeconds);
+            effect.Parameters[StringTable.a()]?.SetValue((float)GameSession.GetInstance().D().TotalSeconds);
             effect.Parameters[StringTable.B()]?.SetValue(outlineWidth);
             effect.Parameters[StringTable.b()]?.SetValue(0f);
             effect.Parameters[StringTable.DM()]?.SetValue(1f);
@@ -601,7 +601,7 @@ namespace Core
         private bool TryGetScreenPosition(out Vector2 screenPosition)
         {
             screenPosition = Vector2.Zero;
-            TileMap map = GameSession.S()?.hja;
+            TileMap map = GameSession.GetInstance()?.hja;
             if (map == null)
             {
                 return false;
@@ -650,7 +650,7 @@ namespace Core
 
         private void DrawHeightGuide(SpriteBatch spriteBatch, Vector2 groundPosition)
         {
-            Texture2D pixel = GameSession.S().hiv?.A();
+            Texture2D pixel = GameSession.GetInstance().hiv?.A();
             if (pixel == null)
                 return;
             float height = this.HoverHeight;
@@ -671,7 +671,7 @@ namespace Core
             Vector2 screenPosition;
             if (!this.TryGetScreenPosition(out screenPosition))
                 return;
-            GameSession session = GameSession.S();
+            GameSession session = GameSession.GetInstance();
             Vector2 bodyPosition = screenPosition - new Vector2(0f, this.HoverHeight);
             ArtCatalog art = session.hiv;
             Texture2D pixel = art.A();
@@ -794,7 +794,7 @@ namespace Core
 
         private void DrawStatsCard(SpriteBatch spriteBatch, Vector2 anchor, float lift)
         {
-            GameSession session = GameSession.S();
+            GameSession session = GameSession.GetInstance();
             Texture2D pixel = session.hiv.A();
             SpriteFont font = session.hib ?? session.hia;
             if (pixel == null || font == null) {

@@ -726,7 +726,7 @@ namespace Core
         {
             if (texture is null || catalog is null || !CacheFolderExists()) return -1;
             int index = -1;
-            if (texture == catalog.P() || texture == catalog.aB() || texture == catalog.ad() || texture == catalog.Z() || texture == catalog.z() || texture == catalog.aa() || texture == catalog.aA() || texture == catalog.ab() || texture == catalog.aC() || texture == catalog.ac() || texture == catalog.p()) index = b(GameSession.S().hjd);
+            if (texture == catalog.P() || texture == catalog.aB() || texture == catalog.ad() || texture == catalog.Z() || texture == catalog.z() || texture == catalog.aa() || texture == catalog.aA() || texture == catalog.ab() || texture == catalog.aC() || texture == catalog.ac() || texture == catalog.p()) index = b(GameSession.GetInstance().hjd);
             else if (texture == catalog.aD()) index = 6;
             else if (texture == catalog.av()) index = 7;
             else if (texture == catalog.au()) index = 8;
@@ -774,7 +774,7 @@ namespace Core
         {
             // The array comes from ArrayPool and may be longer than Stride × a. Only that many
             // elements are uploaded.
-            var texture = new Texture2D(GameSession.S().GraphicsDevice, d.Stride, d.a);
+            var texture = new Texture2D(GameSession.GetInstance().GraphicsDevice, d.Stride, d.a);
             texture.SetData(d.Colors, 0, d.Stride * d.a);
             // The colour array goes back to the pool right after upload. After this call, d.Colors
             // must not be read or returned a second time.

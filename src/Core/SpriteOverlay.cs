@@ -42,7 +42,7 @@ public class SpriteOverlay {
     internal List<Seeker> Entries => seekers;
 
     internal void Update(GameTime gameTime, List<Enemy> enemies, Dictionary<Point, Rectangle> blockers, TileMap map) {
-        GameSession session = GameSession.S();
+        GameSession session = GameSession.GetInstance();
         if (map == null || blockers == null) return;
         passCount = 0;
         GameNetwork network = session.hig;
@@ -99,7 +99,7 @@ public class SpriteOverlay {
     }
 
     private void UpdateHover() {
-        GameCamera camera = GameSession.S()?.hju;
+        GameCamera camera = GameSession.GetInstance()?.hju;
         Seeker hovered = null;
         if (camera != null) {
             MouseState mouseState = ScaledMouse.GetScaledState();
@@ -124,18 +124,18 @@ public class SpriteOverlay {
 
     private void DrawBodies(SpriteBatch spriteBatch) {
         if (seekers.Count == 0) return;
-        Effect effect = GameSession.S().hiv?.iro;
+        Effect effect = GameSession.GetInstance().hiv?.iro;
         if (effect == null) return;
         // The batch must be restarted to bind the effect; Immediate mode applies it to each draw
         // as it is issued.
         spriteBatch.End();
-        spriteBatch.Begin(SpriteSortMode.Immediate, BlendState.AlphaBlend, SamplerState.PointClamp, null, null, effect, GameSession.S().hju.Transform);
+        spriteBatch.Begin(SpriteSortMode.Immediate, BlendState.AlphaBlend, SamplerState.PointClamp, null, null, effect, GameSession.GetInstance().hju.Transform);
         for (int i = 0; i < seekers.Count; i++) seekers[i].DrawBody(spriteBatch, effect);
         spriteBatch.End();
         // Restarts a plain deferred batch with the camera transform, because the caller expects a
         // batch to stay open; this state is restored even though the caller's original settings
         // are not known here.
-        spriteBatch.Begin(SpriteSortMode.Deferred, BlendState.AlphaBlend, SamplerState.PointClamp, null, null, null, GameSession.S().hju.Transform);
+        spriteBatch.Begin(SpriteSortMode.Deferred, BlendState.AlphaBlend, SamplerState.PointClamp, null, null, null, GameSession.GetInstance().hju.Transform);
     }
 
     internal void Clear() {

@@ -721,7 +721,7 @@ namespace Core
         {
             // When there is no session, or bR() is false, the capstone-era pools are skipped and
             // the older common and godly pools are used.
-            bool hasCapstonePool = GameSession.S()?.bR() ?? false;
+            bool hasCapstonePool = GameSession.GetInstance()?.bR() ?? false;
             if (itemRarity == rarity.GODLY || itemRarity == rarity.CURSED)
             {
                 return hasCapstonePool ? CapstoneTraits[random.Next(CapstoneTraits.Length)] : GodlyTraitPool[random.Next(GodlyTraitPool.Length)];
@@ -867,9 +867,9 @@ namespace Core
         public static void ChainLightning(Enemy origin, long damage, ElementType element)
         {
             if (origin == null || damage <= 0) return;
-            EnemySpawner spawner = GameSession.S()?.hjc;
+            EnemySpawner spawner = GameSession.GetInstance()?.hjc;
             if (spawner == null) return;
-            GameNetwork network = GameSession.S().hig;
+            GameNetwork network = GameSession.GetInstance().hig;
             // The origin is seeded as already struck, so the search never picks it as a target.
             HashSet<Enemy> struck = new HashSet<Enemy> { origin };
             Vector2 from = origin.kfg;
@@ -905,7 +905,7 @@ namespace Core
                 // the host, the damage is applied directly to the target.
                 if (network != null && !network.IsHost) { network.SendItemDrop(target.K(), remaining); }
                 else target.A(remaining, element, null, false, new Color(255, 160, 60), 1f, false, null, false);
-                ParticleSystem particles = GameSession.S().d();
+                ParticleSystem particles = GameSession.GetInstance().d();
                 Color arcColor = new Color(255, 140, 40);
                 particles?.SpawnLightningArc(from, target.kfg, arcColor, 1.2f + 0.25f * jump);
                 particles?.SpawnGlowingExplosionParticles(target.kfg, 8 + 2 * jump, arcColor, 0.8f);

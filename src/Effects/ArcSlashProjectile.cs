@@ -103,9 +103,9 @@ namespace Effects
                 }
 
                 // Enemy hit effect (cosmetic only)
-                if (GameSession.S().hhk.NextDouble() < 0.25)
+                if (GameSession.GetInstance().hhk.NextDouble() < 0.25)
                 {
-                    GameSession.S().d().SpawnExplosionParticles(enemyCenter, 6, new Color(255, 235, 145), 0.45f);
+                    GameSession.GetInstance().d().SpawnExplosionParticles(enemyCenter, 6, new Color(255, 235, 145), 0.45f);
                 }
             }
         }
@@ -150,7 +150,7 @@ namespace Effects
                 return;
             }
 
-            Random random = GameSession.S().hhk;
+            Random random = GameSession.GetInstance().hhk;
 
             Vector2 forward = Direction;
             // A zero direction would make Normalize yield NaN, so forward falls back to +X.
@@ -178,7 +178,7 @@ namespace Effects
                 float particleSize = 5.2f + (float)random.NextDouble() * 3.9f;
                 Color particleColor = i % 2 == 0 ? new Color(80, 180, 255) : new Color(255, 236, 150);
 
-                GameSession.S().d()
+                GameSession.GetInstance().d()
                     .SpawnCustomParticle(particlePos, particleVelocity, lifetime, particleColor, particleSize, 1f, 0f);
             }
         }
@@ -201,7 +201,7 @@ namespace Effects
                 return;
             }
 
-            Random random = GameSession.S().hhk;
+            Random random = GameSession.GetInstance().hhk;
 
             Vector2 forward = Direction;
             if (forward.LengthSquared() <= 0.0001f)
@@ -250,8 +250,8 @@ namespace Effects
                 outerVelocity += side * (((float)random.NextDouble() - 0.5f) * 16f);
                 innerVelocity += side * (((float)random.NextDouble() - 0.5f) * 12f);
 
-                GameSession.S().d().SpawnCustomParticle(outerPoint, outerVelocity, 0.16f + (float)random.NextDouble() * 0.14f, new Color(55, 140, 255), 5.2f + (float)random.NextDouble() * 2.5f, 1f, 0f);
-                GameSession.S().d().SpawnCustomParticle(midPoint, innerVelocity, 0.12f + (float)random.NextDouble() * 0.1f, new Color(255, 241, 170), 4.2f + (float)random.NextDouble() * 2.1f, 1f, 0f);
+                GameSession.GetInstance().d().SpawnCustomParticle(outerPoint, outerVelocity, 0.16f + (float)random.NextDouble() * 0.14f, new Color(55, 140, 255), 5.2f + (float)random.NextDouble() * 2.5f, 1f, 0f);
+                GameSession.GetInstance().d().SpawnCustomParticle(midPoint, innerVelocity, 0.12f + (float)random.NextDouble() * 0.1f, new Color(255, 241, 170), 4.2f + (float)random.NextDouble() * 2.1f, 1f, 0f);
             }
         }
 
@@ -260,7 +260,7 @@ namespace Effects
         /// </summary>
         private bool IsOnFloor(Vector2 worldPosition)
         {
-            TileMap map = GameSession.S().hja;
+            TileMap map = GameSession.GetInstance().hja;
             if (map == null)
             {
                 return false;

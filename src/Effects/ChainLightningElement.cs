@@ -43,7 +43,7 @@ namespace Effects
 
         private bool AcquireTarget(Vector2 origin, float range)
         {
-            Enemy found = Enumerable.FirstOrDefault(Enumerable.OrderBy(Enumerable.Where(GameSession.S().hjc.h().Values, delegate (Enemy enemy)
+            Enemy found = Enumerable.FirstOrDefault(Enumerable.OrderBy(Enumerable.Where(GameSession.GetInstance().hjc.h().Values, delegate (Enemy enemy)
             {
                 if (!enemy.b())
                 {
@@ -109,8 +109,8 @@ namespace Effects
                 {
                     trail.RemoveAt(0);
                 }
-                Color color = Color.Lerp(Color.Pink, Color.White, (float)GameSession.S().hhk.NextDouble() * 0.5f);
-                GameSession.S().d().SpawnUpwardParticles(Position, 1, color, 0.4f, 1f);
+                Color color = Color.Lerp(Color.Pink, Color.White, (float)GameSession.GetInstance().hhk.NextDouble() * 0.5f);
+                GameSession.GetInstance().d().SpawnUpwardParticles(Position, 1, color, 0.4f, 1f);
             }
             // When this frame's step would reach or overshoot the target, the orb snaps onto it
             // instead of passing through.
@@ -142,9 +142,9 @@ namespace Effects
                     target.B(Tint().luy);
                 }
                 Tint().luz += Damage;
-                AudioManager.PlaySoundAt(GameSession.S().hiz.Effect10(), 0.4f, hitPosition, GameSession.S().hju.Position(), 5000f);
-                GameSession.S().d().SpawnExplosionParticles(hitPosition, 15, Color.Pink, 1f);
-                GameSession.S().d().SpawnSpiralParticles(hitPosition, 8, Color.LightPink, 0.8f);
+                AudioManager.PlaySoundAt(GameSession.GetInstance().hiz.Effect10(), 0.4f, hitPosition, GameSession.GetInstance().hju.Position(), 5000f);
+                GameSession.GetInstance().d().SpawnExplosionParticles(hitPosition, 15, Color.Pink, 1f);
+                GameSession.GetInstance().d().SpawnSpiralParticles(hitPosition, 8, Color.LightPink, 0.8f);
                 SpawnChainBolts(hitPosition);
             }
         }
@@ -153,7 +153,7 @@ namespace Effects
         {
             // Picks up to MaxChainTargets living enemies within ChainRange of the impact, nearest
             // first, leaving out the enemy just hit.
-            List<Enemy> targets = Enumerable.ToList(Enumerable.Take(Enumerable.OrderBy(Enumerable.Where(Enumerable.Where(GameSession.S().hjc.h().Values, delegate (Enemy enemy)
+            List<Enemy> targets = Enumerable.ToList(Enumerable.Take(Enumerable.OrderBy(Enumerable.Where(Enumerable.Where(GameSession.GetInstance().hjc.h().Values, delegate (Enemy enemy)
             {
                 if (!enemy.b())
                 {
@@ -167,12 +167,12 @@ namespace Effects
             }
             // Fragments are attached to the building whose lqp matches the tint's; if none is
             // found, no fragments spawn.
-            Building caster = Enumerable.FirstOrDefault(GameSession.S().hmr.Values, (Building building) => building.lqp == Tint().lqp);
+            Building caster = Enumerable.FirstOrDefault(GameSession.GetInstance().hmr.Values, (Building building) => building.lqp == Tint().lqp);
             if (caster == null)
             {
                 return;
             }
-            Random random = GameSession.S().hhk;
+            Random random = GameSession.GetInstance().hhk;
             foreach (Enemy victim in targets)
             {
                 // Each fragment leaves in a random direction and then curves toward its own
@@ -191,12 +191,12 @@ namespace Effects
                 bolt.a(true);
                 caster.lzs(bolt);
             }
-            GameSession.S().d().SpawnExplosionParticles(center, 8, Color.HotPink, 0.6f);
+            GameSession.GetInstance().d().SpawnExplosionParticles(center, 8, Color.HotPink, 0.6f);
         }
 
         private void Fizzle(Vector2 position)
         {
-            GameSession.S().d().SpawnUpwardParticles(position, 5, Color.Pink * 0.6f, 0.5f, 1f);
+            GameSession.GetInstance().d().SpawnUpwardParticles(position, 5, Color.Pink * 0.6f, 0.5f, 1f);
         }
 
         internal override Body BuildInfo()
@@ -233,7 +233,7 @@ namespace Effects
             {
                 Position.Y -= HeightOffset;
             }
-            Texture2D pixel = GameSession.S().hiv.A();
+            Texture2D pixel = GameSession.GetInstance().hiv.A();
             for (int i = 0; i < trail.Count; i++)
             {
                 // Older points come first in the list, so the trail fades and shrinks toward its

@@ -112,7 +112,7 @@ namespace Effects
                     // The sound plays once per tether, on the first hop only, not on every jump.
                     if (m == 0)
                     {
-                        SoundBank sounds = GameSession.S().hiz;
+                        SoundBank sounds = GameSession.GetInstance().hiz;
                         SoundEffect sound;
                         string kind = Tint()?.B();
                         if (kind == StringTable.jj())
@@ -127,19 +127,19 @@ namespace Effects
                         {
                             sound = sounds.Effect01();
                         }
-                        AudioManager.PlaySoundAt(sound, 0.9f, Position, GameSession.S().hju.Position(), 5000f);
+                        AudioManager.PlaySoundAt(sound, 0.9f, Position, GameSession.GetInstance().hju.Position(), 5000f);
                     }
                     if (lightning)
                     {
                         segments.Add((from, to, m == 0));
-                        GameSession.S().d().SpawnExplosionParticles(to, 18, Color.White, 0.9f);
+                        GameSession.GetInstance().d().SpawnExplosionParticles(to, 18, Color.White, 0.9f);
                     }
                     else
                     {
                         segments.Add((from, to, m == 0));
-                        GameSession.S().d().SpawnTetherParticles(from, to, Color.Aquamarine, 1.5f, 4f);
-                        GameSession.S().d().SpawnAOEBurningEffect(to, 120f, Color.Aquamarine, 1.5f);
-                        GameSession.S().d().SpawnExplosionParticles(to, 18, Color.White, 0.9f);
+                        GameSession.GetInstance().d().SpawnTetherParticles(from, to, Color.Aquamarine, 1.5f, 4f);
+                        GameSession.GetInstance().d().SpawnAOEBurningEffect(to, 120f, Color.Aquamarine, 1.5f);
+                        GameSession.GetInstance().d().SpawnExplosionParticles(to, 18, Color.White, 0.9f);
                     }
                     // The next hop searches from this enemy's center.
                     from = to;
@@ -210,7 +210,7 @@ namespace Effects
                 {
                     return;
                 }
-                Texture2D pixel = GameSession.S().hiv.A();
+                Texture2D pixel = GameSession.GetInstance().hiv.A();
                 if (pixel == null)
                 {
                     base.Draw(sprite_batch);

@@ -93,9 +93,9 @@ namespace Effects
             this.Position += this.Direction * step;
             this.DistanceTravelled += step;
             Color color = GetChargeColor();
-            if (GameSession.S().hhk.NextDouble() < 0.3)
+            if (GameSession.GetInstance().hhk.NextDouble() < 0.3)
             {
-                GameSession.S().d().SpawnParticles(this.Position, 1, color, 0.4f);
+                GameSession.GetInstance().d().SpawnParticles(this.Position, 1, color, 0.4f);
             }
 
             Rectangle bounds = new Rectangle((int)(this.Position.X - 4f), (int)(this.Position.Y - 4f), 8, 8);
@@ -217,7 +217,7 @@ namespace Effects
         private void SpawnImpactParticles()
         {
             Color color = this.GetChargeColor();
-            GameSession.S().d().SpawnExplosionParticles(this.Position, 15, color, 1f);
+            GameSession.GetInstance().d().SpawnExplosionParticles(this.Position, 15, color, 1f);
         }
 
         internal override Body BuildInfo()
@@ -237,7 +237,7 @@ namespace Effects
                 return;
             }
 
-            TileMap map = GameSession.S().hja;
+            TileMap map = GameSession.GetInstance().hja;
             int tileSize = map.B();
             Point tile = new Point((int)(Position.X / tileSize), (int)(Position.Y / tileSize));
             // The bolt is not drawn while its tile lies outside the map or isn't TileKind.B.
@@ -279,16 +279,16 @@ namespace Effects
                 int trailSize = System.Math.Max(1, (int)((3f + 2f * lifeRatio) * (this.SeekRange())));
                 Vector2 screenPoint = IsoGrid.IsometricEnabled ? IsoGrid.WorldToScreen(point.Position.X, point.Position.Y) : point.Position;
                 Rectangle trailRect = new Rectangle((int)(screenPoint.X - (float)trailSize / 2f), (int)(screenPoint.Y - (float)trailSize / 2f), trailSize, trailSize);
-                sprite_batch.Draw(GameSession.S().hiv.A(), trailRect, trailColor);
+                sprite_batch.Draw(GameSession.GetInstance().hiv.A(), trailRect, trailColor);
             }
 
             Color color = this.GetChargeColor();
             int coreSize = System.Math.Max(1, (int)(6f * SeekRange()));
             Rectangle coreRect = new Rectangle((int)(Position.X - (float)coreSize / 2f), (int)(Position.Y - (float)coreSize / 2f), coreSize, coreSize);
-            sprite_batch.Draw(GameSession.S().hiv.A(), coreRect, color);
+            sprite_batch.Draw(GameSession.GetInstance().hiv.A(), coreRect, color);
             int glowSize = System.Math.Max(1, (int)(12f * SeekRange()));
             Rectangle glowRect = new Rectangle((int)(Position.X - (float)glowSize / 2f), (int)(Position.Y - (float)glowSize / 2f), glowSize, glowSize);
-            sprite_batch.Draw(GameSession.S().hiv.A(), glowRect, color * 0.3f);
+            sprite_batch.Draw(GameSession.GetInstance().hiv.A(), glowRect, color * 0.3f);
             Position = savedPosition;
         }
 

@@ -257,17 +257,17 @@ namespace Effects
             {
                 // A piercing hit uses a smaller, shorter burst, since it can fire many times
                 // during one flight.
-                GameSession.Instance().Particles().SpawnExplosionParticles(Position, 6, explosionColor, 0.4f);
+                GameSession.GetInstance().Particles().SpawnExplosionParticles(Position, 6, explosionColor, 0.4f);
             }
             else // Standard hit
             {
-                GameSession.Instance().Particles().SpawnExplosionParticles(Position, 15, explosionColor, 0.8f);
+                GameSession.GetInstance().Particles().SpawnExplosionParticles(Position, 15, explosionColor, 0.8f);
             }
 
             if (base.Target())
             {
                 // Spawn a burning zone particle effect at the current location
-                GameSession.Instance().Particles().SpawnAOEBurningEffect(Position, base.TurnRate(), explosionColor, 0.5f);
+                GameSession.GetInstance().Particles().SpawnAOEBurningEffect(Position, base.TurnRate(), explosionColor, 0.5f);
             }
         }
 
@@ -305,7 +305,7 @@ namespace Effects
                 trailColor = (customColor.HasValue ? customColor.Value : (base.Tint() != null ? ThemeColor(base.Tint().Theme) : Color.Orange));
                 // Particles appear 10 pixels behind the head, along the flight direction.
                 Vector2 spawnPosition = this.Position - this.Direction * 10f;
-                GameSession.Instance().Particles().SpawnExplosionParticles(spawnPosition, 2, trailColor * 0.7f, 0.3f);
+                GameSession.GetInstance().Particles().SpawnExplosionParticles(spawnPosition, 2, trailColor * 0.7f, 0.3f);
             }
         }
 
@@ -344,7 +344,7 @@ namespace Effects
                 ParticleRenderer.Emit(in info);
                 return;
             }
-            TileMap map = GameSession.Instance().Map;
+            TileMap map = GameSession.GetInstance().Map;
             if (map == null) return;
             int tileSize = map.TileSize();
             Point point = new Point((int)(this.Position.X / tileSize), (int)(this.Position.Y / tileSize));
@@ -368,7 +368,7 @@ namespace Effects
 
                 // Calculate rotation based on direction
                 float rotation = (float)Math.Atan2(this.Direction.Y, this.Direction.X);
-                Texture2D texture = GameSession.Instance().Art.ProjectileTexture();
+                Texture2D texture = GameSession.GetInstance().Art.ProjectileTexture();
                 Color color;
                 Color? customColor = this.Tint;
                 color = (customColor.HasValue ? customColor.Value : Color.White);

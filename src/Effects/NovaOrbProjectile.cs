@@ -56,7 +56,7 @@ namespace Effects
             : base(startPosition, direction, damage, speed, bulletID, texture, philosophy)
         {
             // Load star texture
-            _starTexture = GameSession.S().hiv.A();
+            _starTexture = GameSession.GetInstance().hiv.A();
             
             base.A(true);
 
@@ -128,9 +128,9 @@ namespace Effects
                     }
 
                     // Enemy hit effect (cosmetic only)
-                    if (GameSession.S().hhk.NextDouble() < 0.3f)
+                    if (GameSession.GetInstance().hhk.NextDouble() < 0.3f)
                     {
-                        GameSession.S().d().SpawnExplosionParticles(enemy.kfg + new Vector2(0f, -20f), 6, _starColors[GameSession.S().hhk.Next(_starColors.Length)], 0.4f);
+                        GameSession.GetInstance().d().SpawnExplosionParticles(enemy.kfg + new Vector2(0f, -20f), 6, _starColors[GameSession.GetInstance().hhk.Next(_starColors.Length)], 0.4f);
                     }
                 }
             }
@@ -160,13 +160,13 @@ namespace Effects
         private void Explode(List<Enemy> enemies)
         {
             // TurnRate() is the burst radius here. The second pulse uses 70% of it.
-            GameSession.S().d().SpawnNovaPulse(Position, TurnRate(), Color.White, 120, 600f, 80, 2f);
-            GameSession.S().d().SpawnNovaPulse(Position, TurnRate() * 0.7f, new Color(150, 180, 255), 80, 400f, 40, 1.5f);
-            GameSession.S().d().SpawnExplosionParticles(Position, 60, Color.White, 2.5f);
-            GameSession.S().d().SpawnExplosionParticles(Position, 40, new Color(150, 180, 255), 2f);
-            GameSession.S().d().SpawnExplosionParticles(Position, 30, new Color(255, 200, 150), 1.8f);
-            GameSession.S().d().SpawnAOEBurningEffect(Position, TurnRate(), Color.White, 1.5f);
-            GameSession.S().d().SpawnSpiralParticles(Position, 25, Color.White, 1.2f);
+            GameSession.GetInstance().d().SpawnNovaPulse(Position, TurnRate(), Color.White, 120, 600f, 80, 2f);
+            GameSession.GetInstance().d().SpawnNovaPulse(Position, TurnRate() * 0.7f, new Color(150, 180, 255), 80, 400f, 40, 1.5f);
+            GameSession.GetInstance().d().SpawnExplosionParticles(Position, 60, Color.White, 2.5f);
+            GameSession.GetInstance().d().SpawnExplosionParticles(Position, 40, new Color(150, 180, 255), 2f);
+            GameSession.GetInstance().d().SpawnExplosionParticles(Position, 30, new Color(255, 200, 150), 1.8f);
+            GameSession.GetInstance().d().SpawnAOEBurningEffect(Position, TurnRate(), Color.White, 1.5f);
+            GameSession.GetInstance().d().SpawnSpiralParticles(Position, 25, Color.White, 1.2f);
 
             // Every live enemy inside the radius is hit once by the burst, independent of the
             // flight cooldown.
@@ -197,7 +197,7 @@ namespace Effects
                 // Reset to zero rather than subtracting, so leftover time is dropped and at most
                 // one batch spawns per frame.
                 _particleTimer = 0;
-                Random rng = GameSession.S().hhk;
+                Random rng = GameSession.GetInstance().hhk;
                 for (int i = 0; i < 3; i++)
                 {
                     Vector2 side = new Vector2(-Direction.Y, Direction.X);
@@ -208,7 +208,7 @@ namespace Effects
 
                     Color sparkleColor = _starColors[rng.Next(_starColors.Length)] * 0.8f;
 
-                    GameSession.S().d()
+                    GameSession.GetInstance().d()
                               .SpawnExplosionParticles(particlePos, 4, sparkleColor, 0.5f);
                 }
             }
@@ -223,7 +223,7 @@ namespace Effects
             if (_auxiliaryEffectTimer >= AUXILIARY_EFFECT_INTERVAL)
             {
                 _auxiliaryEffectTimer = 0;
-                Random rng = GameSession.S().hhk;
+                Random rng = GameSession.GetInstance().hhk;
                 // The spawn distance oscillates between 20 and 60 units from the orb.
                 float particleAngle = _rotation * 2f + (float)(rng.NextDouble() * MathHelper.TwoPi);
                 float distance = 40f + (float)Math.Sin(_time * 2f) * 20f;
@@ -232,7 +232,7 @@ namespace Effects
                     (float)Math.Sin(particleAngle) * distance
                 );
                 Color particleColor = _starColors[rng.Next(_starColors.Length)];
-                GameSession.S().d().SpawnUpwardParticles(particlePos, 2, particleColor, 0.4f, 1f);
+                GameSession.GetInstance().d().SpawnUpwardParticles(particlePos, 2, particleColor, 0.4f, 1f);
             }
         }
 
@@ -245,9 +245,9 @@ namespace Effects
             if (_burstEffectTimer >= BURST_EFFECT_INTERVAL)
             {
                 _burstEffectTimer = 0;
-                Random rng = GameSession.S().hhk;
+                Random rng = GameSession.GetInstance().hhk;
                 Color pulseColor = _starColors[rng.Next(_starColors.Length)];
-                GameSession.S().d().SpawnNovaPulse(Position, 120f, pulseColor, 24, 200f, 12, 0.6f);
+                GameSession.GetInstance().d().SpawnNovaPulse(Position, 120f, pulseColor, 24, 200f, 12, 0.6f);
 
                 for (int i = 0; i < 4; i++)
                 {
@@ -258,10 +258,10 @@ namespace Effects
                         (float)Math.Sin(burstAngle) * 50f
                     );
                     Color burstColor = _starColors[rng.Next(_starColors.Length)];
-                    GameSession.S().d().SpawnExplosionParticles(burstPos, 8, burstColor, 0.8f);
+                    GameSession.GetInstance().d().SpawnExplosionParticles(burstPos, 8, burstColor, 0.8f);
                 }
 
-                GameSession.S().d().SpawnExplosionParticles(Position, 15, Color.White, 0.6f);
+                GameSession.GetInstance().d().SpawnExplosionParticles(Position, 15, Color.White, 0.6f);
             }
         }
 
@@ -315,7 +315,7 @@ namespace Effects
                 ParticleRenderer.Emit(in data);
                 return;
             }
-            TileMap flag = GameSession.S().hja;
+            TileMap flag = GameSession.GetInstance().hja;
             if (flag == null)
                 return;
             // The cast truncates toward zero, so positions between -width and 0 map to tile 0 and

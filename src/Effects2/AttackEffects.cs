@@ -35,7 +35,7 @@ namespace Effects2
 				return;
 			}
 
-			Random Rng = GameSession.S().Rng;
+			Random Rng = GameSession.GetInstance().Rng;
 			float Distance = Vector2.Distance(FromWorld, FallbackPos);
 			_active.Add(new Flight
 			{
@@ -64,8 +64,8 @@ namespace Effects2
 			}
 
 			float Dt = (float)GameTime.ElapsedGameTime.TotalSeconds;
-			ParticleSystem Particles = GameSession.S()?.ParticleSystem();
-			Random Rng = GameSession.S().Rng;
+			ParticleSystem Particles = GameSession.GetInstance()?.ParticleSystem();
+			Random Rng = GameSession.GetInstance().Rng;
 
 			// The loop runs backwards so that RemoveAt(i) does not skip the next flight. Any
 			// flight a callback adds is appended beyond i, so it is not visited this frame.

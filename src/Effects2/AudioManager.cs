@@ -215,7 +215,7 @@ internal static class AudioManager
                 float distance = Vector2.Distance(source, listenerPosition.Value);
                 // Volume falls linearly to silence at maxDistance: 2500 of 5000 gives half volume.
                 volume *= MathHelper.Clamp(1f - distance / maxDistance, 0f, 1f);
-                float viewportWidth = GameSession.S().GraphicsDevice.Viewport.Width;
+                float viewportWidth = GameSession.GetInstance().GraphicsDevice.Viewport.Width;
                 // Pan reaches full left or right at half a viewport width from the listener.
                 pan = MathHelper.Clamp((source.X - listenerPosition.Value.X) / (viewportWidth / 2f), -1f, 1f);
             }
@@ -260,7 +260,7 @@ internal static class AudioManager
             float distance = Vector2.Distance(source, listenerPosition);
             float attenuation = MathHelper.Clamp(1f - distance / hearingRange, 0f, 1f);
             float offsetX = source.X - listenerPosition.X;
-            float viewportWidth = GameSession.S().GraphicsDevice.Viewport.Width;
+            float viewportWidth = GameSession.GetInstance().GraphicsDevice.Viewport.Width;
             float pan = MathHelper.Clamp(offsetX / (viewportWidth / 2f), -1f, 1f);
             // Unlike PlaySoundAt, this has no volume scale, and the product already lies in 0..1.
             instance.Volume = attenuation * soundEffectGain * sfxVolume;

@@ -147,7 +147,7 @@ namespace Effects2
         /// </summary>
         public static void Update(float elapsedTimeInSeconds)
         {
-            var game = GameSession.S();
+            var game = GameSession.GetInstance();
             if (!game.bR())
             {
                 if (SpiralProjectiles.Count > 0) { Clear(); }
@@ -359,7 +359,7 @@ namespace Effects2
             particles?.SpawnNovaPulse(proj.Position, 220f, bCol, 30, 360f, 12, 0.8f);
 
             // A random starting angle keeps successive bursts from lining up on the same headings.
-            float pelletBase = (float)(GameSession.S().hhk.NextDouble() * MathHelper.TwoPi); // jitter off the ring
+            float pelletBase = (float)(GameSession.GetInstance().hhk.NextDouble() * MathHelper.TwoPi); // jitter off the ring
             float pelletSpeed = proj.Speed * 0.85f;
             float pelletRadius = Math.Max(20f, proj.Radius * 0.75f);
             // Callers only reach this with Splits > 0, so the subtraction cannot wrap below zero.
@@ -427,7 +427,7 @@ namespace Effects2
         public static void Draw(SpriteBatch b)
         {
             if (SpiralProjectiles.Count == 0) { return; }
-            Texture2D sprite = GameSession.S().hiv.A();
+            Texture2D sprite = GameSession.GetInstance().hiv.A();
             if (sprite == null) { return; }
             // A looping clock in seconds for the flicker; the modulo keeps the float small so
             // precision holds over long sessions.

@@ -84,7 +84,7 @@ internal static class BonusHud
 
     public static void Update(float deltaSeconds)
     {
-        GameSession session = GameSession.S();
+        GameSession session = GameSession.GetInstance();
         if (session == null)
         {
             return;
@@ -144,7 +144,7 @@ internal static class BonusHud
         // Cleanup errors are ignored so stopping always clears local state.
         try
         {
-            GameSession.S()?.hjc?.j();
+            GameSession.GetInstance()?.hjc?.j();
         }
         catch
         {
@@ -166,7 +166,7 @@ internal static class BonusHud
         {
             return;
         }
-        GameSession session = GameSession.S();
+        GameSession session = GameSession.GetInstance();
         if (!session.bR() || session.hjc == null || !session.hjc.h().TryGetValue(target.K(), out var value) || value != target)
         {
             return;

@@ -70,7 +70,7 @@ namespace Effects2
         {
             get
             {
-                var session = GameSession.S();
+                var session = GameSession.GetInstance();
                 if (!session.bR()) return SpecialChanceBase;
                 float chance = SpecialChanceBase * (session.hyv > 0 ? 2.0f : 1.0f) * session.hyf;
                 return Math.Min(0.90f, chance);
@@ -154,7 +154,7 @@ namespace Effects2
         /// </summary>
         private List<d> CollectBuildingSlots()
         {
-            var session = GameSession.S();
+            var session = GameSession.GetInstance();
             buildingSlots.Clear();
             slotsByCell.Clear();
 
@@ -251,7 +251,7 @@ namespace Effects2
         // Builds the sparse bucket grid from the current enemy set; hit detection between passes just reads it.
         private void RebuildGrid()
         {
-            var session = GameSession.S();
+            var session = GameSession.GetInstance();
 
             // map footprint in cells; a single cell when no tile map is loaded
             var map = session.hja;
@@ -342,7 +342,7 @@ namespace Effects2
 
         public void Update(GameTime gameTime, Vector2 focus)
         {
-            var session = GameSession.S();
+            var session = GameSession.GetInstance();
             if (session.hja?.jxp == null) { return; }
 
             spawnTimer += gameTime.ElapsedGameTime.TotalSeconds;
@@ -500,7 +500,7 @@ namespace Effects2
         /// </summary>
         private void DrawGlowingEnemies(SpriteBatch spriteBatch)
         {
-            var session = GameSession.S();
+            var session = GameSession.GetInstance();
             var shader = session.hiv?.iro;
             if (shader is null) { return; }
 
@@ -564,15 +564,15 @@ namespace Effects2
         /// </summary>
         private void SpawnTick()
         {
-            if (GameSession.S().hig == null && enemies.Count >= 200) { return; }
+            if (GameSession.GetInstance().hig == null && enemies.Count >= 200) { return; }
 
             Vector2 position;
             Enemy enemy;
 
             if (AutoBuilder.D(spawnType))
             {
-                if (GameSession.S().bj()) { return; }
-                var building = GameSession.S().X()?.D();
+                if (GameSession.GetInstance().bj()) { return; }
+                var building = GameSession.GetInstance().X()?.D();
                 if (building is not null)
                 {
                     building.av();
@@ -606,11 +606,11 @@ namespace Effects2
 
             if (spawnType != int.MinValue)
                 enemy.kfd = spawnType;
-            else if (GameSession.S().hig != null)
-                if (GameSession.S().w())
+            else if (GameSession.GetInstance().hig != null)
+                if (GameSession.GetInstance().w())
                     enemy.kfd = -1;
                 else
-                    enemy.kfd = GameSession.S().hjb.A();
+                    enemy.kfd = GameSession.GetInstance().hjb.A();
 
             enemy.A(baseHealth, baseSpeed, baseDamage, extraDamage);
             enemy.A(element);
@@ -635,9 +635,9 @@ namespace Effects2
                 enemy.a(special);
             }
 
-            if (GameSession.S() != null && GameSession.S().hig != null)
+            if (GameSession.GetInstance() != null && GameSession.GetInstance().hig != null)
             {
-                int owner = spawnType != int.MinValue ? spawnType : GameSession.S().w() ? -1 : GameSession.S().hjb.A();
+                int owner = spawnType != int.MinValue ? spawnType : GameSession.GetInstance().w() ? -1 : GameSession.GetInstance().hjb.A();
 
                 // The id is the absolute owner's digits followed by the counter's digits. For
                 // example, owner 2 and counter 15 give 215. int.Parse throws OverflowException
@@ -645,10 +645,10 @@ namespace Effects2
                 int id = (int.Parse(Math.Abs(owner).ToString() + nextId++.ToString()));
                 enemies.Add(id, enemy);
 
-                if (GameSession.S().w() && GameSession.S().hig.ntm)
+                if (GameSession.GetInstance().w() && GameSession.GetInstance().hig.ntm)
                 {
-                    int slot = EntryTable.ResolveSlot(GameSession.S().hjd);
-                    GameSession.S().hig.A(slot, position, baseHealth, baseSpeed, baseDamage, 0, ArmorBonus, owner, id, true, ShieldBonus, ExplodeOnDeath, enemy.V(), false, 0, (int)enemy.N(), false, 0, 0, -1);
+                    int slot = EntryTable.ResolveSlot(GameSession.GetInstance().hjd);
+                    GameSession.GetInstance().hig.A(slot, position, baseHealth, baseSpeed, baseDamage, 0, ArmorBonus, owner, id, true, ShieldBonus, ExplodeOnDeath, enemy.V(), false, 0, (int)enemy.N(), false, 0, 0, -1);
                 }
             }
             else
@@ -656,9 +656,9 @@ namespace Effects2
                 enemies.Add(nextId++, enemy);
             }
 
-            if (GameSession.S().bR())
+            if (GameSession.GetInstance().bR())
             {
-                if (GameSession.S().bg())
+                if (GameSession.GetInstance().bg())
                 {
                     if (random.NextDouble() < 0.6)
                     {
@@ -671,7 +671,7 @@ namespace Effects2
                     }
                 }
 
-                if (GameSession.S().bi())
+                if (GameSession.GetInstance().bi())
                 {
                     // Elements are drawn from the values 1 to 11. A secondary matching the primary
                     // is dropped to None.
@@ -691,7 +691,7 @@ namespace Effects2
                     enemy.kqx(600f + (float)random.NextDouble() * 300f);
                 }
 
-                var boostChance = GameSession.S().G(3) ? 1d : 0.2;
+                var boostChance = GameSession.GetInstance().G(3) ? 1d : 0.2;
                 if (!enemy.khm && random.NextDouble() < boostChance)
                 {
                     enemy.A(random);
@@ -749,7 +749,7 @@ namespace Effects2
         {
             if (texture == null) { return; }
 
-            if (GameSession.S().hig == null && enemies.Count >= 200) { return; }
+            if (GameSession.GetInstance().hig == null && enemies.Count >= 200) { return; }
 
             int duplicates = 0;
 
@@ -818,7 +818,7 @@ namespace Effects2
                 }
             }
 
-            var session = GameSession.S();
+            var session = GameSession.GetInstance();
             // Owner-specific session checks stack multiplicatively. For example, checks 0 and 1
             // together give damage times 1.25 * 1.15, about 1.44.
             if (session.bK() && owner >= 0)
@@ -906,7 +906,7 @@ namespace Effects2
 
             if (GameSession.f(ownerName))
             {
-                int sprite = GameSession.S().bR() ? -1 : SpriteCache.PickRandomSprite(random);
+                int sprite = GameSession.GetInstance().bR() ? -1 : SpriteCache.PickRandomSprite(random);
                 enemy.kqx(sprite >= 0 ? sprite : random.Next(2) == 0 ? 3 : 4);
             }
 
@@ -919,18 +919,18 @@ namespace Effects2
 
             // Ids are concatenated as in SpawnTick. Assigning by index lets a repeated id replace
             // the existing enemy instead of throwing.
-            int id = (GameSession.S().hig == null) ? nextId++ : (int.Parse(Math.Abs(owner).ToString() + nextId++.ToString()));
+            int id = (GameSession.GetInstance().hig == null) ? nextId++ : (int.Parse(Math.Abs(owner).ToString() + nextId++.ToString()));
             enemy.a(id);
             enemies[id] = enemy;
 
             if (broadcast)
             {
-                if (GameSession.S().w() || GameSession.S().bK())
+                if (GameSession.GetInstance().w() || GameSession.GetInstance().bK())
                 {
-                    if (GameSession.S().hig != null && GameSession.S().hig.ntm)
+                    if (GameSession.GetInstance().hig != null && GameSession.GetInstance().hig.ntm)
                     {
-                        int slot = EntryTable.ResolveSlot(GameSession.S().hjd);
-                        GameSession.S().hig.A(slot, position, enemy.kfn, enemy.kfo, enemy.kfp, enemy.kfq, enemy.kfr, owner, id, true, enemy.U(), ExplodeOnDeath, enemy.V(), false, 0, (int)enemy.N(), false, (int)enemy.q(), (int)enemy.R(), enemy.ae());
+                        int slot = EntryTable.ResolveSlot(GameSession.GetInstance().hjd);
+                        GameSession.GetInstance().hig.A(slot, position, enemy.kfn, enemy.kfo, enemy.kfp, enemy.kfq, enemy.kfr, owner, id, true, enemy.U(), ExplodeOnDeath, enemy.V(), false, 0, (int)enemy.N(), false, (int)enemy.q(), (int)enemy.R(), enemy.ae());
                     }
                 }
             }
@@ -967,11 +967,11 @@ namespace Effects2
 
             if (spawnType != int.MinValue)
                 boss.kfd = spawnType;
-            else if (GameSession.S().hig != null)
-                if (GameSession.S().w())
+            else if (GameSession.GetInstance().hig != null)
+                if (GameSession.GetInstance().w())
                     boss.kfd = -1;
                 else
-                    boss.kfd = GameSession.S().hjb.A();
+                    boss.kfd = GameSession.GetInstance().hjb.A();
 
             boss.A(health >= 0 ? health : baseHealth, speed >= 0 ? speed : baseSpeed, damage >= 0 ? damage : baseDamage, extra >= 0 ? extra : extraDamage);
             boss.kfr = ArmorBonus;
@@ -988,39 +988,39 @@ namespace Effects2
                 boss.kqx(600f + (float)random.NextDouble() * 300f);
             }
 
-            if (GameSession.S() != null && GameSession.S().hig != null)
+            if (GameSession.GetInstance() != null && GameSession.GetInstance().hig != null)
             {
-                int owner = spawnType != int.MinValue ? spawnType : (GameSession.S().w() ? -1 : GameSession.S().hjb.A());
+                int owner = spawnType != int.MinValue ? spawnType : (GameSession.GetInstance().w() ? -1 : GameSession.GetInstance().hjb.A());
                 int id = (int.Parse(Math.Abs(owner).ToString() + nextId++.ToString()));
                 enemies.Add(id, boss);
 
-                if (GameSession.S().w() && GameSession.S().hig.ntm)
+                if (GameSession.GetInstance().w() && GameSession.GetInstance().hig.ntm)
                 {
                     // The slot and boss type sent to peers are chosen by reference identity of the
                     // texture. Any texture not matched below is sent as slot 9, Golem.
                     var slot = 9;
                     var bossType = BossType.Golem;
-                    if (ReferenceEquals(bossTexture, GameSession.S().hiv.av()))
+                    if (ReferenceEquals(bossTexture, GameSession.GetInstance().hiv.av()))
                     {
                         slot = 10;
                         bossType = BossType.Tree;
                     }
-                    else if (ReferenceEquals(bossTexture, GameSession.S().hiv.aV()))
+                    else if (ReferenceEquals(bossTexture, GameSession.GetInstance().hiv.aV()))
                     {
                         slot = 11;
                         bossType = BossType.Stone;
                     }
-                    else if (ReferenceEquals(bossTexture, GameSession.S().hiv.au()))
+                    else if (ReferenceEquals(bossTexture, GameSession.GetInstance().hiv.au()))
                     {
                         slot = 12;
                         bossType = BossType.Crystal;
                     }
-                    else if (ReferenceEquals(bossTexture, GameSession.S().hiv.aW()))
+                    else if (ReferenceEquals(bossTexture, GameSession.GetInstance().hiv.aW()))
                     {
                         slot = 16;
                         bossType = BossType.Ancient;
                     }
-                    GameSession.S().hig.A(slot, position, boss.kfn, boss.kfo, boss.kfp, 0, ArmorBonus, owner, id, true, boss.U(), boss.u(), boss.V(), true, (int)bossType, 0, false, 0, 0, -1);
+                    GameSession.GetInstance().hig.A(slot, position, boss.kfn, boss.kfo, boss.kfp, 0, ArmorBonus, owner, id, true, boss.U(), boss.u(), boss.V(), true, (int)bossType, 0, false, 0, 0, -1);
                 }
             }
             else
@@ -1105,7 +1105,7 @@ namespace Effects2
         public Enemy QueueSummon(Vector2 position, long health, int speed, long damage, int size = 190)
         {
             var summon = new Enemy(position, texture, size, size, 8, 64, 64);
-            summon.kfd = GameSession.S().hjb?.A() ?? 0;
+            summon.kfd = GameSession.GetInstance().hjb?.A() ?? 0;
             summon.kpi = true;
             summon.A(health, speed, damage, 0);
 
@@ -1255,15 +1255,15 @@ namespace Effects2
         {
             if (dead is null) { return; }
 
-            if (!GameSession.S().m()) { return; }
+            if (!GameSession.GetInstance().m()) { return; }
 
             if (dead.kft) { return; }
             if (dead.BK()) { return; }
             if (dead.kfd >= 0) { return; }
 
-            bool singlePlayer = GameSession.S().hig == null;
+            bool singlePlayer = GameSession.GetInstance().hig == null;
             bool multiplayerHost = !singlePlayer
-                                   && GameSession.S().hig.ntm;
+                                   && GameSession.GetInstance().hig.ntm;
 
             if (!singlePlayer && !multiplayerHost) { return; }
 
@@ -1296,8 +1296,8 @@ namespace Effects2
                     int id = int.Parse(Math.Abs(owner).ToString() + nextId++.ToString());
                     AddEnemyWithId(minion, id);
 
-                    int slot = EntryTable.ResolveSlot(GameSession.S().hjd);
-                    GameSession.S().hig.A(slot, position, health, speed, damage, 0, 0, owner, id, true, 0f, false, 0L, false, 0, 0, true, 0, 0, -1);
+                    int slot = EntryTable.ResolveSlot(GameSession.GetInstance().hjd);
+                    GameSession.GetInstance().hig.A(slot, position, health, speed, damage, 0, 0, owner, id, true, 0f, false, 0L, false, 0, 0, true, 0, 0, -1);
                 }
             }
         }
@@ -1311,7 +1311,7 @@ namespace Effects2
             if (dead is null || dead.kft || dead.BK()) { return; }
             if (dead.kfd < 0) { return; }
 
-            var session = GameSession.S();
+            var session = GameSession.GetInstance();
             if (!session.bK()) { return; }
             if (!session.c(dead.kfd, 11)) { return; }
             if (session.hig is null || !session.hig.ntm) { return; }
@@ -1333,7 +1333,7 @@ namespace Effects2
                 int id = int.Parse(dead.kfd.ToString() + nextId++.ToString());
                 AddEnemyWithId(minion, id);
 
-                int slot = EntryTable.ResolveSlot(GameSession.S().hjd);
+                int slot = EntryTable.ResolveSlot(GameSession.GetInstance().hjd);
                 session.hig.A(slot, position, health, speed, damage, 0, 0, dead.kfd, id, true, 0f, false, 0L, false, 0, 0, true, 0, 0, -1);
             }
         }
@@ -1350,8 +1350,8 @@ namespace Effects2
         /// </summary>
         private void MergeEnemies(GameTime gameTime)
         {
-            bool singlePlayer = GameSession.S().hig == null;
-            bool host = !singlePlayer && GameSession.S().hig.ntm;
+            bool singlePlayer = GameSession.GetInstance().hig == null;
+            bool host = !singlePlayer && GameSession.GetInstance().hig.ntm;
             if (!singlePlayer && !host) { return; }
 
             mergeTimer += gameTime.ElapsedGameTime.TotalSeconds;
@@ -1418,11 +1418,11 @@ namespace Effects2
                 target.A(enemy);
                 merged.Add(id);
                 PlayMergeEffect(target.kfg);
-                GameSession.S().A(enemy, target);
+                GameSession.GetInstance().A(enemy, target);
 
                 if (host)
                 {
-                    GameSession.S().hig.A(targetId, id, target.S(), (int)target.N(), (int)target.q(), (int)target.R());
+                    GameSession.GetInstance().hig.A(targetId, id, target.S(), (int)target.N(), (int)target.q(), (int)target.R());
                 }
             }
 
@@ -1441,7 +1441,7 @@ namespace Effects2
 
         public void PlayImplosion(Vector2 position, ElementType elementType)
         {
-            var particles = GameSession.S().d();
+            var particles = GameSession.GetInstance().d();
             if (particles is null) { return; }
 
             Color color = (elementType != ElementType.None) ? ElementSpread.ElementColor(elementType) : new Color(150, 220, 255);
@@ -1451,7 +1451,7 @@ namespace Effects2
 
         public void PlayMergeEffect(Vector2 position)
         {
-            var particles = GameSession.S().d();
+            var particles = GameSession.GetInstance().d();
             if (particles is not null)
             {
                 particles.SpawnDivinePillar(position, 44, Color.White, new Color(255, 226, 120), 520f, 42f);
@@ -1474,7 +1474,7 @@ namespace Effects2
         /// </summary>
         public void UpdateEnemiesOnly(GameTime gameTime, Vector2 focus)
         {
-            var session = GameSession.S();
+            var session = GameSession.GetInstance();
             if (session.hja?.jxp == null) { return; }
 
             var dead = deadIds;
@@ -1504,7 +1504,7 @@ namespace Effects2
                     SpawnSplitMinions(deadEnemy);
                     ParticleSystem2.Spawn(deadEnemy);
                     enemies.Remove(id);
-                    GameSession.S().C(deadEnemy);
+                    GameSession.GetInstance().C(deadEnemy);
                 }
             }
 
@@ -1537,11 +1537,11 @@ namespace Effects2
         /// </summary>
         public void ClearTargetsAt(d slot)
         {
-            Rectangle tileBounds = new Rectangle((int)slot.kse.X, (int)slot.kse.Y, GameSession.S().hja.B(), GameSession.S().hja.B());
+            Rectangle tileBounds = new Rectangle((int)slot.kse.X, (int)slot.kse.Y, GameSession.GetInstance().hja.B(), GameSession.GetInstance().hja.B());
             foreach (var enemy in enemies.Values)
             {
                 bool overlaps = enemy.BH().Intersects(tileBounds);
-                bool sameTile = enemy.Bi() == (new Point((int)(slot.kse.X / GameSession.S().hja.B()), (int)(slot.kse.Y / GameSession.S().hja.B())));
+                bool sameTile = enemy.Bi() == (new Point((int)(slot.kse.X / GameSession.GetInstance().hja.B()), (int)(slot.kse.Y / GameSession.GetInstance().hja.B())));
 
                 if (overlaps || sameTile)
                 {
@@ -1562,20 +1562,20 @@ namespace Effects2
             float radius = enemy.v();
             long blastDamage = enemy.V();
 
-            GameSession.S().d().SpawnExplosionParticles(pos, 30, Color.OrangeRed, 1f);
-            GameSession.S().d().SpawnExplosionParticles(pos, 20, Color.Yellow, 1f);
+            GameSession.GetInstance().d().SpawnExplosionParticles(pos, 30, Color.OrangeRed, 1f);
+            GameSession.GetInstance().d().SpawnExplosionParticles(pos, 20, Color.Yellow, 1f);
 
-            foreach (var building in GameSession.S().hmr.Values)
+            foreach (var building in GameSession.GetInstance().hmr.Values)
             {
                 if (!building.W() || building.lvg) continue;
-                if (GameSession.S().bQ() && building.lrb != StringTable.fH()) { continue; }
+                if (GameSession.GetInstance().bQ() && building.lrb != StringTable.fH()) { continue; }
 
-                Vector2 center = building.lqz + new Vector2(GameSession.S().hja.B() / 2f, GameSession.S().hja.B() / 2f);
+                Vector2 center = building.lqz + new Vector2(GameSession.GetInstance().hja.B() / 2f, GameSession.GetInstance().hja.B() / 2f);
                 if (Vector2.Distance(pos, center) <= radius)
                 {
                     long hit = blastDamage;
                     building.A(hit, null);
-                    FloatingTextManager.Show($"{StringTable.aED()}{building.lqp}", $"{StringTable.bZ()}{hit}", building.lqz + new Vector2(GameSession.S().hja.B() / 2f, 0), Color.OrangeRed, false, false, null, false, false, 1f, false, 0f);
+                    FloatingTextManager.Show($"{StringTable.aED()}{building.lqp}", $"{StringTable.bZ()}{hit}", building.lqz + new Vector2(GameSession.GetInstance().hja.B() / 2f, 0), Color.OrangeRed, false, false, null, false, false, 1f, false, 0f);
                 }
             }
         }
@@ -1717,7 +1717,7 @@ namespace Effects2
             seekingOrbs.Clear();
             bolts.Clear();
 
-            GameSession.S()?.hms?.b();
+            GameSession.GetInstance()?.hms?.b();
         }
     }
 }

@@ -75,7 +75,7 @@ internal static class AmbientEffects
 
 	private static float ComputeHazardLevel()
 	{
-		GameSession session = GameSession.S();
+		GameSession session = GameSession.GetInstance();
 		if (session.hja == null || !session.hje || !session.hxg) return 0f;
 
 		// Progress runs 0 to 1 as hxe falls toward zero against hxf; Max(1, hxf) avoids dividing
@@ -92,7 +92,7 @@ internal static class AmbientEffects
 	/// </summary>
 	private static void RebuildHazardZone()
 	{
-		TileMap? tileMap = GameSession.S().hja;
+		TileMap? tileMap = GameSession.GetInstance().hja;
 
 		if (!BiomeData.IsCold() || tileMap == null || !tileMap.n())
 		{
@@ -151,7 +151,7 @@ internal static class AmbientEffects
 	/// <summary>The aura radius around the spawn point, growing with the session's progress.</summary>
 	internal static float ComputeAuraRadius()
 	{
-		GameSession session = GameSession.S();
+		GameSession session = GameSession.GetInstance();
 		float scale = 3.5f;
 		float radius = scale * (session.hja?.B() ?? 100f);
 
@@ -166,7 +166,7 @@ internal static class AmbientEffects
 	/// <summary>The overlay intensity (0 - 1): zero outside its biome or gameplay, otherwise the session's progress.</summary>
 	internal static float ComputeColdIntensity()
 	{
-		GameSession session = GameSession.S();
+		GameSession session = GameSession.GetInstance();
 
 		if (!BiomeData.IsElectric() || !session.bR()) return 0f;
 
@@ -181,7 +181,7 @@ internal static class AmbientEffects
 	/// </summary>
 	private static void UpdateMotes(float dt)
 	{
-		GameSession session = GameSession.S();
+		GameSession session = GameSession.GetInstance();
 
 		if (!BiomeData.IsElectric())
 		{
@@ -229,7 +229,7 @@ internal static class AmbientEffects
 
 	private static Mote CreateMote(bool anywhere)
 	{
-		GameSession session = GameSession.S();
+		GameSession session = GameSession.GetInstance();
 		Vector2 position = anywhere ? new Vector2(session.hhk.Next(session.hid), session.hhk.Next(session.hie)) :
 			session.hhk.NextDouble() < 0.75 ? new Vector2(-40f, session.hhk.Next(session.hie)) : new Vector2(session.hhk.Next(session.hid), -40f);
 		Mote mote = new Mote
@@ -250,7 +250,7 @@ internal static class AmbientEffects
 	/// </summary>
 	internal static void DrawFrostOverlay(SpriteBatch spriteBatch)
 	{
-		GameSession session = GameSession.S();
+		GameSession session = GameSession.GetInstance();
 
 		if (frostIntensity <= 0.01f || !session.hit) return;
 
@@ -283,7 +283,7 @@ internal static class AmbientEffects
 	/// </summary>
 	private static void UpdateOrbitParticles(float dt)
 	{
-		GameSession session = GameSession.S();
+		GameSession session = GameSession.GetInstance();
 		TileMap? tileMap = session.hja;
 
 		if (!BiomeData.IsSpecial() || tileMap == null || !tileMap.n())
@@ -345,7 +345,7 @@ internal static class AmbientEffects
 	/// <summary>Runs every standing-in-the-environment effect (one condition per branch).</summary>
 	private static void ApplyStandingEffects(float dt)
 	{
-		GameSession session = GameSession.S();
+		GameSession session = GameSession.GetInstance();
 		Modifiers? modifiers = BiomeData.CurrentBiome();
 
 		if (modifiers == null || !session.hje) return;
@@ -745,7 +745,7 @@ internal static class AmbientEffects
 	/// <summary>Draws the aura ring around the spawn point and the orbiting particles as streaks.</summary>
 	internal static void DrawAuraRings(SpriteBatch spriteBatch)
 	{
-		GameSession session = GameSession.S();
+		GameSession session = GameSession.GetInstance();
 		TileMap? tileMap = session.hja;
 
 		if (!session.bR() || !BiomeData.IsSpecial()) return;
@@ -796,7 +796,7 @@ internal static class AmbientEffects
 	/// <summary>Reactions to a hostile enemy being hit: player regeneration, death explosions and spawned enemies.</summary>
 	internal static void OnEnemyHit(Enemy enemy)
 	{
-		GameSession session = GameSession.S();
+		GameSession session = GameSession.GetInstance();
 		Modifiers? modifiers = BiomeData.CurrentBiome();
 
 		if (modifiers == null || enemy == null || enemy.kfd >= 0) return;

@@ -280,7 +280,7 @@ namespace Effects2
             {
                 return;
             }
-            GameSession session = GameSession.Current();
+            GameSession session = GameSession.GetInstance();
             // The seed depends only on the run seed and the block start, so a block comes out the
             // same whatever order levels are asked for. Every Random call below draws from this
             // one stream: path shuffles, then the reward bag, then level kinds. Reordering, adding

@@ -126,12 +126,12 @@ namespace Effects2
 
         private void RebuildTerrainCache()
         {
-            if (map?.jxp == null || GameSession.S() == null)
+            if (map?.jxp == null || GameSession.GetInstance() == null)
             {
                 return;
             }
 
-            GraphicsDevice graphicsDevice = GameSession.S().GraphicsDevice;
+            GraphicsDevice graphicsDevice = GameSession.GetInstance().GraphicsDevice;
             if (graphicsDevice == null || panelWidth <= 0 || mapHeight <= 0) return;
 
             // The cache is keyed on the origin relative to mapArea, not in screen space. Moving
@@ -238,7 +238,7 @@ namespace Effects2
                 return;
             }
 
-            float time = GameSession.S() != null ? (float)GameSession.S().D().TotalSeconds : 0f;
+            float time = GameSession.GetInstance() != null ? (float)GameSession.GetInstance().D().TotalSeconds : 0f;
             float pulse = (float)((Math.Sin(time * 2f) * 0.5) + 0.5);
             float glow = 0.12f + (pulse * 0.08f);
             Rectangle outerGlow = glowArea;
@@ -261,13 +261,13 @@ namespace Effects2
             spriteBatch.Draw(pixel, new Rectangle(panel.Right - cornerLength, panel.Bottom - cornerThickness, cornerLength, cornerThickness), accentColor * 0.9f);
             spriteBatch.Draw(pixel, new Rectangle(panel.Right - cornerThickness, panel.Bottom - cornerLength, cornerThickness, cornerLength), accentColor * 0.9f);
 
-            if (GameSession.S()?.hia != null)
+            if (GameSession.GetInstance()?.hia != null)
             {
-                SpriteFont font = GameSession.S().hia;
+                SpriteFont font = GameSession.GetInstance().hia;
                 string title = StringTable.abw();
                 if (IsExpanded)
                 {
-                    int count = GameSession.S()?.r() ?? 0;
+                    int count = GameSession.GetInstance()?.r() ?? 0;
                     // The expanded title shows the r() count, with a separate string when the
                     // count is 0 or 1.
                     title = count <= 1 ? StringTable.abX()
@@ -325,7 +325,7 @@ namespace Effects2
             DrawPlayer(spriteBatch, playerPosition, tileWidth, tileHeight);
             DrawCaster(spriteBatch, tileWidth);
             // Clusters are neither refreshed nor drawn while bj() is true.
-            if (!(GameSession.S()?.bj() ?? false))
+            if (!(GameSession.GetInstance()?.bj() ?? false))
             {
                 // Clusters are rebuilt at most once every ClusterRefreshInterval seconds, measured
                 // on the session clock. Between rebuilds the cached centers are drawn.
@@ -342,9 +342,9 @@ namespace Effects2
             DrawCameraView(spriteBatch);
             if (IsExpanded)
             {
-                if (GameSession.S()?.hia != null)
+                if (GameSession.GetInstance()?.hia != null)
                 {
-                    SpriteFont hintFont = GameSession.S().hia;
+                    SpriteFont hintFont = GameSession.GetInstance().hia;
                     float hintScale = 0.6f;
                     Vector2 hintSize = hintFont.MeasureString(StringTable.aby()) * hintScale;
                     Vector2 hintPosition = new Vector2(panel.X + ((panel.Width - hintSize.X) / 2f), panel.Bottom - hintSize.Y - 4f);
@@ -360,23 +360,23 @@ namespace Effects2
             spriteBatch.Draw(pixel, new Rectangle(legendX, legendY - legendSize, legendSize, legendSize), playerColor);
             spriteBatch.Draw(pixel, new Rectangle(legendX + legendSize + legendGap, legendY - legendSize, legendSize, legendSize), buildingColor);
             spriteBatch.Draw(pixel, new Rectangle(legendX + ((legendSize + legendGap) * 2), legendY - legendSize, legendSize, legendSize), hazardColor);
-            if (GameSession.S() != null && GameSession.S().w() && combatMeter != null)
+            if (GameSession.GetInstance() != null && GameSession.GetInstance().w() && combatMeter != null)
             {
-                if (GameSession.S().hia != null)
+                if (GameSession.GetInstance().hia != null)
                 {
                     // The meter is reloaded with the session font every frame it is shown, so it
                     // follows font changes made after SetFont.
-                    combatMeter.Load(pixel, GameSession.S().hia);
+                    combatMeter.Load(pixel, GameSession.GetInstance().hia);
                 }
 
                 Rectangle meterArea = new Rectangle((int)position.X, (int)position.Y, panelWidth, panelHeight);
-                combatMeter.Draw(spriteBatch, meterArea, GameSession.S().hid, GameSession.S().hie);
+                combatMeter.Draw(spriteBatch, meterArea, GameSession.GetInstance().hid, GameSession.GetInstance().hie);
             }
         }
 
         private void DrawEnemies(SpriteBatch spriteBatch)
         {
-            Dictionary<int, Enemy> enemies = GameSession.S()?.hjc?.GetEnemies();
+            Dictionary<int, Enemy> enemies = GameSession.GetInstance()?.hjc?.GetEnemies();
             if (enemies == null || map == null) return;
             int size = Math.Max(2, (int)(tileWidth * 0.45f));
             foreach (Enemy enemy in enemies.Values)
@@ -408,7 +408,7 @@ namespace Effects2
 
         private void DrawCameraView(SpriteBatch spriteBatch)
         {
-            GameCamera camera = GameSession.S()?.hju;
+            GameCamera camera = GameSession.GetInstance()?.hju;
             if (camera == null || map == null) return;
             Rectangle rectangle = camera.GetVisibleBounds();
             // The camera's visible rectangle is converted corner by corner into world space. Its
@@ -446,7 +446,7 @@ namespace Effects2
         {
             clusters.Clear();
             clusterBuckets.Clear();
-            Dictionary<int, Enemy> enemies = GameSession.S()?.hjc?.GetEnemies();
+            Dictionary<int, Enemy> enemies = GameSession.GetInstance()?.hjc?.GetEnemies();
             if (enemies == null || map == null) return;
             // Enemies are grouped into square buckets four tiles wide. Two close enemies on either
             // side of a bucket border count toward different clusters.
@@ -508,7 +508,7 @@ namespace Effects2
         public Point? FindTargetAt(Point point)
         {
             HoveredCell = null;
-            GameSession session = GameSession.S();
+            GameSession session = GameSession.GetInstance();
             if (session?.hmr == null || map == null) return null;
             Rectangle hitArea = mapArea;
             // The hit area extends 48 pixels above and below the map because target icons are
@@ -558,7 +558,7 @@ namespace Effects2
 
         private void DrawTargets(SpriteBatch spriteBatch, float time)
         {
-            GameSession session = GameSession.S();
+            GameSession session = GameSession.GetInstance();
             if (session?.hmr == null || map == null)
             {
                 return;
@@ -601,7 +601,7 @@ namespace Effects2
             int glowSize = Math.Max(3, (int)(tileWidth * (0.8f + (pulse * 0.4f)) * scale));
             Rectangle glowRect = new Rectangle((int)(marker.X - (glowSize / 2)), (int)(marker.Y - (glowSize / 2)), glowSize, glowSize);
             spriteBatch.Draw(pixel, glowRect, Color.Gold * ((0.5f + (0.3f * pulse)) * alpha));
-            Texture2D icon = GameSession.S()?.hiv?.am();
+            Texture2D icon = GameSession.GetInstance()?.hiv?.am();
             if (icon != null)
             {
                 float iconHeight = Math.Max(16f, tileWidth * 5f) * scale;
@@ -616,7 +616,7 @@ namespace Effects2
 
         private void DrawCaster(SpriteBatch spriteBatch, float tileSize)
         {
-            Caster caster = GameSession.S()?.hkj;
+            Caster caster = GameSession.GetInstance()?.hkj;
             if (caster == null || caster.z())
             {
                 return;
@@ -625,7 +625,7 @@ namespace Effects2
             float tileX = MathHelper.Clamp(caster.iyf.X / map.B(), 0f, map.A());
             float tileY = MathHelper.Clamp(caster.iyf.Y / map.B(), 0f, map.a());
             Vector2 marker = ToMinimap(tileX, tileY);
-            float pulse = (float)((Math.Sin((float)GameSession.S().D().TotalSeconds * 5f) * 0.5) + 0.5);
+            float pulse = (float)((Math.Sin((float)GameSession.GetInstance().D().TotalSeconds * 5f) * 0.5) + 0.5);
             Color color = new Color(90, 220, 255);
             int size = Math.Max(5, (int)(tileSize * 1.3f));
             int glowSize = (int)((size * 1.5f) + (pulse * 3f));
@@ -640,7 +640,7 @@ namespace Effects2
             tileX = MathHelper.Clamp(tileX, 0f, map.A());
             tileY = MathHelper.Clamp(tileY, 0f, map.a());
             Vector2 marker = ToMinimap(tileX, tileY);
-            float pulse = (float)((Math.Sin((GameSession.S() != null ? (float)GameSession.S().D().TotalSeconds : 0f) * 4f) * 0.5) + 0.5);
+            float pulse = (float)((Math.Sin((GameSession.GetInstance() != null ? (float)GameSession.GetInstance().D().TotalSeconds : 0f) * 4f) * 0.5) + 0.5);
             int size = Math.Max(5, (int)(tileSize * 1.3f));
             Rectangle rectangle = new Rectangle((int)(marker.X - (size / 2)), (int)(marker.Y - (size / 2)), size, size);
             int glowSize = (int)((size * 1.5f) + (pulse * 3f));
@@ -654,12 +654,12 @@ namespace Effects2
 
         private void DrawBuildings(SpriteBatch spriteBatch, float tileSize, float tileDepth)
         {
-            if (GameSession.S()?.hmr == null)
+            if (GameSession.GetInstance()?.hmr == null)
             {
                 return;
             }
 
-            foreach (Building building in GameSession.S().hmr.Values)
+            foreach (Building building in GameSession.GetInstance().hmr.Values)
             {
                 if (building.W())
                 {
@@ -672,9 +672,9 @@ namespace Effects2
                     Rectangle rectangle = new Rectangle((int)(vector.X - (size / 2)), (int)(vector.Y - (size / 2)), size, size);
                     // In the expanded view, buildings for which a(building) returns true get a
                     // pulsing gold outline.
-                    if (IsExpanded && GameSession.S() != null && GameSession.S().a(building))
+                    if (IsExpanded && GameSession.GetInstance() != null && GameSession.GetInstance().a(building))
                     {
-                        float highlight = (float)((Math.Sin((float)GameSession.S().D().TotalSeconds * 4f) * 0.5) + 0.5);
+                        float highlight = (float)((Math.Sin((float)GameSession.GetInstance().D().TotalSeconds * 4f) * 0.5) + 0.5);
                         Rectangle highlightRect = rectangle;
                         highlightRect.Inflate(2 + (int)(highlight * 2f), 2 + (int)(highlight * 2f));
                         spriteBatch.Draw(pixel, highlightRect, Color.Gold * (0.45f + (highlight * 0.25f)));
@@ -687,7 +687,7 @@ namespace Effects2
                     Color color = isSpecial ? isAuto ? autoSpecialBuildingColor : specialBuildingColor : isAuto ? autoBuildingColor : buildingColor;
                     if (isSpecial)
                     {
-                        float pulse = (float)((Math.Sin((GameSession.S() != null ? (float)GameSession.S().D().TotalSeconds : 0f) * 3f) * 0.5) + 0.5);
+                        float pulse = (float)((Math.Sin((GameSession.GetInstance() != null ? (float)GameSession.GetInstance().D().TotalSeconds : 0f) * 3f) * 0.5) + 0.5);
                         Rectangle glowRect = rectangle;
                         glowRect.Inflate(2 + (int)(pulse * 2f), 2 + (int)(pulse * 2f));
                         spriteBatch.Draw(pixel, glowRect, color * (0.3f + (pulse * 0.2f)));
@@ -705,7 +705,7 @@ namespace Effects2
                 return;
             }
 
-            float pulse = (float)((Math.Sin((GameSession.S() != null ? (float)GameSession.S().D().TotalSeconds : 0f) * 2.5) * 0.5) + 0.5);
+            float pulse = (float)((Math.Sin((GameSession.GetInstance() != null ? (float)GameSession.GetInstance().D().TotalSeconds : 0f) * 2.5) * 0.5) + 0.5);
             foreach (KeyValuePair<Point, Rectangle> keyValuePair in map.jxj)
             {
                 Vector2 marker = ToMinimap(keyValuePair.Key.X + 0.5f, keyValuePair.Key.Y + 0.5f);
@@ -722,12 +722,12 @@ namespace Effects2
 
         private void DrawLoot(SpriteBatch spriteBatch, float tileSize, float tileDepth)
         {
-            if (GameSession.S()?.hmh == null)
+            if (GameSession.GetInstance()?.hmh == null)
             {
                 return;
             }
 
-            foreach (LootBeacon loot in GameSession.S().hmh)
+            foreach (LootBeacon loot in GameSession.GetInstance().hmh)
             {
                 if (!loot.IsExpired)
                 {
@@ -768,7 +768,7 @@ namespace Effects2
                     Rectangle rectangle = new Rectangle((int)(marker.X - (size / 2)), (int)(marker.Y - (size / 2)), size, size);
                     // This pulse swings from 0.2 to 1.0. Loot markers therefore fade but never
                     // fully vanish.
-                    float pulse = 0.6f + (0.4f * (float)Math.Sin(GameSession.S().D().TotalSeconds * 4.0));
+                    float pulse = 0.6f + (0.4f * (float)Math.Sin(GameSession.GetInstance().D().TotalSeconds * 4.0));
                     spriteBatch.Draw(pixel, new Rectangle(rectangle.X - 3, rectangle.Y - 3, rectangle.Width + 6, rectangle.Height + 6), color * (0.2f * pulse));
                     spriteBatch.Draw(pixel, new Rectangle(rectangle.X - 1, rectangle.Y - 1, rectangle.Width + 2, rectangle.Height + 2), color * (0.4f * pulse));
                     spriteBatch.Draw(pixel, rectangle, color * pulse);
@@ -780,7 +780,7 @@ namespace Effects2
         {
             // While bR() is true, nothing counts as inside the panel, so hover previews and click
             // conversion are disabled.
-            if (GameSession.S()?.bR() ?? false)
+            if (GameSession.GetInstance()?.bR() ?? false)
             {
                 return false;
             }

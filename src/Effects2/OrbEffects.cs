@@ -96,7 +96,7 @@ namespace Effects2
         /// </summary>
         public static void Update(float elapsedTimeInSeconds)
         {
-            var game = GameSession.S();
+            var game = GameSession.GetInstance();
             if (!game.bR())
             {
                 if (SupersonicProjectiles.Count > 0) { Reset(); }
@@ -244,7 +244,7 @@ namespace Effects2
                 if (glowTexture == null)
                 {
                     // Built once and cached; every later draw reuses the same texture.
-                    var texture = new Texture2D(GameSession.S().GraphicsDevice, 128, 128);
+                    var texture = new Texture2D(GameSession.GetInstance().GraphicsDevice, 128, 128);
                     var pixels = new Color[128 * 128];
                     float half = 64f;
                     for (int y = 0; y < 128; y++)
@@ -274,7 +274,7 @@ namespace Effects2
         public static void Draw(SpriteBatch batch)
         {
             if (SupersonicProjectiles.Count == 0) { return; }
-            if (GameSession.S().hiv.A() == null) { return; }
+            if (GameSession.GetInstance().hiv.A() == null) { return; }
             foreach (var orb in SupersonicProjectiles)
             {
                 Vector2 center = IsoGrid.IsometricEnabled ? IsoGrid.WorldToScreen(orb.Position.X, orb.Position.Y) : orb.Position;

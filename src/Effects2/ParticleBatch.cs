@@ -164,7 +164,7 @@ namespace Effects2
 			// here.
 			if (IsoGrid.ExternalProjectorEnabled)
 			{
-				GameSession.Current?.Projector?.SpawnGpuRedirect(position, velocity, size, lifetime, tint);
+				GameSession.GetInstance()?.Projector?.SpawnGpuRedirect(position, velocity, size, lifetime, tint);
 				return;
 			}
 			Vector2 screen = IsoGrid.IsometricEnabled ? IsoGrid.WorldToScreen(position.X, position.Y) : position;

@@ -126,7 +126,7 @@ namespace Effects2 {
 			this.peer.AddPeerLeftListener(this.peerLeftHandler);
 		}
 		private static GameSession GetGame() {
-			return GameSession.S();
+			return GameSession.GetInstance();
 		}
 		public bool IsHost() {
 			return this.isHost;

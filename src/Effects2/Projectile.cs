@@ -92,7 +92,7 @@ internal class Projectile
     public bool IsBeam { get; set; }
     public bool BeamIgnoresWalls { get; set; }
 
-    internal static bool IsPlayfieldLocked => GameSession.Current.IsPlayfieldLocked;
+    internal static bool IsPlayfieldLocked => GameSession.GetInstance().IsPlayfieldLocked;
 
     internal bool IsHealer => Tint != null && Tint.Name == StringTable.fb();
 
@@ -158,7 +158,7 @@ internal class Projectile
                         }
                     }
 
-                    GameSession.Current.Particles.SpawnAOEBurningEffect(Position, 300f, ColorForBuilding(Tint.Name), 2.5f);
+                    GameSession.GetInstance().Particles.SpawnAOEBurningEffect(Position, 300f, ColorForBuilding(Tint.Name), 2.5f);
                     PlayImpactSound();
                     return true;
                 }
@@ -247,7 +247,7 @@ internal class Projectile
                 return false;
             }
 
-            ParticleSystem particles = GameSession.Current.Particles;
+            ParticleSystem particles = GameSession.GetInstance().Particles;
 
             if (hitEnemy != null)
             {
@@ -542,7 +542,7 @@ internal class Projectile
         }
 
         Vector2 impact = ApplyHeightOffset(targetPosition, height);
-        ParticleSystem particles = GameSession.Current.Particles;
+        ParticleSystem particles = GameSession.GetInstance().Particles;
 
         // ImpactKind values outside 1 to 5, including the default 0, spawn no impact particles.
         switch (ImpactKind)
@@ -622,9 +622,9 @@ internal class Projectile
             // ruin.
             if (!building.IsStanding)
             {
-                if (GameSession.Current?.Spawner != null)
+                if (GameSession.GetInstance()?.Spawner != null)
                 {
-                    foreach (Enemy enemy in GameSession.Current.Spawner.LiveEnemies)
+                    foreach (Enemy enemy in GameSession.GetInstance().Spawner.LiveEnemies)
                     {
                         enemy.Retarget();
                     }
@@ -636,7 +636,7 @@ internal class Projectile
             ? ElementSpread.ElementColor(attacker.Element)
             : attacker != null ? ColorForBuilding(attacker.Name) : Color.White;
 
-        GameSession.Current.Particles.SpawnExplosionParticles(ApplyHeightOffset(position, height), 12, color, 0.6f);
+        GameSession.GetInstance().Particles.SpawnExplosionParticles(ApplyHeightOffset(position, height), 12, color, 0.6f);
     }
 
     public void SpawnElementParticles()
@@ -666,31 +666,31 @@ internal class Projectile
             || name == StringTable.jF() || name == StringTable.je() || name == StringTable.El()
             || name == StringTable.jb() || name == StringTable.jf() || name == StringTable.jk())
         {
-            GameSession.Current.Particles.SpawnExplosionParticles(drawPosition, 2, color, 0.3f);
+            GameSession.GetInstance().Particles.SpawnExplosionParticles(drawPosition, 2, color, 0.3f);
             return;
         }
 
         if (name == StringTable.jd())
         {
-            GameSession.Current.Particles.SpawnSpiralParticles(drawPosition, 3, color, 0.3f);
+            GameSession.GetInstance().Particles.SpawnSpiralParticles(drawPosition, 3, color, 0.3f);
             return;
         }
 
         if (name == StringTable.JZ() || name == StringTable.jB())
         {
-            GameSession.Current.Particles.SpawnParticles(drawPosition, 1, color, 0.9f);
+            GameSession.GetInstance().Particles.SpawnParticles(drawPosition, 1, color, 0.9f);
             return;
         }
 
         if (name == StringTable.jh())
         {
-            GameSession.Current.Particles.SpawnParticles(drawPosition, 1, Color.Orange, 0.5f);
+            GameSession.GetInstance().Particles.SpawnParticles(drawPosition, 1, Color.Orange, 0.5f);
             return;
         }
 
         if (name == StringTable.jK())
         {
-            GameSession.Current.Particles.SpawnExplosionParticles(drawPosition, 3, Color.White, 0.5f);
+            GameSession.GetInstance().Particles.SpawnExplosionParticles(drawPosition, 3, Color.White, 0.5f);
             return;
         }
 
@@ -703,13 +703,13 @@ internal class Projectile
                 trailColor = ElementSpread.ElementColor(Tint.Element);
             }
 
-            GameSession.Current.Particles.SpawnExplosionParticles(drawPosition, 2, trailColor, 0.35f);
+            GameSession.GetInstance().Particles.SpawnExplosionParticles(drawPosition, 2, trailColor, 0.35f);
         }
     }
 
     private void DrawSegment(SpriteBatch spriteBatch)
     {
-        TileMap map = GameSession.Current.Map;
+        TileMap map = GameSession.GetInstance().Map;
         int tileSize = map.TileSize;
         Point tile = new Point((int)(SegmentStart.X / tileSize), (int)(SegmentStart.Y / tileSize));
 
@@ -734,7 +734,7 @@ internal class Projectile
             return;
         }
 
-        Texture2D pixel = GameSession.Current.Textures.Pixel;
+        Texture2D pixel = GameSession.GetInstance().Textures.Pixel;
         if (pixel == null)
             return;
 
@@ -776,8 +776,8 @@ internal class Projectile
         if (Tint == null)
             return;
 
-        SoundBank sounds = GameSession.Current.Sounds;
-        GameCamera camera = GameSession.Current.Camera;
+        SoundBank sounds = GameSession.GetInstance().Sounds;
+        GameCamera camera = GameSession.GetInstance().Camera;
         string name = Tint.Name;
 
         if (name == StringTable.jB())
@@ -806,8 +806,8 @@ internal class Projectile
         if (Tint == null)
             return;
 
-        SoundBank sounds = GameSession.Current.Sounds;
-        GameCamera camera = GameSession.Current.Camera;
+        SoundBank sounds = GameSession.GetInstance().Sounds;
+        GameCamera camera = GameSession.GetInstance().Camera;
         string name = Tint.Name;
 
         SoundEffect effect;
@@ -1047,7 +1047,7 @@ internal class Projectile
 
         chainTriggered = true;
 
-        EnemySpawner spawner = GameSession.Current?.Spawner;
+        EnemySpawner spawner = GameSession.GetInstance()?.Spawner;
         if (spawner == null)
             return;
 
@@ -1131,7 +1131,7 @@ internal class Projectile
         // avoid dividing by zero.
         Body body = new Body { Count = GetHashCode(), Age = DistanceTravelled / Math.Max(1f, Speed), Alpha = 1f };
 
-        float tileSize = GameSession.Current?.Map?.TileSize ?? 300;
+        float tileSize = GameSession.GetInstance()?.Map?.TileSize ?? 300;
         body.Offset = new Vector2(tileSize * 0.4f, tileSize * 0.4f);
 
         if (IsSegment)
@@ -1263,7 +1263,7 @@ internal class Projectile
             return;
         }
 
-        TileMap map = GameSession.Current.Map;
+        TileMap map = GameSession.GetInstance().Map;
         int tileSize = map.TileSize;
         Point tile = new Point((int)(Position.X / tileSize), (int)(Position.Y / tileSize));
 
@@ -1365,8 +1365,8 @@ internal class Projectile
 
     private void DrawHealerOrb(SpriteBatch spriteBatch)
     {
-        Texture2D pixel = GameSession.Current.Textures.Pixel;
-        float time = (float)GameSession.Current.TotalTime.TotalSeconds;
+        Texture2D pixel = GameSession.GetInstance().Textures.Pixel;
+        float time = (float)GameSession.GetInstance().TotalTime.TotalSeconds;
         float spin = DistanceTravelled * 0.05f + time * 6f;
         Vector2 center = Position;
         Vector2 origin = new Vector2(0.5f, 0.5f);
@@ -1435,7 +1435,7 @@ internal class Projectile
 
     private void SpawnHealerBurst()
     {
-        ParticleSystem particles = GameSession.Current.Particles;
+        ParticleSystem particles = GameSession.GetInstance().Particles;
 
         if (particles == null)
             return;
@@ -1508,7 +1508,7 @@ internal class Projectile
 
     internal static void DrawLightning(SpriteBatch spriteBatch, Vector2 start, Vector2 end, Color color, float alpha)
     {
-        Texture2D pixel = GameSession.Current.Textures.Pixel;
+        Texture2D pixel = GameSession.GetInstance().Textures.Pixel;
         if (pixel == null)
             return;
 

@@ -47,7 +47,7 @@ internal static class ShockwaveEffect
 
 	public static void Begin(int level)
 	{
-		GameSession session = GameSession.Instance();
+		GameSession session = GameSession.GetInstance();
 		TileMap map = session.Map;
 		if (map == null || !map.HasShrineSpots())
 		{
@@ -98,7 +98,7 @@ internal static class ShockwaveEffect
 		{
 			return;
 		}
-		GameSession session = GameSession.Instance();
+		GameSession session = GameSession.GetInstance();
 		// Targets are dropped once the session stops running, so stale shrines never carry into
 		// the next run.
 		if (!session.IsRunning())
@@ -170,7 +170,7 @@ internal static class ShockwaveEffect
 		{
 			return;
 		}
-		GameSession session = GameSession.Instance();
+		GameSession session = GameSession.GetInstance();
 		Texture2D pixel = session.Textures?.GetPixel();
 		SpriteFont font = session.Font;
 		if (pixel == null)
@@ -247,7 +247,7 @@ internal static class ShockwaveEffect
 		{
 			return;
 		}
-		GameSession session = GameSession.Instance();
+		GameSession session = GameSession.GetInstance();
 		float pulse = 0.8f + 0.2f * MathF.Sin(elapsed * 3.1f);
 		foreach (ShockTarget item in targets)
 		{

@@ -19,7 +19,7 @@ namespace Effects2 {
         Active.Clear();
         return;
       }
-      var time = (float) global::Core.GameSession.Current().TotalTime().TotalSeconds;
+      var time = (float) global::Core.GameSession.GetInstance().TotalTime().TotalSeconds;
       // Iterates backwards so RemoveAt does not skip the next element.
       for (int index = Active.Count - 1; index >= 0; index--) {
         var sparkle = Active[index];
@@ -89,12 +89,12 @@ namespace Effects2 {
         return;
       }
 
-      var pixel = global::Core.GameSession.Current().Art?.Pixel();
+      var pixel = global::Core.GameSession.GetInstance().Art?.Pixel();
       if (pixel == null) {
         return;
       }
 
-      var time = (float) global::Core.GameSession.Current().TotalTime().TotalSeconds;
+      var time = (float) global::Core.GameSession.GetInstance().TotalTime().TotalSeconds;
       foreach (var sparkle in Active) {
         var brightness = Brightness(sparkle, time);
         if (brightness <= 0.02f) {
@@ -114,7 +114,7 @@ namespace Effects2 {
         return;
       }
 
-      var time = (float) global::Core.GameSession.Current().TotalTime().TotalSeconds;
+      var time = (float) global::Core.GameSession.GetInstance().TotalTime().TotalSeconds;
       foreach (var sparkle in Active) {
         // Light uses the last Intensity from Update, so lights dim with intensity even when the
         // sprites do not.

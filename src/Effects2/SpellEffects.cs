@@ -144,7 +144,7 @@ internal static class SpellEffects
     /// </summary>
     public static void UpdateSpells(float elapsed)
     {
-        GameSession session = GameSession.S();
+        GameSession session = GameSession.GetInstance();
 
         // Outside an active session, all effects are dropped so nothing carries over into the next
         // run.

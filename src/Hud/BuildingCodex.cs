@@ -286,7 +286,7 @@ namespace Hud
             // overshoot.
             this.scroll = Microsoft.Xna.Framework.MathHelper.Lerp(this.scroll, this.scrollTarget, ScrollLerp * elapsed);
 
-            var viewport = GameSession.g();
+            var viewport = GameSession.GetInstance();
             var screenWidth = viewport.Width;
             var screenHeight = viewport.Height;
 
@@ -339,10 +339,10 @@ namespace Hud
             var keyboard = Microsoft.Xna.Framework.Input.Keyboard.GetState();
 
             // Direct jump to any category by its 1-9 number.
-            if (!GameSession.S().bw())
+            if (!GameSession.GetInstance().bw())
             {
                 // Only the first nine categories get a shortcut, matching the nine digitLabels and
-                // keys D1..D9 / NumPad1..NumPad9. The keys are ignored while GameSession.S().bw()
+                // keys D1..D9 / NumPad1..NumPad9. The keys are ignored while GameSession.GetInstance().bw()
                 // is true.
                 for (int i = 0; i < this.categories.Count && i < 9; i++)
                 {
@@ -366,7 +366,7 @@ namespace Hud
             this.previousKeyboard = keyboard;
 
             // A fresh click selects a category row or picks a card.
-            if (this.clickDelay <= 0f && mouse.LeftButton == Microsoft.Xna.Framework.Input.ButtonState.Pressed && GameSession.S().hkc.LeftButton == Microsoft.Xna.Framework.Input.ButtonState.Released)
+            if (this.clickDelay <= 0f && mouse.LeftButton == Microsoft.Xna.Framework.Input.ButtonState.Pressed && GameSession.GetInstance().hkc.LeftButton == Microsoft.Xna.Framework.Input.ButtonState.Released)
             {
                 for (var row = 0; row < this.categories.Count; row++)
                 {
@@ -401,7 +401,7 @@ namespace Hud
             }
 
             // Wheel-scroll the active category's card grid.
-            var wheelDelta = mouse.ScrollWheelValue - GameSession.S().hkc.ScrollWheelValue;
+            var wheelDelta = mouse.ScrollWheelValue - GameSession.GetInstance().hkc.ScrollWheelValue;
             if (wheelDelta != 0 && this.gridRect.Contains(mousePosition))
             {
                 // The grid scrolls 0.3 px per wheel unit; a delta of 120 moves 36 px. Wheel up
@@ -473,14 +473,14 @@ namespace Hud
             this.categories.Clear();
             // Each entry's last argument before the option is its rank gate. 0 means free from the
             // start; otherwise the player's kwk must reach it.
-            var art = GameSession.S().hiv;
+            var art = GameSession.GetInstance().hiv;
 
             var basics = new Group(StringTable.aLy(), Microsoft.Xna.Framework.Color.LimeGreen);
             basics.Items.Add(this.CreateEntry(StringTable.aDx(), StringTable.Bhr(), art.BI(), 0, BuildOption.Basic1));
             basics.Items.Add(this.CreateEntry(StringTable.eT(), StringTable.BhS(), art.BE(), 0, BuildOption.Basic2));
             basics.Items.Add(this.CreateEntry(StringTable.aly(), StringTable.Bhs(), art.Be(), 800, BuildOption.Basic3));
             // This basic building is listed only when neither bQ() nor bK() holds.
-            if (!GameSession.S().bQ() && !GameSession.S().bK())
+            if (!GameSession.GetInstance().bQ() && !GameSession.GetInstance().bK())
             {
                 basics.Items.Add(this.CreateEntry(StringTable.HP(), StringTable.BhT(), art.bD(), 0, BuildOption.Basic4));
             }
@@ -488,7 +488,7 @@ namespace Hud
 
             // The whole resources group is omitted when bQ() holds. That shifts the digit shortcut
             // of every later category down by one.
-            if (!GameSession.S().bQ())
+            if (!GameSession.GetInstance().bQ())
             {
                 var resources = new Group(StringTable.alF(), Microsoft.Xna.Framework.Color.SandyBrown);
                 resources.Items.Add(this.CreateEntry(StringTable.hp(), StringTable.Bht(), art.Bh(), 150, BuildOption.Resource1));
@@ -528,7 +528,7 @@ namespace Hud
             var special = new Group(StringTable.BIG(), Microsoft.Xna.Framework.Color.Cyan);
             // This gate comes from session state rather than a constant, and is read again on each
             // open.
-            special.Items.Add(this.CreateEntry(StringTable.ER(), StringTable.BIg(), art.Bf(), GameSession.S().hlj, BuildOption.Special1));
+            special.Items.Add(this.CreateEntry(StringTable.ER(), StringTable.BIg(), art.Bf(), GameSession.GetInstance().hlj, BuildOption.Special1));
             special.Items.Add(this.CreateEntry(StringTable.fa(), StringTable.BIH(), art.Bb(), 5000, BuildOption.Special2));
             special.Items.Add(this.CreateEntry(StringTable.JZ(), StringTable.BIh(), art.BQ(), 5000, BuildOption.Special3));
             special.Items.Add(this.CreateEntry(StringTable.jC(), StringTable.BII(), art.BS(), 500, BuildOption.Special4));
@@ -557,7 +557,7 @@ namespace Hud
         // Stat lines shown in the detail pane for a building: element, cost, damage, rates and notes.
         private List<(Texture2D, string, Microsoft.Xna.Framework.Color?)> BuildSegments(string name)
         {
-            var art = GameSession.S().hiv;
+            var art = GameSession.GetInstance().hiv;
             var segments = new List<(Texture2D, string, Microsoft.Xna.Framework.Color?)>();
             var buildingName = ResolveBuildingName(name);
             var building = Building.lzs(buildingName);
@@ -661,11 +661,11 @@ namespace Hud
                 }
             }
 
-            if (GameSession.S().hns)
+            if (GameSession.GetInstance().hns)
             {
                 // hnt is a multiplier shown as a whole percentage. For example, 1.25 gives 25 and
                 // 1.004 rounds to 0.
-                var bonus = (int)System.Math.Round((GameSession.S().hnt - 1f) * 100f);
+                var bonus = (int)System.Math.Round((GameSession.GetInstance().hnt - 1f) * 100f);
                 segments.Add((art.ap(), StringTable.bm() + bonus + StringTable.auu(), Microsoft.Xna.Framework.Color.LimeGreen));
             }
 
@@ -764,7 +764,7 @@ namespace Hud
 
         private Texture2D ElementIcon(ElementType element)
         {
-            var art = GameSession.S()?.hiv;
+            var art = GameSession.GetInstance()?.hiv;
             if (art == null)
             {
                 return null;
@@ -852,7 +852,7 @@ namespace Hud
         {
             this.placedCounts.Clear();
 
-            var session = GameSession.S();
+            var session = GameSession.GetInstance();
             // With no profile or building map, the tally stays empty and every card shows only its
             // limit, if it has one.
             if (session?.hjb == null || session.hmr == null)
@@ -890,7 +890,7 @@ namespace Hud
         // How many of a building may be placed; zero means no limit is shown.
         private static int GetRequiredCount(string name)
         {
-            var session = GameSession.S();
+            var session = GameSession.GetInstance();
             // A return of 0 means no cap is displayed. The eT() cap comes from the session for the
             // current profile and falls back to 1 without one. Names for which GameSession.f holds
             // are capped at 3.
@@ -955,9 +955,9 @@ namespace Hud
             }
 
             // Pulsing effects use session time, so they do not restart when the modal reopens.
-            var time = (float)GameSession.S().D().TotalSeconds;
-            var screenWidth = GameSession.g().Width;
-            var screenHeight = GameSession.g().Height;
+            var time = (float)GameSession.GetInstance().D().TotalSeconds;
+            var screenWidth = GameSession.GetInstance().Width;
+            var screenHeight = GameSession.GetInstance().Height;
 
             // The full-screen dim fades in with the modal, up to 75% black.
             spriteBatch.Draw(this.pixel, new Microsoft.Xna.Framework.Rectangle(0, 0, screenWidth, screenHeight), Microsoft.Xna.Framework.Color.Black * (0.75f * this.fade));
@@ -995,7 +995,7 @@ namespace Hud
 
             // Outer glow + accent border.
             var glow = Microsoft.Xna.Framework.Color.Lerp(this.accent, tint, 0.25f);
-            var frameTexture = GameSession.S().hiv?.aM();
+            var frameTexture = GameSession.GetInstance().hiv?.aM();
             // When the textured drop shadow is drawn, the flat glow, border, header rule and
             // corner brackets below are all skipped.
             var framed = PanelRenderer.DrawDropShadow(spriteBatch, frameTexture, this.pixel, bounds, tint, 0.4f, this.fade);
@@ -1057,7 +1057,7 @@ namespace Hud
             this.DrawOutlined(spriteBatch, title, titlePosition, titleScale, Microsoft.Xna.Framework.Color.Lerp(new Microsoft.Xna.Framework.Color(238, 248, 255), highlight, 0.35f));
 
             // This reads hjb without a null check, unlike CountPlacedBuildings.
-            long progress = GameSession.S().hjb.kwk;
+            long progress = GameSession.GetInstance().hjb.kwk;
 
             // Current progression, centred over the detail column.
             if (this.progressText == null || this.progressTextValue != progress)
@@ -1256,7 +1256,7 @@ namespace Hud
 
             var categoryTint = this.categories[this.activeCategory].Tint;
             // Rank 0 is always unlocked; otherwise the current kwk must be at least the rank.
-            var unlocked = entry.Rank == 0 || GameSession.S().hjb.kwk >= entry.Rank;
+            var unlocked = entry.Rank == 0 || GameSession.GetInstance().hjb.kwk >= entry.Rank;
 
             // Elemental buildings wear their element tint; the rest keep the category's accent.
             var tint = entry.Kind != ElementType.None ? this.ElementTint(entry.Kind) : categoryTint;
@@ -1296,7 +1296,7 @@ namespace Hud
                 float themeAlpha = (0.4f + 0.25f * hover) * alpha;
                 // The source value times 37 varies the theme pattern per building. The detail pane
                 // uses 53 so the two do not repeat the same pattern.
-                GameSession.S().hkd?.A(spriteBatch, card, entry.Kind, (int)entry.Source * 37, themeAlpha);
+                GameSession.GetInstance().hkd?.A(spriteBatch, card, entry.Kind, (int)entry.Source * 37, themeAlpha);
             }
 
             // Icon tile, centred on the top of the card.
@@ -1587,7 +1587,7 @@ namespace Hud
             if (hasElement)
             {
                 PanelRenderer.DrawInnerGlow(spriteBatch, this.pixel, pane, shade, (int)(pane.Width * 0.45f), (int)(pane.Height * 0.25f), 0.75f * this.fade, false);
-                GameSession.S().hkd?.A(spriteBatch, pane, entry.Kind, (int)entry.Source * 53, 0.6f * this.fade);
+                GameSession.GetInstance().hkd?.A(spriteBatch, pane, entry.Kind, (int)entry.Source * 53, 0.6f * this.fade);
             }
 
             spriteBatch.Draw(this.pixel, new Microsoft.Xna.Framework.Rectangle(pane.X, pane.Y, pane.Width, pane.Height / 5), Microsoft.Xna.Framework.Color.White * (0.04f * this.fade));
@@ -1634,7 +1634,7 @@ namespace Hud
             var badge = GetRankBadge(entry);
             // This uses the same unlock rule as the cards, so the pane and card badge always
             // agree.
-            var unlocked = entry.Rank == 0 || GameSession.S().hjb.kwk >= entry.Rank;
+            var unlocked = entry.Rank == 0 || GameSession.GetInstance().hjb.kwk >= entry.Rank;
             var badgeHeight = this.font.LineSpacing * 0.85f + 8f;
             var footerHeight = (int)badgeHeight + 16;
             var footerY = pane.Bottom - footerHeight;
@@ -1653,7 +1653,7 @@ namespace Hud
 
             var status = unlocked
                 ? StringTable.BiN()
-                : StringTable.aYU() + (entry.Rank - GameSession.S().hjb.kwk).ToString(StringTable.DO()) + StringTable.Bin();
+                : StringTable.aYU() + (entry.Rank - GameSession.GetInstance().hjb.kwk).ToString(StringTable.DO()) + StringTable.Bin();
             var statusSize = this.font.MeasureString(status) * 0.62f;
             spriteBatch.DrawString(this.font, status, new Microsoft.Xna.Framework.Vector2(pane.Right - 14 - statusSize.X, badgeRect.Center.Y - statusSize.Y / 2f),
                 (unlocked ? Microsoft.Xna.Framework.Color.LightGray * 0.7f : Microsoft.Xna.Framework.Color.Salmon * 0.95f) * this.fade, 0f, Microsoft.Xna.Framework.Vector2.Zero, 0.62f, Microsoft.Xna.Framework.Graphics.SpriteEffects.None, 0f);

@@ -328,7 +328,7 @@ namespace Hud
 
             // Layout must run before any hit test. Update uses the session's screen size, while
             // Draw uses the size passed to it.
-            Layout(GameSession.S().hid, GameSession.S().hie);
+            Layout(GameSession.GetInstance().hid, GameSession.GetInstance().hie);
             Pump();
 
             // Escape closes only the modal when one is open. A second press closes the panel.
@@ -517,11 +517,11 @@ namespace Hud
                 };
             }
             Rectangle scissorRectangle = graphicsDevice.ScissorRectangle;
-            float num2 = GameSession.F();
-            // The list rectangle is scaled by GameSession.F() and clipped to the viewport. Width
+            float num2 = GameSession.GetInstance();
+            // The list rectangle is scaled by GameSession.GetInstance() and clipped to the viewport. Width
             // and height are rounded up so the clip never cuts off the last pixel row or column.
             graphicsDevice.ScissorRectangle = Rectangle.Intersect(new Rectangle((int)(listRect.X * num2), (int)(listRect.Y * num2), (int)Math.Ceiling(listRect.Width * num2), (int)Math.Ceiling(listRect.Height * num2)), graphicsDevice.Viewport.Bounds);
-            batch.Begin(SpriteSortMode.Deferred, BlendState.AlphaBlend, SamplerState.LinearClamp, null, scissorState, null, GameSession.G());
+            batch.Begin(SpriteSortMode.Deferred, BlendState.AlphaBlend, SamplerState.LinearClamp, null, scissorState, null, GameSession.GetInstance());
 
             batch.Draw(pixel, listRect, PanelColor * (0.55f * num));
 
@@ -570,7 +570,7 @@ namespace Hud
             // The caller's scissor rectangle is restored, and the batch is reopened without the
             // scissor state for the footer and modal.
             graphicsDevice.ScissorRectangle = scissorRectangle;
-            batch.Begin(SpriteSortMode.Deferred, null, null, null, null, null, GameSession.G());
+            batch.Begin(SpriteSortMode.Deferred, null, null, null, null, null, GameSession.GetInstance());
 
             DrawOutline(batch, listRect, AccentColor * (0.35f * num), 1);
             Footer(batch, mouse, num);
@@ -578,7 +578,7 @@ namespace Hud
             // Hover is collected by DrawCard during this frame's list pass, so the tooltip is
             // drawn after the list batch to keep it unclipped.
             if (hoveredItem != null && modalCharacter == null)
-                GameSession.S().hkd?.A(batch, hoveredItemRect, hoveredItem, num);
+                GameSession.GetInstance().hkd?.A(batch, hoveredItemRect, hoveredItem, num);
             if (modalCharacter != null)
                 Modal(batch, mouse, num);
         }
@@ -642,7 +642,7 @@ namespace Hud
             batch.Draw(pixel, new Rectangle(panelRect.Right - 30 - num2, num, num2, 2), AccentColor * (0.5f * a));
 
             int num3 = (int)(value.Y + vector.Y + 14f);
-            Texture2D iconAtlas = GameSession.S().v();
+            Texture2D iconAtlas = GameSession.GetInstance().v();
             int num4 = panelRect.X + 36;
             if (iconAtlas != null)
             {
@@ -687,7 +687,7 @@ namespace Hud
             }
 
             Rectangle rectangle = new Rectangle(rect.X + 16, rect.Y + 14, 90, 90);
-            Texture2D[] array = GameSession.S().hiv?.cT();
+            Texture2D[] array = GameSession.GetInstance().hiv?.cT();
             Texture2D texture2D = ((array != null && c.Planet >= 0 && c.Planet < array.Length) ? array[c.Planet] : null);
             batch.Draw(pixel, new Rectangle(rectangle.X - 2, rectangle.Y - 2, rectangle.Width + 4, rectangle.Height + 4), color2 * (0.25f * a));
             if (texture2D != null)
@@ -859,7 +859,7 @@ namespace Hud
             if (itemCache.TryGetValue((characterId, slot), out var value)) return value;
             try
             {
-                value = GameSession.S().A(saved);
+                value = GameSession.GetInstance().A(saved);
             }
             catch
             {

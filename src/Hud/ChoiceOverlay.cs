@@ -62,7 +62,7 @@ internal class ChoiceOverlay
     /// <summary>
     /// An explicitly assigned Tree takes priority over the session's planner.
     /// </summary>
-    private LevelPlanner CurrentTree => Tree ?? GameSession.S().hyb;
+    private LevelPlanner CurrentTree => Tree ?? GameSession.GetInstance().hyb;
 
     private bool HasChoiceHandler => Confirmed != null;
 
@@ -73,7 +73,7 @@ internal class ChoiceOverlay
 
     public void Open(int row)
     {
-        GameSession session = GameSession.S();
+        GameSession session = GameSession.GetInstance();
         // Without an explicit Tree, the overlay only opens when the session allows it. Otherwise
         // Open does nothing and leaves the state untouched.
         if (!session.bR() && Tree == null)
@@ -171,7 +171,7 @@ internal class ChoiceOverlay
                 // only selects it.
                 if (node.Lane == selectedLane)
                 {
-                    AudioManager.PlaySoundAt(GameSession.S().hiz.O(), 1.0f, null, null, 5000f);
+                    AudioManager.PlaySoundAt(GameSession.GetInstance().hiz.O(), 1.0f, null, null, 5000f);
                     // Close runs before the callback, so a handler that reopens the overlay is not
                     // undone by it.
                     Close();
@@ -181,14 +181,14 @@ internal class ChoiceOverlay
 
                 selectedLane = node.Lane;
                 selectedSlot = node;
-                AudioManager.PlaySoundAt(GameSession.S().hiz.O(), 0.8f, null, null, 5000f);
+                AudioManager.PlaySoundAt(GameSession.GetInstance().hiz.O(), 0.8f, null, null, 5000f);
                 return;
             }
         }
 
         if (confirmButton.Contains(mouse.Position))
         {
-            GameSession session = GameSession.S();
+            GameSession session = GameSession.GetInstance();
             if (HasChoiceHandler)
             {
                 // With a handler attached, the button does nothing until a node has been chosen.
@@ -222,7 +222,7 @@ internal class ChoiceOverlay
             return;
         }
 
-        GameSession session = GameSession.S();
+        GameSession session = GameSession.GetInstance();
         Texture2D pixel = session.hiv?.A();
         SpriteFont font = session.hia;
         if (pixel == null || font == null)

@@ -234,7 +234,7 @@ namespace Hud
         /// </summary>
         public void Open(Building target)
         {
-            if (target == null || !GameSession.S().bR())
+            if (target == null || !GameSession.GetInstance().bR())
             {
                 return;
             }
@@ -256,8 +256,8 @@ namespace Hud
             this.toggleHover = this.combineHover = this.returnHover = 0f;
             this.resultFlash = 0f;
             this.previousMouse = ScaledMouse.GetScaledState();
-            GameSession.S().hnl?.d();
-            AudioManager.PlaySoundAt(GameSession.S().hiz.H(), 0.8f);
+            GameSession.GetInstance().hnl?.d();
+            AudioManager.PlaySoundAt(GameSession.GetInstance().hiz.H(), 0.8f);
         }
 
         /// <summary>Closes the panel and returns both inputs to the backpack.</summary>
@@ -287,7 +287,7 @@ namespace Hud
             {
                 return;
             }
-            GameSession session = GameSession.S();
+            GameSession session = GameSession.GetInstance();
             float dt = (float)gameTime.ElapsedGameTime.TotalSeconds;
             this.time += dt;
             this.openTime += dt;
@@ -549,7 +549,7 @@ namespace Hud
         /// </summary>
         private static int ScaleCost(int baseCost)
         {
-            GameSession session = GameSession.S();
+            GameSession session = GameSession.GetInstance();
             int cost = session.G(2) ? baseCost * 2 : baseCost;
             if (BiomeData.Potency() != 1f)
             {
@@ -605,7 +605,7 @@ namespace Hud
         /// </summary>
         private void TakeFromCaster(ItemDefinition item, bool toInput)
         {
-            GameSession session = GameSession.S();
+            GameSession session = GameSession.GetInstance();
             Caster caster = session.hkj;
             if (caster == null || item == null)
             {
@@ -646,7 +646,7 @@ namespace Hud
 
         private void PlaceInInput(IItem item)
         {
-            GameSession session = GameSession.S();
+            GameSession session = GameSession.GetInstance();
             if (item == null)
             {
                 return;
@@ -690,7 +690,7 @@ namespace Hud
 
         private void ReturnInput(int index)
         {
-            GameSession session = GameSession.S();
+            GameSession session = GameSession.GetInstance();
             IItem item = this.inputs[index];
             if (item == null)
             {
@@ -714,7 +714,7 @@ namespace Hud
 
         private void ReturnAllInputs()
         {
-            GameSession session = GameSession.S();
+            GameSession session = GameSession.GetInstance();
             bool changed = false;
             for (int i = 0; i < this.inputs.Length; i++)
             {
@@ -745,7 +745,7 @@ namespace Hud
         private List<ItemDefinition> GetCombinableItems()
         {
             List<ItemDefinition> result = new List<ItemDefinition>();
-            foreach (IItem entry in GameSession.S().hjb.g())
+            foreach (IItem entry in GameSession.GetInstance().hjb.g())
             {
                 ItemDefinition item = entry as ItemDefinition;
                 if (item != null && !item.HasTags())
@@ -758,7 +758,7 @@ namespace Hud
 
         private void CombineAll()
         {
-            GameSession session = GameSession.S();
+            GameSession session = GameSession.GetInstance();
             if (this.building == null)
             {
                 return;
@@ -849,7 +849,7 @@ namespace Hud
         /// </summary>
         private void CombineSelected()
         {
-            GameSession session = GameSession.S();
+            GameSession session = GameSession.GetInstance();
             if (this.building == null)
             {
                 return;
@@ -933,7 +933,7 @@ namespace Hud
 
         private void UpdateLayout()
         {
-            GameSession session = GameSession.S();
+            GameSession session = GameSession.GetInstance();
             int screenWidth = session.hid;
             int screenHeight = session.hie;
             // The panel is capped at 1180x720 and keeps a 30 px border on each side on smaller
@@ -1040,7 +1040,7 @@ namespace Hud
             {
                 return;
             }
-            GameSession session = GameSession.S();
+            GameSession session = GameSession.GetInstance();
             Texture2D pixel = session.hiv.A();
             SpriteFont font = session.hia;
             if (pixel == null || font == null)
@@ -1155,7 +1155,7 @@ namespace Hud
 
         internal static void DrawGoldCounter(SpriteBatch spriteBatch, Texture2D pixel, SpriteFont font, Vector2 position, float alpha)
         {
-            GameSession session = GameSession.S();
+            GameSession session = GameSession.GetInstance();
             string text = session.hjb.kwk.ToString(StringTable.DO());
             float scale = 0.95f;
             Vector2 textSize = font.MeasureString(text) * scale;
@@ -1177,7 +1177,7 @@ namespace Hud
 
         private void DrawPortrait(SpriteBatch spriteBatch, Texture2D pixel, SpriteFont font, float alpha, float pulse)
         {
-            GameSession session = GameSession.S();
+            GameSession session = GameSession.GetInstance();
             Rectangle portrait = this.portraitRect;
             Rectangle frame = portrait;
             frame.Inflate(5, 5);
@@ -1283,7 +1283,7 @@ namespace Hud
             {
                 Color costColor = enabled ? GoldLight : new Color(230, 110, 110);
                 Vector2 costPos = new Vector2(rect.X + (rect.Width - costSize.X) / 2f, titleY + titleSize.Y + 2f);
-                Texture2D coin = GameSession.S().hiv.cI();
+                Texture2D coin = GameSession.GetInstance().hiv.cI();
                 if (coin != null)
                 {
                     int coinSize = (int)costSize.Y;
@@ -1330,7 +1330,7 @@ namespace Hud
         {
             hoveredItem = null;
             hoveredRect = Rectangle.Empty;
-            Caster caster = GameSession.S().hkj;
+            Caster caster = GameSession.GetInstance().hkj;
             int capacity = caster?.aL() ?? 4;
             int count = caster != null ? caster.izd.Count : 0;
             string casterName = caster != null ? caster.aE() : StringTable.aua();
@@ -1353,7 +1353,7 @@ namespace Hud
         {
             hoveredItem = null;
             hoveredRect = Rectangle.Empty;
-            GameSession session = GameSession.S();
+            GameSession session = GameSession.GetInstance();
             int level = this.building?.luy ?? 1;
             // The shown level is capped at 100, which is DisplayCountCap.
             this.DrawSectionHeader(spriteBatch, pixel, font, this.combineSectionRect, StringTable.BFC(), Math.Min(100, level) + StringTable.BFc(), alpha);
@@ -1508,7 +1508,7 @@ namespace Hud
         {
             hoveredItem = null;
             hoveredRect = Rectangle.Empty;
-            List<IItem> items = GameSession.S().hjb.g();
+            List<IItem> items = GameSession.GetInstance().hjb.g();
             this.DrawSectionHeader(spriteBatch, pixel, font, this.backpackSectionRect, StringTable.BFG(), items.Count + StringTable.cp() + 50, alpha);
             for (int i = 0; i < this.backpackSlotRects.Length; i++)
             {

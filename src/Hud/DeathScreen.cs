@@ -24,7 +24,7 @@ namespace Hud {
         public bool IsOpen() => open;
 
         public void Open(int value) {
-            Core.GameSession session = Core.GameSession.S();
+            Core.GameSession session = Core.GameSession.GetInstance();
             resultValue = value;
             sessionValue = session.hjm;
             string currentMap = App.Rendering.G.B();
@@ -65,7 +65,7 @@ namespace Hud {
             // updated, so a press held through the delay never fires when the delay ends.
             if (!clicked || fadeTime < ClickDelay) return;
             if (buttonRect.Contains(cMS.Position)) {
-                Core.GameSession session = Core.GameSession.S();
+                Core.GameSession session = Core.GameSession.GetInstance();
                 Effects2.AudioManager.PlaySoundAt(session.hiz.O(), 1f, null, null, 5000f);
                 // Closed before handing control back, so anything session.BX does sees the overlay
                 // as already shut.
@@ -75,7 +75,7 @@ namespace Hud {
         }
 
         Rectangle GetPanelRect() {
-            int screenWidth = Core.GameSession.S().hid, screenHeight = Core.GameSession.S().hie;
+            int screenWidth = Core.GameSession.GetInstance().hid, screenHeight = Core.GameSession.GetInstance().hie;
             // Panel is capped at 720x460 and keeps a 60 px side and 80 px top/bottom margin on
             // smaller screens; at 1280x720 it is 720x460 at (280, 130).
             int panelWidth = Math.Min(720, screenWidth - 120), panelHeight = Math.Min(460, screenHeight - 160);
@@ -92,7 +92,7 @@ namespace Hud {
 
         public void Draw(SpriteBatch spriteBatch) {
             if (!open) return;
-            Core.GameSession session = Core.GameSession.S();
+            Core.GameSession session = Core.GameSession.GetInstance();
             Texture2D pixel = session.hiv.A();
             SpriteFont font = session.hia;
             // Nothing is drawn until both the pixel texture and the font are available.

@@ -88,9 +88,9 @@ namespace Hud {
         private string tooltipCostText;
         private int tooltipLevel = -2147483648;
 
-        private Microsoft.Xna.Framework.Graphics.SpriteFont Font => global::Core.GameSession.S().hia;
+        private Microsoft.Xna.Framework.Graphics.SpriteFont Font => global::Core.GameSession.GetInstance().hia;
 
-        private Microsoft.Xna.Framework.Graphics.Texture2D Pixel => global::Core.GameSession.S().hiv.A();
+        private Microsoft.Xna.Framework.Graphics.Texture2D Pixel => global::Core.GameSession.GetInstance().hiv.A();
 
         public bool IsOpen { get; private set; }
 
@@ -143,8 +143,8 @@ namespace Hud {
             // the full list. An empty result leaves the window closed and only posts a message.
             System.Collections.Generic.List<global::App.Rendering.TutorialTarget> matches = allTabs.FindAll(filter.Matches);
             if (matches.Count == 0) {
-                global::Core.GameSession.S().hij.Add(App.Strings.StringTable.Bff());
-                global::Core.GameSession.S().hik.Add(0f);
+                global::Core.GameSession.GetInstance().hij.Add(App.Strings.StringTable.Bff());
+                global::Core.GameSession.GetInstance().hik.Add(0f);
                 return;
             }
             // Filtered opening slides the panel up from the bottom (slideProgress starts at 0) and
@@ -197,7 +197,7 @@ namespace Hud {
 
             // The viewport is re-read every frame so the panel follows window resizes; the layout
             // caches below compare panel bounds and rebuild on any change.
-            SetViewport(global::Core.GameSession.g().Width, global::Core.GameSession.g().Height);
+            SetViewport(global::Core.GameSession.GetInstance().Width, global::Core.GameSession.GetInstance().Height);
             UpdateParticles(dt);
 
             Microsoft.Xna.Framework.Input.MouseState mouse = global::App.Rendering.ScaledMouse.GetScaledState();
@@ -250,15 +250,15 @@ namespace Hud {
             }
             global::App.Rendering.Skill skill = tab.Elements[index];
             if (skill.IsMaxLevel()) {
-                global::Core.GameSession.S().hij.Add(App.Strings.StringTable.BfG() + skill.Title + App.Strings.StringTable.Bfg());
-                global::Core.GameSession.S().hik.Add(0f);
+                global::Core.GameSession.GetInstance().hij.Add(App.Strings.StringTable.BfG() + skill.Title + App.Strings.StringTable.Bfg());
+                global::Core.GameSession.GetInstance().hik.Add(0f);
                 return;
             }
             // Capacity equal to Cost is enough; it can reach exactly 0 but never goes negative
             // here.
             if (hero.Capacity < skill.Cost) {
-                global::Core.GameSession.S().hij.Add(App.Strings.StringTable.BfH() + skill.Title + App.Strings.StringTable.BL());
-                global::Core.GameSession.S().hik.Add(0f);
+                global::Core.GameSession.GetInstance().hij.Add(App.Strings.StringTable.BfH() + skill.Title + App.Strings.StringTable.BL());
+                global::Core.GameSession.GetInstance().hik.Add(0f);
                 return;
             }
             hero.Capacity -= skill.Cost;
@@ -267,7 +267,7 @@ namespace Hud {
             if (!string.IsNullOrEmpty(skill.UnlockKey)) {
                 // Only skills with an UnlockKey are reported to the session. Effect runs for every
                 // purchase regardless.
-                global::Core.GameSession.S().A(skill.UnlockKey, skill.Tier, hero.Level, skill.Element, skill.IsHidden, false);
+                global::Core.GameSession.GetInstance().A(skill.UnlockKey, skill.Tier, hero.Level, skill.Element, skill.IsHidden, false);
             }
         }
 
@@ -432,10 +432,10 @@ namespace Hud {
                 // global scaling. The batch is restored at the end of Draw, and both sides must
                 // stay paired.
                 spriteBatch.End();
-                spriteBatch.Begin(Microsoft.Xna.Framework.Graphics.SpriteSortMode.Deferred, null, null, null, null, null, Microsoft.Xna.Framework.Matrix.CreateTranslation(-panel.Center.X, -panel.Center.Y, 0f) * Microsoft.Xna.Framework.Matrix.CreateScale(scale) * Microsoft.Xna.Framework.Matrix.CreateTranslation(panel.Center.X, panel.Center.Y, 0f) * global::Core.GameSession.G());
+                spriteBatch.Begin(Microsoft.Xna.Framework.Graphics.SpriteSortMode.Deferred, null, null, null, null, null, Microsoft.Xna.Framework.Matrix.CreateTranslation(-panel.Center.X, -panel.Center.Y, 0f) * Microsoft.Xna.Framework.Matrix.CreateScale(scale) * Microsoft.Xna.Framework.Matrix.CreateTranslation(panel.Center.X, panel.Center.Y, 0f) * global::Core.GameSession.GetInstance());
             }
 
-            Microsoft.Xna.Framework.Graphics.Texture2D shadowTexture = global::Core.GameSession.S().hiv?.aM();
+            Microsoft.Xna.Framework.Graphics.Texture2D shadowTexture = global::Core.GameSession.GetInstance().hiv?.aM();
             // When the drop shadow draws a frame, the hand-drawn halo, border, fill, divider and
             // corner marks are skipped to avoid doubling the frame.
             bool framed = global::Hud.PanelRenderer.DrawDropShadow(spriteBatch, shadowTexture, Pixel, panel, currentTint, 0.45f, fadeAlpha);
@@ -470,7 +470,7 @@ namespace Hud {
                 spriteBatch.Draw(Pixel, new Microsoft.Xna.Framework.Rectangle(panel.Right - cornerThickness, panel.Bottom - cornerLength, cornerThickness, cornerLength), cornerColor);
             }
 
-            float time = (float)global::Core.GameSession.S().D().TotalSeconds;
+            float time = (float)global::Core.GameSession.GetInstance().D().TotalSeconds;
             string title = isFiltered ? App.Strings.StringTable.BfI() : App.Strings.StringTable.Bfh();
             float titleScale = 1.6f;
             Microsoft.Xna.Framework.Vector2 titleSize = Font.MeasureString(title) * titleScale;
@@ -583,7 +583,7 @@ namespace Hud {
 
             if (popping) {
                 spriteBatch.End();
-                spriteBatch.Begin(Microsoft.Xna.Framework.Graphics.SpriteSortMode.Deferred, null, null, null, null, null, global::Core.GameSession.G());
+                spriteBatch.Begin(Microsoft.Xna.Framework.Graphics.SpriteSortMode.Deferred, null, null, null, null, null, global::Core.GameSession.GetInstance());
             }
         }
 

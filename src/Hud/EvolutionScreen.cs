@@ -127,7 +127,7 @@ internal class EvolutionScreen
 
     private void Layout()
     {
-        var viewport = GameSession.g();
+        var viewport = GameSession.GetInstance();
         var centerY  = (int)(viewport.Height * CenterYFraction);
         int arrowW   = 72;
         int arrowH   = 110;
@@ -174,7 +174,7 @@ internal class EvolutionScreen
             if (!m_cameraKicked && m_exitAt >= SweepSeconds + HoldSeconds)
             {
                 m_cameraKicked = true;
-                var camera = GameSession.S().hju;
+                var camera = GameSession.GetInstance().hju;
                 camera?.BeginZoomTransition(2.6f, 0.18f);
                 camera?.StartShake(10f, 0.6f);
             }
@@ -244,7 +244,7 @@ internal class EvolutionScreen
         // Applies the path's behaviour globally before the session-side updates.
         BiomeData.CurrentKind = Selected.Behavior;
 
-        var session = GameSession.S();
+        var session = GameSession.GetInstance();
         if (session.hja != null)
         {
             session.hja.jzj = Selected.Biome;
@@ -280,7 +280,7 @@ internal class EvolutionScreen
     /// </summary>
     private void UpdateParticles(float deltaSeconds)
     {
-        var viewport = GameSession.g();
+        var viewport = GameSession.GetInstance();
         var center   = new Vector2(viewport.Width / 2f, viewport.Height * CenterYFraction);
         var radius   = CoreSize();
         var path     = Selected;
@@ -420,7 +420,7 @@ internal class EvolutionScreen
     /// </summary>
     private float CoreSize()
     {
-        var viewport = GameSession.g();
+        var viewport = GameSession.GetInstance();
         return Math.Min(viewport.Width, viewport.Height) * 0.17f;
     }
 
@@ -436,12 +436,12 @@ internal class EvolutionScreen
         // Font and pixel come from the session lazily. Drawing is skipped until both exist.
         if (m_font is null)
         {
-            m_font = GameSession.S().hia;
+            m_font = GameSession.GetInstance().hia;
         }
 
         if (m_pixel is null)
         {
-            m_pixel = GameSession.S().hiv.A();
+            m_pixel = GameSession.GetInstance().hiv.A();
         }
 
         if (m_font is null || m_pixel is null)
@@ -457,9 +457,9 @@ internal class EvolutionScreen
 
         Layout();
 
-        var viewport = GameSession.g();
-        var t        = (float)GameSession.S().D().TotalSeconds;
-        var textures = GameSession.S().hiv.cT();
+        var viewport = GameSession.GetInstance();
+        var t        = (float)GameSession.GetInstance().D().TotalSeconds;
+        var textures = GameSession.GetInstance().hiv.cT();
         var paths    = BiomeData.Biomes;
         var count    = paths.Length;
         var coreSize = CoreSize();
@@ -469,7 +469,7 @@ internal class EvolutionScreen
         // The end of Draw restores a batch with default states.
         sb.End();
         sb.Begin(blendState: BlendState.AlphaBlend, samplerState: SamplerState.PointClamp,
-            transformMatrix: GameSession.G());
+            transformMatrix: GameSession.GetInstance());
 
         // -- Exit timeline: sweep, whiteout hold, fade --
         var sweep        = IsExiting ? Microsoft.Xna.Framework.MathHelper.Clamp(m_exitAt / SweepSeconds, 0f, 1f) : 0f;
@@ -701,7 +701,7 @@ internal class EvolutionScreen
         }
 
         sb.End();
-        sb.Begin(transformMatrix: GameSession.G());
+        sb.Begin(transformMatrix: GameSession.GetInstance());
     }
 
     private void DrawDetails(SpriteBatch sb, Viewport viewport, float t, Vector2 center, float coreSize)

@@ -151,7 +151,7 @@ namespace Hud
         {
             // With no current session the time is treated as 0, which still passes the first
             // refresh because nextRefreshTime starts at negative infinity.
-            double now = Core.GameSession.Current()?.TotalTime().TotalSeconds ?? 0.0;
+            double now = Core.GameSession.GetInstance()?.TotalTime().TotalSeconds ?? 0.0;
             // Between refreshes the cached list is returned as is, so scores change on screen at
             // most four times a second unless an entry goes inactive.
             if (now < nextRefreshTime && !HasInactiveEntry())
@@ -167,16 +167,16 @@ namespace Hud
             topEntries.Clear();
             
             // The list is left empty when there are no players, which makes Draw skip the panel.
-            if (Core.GameSession.Current()?.Players == null)
+            if (Core.GameSession.GetInstance()?.Players == null)
                 return topEntries;
             
             // Level -1 stands for no instance info; in instance mode that filters out every player
             // whose InstanceLevel is not -1.
-            int currentLevel = Core.GameSession.Current().InstanceInfo?.Level() ?? (-1);
-            bool instanceMode = Core.GameSession.Current().ActiveInstance != null;  // Instance mode check
+            int currentLevel = Core.GameSession.GetInstance().InstanceInfo?.Level() ?? (-1);
+            bool instanceMode = Core.GameSession.GetInstance().ActiveInstance != null;  // Instance mode check
             
             // Single pass: collect top killers sorted by SCORE
-            foreach (App.Rendering.Building player in Core.GameSession.Current().Players.Values)
+            foreach (App.Rendering.Building player in Core.GameSession.GetInstance().Players.Values)
             {
                 // Inactive players and those with zero or negative score never enter the ranking.
                 if (!player.IsActive() || player.Score <= 0)
@@ -240,7 +240,7 @@ namespace Hud
                 
             // Sine of twice the time, mapped from -1..1 to 0..1, gives a pulse with a period of
             // about 3.14 seconds.
-            float pulse = (float)(Math.Sin((float)Core.GameSession.Current().TotalTime().TotalSeconds * 2f) * 0.5 + 0.5);
+            float pulse = (float)(Math.Sin((float)Core.GameSession.GetInstance().TotalTime().TotalSeconds * 2f) * 0.5 + 0.5);
             float glowStrength = 0.15f + pulse * 0.1f;
             // Layout scales with screen height against 1080; a 720-high screen gives 0.667 and a
             // 2160-high screen is capped at 1.6.
@@ -251,7 +251,7 @@ namespace Hud
             // Header plus rows plus padding; at scale 1 with five entries: 36 + 160 + 24 + 8 = 228
             // pixels.
             int panelHeight = (int)(36f * uiScale) + rowHeight * entries.Count + padding * 2 + (int)(8f * uiScale);
-            Effects2.MinimapPanel minimap = Core.GameSession.Current().Minimap();
+            Effects2.MinimapPanel minimap = Core.GameSession.GetInstance().Minimap();
             int panelX;
             int panelY;
             if (minimap != null && EvvaBex.Settings.SettingsManager.Current.ShowMinimap)

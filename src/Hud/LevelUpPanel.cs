@@ -70,61 +70,61 @@ namespace Hud
 
         internal List<MenuItem2> BuildPrimaryOffers()
         {
-            int count = GameSession.S().hjd * 3;
-            int ammo = GameSession.S().hjd;
-            int gold = GameSession.S().hjd * 65;
-            int level = GameSession.S().hjb.A();
+            int count = GameSession.GetInstance().hjd * 3;
+            int ammo = GameSession.GetInstance().hjd;
+            int gold = GameSession.GetInstance().hjd * 65;
+            int level = GameSession.GetInstance().hjb.A();
             List<MenuItem2> candidates = new List<MenuItem2>
             {
-                new MenuItem2(StringTable.BkI(), $"{StringTable.Bki()}{count}{StringTable.BkJ()}", GameSession.S().hiv.ao(), () =>
+                new MenuItem2(StringTable.BkI(), $"{StringTable.Bki()}{count}{StringTable.BkJ()}", GameSession.GetInstance().hiv.ao(), () =>
                 {
                     IItem item = ItemFactory.CreateItem(count, true, true, -1, EvvaBex.ItemTrait.None, null, null);
-                    GameSession.S().hjb.a((ItemDefinition)item);
+                    GameSession.GetInstance().hjb.a((ItemDefinition)item);
                 }, Hud.Choice.A, true),
-                new MenuItem2(StringTable.Bkj(), $"{StringTable.bm()}{ammo}{StringTable.BkK()}", GameSession.S().hiv.aP(), () => ApplyUpgrade(StringTable.Em(), ammo, level), Hud.Choice.A, true),
-                new MenuItem2(StringTable.Bkk(), StringTable.BkL(), GameSession.S().hiv.aR(), () => GameSession.S().hnj.a(), Hud.Choice.B, true),
-                new MenuItem2(StringTable.Bkl(), StringTable.BkM(), GameSession.S().hiv.aQ(), () => ApplyUpgrade(StringTable.En(), 30, level), Hud.Choice.A, true),
-                new MenuItem2(StringTable.Bkm(), $"{StringTable.bm()}{gold}{StringTable.BkN()}", GameSession.S().hiv.ap(), () => ApplyUpgrade(StringTable.EN(), gold, level), Hud.Choice.A, true),
-                new MenuItem2(StringTable.Bkn(), StringTable.BkO(), GameSession.S().hiv.ap(), () => ApplyUpgrade(StringTable.eF(), 3, level), Hud.Choice.a, true),
-                new MenuItem2(StringTable.Bko(), StringTable.BkP(), GameSession.S().hiv.aR(), () => GameSession.S().hkm++, Hud.Choice.a, true),
-                new MenuItem2(StringTable.Bkp(), StringTable.BkQ(), GameSession.S().hiv.aQ(), () => ApplyUpgrade(StringTable.EO(), 10000, level), Hud.Choice.A, true),
-                new MenuItem2(StringTable.Bkq(), StringTable.BkR(), GameSession.S().hiv.aQ(), () => ApplyUpgrade(StringTable.avx(), 5, level), Hud.Choice.a, false),
-                new MenuItem2(StringTable.Bkr(), StringTable.BkS(), GameSession.S().hiv.aQ(), () => ApplyUpgrade(StringTable.avm(), 1, level), Hud.Choice.a, true),
-                new MenuItem2(StringTable.Bks(), StringTable.BkT(), GameSession.S().hiv.aR(), () => ApplyUpgrade(StringTable.avn(), 1, level), Hud.Choice.B, false),
-                new MenuItem2(StringTable.Bkt(), StringTable.BkU(), GameSession.S().hiv.bs(), () => ApplyUpgrade(StringTable.Blj(), 1, level), Hud.Choice.a, true),
-                new MenuItem2(StringTable.Bku(), StringTable.BkV(), GameSession.S().hiv.aP(), () => ApplyUpgrade(StringTable.avr(), 1, level), Hud.Choice.A, false),
-                new MenuItem2(StringTable.Bkv(), StringTable.BkW(), GameSession.S().hiv.aR(), () => ApplyUpgrade(StringTable.avP(), 1, level), Hud.Choice.a, false),
-                new MenuItem2(StringTable.Wu(), StringTable.Bkw(), GameSession.S().hiv.aQ(), () => ApplyUpgrade(StringTable.Wu(), 1, level), Hud.Choice.a, false),
-                new MenuItem2(StringTable.BkX(), StringTable.Bkx(), GameSession.S().hiv.aQ(), () => ApplyUpgrade(StringTable.avV(), 1, level), Hud.Choice.a, true),
-                new MenuItem2(StringTable.BkY(), StringTable.Bky(), GameSession.S().hiv.ao(), () => ApplyUpgrade(StringTable.avU(), 1, level), Hud.Choice.A, false),
-                new MenuItem2(StringTable.BkZ(), StringTable.Bkz(), GameSession.S().hiv.ap(), () => ApplyUpgrade(StringTable.avS(), 1, level), Hud.Choice.A, true),
-                new MenuItem2(StringTable.avp(), StringTable.BLA(), GameSession.S().hiv.aq(), () => ApplyUpgrade(StringTable.avp(), 1, level), Hud.Choice.a, false),
-                new MenuItem2(StringTable.BLa(), StringTable.BLB(), GameSession.S().hiv.aR(), () => ApplyUpgrade(StringTable.avN(), 1, level), Hud.Choice.B, false)
+                new MenuItem2(StringTable.Bkj(), $"{StringTable.bm()}{ammo}{StringTable.BkK()}", GameSession.GetInstance().hiv.aP(), () => ApplyUpgrade(StringTable.Em(), ammo, level), Hud.Choice.A, true),
+                new MenuItem2(StringTable.Bkk(), StringTable.BkL(), GameSession.GetInstance().hiv.aR(), () => GameSession.GetInstance().hnj.a(), Hud.Choice.B, true),
+                new MenuItem2(StringTable.Bkl(), StringTable.BkM(), GameSession.GetInstance().hiv.aQ(), () => ApplyUpgrade(StringTable.En(), 30, level), Hud.Choice.A, true),
+                new MenuItem2(StringTable.Bkm(), $"{StringTable.bm()}{gold}{StringTable.BkN()}", GameSession.GetInstance().hiv.ap(), () => ApplyUpgrade(StringTable.EN(), gold, level), Hud.Choice.A, true),
+                new MenuItem2(StringTable.Bkn(), StringTable.BkO(), GameSession.GetInstance().hiv.ap(), () => ApplyUpgrade(StringTable.eF(), 3, level), Hud.Choice.a, true),
+                new MenuItem2(StringTable.Bko(), StringTable.BkP(), GameSession.GetInstance().hiv.aR(), () => GameSession.GetInstance().hkm++, Hud.Choice.a, true),
+                new MenuItem2(StringTable.Bkp(), StringTable.BkQ(), GameSession.GetInstance().hiv.aQ(), () => ApplyUpgrade(StringTable.EO(), 10000, level), Hud.Choice.A, true),
+                new MenuItem2(StringTable.Bkq(), StringTable.BkR(), GameSession.GetInstance().hiv.aQ(), () => ApplyUpgrade(StringTable.avx(), 5, level), Hud.Choice.a, false),
+                new MenuItem2(StringTable.Bkr(), StringTable.BkS(), GameSession.GetInstance().hiv.aQ(), () => ApplyUpgrade(StringTable.avm(), 1, level), Hud.Choice.a, true),
+                new MenuItem2(StringTable.Bks(), StringTable.BkT(), GameSession.GetInstance().hiv.aR(), () => ApplyUpgrade(StringTable.avn(), 1, level), Hud.Choice.B, false),
+                new MenuItem2(StringTable.Bkt(), StringTable.BkU(), GameSession.GetInstance().hiv.bs(), () => ApplyUpgrade(StringTable.Blj(), 1, level), Hud.Choice.a, true),
+                new MenuItem2(StringTable.Bku(), StringTable.BkV(), GameSession.GetInstance().hiv.aP(), () => ApplyUpgrade(StringTable.avr(), 1, level), Hud.Choice.A, false),
+                new MenuItem2(StringTable.Bkv(), StringTable.BkW(), GameSession.GetInstance().hiv.aR(), () => ApplyUpgrade(StringTable.avP(), 1, level), Hud.Choice.a, false),
+                new MenuItem2(StringTable.Wu(), StringTable.Bkw(), GameSession.GetInstance().hiv.aQ(), () => ApplyUpgrade(StringTable.Wu(), 1, level), Hud.Choice.a, false),
+                new MenuItem2(StringTable.BkX(), StringTable.Bkx(), GameSession.GetInstance().hiv.aQ(), () => ApplyUpgrade(StringTable.avV(), 1, level), Hud.Choice.a, true),
+                new MenuItem2(StringTable.BkY(), StringTable.Bky(), GameSession.GetInstance().hiv.ao(), () => ApplyUpgrade(StringTable.avU(), 1, level), Hud.Choice.A, false),
+                new MenuItem2(StringTable.BkZ(), StringTable.Bkz(), GameSession.GetInstance().hiv.ap(), () => ApplyUpgrade(StringTable.avS(), 1, level), Hud.Choice.A, true),
+                new MenuItem2(StringTable.avp(), StringTable.BLA(), GameSession.GetInstance().hiv.aq(), () => ApplyUpgrade(StringTable.avp(), 1, level), Hud.Choice.a, false),
+                new MenuItem2(StringTable.BLa(), StringTable.BLB(), GameSession.GetInstance().hiv.aR(), () => ApplyUpgrade(StringTable.avN(), 1, level), Hud.Choice.B, false)
             };
             return (from offer in candidates
-                    where offer.Heading != StringTable.Bks() || (!GameSession.S().hnv && !(GameSession.S().hjd < 40))
-                    where offer.Heading != StringTable.Bku() || !GameSession.S().A(level)
-                    where offer.Heading != StringTable.Bkv() || !GameSession.S().a(level)
-                    where offer.Heading != StringTable.BkY() || !GameSession.S().b(level)
-                    where offer.Heading != StringTable.avp() || !GameSession.S().C(level)
-                    where offer.Heading != StringTable.BLa() || !GameSession.S().c(level)
-                    where offer.Heading != StringTable.BkZ() || GameSession.S().d(level) < 4
-                    where offer.Heading != StringTable.avp() && offer.Heading != StringTable.BLa() && offer.Heading != StringTable.Bko() || GameSession.S().Q() != null
-                    orderby Math.Pow(GameSession.S().hhk.NextDouble(), 1.0 / (double)offer.Duration()) descending
-                    select offer).Take(GameSession.S().U() ? 2 : 3).ToList();
+                    where offer.Heading != StringTable.Bks() || (!GameSession.GetInstance().hnv && !(GameSession.GetInstance().hjd < 40))
+                    where offer.Heading != StringTable.Bku() || !GameSession.GetInstance().A(level)
+                    where offer.Heading != StringTable.Bkv() || !GameSession.GetInstance().a(level)
+                    where offer.Heading != StringTable.BkY() || !GameSession.GetInstance().b(level)
+                    where offer.Heading != StringTable.avp() || !GameSession.GetInstance().C(level)
+                    where offer.Heading != StringTable.BLa() || !GameSession.GetInstance().c(level)
+                    where offer.Heading != StringTable.BkZ() || GameSession.GetInstance().d(level) < 4
+                    where offer.Heading != StringTable.avp() && offer.Heading != StringTable.BLa() && offer.Heading != StringTable.Bko() || GameSession.GetInstance().Q() != null
+                    orderby Math.Pow(GameSession.GetInstance().hhk.NextDouble(), 1.0 / (double)offer.Duration()) descending
+                    select offer).Take(GameSession.GetInstance().U() ? 2 : 3).ToList();
         }
 
         internal List<MenuItem2> BuildSecondaryOffers()
         {
-            int goldAmount = GameSession.S().hjd * 1500;
+            int goldAmount = GameSession.GetInstance().hjd * 1500;
             List<MenuItem2> choices = new List<MenuItem2>
             {
-                new MenuItem2(StringTable.BLb(), $"{StringTable.BLC()}{goldAmount}{StringTable.Bm()}", GameSession.S().hiv.aQ(), () => { GameSession.S().hjb.kwk += goldAmount; }, Hud.Choice.B, true),
-                new MenuItem2(StringTable.Bkk(), StringTable.BLc(), GameSession.S().hiv.aR(), () => GameSession.S().hnj.a(), Hud.Choice.B, true),
-                new MenuItem2(StringTable.BLD(), StringTable.BLd(), GameSession.S().hiv.ap(), () =>
+                new MenuItem2(StringTable.BLb(), $"{StringTable.BLC()}{goldAmount}{StringTable.Bm()}", GameSession.GetInstance().hiv.aQ(), () => { GameSession.GetInstance().hjb.kwk += goldAmount; }, Hud.Choice.B, true),
+                new MenuItem2(StringTable.Bkk(), StringTable.BLc(), GameSession.GetInstance().hiv.aR(), () => GameSession.GetInstance().hnj.a(), Hud.Choice.B, true),
+                new MenuItem2(StringTable.BLD(), StringTable.BLd(), GameSession.GetInstance().hiv.ap(), () =>
                 {
-                    GameSession.S().hns = true;
-                    GameSession.S().hnt = 1.45f;
+                    GameSession.GetInstance().hns = true;
+                    GameSession.GetInstance().hnt = 1.45f;
                 }, Hud.Choice.B, true)
             };
             return choices;
@@ -136,7 +136,7 @@ namespace Hud
         /// </summary>
         private static (string, Action) RollBonus(Hud.Choice tier)
         {
-            GameSession game = GameSession.S();
+            GameSession game = GameSession.GetInstance();
             (string, Action)[] economyBonuses = new (string, Action)[5]
             {
                 (StringTable.BLE(), () => { game.hza += 10; }),
@@ -158,7 +158,7 @@ namespace Hud
 
         internal List<MenuItem2> BuildShopOffers()
         {
-            GameSession game = GameSession.S();
+            GameSession game = GameSession.GetInstance();
             ArtCatalog art = game.hiv;
             int goldAmount = 1000 + game.hjd * 300;
             List<MenuItem2> list = new List<MenuItem2>
@@ -465,8 +465,8 @@ namespace Hud
                 }, Hud.Choice.B, false));
             }
             List<MenuItem2> list3 = (from offer in list2
-                                     orderby Math.Pow(GameSession.S().hhk.NextDouble(), 1.0 / (double)offer.Duration()) descending
-                                     select offer).Take(GameSession.S().U() ? 2 : 3).ToList();
+                                     orderby Math.Pow(GameSession.GetInstance().hhk.NextDouble(), 1.0 / (double)offer.Duration()) descending
+                                     select offer).Take(GameSession.GetInstance().U() ? 2 : 3).ToList();
             foreach (MenuItem2 offer in list3)
             {
                 // Every shop card is turned into a bonus card here, so all shop offers carry a
@@ -476,7 +476,7 @@ namespace Hud
             }
             // Whether the reroll-all button shows is decided here but only takes effect on the
             // next Open, which copies the flag and then resets it.
-            pendingRerollAll = GameSession.S().ab();
+            pendingRerollAll = GameSession.GetInstance().ab();
             return list3;
 
             // Applies a stat change to the current caster and keeps the current value in step with
@@ -538,35 +538,35 @@ namespace Hud
                 handled = true;
                 if (upgrade == StringTable.avm())
                 {
-                    GameSession.S().hnu += amount;
+                    GameSession.GetInstance().hnu += amount;
                 }
                 else if (upgrade == StringTable.avN())
                 {
-                    GameSession.S().P(ownerId);
+                    GameSession.GetInstance().P(ownerId);
                 }
                 else if (upgrade == StringTable.avn())
                 {
-                    GameSession.S().hnv = true;
+                    GameSession.GetInstance().hnv = true;
                 }
                 else if (upgrade == StringTable.avO())
                 {
-                    GameSession.S().J(ownerId);
+                    GameSession.GetInstance().J(ownerId);
                 }
                 else if (upgrade == StringTable.Blj())
                 {
-                    GameSession.S().hjb.kvx += 5;
+                    GameSession.GetInstance().hjb.kvx += 5;
                 }
                 else if (upgrade == StringTable.avq())
                 {
-                    GameSession.S().iaz(ownerId);
+                    GameSession.GetInstance().iaz(ownerId);
                 }
                 else if (upgrade == StringTable.avp())
                 {
-                    GameSession.S().o(ownerId);
+                    GameSession.GetInstance().o(ownerId);
                 }
                 else if (upgrade == StringTable.avP())
                 {
-                    GameSession.S().N(ownerId);
+                    GameSession.GetInstance().N(ownerId);
                 }
                 else if (upgrade == StringTable.avo())
                 {
@@ -574,59 +574,59 @@ namespace Hud
                 }
                 else if (upgrade == StringTable.Wu())
                 {
-                    GameSession.S().n(ownerId);
+                    GameSession.GetInstance().n(ownerId);
                 }
                 else if (upgrade == StringTable.avR())
                 {
-                    GameSession.S().M(ownerId);
+                    GameSession.GetInstance().M(ownerId);
                 }
                 else if (upgrade == StringTable.avr())
                 {
-                    GameSession.S().m(ownerId);
+                    GameSession.GetInstance().m(ownerId);
                 }
                 else if (upgrade == StringTable.avS())
                 {
-                    GameSession.S().b(ownerId, amount);
+                    GameSession.GetInstance().b(ownerId, amount);
                 }
                 else if (upgrade == StringTable.avs())
                 {
-                    GameSession.S().L(ownerId);
+                    GameSession.GetInstance().L(ownerId);
                 }
                 else if (upgrade == StringTable.avT())
                 {
-                    GameSession.S().l(ownerId);
+                    GameSession.GetInstance().l(ownerId);
                 }
                 else if (upgrade == StringTable.avU())
                 {
-                    GameSession.S().O(ownerId);
+                    GameSession.GetInstance().O(ownerId);
                 }
                 else if (upgrade == StringTable.avu())
                 {
-                    GameSession.S().p(ownerId);
+                    GameSession.GetInstance().p(ownerId);
                 }
                 else if (upgrade == StringTable.avQ())
                 {
-                    GameSession.S().K(ownerId);
+                    GameSession.GetInstance().K(ownerId);
                 }
                 else if (upgrade == StringTable.avt())
                 {
-                    GameSession.S().a(ownerId, amount);
+                    GameSession.GetInstance().a(ownerId, amount);
                 }
                 else if (upgrade == StringTable.avv())
                 {
-                    GameSession.S().q(ownerId);
+                    GameSession.GetInstance().q(ownerId);
                 }
                 else if (upgrade == StringTable.avW())
                 {
-                    GameSession.S().i(ownerId);
+                    GameSession.GetInstance().i(ownerId);
                 }
                 else if (upgrade == StringTable.avV())
                 {
-                    GameSession.S().B(ownerId, amount);
+                    GameSession.GetInstance().B(ownerId, amount);
                 }
                 else if (upgrade == StringTable.avw())
                 {
-                    GameSession.S().Q(ownerId);
+                    GameSession.GetInstance().Q(ownerId);
                 }
                 else
                 {
@@ -635,7 +635,7 @@ namespace Hud
             }
             if (!handled)
             {
-                foreach (Building building in GameSession.S().hmr.Values)
+                foreach (Building building in GameSession.GetInstance().hmr.Values)
                 {
                     // Only buildings of this owner are changed; a null upgrade name touches
                     // nothing here but is still passed on to hig below.
@@ -697,7 +697,7 @@ namespace Hud
                 }
             }
             // hig, when set, is told about every upgrade, handled or not, including null names.
-            GameSession.S().hig?.A(upgrade, amount, ownerId);
+            GameSession.GetInstance().hig?.A(upgrade, amount, ownerId);
         }
 
         /// <summary>
@@ -708,7 +708,7 @@ namespace Hud
         public void Open(List<MenuItem2> choices)
         {
             offers = choices;
-            AssignSecondaryChoices(GameSession.S().hjb.A());
+            AssignSecondaryChoices(GameSession.GetInstance().hjb.A());
             rerollAllAvailable = pendingRerollAll;
             pendingRerollAll = false;
             rerollAllUsed = false;
@@ -729,7 +729,7 @@ namespace Hud
             }
             // hne flags the panel as open to the session; it is cleared on pick unless hnj reports
             // it still needs it.
-            GameSession.S().hne = true;
+            GameSession.GetInstance().hne = true;
         }
 
         public void Update(MouseState mouse, GameTime gameTime)
@@ -755,7 +755,7 @@ namespace Hud
                 particleTimer -= particleInterval;
                 // Particles start 10 px below the bottom edge and move upward, because their
                 // vertical speed is negative.
-                Vector2 position = new Vector2(random.Next(0, GameSession.g().Width), (float)(GameSession.g().Height + 10));
+                Vector2 position = new Vector2(random.Next(0, GameSession.GetInstance().Width), (float)(GameSession.GetInstance().Height + 10));
                 float size = random.Next(4, 12);
                 float lifetime = RandomExtensions.NextFloat(random, 2.5f, 4.5f);
                 Vector2 velocity = new Vector2(RandomExtensions.NextFloat(random, -30f, 30f), 0f - RandomExtensions.NextFloat(random, 40f, 120f));
@@ -788,7 +788,7 @@ namespace Hud
             // A click counts only on the frame the left button goes down: pressed now while the
             // stored previous state hkc was released. It also needs the click delay to have
             // elapsed.
-            if (!(clickDelay <= 0f) || mouse.LeftButton != ButtonState.Pressed || GameSession.S().hkc.LeftButton != ButtonState.Released)
+            if (!(clickDelay <= 0f) || mouse.LeftButton != ButtonState.Pressed || GameSession.GetInstance().hkc.LeftButton != ButtonState.Released)
             {
                 return;
             }
@@ -804,8 +804,8 @@ namespace Hud
                         ApplyBonus(item);
                     }
                 }
-                GameSession.S().hij.Add(StringTable.BlK());
-                GameSession.S().hik.Add(0f);
+                GameSession.GetInstance().hij.Add(StringTable.BlK());
+                GameSession.GetInstance().hik.Add(0f);
                 return;
             }
             foreach (MenuItem2 item in offers)
@@ -822,8 +822,8 @@ namespace Hud
                     }
                     else if (item.Heading == StringTable.BLD())
                     {
-                        GameSession.S().hns = true;
-                        GameSession.S().hnt = 1.6f;
+                        GameSession.GetInstance().hns = true;
+                        GameSession.GetInstance().hnt = 1.6f;
                     }
                     else
                     {
@@ -835,9 +835,9 @@ namespace Hud
                     // The secondary choice, if any, runs after the main effect.
                     item.OnSecondary?.Invoke();
                     isOpen = false;
-                    if (GameSession.S().hnj?.A() != true)
+                    if (GameSession.GetInstance().hnj?.A() != true)
                     {
-                        GameSession.S().hne = false;
+                        GameSession.GetInstance().hne = false;
                     }
                     break;
                 }
@@ -845,9 +845,9 @@ namespace Hud
                 {
                     item.OnClick?.Invoke();
                     isOpen = false;
-                    if (GameSession.S().hnj?.A() != true)
+                    if (GameSession.GetInstance().hnj?.A() != true)
                     {
-                        GameSession.S().hne = false;
+                        GameSession.GetInstance().hne = false;
                     }
                     break;
                 }
@@ -858,11 +858,11 @@ namespace Hud
         {
             // Uses the session RNG. A win runs the action three times, a loss once; the BLD
             // heading instead sets hnt to 1.9 on a win and 1.45 on a loss.
-            bool won = GameSession.S().hhk.NextDouble() < 0.5;
+            bool won = GameSession.GetInstance().hhk.NextDouble() < 0.5;
             if (offer.Heading == StringTable.BLD())
             {
-                GameSession.S().hns = true;
-                GameSession.S().hnt = (won ? 1.9f : 1.45f);
+                GameSession.GetInstance().hns = true;
+                GameSession.GetInstance().hnt = (won ? 1.9f : 1.45f);
             }
             else
             {
@@ -872,8 +872,8 @@ namespace Hud
                     offer.OnClick?.Invoke();
                 }
             }
-            GameSession.S().hij.Add(won ? (StringTable.Bll() + offer.Heading + StringTable.BlM()) : (StringTable.Blk() + offer.Heading + StringTable.BlL()));
-            GameSession.S().hik.Add(0f);
+            GameSession.GetInstance().hij.Add(won ? (StringTable.Bll() + offer.Heading + StringTable.BlM()) : (StringTable.Blk() + offer.Heading + StringTable.BlL()));
+            GameSession.GetInstance().hik.Add(0f);
         }
 
         /// <summary>
@@ -902,19 +902,19 @@ namespace Hud
                 Choice.Reroll
             };
             // Bulwark joins the pool only when hkj exists and its z() is false.
-            if (GameSession.S().hkj != null && !GameSession.S().hkj.z())
+            if (GameSession.GetInstance().hkj != null && !GameSession.GetInstance().hkj.z())
             {
                 pool.Add(Choice.Bulwark);
             }
             // Sharpen and Focus need at least one W() building of type eT owned by this player,
             // plus their own session checks.
-            if (GameSession.S().hmr.Values.Any((Building building) => building.W() && building.lrb == StringTable.eT() && building.lqo == ownerId))
+            if (GameSession.GetInstance().hmr.Values.Any((Building building) => building.W() && building.lrb == StringTable.eT() && building.lqo == ownerId))
             {
-                if (!GameSession.S().bB())
+                if (!GameSession.GetInstance().bB())
                 {
                     pool.Add(Choice.Sharpen);
                 }
-                if (!GameSession.S().u(ownerId))
+                if (!GameSession.GetInstance().u(ownerId))
                 {
                     pool.Add(Choice.Focus);
                 }
@@ -1011,12 +1011,12 @@ namespace Hud
             switch (choice)
             {
                 case Choice.Heal:
-                    GameSession.S().j(ownerId);
+                    GameSession.GetInstance().j(ownerId);
                     break;
                 case Choice.Shield:
-                    GameSession.S().hnw += 3;
-                    GameSession.S().hij.Add(StringTable.BlV());
-                    GameSession.S().hik.Add(0f);
+                    GameSession.GetInstance().hnw += 3;
+                    GameSession.GetInstance().hij.Add(StringTable.BlV());
+                    GameSession.GetInstance().hik.Add(0f);
                     break;
                 case Choice.Sharpen:
                     ApplyUpgrade(StringTable.avW(), 1, ownerId);
@@ -1068,8 +1068,8 @@ namespace Hud
         /// </summary>
         private void HalveUnitLevel(int ownerId)
         {
-            GameSession.S().V(ownerId);
-            List<Building> list = GameSession.S().hmr.Values.Where((Building building) => building.W() && building.lrb == StringTable.eT() && building.lqo == ownerId).OrderBy((Building building) => building.lqp).ToList();
+            GameSession.GetInstance().V(ownerId);
+            List<Building> list = GameSession.GetInstance().hmr.Values.Where((Building building) => building.W() && building.lrb == StringTable.eT() && building.lqo == ownerId).OrderBy((Building building) => building.lqp).ToList();
             if (list.Count == 0)
             {
                 return;
@@ -1085,9 +1085,9 @@ namespace Hud
             // The cost is reset to match the new level, so it does not keep the higher level's
             // price.
             unit.lum = GetUpgradeCost(newLevel);
-            unit.lrd = ((newLevel > 1) ? GameSession.S().hiv.T() : GameSession.S().hiv.s());
-            GameSession.S().hij.Add($"{StringTable.Blv()}{oldLevel}{StringTable.aZA()}{newLevel}{StringTable.BlW()}");
-            GameSession.S().hik.Add(0f);
+            unit.lrd = ((newLevel > 1) ? GameSession.GetInstance().hiv.T() : GameSession.GetInstance().hiv.s());
+            GameSession.GetInstance().hij.Add($"{StringTable.Blv()}{oldLevel}{StringTable.aZA()}{newLevel}{StringTable.BlW()}");
+            GameSession.GetInstance().hik.Add(0f);
         }
 
         /// <summary>
@@ -1095,7 +1095,7 @@ namespace Hud
         /// </summary>
         private int GetUpgradeCost(int level)
         {
-            if (GameSession.S().hig != null && !GameSession.S().w())
+            if (GameSession.GetInstance().hig != null && !GameSession.GetInstance().w())
             {
                 return 100 + 25 * (level - 1);
             }
@@ -1108,7 +1108,7 @@ namespace Hud
             {
                 return;
             }
-            float time = (float)GameSession.S().D().TotalSeconds;
+            float time = (float)GameSession.GetInstance().D().TotalSeconds;
             // Scale follows the tighter of the two axes against 1920x1080 and is clamped to
             // 0.55..1.3. For example, 1280x720 gives 0.667.
             uiScale = MathHelper.Clamp(Math.Min((float)screenWidth / 1920f, (float)screenHeight / 1080f), 0.55f, 1.3f);
@@ -1145,7 +1145,7 @@ namespace Hud
             int areaTop = (int)(titlePosition.Y + titleSize.Y + 24f * uiScale);
             int areaHeight = screenHeight - areaTop - (int)(70f * uiScale);
             int footerHeight;
-            Texture2D frame = GameSession.S().hiv?.a(0);
+            Texture2D frame = GameSession.GetInstance().hiv?.a(0);
             if (frame != null && frame.Height > 0)
             {
                 float aspect = (float)frame.Width / (float)frame.Height;
@@ -1205,7 +1205,7 @@ namespace Hud
             }
             if (rerollAllAvailable && !rerollAllUsed)
             {
-                Texture2D buttonTexture = GameSession.S().hiv.A();
+                Texture2D buttonTexture = GameSession.GetInstance().hiv.A();
                 int buttonWidth = 300;
                 int buttonHeight = 46;
                 // The button sits 14 px below the footer and is stored for Update's click test.
@@ -1241,7 +1241,7 @@ namespace Hud
         /// </summary>
         private int PanelHeight()
         {
-            if (GameSession.S().hiv?.aL() != null)
+            if (GameSession.GetInstance().hiv?.aL() != null)
             {
                 return Math.Max((int)(56f * uiScale), (int)((float)cardWidth / BannerAspect * (BannerBottomRatio - BannerTopRatio)));
             }
@@ -1250,7 +1250,7 @@ namespace Hud
 
         private int BannerTopHeight()
         {
-            if (GameSession.S().hiv?.aL() != null)
+            if (GameSession.GetInstance().hiv?.aL() != null)
             {
                 return (int)((float)cardWidth / BannerAspect * 0.186f);
             }
@@ -1269,7 +1269,7 @@ namespace Hud
         private void DrawCard(SpriteBatch spriteBatch, Rectangle bounds, MenuItem2 offer, bool hovered, float hover, float alpha, float time, int index)
         {
             var (baseColor, glowColor, highlightColor, label) = GetTierStyle(offer.Style);
-            Texture2D frame = GameSession.S().hiv?.a((int)offer.Style);
+            Texture2D frame = GameSession.GetInstance().hiv?.a((int)offer.Style);
             if (frame != null)
             {
                 float brightness = 0.86f + 0.14f * hover;
@@ -1365,7 +1365,7 @@ namespace Hud
             }
             if (!string.IsNullOrWhiteSpace(offer.Subtitle))
             {
-                Texture2D banner = GameSession.S().hiv?.aL();
+                Texture2D banner = GameSession.GetInstance().hiv?.aL();
                 int textTop;
                 int textWidth;
                 Rectangle panel;

@@ -70,7 +70,7 @@ internal class LootChoicePanel {
   /// <summary>
   /// opens the panel for the given owner and rolls the offered items.</summary>
   public void Open(Building player) {
-    if (player == null || !GameSession.S().bR()) return;
+    if (player == null || !GameSession.GetInstance().bR()) return;
 
     owner = player;
     isOpen = true;
@@ -88,8 +88,8 @@ internal class LootChoicePanel {
 
     RollChoices();
 
-    GameSession.S().hnl?.d();
-    AudioManager.PlaySoundAt(GameSession.S().hiz.H(), 0.8f, null, null, 5000f);
+    GameSession.GetInstance().hnl?.d();
+    AudioManager.PlaySoundAt(GameSession.GetInstance().hiz.H(), 0.8f, null, null, 5000f);
   }
 
   /// <summary>close the panel.</summary>
@@ -106,7 +106,7 @@ internal class LootChoicePanel {
 
   /// <summary>rolls the four offered items.</summary>
   private void RollChoices() {
-    var dk = GameSession.S();
+    var dk = GameSession.GetInstance();
     int luck = DMath.Max(1, dk.hjd);
 
     // RollChoices runs on every Update, so this guard keeps the offers fixed until the luck value
@@ -140,7 +140,7 @@ internal class LootChoicePanel {
   public void Update(GameTime gameTime) {
     if (!isOpen) return;
 
-    var dk = GameSession.S();
+    var dk = GameSession.GetInstance();
     float dt = (float)gameTime.ElapsedGameTime.TotalSeconds;
 
     time += dt;
@@ -184,7 +184,7 @@ internal class LootChoicePanel {
   }
 
   private void TryUnlock(int index) {
-    var dk = GameSession.S();
+    var dk = GameSession.GetInstance();
     var slot = slots[index];
     // This stops a second unlock of the same card and ignores empty slots.
     if (slot is null || slot.Taken || slot.Item is null) return;
@@ -221,7 +221,7 @@ internal class LootChoicePanel {
   }
 
   private void UpdateLayout() {
-    var dk = GameSession.S();
+    var dk = GameSession.GetInstance();
     int viewW = dk.hid, viewH = dk.hie;
 
     // The panel is capped at 1220x620 and keeps at least 40 px of margin at the sides and 30 px at
@@ -259,7 +259,7 @@ internal class LootChoicePanel {
   public void Draw(SpriteBatch sb) {
     if (!isOpen) return;
 
-    var dk = GameSession.S();
+    var dk = GameSession.GetInstance();
 
     var pixel = dk.hiv.A();
     var font = dk.hia;
@@ -370,7 +370,7 @@ internal class LootChoicePanel {
   }
 
   private void DrawCard(SpriteBatch sb, Texture2D pixel, SpriteFont font, int index, float appear) {
-    var dk = GameSession.S();
+    var dk = GameSession.GetInstance();
     var slot = Choices[index];
     var data = slots[index];
     var bounds = cardBounds[index];

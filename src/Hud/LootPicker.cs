@@ -61,7 +61,7 @@ internal class LootPicker
 	private int level = 1;
 
 	// A reroll is offered once per opening.
-	private bool CanReroll => !rerolled && GameSession.Current().CanReroll();
+	private bool CanReroll => !rerolled && GameSession.GetInstance().CanReroll();
 
 	public bool IsOpen => isOpen;
 
@@ -80,7 +80,7 @@ internal class LootPicker
 
 	public void Open(int level, int picks = 1, bool resumeAfter = false)
 	{
-		GameSession session = GameSession.Current();
+		GameSession session = GameSession.GetInstance();
 		this.resumeAfter = resumeAfter;
 		// Card count: 6 base plus non-negative bonus picks plus the biome spawn count, capped at
 		// 8. With 1 bonus pick and a biome count of 3, that is min(8, 10) = 8.
@@ -104,7 +104,7 @@ internal class LootPicker
 		// A caller passing zero or a negative value still gets one pick. The ExtraPick trait adds
 		// one more pick, however many copies the player has.
 		this.picksRemaining = Math.Max(1, picks);
-		if ((GameSession.Current().Player?.TraitCount(ItemTrait.ExtraPick) ?? 0) > 0)
+		if ((GameSession.GetInstance().Player?.TraitCount(ItemTrait.ExtraPick) ?? 0) > 0)
 		{
 			picksRemaining++;
 		}
@@ -124,14 +124,14 @@ internal class LootPicker
 		this.ResetCardAnimation();
 		// The mouse stays captured until ConsumePick closes the picker and no other modal or
 		// resume screen needs it.
-		GameSession.Current().MouseCaptured = true;
+		GameSession.GetInstance().MouseCaptured = true;
 	}
 
 	// Roll the cards (with distinct tags where the loot table supplies them), add any
 	// bonus rolls, then sort rarest-first.
 	private void RollItems()
 	{
-		GameSession session = GameSession.Current();
+		GameSession session = GameSession.GetInstance();
 		Random random = session.Rng;
 		items.Clear();
 		// Tags seen so far in this deal are passed to the loot table, which receives them when it
@@ -251,19 +251,19 @@ internal class LootPicker
 		{
 			this.resumeAfter = false;
 			// The resume screen opens only when no overlay is showing, so the two never stack.
-			if (!(GameSession.Current().Overlay?.IsOpen() ?? false))
+			if (!(GameSession.GetInstance().Overlay?.IsOpen() ?? false))
 			{
-				GameSession.Current().ResumeScreen?.Open();
+				GameSession.GetInstance().ResumeScreen?.Open();
 			}
 		}
 
 		// The mouse is released only when no modal and no resume screen still needs it; otherwise
 		// it stays captured.
-		if (!GameSession.Current().HasModalOpen())
+		if (!GameSession.GetInstance().HasModalOpen())
 		{
-			if (!(GameSession.Current().ResumeScreen?.IsOpen() ?? false))
+			if (!(GameSession.GetInstance().ResumeScreen?.IsOpen() ?? false))
 			{
-				GameSession.Current().MouseCaptured = false;   // give the mouse back to the player
+				GameSession.GetInstance().MouseCaptured = false;   // give the mouse back to the player
 			}
 		}
 	}
@@ -325,8 +325,8 @@ internal class LootPicker
 		// The skip button is tested before the cards, so it wins wherever the two overlap.
 		if (skipButton.Contains(point))
 		{
-			GameSession.Current().Messages.Add(StringTable.SkipNotice());
-			GameSession.Current().MessageTimers.Add(0f);
+			GameSession.GetInstance().Messages.Add(StringTable.SkipNotice());
+			GameSession.GetInstance().MessageTimers.Add(0f);
 			this.ConsumePick();
 			return;
 		}
@@ -346,8 +346,8 @@ internal class LootPicker
 			}
 
 			this.ResetCardAnimation();
-			GameSession.Current().Messages.Add(StringTable.RerollNotice());
-			GameSession.Current().MessageTimers.Add(0f);
+			GameSession.GetInstance().Messages.Add(StringTable.RerollNotice());
+			GameSession.GetInstance().MessageTimers.Add(0f);
 			return;
 		}
 
@@ -368,7 +368,7 @@ internal class LootPicker
 	// stash, or is dropped into the world as a beacon when the stash is full.
 	internal static void TakeItem(ItemDefinition item)
 	{
-		GameSession session = GameSession.Current();
+		GameSession session = GameSession.GetInstance();
 		Caster player = session.Player;
 		// Equipping needs a living player with a free slot, and the item must have no tag. Any
 		// other case falls through to the stash, and then to a world drop.
@@ -400,8 +400,8 @@ internal class LootPicker
 	// screen, with the buttons below it.
 	private void LayoutCards()
 	{
-		int screenWidth = GameSession.Current().ScreenWidth;
-		int screenHeight = GameSession.Current().ScreenHeight;
+		int screenWidth = GameSession.GetInstance().ScreenWidth;
+		int screenHeight = GameSession.GetInstance().ScreenHeight;
 		// With no items this is still one slot, which keeps the division in cardWidth defined and
 		// leaves cardRects[0] valid for the title position.
 		int count = Math.Max(1, items.Count);
@@ -458,8 +458,8 @@ internal class LootPicker
 		{
 			return;
 		}
-		Texture2D pixel = GameSession.Current().Textures.Pixel();
-		SpriteFont font = GameSession.Current().Font;
+		Texture2D pixel = GameSession.GetInstance().Textures.Pixel();
+		SpriteFont font = GameSession.GetInstance().Font;
 		// A frame without the pixel texture or the font draws nothing. Update keeps running
 		// regardless.
 		if (pixel == null || font == null)
@@ -467,8 +467,8 @@ internal class LootPicker
 			return;
 		}
 
-		int screenWidth = GameSession.Current().ScreenWidth;
-		int screenHeight = GameSession.Current().ScreenHeight;
+		int screenWidth = GameSession.GetInstance().ScreenWidth;
+		int screenHeight = GameSession.GetInstance().ScreenHeight;
 		// Everything fades in over the first 0.25 s after each deal, so a reroll fades in again.
 		float fade = MathHelper.Clamp(sinceDeal * 4f, 0f, 1f);
 
@@ -524,7 +524,7 @@ internal class LootPicker
 
 		if (focused >= 0)
 		{
-			GameSession.Current().Tooltips?.Draw(spriteBatch, cardRects[focused], items[focused], fade);
+			GameSession.GetInstance().Tooltips?.Draw(spriteBatch, cardRects[focused], items[focused], fade);
 		}
 	}
 
@@ -532,8 +532,8 @@ internal class LootPicker
 	// item art over a ray burst, a name badge, the item summary, the stats block.
 	private void DrawCard(SpriteBatch spriteBatch, int index, float alpha, float pulse)
 	{
-		Texture2D pixel = GameSession.Current().Textures.Pixel();
-		SpriteFont font = GameSession.Current().Font;
+		Texture2D pixel = GameSession.GetInstance().Textures.Pixel();
+		SpriteFont font = GameSession.GetInstance().Font;
 		ItemDefinition item = items[index];
 		Rectangle card = cardRects[index];
 		float hot = hover[index];
@@ -1066,7 +1066,7 @@ internal class LootPicker
 		// Period in seconds: 1.4 at strength 1, 0.5 floored to 0.55 at strength 4, and 0.55 at
 		// strength 5.
 		float period = MathHelper.Clamp(1.7f - 0.3f * strength, 0.55f, 1.7f);   // stronger cards flash more often
-		Texture2D[] figures = GameSession.Current().Textures?.FigureSprites();
+		Texture2D[] figures = GameSession.GetInstance().Textures?.FigureSprites();
 		bool hasFigures = false;
 		if (figures != null)
 		{

@@ -114,7 +114,7 @@ internal class LootSpinPanel
 
     public void Open(Building target)
     {
-        if (target == null || !GameSession.S().bR())
+        if (target == null || !GameSession.GetInstance().bR())
         {
             return;
         }
@@ -129,8 +129,8 @@ internal class LootSpinPanel
         shakeTimer = 0f;
         resultFlash = 0f;
         previousMouse = ScaledMouse.GetScaledState();
-        GameSession.S().hnl?.d();
-        AudioManager.PlaySoundAt(GameSession.S().hiz.H(), 0.8f, null, null, 5000f);
+        GameSession.GetInstance().hnl?.d();
+        AudioManager.PlaySoundAt(GameSession.GetInstance().hiz.H(), 0.8f, null, null, 5000f);
     }
 
     public void Close()
@@ -162,7 +162,7 @@ internal class LootSpinPanel
         {
             return;
         }
-        GameSession session = GameSession.S();
+        GameSession session = GameSession.GetInstance();
         var delta = (float)gameTime.ElapsedGameTime.TotalSeconds;
         time += delta;
         openTime += delta;
@@ -251,7 +251,7 @@ internal class LootSpinPanel
 
     private void Spin()
     {
-        GameSession session = GameSession.S();
+        GameSession session = GameSession.GetInstance();
         if (session.hjb.kwk < 2000)
         {
             session.hij.Add(StringTable.Bdx() + SpinCost.ToString(StringTable.DO()) + StringTable.BL());
@@ -345,7 +345,7 @@ internal class LootSpinPanel
             return;
         }
         rewardClaimed = true;
-        var session = GameSession.S();
+        var session = GameSession.GetInstance();
         var item = wonItem as ItemDefinition;
         var prefix = (isBust ? StringTable.Bdy() : StringTable.BdY());
         if (item != null && session.hjb.A(item))
@@ -396,7 +396,7 @@ internal class LootSpinPanel
 
     private void UpdateLayout()
     {
-        GameSession session = GameSession.S();
+        GameSession session = GameSession.GetInstance();
         var screenWidth = session.hid;
         var screenHeight = session.hie;
         // Keeps a 40 px margin each side on narrow screens and caps the width at 960. The height
@@ -425,7 +425,7 @@ internal class LootSpinPanel
         {
             return;
         }
-        GameSession session = GameSession.S();
+        GameSession session = GameSession.GetInstance();
         var pixel = session.hiv.A();
         var font = session.hia;
         if (pixel == null || font == null)

@@ -22,175 +22,175 @@ internal static class LootTable
 			ItemName = je(),
 			ItemType = G.b,
 			Value = 500,
-			IconFactory = () => GameSession.S().hiv.Ba()
+			IconFactory = () => GameSession.GetInstance().hiv.Ba()
 		});
 		list.Add(new LootEntry
 		{
 			ItemName = jj(),
 			ItemType = G.c,
 			Value = 500,
-			IconFactory = () => GameSession.S().hiv.BC()
+			IconFactory = () => GameSession.GetInstance().hiv.BC()
 		});
 		list.Add(new LootEntry
 		{
 			ItemName = jD(),
 			ItemType = G.d,
 			Value = 500,
-			IconFactory = () => GameSession.S().hiv.Bc()
+			IconFactory = () => GameSession.GetInstance().hiv.Bc()
 		});
 		list.Add(new LootEntry
 		{
 			ItemName = jF(),
 			ItemType = G.J,
 			Value = 500,
-			IconFactory = () => GameSession.S().hiv.BK()
+			IconFactory = () => GameSession.GetInstance().hiv.BK()
 		});
 		list.Add(new LootEntry
 		{
 			ItemName = jf(),
 			ItemType = G.m,
 			Value = 500,
-			IconFactory = () => GameSession.S().hiv.BB()
+			IconFactory = () => GameSession.GetInstance().hiv.BB()
 		});
 		list.Add(new LootEntry
 		{
 			ItemName = jJ(),
 			ItemType = G.D,
 			Value = 500,
-			IconFactory = () => GameSession.S().hiv.Bg()
+			IconFactory = () => GameSession.GetInstance().hiv.Bg()
 		});
 		list.Add(new LootEntry
 		{
 			ItemName = jg(),
 			ItemType = G.O,
 			Value = 500,
-			IconFactory = () => GameSession.S().hiv.BT()
+			IconFactory = () => GameSession.GetInstance().hiv.BT()
 		});
 		list.Add(new LootEntry
 		{
 			ItemName = jA(),
 			ItemType = G.R,
 			Value = 500,
-			IconFactory = () => GameSession.S().hiv.bB()
+			IconFactory = () => GameSession.GetInstance().hiv.bB()
 		});
 		list.Add(new LootEntry
 		{
 			ItemName = fB(),
 			ItemType = G.p,
 			Value = 150,
-			IconFactory = () => GameSession.S().hiv.BW()
+			IconFactory = () => GameSession.GetInstance().hiv.BW()
 		});
 		list.Add(new LootEntry
 		{
 			ItemName = ja(),
 			ItemType = G.g,
 			Value = 5000,
-			IconFactory = () => GameSession.S().hiv.BH()
+			IconFactory = () => GameSession.GetInstance().hiv.BH()
 		});
 		list.Add(new LootEntry
 		{
 			ItemName = jG(),
 			ItemType = G.H,
 			Value = 5000,
-			IconFactory = () => GameSession.S().hiv.BF()
+			IconFactory = () => GameSession.GetInstance().hiv.BF()
 		});
 		list.Add(new LootEntry
 		{
 			ItemName = jd(),
 			ItemType = G.h,
 			Value = 5000,
-			IconFactory = () => GameSession.S().hiv.BG()
+			IconFactory = () => GameSession.GetInstance().hiv.BG()
 		});
 		list.Add(new LootEntry
 		{
 			ItemName = jk(),
 			ItemType = G.i,
 			Value = 5000,
-			IconFactory = () => GameSession.S().hiv.BJ()
+			IconFactory = () => GameSession.GetInstance().hiv.BJ()
 		});
 		list.Add(new LootEntry
 		{
 			ItemName = jB(),
 			ItemType = G.j,
 			Value = 5000,
-			IconFactory = () => GameSession.S().hiv.BL()
+			IconFactory = () => GameSession.GetInstance().hiv.BL()
 		});
 		list.Add(new LootEntry
 		{
 			ItemName = jb(),
 			ItemType = G.K,
 			Value = 5000,
-			IconFactory = () => GameSession.S().hiv.BM()
+			IconFactory = () => GameSession.GetInstance().hiv.BM()
 		});
 		list.Add(new LootEntry
 		{
 			ItemName = jE(),
 			ItemType = G.L,
 			Value = 5000,
-			IconFactory = () => GameSession.S().hiv.BO()
+			IconFactory = () => GameSession.GetInstance().hiv.BO()
 		});
 		list.Add(new LootEntry
 		{
 			ItemName = jH(),
 			ItemType = G.o,
 			Value = 5000,
-			IconFactory = () => GameSession.S().hiv.BU()
+			IconFactory = () => GameSession.GetInstance().hiv.BU()
 		});
 		list.Add(new LootEntry
 		{
 			ItemName = jK(),
 			ItemType = G.n,
 			Value = 7500,
-			IconFactory = () => GameSession.S().hiv.BP()
+			IconFactory = () => GameSession.GetInstance().hiv.BP()
 		});
 		list.Add(new LootEntry
 		{
 			ItemName = jh(),
 			ItemType = G.P,
 			Value = 5000,
-			IconFactory = () => GameSession.S().hiv.BV()
+			IconFactory = () => GameSession.GetInstance().hiv.BV()
 		});
 		list.Add(new LootEntry
 		{
 			ItemName = jI(),
 			ItemType = G.q,
 			Value = 5000,
-			IconFactory = () => GameSession.S().hiv.bA()
+			IconFactory = () => GameSession.GetInstance().hiv.bA()
 		});
 		list.Add(new LootEntry
 		{
 			ItemName = jc(),
 			ItemType = G.Q,
 			Value = 5000,
-			IconFactory = () => GameSession.S().hiv.BZ()
+			IconFactory = () => GameSession.GetInstance().hiv.BZ()
 		});
 		list.Add(new LootEntry
 		{
 			ItemName = ER(),
 			ItemType = G.e,
 			Value = 1000,
-			IconFactory = () => GameSession.S().hiv.Bf()
+			IconFactory = () => GameSession.GetInstance().hiv.Bf()
 		});
 		list.Add(new LootEntry
 		{
 			ItemName = JZ(),
 			ItemType = G.l,
 			Value = 5000,
-			IconFactory = () => GameSession.S().hiv.BQ()
+			IconFactory = () => GameSession.GetInstance().hiv.BQ()
 		});
 		list.Add(new LootEntry
 		{
 			ItemName = jC(),
 			ItemType = G.N,
 			Value = 500,
-			IconFactory = () => GameSession.S().hiv.BS()
+			IconFactory = () => GameSession.GetInstance().hiv.BS()
 		});
 		list.Add(new LootEntry
 		{
 			ItemName = Hu(),
 			ItemType = G.F,
 			Value = 800,
-			IconFactory = () => GameSession.S().hiv.Bd(),
+			IconFactory = () => GameSession.GetInstance().hiv.Bd(),
 			Weight = 3,
 			RarityOverride = rarity.LEGENDARY
 		});
@@ -199,7 +199,7 @@ internal static class LootTable
 			ItemName = HV(),
 			ItemType = G.f,
 			Value = 800,
-			IconFactory = () => GameSession.S().hiv.BD(),
+			IconFactory = () => GameSession.GetInstance().hiv.BD(),
 			Weight = 3,
 			RarityOverride = rarity.LEGENDARY
 		});

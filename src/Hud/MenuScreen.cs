@@ -287,7 +287,7 @@ namespace Hud {
             foreach (string f in p.Cues) lines.Add((StringTable.aUk() + f, 0.58f, green));
             foreach (string f in p.Hints) lines.Add((StringTable.BAO() + f, 0.58f, red));
 
-            Texture2D[] sheetTextures = GameSession.S()?.hiv?.cT();
+            Texture2D[] sheetTextures = GameSession.GetInstance()?.hiv?.cT();
             // The Behavior value picks a texture from the sheet array. Values outside the array,
             // or a missing array, leave the portrait null, and the sheet is then text only.
             Texture2D portrait = sheetTextures != null && (int)p.Behavior >= 0 && (int)p.Behavior < sheetTextures.Length
@@ -355,7 +355,7 @@ namespace Hud {
                 // restarted with PointClamp. The same transform matrix is passed both times, so
                 // the portrait lines up with the rest of the sheet.
                 sb.End();
-                sb.Begin(SpriteSortMode.Deferred, BlendState.AlphaBlend, SamplerState.PointClamp, null, null, null, GameSession.G());
+                sb.Begin(SpriteSortMode.Deferred, BlendState.AlphaBlend, SamplerState.PointClamp, null, null, null, GameSession.GetInstance());
                 // The portrait is drawn from its centre and scaled so one frame fills
                 // portraitSize. With frameW 64 and portraitSize 190, the scale is about 2.97.
                 sb.Draw(portrait, new Vector2((float)bg.Center.X, cy + portraitSize / 2f), new Rectangle?(source), Color.White * anim, 0f, new Vector2(frameW / 2f), portraitSize / frameW, SpriteEffects.None, 0f);
@@ -363,7 +363,7 @@ namespace Hud {
                 // This restores a batch with default states so the text and rectangles after the
                 // portrait draw as before. The rest of Draw expects a batch that is still open, so
                 // a Begin is needed after every End here.
-                sb.Begin(SpriteSortMode.Deferred, null, null, null, null, null, GameSession.G());
+                sb.Begin(SpriteSortMode.Deferred, null, null, null, null, null, GameSession.GetInstance());
                 cy += portraitSize + headerGap * scale;
             }
 
@@ -452,12 +452,12 @@ namespace Hud {
             // when they overlap the viewport, since this batch has no clipping, so a line partly
             // out of view can spill over the header or footer.
             float textY = statsViewport.Y - statsScroll;
-            Texture2D idleSheetTex = GameSession.S()?.hiv?.Bh();
+            Texture2D idleSheetTex = GameSession.GetInstance()?.hiv?.Bh();
             if (idleSheetTex == null) {
-                idleSheetTex = GameSession.S()?.hiv?.bO() ?? GameSession.S()?.hiv?.bP();
+                idleSheetTex = GameSession.GetInstance()?.hiv?.bO() ?? GameSession.GetInstance()?.hiv?.bP();
             }
             Texture2D thoughtsSheetTex = idleSheetTex;
-            Texture2D miniDoomSheetTex = GameSession.S()?.hiv?.Bf();
+            Texture2D miniDoomSheetTex = GameSession.GetInstance()?.hiv?.Bf();
             statsContentHeight = 0f;
 
             for (int i = 0; i < statsLines.Length; i++) {
@@ -521,7 +521,7 @@ namespace Hud {
             textY += backstoryHeadingSize.Y + 10f;
             statsContentHeight += backstoryHeadingSize.Y + 10f;
 
-            var lore = GameSession.S()?.hiv;
+            var lore = GameSession.GetInstance()?.hiv;
             var loreEntries = new[] {
                 (StringTable.bg(), Color.OrangeRed, lore?.bT(), StringTable.BAr()),
                 (StringTable.bf(), Color.LightBlue, lore?.bt(), StringTable.BAS()),

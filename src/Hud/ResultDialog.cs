@@ -75,7 +75,7 @@ namespace Hud
             uiPrevMouse = ScaledMouse.GetScaledState();
             uiPrevKeyboard = Keyboard.GetState();
             // Set while the dialog is open; Close clears it again under the bU() check.
-            GameSession.S().hne = true;
+            GameSession.GetInstance().hne = true;
         }
 
         public void Close()
@@ -83,9 +83,9 @@ namespace Hud
             IsOpen = false;
             // The hne flag is cleared only when bU() is false, so another owner that still needs
             // it keeps it set.
-            if (!GameSession.S().bU())
+            if (!GameSession.GetInstance().bU())
             {
-                GameSession.S().hne = false;
+                GameSession.GetInstance().hne = false;
             }
         }
 
@@ -102,7 +102,7 @@ namespace Hud
 
         private void UpdateLayout()
         {
-            Viewport viewport = GameSession.g();
+            Viewport viewport = GameSession.GetInstance();
             // Keeps at least a 20 px margin on each side of small viewports; above 760 px width
             // the panel is capped at 720.
             int panelWidth = Math.Min(720, viewport.Width - 40);
@@ -150,7 +150,7 @@ namespace Hud
 
             UpdateLayout();
 
-            GameSession session = GameSession.S();
+            GameSession session = GameSession.GetInstance();
             // While another modal screen is open, keep the previous states current so a press made
             // there is not seen as a fresh edge here on return.
             if (session.bz() || session.hzs.IsOpen())
@@ -228,7 +228,7 @@ namespace Hud
             }
             // While another modal screen is up nothing is drawn; wasHidden records it so the fade
             // restarts on return.
-            if (GameSession.S().bz() || GameSession.S().hzs.IsOpen())
+            if (GameSession.GetInstance().bz() || GameSession.GetInstance().hzs.IsOpen())
             {
                 wasHidden = true;
                 return;
@@ -244,11 +244,11 @@ namespace Hud
 
             if (fontTitle == null)
             {
-                fontTitle = GameSession.S().hia;
+                fontTitle = GameSession.GetInstance().hia;
             }
             if (uiPix == null)
             {
-                uiPix = GameSession.S().hiv.A();
+                uiPix = GameSession.GetInstance().hiv.A();
             }
             // Until both assets are available the whole dialog is skipped for this frame.
             if (fontTitle == null || uiPix == null)
@@ -258,12 +258,12 @@ namespace Hud
 
             UpdateLayout();
 
-            Viewport viewport = GameSession.g();
-            float pulseSeconds = (float)(GameSession.S().D().TotalSeconds);
-            Caster caster = GameSession.S().hkj;
+            Viewport viewport = GameSession.GetInstance();
+            float pulseSeconds = (float)(GameSession.GetInstance().D().TotalSeconds);
+            Caster caster = GameSession.GetInstance().hkj;
             // Left badge counts P() plus o() from the caster; with no caster it shows none.
             int leftCount = caster != null ? caster.P() + caster.o() : 0;
-            int rightCount = GameSession.S().hzr;
+            int rightCount = GameSession.GetInstance().hzr;
 
             // Background fills before any transform lands.
             sb.Draw(uiPix,
@@ -291,7 +291,7 @@ namespace Hud
                     Matrix.CreateTranslation(-panel.Center.X, -panel.Center.Y, 0f)
                     * Matrix.CreateScale(popScale)
                     * Matrix.CreateTranslation(panel.Center.X, panel.Center.Y, 0f)
-                    * GameSession.G());
+                    * GameSession.GetInstance());
             }
 
             // Panel chrome.
@@ -336,7 +336,7 @@ namespace Hud
                 sb.End();
                 // These Begin arguments have to match the batch the caller had open, otherwise
                 // everything drawn after the dialog changes render state.
-                sb.Begin(SpriteSortMode.Deferred, null, null, null, null, null, GameSession.G());
+                sb.Begin(SpriteSortMode.Deferred, null, null, null, null, null, GameSession.GetInstance());
             }
         }
 

@@ -26,7 +26,7 @@ namespace Hud
         /// <summary>Show the screen with the given reward amount.</summary>
         public void Show(int amount)
         {
-            var session = GameSession.Instance();
+            var session = GameSession.GetInstance();
             this.rewardAmount = amount;
             // The bonus count is read once here and not refreshed while the screen is open.
             this.bonusCount = session.PendingBonusCount();
@@ -50,7 +50,7 @@ namespace Hud
         private void Close()
         {
             this.isOpen = false;
-            var session = GameSession.Instance();
+            var session = GameSession.GetInstance();
             // A null loot picker counts as closed. The cursor is hidden only when neither the loot
             // picker nor a menu still needs it.
             if (!(session.LootPicker?.IsOpen() ?? false) && !session.IsMenuOpen())
@@ -99,7 +99,7 @@ namespace Hud
 
             if (this.primaryButton.Contains(mouse.Position))
             {
-                var session = GameSession.Instance();
+                var session = GameSession.GetInstance();
                 session.Messages.Add(StringTable.PrimaryActionNotice());
                 // A timer is added with every message, which keeps the two lists the same length.
                 session.MessageTimers.Add(0f);
@@ -108,7 +108,7 @@ namespace Hud
             }
             else if (this.menuButton.Contains(mouse.Position))
             {
-                var session = GameSession.Instance();
+                var session = GameSession.GetInstance();
                 AudioManager.PlaySoundAt(session.Sounds.Click());
                 // Close runs before ReturnToMainMenu, so the cursor check in Close sees the state
                 // before the menu opens.
@@ -119,8 +119,8 @@ namespace Hud
 
         private Rectangle GetPanelBounds()
         {
-            int screenWidth = GameSession.Instance().ScreenWidth;
-            int screenHeight = GameSession.Instance().ScreenHeight;
+            int screenWidth = GameSession.GetInstance().ScreenWidth;
+            int screenHeight = GameSession.GetInstance().ScreenHeight;
             // The panel keeps at least 60 px of margin on each side and 80 px above and below,
             // capped at 720x430. On a 1280x720 screen it is 720x430 at (280, 145); on 800x500 it
             // shrinks to 680x340.
@@ -149,7 +149,7 @@ namespace Hud
         public void Draw(SpriteBatch spriteBatch)
         {
             if (!this.isOpen) return;
-            var session = GameSession.Instance();
+            var session = GameSession.GetInstance();
             var pixel = session.Textures.Pixel();
             var font = session.Font;
             // Nothing is drawn until the pixel texture and font exist. Update lays out the buttons

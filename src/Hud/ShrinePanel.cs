@@ -161,7 +161,7 @@ namespace Hud
         /// </summary>
         public void Open(int floor)
         {
-            GameSession session = GameSession.S();
+            GameSession session = GameSession.GetInstance();
             if (!session.bR())
             {
                 return;
@@ -291,7 +291,7 @@ namespace Hud
                 previousMouse = current;
                 if (pressed && sinceOpened > InputDelay && buttonRect.Contains(current.Position))
                 {
-                    AudioManager.PlaySoundAt(GameSession.S().hiz.O(), 1f, null, null, 5000f);
+                    AudioManager.PlaySoundAt(GameSession.GetInstance().hiz.O(), 1f, null, null, 5000f);
                     Close();
                 }
                 return;
@@ -315,7 +315,7 @@ namespace Hud
             // all cards.
             if (hovered != hoveredIndex && hovered >= 0)
             {
-                AudioManager.PlaySoundAt(GameSession.S().hiz.n(), 0.6f, null, null, 5000f);
+                AudioManager.PlaySoundAt(GameSession.GetInstance().hiz.n(), 0.6f, null, null, 5000f);
             }
             hoveredIndex = hovered;
             if (waitForRelease)
@@ -385,7 +385,7 @@ namespace Hud
         /// </summary>
         private void Decline(string reason)
         {
-            GameSession session = GameSession.S();
+            GameSession session = GameSession.GetInstance();
             // session.hij and session.hik are appended in pairs throughout this class. Each
             // message line gets a 0f entry at the same index.
             session.hij.Add(StringTable.HW() + reason);
@@ -407,7 +407,7 @@ namespace Hud
         /// </summary>
         internal void Apply(Setting passive, int floor)
         {
-            GameSession session = GameSession.S();
+            GameSession session = GameSession.GetInstance();
             PassiveCard card = Catalog[passive];
             // Overwrites the panel's floor, so later pact gold costs and treasure tiers use this
             // floor.
@@ -505,7 +505,7 @@ namespace Hud
         /// </summary>
         private void FillTreasures()
         {
-            Random random = GameSession.S().hhk;
+            Random random = GameSession.GetInstance().hhk;
             // Floors below 1 are treated as tier 1.
             int tier = Math.Max(1, level);
             List<TreasureOffer> list = new List<TreasureOffer>();
@@ -533,7 +533,7 @@ namespace Hud
         /// </summary>
         private void OpenTreasure(int index)
         {
-            GameSession session = GameSession.S();
+            GameSession session = GameSession.GetInstance();
             TreasureOffer offer = treasures[index];
             offer.Opened = true;
             openedTreasure = index;
@@ -571,7 +571,7 @@ namespace Hud
         /// </summary>
         private static void GrantItem(ItemDefinition item, string prefix)
         {
-            GameSession session = GameSession.S();
+            GameSession session = GameSession.GetInstance();
             if (session.hjb.A(item))
             {
                 session.hij.Add(prefix + StringTable.DL() + item.Name + StringTable.FJ() + item.Summarize() + StringTable.BCp());
@@ -590,7 +590,7 @@ namespace Hud
         /// </summary>
         private void FillPacts()
         {
-            Random random = GameSession.S().hhk;
+            Random random = GameSession.GetInstance().hhk;
             List<PactCost> costs = new List<PactCost> { PactCost.Gold, PactCost.Life, PactCost.Weakness, PactCost.Slowness, PactCost.Blindness, PactCost.Frailty };
             List<PactBoon> boons = new List<PactBoon> { PactBoon.Might, PactBoon.ExtraLife, PactBoon.Relic, PactBoon.Swiftness, PactBoon.Vitality, PactBoon.Fortune };
             for (int n = 0; n < 3; n++)
@@ -648,7 +648,7 @@ namespace Hud
         /// </summary>
         private static bool CanAfford(PactCost cost, int floor)
         {
-            GameSession session = GameSession.S();
+            GameSession session = GameSession.GetInstance();
             Caster caster = session.hkj;
             switch (cost)
             {
@@ -664,7 +664,7 @@ namespace Hud
 
         private void TakePact(PactOffer pact)
         {
-            GameSession session = GameSession.S();
+            GameSession session = GameSession.GetInstance();
             Caster caster = session.hkj;
             // The caster is checked separately because the boons below dereference it even for
             // gold and life costs.
@@ -741,7 +741,7 @@ namespace Hud
 
         private void PlaceWager(int cost)
         {
-            GameSession session = GameSession.S();
+            GameSession session = GameSession.GetInstance();
             // Too little gold shakes the card and logs a message. The panel stays open for another
             // choice.
             if (session.hjb.kwk < cost)
@@ -767,8 +767,8 @@ namespace Hud
         /// </summary>
         private void LayoutCards()
         {
-            int screenWidth = GameSession.S().hid;
-            int screenHeight = GameSession.S().hie;
+            int screenWidth = GameSession.GetInstance().hid;
+            int screenHeight = GameSession.GetInstance().hie;
             bool tall = mode == PanelMode.Passives;
             int count = CardCount;
             // Passive cards are capped at 310 px wide and other cards at 340, and they shrink to
@@ -811,7 +811,7 @@ namespace Hud
             {
                 return;
             }
-            GameSession session = GameSession.S();
+            GameSession session = GameSession.GetInstance();
             Texture2D pixel = session.hiv.A();
             SpriteFont font = session.hia;
             if (pixel == null || font == null)
@@ -919,7 +919,7 @@ namespace Hud
 
         private static void DrawGlow(SpriteBatch spriteBatch, Vector2 center, float radius, Color color, float alpha)
         {
-            Texture2D glow = GameSession.S().hiv.n();
+            Texture2D glow = GameSession.GetInstance().hiv.n();
             if (glow == null || alpha <= 0f)
             {
                 return;
@@ -986,7 +986,7 @@ namespace Hud
 
         private void DrawPassiveIcon(SpriteBatch spriteBatch, Texture2D pixel, PassiveCard card, Vector2 center, int size, Color accent, Color light, float reveal, float hover, float alpha)
         {
-            Texture2D icon = GameSession.S().hiv.B(card.IconKey);
+            Texture2D icon = GameSession.GetInstance().hiv.B(card.IconKey);
             if (icon == null)
             {
                 DrawFallbackIcon(spriteBatch, pixel, card.Passive, center, size, Color.Lerp(accent, Color.Black, 0.8f), light, alpha);
@@ -1469,7 +1469,7 @@ namespace Hud
                 DrawGlow(spriteBatch, prizePosition, 40f, glow, 0.5f * fade);
                 if (offer.Gold > 0)
                 {
-                    Texture2D coins = GameSession.S().hiv.cI();
+                    Texture2D coins = GameSession.GetInstance().hiv.cI();
                     if (coins != null)
                     {
                         spriteBatch.Draw(coins, new Rectangle((int)prizePosition.X - 24, (int)prizePosition.Y - 24, 48, 48), Color.White * fade);
@@ -1610,7 +1610,7 @@ namespace Hud
             int cost = WagerCosts[index];
             Rectangle rect = cardRects[index];
             float hover = hoverAmounts[index];
-            bool affordable = GameSession.S().hjb.kwk >= cost;
+            bool affordable = GameSession.GetInstance().hjb.kwk >= cost;
             Color accent = Catalog[Setting.c].Accent;
             int jitter = !affordable && shake > 0f && hover > 0.5f ? (int)(Math.Sin((double)(elapsed * 60f)) * 5d * shake) : 0;
             rect.X += jitter;

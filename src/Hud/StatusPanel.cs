@@ -91,7 +91,7 @@ namespace Hud
         {
             get
             {
-                GameSession session = GameSession.GetCurrent();
+                GameSession session = GameSession.GetInstance();
                 return session != null && session.IsTimedMode() && session.TimerEnabled && session.IsStarted && !session.IsGameOver;
             }
         }
@@ -165,11 +165,11 @@ namespace Hud
                 // the panel. Otherwise a click on it would also collapse the panel.
                 if (_toggleButtonVisible && _toggleButtonBounds.Contains(mouse.Position))
                 {
-                    GameSession.GetCurrent()?.Toggle();
+                    GameSession.GetInstance()?.Toggle();
                 }
                 else if (_readyPromptVisible && _readyButtonBounds.Contains(mouse.Position))
                 {
-                    GameSession.GetCurrent()?.ConfirmReady();
+                    GameSession.GetInstance()?.ConfirmReady();
                 }
                 else if (_panelBounds.Contains(mouse.Position) && _modifiers.HasModifiers())
                 {
@@ -246,7 +246,7 @@ namespace Hud
         /// </summary>
         private void DrawReadyPrompt(SpriteBatch spriteBatch, Rectangle bounds, float alpha)
         {
-            GameSession session = GameSession.GetCurrent();
+            GameSession session = GameSession.GetInstance();
             _readyPromptVisible = session != null && session.IsReadyPromptVisible();
             if (!_readyPromptVisible) return;
 
@@ -305,7 +305,7 @@ namespace Hud
         /// </summary>
         private void DrawToggleButton(SpriteBatch spriteBatch, Rectangle bounds, float alpha)
         {
-            GameSession session = GameSession.GetCurrent();
+            GameSession session = GameSession.GetInstance();
             _toggleButtonVisible = session != null && session.IsToggleAvailable();
             if (!_toggleButtonVisible) return;
 
@@ -482,7 +482,7 @@ namespace Hud
         /// </summary>
         private int DrawTimer(SpriteBatch spriteBatch, Rectangle bounds, int padding, int y, float alpha)
         {
-            GameSession session = GameSession.GetCurrent();
+            GameSession session = GameSession.GetInstance();
             bool isFinalRound = session.IsFinalRound;
             // Clamped so an overrun or negative remaining time still gives a bar between 0 and
             // full.
@@ -579,7 +579,7 @@ namespace Hud
         {
             if (alpha <= 0.05f) return;
             
-            GameSession session = GameSession.GetCurrent();
+            GameSession session = GameSession.GetInstance();
             float fraction = MathHelper.Clamp(session.TimeRemaining / session.TimeLimit, 0f, 1f);
             Color warningColor = new Color(255, 60, 40);
 

@@ -15,7 +15,7 @@ internal partial class TooltipRenderer
         Extent extent;
         const float spacing = 10f;
         const float sectionGap = 14f;
-        bool showRank = global::Core.GameSession.S().hig != null;
+        bool showRank = global::Core.GameSession.GetInstance().hig != null;
 
         // Rebuilds the heading only when the actor reference, its name key, element, level, the
         // two flags or rank, or whether rank is shown has changed; otherwise the cached string is
@@ -123,7 +123,7 @@ internal partial class TooltipRenderer
         if (hideExtras) { bonusLines.Clear(); buffs.Clear(); }
 
         System.Collections.Generic.List<(string, EvvaBex.ElementType, string)> entries = this.CollectEntries();
-        int bonusLevel = global::Core.GameSession.S().hnu;
+        int bonusLevel = global::Core.GameSession.GetInstance().hnu;
 
         // The panel is at least 380 wide and grows to fit the title plus 80, the status plus 40,
         // each description line plus 40 when shown, and each entry. An entry takes 18 plus its
@@ -195,8 +195,8 @@ internal partial class TooltipRenderer
         // up.
         float contentHeight = this.MeasureHeight(spacing, sectionGap, buffs, showDescription, descriptionLines.Count, bonusLines.Count, entries.Count, bonusLevel > 0, traitLineCount);
         Vector2 origin = position + iconSize;
-        Viewport viewport = global::Core.GameSession.g();
-        int screenWidth = viewport.Width; viewport = global::Core.GameSession.g();
+        Viewport viewport = global::Core.GameSession.GetInstance();
+        int screenWidth = viewport.Width; viewport = global::Core.GameSession.GetInstance();
         int screenHeight = viewport.Height;
         int panelWidth = (int)(width + 30f);
         int panelHeight = (int)(contentHeight + 25f);
@@ -271,7 +271,7 @@ internal partial class TooltipRenderer
         this.DrawPanelBackground(spriteBatch, origin + cursor, innerWidth, (rowCount - 1) * rowHeight + iconHeight + 8f);
 
         float textOffsetY = (iconHeight - font.LineSpacing) / 2f;
-        Texture2D elementIcon = Actor.K() == EvvaBex.ElementType.None ? iconFirst : (global::Core.GameSession.S()?.hiv?.A(Actor.K()) ?? iconFirst);
+        Texture2D elementIcon = Actor.K() == EvvaBex.ElementType.None ? iconFirst : (global::Core.GameSession.GetInstance()?.hiv?.A(Actor.K()) ?? iconFirst);
         this.DrawIconLabel(spriteBatch, elementIcon, App.Strings.StringTable.BfX(), Color.OrangeRed, origin + cursor, iconHeight, labelOffset, 0f, null, null);
 
         {
@@ -389,7 +389,7 @@ internal partial class TooltipRenderer
             {
                 this.DrawDivider(spriteBatch, origin + cursor, bounds.Width, App.Strings.StringTable.aYw());
                 cursor.Y += font.LineSpacing * 0.8f + spacing;
-                Texture2D buffTexture = global::Core.GameSession.S().hiv.bQ();
+                Texture2D buffTexture = global::Core.GameSession.GetInstance().hiv.bQ();
                 int buffSize = 22;
                 foreach (var buff in buffs)
                 {

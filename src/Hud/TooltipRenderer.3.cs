@@ -254,7 +254,7 @@ namespace Hud
                 CacheValid = false;
                 return source;
             }
-            GameSession session = GameSession.S();
+            GameSession session = GameSession.GetInstance();
             if (session == null)
             {
                 source.Clear();

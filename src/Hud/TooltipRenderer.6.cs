@@ -309,9 +309,9 @@ private void DrawEarth(SpriteBatch u, Rectangle v, float w, int x, float z)
                    // Button index z is also the item index, so buttons beyond the item count show
                    // no tooltip. Only the first hovered button is used, because the method returns
                    // at once.
-                   if (ab.Contains(x) && z < GameSession.S().hjb.g().Count)
+                   if (ab.Contains(x) && z < GameSession.GetInstance().hjb.g().Count)
                   {
-                         IItem ao = GameSession.S().hjb.g()[z];
+                         IItem ao = GameSession.GetInstance().hjb.g()[z];
                          string ac = ao.Name();
                          StringBuilder ad = new StringBuilder();
                          ItemDefinition ae = ao as ItemDefinition;
@@ -430,7 +430,7 @@ private void DrawEarth(SpriteBatch u, Rectangle v, float w, int x, float z)
                                rarity.CURSED => Color.DarkOrchid,
                                _ => Color.White,
                         };
-                         Vector2 ah = new Vector2((float)GameSession.g().Width, (float)GameSession.g().Height);
+                         Vector2 ah = new Vector2((float)GameSession.GetInstance().Width, (float)GameSession.GetInstance().Height);
                          this.DrawItemInfoPanel(u, ah, ac, ad.ToString(), af, ag);
                          return;
                   }
@@ -587,7 +587,7 @@ private void DrawEarth(SpriteBatch u, Rectangle v, float w, int x, float z)
              float ak = ag.Y + ah.Y + ai.Y + af;
              // The panel is centred horizontally in v and placed 40 pixels above the point given
              // by hjv.f(), so a tall body pushes it upward.
-             Vector2 al = new Vector2((v.X - (aj + ae)) / 2f, GameSession.S().hjv.f().Y - ak - 40f);
+             Vector2 al = new Vector2((v.X - (aj + ae)) / 2f, GameSession.GetInstance().hjv.f().Y - ak - 40f);
              Rectangle am = new Rectangle((int)al.X, (int)al.Y, (int)(aj + ae), (int)(ak + ae));
              u.Draw(PixelTexture, am, Color.Black * 0.85f);
              Vector2 an = al + new Vector2(ae / 2f, ae / 2f);

@@ -169,7 +169,7 @@ internal partial class TooltipRenderer
         {
             elementHeader = $"{item.Element()}{StringTable.agQ()}{ElementalEffects.GetElementName(item.Element())}{StringTable.BhK()}{ElementalEffects.RarityTier(item.Rarity())}{StringTable.cd()}";
             elementColor = ElementalEffects.GetElementColor(item.Element());
-            elementLines = this.WrapRichText(ElementalEffects.BuildTooltip(elementItem, GameSession.S()?.hkj), width - 28f, textScale, 1.6f);
+            elementLines = this.WrapRichText(ElementalEffects.BuildTooltip(elementItem, GameSession.GetInstance()?.hkj), width - 28f, textScale, 1.6f);
             foreach (List<(string, bool)> line in elementLines)
                 elementHeight += HasHighlightedSegment(line) ? highlightLineHeight : lineHeight;
         }
@@ -178,7 +178,7 @@ internal partial class TooltipRenderer
         // The lock note appears only when the session building exists and its check passes. Items
         // with a positive value always take the first note; otherwise the first positive stat in
         // this order picks a slot.
-        Building building = GameSession.S()?.O();
+        Building building = GameSession.GetInstance()?.O();
         if (building != null && building.aO())
         {
             if (item.Value() > 0f)
@@ -243,7 +243,7 @@ internal partial class TooltipRenderer
         // The placement callback receives the final size and may position the panel from it. The
         // result is then clamped to a 10px screen margin.
         Vector2 position = placement(new Point((int)width, (int)height));
-        int screenWidth = GameSession.g().Width, screenHeight = GameSession.g().Height;
+        int screenWidth = GameSession.GetInstance().Width, screenHeight = GameSession.GetInstance().Height;
         // Math.Max keeps the upper bound at least 10 when the panel is wider than the screen, so
         // Clamp never gets a max below its min and the panel pins to the left/top margin.
         position.X = MathHelper.Clamp(position.X, 10f, Math.Max(10f, screenWidth - width - 10f));
@@ -254,7 +254,7 @@ internal partial class TooltipRenderer
         {
             // The pulse is a 0..1 sine at 2.2 rad/s. It also drives the glow and border below, and
             // stays 0 for non-cursed items.
-            pulse = (float)(Math.Sin((float)GameSession.S().D().TotalSeconds * 2.2) * 0.5 + 0.5);
+            pulse = (float)(Math.Sin((float)GameSession.GetInstance().D().TotalSeconds * 2.2) * 0.5 + 0.5);
             Rectangle aura = new Rectangle(bounds.X, bounds.Y, bounds.Width, bounds.Height);
             aura.Inflate(12 + (int)(pulse * 5f), 12 + (int)(pulse * 5f));
             batch.Draw(PixelTexture, aura, Color.DarkOrchid * ((0.1f + 0.12f * pulse) * alpha));
@@ -412,7 +412,7 @@ internal partial class TooltipRenderer
             this.DrawSeparator(batch, new Vector2((float)(bounds.X + 14), (float)state.Top), bounds.Width - 28, Color.Cyan * alpha, StringTable.axN());
             state.Top += separatorHeight + 8;
             Color tooltipColor = item.ColorFor(item.Tooltip());
-            Texture2D tooltipIcon = GameSession.S().hiv.bQ();
+            Texture2D tooltipIcon = GameSession.GetInstance().hiv.bQ();
             float tooltipX = bounds.X + 14;
             if (tooltipIcon != null)
             {
@@ -453,7 +453,7 @@ internal partial class TooltipRenderer
         }
         if (isCursed)
         {
-            double totalSeconds = GameSession.S().D().TotalSeconds;
+            double totalSeconds = GameSession.GetInstance().D().TotalSeconds;
             float seconds = (float)totalSeconds;
             // The ember seed comes from the socket count for definitions, otherwise from the panel
             // X. Masked to 0..255.

@@ -232,14 +232,14 @@ internal partial class TooltipRenderer
 
 	public void RefreshTextures()
 	{
-		iconFirst = GameSession.S().hiv.ao();
-		iconSecond = GameSession.S().hiv.aP();
-		iconThird = GameSession.S().hiv.ap();
-		iconFourth = GameSession.S().hiv.aQ();
-		iconFifth = GameSession.S().hiv.aq();
-		iconSixth = GameSession.S().hiv.aR();
-		iconSeventh = GameSession.S().hiv.bS();
-		iconEighth = GameSession.S().hiv.aP();
+		iconFirst = GameSession.GetInstance().hiv.ao();
+		iconSecond = GameSession.GetInstance().hiv.aP();
+		iconThird = GameSession.GetInstance().hiv.ap();
+		iconFourth = GameSession.GetInstance().hiv.aQ();
+		iconFifth = GameSession.GetInstance().hiv.aq();
+		iconSixth = GameSession.GetInstance().hiv.aR();
+		iconSeventh = GameSession.GetInstance().hiv.bS();
+		iconEighth = GameSession.GetInstance().hiv.aP();
 	}
 
 	public void SetProgress(Building actor)

@@ -351,10 +351,10 @@ namespace Items
             {
                 return;
             }
-            SoundEffect sound = GameSession.S().hiz?.k();
+            SoundEffect sound = GameSession.GetInstance().hiz?.k();
             if (sound != null)
             {
-                AudioManager.PlaySoundAt(sound, 0.9f, building.ah(), GameSession.S().hju.A(), 5000f);
+                AudioManager.PlaySoundAt(sound, 0.9f, building.ah(), GameSession.GetInstance().hju.A(), 5000f);
             }
             Model?.Invoke(building, count, this);
             // Cooldown starts only after the callback has run. For the special building kind it

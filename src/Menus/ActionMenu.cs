@@ -158,7 +158,7 @@ public class ActionMenu
         Point position = mouse.Position;
         if (closeButton.Contains(position))
         {
-            AudioManager.PlaySoundAt(GameSession.S().hiz.O(), 1f, null, null, 5000f);
+            AudioManager.PlaySoundAt(GameSession.GetInstance().hiz.O(), 1f, null, null, 5000f);
             Hide();
             return;
         }
@@ -181,7 +181,7 @@ public class ActionMenu
                 }
 
                 entry.onClick();
-                AudioManager.PlaySoundAt(GameSession.S().hiz.O(), 1f, null, null, 5000f);
+                AudioManager.PlaySoundAt(GameSession.GetInstance().hiz.O(), 1f, null, null, 5000f);
                 return;
             }
         }
@@ -201,8 +201,8 @@ public class ActionMenu
     /// </summary>
     private void UpdateLayout()
     {
-        Viewport viewport = GameSession.g();
-        ArtCatalog art = GameSession.S().hiv;
+        Viewport viewport = GameSession.GetInstance();
+        ArtCatalog art = GameSession.GetInstance().hiv;
         BuildActions(art);
         int shown = Math.Min(selected.Count, GridColumns() * GridRows);
         int columns = GridColumns();
@@ -269,7 +269,7 @@ public class ActionMenu
         return Math.Max(1,
             (Math.Min(
                  400 + 160,
-                 GameSession.g().Width - 40) - 16 * 2) /
+                 GameSession.GetInstance().Width - 40) - 16 * 2) /
             64);
     }
 
@@ -279,7 +279,7 @@ public class ActionMenu
         int count;
         entries.Clear();
         levelSectionIndex = -1;
-        GameSession session = GameSession.S();
+        GameSession session = GameSession.GetInstance();
         // For restricted types the second type action is left out entirely rather than shown
         // disabled.
         bool restricted = typeName == StringTable.Ek() ||
@@ -347,16 +347,16 @@ public class ActionMenu
                         // checked against the gold at that moment, so once gold runs low the later
                         // buildings are skipped rather than the whole action failing.
                         if (!IsBelowLimit(building) ||
-                            GameSession.S().hjb.kwk < CostFor(building) ||
+                            GameSession.GetInstance().hjb.kwk < CostFor(building) ||
                             !building.C(false, false))
                         {
                             continue;
                         }
 
                         used++;
-                        if (GameSession.S().hig != null)
+                        if (GameSession.GetInstance().hig != null)
                         {
-                            GameSession.S().hig.A(building.lzs(),
+                            GameSession.GetInstance().hig.A(building.lzs(),
                                 StringTable.eF(),
                                 building.lqp);
                         }
@@ -466,7 +466,7 @@ public class ActionMenu
                 foreach (Building building in selected)
                 {
                     if (canApply(building) &&
-                        GameSession.S().hjb.kwk >= getCost(building))
+                        GameSession.GetInstance().hjb.kwk >= getCost(building))
                     {
                         applyEffect(building, true);
                         applied++;
@@ -499,11 +499,11 @@ public class ActionMenu
             return;
         }
 
-        GameSession.S().hij.Add(
+        GameSession.GetInstance().hij.Add(
             StringTable.azY() + label + StringTable.azy() + count + StringTable.aUK() + typeName +
             StringTable.BL());
         // hik receives a 0 entry alongside each hij message.
-        GameSession.S().hik.Add(0f);
+        GameSession.GetInstance().hik.Add(0f);
         // The text is placed at the mouse position from the last Update, which is where the click
         // occurred.
         Vector2 position = new Vector2(previousMouse.X, previousMouse.Y);
@@ -521,12 +521,12 @@ public class ActionMenu
 
         if (font == null)
         {
-            font = GameSession.S().hia;
+            font = GameSession.GetInstance().hia;
         }
 
         if (pixel == null)
         {
-            pixel = GameSession.S().hiv.A();
+            pixel = GameSession.GetInstance().hiv.A();
         }
 
         // Font or pixel can still be unavailable early on; drawing is skipped rather than failing,
@@ -536,7 +536,7 @@ public class ActionMenu
             return;
         }
 
-        Viewport viewport = GameSession.g();
+        Viewport viewport = GameSession.GetInstance();
         spriteBatch.Draw(pixel, new Rectangle(0, 0, viewport.Width,
             viewport.Height), Color.Black * (0.7f * openProgress));
         Rectangle bounds = panel;
@@ -582,7 +582,7 @@ public class ActionMenu
             Color.White * openProgress, 0.8f);
         DrawGrid(spriteBatch);
         MouseState mouse = ScaledMouse.GetScaledState();
-        long gold = GameSession.S().hjb.kwk;
+        long gold = GameSession.GetInstance().hjb.kwk;
         for (int index = 0; index < entries.Count; index++)
         {
             MenuEntry entry;

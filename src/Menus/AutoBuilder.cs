@@ -1846,7 +1846,7 @@ namespace Menus
                 return true;
             }
 
-            GameSession session = GameSession.Current();
+            GameSession session = GameSession.GetInstance();
             if (session != null && session.IsTeamMode())
             {
                 int alliance = GameSession.GetAllianceOf(firstTeam);
@@ -2168,7 +2168,7 @@ namespace Menus
             building.SetHealth(building.Health() + LastStandHealthBonus);
             Vector2 position = building.WorldPosition();
             FloatingTextManager.Show(building.Id + StringTable.LastStandTextSuffix(), StringTable.LastStandTextKey(), position + new Vector2(0f, -40f), Color.OrangeRed, false, false, null, false, false, 1f, false, 0f);
-            GameSession.Current().Effects().SpawnSpiralParticles(position, 15, Color.OrangeRed, 1f);
+            GameSession.GetInstance().Effects().SpawnSpiralParticles(position, 15, Color.OrangeRed, 1f);
         }
 
         private int GetBuildCost(string invocation)

@@ -422,11 +422,11 @@ namespace Menus
         private void OnCardClicked(DifficultyLevel difficulty)
         {
             if (IsLocked(difficulty)) {
-                GameSession.Instance().notifications.Add(StringTable.TierLockedNotice());
+                GameSession.GetInstance().notifications.Add(StringTable.TierLockedNotice());
                 // notifications and notificationsAge are parallel lists, so every notice adds an
                 // age of 0 at the same time. The final notice at the end of this method adds no
                 // age.
-                GameSession.Instance().notificationsAge.Add(0f);
+                GameSession.GetInstance().notificationsAge.Add(0f);
                 return;
             }
 
@@ -441,7 +441,7 @@ namespace Menus
             }
 
             SelectDifficulty(difficulty);
-            GameSession.Instance().notifications.Add(StringTable.DifficultySetStart() + infoByDifficulty[difficulty].FontName + StringTable.DifficultySetEnd());
+            GameSession.GetInstance().notifications.Add(StringTable.DifficultySetStart() + infoByDifficulty[difficulty].FontName + StringTable.DifficultySetEnd());
         }
 
         /// <summary>
@@ -482,13 +482,13 @@ namespace Menus
         {
             if (selectedSacrifices.Remove(index)) return;
 
-            int maxSacrifices = GameSession.Instance().MaxSacrifices();
+            int maxSacrifices = GameSession.GetInstance().MaxSacrifices();
             if (selectedSacrifices.Count >= maxSacrifices) {
-                GameSession.Instance().notifications.Add(
+                GameSession.GetInstance().notifications.Add(
                     StringTable.SacrificeLimitStart() + maxSacrifices + StringTable.SacrificeLimitMiddle()
                     + (maxSacrifices > 1 ? StringTable.Plural() : StringTable.Singular())
                     + StringTable.SacrificeLimitEnd());
-                GameSession.Instance().notificationsAge.Add(0f);
+                GameSession.GetInstance().notificationsAge.Add(0f);
                 return;
             }
 
@@ -499,7 +499,7 @@ namespace Menus
         {
             // The set is passed before the difficulty is applied, so Apply's RefreshSacrifices
             // sees the new choices.
-            GameSession.Instance().SetSacrifices(selectedSacrifices);
+            GameSession.GetInstance().SetSacrifices(selectedSacrifices);
             SetSelectedDifficulty(DifficultyLevel.Legendary);
             SetImpossibleLevel(1);
             SetLegendaryLevel(1);
@@ -516,8 +516,8 @@ namespace Menus
                 : StringTable.SacrificesChosenStart() + sacrificeCount + StringTable.SacrificesChosenMiddle()
                   + (sacrificeCount > 1 ? StringTable.Plural() : StringTable.Singular())
                   + StringTable.SacrificesChosenEnd();
-            GameSession.Instance().notifications.Add(message);
-            GameSession.Instance().notificationsAge.Add(0f);
+            GameSession.GetInstance().notifications.Add(message);
+            GameSession.GetInstance().notificationsAge.Add(0f);
         }
 
         private void OpenOptions(DifficultyLevel source)
@@ -559,7 +559,7 @@ namespace Menus
             // shown as tier 7; Impossible level 3 as tier 3.
             int tierNumber = optionsSource == DifficultyLevel.Legendary ? 5 + count : count;
             string baseName = optionsSource == DifficultyLevel.Legendary ? StringTable.LegendaryName() : StringTable.ImpossibleName();
-            GameSession.Instance().notifications.Add(
+            GameSession.GetInstance().notifications.Add(
                 StringTable.DifficultySetStart() + baseName + StringTable.OptionLevelJoin() + GetRomanNumeral(count)
                 + StringTable.TierNumberLabel() + tierNumber + StringTable.ClosingMark());
         }
@@ -604,30 +604,30 @@ namespace Menus
 
             // The current adjLoot is multiplied, not replaced, so each Apply scales it again.
             // Truncating to int with Easy's 1.5 turns 7 into 10.
-            GameSession.Instance().lootModifiers.adjLoot = (int)(GameSession.Instance().lootModifiers.adjLoot * finalInfo.Scale);
-            GameSession.Instance().selectedDifficultyInfo = finalInfo;
+            GameSession.GetInstance().lootModifiers.adjLoot = (int)(GameSession.GetInstance().lootModifiers.adjLoot * finalInfo.Scale);
+            GameSession.GetInstance().selectedDifficultyInfo = finalInfo;
 
             // In legendary-only mode the impossible and legendary flags are always cleared. The
             // mode instead sets SacrificePlus when Legendary is picked.
             if (legendaryOnly) {
-                GameSession.Instance().impossible = false;
-                GameSession.Instance().impossibleExtra = 1;
+                GameSession.GetInstance().impossible = false;
+                GameSession.GetInstance().impossibleExtra = 1;
 
-                GameSession.Instance().legendary = false;
-                GameSession.Instance().legendaryExtra = 1;
+                GameSession.GetInstance().legendary = false;
+                GameSession.GetInstance().legendaryExtra = 1;
 
-                GameSession.Instance().SacrificePlus = this.GetSelectedDifficulty() == DifficultyLevel.Legendary;
-                GameSession.Instance().RefreshSacrifices();
+                GameSession.GetInstance().SacrificePlus = this.GetSelectedDifficulty() == DifficultyLevel.Legendary;
+                GameSession.GetInstance().RefreshSacrifices();
             } else {
-                GameSession.Instance().impossible = this.GetSelectedDifficulty() == DifficultyLevel.Impossible;
-                GameSession.Instance().impossibleExtra = this.GetSelectedDifficulty() == DifficultyLevel.Impossible ? this.GetImpossibleLevel() : 1;
+                GameSession.GetInstance().impossible = this.GetSelectedDifficulty() == DifficultyLevel.Impossible;
+                GameSession.GetInstance().impossibleExtra = this.GetSelectedDifficulty() == DifficultyLevel.Impossible ? this.GetImpossibleLevel() : 1;
 
-                GameSession.Instance().legendary = this.GetSelectedDifficulty() == DifficultyLevel.Legendary;
-                GameSession.Instance().legendaryExtra = this.GetSelectedDifficulty() == DifficultyLevel.Legendary ? this.GetLegendaryLevel() : 1;
+                GameSession.GetInstance().legendary = this.GetSelectedDifficulty() == DifficultyLevel.Legendary;
+                GameSession.GetInstance().legendaryExtra = this.GetSelectedDifficulty() == DifficultyLevel.Legendary ? this.GetLegendaryLevel() : 1;
             }
 
             // Called last, after every session field has been written.
-            GameSession.Instance().FlagNetUpdate();
+            GameSession.GetInstance().FlagNetUpdate();
         }
 
         /// <summary>Opens the menu on the difficulty cards and resets the animation state.</summary>
@@ -722,7 +722,7 @@ namespace Menus
             {
                 // Edge-detected against the session's previous mouse state, so holding the button
                 // cancels only once. The return skips click handling on that frame.
-                if (mouse.RightButton == ButtonState.Pressed && GameSession.Instance().previousMouseState.RightButton == ButtonState.Released)
+                if (mouse.RightButton == ButtonState.Pressed && GameSession.GetInstance().previousMouseState.RightButton == ButtonState.Released)
                 {
                     showingOptions = false;
                     choosingSacrifices = false;
@@ -734,7 +734,7 @@ namespace Menus
                 }
             }
 
-            if (clickCooldown <= 0f && mouse.LeftButton == ButtonState.Pressed && GameSession.Instance().previousMouseState.LeftButton == ButtonState.Released)
+            if (clickCooldown <= 0f && mouse.LeftButton == ButtonState.Pressed && GameSession.GetInstance().previousMouseState.LeftButton == ButtonState.Released)
             {
                 // While sacrifices are being chosen the confirm button is tested before the cards.
                 // The button rect is set by Draw below the grid, so the two do not overlap.
@@ -777,7 +777,7 @@ namespace Menus
 
             int screenWidth = GameSession.GetViewport().Width;
             int screenHeight = GameSession.GetViewport().Height;
-            float time = (float)GameSession.Instance().TotalTime().TotalSeconds;
+            float time = (float)GameSession.GetInstance().TotalTime().TotalSeconds;
             // With entryDuration 0.6, the fade goes from 0 to 1 over 0.6 s. EaseOutBack can pass 1
             // before it settles, so the panel slides up past its rest position and back.
             float fade = Math.Min(entryProgress / entryDuration, 1f);
@@ -809,7 +809,7 @@ namespace Menus
 
             string title = choosingSacrifices ? StringTable.SacrificeTitle()
                 : showingOptions ? optionsSource.ToString().ToUpper()
-                : legendaryOnly && GameSession.Instance().IsLegendaryUnlocked() ? StringTable.LegendaryUnlockedTitle()
+                : legendaryOnly && GameSession.GetInstance().IsLegendaryUnlocked() ? StringTable.LegendaryUnlockedTitle()
                 : legendaryOnly ? StringTable.LegendaryOnlyTitle()
                 : StringTable.DifficultyTitle();
             DrawTitle(spriteBatch, panelX, panelY, panelWidth, time, alpha, title);
@@ -867,7 +867,7 @@ namespace Menus
 
             if (choosingSacrifices)
             {
-                int maxSacrifices = GameSession.Instance().MaxSacrifices();
+                int maxSacrifices = GameSession.GetInstance().MaxSacrifices();
                 int chosen = selectedSacrifices.Count;
 
                 string counter = StringTable.SacrificeCounterStart() + chosen + StringTable.OutOf() + maxSacrifices + StringTable.SacrificeCounterEnd();
@@ -1203,7 +1203,7 @@ namespace Menus
 
         private void DrawLegendaryBadge(SpriteBatch spriteBatch, LevelSelection card, Rectangle rect, float time, float alpha)
         {
-            bool unlocked = GameSession.Instance().IsLegendaryUnlocked();
+            bool unlocked = GameSession.GetInstance().IsLegendaryUnlocked();
             float multiplier = ProgressionTable.GetMultiplier((int)card.Difficulty);
             string text = StringTable.MultiplierPrefix() + multiplier.ToString(StringTable.MultiplierFormat()) + StringTable.RewardSuffix();
             float scale = 0.62f;

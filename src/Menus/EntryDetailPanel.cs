@@ -188,8 +188,8 @@ namespace Menus
         private void RefreshSprite()
         {
             // Sprite 27 is used only when it is loaded and low detail is off; otherwise 3.
-            int fallback = ((SpriteCache.HasSprite(27) && !GameSession.Current().IsLowDetail()) ? 27 : 3);
-            int index = ((building != null && building.UsesDefaultSprite()) ? fallback : SpriteCache.IndexOfTheme(GameSession.Current().SpriteTheme));
+            int fallback = ((SpriteCache.HasSprite(27) && !GameSession.GetInstance().IsLowDetail()) ? 27 : 3);
+            int index = ((building != null && building.UsesDefaultSprite()) ? fallback : SpriteCache.IndexOfTheme(GameSession.GetInstance().SpriteTheme));
             // With no sprite for the theme the portrait is cleared and the cached index reset, so
             // a later valid index always makes a new sprite.
             if (index < 0)
@@ -248,13 +248,13 @@ namespace Menus
             Point mousePoint = new Point(mouse.X, mouse.Y);
             if (this.closeButton.Contains(mousePoint))
             {
-                AudioManager.PlaySoundAt(GameSession.Current().Sounds.Click(), 1f, null, null, 5_000f);
+                AudioManager.PlaySoundAt(GameSession.GetInstance().Sounds.Click(), 1f, null, null, 5_000f);
                 this.Hide();
                 return;
             }
             // Upgrade, effect and reset buttons react only for the local owner; for anyone else
             // those clicks fall through to the outside-click check.
-            if (this.building.OwnerId == GameSession.Current().Players.LocalId())
+            if (this.building.OwnerId == GameSession.GetInstance().Players.LocalId())
             {
                 for (int row = 0; row < this.plusButtons.Length; row++)
                 {
@@ -262,7 +262,7 @@ namespace Menus
                     {
                         if (this.building.TryUpgrade(row, false))
                         {
-                            AudioManager.PlaySoundAt(GameSession.Current().Sounds.Click(), 1f, null, null, 5_000f);
+                            AudioManager.PlaySoundAt(GameSession.GetInstance().Sounds.Click(), 1f, null, null, 5_000f);
                             this.statsDirty = true;
                         }
                         // A click on a plus button is consumed even when the upgrade fails, so it
@@ -273,7 +273,7 @@ namespace Menus
                     {
                         if (this.building.UpgradeMany(row, 10, false) > 0)
                         {
-                            AudioManager.PlaySoundAt(GameSession.Current().Sounds.Click(), 1f, null, null, 5_000f);
+                            AudioManager.PlaySoundAt(GameSession.GetInstance().Sounds.Click(), 1f, null, null, 5_000f);
                             this.statsDirty = true;
                         }
                         return;
@@ -291,7 +291,7 @@ namespace Menus
                 if (this.resetButton.Contains(mousePoint) && this.building.SpentPoints() > 0)
                 {
                     this.building.ResetUpgrades(false);
-                    AudioManager.PlaySoundAt(GameSession.Current().Sounds.Click(), 1f, null, null, 5_000f);
+                    AudioManager.PlaySoundAt(GameSession.GetInstance().Sounds.Click(), 1f, null, null, 5_000f);
                     this.statsDirty = true;
                     return;
                 }
@@ -329,7 +329,7 @@ namespace Menus
             // The flag is cleared first; Update sets it again after each upgrade or reset and Show
             // sets it on open, so Draw recomputes at most once per change.
             this.statsDirty = false;
-            EnemySpawner spawner = GameSession.Current()?.Spawner;
+            EnemySpawner spawner = GameSession.GetInstance()?.Spawner;
             // Base values come from the spawner when one exists, floored so a zero or negative
             // base never shows; without a spawner the defaults are 10 health, 1 damage and 430
             // range.
@@ -431,11 +431,11 @@ namespace Menus
             }
             if (this.font == null)
             {
-                this.font = GameSession.Current().Font;
+                this.font = GameSession.GetInstance().Font;
             }
             if (this.pixel == null)
             {
-                this.pixel = GameSession.Current().Assets.GetPixel();
+                this.pixel = GameSession.GetInstance().Assets.GetPixel();
             }
             if (this.font == null || this.pixel == null)
             {
@@ -449,7 +449,7 @@ namespace Menus
             Rectangle bounds = this.GetPanelBounds();
             MouseState mouse = ScaledMouse.GetScaledState();
             Point mousePoint = new Point(mouse.X, mouse.Y);
-            float time = (float)GameSession.Current().GetTotalTime().TotalSeconds;
+            float time = (float)GameSession.GetInstance().GetTotalTime().TotalSeconds;
             Microsoft.Xna.Framework.Color elementColor = ((this.building.PrimaryElement() != EvvaBex.ElementType.None) ? ElementSpread.ElementColor(this.building.PrimaryElement()) : this.highlightColor);
             // The screen dimmer and burst are drawn before the scale begins, so they do not shrink
             // with the panel.
@@ -519,7 +519,7 @@ namespace Menus
                 // gold.
                 string optionText = this.building.SelectedEffect() ?? StringTable.NoneLabel();
                 int optionY = portrait.Bottom - 58;
-                bool canEdit = this.building.OwnerId == GameSession.Current().Players.LocalId();
+                bool canEdit = this.building.OwnerId == GameSession.GetInstance().Players.LocalId();
                 this.previousButton = new Rectangle((int)textX, optionY, 28, 28);
                 Rectangle optionBox = new Rectangle(this.previousButton.Right + 6, optionY, 190, 28);
                 this.nextButton = new Rectangle(optionBox.Right + 6, optionY, 28, 28);
@@ -784,7 +784,7 @@ namespace Menus
             // positive, e.g. (0 - 1) % 4 + 4 = 3.
             index = ((index + step) % list.Count + list.Count) % list.Count;
             this.building.SelectEffect(list[index], false);
-            AudioManager.PlaySoundAt(GameSession.Current().Sounds.Click(), 1f, null, null, 5_000f);
+            AudioManager.PlaySoundAt(GameSession.GetInstance().Sounds.Click(), 1f, null, null, 5_000f);
         }
         /// <summary>Draws a small button, highlighted when enabled and hovered.</summary>
         private void DrawButton(Microsoft.Xna.Framework.Graphics.SpriteBatch spriteBatch, Rectangle area, string label, float scale, bool enabled, Point mousePoint)

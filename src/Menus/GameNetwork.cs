@@ -271,7 +271,7 @@ namespace Menus
 
 		internal IEnumerable<int> ConnectedPlayerIds()
 		{
-			yield return GameSession.Instance().LocalPlayer.Level();
+			yield return GameSession.GetInstance().LocalPlayer.Level();
 			foreach (int id in connectedIds)
 			{
 				yield return id;
@@ -473,19 +473,19 @@ namespace Menus
 		private void OnPlayerLeft(int playerId)
 		{
 			connectedIds.Remove(playerId);
-			if (!IsHost || GameSession.Instance().IsVersusMode())
+			if (!IsHost || GameSession.GetInstance().IsVersusMode())
 			{
 				return;
 			}
-			GameSession.Instance().LobbyPlayers.Remove(playerId);
-			GameSession.Instance().ReadyStates.Remove(playerId);
-			if (!GameSession.Instance().LobbyStarted && GameSession.Instance().IsInLobby())
+			GameSession.GetInstance().LobbyPlayers.Remove(playerId);
+			GameSession.GetInstance().ReadyStates.Remove(playerId);
+			if (!GameSession.GetInstance().LobbyStarted && GameSession.GetInstance().IsInLobby())
 			{
-				if (GameSession.Instance().LobbyLocked)
+				if (GameSession.GetInstance().LobbyLocked)
 				{
-					GameSession.Instance().ReadyStates.TryGetValue(GameSession.Instance().LocalPlayer.Level(), out var num);
+					GameSession.GetInstance().ReadyStates.TryGetValue(GameSession.GetInstance().LocalPlayer.Level(), out var num);
 					bool ready = num;
-					GameSession.Instance().SetPlayerFlag(GameSession.Instance().LocalPlayer.Level(), ready);
+					GameSession.GetInstance().SetPlayerFlag(GameSession.GetInstance().LocalPlayer.Level(), ready);
 				}
 				else
 				{
@@ -505,7 +505,7 @@ namespace Menus
 			{
 				return;
 			}
-			if (GameSession.Instance().IsInLobby() && GameSession.Instance().LobbyLocked)
+			if (GameSession.GetInstance().IsInLobby() && GameSession.GetInstance().LobbyLocked)
 			{
 				logLines.Add(StringTable.LobbyLockedPrefix() + playerId + StringTable.LobbyLockedSuffix());
 				NetDataWriter netDataWriter = new NetDataWriter();
@@ -516,38 +516,38 @@ namespace Menus
 			{
 				logLines.Add(StringTable.PlayerJoinedPrefix() + playerId + StringTable.PlayerJoinedSuffix());
 				connectedIds.Add(playerId);
-				GameSession.Instance().RegisterPlayer(playerId);
+				GameSession.GetInstance().RegisterPlayer(playerId);
 				NetDataWriter netDataWriter2 = new NetDataWriter();
 				netDataWriter2.Put((byte)103);
 				netDataWriter2.Put(playerId);
 				peerSession.SendPacket(playerId, netDataWriter2.Data, true);
-				SendHubModeTo(playerId, GameSession.Instance().IsVersusMode());
+				SendHubModeTo(playerId, GameSession.GetInstance().IsVersusMode());
 				SendTileIdsTo(playerId);
 				SendTileFlagsTo(playerId);
 				SendChunksTo(playerId);
-				SendSpawnPointsTo(playerId, GameSession.Instance().Map.SpawnPoints);
+				SendSpawnPointsTo(playerId, GameSession.GetInstance().Map.SpawnPoints);
 				SendDecorationsTo(playerId);
 				SendLavaTilesTo(playerId);
-				if (GameSession.Instance().IsVersusMode() && GameSession.Instance().DifficultySettings != null)
+				if (GameSession.GetInstance().IsVersusMode() && GameSession.GetInstance().DifficultySettings != null)
 				{
 					NetDataWriter netDataWriter3 = new NetDataWriter();
 					netDataWriter3.Put((byte)113);
-					netDataWriter3.Put((int)GameSession.Instance().DifficultyMenu.GetSelectedDifficulty());
-					netDataWriter3.Put(GameSession.Instance().DifficultySettings.Scale());
-					netDataWriter3.Put(GameSession.Instance().DifficultySettings.Spacing());
-					netDataWriter3.Put(GameSession.Instance().DifficultySettings.Opacity());
-					netDataWriter3.Put(GameSession.Instance().DifficultyRating());
+					netDataWriter3.Put((int)GameSession.GetInstance().DifficultyMenu.GetSelectedDifficulty());
+					netDataWriter3.Put(GameSession.GetInstance().DifficultySettings.Scale());
+					netDataWriter3.Put(GameSession.GetInstance().DifficultySettings.Spacing());
+					netDataWriter3.Put(GameSession.GetInstance().DifficultySettings.Opacity());
+					netDataWriter3.Put(GameSession.GetInstance().DifficultyRating());
 					peerSession.SendPacket(playerId, netDataWriter3.Data, true);
 				}
-				if (GameSession.Instance().IsVersusMode() && GameSession.Instance().BossActive)
+				if (GameSession.GetInstance().IsVersusMode() && GameSession.GetInstance().BossActive)
 				{
-					ModifierStack modifierStack = GameSession.Instance().BossDirector?.CurrentModifiers();
+					ModifierStack modifierStack = GameSession.GetInstance().BossDirector?.CurrentModifiers();
 					if (modifierStack != null)
 					{
 						NetDataWriter netDataWriter4 = new NetDataWriter();
 						netDataWriter4.Put((byte)111);
-						netDataWriter4.Put(GameSession.Instance().BossLevel);
-						netDataWriter4.Put(GameSession.Instance().BossIndex);
+						netDataWriter4.Put(GameSession.GetInstance().BossLevel);
+						netDataWriter4.Put(GameSession.GetInstance().BossIndex);
 						int num = modifierStack.Modifiers()?.Count ?? 0;
 						netDataWriter4.Put(num);
 						if (modifierStack.Modifiers() != null)
@@ -572,7 +572,7 @@ namespace Menus
 						peerSession.SendPacket(playerId, netDataWriter4.Data, true);
 						NetDataWriter netDataWriter5 = new NetDataWriter();
 						netDataWriter5.Put((byte)114);
-						netDataWriter5.Put(GameSession.Instance().KillCount);
+						netDataWriter5.Put(GameSession.GetInstance().KillCount);
 						peerSession.SendPacket(playerId, netDataWriter5.Data, true);
 					}
 				}
@@ -583,7 +583,7 @@ namespace Menus
 
 		private void SendBuildingsTo(int playerId)
 		{
-			foreach (KeyValuePair<Point, Building> item in GameSession.Instance().Buildings)
+			foreach (KeyValuePair<Point, Building> item in GameSession.GetInstance().Buildings)
 			{
 				Building value = item.Value;
 				if (value.IsPlaced())
@@ -610,7 +610,7 @@ namespace Menus
 					}
 				}
 			}
-			logLines.Add(StringTable.SentBuildingsPrefix() + GameSession.Instance().Buildings.Count + StringTable.SentBuildingsMiddle() + playerId + StringTable.Period());
+			logLines.Add(StringTable.SentBuildingsPrefix() + GameSession.GetInstance().Buildings.Count + StringTable.SentBuildingsMiddle() + playerId + StringTable.Period());
 		}
 
 		private void SendHubModeTo(int playerId, bool hub)
@@ -624,7 +624,7 @@ namespace Menus
 		private void SendTileIdsTo(int playerId)
 		{
 			TileMap map;
-			if ((map = hostMap ?? GameSession.Instance()?.Map) == null)
+			if ((map = hostMap ?? GameSession.GetInstance()?.Map) == null)
 			{
 				logLines.Add(StringTable.NoMapToSend());
 				return;
@@ -666,7 +666,7 @@ namespace Menus
 		private void SendChunksTo(int playerId)
 		{
 			TileMap map;
-			if ((map = hostMap ?? GameSession.Instance()?.Map) == null)
+			if ((map = hostMap ?? GameSession.GetInstance()?.Map) == null)
 			{
 				return;
 			}
@@ -697,7 +697,7 @@ namespace Menus
 		private void SendDecorationsTo(int playerId)
 		{
 			TileMap map;
-			if ((map = hostMap ?? GameSession.Instance()?.Map) == null || map.Decorations() == null)
+			if ((map = hostMap ?? GameSession.GetInstance()?.Map) == null || map.Decorations() == null)
 			{
 				return;
 			}
@@ -719,7 +719,7 @@ namespace Menus
 
 		private void SendLavaTilesTo(int playerId)
 		{
-			CustomMapData customMapData = GameSession.Instance()?.CustomMap;
+			CustomMapData customMapData = GameSession.GetInstance()?.CustomMap;
 			if (customMapData?.LavaTiles == null || customMapData.LavaTiles.Count == 0)
 			{
 				return;
@@ -749,7 +749,7 @@ namespace Menus
 
 		private void SendLavaTilesTo(NetPeer peer)
 		{
-			CustomMapData customMapData = GameSession.Instance()?.CustomMap;
+			CustomMapData customMapData = GameSession.GetInstance()?.CustomMap;
 			if (customMapData?.LavaTiles == null || customMapData.LavaTiles.Count == 0)
 			{
 				return;
@@ -770,14 +770,14 @@ namespace Menus
 
 		public async void ConnectAsync(string address = "0.0.0.0")
 		{
-			GameSession.Instance().PrepareNetwork();
+			GameSession.GetInstance().PrepareNetwork();
 			if (IsHost)
 			{
-				GameSession.Instance().LocalPlayer.Level(nextPlayerId++);
+				GameSession.GetInstance().LocalPlayer.Level(nextPlayerId++);
 				if (useRelay)
 				{
 					string text = StringTable.RelaySessionName();
-					string text2 = (GameSession.Instance().IsVersusMode() ? StringTable.VersusLabel() : StringTable.GetString6764());
+					string text2 = (GameSession.GetInstance().IsVersusMode() ? StringTable.VersusLabel() : StringTable.GetString6764());
 					logLines.Add(StringTable.GetString6765() + text + StringTable.Separator() + text2);
 					peerSession.StartSession(true, text, text2);
 				}
@@ -786,15 +786,15 @@ namespace Menus
 					ProcessLauncher.LaunchWithCount(StringTable.GetString6766(), 25565);
 					if (!(await PortForwarder.CreateMappingAsync(25565, this)))
 					{
-						GameSession.Instance().Messages.Add(StringTable.GetString6767());
+						GameSession.GetInstance().Messages.Add(StringTable.GetString6767());
 					}
 					if (netManager.Start(25565))
 					{
-						GameSession.Instance().Messages.Add(StringTable.GetString6769());
+						GameSession.GetInstance().Messages.Add(StringTable.GetString6769());
 					}
 					else
 					{
-						GameSession.Instance().Messages.Add(StringTable.GetString6768());
+						GameSession.GetInstance().Messages.Add(StringTable.GetString6768());
 					}
 				}
 				return;
@@ -860,7 +860,7 @@ namespace Menus
 			lastSentPosition = new Vector2(float.NaN, float.NaN);
 			if (IsHost)
 			{
-				if (GameSession.Instance().IsInLobby() && GameSession.Instance().LobbyLocked)
+				if (GameSession.GetInstance().IsInLobby() && GameSession.GetInstance().LobbyLocked)
 				{
 					logLines.Add(StringTable.LobbyLocked());
 					NetDataWriter netDataWriter = new NetDataWriter();
@@ -871,38 +871,38 @@ namespace Menus
 				int num = nextPlayerId++;
 				peerIds[peer] = num;
 				connectedIds.Add(num);
-				GameSession.Instance().RegisterPlayer(num);
+				GameSession.GetInstance().RegisterPlayer(num);
 				NetDataWriter netDataWriter2 = new NetDataWriter();
 				netDataWriter2.Put((byte)103);
 				netDataWriter2.Put(num);
 				peer.Send(netDataWriter2, DeliveryMethod.ReliableOrdered);
-				SendHubModeTo(peer, GameSession.Instance().IsVersusMode());
+				SendHubModeTo(peer, GameSession.GetInstance().IsVersusMode());
 				SendTileIdsTo(peer);
 				SendTileFlagsTo(peer);
 				SendChunksTo(peer);
-				SendSpawnPointsTo(peer, GameSession.Instance().Map.SpawnPoints);
+				SendSpawnPointsTo(peer, GameSession.GetInstance().Map.SpawnPoints);
 				SendDecorationsTo(peer);
 				SendLavaTilesTo(peer);
-				if (GameSession.Instance().IsVersusMode() && GameSession.Instance().DifficultyMenu != null && GameSession.Instance().DifficultyMenu.GetShowPreview() && GameSession.Instance().DifficultySettings != null)
+				if (GameSession.GetInstance().IsVersusMode() && GameSession.GetInstance().DifficultyMenu != null && GameSession.GetInstance().DifficultyMenu.GetShowPreview() && GameSession.GetInstance().DifficultySettings != null)
 				{
 					NetDataWriter netDataWriter3 = new NetDataWriter();
 					netDataWriter3.Put((byte)113);
-					netDataWriter3.Put((int)GameSession.Instance().DifficultyMenu.GetSelectedDifficulty());
-					netDataWriter3.Put(GameSession.Instance().DifficultySettings.Scale());
-					netDataWriter3.Put(GameSession.Instance().DifficultySettings.Spacing());
-					netDataWriter3.Put(GameSession.Instance().DifficultySettings.Opacity());
-					netDataWriter3.Put(GameSession.Instance().DifficultyRating());
+					netDataWriter3.Put((int)GameSession.GetInstance().DifficultyMenu.GetSelectedDifficulty());
+					netDataWriter3.Put(GameSession.GetInstance().DifficultySettings.Scale());
+					netDataWriter3.Put(GameSession.GetInstance().DifficultySettings.Spacing());
+					netDataWriter3.Put(GameSession.GetInstance().DifficultySettings.Opacity());
+					netDataWriter3.Put(GameSession.GetInstance().DifficultyRating());
 					peer.Send(netDataWriter3, DeliveryMethod.ReliableOrdered);
 				}
-				if (GameSession.Instance().IsVersusMode() && GameSession.Instance().BossActive)
+				if (GameSession.GetInstance().IsVersusMode() && GameSession.GetInstance().BossActive)
 				{
-					ModifierStack modifierStack = GameSession.Instance().BossDirector?.CurrentModifiers();
+					ModifierStack modifierStack = GameSession.GetInstance().BossDirector?.CurrentModifiers();
 					if (modifierStack != null)
 					{
 						NetDataWriter netDataWriter4 = new NetDataWriter();
 						netDataWriter4.Put((byte)111);
-						netDataWriter4.Put(GameSession.Instance().BossLevel);
-						netDataWriter4.Put(GameSession.Instance().BossIndex);
+						netDataWriter4.Put(GameSession.GetInstance().BossLevel);
+						netDataWriter4.Put(GameSession.GetInstance().BossIndex);
 						int num2 = modifierStack.Modifiers()?.Count ?? 0;
 						netDataWriter4.Put(num2);
 						if (modifierStack.Modifiers() != null)
@@ -927,7 +927,7 @@ namespace Menus
 						peer.Send(netDataWriter4, DeliveryMethod.ReliableOrdered);
 						NetDataWriter netDataWriter5 = new NetDataWriter();
 						netDataWriter5.Put((byte)114);
-						netDataWriter5.Put(GameSession.Instance().KillCount);
+						netDataWriter5.Put(GameSession.GetInstance().KillCount);
 						peer.Send(netDataWriter5, DeliveryMethod.ReliableOrdered);
 					}
 				}
@@ -940,7 +940,7 @@ namespace Menus
 
 		private void SendBuildingsTo(NetPeer peer)
 		{
-			foreach (KeyValuePair<Point, Building> item in GameSession.Instance().Buildings)
+			foreach (KeyValuePair<Point, Building> item in GameSession.GetInstance().Buildings)
 			{
 				Building value = item.Value;
 				if (value.IsPlaced())
@@ -967,7 +967,7 @@ namespace Menus
 					}
 				}
 			}
-			logLines.Add(StringTable.SentToPeerPrefix() + GameSession.Instance().Buildings.Count + StringTable.SentBuildingsToPeerSuffix());
+			logLines.Add(StringTable.SentToPeerPrefix() + GameSession.GetInstance().Buildings.Count + StringTable.SentBuildingsToPeerSuffix());
 		}
 
 		public void OnPeerDisconnected(NetPeer peer, DisconnectInfo info)
@@ -1194,7 +1194,7 @@ namespace Menus
 				}
 				else
 				{
-					if (key == GameSession.Instance().LocalPlayer.Level())
+					if (key == GameSession.GetInstance().LocalPlayer.Level())
 					{
 						break;
 					}
@@ -1212,7 +1212,7 @@ namespace Menus
 					int y = reader.GetInt();
 					list.Add(new Point(x, y));
 				}
-				GameSession.Instance().SetSpawnPoints(list);
+				GameSession.GetInstance().SetSpawnPoints(list);
 				break;
 			}
 			case 13:
@@ -1220,7 +1220,7 @@ namespace Menus
 				Vector2 pos = new Vector2(reader.GetFloat(), reader.GetFloat());
 				Vector2 aim = new Vector2(reader.GetFloat(), reader.GetFloat());
 				long damage = reader.GetLong();
-				GameSession.Instance().SpawnBeam(pos, aim, damage);
+				GameSession.GetInstance().SpawnBeam(pos, aim, damage);
 				if (IsHost)
 				{
 					Relay(type, reader, senderId, sender);
@@ -1233,11 +1233,11 @@ namespace Menus
 				byte heroClass = reader.GetByte();
 				float x = reader.GetFloat();
 				float y = reader.GetFloat();
-				if (GameSession.Instance().IsInLobby())
+				if (GameSession.GetInstance().IsInLobby())
 				{
 					break;
 				}
-				if (id != GameSession.Instance().LocalPlayer.Level())
+				if (id != GameSession.GetInstance().LocalPlayer.Level())
 				{
 					heroesById[id] = new HeroActor((HeroClass)heroClass, new Vector2(x, y), id);
 					heroStateSequences.Remove(id);
@@ -1276,7 +1276,7 @@ namespace Menus
 						heroStateSequences[id] = sequence;
 					}
 				}
-				if (id != GameSession.Instance().LocalPlayer.Level() && !stale)
+				if (id != GameSession.GetInstance().LocalPlayer.Level() && !stale)
 				{
 					HeroClass heroClass = (Enum.IsDefined(typeof(HeroClass), (int)classByte) ? ((HeroClass)classByte) : default(HeroClass));
 					if (!heroesById.TryGetValue(id, out var hero) || (hasSequence && classByte != byte.MaxValue && hero.GetHeroClass() != heroClass))
@@ -1300,7 +1300,7 @@ namespace Menus
 			case 126:
 			{
 				int id = reader.GetInt();
-				if (id != GameSession.Instance().LocalPlayer.Level() && heroesById.TryGetValue(id, out var hero))
+				if (id != GameSession.GetInstance().LocalPlayer.Level() && heroesById.TryGetValue(id, out var hero))
 				{
 					hero.IsDead = true;
 				}
@@ -1314,7 +1314,7 @@ namespace Menus
 			{
 				int key = reader.GetInt();
 				long amount = reader.GetLong();
-				if (!IsHost || !GameSession.Instance().Spawner.GetEnemies().TryGetValue(key, out var enemy))
+				if (!IsHost || !GameSession.GetInstance().Spawner.GetEnemies().TryGetValue(key, out var enemy))
 				{
 					break;
 				}
@@ -1334,17 +1334,17 @@ namespace Menus
 				int x = reader.GetInt();
 				int y = reader.GetInt();
 				long xp = reader.GetLong();
-				if (!IsHost || !GameSession.Instance().Buildings.TryGetValue(new Point(x, y), out var building))
+				if (!IsHost || !GameSession.GetInstance().Buildings.TryGetValue(new Point(x, y), out var building))
 				{
 					break;
 				}
 				if (AutoBuilder.IsAutoBuilt(building.OwnerId))
 				{
-					if (!GameSession.Instance().CanAutoBuild())
+					if (!GameSession.GetInstance().CanAutoBuild())
 					{
 						break;
 					}
-					GameSession.Instance().ConsumeAutoBuild();
+					GameSession.GetInstance().ConsumeAutoBuild();
 					int key = ((sender != null && peerIds.TryGetValue(sender, out var peerId)) ? peerId : senderId);
 					if (heroesById.TryGetValue(key, out var hero) && hero != null && !hero.IsDead)
 					{
@@ -1360,7 +1360,7 @@ namespace Menus
 				string key = reader.GetString();
 				Vector2 pos = new Vector2(reader.GetFloat(), reader.GetFloat());
 				Vector2 aimVector = new Vector2(reader.GetFloat(), reader.GetFloat());
-				if (id != GameSession.Instance().LocalPlayer.Level())
+				if (id != GameSession.GetInstance().LocalPlayer.Level())
 				{
 					Caster.CastRemote(key, id, pos, aimVector);
 					if (heroesById.TryGetValue(id, out var hero))
@@ -1381,7 +1381,7 @@ namespace Menus
 				float x = reader.GetFloat();
 				float y = reader.GetFloat();
 				long l = reader.GetLong();
-				if (!IsHost || !GameSession.Instance().Spawner.GetEnemies().TryGetValue(id, out var enemy))
+				if (!IsHost || !GameSession.GetInstance().Spawner.GetEnemies().TryGetValue(id, out var enemy))
 				{
 					break;
 				}
@@ -1421,11 +1421,11 @@ namespace Menus
 			{
 				int id = reader.GetInt();
 				long amount = reader.GetLong();
-				if (id != GameSession.Instance().LocalPlayer.Level())
+				if (id != GameSession.GetInstance().LocalPlayer.Level())
 				{
 					break;
 				}
-				GameSession.Instance().Player?.AddGold(amount);
+				GameSession.GetInstance().Player?.AddGold(amount);
 				break;
 			}
 			case 131:
@@ -1460,11 +1460,11 @@ namespace Menus
 			{
 				int id = reader.GetInt();
 				long amount = reader.GetLong();
-				if (id != GameSession.Instance().LocalPlayer.Level())
+				if (id != GameSession.GetInstance().LocalPlayer.Level())
 				{
 					break;
 				}
-				GameSession.Instance().Player?.Heal(amount, null, null);
+				GameSession.GetInstance().Player?.Heal(amount, null, null);
 				break;
 			}
 			case 142:
@@ -1472,9 +1472,9 @@ namespace Menus
 				int owner = reader.GetInt();
 				int target = reader.GetInt();
 				long amount = reader.GetLong();
-				if (target == GameSession.Instance().LocalPlayer.Level() && !AutoBuilder.IsOwnedBy(owner, target))
+				if (target == GameSession.GetInstance().LocalPlayer.Level() && !AutoBuilder.IsOwnedBy(owner, target))
 				{
-					GameSession.Instance().Player?.Heal(amount, null, null);
+					GameSession.GetInstance().Player?.Heal(amount, null, null);
 				}
 				if (IsHost)
 				{
@@ -1488,7 +1488,7 @@ namespace Menus
 				float vecX = reader.GetFloat();
 				float vecY = reader.GetFloat();
 				bool active = reader.GetBool();
-				if (id != GameSession.Instance().LocalPlayer.Level() && heroesById.TryGetValue(id, out var hero))
+				if (id != GameSession.GetInstance().LocalPlayer.Level() && heroesById.TryGetValue(id, out var hero))
 				{
 					hero.LaunchProjectile(new Vector2(vecX, vecY), active);
 				}
@@ -1529,7 +1529,7 @@ namespace Menus
 					ItemTrait trait = (ItemTrait)reader.GetByte();
 					int rank = reader.GetInt();
 					ItemGrade grade = ItemDefinition.GradeFromByte(reader.GetByte());
-					List<Texture2D> icons = GameSession.Instance().Assets.ItemIcons();
+					List<Texture2D> icons = GameSession.GetInstance().Assets.ItemIcons();
 					Texture2D texture = ((iconIndex >= 0 && iconIndex < icons.Count) ? icons[iconIndex] : null);
 					ItemDefinition item = new ItemDefinition(itemId, name, itemRarity, weight, texture, value, maxStack, durability, minDamage, 0, 5f, null, null, null, maxDamage, range, speed);
 					item.Charges(iconIndex);
@@ -1539,7 +1539,7 @@ namespace Menus
 					item.Grade(grade);
 					items.Add(item);
 				}
-				if (id != GameSession.Instance().LocalPlayer.Level())
+				if (id != GameSession.GetInstance().LocalPlayer.Level())
 				{
 					if (!heroesById.TryGetValue(id, out var hero))
 					{
@@ -1562,7 +1562,7 @@ namespace Menus
 				int id = reader.GetInt();
 				bool open = reader.GetBool();
 				float resetTimer = reader.GetFloat();
-				GameSession.Instance().PlaceBuilding(point, typeKey, owner, id, open, resetTimer);
+				GameSession.GetInstance().PlaceBuilding(point, typeKey, owner, id, open, resetTimer);
 				if (IsHost)
 				{
 					Relay(type, reader, senderId, sender, true);
@@ -1574,7 +1574,7 @@ namespace Menus
 				new Point(reader.GetInt(), reader.GetInt());
 				string key = reader.GetString();
 				int id = reader.GetInt();
-				foreach (KeyValuePair<Point, Building> item in GameSession.Instance().Buildings)
+				foreach (KeyValuePair<Point, Building> item in GameSession.GetInstance().Buildings)
 				{
 					Building building = item.Value;
 					if (building.Id != id)
@@ -1631,9 +1631,9 @@ namespace Menus
 				int y = reader.GetInt();
 				int oldType = reader.GetInt();
 				Point point = new Point(x, y);
-				if (GameSession.Instance().Buildings.TryGetValue(point, out var building) && !string.Equals(building.TypeKey, StringTable.CoreTypeKey(), StringComparison.OrdinalIgnoreCase) && !(building.TypeKey == StringTable.SpawnTypeKey()) && !(building.TypeKey == StringTable.GateTypeKey()))
+				if (GameSession.GetInstance().Buildings.TryGetValue(point, out var building) && !string.Equals(building.TypeKey, StringTable.CoreTypeKey(), StringComparison.OrdinalIgnoreCase) && !(building.TypeKey == StringTable.SpawnTypeKey()) && !(building.TypeKey == StringTable.GateTypeKey()))
 				{
-					GameSession.Instance().Buildings.Remove(point);
+					GameSession.GetInstance().Buildings.Remove(point);
 					NetDataWriter netDataWriter = new NetDataWriter();
 					netDataWriter.Put((byte)105);
 					netDataWriter.Put(x);
@@ -1649,14 +1649,14 @@ namespace Menus
 				int y = reader.GetInt();
 				reader.GetInt();
 				Point point = new Point(x, y);
-				if (!GameSession.Instance().Buildings.TryGetValue(point, out var building))
+				if (!GameSession.GetInstance().Buildings.TryGetValue(point, out var building))
 				{
 					break;
 				}
-				GameSession.Instance().Buildings.Remove(point);
-				if (ReferenceEquals(GameSession.Instance().SelectedBuilding(), building))
+				GameSession.GetInstance().Buildings.Remove(point);
+				if (ReferenceEquals(GameSession.GetInstance().SelectedBuilding(), building))
 				{
-					GameSession.Instance().SelectBuilding(null);
+					GameSession.GetInstance().SelectBuilding(null);
 				}
 				break;
 			}
@@ -1673,7 +1673,7 @@ namespace Menus
 				int seed = reader.GetInt();
 				Point from = new Point(fromX, fromY);
 				Point to = new Point(toX, toY);
-				if (!GameSession.Instance().MoveBuilding(from, to, seed))
+				if (!GameSession.GetInstance().MoveBuilding(from, to, seed))
 				{
 					break;
 				}
@@ -1696,7 +1696,7 @@ namespace Menus
 				int seed = reader.GetInt();
 				Point from = new Point(fromX, fromY);
 				Point to = new Point(toX, toY);
-				GameSession.Instance().MoveBuilding(from, to, seed);
+				GameSession.GetInstance().MoveBuilding(from, to, seed);
 				break;
 			}
 			case 7:
@@ -1720,7 +1720,7 @@ namespace Menus
 				int level = reader.GetInt();
 				int modifier = reader.GetInt();
 				int xpGain = reader.GetInt();
-				GameSession.Instance().SpawnEnemy(spawnerId, position, damage, hits, status, width, height, ownerId, entityId, rotation, pierces, extraDot, hasSound, size, snareTiles, isSummoned, level, modifier, xpGain);
+				GameSession.GetInstance().SpawnEnemy(spawnerId, position, damage, hits, status, width, height, ownerId, entityId, rotation, pierces, extraDot, hasSound, size, snareTiles, isSummoned, level, modifier, xpGain);
 				break;
 			}
 			case 15:
@@ -1748,7 +1748,7 @@ namespace Menus
 				int level = reader.GetInt();
 				int modifier = reader.GetInt();
 				int xpGain = reader.GetInt();
-				GameSession.Instance().SpawnEnemy(spawnerId, position, damage, hits, status, width, height, ownerId, entityId, rotation, pierces, extraDot, hasSound, size, snareTiles, isSummoned, level, modifier, xpGain);
+				GameSession.GetInstance().SpawnEnemy(spawnerId, position, damage, hits, status, width, height, ownerId, entityId, rotation, pierces, extraDot, hasSound, size, snareTiles, isSummoned, level, modifier, xpGain);
 				NetDataWriter netDataWriter = new NetDataWriter();
 				netDataWriter.Put((byte)7);
 				netDataWriter.Put(spawnerId);
@@ -1783,10 +1783,10 @@ namespace Menus
 				int x = reader.GetInt();
 				int y = reader.GetInt();
 				Point key = new Point(x, y);
-				if (GameSession.Instance().Buildings.TryGetValue(key, out var building))
+				if (GameSession.GetInstance().Buildings.TryGetValue(key, out var building))
 				{
 					building.SetHealth(0L);
-					GameSession.Instance().Buildings.Remove(key);
+					GameSession.GetInstance().Buildings.Remove(key);
 				}
 				NetDataWriter netDataWriter = new NetDataWriter();
 				netDataWriter.Put((byte)12);
@@ -1815,19 +1815,19 @@ namespace Menus
 					int hits = reader.GetInt();
 					if (!reader.GetBool())
 					{
-						if (GameSession.Instance().Spawner.GetEnemies().TryGetValue(key, out var removed))
+						if (GameSession.GetInstance().Spawner.GetEnemies().TryGetValue(key, out var removed))
 						{
 							if (removed.IsAlive())
 							{
 								removed.SetHealth(0L);
 								removed.Die();
 							}
-							GameSession.Instance().OnEnemyRemoved(removed);
+							GameSession.GetInstance().OnEnemyRemoved(removed);
 						}
-						GameSession.Instance().Spawner.DespawnEnemy(key);
+						GameSession.GetInstance().Spawner.DespawnEnemy(key);
 						continue;
 					}
-					if (!GameSession.Instance().Spawner.GetEnemies().TryGetValue(key, out var enemy))
+					if (!GameSession.GetInstance().Spawner.GetEnemies().TryGetValue(key, out var enemy))
 					{
 						continue;
 					}
@@ -1844,7 +1844,7 @@ namespace Menus
 			{
 				Point point = new Point(reader.GetInt(), reader.GetInt());
 				long change = reader.GetLong();
-				if (GameSession.Instance().Buildings.TryGetValue(point, out var building))
+				if (GameSession.GetInstance().Buildings.TryGetValue(point, out var building))
 				{
 					building.ApplySpeedChange(change);
 				}
@@ -1856,26 +1856,26 @@ namespace Menus
 				int x = reader.GetInt();
 				int y = reader.GetInt();
 				Point point = new Point(x, y);
-				if (!GameSession.Instance().Buildings.TryGetValue(point, out var building))
+				if (!GameSession.GetInstance().Buildings.TryGetValue(point, out var building))
 				{
 					break;
 				}
 				building.SetHealth(0L);
-				GameSession.Instance().Buildings.Remove(point);
+				GameSession.GetInstance().Buildings.Remove(point);
 				break;
 			}
 			case 121:
 			{
 				Point key = new Point(reader.GetInt(), reader.GetInt());
 				bool open = reader.GetBool();
-				GameSession.Instance().SetChunkOpen(key, open);
+				GameSession.GetInstance().SetChunkOpen(key, open);
 				break;
 			}
 			case 122:
 			{
 				int id = reader.GetInt();
 				float scale = reader.GetFloat();
-				foreach (KeyValuePair<Point, Building> item in GameSession.Instance().Buildings)
+				foreach (KeyValuePair<Point, Building> item in GameSession.GetInstance().Buildings)
 				{
 					Building building = item.Value;
 					if (building != null && building.Id == id)
@@ -1894,7 +1894,7 @@ namespace Menus
 				{
 					break;
 				}
-				foreach (KeyValuePair<Point, Building> item in GameSession.Instance().Buildings)
+				foreach (KeyValuePair<Point, Building> item in GameSession.GetInstance().Buildings)
 				{
 					Building building = item.Value;
 					if (building.Id == id)
@@ -1916,18 +1916,18 @@ namespace Menus
 				}
 				if (kind == 0)
 				{
-					GameSession.Instance().ApplyWorldEvent(key, value);
+					GameSession.GetInstance().ApplyWorldEvent(key, value);
 				}
 				else if (kind == 1)
 				{
-					GameSession.Instance().SetPlayerFlag(key, value != 0);
+					GameSession.GetInstance().SetPlayerFlag(key, value != 0);
 				}
 				break;
 			}
 			case 151:
-				GameSession.Instance().Messages.Add(StringTable.LobbyFullMessage());
-				GameSession.Instance().MessageTimers.Add(0f);
-				GameSession.Instance().ReturnToMenu();
+				GameSession.GetInstance().Messages.Add(StringTable.LobbyFullMessage());
+				GameSession.GetInstance().MessageTimers.Add(0f);
+				GameSession.GetInstance().ReturnToMenu();
 				break;
 			case 144:
 			{
@@ -1956,7 +1956,7 @@ namespace Menus
 				long stasisTimer = reader.GetLong();
 				string portalId = reader.GetString();
 				int instanceCount = reader.GetInt();
-				if (!GameSession.Instance().Buildings.TryGetValue(new Point(x, y), out var building) || building == null)
+				if (!GameSession.GetInstance().Buildings.TryGetValue(new Point(x, y), out var building) || building == null)
 				{
 					break;
 				}
@@ -1993,14 +1993,14 @@ namespace Menus
 					bool ready = reader.GetBool();
 					players.Add((id, slot, ready));
 				}
-				GameSession.Instance().ApplyLobbyState(started, locked, countdown, players);
+				GameSession.GetInstance().ApplyLobbyState(started, locked, countdown, players);
 				break;
 			}
 			case 141:
 			{
 				int id = reader.GetInt();
 				int bit = reader.GetInt();
-				GameSession.Instance().SetUpgradeBit(id, bit);
+				GameSession.GetInstance().SetUpgradeBit(id, bit);
 				if (IsHost)
 				{
 					Relay(type, reader, senderId, sender, true);
@@ -2011,9 +2011,9 @@ namespace Menus
 			{
 				int id = reader.GetInt();
 				long amount = reader.GetLong();
-				if ((id == GameSession.Instance().LocalPlayer.Level() || id == -1) && amount > 0)
+				if ((id == GameSession.GetInstance().LocalPlayer.Level() || id == -1) && amount > 0)
 				{
-					GameSession.Instance().LocalPlayer.Target = (int)Math.Min((long)GameSession.Instance().LocalPlayer.Target + amount, int.MaxValue);
+					GameSession.GetInstance().LocalPlayer.Target = (int)Math.Min((long)GameSession.GetInstance().LocalPlayer.Target + amount, int.MaxValue);
 					if (id == -1)
 					{
 						logLines.Add(StringTable.GoldReceivedPrefix() + amount + StringTable.GoldReceivedSuffix());
@@ -2026,7 +2026,7 @@ namespace Menus
 				int x = reader.GetInt();
 				int y = reader.GetInt();
 				long amount = reader.GetLong();
-				if (amount <= 0 || !GameSession.Instance().Buildings.TryGetValue(new Point(x, y), out var building))
+				if (amount <= 0 || !GameSession.GetInstance().Buildings.TryGetValue(new Point(x, y), out var building))
 				{
 					break;
 				}
@@ -2046,7 +2046,7 @@ namespace Menus
 				{
 					Relay(type, reader, senderId, sender, true);
 				}
-				if (GameSession.Instance().Spawner.GetEnemies().TryGetValue(key, out var enemy))
+				if (GameSession.GetInstance().Spawner.GetEnemies().TryGetValue(key, out var enemy))
 				{
 					enemy.TakeDamage(damage, element, null, false, null, 1f, false, null, true);
 				}
@@ -2069,8 +2069,8 @@ namespace Menus
 					}
 				}
 				SetIsLoaded(true);
-				GameSession.Instance()?.Messages.Add(StringTable.TileIdsReceivedPrefix() + rows + StringTable.Times() + columns);
-				GameSession.Instance()?.MessageTimers.Add(0f);
+				GameSession.GetInstance()?.Messages.Add(StringTable.TileIdsReceivedPrefix() + rows + StringTable.Times() + columns);
+				GameSession.GetInstance()?.MessageTimers.Add(0f);
 				break;
 			}
 			case 116:
@@ -2091,8 +2091,8 @@ namespace Menus
 					expectedTileChunks = chunkCount;
 					tileRows = rows;
 					tileColumns = columns;
-					GameSession.Instance()?.Messages.Add(StringTable.TileChunksExpectedPrefix() + chunkCount + StringTable.TileChunksExpectedSuffix());
-					GameSession.Instance()?.MessageTimers.Add(0f);
+					GameSession.GetInstance()?.Messages.Add(StringTable.TileChunksExpectedPrefix() + chunkCount + StringTable.TileChunksExpectedSuffix());
+					GameSession.GetInstance()?.MessageTimers.Add(0f);
 				}
 				NetDataWriter chunk = new NetDataWriter();
 				chunk.Put(offset);
@@ -2127,8 +2127,8 @@ namespace Menus
 						}
 						TileIds = tileIds;
 						SetIsLoaded(true);
-						GameSession.Instance()?.Messages.Add(StringTable.TileChunksCompletePrefix() + rows + StringTable.Times() + columns + StringTable.ChunkCountSeparator() + chunkCount + StringTable.TileChunksCompleteSuffix());
-						GameSession.Instance()?.MessageTimers.Add(0f);
+						GameSession.GetInstance()?.Messages.Add(StringTable.TileChunksCompletePrefix() + rows + StringTable.Times() + columns + StringTable.ChunkCountSeparator() + chunkCount + StringTable.TileChunksCompleteSuffix());
+						GameSession.GetInstance()?.MessageTimers.Add(0f);
 					}
 					receivedTileChunks.Clear();
 					expectedTileChunks = 0;
@@ -2263,13 +2263,13 @@ namespace Menus
 				int key = reader.GetInt();
 				string status = reader.GetString();
 				int buildingId = reader.GetInt();
-				if (GameSession.Instance().Spawner != null && GameSession.Instance().Spawner.GetEnemies().TryGetValue(key, out var enemy))
+				if (GameSession.GetInstance().Spawner != null && GameSession.GetInstance().Spawner.GetEnemies().TryGetValue(key, out var enemy))
 				{
 					enemy.ShowStatus(status);
 				}
 				if (buildingId >= 0)
 				{
-					foreach (Building building in GameSession.Instance().Buildings.Values)
+					foreach (Building building in GameSession.GetInstance().Buildings.Values)
 					{
 						if (building != null && building.Id == buildingId)
 						{
@@ -2287,14 +2287,14 @@ namespace Menus
 			{
 				Point key = new Point(reader.GetInt(), reader.GetInt());
 				int effect = reader.GetInt();
-				GameSession.Instance().ApplyPointEffect(key, effect);
+				GameSession.GetInstance().ApplyPointEffect(key, effect);
 				break;
 			}
 			case 150:
 			{
 				Point key = new Point(reader.GetInt(), reader.GetInt());
 				float scale = reader.GetFloat();
-				GameSession.Instance().SetBuildingScale(key, scale);
+				GameSession.GetInstance().SetBuildingScale(key, scale);
 				break;
 			}
 			case 109:
@@ -2353,9 +2353,9 @@ namespace Menus
 				int rank = reader.GetInt();
 				ItemGrade grade = ItemDefinition.GradeFromByte(reader.GetByte());
 				Point point = new Point(x, y);
-				if (GameSession.Instance().Buildings.TryGetValue(point, out var building))
+				if (GameSession.GetInstance().Buildings.TryGetValue(point, out var building))
 				{
-					List<Texture2D> icons = GameSession.Instance().Assets.ItemIcons();
+					List<Texture2D> icons = GameSession.GetInstance().Assets.ItemIcons();
 					Texture2D texture = ((charges >= 0 && charges < icons.Count) ? icons[charges] : null);
 					ItemDefinition item = new ItemDefinition(itemId, name, itemRarity, weight, texture, value, maxStack, durability, minDamage, 0, 5f, null, null, null, maxDamage, range, speed);
 					if (maxCharges >= 0 && tier > 0 && radius > 0f)
@@ -2414,7 +2414,7 @@ namespace Menus
 				int y = reader.GetInt();
 				int itemId = reader.GetInt();
 				Point point = new Point(x, y);
-				if (GameSession.Instance().Buildings.TryGetValue(point, out var building))
+				if (GameSession.GetInstance().Buildings.TryGetValue(point, out var building))
 				{
 					ItemDefinition item = building.Items.FirstOrDefault(entry => entry.Sockets() == itemId);
 					if (item != null)
@@ -2436,7 +2436,7 @@ namespace Menus
 				int toY = reader.GetInt();
 				Point from = new Point(fromX, fromY);
 				Point to = new Point(toX, toY);
-				GameSession.Instance().SwapTiles(from, to);
+				GameSession.GetInstance().SwapTiles(from, to);
 				if (IsHost)
 				{
 					Relay(type, reader, senderId, sender, true);
@@ -2446,14 +2446,14 @@ namespace Menus
 			case 14:
 			{
 				int key = reader.GetInt();
-				if (!GameSession.Instance().Spawner.GetEnemies().TryGetValue(key, out var enemy))
+				if (!GameSession.GetInstance().Spawner.GetEnemies().TryGetValue(key, out var enemy))
 				{
 					break;
 				}
 				enemy.SetHealth(0L);
 				enemy.Die();
-				GameSession.Instance().Spawner.DespawnEnemy(key);
-				GameSession.Instance().OnEnemyRemoved(enemy);
+				GameSession.GetInstance().Spawner.DespawnEnemy(key);
+				GameSession.GetInstance().OnEnemyRemoved(enemy);
 				break;
 			}
 			case 134:
@@ -2464,18 +2464,18 @@ namespace Menus
 				int special = reader.GetInt();
 				int element = reader.GetInt();
 				int secondElement = reader.GetInt();
-				Dictionary<int, Enemy> enemies = GameSession.Instance().Spawner.GetEnemies();
+				Dictionary<int, Enemy> enemies = GameSession.GetInstance().Spawner.GetEnemies();
 				enemies.TryGetValue(sourceId, out var source);
 				if (enemies.TryGetValue(id, out var enemy))
 				{
 					enemy.Transform(phase, (Enemy.SpecialType)special, (ElementType)element, (ElementType)secondElement);
-					GameSession.Instance().Spawner.ReleaseCell(enemy.Position);
+					GameSession.GetInstance().Spawner.ReleaseCell(enemy.Position);
 					if (source != null)
 					{
-						GameSession.Instance().MergeEnemies(source, enemy);
+						GameSession.GetInstance().MergeEnemies(source, enemy);
 					}
 				}
-				GameSession.Instance().Spawner.RemoveEnemy(sourceId);
+				GameSession.GetInstance().Spawner.RemoveEnemy(sourceId);
 				break;
 			}
 			case 16:
@@ -2485,7 +2485,7 @@ namespace Menus
 					break;
 				}
 				int key = reader.GetInt();
-				if (GameSession.Instance().Spawner.GetEnemies().TryGetValue(key, out var enemy))
+				if (GameSession.GetInstance().Spawner.GetEnemies().TryGetValue(key, out var enemy))
 				{
 					if (enemy.Health() > 0)
 					{
@@ -2493,22 +2493,22 @@ namespace Menus
 					}
 					enemy.SetHealth(0L);
 					enemy.Die();
-					GameSession.Instance().Spawner.DespawnEnemy(key);
-					GameSession.Instance().OnEnemyRemoved(enemy);
-					if (GameSession.Instance().IsVersusMode() && enemy.OwnerId < 0 && !enemy.IsSummoned)
+					GameSession.GetInstance().Spawner.DespawnEnemy(key);
+					GameSession.GetInstance().OnEnemyRemoved(enemy);
+					if (GameSession.GetInstance().IsVersusMode() && enemy.OwnerId < 0 && !enemy.IsSummoned)
 					{
-						GameSession.Instance().KillCount += 1 + enemy.BonusKills();
+						GameSession.GetInstance().KillCount += 1 + enemy.BonusKills();
 					}
 				}
 				NetDataWriter netDataWriter = new NetDataWriter();
 				netDataWriter.Put((byte)14);
 				netDataWriter.Put(key);
 				SendToClients(netDataWriter, DeliveryMethod.ReliableOrdered);
-				if (GameSession.Instance().IsVersusMode())
+				if (GameSession.GetInstance().IsVersusMode())
 				{
 					NetDataWriter netDataWriter2 = new NetDataWriter();
 					netDataWriter2.Put((byte)114);
-					netDataWriter2.Put(GameSession.Instance().KillCount);
+					netDataWriter2.Put(GameSession.GetInstance().KillCount);
 					SendToClients(netDataWriter2, DeliveryMethod.ReliableOrdered);
 				}
 				break;
@@ -2516,14 +2516,14 @@ namespace Menus
 			case 103:
 			{
 				int id = reader.GetInt();
-				GameSession.Instance().LocalPlayer.Level(id);
+				GameSession.GetInstance().LocalPlayer.Level(id);
 				Console.WriteLine(StringTable.AssignedIdPrefix() + id);
 				break;
 			}
 			case 110:
 			{
 				bool hub = reader.GetBool();
-				GameSession.Instance().SetHubMode(hub);
+				GameSession.GetInstance().SetHubMode(hub);
 				if (hub)
 				{
 					logLines.Add(StringTable.HubModeMessage());
@@ -2557,7 +2557,7 @@ namespace Menus
 					modifier.Tint(SpeciesCatalog.GetSpecies(mode)?.GetColor() ?? Color.White);
 					modifierStack.Add2(modifier);
 				}
-				GameSession.Instance().ApplyBossModifiers(level, modifierStack, index);
+				GameSession.GetInstance().ApplyBossModifiers(level, modifierStack, index);
 				break;
 			}
 			case 112:
@@ -2565,7 +2565,7 @@ namespace Menus
 				int count = reader.GetInt();
 				int seed = reader.GetInt();
 				int radius = reader.GetInt();
-				GameSession.Instance().ApplyWaveSettings(count, seed, radius);
+				GameSession.GetInstance().ApplyWaveSettings(count, seed, radius);
 				break;
 			}
 			case 113:
@@ -2575,13 +2575,13 @@ namespace Menus
 				float enemyDmgMul = reader.GetFloat();
 				float enemyDropMul = reader.GetFloat();
 				int difficultyRating = reader.GetInt();
-				GameSession.Instance().ApplyDifficulty((DifficultyLevel)preset, enemyHpMul, enemyDmgMul, enemyDropMul, difficultyRating);
+				GameSession.GetInstance().ApplyDifficulty((DifficultyLevel)preset, enemyHpMul, enemyDmgMul, enemyDropMul, difficultyRating);
 				break;
 			}
 			case 114:
 			{
 				int value = reader.GetInt();
-				GameSession.Instance().KillCount = value;
+				GameSession.GetInstance().KillCount = value;
 				break;
 			}
 			case 20:
@@ -2594,9 +2594,9 @@ namespace Menus
 				Point fromKey = new Point(fromX, fromY);
 				Point toKey = new Point(toX, toY);
 				RoomLink roomLink = (RoomLink)property;
-				if (GameSession.Instance().Buildings.TryGetValue(fromKey, out var fromBuilding) && GameSession.Instance().Buildings.TryGetValue(toKey, out var toBuilding))
+				if (GameSession.GetInstance().Buildings.TryGetValue(fromKey, out var fromBuilding) && GameSession.GetInstance().Buildings.TryGetValue(toKey, out var toBuilding))
 				{
-					GameSession.Instance().LinkManager.Link(fromBuilding, toBuilding, roomLink);
+					GameSession.GetInstance().LinkManager.Link(fromBuilding, toBuilding, roomLink);
 				}
 				if (IsHost)
 				{
@@ -2625,7 +2625,7 @@ namespace Menus
 					byte element = reader.GetByte();
 					byte extra = reader.GetByte();
 					bool echoed = reader.GetBool();
-					foreach (Building building in GameSession.Instance().Buildings.Values)
+					foreach (Building building in GameSession.GetInstance().Buildings.Values)
 					{
 						if (building.Id == id)
 						{
@@ -2634,7 +2634,7 @@ namespace Menus
 							break;
 						}
 					}
-					GameSession.Instance().ApplyWaveSpawn(id, new Vector2(x, y), new Vector2(dirX, dirY), duration, firstFlag, secondFlag, angle, (ElementType)element, extra);
+					GameSession.GetInstance().ApplyWaveSpawn(id, new Vector2(x, y), new Vector2(dirX, dirY), duration, firstFlag, secondFlag, angle, (ElementType)element, extra);
 				}
 				break;
 			}
@@ -2651,10 +2651,10 @@ namespace Menus
 				long holdMs = reader.GetLong();
 				float rangeMul = reader.GetFloat();
 				Point key = new Point(keyX, keyY);
-				if (GameSession.Instance().Buildings.TryGetValue(key, out var building) && building != null)
+				if (GameSession.GetInstance().Buildings.TryGetValue(key, out var building) && building != null)
 				{
 					SeekingOrb orb = new SeekingOrb(new Vector2(x, y), building, null, holdMs, rangeMul, true);
-					GameSession.Instance().Spawner?.AddHazard(orb);
+					GameSession.GetInstance().Spawner?.AddHazard(orb);
 				}
 				break;
 			}
@@ -2664,7 +2664,7 @@ namespace Menus
 				reader.GetInt();
 				int id = reader.GetInt();
 				string label = reader.GetString();
-				foreach (KeyValuePair<Point, Building> item in GameSession.Instance().Buildings)
+				foreach (KeyValuePair<Point, Building> item in GameSession.GetInstance().Buildings)
 				{
 					if (item.Value.Id == id)
 					{
@@ -2683,7 +2683,7 @@ namespace Menus
 				new Point(reader.GetInt(), reader.GetInt());
 				int id = reader.GetInt();
 				string gateKey = reader.GetString();
-				foreach (KeyValuePair<Point, Building> item in GameSession.Instance().Buildings)
+				foreach (KeyValuePair<Point, Building> item in GameSession.GetInstance().Buildings)
 				{
 					Building building = item.Value;
 					if (building.Id == id)
@@ -2703,7 +2703,7 @@ namespace Menus
 				new Point(reader.GetInt(), reader.GetInt());
 				int id = reader.GetInt();
 				ElementType element = (ElementType)reader.GetInt();
-				foreach (KeyValuePair<Point, Building> item in GameSession.Instance().Buildings)
+				foreach (KeyValuePair<Point, Building> item in GameSession.GetInstance().Buildings)
 				{
 					Building building = item.Value;
 					if (building.Id == id)
@@ -2732,7 +2732,7 @@ namespace Menus
 						array[i] = value;
 					}
 				}
-				foreach (KeyValuePair<Point, Building> item in GameSession.Instance().Buildings)
+				foreach (KeyValuePair<Point, Building> item in GameSession.GetInstance().Buildings)
 				{
 					Building building = item.Value;
 					if (building.Id == id)
@@ -2814,7 +2814,7 @@ namespace Menus
 		private void SendTileFlagsTo(int playerId)
 		{
 			TileMap map;
-			if ((map = hostMap ?? GameSession.Instance()?.Map) == null || map.Flags == null)
+			if ((map = hostMap ?? GameSession.GetInstance()?.Map) == null || map.Flags == null)
 			{
 				return;
 			}
@@ -2959,7 +2959,7 @@ namespace Menus
 				netDataWriter.Put(settings?.Scale() ?? 1f);
 				netDataWriter.Put(settings?.Spacing() ?? 1f);
 				netDataWriter.Put(settings?.Opacity() ?? 1f);
-				netDataWriter.Put(GameSession.Instance().DifficultyRating());
+				netDataWriter.Put(GameSession.GetInstance().DifficultyRating());
 				SendToClients(netDataWriter, DeliveryMethod.ReliableOrdered);
 				logLines.Add(StringTable.DifficultySentPrefix() + level + StringTable.DifficultySentSuffix());
 			}
@@ -2987,7 +2987,7 @@ namespace Menus
 			lastSentDashing = dashing;
 			NetDataWriter netDataWriter = new NetDataWriter();
 			netDataWriter.Put((byte)5);
-			netDataWriter.Put(GameSession.Instance().LocalPlayer.Level());
+			netDataWriter.Put(GameSession.GetInstance().LocalPlayer.Level());
 			netDataWriter.Put(position.X);
 			netDataWriter.Put(position.Y);
 			netDataWriter.Put(moving);
@@ -3244,15 +3244,15 @@ namespace Menus
 		{
 			if (IsHost)
 			{
-				if (GameSession.Instance().Spawner.GetEnemies().TryGetValue(id, out var value))
+				if (GameSession.GetInstance().Spawner.GetEnemies().TryGetValue(id, out var value))
 				{
 					value.SetHealth(0L);
 					value.Die();
-					GameSession.Instance().Spawner.DespawnEnemy(id);
-					GameSession.Instance().OnEnemyRemoved(value);
-					if (GameSession.Instance().IsVersusMode() && value.OwnerId < 0 && !value.IsSummoned)
+					GameSession.GetInstance().Spawner.DespawnEnemy(id);
+					GameSession.GetInstance().OnEnemyRemoved(value);
+					if (GameSession.GetInstance().IsVersusMode() && value.OwnerId < 0 && !value.IsSummoned)
 					{
-						GameSession.Instance().KillCount += 1 + value.BonusKills();
+						GameSession.GetInstance().KillCount += 1 + value.BonusKills();
 					}
 				}
 				NetDataWriter netDataWriter = new NetDataWriter();
@@ -3293,11 +3293,11 @@ namespace Menus
 			netDataWriter.Put((byte)14);
 			netDataWriter.Put(id);
 			SendToClients(netDataWriter, DeliveryMethod.ReliableOrdered);
-			if (GameSession.Instance().IsVersusMode())
+			if (GameSession.GetInstance().IsVersusMode())
 			{
 				NetDataWriter netDataWriter2 = new NetDataWriter();
 				netDataWriter2.Put((byte)114);
-				netDataWriter2.Put(GameSession.Instance().KillCount);
+				netDataWriter2.Put(GameSession.GetInstance().KillCount);
 				SendToClients(netDataWriter2, DeliveryMethod.ReliableOrdered);
 			}
 		}
@@ -3495,17 +3495,17 @@ namespace Menus
 				string[] array = key.Split('|');
 				if (array.Length >= 4 && int.TryParse(array[2], out var result) && int.TryParse(array[3], out var result2))
 				{
-					GameSession.Instance().TriggerMapEffect(array[1], amount, ownerId, (ElementType)result, result2 != 0, true);
+					GameSession.GetInstance().TriggerMapEffect(array[1], amount, ownerId, (ElementType)result, result2 != 0, true);
 				}
 				return;
 			}
 			if (key == StringTable.StrengthKey())
 			{
-				GameSession.Instance().BonusStrength += amount;
+				GameSession.GetInstance().BonusStrength += amount;
 			}
 			else if (key == StringTable.SlowKey())
 			{
-				GameSession.Instance().SlowActive = true;
+				GameSession.GetInstance().SlowActive = true;
 			}
 			else if (key == StringTable.HalveKey())
 			{
@@ -3513,83 +3513,83 @@ namespace Menus
 			}
 			else if (key == StringTable.BioKey())
 			{
-				GameSession.Instance().ApplyBio(ownerId);
+				GameSession.GetInstance().ApplyBio(ownerId);
 			}
 			else if (key == StringTable.StunKey())
 			{
-				GameSession.Instance().ApplyStun(ownerId);
+				GameSession.GetInstance().ApplyStun(ownerId);
 			}
 			else if (key == StringTable.ParalysisKey())
 			{
-				GameSession.Instance().ApplyParalysis(ownerId);
+				GameSession.GetInstance().ApplyParalysis(ownerId);
 			}
 			else if (key == StringTable.RainKey())
 			{
-				GameSession.Instance().ApplyRain(ownerId);
+				GameSession.GetInstance().ApplyRain(ownerId);
 			}
 			else if (key == StringTable.StormKey())
 			{
-				GameSession.Instance().ApplyStorm(ownerId);
+				GameSession.GetInstance().ApplyStorm(ownerId);
 			}
 			else if (key == StringTable.SpectreKey())
 			{
-				GameSession.Instance().ApplySpectre(ownerId);
+				GameSession.GetInstance().ApplySpectre(ownerId);
 			}
 			else if (key == StringTable.WraithKey())
 			{
-				GameSession.Instance().ApplyWraith(ownerId, amount);
+				GameSession.GetInstance().ApplyWraith(ownerId, amount);
 			}
 			else if (key == StringTable.DarkWraithKey())
 			{
-				GameSession.Instance().ApplyDarkWraith(ownerId);
+				GameSession.GetInstance().ApplyDarkWraith(ownerId);
 			}
 			else if (key == StringTable.RageKey())
 			{
-				GameSession.Instance().ApplyRage(ownerId);
+				GameSession.GetInstance().ApplyRage(ownerId);
 			}
 			else if (key == StringTable.AntiMagicKey())
 			{
-				GameSession.Instance().ApplyAntiMagic(ownerId);
+				GameSession.GetInstance().ApplyAntiMagic(ownerId);
 			}
 			else if (key == StringTable.BrazenKey())
 			{
-				GameSession.Instance().ApplyBrazen(ownerId);
+				GameSession.GetInstance().ApplyBrazen(ownerId);
 			}
 			else if (key == StringTable.BlazeKey())
 			{
-				GameSession.Instance().ApplyBlaze(ownerId);
+				GameSession.GetInstance().ApplyBlaze(ownerId);
 			}
 			else if (key == StringTable.IlluminateKey())
 			{
-				GameSession.Instance().ApplyIlluminate(ownerId);
+				GameSession.GetInstance().ApplyIlluminate(ownerId);
 			}
 			else if (key == StringTable.MeekKey())
 			{
-				GameSession.Instance().ApplyMeek(ownerId, amount);
+				GameSession.GetInstance().ApplyMeek(ownerId, amount);
 			}
 			else if (key == StringTable.StoneKey())
 			{
-				GameSession.Instance().ApplyStone(ownerId, amount);
+				GameSession.GetInstance().ApplyStone(ownerId, amount);
 			}
 			else if (key == StringTable.CharKey())
 			{
-				GameSession.Instance().ApplyChar(ownerId);
+				GameSession.GetInstance().ApplyChar(ownerId);
 			}
 			else if (key == StringTable.MaulKey())
 			{
-				GameSession.Instance().ApplyMaul(ownerId);
+				GameSession.GetInstance().ApplyMaul(ownerId);
 			}
 			else if (key == StringTable.HushKey())
 			{
-				GameSession.Instance().ApplyHush(ownerId);
+				GameSession.GetInstance().ApplyHush(ownerId);
 			}
 			else if (key == StringTable.CurseKey())
 			{
-				GameSession.Instance().ApplyCurse(ownerId);
+				GameSession.GetInstance().ApplyCurse(ownerId);
 			}
 			else
 			{
-				foreach (Building building in GameSession.Instance().Buildings.Values)
+				foreach (Building building in GameSession.GetInstance().Buildings.Values)
 				{
 					if (building.OwnerId != ownerId || key == null)
 					{
@@ -3647,8 +3647,8 @@ namespace Menus
 
 		private void HalveBuildingLevel(int ownerId)
 		{
-			GameSession.Instance().ApplyHalving(ownerId);
-			List<Building> list = GameSession.Instance().Buildings.Values.Where((building) => building.IsPlaced() && building.TypeKey == StringTable.ResettableTypeKey() && building.OwnerId == ownerId).OrderBy((building) => building.Id)
+			GameSession.GetInstance().ApplyHalving(ownerId);
+			List<Building> list = GameSession.GetInstance().Buildings.Values.Where((building) => building.IsPlaced() && building.TypeKey == StringTable.ResettableTypeKey() && building.OwnerId == ownerId).OrderBy((building) => building.Id)
 				.ToList();
 			if (list.Count == 0)
 			{
@@ -3660,8 +3660,8 @@ namespace Menus
 			if (num < level)
 			{
 				obj.Level = num;
-				obj.UpgradeCost = ((GameSession.Instance().Campaign != null && !GameSession.Instance().IsVersusMode()) ? (100 + 25 * (num - 1)) : (7 + 9 * (num - 1)));
-				obj.Texture = ((num > 1) ? GameSession.Instance().Assets.UpgradedTexture() : GameSession.Instance().Assets.BaseTexture());
+				obj.UpgradeCost = ((GameSession.GetInstance().Campaign != null && !GameSession.GetInstance().IsVersusMode()) ? (100 + 25 * (num - 1)) : (7 + 9 * (num - 1)));
+				obj.Texture = ((num > 1) ? GameSession.GetInstance().Assets.UpgradedTexture() : GameSession.GetInstance().Assets.BaseTexture());
 			}
 		}
 
@@ -3671,11 +3671,11 @@ namespace Menus
 			{
 				if (!isUpdate)
 				{
-					GameSession.Instance().SpawnEnemy(spawnerId, position, damage, hits, status, width, height, ownerId, entityId, rotation, pierces, extraDot, hasSound, size, snareTiles, isSummoned, level, modifier, xpGain);
+					GameSession.GetInstance().SpawnEnemy(spawnerId, position, damage, hits, status, width, height, ownerId, entityId, rotation, pierces, extraDot, hasSound, size, snareTiles, isSummoned, level, modifier, xpGain);
 				}
 				else
 				{
-					EnemySpawner spawner = GameSession.Instance().Spawner;
+					EnemySpawner spawner = GameSession.GetInstance().Spawner;
 					if (spawner != null && spawner.GetEnemies().TryGetValue(entityId, out var enemy) && enemy != null)
 					{
 						enemy.SpawnerId = spawnerId;
@@ -3995,7 +3995,7 @@ namespace Menus
 			{
 				return;
 			}
-			GameSession s = GameSession.Instance();
+			GameSession s = GameSession.GetInstance();
 			NetDataWriter netDataWriter = new NetDataWriter();
 			netDataWriter.Put((byte)140);
 			netDataWriter.Put(s.LobbyStarted);
@@ -4039,11 +4039,11 @@ namespace Menus
 
 		private void SendUpgradeBits(NetPeer peer, int playerId = -1)
 		{
-			if (GameSession.Instance().IsVersusMode())
+			if (GameSession.GetInstance().IsVersusMode())
 			{
 				return;
 			}
-			foreach (KeyValuePair<int, int> entry in GameSession.Instance().UpgradeBits)
+			foreach (KeyValuePair<int, int> entry in GameSession.GetInstance().UpgradeBits)
 			{
 				for (int i = 0; i < 12; i++)
 				{
@@ -4073,7 +4073,7 @@ namespace Menus
 			{
 				NetDataWriter netDataWriter = new NetDataWriter();
 				netDataWriter.Put((byte)144);
-				netDataWriter.Put(GameSession.Instance().LocalPlayer.Level());
+				netDataWriter.Put(GameSession.GetInstance().LocalPlayer.Level());
 				SendToServer(netDataWriter, DeliveryMethod.ReliableOrdered);
 			}
 		}
@@ -4098,7 +4098,7 @@ namespace Menus
 			{
 				return;
 			}
-			GameSession session = GameSession.Instance();
+			GameSession session = GameSession.GetInstance();
 			foreach (KeyValuePair<Point, Building> item in session.Buildings)
 			{
 				Building value = item.Value;
@@ -4271,10 +4271,10 @@ namespace Menus
 		{
 			if (IsHost)
 			{
-				if (GameSession.Instance().Buildings.TryGetValue(point, out var building))
+				if (GameSession.GetInstance().Buildings.TryGetValue(point, out var building))
 				{
 					building.SetHealth(0L);
-					GameSession.Instance().Buildings.Remove(point);
+					GameSession.GetInstance().Buildings.Remove(point);
 				}
 				NetDataWriter netDataWriter = new NetDataWriter();
 				netDataWriter.Put((byte)12);
@@ -4296,16 +4296,16 @@ namespace Menus
 		{
 			if (IsHost)
 			{
-				if (GameSession.Instance().Buildings.TryGetValue(pt, out var value))
+				if (GameSession.GetInstance().Buildings.TryGetValue(pt, out var value))
 				{
 					if (string.Equals(value.TypeKey, StringTable.CoreTypeKey(), StringComparison.OrdinalIgnoreCase) || value.TypeKey == StringTable.SpawnTypeKey() || value.TypeKey == StringTable.GateTypeKey())
 					{
 						return;
 					}
-					GameSession.Instance().Buildings.Remove(pt);
-					if (ReferenceEquals(GameSession.Instance().SelectedBuilding(), value))
+					GameSession.GetInstance().Buildings.Remove(pt);
+					if (ReferenceEquals(GameSession.GetInstance().SelectedBuilding(), value))
 					{
-						GameSession.Instance().SelectBuilding(null);
+						GameSession.GetInstance().SelectBuilding(null);
 					}
 					NetDataWriter netDataWriter = new NetDataWriter();
 					netDataWriter.Put((byte)105);
@@ -4328,7 +4328,7 @@ namespace Menus
 		{
 			if (IsHost)
 			{
-				if (GameSession.Instance().MoveBuilding(from, to, seed))
+				if (GameSession.GetInstance().MoveBuilding(from, to, seed))
 				{
 					NetDataWriter netDataWriter = new NetDataWriter();
 					netDataWriter.Put((byte)107);

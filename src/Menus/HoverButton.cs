@@ -181,7 +181,7 @@ namespace Menus
             // over the button.
             if (isHovered && !wasHovered)
             {
-                if (GameSession.GetCurrent()?.Sounds?.GetHoverSound() is { } hoverSound)
+                if (GameSession.GetInstance()?.Sounds?.GetHoverSound() is { } hoverSound)
                 {
                     AudioManager.PlaySoundAt(hoverSound, 1.1f, null, null, 5000f);
                 }
@@ -209,7 +209,7 @@ namespace Menus
                 {
                     lastClickTime = now;
 
-                    if (GameSession.GetCurrent()?.Sounds?.GetClickSound() is { } clickSound)
+                    if (GameSession.GetInstance()?.Sounds?.GetClickSound() is { } clickSound)
                     {
                         AudioManager.PlaySoundAt(clickSound, 1.1f, null, null, 5000f);
                     }
@@ -283,11 +283,11 @@ namespace Menus
                         (int)(textSize.X + 10),
                         (int)(textSize.Y + 4));
 
-                    // This assumes GameSession.GetCurrent() is non-null whenever a travel button
+                    // This assumes GameSession.GetInstance() is non-null whenever a travel button
                     // is drawn; only Pixel is null-checked.
-                    if (GameSession.GetCurrent().Pixel != null)
+                    if (GameSession.GetInstance().Pixel != null)
                     {
-                        spriteBatch.Draw(GameSession.GetCurrent().Pixel.GetTexture(), blackBg, Color.Black * 0.85f);
+                        spriteBatch.Draw(GameSession.GetInstance().Pixel.GetTexture(), blackBg, Color.Black * 0.85f);
                     }
                 }
 

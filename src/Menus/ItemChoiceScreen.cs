@@ -153,7 +153,7 @@ internal class ItemChoiceScreen
 		}
 		// This runs on every call, not just the first, so the overlay flag stays set for as long
 		// as picks are queued.
-		GameSession.Current().OverlayOpen = true;
+		GameSession.GetInstance().OverlayOpen = true;
 	}
 
 	private void BuildCards()
@@ -283,7 +283,7 @@ internal class ItemChoiceScreen
 		}
 		// A click counts only on the frame the button goes from released to pressed, so holding
 		// the button cannot select across a stage change.
-		if (this.inputLock <= 0f && mouse.LeftButton == ButtonState.Pressed && GameSession.Current().PreviousMouse.LeftButton == ButtonState.Released && this.hovered >= 0)
+		if (this.inputLock <= 0f && mouse.LeftButton == ButtonState.Pressed && GameSession.GetInstance().PreviousMouse.LeftButton == ButtonState.Released && this.hovered >= 0)
 		{
 			this.Select(this.hovered);
 		}
@@ -313,11 +313,11 @@ internal class ItemChoiceScreen
 			// The base type is looked up as BaseNames[index]. The Confirm cards come from
 			// ConfirmOptions, so the two sequences are expected to line up by position.
 			ItemDefinition item = (ItemDefinition)ItemFactory.CreateItem(0, false, false, this.selectedOffer, this.selectedTrait, ItemFactory.BaseNames[index], null);
-			GameSession.Current().Inventory.Add(item);
-			GameSession.Current().Messages.Add($"{StringTable.GrantedItemPrefix()}{item.Name}{StringTable.GrantedFromLabel()}{offer.Item2}{StringTable.GrantedTraitLabel()}{TraitUtility.GetTraitName(this.selectedTrait)}{StringTable.GrantedItemSuffix()}");
+			GameSession.GetInstance().Inventory.Add(item);
+			GameSession.GetInstance().Messages.Add($"{StringTable.GrantedItemPrefix()}{item.Name}{StringTable.GrantedFromLabel()}{offer.Item2}{StringTable.GrantedTraitLabel()}{TraitUtility.GetTraitName(this.selectedTrait)}{StringTable.GrantedItemSuffix()}");
 			// A zero age is added with each message, keeping Messages and MessageAges the same
 			// length.
-			GameSession.Current().MessageAges.Add(0f);
+			GameSession.GetInstance().MessageAges.Add(0f);
 			this.pending--;
 			this.stage = SelectionStage.Offer;
 			this.selectedTrait = ItemTrait.None;
@@ -330,7 +330,7 @@ internal class ItemChoiceScreen
 			}
 			this.isActive = false;
 			this.total = 0;
-			GameSession.Current().OverlayOpen = false;
+			GameSession.GetInstance().OverlayOpen = false;
 			break;
 		}
 		}
@@ -342,7 +342,7 @@ internal class ItemChoiceScreen
 		{
 			return;
 		}
-		TimeSpan elapsed = GameSession.Current().TotalTime();
+		TimeSpan elapsed = GameSession.GetInstance().TotalTime();
 		float time = (float)elapsed.TotalSeconds;
 		// If Reset emptied the cards but the screen is still active, the cards are rebuilt here so
 		// the layout never sees zero cards.
@@ -458,7 +458,7 @@ internal class ItemChoiceScreen
 		// current stage's pool being non-empty.
 		int cardWidth = (width - sidePad * 2 - gap * (count - 1)) / count;
 		int cardHeight = (int)((float)height / 2.1f);
-		Texture2D frame = GameSession.Current().CardFrames?.Get(0);
+		Texture2D frame = GameSession.GetInstance().CardFrames?.Get(0);
 		if (frame != null && frame.Height > 0)
 		{
 			// The framed height follows the frame aspect ratio (1.2) and is capped at height /

@@ -88,25 +88,25 @@ namespace Menus
                 // Listeners are told about the click before any check, so they fire even when the
                 // summon is then refused for lack of gold or a missing building.
                 Owner.selectionListeners?.Invoke(Monster);
-                Hero hero = GameSession.Instance().Hero;
+                Hero hero = GameSession.GetInstance().Hero;
                 // Reads gold from hero.Target and refuses when it is below the monster's cost, so
                 // the balance after the purchase is never negative. A null hero also lands here
                 // and gets the same message.
                 if (hero == null || hero.Target < Monster.Cost)
                 {
-                    GameSession.Instance().Messages.Add(StringTable.GetString6801());
+                    GameSession.GetInstance().Messages.Add(StringTable.GetString6801());
                     return;
                 }
                 Building building = null;
                 // When a building is selected it must still resolve to one; a stale selection
                 // stops the summon before any gold is taken, so nothing is charged for a failed
                 // spawn.
-                if (GameSession.Instance().HasSelectedBuilding())
+                if (GameSession.GetInstance().HasSelectedBuilding())
                 {
-                    building = GameSession.Instance().GetBuilding(GameSession.Instance().SelectedBuildingIndex());
+                    building = GameSession.GetInstance().GetBuilding(GameSession.GetInstance().SelectedBuildingIndex());
                     if (building == null)
                     {
-                        GameSession.Instance().Messages.Add(StringTable.GetString6802());
+                        GameSession.GetInstance().Messages.Add(StringTable.GetString6802());
                         return;
                     }
                 }
@@ -117,8 +117,8 @@ namespace Menus
                 // Rank earned is half the cost with integer division: a 325-gold monster gives 162
                 // rank, and a 1-gold monster would give none.
                 hero.Rank += Monster.Cost / 2;
-                GameSession.Instance().Messages.Add($"{StringTable.GetString6803()}{Monster.Cost / 2}{StringTable.GetString6804()}");
-                EnemySpawner spawner = GameSession.Instance().Spawner;
+                GameSession.GetInstance().Messages.Add($"{StringTable.GetString6803()}{Monster.Cost / 2}{StringTable.GetString6804()}");
+                EnemySpawner spawner = GameSession.GetInstance().Spawner;
                 if (spawner != null && Monster.Icon != null)
                 {
                     Facing bonuses = hero.Mode;
@@ -134,7 +134,7 @@ namespace Menus
                     // Health uses HealthBonus, which the upgrade panel sells and shows under the
                     // speed upgrade. This keeps the speed purchase tied to summoned health.
                     int health = (int)MathF.Round((float)Monster.BaseHealth * healthScale);
-                    int level = GameSession.Instance().Hero.Level;
+                    int level = GameSession.GetInstance().Hero.Level;
                     if (building != null)
                     {
                         // The id is advanced before it is read, so every spawned monster gets a
@@ -145,7 +145,7 @@ namespace Menus
                         // id is 742. int.Parse throws once the joined digits go beyond
                         // int.MaxValue, and a negative nextId would make the string unparsable.
                         int instanceId = int.Parse(level + spawner.nextId.ToString());
-                        GameSession.Instance().Summons.Spawn(Monster.Id, building.GetSpawnPosition(), attack, health, defense, range, luck, hero.Level, instanceId, false, 0f, false, 0L, false, 0, 0, false, 0, 0, -1);
+                        GameSession.GetInstance().Summons.Spawn(Monster.Id, building.GetSpawnPosition(), attack, health, defense, range, luck, hero.Level, instanceId, false, 0f, false, 0L, false, 0, 0, false, 0, 0, -1);
                     }
                     else
                     {
@@ -156,7 +156,7 @@ namespace Menus
                             spawner.AdvanceId();
                             int instanceId = int.Parse(level + spawner.nextId.ToString());
                             Vector2 position = spawner.GetLanePosition(lane);
-                            GameSession.Instance().Summons.Spawn(Monster.Id, position, attack, health, defense, range, luck, hero.Level, instanceId, false, 0f, false, 0L, false, 0, 0, false, 0, 0, -1);
+                            GameSession.GetInstance().Summons.Spawn(Monster.Id, position, attack, health, defense, range, luck, hero.Level, instanceId, false, 0f, false, 0L, false, 0, 0, false, 0, 0, -1);
                         }
                     }
                 }
@@ -379,7 +379,7 @@ namespace Menus
             titleLabel.TextColor = Color.Gold;
             titleLabel.Padding = new Thickness(0, 6);
             titleLabel.GridColumn = 1;
-            int rank = GameSession.Instance().Hero?.Rank ?? 0;
+            int rank = GameSession.GetInstance().Hero?.Rank ?? 0;
             rankLabel = new Label(StringTable.StyleName())
             {
                 Text = StringTable.RankPrefix() + rank
@@ -394,7 +394,7 @@ namespace Menus
             rankStack.Padding = new Thickness(8, 0);
             rankStack.Widgets.Add(new Image
             {
-                Renderable = new TextureRegion(GameSession.Instance().Art.GoldIcon()),
+                Renderable = new TextureRegion(GameSession.GetInstance().Art.GoldIcon()),
                 Width = 18,
                 Height = 18
             });
@@ -419,7 +419,7 @@ namespace Menus
             layout.Widgets.Add(header);
             layout.Widgets.Add(viewer);
             RootPanel.Widgets.Add(layout);
-            Rectangle clientBounds = GameSession.Instance().Window.ClientBounds;
+            Rectangle clientBounds = GameSession.GetInstance().Window.ClientBounds;
             // A saved position is used only when both coordinates are non-negative. It is clamped
             // so the panel stays inside the window, and it sits at 0 when the panel is larger than
             // the window.
@@ -490,7 +490,7 @@ namespace Menus
         {
             if (upgradePanel != null && RootPanel != null)
             {
-                Rectangle clientBounds = GameSession.Instance().Window.ClientBounds;
+                Rectangle clientBounds = GameSession.GetInstance().Window.ClientBounds;
                 int panelWidth = RootPanel.Width.GetValueOrDefault();
                 int panelHeight = RootPanel.Height.GetValueOrDefault();
                 // The upgrade panel sits 12 pixels to the right of the main panel but is pulled
@@ -508,7 +508,7 @@ namespace Menus
             {
                 return;
             }
-            Hero hero = GameSession.Instance().Hero;
+            Hero hero = GameSession.GetInstance().Hero;
             int rank = hero?.Rank ?? 0;
             // With no hero, a default Facing is used, so the labels show the default bonuses
             // instead of throwing.
@@ -568,17 +568,17 @@ namespace Menus
 
         private void PurchaseUpgrade(UpgradeKind upgrade)
         {
-            Hero hero = GameSession.Instance().Hero;
+            Hero hero = GameSession.GetInstance().Hero;
             if (hero == null)
             {
-                GameSession.Instance().Messages.Add(StringTable.NoHeroMessage());
+                GameSession.GetInstance().Messages.Add(StringTable.NoHeroMessage());
                 return;
             }
             // Each upgrade costs a flat 500 rank, matching UpgradeCost and the figure shown in the
             // cost label.
             if (hero.Rank < 500)
             {
-                GameSession.Instance().Messages.Add(StringTable.NotEnoughRankMessage());
+                GameSession.GetInstance().Messages.Add(StringTable.NotEnoughRankMessage());
                 return;
             }
             // The caps are checked before the increase, and each purchase adds 4. Range stops at
@@ -587,12 +587,12 @@ namespace Menus
             // taken.
             if (upgrade == UpgradeKind.Range && hero.Mode.RangeBonus >= 30)
             {
-                GameSession.Instance().Messages.Add(StringTable.RangeMaxedMessage());
+                GameSession.GetInstance().Messages.Add(StringTable.RangeMaxedMessage());
                 return;
             }
             if (upgrade == UpgradeKind.Luck && hero.Mode.LuckBonus >= 100)
             {
-                GameSession.Instance().Messages.Add(StringTable.LuckMaxedMessage());
+                GameSession.GetInstance().Messages.Add(StringTable.LuckMaxedMessage());
                 return;
             }
             // Rank is taken only after every refusal check has passed, so a refused purchase costs
@@ -675,7 +675,7 @@ namespace Menus
         {
             if (IsOpen)
             {
-                Rectangle clientBounds = GameSession.Instance().Window.ClientBounds;
+                Rectangle clientBounds = GameSession.GetInstance().Window.ClientBounds;
                 int panelWidth = RootPanel.Width.GetValueOrDefault();
                 int panelHeight = RootPanel.Height.GetValueOrDefault();
                 RootPanel.Left = Math.Max(0, (clientBounds.Width - panelWidth) / 2);
@@ -699,7 +699,7 @@ namespace Menus
             // A press counts only on the frame the button goes down, so holding the button while
             // moving onto the panel does not start a drag.
             bool leftPressed = leftDown && previousMouse.LeftButton == ButtonState.Released;
-            Rectangle clientBounds = GameSession.Instance().Window.ClientBounds;
+            Rectangle clientBounds = GameSession.GetInstance().Window.ClientBounds;
             int left = RootPanel.Left;
             int top = RootPanel.Top;
             // The 320×240 fallbacks match the minimum size for a panel whose width or height was
@@ -834,7 +834,7 @@ namespace Menus
 
         public static void Show(Desktop desktop, MonsterMenuPanel panel)
         {
-            ArtCatalog art = GameSession.Instance().Art;
+            ArtCatalog art = GameSession.GetInstance().Art;
             List<MonsterDefinition> monsters = new List<MonsterDefinition>
             {
                 new MonsterDefinition
@@ -1031,14 +1031,14 @@ namespace Menus
             MonsterSprite sprite = EntryTable.Find(monsterId);
             if (sprite.Texture == null)
             {
-                GameSession.Instance().Messages.Add(StringTable.MissingSpriteMessage());
+                GameSession.GetInstance().Messages.Add(StringTable.MissingSpriteMessage());
                 return;
             }
             Enemy enemy = new Enemy(position, sprite.Texture, sprite.FrameCount, sprite.FrameWidth, sprite.FrameHeight, sprite.FrameTime, sprite.Scale);
             enemy.ApplyStats(attack, health, defense, 0L);
             enemy.OwnerId = ownerId;
             enemy.SetLoreKey(LoreKey.None);
-            GameSession.Instance().Spawner.AddEnemyDirect(enemy);
+            GameSession.GetInstance().Spawner.AddEnemyDirect(enemy);
         }
 
         private Widget CreateUpgradeRow(string title, out Label valueLabel, out Button button, UpgradeKind upgrade)

@@ -177,13 +177,13 @@ namespace Menus
 
         private static readonly System.Collections.Generic.List<string> WrapBuffer = new System.Collections.Generic.List<string>(6);
 
-        private bool CanReroll => this.isLevelOffer && !this.rerollUsed && GameSession.S().aB();
+        private bool CanReroll => this.isLevelOffer && !this.rerollUsed && GameSession.GetInstance().aB();
 
         public bool IsShowing => this.isOpen;
 
         public void OpenStarterOffer()
         {
-            System.Random random = GameSession.S().hhk;
+            System.Random random = GameSession.GetInstance().hhk;
             this.isLevelOffer = false;
             this.visibleCount = BaseChoiceCount;
             this.passesLeft = 1;
@@ -200,7 +200,7 @@ namespace Menus
 
         public void Open(int level, int passes = 1, System.Action onClosed = null, bool allowCursed = false)
         {
-            GameSession session = GameSession.S();
+            GameSession session = GameSession.GetInstance();
             this.isLevelOffer = true;
             this.level = System.Math.Max(1, level);
             this.onClosed = onClosed;
@@ -246,7 +246,7 @@ namespace Menus
 
         private void RollOffers()
         {
-            GameSession session = GameSession.S();
+            GameSession session = GameSession.GetInstance();
             System.Random random = session.hhk;
             this.offers.Clear();
             System.Collections.Generic.HashSet<string> usedTags = new System.Collections.Generic.HashSet<string>();
@@ -328,7 +328,7 @@ namespace Menus
             this.sparks.Clear();
             this.motes.Clear();
             ResetSelection();
-            GameSession.S().hne = true;
+            GameSession.GetInstance().hne = true;
         }
 
         private void ResetSelection()
@@ -437,9 +437,9 @@ namespace Menus
             this.passesLeft = 1;
             // The hne flag is only lowered when bU() is false, so another screen that still needs
             // it keeps it raised.
-            if (!GameSession.S().bU())
+            if (!GameSession.GetInstance().bU())
             {
-                GameSession.S().hne = false;
+                GameSession.GetInstance().hne = false;
             }
             // Same take-then-clear order as in Open: the callback may open the overlay again and
             // set a new onClosed.
@@ -489,7 +489,7 @@ namespace Menus
             if (hovered != this.hoveredIndex && hovered >= 0)
             {
                 // A new card came under the cursor - play a tick so the player knows it's pickable.
-                AudioManager.PlaySoundAt(GameSession.S().hiz?.n(), 0.5f, default(Microsoft.Xna.Framework.Vector2?), default(Microsoft.Xna.Framework.Vector2?), 5000f);
+                AudioManager.PlaySoundAt(GameSession.GetInstance().hiz?.n(), 0.5f, default(Microsoft.Xna.Framework.Vector2?), default(Microsoft.Xna.Framework.Vector2?), 5000f);
             }
             this.hoveredIndex = hovered;
             if (this.waitForRelease)
@@ -524,8 +524,8 @@ namespace Menus
                     return;
                 }
                 ResetSelection();
-                GameSession.S().hij.Add(StringTable.axG());
-                GameSession.S().hik.Add(0f);
+                GameSession.GetInstance().hij.Add(StringTable.axG());
+                GameSession.GetInstance().hik.Add(0f);
                 return;
             }
             if (hovered < 0)
@@ -540,7 +540,7 @@ namespace Menus
             pickedIndex = index;
             phase = SelectionPhase.Revealing;
             revealTime = 0f;
-            GameSession session = GameSession.S();
+            GameSession session = GameSession.GetInstance();
             ItemDefinition item = offers[index];
             // Level offers hand the item to LootPicker; starter picks place it directly, and when
             // hjb.A rejects it a LootBeacon is dropped instead so the item is not lost.
@@ -631,9 +631,9 @@ namespace Menus
 
         private void UpdateMotes(float dt)
         {
-            int screenWidth = GameSession.S().hid;
-            int screenHeight = GameSession.S().hie;
-            System.Random random = GameSession.S().hhk;
+            int screenWidth = GameSession.GetInstance().hid;
+            int screenHeight = GameSession.GetInstance().hie;
+            System.Random random = GameSession.GetInstance().hhk;
             moteTimer += dt;
             // Motes spawn every 0.05 s, about 20 a second, and only while selecting; the timer
             // keeps running in the reveal, so a backlog does not burst out later.
@@ -669,15 +669,15 @@ namespace Menus
         // pick animation lines up exactly.
         private void LayoutCards()
         {
-            int screenWidth = GameSession.S().hid;
-            int screenHeight = GameSession.S().hie;
+            int screenWidth = GameSession.GetInstance().hid;
+            int screenHeight = GameSession.GetInstance().hie;
             // At least one column is assumed so the division below never divides by zero when
             // there are no offers.
             int count = System.Math.Max(1, visibleCount);
             int gap = count > 3 ? 24 : 34;
             int margin = count > 3 ? 60 : 80;
             // Work out how tall a card is allowed to be before scaling.
-            Microsoft.Xna.Framework.Graphics.Texture2D art = GameSession.S().hiv.A(0);
+            Microsoft.Xna.Framework.Graphics.Texture2D art = GameSession.GetInstance().hiv.A(0);
             // Card shape follows the first art texture, falling back to 0.72 width to height when
             // none is loaded.
             float aspect = ((art != null) ? ((float)art.Width / (float)art.Height) : 0.72f);
@@ -742,14 +742,14 @@ namespace Menus
             {
                 return;
             }
-            Microsoft.Xna.Framework.Graphics.Texture2D pixel = GameSession.S().hiv.A();
-            Microsoft.Xna.Framework.Graphics.SpriteFont font = GameSession.S().hia;
+            Microsoft.Xna.Framework.Graphics.Texture2D pixel = GameSession.GetInstance().hiv.A();
+            Microsoft.Xna.Framework.Graphics.SpriteFont font = GameSession.GetInstance().hia;
             if (pixel is null || font is null)
             {
                 return;
             }
-            int screenWidth = GameSession.S().hid;
-            int screenHeight = GameSession.S().hie;
+            int screenWidth = GameSession.GetInstance().hid;
+            int screenHeight = GameSession.GetInstance().hie;
             // The screen fades in over about a third of a second.
             float fade = Microsoft.Xna.Framework.MathHelper.Clamp(this.openTime * 3f, 0f, 1f);
             if (this.phase == SelectionPhase.Revealing && this.revealTime > FadeOutStart)
@@ -853,8 +853,8 @@ namespace Menus
 
         private void DrawCard(Microsoft.Xna.Framework.Graphics.SpriteBatch spriteBatch, int index, float fade, float pulse)
         {
-            Microsoft.Xna.Framework.Graphics.Texture2D pixel = GameSession.S().hiv.A();
-            Microsoft.Xna.Framework.Graphics.SpriteFont font = GameSession.S().hia;
+            Microsoft.Xna.Framework.Graphics.Texture2D pixel = GameSession.GetInstance().hiv.A();
+            Microsoft.Xna.Framework.Graphics.SpriteFont font = GameSession.GetInstance().hia;
             ItemDefinition item = offers[index];
             Microsoft.Xna.Framework.Rectangle rectangle = cardBounds[index];
             float hover = hoverAmounts[index];
@@ -902,7 +902,7 @@ namespace Menus
             spriteBatch.Draw(pixel, new Microsoft.Xna.Framework.Rectangle(frame.Right - 1, frame.Y, 1, frame.Height), dark * (0.9f * alpha));
             // Level offers reuse the three art textures in turn; starter cards have exactly three,
             // one per card.
-            Microsoft.Xna.Framework.Graphics.Texture2D art = GameSession.S().hiv.A(isLevelOffer ? index % 3 : index);
+            Microsoft.Xna.Framework.Graphics.Texture2D art = GameSession.GetInstance().hiv.A(isLevelOffer ? index % 3 : index);
             if (art is not null)
             {
                 // Crop the art to the card's shape.

@@ -62,7 +62,7 @@ namespace Menus
         {
             // Without a hero the screen refuses to open and queues a message instead. The paired
             // zero is added alongside each message, as everywhere else in this file.
-            if (GameSession.S().Q() == null) { GameSession.S().hij.Add(StringTable.ayP()); GameSession.S().hik.Add(0f); return; }
+            if (GameSession.GetInstance().Q() == null) { GameSession.GetInstance().hij.Add(StringTable.ayP()); GameSession.GetInstance().hik.Add(0f); return; }
             isOpen = true;
             sinceOpened = 0f;
             awaitingRelease = true;                                   // Ignore the click that opened the screen.
@@ -123,7 +123,7 @@ namespace Menus
                 if (bursts[index].Age > 0.9f) bursts.RemoveAt(index);
             }
 
-            GameSession session = GameSession.S();
+            GameSession session = GameSession.GetInstance();
             Caster hero = session.Q();
             if (hero == null)
                 // No hero to show: close quietly.
@@ -198,7 +198,7 @@ namespace Menus
         public void Draw(SpriteBatch spriteBatch)
         {
             if (!isOpen) return;
-            GameSession session = GameSession.S();
+            GameSession session = GameSession.GetInstance();
             Caster hero = session.Q();
             if (hero == null) return;
             Texture2D pixel = session.hiv.A();
@@ -370,7 +370,7 @@ namespace Menus
             FillCircle(spriteBatch, pixel, center, radius - 3f, Color.Lerp(VoidColor, ring, lit ? 0.35f : open ? 0.18f : 0.06f) * alpha);   // Inner fill.
 
             // The route's glyph, centered on the orb.
-            Texture2D glyph = GameSession.S().hiv.B(node.Category);
+            Texture2D glyph = GameSession.GetInstance().hiv.B(node.Category);
             if (glyph != null)
             {
                 int glyphSize = (int)((radius - 6f) * 2f);
@@ -447,10 +447,10 @@ namespace Menus
             int plateX = cursor.X + 22, plateY = cursor.Y - plateHeight / 2;
             // Flips the plate to the left of the cursor when it would run past the right edge,
             // keeping a 10-pixel margin.
-            if (plateX + plateWidth > GameSession.S().hid - 10) plateX = cursor.X - plateWidth - 22;
+            if (plateX + plateWidth > GameSession.GetInstance().hid - 10) plateX = cursor.X - plateWidth - 22;
             // Math.Clamp throws when the minimum exceeds the maximum, which happens when the plate
             // is taller than the view minus 20.
-            plateY = Math.Clamp(plateY, 10, GameSession.S().hie - plateHeight - 10);
+            plateY = Math.Clamp(plateY, 10, GameSession.GetInstance().hie - plateHeight - 10);
             Rectangle bounds = new Rectangle(plateX, plateY, plateWidth, plateHeight);
 
             spriteBatch.Draw(pixel, new Rectangle(bounds.X - 3, bounds.Y - 3, bounds.Width + 6, bounds.Height + 6), accent * (0.55f * alpha));

@@ -62,7 +62,7 @@ namespace Menus
                 // toast is taken.
                 current = pending.Dequeue();
                 elapsed = 0f;
-                SoundEffect sound = GameSession.S()?.hiz?.i();
+                SoundEffect sound = GameSession.GetInstance()?.hiz?.i();
                 if (sound != null) { AudioManager.PlaySoundAt(sound, 0.8f, null, null, 5000f); }
                 // Returning here means elapsed starts counting on the next frame, not with this
                 // frame's delta.
@@ -82,7 +82,7 @@ namespace Menus
         {
             Upgrade upgrade = current;
             if (upgrade == null) { return; }
-            GameSession session = GameSession.S();
+            GameSession session = GameSession.GetInstance();
             SpriteFont font = session?.hia;
             Texture2D pixel = session?.hiv?.A();
             if (font == null || pixel == null) { return; }
@@ -115,7 +115,7 @@ namespace Menus
             // The panel is at least as tall as the icon so the icon always fits between the
             // paddings.
             int panelHeight = System.Math.Max(IconSize, contentHeight) + (12 * 2);
-            Viewport viewport = GameSession.g();
+            Viewport viewport = GameSession.GetInstance();
             // With slide at 0 the panel starts fully off the right edge and slides left by its
             // width.
             int panelX = viewport.Width - ScreenMargin - (int)(PanelWidth * slide);

@@ -58,7 +58,7 @@ namespace Menus
 
             SoundEffect sound;
             if (kind == t.a)
-                sound = GameSession.S()?.hiz?.i() ?? null;
+                sound = GameSession.GetInstance()?.hiz?.i() ?? null;
             else
                 sound = null;
 
@@ -101,13 +101,13 @@ namespace Menus
         public static void Draw(SpriteBatch batch)
         {
             if (Items.Count == 0) return;
-            GameSession session = GameSession.S();
+            GameSession session = GameSession.GetInstance();
             SpriteFont font = session?.hia;
             Texture2D tex = session?.hiv?.A();
             // Drawing is skipped until both the font and the texture are available.
             if (font == null || tex == null) return;
 
-            Viewport vp = GameSession.g();
+            Viewport vp = GameSession.GetInstance();
 
             for (int index = 0; index < Items.Count; index++)
             {

@@ -50,7 +50,7 @@ namespace Menus
         {
             // Opening is a no-op without an active run, so Toggle cannot show the screen between
             // runs.
-            if (!GameSession.Current().IsRunActive())
+            if (!GameSession.GetInstance().IsRunActive())
             {
                 return;
             }
@@ -104,7 +104,7 @@ namespace Menus
             // Time only advances while the screen is open, so every animation here pauses when it
             // is closed.
             time += (float)game_time.ElapsedGameTime.TotalSeconds;
-            GameSession session = GameSession.Current();
+            GameSession session = GameSession.GetInstance();
             if (!session.IsRunActive())
             {
                 // If the run ends while the screen is up, it closes itself instead of staying over
@@ -197,7 +197,7 @@ namespace Menus
                 return;
             }
 
-            GameSession session = GameSession.Current();
+            GameSession session = GameSession.GetInstance();
             Texture2D texture = session.Pixels.GetTexture();
             SpriteFont font = session.Font;
             // Nothing is drawn until both the texture and the font are available.

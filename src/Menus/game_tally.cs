@@ -133,9 +133,9 @@ namespace Menus
 
             // With no session or no buildings, the totals stay zero but existing players remain
             // listed.
-            if (GameSession.GetCurrent()?.Buildings == null) return;
+            if (GameSession.GetInstance()?.Buildings == null) return;
 
-            foreach (var building in GameSession.GetCurrent().Buildings.Values)
+            foreach (var building in GameSession.GetInstance().Buildings.Values)
             {
                 if (!building.IsActive()) continue;
 
@@ -153,7 +153,7 @@ namespace Menus
         public void Draw(SpriteBatch spriteBatch, Rectangle anchor, int screenWidth, int screenHeight)
         {
             if (pixel == null || font == null) return;
-            if (!GameSession.GetCurrent().IsCombatMeterEnabled()) return;
+            if (!GameSession.GetInstance().IsCombatMeterEnabled()) return;
 
             // Refreshing inside Draw means the figures always match the buildings in this frame.
             RefreshFromEncounter();
@@ -164,7 +164,7 @@ namespace Menus
 
             // Pulse ranges from 0 to 1 with a period of π seconds, so glow ranges from 0.12 to
             // 0.20.
-            float pulse = (float)(Math.Sin((float)GameSession.GetCurrent().GetElapsedTime().TotalSeconds * 2f) * 0.5 + 0.5);
+            float pulse = (float)(Math.Sin((float)GameSession.GetInstance().GetElapsedTime().TotalSeconds * 2f) * 0.5 + 0.5);
             float glow = 0.12f + pulse * 0.08f;
 
             int panelWidth = 200;
@@ -301,7 +301,7 @@ namespace Menus
 
                 if (isLeader)
                 {
-                    float leaderPulse = (float)(Math.Sin(GameSession.GetCurrent().GetElapsedTime().TotalSeconds * 3) * 0.5 + 0.5);
+                    float leaderPulse = (float)(Math.Sin(GameSession.GetInstance().GetElapsedTime().TotalSeconds * 3) * 0.5 + 0.5);
                     spriteBatch.Draw(pixel,
                         new Rectangle(x - 2, rowY, width + 4, rowHeight - 2),
                         accent * (0.1f + leaderPulse * 0.05f));

@@ -113,7 +113,7 @@ namespace App.Rendering
             this.Position += this.direction * num3;
             try
             {
-                GameSession.Instance().Particles().SpawnExplosionParticles(this.Position, 2, this.color, 0.3f);
+                GameSession.GetInstance().Particles().SpawnExplosionParticles(this.Position, 2, this.color, 0.3f);
             }
             catch { }
         }
@@ -149,7 +149,7 @@ namespace App.Rendering
             this.Position += this.direction * step;
             try
             {
-                GameSession.Instance().Particles().SpawnExplosionParticles(Projectile.RaiseByHeight(this.Position, this.height), 2, this.color, 0.3f);
+                GameSession.GetInstance().Particles().SpawnExplosionParticles(Projectile.RaiseByHeight(this.Position, this.height), 2, this.color, 0.3f);
             }
             catch { }
         }
@@ -163,7 +163,7 @@ namespace App.Rendering
             if (this.seekerTarget == null || !this.seekerTarget.IsAlive())
             return;
 
-            var network = GameSession.Instance()?.Network;
+            var network = GameSession.GetInstance()?.Network;
             // Damage is applied only on the host or when there is no network; other clients only
             // show the burst.
             if (network == null || network.IsHost)
@@ -173,7 +173,7 @@ namespace App.Rendering
 
             try
             {
-                GameSession.Instance().Particles().SpawnExplosionParticles(Projectile.RaiseByHeight(this.Position, this.height), 12, this.color, 0.9f);
+                GameSession.GetInstance().Particles().SpawnExplosionParticles(Projectile.RaiseByHeight(this.Position, this.height), 12, this.color, 0.9f);
             }
             catch { }
         }
@@ -185,7 +185,7 @@ namespace App.Rendering
             if (this.target == null || !this.target.IsAlive())
         return;
 
-            var network = GameSession.Instance()?.Network;
+            var network = GameSession.GetInstance()?.Network;
             if (network == null || network.IsHost)
             {
                 try
@@ -200,7 +200,7 @@ namespace App.Rendering
 
             try
             {
-                GameSession.Instance().Particles().SpawnExplosionParticles(this.Position, 12, this.color, 0.9f);
+                GameSession.GetInstance().Particles().SpawnExplosionParticles(this.Position, 12, this.color, 0.9f);
             }
             catch { }
         }
@@ -212,7 +212,7 @@ namespace App.Rendering
                 return;
             }
 
-            var cache = GameSession.Instance()?.Art;
+            var cache = GameSession.GetInstance()?.Art;
             var pixel = cache?.ArrowTexture() ?? cache?.Pixel();
             if (pixel == null)
             {

@@ -57,7 +57,7 @@ namespace App.Rendering
 		internal static void UpdateSparks(WorldRenderer world, float time)
 		{
 			EnsureRegions();
-			GameSession session = GameSession.S();
+			GameSession session = GameSession.GetInstance();
 			if (((session != null) ? session.hja : null) == null)
 			{
 				return;
@@ -165,7 +165,7 @@ namespace App.Rendering
 					Vector2 position = origin + new Vector2(0f, offset);
 					spriteBatch.Draw(pixel, position, null, layerColor * alpha, angle, lineOrigin, new Vector2(length, layerThickness), SpriteEffects.None, 0f);
 				}
-				GameSession session = GameSession.S();
+				GameSession session = GameSession.GetInstance();
 				float seconds = (float)((session != null) ? session.D().TotalSeconds : 0.0);
 				// The sweep band moves between the base and the top at 2 rad/s.
 				float sweep = 0.5f + 0.5f * (float)Math.Sin(seconds * 2.0);
@@ -349,7 +349,7 @@ namespace App.Rendering
 
 		private static void EnsureRegions()
 		{
-			GameSession session = GameSession.S();
+			GameSession session = GameSession.GetInstance();
 			if (session == null)
 			{
 				return;
@@ -403,7 +403,7 @@ namespace App.Rendering
 			// Resetting the pool index before rentals lets every pooled region be reused. Regions
 			// rejected below still consume a slot until the next rebuild.
 			regionPoolIndex = 0;
-			Dictionary<Point, Building> buildings = GameSession.S()?.hmr;
+			Dictionary<Point, Building> buildings = GameSession.GetInstance()?.hmr;
 			if (buildings == null || buildings.Count == 0)
 			{
 				return;
@@ -568,7 +568,7 @@ namespace App.Rendering
 			{
 				return;
 			}
-			GameSession session = GameSession.S();
+			GameSession session = GameSession.GetInstance();
 			if (((session != null) ? session.hiv?.A() : null) == null || session.hja == null)
 			{
 				return;
@@ -657,7 +657,7 @@ namespace App.Rendering
 			{
 				return;
 			}
-			GameSession session = GameSession.S();
+			GameSession session = GameSession.GetInstance();
 			if (((session != null) ? session.hiv?.A() : null) == null || session.hja == null)
 			{
 				return;
@@ -765,7 +765,7 @@ namespace App.Rendering
 			{
 				return;
 			}
-			GameSession session = GameSession.S();
+			GameSession session = GameSession.GetInstance();
 			Texture2D pixel = session?.hiv?.A();
 			// The index advances even without a texture, so a caller looping until MaxValue still
 			// terminates.

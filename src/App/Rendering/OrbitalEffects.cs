@@ -106,7 +106,7 @@ namespace App.Rendering
             global::Hud.LootTable.LootEntry entry = global::Hud.LootTable.FindEntry(item.Tags());
             // The scale is floored at 0.15 so that a low aF() cannot zero out damage.
             float scale = Math.Max(0.15f, monster.aF());
-            global::Core.Caster caster = global::Core.GameSession.S()?.Q();
+            global::Core.Caster caster = global::Core.GameSession.GetInstance()?.Q();
             if (caster == null)
             {
                 // Without a caster, a missing loot entry counts as value 500, giving 10 + 2 = 12
@@ -140,7 +140,7 @@ namespace App.Rendering
 
         public static float GetInventoryBonus()
         {
-            global::Core.Caster caster = global::Core.GameSession.S()?.Q();
+            global::Core.Caster caster = global::Core.GameSession.GetInstance()?.Q();
             if (caster == null)
             {
                 return 0f;
@@ -176,7 +176,7 @@ namespace App.Rendering
         // capped at MaxSpirits.
         public static string BuildInventorySignature()
         {
-            global::Core.Caster caster = global::Core.GameSession.S().hkj;
+            global::Core.Caster caster = global::Core.GameSession.GetInstance().hkj;
             if (caster == null)
             {
                 return global::App.Strings.StringTable.t();
@@ -281,7 +281,7 @@ namespace App.Rendering
         // ---------------------------------------------------------------
         public static void UpdateOrbitals(float elapsed)
         {
-            global::Core.GameSession session = global::Core.GameSession.S();
+            global::Core.GameSession session = global::Core.GameSession.GetInstance();
             // Spirits are dropped and the clock is frozen while bR() is false.
             if (!session.bR())
             {
@@ -563,7 +563,7 @@ namespace App.Rendering
             {
                 return;
             }
-            Texture2D glow = global::Core.GameSession.S().hiv?.O();
+            Texture2D glow = global::Core.GameSession.GetInstance().hiv?.O();
             if (glow == null)
             {
                 return;
@@ -596,7 +596,7 @@ namespace App.Rendering
             {
                 return;
             }
-            Texture2D glow = global::Core.GameSession.S().hiv?.O();
+            Texture2D glow = global::Core.GameSession.GetInstance().hiv?.O();
             if (halosActive)
             {
                 foreach (OrbitalHalo halo in halos)

@@ -62,7 +62,7 @@ namespace App.Rendering
         public static void Update(GameTime gameTime)
         {
             if (!Enabled) return;
-            var gm = GameSession.Get();
+            var gm = GameSession.GetInstance();
             // Particles are updated and spawned only while the canvas reports IsTrialOfDestiny and
             // a local player exists.
             if (gm == null || gm.CanvasMan == null || !gm.CanvasMan.IsTrialOfDestiny)
@@ -201,7 +201,7 @@ namespace App.Rendering
         public static void Draw(SpriteBatch sb)
         {
             if (!Enabled || _particles.Count == 0) return;
-            Texture2D tex = GameSession.Get()?.WhitePixel?.GetCrispTexture();
+            Texture2D tex = GameSession.GetInstance()?.WhitePixel?.GetCrispTexture();
             if (tex == null) return;
 
             for (int i = 0; i < _particles.Count; i++)

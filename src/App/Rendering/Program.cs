@@ -73,7 +73,7 @@ internal static class CreatureRenderer
 
     public static bool IsVisibleEntity(Enemy enemy)
     {
-        ModelLibrary? models = GameSession.GetCurrent()?.Renderer?.GetModels();
+        ModelLibrary? models = GameSession.GetInstance()?.Renderer?.GetModels();
         if (models == null || enemy?.Definition() == null)
         {
             return false;
@@ -84,7 +84,7 @@ internal static class CreatureRenderer
 
     public static bool IsNameVisible(string name)
     {
-        ModelLibrary? models = GameSession.GetCurrent()?.Renderer?.GetModels();
+        ModelLibrary? models = GameSession.GetInstance()?.Renderer?.GetModels();
         return models != null && name != null && models.HasModel(name);
     }
 
@@ -283,7 +283,7 @@ internal static class CreatureRenderer
         // The frame counter advances even when nothing is drawn. This keeps the stamps and the
         // 64-frame pruning cadence consistent.
         frameIndex++;
-        GameSession? session = GameSession.GetCurrent();
+        GameSession? session = GameSession.GetInstance();
         if (session == null || context.Grid == null)
         {
             return;

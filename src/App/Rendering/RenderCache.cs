@@ -220,7 +220,7 @@ namespace App.Rendering
         {
             try
             {
-                GameSession session = GameSession.Instance;
+                GameSession session = GameSession.GetInstance();
                 if (session != null)
                 {
                     session.Messages.Add(msg);

@@ -63,8 +63,8 @@ namespace App.Rendering
             // created.
             try
             {
-                GameSession.Instance().Particles().SpawnExplosionParticles(this.Position, 10, new Color(190, 130, 255), 0.7f);
-                GameSession.Instance().Particles().SpawnSpiralParticles(this.Position, 6, new Color(220, 170, 255), 1f);
+                GameSession.GetInstance().Particles().SpawnExplosionParticles(this.Position, 10, new Color(190, 130, 255), 0.7f);
+                GameSession.GetInstance().Particles().SpawnSpiralParticles(this.Position, 6, new Color(220, 170, 255), 1f);
             }
             catch { }
         }
@@ -135,7 +135,7 @@ namespace App.Rendering
                 this.sparkleTimer = 0f;
                 try
                 {
-                    GameSession.Instance().Particles().SpawnParticles(this.Position, 1, new Color(200, 140, 255), 0.5f);
+                    GameSession.GetInstance().Particles().SpawnParticles(this.Position, 1, new Color(200, 140, 255), 0.5f);
                 }
                 catch { }
             }
@@ -151,7 +151,7 @@ namespace App.Rendering
                 return;
             }
 
-            var network = GameSession.Instance()?.Network;
+            var network = GameSession.GetInstance()?.Network;
             // Spell-caster orbs only show the burst; the damage is left out for them.
             if (!SpellCaster)
             {
@@ -170,7 +170,7 @@ namespace App.Rendering
 
             try
             {
-                GameSession.Instance().Particles().SpawnExplosionParticles(this.Position, 12, new Color(180, 100, 255), 0.9f);
+                GameSession.GetInstance().Particles().SpawnExplosionParticles(this.Position, 12, new Color(180, 100, 255), 0.9f);
             }
             catch { }
         }
@@ -182,7 +182,7 @@ namespace App.Rendering
                 return;
             }
 
-            var cache = GameSession.Instance()?.Art;
+            var cache = GameSession.GetInstance()?.Art;
             if (cache == null)
             {
                 return;
@@ -223,7 +223,7 @@ namespace App.Rendering
             // Draw main projectile with layered glows
             Rectangle mainRect = new Rectangle((int)(this.Position.X - 14f), (int)(this.Position.Y - 14f), 28, 28);
             // Pulses between 0.7 and 1.0 at 12 rad/s, a little under two cycles per second.
-            float pulse = 0.85f + 0.15f * (float)Math.Sin((GameSession.Instance()?.TotalTime().TotalSeconds ?? 0.0) * 12.0);
+            float pulse = 0.85f + 0.15f * (float)Math.Sin((GameSession.GetInstance()?.TotalTime().TotalSeconds ?? 0.0) * 12.0);
             Rectangle outerGlow = new Rectangle(mainRect.X - 10, mainRect.Y - 10, mainRect.Width + 20, mainRect.Height + 20);
             spriteBatch.Draw(texture, outerGlow, new Color(138, 43, 226) * 0.30f * pulse);
             Rectangle midGlow = new Rectangle(mainRect.X - 6, mainRect.Y - 6, mainRect.Width + 12, mainRect.Height + 12);

@@ -45,7 +45,7 @@ namespace App.Rendering
 
         public static List<TutorialTarget> BuildElements()
         {
-            var atlasStore = GameSession.Instance?.elementUnlockIconAtlas;
+            var atlasStore = GameSession.GetInstance()?.elementUnlockIconAtlas;
             var list = new List<TutorialTarget>();
             AddTree(list, StringTable.ElementTree_Tree_Fire, ElementType.Fire, atlasStore?.FireAtlas, new[]
             {
@@ -154,7 +154,7 @@ namespace App.Rendering
             Texture2D atlas,
             (string KeySuffix, string Title, string Description)[] unlocks)
         {
-            var store = GameSession.Instance?.elementUnlockIconAtlas;
+            var store = GameSession.GetInstance()?.elementUnlockIconAtlas;
             var nodes = new List<Skill>(unlocks.Length);
             foreach (var (keySuffix, title, description) in unlocks)
             {

@@ -68,12 +68,12 @@ namespace App.Rendering
         {
             if (building == null) return false;
             if (building.unlockedElementTreeSet != null && building.unlockedElementTreeSet.Contains(upgradeKey)) return true;
-            var session = GameSession.Instance;
+            var session = GameSession.GetInstance();
             return session != null && session.HasWaveElement(building.playerHandle, upgradeKey);
         }
         public static bool HasSkillById(int playerHandle, string upgradeKey)
         {
-            var session = GameSession.Instance;
+            var session = GameSession.GetInstance();
             return session != null && session.HasWaveElement(playerHandle, upgradeKey);
         }
     }

@@ -83,8 +83,8 @@ namespace App.Rendering
 
 		public TutorialOverlay()
 		{
-			font = GameSession.S().hia;
-			pixel = GameSession.S().hiv.A();
+			font = GameSession.GetInstance().hia;
+			pixel = GameSession.GetInstance().hiv.A();
 			previousKeyboard = Keyboard.GetState();
 		}
 
@@ -94,7 +94,7 @@ namespace App.Rendering
 			{
 				return;
 			}
-			GameSession session = GameSession.S();
+			GameSession session = GameSession.GetInstance();
 			if (session == null || session.hjb == null)
 			{
 				return;
@@ -388,7 +388,7 @@ namespace App.Rendering
 					break;
 				}
 				title = StringTable.aMI();
-				Player player = GameSession.S().am();
+				Player player = GameSession.GetInstance().am();
 				if (player.b() != StringTable.alI())
 				{
 					body = StringTable.aMi();
@@ -428,7 +428,7 @@ namespace App.Rendering
 		private void SetStep(TutorialStep next)
 		{
 			step = next;
-			GameSession session = GameSession.S();
+			GameSession session = GameSession.GetInstance();
 			// The rewardGranted flag keeps the currency bonus, and the matching hij/hik entries,
 			// to a single grant even if RewardStage is entered again.
 			if (next == TutorialStep.RewardStage && !rewardGranted)
@@ -466,7 +466,7 @@ namespace App.Rendering
 
 		private void GuideBuild(string category, string item, string placingKey, string selectText, string placingText)
 		{
-			GameSession session = GameSession.S();
+			GameSession session = GameSession.GetInstance();
 			Player player = session.am();
 			// Once placement of the matching item is under way, the placing text takes over and no
 			// highlight is shown.
@@ -501,7 +501,7 @@ namespace App.Rendering
 
 		private static bool IsBuildPanelOpen()
 		{
-			Player player = GameSession.S().am();
+			Player player = GameSession.GetInstance().am();
 			if (player != null)
 			{
 				return player.A();
@@ -511,7 +511,7 @@ namespace App.Rendering
 
 		private static Rectangle GetMenuButtonRect()
 		{
-			F menu = GameSession.S().hjv;
+			F menu = GameSession.GetInstance().hjv;
 			if (menu == null)
 			{
 				return Rectangle.Empty;
@@ -521,7 +521,7 @@ namespace App.Rendering
 
 		private static Building FindOwnedBuilding(string key)
 		{
-			GameSession session = GameSession.S();
+			GameSession session = GameSession.GetInstance();
 			foreach (Building building in session.hmr.Values)
 			{
 				// Only the first match is returned, so any owned building with this key satisfies
@@ -536,7 +536,7 @@ namespace App.Rendering
 
 		private static bool HasAdjacentElement()
 		{
-			GameSession session = GameSession.S();
+			GameSession session = GameSession.GetInstance();
 			Building center = FindOwnedBuilding(StringTable.jD());
 			if (center == null)
 			{
@@ -556,7 +556,7 @@ namespace App.Rendering
 
 		private static bool AnyBuildingActive()
 		{
-			GameSession session = GameSession.S();
+			GameSession session = GameSession.GetInstance();
 			foreach (Building building in session.hmr.Values)
 			{
 				if (building != null && building.W() && building.lqo == session.hjb.A() && building.lwk)
@@ -569,7 +569,7 @@ namespace App.Rendering
 
 		private static int TotalLight()
 		{
-			GameSession session = GameSession.S();
+			GameSession session = GameSession.GetInstance();
 			int total = 0;
 			foreach (Building building in session.hmr.Values)
 			{
@@ -584,7 +584,7 @@ namespace App.Rendering
 		private static int InventoryCount()
 		{
 			// A missing hjb counts as an empty inventory, not as an error.
-			List<IItem> items = GameSession.S().hjb?.g();
+			List<IItem> items = GameSession.GetInstance().hjb?.g();
 			if (items == null)
 			{
 				return 0;
@@ -594,7 +594,7 @@ namespace App.Rendering
 
 		private static int TotalLinks()
 		{
-			GameSession session = GameSession.S();
+			GameSession session = GameSession.GetInstance();
 			int total = 0;
 			foreach (Building building in session.hmr.Values)
 			{
@@ -621,7 +621,7 @@ namespace App.Rendering
 
 		private void DrawPanel(SpriteBatch spriteBatch)
 		{
-			Viewport viewport = GameSession.g();
+			Viewport viewport = GameSession.GetInstance();
 			int screenWidth = viewport.Width;
 			// The panel is at most 860 pixels wide and leaves at least 30 pixels of margin on each
 			// side. On a 1280-wide screen it is 860 wide and sits at x = 210.
@@ -693,9 +693,9 @@ namespace App.Rendering
 
 		private void DrawPointer(SpriteBatch spriteBatch, Rectangle target)
 		{
-			Viewport viewport = GameSession.g();
+			Viewport viewport = GameSession.GetInstance();
 			int width = viewport.Width;
-			int height = GameSession.g().Height;
+			int height = GameSession.GetInstance().Height;
 			Vector2 center = new Vector2(target.Center.X, target.Center.Y);
 			float spaceAbove = target.Top;
 			float spaceBelow = height - target.Bottom;

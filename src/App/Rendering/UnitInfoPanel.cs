@@ -172,8 +172,8 @@ public class UnitInfoPanel
     /// </summary>
     private void LayoutRects()
     {
-        var screenW = GameSession.S().hid;
-        var screenH = GameSession.S().hie;
+        var screenW = GameSession.GetInstance().hid;
+        var screenH = GameSession.GetInstance().hie;
         var margin = 16;
         var width = screenW - margin * 2;
         var height = Math.Min(220, (int)(screenH * 0.34f));
@@ -251,7 +251,7 @@ public class UnitInfoPanel
     /// <param name="accent">The element accent of the unit.</param>
     private void DrawIdentity(SpriteBatch spriteBatch, Color accent)
     {
-        var assets = GameSession.S().hiv;
+        var assets = GameSession.GetInstance().hiv;
 
         var x = _infoRect.X;
         var y = _infoRect.Y;
@@ -407,7 +407,7 @@ public class UnitInfoPanel
     private void ResolveAssignee()
     {
         var assigneeId = _unit.kfd;
-        var playerId = GameSession.S().hjb.A();
+        var playerId = GameSession.GetInstance().hjb.A();
 
         if (_assigneeText != null && _assigneeId == assigneeId && _playerId == playerId)
         {
@@ -603,7 +603,7 @@ public class UnitInfoPanel
             return _loreLines;
         }
 
-        var spawner = GameSession.S().hjc;
+        var spawner = GameSession.GetInstance().hjc;
 
         _loreLines.Clear();
 
@@ -1186,7 +1186,7 @@ public class UnitInfoPanel
     {
         var id = _unit.kfd;
 
-        if (id == GameSession.S().hjb.A())
+        if (id == GameSession.GetInstance().hjb.A())
         {
             return (StringTable.aKc(), new Color(60, 180, 110));
         }

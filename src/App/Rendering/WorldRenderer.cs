@@ -601,7 +601,7 @@ public sealed class WorldRenderer
         {
             if (texture == null)
             {
-                texture = GameSession.S().hiv.A();
+                texture = GameSession.GetInstance().hiv.A();
             }
             if (!meshCache.TryGetValue((texture, wrapped), out ChunkMesh? found))
             {
@@ -781,7 +781,7 @@ public sealed class WorldRenderer
         {
             return State.C;
         }
-        Texture2D[] catalog = GameSession.S().hiv.ah();
+        Texture2D[] catalog = GameSession.GetInstance().hiv.ah();
         // When the texture is null or not in the catalog, the tile hash chooses one of the five
         // instead, which keeps the choice stable per tile.
         int index = ((catalog != null) ? Array.IndexOf(catalog, texture) : (-1));
@@ -820,7 +820,7 @@ public sealed class WorldRenderer
                 }
             }
         }
-        Texture2D[] catalog = GameSession.S().hiv.aH();
+        Texture2D[] catalog = GameSession.GetInstance().hiv.aH();
         int index = ((catalog != null) ? Array.IndexOf(catalog, texture) : (-1));
         if (index >= 0)
         {
@@ -934,7 +934,7 @@ public sealed class WorldRenderer
 
     private void PlaceDecorations()
     {
-        ArtCatalog art = GameSession.S().hiv;
+        ArtCatalog art = GameSession.GetInstance().hiv;
         foreach (var (tile, _) in this.map.d())
         {
             this.AddDebris(tile, 0f, 0f, 1f, 101);
@@ -1208,7 +1208,7 @@ public sealed class WorldRenderer
             return 0f;
         }
         float light = this.map.c(x, y);
-        Dictionary<Point, Building>? buildings = GameSession.S().hmr;
+        Dictionary<Point, Building>? buildings = GameSession.GetInstance().hmr;
         if (buildings != null && this.map.jxp[x, y] == 0 && buildings.ContainsKey(new Point(x, y)))
         {
             light *= 0.5f;
@@ -1439,7 +1439,7 @@ public sealed class WorldRenderer
     private void DrawBuildings(GraphicsDevice device, BoundingFrustum frustum, int left, int top, int right, int bottom, float time)
     {
         this.VisibleBillboardCount = 0;
-        Dictionary<Point, Building>? buildings = GameSession.S()?.hmr;
+        Dictionary<Point, Building>? buildings = GameSession.GetInstance()?.hmr;
         if (buildings == null || buildings.Count == 0)
         {
             return;
@@ -1505,7 +1505,7 @@ public sealed class WorldRenderer
     private Vector3 GetLampGlowColor()
     {
         var (texture, tint) = this.map.K();
-        ArtCatalog art = GameSession.S().hiv;
+        ArtCatalog art = GameSession.GetInstance().hiv;
         return ((texture != null && texture == art.cU()) ? new Vector3(0.45f, 0.65f, 1f) : new Vector3(1f, 0.55f, 0.15f)) * tint.ToVector3();
     }
 

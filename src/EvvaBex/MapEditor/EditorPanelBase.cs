@@ -54,8 +54,8 @@ internal abstract class EditorPanelBase
         int width = 380;
         // The panel is 380 px wide, 20 px in from the right edge, and runs from y 195 to 20 px
         // above the bottom.
-        return new Rectangle(GameSession.Current().ScreenWidth - width - 20, 195, width,
-            GameSession.Current().ScreenHeight - 195 - 20);
+        return new Rectangle(GameSession.GetInstance().ScreenWidth - width - 20, 195, width,
+            GameSession.GetInstance().ScreenHeight - 195 - 20);
     }
 
     public void Draw(SpriteBatch sb)

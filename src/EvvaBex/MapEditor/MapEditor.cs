@@ -39,7 +39,7 @@ namespace EvvaBex.MapEditor
     {
         public static void SpawnAll(CustomMapData mapData)
         {
-            GameSession session = GameSession.Current();
+            GameSession session = GameSession.GetInstance();
             session.PlacedTowers.Clear();   // wipe any prior placed towers
             // The placed-tower table is cleared before the null check, so even a null map leaves
             // no towers from an earlier load.
@@ -87,7 +87,7 @@ namespace EvvaBex.MapEditor
         /// </summary>
         internal static void SpawnMonster(PlacedMonsterData pm)
         {
-            GameSession session = GameSession.Current();
+            GameSession session = GameSession.GetInstance();
             EnemySpawner monsters = session.Spawner;
             TileMap worldMap = session.Map;
             if (monsters == null || worldMap == null) return;
@@ -150,7 +150,7 @@ namespace EvvaBex.MapEditor
         // ---- HERO PLACEMENT ----
         private static void SpawnHero(PlacedHeroData ph)
         {
-            GameSession session = GameSession.Current();
+            GameSession session = GameSession.GetInstance();
             TileMap worldMap = session.Map;
             if (worldMap == null) return;
             int ts = worldMap.GetTileSize();
@@ -227,7 +227,7 @@ namespace EvvaBex.MapEditor
 
         private static void Spawn(PlacedTowerData pt)
         {
-            GameSession session = GameSession.Current();
+            GameSession session = GameSession.GetInstance();
             TileMap worldMap = session.Map;
             Point tile = new Point(pt.TileX, pt.TileY);
             if (worldMap == null || tile.X < 0 || tile.Y < 0 || tile.X >= worldMap.GetWidth() || tile.Y >= worldMap.GetHeight())
@@ -296,7 +296,7 @@ namespace EvvaBex.MapEditor
         internal static ItemDefinition BuildItem(CustomItemData spec)
         {
             if (spec == null) return null;
-            GameSession session = GameSession.Current();
+            GameSession session = GameSession.GetInstance();
 
             // Map stat type to value fields
             float critPct = 0f;

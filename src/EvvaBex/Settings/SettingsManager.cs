@@ -88,7 +88,7 @@ namespace EvvaBex.Settings
             AudioManager.SetMusicVolume(Current.IsMusicMuted ? 0f : Current.MusicVolume);
             AudioManager.SetSoundEffectGain(Current.IsSfxMuted ? 0f : Current.SfxVolume);
 
-            if (GameSession.Instance != null)
+            if (GameSession.GetInstance() != null)
             {
                 ApplyGraphicsSettings();
             }
@@ -98,7 +98,7 @@ namespace EvvaBex.Settings
 
         public static void ApplyGraphicsSettings()
         {
-            var game = GameSession.Instance;
+            var game = GameSession.GetInstance();
             if (game == null) return;
 
             var graphics = game.Graphics;
