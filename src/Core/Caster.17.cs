@@ -510,20 +510,6 @@ namespace Core
             return handle.Position + new Vector2(MathF.Cos(angle), MathF.Sin(angle) * 0.55f) * 135f;
         }
 
-        private class SpellCast
-        {
-            public SlotRank Rank;
-            public Vector2 Origin;
-            public Vector2 Target;
-            public double StartTime;
-            public float Delay;
-            public float Duration;
-            public float Elapsed;
-            public int Seed;
-            public Caster Owner;
-            public float Scale = 1f;
-        }
-
         private class FlameBolt
         {
             public Vector2 Position;

@@ -26,7 +26,7 @@ namespace Core {
             // for that before it uses it.
             if (pixel == null) return;
 
-            double now = CurrentTimeSeconds();
+            double now = CurrentTimeSeconds;
             Color arcColor = ArcColor;
             Color arcaneColor = ArcaneColor;
 

@@ -10,11 +10,6 @@ namespace Core;
 
 public partial class Caster
 {
-    private enum SlotRank
-    {
-        ZeroAlt, Zero, One, Two, Three, Four, OneAlt, TwoAlt, ThreeAlt, FourAlt
-    }
-
     /// <summary>
     /// One queued visual. Kind picks how it is drawn, StartTime and Duration set its visible window
     /// in session seconds, and Seed keeps its random detail stable.
@@ -23,21 +18,21 @@ public partial class Caster
     {
         internal Caster.SlotRank Kind;
 
-        internal Vector2 End;
+        internal Vector2 Target;
 
-        internal Vector2 Start;
+        internal Vector2 Origin;
 
         internal double StartTime;
 
         internal float Duration;
 
-        internal float Size;
+        internal float Radius;
 
-        internal float Scale;
+        internal float Width;
 
         internal float Angle;
 
-        internal Caster Owner;
+        internal Caster Anchor;
 
         internal int Seed;
     }
@@ -782,14 +777,14 @@ public partial class Caster
         effects.Add(new SpellCast
         {
             Kind = kind,
-            Start = start,
-            End = end,
+            Origin = start,
+            Target = end,
             StartTime = CurrentTimeSeconds + delay,
             Duration = duration,
-            Size = size,
-            Scale = scale,
+            Radius = size,
+            Width = scale,
             Angle = angle,
-            Owner = owner,
+            Anchor = owner,
             Seed = GameSession.GetInstance().random.Next(1, 30000)
         });
         // The queue holds at most 96 effects. The oldest entry, at index 0, is dropped first, even

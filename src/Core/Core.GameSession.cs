@@ -624,13 +624,6 @@ public partial class GameSession : Game
 		}
 	}
 
-	/// <summary>
-	/// Declared from user32.dll, which is available only on Windows; calling it on another platform
-	/// throws DllNotFoundException.
-	/// </summary>
-	[DllImport("user32.dll")]
-	private static extern bool SystemParametersInfo(int uAction, int uParam, ref GridBounds lpvParam, int fuWinIni);
-
 	private void ResetStandardLevel()
 	{
 		Mode = Alignment.Default;

@@ -16,9 +16,6 @@ namespace Core
 {
     public partial class GameSession : Microsoft.Xna.Framework.Game
     {
-        [DllImport("user32.dll", EntryPoint = "SystemParametersInfo")]
-        private static extern bool SystemParametersInfo(int action, int param, ref GridBounds bounds, int winIni);
-
         /// <summary>
         /// Runs once per new floor, and the order matters. Event flags are settled before the grid
         /// is regenerated and the player is placed, because placement reads IsTutorialActive and

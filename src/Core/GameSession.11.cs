@@ -15,9 +15,6 @@ namespace Core
 {
     public partial class GameSession : Game
     {
-        [DllImport("user32.dll", EntryPoint = "SystemParametersInfo")]
-        private static extern bool SystemParametersInfo(int action, int param, ref GridBounds value, int flags);
-
         public void DrawUnitCard()
         {
             Building building = this.Actions?.Target();

@@ -14,9 +14,6 @@ namespace Core
 {
     public partial class GameSession : Game
     {
-        [DllImport("user32.dll", EntryPoint = "SystemParametersInfo")]
-        private static extern bool SystemParametersInfo(int action, int param, ref GridBounds area, int winIni);
-
         public Rectangle Bounds
         {
             get { return bounds; }

@@ -18,12 +18,6 @@ using Microsoft.Xna.Framework.Graphics;
 
 public partial class GameSession : Game
 {
-    /// <summary>
-    /// Binds to user32, which exists only on Windows.
-    /// </summary>
-    [DllImport("user32.dll", EntryPoint = "SystemParametersInfo")]
-    private static extern bool SystemParametersInfo(int action, int parameter, ref GridBounds bounds, int winIni);
-
     internal ItemDefinition BuildItem(RoguelikeSavedItem savedItem)
     {
         var filter = new AbilityFilter();

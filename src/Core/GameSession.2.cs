@@ -500,9 +500,6 @@ void SetDifficulty(EvvaBex.Interfaces.DifficultyLevel difficulty)
             Sound?.Show(30);
         }
 
-        [DllImport("user32.dll", EntryPoint = "SystemParametersInfo")]
-        private static extern bool SystemParametersInfo(int action, int param, ref GridBounds bounds, int winIni);
-
         public void StartLevel(int level, ModifierStack modifiers, int actionLimit)
         {
             stage = level;

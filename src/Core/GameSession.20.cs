@@ -13,13 +13,6 @@ using Microsoft.Xna.Framework.Input;
 namespace Core;
 public partial class GameSession : Game
 {
-    /// <summary>
-    /// Win32 user32 entry point. It only resolves on Windows, so a call on any other platform fails
-    /// at runtime.
-    /// </summary>
-    [DllImport("user32.dll", EntryPoint = "SystemParametersInfo")]
-    private static extern bool SystemParametersInfo(int uiAction, int uiParam, ref GridBounds pvParam, int fWinIni);
-
     internal bool IsHudVisible;
 
     private void DrawSlotMeter()

@@ -17,9 +17,6 @@ namespace Core
 {
     public partial class GameSession : Game
     {
-        [DllImport("user32.dll", EntryPoint = "SystemParametersInfo")]
-        private static extern bool SystemParametersInfo(int action, int param, ref GridBounds value, int winIni);
-
         private void DrawHotbar()
         {
             // Both are cleared before any early return, so a hidden or blocked hotbar never keeps

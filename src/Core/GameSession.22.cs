@@ -46,12 +46,6 @@ namespace Core
         private static readonly Comparison<TileEntry> pieceComparer = GameSession.DelegateCache.Instance.A;
         private static readonly string[] labelNames = BuildNumberStrings();
 
-        /// <summary>
-        /// The binding targets user32.dll, so it resolves only on Windows.
-        /// </summary>
-        [DllImport("user32.dll", EntryPoint = "SystemParametersInfo")]
-        private static extern bool SystemParametersInfo(int action, int param, ref GameSession.GridBounds bounds, int flags);
-
         internal Microsoft.Xna.Framework.Graphics.Texture2D GetBuildingTexture(string kind)
         {
             // Cases are tested in order and the first match wins. Any kind not listed gets the

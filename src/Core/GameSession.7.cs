@@ -9,9 +9,6 @@ namespace Core
 {
     public partial class GameSession : Game
     {
-        [DllImport("user32.dll", EntryPoint = "SystemParametersInfo")]
-        private static extern bool SystemParametersInfo(int uiAction, int uiParam, ref GridBounds pvParam, int fWinIni);
-
         /// <summary>
         /// Greedy word wrap into Labels, with LabelIds holding each line's scaled height plus a 2
         /// px gap, index for index. Both lists are cleared first, so empty input leaves them empty.

@@ -16,9 +16,6 @@ namespace Core;
 
 public partial class GameSession : Game
 {
-	[DllImport("user32.dll", EntryPoint = "SystemParametersInfo")]
-	private static extern bool SystemParametersInfo(int uiAction, int uiParam, ref GridBounds pvParam, int fWinIni);
-
 	private void DrawScoreBadge()
 	{
 		if (LocalPlayer == null)

@@ -7,18 +7,6 @@ namespace App.Rendering
 {
 	public partial class Building
 	{
-		public string Kind;
-
-		public Building Link;
-
-		public int Group;
-
-		public int CurrentIndex;
-
-		public float Scale;
-
-		public int Level2;
-
 		public void Upgrade(bool br = false)
 		{
 			// A free upgrade (br true) skips the currency check. A paid one needs at least 2000.

@@ -243,7 +243,6 @@ namespace App.Rendering
     private static Dictionary<string, int> ElementCounts;
     private static bool ParsedTagsValid;
     private string cachedDescription;
-    internal static readonly Color GlowColor;
 
     public Building(int x, int y, string type, Texture2D sprite = null, Texture2D animationSheet = null)
     {
