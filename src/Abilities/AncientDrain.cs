@@ -26,17 +26,17 @@ public class AncientDrain : Menus.Ability
         this.Tint = new Microsoft.Xna.Framework.Color(75, 0, 130); // Deep purple
     }
 
-    public override bool Trigger(Effects2.Enemy bossObstacleData, System.Collections.Generic.List<Effects2.Player> players)
+    public override bool Trigger(Effects2.Enemy bossObstacleData, System.Collections.Generic.List<Effects2.Creature> players)
     {
         // Sums what was actually taken, which can be under 50 per player when a player's energy is
         // low.
         int totalSiphoned = 0;
         int playersAffected = 0;
 
-        foreach (Effects2.Player player in players)
+        foreach (Effects2.Creature player in players)
         {
             // Players with no building or with no health are skipped and never drained.
-            if (player.Building == null || player.GetHealth() <= 0) continue;
+            if (player.Vitality == null || player.RemainingLife() <= 0) continue;
 
             float distance = Microsoft.Xna.Framework.Vector2.Distance(bossObstacleData.Position, player.Position);
 
@@ -44,7 +44,7 @@ public class AncientDrain : Menus.Ability
             // particles.
             if (distance <= MantraRadius)
             {
-                App.Rendering.Building playerData = player.Building;
+                App.Rendering.Building playerData = player.Vitality;
                 // Capped by current energy so energy never goes below zero.
                 int healthToSiphon = System.Math.Min(BonusHealth, playerData.GetEnergy());
 

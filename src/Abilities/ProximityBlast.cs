@@ -27,7 +27,7 @@ namespace Abilities
         /// Returns true only when at least one target was hit, so a miss can be treated as not
         /// used.
         /// </summary>
-        public override bool Trigger(Enemy p, List<d> e)
+        public override bool Trigger(Enemy p, List<Creature> e)
         {
             int num = 0;
 
@@ -35,13 +35,13 @@ namespace Abilities
             {
                 // A target is hit only if ksf is not null, A() is above zero, and it lies within
                 // Range, inclusive of the edge.
-                if (enemyBullet.ksf != null && enemyBullet.A() > 0 && Vector2.Distance(p.kfg, enemyBullet.kse) <= Range)
+                if (enemyBullet.Vitality != null && enemyBullet.RemainingLife() > 0 && Vector2.Distance(p.kfg, enemyBullet.Position) <= Range)
                 {
-                    enemyBullet.ksf.A(Damage, 3f);
+                    enemyBullet.Vitality.A(Damage, 3f);
                     num++;
 
                     // The particles are offset from each target's position by 150 on each axis.
-                    Vector2 effectPos = enemyBullet.kse + new Vector2(150f, 150f);
+                    Vector2 effectPos = enemyBullet.Position + new Vector2(150f, 150f);
                     GameSession.GetInstance().d().SpawnExplosionParticles(effectPos, 15, Tint, 0.8f);
                 }
             }

@@ -23,7 +23,7 @@ namespace Abilities
         /// <summary>
         /// Always returns true, since nothing here can cause it to fail.
         /// </summary>
-        public override bool Trigger(Enemy p, List<d> e)
+        public override bool Trigger(Enemy p, List<Creature> e)
         {
             p.A(0.5f, 0.5f, 5f);
 

@@ -26,7 +26,7 @@ public class StoneQuake : Menus.Ability
         this.Tint = new Microsoft.Xna.Framework.Color(128, 128, 128); // Stone gray
     }
 
-    public override bool Trigger(Effects2.Enemy obstacleData, System.Collections.Generic.List<Effects2.Player> players)
+    public override bool Trigger(Effects2.Enemy obstacleData, System.Collections.Generic.List<Effects2.Creature> players)
     {
         // Cap damage at 50
         obstacleData.CapDamage(ObstacleSize, ObstacleDuration);

@@ -26,7 +26,7 @@ public class ThornVolley : Menus.Ability
         this.Tint = new Microsoft.Xna.Framework.Color(34, 139, 34); // Forest green
     }
 
-    public override bool Trigger(Effects2.Enemy bossObstacleData, System.Collections.Generic.List<Effects2.Player> players)
+    public override bool Trigger(Effects2.Enemy bossObstacleData, System.Collections.Generic.List<Effects2.Creature> players)
     {
         Effects2.EnemySpawner totemManager = Core.GameSession.GetInstance().Spawner;
         // Returning false with no spawner makes the controller apply its failure penalty instead

@@ -2,6 +2,7 @@ namespace Core
 {
 	/// <summary>
 	/// Horizontal values come first (0 to 2) and vertical values follow (3 to 5) in one enum.
+	/// The screen modes of GameSession.Mode follow them; a few modes carry a second name.
 	/// </summary>
 	public enum Alignment
 	{
@@ -10,6 +11,15 @@ namespace Core
 		Right,
 		Top,
 		Middle,
-		Bottom
+		Bottom,
+		MainMenu,
+		Playing,
+		MapList,
+		MapEditor,
+		GameOver,
+		Default = Playing,
+		LevelEditor = MapList,
+		Main = GameOver,
+		Ended = GameOver
 	}
 }

@@ -58,7 +58,7 @@ namespace Core
         /// PickTileByHash chooses from.
         /// </summary>
         public List<Texture2D> GetFrameTextures() => frameTextures;
-        private void SetTextureList(List<Texture2D> fa) => frameTextures = fa;
+        private void SetFrameTextures(List<Texture2D> fa) => frameTextures = fa;
 
         /// <summary>
         /// GetTile05 has no load on first use, so this stays null until SetTile05 runs, and

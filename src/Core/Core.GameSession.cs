@@ -614,10 +614,10 @@ public partial class GameSession : Game
 		{
 			// Creates a 1×1 white texture that is passed to the inventory panel as its pixel
 			// texture.
-			Owner.pixel = new Texture2D(Owner.GraphicsDevice, 1, 1);
-			Owner.pixel.SetData(new Color[1] { Color.White });
+			Owner.overlayTexture = new Texture2D(Owner.GraphicsDevice, 1, 1);
+			Owner.overlayTexture.SetData(new Color[1] { Color.White });
 			Owner.chatPanelVisible = true;
-			Owner.Board = new global::Menus.InventoryPanel(Owner.pixel, Owner.ScreenWidth, Owner.ScreenHeight, new Color(33, 28, 28), Owner.textures, Owner.Font);
+			Owner.Board = new global::Menus.InventoryPanel(Owner.overlayTexture, Owner.ScreenWidth, Owner.ScreenHeight, new Color(33, 28, 28), Owner.textures, Owner.Font);
 			Owner.Quest = new global::Menus.DifficultyMenu(Owner.Font, Owner.textures, false, false);
 			Owner.Quest.Open();
 			Owner.IsBossSpawned = false;
@@ -662,10 +662,10 @@ public partial class GameSession : Game
 
 	private void CreateStandardUi()
 	{
-		pixel = new Texture2D(base.GraphicsDevice, 1, 1);
-		pixel.SetData(new Color[1] { Color.White });
+		overlayTexture = new Texture2D(base.GraphicsDevice, 1, 1);
+		overlayTexture.SetData(new Color[1] { Color.White });
 		chatPanelVisible = true;
-		Board = new global::Menus.InventoryPanel(pixel, ScreenWidth, ScreenHeight, new Color(33, 28, 28), textures, Font);
+		Board = new global::Menus.InventoryPanel(overlayTexture, ScreenWidth, ScreenHeight, new Color(33, 28, 28), textures, Font);
 		Minimap = new global::Effects2.MinimapPanel(Grid, textures.GetTexture01());
 		Minimap.UpdateLayout(ScreenWidth, ScreenHeight);
 		AudioManager = new global::Hud.LeaderboardOverlay();
@@ -714,10 +714,10 @@ public partial class GameSession : Game
 
 	private void CreateRoomUi()
 	{
-		pixel = new Texture2D(base.GraphicsDevice, 1, 1);
-		pixel.SetData(new Color[1] { Color.White });
+		overlayTexture = new Texture2D(base.GraphicsDevice, 1, 1);
+		overlayTexture.SetData(new Color[1] { Color.White });
 		chatPanelVisible = true;
-		Board = new global::Menus.InventoryPanel(pixel, ScreenWidth, ScreenHeight, new Color(33, 28, 28), textures, Font);
+		Board = new global::Menus.InventoryPanel(overlayTexture, ScreenWidth, ScreenHeight, new Color(33, 28, 28), textures, Font);
 		Minimap = new global::Effects2.MinimapPanel(Grid, textures.GetTexture01());
 		Minimap.UpdateLayout(ScreenWidth, ScreenHeight);
 		AudioManager = new global::Hud.LeaderboardOverlay();
@@ -766,10 +766,10 @@ public partial class GameSession : Game
 
 	private void CreateTutorialUi()
 	{
-		pixel = new Texture2D(base.GraphicsDevice, 1, 1);
-		pixel.SetData(new Color[1] { Color.White });
+		overlayTexture = new Texture2D(base.GraphicsDevice, 1, 1);
+		overlayTexture.SetData(new Color[1] { Color.White });
 		chatPanelVisible = true;
-		Board = new global::Menus.InventoryPanel(pixel, ScreenWidth, ScreenHeight, new Color(33, 28, 28), textures, Font);
+		Board = new global::Menus.InventoryPanel(overlayTexture, ScreenWidth, ScreenHeight, new Color(33, 28, 28), textures, Font);
 		Minimap = new global::Effects2.MinimapPanel(Grid, textures.GetTexture01());
 		Minimap.UpdateLayout(ScreenWidth, ScreenHeight);
 		AudioManager = new global::Hud.LeaderboardOverlay();
@@ -828,10 +828,10 @@ public partial class GameSession : Game
 
 	private void CreateSkirmishUi()
 	{
-		pixel = new Texture2D(base.GraphicsDevice, 1, 1);
-		pixel.SetData(new Color[1] { Color.White });
+		overlayTexture = new Texture2D(base.GraphicsDevice, 1, 1);
+		overlayTexture.SetData(new Color[1] { Color.White });
 		chatPanelVisible = true;
-		Board = new global::Menus.InventoryPanel(pixel, ScreenWidth, ScreenHeight, new Color(33, 28, 28), textures, Font);
+		Board = new global::Menus.InventoryPanel(overlayTexture, ScreenWidth, ScreenHeight, new Color(33, 28, 28), textures, Font);
 		Minimap = new global::Effects2.MinimapPanel(Grid, textures.GetTexture01());
 		Minimap.UpdateLayout(ScreenWidth, ScreenHeight);
 		AudioManager = new global::Hud.LeaderboardOverlay();
@@ -886,10 +886,10 @@ public partial class GameSession : Game
 
 	private void CreateRunUi()
 	{
-		pixel = new Texture2D(base.GraphicsDevice, 1, 1);
-		pixel.SetData(new Color[1] { Color.White });
+		overlayTexture = new Texture2D(base.GraphicsDevice, 1, 1);
+		overlayTexture.SetData(new Color[1] { Color.White });
 		chatPanelVisible = true;
-		Board = new global::Menus.InventoryPanel(pixel, ScreenWidth, ScreenHeight, new Color(33, 28, 28), textures, Font);
+		Board = new global::Menus.InventoryPanel(overlayTexture, ScreenWidth, ScreenHeight, new Color(33, 28, 28), textures, Font);
 		Minimap = new global::Effects2.MinimapPanel(Grid, textures.GetTexture01());
 		Minimap.UpdateLayout(ScreenWidth, ScreenHeight);
 		AudioManager = new global::Hud.LeaderboardOverlay();
@@ -999,19 +999,19 @@ public partial class GameSession : Game
 
 	private void OnBrowseLevels()
 	{
-		editorMode = true;
+		pendingResize = true;
 		ShowLevelBrowser(false, false);
 	}
 
 	private void OnEditorMenu()
 	{
-		editorMode = false;
+		pendingResize = false;
 		ShowEditorMenu();
 	}
 
 	private void OnBlankLevel()
 	{
-		editorMode = false;
+		pendingResize = false;
 		InitializeBlankLevel();
 	}
 
@@ -1044,37 +1044,37 @@ public partial class GameSession : Game
 
 	private void OnBrowseLevelsAlt()
 	{
-		editorMode = true;
+		pendingResize = true;
 		ShowLevelBrowser(true, false);
 	}
 
 	private void OnEditorMapsFromBrowser()
 	{
-		editorMode = true;
+		pendingResize = true;
 		ShowEditorMapsMenu();
 	}
 
 	private void OnStartEditorMap()
 	{
-		editorMode = true;
+		pendingResize = true;
 		StartEditorMap();
 	}
 
 	private void OnEditorMaps()
 	{
-		editorMode = false;
+		pendingResize = false;
 		ShowEditorMapsMenu();
 	}
 
 	private void OnStartBlankMap()
 	{
-		editorMode = false;
+		pendingResize = false;
 		StartBlankMap();
 	}
 
 	private void OnAbandon()
 	{
-		SetMenuOpen(false);
+		SetTransitionActive(false);
 		ResetGame();
 	}
 
@@ -1107,7 +1107,7 @@ public partial class GameSession : Game
 	private void OnTraceSelected(global::App.Rendering.TraceRecord trace)
 	{
 		versusPanel.Close();
-		versusActive = false;
+		versusOpen = false;
 		// While a dialog trigger is pending, a selection feeds that dialog instead of
 		// OnItemChosen. A null trace does nothing beyond closing the panel, and the trigger stays
 		// set.
@@ -1127,7 +1127,7 @@ public partial class GameSession : Game
 	private void OnMapNameEntered(string name)
 	{
 		versusPanel.Close();
-		versusActive = false;
+		versusOpen = false;
 		if (pendingDialogTrigger.HasValue)
 		{
 			// With a pending trigger, a blank or whitespace name is ignored; without one, the name
@@ -1146,7 +1146,7 @@ public partial class GameSession : Game
 	private void OnVersusCancel()
 	{
 		versusPanel.Close();
-		versusActive = false;
+		versusOpen = false;
 		if (pendingDialogTrigger.HasValue)
 		{
 			// Cancelling while a dialog trigger is pending reopens the dialog with the cancel flag
@@ -1154,7 +1154,7 @@ public partial class GameSession : Game
 			OpenDialog(pendingDialogTrigger.Value.Item1, pendingDialogTrigger.Value.Item2, true, (string)null);
 			return;
 		}
-		editorMode = true;
+		pendingResize = true;
 		if (GetIsReady())
 		{
 			ShowEditorMapsMenu();
@@ -1168,7 +1168,7 @@ public partial class GameSession : Game
 	private void OnVersusClosed()
 	{
 		versusPanel.Close();
-		versusActive = false;
+		versusOpen = false;
 		// This is the only handler here that clears pendingDialogTrigger; it then returns to
 		// character select.
 		if (pendingDialogTrigger.HasValue)
@@ -1199,7 +1199,7 @@ public partial class GameSession : Game
 	{
 		// A connect event while the versus panel is inactive changes nothing; a disconnect always
 		// updates the status.
-		if (connected && versusActive)
+		if (connected && versusOpen)
 		{
 			versusPanel.SetStatus(StringTable.KB());
 			versusPanel?.AppendLog(StringTable.Kb());
@@ -1225,12 +1225,12 @@ public partial class GameSession : Game
 
 	private void OnNoticeClosed()
 	{
-		isNoticeShown = false;
+		creditsOpen = false;
 	}
 
 	private void OnAlertClosed()
 	{
-		isAlertShown = false;
+		accountMenuOpen = false;
 	}
 
 	private void OnInputReceived()

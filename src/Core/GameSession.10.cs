@@ -10,6 +10,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Runtime.InteropServices;
+using Enemy = Effects2.Enemy;
 
 namespace Core
 {
@@ -94,11 +95,11 @@ namespace Core
                 panelX = 24f;
                 panelY = ScreenHeight - panelHeight - 64f;
             }
-            else if (Minimap != null && Minimap.PanelWidth() > 0)
+            else if (Minimap != null && Minimap.PanelWidth > 0)
             {
-                panelWidth = Minimap.PanelWidth() - 16;
-                panelX = Minimap.PanelX() + 8;
-                panelY = HasActiveLayout() ? Minimap.PanelY() + 8 : Minimap.Area().Bottom + 16;
+                panelWidth = Minimap.PanelWidth - 16;
+                panelX = Minimap.PanelX + 8;
+                panelY = HasActiveLayout() ? Minimap.PanelY + 8 : Minimap.Area.Bottom + 16;
             }
             else
             {
@@ -265,7 +266,7 @@ namespace Core
         {
             // While a link is being picked, HitTester is skipped so the click can reach a building
             // as the link target.
-            if (!Board.HasSelectedLink())
+            if (!Board.HasSelectedLink)
             {
                 Seeker seeker = HitTester.HitTest(position);
                 if (seeker != null)
@@ -284,7 +285,7 @@ namespace Core
                 // Own buildings are always clickable. Other groups are clickable only when enemy
                 // spawning is allowed, the group is a special room, and its tile index matches the
                 // player's team.
-                if (building.Group != LocalPlayer.Level() && (!CanSpawnEnemies() || !IsSpecialRoom(building.Group) || ToTileIndex(building.Group) != GetPlayerTeam()))
+                if (building.Group != LocalPlayer.Level && (!CanSpawnEnemies() || !IsSpecialRoom(building.Group) || ToTileIndex(building.Group) != GetPlayerTeam()))
                 {
                     continue;
                 }
@@ -303,7 +304,7 @@ namespace Core
                     return;
                 }
 
-                if (Board.HasSelectedLink())
+                if (Board.HasSelectedLink)
                 {
                     var source = Board.selectedCreature;
                     if (source != null)
@@ -354,7 +355,7 @@ namespace Core
                     List<Building> group = new List<Building>();
                     foreach (Building other in BuildingsByCell.Values)
                     {
-                        if (other.HasHealth() && other.Group == LocalPlayer.Level() && other.IsPlayable())
+                        if (other.HasHealth() && other.Group == LocalPlayer.Level && other.IsPlayable())
                         {
                             group.Add(other);
                         }
@@ -636,11 +637,11 @@ namespace Core
             bool shiftHeld = keyboard.IsKeyDown(Keys.LeftShift) || keyboard.IsKeyDown(Keys.RightShift);
 
             // Action panel clicks are ignored for anything the local player's group does not own.
-            if (GetPendingEntity() != null && GetPendingEntity().Group != LocalPlayer.Level())
+            if (GetPendingEntity() != null && GetPendingEntity().Group != LocalPlayer.Level)
             {
                 return false;
             }
-            if (ActiveDialog != null && GetPendingEntity() != null && LocalPlayer.Level() != GetPendingEntity().Group)
+            if (ActiveDialog != null && GetPendingEntity() != null && LocalPlayer.Level != GetPendingEntity().Group)
             {
                 return false;
             }
@@ -674,7 +675,7 @@ namespace Core
             {
                 return projected;
             }
-            return Vector2.Transform(projected, Camera2.Transform()) / GetUiScale();
+            return Vector2.Transform(projected, Camera2.Transform) / GetUiScale();
         }
 
         public Rectangle GetSlotBounds(int index)
@@ -686,14 +687,14 @@ namespace Core
 
             // For kind fc, the grid switches to 10 columns with 4 px gaps, and the slot size comes
             // from Actions.SelectedIndex().
-            if (Actions?.Target()?.Kind == StringTable.fc())
+            if (Actions?.Target?.Kind == StringTable.fc())
             {
                 slotSize = Actions.SelectedIndex();
                 spacing = 4;
                 columns = 10;
             }
 
-            Rectangle panel = Actions != null ? Actions.Slot1Bounds() : new Rectangle(360, 70, 218, 200);
+            Rectangle panel = Actions != null ? Actions.Slot1Bounds : new Rectangle(360, 70, 218, 200);
 
             float titleScale = 1.0f;
             // MeasureLabels runs first so that TitleSize is current before it is read.

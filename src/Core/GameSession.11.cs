@@ -10,6 +10,7 @@ using Microsoft.Xna.Framework.Input;
 using System;
 using System.Collections.Generic;
 using System.Runtime.InteropServices;
+using Enemy = Effects2.Enemy;
 
 namespace Core
 {
@@ -17,7 +18,7 @@ namespace Core
     {
         public void DrawUnitCard()
         {
-            Building building = this.Actions?.Target();
+            Building building = this.Actions?.Target;
             if (building == null)
             {
                 return;
@@ -37,9 +38,9 @@ namespace Core
                 columns = 10;
             }
             // Fixed fallback panel is used when there is no Actions object.
-            Rectangle panel = ((this.Actions != null) ? this.Actions.Slot1Bounds() : new Rectangle(360, 70, 218, 200 ));
+            Rectangle panel = ((this.Actions != null) ? this.Actions.Slot1Bounds : new Rectangle(360, 70, 218, 200 ));
             this.ListHeight = panel.X;
-            Rectangle portrait = ((this.Actions != null) ? this.Actions.Slot2Bounds() : Rectangle.Empty);
+            Rectangle portrait = ((this.Actions != null) ? this.Actions.Slot2Bounds : Rectangle.Empty);
             if (portrait.Width > 0)
             {
                 Rectangle frame = portrait;
@@ -191,7 +192,7 @@ namespace Core
                 this.Messages.Add(StringTable.fI()); this.MessageTimes.Add(0f);
                 return;
             }
-            if (building.Group != this.LocalPlayer.Level())
+            if (building.Group != this.LocalPlayer.Level)
             {
                 this.Messages.Add(StringTable.fi()); this.MessageTimes.Add(0f);
                 return;
@@ -276,11 +277,11 @@ namespace Core
             }
             if (this.ActiveDialog != null)
             {
-                this.ActiveDialog.SendTileChange(this.pendingOrigin, cell, this.LocalPlayer.Level());
+                this.ActiveDialog.SendTileChange(this.pendingOrigin, cell, this.LocalPlayer.Level);
             }
             else
             {
-                this.TryMoveUnit(this.pendingOrigin, cell, this.LocalPlayer.Level());
+                this.TryMoveUnit(this.pendingOrigin, cell, this.LocalPlayer.Level);
             }
             this.hasPendingMove = false;
             this.pendingUnit = null;
@@ -341,9 +342,9 @@ namespace Core
                 other.TilePoint(from);
                 this.BuildingsByCell[to] = unit;
                 this.BuildingsByCell[from] = other;
-                AudioManager.PlaySoundAt(this.EffectHost.Effect25(), 2.5f, unit.Position, this.Camera2.Position(), 5000f);
+                AudioManager.PlaySoundAt(this.EffectHost.Effect25(), 2.5f, unit.Position, this.Camera2.Position, 5000f);
                 this.Messages.Add(StringTable.fn() + unit.Kind + StringTable.fO() + other.Kind + StringTable.fo()); this.MessageTimes.Add(0f);
-                if (owner == this.LocalPlayer.Level())
+                if (owner == this.LocalPlayer.Level)
                 {
                     this.LocalPlayer.Target -= 5000;
                 }
@@ -354,9 +355,9 @@ namespace Core
                 unit.Position = new Vector2((float)(to.X * this.Grid.GetTileSize()), (float)(to.Y * this.Grid.GetTileSize()));
                 unit.TilePoint(to);
                 this.BuildingsByCell[to] = unit;
-                AudioManager.PlaySoundAt(this.EffectHost.Effect25(), 2.5f, unit.Position, this.Camera2.Position(), 5000f);
+                AudioManager.PlaySoundAt(this.EffectHost.Effect25(), 2.5f, unit.Position, this.Camera2.Position, 5000f);
                 this.Messages.Add(StringTable.fP() + unit.Kind + StringTable.fo()); this.MessageTimes.Add(0f);
-                if (owner == this.LocalPlayer.Level())
+                if (owner == this.LocalPlayer.Level)
                 {
                     this.LocalPlayer.Target -= 5000;
                 }
@@ -456,13 +457,13 @@ namespace Core
             if (justPressed)
             {
                 bool canStart;
-                if (this.interactionHandled || this.GetIsFading() || this.HasListeners() || this.Board.IsEnabled() || this.hasPendingMove || this.AnimationQueue.IsOpen() || this.ClickHandler.IsOpen || this.Collision.IsOpen() || this.Board.IsOpen() || this.Board.IsPointerOver())
+                if (this.interactionHandled || this.GetIsFading() || this.HasListeners() || this.Board.IsEnabled || this.hasPendingMove || this.AnimationQueue.IsOpen || this.ClickHandler.IsOpen || this.Collision.IsOpen || this.Board.IsOpen() || this.Board.IsPointerOver())
                 {
                     canStart = false;
                 }
                 else
                 {
-                    if (this.Actions != null && this.Actions.HasTarget() && this.Actions.ContainsPoint(mouse.Position))
+                    if (this.Actions != null && this.Actions.HasTarget && this.Actions.ContainsPoint(mouse.Position))
                     {
                         canStart = false;
                     }
@@ -553,7 +554,7 @@ namespace Core
             Dictionary<string, List<Building>> groups = new Dictionary<string, List<Building>>();
             foreach (Building building in this.BuildingsByCell.Values)
             {
-                if (!building.HasHealth() || building.Group != this.LocalPlayer.Level() || building.IsMoving)
+                if (!building.HasHealth() || building.Group != this.LocalPlayer.Level || building.IsMoving)
                 {
                     continue;
                 }
@@ -659,7 +660,7 @@ namespace Core
             {
                 if (!this.SmallPanel.HasGrabZone())
                 {
-                    this.SmallPanel.SetBounds(this.Minimap.PanelX(), this.Minimap.PanelY(), this.Minimap.PanelWidth(), this.Minimap.PanelHeight());
+                    this.SmallPanel.SetBounds(this.Minimap.PanelX, this.Minimap.PanelY, this.Minimap.PanelWidth, this.Minimap.PanelHeight);
                 }
                 if (this.SmallPanel.UpdateDrag(mouse, previous, this.ScreenWidth, this.ScreenHeight))
                 {
@@ -732,7 +733,7 @@ namespace Core
             this.OccupiedCells.Clear();
             foreach (Building unit in this.BuildingsByCell.Values)
             {
-                if (!unit.HasHealth() || unit.Group != this.LocalPlayer.Level() || !unit.Destination.HasValue)
+                if (!unit.HasHealth() || unit.Group != this.LocalPlayer.Level || !unit.Destination.HasValue)
                 {
                     continue;
                 }

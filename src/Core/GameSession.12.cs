@@ -92,17 +92,17 @@ public partial class GameSession : Microsoft.Xna.Framework.Game
 
     private void WireMainMenu()
     {
-        if (mapSelectMenu == null)
-            mapSelectMenu = new MapSelectMenu();
-        mapSelectMenu.OnPlay = new System.Action(ShowObjectives);
-        mapSelectMenu.OnNewMap = new System.Action(ShowUnitDetails);
-        mapSelectMenu.OnEdit = new System.Action(ShowResearch);
-        mapSelectMenu.OnDuplicate = new System.Action(ShowCredits);
-        mapSelectMenu.OnDelete = new System.Action(ShowOptions);
-        mapSelectMenu.OnBrowse = new System.Action(ShowHelp);
-        mapSelectMenu.OnMapChosen = new System.Action<CustomMapData>(this.ApplyCustomMap);
-        mapSelectMenu.OnClose = new System.Action(ClearConfirmFlag);
-        mapSelectMenu.Show(MapSelectMenu.MenuKind.Standard);
+        if (mapSelect == null)
+            mapSelect = new MapSelectMenu();
+        mapSelect.OnPlay = new System.Action(ShowObjectives);
+        mapSelect.OnNewMap = new System.Action(ShowUnitDetails);
+        mapSelect.OnEdit = new System.Action(ShowResearch);
+        mapSelect.OnDuplicate = new System.Action(ShowCredits);
+        mapSelect.OnDelete = new System.Action(ShowOptions);
+        mapSelect.OnBrowse = new System.Action(ShowHelp);
+        mapSelect.OnMapChosen = new System.Action<CustomMapData>(this.ApplyCustomMap);
+        mapSelect.OnClose = new System.Action(ClearConfirmFlag);
+        mapSelect.Show(MapSelectMenu.MenuKind.Standard);
         // The flag is set only after the menu has been shown.
         isConfirmShown = true;
     }
@@ -113,12 +113,12 @@ public partial class GameSession : Microsoft.Xna.Framework.Game
         isConfirmShown = false;
         this.StartSequence(new (string, System.Action)[]
         {
-            (StringTable.MenuFirstOption(), new System.Action(OnOptionsChoice1)),
-            (StringTable.MenuSecondOption(), new System.Action(OnOptionsChoice2)),
-            (StringTable.MenuThirdOption(), new System.Action(OnOptionsChoice3)),
-            (StringTable.MenuFourthOption(), new System.Action(OnOptionsChoice4)),
-            (StringTable.MenuFifthOption(), new System.Action(OnOptionsChoice5))
-        }, new System.Action(OnOptionsDismissed));
+            (StringTable.MenuFirstOption(), new System.Action(ResetStandardLevel)),
+            (StringTable.MenuSecondOption(), new System.Action(BuildStandardMap)),
+            (StringTable.MenuThirdOption(), new System.Action(AllocateStandardTiles)),
+            (StringTable.MenuFourthOption(), new System.Action(CreateStandardSpawner)),
+            (StringTable.MenuFifthOption(), new System.Action(CreateStandardUi))
+        }, new System.Action(CreateStandardMenu));
     }
 
     private void ShowPauseMenu()
@@ -126,12 +126,12 @@ public partial class GameSession : Microsoft.Xna.Framework.Game
         isConfirmShown = false;
         this.StartSequence(new (string, System.Action)[]
         {
-            (StringTable.MenuFirstOption(), new System.Action(OnPauseChoice1)),
-            (StringTable.MenuSecondOption(), new System.Action(OnPauseChoice2)),
-            (StringTable.MenuThirdOption(), new System.Action(OnPauseChoice3)),
-            (StringTable.MenuFourthOption(), new System.Action(OnPauseChoice4)),
-            (StringTable.MenuFifthOption(), new System.Action(OnPauseChoice5))
-        }, new System.Action(OnPauseDismissed));
+            (StringTable.MenuFirstOption(), new System.Action(ResetRoomLevel)),
+            (StringTable.MenuSecondOption(), new System.Action(BuildRoomMap)),
+            (StringTable.MenuThirdOption(), new System.Action(AllocateRoomTiles)),
+            (StringTable.MenuFourthOption(), new System.Action(CreateRoomSpawner)),
+            (StringTable.MenuFifthOption(), new System.Action(CreateRoomUi))
+        }, new System.Action(CreateRoomMenu));
     }
 
     private void ShowLevelSelectMenu()
@@ -139,12 +139,12 @@ public partial class GameSession : Microsoft.Xna.Framework.Game
         isConfirmShown = false;
         this.StartSequence(new (string, System.Action)[]
         {
-            (StringTable.MenuFirstOption(), new System.Action(OnLevelSelectChoice1)),
-            (StringTable.MenuSecondOption(), new System.Action(OnLevelSelectChoice2)),
-            (StringTable.MenuThirdOption(), new System.Action(OnLevelSelectChoice3)),
-            (StringTable.MenuFourthOption(), new System.Action(OnLevelSelectChoice4)),
-            (StringTable.MenuFifthOption(), new System.Action(OnLevelSelectChoice5))
-        }, new System.Action(OnLevelSelectDismissed));
+            (StringTable.MenuFirstOption(), new System.Action(ResetTutorialLevel)),
+            (StringTable.MenuSecondOption(), new System.Action(BuildTutorialMap)),
+            (StringTable.MenuThirdOption(), new System.Action(AllocateTutorialTiles)),
+            (StringTable.MenuFourthOption(), new System.Action(CreateTutorialSpawner)),
+            (StringTable.MenuFifthOption(), new System.Action(CreateTutorialUi))
+        }, new System.Action(CreateTutorialMenu));
     }
 
     private void ShowSaveMenu()
@@ -152,12 +152,12 @@ public partial class GameSession : Microsoft.Xna.Framework.Game
         isConfirmShown = false;
         this.StartSequence(new (string, System.Action)[]
         {
-            (StringTable.MenuFirstOption(), new System.Action(OnSaveChoice1)),
-            (StringTable.MenuSecondOption(), new System.Action(OnSaveChoice2)),
-            (StringTable.MenuThirdOption(), new System.Action(OnSaveChoice3)),
-            (StringTable.MenuFourthOption(), new System.Action(OnSaveChoice4)),
-            (StringTable.MenuFifthOption(), new System.Action(OnSaveChoice5))
-        }, new System.Action(OnSaveDismissed));
+            (StringTable.MenuFirstOption(), new System.Action(ResetSkirmishLevel)),
+            (StringTable.MenuSecondOption(), new System.Action(BuildSkirmishMap)),
+            (StringTable.MenuThirdOption(), new System.Action(AllocateSkirmishTiles)),
+            (StringTable.MenuFourthOption(), new System.Action(CreateSkirmishSpawner)),
+            (StringTable.MenuFifthOption(), new System.Action(CreateSkirmishUi))
+        }, new System.Action(CreateSkirmishMenu));
     }
 
     private void StartRoguelikeRun(long characterId = 0, bool fromSave = false)
@@ -178,12 +178,12 @@ public partial class GameSession : Microsoft.Xna.Framework.Game
             characterLoadTask = EvvaBex.Leaderboard.EvvabexAccountApi.LoadRoguelikeCharacterAsync(PlayerProfile.SessionToken, characterId);
         this.StartSequence(new (string, System.Action)[]
         {
-            (StringTable.MenuFirstOption(), new System.Action(OnRunChoice1)),
-            (StringTable.RunSecondOption(), new System.Action(OnRunChoice2)),
-            (StringTable.RunThirdOption(), new System.Action(OnRunChoice3)),
-            (StringTable.MenuFourthOption(), new System.Action(OnRunChoice4)),
-            (StringTable.MenuFifthOption(), new System.Action(OnRunChoice5))
-        }, new System.Action(OnRunDismissed));
+            (StringTable.MenuFirstOption(), new System.Action(ResetRunLevel)),
+            (StringTable.RunSecondOption(), new System.Action(BuildRunMap)),
+            (StringTable.RunThirdOption(), new System.Action(AllocateRunTiles)),
+            (StringTable.MenuFourthOption(), new System.Action(CreateRunSpawner)),
+            (StringTable.MenuFifthOption(), new System.Action(CreateRunUi))
+        }, new System.Action(CreateRunMenu));
     }
 
     private void ShowShopMenu()
@@ -191,10 +191,10 @@ public partial class GameSession : Microsoft.Xna.Framework.Game
         isConfirmShown = false;
         this.StartSequence(new (string, System.Action)[]
         {
-            (StringTable.MenuFirstOption(), new System.Action(OnShopChoice1)),
-            (StringTable.ShopSecondOption(), new System.Action(OnShopChoice2)),
-            (StringTable.ShopThirdOption(), new System.Action(OnShopChoice3))
-        }, new System.Action(OnShopDismissed));
+            (StringTable.MenuFirstOption(), new System.Action(ResetBattleLevel)),
+            (StringTable.ShopSecondOption(), new System.Action(BuildBattleMap)),
+            (StringTable.ShopThirdOption(), new System.Action(CreateBattleInput))
+        }, new System.Action(AnnounceBattle));
     }
 
     private void StartCustomMap(CustomMapData map)
@@ -237,57 +237,57 @@ public partial class GameSession : Microsoft.Xna.Framework.Game
         int top = (ScreenHeight - totalHeight) / 2 + 60;
         Embers = new System.Collections.Generic.List<HoverButton>()
         {
-            new HoverButton(buttonTexture, Font, StringTable.TitlePrimaryLabel(), new Microsoft.Xna.Framework.Vector2((float) left, (float) top), buttonWidth, buttonHeight, false),
-            new HoverButton(buttonTexture, Font, StringTable.SharedButtonLabel1(), new Microsoft.Xna.Framework.Vector2((float) left, (float) (top + (buttonHeight + spacing))), buttonWidth, buttonHeight, false),
-            new HoverButton(buttonTexture, Font, StringTable.SharedButtonLabel2(), new Microsoft.Xna.Framework.Vector2((float) left, (float) (top + (buttonHeight + spacing) * 2)), buttonWidth, buttonHeight, false),
-            new HoverButton(buttonTexture, Font, StringTable.SharedButtonLabel3(), new Microsoft.Xna.Framework.Vector2((float) left, (float) (top + (buttonHeight + spacing) * 3)), buttonWidth, buttonHeight, false)
+            new HoverButton(blankTexture, Font, StringTable.TitlePrimaryLabel(), new Microsoft.Xna.Framework.Vector2((float) left, (float) top), buttonWidth, buttonHeight, false),
+            new HoverButton(blankTexture, Font, StringTable.SharedButtonLabel1(), new Microsoft.Xna.Framework.Vector2((float) left, (float) (top + (buttonHeight + spacing))), buttonWidth, buttonHeight, false),
+            new HoverButton(blankTexture, Font, StringTable.SharedButtonLabel2(), new Microsoft.Xna.Framework.Vector2((float) left, (float) (top + (buttonHeight + spacing) * 2)), buttonWidth, buttonHeight, false),
+            new HoverButton(blankTexture, Font, StringTable.SharedButtonLabel3(), new Microsoft.Xna.Framework.Vector2((float) left, (float) (top + (buttonHeight + spacing) * 3)), buttonWidth, buttonHeight, false)
         };
         // Handlers are bound by list index, so they must follow the order of the buttons above.
-        Embers[0].AddClicked(new System.Action(OnTitleButton1));
-        Embers[1].AddClicked(new System.Action(OnTitleButton2));
-        Embers[2].AddClicked(new System.Action(OnTitleButton3));
-        Embers[3].AddClicked(new System.Action(OnTitleButton4));
+        Embers[0].AddClicked(new System.Action(OnBrowseLevels));
+        Embers[1].AddClicked(new System.Action(OnEditorMenu));
+        Embers[2].AddClicked(new System.Action(OnBlankLevel));
+        Embers[3].AddClicked(new System.Action(OnResetGame));
     }
 
     private void ShowEditorMenu()
     {
-        if (isOnline && SaveSlotSource == null)
+        if (pendingResize && SaveSlotSource == null)
         {
             // Listeners come from static cached delegates, so the same delegate instances are
             // reused. They are attached before Connect so that whatever Connect reports reaches
             // them.
             SaveSlotSource = new PeerSession();
-            SaveSlotSource.AddConnectionListener(GameSession.DelegateCache.onTextChanged ?? (GameSession.DelegateCache.onTextChanged = new System.Action<string>(GameSession.DelegateCache.Instance.OnEditorLog)));
-            SaveSlotSource.AddConnectionListener(GameSession.DelegateCache.onFlagChanged ?? (GameSession.DelegateCache.onFlagChanged = new System.Action<bool>(GameSession.DelegateCache.Instance.OnEditorConnection)));
+            SaveSlotSource.AddConnectionListener(GameSession.DelegateCache.onTextChanged ?? (GameSession.DelegateCache.onTextChanged = new System.Action<string>(GameSession.DelegateCache.Instance.IgnoreText)));
+            SaveSlotSource.AddConnectionListener(GameSession.DelegateCache.onFlagChanged ?? (GameSession.DelegateCache.onFlagChanged = new System.Action<bool>(GameSession.DelegateCache.Instance.IgnoreFlag)));
             SaveSlotSource.Connect();
         }
-        if (mapSelectMenu == null)
-            mapSelectMenu = new MapSelectMenu();
+        if (mapSelect == null)
+            mapSelect = new MapSelectMenu();
         // The same MapSelectMenu instance is shared with WireMainMenu and ShowEditorMapsMenu. Only
         // OnPlay, OnMapChosen and OnClose are replaced here, so OnNewMap, OnEdit, OnDuplicate,
         // OnDelete and OnBrowse keep whatever an earlier WireMainMenu call assigned.
-        mapSelectMenu.OnPlay = new System.Action(OnEditorMenuPlay);
-        mapSelectMenu.OnMapChosen = new System.Action<CustomMapData>(this.EditCustomMap);
-        mapSelectMenu.OnClose = new System.Action(OnEditorMenuClose);
-        mapSelectMenu.Show(MapSelectMenu.MenuKind.Alternate);
+        mapSelect.OnPlay = new System.Action(OnNewGameConfirmed);
+        mapSelect.OnMapChosen = new System.Action<CustomMapData>(this.OnCustomMapConfirmed);
+        mapSelect.OnClose = new System.Action(OnConfirmCancelled);
+        mapSelect.Show(MapSelectMenu.MenuKind.Alternate);
         isConfirmShown = true;
     }
 
     private void ResetAndShowMenu()
     {
-        this.ResetUi(true);
+        this.SetTransitionActive(true);
         this.ShowExtendedMenu();
     }
 
     private void ShowExtendedMenu()
     {
         isConfirmShown = false;
-        versusPanelOpen = false;
+        versusOpen = false;
         activeOverlay = null;
         Effects.Clear();
         Embers.Clear();
         showMessage = false;
-        isEditorMode = false;
+        resizeApplied = false;
         int buttonWidth = 320;
         int buttonHeight = 60;
         int spacing = 12;
@@ -298,42 +298,42 @@ public partial class GameSession : Microsoft.Xna.Framework.Game
         int top = (ScreenHeight - totalHeight) / 2 + 60;
         Embers = new System.Collections.Generic.List<HoverButton>()
         {
-            new HoverButton(buttonTexture, Font, StringTable.ExtendedPrimaryLabel(), new Microsoft.Xna.Framework.Vector2((float) left, (float) top), buttonWidth, buttonHeight, false),
-            new HoverButton(buttonTexture, Font, StringTable.ExtendedSecondLabel(), new Microsoft.Xna.Framework.Vector2((float) left, (float) (top + (buttonHeight + spacing))), buttonWidth, buttonHeight, false),
-            new HoverButton(buttonTexture, Font, StringTable.ExtendedThirdLabel(), new Microsoft.Xna.Framework.Vector2((float) left, (float) (top + (buttonHeight + spacing) * 2)), buttonWidth, buttonHeight, false),
-            new HoverButton(buttonTexture, Font, StringTable.SharedButtonLabel1(), new Microsoft.Xna.Framework.Vector2((float) left, (float) (top + (buttonHeight + spacing) * 3)), buttonWidth, buttonHeight, false),
-            new HoverButton(buttonTexture, Font, StringTable.SharedButtonLabel2(), new Microsoft.Xna.Framework.Vector2((float) left, (float) (top + (buttonHeight + spacing) * 4)), buttonWidth, buttonHeight, false),
-            new HoverButton(buttonTexture, Font, StringTable.SharedButtonLabel3(), new Microsoft.Xna.Framework.Vector2((float) left, (float) (top + (buttonHeight + spacing) * 5)), buttonWidth, buttonHeight, false)
+            new HoverButton(blankTexture, Font, StringTable.ExtendedPrimaryLabel(), new Microsoft.Xna.Framework.Vector2((float) left, (float) top), buttonWidth, buttonHeight, false),
+            new HoverButton(blankTexture, Font, StringTable.ExtendedSecondLabel(), new Microsoft.Xna.Framework.Vector2((float) left, (float) (top + (buttonHeight + spacing))), buttonWidth, buttonHeight, false),
+            new HoverButton(blankTexture, Font, StringTable.ExtendedThirdLabel(), new Microsoft.Xna.Framework.Vector2((float) left, (float) (top + (buttonHeight + spacing) * 2)), buttonWidth, buttonHeight, false),
+            new HoverButton(blankTexture, Font, StringTable.SharedButtonLabel1(), new Microsoft.Xna.Framework.Vector2((float) left, (float) (top + (buttonHeight + spacing) * 3)), buttonWidth, buttonHeight, false),
+            new HoverButton(blankTexture, Font, StringTable.SharedButtonLabel2(), new Microsoft.Xna.Framework.Vector2((float) left, (float) (top + (buttonHeight + spacing) * 4)), buttonWidth, buttonHeight, false),
+            new HoverButton(blankTexture, Font, StringTable.SharedButtonLabel3(), new Microsoft.Xna.Framework.Vector2((float) left, (float) (top + (buttonHeight + spacing) * 5)), buttonWidth, buttonHeight, false)
         };
-        Embers[0].AddClicked(new System.Action(OnExtendedButton1));
-        Embers[1].AddClicked(new System.Action(OnExtendedButton2));
-        Embers[2].AddClicked(new System.Action(OnExtendedButton3));
-        Embers[3].AddClicked(new System.Action(OnExtendedButton4));
-        Embers[4].AddClicked(new System.Action(OnExtendedButton5));
-        Embers[5].AddClicked(new System.Action(OnExtendedButton6));
+        Embers[0].AddClicked(new System.Action(OnBrowseLevelsAlt));
+        Embers[1].AddClicked(new System.Action(OnEditorMapsFromBrowser));
+        Embers[2].AddClicked(new System.Action(OnStartEditorMap));
+        Embers[3].AddClicked(new System.Action(OnEditorMaps));
+        Embers[4].AddClicked(new System.Action(OnStartBlankMap));
+        Embers[5].AddClicked(new System.Action(OnAbandon));
     }
 
     private void ShowEditorMapsMenu()
     {
-        if (isOnline && SaveSlotSource == null)
+        if (pendingResize && SaveSlotSource == null)
         {
             SaveSlotSource = new PeerSession();
-            SaveSlotSource.AddConnectionListener(GameSession.DelegateCache.onTextUpdated ?? (GameSession.DelegateCache.onTextUpdated = new System.Action<string>(GameSession.DelegateCache.Instance.OnMapsLog)));
-            SaveSlotSource.AddConnectionListener(GameSession.DelegateCache.onFlagUpdated ?? (GameSession.DelegateCache.onFlagUpdated = new System.Action<bool>(GameSession.DelegateCache.Instance.OnMapsConnection)));
+            SaveSlotSource.AddConnectionListener(GameSession.DelegateCache.onTextUpdated ?? (GameSession.DelegateCache.onTextUpdated = new System.Action<string>(GameSession.DelegateCache.Instance.IgnoreTextAlt)));
+            SaveSlotSource.AddConnectionListener(GameSession.DelegateCache.onFlagUpdated ?? (GameSession.DelegateCache.onFlagUpdated = new System.Action<bool>(GameSession.DelegateCache.Instance.IgnoreFlagAlt)));
             SaveSlotSource.Connect();
         }
-        if (mapSelectMenu == null)
-            mapSelectMenu = new MapSelectMenu();
-        mapSelectMenu.OnPlay = new System.Action(OnEditorMapsPlay);
-        mapSelectMenu.OnMapChosen = new System.Action<CustomMapData>(this.PreviewCustomMap);
-        mapSelectMenu.OnClose = new System.Action(OnEditorMapsClose);
-        mapSelectMenu.Show(MapSelectMenu.MenuKind.Alternate);
+        if (mapSelect == null)
+            mapSelect = new MapSelectMenu();
+        mapSelect.OnPlay = new System.Action(OnDefaultLevelConfirmed);
+        mapSelect.OnMapChosen = new System.Action<CustomMapData>(this.OnCustomLevelConfirmed);
+        mapSelect.OnClose = new System.Action(OnExtendedMenuCancelled);
+        mapSelect.Show(MapSelectMenu.MenuKind.Alternate);
         isConfirmShown = true;
     }
 
     private void StartDefaultLevel()
     {
-        this.ResetUi(true);
+        this.SetTransitionActive(true);
         Mode = Alignment.Playing;
         this.ResetLevel();
         Effects.Clear();
@@ -352,26 +352,26 @@ public partial class GameSession : Microsoft.Xna.Framework.Game
         ActiveLevel = new EnemySpawner(Grid.DecorBounds);
         // An existing peer session is reused when online. Otherwise a new network object is
         // created from the isOnline flag, and the log line records that flag.
-        if (isOnline && SaveSlotSource != null)
+        if (pendingResize && SaveSlotSource != null)
         {
             ActiveDialog = new GameNetwork(true, SaveSlotSource);
             ActiveDialog.GetLogLines().Add(StringTable.OnlineSessionStarted());
         }
         else
         {
-            ActiveDialog = new GameNetwork(true, isOnline);
-            ActiveDialog.GetLogLines().Add($"{StringTable.OfflineSessionPrefix()}{isOnline}{StringTable.OfflineSessionSuffix()}");
+            ActiveDialog = new GameNetwork(true, pendingResize);
+            ActiveDialog.GetLogLines().Add($"{StringTable.OfflineSessionPrefix()}{pendingResize}{StringTable.OfflineSessionSuffix()}");
         }
         ActiveDialog.ConnectAsync(StringTable.DefaultSessionName());
         ActiveDialog.SetHostMap(Grid);
         chatPanelVisible = true;
         // A 1x1 white texture, so panels can draw any solid colour by tinting it.
-        solidTexture = new Microsoft.Xna.Framework.Graphics.Texture2D(this.GraphicsDevice, 1, 1);
-        solidTexture.SetData<Microsoft.Xna.Framework.Color>(new Microsoft.Xna.Framework.Color[1]
+        overlayTexture = new Microsoft.Xna.Framework.Graphics.Texture2D(this.GraphicsDevice, 1, 1);
+        overlayTexture.SetData<Microsoft.Xna.Framework.Color>(new Microsoft.Xna.Framework.Color[1]
         {
             Microsoft.Xna.Framework.Color.White
         });
-        Board = new InventoryPanel(solidTexture, ScreenWidth, ScreenHeight, new Microsoft.Xna.Framework.Color(33, 28, 28), textures, Font);
+        Board = new InventoryPanel(overlayTexture, ScreenWidth, ScreenHeight, new Microsoft.Xna.Framework.Color(33, 28, 28), textures, Font);
         Quest = new DifficultyMenu(Font, textures, false, false);
         Quest.Open();
         IsBossSpawned = false;
@@ -395,7 +395,7 @@ public partial class GameSession : Microsoft.Xna.Framework.Game
         }
         else
         {
-            this.ResetUi(true);
+            this.SetTransitionActive(true);
             Mode = Alignment.Playing;
             this.ResetLevel();
             Effects.Clear();
@@ -456,14 +456,14 @@ public partial class GameSession : Microsoft.Xna.Framework.Game
             tileKinds = new TileKind[Grid.GetWidth(), Grid.GetHeight()];
             Grid.BuildRoomRects();
             ActiveLevel = new EnemySpawner(Grid.DecorBounds);
-            if (isOnline && SaveSlotSource != null)
+            if (pendingResize && SaveSlotSource != null)
             {
                 ActiveDialog = new GameNetwork(true, SaveSlotSource);
                 Messages.Add(StringTable.OnlineSessionStarted());
                 MessageTimes.Add(0.0f);
             }
             else
-                ActiveDialog = new GameNetwork(true, isOnline);
+                ActiveDialog = new GameNetwork(true, pendingResize);
             ActiveDialog.ConnectAsync(StringTable.DefaultSessionName());
             ActiveDialog.SetHostMap(Grid);
             chatPanelVisible = true;
@@ -493,12 +493,12 @@ public partial class GameSession : Microsoft.Xna.Framework.Game
                         break;
                 }
             }
-            solidTexture = new Microsoft.Xna.Framework.Graphics.Texture2D(this.GraphicsDevice, 1, 1);
-            solidTexture.SetData<Microsoft.Xna.Framework.Color>(new Microsoft.Xna.Framework.Color[1]
+            overlayTexture = new Microsoft.Xna.Framework.Graphics.Texture2D(this.GraphicsDevice, 1, 1);
+            overlayTexture.SetData<Microsoft.Xna.Framework.Color>(new Microsoft.Xna.Framework.Color[1]
             {
                 Microsoft.Xna.Framework.Color.White
             });
-            Board = new InventoryPanel(solidTexture, ScreenWidth, ScreenHeight, new Microsoft.Xna.Framework.Color(33, 28, 28), textures, Font);
+            Board = new InventoryPanel(overlayTexture, ScreenWidth, ScreenHeight, new Microsoft.Xna.Framework.Color(33, 28, 28), textures, Font);
             Quest = new DifficultyMenu(Font, textures, false, false);
             Quest.Open();
             IsBossSpawned = false;
@@ -516,7 +516,7 @@ public partial class GameSession : Microsoft.Xna.Framework.Game
 
     private void StartBlankMap()
     {
-        this.ResetUi(true);
+        this.SetTransitionActive(true);
         Mode = Alignment.Playing;
         Effects.Clear();
         this.ResetLevel();
@@ -528,15 +528,15 @@ public partial class GameSession : Microsoft.Xna.Framework.Game
         Grid.grid = new int[20, 20];
         Grid.IsBuilt = false;
         tileKinds = null;
-        ActiveDialog = new GameNetwork(false, isOnline);
+        ActiveDialog = new GameNetwork(false, pendingResize);
         showMessage = true;
         Caption = StringTable.DefaultCaption();
-        solidTexture = new Microsoft.Xna.Framework.Graphics.Texture2D(this.GraphicsDevice, 1, 1);
-        solidTexture.SetData<Microsoft.Xna.Framework.Color>(new Microsoft.Xna.Framework.Color[1]
+        overlayTexture = new Microsoft.Xna.Framework.Graphics.Texture2D(this.GraphicsDevice, 1, 1);
+        overlayTexture.SetData<Microsoft.Xna.Framework.Color>(new Microsoft.Xna.Framework.Color[1]
         {
             Microsoft.Xna.Framework.Color.White
         });
-        Board = new InventoryPanel(solidTexture, ScreenWidth, ScreenHeight, new Microsoft.Xna.Framework.Color(33, 28, 28), textures, Font);
+        Board = new InventoryPanel(overlayTexture, ScreenWidth, ScreenHeight, new Microsoft.Xna.Framework.Color(33, 28, 28), textures, Font);
         if (ActiveDialog != null)
             LocalPlayer.ViewRange = 2000f;
         AudioManager = new LeaderboardOverlay();
@@ -547,7 +547,7 @@ public partial class GameSession : Microsoft.Xna.Framework.Game
 
     private void StartEditorMap()
     {
-        this.ResetUi(true);
+        this.SetTransitionActive(true);
         Mode = Alignment.Playing;
         Effects.Clear();
         this.ResetLevel();
@@ -556,18 +556,18 @@ public partial class GameSession : Microsoft.Xna.Framework.Game
         Grid = new TileMap(this.Content, this.GraphicsDevice);
         tileKinds = null;
         ActiveLevel = new EnemySpawner(new System.Collections.Generic.Dictionary<Microsoft.Xna.Framework.Point, Microsoft.Xna.Framework.Rectangle>());
-        isEditorMode = true;
+        resizeApplied = true;
         // The editor map always forces online mode and editor mode, and no minimap is created.
-        isOnline = true;
+        pendingResize = true;
         showMessage = true;
         Caption = StringTable.DefaultCaption();
         ActiveDialog = new GameNetwork(false, true);
-        solidTexture = new Microsoft.Xna.Framework.Graphics.Texture2D(this.GraphicsDevice, 1, 1);
-        solidTexture.SetData<Microsoft.Xna.Framework.Color>(new Microsoft.Xna.Framework.Color[1]
+        overlayTexture = new Microsoft.Xna.Framework.Graphics.Texture2D(this.GraphicsDevice, 1, 1);
+        overlayTexture.SetData<Microsoft.Xna.Framework.Color>(new Microsoft.Xna.Framework.Color[1]
         {
             Microsoft.Xna.Framework.Color.White
         });
-        Board = new InventoryPanel(solidTexture, ScreenWidth, ScreenHeight, new Microsoft.Xna.Framework.Color(33, 28, 28), textures, Font);
+        Board = new InventoryPanel(overlayTexture, ScreenWidth, ScreenHeight, new Microsoft.Xna.Framework.Color(33, 28, 28), textures, Font);
         this.QueueLoadingStep();
         if (ActiveDialog != null)
             LocalPlayer.ViewRange = 2000f;
@@ -590,17 +590,17 @@ public partial class GameSession : Microsoft.Xna.Framework.Game
         Grid = new TileMap(this.Content, this.GraphicsDevice);
         tileKinds = null;
         ActiveLevel = new EnemySpawner(new System.Collections.Generic.Dictionary<Microsoft.Xna.Framework.Point, Microsoft.Xna.Framework.Rectangle>());
-        isEditorMode = true;
-        isOnline = true;
+        resizeApplied = true;
+        pendingResize = true;
         showMessage = true;
         Caption = StringTable.DefaultCaption();
         ActiveDialog = new GameNetwork(false, true);
-        solidTexture = new Microsoft.Xna.Framework.Graphics.Texture2D(this.GraphicsDevice, 1, 1);
-        solidTexture.SetData<Microsoft.Xna.Framework.Color>(new Microsoft.Xna.Framework.Color[1]
+        overlayTexture = new Microsoft.Xna.Framework.Graphics.Texture2D(this.GraphicsDevice, 1, 1);
+        overlayTexture.SetData<Microsoft.Xna.Framework.Color>(new Microsoft.Xna.Framework.Color[1]
         {
             Microsoft.Xna.Framework.Color.White
         });
-        Board = new InventoryPanel(solidTexture, ScreenWidth, ScreenHeight, new Microsoft.Xna.Framework.Color(33, 28, 28), textures, Font);
+        Board = new InventoryPanel(overlayTexture, ScreenWidth, ScreenHeight, new Microsoft.Xna.Framework.Color(33, 28, 28), textures, Font);
         this.QueueLoadingStep();
         if (ActiveDialog != null)
             LocalPlayer.ViewRange = 2000f;
@@ -617,7 +617,7 @@ public partial class GameSession : Microsoft.Xna.Framework.Game
 
     private void ShowLevelBrowser(bool resetAll, bool versusMode = false)
     {
-        this.ResetUi(resetAll);
+        this.SetTransitionActive(resetAll);
         // Any pending dialog trigger is dropped unless the browser opens in versus mode.
         if (!versusMode)
             this.pendingDialogTrigger = new (long, bool)?();
@@ -626,20 +626,20 @@ public partial class GameSession : Microsoft.Xna.Framework.Game
             versusPanel = new VersusPanel();
             // Panel events are subscribed only when the panel is first created. Subscribing on
             // every call would add the handlers again and fire each one several times.
-            versusPanel.StartRequested += new System.Action(this.OnVersusStart);
-            versusPanel.ItemSelected += new System.Action<TraceRecord>(this.OnVersusItemSelected);
-            versusPanel.MessageSubmitted += new System.Action<string>(this.OnVersusMessageSubmitted);
-            versusPanel.SecondaryPressed += new System.Action(this.OnVersusSecondary);
-            versusPanel.CloseRequested += new System.Action(this.OnVersusClose);
+            versusPanel.StartRequested += new System.Action(this.OnVersusRefresh);
+            versusPanel.ItemSelected += new System.Action<TraceRecord>(this.OnTraceSelected);
+            versusPanel.MessageSubmitted += new System.Action<string>(this.OnMapNameEntered);
+            versusPanel.SecondaryPressed += new System.Action(this.OnVersusCancel);
+            versusPanel.CloseRequested += new System.Action(this.OnVersusClosed);
         }
         // Unlike the editor menus, this creates the peer session even when offline. The listeners
         // are new delegates bound to this instance.
         if (SaveSlotSource == null)
         {
             SaveSlotSource = new PeerSession();
-            SaveSlotSource.AddConnectionListener(new System.Action<string>(this.OnPeerLog));
-            SaveSlotSource.AddConnectionListener(new System.Action<bool>(this.OnPeerConnectionChanged));
-            SaveSlotSource.AddConnectionListener(new System.Action<System.Collections.Generic.List<TraceRecord>>(this.SelectUnits));
+            SaveSlotSource.AddConnectionListener(new System.Action<string>(this.OnLogMessage));
+            SaveSlotSource.AddConnectionListener(new System.Action<bool>(this.OnConnectionChanged));
+            SaveSlotSource.AddConnectionListener(new System.Action<System.Collections.Generic.List<TraceRecord>>(this.OnTracesReceived));
             SaveSlotSource.Connect();
         }
         versusPanel.SetVersusMode(versusMode);
@@ -648,7 +648,7 @@ public partial class GameSession : Microsoft.Xna.Framework.Game
         versusPanel.SetItems((System.Collections.Generic.List<TraceRecord>) null);
         versusPanel.Open();
         versusPanel.ClearLog();
-        versusPanelOpen = true;
+        versusOpen = true;
         if (SaveSlotSource.IsConnected())
         {
             SaveSlotSource.RefreshPeerList();
@@ -671,7 +671,7 @@ public partial class GameSession : Microsoft.Xna.Framework.Game
         // Empty or whitespace names are ignored, and in that case isOnline is left unchanged.
         if (string.IsNullOrWhiteSpace(mapName))
             return;
-        isOnline = true;
+        pendingResize = true;
         if (this.GetIsReady())
         {
             this.StartEditorMap();
@@ -690,7 +690,7 @@ public partial class GameSession : Microsoft.Xna.Framework.Game
     {
         if (string.IsNullOrWhiteSpace(mapName))
             return;
-        isOnline = true;
+        pendingResize = true;
         // GetIsReady decides between joining as a local map and joining as a hosted map. Both
         // reuse the existing peer session.
         if (this.GetIsReady())
@@ -701,7 +701,7 @@ public partial class GameSession : Microsoft.Xna.Framework.Game
 
     private void StartLocalMap(string mapName)
     {
-        this.ResetUi(true);
+        this.SetTransitionActive(true);
         Mode = Alignment.Playing;
         Effects.Clear();
         this.ResetLevel();
@@ -712,16 +712,16 @@ public partial class GameSession : Microsoft.Xna.Framework.Game
         Grid = new TileMap(this.Content, this.GraphicsDevice);
         tileKinds = null;
         ActiveLevel = new EnemySpawner(new System.Collections.Generic.Dictionary<Microsoft.Xna.Framework.Point, Microsoft.Xna.Framework.Rectangle>());
-        isEditorMode = false;
+        resizeApplied = false;
         showMessage = false;
         Caption = StringTable.DefaultCaption();
         ActiveDialog = new GameNetwork(false, SaveSlotSource);
-        solidTexture = new Microsoft.Xna.Framework.Graphics.Texture2D(this.GraphicsDevice, 1, 1);
-        solidTexture.SetData<Microsoft.Xna.Framework.Color>(new Microsoft.Xna.Framework.Color[1]
+        overlayTexture = new Microsoft.Xna.Framework.Graphics.Texture2D(this.GraphicsDevice, 1, 1);
+        overlayTexture.SetData<Microsoft.Xna.Framework.Color>(new Microsoft.Xna.Framework.Color[1]
         {
             Microsoft.Xna.Framework.Color.White
         });
-        Board = new InventoryPanel(solidTexture, ScreenWidth, ScreenHeight, new Microsoft.Xna.Framework.Color(33, 28, 28), textures, Font);
+        Board = new InventoryPanel(overlayTexture, ScreenWidth, ScreenHeight, new Microsoft.Xna.Framework.Color(33, 28, 28), textures, Font);
         // Here the host map is set before ConnectAsync, while the generated and custom levels set
         // it after.
         ActiveDialog.SetHostMap(Grid);
@@ -750,16 +750,16 @@ public partial class GameSession : Microsoft.Xna.Framework.Game
         Grid = new TileMap(this.Content, this.GraphicsDevice);
         tileKinds = null;
         ActiveLevel = new EnemySpawner(new System.Collections.Generic.Dictionary<Microsoft.Xna.Framework.Point, Microsoft.Xna.Framework.Rectangle>());
-        isEditorMode = false;
+        resizeApplied = false;
         showMessage = false;
         Caption = StringTable.DefaultCaption();
         ActiveDialog = new GameNetwork(false, SaveSlotSource);
-        solidTexture = new Microsoft.Xna.Framework.Graphics.Texture2D(this.GraphicsDevice, 1, 1);
-        solidTexture.SetData<Microsoft.Xna.Framework.Color>(new Microsoft.Xna.Framework.Color[1]
+        overlayTexture = new Microsoft.Xna.Framework.Graphics.Texture2D(this.GraphicsDevice, 1, 1);
+        overlayTexture.SetData<Microsoft.Xna.Framework.Color>(new Microsoft.Xna.Framework.Color[1]
         {
             Microsoft.Xna.Framework.Color.White
         });
-        Board = new InventoryPanel(solidTexture, ScreenWidth, ScreenHeight, new Microsoft.Xna.Framework.Color(33, 28, 28), textures, Font);
+        Board = new InventoryPanel(overlayTexture, ScreenWidth, ScreenHeight, new Microsoft.Xna.Framework.Color(33, 28, 28), textures, Font);
         ActiveDialog.SetHostMap(Grid);
         ActiveDialog.ConnectAsync(mapName);
         chatPanelVisible = true;
@@ -780,7 +780,7 @@ public partial class GameSession : Microsoft.Xna.Framework.Game
         if (SettingsDialog == null)
         {
             SettingsDialog = new SettingsOverlay(Font, pixelTexture);
-            SettingsDialog.CloseCallback = new System.Action(this.OnSettingsClosed);
+            SettingsDialog.CloseCallback = new System.Action(this.OnSettingsApplied);
         }
         SettingsDialog.Open();
         settingsChanged = true;
@@ -797,13 +797,13 @@ public partial class GameSession : Microsoft.Xna.Framework.Game
 
     private void ShowGameOverScreen()
     {
-        if (creditsDialog == null)
+        if (credits == null)
         {
-            creditsDialog = new CreditsDialog(Font, pixelTexture);
-            creditsDialog.OnClose = new System.Action(this.OnCreditsClosed);
+            credits = new CreditsDialog(Font, pixelTexture);
+            credits.OnClose = new System.Action(this.OnNoticeClosed);
         }
-        creditsDialog.Show();
-        creditsVisible = true;
+        credits.Show();
+        creditsOpen = true;
     }
 
     private void ShowInfoScreen()
@@ -812,7 +812,7 @@ public partial class GameSession : Microsoft.Xna.Framework.Game
         if (accountMenu == null)
         {
             accountMenu = new AccountMenu(Font, pixelTexture);
-            accountMenu.Closed = new System.Action(this.OnAccountMenuClosed);
+            accountMenu.Closed = new System.Action(this.OnAlertClosed);
         }
         accountMenu.Open();
         accountMenuOpen = true;
@@ -835,10 +835,10 @@ public partial class GameSession : Microsoft.Xna.Framework.Game
             if (characterSelect == null)
             {
                 characterSelect = new CharacterSelectPanel(Font, pixelTexture);
-                characterSelect.OnClose = new System.Action(this.OnCharacterSelectClosed);
-                characterSelect.OnPlay = new System.Action<long, bool>(this.PlayCharacter);
-                characterSelect.OnDelete = new System.Action<long, bool>(this.ConfirmDeleteCharacter);
-                characterSelect.OnCreate = new System.Action<bool>(this.CreateCharacter);
+                characterSelect.OnClose = new System.Action(this.OnInputReceived);
+                characterSelect.OnPlay = new System.Action<long, bool>(this.OnStartRun);
+                characterSelect.OnDelete = new System.Action<long, bool>(this.OnScheduleDialog);
+                characterSelect.OnCreate = new System.Action<bool>(this.OnStartNewRun);
             }
             characterSelect.Open();
             isWaitingInput = true;
@@ -850,35 +850,35 @@ public partial class GameSession : Microsoft.Xna.Framework.Game
         Mode = Alignment.MapList;
         Effects.Clear();
         Embers.Clear();
-        if (mapListScreen == null)
-            mapListScreen = new MapListScreen();
-        mapListScreen.Show();
+        if (mapList == null)
+            mapList = new MapListScreen();
+        mapList.Show();
     }
 
     public void ShowMapEditor(CustomMapData map)
     {
         Mode = Alignment.MapEditor;
         Embers.Clear();
-        if (mapEditorScreen == null)
-            mapEditorScreen = new MapEditorScreen();
-        mapEditorScreen.Show(map);
+        if (mapEditor == null)
+            mapEditor = new MapEditorScreen();
+        mapEditor.Show(map);
     }
 
     public void ShowMapFromTmx(string tmxPath)
     {
         Mode = Alignment.MapEditor;
         Embers.Clear();
-        if (mapEditorScreen == null)
-            mapEditorScreen = new MapEditorScreen();
-        mapEditorScreen.ShowFromTmx(tmxPath);
+        if (mapEditor == null)
+            mapEditor = new MapEditorScreen();
+        mapEditor.ShowFromTmx(tmxPath);
     }
 
     public void ExitMapEditor()
     {
         // The editor is hidden before switching, so the map list never shows with the editor still
         // visible.
-        if (mapEditorScreen != null)
-            mapEditorScreen.Hide();
+        if (mapEditor != null)
+            mapEditor.Hide();
         this.ShowMapList();
     }
 
@@ -900,9 +900,9 @@ public partial class GameSession : Microsoft.Xna.Framework.Game
         Mode = Alignment.MapEditor;
         Embers.Clear();
         Effects.Clear();
-        if (mapEditorScreen == null)
+        if (mapEditor == null)
             return;
-        mapEditorScreen.ResumeFromPreview();
+        mapEditor.ResumeFromPreview();
     }
 
     public void ShowCustomMapMenu(CustomMapData map, bool editorPreview = false)

@@ -55,9 +55,9 @@ namespace Core
         this.LocalPlayer.Position = this.CellCenter(cell);
       }
       // A 1×1 white texture lets solid rectangles be drawn in any colour by tinting.
-      this.whiteTexture = new Texture2D(this.GraphicsDevice, 1, 1);
-      this.whiteTexture.SetData<Color>(new Color[1]{ Color.White });
-      this.Board = new InventoryPanel(this.whiteTexture, this.ScreenWidth, this.ScreenHeight, new Color(33, 28, 28), this.textures, this.Font);
+      this.overlayTexture = new Texture2D(this.GraphicsDevice, 1, 1);
+      this.overlayTexture.SetData<Color>(new Color[1]{ Color.White });
+      this.Board = new InventoryPanel(this.overlayTexture, this.ScreenWidth, this.ScreenHeight, new Color(33, 28, 28), this.textures, this.Font);
       if (this.ActiveDialog != null)
         this.LocalPlayer.Energy = 2000f;
       this.Minimap = new MinimapPanel(this.Grid, this.textures.GetWhiteTexture());
@@ -151,9 +151,9 @@ namespace Core
           Point point = this.Grid.FindNearestOpenCell(this.Grid.Connectors[0], 12);
           this.LocalPlayer.Position = this.CellCenter(point);
         }
-        this.whiteTexture = new Texture2D(this.GraphicsDevice, 1, 1);
-        this.whiteTexture.SetData<Color>(new Color[1]{ Color.White });
-        this.Board = new InventoryPanel(this.whiteTexture, this.ScreenWidth, this.ScreenHeight, new Color(33, 28, 28), this.textures, this.Font);
+        this.overlayTexture = new Texture2D(this.GraphicsDevice, 1, 1);
+        this.overlayTexture.SetData<Color>(new Color[1]{ Color.White });
+        this.Board = new InventoryPanel(this.overlayTexture, this.ScreenWidth, this.ScreenHeight, new Color(33, 28, 28), this.textures, this.Font);
         this.LocalPlayer.Energy = 2000f;
         this.Minimap = new MinimapPanel(this.Grid, this.textures.GetWhiteTexture());
         this.Minimap.UpdateLayout(this.ScreenWidth, this.ScreenHeight);
@@ -180,9 +180,9 @@ namespace Core
       this.ActiveDialog = new GameNetwork(false, this.IsOnline);
       this.showMessage = true;
       this.Caption = StringTable.t();
-      this.whiteTexture = new Texture2D(this.GraphicsDevice, 1, 1);
-      this.whiteTexture.SetData<Color>(new Color[1]{ Color.White });
-      this.Board = new InventoryPanel(this.whiteTexture, this.ScreenWidth, this.ScreenHeight, new Color(33, 28, 28), this.textures, this.Font);
+      this.overlayTexture = new Texture2D(this.GraphicsDevice, 1, 1);
+      this.overlayTexture.SetData<Color>(new Color[1]{ Color.White });
+      this.Board = new InventoryPanel(this.overlayTexture, this.ScreenWidth, this.ScreenHeight, new Color(33, 28, 28), this.textures, this.Font);
       if (this.ActiveDialog != null)
         this.LocalPlayer.Energy = 2000f;
       this.Minimap = (MinimapPanel) null;
@@ -333,22 +333,22 @@ namespace Core
       int top = (this.ScreenHeight - totalHeight) / 2 + 60;
       this.Embers = new List<HoverButton>()
       {
-        new HoverButton(this.buttonTexture, this.Font, StringTable.EA(), new Vector2((float) left, (float) top), buttonWidth, buttonHeight, false),
-        new HoverButton(this.buttonTexture, this.Font, StringTable.Ea(), new Vector2((float) left, (float) (top + buttonHeight + spacing)), buttonWidth, buttonHeight, false),
-        new HoverButton(this.buttonTexture, this.Font, StringTable.EB(), new Vector2((float) left, (float) (top + (buttonHeight + spacing) * 2)), buttonWidth, buttonHeight, false),
-        new HoverButton(this.buttonTexture, this.Font, StringTable.Eb(), new Vector2((float) left, (float) (top + (buttonHeight + spacing) * 3)), buttonWidth, buttonHeight, false),
-        new HoverButton(this.buttonTexture, this.Font, StringTable.EC(), new Vector2((float) left, (float) (top + (buttonHeight + spacing) * 4)), buttonWidth, buttonHeight, false),
-        new HoverButton(this.buttonTexture, this.Font, StringTable.Ec(), new Vector2((float) left, (float) (top + (buttonHeight + spacing) * 5)), buttonWidth, buttonHeight, false),
-        new HoverButton(this.buttonTexture, this.Font, StringTable.ED(), new Vector2((float) left, (float) (top + (buttonHeight + spacing) * 6)), buttonWidth, buttonHeight, false)
+        new HoverButton(this.blankTexture, this.Font, StringTable.EA(), new Vector2((float) left, (float) top), buttonWidth, buttonHeight, false),
+        new HoverButton(this.blankTexture, this.Font, StringTable.Ea(), new Vector2((float) left, (float) (top + buttonHeight + spacing)), buttonWidth, buttonHeight, false),
+        new HoverButton(this.blankTexture, this.Font, StringTable.EB(), new Vector2((float) left, (float) (top + (buttonHeight + spacing) * 2)), buttonWidth, buttonHeight, false),
+        new HoverButton(this.blankTexture, this.Font, StringTable.Eb(), new Vector2((float) left, (float) (top + (buttonHeight + spacing) * 3)), buttonWidth, buttonHeight, false),
+        new HoverButton(this.blankTexture, this.Font, StringTable.EC(), new Vector2((float) left, (float) (top + (buttonHeight + spacing) * 4)), buttonWidth, buttonHeight, false),
+        new HoverButton(this.blankTexture, this.Font, StringTable.Ec(), new Vector2((float) left, (float) (top + (buttonHeight + spacing) * 5)), buttonWidth, buttonHeight, false),
+        new HoverButton(this.blankTexture, this.Font, StringTable.ED(), new Vector2((float) left, (float) (top + (buttonHeight + spacing) * 6)), buttonWidth, buttonHeight, false)
       };
       // Button i is wired to handler i + 1, in the same order as the labels in the list above.
-      this.Embers[0].AddClicked(new Action(this.OnMenuButton1Clicked));
-      this.Embers[1].AddClicked(new Action(this.OnMenuButton2Clicked));
-      this.Embers[2].AddClicked(new Action(this.OnMenuButton3Clicked));
-      this.Embers[3].AddClicked(new Action(this.OnMenuButton4Clicked));
-      this.Embers[4].AddClicked(new Action(this.OnMenuButton5Clicked));
-      this.Embers[5].AddClicked(new Action(this.OnMenuButton6Clicked));
-      this.Embers[6].AddClicked(new Action(this.OnMenuButton7Clicked));
+      this.Embers[0].AddClicked(new Action(this.OnMainMenuClicked));
+      this.Embers[1].AddClicked(new Action(this.OnStartClicked));
+      this.Embers[2].AddClicked(new Action(this.OnResetClicked));
+      this.Embers[3].AddClicked(new Action(this.OnMapListClicked));
+      this.Embers[4].AddClicked(new Action(this.OnInfoClicked));
+      this.Embers[5].AddClicked(new Action(this.OnIntroClicked));
+      this.Embers[6].AddClicked(new Action(this.OnQuitClicked));
       this.ApplyAudioSettings();
     }
 

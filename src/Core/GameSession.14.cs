@@ -377,14 +377,14 @@ public partial class GameSession : Microsoft.Xna.Framework.Game
         int x = (ScreenWidth - buttonWidth) / 2;
         int y = (ScreenHeight - buttonHeight) / 2;
         Embers = new List<HoverButton> {
-            new HoverButton(buttonTexture, Font, StringTable.fv(), new Vector2(x, y - 60), buttonWidth, buttonHeight, false),
-            new HoverButton(buttonTexture, Font, StringTable.Hk(), new Vector2(x, y + 60), buttonWidth, buttonHeight, false),
-            new HoverButton(buttonTexture, Font, StringTable.HL(), new Vector2(x, y + 180), buttonWidth, buttonHeight, false)
+            new HoverButton(blankTexture, Font, StringTable.fv(), new Vector2(x, y - 60), buttonWidth, buttonHeight, false),
+            new HoverButton(blankTexture, Font, StringTable.Hk(), new Vector2(x, y + 60), buttonWidth, buttonHeight, false),
+            new HoverButton(blankTexture, Font, StringTable.HL(), new Vector2(x, y + 180), buttonWidth, buttonHeight, false)
         };
-        // Handlers follow list order: play, options, exit.
-        Embers[0].AddClicked(OnPlayClicked);
-        Embers[1].AddClicked(OnOptionsClicked);
-        Embers[2].AddClicked(OnExitClicked);
+        // Handlers follow list order: continue, fullscreen, back to the main menu.
+        Embers[0].AddClicked(OnResetSessionClicked);
+        Embers[1].AddClicked(OnFullscreenClicked);
+        Embers[2].AddClicked(OnRestartClicked);
         isDialogPending = true;
     }
     /// <summary>

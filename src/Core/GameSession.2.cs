@@ -10,6 +10,7 @@ using Hud;
 using Items;
 using Menus;
 using Vec = Microsoft.Xna.Framework.Vector2;
+using Enemy = Effects2.Enemy;
 namespace Core
 {
     public partial class GameSession : Game
@@ -131,7 +132,7 @@ namespace Core
         internal readonly Dictionary<int, bool> FlagsById = new Dictionary<int, bool>();
         internal readonly MainMenu Shop = new MainMenu();
         internal readonly Dictionary<int, int> PriceById = new Dictionary<int, int>();
-        internal readonly UpgradeScreen Hud3 = new UpgradeScreen();
+        internal readonly global::Menus.UpgradeScreen Hud3 = new global::Menus.UpgradeScreen();
         internal int MaxLives = 3;
         internal float FieldOfView = 90f;
         internal LevelPlanner Lighting = new LevelPlanner();
@@ -351,7 +352,7 @@ namespace Core
                     {
                         Rewards.Add(new LootBeacon(_legendaryItem2, player?.Position ?? LocalPlayer.Position, _legendaryItem2.Icon()));
                     }
-                    Messages.Add(StringTable.dO() + _legendaryItem2.Name() + StringTable.@do());
+                    Messages.Add(StringTable.dO() + _legendaryItem2.Name + StringTable.@do());
                     MessageTimes.Add(0f);
                     this.CloseOverlay();
                 }
@@ -466,7 +467,7 @@ void SetDifficulty(EvvaBex.Interfaces.DifficultyLevel difficulty)
             // A save needs no open dialog, at least one power-up, status text, and a grid that is
             // not visible, locked, editing or hovered. force only bypasses the suspended check.
             if (IsNoDialog() == false || HasAnyPowerUp() == false) return;
-            if (PlayerProfile.HasStatusText() == false) return;
+            if (PlayerProfile.HasStatusText == false) return;
 
             if (Grid != null && (Grid.IsVisible() || Grid.IsLocked() || Grid.IsEditing() || Grid.IsHovered())) return;
             if (IsSuspended == true && force == false) return;
@@ -563,8 +564,8 @@ void SetDifficulty(EvvaBex.Interfaces.DifficultyLevel difficulty)
                 // scaling. Level 1 gives 430 and level 11 gives 470.
                 int baseCraftLevel = 430 + ((level - 1) * 4);
 
-                float coinDifficulty = Difficulty?.Spacing() ?? 1f;
-                float xpDifficulty = Difficulty?.Opacity() ?? 1f;
+                float coinDifficulty = Difficulty?.Spacing ?? 1f;
+                float xpDifficulty = Difficulty?.Opacity ?? 1f;
 
                 double coinsRaw = (double)baseCoinsLevel * DifficultyScale * scoreBonus * coinDifficulty * GetSpeedMultiplier();
                 double xpRaw = (double)baseXpLevel * DifficultyScale * scoreBonus * xpDifficulty * xpScale;
@@ -576,20 +577,20 @@ void SetDifficulty(EvvaBex.Interfaces.DifficultyLevel difficulty)
 
                 // The modifier totals are applied to the values already rounded by the first
                 // ToTicks, so each of these stats is converted twice.
-                double coinsScaled = (double)newCoins * modifiers.TotalDamageMultiplier();
-                double xpScaled = (double)newXP * modifiers.TotalRangeMultiplier();
+                double coinsScaled = (double)newCoins * modifiers.TotalDamageMultiplier;
+                double xpScaled = (double)newXP * modifiers.TotalRangeMultiplier;
                 long newCoinsMult = ToTicks(coinsScaled);
-                int newCraftMult = (int)(newCraft * modifiers.TotalSpeedMultiplier());
+                int newCraftMult = (int)(newCraft * modifiers.TotalSpeedMultiplier);
                 long newXpMult = ToTicks(xpScaled);
                 // Flat XP is clamped at zero, so a negative pierce total cannot make it negative.
-                long newXpFlat = Math.Max(0L, (long)flatXp + (long)modifiers.TotalExtraPierce());
+                long newXpFlat = Math.Max(0L, (long)flatXp + (long)modifiers.TotalExtraPierce);
                 ActiveLevel.SetStats(newCoinsMult, newCraftMult, newXpMult, newXpFlat);
 
-                ActiveLevel.SetExtraChains(modifiers.TotalExtraChains());
-                ActiveLevel.SetCooldown(modifiers.TotalCooldown());
-                ActiveLevel.SetHoming(modifiers.HasHoming());
-                ActiveLevel.SetLifetime(modifiers.TotalLifetime());
-                ActiveLevel.SetExplosive(modifiers.HasExplosive());
+                ActiveLevel.SetExtraChains(modifiers.TotalExtraChains);
+                ActiveLevel.SetCooldown(modifiers.TotalCooldown);
+                ActiveLevel.SetHoming(modifiers.HasHoming);
+                ActiveLevel.SetLifetime(modifiers.TotalLifetime);
+                ActiveLevel.SetExplosive(modifiers.HasExplosive);
             }
 
             Hud2?.Open(modifiers, false);

@@ -60,7 +60,7 @@ public partial class GameSession : Microsoft.Xna.Framework.Game
         selectedSlot.AddClicked(ShowEventLog);
         AccountData account = AccountStore.Load();
         // A saved account starts loading only when no status text is set yet.
-        if (account != null && !PlayerProfile.HasStatusText())
+        if (account != null && !PlayerProfile.HasStatusText)
         {
             PlayerProfile.SetLabels(account.Username, account.Email, account.Token);
             StartLoadingAsync();
@@ -297,7 +297,7 @@ public partial class GameSession : Microsoft.Xna.Framework.Game
         if (keyboard.IsKeyDown(Keys.H) && !previousKeyboard.IsKeyDown(Keys.H))
         {
             // When the queue is already open, H only closes it.
-            if (AnimationQueue.IsOpen())
+            if (AnimationQueue.IsOpen)
             {
                 AnimationQueue.Close();
                 return;
@@ -344,10 +344,10 @@ public partial class GameSession : Microsoft.Xna.Framework.Game
                     // With a layout active, the grid toggles only when none of these five overlays
                     // are open.
                     if (!(BannerOverlay?.IsOpen() ?? false)
-                        && !(CommandBar?.IsOpen() ?? false)
-                        && !(MusicPlayer?.IsOpen() ?? false)
-                        && !(HintPanel?.IsOpen() ?? false)
-                        && !(EventBanner?.IsOpen() ?? false))
+                        && !(CommandBar?.IsOpen ?? false)
+                        && !(MusicPlayer?.IsOpen ?? false)
+                        && !(HintPanel?.IsOpen ?? false)
+                        && !(EventBanner?.IsOpen ?? false))
                     {
                         Hud.ToggleExpanded();
                         return;
@@ -415,7 +415,7 @@ public partial class GameSession : Microsoft.Xna.Framework.Game
                 }
             }
             // The leaderboard is forced closed while a layout is active.
-            if (Leaderboard.IsOpen())
+            if (Leaderboard.IsOpen)
             {
                 Leaderboard.Close();
             }
@@ -426,7 +426,7 @@ public partial class GameSession : Microsoft.Xna.Framework.Game
             Leaderboard.Toggle();
             return;
         }
-        if (escapePressed && Leaderboard.IsOpen())
+        if (escapePressed && Leaderboard.IsOpen)
         {
             Leaderboard.Close();
         }
@@ -800,9 +800,9 @@ public partial class GameSession : Microsoft.Xna.Framework.Game
         }
         foreach (Seeker seeker in HitTester.Seekers())
         {
-            if (seeker != null && seeker.IsAlive())
+            if (seeker != null && seeker.IsAlive)
             {
-                if (teamMode ? ToTileIndex(seeker.Team()) == GetPlayerTeam() : seeker.Team() == LocalPlayer.Level)
+                if (teamMode ? ToTileIndex(seeker.Team) == GetPlayerTeam() : seeker.Team == LocalPlayer.Level)
                 {
                     Positions.Add(seeker.Position);
                 }

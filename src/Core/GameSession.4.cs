@@ -11,6 +11,7 @@ using Effects2;
 using Hud;
 using Items;
 using Menus;
+using Enemy = Effects2.Enemy;
 
 namespace Core
 {
@@ -87,7 +88,7 @@ namespace Core
                 // Each dialog branch returns early, so exactly one dialog gets input per frame.
                 // The order sets priority: the update notice outranks settings, which outrank
                 // login, and so on.
-                if (UpdateChecker.IsUpdatePending())
+                if (UpdateChecker.IsUpdatePending)
                 {
                     gameOverDialog ??= new GameOverDialog(Font, pixelTexture);
                     gameOverDialog.Update(gameTime, mouse, PreviousMouse);
@@ -136,9 +137,9 @@ namespace Core
                     base.Update(gameTime);
                     return;
                 }
-                if (Mode == Alignment.LevelEditor && levelEditor != null && levelEditor.IsActive)
+                if (Mode == Alignment.LevelEditor && mapList != null && mapList.IsActive)
                 {
-                    levelEditor.Update(gameTime, mouse, keyboard, previousKeyboard);
+                    mapList.Update(gameTime, mouse, keyboard, previousKeyboard);
                     previousKeyboard = keyboard;
                     PreviousMouse = ScaledMouse.GetScaledState();
                     base.Update(gameTime);
@@ -218,9 +219,9 @@ namespace Core
                     else if (Actions?.IsCapturingInput() is true) { }
                     else if (InfoPanel?.IsOpen() is true)
                         InfoPanel.Close();
-                    else if (Menu?.IsOpen() is true)
+                    else if (Menu?.IsOpen is true)
                         Menu.Close();
-                    else if (Leaderboard?.IsOpen() is true)
+                    else if (Leaderboard?.IsOpen is true)
                         Leaderboard.Close();
                     else if (Economy.IsOpen())
                         Economy.Close();
@@ -228,19 +229,19 @@ namespace Core
                         OverlayMenu.Close();
                     else if (Hud3.IsOpen())
                         Hud3.Close();
-                    else if (ClickHandler.IsOpen())
+                    else if (ClickHandler.IsOpen)
                         ClickHandler.Close();
-                    else if (Collision.IsOpen())
+                    else if (Collision.IsOpen)
                         Collision.Close();
-                    else if (AnimationQueue.IsOpen())
+                    else if (AnimationQueue.IsOpen)
                         AnimationQueue.Close();
-                    else if (CommandBar?.IsOpen() is true) { }
-                    else if (HintPanel?.IsOpen() is true) { }
+                    else if (CommandBar?.IsOpen is true) { }
+                    else if (HintPanel?.IsOpen is true) { }
                     else if (BannerOverlay?.IsOpen() is true)
                         BannerOverlay.Close();
-                    else if (MusicPlayer?.IsOpen() is true)
+                    else if (MusicPlayer?.IsOpen is true)
                         MusicPlayer.Close();
-                    else if (EventBanner?.IsOpen() is true)
+                    else if (EventBanner?.IsOpen is true)
                         EventBanner.Close();
                     else if (Hud?.IsInspecting() is true)
                         Hud.CloseInspect();
@@ -286,7 +287,7 @@ namespace Core
                 selectedSlot.SetPosition(new Vector2((float)(ScreenWidth - selectedSlot.width - 24), (float)(ScreenHeight - selectedSlot.height - 24)));
                 selectedSlot.Update(mouse);
             }
-            if (!showMessage && base.IsActive && !menuBlocked && IsStartSelected() && PlayerProfile.HasStatusText() && ParticleTexture != null)
+            if (!showMessage && base.IsActive && !menuBlocked && IsStartSelected() && PlayerProfile.HasStatusText && ParticleTexture != null)
             {
                 // The portrait opens the info screen on release, and only when the release lands
                 // inside its bounds after a press.
@@ -376,7 +377,7 @@ namespace Core
                 // Space recentres the camera, unless the name field or dialog has keyboard focus.
                 if (!(NameInputDialog?.HasFocus() is true || isNameFieldFocused) && keyboard.IsKeyDown(Keys.Space) && previousKeyboard.IsKeyUp(Keys.Space))
                 {
-                    if (GetIsFading() && player != null && !player.IsDead())
+                    if (GetIsFading() && player != null && !player.IsDead)
                     {
                         Camera2.FocusOn(player.Position);
                     }
@@ -387,7 +388,7 @@ namespace Core
                 }
                 // While fading with a live player, the camera is pinned to player every frame, and
                 // the manual pan below is skipped.
-                if (GetIsFading() && player != null && !player.IsDead())
+                if (GetIsFading() && player != null && !player.IsDead)
                 {
                     Camera2.FocusOn(player.Position);
                 }
@@ -648,7 +649,7 @@ namespace Core
                 for (int i = Rewards.Count - 1; i >= 0; i--)
                 {
                     Rewards[i].Update(stepTime);
-                    if (Rewards[i].IsExpired())
+                    if (Rewards[i].IsExpired)
                     {
                         Rewards.RemoveAt(i);
                     }
@@ -662,13 +663,13 @@ namespace Core
                 bool leftClick = mouse.LeftButton == ButtonState.Pressed && PreviousMouse.LeftButton != ButtonState.Pressed && !interactionHandled;
                 // Any open modal panel, or the pointer over the shop, swallows the left click for
                 // every world handler below.
-                if (AnimationQueue.IsOpen() || ClickHandler.IsOpen() || Collision.IsOpen() || Economy.IsOpen() || Hud3.IsOpen() || (Lobby?.IsOpen() is true) || (helmet?.IsOpen() is true) || (AnimationPlayer?.IsOpen() is true) || (BannerOverlay?.IsOpen() is true) || (MusicPlayer?.IsOpen() is true) || (EventBanner?.IsOpen() is true) || (CommandBar?.IsOpen() is true) || (HintPanel?.IsOpen() is true) || (Sound?.IsOpen() is true) || (ScoreBoard?.IsOpen() is true) || (OverlayMenu?.IsOpen() is true) || Shop.Contains(mouse.Position))
+                if (AnimationQueue.IsOpen || ClickHandler.IsOpen || Collision.IsOpen || Economy.IsOpen() || Hud3.IsOpen() || (Lobby?.IsOpen() is true) || (helmet?.IsOpen is true) || (AnimationPlayer?.IsOpen is true) || (BannerOverlay?.IsOpen() is true) || (MusicPlayer?.IsOpen is true) || (EventBanner?.IsOpen is true) || (CommandBar?.IsOpen is true) || (HintPanel?.IsOpen is true) || (Sound?.IsOpen() is true) || (ScoreBoard?.IsOpen() is true) || (OverlayMenu?.IsOpen() is true) || Shop.Contains(mouse.Position))
                 {
                     leftClick = false;
                 }
                 // A click on the ability bar toggles aim mode, opposite to the current fading
                 // state, and consumes the click.
-                if (leftClick && player != null && !player.IsDead() && abilityBarBounds != Rectangle.Empty && abilityBarBounds.Contains(mouse.Position))
+                if (leftClick && player != null && !player.IsDead && abilityBarBounds != Rectangle.Empty && abilityBarBounds.Contains(mouse.Position))
                 {
                     SetAimMode(!GetIsFading());
                     AudioManager.PlaySoundAt(EffectHost.GetClickSound(), 1f, null, null, 5000f);
@@ -713,7 +714,7 @@ namespace Core
                 }
 
                 bool rightClick = mouse.RightButton == ButtonState.Pressed && PreviousMouse.RightButton != ButtonState.Pressed && !interactionHandled;
-                if (BannerOverlay?.IsOpen() is true || CommandBar?.IsOpen() is true || MusicPlayer?.IsOpen() is true || EventBanner?.IsOpen() is true || HintPanel?.IsOpen() is true)
+                if (BannerOverlay?.IsOpen() is true || CommandBar?.IsOpen is true || MusicPlayer?.IsOpen is true || EventBanner?.IsOpen is true || HintPanel?.IsOpen is true)
                 {
                     rightClick = false;
                 }
@@ -721,7 +722,7 @@ namespace Core
                 // LocalPlayer cannot take it, a LootBeacon is dropped at player's position so the
                 // item is not lost. The loop breaks straight after, so the enumeration stops once
                 // the overlay is closed.
-                if (rightClick && HasActiveLayout() && player != null && !player.IsDead() && DirtyRects.Count > 0)
+                if (rightClick && HasActiveLayout() && player != null && !player.IsDead && DirtyRects.Count > 0)
                 {
                     foreach (var entry in DirtyRects)
                     {
@@ -745,7 +746,7 @@ namespace Core
                 }
                 // A right-click inside the minimap moves player only if the point maps to a world
                 // position. Otherwise the click falls through to the world move below.
-                if (rightClick && GetIsFading() && player != null && !player.IsDead() && !AnimationQueue.IsOpen() && !ClickHandler.IsOpen() && !Collision.IsOpen() && !wasDragging && !Board.IsDragging() && !hadPendingMove && !hasPendingMove && !Board.IsMapOpen() && Minimap != null && SettingsManager.Current.ShowMinimap && Minimap.IsInsidePanel(mouse.Position))
+                if (rightClick && GetIsFading() && player != null && !player.IsDead && !AnimationQueue.IsOpen && !ClickHandler.IsOpen && !Collision.IsOpen && !wasDragging && !Board.IsDragging() && !hadPendingMove && !hasPendingMove && !Board.IsMapOpen() && Minimap != null && SettingsManager.Current.ShowMinimap && Minimap.IsInsidePanel(mouse.Position))
                 {
                     var minimapTarget = Minimap.ToWorldPosition(mouse.Position);
                     if (minimapTarget.HasValue)
@@ -756,7 +757,7 @@ namespace Core
                 }
                 // A world move needs the click to miss the action panel, the minimap and every
                 // slot.
-                if (rightClick && LocalPlayer != null && Grid != null && !AnimationQueue.IsOpen() && !ClickHandler.IsOpen() && !Collision.IsOpen() && !wasDragging && !Board.IsDragging() && !hadPendingMove && !hasPendingMove && !Board.IsMapOpen() && !Board.IsHovered())
+                if (rightClick && LocalPlayer != null && Grid != null && !AnimationQueue.IsOpen && !ClickHandler.IsOpen && !Collision.IsOpen && !wasDragging && !Board.IsDragging() && !hadPendingMove && !hasPendingMove && !Board.IsMapOpen() && !Board.IsHovered())
                 {
                     if (Actions == null || !Actions.IsVisible() || !Actions.Contains(mouse.Position))
                     {
@@ -768,7 +769,7 @@ namespace Core
                                 // isometric mapping when that is enabled.
                                 Vector2 screenTarget = Camera2.ScreenToWorld(new Vector2((float)mouse.X, (float)mouse.Y));
                                 Vector2 worldTarget = IsoGrid.IsometricEnabled ? IsoGrid.ScreenToWorld(screenTarget.X, screenTarget.Y) : screenTarget;
-                                if (GetIsFading() && player != null && !player.IsDead())
+                                if (GetIsFading() && player != null && !player.IsDead)
                                 {
                                     player.MoveTo(worldTarget);
                                 }
@@ -785,7 +786,7 @@ namespace Core
                     Vector2 screenPoint = Camera2.ScreenToWorld(new Vector2((float)mouse.X, (float)mouse.Y));
                     Vector2 worldPoint = IsoGrid.IsometricEnabled ? IsoGrid.ScreenToWorld(screenPoint.X, screenPoint.Y) : screenPoint;
                     bool overPanel = (Actions?.Contains(mouse.Position) ?? false) || (hudPanel?.Contains(mouse.Position) ?? false);
-                    if (GetIsFading() && player != null && !player.IsDead())
+                    if (GetIsFading() && player != null && !player.IsDead)
                     {
                         bool handled = false;
                         // Priority for the click: ability zones, then the auto-attack button, then
@@ -943,7 +944,7 @@ namespace Core
             // The cooldown keeps decreasing below zero; nothing here clamps it.
             hintCooldown -= (float)gameTime.ElapsedGameTime.TotalSeconds;
             // The deferred overlay opens once, and only after the animation queue has closed.
-            if (pendingOverlay && HasActiveLayout() && player != null && !AnimationQueue.IsOpen() && OverlayMenu != null && !OverlayMenu.IsOpen())
+            if (pendingOverlay && HasActiveLayout() && player != null && !AnimationQueue.IsOpen && OverlayMenu != null && !OverlayMenu.IsOpen())
             {
                 pendingOverlay = false;
                 OverlayMenu.Open();
@@ -967,19 +968,19 @@ namespace Core
             {
                 quests.Update(mouse, gameTime);
             }
-            else if (helmet != null && helmet.IsOpen())
+            else if (helmet != null && helmet.IsOpen)
             {
                 helmet.Update(gameTime);
             }
-            else if (AnimationPlayer != null && AnimationPlayer.IsOpen())
+            else if (AnimationPlayer != null && AnimationPlayer.IsOpen)
             {
                 AnimationPlayer.Update(gameTime);
             }
-            else if (CommandBar != null && CommandBar.IsOpen())
+            else if (CommandBar != null && CommandBar.IsOpen)
             {
                 CommandBar.Update(gameTime);
             }
-            else if (HintPanel != null && HintPanel.IsOpen())
+            else if (HintPanel != null && HintPanel.IsOpen)
             {
                 HintPanel.Update(gameTime);
             }
@@ -987,11 +988,11 @@ namespace Core
             {
                 BannerOverlay.Update(gameTime);
             }
-            else if (MusicPlayer != null && MusicPlayer.IsOpen())
+            else if (MusicPlayer != null && MusicPlayer.IsOpen)
             {
                 MusicPlayer.Update(gameTime);
             }
-            else if (EventBanner != null && EventBanner.IsOpen())
+            else if (EventBanner != null && EventBanner.IsOpen)
             {
                 EventBanner.Update(gameTime);
             }
@@ -1016,7 +1017,7 @@ namespace Core
             Actions?.Update(gameTime);
             hudPanel?.Update(gameTime);
             // A hidden HUD panel drops the inspected enemy.
-            if (hudPanel != null && !hudPanel.IsVisible())
+            if (hudPanel != null && !hudPanel.IsVisible)
             {
                 SetInspectedEnemy((Enemy)null);
             }

@@ -120,7 +120,7 @@ namespace Core
                         Point chunkKey2 = new Point((int)(GetPendingEntity().Position.X / Grid.GetTileSize()), (int)(GetPendingEntity().Position.Y / Grid.GetTileSize()));
                         ActiveDialog?.SendItemRemove(chunkKey2, item.Sockets());
                         Hud?.RebuildSlots();
-                        Messages.Add($"{StringTable.ItemTakenPrefix()}" + item.Name() + $"{StringTable.ItemTakenFrom()}" + GetPendingEntity().Name);
+                        Messages.Add($"{StringTable.ItemTakenPrefix()}" + item.Name + $"{StringTable.ItemTakenFrom()}" + GetPendingEntity().Name);
                         MessageTimes.Add(0f);
                         break;
                     }

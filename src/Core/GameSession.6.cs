@@ -24,13 +24,13 @@ public partial class GameSession : Microsoft.Xna.Framework.Game
         this.ApplyRenderSettings();
         // The scale is sampled before and after f(), so layout is redone only on frames where it
         // differs.
-        float previousScale = this.GetUiScale();
+        float previousScale = GameSession.GetUiScale();
         this.f();
-        bool scaleChanged = previousScale != this.GetUiScale();
+        bool scaleChanged = previousScale != GameSession.GetUiScale();
         // Screen size is in UI units: viewport divided by scale, rounded. For example, 1920x1080
         // at scale 1.5 gives 1280x720, and 1366 at 1.25 gives 1093.
-        this.ScreenWidth = (int)Math.Round((float)(base.GraphicsDevice.Viewport.Width / this.GetUiScale()));
-        this.ScreenHeight = (int)Math.Round((float)(base.GraphicsDevice.Viewport.Height / this.GetUiScale()));
+        this.ScreenWidth = (int)Math.Round((float)(base.GraphicsDevice.Viewport.Width / GameSession.GetUiScale()));
+        this.ScreenHeight = (int)Math.Round((float)(base.GraphicsDevice.Viewport.Height / GameSession.GetUiScale()));
         // Sizes are computed before re-layout so the minimap and leaderboard receive the new
         // dimensions.
         if (scaleChanged)
@@ -41,37 +41,37 @@ public partial class GameSession : Microsoft.Xna.Framework.Game
         }
         if (this.hpz)
         {
-            this.spriteBatch.Begin(SpriteSortMode.Deferred, null, null, null, null, null, new Matrix?(this.GetUiScaleMatrix()));
+            this.spriteBatch.Begin(SpriteSortMode.Deferred, null, null, null, null, null, new Matrix?(GameSession.GetUiScaleMatrix()));
             this.DrawLevelDialog();
             this.spriteBatch.End();
             this.hqe = true;
             base.Draw(gameTime);
             return;
         }
-        if (this.Mode == Alignment.c && this.hpw != null && this.hpw.IsActive)
+        if (this.Mode == Alignment.MapList && this.hpw != null && this.hpw.IsActive)
         {
             base.GraphicsDevice.Clear(Color.Black);
-            this.spriteBatch.Begin(SpriteSortMode.Deferred, null, null, null, null, null, new Matrix?(this.GetUiScaleMatrix()));
+            this.spriteBatch.Begin(SpriteSortMode.Deferred, null, null, null, null, null, new Matrix?(GameSession.GetUiScaleMatrix()));
             this.DrawBackdrop();
             this.hpw.Draw(this.spriteBatch);
             this.spriteBatch.End();
             base.Draw(gameTime);
             return;
         }
-        if (this.Mode == Alignment.C && this.hpv != null && this.hpv.IsActive)
+        if (this.Mode == Alignment.MapEditor && this.hpv != null && this.hpv.IsActive)
         {
             base.GraphicsDevice.Clear(new Color(20, 15, 30));
-            this.spriteBatch.Begin(SpriteSortMode.Deferred, null, null, null, null, null, new Matrix?(this.GetUiScaleMatrix()));
+            this.spriteBatch.Begin(SpriteSortMode.Deferred, null, null, null, null, null, new Matrix?(GameSession.GetUiScaleMatrix()));
             this.hpv.Draw(this.spriteBatch);
             this.spriteBatch.End();
             base.Draw(gameTime);
             return;
         }
-        if (this.hit && this.Mode == Alignment.a && this.HasExit() && this.InputController != null)
+        if (this.hit && this.Mode == Alignment.Ended && this.HasExit() && this.InputController != null)
         {
             base.GraphicsDevice.Clear(Color.Black);
             this.GetCamera().ResetRedraw();
-            this.spriteBatch.Begin(SpriteSortMode.Deferred, null, null, null, null, null, new Matrix?(this.GetUiScaleMatrix()));
+            this.spriteBatch.Begin(SpriteSortMode.Deferred, null, null, null, null, null, new Matrix?(GameSession.GetUiScaleMatrix()));
             this.InputController.A(this.spriteBatch);
             this.BE();
             this.spriteBatch.End();
@@ -98,14 +98,14 @@ public partial class GameSession : Microsoft.Xna.Framework.Game
                 // Whenever the light pass is skipped, the camera's redraw state is reset instead.
                 this.GetCamera().ResetRedraw();
             }
-            this.spriteBatch.Begin(SpriteSortMode.Deferred, null, null, null, null, null, new Matrix?(this.GetUiScaleMatrix()));
+            this.spriteBatch.Begin(SpriteSortMode.Deferred, null, null, null, null, null, new Matrix?(GameSession.GetUiScaleMatrix()));
             this.DrawBackdrop();
             this.DrawSparkles();
             this.DrawOrbs();
             this.DrawMotes();
             this.spriteBatch.End();
-            this.GetCamera().Composite(this.spriteBatch, this.ScreenWidth, this.ScreenHeight, null, null, new Matrix?(this.GetUiScaleMatrix()));
-            this.spriteBatch.Begin(SpriteSortMode.Deferred, null, null, null, null, null, new Matrix?(this.GetUiScaleMatrix()));
+            this.GetCamera().Composite(this.spriteBatch, this.ScreenWidth, this.ScreenHeight, null, null, new Matrix?(GameSession.GetUiScaleMatrix()));
+            this.spriteBatch.Begin(SpriteSortMode.Deferred, null, null, null, null, null, new Matrix?(GameSession.GetUiScaleMatrix()));
             this.DrawLogo();
             this.DrawSlotCards();
             this.DrawSelectedSlot();
@@ -113,7 +113,7 @@ public partial class GameSession : Microsoft.Xna.Framework.Game
             this.spriteBatch.End();
             // Called between End and Begin, so it runs with no batch open.
             this.GetParticleSystem().DrawMenuGlows(this.spriteBatch, this.glowTexture);
-            this.spriteBatch.Begin(SpriteSortMode.Deferred, null, null, null, null, null, new Matrix?(this.GetUiScaleMatrix()));
+            this.spriteBatch.Begin(SpriteSortMode.Deferred, null, null, null, null, null, new Matrix?(GameSession.GetUiScaleMatrix()));
             this.GetParticleSystem().Draw(this.spriteBatch);
             if (this.SettingsDialog != null && this.settingsChanged)
             {
@@ -139,7 +139,7 @@ public partial class GameSession : Microsoft.Xna.Framework.Game
             {
                 this.hqh.A(this.spriteBatch);
             }
-            if (UpdateChecker.IsUpdatePending())
+            if (UpdateChecker.IsUpdatePending)
             {
                 // Created once on first need and reused.
                 if (this.hpk == null)
@@ -158,20 +158,20 @@ public partial class GameSession : Microsoft.Xna.Framework.Game
         // Effects load lazily from textures on first use. If the textures are not there yet, bloom
         // stays off this frame and loading is retried next frame. Grading below follows the same
         // rule.
-        if (useBloom && !this.Scoring.EffectsLoaded())
+        if (useBloom && !this.Scoring.EffectsLoaded)
         {
             if (this.textures?.irq != null && this.textures.irr != null)
             {
                 this.Scoring.SetEffects(this.textures.irq, this.textures.irr);
             }
         }
-        useBloom = (useBloom && this.Scoring.EffectsLoaded());
+        useBloom = (useBloom && this.Scoring.EffectsLoaded);
         bool useGrading = hasWorld && SettingsManager.Current.ColorGradingEnabled;
-        if (useGrading && !this.Achievements.HasEffect() && this.textures?.irs != null)
+        if (useGrading && !this.Achievements.HasEffect && this.textures?.irs != null)
         {
             this.Achievements.SetEffect(this.textures.irs);
         }
-        useGrading = (useGrading && this.Achievements.HasEffect());
+        useGrading = (useGrading && this.Achievements.HasEffect);
         // Set whenever the texture exists, regardless of settings.
         if (!ParticleBatch.HasEffect() && this.textures?.irt != null)
         {
@@ -216,7 +216,7 @@ public partial class GameSession : Microsoft.Xna.Framework.Game
             // With an active layout, the boss ambient colour wins, then the fixed dark colour when
             // placing, then hyq, then the default. The result is brightened by 1.15 on every
             // channel, e.g. (30, 24, 46) becomes about (34, 27, 52); alpha stays clamped at 255.
-            Color clearColor = !this.HasActiveLayout() ? this.LightingSource.ComputeTint(deltaSeconds, this.GetElapsedTime().TotalSeconds, this.hasLights) : ((BossController.GetAmbientColor() ?? (this.CanPlace ? new Color(7, 6, 14) : (this.hyq ?? new Color(30, 24, 46)))) * 1.15f);
+            Color clearColor = !this.HasActiveLayout() ? this.LightingSource.ComputeTint(deltaSeconds, this.GetElapsedTime().TotalSeconds, this.hasLights) : ((App.Rendering.BossController.GetAmbientColor() ?? (this.CanPlace ? new Color(7, 6, 14) : (this.hyq ?? new Color(30, 24, 46)))) * 1.15f);
             lights.ClearColor = clearColor;
             this.DrawLighting();
             Action<SpriteBatch, GameCamera> drawEffects = null;
@@ -258,7 +258,7 @@ public partial class GameSession : Microsoft.Xna.Framework.Game
         }
         // The distortion target is passed only while the ripple system is dirty; otherwise the
         // blend source is null.
-        this.Achievements.SetBlend((RippleSystem.IsDirty() ? RippleSystem.DistortionTarget() : null), 9f);
+        this.Achievements.SetBlend((RippleSystem.IsDirty ? RippleSystem.DistortionTarget : null), 9f);
         // Bloom and grading never both capture. When both are on, bloom captures the scene and
         // later writes its result into the grading target from EnsureTarget, so grading runs last
         // on the bloomed image.
@@ -281,7 +281,7 @@ public partial class GameSession : Microsoft.Xna.Framework.Game
         {
             // The world batch uses point sampling and the camera transform; it is untransformed
             // when there is no camera.
-            this.spriteBatch.Begin(SpriteSortMode.Deferred, null, SamplerState.PointClamp, null, null, null, new Matrix?(this.Camera2.Transform()));
+            this.spriteBatch.Begin(SpriteSortMode.Deferred, null, SamplerState.PointClamp, null, null, null, new Matrix?(this.Camera2.Transform));
         }
         else
         {
@@ -330,7 +330,7 @@ public partial class GameSession : Microsoft.Xna.Framework.Game
             this.Grid.BuildDrawQueue();
             FenceRenderer.BuildSegments();
             this.DrawWorld(gameTime);
-            this.Projectiles.Sort(this.entryComparer);
+            this.Projectiles.Sort(GameSession.entryComparer);
             // Entries are drawn in comparer order. Each one's Scale is passed to AdvanceTime
             // before it is drawn, and float.MaxValue after the loop passes every remaining value.
             for (int j = 0; j < this.Projectiles.Count; j++)
@@ -381,7 +381,7 @@ public partial class GameSession : Microsoft.Xna.Framework.Game
         BonusHud.Draw(this.spriteBatch);
         BoltEffects.Draw(this.spriteBatch);
         OrbEffects.Draw(this.spriteBatch);
-        BossController.DrawBossEffects(this.spriteBatch);
+        App.Rendering.BossController.DrawBossEffects(this.spriteBatch);
         ShockwaveEffect.Draw(this.spriteBatch);
         this.HitTester.a(this.spriteBatch);
         OrbitalEffects.DrawOrbitals(this.spriteBatch);
@@ -449,7 +449,7 @@ public partial class GameSession : Microsoft.Xna.Framework.Game
         if (this.GetCamera().A())
         {
             Profiler.BeginSample(StringTable.eo());
-            this.GetCamera().Composite(this.spriteBatch, base.GraphicsDevice.Viewport.Width, base.GraphicsDevice.Viewport.Height, this.Options.IsRendering() ? this.textures?.iru : null, this.Options.IsRendering() ? this.Options.OutputTexture() : null, null);
+            this.GetCamera().Composite(this.spriteBatch, base.GraphicsDevice.Viewport.Width, base.GraphicsDevice.Viewport.Height, this.Options.IsRendering ? this.textures?.iru : null, this.Options.IsRendering ? this.Options.OutputTexture : null, null);
             Profiler.EndSample();
         }
         Profiler.BeginSample(StringTable.eP());
@@ -459,7 +459,7 @@ public partial class GameSession : Microsoft.Xna.Framework.Game
         TrailRenderer.DrawTrails(base.GraphicsDevice, this.Camera2, base.GraphicsDevice.Viewport.Width, base.GraphicsDevice.Viewport.Height);
         ParticleBatch.Draw(base.GraphicsDevice, this.Camera2, base.GraphicsDevice.Viewport.Width, base.GraphicsDevice.Viewport.Height);
         Profiler.EndSample();
-        if (this.Scoring.IsCaptured())
+        if (this.Scoring.IsCaptured)
         {
             Profiler.BeginSample(StringTable.ep());
             // When grading is on, bloom outputs into the grading target instead of the back
@@ -475,7 +475,7 @@ public partial class GameSession : Microsoft.Xna.Framework.Game
         }
         Profiler.BeginSample(StringTable.eq());
         // The UI batch works in scaled units, matching ScreenWidth and ScreenHeight.
-        this.spriteBatch.Begin(SpriteSortMode.Deferred, null, null, null, null, null, new Matrix?(this.GetUiScaleMatrix()));
+        this.spriteBatch.Begin(SpriteSortMode.Deferred, null, null, null, null, null, new Matrix?(GameSession.GetUiScaleMatrix()));
         AmbientEffects.DrawFrostOverlay(this.spriteBatch);
         // The fraction is D()/c() in doubles, and c() > 0 guards the division; e.g. 30 of 120
         // gives 0.25. Otherwise -1 is passed.
@@ -539,7 +539,7 @@ public partial class GameSession : Microsoft.Xna.Framework.Game
             this.Actions?.DrawDropdownToggle(this.spriteBatch);
         }
         this.PositionNotice();
-        if (this.Mode == Alignment.a)
+        if (this.Mode == Alignment.Ended)
         {
             this.DrawPaused();
         }
@@ -550,14 +550,14 @@ public partial class GameSession : Microsoft.Xna.Framework.Game
         this.DrawSlotMeter();
         this.DrawDialogPanel();
         this.DrawBanner();
-        BossController.DrawBossHud(this.spriteBatch);
+        App.Rendering.BossController.DrawBossHud(this.spriteBatch);
         this.DrawMessage();
         this.UpdateTurnState();
         this.Board?.C(this.spriteBatch);
         if (this.DraggedItem != null)
         {
             MouseState mouse = ScaledMouse.GetScaledState();
-            Texture2D icon = this.DraggedItem.Icon();
+            Texture2D icon = this.DraggedItem.Icon;
             if (icon != null)
             {
                 Vector2 position = new Vector2(mouse.X, mouse.Y);
@@ -586,7 +586,7 @@ public partial class GameSession : Microsoft.Xna.Framework.Game
             this.Minimap.A(this.spriteBatch, this.LocalPlayer.kwl);
         }
         this.AudioManager?.A(this.spriteBatch, this.ScreenWidth, this.ScreenHeight);
-        if (canShowActions && this.Mode != Alignment.a)
+        if (canShowActions && this.Mode != Alignment.Ended)
         {
             this.Bf();
             if (this.Actions.IsFinished())
@@ -632,7 +632,7 @@ public partial class GameSession : Microsoft.Xna.Framework.Game
         {
             this.DrawFpsCounter(gameTime);
         }
-        if (this.IsGameOver2 && this.Mode != Alignment.a && !this.isDialogPending)
+        if (this.IsGameOver2 && this.Mode != Alignment.Ended && !this.isDialogPending)
         {
             this.DrawMenuOverlay();
         }
@@ -703,7 +703,7 @@ public partial class GameSession : Microsoft.Xna.Framework.Game
     public void PositionNotice()
     {
         bool found = false;
-        foreach (Building building in this.GetInstance().BuildingsByCell.Values)
+        foreach (Building building in GameSession.GetInstance().BuildingsByCell.Values)
         {
             if (building.Kind == StringTable.eT())
             {
@@ -713,21 +713,21 @@ public partial class GameSession : Microsoft.Xna.Framework.Game
         }
         if (found)
         {
-            int screenWidth = this.GetInstance().ScreenWidth;
-            int screenHeight = this.GetInstance().ScreenHeight;
+            int screenWidth = GameSession.GetInstance().ScreenWidth;
+            int screenHeight = GameSession.GetInstance().ScreenHeight;
             int width = 280;
             int height = 50;
             int margin = 20;
             // Right margin 20, 100 above the bottom, e.g. 1280x720 gives (980, 570, 280, 50).
             Rectangle bounds = new Rectangle(screenWidth - width - margin, screenHeight - height - 100, width, height);
-            this.GetInstance().hnn = bounds;
+            GameSession.GetInstance().hnn = bounds;
         }
     }
 
     private void SetLabelText(ref TextAnchor anchor, string text)
     {
         // Text is stripped before measuring so the stored size matches what is drawn.
-        text = this.StripNonPrintable(text);
+        text = GameSession.StripNonPrintable(text);
         anchor.Text = text;
         // Position receives the measured size of the text.
         anchor.Position = this.Font.MeasureString(text);

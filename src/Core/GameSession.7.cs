@@ -59,7 +59,7 @@ namespace Core
             Color dah = dag == 0
                 ? new(80, 150, 255)
                 : new(255, 120, 80);
-            string dai = this.GetTeamLabel(dag) + StringTable.ew();
+            string dai = GameSession.GetTeamLabel(dag) + StringTable.ew();
             PendingIds.Clear();
             for (int daj = 0; daj < 12; daj++)
             {
@@ -133,7 +133,7 @@ namespace Core
             this.DrawLabelWithValue(StringTable.FB(), $"{RivalScore.ToString(StringTable.DO())}", new(255, 130, 110), ref daa);
             // Assumes teams are numbered 0 and 1, so this picks the opposing team.
             int dau = 1 - dag;
-            int dav = this.FlipSide(dau);
+            int dav = GameSession.FlipSide(dau);
             Point daw = dau == 0 ? Grid.GetStepSize() : Grid.GetGridOffset();
             Point dax = dau == 0 ? Grid.GetSampleOrigin() : Grid.GetSampleEnd();
             // A base counts as standing only if a building is at that cell, has health and belongs

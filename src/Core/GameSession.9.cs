@@ -322,7 +322,7 @@ namespace Core
 
         private void DrawPortrait()
         {
-            if (!this.IsStartSelected() || !PlayerProfile.HasStatusText() || ParticleTexture == null) return;
+            if (!this.IsStartSelected() || !PlayerProfile.HasStatusText || ParticleTexture == null) return;
             var adventurBox = this.GetPortraitBounds();
             bool isHover = adventurBox.Contains(ScaledMouse.GetScaledState().Position);
             float cSeed = 0.5f + 0.5f * (float)Math.Sin(this.Time * 3f);
@@ -347,7 +347,7 @@ namespace Core
             if (isHover) adventurBox.Inflate(3, 3);
             DrawRankEmblem(this.spriteBatch, this.ParticleTexture, PlayerProfile.Division, adventurBox, 1f);
             
-            System.String advName = PlayerProfile.RankTitle();
+            System.String advName = PlayerProfile.RankTitle;
             // Division 5 and above uses a different RP suffix.
             var labelNivel = (PlayerProfile.Division >= 5 ? PlayerProfile.Rp.ToString() + StringTable.RpSuffixHigh() : PlayerProfile.Rp.ToString() + StringTable.RpSuffix());
             
@@ -479,7 +479,7 @@ namespace Core
             }
             cs.BlurRequested = false;
 
-            Rectangle rect = cs.Bounds();
+            Rectangle rect = cs.Bounds;
             // 12px of margin on each side around the panel. An empty or inverted area resets the
             // blur instead of creating a target.
             rect.Inflate(12, 12);

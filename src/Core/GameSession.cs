@@ -16,6 +16,7 @@ using Myra.Graphics2D.UI;
 using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;
+using Enemy = Effects2.Enemy;
 
 namespace Core
 {
@@ -348,7 +349,7 @@ namespace Core
         private float focusDuration;
         internal RewardDialog Sound;
         internal DeathScreen ScoreBoard;
-        internal UpgradeScreen OverlayMenu;
+        internal global::Hud.UpgradeScreen OverlayMenu;
         private bool IsTimeUpQueued;
         internal CombinePanel BannerOverlay;
         internal LootSpinPanel MusicPlayer;
@@ -431,7 +432,7 @@ namespace Core
             // && binds tighter than ||, so each "a && b" pair is a single refusal condition. A
             // dialog that is not the host, a score under ActionLimit or a boss turn while a layout
             // is active, a missing spawner, or no enemies each refuses the menu.
-            if (!this.IsPlayable() || !this.IsLevelActive || this.IsLoading || this.ActiveDialog != null && !this.ActiveDialog.IsHost || !this.ActionTaken || this.HasActiveLayout() && this.ScoreValue < this.ActionLimit || this.HasActiveLayout() && this.IsBossTurn || this.ActiveLevel == null || !this.ActiveLevel.HasEnemies())
+            if (!this.IsPlayable() || !this.IsLevelActive || this.IsLoading || this.ActiveDialog != null && !this.ActiveDialog.IsHost || !this.ActionTaken || this.HasActiveLayout() && this.ScoreValue < this.ActionLimit || this.HasActiveLayout() && this.IsBossTurn || this.ActiveLevel == null || !this.ActiveLevel.HasEnemies)
                 return false;
             // One living enemy in a blocked lane is enough to refuse. Dead enemies in blocked
             // lanes are ignored.
@@ -631,7 +632,7 @@ namespace Core
         /// Each level adds 0.1, so the largest bonus is 0.4. For example, level 3 gives 0.3.
         /// Sentinel ids never get a bonus.
         /// </summary>
-        internal float GetLevelBonus(int id) => !this.IsSentinel(id) ? (float)this.GetCellLevel(id) * 0.1f : 0.0f;
+        internal float GetLevelBonus(int id) => !GameSession.IsSentinel(id) ? (float)this.GetCellLevel(id) * 0.1f : 0.0f;
 
         /// <summary>
         /// Marked ids get 0.75 and all others 0.5.
@@ -645,7 +646,7 @@ namespace Core
         /// factor before scaling. For example, a marked id with a scale of 1.2 gives 0.6, and an
         /// unmarked one gives 1.2.
         /// </summary>
-        internal float GetDamageFactor(int id) => !this.IsSentinel(id) ? (this.IsMarked(id) ? 0.5f : 1f) * this.GetDamageScale() : 1f;
+        internal float GetDamageFactor(int id) => !GameSession.IsSentinel(id) ? (this.IsMarked(id) ? 0.5f : 1f) * this.GetDamageScale() : 1f;
 
         /// <summary>
         /// This reads and clears in one step. Each time IsGameOver is set, true comes back once and
@@ -718,7 +719,7 @@ namespace Core
             this.SetTransitionActive(active);
             // Only a deactivation with a dialog still set and no profile status text posts the
             // notice and resets the game. Activating never does.
-            if (active || this.ActiveDialog == null || PlayerProfile.HasStatusText())
+            if (active || this.ActiveDialog == null || PlayerProfile.HasStatusText)
                 return;
             this.Messages.Add(StringTable.SessionLostNotice());
             this.MessageTimes.Add(0.0f);
@@ -730,12 +731,12 @@ namespace Core
         /// result as &amp;&amp;. The tier is 0 whenever the grid is visible or there is a board, a
         /// layout or an exit. Otherwise the division is clamped to 0–5.
         /// </summary>
-        internal int GetScoreTier() => !(this.IsNoDialog() & this.HasAnyPowerUp() && PlayerProfile.HasStatusText()) || this.Grid?.IsVisible() == true || this.HasBoard() || this.HasActiveLayout() || this.HasExit() ? 0 : Math.Clamp(PlayerProfile.Division, 0, 5);
+        internal int GetScoreTier() => !(this.IsNoDialog() & this.HasAnyPowerUp() && PlayerProfile.HasStatusText) || this.Grid?.IsVisible() == true || this.HasBoard() || this.HasActiveLayout() || this.HasExit() ? 0 : Math.Clamp(PlayerProfile.Division, 0, 5);
 
         /// <summary>
         /// GetIsReady needs both an active layout and a ranked run, so unranked runs always give 0.
         /// </summary>
-        internal int GetRageLevel() => !this.GetIsReady() || !PlayerProfile.HasStatusText() ? 0 : Math.Clamp(PlayerProfile.RoguelikeLevel(), 0, 5);
+        internal int GetRageLevel() => !this.GetIsReady() || !PlayerProfile.HasStatusText ? 0 : Math.Clamp(PlayerProfile.RoguelikeLevel, 0, 5);
 
         /// <summary>
         /// Level 0 gives exactly 1.0, and the first level jumps to 1.15. Each further level adds
@@ -746,7 +747,7 @@ namespace Core
         /// <summary>
         /// Unlike GetRageLevel, this needs only an active layout, not a ranked run.
         /// </summary>
-        internal int GetBossLevel() => !this.HasActiveLayout() || !PlayerProfile.HasStatusText() ? 0 : Math.Clamp(PlayerProfile.RoguelikeLevel(), 0, 5);
+        internal int GetBossLevel() => !this.HasActiveLayout() || !PlayerProfile.HasStatusText ? 0 : Math.Clamp(PlayerProfile.RoguelikeLevel, 0, 5);
 
         internal bool HasBossLevelOne() => this.GetBossLevel() >= 1;
 
@@ -782,7 +783,7 @@ namespace Core
         /// This is the next level, never above 5. For example, 2 gives 3, 5 stays 5, and a negative
         /// level gives 1.
         /// </summary>
-        internal int GetNextLevelCap() => Math.Min(5, Math.Clamp(PlayerProfile.RoguelikeLevel(), 0, 5) + 1);
+        internal int GetNextLevelCap() => Math.Min(5, Math.Clamp(PlayerProfile.RoguelikeLevel, 0, 5) + 1);
 
         internal void ClearUnlockedFlags()
         {
@@ -793,7 +794,7 @@ namespace Core
         /// <summary>
         /// Without profile status text there is no bonus, and the rank table is not consulted.
         /// </summary>
-        internal int GetBonusScore() => !PlayerProfile.HasStatusText() ? 0 : ProgressionTable.RankIndex(PlayerProfile.RoguelikePoints);
+        internal int GetBonusScore() => !PlayerProfile.HasStatusText ? 0 : ProgressionTable.RankIndex(PlayerProfile.RoguelikePoints);
 
         internal int GetCounter(string key)
         {
@@ -818,7 +819,7 @@ namespace Core
             this.HasRushBuff = this.HasVoidBuff = this.HasStormBuff = this.HasFreezeBuff = false;
             // The overlay may never have been created. In that case there is nothing to close and
             // the reset is still complete.
-            UpgradeScreen overlayMenu = this.OverlayMenu;
+            global::Hud.UpgradeScreen overlayMenu = this.OverlayMenu;
             if (overlayMenu == null)
                 return;
             overlayMenu.Close();
@@ -826,7 +827,7 @@ namespace Core
 
         internal void LogDefeatMessage()
         {
-            if (!this.HasActiveLayout() || !PlayerProfile.HasStatusText())
+            if (!this.HasActiveLayout() || !PlayerProfile.HasStatusText)
                 return;
             // The pending amount is five per rank step. For example, rank index 3 gives 15. It
             // stays assigned even when the message below is skipped.
@@ -835,7 +836,7 @@ namespace Core
             // it was.
             if (this.PendingAmount <= 0)
                 return;
-            this.Messages.Add($"{StringTable.RankBonusPrefix()}{PlayerProfile.RoguelikeLabel()}{StringTable.RankBonusInfix()}{this.PendingAmount}{StringTable.RankBonusSuffix()}");
+            this.Messages.Add($"{StringTable.RankBonusPrefix()}{PlayerProfile.RoguelikeLabel}{StringTable.RankBonusInfix()}{this.PendingAmount}{StringTable.RankBonusSuffix()}");
             this.MessageTimes.Add(0.0f);
             this.bonusAnnounced = true;
         }

@@ -94,7 +94,7 @@ namespace Core
                 }
             }
             // This must run after all casts, because it seeds from the tiles they made Visible.
-            SpreadFill(3);
+            SpreadVisibility(3);
             // At 1.3 per second, a tile goes from 0 to full brightness in about 0.77 s, whatever
             // the frame rate.
             float step = 1.3f * GameSession.DeltaSeconds;
@@ -132,7 +132,7 @@ namespace Core
             }
         }
 
-        private void SpreadFill(int steps)
+        private void SpreadVisibility(int steps)
         {
             if (steps <= 0 || Cells == null)
             {

@@ -219,7 +219,7 @@ public partial class Enemy
 
 	private const float FocusRate = 0.5f;
 
-	private int coins;
+	internal int Coins;
 
 	private string displayName;
 
@@ -596,7 +596,7 @@ public partial class Enemy
 
 	public int get_Level() => width;
 
-	public int get_Charges() => height;
+	public int Charges => height;
 
 	public bool IsAlive() => this.get_Health() > 0;
 
@@ -648,7 +648,7 @@ public partial class Enemy
 		return 0;
 	}
 
-	internal Stats2 get_TraitState() => rune ?? (rune = new Stats2());
+	internal Stats2 TraitState => rune ?? (rune = new Stats2());
 
 	public void ApplyItems(List<ItemDefinition> items)
 	{
@@ -699,18 +699,21 @@ public partial class Enemy
 		this.set_Health(Math.Min(this.get_Health(), MaxHealth));
 	}
 
-	private float get_TraitBonus()
+	private float TraitBonus
 	{
-		if (runeData != null)
+		get
 		{
-			// The ratio falls back to 1 when MaxHealth is zero, which avoids a divide by zero.
-			double healthRatio = ((MaxHealth > 0) ? ((double)this.get_Health() / (double)MaxHealth) : 1.0);
-			return TraitUtility.ComputeBonus(rune, this.CountTrait(EvvaBex.ItemTrait.PerfectMix), this.CountTrait(EvvaBex.ItemTrait.WreckOrSalvage), healthRatio);
+			if (runeData != null)
+			{
+				// The ratio falls back to 1 when MaxHealth is zero, which avoids a divide by zero.
+				double healthRatio = ((MaxHealth > 0) ? ((double)this.get_Health() / (double)MaxHealth) : 1.0);
+				return TraitUtility.ComputeBonus(rune, this.CountTrait(EvvaBex.ItemTrait.PerfectMix), this.CountTrait(EvvaBex.ItemTrait.WreckOrSalvage), healthRatio);
+			}
+			return 0f;
 		}
-		return 0f;
 	}
 
-	public bool get_IsImpaired() => isBurning || hasBonusVsArmor || this.get_IsImpeded() || isHexed;
+	public bool IsImpaired => isBurning || hasBonusVsArmor || this.get_IsImpeded() || isHexed;
 
 	public void ExtendEvade(float duration)
 	{
@@ -1118,19 +1121,22 @@ public partial class Enemy
 	/// <summary>
 	/// The enemy counts as tethered within BaseRange plus 70 units of the goal.
 	/// </summary>
-	private bool get_IsTethered() => HasGoal && Vector2.Distance(Position, GoalPosition) <= BaseRange + 70f;
+	private bool IsTethered => HasGoal && Vector2.Distance(Position, GoalPosition) <= BaseRange + 70f;
 
 	public bool get_IsEngaged() => this.IsAlive() && (HasGoal || IsChasing || followingTarget);
 
-	internal AnimatedSprite get_Controller() => AnimatedSprite;
+	internal AnimatedSprite Controller => AnimatedSprite;
 
-	private bool get_CanUseController()
+	private bool CanUseController
 	{
-		if (SpriteCache.IsInitialized)
+		get
 		{
-			return AnimatedSprite != null;
+			if (SpriteCache.IsInitialized)
+			{
+				return AnimatedSprite != null;
+			}
+			return false;
 		}
-		return false;
 	}
 
 	public bool get_IsHexed() => isHexed;
@@ -1142,24 +1148,27 @@ public partial class Enemy
 
 	public bool get_IsImpeded() => isChilled || isArmorBroken;
 
-	public bool get_IsBlinded() => isArmorBroken;
+	public bool IsBlinded => isArmorBroken;
 
-	public float get_SpeedMultiplier()
+	public float SpeedMultiplier
 	{
-		// FlameDasher ignores slows, armor break stops movement, and chill scales speed by
-		// chillAmount floored at 0.05. Empower multiplies the result by 1.35, so a stopped enemy
-		// stays stopped.
-		float multiplier = ((GetSpecialType() == SpecialType.FlameDasher) ? 1f : (isArmorBroken ? 0f : (isChilled ? Math.Max(0.05f, chillAmount) : 1f)));
-		if (!(empowerTimer > 0f))
+		get
 		{
-			return multiplier;
+			// FlameDasher ignores slows, armor break stops movement, and chill scales speed by
+			// chillAmount floored at 0.05. Empower multiplies the result by 1.35, so a stopped enemy
+			// stays stopped.
+			float multiplier = ((GetSpecialType() == SpecialType.FlameDasher) ? 1f : (isArmorBroken ? 0f : (isChilled ? Math.Max(0.05f, chillAmount) : 1f)));
+			if (!(empowerTimer > 0f))
+			{
+				return multiplier;
+			}
+			return multiplier * 1.35f;
 		}
-		return multiplier * 1.35f;
 	}
 
-	public int get_Coins() => coins;
+	public int get_Coins() => Coins;
 
-	public void set_Coins(int value) => coins = value;
+	public void set_Coins(int value) => Coins = value;
 
 	public Dictionary<int, Enemy> GetCompanions() => companionsById;
 }

@@ -119,11 +119,11 @@ namespace Menus
             showPassword = false;
             // Having status text is what decides whether a stored session exists. If it does, the
             // menu opens on the profile, otherwise on login.
-            mode = PlayerProfile.HasStatusText() ? MenuState.Profile : MenuState.Login;
+            mode = PlayerProfile.HasStatusText ? MenuState.Profile : MenuState.Login;
             ClearFields();
             // The stored token is revalidated at most once at a time. The busy flag blocks a new
             // refresh while a form request is running.
-            if (PlayerProfile.HasStatusText() && !busy) RefreshSession();
+            if (PlayerProfile.HasStatusText && !busy) RefreshSession();
         }
         public void Close () => active = false;
         private InputField[] CurrentFields ()
@@ -430,7 +430,7 @@ namespace Menus
             // The token is captured before Reset clears the profile. The server logout is sent
             // without waiting, after local state is already gone, so a failed call leaves the
             // player logged out locally anyway.
-            string token = PlayerProfile.Token;
+            string token = PlayerProfile.StatusText;
             PlayerProfile.Reset();
             AccountStore.Clear();
             SwitchTo(MenuState.Login);
@@ -443,10 +443,10 @@ namespace Menus
             // On success the existing token is kept and the other data comes from the server. Only
             // an error containing the specific expiry text clears the session; other failures,
             // such as network errors, leave it in place.
-            AccountApiResult result = await EvvabexAccountApi.ValidateSessionAsync(PlayerProfile.Token);
+            AccountApiResult result = await EvvabexAccountApi.ValidateSessionAsync(PlayerProfile.StatusText);
             if (result.Success)
             {
-                PlayerProfile.SetLabels(result.Username, result.Email, PlayerProfile.Token);
+                PlayerProfile.SetLabels(result.Username, result.Email, PlayerProfile.StatusText);
                 PlayerProfile.ApplyRankedInfo(result.Ranked);
                 PlayerProfile.ApplyAccountInfo(result);
             }
@@ -571,13 +571,13 @@ namespace Menus
                 }
                 // Division 5 and above shows points only; lower divisions show the rank title with
                 // points.
-                string ranks = PlayerProfile.Division >= 5 ? (StringTable.GetString5072() + PlayerProfile.Rp + StringTable.GetString564()) : (PlayerProfile.RankTitle() + StringTable.GetString3412() + PlayerProfile.Rp + StringTable.GetString5071());
+                string ranks = PlayerProfile.Division >= 5 ? (StringTable.GetString5072() + PlayerProfile.Rp + StringTable.GetString564()) : (PlayerProfile.RankTitle + StringTable.GetString3412() + PlayerProfile.Rp + StringTable.GetString5071());
                 DrawCentered(batch, ranks, new Vector2(panel.Center.X, cardY + 10), gold * textAlpha, 0.95f);
                 DrawCentered(batch, StringTable.GetString5073() + PlayerProfile.Wins + StringTable.GetString5074() + PlayerProfile.Losses + StringTable.GetString5075(), new Vector2(panel.Center.X, cardY + 38), paper * (0.85f * textAlpha), 0.8f);
                 long reward = ProgressionTable.NextThreshold(PlayerProfile.RoguelikePoints);
                 // The next reward is shown only when NextThreshold returns a positive value.
                 string trophies = PlayerProfile.RoguelikePoints.ToString(StringTable.GetString340()) + StringTable.GetString4810() + (reward > 0L ? (StringTable.GetString5076() + reward.ToString(StringTable.GetString340()) + StringTable.GetString267()) : StringTable.GetString39());
-                DrawCentered(batch, StringTable.GetString5077() + PlayerProfile.RoguelikeLabel() + StringTable.GetString3412() + trophies, new Vector2(panel.Center.X, cardY + 62), paper * (0.85f * textAlpha), 0.8f);
+                DrawCentered(batch, StringTable.GetString5077() + PlayerProfile.RoguelikeLabel + StringTable.GetString3412() + trophies, new Vector2(panel.Center.X, cardY + 62), paper * (0.85f * textAlpha), 0.8f);
                 DrawCentered(batch, StringTable.GetString5078(), new Vector2(panel.Center.X, cardY + 96), paperDim * textAlpha, 0.8f);
                 DrawCentered(batch, PlayerProfile.PrimaryLabel, new Vector2(panel.Center.X, cardY + 128), gold * textAlpha, 1.3f);
                 DrawCentered(batch, PlayerProfile.SecondaryLabel, new Vector2(panel.Center.X, cardY + 158), paper * (0.8f * textAlpha), 0.85f);

@@ -201,7 +201,7 @@ public class ActionMenu
     /// </summary>
     private void UpdateLayout()
     {
-        Viewport viewport = GameSession.GetInstance();
+        Viewport viewport = GameSession.GetScreenViewport();
         ArtCatalog art = GameSession.GetInstance().hiv;
         BuildActions(art);
         int shown = Math.Min(selected.Count, GridColumns() * GridRows);
@@ -269,7 +269,7 @@ public class ActionMenu
         return Math.Max(1,
             (Math.Min(
                  400 + 160,
-                 GameSession.GetInstance().Width - 40) - 16 * 2) /
+                 GameSession.GetScreenViewport().Width - 40) - 16 * 2) /
             64);
     }
 
@@ -536,7 +536,7 @@ public class ActionMenu
             return;
         }
 
-        Viewport viewport = GameSession.GetInstance();
+        Viewport viewport = GameSession.GetScreenViewport();
         spriteBatch.Draw(pixel, new Rectangle(0, 0, viewport.Width,
             viewport.Height), Color.Black * (0.7f * openProgress));
         Rectangle bounds = panel;

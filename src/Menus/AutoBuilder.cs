@@ -8,6 +8,7 @@ using DifficultyProfiles;
 using EvvaBex;
 using EvvaBex.Interfaces;
 using Items;
+using ItemDefinition = Items.ItemDefinition;
 using Microsoft.Xna.Framework;
 
 namespace Menus
@@ -322,7 +323,7 @@ namespace Menus
         /// </summary>
         public void Update(GameTime gameTime)
         {
-            if (!_activated || _world.IsGameOver())
+            if (!_activated || _world.IsGameOver)
             {
                 return;
             }
@@ -711,7 +712,7 @@ namespace Menus
                 return;
             }
 
-            tower.Visited.Add(building.Position());
+            tower.Visited.Add(building.Position);
             _userTiles[building.Id] = tower.Origin;
             if (building.Name == StringTable.HeadquartersBuilding())
             {
@@ -760,7 +761,7 @@ namespace Menus
                     && _userTiles.TryGetValue(building.Id, out Point coordinate)
                     && coordinate == tower.Origin)
                 {
-                    positions.Add(building.Position());
+                    positions.Add(building.Position);
                     if (building.Name == StringTable.HeadquartersBuilding())
                     {
                         tower.IsReady = true;
@@ -1091,7 +1092,7 @@ namespace Menus
                 return true;
             }
 
-            float averageLevel = (float)supportBuildings.Average(building => building.Level);
+            float averageLevel = (float)supportBuildings.Average(building => building.Level());
             // Example: a Count of 20 gives a target average level of 5. Any Count of 8 or below
             // gives the floor of 2.
             float levelTarget = Math.Max(2f, invasionSettings.Count / 4f);
@@ -1164,7 +1165,7 @@ namespace Menus
             List<Building> candidates = ActiveBuildingsInSlot(tower.Origin)
                 .Where(IsSupportBuilding)
                 .OrderByDescending(building => building.Experience())
-                .ThenBy(building => building.Level)
+                .ThenBy(building => building.Level())
                 .ToList();
             foreach (Building building in candidates)
             {
@@ -1192,7 +1193,7 @@ namespace Menus
             List<Building> candidates = ActiveBuildingsInSlot(tower.Origin)
                 .Where(IsCoreBuilding)
                 .OrderBy(building => building.MaxHealth() <= 0L ? 1f : (float)building.Health() / (float)building.MaxHealth())
-                .ThenBy(building => building.Level)
+                .ThenBy(building => building.Level())
                 .ToList();
             foreach (Building building in candidates)
             {
@@ -1215,7 +1216,7 @@ namespace Menus
             Building candidate = ActiveBuildingsInSlot(tower.Origin)
                 .Where(IsSupportBuilding)
                 .OrderByDescending(building => building.Experience())
-                .ThenByDescending(building => building.Level)
+                .ThenByDescending(building => building.Level())
                 .FirstOrDefault();
             if (candidate == null)
             {
@@ -1281,20 +1282,20 @@ namespace Menus
 
             // Both buildings must still be the objects in the world dictionary at their positions
             // before the merge is carried out.
-            if (!_world.Buildings.TryGetValue(keeper.Position(), out Building placedKeeper) || (object)placedKeeper != (object)keeper)
+            if (!_world.Buildings.TryGetValue(keeper.Position, out Building placedKeeper) || (object)placedKeeper != (object)keeper)
             {
                 return false;
             }
 
-            if (!_world.Buildings.TryGetValue(consumed.Position(), out Building placedConsumed) || (object)placedConsumed != (object)consumed)
+            if (!_world.Buildings.TryGetValue(consumed.Position, out Building placedConsumed) || (object)placedConsumed != (object)consumed)
             {
                 return false;
             }
 
-            _world.MergeBuildings(keeper.Position(), consumed.Position());
+            _world.MergeBuildings(keeper.Position, consumed.Position);
             if (_world.Network != null && _world.Network.IsHost)
             {
-                _world.Network.SendMerge(keeper.Position(), consumed.Position());
+                _world.Network.SendMerge(keeper.Position, consumed.Position);
             }
 
             tower.Delay -= invasionSettings.DurationMs;
@@ -1337,7 +1338,7 @@ namespace Menus
         private bool TryLevelUp(Building building, ActorState tower, WaveSettings invasionSettings)
         {
             // Levels are capped at 100, and a headquarters is never levelled.
-            if (building == null || building.Level >= 100 || building.Name == StringTable.HeadquartersBuilding())
+            if (building == null || building.Level() >= 100 || building.Name == StringTable.HeadquartersBuilding())
             {
                 return false;
             }
@@ -1361,7 +1362,7 @@ namespace Menus
         private bool LevelUpCommonBuildings(ActorState tower, WaveSettings invasionSettings)
         {
             List<Building> candidates = ActiveBuildingsInSlot(tower.Origin)
-                .Where(building => building.Level < 100)
+                .Where(building => building.Level() < 100)
                 .Where(building => building.Name != StringTable.HeadquartersBuilding())
                 .OrderByDescending(building => CountNamedInSlot(tower.Origin, building.Name))
                 .ThenBy(building => building.Level)
@@ -1457,7 +1458,7 @@ namespace Menus
 
             if (_world.Network != null && _world.Network.IsHost)
             {
-                _world.Network.SendEffect(building.Position(), effect, building.Id);
+                _world.Network.SendEffect(building.Position, effect, building.Id);
             }
         }
 
@@ -1549,15 +1550,15 @@ namespace Menus
                             building.SetAttack(increasedAttack);
                         }
 
-                        if (building.Power() > 0L)
+                        if (building.Power > 0L)
                         {
-                            building.SetPower(ClampNonNegative(building.Power() + (IsLegendary ? LegendaryCorePowerBonus : 0) + (_lastLapBossProgressionLevel * ProgressionPowerStep)));
+                            building.SetPower(ClampNonNegative(building.Power + (IsLegendary ? LegendaryCorePowerBonus : 0) + (_lastLapBossProgressionLevel * ProgressionPowerStep)));
                         }
                     }
                 }
-                else if (IsSupportBuilding(building) && building.Power() > 0L)
+                else if (IsSupportBuilding(building) && building.Power > 0L)
                 {
-                    long currentPower = building.Power();
+                    long currentPower = building.Power;
                     // Example: wave 10 gives 13.5, which rounds away from zero to 14, before any
                     // Legendary or progression extras.
                     int powerBoost = Math.Max(1, (int)MathF.Round(invasionTierValue * SupportPowerPerWave, MidpointRounding.AwayFromZero));
@@ -1609,7 +1610,7 @@ namespace Menus
 
             if (_world.Network != null && _world.Network.IsHost)
             {
-                _world.Network.SendItemEquipped(target.Position(), item.Sockets, item);
+                _world.Network.SendItemEquipped(target.Position, item.Sockets, item);
             }
 
             return true;
@@ -1916,7 +1917,7 @@ namespace Menus
             {
                 // The tier step costs 200 more for each current tier. At tier 5 it costs 3000
                 // before Damping scaling.
-                yield return new ActionStep { Delay = 2000 + (building.Tier * 200), Label = StringTable.TierUpgradeEffect(), Callback = () => TryRaiseTier(building) };
+                yield return new ActionStep { Delay = 2000 + (building.Tier() * 200), Label = StringTable.TierUpgradeEffect(), Callback = () => TryRaiseTier(building) };
                 if (building.RangeLevel < 2)
                 {
                     yield return new ActionStep { Delay = 500, Label = StringTable.RangeUpgradeEffect(), Callback = () => TryRaiseRange(building) };
@@ -1936,7 +1937,7 @@ namespace Menus
                 yield return new ActionStep { Delay = 500, Label = StringTable.RangeUpgradeEffect(), Callback = () => TryRaiseRange(building) };
             }
 
-            yield return new ActionStep { Delay = 2000 + (building.Tier * 200), Label = StringTable.TierUpgradeEffect(), Callback = () => TryRaiseTier(building) };
+            yield return new ActionStep { Delay = 2000 + (building.Tier() * 200), Label = StringTable.TierUpgradeEffect(), Callback = () => TryRaiseTier(building) };
             yield return new ActionStep { Delay = 2000, Label = StringTable.HealthUpgradeEffect(), Callback = () => TryRaiseHealth(building) };
             if (ShouldTryCrit(building, strategy))
             {
@@ -1978,9 +1979,9 @@ namespace Menus
 
         private static bool TryRaiseTier(Building building)
         {
-            int before = building.Tier;
+            int before = building.Tier();
             building.UpgradeTier(true, false);
-            return building.Tier > before;
+            return building.Tier() > before;
         }
 
         private static bool TryRaiseCritChance(Building building)
@@ -2168,7 +2169,7 @@ namespace Menus
             building.SetHealth(building.Health() + LastStandHealthBonus);
             Vector2 position = building.WorldPosition();
             FloatingTextManager.Show(building.Id + StringTable.LastStandTextSuffix(), StringTable.LastStandTextKey(), position + new Vector2(0f, -40f), Color.OrangeRed, false, false, null, false, false, 1f, false, 0f);
-            GameSession.GetInstance().Effects().SpawnSpiralParticles(position, 15, Color.OrangeRed, 1f);
+            GameSession.GetInstance().Effects.SpawnSpiralParticles(position, 15, Color.OrangeRed, 1f);
         }
 
         private int GetBuildCost(string invocation)
@@ -2187,7 +2188,7 @@ namespace Menus
             // With no template the cost is int.MaxValue, which callers treat as unbuildable.
             // Otherwise the cost is half the template cost, rounded up, at least 1. Results are
             // cached without regard to case.
-            int baseCost = Math.Max(0, template?.Cost() ?? int.MaxValue);
+            int baseCost = Math.Max(0, template?.Cost ?? int.MaxValue);
             int issueCost = baseCost == int.MaxValue ? int.MaxValue : Math.Max(1, (int)MathF.Ceiling(baseCost * 0.5f));
             _accessoryCostCache[invocation] = issueCost;
             return issueCost;

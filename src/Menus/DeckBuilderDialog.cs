@@ -9,6 +9,7 @@ using Core;
 using Effects2;
 using Hud;
 using Items;
+using ItemDefinition = Items.ItemDefinition;
 
 namespace Menus;
 

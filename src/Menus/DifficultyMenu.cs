@@ -775,8 +775,8 @@ namespace Menus
         {
             if (!isOpen) return;
 
-            int screenWidth = GameSession.GetViewport().Width;
-            int screenHeight = GameSession.GetViewport().Height;
+            int screenWidth = GameSession.GetScreenViewport().Width;
+            int screenHeight = GameSession.GetScreenViewport().Height;
             float time = (float)GameSession.GetInstance().TotalTime().TotalSeconds;
             // With entryDuration 0.6, the fade goes from 0 to 1 over 0.6 s. EaseOutBack can pass 1
             // before it settles, so the panel slides up past its rest position and back.

@@ -5,6 +5,7 @@ using App.Strings;
 using Core;
 using Effects2;
 using Items;
+using ItemDefinition = Items.ItemDefinition;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
@@ -177,7 +178,7 @@ namespace Menus
         /// <summary>The centered panel's frame, clamped to the viewport with a margin.</summary>
         private Rectangle GetPanelBounds()
         {
-            Viewport viewport = GameSession.GetViewport();
+            Viewport viewport = GameSession.GetScreenViewport();
             // The panel is at most 1250 by 760 and keeps a 20-pixel margin on each side in smaller
             // viewports.
             int width = Math.Min(1_250, viewport.Width - 40);
@@ -232,7 +233,7 @@ namespace Menus
                 if (this.directionTimer >= 1.2f)
                 {
                     this.directionTimer -= 1.2f;
-                    this.sprite.SetDirection(this.sprite.Direction() + 1);
+                    this.sprite.SetDirection(this.sprite.Direction + 1);
                 }
             }
             // Buttons are laid out before hit testing so clicks match this frame's viewport size.
@@ -445,7 +446,7 @@ namespace Menus
             {
                 this.RecalculateStats();
             }
-            Viewport viewport = GameSession.GetViewport();
+            Viewport viewport = GameSession.GetScreenViewport();
             Rectangle bounds = this.GetPanelBounds();
             MouseState mouse = ScaledMouse.GetScaledState();
             Point mousePoint = new Point(mouse.X, mouse.Y);
@@ -465,7 +466,7 @@ namespace Menus
                 // matrix; the matching restart at the end of Draw restores the plain UI matrix, so
                 // both must stay paired.
                 spriteBatch.End();
-                spriteBatch.Begin(SpriteSortMode.Deferred, null, null, null, null, null, Matrix.CreateTranslation(-bounds.Center.X, -bounds.Center.Y, 0f) * Matrix.CreateScale(scale) * Matrix.CreateTranslation(bounds.Center.X, bounds.Center.Y, 0f) * GameSession.GetUiMatrix());
+                spriteBatch.Begin(SpriteSortMode.Deferred, null, null, null, null, null, Matrix.CreateTranslation(-bounds.Center.X, -bounds.Center.Y, 0f) * Matrix.CreateScale(scale) * Matrix.CreateTranslation(bounds.Center.X, bounds.Center.Y, 0f) * GameSession.GetUiScaleMatrix());
             }
             Rectangle glow = bounds;
             glow.Inflate(8, 8);
@@ -700,7 +701,7 @@ namespace Menus
             if (popping)
             {
                 spriteBatch.End();
-                spriteBatch.Begin(SpriteSortMode.Deferred, null, null, null, null, null, GameSession.GetUiMatrix());
+                spriteBatch.Begin(SpriteSortMode.Deferred, null, null, null, null, null, GameSession.GetUiScaleMatrix());
             }
         }
         private static float EaseOutBack(float t)

@@ -45,6 +45,8 @@ namespace Menus
 
         string Tooltip { get; set; }
 
+        string Subtitle { get; set; }
+
         int Tier { get; }
 
         string EquipSlot { get; set; }

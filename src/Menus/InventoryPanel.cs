@@ -5,6 +5,7 @@ using EvvaBex.Interfaces;
 using Effects2;
 using Hud;
 using Items;
+using ItemDefinition = Items.ItemDefinition;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
@@ -381,29 +382,29 @@ internal class InventoryPanel
 			string lookupName = ((!(name == StringTable.hp())) ? ((!(name == StringTable.hQ())) ? ((!(name == StringTable.hq())) ? ((!(name == StringTable.hR())) ? name : StringTable.hP()) : StringTable.El()) : StringTable.EL()) : StringTable.Ek());
 			Building building = Building.Create(lookupName);
 			List<(Texture2D, string, Color?)> lines = new List<(Texture2D, string, Color?)>();
-			long health = building.Health;
+			long health = building.Health();
 			lines.Add((atlas.GetSprite11(), $"{health}{StringTable.aur()}", Color.GreenYellow));
-			if (building.Regen > 0)
+			if (building.Regen() > 0)
 			{
-				long regen = building.Regen;
+				long regen = building.Regen();
 				lines.Add((atlas.GetSprite10(), $"{regen}{StringTable.auS()}", Color.OrangeRed));
 			}
 			else if (!string.IsNullOrEmpty(details) && details.Contains(StringTable.aus()))
 			{
 				lines.Add((atlas.GetSprite10(), details.Split('\n')[0], null));
 			}
-			if (building.IsHiddenState || building.Regen > 0)
+			if (building.IsHiddenState() || building.Regen() > 0)
 			{
 				lines.Add((atlas.GetSprite13(), TimeFormatter.FormatRate(building.Scale) + StringTable.auT(), Color.HotPink));
 			}
-			if (building.Experience > 0)
+			if (building.Experience() > 0)
 			{
-				int experience = (int)building.Experience;
+				int experience = (int)building.Experience();
 				lines.Add((atlas.GetSprite09(), $"{experience}{StringTable.aLG()}", Color.BurlyWood));
 			}
-			if (building.Speed > 0f)
+			if (building.Speed() > 0f)
 			{
-				lines.Add((atlas.GetSprite14(), $"{(building.Speed * 100f).ToString(StringTable.DO())}{StringTable.aut()}", Color.Crimson));
+				lines.Add((atlas.GetSprite14(), $"{(building.Speed() * 100f).ToString(StringTable.DO())}{StringTable.aut()}", Color.Crimson));
 			}
 			if (building.IsBlocking)
 			{
@@ -1120,11 +1121,11 @@ internal class InventoryPanel
 			case LinkType.Regen:
 				// Subtracts (long)Glow, which matches the truncated amount added when the link was
 				// made. Example: a bonus of 3.6 added 3 to Regen, and 3 is taken off here.
-				previous.Regen = previous.Regen - (long)previous.Glow;
+				previous.Regen(previous.Regen() - (long)previous.Glow);
 				previous.Glow = 0f;
 				break;
 			case LinkType.Health:
-				previous.Health = previous.Health - previous.LinkCount;
+				previous.Health(previous.Health() - previous.LinkCount);
 				previous.LinkCount = 0L;
 				break;
 			case LinkType.Speed:
@@ -1150,8 +1151,8 @@ internal class InventoryPanel
 		{
 			// The bonus is 3% of the target's regen per source level. Example: Regen 50 at level 2
 			// gives 50 × 0.06 = 3.0, so Regen becomes 53 and Glow is 3.
-			float regenBonus = target.Regen * (0.03f * (float)level);
-			target.Regen = target.Regen + (long)regenBonus;
+			float regenBonus = target.Regen() * (0.03f * (float)level);
+			target.Regen(target.Regen() + (long)regenBonus);
 			target.Glow = regenBonus;
 			break;
 		}
@@ -1159,8 +1160,8 @@ internal class InventoryPanel
 		{
 			// Example: Health 1000 at level 2 gives a bonus of (long)(1000 × 0.06) = 60, so Health
 			// becomes 1060 and LinkCount is 60.
-			long healthBonus = (long)((float)target.Health * 0.03f * (float)level);
-			target.Health = target.Health + healthBonus;
+			long healthBonus = (long)((float)target.Health() * 0.03f * (float)level);
+			target.Health(target.Health() + healthBonus);
 			target.LinkCount = healthBonus;
 			break;
 		}
@@ -1649,7 +1650,7 @@ internal class InventoryPanel
 		int level = GameSession.GetInstance().GetPendingEntity().Level2;
 		long bonus = (long)((float)GameSession.GetInstance().GetPendingEntity().ComputeSurvivability() * (0.01f * (float)level));
 		Building entity = GameSession.GetInstance().GetPendingEntity();
-		entity.MaxHealth = entity.MaxHealth + bonus;
+		entity.MaxHealth(entity.MaxHealth() + bonus);
 		GameSession.GetInstance().Messages.Add(StringTable.aVr());
 		GameSession.GetInstance().MessageTimes.Add(0f);
 	}

@@ -6,6 +6,8 @@ using EvvaBex;
 using Effects2;
 using Hud;
 using Items;
+using ItemDefinition = Items.ItemDefinition;
+using Particle = Hud.Particle;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;

@@ -5,6 +5,7 @@ using EvvaBex;
 using EvvaBex.Interfaces;
 using Effects2;
 using Items;
+using ItemDefinition = Items.ItemDefinition;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using System;
@@ -268,39 +269,39 @@ internal class ItemFactory
   {
     // The primary item is the one with the higher rarity; on a tie it is first. It decides the
     // icon and the spell, trait and element fallbacks.
-    IItem primary = (int) second.Rarity() > (int) first.Rarity() ? second : first;
-    rarity itemRarity = (rarity) Math.Max((int) first.Rarity(), (int) second.Rarity());
+    IItem primary = (int) second.Rarity > (int) first.Rarity ? second : first;
+    rarity itemRarity = (rarity) Math.Max((int) first.Rarity, (int) second.Rarity);
     // upgradeChance is a percentage checked against 0–99, so 0 never upgrades and 100 or more
     // always does. GODLY is never raised.
     if (allowUpgrade && itemRarity < rarity.GODLY && ItemFactory.Rng.Next(0, 100) < upgradeChance)
       ++itemRarity;
-    float value = first.Value() + second.Value();
-    int maxStack = first.MaxStack() + second.MaxStack();
-    int durability = first.Durability() + second.Durability();
-    float minDamage = first.MinDamage() + second.MinDamage();
+    float value = first.Value + second.Value;
+    int maxStack = first.MaxStack + second.MaxStack;
+    int durability = first.Durability + second.Durability;
+    float minDamage = first.MinDamage + second.MinDamage;
     // Minimum damage is capped at 0.6 after summing, so 0.4 + 0.35 gives 0.6, not 0.75.
     if (minDamage > 0.6f)
       minDamage = 0.6f;
-    float maxDamage = first.MaxDamage() + second.MaxDamage();
-    float range = first.Range() + second.Range();
-    float speed = first.Speed() + second.Speed();
+    float maxDamage = first.MaxDamage + second.MaxDamage;
+    float range = first.Range + second.Range;
+    float speed = first.Speed + second.Speed;
     // Sharpness only counts for ItemDefinition inputs; any other IItem adds 0.
     float sharpness = (!(first is ItemDefinition firstDefinition) ? 0.0f : firstDefinition.Sharpness()) + (!(second is ItemDefinition secondDefinition) ? 0.0f : secondDefinition.Sharpness());
-    int iconIndex = primary.Charges();
+    int iconIndex = primary.Charges;
     // If the primary has no icon, it is looked up from its stored icon index.
-    Texture2D icon = primary.Icon() ?? GameSession.GetInstance().hiv.bX()[iconIndex];
-    int level = Math.Max(first.Rank(), second.Rank());
+    Texture2D icon = primary.Icon ?? GameSession.GetInstance().hiv.bX()[iconIndex];
+    int level = Math.Max(first.Rank, second.Rank);
     string name = ItemFactory.BuildItemName(itemRarity, level);
     ItemDefinition item = new ItemDefinition(iconIndex, name, itemRarity, 0.0, icon, value, maxStack, durability, minDamage, 0, 5f, null, null, null, maxDamage, range, speed);
     // The spell is taken from the first of these that has one: pendant, primary, first, second.
     // With none, the combined item has no spell.
-    IItem? modelSource = pendant != null && pendant.HasModel() ? pendant : (primary.HasModel() ? primary : (first.HasModel() ? first : (second.HasModel() ? second : (IItem?) null)));
-    if (modelSource != null && modelSource.HasModel())
+    IItem? modelSource = pendant != null && pendant.HasModel ? pendant : (primary.HasModel ? primary : (first.HasModel ? first : (second.HasModel ? second : (IItem?) null)));
+    if (modelSource != null && modelSource.HasModel)
     {
       // The tier, radius, spell, text and charge index are copied from the spell source, not
       // rerolled.
-      item = new ItemDefinition(iconIndex, name, itemRarity, 0.0, icon, value, maxStack, durability, minDamage, modelSource.Tier(), modelSource.Radius(), modelSource.Model(), modelSource.Tooltip(), modelSource.Subtitle(), maxDamage, range, speed);
-      item.MaxCharges(modelSource.MaxCharges());
+      item = new ItemDefinition(iconIndex, name, itemRarity, 0.0, icon, value, maxStack, durability, minDamage, modelSource.Tier, modelSource.Radius, modelSource.Model(), modelSource.Tooltip, modelSource.Subtitle(), maxDamage, range, speed);
+      item.MaxCharges(modelSource.MaxCharges);
       if (modelSource is ItemDefinition modelDefinition)
         item.IsEnabled(modelDefinition.IsEnabled());
     }
@@ -309,14 +310,14 @@ internal class ItemFactory
     item.Sharpness(sharpness);
     // Trait priority: a ring with a nonzero trait, then the primary's trait, then the other item's
     // trait, which may be zero.
-    item.Trait(ring != null && (byte) ring.Traits() != (byte) 0 ? ring.Traits() : ((byte) primary.Traits() != (byte) 0 ? primary.Traits() : ((object) primary == (object) first ? second.Traits() : first.Traits())));
+    item.Trait(ring != null && (byte) ring.Traits != (byte) 0 ? ring.Traits : ((byte) primary.Traits != (byte) 0 ? primary.Traits : ((object) primary == (object) first ? second.Traits : first.Traits)));
     // A CURSED result takes its grade from a cursed input, checking the primary first. If neither
     // input is cursed, which can happen after an upgrade, it uses second's Effect().
     if (item.Rarity() == rarity.CURSED)
-      item.Grade(primary.Rarity() == rarity.CURSED ? primary.Effect() : (first.Rarity() == rarity.CURSED ? first.Effect() : second.Effect()));
+      item.Grade(primary.Rarity == rarity.CURSED ? primary.Effect : (first.Rarity == rarity.CURSED ? first.Effect : second.Effect));
     // Element priority mirrors trait: a charm with an element, then the primary, then the other
     // item.
-    item.Element(charm != null && (int) charm.Element() != 0 ? charm.Element() : ((int) primary.Element() != 0 ? primary.Element() : ((object) primary == (object) first ? second.Element() : first.Element())));
+    item.Element(charm != null && (int) charm.Element != 0 ? charm.Element : ((int) primary.Element != 0 ? primary.Element : ((object) primary == (object) first ? second.Element : first.Element)));
     // If either input has tags, first checked before second, they override the icon, icon index,
     // name and, when the subtitle is empty, the equip slot.
     ItemDefinition? tagSource = first is ItemDefinition firstTagged && firstTagged.HasTags() ? firstTagged : (second is ItemDefinition secondTagged && secondTagged.HasTags() ? secondTagged : (ItemDefinition?) null);
@@ -343,9 +344,9 @@ internal class ItemFactory
   {
     // In a hazardous biome every roll is CURSED and the normal bands are skipped, so the Rng draws
     // below do not happen.
-    if (BiomeData.IsHazardous())
+    if (BiomeData.IsHazardous)
       return rarity.CURSED;
-    bool submerged = BiomeData.IsSubmerged();
+    bool submerged = BiomeData.IsSubmerged;
     // When submerged, 15% of rolls become CURSED before the band roll; the rest still go through
     // the bands.
     if (submerged && ItemFactory.Rng.Next(100) < 15)

@@ -8,6 +8,7 @@ using EvvaBex.Interfaces;
 using Effects2;
 using Hud;
 using Items;
+using ItemDefinition = Items.ItemDefinition;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
@@ -495,7 +496,7 @@ return false;
 /// </summary>
 private Rectangle GetPanelBounds()
 {
-Viewport viewport = GameSession.GetInstance();
+Viewport viewport = GameSession.GetScreenViewport();
 int width = Math.Min(MaxWidth, viewport.Width - 40);
 int height = Math.Min(MaxHeight, viewport.Height - 40);
 return new Rectangle((viewport.Width - width) / 2, (viewport.Height - height) / 2, width, height);
@@ -927,7 +928,7 @@ if (font == null || pixel == null)
 {
 return;
 }
-Viewport viewport = GameSession.GetInstance();
+Viewport viewport = GameSession.GetScreenViewport();
 spriteBatch.Draw(pixel, new Rectangle(0, 0, viewport.Width, viewport.Height), Color.Black * (0.75f * fade));
 Rectangle panel = GetPanelBounds();
 Rectangle glow = panel;
@@ -1399,7 +1400,7 @@ private void DrawUpgradeRow(SpriteBatch spriteBatch, Rectangle row, Upgrade upgr
 MouseState mouse = ScaledMouse.GetScaledState();
 bool owned = caster.C(upgrade.Name);
 bool levelReached = caster.N() >= upgrade.Level;
-int cost = upgrade.Tier();
+int cost = upgrade.Tier;
 // An ability is unlockable when it is not owned, its level is reached and the skill points cover
 // its cost. When it is not owned and the level is reached but points are short, it is shown as too
 // expensive. Any other unowned ability shows the locked label.
@@ -1658,7 +1659,7 @@ DrawStatRow(spriteBatch, extraRect, StringTable.aYW(), StringTable.bm() + (caste
 LootPicker.DrawVerticalGradient(spriteBatch, pixel, right, Color.Lerp(panelColor, classColor, 0.08f), panelColor, 0.78f * fade);
 DrawFrame(spriteBatch, right, 1, classColor * (0.35f * fade));
 DrawSectionHeader(spriteBatch, StringTable.aYw(), right.X + 16, right.Y + 12, right.Width - 32);
-Modifiers biome = BiomeData.CurrentBiome();
+Modifiers biome = BiomeData.CurrentBiome;
 if (skillPointsText == null || skillPointsValue != caster.o())
 {
 skillPointsText = StringTable.aYp() + caster.o();
@@ -1897,7 +1898,7 @@ return next;
 
 private void DrawBiomeBackdrop(SpriteBatch spriteBatch, Rectangle panel)
 {
-Modifiers biome = BiomeData.CurrentBiome();
+Modifiers biome = BiomeData.CurrentBiome;
 if (biome == null)
 {
 return;
@@ -1948,10 +1949,10 @@ Rectangle source = new Rectangle(frame % 10 * frameSize, frame / 10 * frameSize,
 // same transform matrix. This method must therefore be called while the caller's batch is open,
 // and anything drawn after it uses default blend and sampler states.
 spriteBatch.End();
-spriteBatch.Begin(SpriteSortMode.Deferred, BlendState.AlphaBlend, SamplerState.PointClamp, null, null, null, GameSession.GetInstance());
+spriteBatch.Begin(SpriteSortMode.Deferred, BlendState.AlphaBlend, SamplerState.PointClamp, null, null, null, GameSession.GetUiScaleMatrix());
 spriteBatch.Draw(sheet, center, source, Color.White * (0.55f * fade), 0f, new Vector2(frameSize / 2f), (float)drawSize / (float)frameSize, SpriteEffects.None, 0f);
 spriteBatch.End();
-spriteBatch.Begin(SpriteSortMode.Deferred, null, null, null, null, null, GameSession.GetInstance());
+spriteBatch.Begin(SpriteSortMode.Deferred, null, null, null, null, null, GameSession.GetUiScaleMatrix());
 }
 
 private void DrawUpgradeTooltip(SpriteBatch spriteBatch, MouseState mouse, Caster caster)
@@ -1973,7 +1974,7 @@ if (owned)
 {
 int rank = caster.B(upgrade.Name);
 rankLine = RankLabel(rank);
-summary = upgrade.Summary();
+summary = upgrade.Summary;
 if (rank > 0)
 {
 if (upgrade.IsSpecial)
@@ -1999,7 +2000,7 @@ scalingLine = scalingLine.Replace(StringTable.ayd(), StringTable.ayc());
 }
 nextRankLine = rank < 10 ? StringTable.ayE() + Upgrade.StepsForLevel(rank + 1) + StringTable.aye() + (Upgrade.StepsForLevel(rank + 1) > 1 ? StringTable.Is() : StringTable.t()) : null;
 }
-Modifiers biome = BiomeData.CurrentBiome();
+Modifiers biome = BiomeData.CurrentBiome;
 bool showBiome = biome != null && !upgrade.IsSpecial && biome.Lines.Length != 0;
 string biomeTitle = showBiome ? biome.DisplayName + StringTable.agQ() + biome.Prefix : null;
 // The width is the widest line measured at the scale it is drawn with.
@@ -2041,7 +2042,7 @@ int boxWidth = (int)width + 28;
 // The box height adds up the same fixed steps used when drawing below, so any change to the
 // drawing spacing must be matched here.
 int boxHeight = 54 + tooltip.DetailLines.Length * (int)(font.LineSpacing * 0.72f) + (requirement != null ? 26 : 0) + 14 + (extraLines > 0 ? 10 + extraLines * 19 : 0) + (showBiome ? 44 + biome.Lines.Length * (int)(font.LineSpacing * 0.72f) + 6 : 0);
-Viewport viewport = GameSession.GetInstance();
+Viewport viewport = GameSession.GetScreenViewport();
 // The box opens 22 pixels below and to the right of the pointer, and is pushed back to stay 8
 // pixels inside the viewport.
 int boxX = Math.Min(mouse.Position.X + 22, viewport.Width - boxWidth - 8);
@@ -2284,7 +2285,7 @@ ItemDefinition item = items[i] as ItemDefinition;
 spriteBatch.Draw(pixel, cell, panelColor * (0.9f * fade));
 Color rarityColor = item != null ? GetRarityColor(item.Rarity()) : accentColor * 0.5f;
 DrawFrame(spriteBatch, cell, hovered ? 2 : 1, (hovered ? Color.Lerp(rarityColor, Color.White, 0.45f) : rarityColor * 0.85f) * fade);
-Texture2D icon = items[i]?.Icon();
+Texture2D icon = items[i]?.Icon;
 if (icon != null)
 {
 spriteBatch.Draw(icon, new Rectangle(cell.X + 4, cell.Y + 4, cell.Width - 8, cell.Height - 8), Color.White * fade);

@@ -4,6 +4,7 @@ using App.Rendering;
 using App.Strings;
 using Core;
 using Effects2;
+using Hero = Effects2.Hero;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;

@@ -97,12 +97,12 @@ namespace Menus
                 slide = 1f - ((1f - progress) * (1f - progress));
             }
             else if (elapsed > FadeOutStart) { alpha = System.Math.Max(0f, 1f - ((elapsed - FadeOutStart) / FadeOutDuration)); }
-            Modifiers biome = BiomeData.CurrentBiome();
+            Modifiers biome = BiomeData.CurrentBiome;
             // A current biome overrides the hero colour for the accent and backdrop.
             Color accent = biome != null ? biome.PrimaryColor : GetHeroColor(upgrade.Hero);
             Color backdrop = biome != null ? biome.SecondaryColor : new Color(14, 22, 44);
             Color highlight = Color.Lerp(accent, Color.White, 0.35f);
-            string[] lines = upgrade.DetailLines();
+            string[] lines = upgrade.DetailLines;
             string cooldownText = upgrade.IsSpecial ? StringTable.Jy() : upgrade.Cooldown.ToString(StringTable.DS()) + StringTable.awf();
             string biomeText = (biome != null && !upgrade.IsSpecial && !string.IsNullOrEmpty(biome.Prefix)) ? biome.DisplayName + StringTable.agQ() + biome.Prefix : null;
             float lineHeight = font.LineSpacing * 0.56f;
@@ -115,13 +115,13 @@ namespace Menus
             // The panel is at least as tall as the icon so the icon always fits between the
             // paddings.
             int panelHeight = System.Math.Max(IconSize, contentHeight) + (12 * 2);
-            Viewport viewport = GameSession.GetInstance();
+            Viewport viewport = GameSession.GetScreenViewport();
             // With slide at 0 the panel starts fully off the right edge and slides left by its
             // width.
             int panelX = viewport.Width - ScreenMargin - (int)(PanelWidth * slide);
-            // Keeps the toast below whatever Toasts.A() reports, otherwise at 26% of screen
+            // Keeps the toast below whatever Toasts.StackBottom reports, otherwise at 26% of screen
             // height.
-            int panelY = System.Math.Max(Toasts.A() + 8, (int)(viewport.Height * 0.26f));
+            int panelY = System.Math.Max(Toasts.StackBottom + 8, (int)(viewport.Height * 0.26f));
             Rectangle panel = new Rectangle(panelX, panelY, PanelWidth, panelHeight);
             Rectangle glow = panel;
             glow.Inflate(4, 4);

@@ -9,6 +9,17 @@ using App.Rendering;
 
 namespace Menus
 {
+    /// <summary>
+    /// Picks a toast's accent colour; Success also plays a sound, Warning and Error pulse.
+    /// </summary>
+    public enum ToastKind
+    {
+        Info,
+        Success,
+        Warning,
+        Error
+    }
+
     public static class Toasts
     {
         private const float EnterTime = 0.25f;
@@ -25,7 +36,7 @@ namespace Menus
 
         // A toast with a key replaces the visible toast carrying the same key;
         // a toast without one is queued FIFO.
-        public static void Show(string message, string detail = null, t kind = t.A, float duration = 4.5f, string key = null)
+        public static void Show(string message, string detail = null, ToastKind kind = ToastKind.Info, float duration = 4.5f, string key = null)
         {
             // Empty or null messages are ignored, so no blank card is queued.
             if (string.IsNullOrEmpty(message)) return;
@@ -57,7 +68,7 @@ namespace Menus
             while (Items.Count > 4) Items.RemoveAt(0);
 
             SoundEffect sound;
-            if (kind == t.a)
+            if (kind == ToastKind.Success)
                 sound = GameSession.GetInstance()?.hiz?.i() ?? null;
             else
                 sound = null;
@@ -107,7 +118,7 @@ namespace Menus
             // Drawing is skipped until both the font and the texture are available.
             if (font == null || tex == null) return;
 
-            Viewport vp = GameSession.GetInstance();
+            Viewport vp = GameSession.GetScreenViewport();
 
             for (int index = 0; index < Items.Count; index++)
             {
@@ -123,9 +134,9 @@ namespace Menus
 
                 Color accent = o.Kind switch
                 {
-                    t.B => new Color(255, 190, 70),
-                    t.b => new Color(240, 85, 75),
-                    t.a => new Color(110, 220, 130),
+                    ToastKind.Warning => new Color(255, 190, 70),
+                    ToastKind.Error => new Color(240, 85, 75),
+                    ToastKind.Success => new Color(110, 220, 130),
                     _ => new Color(110, 175, 255),
                 };
 
@@ -146,7 +157,7 @@ namespace Menus
                 batch.Draw(tex, new Rectangle(rect.X + AccentWidth, rect.Bottom - 1, rect.Width - AccentWidth, 1), accent * (0.25f * fade));
 
                 // Marker: pulsing square, urgency by type
-                float pulse = (o.Kind == t.B || o.Kind == t.b)
+                float pulse = (o.Kind == ToastKind.Warning || o.Kind == ToastKind.Error)
                     ? 0.6f + 0.4f * MathF.Sin(o.Elapsed * 7f) : 1f;
                 // Vertically centred 10px square: top = middle minus 5.
                 batch.Draw(tex, new Rectangle(rect.X + 14, rect.Y + rect.Height / 2 - 5, 10, 10), accent * (fade * pulse));
@@ -187,7 +198,7 @@ namespace Menus
             public string Key;
             public string Message;
             public string Detail;
-            public t Kind;
+            public ToastKind Kind;
             public float Elapsed;
             public float Duration;
         }

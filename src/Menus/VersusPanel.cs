@@ -113,7 +113,7 @@ namespace Menus
                     // or differs from it outside versus mode, are kept. SetVersusMode must
                     // therefore be called before SetItems, or the list is filtered for the wrong
                     // mode.
-                    if (item != null && (item.Description() == StringTable.jO()) == GetVersusMode())
+                    if (item != null && (item.Description == StringTable.jO()) == GetVersusMode())
                     {
                         items.Add(item);
                     }
@@ -530,17 +530,17 @@ namespace Menus
                 {
                     DrawBorder(spriteBatch, rowBounds, lightPurple * 0.7f * fade, 1);
                 }
-                string heading = Sanitize(item.Subtitle() + StringTable.aXx());
+                string heading = Sanitize(item.Subtitle + StringTable.aXx());
                 Vector2 headingPos = new Vector2(rowBounds.X + 15, rowBounds.Y + 10);
                 spriteBatch.DrawString(font, heading, headingPos, textColor * fade);
-                string detail = Sanitize(StringTable.aXY() + item.Description());
+                string detail = Sanitize(StringTable.aXY() + item.Description);
                 Vector2 detailPos = new Vector2(rowBounds.X + 15, rowBounds.Y + 40);
                 spriteBatch.DrawString(font, detail, detailPos, mutedText * fade);
-                string summary = item.BuildSummary();
+                string summary = item.BuildSummary;
                 Vector2 summarySize = font.MeasureString(summary);
                 Vector2 summaryPos = new Vector2(rowBounds.Right - summarySize.X - 80f, (float)(rowBounds.Y + 15));
                 spriteBatch.DrawString(font, summary, summaryPos, lightPurple * fade);
-                string state = item.DescribeState();
+                string state = item.DescribeState;
                 Vector2 stateSize = font.MeasureString(state);
                 Vector2 statePos = new Vector2(rowBounds.Right - stateSize.X - 15f, (float)(rowBounds.Y + 40));
                 Color stateColor = (item.IsEnabled() ? warningColor : successColor);

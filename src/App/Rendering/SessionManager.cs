@@ -458,7 +458,7 @@ namespace App.Rendering
             TraceRecord session = new TraceRecord
             {
                 Title = (string)value.SessionId,
-                Description = (int)(value.Settings?.NumPublicConnections ?? 4u)
+                Level = (int)(value.Settings?.NumPublicConnections ?? 4u)
             };
             SessionDetailsGetSessionAttributeCountOptions options = new SessionDetailsGetSessionAttributeCountOptions();
             uint attributeCount = details.GetSessionAttributeCount(ref options);
@@ -494,11 +494,11 @@ namespace App.Rendering
                 }
                 else if (key == StringTable.aQu())
                 {
-                    session.Priority = text;
+                    session.Owner = text;
                 }
                 else if (key == StringTable.aQV())
                 {
-                    session.Level = text;
+                    session.Description = text;
                 }
                 else if (key == StringTable.aQv())
                 {
@@ -506,11 +506,11 @@ namespace App.Rendering
                 }
                 else if (key == StringTable.aQw())
                 {
-                    // A player count that does not parse leaves Owner at its default instead of
+                    // A player count that does not parse leaves Priority at its default instead of
                     // failing the whole record.
                     if (int.TryParse(text, out var players))
                     {
-                        session.Owner = players;
+                        session.Priority = players;
                     }
                 }
             }

@@ -103,7 +103,7 @@ namespace EvvaBex.MapEditor
             // The monster is placed at the centre of its tile. With ts = 32, tile (3,2) gives
             // (112, 80).
             Vector2 pos = new Vector2(pm.TileX * ts + ts / 2f, pm.TileY * ts + ts / 2f);
-            Enemy placed = new Enemy(pos, cand.Texture, cand.FrameWidth, cand.FrameHeight, cand.FrameCount, cand.FrameTime, cand.Kind);
+            Enemy placed = new Enemy(pos, cand.Texture, cand.DrawWidth, cand.DrawHeight, cand.FrameCount, cand.FrameWidth, cand.FrameHeight);
             placed.TypeId = pm.TypeId;
             placed.PathIndex = -1;
             // Health and speed are clamped to at least 1 and damage and armor to at least 0, so a
@@ -162,7 +162,7 @@ namespace EvvaBex.MapEditor
             {
                 // Owner -500 is the same id that enemy-owned towers use, which puts this hero on
                 // the enemy side.
-                Hero enemyHero = new Hero(hc, -500, pos);
+                Core.Hero enemyHero = new Core.Hero(hc, -500, pos);
                 enemyHero.AutoLevel = !ph.AllowLeveling;   // lock only when leveling is off
                 enemyHero.BonusMaxHp = ph.BonusHealth;
                 enemyHero.BonusAttack = ph.BonusDamage;
@@ -293,7 +293,7 @@ namespace EvvaBex.MapEditor
             TriggerRunner.RegisterUnit(pt.Id, tower);
         }
 
-        internal static ItemDefinition BuildItem(CustomItemData spec)
+        internal static Items.ItemDefinition BuildItem(CustomItemData spec)
         {
             if (spec == null) return null;
             GameSession session = GameSession.GetInstance();
@@ -332,7 +332,7 @@ namespace EvvaBex.MapEditor
                 ? texList[iconSeed % texList.Count]
                 : null;
 
-            ItemDefinition item = new ItemDefinition(iconSeed, spec.Name, rar, 0, icon,
+            Items.ItemDefinition item = new Items.ItemDefinition(iconSeed, spec.Name, rar, 0, icon,
                 critPct, flatArmor, flatHealth,
                 atkSpeedPct, 0, 5f, null, null, null,
                 flatDamage, healthPct, dotPct);

@@ -255,8 +255,8 @@ namespace EvvaBex.MapEditor
                 // Only the first frame of the sprite sheet is used (FrameW by FrameH) for the
                 // picker and map icons.
                 MonsterSprite ms = EntryTable.Find((int)t);
-                if (ms.texture == null) continue;
-                MonsterEntry entry = new MonsterEntry { TypeId = (int)t, Name = t.ToString(), Texture = ms.texture, FrameW = ms.w, FrameH = ms.h };
+                if (ms.Texture == null) continue;
+                MonsterEntry entry = new MonsterEntry { TypeId = (int)t, Name = t.ToString(), Texture = ms.Texture, FrameW = ms.FrameWidth, FrameH = ms.FrameHeight };
                 _availableMonsters.Add(entry);
                 _monsterEntryById[(int)t] = entry;
             }

@@ -451,7 +451,7 @@ namespace EvvaBex.MapEditor
             // Preview — the first frame of the monster's sprite sheet.
             var entry = Effects2.EntryTable.Find(m.TypeId);
             if (entry.Texture != null)
-                PreviewRow(entry.Texture, new Microsoft.Xna.Framework.Rectangle(0, 0, entry.FrameW, entry.FrameH), 96);
+                PreviewRow(entry.Texture, new Microsoft.Xna.Framework.Rectangle(0, 0, entry.FrameWidth, entry.FrameHeight), 96);
 
             Header("Stats", Color.LightGray);
             // Health stays at least 1 and Damage and Armor at least 0; the big step is ten times

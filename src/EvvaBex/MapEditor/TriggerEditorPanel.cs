@@ -369,7 +369,7 @@ namespace EvvaBex.MapEditor
                             if (i >= 0) a.MonsterTypeId = MonsterIds[i];
                         }
                         var info = EntryTable.Find(a.MonsterTypeId);
-                        if (info.Texture != null) PreviewRow(info.Texture, new Rectangle(0, 0, info.Width, info.Height), 96);
+                        if (info.Texture != null) PreviewRow(info.Texture, new Rectangle(0, 0, info.FrameWidth, info.FrameHeight), 96);
                         // Count stays within 1..50, health at least 1 and damage at least 0.
                         if (StepRow("Count", a.Count.ToString(), out int d1)) a.Count = Math.Clamp(a.Count + d1 * (_stepBig ? 10 : 1), 1, 50);
                         if (StepRow("Health", a.Health.ToString(), out int d2)) a.Health = Math.Max(1, a.Health + d2 * (_stepBig ? 250L : 25L));

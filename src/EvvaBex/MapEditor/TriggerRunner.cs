@@ -75,9 +75,9 @@ namespace EvvaBex.MapEditor
             return o switch
             {
                 Enemy m => m.IsAlive(),
-                Building t => t.IsPlaced() && GameSession.GetGameState().TowerSpots.ContainsValue(t),
+                Building t => t.IsPlaced() && GameSession.GetInstance().TowerSpots.ContainsValue(t),
                 Caster p => !p.IsDead(),
-                Hero np => !np.IsDead(),
+                Core.Hero np => !np.IsDead(),
                 _ => false
             };
         }
@@ -87,7 +87,7 @@ namespace EvvaBex.MapEditor
         public static void Update(float dt)
         {
             if (_live.Count == 0) return;
-            var gs = GameSession.GetGameState();
+            var gs = GameSession.GetInstance();
             if (gs?.Map == null) return;
             if (gs.net != null && !gs.net.IsHost) return; // host only
 
@@ -191,7 +191,7 @@ namespace EvvaBex.MapEditor
         private static bool ConditionsMet(MapTriggerData d)
         {
             if (d.Conditions == null || d.Conditions.Count == 0) return true;
-            var gs = GameSession.GetGameState();
+            var gs = GameSession.GetInstance();
             foreach (var c in d.Conditions)
             {
                 if (c == null) continue;
@@ -229,7 +229,7 @@ namespace EvvaBex.MapEditor
 
         private static void Execute(TriggerActionData a)
         {
-            var gs = GameSession.GetGameState();
+            var gs = GameSession.GetInstance();
             var host = gs.net;
             int ts = gs.Map.TileSize();
             // Actions target the centre of their tile. For example, with a tile size of 32, tile
@@ -326,7 +326,7 @@ namespace EvvaBex.MapEditor
         {
             // This runs on clients from network data. Values are re-clamped in the Fx methods,
             // because clients do not pass through Execute.
-            if (GameSession.GetGameState() == null) return;
+            if (GameSession.GetInstance() == null) return;
             switch (kind)
             {
                 case FX_EFFECT: TriggerEffects.Play(text, world); break;
@@ -341,7 +341,7 @@ namespace EvvaBex.MapEditor
         private static void FxShockwave(Vector2 world, long radius)
         {
             RippleSystem.AddShockwave(world, radius, 0.6f, 1f);
-            GameSession.GetGameState().GetMap()?.SpawnShockwaveRing(world, radius,
+            GameSession.GetInstance().GetMap()?.SpawnShockwaveRing(world, radius,
                 new Color(255, 170, 60), 0.85f, 16f);
         }
 
@@ -349,26 +349,26 @@ namespace EvvaBex.MapEditor
         {
             // The shake is clamped again here, so a networked value outside 1 to 40 is bounded as
             // well.
-            GameSession.GetGameState().Camera?.Shake(Math.Clamp(intensity, 1, 40), 0.6f);
+            GameSession.GetInstance().Camera?.Shake(Math.Clamp(intensity, 1, 40), 0.6f);
         }
 
         private static void FxFlash(Vector2 world, long radius)
         {
             // A flash radius is never below 400, whether it comes from an action or from the
             // network.
-            GameSession.GetGameState().GetLighting()?.AddLight(world, Math.Max(400f, radius),
+            GameSession.GetInstance().GetLighting()?.AddLight(world, Math.Max(400f, radius),
                 new Color(255, 240, 200), 0.8f);
         }
 
         private static void FxChat(string msg)
         {
-            GameSession.GetGameState().chatLines.Add(msg);
-            GameSession.GetGameState().chatNewAge.Add(0);
+            GameSession.GetInstance().chatLines.Add(msg);
+            GameSession.GetInstance().chatNewAge.Add(0);
         }
 
         private static void FxBuffMonsters(long dmgPct, long hpPct)
         {
-            var mm = GameSession.GetGameState().MonsterManager;
+            var mm = GameSession.GetInstance().MonsterManager;
             if (mm == null) return;
             // Percentages are floored at -90, so multipliers stay at 0.1 or above. For example,
             // +50 gives 1.5 and -200 gives 0.1.

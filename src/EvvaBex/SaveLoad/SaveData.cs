@@ -17,7 +17,7 @@ namespace EvvaBex.SaveLoad
 
     class SaveGame
     {
-        public static void Save(int _currentLevel, Hero player)
+        public static void Save(int _currentLevel, Effects2.Hero player)
         {
             // Each save writes one snapshot with a UTC timestamp and overwrites the previous
             // autosave.
