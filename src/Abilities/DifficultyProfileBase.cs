@@ -8,15 +8,15 @@ namespace Abilities;
 /// BuildSettings results are cached for one level only; asking for a different k rebuilds and
 /// replaces the cache.
 /// </summary>
-internal abstract class DifficultyProfileBase : LevelProviderBase
+internal abstract class DifficultyProfileBase : DifficultyProfiles.LevelProviderBase
 {
 	private WaveSettings cachedSettings;
 
 	private int cachedLevel = int.MinValue;
 
-	public abstract EvvaBex.Interfaces.DifficultyLevel Difficulty { get; }
+	public abstract override EvvaBex.Interfaces.DifficultyLevel Difficulty { get; }
 
-	public virtual WaveSettings BuildSettings(int k)
+	public override WaveSettings BuildSettings(int k)
 	{
 		// A repeated call with the same k returns the same instance, so callers that mutate it
 		// affect later calls.

@@ -35,7 +35,7 @@ namespace Abilities
             {
                 // A target is hit only if ksf is not null, A() is above zero, and it lies within
                 // Range, inclusive of the edge.
-                if (enemyBullet.Vitality != null && enemyBullet.RemainingLife() > 0 && Vector2.Distance(p.kfg, enemyBullet.Position) <= Range)
+                if (enemyBullet.Vitality != null && enemyBullet.RemainingLife() > 0 && Vector2.Distance(p.Position, enemyBullet.Position) <= Range)
                 {
                     enemyBullet.Vitality.A(Damage, 3f);
                     num++;
@@ -52,8 +52,8 @@ namespace Abilities
                 return false;
             }
 
-            GameSession.GetInstance().d().SpawnExplosionParticles(p.kfg, 30, Tint, 1.2f);
-            AudioManager.PlaySoundAt(GameSession.GetInstance().hiz.E(), 2f, p.kfg, GameSession.GetInstance().hju.A(), 5000f);
+            GameSession.GetInstance().d().SpawnExplosionParticles(p.Position, 30, Tint, 1.2f);
+            AudioManager.PlaySoundAt(GameSession.GetInstance().hiz.E(), 2f, p.Position, GameSession.GetInstance().hju.A(), 5000f);
 
             return true;
         }

@@ -79,7 +79,7 @@ namespace Core
                                 long healed = building.ApplyIncomingDamage(Math.Max(1L, building.ComputeSurvivability() / 40L));
                                 if (healed > 0L)
                                 {
-                                    session.ActiveDialog?.a(building.TilePoint(), healed);
+                                    session.ActiveDialog?.SendObjectHit(building.TilePoint(), healed);
                                 }
                             }
                         }

@@ -33,7 +33,7 @@ public partial class Caster
         if (!string.IsNullOrEmpty(targeting.Stats.Tooltip()))
         {
             FloatingTextManager.Show(StringTable.Wh() + GetLevel(), targeting.Stats.Tooltip(), Position + new Vector2(0f, -150f), textColor, false, false, null, false, false, 1f, false, 0f);
-            GameSession.GetInstance().ActiveDialog2?.A(targeting.Stats.Tooltip(), textColor);
+            GameSession.GetInstance().ActiveDialog2?.SendBanner(targeting.Stats.Tooltip(), textColor);
         }
         SoundEffect cast = GameSession.GetInstance().EffectHost?.k();
         if (cast != null) AudioManager.PlaySoundAt(cast, 0.9f, Position, GameSession.GetInstance().Camera2.A(), 5000f);
@@ -110,7 +110,7 @@ public partial class Caster
                         if (healed <= 0) continue;
                         areaFlash.Targeting.Particles?.SpawnHealingBoltParticles(Position, tp, 14, areaFlash.Tint);
                         areaFlash.Targeting.Particles?.SpawnUpwardParticles(tp, 6, Color.LightGreen, 0.7f, 1f);
-                        GameSession.GetInstance().ActiveDialog?.a(heroAlly.TilePoint(), healed);
+                        GameSession.GetInstance().ActiveDialog?.SendObjectHit(heroAlly.TilePoint(), healed);
                     }
                     areaFlash.Targeting.Particles?.SpawnDivinePillar(areaFlash.Targeting.Origin, 60, Color.White, Color.Gold, 550f, 44f);
                     areaFlash.Targeting.Particles?.SpawnExplosionParticles(areaFlash.Targeting.Origin, 12, Color.White, 1f);

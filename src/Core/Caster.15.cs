@@ -224,8 +224,8 @@ public partial class Caster
         {
             global::Core.ChainLightning.ChainFrom(target);
         }
-        GameSession.GetInstance().ActiveDialog?.A(GetLevel(), upgrade.Name, Position, target);
-        GameSession.GetInstance().ActiveDialog2?.A(upgrade.Name, Position, target);
+        GameSession.GetInstance().ActiveDialog?.SendNamedEffect(GetLevel(), upgrade.Name, Position, target);
+        GameSession.GetInstance().ActiveDialog2?.SendEffectAt(upgrade.Name, Position, target);
         // EchoActive is true only while the effect and its follow-ups are being dispatched. The
         // early returns above leave it untouched, and it is cleared just before returning true.
         EchoActive = true;
@@ -1324,7 +1324,7 @@ public partial class Caster
                             if (restored > 0)
                             {
                                 context.Particles?.SpawnUpwardParticles(buildingCenter, 10, holyColor, 1.4f, 1f);
-                                GameSession.GetInstance().ActiveDialog?.a(building.TilePoint(), restored);
+                                GameSession.GetInstance().ActiveDialog?.SendObjectHit(building.TilePoint(), restored);
                             }
                         }
                     }

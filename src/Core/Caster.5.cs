@@ -259,8 +259,8 @@ namespace Core
             if (IsNotSupportClass())
                 PlaySoundAt(GameSession.GetInstance().EffectHost?.AttackSounds(), Position, 0.9f);
 
-            GameSession.GetInstance().ActiveDialog?.OnAttack(GetLevel(), target, ShouldStopTimers());
-            GameSession.GetInstance().ActiveDialog2?.OnAttack(target);
+            GameSession.GetInstance().ActiveDialog?.SendHeroToggle(GetLevel(), target, ShouldStopTimers());
+            GameSession.GetInstance().ActiveDialog2?.SendForce(target);
             return true;
         }
 

@@ -237,7 +237,7 @@ public partial class Caster
     {
         float distance = Vector2.Distance(from, to);
         if (distance < 40f) { return; }
-        GameSession.GetInstance().ActiveDialog2?.TrackMovement(from, to);
+        GameSession.GetInstance().ActiveDialog2?.SendBurst(from, to);
         (Texture2D sprite, FrameTextureCache frames, int frame) = Appearance.GetFrameInfo();
         if (sprite == null || frames == null) { return; }
         // One afterimage per 45 units, clamped to 4..10. A 300-unit blink gives 6.

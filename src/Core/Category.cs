@@ -1,7 +1,8 @@
 namespace Core
 {
 	/// <summary>
-	/// There are 44 values, Group0 to Group43, numbered 0 to 43. Group0 is the default.
+	/// There are 49 values: Group0 to Group43, numbered 0 to 43, then Shield to Cleanse at 44 to 48.
+	/// Group0 is the default.
 	/// </summary>
 	public enum Category
 	{
@@ -48,6 +49,109 @@ namespace Core
 		Group40,
 		Group41,
 		Group42,
-		Group43
+		Group43,
+		/// <summary>
+		/// Categories that no upgrade is given; they only appear where a caller checks for them.
+		/// They come after Group43, so they share no value with the groups.
+		/// </summary>
+		Shield,
+		Haste,
+		Ward,
+		Rally,
+		Cleanse,
+		/// <summary>
+		/// The short names used by the upgrade tables, one for each group in order.
+		/// </summary>
+		A = Group0,
+		a = Group1,
+		B = Group2,
+		b = Group3,
+		C = Group4,
+		c = Group5,
+		D = Group6,
+		d = Group7,
+		E = Group8,
+		e = Group9,
+		F = Group10,
+		f = Group11,
+		G = Group12,
+		g = Group13,
+		H = Group14,
+		h = Group15,
+		I = Group16,
+		i = Group17,
+		J = Group18,
+		j = Group19,
+		K = Group20,
+		k = Group21,
+		L = Group22,
+		l = Group23,
+		M = Group24,
+		m = Group25,
+		N = Group26,
+		n = Group27,
+		O = Group28,
+		o = Group29,
+		P = Group30,
+		p = Group31,
+		Q = Group32,
+		q = Group33,
+		R = Group34,
+		r = Group35,
+		S = Group36,
+		s = Group37,
+		T = Group38,
+		t = Group39,
+		U = Group40,
+		u = Group41,
+		V = Group42,
+		v = Group43,
+		/// <summary>
+		/// The spell names used where an upgrade is cast; each one is the same value as its short name.
+		/// </summary>
+		Smite = A,
+		Blast = a,
+		Blizzard = B,
+		Inferno = b,
+		Thunderbolt = C,
+		FrostBolt = c,
+		Aura = D,
+		Barrage = d,
+		Barrier = E,
+		Heal = e,
+		ChainBolt = F,
+		Taunt = f,
+		Earthquake = G,
+		Rage = g,
+		Bulwark = H,
+		Focus = h,
+		Orbs = I,
+		PulseField = i,
+		Lance = J,
+		PoisonCloud = j,
+		Dash = K,
+		Assault = k,
+		Frostbite = L,
+		Implosion = l,
+		Blink = M,
+		Tether = m,
+		VoidZone = N,
+		Shockwave = n,
+		Nova = O,
+		WarCry = o,
+		Execute = P,
+		LeapSlam = p,
+		Ascension = Q,
+		Immolation = q,
+		BloodPact = R,
+		Vortex = r,
+		Cataclysm = S,
+		SolarFlare = s,
+		Sanctuary = T,
+		StormField = t,
+		Overcharge = U,
+		Empower = u,
+		Volley = V,
+		Concentration = v
 	}
 }

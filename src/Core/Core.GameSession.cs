@@ -5,40 +5,10 @@ using System.Runtime.InteropServices;
 using System.Runtime.Versioning;
 using System.Threading;
 using EvvaBex;
-using EvvaBex.Entities;
-using EvvaBex.Entities.Abilities;
-using EvvaBex.Entities.Bosses;
-using EvvaBex.Entities.Consumables;
-using EvvaBex.Entities.Decorations;
-using EvvaBex.Entities.Enemies;
-using EvvaBex.Entities.Enemies.Behaviors;
-using EvvaBex.Entities.LootSystem;
-using EvvaBex.Entities.NPCs;
-using EvvaBex.Entities.Pathfinding;
-using EvvaBex.Entities.Projectiles;
-using EvvaBex.Entities.Scripting;
-using EvvaBex.Entities.Scripting.Actions;
-using EvvaBex.Entities.Scripting.Conditions;
-using EvvaBex.Entities.Scripting.Impl;
-using EvvaBex.Entities.Scripting.Triggers;
-using EvvaBex.Entities.Status;
-using EvvaBex.Entities.Traps;
-using EvvaBex.Entities.Weapons;
 using EvvaBex.Interfaces;
 using EvvaBex.MapEditor;
-using EvvaBex.Mods;
-using EvvaBex.Mods.JS;
-using EvvaBex.Network;
-using EvvaBex.Network.Packets;
 using EvvaBex.SaveLoad;
-using EvvaBex.Services;
 using EvvaBex.Settings;
-using EvvaBex.SoundManager;
-using EvvaBex.Structures;
-using EvvaBex.Systems;
-using EvvaBex.Systems.Events;
-using EvvaBex.Systems.Quest;
-using EvvaBex.Systems.RoguelikeTower;
 using LiteNetLib;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Content;
@@ -909,7 +879,7 @@ public partial class GameSession : Game
 			marker.IsVisible = true;
 			marker.CustomLabel = StringTable.jx();
 		}
-		markerBuilding = marker;
+		focusedBuilding = marker;
 		MaxLives = 3;
 		isTurnLocked = false;
 		Held = null;
@@ -945,19 +915,19 @@ public partial class GameSession : Game
 		Quest = new global::Menus.DifficultyMenu(Font, textures, false, true);
 		IsBossSpawned = false;
 		IsSuspended = false;
-		// A run already counted only shows a message and returns, skipping the dirty flag, the
-		// save request and the welcome text.
-		if (runCount > 0)
+		// A stored character (positive id) only shows a message and returns, skipping the dirty
+		// flag, the save request and the welcome text; its save is loaded by HandleLoadResult.
+		if (sessionStartTicks > 0)
 		{
 			Messages.Add(StringTable.jY());
 			MessageTimes.Add(0f);
 			return;
 		}
-		// Only the first run marks the session dirty and requests a save/load. The welcome message
-		// then varies with isReturningPlayer.
+		// Only a new character marks the session dirty and requests a save/load. The welcome
+		// message then varies with the ranked flag.
 		IsDirty = true;
 		RequestSaveLoad();
-		Messages.Add(StringTable.HW() + (isReturningPlayer ? StringTable.jZ() : StringTable.jy()) + StringTable.jz());
+		Messages.Add(StringTable.HW() + (sessionChecked ? StringTable.jZ() : StringTable.jy()) + StringTable.jz());
 		MessageTimes.Add(0f);
 	}
 
@@ -1023,16 +993,16 @@ public partial class GameSession : Game
 	private void OnNewGameConfirmed()
 	{
 		isConfirmShown = false;
-		// A null selectedMap marks a default new game; the custom path below stores the chosen map
+		// A null loadedMap marks a default new game; the custom path below stores the chosen map
 		// instead.
-		selectedMap = null;
+		loadedMap = null;
 		InitializeNewGame();
 	}
 
 	private void OnCustomMapConfirmed(CustomMapData map)
 	{
 		isConfirmShown = false;
-		selectedMap = map;
+		loadedMap = map;
 		LoadCustomMap2(map);
 	}
 
@@ -1081,14 +1051,14 @@ public partial class GameSession : Game
 	private void OnDefaultLevelConfirmed()
 	{
 		isConfirmShown = false;
-		selectedMap = null;
+		loadedMap = null;
 		StartDefaultLevel();
 	}
 
 	private void OnCustomLevelConfirmed(CustomMapData map)
 	{
 		isConfirmShown = false;
-		selectedMap = map;
+		loadedMap = map;
 		LoadCustomMap(map);
 	}
 

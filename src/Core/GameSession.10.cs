@@ -271,8 +271,8 @@ namespace Core
                 Seeker seeker = HitTester.HitTest(position);
                 if (seeker != null)
                 {
-                    SelectBuilding(seeker.Body);
-                    SelectEnemy(null);
+                    SetPendingEntity(seeker.Body);
+                    SetActiveEntity(null);
                     hudPanel?.Hide();
                     Board.CancelLinkPick();
                     Actions?.SetTarget(seeker.Body);
@@ -330,21 +330,21 @@ namespace Core
                         GetInstance().Messages.Add(StringTable.Fz() + building.Kind + StringTable.fA() + Board.selectedLink);
                         GetInstance().MessageTimes.Add(0f);
                         Board.CancelLinkPick();
-                        SelectBuilding(null);
+                        SetPendingEntity(null);
                         Actions?.Dismiss();
                         Board.selectedCreature = null;
                         return;
                     }
                 }
 
-                SelectBuilding(building);
-                SelectEnemy(null);
+                SetPendingEntity(building);
+                SetActiveEntity(null);
                 hudPanel?.Hide();
                 Board.CancelLinkPick();
                 // Only buildings of kind fa stay set as the link source.
                 Board.selectedCreature = building.Kind == StringTable.fa() ? building : null;
                 Actions?.SetTarget(building);
-                AudioManager.PlaySound(PickSound(building), 2f);
+                global::Effects2.AudioManager.PlaySound(PickSound(building), 2f);
 
                 double now = GetElapsedTime().TotalSeconds;
                 // A second click on the same playable building within 0.4 s selects every living
@@ -370,15 +370,15 @@ namespace Core
 
             if (TrySelectEnemyAt(position))
             {
-                SelectBuilding(null);
+                SetPendingEntity(null);
                 Actions?.Dismiss();
                 Board.CancelLinkPick();
                 return;
             }
 
-            SelectBuilding(null);
+            SetPendingEntity(null);
             Actions?.Dismiss();
-            SelectEnemy(null);
+            SetActiveEntity(null);
             hudPanel?.Hide();
             Board.CancelLinkPick();
         }
@@ -425,7 +425,7 @@ namespace Core
                 return false;
             }
 
-            SelectEnemy(closest);
+            SetActiveEntity(closest);
             hudPanel?.Show(closest);
             return true;
         }
@@ -442,7 +442,7 @@ namespace Core
             {
                 return;
             }
-            SelectEnemy(replacement);
+            SetActiveEntity(replacement);
             hudPanel?.Show(replacement);
         }
 
@@ -627,7 +627,7 @@ namespace Core
             // again.
             IsMovePending = false;
             PendingTarget = null;
-            SelectBuilding(null);
+            SetPendingEntity(null);
             Actions?.Dismiss();
         }
 
@@ -645,7 +645,7 @@ namespace Core
             {
                 return false;
             }
-            if (Board.IsOpen() && Board.GetMode() == InventoryMode.Popup)
+            if (Board.IsOpen() && Board.GetMode() == PanelMode.Popup)
             {
                 // Clicks inside the board popup belong to the popup, not the action panel.
                 if (Board.IsPointInPopup(ScaledMouse.GetScaledState().Position))

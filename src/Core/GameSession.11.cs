@@ -60,9 +60,9 @@ namespace Core
                     int spriteHeight = (int)((float)sprite.Height * spriteScale);
                     Rectangle spriteRect = new Rectangle(portrait.X + (portrait.Width - spriteWidth) / 2, portrait.Y + 10, spriteWidth, spriteHeight);
                     this.spriteBatch.Draw(sprite, spriteRect, Color.White);
-                    if (EmberField.Target() == building)
+                    if (ParticleField.Target() == building)
                     {
-                        EmberField.DrawInRect(this.spriteBatch, spriteRect);
+                        ParticleField.DrawInRect(this.spriteBatch, spriteRect);
                     }
                 }
                 string kindText = building.Kind;
@@ -200,7 +200,7 @@ namespace Core
             this.pendingUnit = building;
             this.pendingOrigin = origin;
             this.hasPendingMove = true;
-            this.SetSelectedBuilding((Building)null);
+            this.SetPendingEntity((Building)null);
         }
 
         public void UpdatePendingMove()
@@ -342,7 +342,7 @@ namespace Core
                 other.TilePoint(from);
                 this.BuildingsByCell[to] = unit;
                 this.BuildingsByCell[from] = other;
-                AudioManager.PlaySoundAt(this.EffectHost.Effect25(), 2.5f, unit.Position, this.Camera2.Position, 5000f);
+                global::Effects2.AudioManager.PlaySoundAt(this.EffectHost.Effect25(), 2.5f, unit.Position, this.Camera2.Position, 5000f);
                 this.Messages.Add(StringTable.fn() + unit.Kind + StringTable.fO() + other.Kind + StringTable.fo()); this.MessageTimes.Add(0f);
                 if (owner == this.LocalPlayer.Level)
                 {
@@ -355,7 +355,7 @@ namespace Core
                 unit.Position = new Vector2((float)(to.X * this.Grid.GetTileSize()), (float)(to.Y * this.Grid.GetTileSize()));
                 unit.TilePoint(to);
                 this.BuildingsByCell[to] = unit;
-                AudioManager.PlaySoundAt(this.EffectHost.Effect25(), 2.5f, unit.Position, this.Camera2.Position, 5000f);
+                global::Effects2.AudioManager.PlaySoundAt(this.EffectHost.Effect25(), 2.5f, unit.Position, this.Camera2.Position, 5000f);
                 this.Messages.Add(StringTable.fP() + unit.Kind + StringTable.fo()); this.MessageTimes.Add(0f);
                 if (owner == this.LocalPlayer.Level)
                 {
@@ -446,7 +446,7 @@ namespace Core
                     }
                 }
             }
-            AudioManager.PlaySoundAt(this.EffectHost.Effect24(), 1f, null, null, 5000f);
+            global::Effects2.AudioManager.PlaySoundAt(this.EffectHost.Effect24(), 1f, null, null, 5000f);
             this.ClearSelection();
         }
 
@@ -558,7 +558,7 @@ namespace Core
                 {
                     continue;
                 }
-                Vector2 screenPos = this.ToScreenPosition(building.GetAnchorPoint());
+                Vector2 screenPos = this.ScreenToWorld(building.GetAnchorPoint());
                 if (!selection.Contains((int)screenPos.X, (int)screenPos.Y))
                 {
                     continue;

@@ -164,18 +164,18 @@ public partial class GameSession : Microsoft.Xna.Framework.Game
     {
         isConfirmShown = false;
         isWaitingInput = false;
-        pendingCharacterId = characterId;
-        pendingFromSave = fromSave;
+        sessionStartTicks = characterId;
+        sessionChecked = fromSave;
         // Previous character-load results are cleared first, so a value from an earlier run cannot
         // be picked up by this one.
-        characterLoadDone = false;
-        characterLoadValue = 0L;
-        characterLoadTask = null;
+        sessionValid = false;
+        lastSessionCheck = 0L;
+        sessionTask = null;
         IsDirty = false;
         // The character is loaded only for a positive id and only when the profile has status
         // text. With the default id 0 the load task stays null.
         if (characterId > 0L && PlayerProfile.HasStatusText())
-            characterLoadTask = EvvaBex.Leaderboard.EvvabexAccountApi.LoadRoguelikeCharacterAsync(PlayerProfile.SessionToken, characterId);
+            sessionTask = EvvaBex.Leaderboard.EvvabexAccountApi.LoadRoguelikeCharacterAsync(PlayerProfile.SessionToken, characterId);
         this.StartSequence(new (string, System.Action)[]
         {
             (StringTable.MenuFirstOption(), new System.Action(ResetRunLevel)),
@@ -222,7 +222,7 @@ public partial class GameSession : Microsoft.Xna.Framework.Game
     private void ShowTitleMenu()
     {
         isConfirmShown = false;
-        activeOverlay = null;
+        loadedMap = null;
         Effects.Clear();
         Embers.Clear();
         showMessage = false;
@@ -283,7 +283,7 @@ public partial class GameSession : Microsoft.Xna.Framework.Game
     {
         isConfirmShown = false;
         versusOpen = false;
-        activeOverlay = null;
+        loadedMap = null;
         Effects.Clear();
         Embers.Clear();
         showMessage = false;
@@ -727,7 +727,7 @@ public partial class GameSession : Microsoft.Xna.Framework.Game
         ActiveDialog.SetHostMap(Grid);
         ActiveDialog.ConnectAsync(mapName);
         chatPanelVisible = true;
-        isHosting = false;
+        wasSuspended = false;
         if (ActiveDialog != null)
             LocalPlayer.ViewRange = 2000f;
         Minimap = null;
@@ -763,7 +763,7 @@ public partial class GameSession : Microsoft.Xna.Framework.Game
         ActiveDialog.SetHostMap(Grid);
         ActiveDialog.ConnectAsync(mapName);
         chatPanelVisible = true;
-        isHosting = false;
+        wasSuspended = false;
         if (ActiveDialog != null)
             LocalPlayer.ViewRange = 2000f;
         Minimap = null;
@@ -790,7 +790,7 @@ public partial class GameSession : Microsoft.Xna.Framework.Game
     {
         // Returns false while transitioning, outside the main menu, or when there are no buttons.
         // Otherwise it compares the first button's label by string equality.
-        if (isTransitioning || Mode != Alignment.MainMenu || Embers == null || Embers.Count <= 0)
+        if (IsTyping || Mode != Alignment.MainMenu || Embers == null || Embers.Count <= 0)
             return false;
         return Embers[0].label == StringTable.StartLabel();
     }
@@ -895,7 +895,7 @@ public partial class GameSession : Microsoft.Xna.Framework.Game
     {
         // The preview flag is cleared before ResetGame. If no editor screen exists, the mode still
         // switches to MapEditor but nothing is resumed.
-        isEditorPreview = false;
+        inputConsumed = false;
         this.ResetGame();
         Mode = Alignment.MapEditor;
         Embers.Clear();
@@ -914,7 +914,7 @@ public partial class GameSession : Microsoft.Xna.Framework.Game
         loader.MapData = map;
         if (loader.MapData == null)
             return;
-        isEditorPreview = editorPreview;
+        inputConsumed = editorPreview;
         // No dismiss callback is passed for this menu.
         this.StartSequence(new (string, System.Action)[]
         {

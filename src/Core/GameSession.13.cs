@@ -141,7 +141,7 @@ namespace Core
         this.Grid.BuildRoomRects();
         this.ActiveDialog.SetHostMap(this.Grid);
         this.RefreshEncounter();
-        this.ActiveCustomMap = mapData;
+        this.CurrentMap = mapData;
         CustomMapTowerSpawner.SpawnAll(mapData);
         this.chatPanelVisible = true;
         if (this.Grid.Connectors.Count > 0)
@@ -194,31 +194,31 @@ namespace Core
     {
       this.Mode = Alignment.MainMenu;
       this.Effects.Clear();
-      this.GetInstance().IsRunning = false;
-      this.SetPaused(false);
+      GameSession.GetInstance().TutorialShown = false;
+      this.SetTransitionActive(false);
       this.ClearDialog();
       this.player = null;
       this.FallbackScreen = null;
       this.Agents.Clear();
       this.SelectedIndex = 0;
-      this.comboCount = 0;
+      this.retryCount = 0;
       this.quests?.Reset();
-      this.isRewardPending = false;
-      this.rewardPanel?.Hide();
-      this.isPromptVisible = false;
-      this.promptPanel?.Hide();
-      this.fadeTimer = 0.0f;
-      this.isFading = false;
+      this.versusOpen = false;
+      this.versusPanel?.Close();
+      this.creditsOpen = false;
+      this.credits?.Hide();
+      this.smoothedValue = 0.0f;
+      this.panelDragging = false;
       this.Encounter = null;
       this.IsGameOver2 = false;
-      this.isCountdownActive = false;
-      this.countdownValue = 0;
-      this.isCountdownDone = false;
+      this.saveQueued = false;
+      this.saveAttempts = 0;
+      this.IsRanked = false;
       this.ClearUnlockedFlags();
-      this.comboScore = 0L;
-      this.comboActive = false;
-      this.comboClaimed = false;
-      this.comboStartTick = 0L;
+      this.sessionStartTicks = 0L;
+      this.sessionChecked = false;
+      this.sessionValid = false;
+      this.lastSessionCheck = 0L;
       this.isWaitingInput = false;
       this.CellOwners.Clear();
       PopupEffect.Clear();
@@ -234,14 +234,14 @@ namespace Core
         this.isDialogPending = false;
         this.Grid = (TileMap) null;
         this.Camera2 = (GameCamera) null;
-        this.isMapLoaded = false;
+        this.IsTyping = false;
         this.ActiveLevel = (EnemySpawner) null;
         this.stage = 1;
         this.IsLevelActive = false;
         this.TimeLimit = 10.0;
         this.IsLoading = true;
         this.IsCursorVisible = true;
-        this.isMapLoaded = false;
+        this.IsTyping = false;
         this.Camera2 = (GameCamera) null;
         this.LocalPlayer = null;
         this.Grid = (TileMap) null;
@@ -253,8 +253,8 @@ namespace Core
         this.BuildingsByCell.Clear();
         this.chatPanelVisible = false;
         TriggerRunner.Clear();
-        this.ActiveCustomMap = (CustomMapData) null;
-        this.isCustomMapRunning = false;
+        this.CurrentMap = (CustomMapData) null;
+        this.inputConsumed = false;
         this.Minimap = (MinimapPanel) null;
         this.Encounter2?.Clear();
         this.Hud2?.Reset();
@@ -269,7 +269,7 @@ namespace Core
         this.Lobby?.Close();
         this.helmet = null;
         this.AnimationPlayer = null;
-        this.offhand = null;
+        this.focusedBuilding = null;
         this.Sound = null;
         this.ScoreBoard = null;
         this.OverlayMenu = null;
@@ -290,12 +290,12 @@ namespace Core
         this.InputController = null;
         this.GetCamera().IsTransitioning();
         this.SpawnInterval = 500;
-        this.spawnTimer = 0;
+        this.previousWheel = 0;
         this.MaxSpawnInterval = 1000;
-        this.killCount = 0;
-        this.waveKills = 0;
-        this.isBossWave = false;
-        this.isBossDefeated = false;
+        this.HintCount = 0;
+        this.HintLimit = 0;
+        this.HintPending = false;
+        this.HintDismissed = false;
         this.HoverIndex = int.MinValue;
         this.IsHealthScaled = false;
         this.PlayerTargeted = false;
@@ -315,7 +315,7 @@ namespace Core
         this.LockedIds.Clear();
         this.CountByCell.Clear();
         this.LevelByCell.Clear();
-        this.SlowTimers.Clear();
+        this.BonusByCell.Clear();
         this.IsGameOver = false;
         this.BuildingsByCell = new Dictionary<Point, Building>();
       }
@@ -364,7 +364,7 @@ namespace Core
         if (!this.previousKeyboard.IsKeyDown(key))
         {
           if (key == Keys.Enter)
-            this.isEditingName = false;
+            this.altPanelVisible = false;
           else if (key == Keys.Back && this.Subtitle.Length > 0)
             this.Subtitle = this.Subtitle.Substring(0, this.Subtitle.Length - 1);
           else if (key == Keys.Space && this.Subtitle.Length < 20)
@@ -397,30 +397,30 @@ namespace Core
       int left = (this.ScreenWidth - panelWidth) / 2 + panelWidth + 80;
       int top = this.ScreenHeight / 2 - 60;
       int labelGap = 25;
-      this.nameBoxBounds = new Rectangle(left + (panelWidth - width) / 2, top, width, height);
+      this.altPanelBounds = new Rectangle(left + (panelWidth - width) / 2, top, width, height);
       string inputField = StringTable.Gj();
       float scale = 1.2f;
       Vector2 labelSize = this.Font.MeasureString(inputField) * scale;
-      Vector2 labelPosition = new Vector2((float) this.nameBoxBounds.X + ((float) width - labelSize.X) / 2f, (float) top - labelSize.Y - (float) labelGap);
+      Vector2 labelPosition = new Vector2((float) this.altPanelBounds.X + ((float) width - labelSize.X) / 2f, (float) top - labelSize.Y - (float) labelGap);
       Rectangle labelBackground = new Rectangle((int) (labelPosition.X - 10f), (int) (labelPosition.Y - 5f), (int) (labelSize.X + 20f), (int) (labelSize.Y + 10f));
       this.spriteBatch.Draw(this.pixelTexture, labelBackground, Color.Black * 0.6f);
       this.spriteBatch.DrawString(this.Font, inputField, labelPosition, Color.Gold, 0.0f, Vector2.Zero, scale, SpriteEffects.None, 0.0f);
-      this.spriteBatch.Draw(this.pixelTexture, this.nameBoxBounds, this.isEditingName ? Color.DarkSlateGray : Color.DarkGray);
+      this.spriteBatch.Draw(this.pixelTexture, this.altPanelBounds, this.altPanelVisible ? Color.DarkSlateGray : Color.DarkGray);
       int border = 2;
-      Color borderColor = this.isEditingName ? Color.Gold : Color.Gray;
+      Color borderColor = this.altPanelVisible ? Color.Gold : Color.Gray;
       // The four 2 px border strips are drawn inside the box bounds, so the box does not grow.
-      this.spriteBatch.Draw(this.pixelTexture, new Rectangle(this.nameBoxBounds.X, this.nameBoxBounds.Y, this.nameBoxBounds.Width, border), borderColor);
-      this.spriteBatch.Draw(this.pixelTexture, new Rectangle(this.nameBoxBounds.X, this.nameBoxBounds.Bottom - border, this.nameBoxBounds.Width, border), borderColor);
-      this.spriteBatch.Draw(this.pixelTexture, new Rectangle(this.nameBoxBounds.X, this.nameBoxBounds.Y, border, this.nameBoxBounds.Height), borderColor);
-      this.spriteBatch.Draw(this.pixelTexture, new Rectangle(this.nameBoxBounds.Right - border, this.nameBoxBounds.Y, border, this.nameBoxBounds.Height), borderColor);
+      this.spriteBatch.Draw(this.pixelTexture, new Rectangle(this.altPanelBounds.X, this.altPanelBounds.Y, this.altPanelBounds.Width, border), borderColor);
+      this.spriteBatch.Draw(this.pixelTexture, new Rectangle(this.altPanelBounds.X, this.altPanelBounds.Bottom - border, this.altPanelBounds.Width, border), borderColor);
+      this.spriteBatch.Draw(this.pixelTexture, new Rectangle(this.altPanelBounds.X, this.altPanelBounds.Y, border, this.altPanelBounds.Height), borderColor);
+      this.spriteBatch.Draw(this.pixelTexture, new Rectangle(this.altPanelBounds.Right - border, this.altPanelBounds.Y, border, this.altPanelBounds.Height), borderColor);
       string text = string.IsNullOrEmpty(this.Subtitle) ? StringTable.GK() : this.Subtitle;
       // The cursor suffix shows only while editing and only once text exists. An empty box shows
       // the grey placeholder instead.
-      if (this.isEditingName && !string.IsNullOrEmpty(this.Subtitle))
+      if (this.altPanelVisible && !string.IsNullOrEmpty(this.Subtitle))
         text += StringTable.FX();
       Color textColor = string.IsNullOrEmpty(this.Subtitle) ? Color.Gray : Color.White;
       Vector2 textSize = this.Font.MeasureString(text);
-      Vector2 position = new Vector2((float) this.nameBoxBounds.X + ((float) this.nameBoxBounds.Width - textSize.X) / 2f, (float) this.nameBoxBounds.Y + ((float) this.nameBoxBounds.Height - textSize.Y) / 2f);
+      Vector2 position = new Vector2((float) this.altPanelBounds.X + ((float) this.altPanelBounds.Width - textSize.X) / 2f, (float) this.altPanelBounds.Y + ((float) this.altPanelBounds.Height - textSize.Y) / 2f);
       this.spriteBatch.DrawString(this.Font, text, position, textColor);
     }
 

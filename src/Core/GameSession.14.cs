@@ -120,7 +120,7 @@ public partial class GameSession : Microsoft.Xna.Framework.Game
             }
             else if (key == Keys.Enter && Caption.Length > 0) {
                 Messages.Add(StringTable.HB() + Caption);
-                ActiveDialog = new GameNetwork(false, networkPort);
+                ActiveDialog = new GameNetwork(false, pendingResize);
                 ActiveDialog.SetHostMap(Grid);
                 // The prompt closes below without waiting on the outcome of ConnectAsync.
                 ActiveDialog.ConnectAsync(Caption);
@@ -132,7 +132,7 @@ public partial class GameSession : Microsoft.Xna.Framework.Game
                     LocalPlayer.Position = this.CellCenter(openCell);
                 }
                 chatPanelVisible = true;
-                isJoinPromptOpen = false;
+                wasSuspended = false;
                 showMessage = false;
             }
             else if (key == Keys.Back && Caption.Length > 0) {
@@ -430,8 +430,8 @@ public partial class GameSession : Microsoft.Xna.Framework.Game
             // which ends placement.
             if (Board.SelectedKind() == StringTable.fH()) {
                 bool blocked = GetIsReady()
-                    ? BuildingsByCell.Values.Any(MatchesActorAlt)
-                    : BuildingsByCell.Values.Any(IsConflictingBuilding);
+                    ? BuildingsByCell.Values.Any(DelegateCache.Instance.IsLivingCoreWithGroup)
+                    : BuildingsByCell.Values.Any(IsOwnLivingCore);
                 if (blocked) {
                     string message = GetIsReady() ? StringTable.HM() : StringTable.Hl();
                     Messages.Add(message);
@@ -440,13 +440,13 @@ public partial class GameSession : Microsoft.Xna.Framework.Game
                     return;
                 }
             }
-            if (Board.SelectedKind() == StringTable.ee() && BuildingsByCell.Values.Any(IsExclusiveBuilding)) {
+            if (Board.SelectedKind() == StringTable.ee() && BuildingsByCell.Values.Any(IsOwnBase)) {
                 Messages.Add(StringTable.Hm());
                 MessageTimes.Add(0f);
                 Board.ClearSelection(false);
                 return;
             }
-            int barrierPieces = BuildingsByCell.Values.Count(IsOwnBarrier);
+            int barrierPieces = BuildingsByCell.Values.Count(IsOwnLivingTower);
             // The barrier cap comes from the player's threat level. A cap of 1 picks the singular
             // message.
             int barrierPieceCap = GetThreatLevel(LocalPlayer.GetPlayerIndex());
@@ -456,7 +456,7 @@ public partial class GameSession : Microsoft.Xna.Framework.Game
                 Board.ClearSelection(false);
                 return;
             }
-            int limitedCount = BuildingsByCell.Values.Count(IsOwnLimitedBuilding);
+            int limitedCount = BuildingsByCell.Values.Count(IsOwnLivingSupport);
             // At most 3 of this kind may stand, and at most one of the HP kind below.
             if (Board.SelectedKind() == StringTable.HO() && limitedCount >= 3) {
                 Messages.Add(StringTable.Ho());
@@ -464,7 +464,7 @@ public partial class GameSession : Microsoft.Xna.Framework.Game
                 Board.ClearSelection(false);
                 return;
             }
-            if (Board.SelectedKind() == StringTable.HP() && BuildingsByCell.Values.Any(IsOwnUniqueBuilding)) {
+            if (Board.SelectedKind() == StringTable.HP() && BuildingsByCell.Values.Any(IsOwnLivingDefense)) {
                 Messages.Add(StringTable.Hp());
                 MessageTimes.Add(0f);
                 Board.ClearSelection(false);
@@ -478,7 +478,7 @@ public partial class GameSession : Microsoft.Xna.Framework.Game
                 Board.ClearSelection(false);
                 return;
             }
-            if (IsSpecialKey(Board.SelectedKind()) && BuildingsByCell.Values.Count(IsOwnSpecialBuilding) >= 3) {
+            if (IsSpecialKey(Board.SelectedKind()) && BuildingsByCell.Values.Count(IsOwnLivingCaptioned) >= 3) {
                 Messages.Add(StringTable.Hq() + ResolveKey(Board.SelectedKind()) + StringTable.HR());
                 MessageTimes.Add(0f);
                 Board.ClearSelection(false);
@@ -530,8 +530,8 @@ public partial class GameSession : Microsoft.Xna.Framework.Game
                 bool placingHeld = Held != null && Held.Tags == Board.SelectedKind();
                 // building.Level is the gold cost. Placing the held item costs nothing.
                 if (placingHeld || LocalPlayer.Gold >= building.Level) {
-                    if (building.Kind == StringTable.eT() && barrierCount < barrierPieceCap)
-                        barrierCount++;
+                    if (building.Kind == StringTable.eT() && previousWheel < barrierPieceCap)
+                        previousWheel++;
                     if (!placingHeld && building.Kind == StringTable.ER()) {
                         // SpawnInterval works as a gold threshold that rises by 1000 with each
                         // placement. The gold actually taken below is still building.Level.
@@ -546,9 +546,9 @@ public partial class GameSession : Microsoft.Xna.Framework.Game
                         LocalPlayer.Gold = LocalPlayer.Gold - building.Level;
                     building.TilePoint = cell;
                     building.AssignId();
-                    // amplifyEnabled and ZoomFactor are also sent to peers below, so they apply
+                    // TutorialShown (the amplify flag) and ZoomFactor are also sent to peers below, so they apply
                     // the same amplification.
-                    if (amplifyEnabled)
+                    if (TutorialShown)
                         building.Amplify(ZoomFactor);
                     // BuildingsByCell holds one building per cell. The ContainsKey test in the
                     // range check keeps this Add from throwing on a taken cell.
@@ -600,7 +600,7 @@ public partial class GameSession : Microsoft.Xna.Framework.Game
                         Board.ClearSelection(false);
                     }
                     AudioManager.PlaySoundAt(GetInstance().EffectHost.GetPlaceSound(), 3.7f, building.Position, Camera2.Position, 5000f);
-                    ActiveDialog?.SendObjectDamage(cell, Board.SelectedKind(), LocalPlayer.GetPlayerIndex(), building.CurrentIndex, amplifyEnabled, ZoomFactor);
+                    ActiveDialog?.SendObjectDamage(cell, Board.SelectedKind(), LocalPlayer.GetPlayerIndex(), building.CurrentIndex, TutorialShown, ZoomFactor);
                     return;
                 }
                 Messages.Add(StringTable.ha() + Board.SelectedKind());
@@ -617,34 +617,34 @@ public partial class GameSession : Microsoft.Xna.Framework.Game
             return 0;
         if (id != HoverIndex)
             return 0;
-        if (timedEffectCountdown > 0)
+        if (HintLimit > 0)
             return -50;
-        return timedEffectReady ? 100 : 0;
+        return HintPending ? 100 : 0;
     }
     /// <summary>
-    /// Only the first call has effect. Once set, timedEffectStarted turns away every later call.
+    /// Only the first call has effect. Once set, HintDismissed turns away every later call.
     /// </summary>
     internal void StartTimedEffect(int id) {
-        if (timedEffectStarted)
+        if (HintDismissed)
             return;
-        timedEffectStarted = true;
+        HintDismissed = true;
         HoverIndex = id;
-        timedEffectCountdown = 10;
-        timedEffectReady = false;
+        HintLimit = 10;
+        HintPending = false;
         Messages.Add(StringTable.hB());
         MessageTimes.Add(0f);
     }
-    internal bool IsTimedEffectActive() => timedEffectStarted;
+    internal bool IsTimedEffectActive() => HintDismissed;
     /// <summary>
     /// Each call takes one step off the countdown, so readiness comes on the 10th call after the
     /// start.
     /// </summary>
     private void TickTimedEffect() {
-        if (timedEffectCountdown <= 0)
+        if (HintLimit <= 0)
             return;
-        timedEffectCountdown--;
-        if (timedEffectCountdown == 0) {
-            timedEffectReady = true;
+        HintLimit--;
+        if (HintLimit == 0) {
+            HintPending = true;
             Messages.Add(StringTable.hb());
             MessageTimes.Add(0f);
         }

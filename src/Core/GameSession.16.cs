@@ -69,7 +69,7 @@ namespace Core
             {
                 // A zero duration is the signal for removal, and it is sent only if a marker
                 // actually existed.
-                ActiveDialog?.SendTimedMarker(cell, 0f);
+                ActiveDialog?.SendObjectSetScale(cell, 0f);
             }
         }
 
@@ -122,7 +122,7 @@ namespace Core
                 return;
             }
             StockById[LocalPlayer.GetId()] = value;
-            ActiveDialog.SendTeamChoice(LocalPlayer.GetId(), value);
+            ActiveDialog.SendWorldEvent(LocalPlayer.GetId(), value);
         }
 
         internal void StoreCellValue(int playerId, int value)
@@ -131,7 +131,7 @@ namespace Core
             {
                 // This clamps again because playerId and value may arrive from the network.
                 StockById[playerId] = Math.Clamp(value, 0, 1);
-                ActiveDialog.SendRoundState();
+                ActiveDialog.BroadcastPlayerStats();
             }
         }
 
@@ -150,7 +150,7 @@ namespace Core
                 return;
             }
             FlagsById[LocalPlayer.GetId()] = next;
-            ActiveDialog.SendReadyFlag(LocalPlayer.GetId(), next);
+            ActiveDialog.SendWorldToggle(LocalPlayer.GetId(), next);
         }
 
         internal void SetFlagAndCheck(int playerId, bool ready)
@@ -163,7 +163,7 @@ namespace Core
             // A player with no flag counts as not ready. With no player ids at all, allReady stays
             // true and the round starts.
             bool allReady = true;
-            foreach (int id in ActiveDialog.GetPlayerIds())
+            foreach (int id in ActiveDialog.ConnectedPlayerIds())
             {
                 if (!(FlagsById.TryGetValue(id, out var isReady) && isReady))
                 {
@@ -177,7 +177,7 @@ namespace Core
             }
             // The broadcast comes after WinRound, so the sent state already includes the started
             // flag.
-            ActiveDialog.SendRoundState();
+            ActiveDialog.BroadcastPlayerStats();
         }
 
         internal void ClaimCell(int playerId)
@@ -212,7 +212,7 @@ namespace Core
                 // other than 0 counts toward team 1.
                 StockById[playerId] = ((zeroCount > oneCount) ? 1 : 0);
             }
-            ActiveDialog.SendRoundState();
+            ActiveDialog.BroadcastPlayerStats();
         }
 
         internal void StartTimer()
@@ -229,7 +229,7 @@ namespace Core
             // A negative ProgressRatio means no countdown is running. Starting sets it to 5
             // seconds, which TickTimer then counts down.
             ProgressRatio = 5f;
-            ActiveDialog.SendRoundState();
+            ActiveDialog.BroadcastPlayerStats();
             Messages.Add(StringTable.It());
             MessageTimes.Add(0f);
         }
@@ -246,7 +246,7 @@ namespace Core
                 return;
             }
             ProgressRatio = -1f;
-            ActiveDialog.SendRoundState();
+            ActiveDialog.BroadcastPlayerStats();
             Messages.Add(StringTable.IU());
             MessageTimes.Add(0f);
         }
@@ -285,8 +285,8 @@ namespace Core
                 var network = ActiveDialog;
                 if (network != null && network.IsHost)
                 {
-                    ActiveDialog.BeginMatch();
-                    ActiveDialog.SendRoundState();
+                    ActiveDialog.ReleaseTransportHold();
+                    ActiveDialog.BroadcastPlayerStats();
                 }
                 PlaceExit();
                 Messages.Add(StringTable.Iu());
@@ -515,7 +515,7 @@ namespace Core
             // The bit is set locally before it is sent, so the local HUD reflects it even when
             // offline.
             AddUpgrade(id, index);
-            ActiveDialog?.SendUpgrade(id, index);
+            ActiveDialog?.SendEntityUpdate(id, index);
             Messages.Add(StringTable.Iw() + GameConfig.Entries[index].Title + StringTable.IX());
             MessageTimes.Add(0f);
             AudioManager.PlaySoundAt(EffectHost.UnlockSound(), 2.5f, LocalPlayer.Position, Camera2.GetPosition());
@@ -646,18 +646,18 @@ namespace Core
             EnemyScale = 1f;
             BossScale = 1f;
             ForceSpecial = false;
-            jewelReward = false;
-            godlyItemReward = false;
-            gambleItemReward = false;
+            ForceElite = false;
+            ForceTreasure = false;
+            ForceRest = false;
             ImplodeQueued = false;
-            damageImmune = false;
-            bonusGold = 0;
-            tintOverride = null;
+            ImplodeArmed = false;
+            ImplodeCount = 0;
+            OverrideTint = null;
         }
 
         internal float GetDamageScale()
         {
-            if (HasActiveLayout() && damageImmune)
+            if (HasActiveLayout() && ImplodeArmed)
             {
                 return 0f;
             }
@@ -680,7 +680,7 @@ namespace Core
         private void ApplyRoundRewards(int level)
         {
             Caster sp = player ?? FallbackScreen;
-            if (bonusGold > 0)
+            if (ImplodeCount > 0)
             {
                 bool earned = sp != null && !sp.HasPendingRefresh;
                 if (earned)
@@ -688,7 +688,7 @@ namespace Core
                     // Bonus gold pays three times the stored value; a value of 5, for example,
                     // gives 15 gold. It is only paid when a caster exists and has no pending
                     // refresh. Otherwise only a message is shown.
-                    int amount = bonusGold * 3;
+                    int amount = ImplodeCount * 3;
                     LocalPlayer.Gold += amount;
                     Messages.Add(StringTable.Iz() + amount + StringTable.Bm());
                     if (sp != null)
@@ -704,11 +704,11 @@ namespace Core
                 }
                 else
                 {
-                    Messages.Add(StringTable.iB() + bonusGold.ToString() + StringTable.ib());
+                    Messages.Add(StringTable.iB() + ImplodeCount.ToString() + StringTable.ib());
                 }
                 MessageTimes.Add(0f);
             }
-            if (godlyItemReward)
+            if (ForceTreasure)
             {
                 if (ItemFactory.CreateItemOfRarity(Math.Max(1, level), rarity.GODLY, false) is ItemDefinition shareItem)
                 {
@@ -727,7 +727,7 @@ namespace Core
                     CloseOverlay();
                 }
             }
-            if (gambleItemReward)
+            if (ForceRest)
             {
                 // Gamble rewards are rarity 2 with probability 75% and rarity 3 with probability
                 // 25%.
@@ -747,7 +747,7 @@ namespace Core
                     CloseOverlay();
                 }
             }
-            if (jewelReward)
+            if (ForceElite)
             {
                 double jr = random.NextDouble();
                 // Jewel rarity is 1 at 60%, 2 at 30% and 3 at 10%.
@@ -814,7 +814,7 @@ namespace Core
         {
             if (HasActiveLayout())
             {
-                return bonusSlots > 0;
+                return StreakBest > 0;
             }
             return false;
         }
@@ -842,7 +842,7 @@ namespace Core
             {
                 count++;
             }
-            if (bonusCharges > 0)
+            if (ShieldMax > 0)
             {
                 count++;
             }
@@ -855,15 +855,15 @@ namespace Core
             {
                 count++;
             }
-            if (extraRerolls > 0)
+            if (StreakCount > 0)
             {
                 count++;
             }
-            if (bonusSlots > 0)
+            if (StreakBest > 0)
             {
                 count++;
             }
-            if (extraChests > 0)
+            if (StreakBonus > 0)
             {
                 count++;
             }
@@ -886,7 +886,7 @@ namespace Core
             ResetGameState();
             MaxSlots = 2;
             Economy.Reset();
-            runCompleted = false;
+            isClosing = false;
             BoltEffects.Clear();
             OrbEffects.Reset();
             SpellEffects.ClearAll();
@@ -901,17 +901,17 @@ namespace Core
             BiomeData.CurrentKind = BiomeKind.Default;
             AmbientEffects.ResetState();
             ShieldTurns = 0;
-            bonusCharges = 0;
+            ShieldMax = 0;
             CoinScale = 1f;
             GemScale = 1f;
-            extraRerolls = 0;
-            bonusSlots = 0;
-            extraChests = 0;
+            StreakCount = 0;
+            StreakBest = 0;
+            StreakBonus = 0;
             LootPending = false;
             PendingSpawns = 0;
-            eliteKills = 0;
-            waveKills = 0;
-            chestsOpened = 0;
+            SpawnedCount = 0;
+            SpawnLimit = 0;
+            SpawnWave = 0;
             ImplosionPending = false;
             ChestScale = 1f;
             ComboCount = 0;
@@ -943,9 +943,9 @@ namespace Core
             if (!(Actions?.IsBusy() ?? false))
             {
                 // The shop flag pauses the game only while the shop panel is actually open.
-                if (isShopVisible)
+                if (accountMenuOpen)
                 {
-                    return ShopPanel?.IsOpen() ?? false;
+                    return accountMenu?.IsOpen() ?? false;
                 }
                 return false;
             }
@@ -1196,7 +1196,7 @@ namespace Core
                     {
                         foreach (ItemDefinition r in rList.Targets)
                         {
-                            ActiveDialog.SendSlotItem(cell, r.Sockets(), r);
+                            ActiveDialog.SendItemSpawn(cell, r.Sockets(), r);
                         }
                     }
                 }

@@ -37,9 +37,9 @@ public partial class GameSession : Game
 		if (Math.Max(1, level) != Math.Max(1, building.Lives))
 		{
 			GameSession.ApplyLevel(building, level);
-			if (ActiveDialog?.ntm == true)
+			if (ActiveDialog?.IsHost == true)
 			{
-				ActiveDialog.a(building.TilePoint(), level);
+				ActiveDialog.SendPointEffect(building.TilePoint(), level);
 			}
 		}
 	}
@@ -54,8 +54,8 @@ public partial class GameSession : Game
 
 	private void CacheTowerValue(Building building, Point cell)
 	{
-		// A null dialog lets this go on. Only a dialog whose ntm is false skips it.
-		if (!this.HasPlayerAgents() || building == null || building.Kind != StringTable.fb() || ActiveDialog?.ntm == false)
+		// A null dialog lets this go on. Only a dialog whose IsHost is false skips it.
+		if (!this.HasPlayerAgents() || building == null || building.Kind != StringTable.fb() || ActiveDialog?.IsHost == false)
 		{
 			return;
 		}
@@ -102,9 +102,9 @@ public partial class GameSession : Game
 			return;
 		}
 
-		// A ready session whose dialog has ntm false only runs the countdown and clears building
+		// A ready session whose dialog has IsHost false only runs the countdown and clears building
 		// counters. It never advances the turn, moves score or grants rewards.
-		bool isRemoteClient = GetIsReady() && ActiveDialog != null && !ActiveDialog.ntm;
+		bool isRemoteClient = GetIsReady() && ActiveDialog != null && !ActiveDialog.IsHost;
 		if (BuildingsByCell == null)
 		{
 			return;
@@ -181,7 +181,7 @@ public partial class GameSession : Game
 			IsPendingStart = true;
 		}
 
-		if (IsLoading && ActiveDialog2 != null && ActiveDialog2.H())
+		if (IsLoading && ActiveDialog2 != null && ActiveDialog2.IsActionable())
 		{
 			return;
 		}
@@ -251,7 +251,7 @@ public partial class GameSession : Game
 					IsLevelActive = true;
 					TotalScore += ScoreValue;
 					ScoreValue = 0;
-					RunWaveAsync(false);
+					SaveRoguelikeRun(false);
 				}
 
 				IsLoading = false;
@@ -316,7 +316,7 @@ public partial class GameSession : Game
 
 		if (!repeatStage && HasActiveLayout() && LevelPlanner.IsMilestone(finishedStage))
 		{
-			ActiveDialog2?.l();
+			ActiveDialog2?.RequestRestart();
 		}
 
 		IsLoading = true;
@@ -371,29 +371,29 @@ public partial class GameSession : Game
 			MessageTimes.Add(0f);
 		}
 
-		if (GetIsReady() && ActiveDialog?.ntm == true)
+		if (GetIsReady() && ActiveDialog?.IsHost == true)
 		{
-			ActiveDialog.A(finishedStage, stage, baseReward);
+			ActiveDialog.SendWaveSettings(finishedStage, stage, baseReward);
 		}
 	}
 
 	/// <summary>
-	/// A ready session with a dialog counts only ntm and IsLevelActive together. Otherwise an ntm
-	/// dialog always counts as running, and a dialog without ntm never does.
+	/// A ready session with a dialog counts only IsHost and IsLevelActive together. Otherwise a host
+	/// dialog always counts as running, and a client dialog never does.
 	/// </summary>
 	private bool IsWaveRunning()
 	{
 		if (GetIsReady() && ActiveDialog != null)
 		{
-			return ActiveDialog.ntm && IsLevelActive;
+			return ActiveDialog.IsHost && IsLevelActive;
 		}
 
-		if (ActiveDialog?.ntm == true)
+		if (ActiveDialog?.IsHost == true)
 		{
 			return true;
 		}
 
-		if ((ActiveDialog == null || (ActiveDialog != null && ActiveDialog.ntm)) && IsLevelActive)
+		if ((ActiveDialog == null || (ActiveDialog != null && ActiveDialog.IsHost)) && IsLevelActive)
 		{
 			return true;
 		}
@@ -592,7 +592,7 @@ public partial class GameSession : Game
 		{
 			if (GetInstance().ActiveDialog != null)
 			{
-				GetInstance().ActiveDialog.A(cell);
+				GetInstance().ActiveDialog.SendObjectRemove(cell);
 			}
 
 			BuildingsByCell.Remove(cell);
@@ -810,8 +810,8 @@ public partial class GameSession : Game
 
 		Messages.Add(StringTable.iO() + player.GetClassName() + StringTable.iP());
 		MessageTimes.Add(0f);
-		ActiveDialog?.A(LocalPlayer.A(), (byte)heroClass, vector);
-		ActiveDialog?.a(LocalPlayer.A(), player);
+		ActiveDialog?.SendHeroClass(LocalPlayer.A(), (byte)heroClass, vector);
+		ActiveDialog?.SendInventory(LocalPlayer.A(), player);
 		if (HasActiveLayout())
 		{
 			AnimationQueue.B();
@@ -911,8 +911,8 @@ public partial class GameSession : Game
 			FallbackScreen = null;
 			Messages.Add(StringTable.iO() + player.GetClassName() + StringTable.@is());
 			MessageTimes.Add(0f);
-			ActiveDialog?.A(LocalPlayer.A(), (byte)player.GetHeroClass(), vector);
-			ActiveDialog?.a(LocalPlayer.A(), player);
+			ActiveDialog?.SendHeroClass(LocalPlayer.A(), (byte)player.GetHeroClass(), vector);
+			ActiveDialog?.SendInventory(LocalPlayer.A(), player);
 		}
 	}
 

@@ -306,8 +306,8 @@ public partial class GameSession : Game
             ActiveLevel?.M();
             IsLevelActive = false;
             Mode = Alignment.a;
-            ActiveDialog2?.L();
-            RunWaveAsync(true);
+            ActiveDialog2?.ResetSession();
+            SaveRoguelikeRun(true);
             return;
         }
         // The singular or plural word is chosen by whether exactly one life remains.
@@ -318,7 +318,7 @@ public partial class GameSession : Game
             // A 3-second delay during which AdvanceTurn is expected to run as an intermission
             // rather than a completed stage.
             turnTimer = 3f;
-            isIntermissionPending = true;
+            turnEnded = true;
         }
     }
 
@@ -333,8 +333,8 @@ public partial class GameSession : Game
         ChainLightning.Reset();
         ClearPendingTower();
         // The intermission flag is read and cleared before use, so it affects only one turn.
-        bool fxIntermission = isIntermissionPending;
-        isIntermissionPending = false;
+        bool fxIntermission = turnEnded;
+        turnEnded = false;
         bool isDoubleTick = !fxIntermission && CurrentRoomKind == Setting.I;
         // An intermission counts as stage 0, so it never earns the five-stage slot bonus. Example:
         // at stage 11 the completed stage is 10, which adds one MaxSlots.
@@ -357,43 +357,43 @@ public partial class GameSession : Game
                 Messages.Add($"{StringTable.GL()}{modifiers.DisplayName}{StringTable.JE()}{drained}{StringTable.Bm()}");
                 MessageTimes.Add(0f);
             }
-            if (debuffTurnsA > 0)
+            if (ShieldMax > 0)
             {
-                debuffTurnsA--;
+                ShieldMax--;
             }
-            if (debuffTurnsB > 0)
+            if (StreakBest > 0)
             {
-                debuffTurnsB--;
+                StreakBest--;
             }
-            if (debuffTurnsC > 0)
+            if (StreakBonus > 0)
             {
-                debuffTurnsC--;
+                StreakBonus--;
             }
-            if (timedEffectTurnsA > 0)
+            if (SpawnedCount > 0)
             {
-                timedEffectTurnsA--;
+                SpawnedCount--;
             }
-            if (timedEffectTurnsB > 0)
+            if (SpawnLimit > 0)
             {
-                timedEffectTurnsB--;
+                SpawnLimit--;
             }
-            if (timedEffectTurnsC > 0)
+            if (SpawnWave > 0)
             {
-                timedEffectTurnsC--;
+                SpawnWave--;
             }
             if (isDoubleTick)
             {
-                if (debuffTurnsA > 0)
+                if (ShieldMax > 0)
                 {
-                    debuffTurnsA--;
+                    ShieldMax--;
                 }
-                if (debuffTurnsB > 0)
+                if (StreakBest > 0)
                 {
-                    debuffTurnsB--;
+                    StreakBest--;
                 }
-                if (debuffTurnsC > 0)
+                if (StreakBonus > 0)
                 {
-                    debuffTurnsC--;
+                    StreakBonus--;
                 }
                 // ShieldTurns is only reduced here and by trait 57, never by the single tick
                 // above.
@@ -401,17 +401,17 @@ public partial class GameSession : Game
                 {
                     ShieldTurns--;
                 }
-                if (timedEffectTurnsA > 0)
+                if (SpawnedCount > 0)
                 {
-                    timedEffectTurnsA--;
+                    SpawnedCount--;
                 }
-                if (timedEffectTurnsB > 0)
+                if (SpawnLimit > 0)
                 {
-                    timedEffectTurnsB--;
+                    SpawnLimit--;
                 }
-                if (timedEffectTurnsC > 0)
+                if (SpawnWave > 0)
                 {
-                    timedEffectTurnsC--;
+                    SpawnWave--;
                 }
             }
             Caster caster = player ?? FallbackScreen;
@@ -421,19 +421,19 @@ public partial class GameSession : Game
             for (int i = 0; i < purifyCount; i++)
             {
                 bool anyReduced = false;
-                if (debuffTurnsA > 0)
+                if (ShieldMax > 0)
                 {
-                    debuffTurnsA--;
+                    ShieldMax--;
                     anyReduced = true;
                 }
-                if (debuffTurnsB > 0)
+                if (StreakBest > 0)
                 {
-                    debuffTurnsB--;
+                    StreakBest--;
                     anyReduced = true;
                 }
-                if (debuffTurnsC > 0)
+                if (StreakBonus > 0)
                 {
-                    debuffTurnsC--;
+                    StreakBonus--;
                     anyReduced = true;
                 }
                 if (ShieldTurns > 0)
@@ -495,16 +495,16 @@ public partial class GameSession : Game
         }
         if (fxIntermission)
         {
-            if (intermissionBonus > 0)
+            if (ImplodeCount > 0)
             {
-                Messages.Add($"{StringTable.JG()}{intermissionBonus.ToString(StringTable.DO())}{StringTable.Jg()}");
+                Messages.Add($"{StringTable.JG()}{ImplodeCount.ToString(StringTable.DO())}{StringTable.Jg()}");
                 MessageTimes.Add(0f);
             }
             ResetEffects();
             CommandBar?.a();
             Messages.Add($"{StringTable.JH()}{stage}{StringTable.Jh()}");
             MessageTimes.Add(0f);
-            RunWaveAsync(false);
+            SaveRoguelikeRun(false);
         }
         else
         {
@@ -512,7 +512,7 @@ public partial class GameSession : Game
             // completed stage of 30 or more during the ending sequence calls TimeUp instead of the
             // animation.
             ApplyRoundRewards(completedStage);
-            RunWaveAsync(false);
+            SaveRoguelikeRun(false);
             if (IsEndingSequence() && completedStage >= 30)
             {
                 TimeUp();
@@ -531,12 +531,12 @@ public partial class GameSession : Game
 
     internal bool IsRankedRunActive()
     {
-        return HasActiveLayout() && isRanked;
+        return HasActiveLayout() && sessionChecked;
     }
 
     internal long CurrentCharacterId()
     {
-        return characterId;
+        return sessionStartTicks;
     }
 
     private void RequestSaveLoad()
@@ -564,13 +564,13 @@ public partial class GameSession : Game
         }
         // With no task pending, a load is requested and the method marks itself done without
         // waiting for a result.
-        if (accountLoadTask == null)
+        if (sessionTask == null)
         {
             IsDirty = true;
             RequestSaveLoad();
             return;
         }
-        if (!accountLoadTask.IsCompleted)
+        if (!sessionTask.IsCompleted)
         {
             return;
         }
@@ -580,13 +580,13 @@ public partial class GameSession : Game
         {
             // Result throws when the task faulted. Catching that leaves the result null, which
             // falls through to the reset path below.
-            accountApiResult = accountLoadTask.Result;
+            accountApiResult = sessionTask.Result;
         }
         catch
         {
         }
         // The task is dropped whether or not it succeeded.
-        accountLoadTask = null;
+        sessionTask = null;
         SaveLoad.RoguelikeSaveData roguelikeSaveData = null;
         if (accountApiResult != null && accountApiResult.Success && accountApiResult.HasSave)
         {
@@ -599,9 +599,9 @@ public partial class GameSession : Game
             }
             if (accountApiResult.CharacterId > 0)
             {
-                characterId = accountApiResult.CharacterId;
+                sessionStartTicks = accountApiResult.CharacterId;
             }
-            characterPoints = accountApiResult.CharacterPoints;
+            lastSessionCheck = accountApiResult.CharacterPoints;
         }
         if (roguelikeSaveData == null || !RestoreRunState(roguelikeSaveData))
         {
@@ -624,13 +624,13 @@ public partial class GameSession : Game
             difficultyLevel = DifficultyLevel.Normal;
         }
         IsBossSpawned = true;
-        isRoguelikeRun = true;
+        isClosing = true;
         BiomeData.CurrentKind = BiomeData.BiomeKindAt(faData.Planet);
         if (BiomeData.CurrentBiome() != null && Grid != null)
         {
             Grid.jzj = BiomeData.CurrentBiome().Biome;
         }
-        isRanked = faData.Ranked;
+        sessionChecked = faData.Ranked;
         // A ranked run that has fallen is refused. Biome, isRanked and the roguelike flags set
         // above stay changed, and the caller then resets the game.
         if (faData.Ranked && faData.Fallen)
@@ -667,7 +667,7 @@ public partial class GameSession : Game
         DefenseMultiplier = faData.RankTreeDamageMult;
         SpeedMultiplier = faData.RankTreeAttackSpeedMult;
         CritBonus = faData.RankTreeCritBonus;
-        rankArmorFlat = faData.RankTreeArmorFlat;
+        GoldBonus = faData.RankTreeArmorFlat;
         SpeedBonus = faData.RankTreeDropBonus;
         ArmorBonus = faData.RankTreeShopDiscount;
         ExtraLives = faData.RankTreeEquipSlotBonus;
@@ -777,7 +777,7 @@ public partial class GameSession : Game
                 while (faTower.Level2 < targetTier && faTower.TryRunAction(false, true)) { }
             }
         }
-        goldMineCount = Math.Max(0, faData.GoldMines);
+        previousWheel = Math.Max(0, faData.GoldMines);
         MaxSpawnInterval = Math.Max(1000, faData.GoldMineCost);
         // Lives are at least 1 and at most max(1, MaxRerolls).
         MaxLives = Math.Clamp(faData.Lives, 1, Math.Max(1, MaxRerolls));
@@ -807,9 +807,9 @@ public partial class GameSession : Game
             Lives = MaxLives,
             Gold = (LocalPlayer?.kwk ?? 0),
             Planet = (int)BiomeData.CurrentKind,
-            CharacterId = characterId,
-            Ranked = isRanked,
-            Fallen = isFallen,
+            CharacterId = sessionStartTicks,
+            Ranked = sessionChecked,
+            Fallen = sessionValid,
             Victory = IsTimeUpQueued,
             TalentPoints = MaxSlots,
             RankTreePoints = PendingAmount,
@@ -818,7 +818,7 @@ public partial class GameSession : Game
             RankTreeDamageMult = DefenseMultiplier,
             RankTreeAttackSpeedMult = SpeedMultiplier,
             RankTreeCritBonus = CritBonus,
-            RankTreeArmorFlat = rankArmorFlat,
+            RankTreeArmorFlat = GoldBonus,
             RankTreeDropBonus = SpeedBonus,
             RankTreeShopDiscount = ArmorBonus,
             RankTreeEquipSlotBonus = ExtraLives,
@@ -826,7 +826,7 @@ public partial class GameSession : Game
             RankAbilityVolley = HasVoidBuff,
             RankAbilityWard = HasStormBuff,
             RankAbilityAvatar = HasFreezeBuff,
-            GoldMines = goldMineCount,
+            GoldMines = previousWheel,
             GoldMineCost = MaxSpawnInterval
         };
         // Contracts store the index of each set flag. RestoreRunState hands this list to

@@ -55,7 +55,7 @@ namespace Core
         public Dictionary<Point, Building> BuildingsByCell = new Dictionary<Point, Building>();
         internal SpriteOverlay HitTester = new SpriteOverlay();
         private List<LoreKey> Particles = new List<LoreKey>();
-        private float DefaultVolume = AudioManager.GetSfxVolume();
+        private float DefaultVolume = global::Effects2.AudioManager.GetSfxVolume();
         public Alignment Mode = Alignment.MainMenu;
         internal float ZoomFactor = 1.45f;
         internal HashSet<int> ActiveIds = new HashSet<int>();
@@ -191,7 +191,7 @@ namespace Core
             if (EvvaBex.Settings.SettingsManager.Current.IsFullscreen)
             {
                 base.Window.IsBorderless = true;
-                ApplyBorderlessFullscreen();
+                CenterWindow();
                 return;
             }
 
@@ -230,7 +230,7 @@ namespace Core
             // The UI scale must be recalculated before ScreenWidth and ScreenHeight, because both
             // are divided by it. LayoutItems and the minimap then read the new logical size, so
             // they must run last.
-            RecalculateUiScale();
+            RefreshUiScale();
             // ScreenWidth and ScreenHeight are in UI units, not pixels. For example, a 1920x1080
             // backbuffer at scale 1.5 gives 1280x720.
             ScreenWidth = (int)System.Math.Round((double)(width / GetUiScale()));
@@ -255,7 +255,7 @@ namespace Core
         {
             if (Embers == null || Embers.Count == 0) return;
             // The buttons are positioned only on the main menu while not in a game.
-            if (IsInGame || Mode != Alignment.MainMenu) return;
+            if (IsTyping || Mode != Alignment.MainMenu) return;
             int n = Embers.Count;
             // At 1280x720 this gives width 360 (from 332.8 clamped up) and height 56. The gap is
             // 11 and x is 76. Five buttons take 324, and they start at y 306.
@@ -292,7 +292,7 @@ namespace Core
             // The count is raised before any effect and even for a name that matches no branch.
             // Repeated picks stack additively, so three of the first kind add 0.18 to
             // AttackMultiplier.
-            CounterValues[powerUp] = GetPowerUpCount(powerUp) + 1; // Increment power-up count
+            CounterValues[powerUp] = GetCounter(powerUp) + 1; // Increment power-up count
 
             if (powerUp == StringTable.dg())
             {
@@ -472,7 +472,7 @@ void SetDifficulty(EvvaBex.Interfaces.DifficultyLevel difficulty)
             if (Grid != null && (Grid.IsVisible() || Grid.IsLocked() || Grid.IsEditing() || Grid.IsHovered())) return;
             if (IsSuspended == true && force == false) return;
             
-            StartAsyncLoop();
+            SubmitScore();
         }
 
         public void ClearCell(Point cell, bool endRun)
@@ -595,7 +595,7 @@ void SetDifficulty(EvvaBex.Interfaces.DifficultyLevel difficulty)
 
             Hud2?.Open(modifiers, false);
 
-            AudioManager.PlaySoundAt(EffectHost.Effect03(), 1f, null, null, 5000f);
+            global::Effects2.AudioManager.PlaySoundAt(EffectHost.Effect03(), 1f, null, null, 5000f);
 
             Messages.Add(StringTable.dS() + level + StringTable.ds());
             MessageTimes.Add(0f);

@@ -583,7 +583,7 @@ namespace Core
             this.turnTimer = 0f;
             if (lostLife)
             {
-                // Each lost life costs one. At zero or below, the game ends, RunWaveAsync gets
+                // Each lost life costs one. At zero or below, the game ends, SaveRoguelikeRun gets
                 // true and the player is not moved.
                 this.MaxLives--;
                 if (this.MaxLives <= 0)
@@ -594,7 +594,7 @@ namespace Core
                     this.IsLevelActive = false;
                     Mode = Alignment.GameOver;
                     ActiveDialog2?.ResetSession();
-                    this.RunWaveAsync(true);
+                    this.SaveRoguelikeRun(true);
                     return;
                 }
                 // Exactly 1 life picks the singular wording.
@@ -609,7 +609,7 @@ namespace Core
                 this.SetAimMode(true);
                 this.Camera2?.MoveTo(this.player.Position);
             }
-            this.RunWaveAsync(false);
+            this.SaveRoguelikeRun(false);
         }
 
         private void DrawDialogPanel()

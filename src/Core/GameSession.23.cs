@@ -156,7 +156,7 @@ namespace Core
 
         private async void SubmitRankedResult(bool isRanked)
         {
-            if (rankedResultSubmitted)
+            if (saveQueued)
             {
                 return;
             }
@@ -188,7 +188,7 @@ namespace Core
 
             // The flag is set before the await so a second call made while the request is in
             // flight returns at the first check instead of submitting the match twice.
-            rankedResultSubmitted = true;
+            saveQueued = true;
             // Read before ApplyRankedInfo replaces it, so the promotion and demotion lines can
             // show the old rank next to the new one.
             string previousRank = PlayerProfile.RankTitle();
@@ -197,11 +197,11 @@ namespace Core
                 isRanked,
                 HasBoost,
                 GetActiveLevel(),
-                rankedMatchId,
+                saveAttempts,
                 StringTable.ClientVersion());
             // The match id is cleared after every submit, whether it succeeded or failed, so the
             // next StartRankedMatch can open a new match.
-            rankedMatchId = 0;
+            saveAttempts = 0;
 
             // A successful reply without ranked data adds no message at all.
             if (matchResult.Success && matchResult.Ranked.HasData)
@@ -269,14 +269,14 @@ namespace Core
                     return;
                 }
 
-                // runFallen only ever becomes true here, so once a run is marked fallen, every
+                // sessionValid (the fallen flag) only ever becomes true here, so once a run is marked fallen, every
                 // later save of it also sends Fallen = true.
                 if (markFallen)
                 {
-                    runFallen = true;
+                    sessionValid = true;
                 }
 
-                saveData.Fallen = runFallen;
+                saveData.Fallen = sessionValid;
                 saveJson = JsonSerializer.Serialize(saveData);
                 summaryJson = JsonSerializer.Serialize(BuildCharacterSummary(saveData));
             }
@@ -291,7 +291,7 @@ namespace Core
             {
                 var accountResult = await EvvabexAccountApi.SaveRoguelikeCharacterAsync(
                     PlayerProfile.SessionToken,
-                    characterId,
+                    sessionStartTicks,
                     saveData.Planet,
                     saveData.Ranked,
                     saveData.Difficulty,
@@ -321,7 +321,7 @@ namespace Core
                 // without one keeps the id used for the earlier saves.
                 if (accountResult.CharacterId > 0L)
                 {
-                    characterId = accountResult.CharacterId;
+                    sessionStartTicks = accountResult.CharacterId;
                 }
 
                 // The points and label are read before ApplyAccountInfo overwrites them, so the
@@ -332,7 +332,7 @@ namespace Core
 
                 // The headline appears only for ranked runs that beat this session's best. The
                 // best is raised below for every successful save, ranked or not.
-                if (saveData.Ranked && accountResult.CharacterPoints > bestCharacterPoints)
+                if (saveData.Ranked && accountResult.CharacterPoints > lastSessionCheck)
                 {
                     string biomeName = BiomeData.CurrentBiome()?.Name ?? StringTable.UnknownBiome();
                     string headline = StringTable.ResultPrefix()
@@ -365,7 +365,7 @@ namespace Core
                 }
 
                 // Updated after the message check so the comparison above uses the previous best.
-                bestCharacterPoints = Math.Max(bestCharacterPoints, accountResult.CharacterPoints);
+                lastSessionCheck = Math.Max(lastSessionCheck, accountResult.CharacterPoints);
             }
             catch
             {
@@ -377,7 +377,7 @@ namespace Core
         private async void StartRankedMatch()
         {
             // No new match starts while one is open or after its result has already been sent.
-            if (rankedMatchId != 0 || rankedResultSubmitted)
+            if (saveAttempts != 0 || saveQueued)
             {
                 return;
             }
@@ -404,7 +404,7 @@ namespace Core
 
             // The start time is recorded before the request and stays set even when the start
             // fails.
-            rankedMatchStartTime = DateTime.UtcNow;
+            lastSaveTime = DateTime.UtcNow;
             AccountApiResult matchResult = await EvvabexAccountApi.StartRankedMatchAsync(
                 PlayerProfile.SessionToken,
                 HasBoost,
@@ -414,7 +414,7 @@ namespace Core
             // A success without a positive match id is reported as a failed start.
             if (matchResult.Success && matchResult.MatchId > 0)
             {
-                rankedMatchId = matchResult.MatchId;
+                saveAttempts = matchResult.MatchId;
                 Messages.Add(StringTable.RankedMatchStartedPrefix() + (HasBoost ? StringTable.BoostOnLabel() : StringTable.BoostOffLabel()) + StringTable.LevelSeparator() + GetActiveLevel().ToString() + StringTable.RankedMatchStartedSuffix());
                 MessageTimes.Add(0f);
             }

@@ -22,11 +22,11 @@ public partial class GameSession : Microsoft.Xna.Framework.Game
 {
     protected override void Initialize()
     {
-        // base.Initialize runs LoadContent, so buttonTexture and Font are loaded by the time the
+        // base.Initialize runs LoadContent, so blankTexture and Font are loaded by the time the
         // menu buttons below are built from them. Keep this call first.
         base.Initialize();
         Window.AllowUserResizing = true;
-        ConfigureWindow();
+        CenterWindow();
         Window.ClientSizeChanged += OnWindowResized;
         int buttonWidth = 320;
         int buttonHeight = 60;
@@ -40,13 +40,13 @@ public partial class GameSession : Microsoft.Xna.Framework.Game
         int top = (ScreenHeight - totalHeight) / 2 + 60;
         Embers = new List<HoverButton>
         {
-            new HoverButton(buttonTexture, Font, StringTable.MenuButton1(), new Vector2(left, top), buttonWidth, buttonHeight, false),
-            new HoverButton(buttonTexture, Font, StringTable.MenuButton2(), new Vector2(left, top + (buttonHeight + buttonGap)), buttonWidth, buttonHeight, false),
-            new HoverButton(buttonTexture, Font, StringTable.MenuButton3(), new Vector2(left, top + (buttonHeight + buttonGap) * 2), buttonWidth, buttonHeight, false),
-            new HoverButton(buttonTexture, Font, StringTable.MenuButton4(), new Vector2(left, top + (buttonHeight + buttonGap) * 3), buttonWidth, buttonHeight, false),
-            new HoverButton(buttonTexture, Font, StringTable.MenuButton5(), new Vector2(left, top + (buttonHeight + buttonGap) * 4), buttonWidth, buttonHeight, false),
-            new HoverButton(buttonTexture, Font, StringTable.MenuButton6(), new Vector2(left, top + (buttonHeight + buttonGap) * 5), buttonWidth, buttonHeight, false),
-            new HoverButton(buttonTexture, Font, StringTable.MenuButton7(), new Vector2(left, top + (buttonHeight + buttonGap) * 6), buttonWidth, buttonHeight, false)
+            new HoverButton(blankTexture, Font, StringTable.MenuButton1(), new Vector2(left, top), buttonWidth, buttonHeight, false),
+            new HoverButton(blankTexture, Font, StringTable.MenuButton2(), new Vector2(left, top + (buttonHeight + buttonGap)), buttonWidth, buttonHeight, false),
+            new HoverButton(blankTexture, Font, StringTable.MenuButton3(), new Vector2(left, top + (buttonHeight + buttonGap) * 2), buttonWidth, buttonHeight, false),
+            new HoverButton(blankTexture, Font, StringTable.MenuButton4(), new Vector2(left, top + (buttonHeight + buttonGap) * 3), buttonWidth, buttonHeight, false),
+            new HoverButton(blankTexture, Font, StringTable.MenuButton5(), new Vector2(left, top + (buttonHeight + buttonGap) * 4), buttonWidth, buttonHeight, false),
+            new HoverButton(blankTexture, Font, StringTable.MenuButton6(), new Vector2(left, top + (buttonHeight + buttonGap) * 5), buttonWidth, buttonHeight, false),
+            new HoverButton(blankTexture, Font, StringTable.MenuButton7(), new Vector2(left, top + (buttonHeight + buttonGap) * 6), buttonWidth, buttonHeight, false)
         };
         // The indexes must follow the order of the list above.
         Embers[0].AddClicked(ShowInventory);
@@ -56,14 +56,14 @@ public partial class GameSession : Microsoft.Xna.Framework.Game
         Embers[4].AddClicked(ShowTechTree);
         Embers[5].AddClicked(ShowMinimap);
         Embers[6].AddClicked(ExitToMenu);
-        selectedSlot = new HoverButton(buttonTexture, Font, StringTable.EventLogButton(), Vector2.Zero, 170, 48, false);
+        selectedSlot = new HoverButton(blankTexture, Font, StringTable.EventLogButton(), Vector2.Zero, 170, 48, false);
         selectedSlot.AddClicked(ShowEventLog);
         AccountData account = AccountStore.Load();
         // A saved account starts loading only when no status text is set yet.
         if (account != null && !PlayerProfile.HasStatusText)
         {
             PlayerProfile.SetLabels(account.Username, account.Email, account.Token);
-            StartLoadingAsync();
+            CheckAccountAsync();
         }
     }
 
@@ -72,7 +72,7 @@ public partial class GameSession : Microsoft.Xna.Framework.Game
         spriteBatch = new SpriteBatch(GraphicsDevice);
         try
         {
-            buttonTexture = Content.Load<Texture2D>(StringTable.ButtonTextureAsset());
+            blankTexture = Content.Load<Texture2D>(StringTable.ButtonTextureAsset());
             logoTexture = Content.Load<Texture2D>(StringTable.LogoTextureAsset());
             // The particle texture, glow effect and small font are optional. When they are
             // missing, they fall back to null, null and Font, while the other assets still throw.
@@ -110,22 +110,22 @@ public partial class GameSession : Microsoft.Xna.Framework.Game
             UpdateChecker.CheckForUpdates();
             textures = new ArtCatalog(Content, GraphicsDevice);
             EffectHost = new SoundBank(Content);
-            worldRenderer = new WorldRenderer();
+            Renderer3D = new WorldRenderer();
             try
             {
-                worldRenderer.LoadContent(Content, GraphicsDevice);
+                Renderer3D.LoadContent(Content, GraphicsDevice);
             }
             catch (Exception)
             {
             }
-            treeRenderer = new TreeRenderer(GraphicsDevice);
-            treeRenderer.TryLoadModel(Content, StringTable.TreeModelAsset());
-            treeRenderer.BuildGeometry().Add(new Vector2(0f, 0f));
-            treeRenderer.BuildGeometry().Add(new Vector2(200f, -80f));
-            treeRenderer.BuildGeometry().Add(new Vector2(-180f, 60f));
-            treeRenderer.BuildGeometry().Add(new Vector2(100f, 180f));
-            treeRenderer.BuildGeometry().Add(new Vector2(-260f, -200f));
-            renderCache = new RenderCache(GraphicsDevice);
+            Trees = new TreeRenderer(GraphicsDevice);
+            Trees.TryLoadModel(Content, StringTable.TreeModelAsset());
+            Trees.BuildGeometry().Add(new Vector2(0f, 0f));
+            Trees.BuildGeometry().Add(new Vector2(200f, -80f));
+            Trees.BuildGeometry().Add(new Vector2(-180f, 60f));
+            Trees.BuildGeometry().Add(new Vector2(100f, 180f));
+            Trees.BuildGeometry().Add(new Vector2(-260f, -200f));
+            Cache = new RenderCache(GraphicsDevice);
             global::Menus.MapLoader.WriteReport(global::Menus.MapLoader.LoadMap(StringTable.StartMapName(), null));
         }
         catch (ContentLoadException)
@@ -133,7 +133,7 @@ public partial class GameSession : Microsoft.Xna.Framework.Game
             throw;
         }
         // The first ember spawn happens 20 ms after loading.
-        emberSpawnTimer = 0.02f;
+        smoothedValue = 0.02f;
         // Settings load after content, because ApplyAudioSettings needs EffectHost from above.
         SettingsManager.Load();
         SettingsManager.ApplySettings();
@@ -143,22 +143,22 @@ public partial class GameSession : Microsoft.Xna.Framework.Game
     private void ApplyAudioSettings()
     {
         GameSettings settings = SettingsManager.Current;
-        AudioManager.SetSfxVolume(settings.MasterVolume);
+        global::Effects2.AudioManager.SetSfxVolume(settings.MasterVolume);
         // Muting sends 0 to the mixer and leaves the stored volume untouched, so unmuting restores
         // it.
-        AudioManager.SetMusicVolume(settings.IsMusicMuted ? 0f : settings.MusicVolume);
-        AudioManager.SetSoundEffectGain(settings.IsSfxMuted ? 0f : settings.SfxVolume);
-        AudioManager.PlaySong(EffectHost.Song02(), true, 1f);
+        global::Effects2.AudioManager.SetMusicVolume(settings.IsMusicMuted ? 0f : settings.MusicVolume);
+        global::Effects2.AudioManager.SetSoundEffectGain(settings.IsSfxMuted ? 0f : settings.SfxVolume);
+        global::Effects2.AudioManager.PlaySong(EffectHost.Song02(), true, 1f);
     }
 
     protected void ResetLevel()
     {
-        // With isInGame set, UpdateFrame skips the menu backdrop.
-        isInGame = true;
+        // With IsTyping set, UpdateFrame skips the menu backdrop.
+        IsTyping = true;
         IsGameOver2 = false;
-        levelCompleted = false;
-        levelScore = 0;
-        levelFailed = false;
+        saveQueued = false;
+        saveAttempts = 0;
+        IsRanked = false;
         ClearUnlockedFlags();
         Encounter = null;
         CellOwners.Clear();
@@ -174,16 +174,16 @@ public partial class GameSession : Microsoft.Xna.Framework.Game
         }
         // The menu song is stopped first, then the level song plays at 0.56 with the same volume
         // mapping as ApplyAudioSettings.
-        AudioManager.StopSong();
+        global::Effects2.AudioManager.StopSong();
         GameSettings settings = SettingsManager.Current;
-        AudioManager.SetSfxVolume(settings.MasterVolume);
-        AudioManager.SetMusicVolume(settings.IsMusicMuted ? 0f : settings.MusicVolume);
-        AudioManager.SetSoundEffectGain(settings.IsSfxMuted ? 0f : settings.SfxVolume);
-        AudioManager.PlaySong(EffectHost.Song04(), true, 0.56f);
+        global::Effects2.AudioManager.SetSfxVolume(settings.MasterVolume);
+        global::Effects2.AudioManager.SetMusicVolume(settings.IsMusicMuted ? 0f : settings.MusicVolume);
+        global::Effects2.AudioManager.SetSoundEffectGain(settings.IsSfxMuted ? 0f : settings.SfxVolume);
+        global::Effects2.AudioManager.PlaySong(EffectHost.Song04(), true, 0.56f);
         player = null;
         FallbackScreen = null;
         Agents.Clear();
-        spawnCounter = 0;
+        retryCount = 0;
         // This resets the previous screen's instance before it is replaced below.
         quests?.Reset();
         LocalPlayer = new global::Effects2.Hero(textures.GetTexture042(), new Vector2(300f, 300f), textures);
@@ -192,7 +192,7 @@ public partial class GameSession : Microsoft.Xna.Framework.Game
         quests = new ItemChoiceScreen(Font, textures.GetTexture01());
         InfoPanel = new global::Hud.Player(Font, textures.GetTexture01(), Board);
         Actions = new HoverPanel(Font, textures.GetTexture01());
-        pendingHoverTarget = null;
+        Tutorial = null;
         hudPanel = new UnitInfoPanel(Font, textures.GetTexture01());
         Hud = new ItemGridPanel(Font, textures.GetTexture01());
         sparks = new FrameAnimation(textures.GetTexture19(), 128, 128, 8, 0.1f);
@@ -203,12 +203,12 @@ public partial class GameSession : Microsoft.Xna.Framework.Game
         Hud2 = new StatusPanel(Font, textures.GetTexture01());
         ReplayRecorder = new WavePanel(Font, textures.GetTexture01());
         NameInputDialog = new MenuScreen(Font, textures.GetTexture01());
-        NameInputDialog.SliderValue = AudioManager.GetSfxVolume();
+        NameInputDialog.SliderValue(global::Effects2.AudioManager.GetSfxVolume());
         NameInputDialog.AddPlayRequested(ResetSession);
         NameInputDialog.AddCreditsRequested(ShowIntroScreen);
         NameInputDialog.AddShopRequested(ToggleFullscreen);
         NameInputDialog.AddExitRequested(ResetGame);
-        NameInputDialog.AddProfileRequested(StartAsyncLoop);
+        NameInputDialog.AddProfileRequested(SubmitScore);
         // The cached delegates are created once and reused on every reset.
         NameInputDialog.AddSliderChanged(DelegateCache.onVolumeChanged ??= DelegateCache.Instance.ChangeVolume);
         NameInputDialog.AddToggleChanged(DelegateCache.onPlain ??= DelegateCache.Instance.OnToggle);
@@ -219,7 +219,7 @@ public partial class GameSession : Microsoft.Xna.Framework.Game
     {
         // Hotkeys are ignored only while a dialog is pending and text input is active together.
         // Each key fires on the frame it goes down, compared against previousKeyboard.
-        if (isDialogPending && isTextInputActive)
+        if (isDialogPending && altPanelVisible)
         {
             return;
         }
@@ -232,7 +232,7 @@ public partial class GameSession : Microsoft.Xna.Framework.Game
             // Opening clears the building selection and dismisses the hover panel first.
             if (InfoPanel != null && !InfoPanel.IsOpen())
             {
-                SelectBuilding(null);
+                SetPendingEntity(null);
                 Actions?.Dismiss();
                 InfoPanel.Open(ApplySelection);
                 return;
@@ -290,7 +290,7 @@ public partial class GameSession : Microsoft.Xna.Framework.Game
 
     internal void HandleHealKey(KeyboardState keyboard)
     {
-        if (isDialogPending && isTextInputActive)
+        if (isDialogPending && altPanelVisible)
         {
             return;
         }
@@ -325,7 +325,7 @@ public partial class GameSession : Microsoft.Xna.Framework.Game
 
     internal void HandleInventoryKey(KeyboardState keyboard)
     {
-        if (isDialogPending && isTextInputActive)
+        if (isDialogPending && altPanelVisible)
         {
             return;
         }
@@ -364,7 +364,7 @@ public partial class GameSession : Microsoft.Xna.Framework.Game
 
     internal void HandleMenuKeys(KeyboardState keyboard)
     {
-        if (isDialogPending && isTextInputActive)
+        if (isDialogPending && altPanelVisible)
         {
             return;
         }
@@ -398,7 +398,7 @@ public partial class GameSession : Microsoft.Xna.Framework.Game
             else if (overlayPressed && !IsPaused())
             {
                 OverlayMenu?.Toggle();
-                if (OverlayMenu?.IsOpen() ?? false)
+                if (OverlayMenu?.IsOpen ?? false)
                 {
                     Economy.Close();
                 }
@@ -409,7 +409,7 @@ public partial class GameSession : Microsoft.Xna.Framework.Game
             }
             else if (escapePressed)
             {
-                if (OverlayMenu?.IsOpen() ?? false)
+                if (OverlayMenu?.IsOpen ?? false)
                 {
                     OverlayMenu.Close();
                 }
@@ -455,7 +455,7 @@ public partial class GameSession : Microsoft.Xna.Framework.Game
                 // separately. Calls with fromNetwork set never relay again, so received changes
                 // don't echo back.
                 string message = $"{StringTable.StatChangeCommandPrefix()}{stat}{StringTable.StatKeySeparator()}{(int)element}{StringTable.StatKeySeparator()}{(onlySpecial ? 1 : 0)}";
-                ActiveDialog.SendCommand(message, amount, team);
+                ActiveDialog.SendMapEvent(message, amount, team);
             }
             return;
         }
@@ -549,7 +549,7 @@ public partial class GameSession : Microsoft.Xna.Framework.Game
         if (!fromNetwork && GetIsReady() && ActiveDialog != null)
         {
             string message = $"{StringTable.StatChangeCommandPrefix()}{stat}{StringTable.StatKeySeparator()}{(int)element}{StringTable.StatKeySeparator()}{(onlySpecial ? 1 : 0)}";
-            ActiveDialog.SendCommand(message, amount, team);
+            ActiveDialog.SendMapEvent(message, amount, team);
         }
     }
 
@@ -577,35 +577,35 @@ public partial class GameSession : Microsoft.Xna.Framework.Game
 
     internal void UpdateFrame(GameTime gameTime)
     {
-        if (isInGame)
+        if (IsTyping)
         {
             return;
         }
         float dt = (float)gameTime.ElapsedGameTime.TotalSeconds;
         Time += dt;
-        pulsePhase += dt * 2f;
-        flickerPhase += dt * 15f;
-        // Assigning a new button list restarts the reveal and sets waitForMouseRelease until the
+        panelScroll += dt * 2f;
+        panelScrollTarget += dt * 15f;
+        // Assigning a new button list restarts the reveal and sets wasRightDown until the
         // left button is seen released.
-        if (!ReferenceEquals(lastMenuButtons, Embers))
+        if (!ReferenceEquals(stateLock, Embers))
         {
-            lastMenuButtons = Embers;
+            stateLock = Embers;
             revealTime = 0f;
-            waitForMouseRelease = true;
+            wasRightDown = true;
         }
         revealTime += dt;
-        if (waitForMouseRelease)
+        if (wasRightDown)
         {
             if (ScaledMouse.GetScaledState().LeftButton == ButtonState.Released)
             {
-                waitForMouseRelease = false;
+                wasRightDown = false;
             }
         }
         LayoutItems();
-        if (!particlesInitialized)
+        if (!panelDragging)
         {
             InitializeParticles();
-            particlesInitialized = true;
+            panelDragging = true;
         }
         foreach (Particle orb in Orbs)
         {
@@ -635,12 +635,12 @@ public partial class GameSession : Microsoft.Xna.Framework.Game
                 ember.segments = random.Next(0, 6);
             }
         }
-        emberSpawnTimer -= dt;
-        if (emberSpawnTimer <= 0f)
+        smoothedValue -= dt;
+        if (smoothedValue <= 0f)
         {
             // The timer is reset, not accumulated, so there is at most one spawn per frame. Frames
             // longer than 15 ms spawn every frame.
-            emberSpawnTimer = 0.015f;
+            smoothedValue = 0.015f;
             float x = RandomExtensions.NextFloat(random, 0f, ScreenWidth);
             float y = ScreenHeight - RandomExtensions.NextFloat(random, 0f, ScreenHeight * 0.02f);
             Vector2 origin = new Vector2(x, y);
@@ -822,7 +822,7 @@ public partial class GameSession : Microsoft.Xna.Framework.Game
         Actions2.Clear();
         ProgressValue = 0;
         Footer = StringTable.SequenceStartStatus();
-        sequenceStarted = false;
+        isProgressVisible = false;
         MessageTimer = 0.2f;
         foreach ((string label, Action action) in steps)
         {
@@ -838,30 +838,30 @@ public partial class GameSession : Microsoft.Xna.Framework.Game
             }
         }
         ProgressMax = Actions2.Count;
-        onSequenceComplete = onComplete;
-        isSequenceRunning = ProgressMax > 0;
+        pendingAction = onComplete;
+        confirmAccepted = ProgressMax > 0;
         // An empty sequence completes at once.
-        if (!isSequenceRunning)
+        if (!confirmAccepted)
         {
-            onSequenceComplete?.Invoke();
-            onSequenceComplete = null;
+            pendingAction?.Invoke();
+            pendingAction = null;
         }
     }
 
     private void UpdateSequence()
     {
-        if (!isSequenceRunning)
+        if (!confirmAccepted)
         {
             return;
         }
-        if (!sequenceStarted)
+        if (!isProgressVisible)
         {
             return;
         }
         // This delay runs once before the first step, not between steps.
         if (MessageTimer > 0f)
         {
-            MessageTimer -= deltaTime;
+            MessageTimer -= DefaultScale;
             return;
         }
         if (Actions2.Count > 0)
@@ -871,12 +871,12 @@ public partial class GameSession : Microsoft.Xna.Framework.Game
             ProgressValue++;
             return;
         }
-        isSequenceRunning = false;
+        confirmAccepted = false;
         Footer = StringTable.SequenceDoneStatus();
         // The callback is cleared before it is invoked, so the callback can start a new sequence
         // without that sequence's completion handler being wiped afterwards.
-        Action callback = onSequenceComplete;
-        onSequenceComplete = null;
+        Action callback = pendingAction;
+        pendingAction = null;
         if (callback == null)
         {
             return;

@@ -20,11 +20,11 @@ namespace Core
         protected override void Update(GameTime gameTime)
         {
             Profiler.BeginFrame();
-            UpdateClock(gameTime.TotalGameTime);
+            SetElapsedTime(gameTime.TotalGameTime);
             ApplyRenderSettings();
             MouseState mouse = ScaledMouse.GetScaledState();
             KeyboardState keyboard = Keyboard.GetState();
-            frameDelta = (float)gameTime.ElapsedGameTime.TotalSeconds;
+            DefaultScale = (float)gameTime.ElapsedGameTime.TotalSeconds;
             GameTime stepTime = gameTime;
 
             if (IsPausedAndHidden())
@@ -35,14 +35,14 @@ namespace Core
                 stepTime = new GameTime(gameTime.TotalGameTime, TimeSpan.FromSeconds(gameTime.ElapsedGameTime.TotalSeconds * 2));
             }
 
-            AudioManager.UpdateActiveSounds();
+            global::Effects2.AudioManager.UpdateActiveSounds();
             MessageTimes.Clear();
             ActiveDialog2?.Update(gameTime);
             Toasts.Advance((float)gameTime.ElapsedGameTime.TotalSeconds);
 
             // During a sequence only the sequence advances. The input snapshots are still stored,
             // so a key held through it does not read as a fresh press afterwards.
-            if (isSequenceActive)
+            if (confirmAccepted)
             {
                 UpdateSequence();
                 previousKeyboard = keyboard;
@@ -56,22 +56,22 @@ namespace Core
                 PreviousMouse = mouse;
                 previousKeyboard = keyboard;
             }
-            // The map from ActiveDialog is applied once, guarded by isMapApplied, and then
+            // The map from ActiveDialog is applied once, guarded by wasSuspended, and then
             // acknowledged. DecorBounds is assigned before the room rects and the spawner are
             // built from it.
-            if (ActiveDialog != null && !isMapApplied && ActiveDialog.HasMap() && ActiveDialog.IsMapReady())
+            if (ActiveDialog != null && !wasSuspended && ActiveDialog.GetIsLoaded() && ActiveDialog.GetIsPaused())
             {
-                Grid.LoadTilesWithObstacles(ActiveDialog.GetTiles(), ActiveDialog.GetObstacles());
-                Grid.DecorBounds = ActiveDialog.GetDecorBounds();
+                Grid.LoadTilesWithObstacles(ActiveDialog.GetTileIds(), ActiveDialog.GetTileFlags());
+                Grid.DecorBounds = ActiveDialog.GetCollisionRects();
                 Grid.BuildRoomRects();
                 // tileKinds is reallocated to match the new grid's dimensions whenever a map is
                 // applied.
                 tileKinds = new TileKind[Grid.grid.GetLength(0), Grid.grid.GetLength(1)];
                 ActiveLevel = new EnemySpawner(Grid.DecorBounds);
-                isMapApplied = true;
-                ActiveDialog.AcknowledgeMap();
+                wasSuspended = true;
+                ActiveDialog.RequestRoster();
             }
-            if (isEditorPreview && isInSession && !isDialogPending && mouse.LeftButton == ButtonState.Pressed && PreviousMouse.LeftButton != ButtonState.Pressed)
+            if (inputConsumed && IsTyping && !isDialogPending && mouse.LeftButton == ButtonState.Pressed && PreviousMouse.LeftButton != ButtonState.Pressed)
             {
                 if (GetBottomButtonBounds().Contains(mouse.Position))
                 {
@@ -79,7 +79,7 @@ namespace Core
                     return;
                 }
             }
-            if (!isInSession)
+            if (!IsTyping)
             {
                 // Outside a session, particles and the frame update run even while a dialog below
                 // takes the input.
@@ -105,25 +105,25 @@ namespace Core
                     base.Update(gameTime);
                     return;
                 }
-                if (loginDialog != null && isLoginOpen)
+                if (credits != null && creditsOpen)
                 {
-                    loginDialog.Update(gameTime, mouse, PreviousMouse, keyboard);
+                    credits.Update(gameTime, mouse, PreviousMouse, keyboard);
                     previousKeyboard = keyboard;
                     PreviousMouse = ScaledMouse.GetScaledState();
                     base.Update(gameTime);
                     return;
                 }
-                if (registerDialog != null && isRegisterOpen)
+                if (accountMenu != null && accountMenuOpen)
                 {
-                    registerDialog.Update(gameTime, mouse, PreviousMouse, keyboard, previousKeyboard);
+                    accountMenu.Update(gameTime, mouse, PreviousMouse, keyboard, previousKeyboard);
                     previousKeyboard = keyboard;
                     PreviousMouse = ScaledMouse.GetScaledState();
                     base.Update(gameTime);
                     return;
                 }
-                if (inputPrompt != null && isWaitingInput)
+                if (characterSelect != null && isWaitingInput)
                 {
-                    inputPrompt.Update(gameTime, mouse, PreviousMouse, keyboard, previousKeyboard);
+                    characterSelect.Update(gameTime, mouse, PreviousMouse, keyboard, previousKeyboard);
                     previousKeyboard = keyboard;
                     PreviousMouse = ScaledMouse.GetScaledState();
                     base.Update(gameTime);
@@ -145,20 +145,20 @@ namespace Core
                     base.Update(gameTime);
                     return;
                 }
-                if (isConfirmShown && confirmDialog?.IsOpen() is true)
+                if (isConfirmShown && mapSelect?.IsOpen() is true)
                 {
-                    confirmDialog.Update(gameTime, mouse, PreviousMouse, keyboard, previousKeyboard);
+                    mapSelect.Update(gameTime, mouse, PreviousMouse, keyboard, previousKeyboard);
                     previousKeyboard = keyboard;
                     PreviousMouse = ScaledMouse.GetScaledState();
                     base.Update(gameTime);
                     return;
                 }
-                if (isSaveSlotOpen && saveSlotDialog?.IsOpen() is true)
+                if (versusOpen && versusPanel?.IsOpen() is true)
                 {
                     // The slot source is refreshed before the dialog reads it, so the dialog shows
                     // current save slots.
-                    SaveSlotSource?.Refresh();
-                    saveSlotDialog.Update(gameTime, mouse, PreviousMouse, keyboard, previousKeyboard);
+                    SaveSlotSource?.Update();
+                    versusPanel.Update(gameTime, mouse, PreviousMouse, keyboard, previousKeyboard);
                     previousKeyboard = keyboard;
                     PreviousMouse = ScaledMouse.GetScaledState();
                     base.Update(gameTime);
@@ -166,9 +166,9 @@ namespace Core
                 }
             }
 
-            // Session length is measured in UTC wall-clock time from sessionStartTime, not in game
+            // Session length is measured in UTC wall-clock time from lastSaveTime, not in game
             // time. The session-closed flag stops repeat triggering once the return has begun.
-            if (isInSession && sessionId != 0 && !isSessionClosed && ((DateTime.UtcNow - sessionStartTime) > DayLength))
+            if (IsTyping && saveAttempts != 0 && !saveQueued && ((DateTime.UtcNow - lastSaveTime) > DayLength))
             {
                 Messages.Add(StringTable.SessionTimeoutMessage());
                 // A time entry is added alongside each message so the two lists stay
@@ -180,7 +180,7 @@ namespace Core
 
             // In main-mode sessions with an exit, input goes to the input controller and the frame
             // ends here. Escape only pauses from here; it never unpauses.
-            if (isInSession && Mode == Alignment.Main && HasExit() && InputController != null)
+            if (IsTyping && Mode == Alignment.Main && HasExit() && InputController != null)
             {
                 if (keyboard.IsKeyDown(Keys.Escape) && !previousKeyboard.IsKeyDown(Keys.Escape) && !IsPaused())
                 {
@@ -213,8 +213,8 @@ namespace Core
                 {
                     if (hasPendingMove)
                         CancelPendingMove();
-                    else if (isNameFieldFocused)
-                        isNameFieldFocused = false;
+                    else if (altPanelVisible)
+                        altPanelVisible = false;
                     else if (ClearSelection()) { }
                     else if (Actions?.IsCapturingInput() is true) { }
                     else if (InfoPanel?.IsOpen() is true)
@@ -225,9 +225,9 @@ namespace Core
                         Leaderboard.Close();
                     else if (Economy.IsOpen())
                         Economy.Close();
-                    else if (OverlayMenu?.IsOpen() is true)
+                    else if (OverlayMenu?.IsOpen is true)
                         OverlayMenu.Close();
-                    else if (Hud3.IsOpen())
+                    else if (Hud3.IsOpen)
                         Hud3.Close();
                     else if (ClickHandler.IsOpen)
                         ClickHandler.Close();
@@ -261,7 +261,7 @@ namespace Core
                         Actions?.Clear();
                         Board.ClearFocus();
                     }
-                    else if (isInSession)
+                    else if (IsTyping)
                         BuildMainMenu();
                 }
             }
@@ -270,7 +270,7 @@ namespace Core
             HandleMenuKeys(keyboard);
             HandleHealKey(keyboard);
             // The menu block applies only outside a session.
-            bool menuBlocked = !isInSession && isMenuBlocked;
+            bool menuBlocked = !IsTyping && wasRightDown;
             if (Embers.Count() > 0 && !showMessage && base.IsActive && !menuBlocked)
             {
                 // Units is refilled from Embers each frame, and the loop walks Units. A change to
@@ -292,20 +292,20 @@ namespace Core
                 // The portrait opens the info screen on release, and only when the release lands
                 // inside its bounds after a press.
                 bool pressed = mouse.LeftButton == ButtonState.Pressed;
-                if (!pressed && wasPortraitPressed)
+                if (!pressed && saveInProgress)
                 {
                     if (GetPortraitBounds().Contains(mouse.Position))
                     {
                         ShowInfoScreen();
                     }
                 }
-                wasPortraitPressed = pressed;
+                saveInProgress = pressed;
             }
             else
             {
                 // The press flag is reset whenever the portrait is unavailable, so a press begun
                 // then cannot fire on a later release.
-                wasPortraitPressed = false;
+                saveInProgress = false;
             }
             if (isDialogPending && NameInputDialog != null && NameInputDialog.IsOpen())
             {
@@ -329,13 +329,13 @@ namespace Core
             }
             if (isDialogPending && mouse.LeftButton == ButtonState.Pressed && PreviousMouse.LeftButton != ButtonState.Pressed)
             {
-                if (nameFieldBounds.Contains(mouse.Position))
+                if (altPanelBounds.Contains(mouse.Position))
                 {
-                    isNameFieldFocused = true;
+                    altPanelVisible = true;
                 }
-                else if (!nameFieldBounds.Contains(mouse.Position))
+                else if (!altPanelBounds.Contains(mouse.Position))
                 {
-                    isNameFieldFocused = false;
+                    altPanelVisible = false;
                 }
             }
 
@@ -343,7 +343,7 @@ namespace Core
             // update is skipped.
             if (isDialogPending && IsNoDialog())
             {
-                if (isNameFieldFocused)
+                if (altPanelVisible)
                 {
                     ReadNameKeys();
                 }
@@ -369,15 +369,15 @@ namespace Core
                 Profiler.EndSample();
                 if (ActiveDialog != null)
                 {
-                    ActiveDialog?.SendPlayerState(LocalPlayer.Position, LocalPlayer.GetFacing(), LocalPlayer.GetState());
+                    ActiveDialog?.SendHeroMovement(LocalPlayer.Position, LocalPlayer.GetFacing(), LocalPlayer.GetState());
                 }
             }
             if (Camera2 != null && base.IsActive && !IsPaused() && LocalPlayer != null)
             {
                 // Space recentres the camera, unless the name field or dialog has keyboard focus.
-                if (!(NameInputDialog?.HasFocus() is true || isNameFieldFocused) && keyboard.IsKeyDown(Keys.Space) && previousKeyboard.IsKeyUp(Keys.Space))
+                if (!(NameInputDialog?.HasFocus() is true || altPanelVisible) && keyboard.IsKeyDown(Keys.Space) && previousKeyboard.IsKeyUp(Keys.Space))
                 {
-                    if (GetIsFading() && player != null && !player.IsDead)
+                    if (GetIsFading() && player != null && !player.IsDead2())
                     {
                         Camera2.FocusOn(player.Position);
                     }
@@ -388,7 +388,7 @@ namespace Core
                 }
                 // While fading with a live player, the camera is pinned to player every frame, and
                 // the manual pan below is skipped.
-                if (GetIsFading() && player != null && !player.IsDead)
+                if (GetIsFading() && player != null && !player.IsDead2())
                 {
                     Camera2.FocusOn(player.Position);
                 }
@@ -439,15 +439,15 @@ namespace Core
 
             if (ActiveDialog != null)
             {
-                ActiveDialog.Poll();
-                Messages = ActiveDialog.GetMessages();
-                int[,] tiles = ActiveDialog.GetTiles();
+                ActiveDialog.Tick();
+                Messages = ActiveDialog.GetLogLines();
+                int[,] tiles = ActiveDialog.GetTileIds();
                 // The grid is built from the dialog only once; IsBuilt is set at the end of this
                 // block to prevent a rebuild.
-                if (ActiveDialog.HasMap() && !Grid.IsBuilt)
+                if (ActiveDialog.GetIsLoaded() && !Grid.IsBuilt)
                 {
                     Grid = new TileMap(base.Content, base.GraphicsDevice);
-                    Grid.LoadTilesWithObstacles(tiles, ActiveDialog.GetObstacles());
+                    Grid.LoadTilesWithObstacles(tiles, ActiveDialog.GetTileFlags());
                     Grid.ResetTiles();
                     if (!GetIsReady())
                     {
@@ -463,35 +463,35 @@ namespace Core
                         LocalPlayer.Position = CellCenter(openCell);
                     }
                     Grid.IsBuilt = true;
-                    Grid.DecorBounds = ActiveDialog?.GetDecorBounds();
+                    Grid.DecorBounds = ActiveDialog?.GetCollisionRects();
                     Grid.BuildRoomRects();
                     Minimap = new MinimapPanel(Grid, textures.GetAtlas());
                     Minimap.UpdateLayout(ScreenWidth, ScreenHeight);
                 }
                 // Decorations are applied only while the grid is not yet visible.
-                if (ActiveDialog.HasDecorations() && ActiveDialog.GetDecorations().Count > 0 && Grid != null && !Grid.IsVisible())
+                if (ActiveDialog.GetIsSyncing() && ActiveDialog.GetDecorations().Count > 0 && Grid != null && !Grid.IsVisible())
                 {
                     Grid.SetDecorations(ActiveDialog.GetDecorations());
                     Messages.Add(StringTable.CountPrefix() + ActiveDialog.GetDecorations().Count + StringTable.DecorationsSuffix());
                     MessageTimes.Add(0f);
                 }
-                if (ActiveDialog.HasPaintedCells() && Grid != null)
+                if (ActiveDialog.GetIsDirty() && Grid != null)
                 {
                     // Convert biome string to RoguelikeBiome enum, default to Lava if not specified
                     RoguelikeBiome biome;
-                    string biomeStr = ActiveDialog.GetBiome();
+                    string biomeStr = ActiveDialog.GetSessionName();
                     if (!Enum.TryParse<RoguelikeBiome>(biomeStr, true, out biome))
                     {
                         biome = RoguelikeBiome.Lava;
                     }
 
-                    Grid.PaintCells(ActiveDialog.GetPaintedCells(), biome);
+                    Grid.PaintCells(ActiveDialog.GetSpawnPoints(), biome);
 
                     // Room rects are rebuilt because painting changes cells. The painted cells are
                     // cleared so they are not reapplied next frame.
                     Grid.BuildRoomRects();
-                    ActiveDialog.ClearPaintedCells();
-                    Messages.Add(StringTable.CountPrefix() + ActiveDialog.GetPaintedCells().Count + StringTable.PaintedCellsSuffix());
+                    ActiveDialog.ClearDirty();
+                    Messages.Add(StringTable.CountPrefix() + ActiveDialog.GetSpawnPoints().Count + StringTable.PaintedCellsSuffix());
                     MessageTimes.Add(0f);
                 }
             }
@@ -500,9 +500,9 @@ namespace Core
             {
                 Board.Update(ScreenWidth, ScreenHeight, ScaledMouse.GetScaledState());
                 HandleLoadResult();
-                if (tutorial?.IsActive() is true)
+                if (Sidebar?.IsActive() is true)
                 {
-                    tutorial.Update(gameTime);
+                    Sidebar.Update(gameTime);
                 }
                 // Quest choices are allowed with no dialog, or for the host of a ready dialog.
                 bool canChoose = IsNoDialog() || (GetIsReady() && ActiveDialog != null && ActiveDialog.IsHost);
@@ -537,7 +537,7 @@ namespace Core
                         // send a duplicate.
                         if (GetIsReady() && ActiveDialog != null && ActiveDialog.IsHost)
                         {
-                            ActiveDialog.SubmitSelection(Quest.GetSelection(), Difficulty);
+                            ActiveDialog.SendDifficulty(Quest.GetSelection(), Difficulty);
                         }
                     }
                     // A modal quest ends the frame here, so nothing below runs while it is shown:
@@ -591,7 +591,7 @@ namespace Core
                 GetCamera().Update((float)stepTime.ElapsedGameTime.TotalSeconds);
 
                 AttackEffects.Update(stepTime);
-                EmberField.Update(stepTime);
+                ParticleField.Update(stepTime);
                 ParticleField.Update(stepTime);
                 Sparkles.Update((float)stepTime.ElapsedGameTime.TotalSeconds, GetLightingLevel(), Grid, Camera2);
                 RippleSystem.Update((float)stepTime.ElapsedGameTime.TotalSeconds);
@@ -663,16 +663,16 @@ namespace Core
                 bool leftClick = mouse.LeftButton == ButtonState.Pressed && PreviousMouse.LeftButton != ButtonState.Pressed && !interactionHandled;
                 // Any open modal panel, or the pointer over the shop, swallows the left click for
                 // every world handler below.
-                if (AnimationQueue.IsOpen || ClickHandler.IsOpen || Collision.IsOpen || Economy.IsOpen() || Hud3.IsOpen() || (Lobby?.IsOpen() is true) || (helmet?.IsOpen is true) || (AnimationPlayer?.IsOpen is true) || (BannerOverlay?.IsOpen() is true) || (MusicPlayer?.IsOpen is true) || (EventBanner?.IsOpen is true) || (CommandBar?.IsOpen is true) || (HintPanel?.IsOpen is true) || (Sound?.IsOpen() is true) || (ScoreBoard?.IsOpen() is true) || (OverlayMenu?.IsOpen() is true) || Shop.Contains(mouse.Position))
+                if (AnimationQueue.IsOpen || ClickHandler.IsOpen || Collision.IsOpen || Economy.IsOpen() || Hud3.IsOpen || (Lobby?.IsOpen() is true) || (helmet?.IsOpen is true) || (AnimationPlayer?.IsOpen is true) || (BannerOverlay?.IsOpen() is true) || (MusicPlayer?.IsOpen is true) || (EventBanner?.IsOpen is true) || (CommandBar?.IsOpen is true) || (HintPanel?.IsOpen is true) || (Sound?.IsOpen() is true) || (ScoreBoard?.IsOpen() is true) || (OverlayMenu?.IsOpen is true) || Shop.Contains(mouse.Position))
                 {
                     leftClick = false;
                 }
                 // A click on the ability bar toggles aim mode, opposite to the current fading
                 // state, and consumes the click.
-                if (leftClick && player != null && !player.IsDead && abilityBarBounds != Rectangle.Empty && abilityBarBounds.Contains(mouse.Position))
+                if (leftClick && player != null && !player.IsDead2() && abilityBarBounds != Rectangle.Empty && abilityBarBounds.Contains(mouse.Position))
                 {
                     SetAimMode(!GetIsFading());
-                    AudioManager.PlaySoundAt(EffectHost.GetClickSound(), 1f, null, null, 5000f);
+                    global::Effects2.AudioManager.PlaySoundAt(EffectHost.GetClickSound(), 1f, null, null, 5000f);
                     leftClick = false;
                 }
                 if (leftClick && IsLoading && ReplayRecorder != null)
@@ -685,10 +685,10 @@ namespace Core
                             IsSaveLoading = !IsSaveLoading;
                             break;
                         case WavePanel.PanelAction.StartClick:
-                            if (ActiveDialog2 != null && ActiveDialog2.IsOpen())
+                            if (ActiveDialog2 != null && ActiveDialog2.IsActionable())
                             {
-                                ActiveDialog2.Skip();
-                                AudioManager.PlaySoundAt(EffectHost.GetClickSound(), 1f, null, null, 5000f);
+                                ActiveDialog2.OnActionPressed();
+                                global::Effects2.AudioManager.PlaySoundAt(EffectHost.GetClickSound(), 1f, null, null, 5000f);
                                 break;
                             }
                             IsCursorVisible = false;
@@ -698,7 +698,7 @@ namespace Core
                             {
                                 TimeLimit = 5.0;
                             }
-                            AudioManager.PlaySoundAt(EffectHost.GetClickSound(), 1f, null, null, 5000f);
+                            global::Effects2.AudioManager.PlaySoundAt(EffectHost.GetClickSound(), 1f, null, null, 5000f);
                             break;
                         case WavePanel.PanelAction.ToggleClick:
                             setter.autoStart = !SettingsManager.Current.AutoStartWaves;
@@ -708,7 +708,7 @@ namespace Core
                             {
                                 IsCursorVisible = !setter.autoStart;
                             }
-                            AudioManager.PlaySoundAt(EffectHost.GetClickSound(), 1f, null, null, 5000f);
+                            global::Effects2.AudioManager.PlaySoundAt(EffectHost.GetClickSound(), 1f, null, null, 5000f);
                             break;
                     }
                 }
@@ -722,7 +722,7 @@ namespace Core
                 // LocalPlayer cannot take it, a LootBeacon is dropped at player's position so the
                 // item is not lost. The loop breaks straight after, so the enumeration stops once
                 // the overlay is closed.
-                if (rightClick && HasActiveLayout() && player != null && !player.IsDead && DirtyRects.Count > 0)
+                if (rightClick && HasActiveLayout() && player != null && !player.IsDead2() && DirtyRects.Count > 0)
                 {
                     foreach (var entry in DirtyRects)
                     {
@@ -737,7 +737,7 @@ namespace Core
                                     Rewards.Add(new LootBeacon(item, player.Position, item.Icon()));
                                 }
                                 CloseOverlay();
-                                AudioManager.PlaySoundAt(EffectHost.GetClickSound(), 1f, null, null, 5000f);
+                                global::Effects2.AudioManager.PlaySoundAt(EffectHost.GetClickSound(), 1f, null, null, 5000f);
                             }
                             rightClick = false;
                             break;
@@ -746,7 +746,7 @@ namespace Core
                 }
                 // A right-click inside the minimap moves player only if the point maps to a world
                 // position. Otherwise the click falls through to the world move below.
-                if (rightClick && GetIsFading() && player != null && !player.IsDead && !AnimationQueue.IsOpen && !ClickHandler.IsOpen && !Collision.IsOpen && !wasDragging && !Board.IsDragging() && !hadPendingMove && !hasPendingMove && !Board.IsMapOpen() && Minimap != null && SettingsManager.Current.ShowMinimap && Minimap.IsInsidePanel(mouse.Position))
+                if (rightClick && GetIsFading() && player != null && !player.IsDead2() && !AnimationQueue.IsOpen && !ClickHandler.IsOpen && !Collision.IsOpen && !wasDragging && !Board.IsDragging() && !hadPendingMove && !hasPendingMove && !Board.IsMapOpen() && Minimap != null && SettingsManager.Current.ShowMinimap && Minimap.IsInsidePanel(mouse.Position))
                 {
                     var minimapTarget = Minimap.ToWorldPosition(mouse.Position);
                     if (minimapTarget.HasValue)
@@ -769,7 +769,7 @@ namespace Core
                                 // isometric mapping when that is enabled.
                                 Vector2 screenTarget = Camera2.ScreenToWorld(new Vector2((float)mouse.X, (float)mouse.Y));
                                 Vector2 worldTarget = IsoGrid.IsometricEnabled ? IsoGrid.ScreenToWorld(screenTarget.X, screenTarget.Y) : screenTarget;
-                                if (GetIsFading() && player != null && !player.IsDead)
+                                if (GetIsFading() && player != null && !player.IsDead2())
                                 {
                                     player.MoveTo(worldTarget);
                                 }
@@ -786,7 +786,7 @@ namespace Core
                     Vector2 screenPoint = Camera2.ScreenToWorld(new Vector2((float)mouse.X, (float)mouse.Y));
                     Vector2 worldPoint = IsoGrid.IsometricEnabled ? IsoGrid.ScreenToWorld(screenPoint.X, screenPoint.Y) : screenPoint;
                     bool overPanel = (Actions?.Contains(mouse.Position) ?? false) || (hudPanel?.Contains(mouse.Position) ?? false);
-                    if (GetIsFading() && player != null && !player.IsDead)
+                    if (GetIsFading() && player != null && !player.IsDead2())
                     {
                         bool handled = false;
                         // Priority for the click: ability zones, then the auto-attack button, then
@@ -805,7 +805,7 @@ namespace Core
                         if (!handled && actionButtonBounds != Rectangle.Empty && actionButtonBounds.Contains(mouse.Position))
                         {
                             player.AutoAttack = !player.AutoAttack;
-                            AudioManager.PlaySoundAt(EffectHost.GetClickSound(), 1f, null, null, 5000f);
+                            global::Effects2.AudioManager.PlaySoundAt(EffectHost.GetClickSound(), 1f, null, null, 5000f);
                             handled = true;
                         }
                         if (!handled && ViewBounds != Rectangle.Empty && ViewBounds.Contains(mouse.Position))
@@ -814,7 +814,7 @@ namespace Core
                         }
                         if (!handled && HasActiveLayout() && !Board.IsDragging())
                         {
-                            if (GetPendingEntity() != null && HandlePendingClick(mouse))
+                            if (GetPendingEntity() != null && HandleActionPanelClick(mouse))
                             {
                                 handled = true;
                             }
@@ -900,20 +900,20 @@ namespace Core
                         bool blocked = Board.IsDragging() || (InfoPanel != null && InfoPanel.IsOpen() && InfoPanel.IsDragging());
                         if (GetPendingEntity() != null && !hasPendingMove)
                         {
-                            if (!HandlePendingClick(mouse) && !Board.IsHovered() && !overPanel && !blocked && (Hud?.IsMouseOver() is not true))
+                            if (!HandleActionPanelClick(mouse) && !Board.IsHovered() && !overPanel && !blocked && (Hud?.IsMouseOver() is not true))
                             {
-                                HandleWorldClick(worldPoint);
+                                SelectAt(worldPoint);
                             }
                         }
                         else if (!hasPendingMove)
                         {
                             if (!(Actions?.HandleClick(mouse, false) is true) && !Board.IsHovered() && !overPanel && !blocked && (Hud?.IsMouseOver() is not true))
                             {
-                                HandleWorldClick(worldPoint);
+                                SelectAt(worldPoint);
                             }
                         }
                     }
-                    if (Board.IsMapOpen() && Board.GetMode() == BoardMode.Inventory)
+                    if (Board.IsMapOpen() && Board.GetMode() == PanelMode.Inventory)
                     {
                         for (int i = 0; i < Board.GetSlots().Count; i++)
                         {
@@ -942,11 +942,11 @@ namespace Core
                 }
             }
             // The cooldown keeps decreasing below zero; nothing here clamps it.
-            hintCooldown -= (float)gameTime.ElapsedGameTime.TotalSeconds;
+            wheelZoom -= (float)gameTime.ElapsedGameTime.TotalSeconds;
             // The deferred overlay opens once, and only after the animation queue has closed.
-            if (pendingOverlay && HasActiveLayout() && player != null && !AnimationQueue.IsOpen && OverlayMenu != null && !OverlayMenu.IsOpen())
+            if (bonusAnnounced && HasActiveLayout() && player != null && !AnimationQueue.IsOpen && OverlayMenu != null && !OverlayMenu.IsOpen)
             {
-                pendingOverlay = false;
+                bonusAnnounced = false;
                 OverlayMenu.Open();
             }
 
@@ -960,7 +960,7 @@ namespace Core
             {
                 Sound.Update(gameTime);
             }
-            else if (OverlayMenu != null && OverlayMenu.IsOpen())
+            else if (OverlayMenu != null && OverlayMenu.IsOpen)
             {
                 OverlayMenu.Update(gameTime);
             }
@@ -1010,16 +1010,16 @@ namespace Core
                 InfoPanel.Update(gameTime);
             }
 
-            if (tooltipPanel != null && tooltipPanel.IsOpen() && !isDialogPending)
+            if (Tutorial != null && Tutorial.IsOpen() && !isDialogPending)
             {
-                tooltipPanel.Update(gameTime);
+                Tutorial.Update(gameTime);
             }
             Actions?.Update(gameTime);
             hudPanel?.Update(gameTime);
             // A hidden HUD panel drops the inspected enemy.
             if (hudPanel != null && !hudPanel.IsVisible)
             {
-                SetInspectedEnemy((Enemy)null);
+                SetActiveEntity((Enemy)null);
             }
             if (Hud != null && Hud.IsInspecting())
             {
@@ -1027,7 +1027,7 @@ namespace Core
                 Hud.SetDetailAnchor(Rectangle.Empty);
                 Hud.Update(gameTime);
             }
-            else if (Hud != null && isInSession && Actions != null && Actions.IsVisible() && Actions.GetSelected()?.IsMoving != true)
+            else if (Hud != null && IsTyping && Actions != null && Actions.IsVisible() && Actions.GetSelected()?.IsMoving != true)
             {
                 Hud.SetAnchor(Actions.GetBounds());
                 Hud.SetDetailAnchor(Actions.GetDetailBounds());
@@ -1059,7 +1059,7 @@ namespace Core
             {
                 Minimap.UpdateLayout(ScreenWidth, ScreenHeight);
                 // The hovered cell is null when the minimap is hidden and nothing listens for it.
-                hoveredMinimapCell = !SettingsManager.Current.ShowMinimap && !HasListeners() ? ((Microsoft.Xna.Framework.Point?)null) : Minimap.FindTargetAt(ScaledMouse.GetScaledState().Position);
+                hoveredCell = !SettingsManager.Current.ShowMinimap && !HasListeners() ? ((Microsoft.Xna.Framework.Point?)null) : Minimap.FindTargetAt(ScaledMouse.GetScaledState().Position);
             }
 
             // The snapshots are stored last, so next frame's press-edge checks compare against
@@ -1079,7 +1079,7 @@ namespace Core
             {
                 if (mouse.LeftButton == ButtonState.Pressed)
                 {
-                    if (activateButtonBounds.Contains(mouse.Position))
+                    if (ViewportBounds.Contains(mouse.Position))
                     {
                         // The predicate delegate is created once and cached through ??=.
                         InstanceMatch match = new InstanceMatch
@@ -1097,7 +1097,7 @@ namespace Core
                             {
                                 return;
                             }
-                            GetInstance().ActiveDialog.SendCommand(cell, StringTable.ActivateCommand(), match.target.CurrentIndex);
+                            GetInstance().ActiveDialog.SendObjectTag(cell, StringTable.ActivateCommand(), match.target.CurrentIndex);
                         }
                         match.target.TryRunAction(false, false);
                     }

@@ -49,7 +49,7 @@ namespace Core
                     // gives 0 and 390 gives (390-100-10)/280 = 1.
                     var ratio = (mouseState.X - x - width / 2f) / (trackWidth - width);
                     DefaultVolume = MathHelper.Clamp(ratio, 0, 1);
-                    AudioManager.SetSfxVolume(DefaultVolume);
+                    global::Effects2.AudioManager.SetSfxVolume(DefaultVolume);
                 }
 
                 // Recomputed every frame from DefaultVolume, so the thumb also follows volume
@@ -61,7 +61,7 @@ namespace Core
         {
             if (ScaledMouse.GetScaledState().RightButton == ButtonState.Pressed && PreviousMouse.RightButton == ButtonState.Released)
             {
-                if (Board.IsOpen() && Board.GetMode() == PanelMode.Stash)
+                if (Board.IsOpen() && Board.GetMode() == PanelMode.Inventory)
                 {
                     MouseState mouseState = ScaledMouse.GetScaledState();
                     for (int i = 0; i < Board.GetSlots().Count; i++)
@@ -99,7 +99,7 @@ namespace Core
                 MouseState mouseState2 = ScaledMouse.GetScaledState();
                 for (int j = 0; j < GetPendingEntity().StoredItems.Count; j++)
                 {
-                    if (GetPendingSlotBounds(j).Contains(mouseState2.Position))
+                    if (GetSlotBounds(j).Contains(mouseState2.Position))
                     {
                         // Inventory holds at most 50 items. When it is full, the container is left
                         // untouched.

@@ -22,10 +22,10 @@ public partial class GameSession : Microsoft.Xna.Framework.Game
         this.DrawPanel();
         base.GraphicsDevice.Clear(Color.Black);
         this.ApplyRenderSettings();
-        // The scale is sampled before and after f(), so layout is redone only on frames where it
+        // The scale is sampled before and after RefreshUiScale(), so layout is redone only on frames where it
         // differs.
         float previousScale = GameSession.GetUiScale();
-        this.f();
+        RefreshUiScale();
         bool scaleChanged = previousScale != GameSession.GetUiScale();
         // Screen size is in UI units: viewport divided by scale, rounded. For example, 1920x1080
         // at scale 1.5 gives 1280x720, and 1366 at 1.25 gives 1093.
@@ -39,48 +39,48 @@ public partial class GameSession : Microsoft.Xna.Framework.Game
             this.Minimap?.A(this.ScreenWidth, this.ScreenHeight);
             this.Leaderboard?.A(this.ScreenWidth, this.ScreenHeight);
         }
-        if (this.hpz)
+        if (this.confirmAccepted)
         {
             this.spriteBatch.Begin(SpriteSortMode.Deferred, null, null, null, null, null, new Matrix?(GameSession.GetUiScaleMatrix()));
             this.DrawLevelDialog();
             this.spriteBatch.End();
-            this.hqe = true;
+            this.isProgressVisible = true;
             base.Draw(gameTime);
             return;
         }
-        if (this.Mode == Alignment.MapList && this.hpw != null && this.hpw.IsActive)
+        if (this.Mode == Alignment.MapList && this.mapList != null && this.mapList.IsActive)
         {
             base.GraphicsDevice.Clear(Color.Black);
             this.spriteBatch.Begin(SpriteSortMode.Deferred, null, null, null, null, null, new Matrix?(GameSession.GetUiScaleMatrix()));
             this.DrawBackdrop();
-            this.hpw.Draw(this.spriteBatch);
+            this.mapList.Draw(this.spriteBatch);
             this.spriteBatch.End();
             base.Draw(gameTime);
             return;
         }
-        if (this.Mode == Alignment.MapEditor && this.hpv != null && this.hpv.IsActive)
+        if (this.Mode == Alignment.MapEditor && this.mapEditor != null && this.mapEditor.IsActive)
         {
             base.GraphicsDevice.Clear(new Color(20, 15, 30));
             this.spriteBatch.Begin(SpriteSortMode.Deferred, null, null, null, null, null, new Matrix?(GameSession.GetUiScaleMatrix()));
-            this.hpv.Draw(this.spriteBatch);
+            this.mapEditor.Draw(this.spriteBatch);
             this.spriteBatch.End();
             base.Draw(gameTime);
             return;
         }
-        if (this.hit && this.Mode == Alignment.Ended && this.HasExit() && this.InputController != null)
+        if (this.IsTyping && this.Mode == Alignment.Ended && this.HasExit() && this.InputController != null)
         {
             base.GraphicsDevice.Clear(Color.Black);
             this.GetCamera().ResetRedraw();
             this.spriteBatch.Begin(SpriteSortMode.Deferred, null, null, null, null, null, new Matrix?(GameSession.GetUiScaleMatrix()));
             this.InputController.A(this.spriteBatch);
-            this.BE();
+            this.DrawChatPanel();
             this.spriteBatch.End();
             base.Draw(gameTime);
             return;
         }
         // Menu screen. Backdrop layers go under the light composite, while the logo, cards and
         // portrait are drawn after it so they stay unlit.
-        if (!this.hit)
+        if (!this.IsTyping)
         {
             base.GraphicsDevice.Clear(Color.Black);
             if (SettingsManager.Current.DynamicLighting)
@@ -119,40 +119,40 @@ public partial class GameSession : Microsoft.Xna.Framework.Game
             {
                 this.SettingsDialog.A(this.spriteBatch, this.ScreenWidth, this.ScreenHeight);
             }
-            if (this.hps != null && this.hpt)
+            if (this.credits != null && this.creditsOpen)
             {
-                this.hps.A(this.spriteBatch, this.ScreenWidth, this.ScreenHeight);
+                this.credits.A(this.spriteBatch, this.ScreenWidth, this.ScreenHeight);
             }
-            if (this.hpi != null && this.hpj)
+            if (this.accountMenu != null && this.accountMenuOpen)
             {
-                this.hpi.A(this.spriteBatch, this.ScreenWidth, this.ScreenHeight);
+                this.accountMenu.A(this.spriteBatch, this.ScreenWidth, this.ScreenHeight);
             }
-            if (this.hug != null && this.isWaitingInput)
+            if (this.characterSelect != null && this.isWaitingInput)
             {
-                this.hug.A(this.spriteBatch, this.ScreenWidth, this.ScreenHeight);
+                this.characterSelect.A(this.spriteBatch, this.ScreenWidth, this.ScreenHeight);
             }
-            if (this.isConfirmShown && this.hpx != null && this.hpx.A())
+            if (this.isConfirmShown && this.mapSelect != null && this.mapSelect.A())
             {
-                this.hpx.A(this.spriteBatch);
+                this.mapSelect.A(this.spriteBatch);
             }
-            if (this.hqi && this.hqh != null && this.hqh.A())
+            if (this.versusOpen && this.versusPanel != null && this.versusPanel.A())
             {
-                this.hqh.A(this.spriteBatch);
+                this.versusPanel.A(this.spriteBatch);
             }
             if (UpdateChecker.IsUpdatePending)
             {
                 // Created once on first need and reused.
-                if (this.hpk == null)
+                if (this.gameOverDialog == null)
                 {
-                    this.hpk = new global::Hud.GameOverDialog(this.Font, this.pixelTexture);
+                    this.gameOverDialog = new global::Hud.GameOverDialog(this.Font, this.pixelTexture);
                 }
-                this.hpk.Draw(this.spriteBatch, this.ScreenWidth, this.ScreenHeight);
+                this.gameOverDialog.Draw(this.spriteBatch, this.ScreenWidth, this.ScreenHeight);
             }
             this.spriteBatch.End();
             base.Draw(gameTime);
             return;
         }
-        bool hasWorld = this.hit && this.Grid != null && this.Camera2 != null;
+        bool hasWorld = this.IsTyping && this.Grid != null && this.Camera2 != null;
         bool useLighting = hasWorld && SettingsManager.Current.DynamicLighting;
         bool useBloom = hasWorld && SettingsManager.Current.BloomEnabled;
         // Effects load lazily from textures on first use. If the textures are not there yet, bloom
@@ -214,9 +214,9 @@ public partial class GameSession : Microsoft.Xna.Framework.Game
             Profiler.BeginSample(StringTable.eJ());
             LightRenderer lights = this.GetCamera();
             // With an active layout, the boss ambient colour wins, then the fixed dark colour when
-            // placing, then hyq, then the default. The result is brightened by 1.15 on every
+            // placing, then OverrideTint, then the default. The result is brightened by 1.15 on every
             // channel, e.g. (30, 24, 46) becomes about (34, 27, 52); alpha stays clamped at 255.
-            Color clearColor = !this.HasActiveLayout() ? this.LightingSource.ComputeTint(deltaSeconds, this.GetElapsedTime().TotalSeconds, this.hasLights) : ((App.Rendering.BossController.GetAmbientColor() ?? (this.CanPlace ? new Color(7, 6, 14) : (this.hyq ?? new Color(30, 24, 46)))) * 1.15f);
+            Color clearColor = !this.HasActiveLayout() ? this.LightingSource.ComputeTint(deltaSeconds, this.GetElapsedTime().TotalSeconds, this.hasLights) : ((App.Rendering.BossController.GetAmbientColor ?? (this.CanPlace ? new Color(7, 6, 14) : (this.OverrideTint ?? new Color(30, 24, 46)))) * 1.15f);
             lights.ClearColor = clearColor;
             this.DrawLighting();
             Action<SpriteBatch, GameCamera> drawEffects = null;
@@ -270,10 +270,10 @@ public partial class GameSession : Microsoft.Xna.Framework.Game
         {
             this.Achievements.BeginCapture(base.GraphicsDevice, base.GraphicsDevice.Viewport.Width, base.GraphicsDevice.Viewport.Height);
         }
-        if (IsoGrid.ExternalProjectorEnabled && hasWorld && this.hiy != null)
+        if (IsoGrid.ExternalProjectorEnabled && hasWorld && this.Renderer3D != null)
         {
             Profiler.BeginSample(StringTable.eK());
-            this.hiy.Draw(base.GraphicsDevice, this.Camera2, this.Grid, (float)this.GetElapsedTime().TotalSeconds);
+            this.Renderer3D.Draw(base.GraphicsDevice, this.Camera2, this.Grid, (float)this.GetElapsedTime().TotalSeconds);
             Profiler.EndSample();
         }
         Profiler.BeginSample(StringTable.ek());
@@ -358,7 +358,7 @@ public partial class GameSession : Microsoft.Xna.Framework.Game
             this.FallbackScreen?.B(this.spriteBatch);
             if (this.ActiveDialog != null)
             {
-                foreach (HeroActor actor in this.ActiveDialog.f().Values)
+                foreach (HeroActor actor in this.ActiveDialog.GetHeroesById().Values)
                 {
                     actor.Draw(this.spriteBatch);
                 }
@@ -367,10 +367,10 @@ public partial class GameSession : Microsoft.Xna.Framework.Game
             {
                 hero.Draw(this.spriteBatch);
             }
-            this.ActiveDialog2?.F()?.A(this.spriteBatch);
+            this.ActiveDialog2?.Hero()?.A(this.spriteBatch);
             if (this.ActiveDialog != null)
             {
-                foreach (HeroActor actor in this.ActiveDialog.G().Values)
+                foreach (HeroActor actor in this.ActiveDialog.GetPendingHeroes().Values)
                 {
                     actor.Draw(this.spriteBatch);
                 }
@@ -401,7 +401,7 @@ public partial class GameSession : Microsoft.Xna.Framework.Game
         }
         Profiler.EndSample();
         Profiler.BeginSample(StringTable.em());
-        // With the external projector, the particle system is drawn by hiy.DrawEffects after the
+        // With the external projector, the particle system is drawn by Renderer3D.DrawEffects after the
         // batch ends, so it is skipped here to avoid drawing it twice.
         if (!IsoGrid.ExternalProjectorEnabled)
         {
@@ -411,19 +411,19 @@ public partial class GameSession : Microsoft.Xna.Framework.Game
         Sparkles.Draw(this.spriteBatch);
         if (!IsoGrid.ExternalProjectorEnabled)
         {
-            EmberField.DrawTarget(this.spriteBatch);
+            ParticleField.DrawTarget(this.spriteBatch);
         }
         Profiler.EndSample();
         Profiler.BeginSample(StringTable.eN());
         this.player?.b(this.spriteBatch);
-        this.ActiveDialog2?.F()?.B(this.spriteBatch);
+        this.ActiveDialog2?.Hero()?.B(this.spriteBatch);
         if (this.ActiveDialog != null)
         {
-            foreach (HeroActor actor in this.ActiveDialog.f().Values)
+            foreach (HeroActor actor in this.ActiveDialog.GetHeroesById().Values)
             {
                 actor.DrawCharge(this.spriteBatch);
             }
-            foreach (HeroActor actor in this.ActiveDialog.G().Values)
+            foreach (HeroActor actor in this.ActiveDialog.GetPendingHeroes().Values)
             {
                 actor.DrawCharge(this.spriteBatch);
             }
@@ -438,10 +438,10 @@ public partial class GameSession : Microsoft.Xna.Framework.Game
         // The world batch must end here before device-level passes switch render targets.
         this.spriteBatch.End();
         Profiler.EndSample();
-        if (IsoGrid.ExternalProjectorEnabled && hasWorld && this.hiy != null)
+        if (IsoGrid.ExternalProjectorEnabled && hasWorld && this.Renderer3D != null)
         {
             Profiler.BeginSample(StringTable.eO());
-            this.hiy.DrawEffects(base.GraphicsDevice, this.GetParticleSystem(), (float)this.GetElapsedTime().TotalSeconds);
+            this.Renderer3D.DrawEffects(base.GraphicsDevice, this.GetParticleSystem(), (float)this.GetElapsedTime().TotalSeconds);
             Profiler.EndSample();
         }
         // The relief texture and output are passed only while Options is rendering this frame;
@@ -479,8 +479,8 @@ public partial class GameSession : Microsoft.Xna.Framework.Game
         AmbientEffects.DrawFrostOverlay(this.spriteBatch);
         // The fraction is D()/c() in doubles, and c() > 0 guards the division; e.g. 30 of 120
         // gives 0.25. Otherwise -1 is passed.
-        PulseOverlay.Draw(this.spriteBatch, this.textures?.A(), this.ScreenWidth, this.ScreenHeight, (this.HasActiveLayout() && this.hit && this.player != null && !this.player.z() && this.player.c() > 0L) ? (float)((double)this.player.D() / (double)this.player.c()) : -1f, this.GetElapsedTime().TotalSeconds);
-        if (this.hui && this.hit && !this.isDialogPending && this.textures?.A() != null)
+        PulseOverlay.Draw(this.spriteBatch, this.textures?.A(), this.ScreenWidth, this.ScreenHeight, (this.HasActiveLayout() && this.IsTyping && this.player != null && !this.player.z() && this.player.c() > 0L) ? (float)((double)this.player.D() / (double)this.player.c()) : -1f, this.GetElapsedTime().TotalSeconds);
+        if (this.inputConsumed && this.IsTyping && !this.isDialogPending && this.textures?.A() != null)
         {
             Rectangle buttonBounds = this.GetBottomButtonBounds();
             bool hovered = buttonBounds.Contains(ScaledMouse.GetScaledState().Position);
@@ -517,7 +517,7 @@ public partial class GameSession : Microsoft.Xna.Framework.Game
         if (this.Board != null)
         {
             this.Board.A(this.spriteBatch);
-            bool showQuest = this.IsNoDialog() || (this.GetIsReady() && this.ActiveDialog != null && this.ActiveDialog.ntm);
+            bool showQuest = this.IsNoDialog() || (this.GetIsReady() && this.ActiveDialog != null && this.ActiveDialog.IsHost);
             if (this.Quest != null && showQuest)
             {
                 this.Quest.A(this.spriteBatch);
@@ -534,7 +534,7 @@ public partial class GameSession : Microsoft.Xna.Framework.Game
         bool canShowActions = this.Actions?.CanShow() ?? false;
         if (!canShowActions)
         {
-            this.Bf();
+            this.DrawOverlayPanels();
             this.DrawUnitCard();
             this.Actions?.DrawDropdownToggle(this.spriteBatch);
         }
@@ -543,8 +543,8 @@ public partial class GameSession : Microsoft.Xna.Framework.Game
         {
             this.DrawPaused();
         }
-        this.BF();
-        this.BE();
+        this.DrawEmbers();
+        this.DrawChatPanel();
         this.DrawAbilityButton();
         this.DrawHotbar();
         this.DrawSlotMeter();
@@ -574,7 +574,7 @@ public partial class GameSession : Microsoft.Xna.Framework.Game
         this.AnimationPlayer?.A(this.spriteBatch);
         this.CommandBar?.A(this.spriteBatch);
         this.HintPanel?.A(this.spriteBatch);
-        this.hya?.A(this.spriteBatch);
+        this.Sidebar?.A(this.spriteBatch);
         this.OverlayMenu?.A(this.spriteBatch);
         this.Sound?.A(this.spriteBatch);
         this.ScoreBoard?.A(this.spriteBatch);
@@ -588,7 +588,7 @@ public partial class GameSession : Microsoft.Xna.Framework.Game
         this.AudioManager?.A(this.spriteBatch, this.ScreenWidth, this.ScreenHeight);
         if (canShowActions && this.Mode != Alignment.Ended)
         {
-            this.Bf();
+            this.DrawOverlayPanels();
             if (this.Actions.IsFinished())
             {
                 this.DrawUnitCard();
@@ -623,9 +623,9 @@ public partial class GameSession : Microsoft.Xna.Framework.Game
             this.spriteBatch.Draw(this.textures.A(), new Rectangle(0, 0, this.ScreenWidth, this.ScreenHeight), Color.Black * 0.55f);
             this.Minimap.A(this.spriteBatch, this.LocalPlayer.kwl);
         }
-        if (this.hnq != null && this.hnq.A() && !this.isDialogPending)
+        if (this.Tutorial != null && this.Tutorial.A() && !this.isDialogPending)
         {
-            this.hnq.A(this.spriteBatch);
+            this.Tutorial.A(this.spriteBatch);
         }
         this.DrawBanner2();
         if (SettingsManager.Current.ShowFps)
@@ -636,10 +636,10 @@ public partial class GameSession : Microsoft.Xna.Framework.Game
         {
             this.DrawMenuOverlay();
         }
-        // While the shop reports true, BE and the name input are drawn again so they sit above it.
+        // While the shop reports true, DrawChatPanel and the name input are drawn again so they sit above it.
         if (this.Shop.A(this.spriteBatch))
         {
-            this.BE();
+            this.DrawChatPanel();
             if (this.isDialogPending && this.NameInputDialog != null && this.NameInputDialog.A())
             {
                 this.NameInputDialog.A(this.spriteBatch, this.ScreenWidth, this.ScreenHeight, false);
@@ -665,31 +665,31 @@ public partial class GameSession : Microsoft.Xna.Framework.Game
     {
         // Frames are counted over windows of at least 0.5 s, e.g. 31 frames in 0.516 s is about
         // 60.1.
-        this.hrm++;
-        this.hrl += (float)gameTime.ElapsedGameTime.TotalSeconds;
-        if (this.hrl >= 0.5f)
+        this.lastScore++;
+        this.textPulse += (float)gameTime.ElapsedGameTime.TotalSeconds;
+        if (this.textPulse >= 0.5f)
         {
-            this.hrn = (float)this.hrm / this.hrl;
-            this.hrm = 0;
-            this.hrl = 0f;
-            this.hro = null;
+            this.scoreAnim = (float)this.lastScore / this.textPulse;
+            this.lastScore = 0;
+            this.textPulse = 0f;
+            this.lastStatusText = null;
         }
         // The text is rebuilt and measured only when a window closes, not every frame.
-        if (this.hro == null)
+        if (this.lastStatusText == null)
         {
-            this.hro = $"{StringTable.es()}{this.hrn.ToString(StringTable.DX())}";
-            this.hrp = this.Font.MeasureString(this.hro);
+            this.lastStatusText = $"{StringTable.es()}{this.scoreAnim.ToString(StringTable.DX())}";
+            this.HeaderSize = this.Font.MeasureString(this.lastStatusText);
         }
-        string text = this.hro;
+        string text = this.lastStatusText;
         Vector2 position = new Vector2(10f, 10f);
         // Scaled by 0.8 to match the draw scale, with 5 pixels of horizontal and 3 of vertical
         // padding around the text.
-        Vector2 size = this.hrp * 0.8f;
+        Vector2 size = this.HeaderSize * 0.8f;
         Rectangle bounds = new Rectangle((int)position.X - 5, (int)position.Y - 3, (int)size.X + 10, (int)size.Y + 6);
         Color background = new Color(12, 10, 22) * 0.8f;
         Color border = new Color(138, 43, 226) * 0.5f;
         // Green at 55 or more, gold at 30 or more, red below.
-        Color textColor = (this.hrn >= 55f) ? new Color(100, 255, 100) : ((this.hrn >= 30f) ? new Color(255, 215, 0) : new Color(255, 80, 80));
+        Color textColor = (this.scoreAnim >= 55f) ? new Color(100, 255, 100) : ((this.scoreAnim >= 30f) ? new Color(255, 215, 0) : new Color(255, 80, 80));
         Rectangle outline = bounds;
         outline.Inflate(1, 1);
         this.spriteBatch.Draw(this.pixelTexture, outline, border);
@@ -698,7 +698,7 @@ public partial class GameSession : Microsoft.Xna.Framework.Game
     }
 
     /// <summary>
-    /// Sets hnn only when a matching building exists; otherwise it keeps its last value.
+    /// Sets ViewportBounds only when a matching building exists; otherwise it keeps its last value.
     /// </summary>
     public void PositionNotice()
     {
@@ -720,7 +720,7 @@ public partial class GameSession : Microsoft.Xna.Framework.Game
             int margin = 20;
             // Right margin 20, 100 above the bottom, e.g. 1280x720 gives (980, 570, 280, 50).
             Rectangle bounds = new Rectangle(screenWidth - width - margin, screenHeight - height - 100, width, height);
-            GameSession.GetInstance().hnn = bounds;
+            GameSession.GetInstance().ViewportBounds = bounds;
         }
     }
 

@@ -345,7 +345,7 @@ namespace Core
             // Only the emblem grows on hover, since rect was copied earlier. The name line also
             // drops 3px because it is placed from adventurBox.Bottom.
             if (isHover) adventurBox.Inflate(3, 3);
-            DrawRankEmblem(this.spriteBatch, this.ParticleTexture, PlayerProfile.Division, adventurBox, 1f);
+            DrawFrame(this.spriteBatch, this.ParticleTexture, PlayerProfile.Division, adventurBox, 1f);
             
             System.String advName = PlayerProfile.RankTitle;
             // Division 5 and above uses a different RP suffix.
@@ -651,7 +651,7 @@ namespace Core
             {
                 return cached;
             }
-            cached = this.BuildLabel(text);
+            cached = this.BuildMessageLabel(text);
             this.PendingChanges[index] = cached;
             return cached;
         }

@@ -69,7 +69,7 @@ namespace Core
         internal WorldRenderer Renderer3D;
         internal SoundBank EffectHost;
         internal TileMap Grid;
-        internal Hero LocalPlayer;
+        internal global::Effects2.Hero LocalPlayer;
         internal EnemySpawner ActiveLevel;
         internal bool IsLevelActive;
         private bool levelLoaded;

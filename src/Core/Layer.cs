@@ -17,6 +17,22 @@ namespace Core
 		Lighting,
 		Weather,
 		Interface,
-		Debug
+		Debug,
+		/// <summary>
+		/// Short names of the same layers, in order.
+		/// </summary>
+		A = Background,
+		a = Ground,
+		B = Decals,
+		b = Shadows,
+		C = Objects,
+		c = Units,
+		D = Projectiles,
+		d = Effects,
+		E = Overlay,
+		e = Lighting,
+		F = Weather,
+		f = Interface,
+		G = Debug
 	}
 }

@@ -11,6 +11,25 @@ namespace Core
 		Normal,
 		High,
 		Higher,
-		Highest
+		Highest,
+		/// <summary>
+		/// The stat names, one for each rank in order, and their short names used by the loadout
+		/// rows. Mastery and Power are the same stat, capped at 40 points.
+		/// </summary>
+		Vigor = Lowest,
+		Strength = Lower,
+		Dexterity = Low,
+		Spirit = Normal,
+		Toughness = High,
+		Wisdom = Higher,
+		Mastery = Highest,
+		Power = Mastery,
+		A = Vigor,
+		a = Strength,
+		B = Dexterity,
+		b = Spirit,
+		C = Toughness,
+		c = Wisdom,
+		D = Mastery
 	}
 }

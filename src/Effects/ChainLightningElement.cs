@@ -49,7 +49,7 @@ namespace Effects
                 {
                     return false;
                 }
-                return (!AutoBuilder.A(enemy.kfd, Tint().lqo)) ? (Vector2.Distance(origin, enemy.BH().Center.ToVector2()) <= range) : false;
+                return (!AutoBuilder.A(enemy.Lane, Tint().lqo)) ? (Vector2.Distance(origin, enemy.BH().Center.ToVector2()) <= range) : false;
             }), (Enemy enemy) => Vector2.Distance(origin, enemy.BH().Center.ToVector2())));
             if (found != null)
             {
@@ -132,7 +132,7 @@ namespace Effects
                 return;
             }
             // Enemies that match the tint's lqo value take no damage and spawn no fragments.
-            if (target.kfd != Tint().lqo)
+            if (target.Lane != Tint().lqo)
             {
                 Vector2 hitPosition = Position;
                 target.A(Damage, Tint().K(), Tint(), false, null, 1f, HitInterval());
@@ -159,7 +159,7 @@ namespace Effects
                 {
                     return false;
                 }
-                return enemy != target && enemy.kfd != Tint().lqo;
+                return enemy != target && enemy.Lane != Tint().lqo;
             }), (Enemy enemy) => Vector2.Distance(center, enemy.BH().Center.ToVector2()) <= ChainRange), (Enemy enemy) => Vector2.Distance(center, enemy.BH().Center.ToVector2())), MaxChainTargets));
             if (targets.Count == 0)
             {

@@ -179,9 +179,9 @@ namespace Effects
             // Below the threshold, the bonus scales with how far under it the enemy is. With
             // threshold 0.5 and bonus 0.2, an enemy at 25% of kfn has ratio 0.5 and takes 1.1×
             // damage.
-            if (hit_tile.A() < hit_tile.kfn * this.RetargetOnLoss())
+            if (hit_tile.A() < hit_tile.MaxHealth * this.RetargetOnLoss())
             {
-                float healthRatio = hit_tile.A() / (float)(hit_tile.kfn * this.RetargetOnLoss());
+                float healthRatio = hit_tile.A() / (float)(hit_tile.MaxHealth * this.RetargetOnLoss());
                 float multiplier = 1f + this.TrackingEnd() * (1f - healthRatio);
                 // The cast to int truncates, so very large damage values would wrap around.
                 damage = (int)((float)damage * multiplier);
@@ -194,12 +194,12 @@ namespace Effects
                 // separately.
                 foreach (Enemy item in hit_tiles)
                 {
-                    if (item.b() && Vector2.Distance(item.kfg, this.Position) <= base.TurnRate())
+                    if (item.b() && Vector2.Distance(item.Position, this.Position) <= base.TurnRate())
                     {
                         long splashDamage = damage;
-                        if (item.A() < item.kfn * this.RetargetOnLoss())
+                        if (item.A() < item.MaxHealth * this.RetargetOnLoss())
                         {
-                            float itemHealthRatio = item.A() / (float)(item.kfn * this.RetargetOnLoss());
+                            float itemHealthRatio = item.A() / (float)(item.MaxHealth * this.RetargetOnLoss());
                             float itemMultiplier = 1f + this.TrackingEnd() * (1f - itemHealthRatio);
                             splashDamage = (int)((float)splashDamage * itemMultiplier);
                         }

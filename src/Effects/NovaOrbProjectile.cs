@@ -130,7 +130,7 @@ namespace Effects
                     // Enemy hit effect (cosmetic only)
                     if (GameSession.GetInstance().hhk.NextDouble() < 0.3f)
                     {
-                        GameSession.GetInstance().d().SpawnExplosionParticles(enemy.kfg + new Vector2(0f, -20f), 6, _starColors[GameSession.GetInstance().hhk.Next(_starColors.Length)], 0.4f);
+                        GameSession.GetInstance().d().SpawnExplosionParticles(enemy.Position + new Vector2(0f, -20f), 6, _starColors[GameSession.GetInstance().hhk.Next(_starColors.Length)], 0.4f);
                     }
                 }
             }
@@ -176,7 +176,7 @@ namespace Effects
                 {
                     // Uses the enemy's kfg point and a circular radius, while in-flight hits test
                     // BH() bounds against a square.
-                    if (enemy.b() && Vector2.Distance(enemy.kfg, Position) <= TurnRate())
+                    if (enemy.b() && Vector2.Distance(enemy.Position, Position) <= TurnRate())
                     {
                         A(enemy, Tint());
                     }

@@ -113,11 +113,11 @@ internal static class BonusHud
             target = session.hjc.A(cellCenter, capacity);
             ResetCounters();
         }
-        long gained = target.kfk;
+        long gained = target.BankedDamage;
         if (gained > 0)
         {
             // The pending amount is consumed each frame, so each gain is counted once.
-            target.kfk = 0L;
+            target.BankedDamage = 0L;
             if (!isTracking)
             {
                 isTracking = true;
@@ -176,7 +176,7 @@ internal static class BonusHud
         {
             return;
         }
-        Vector2 anchor = IsoGrid.IsometricEnabled ? IsoGrid.WorldToScreen(target.kfg.X, target.kfg.Y) : target.kfg;
+        Vector2 anchor = IsoGrid.IsometricEnabled ? IsoGrid.WorldToScreen(target.Position.X, target.Position.Y) : target.Position;
         int lineCount = 0;
         lines[lineCount++] = (StringTable.aHG(), 1.2f, new Color(170, 200, 255));
         float valueAlpha = 1f;

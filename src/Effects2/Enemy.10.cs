@@ -24,6 +24,7 @@ public partial class Enemy
 			return;
 		}
 		hitFlashTimer = 0.4f;
+		LastHitTime = GameSession.GetInstance().GetElapsedTime().TotalSeconds;
 		float sourceMultiplier = 1f;
 		float armorPierce = 0f;
 		ElementType hitElement = element;
@@ -163,7 +164,7 @@ public partial class Enemy
 			// The last argument is true only on the hit that takes health from positive to zero.
 			GameSession.GetInstance().player?.QueueHitTarget(this, dealt, healthBefore > 0 && !(Health > 0));
 		}
-		if (isHexed && finalDamage > 0 && !ShowDebug && (GameSession.GetInstance().ActiveDialog == null || GameSession.GetInstance().ActiveDialog.IsFinished))
+		if (isHexed && finalDamage > 0 && !ShowDebug && (GameSession.GetInstance().ActiveDialog == null || GameSession.GetInstance().ActiveDialog.IsHost))
 		{
 			// One proc per HexSurge trait on either side. With neither side given,
 			// TraitUtility.ProcCounter supplies the count. Three procs spread 15%.

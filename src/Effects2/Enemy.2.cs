@@ -19,7 +19,7 @@ namespace Effects2
 {
     public partial class Enemy
     {
-        private long health = 50;
+        internal long Health = 50;
         public long MaxHealth = 50;
         public int BaseSpeed = 250;
         public long BaseDamage = 1;

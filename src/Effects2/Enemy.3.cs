@@ -259,7 +259,7 @@ public partial class Enemy
                 // the jump.
                 Trail.Clear();
                 pathIndex = 0;
-                IsDisabled = true;
+                isDisabled = true;
                 GameSession.GetInstance().GetParticleSystem().SpawnExplosionParticles(Position, 28, Color.Black, 1.4f);
                 GameSession.GetInstance().GetParticleSystem().SpawnSpiralParticles(Position, 16, Color.MediumPurple, 1.2f);
                 blinkCooldown = 6f;

@@ -160,12 +160,12 @@ public partial class Enemy
         UpdateCasting(gameTime);
         if (!engaged)
         {
-            // dashTimer counts time spent not engaged. After 5 s, IsDisabled is set, and the
+            // dashTimer counts time spent not engaged. After 5 s, isDisabled is set, and the
             // manual-move and candidate branches then force a fresh path.
             dashTimer += (float)gameTime.ElapsedGameTime.TotalSeconds;
-            if (dashTimer >= 5f) { IsDisabled = true; dashTimer = 0; }
+            if (dashTimer >= 5f) { isDisabled = true; dashTimer = 0; }
         }
-        else { dashTimer = 0f; IsDisabled = false; }
+        else { dashTimer = 0f; isDisabled = false; }
         if (currentTarget == null || currentTarget.RemainingLife() <= 0 || Trail.Count == 0 || pathIndex >= Trail.Count) currentTarget = null;
         Vector2 destination = Position;
         // The candidate is picked before the oscillation and manual-move branches run. It is
@@ -177,7 +177,7 @@ public partial class Enemy
         // and resets IdleTimer, so the retarget repeats every 1.5 s while the pattern lasts.
         if (!HasGoal && !IsChasing && IsOscillating())
         {
-            IsDisabled = false; IdleTimer += (float)gameTime.ElapsedGameTime.TotalSeconds;
+            isDisabled = false; IdleTimer += (float)gameTime.ElapsedGameTime.TotalSeconds;
             if (IdleTimer >= 1.5f && PathFinder.CanSearch())
             {
                 Creature closest = null; float closestDistance = float.MaxValue;
@@ -200,13 +200,13 @@ public partial class Enemy
         if (manualMove && !HasGoal && !IsChasing && !engaged)
         {
             // On arrival within one tile, RepathDelay is set to BaseRepathDelay. This lets the
-            // candidate search run again at once, and IsDisabled forces the next path to be
+            // candidate search run again at once, and isDisabled forces the next path to be
             // rebuilt.
             if (Vector2.DistanceSquared(Position, ManualMoveTarget.Value) <= (float)map.GetTileSize() * map.GetTileSize()) { ManualMoveTarget = null; currentTarget = null;
-                IsDisabled = true; RepathDelay = BaseRepathDelay;
+                isDisabled = true; RepathDelay = BaseRepathDelay;
             }
-            else if (PathFinder.CanSearch() && (Trail.Count == 0 || pathIndex >= Trail.Count || IsDisabled)) { currentTarget = null; followingTarget = false;
-                Trail = PathFinder.FindPath(Position, ManualMoveTarget.Value, map, creatures, Lane, Trail); pathIndex = 0; AdvancePathIndex(); IsDisabled = false;
+            else if (PathFinder.CanSearch() && (Trail.Count == 0 || pathIndex >= Trail.Count || isDisabled)) { currentTarget = null; followingTarget = false;
+                Trail = PathFinder.FindPath(Position, ManualMoveTarget.Value, map, creatures, Lane, Trail); pathIndex = 0; AdvancePathIndex(); isDisabled = false;
                 // An empty path means the spot cannot be reached, so the manual move is dropped.
                 if (Trail.Count == 0) ManualMoveTarget = null;
             }
@@ -219,10 +219,10 @@ public partial class Enemy
             // target at (130, 70) sits in cell (2, 1), giving (160, 96). The unit repaths when the
             // path's last node is more than a tile from that point.
             destination = new Vector2(targetCell.X * map.GetTileSize() + map.GetTileSize() / 2, targetCell.Y * map.GetTileSize() + map.GetTileSize() / 2); currentTarget = candidateTarget;
-            if (Trail.Count == 0 || pathIndex >= Trail.Count || !(Vector2.Distance(destination, Trail[^1].Center) <= map.GetTileSize()) || IsDisabled)
+            if (Trail.Count == 0 || pathIndex >= Trail.Count || !(Vector2.Distance(destination, Trail[^1].Center) <= map.GetTileSize()) || isDisabled)
             {
                 Trail = PathFinder.FindPath(Position,
-                    candidateTarget.Position, map, creatures, Lane, Trail); pathIndex = 0; AdvancePathIndex(); IsDisabled = false;
+                    candidateTarget.Position, map, creatures, Lane, Trail); pathIndex = 0; AdvancePathIndex(); isDisabled = false;
             }
 
             RepathDelay = 0f;
@@ -288,7 +288,7 @@ public partial class Enemy
                         if (closest != null)
                         {
                             Trail = PathFinder.FindPath(Position, closest.Position, map, creatures, Lane, Trail);
-                            pathIndex = 0; followingTarget = true; IsDisabled = false;
+                            pathIndex = 0; followingTarget = true; isDisabled = false;
                         }
                     }
                     else
@@ -310,7 +310,7 @@ public partial class Enemy
                         if (closest != null)
                         {
                             Trail = PathFinder.FindPath(Position, closest.Position, map, creatures, Lane, Trail);
-                            pathIndex = 0; followingTarget = false; IsDisabled = false;
+                            pathIndex = 0; followingTarget = false; isDisabled = false;
                         }
                     }
                 }

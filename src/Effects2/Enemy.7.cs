@@ -133,9 +133,9 @@ public partial class Enemy
 						GoalIsEntity = true;
 					}
 				}
-				if (session.ActiveDialog != null && session.ActiveDialog.IsActive)
+				if (session.ActiveDialog != null && session.ActiveDialog.IsHost)
 				{
-					foreach (var entry in session.ActiveDialog.GetActors())
+					foreach (var entry in session.ActiveDialog.GetHeroesById())
 					{
 						global::Core.HeroActor actor = entry.Value;
 						if (!actor.IsDead)
@@ -433,7 +433,7 @@ public partial class Enemy
 				Trail.Clear();
 				pathIndex = 0;
 				RetargetTimer = 0f;
-				IsDisabled = true;
+				isDisabled = true;
 				RepathDelay = BaseRepathDelay;
 			}
 			return;
@@ -505,7 +505,7 @@ public partial class Enemy
 				Trail.Clear();
 				pathIndex = 0;
 				RetargetTimer = 0f;
-				IsDisabled = true;
+				isDisabled = true;
 				RepathDelay = BaseRepathDelay;
 				IdleTimer = 0f;
 			}
@@ -730,7 +730,7 @@ public partial class Enemy
 		}
 		Trail.Clear();
 		pathIndex = 0;
-		IsDisabled = true;
+		isDisabled = true;
 		RepathDelay = BaseRepathDelay;
 		IdleTimer = 0f;
 	}

@@ -118,7 +118,7 @@ namespace Effects2
         /// Exposes the per-cell building map that CollectBuildingSlots refills each update. It
         /// holds the first building found in each tile cell.
         /// </summary>
-        public Dictionary<Point, d> GetSlotMap { get { return slotsByCell; } }
+        public Dictionary<Point, Creature> GetSlotMap { get { return slotsByCell; } }
 
         private int gridColumns = 0; // number of grid cells across the map
         private int gridRows = 0; // number of grid cells down the map
@@ -130,10 +130,10 @@ namespace Effects2
         private int[] slotCell = Array.Empty<int>(); // per-slot current cell index
         private int usedSlots = 0; // number of bucket slots in use this frame
 
-        private readonly List<d> buildingSlots = new List<d>();
+        private readonly List<Creature> buildingSlots = new List<Creature>();
         private readonly List<int> deadIds = new List<int>();
-        private readonly Dictionary<Point, d> slotsByCell = new Dictionary<Point, d>();
-        private readonly Dictionary<Building, d> slotsByBuilding = new Dictionary<Building, d>();
+        private readonly Dictionary<Point, Creature> slotsByCell = new Dictionary<Point, Creature>();
+        private readonly Dictionary<Building, Creature> slotsByBuilding = new Dictionary<Building, Creature>();
         private readonly List<KeyValuePair<int, Enemy>> mergeCandidates = new List<KeyValuePair<int, Enemy>>();
         private readonly HashSet<int> mergedIds = new HashSet<int>();
 
@@ -152,7 +152,7 @@ namespace Effects2
         /// the same building keeps the same slot instance across frames, and only its position and
         /// index are refreshed.
         /// </summary>
-        private List<d> CollectBuildingSlots()
+        private List<Creature> CollectBuildingSlots()
         {
             var session = GameSession.GetInstance();
             buildingSlots.Clear();
@@ -165,12 +165,12 @@ namespace Effects2
             {
                 if (!slotsByBuilding.TryGetValue(building, out var slot))
                 {
-                    slot = new d { ksf = building };
+                    slot = new Creature { Vitality = building };
                     slotsByBuilding[building] = slot;
                 }
 
-                slot.kse = building.lqz;
-                slot.ksg = buildingSlots.Count;
+                slot.Position = building.lqz;
+                slot.SpawnGroup = buildingSlots.Count;
                 buildingSlots.Add(slot);
 
                 if (tileSize > 0)
@@ -193,8 +193,8 @@ namespace Effects2
                 slotsByBuilding.Clear();
                 foreach (var slot in buildingSlots)
                 {
-                    if (slot.ksf != null)
-                        slotsByBuilding[slot.ksf] = slot;
+                    if (slot.Vitality != null)
+                        slotsByBuilding[slot.Vitality] = slot;
                 }
             }
 
@@ -293,9 +293,9 @@ namespace Effects2
                 int slot = usedSlots++;
                 slotEnemies[slot] = enemy;
                 // The enemy stores its own slot so UpdateGridCell can find it without a search.
-                enemy.kgr = slot;
-                enemy.kgs = slot;
-                int cell = CellIndex(enemy.kfg);
+                enemy.lastGridX = slot;
+                enemy.Serial = slot;
+                int cell = CellIndex(enemy.Position);
                 slotCell[slot] = cell;
                 // New slots are pushed at the head, so each cell's chain runs in reverse
                 // enumeration order.
@@ -313,10 +313,10 @@ namespace Effects2
         {
             if (enemy is null || !IsGridReady) return;
 
-            int slot = enemy.kgr;
+            int slot = enemy.lastGridX;
             if (slot < 0 || slot >= usedSlots || slotEnemies[slot] != enemy) return;
 
-            int newCell = CellIndex(enemy.kfg);
+            int newCell = CellIndex(enemy.Position);
             int oldCell = slotCell[slot];
             if (newCell == oldCell) return;
 
@@ -372,9 +372,9 @@ namespace Effects2
 
             foreach (var entry in enemies)
             {
-                entry.Value.a(gameTime, slots, session.hja);
+                entry.Value.Update(gameTime, slots, session.hja);
                 UpdateGridCell(entry.Value);
-                if (entry.Value.A() <= 0)
+                if (entry.Value.get_Health() <= 0)
                 {
                     // Dead ids are collected and removed after the loop, because removing from the
                     // dictionary during foreach would throw.
@@ -386,7 +386,7 @@ namespace Effects2
             {
                 if (enemies.TryGetValue(id, out var deadEnemy))
                 {
-                    if (deadEnemy.u() && deadEnemy.V() > 0)
+                    if (deadEnemy.IsHeld() && deadEnemy.GetCooldownTicks() > 0)
                     {
                         // Explosion, minions and the death particles all read the dead enemy
                         // before it leaves the dictionary.
@@ -398,12 +398,12 @@ namespace Effects2
                     enemies.Remove(id);
                     session.C(deadEnemy);
 
-                    // Experience is granted only for enemies with a negative owner whose kft flag
-                    // is clear. Minions, clones, dummies and decoys set kft and so give none. For
+                    // Experience is granted only for enemies with a negative owner whose IsAirborne flag
+                    // is clear. Minions, clones, dummies and decoys set IsAirborne and so give none. For
                     // example, S() = 2 gives 3 xp.
-                    if (deadEnemy.kfd < 0 && !deadEnemy.kft)
+                    if (deadEnemy.Lane < 0 && !deadEnemy.IsAirborne)
                     {
-                        int xp = 1 + deadEnemy.S();
+                        int xp = 1 + deadEnemy.GetTier();
                         xpGained += xp;
                         session.hjl += xp;
                     }
@@ -447,11 +447,11 @@ namespace Effects2
 
                 if (session.w() && session.hig != null && session.hig.ntm)
                 {
-                    // A queued enemy's own kho slot wins over the slot resolved from the session
+                    // A queued enemy's own targetIndex slot wins over the slot resolved from the session
                     // when it is not negative.
-                    int slot = queued.kho >= 0 ? queued.kho : EntryTable.ResolveSlot(session.hjd);
+                    int slot = queued.targetIndex >= 0 ? queued.targetIndex : EntryTable.ResolveSlot(session.hjd);
 
-                    session.hig.A(slot, queued.kfg, queued.kfn, queued.kfo, queued.kfp, queued.kfq, queued.kfr, queued.kfd, id, true, queued.U(), queued.u(), queued.V(), false, 0, 0, false, 0, 0, -1);
+                    session.hig.A(slot, queued.Position, queued.MaxHealth, queued.BaseSpeed, queued.BaseDamage, queued.Resistance, queued.BonusScore, queued.Lane, id, true, queued.GetEtherealBonus(), queued.IsHeld(), queued.GetCooldownTicks(), false, 0, 0, false, 0, 0, -1);
                 }
             }
 
@@ -467,7 +467,7 @@ namespace Effects2
 
             foreach (var enemy in enemies.Values)
             {
-                enemy.a(spriteBatch);
+                enemy.Draw(spriteBatch);
             }
 
             DrawOverlays(spriteBatch);
@@ -475,8 +475,8 @@ namespace Effects2
 
         public void DrawWorld(SpriteBatch spriteBatch)
         {
-            Enemy.ab();
-            Enemy.aC();
+            Enemy.ClearDrawnCells();
+            Enemy.ClearMarkedCells();
             ParticleSystem2.Draw(spriteBatch);
 
             DrawGlowingEnemies(spriteBatch);
@@ -507,7 +507,7 @@ namespace Effects2
             bool anyGlowing = false;
             foreach (var enemy in enemies.Values)
             {
-                if (enemy.Bg() || enemy.z())
+                if (enemy.IsTargetable() || enemy.CanAttack())
                 {
                     anyGlowing = true;
                     break;
@@ -523,9 +523,9 @@ namespace Effects2
 
             foreach (var enemy in enemies.Values)
             {
-                if (enemy.Bg() || enemy.z())
+                if (enemy.IsTargetable() || enemy.CanAttack())
                 {
-                    enemy.A(spriteBatch, shader);
+                    enemy.Draw(spriteBatch, shader);
                 }
             }
 
@@ -535,12 +535,12 @@ namespace Effects2
 
         public void DrawShadows(SpriteBatch spriteBatch)
         {
-            Enemy.ab();
-            Enemy.aC();
+            Enemy.ClearDrawnCells();
+            Enemy.ClearMarkedCells();
 
             foreach (var enemy in enemies.Values)
             {
-                enemy.A(spriteBatch);
+                enemy.DrawCellHighlight(spriteBatch);
             }
         }
 
@@ -605,26 +605,26 @@ namespace Effects2
             }
 
             if (spawnType != int.MinValue)
-                enemy.kfd = spawnType;
+                enemy.Lane = spawnType;
             else if (GameSession.GetInstance().hig != null)
                 if (GameSession.GetInstance().w())
-                    enemy.kfd = -1;
+                    enemy.Lane = -1;
                 else
-                    enemy.kfd = GameSession.GetInstance().hjb.A();
+                    enemy.Lane = GameSession.GetInstance().hjb.A();
 
-            enemy.A(baseHealth, baseSpeed, baseDamage, extraDamage);
-            enemy.A(element);
-            enemy.kfr = ArmorBonus;
-            enemy.C(ShieldBonus);
-            enemy.A(ExplodeOnDeath);
+            enemy.SetBaseStats(baseHealth, baseSpeed, baseDamage, extraDamage);
+            enemy.SetElementStatus(element);
+            enemy.BonusScore = ArmorBonus;
+            enemy.SetEtherealBonus(ShieldBonus);
+            enemy.SetHeld(ExplodeOnDeath);
             // The explosion value is a percent of the enemy's health after its stats are set. For
             // example, health 200 at 50 percent gives 100.
-            enemy.C((long)(enemy.kfn * (ExplosionPercent / 100f)));
+            enemy.SetCooldownTicks((long)(enemy.MaxHealth * (ExplosionPercent / 100f)));
 
             if (ForceElite)
             {
-                enemy.a(true);
-                enemy.kqx(600f + (float)random.NextDouble() * 300f);
+                enemy.SetMarked(true);
+                enemy.SetDecayRate(600f + (float)random.NextDouble() * 300f);
             }
 
             if (random.NextDouble() < SpecialChance)
@@ -632,7 +632,7 @@ namespace Effects2
                 var roll = random.NextDouble();
                 // Special type is split evenly by thirds of a second roll.
                 var special = (roll < 1d / 3d) ? Enemy.SpecialType.Dasher : ((roll < 2d / 3d) ? Enemy.SpecialType.Haunter : Enemy.SpecialType.Decay);
-                enemy.a(special);
+                enemy.ApplySpecialType(special);
             }
 
             if (GameSession.GetInstance() != null && GameSession.GetInstance().hig != null)
@@ -648,7 +648,7 @@ namespace Effects2
                 if (GameSession.GetInstance().w() && GameSession.GetInstance().hig.ntm)
                 {
                     int slot = EntryTable.ResolveSlot(GameSession.GetInstance().hjd);
-                    GameSession.GetInstance().hig.A(slot, position, baseHealth, baseSpeed, baseDamage, 0, ArmorBonus, owner, id, true, ShieldBonus, ExplodeOnDeath, enemy.V(), false, 0, (int)enemy.N(), false, 0, 0, -1);
+                    GameSession.GetInstance().hig.A(slot, position, baseHealth, baseSpeed, baseDamage, 0, ArmorBonus, owner, id, true, ShieldBonus, ExplodeOnDeath, enemy.V(), false, 0, (int)enemy.GetSpecialType(), false, 0, 0, -1);
                 }
             }
             else
@@ -662,12 +662,12 @@ namespace Effects2
                 {
                     if (random.NextDouble() < 0.6)
                     {
-                        enemy.khm = true;
-                        enemy.a(false);
+                        enemy.FollowsCursor = true;
+                        enemy.SetMarked(false);
                         // This variant keeps the base stats but at 1.3 times speed, and its elite
                         // flag is forced off.
-                        enemy.A(baseHealth, (int)(baseSpeed * 1.3), baseDamage, extraDamage);
-                        enemy.A(ElementType.Holy, ElementType.None);
+                        enemy.SetBaseStats(baseHealth, (int)(baseSpeed * 1.3), baseDamage, extraDamage);
+                        enemy.SetElements(ElementType.Holy, ElementType.None);
                     }
                 }
 
@@ -680,21 +680,21 @@ namespace Effects2
                     var secondary = (random.NextDouble() < 0.25) ? (ElementType)(1 + random.Next(11)) : ElementType.None;
                     if (secondary == primary) { secondary = ElementType.None; }
 
-                    enemy.a(primary, secondary);
+                    enemy.ApplyElements(primary, secondary);
                 }
 
-                // Enemies of the khm variant are excluded from both the elite roll and the boost
+                // Enemies of the FollowsCursor variant are excluded from both the elite roll and the boost
                 // roll.
-                if (!enemy.W() && !enemy.khm && random.NextDouble() < 0.25)
+                if (!enemy.IsMarked() && !enemy.FollowsCursor && random.NextDouble() < 0.25)
                 {
-                    enemy.a(true);
-                    enemy.kqx(600f + (float)random.NextDouble() * 300f);
+                    enemy.SetMarked(true);
+                    enemy.SetDecayRate(600f + (float)random.NextDouble() * 300f);
                 }
 
                 var boostChance = GameSession.GetInstance().G(3) ? 1d : 0.2;
-                if (!enemy.khm && random.NextDouble() < boostChance)
+                if (!enemy.FollowsCursor && random.NextDouble() < boostChance)
                 {
-                    enemy.A(random);
+                    enemy.RollAbility(random);
                 }
 
                 waveSpawnCount++;
@@ -703,7 +703,7 @@ namespace Effects2
                 if (waveActive && waveSpawnCount >= waveTrigger)
                 {
                     waveActive = false;
-                    enemy.aE();
+                    enemy.ActivateDivineAscension();
 
                     if (wavesRemaining > 0)
                     {
@@ -847,61 +847,61 @@ namespace Effects2
             }
 
             var enemy = new Enemy(position, texture, 200, 200, 8, 64, 64);
-            enemy.kfd = owner;
+            enemy.Lane = owner;
 
             // Final floors: health and damage at least 1, speed at least 80, extra bonus never
             // negative.
-            enemy.A(Math.Max(1, health), Math.Max(80, speed), Math.Max(1, damage), extraDamage + Math.Max(0, bonusExtra));
-            enemy.A(element);
-            enemy.kfs = tier;
-            enemy.kmf = Math.Max(0f, critChance);
+            enemy.SetBaseStats(Math.Max(1, health), Math.Max(80, speed), Math.Max(1, damage), extraDamage + Math.Max(0, bonusExtra));
+            enemy.SetElementStatus(element);
+            enemy.Rank = tier;
+            enemy.Weight = Math.Max(0f, critChance);
             // Multipliers at or below 1 fall back to 1.75.
-            enemy.kmg = critMultiplier > 1f ? critMultiplier : 1.75f;
-            enemy.kfr = ArmorBonus + Math.Max(0, extraArmor);
-            enemy.kfq += Math.Max(0, extraValue);
+            enemy.critMultiplier = critMultiplier > 1f ? critMultiplier : 1.75f;
+            enemy.BonusScore = ArmorBonus + Math.Max(0, extraArmor);
+            enemy.Resistance += Math.Max(0, extraValue);
 
             if (source != null && source.lvp != null && source.lvp.Count > 0)
             {
-                enemy.A(source.lvp);
+                enemy.ApplyItems(source.lvp);
                 int bottlenecks = source.A(ItemTrait.Bottleneck);
                 if (bottlenecks > 0)
                 {
                     // Each Bottleneck lowers the value from 3, down to a floor of 1. For example,
                     // 1 Bottleneck gives 2, and 2 or more give 1.
-                    enemy.kpg = Math.Max(1, 3 - bottlenecks);
+                    enemy.CastThreshold = Math.Max(1, 3 - bottlenecks);
                 }
             }
 
-            enemy.C(ShieldBonus);
+            enemy.SetEtherealBonus(ShieldBonus);
             if (session.bK() && owner >= 0 && session.c(owner, 5))
-                enemy.C(enemy.U() + Math.Max(1f, enemy.kfn * 0.02f));
-            enemy.A(ExplodeOnDeath);
-            enemy.C((long)(enemy.kfn * (ExplosionPercent / 100f)));
-            enemy.a(primary, secondary);
-            enemy.b(resistance);
+                enemy.SetEtherealBonus(enemy.GetEtherealBonus() + Math.Max(1f, enemy.MaxHealth * 0.02f));
+            enemy.SetHeld(ExplodeOnDeath);
+            enemy.SetCooldownTicks((long)(enemy.MaxHealth * (ExplosionPercent / 100f)));
+            enemy.ApplyElements(primary, secondary);
+            enemy.ReduceAttackSpeed(resistance);
 
             if (!string.IsNullOrEmpty(effectName))
-                enemy.A(effectName, effectDuration);
+                enemy.BeginCast(effectName, effectDuration);
 
-            enemy.kll = ownerName;
-            enemy.klm = source;
+            enemy.Label = ownerName;
+            enemy.MarkedTarget = source;
             if (source != null && source.lro.HasValue)
-                enemy.klp = source.lro;
+                enemy.ManualMoveTarget = source.lro;
 
             PlayImplosion(position, primary);
 
             if (ForceElite)
             {
-                enemy.a(true);
-                enemy.kqx(600f + (float)random.NextDouble() * 300f);
+                enemy.SetMarked(true);
+                enemy.SetDecayRate(600f + (float)random.NextDouble() * 300f);
             }
 
             // An explicit elite request is applied after ForceElite, so its eliteValue replaces
             // the random 600 to 900 value.
             if (elite)
             {
-                enemy.a(true);
-                enemy.kqx(eliteValue);
+                enemy.SetMarked(true);
+                enemy.SetDecayRate(eliteValue);
             }
 
             if (GameSession.f(ownerName))
@@ -914,13 +914,13 @@ namespace Effects2
             {
                 var roll = random.NextDouble();
                 var special = (roll < 1d / 3d) ? Enemy.SpecialType.Dasher : ((roll < 2d / 3d) ? Enemy.SpecialType.Haunter : Enemy.SpecialType.Decay);
-                enemy.a(special);
+                enemy.ApplySpecialType(special);
             }
 
             // Ids are concatenated as in SpawnTick. Assigning by index lets a repeated id replace
             // the existing enemy instead of throwing.
             int id = (GameSession.GetInstance().hig == null) ? nextId++ : (int.Parse(Math.Abs(owner).ToString() + nextId++.ToString()));
-            enemy.a(id);
+            enemy.set_Coins(id);
             enemies[id] = enemy;
 
             if (broadcast)
@@ -930,7 +930,7 @@ namespace Effects2
                     if (GameSession.GetInstance().hig != null && GameSession.GetInstance().hig.ntm)
                     {
                         int slot = EntryTable.ResolveSlot(GameSession.GetInstance().hjd);
-                        GameSession.GetInstance().hig.A(slot, position, enemy.kfn, enemy.kfo, enemy.kfp, enemy.kfq, enemy.kfr, owner, id, true, enemy.U(), ExplodeOnDeath, enemy.V(), false, 0, (int)enemy.N(), false, (int)enemy.q(), (int)enemy.R(), enemy.ae());
+                        GameSession.GetInstance().hig.A(slot, position, enemy.MaxHealth, enemy.BaseSpeed, enemy.BaseDamage, enemy.Resistance, enemy.BonusScore, owner, id, true, enemy.GetEtherealBonus(), ExplodeOnDeath, enemy.GetCooldownTicks(), false, 0, (int)enemy.GetSpecialType(), false, (int)enemy.GetPrimaryElement(), (int)enemy.GetSecondaryElement(), enemy.GetSpellId());
                     }
                 }
             }
@@ -963,29 +963,29 @@ namespace Effects2
             }
 
             var boss = new Enemy(position, bossTexture, width, height, frames, frameWidth, frameHeight);
-            boss.A(element);
+            boss.SetElementStatus(element);
 
             if (spawnType != int.MinValue)
-                boss.kfd = spawnType;
+                boss.Lane = spawnType;
             else if (GameSession.GetInstance().hig != null)
                 if (GameSession.GetInstance().w())
-                    boss.kfd = -1;
+                    boss.Lane = -1;
                 else
-                    boss.kfd = GameSession.GetInstance().hjb.A();
+                    boss.Lane = GameSession.GetInstance().hjb.A();
 
-            boss.A(health >= 0 ? health : baseHealth, speed >= 0 ? speed : baseSpeed, damage >= 0 ? damage : baseDamage, extra >= 0 ? extra : extraDamage);
-            boss.kfr = ArmorBonus;
-            boss.C(ShieldBonus);
-            boss.A(ExplodeOnDeath);
+            boss.SetBaseStats(health >= 0 ? health : baseHealth, speed >= 0 ? speed : baseSpeed, damage >= 0 ? damage : baseDamage, extra >= 0 ? extra : extraDamage);
+            boss.BonusScore = ArmorBonus;
+            boss.SetEtherealBonus(ShieldBonus);
+            boss.SetHeld(ExplodeOnDeath);
             long percent = large ? ExplosionPercent * 2 : ExplosionPercent;
             // The boss explosion is based on the spawner's base health, not the boss's own health,
             // and the percent is doubled for large bosses.
-            boss.C((long)(Math.Max(0, baseHealth) * (percent / 100f)));
+            boss.SetCooldownTicks((long)(Math.Max(0, baseHealth) * (percent / 100f)));
 
             if (ForceElite)
             {
-                boss.a(true);
-                boss.kqx(600f + (float)random.NextDouble() * 300f);
+                boss.SetMarked(true);
+                boss.SetDecayRate(600f + (float)random.NextDouble() * 300f);
             }
 
             if (GameSession.GetInstance() != null && GameSession.GetInstance().hig != null)
@@ -1020,7 +1020,7 @@ namespace Effects2
                         slot = 16;
                         bossType = BossType.Ancient;
                     }
-                    GameSession.GetInstance().hig.A(slot, position, boss.kfn, boss.kfo, boss.kfp, 0, ArmorBonus, owner, id, true, boss.U(), boss.u(), boss.V(), true, (int)bossType, 0, false, 0, 0, -1);
+                    GameSession.GetInstance().hig.A(slot, position, boss.MaxHealth, boss.BaseSpeed, boss.BaseDamage, 0, ArmorBonus, owner, id, true, boss.U(), boss.u(), boss.V(), true, (int)bossType, 0, false, 0, 0, -1);
                 }
             }
             else
@@ -1074,7 +1074,7 @@ namespace Effects2
 
             foreach (var enemy in enemies.Values)
             {
-                if (enemy.kfd == owner && enemy.b())
+                if (enemy.Lane == owner && enemy.IsAlive())
                     count++;
             }
 
@@ -1105,9 +1105,9 @@ namespace Effects2
         public Enemy QueueSummon(Vector2 position, long health, int speed, long damage, int size = 190)
         {
             var summon = new Enemy(position, texture, size, size, 8, 64, 64);
-            summon.kfd = GameSession.GetInstance().hjb?.A() ?? 0;
-            summon.kpi = true;
-            summon.A(health, speed, damage, 0);
+            summon.Lane = GameSession.GetInstance().hjb?.A() ?? 0;
+            summon.IsVisibleToEnemies = true;
+            summon.SetBaseStats(health, speed, damage, 0);
 
             QueueEnemy(summon);
 
@@ -1118,17 +1118,17 @@ namespace Effects2
         {
             if (original == null) { return null; }
 
-            var clone = new Enemy(original.kfg, texture, 190, 190, 8, 64, 64);
-            clone.kfd = -1;
-            clone.kft = true;
+            var clone = new Enemy(original.Position, texture, 190, 190, 8, 64, 64);
+            clone.Lane = -1;
+            clone.IsAirborne = true;
             // The clone gets half health and half damage (at least 1 each) and keeps the
             // original's speed, with a floor of 60.
-            clone.A(Math.Max(1, original.kfn / 2), Math.Max(60, original.kfo), Math.Max(1, original.kfp / 2), 0);
-            if (original.ae() >= 0 && SpriteCache.HasSprite(original.ae()))
+            clone.SetBaseStats(Math.Max(1, original.MaxHealth / 2), Math.Max(60, original.BaseSpeed), Math.Max(1, original.BaseDamage / 2), 0);
+            if (original.GetSpellId() >= 0 && SpriteCache.HasSprite(original.GetSpellId()))
             {
-                clone.kqx(original.ae());
+                clone.EquipSpell(original.GetSpellId());
             }
-            clone.A(ElementType.Ice, ElementType.None);
+            clone.SetElements(ElementType.Ice, ElementType.None);
 
             QueueEnemy(clone);
 
@@ -1138,16 +1138,16 @@ namespace Effects2
         public Enemy QueueMinion(Vector2 position, long health, int speed, long damage, int sprite = -1, int size = 190)
         {
             var minion = new Enemy(position, texture, size, size, 8, 64, 64);
-            minion.kfd = -1;
-            minion.kft = true;
-            minion.A(health, speed, damage, 0);
+            minion.Lane = -1;
+            minion.IsAirborne = true;
+            minion.SetBaseStats(health, speed, damage, 0);
             // Negative sprite means the default sprite 10, which is only applied when the cache
             // holds it.
             if (sprite < 0) { sprite = 10; }
 
             if (SpriteCache.HasSprite(sprite))
             {
-                minion.kqx(sprite);
+                minion.EquipSpell(sprite);
             }
 
             QueueEnemy(minion);
@@ -1158,17 +1158,17 @@ namespace Effects2
         public Enemy AddDummy(Vector2 position)
         {
             var dummy = new Enemy(position, texture, 120, 120, 8, 64, 64);
-            dummy.kfd = -1;
-            dummy.kft = true;
-            dummy.A(1000, 0, 0, 0);
-            dummy.kfl = true;
+            dummy.Lane = -1;
+            dummy.IsAirborne = true;
+            dummy.SetBaseStats(1000, 0, 0, 0);
+            dummy.IsFrozen2 = true;
 
             // Ids are assigned immediately rather than queued, so callers must not call this while
             // the enemy dictionary is being enumerated.
             while (enemies.ContainsKey(nextId))
                 nextId++;
 
-            dummy.a(nextId);
+            dummy.set_Coins(nextId);
             enemies.Add(nextId++, dummy);
 
             return dummy;
@@ -1177,15 +1177,15 @@ namespace Effects2
         public Enemy AddDecoy(Vector2 position, long health)
         {
             var decoy = new Enemy(position, texture, 400, 400, 8, 64, 64);
-            decoy.kfd = -1;
-            decoy.kft = true;
-            decoy.A(Math.Max(1, health), 0, 0, 0);
-            decoy.kfj = true;
+            decoy.Lane = -1;
+            decoy.IsAirborne = true;
+            decoy.SetBaseStats(Math.Max(1, health), 0, 0, 0);
+            decoy.IsRooted = true;
 
             while (enemies.ContainsKey(nextId))
                 nextId++;
 
-            decoy.a(nextId);
+            decoy.set_Coins(nextId);
             enemies.Add(nextId++, decoy);
 
             return decoy;
@@ -1194,13 +1194,13 @@ namespace Effects2
         public void RemoveDecoys()
         {
             // Pending decoys are dropped too, so none are added after removal.
-            pendingEnemies.RemoveAll(enemy => enemy != null && enemy.kfj);
+            pendingEnemies.RemoveAll(enemy => enemy != null && enemy.IsRooted);
 
             // Keys are collected first, because removing during enumeration would throw.
             List<int> toRemove = null;
             foreach (var entry in enemies)
             {
-                if (entry.Value != null && entry.Value.kfj)
+                if (entry.Value != null && entry.Value.IsRooted)
                     (toRemove ?? (toRemove = new List<int>())).Add(entry.Key);
             }
 
@@ -1215,12 +1215,12 @@ namespace Effects2
 
         public void RemoveDummies()
         {
-            pendingEnemies.RemoveAll(enemy => enemy != null && enemy.kfl);
+            pendingEnemies.RemoveAll(enemy => enemy != null && enemy.IsFrozen2);
 
             List<int> toRemove = null;
             foreach (var entry in enemies)
             {
-                if (entry.Value != null && entry.Value.kfl)
+                if (entry.Value != null && entry.Value.IsFrozen2)
                     (toRemove ?? (toRemove = new List<int>())).Add(entry.Key);
             }
 
@@ -1236,10 +1236,10 @@ namespace Effects2
         public Enemy QueuePoisonCloud(Vector2 position, long health, long damage, int size = 300)
         {
             var cloud = new Enemy(position, texture, size, size, 8, 64, 64);
-            cloud.kfd = -1;
-            cloud.kfu = true;
-            cloud.A(health, 0, damage, 0);
-            cloud.A(ElementType.Poison, ElementType.None);
+            cloud.Lane = -1;
+            cloud.IsVisible = true;
+            cloud.SetBaseStats(health, 0, damage, 0);
+            cloud.SetElements(ElementType.Poison, ElementType.None);
 
             QueueEnemy(cloud);
 
@@ -1249,7 +1249,7 @@ namespace Effects2
 
         /// <summary>
         /// Only single player or the host splits dead enemies with a negative owner into 2 or 3
-        /// weaker minions. Minions do not split again, because they have kft set.
+        /// weaker minions. Minions do not split again, because they have IsAirborne set.
         /// </summary>
         private void SpawnDeathMinions(Enemy dead)
         {
@@ -1257,9 +1257,9 @@ namespace Effects2
 
             if (!GameSession.GetInstance().m()) { return; }
 
-            if (dead.kft) { return; }
-            if (dead.BK()) { return; }
-            if (dead.kfd >= 0) { return; }
+            if (dead.IsAirborne) { return; }
+            if (dead.GetIsBoss()) { return; }
+            if (dead.Lane >= 0) { return; }
 
             bool singlePlayer = GameSession.GetInstance().hig == null;
             bool multiplayerHost = !singlePlayer
@@ -1268,12 +1268,12 @@ namespace Effects2
             if (!singlePlayer && !multiplayerHost) { return; }
 
             int count = 2 + random.Next(0, 2);
-            int size = Math.Max(40, (int)(dead.a() * 0.6f));
+            int size = Math.Max(40, (int)(dead.get_Level() * 0.6f));
             // Minions get 8 percent of the dead enemy's health, a quarter of its damage and its
             // speed. Their size is 60 percent, at least 40.
-            long health = Math.Max(1, (long)(dead.kfn * 0.08f));
-            int speed = dead.kfo;
-            long damage = Math.Max(1, (long)(dead.kfp * 0.25f));
+            long health = Math.Max(1, (long)(dead.MaxHealth * 0.08f));
+            int speed = dead.BaseSpeed;
+            long damage = Math.Max(1, (long)(dead.BaseDamage * 0.25f));
 
             for (int i = 0; i < count; i++)
             {
@@ -1282,11 +1282,11 @@ namespace Effects2
                 if (singlePlayer && enemies.Count + pendingEnemies.Count >= 200) { break; }
 
                 var offset = new Vector2(random.Next(-40, 41), random.Next(-40, 41));
-                var position = dead.kfg + offset;
+                var position = dead.Position + offset;
                 var minion = new Enemy(position, texture, size, size, 8, 64, 64);
-                minion.kfd = dead.kfd;
-                minion.kft = true;
-                minion.A(health, speed, damage, 0);
+                minion.Lane = dead.Lane;
+                minion.IsAirborne = true;
+                minion.SetBaseStats(health, speed, damage, 0);
 
                 if (singlePlayer)
                     QueueEnemy(minion);
@@ -1308,33 +1308,33 @@ namespace Effects2
         /// </summary>
         private void SpawnSplitMinions(Enemy dead)
         {
-            if (dead is null || dead.kft || dead.BK()) { return; }
-            if (dead.kfd < 0) { return; }
+            if (dead is null || dead.IsAirborne || dead.GetIsBoss()) { return; }
+            if (dead.Lane < 0) { return; }
 
             var session = GameSession.GetInstance();
             if (!session.bK()) { return; }
-            if (!session.c(dead.kfd, 11)) { return; }
+            if (!session.c(dead.Lane, 11)) { return; }
             if (session.hig is null || !session.hig.ntm) { return; }
 
-            int size = Math.Max(40, (int)(dead.a() * 0.6f));
-            long health = Math.Max(1, (long)(dead.kfn * 0.08f));
-            int speed = dead.kfo;
-            long damage = Math.Max(1, (long)(dead.kfp * 0.25f));
+            int size = Math.Max(40, (int)(dead.get_Level() * 0.6f));
+            long health = Math.Max(1, (long)(dead.MaxHealth * 0.08f));
+            int speed = dead.BaseSpeed;
+            long damage = Math.Max(1, (long)(dead.BaseDamage * 0.25f));
 
             for (int i = 0; i < 2; i++)
             {
-                var position = dead.kfg + new Vector2(random.Next(-40, 41), random.Next(-40, 41));
+                var position = dead.Position + new Vector2(random.Next(-40, 41), random.Next(-40, 41));
                 var minion = new Enemy(position, texture, size, size, 8, 64, 64);
-                minion.kfd = dead.kfd;
-                minion.kft = true;
-                minion.A(health, speed, damage, 0);
+                minion.Lane = dead.Lane;
+                minion.IsAirborne = true;
+                minion.SetBaseStats(health, speed, damage, 0);
 
                 // Uses the owner's digits directly; the owner is never negative here.
-                int id = int.Parse(dead.kfd.ToString() + nextId++.ToString());
+                int id = int.Parse(dead.Lane.ToString() + nextId++.ToString());
                 AddEnemyWithId(minion, id);
 
                 int slot = EntryTable.ResolveSlot(GameSession.GetInstance().hjd);
-                session.hig.A(slot, position, health, speed, damage, 0, 0, dead.kfd, id, true, 0f, false, 0L, false, 0, 0, true, 0, 0, -1);
+                session.hig.A(slot, position, health, speed, damage, 0, 0, dead.Lane, id, true, 0f, false, 0L, false, 0, 0, true, 0, 0, -1);
             }
         }
 
@@ -1345,7 +1345,7 @@ namespace Effects2
 
         /// <summary>
         /// Runs every 0.25 seconds, and only in single player or on the host. An enemy flagged with
-        /// kpq merges into the nearest enemy of the same owner within 80 units that has fewer than
+        /// HitWall merges into the nearest enemy of the same owner within 80 units that has fewer than
         /// three merges.
         /// </summary>
         private void MergeEnemies(GameTime gameTime)
@@ -1365,10 +1365,10 @@ namespace Effects2
             foreach (var entry in enemies)
             {
                 var enemy = entry.Value;
-                if (enemy == null || !enemy.b() || enemy.BK() || enemy.kft) { continue; }
+                if (enemy == null || !enemy.IsAlive() || enemy.GetIsBoss() || enemy.IsAirborne) { continue; }
 
                 candidates.Add(entry);
-                anyPending |= enemy.kpq;
+                anyPending |= enemy.HitWall;
             }
 
             // Nothing merges unless at least one candidate is flagged.
@@ -1383,10 +1383,10 @@ namespace Effects2
                 int id = candidates[i].Key;
                 Enemy enemy = candidates[i].Value;
 
-                if (!enemy.kpq) { continue; }
+                if (!enemy.HitWall) { continue; }
                 // The flag is consumed even when no target is found, so each request is tried only
                 // once.
-                enemy.kpq = false;
+                enemy.HitWall = false;
                 if (merged.Contains(id)) { continue; }
 
                 Enemy target = null;
@@ -1402,10 +1402,10 @@ namespace Effects2
                     // Enemies already absorbed this pass cannot be targets. A target that absorbed
                     // one can still absorb more until it reaches the cap.
                     if (merged.Contains(other.Key)) { continue; }
-                    if (otherEnemy.kfd != enemy.kfd) { continue; }
+                    if (otherEnemy.Lane != enemy.Lane) { continue; }
                     if (otherEnemy.S() >= 3) { continue; }
 
-                    float distance = Vector2.DistanceSquared(enemy.kfg, otherEnemy.kfg);
+                    float distance = Vector2.DistanceSquared(enemy.Position, otherEnemy.Position);
                     if (distance > maxDistanceSquared || distance >= bestDistance) { continue; }
 
                     bestDistance = distance;
@@ -1415,14 +1415,14 @@ namespace Effects2
 
                 if (target is null) { continue; }
 
-                target.A(enemy);
+                target.MergeFrom(enemy);
                 merged.Add(id);
-                PlayMergeEffect(target.kfg);
+                PlayMergeEffect(target.Position);
                 GameSession.GetInstance().A(enemy, target);
 
                 if (host)
                 {
-                    GameSession.GetInstance().hig.A(targetId, id, target.S(), (int)target.N(), (int)target.q(), (int)target.R());
+                    GameSession.GetInstance().hig.A(targetId, id, target.GetTier(), (int)target.GetSpecialType(), (int)target.GetPrimaryElement(), (int)target.GetSecondaryElement());
                 }
             }
 
@@ -1487,10 +1487,10 @@ namespace Effects2
 
             foreach (var entry in enemies)
             {
-                entry.Value.a(gameTime, slots, session.hja);
-                entry.Value.A(elapsed);
+                entry.Value.Update(gameTime, slots, session.hja);
+                entry.Value.Glide(elapsed);
                 UpdateGridCell(entry.Value);
-                if (entry.Value.A() <= 0)
+                if (entry.Value.get_Health() <= 0)
                 {
                     dead.Add(entry.Key);
                 }
@@ -1535,19 +1535,19 @@ namespace Effects2
         /// Resets targeting for every enemy that overlaps the slot's tile or stands in the same
         /// tile cell.
         /// </summary>
-        public void ClearTargetsAt(d slot)
+        public void ClearTargetsAt(Creature slot)
         {
-            Rectangle tileBounds = new Rectangle((int)slot.kse.X, (int)slot.kse.Y, GameSession.GetInstance().hja.B(), GameSession.GetInstance().hja.B());
+            Rectangle tileBounds = new Rectangle((int)slot.Position.X, (int)slot.Position.Y, GameSession.GetInstance().hja.B(), GameSession.GetInstance().hja.B());
             foreach (var enemy in enemies.Values)
             {
-                bool overlaps = enemy.BH().Intersects(tileBounds);
-                bool sameTile = enemy.Bi() == (new Point((int)(slot.kse.X / GameSession.GetInstance().hja.B()), (int)(slot.kse.Y / GameSession.GetInstance().hja.B())));
+                bool overlaps = enemy.GetBounds().Intersects(tileBounds);
+                bool sameTile = enemy.CurrentWaypoint() == (new Point((int)(slot.Position.X / GameSession.GetInstance().hja.B()), (int)(slot.Position.Y / GameSession.GetInstance().hja.B())));
 
                 if (overlaps || sameTile)
                 {
-                    enemy.kff = false;
-                    enemy.BI();
-                    enemy.BD();
+                    enemy.followingTarget = false;
+                    enemy.ClearPath();
+                    enemy.Disable();
                 }
             }
         }
@@ -1558,9 +1558,9 @@ namespace Effects2
         /// </summary>
         private void Explode(Enemy enemy)
         {
-            var pos = enemy.kfg;
-            float radius = enemy.v();
-            long blastDamage = enemy.V();
+            var pos = enemy.Position;
+            float radius = enemy.GetShieldLimit();
+            long blastDamage = enemy.GetCooldownTicks();
 
             GameSession.GetInstance().d().SpawnExplosionParticles(pos, 30, Color.OrangeRed, 1f);
             GameSession.GetInstance().d().SpawnExplosionParticles(pos, 20, Color.Yellow, 1f);

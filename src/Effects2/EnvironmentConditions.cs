@@ -491,14 +491,14 @@ internal static class AmbientEffects
 							// Reservoir sampling: the n-th eligible enemy replaces the choice with
 							// probability 1/n, so every eligible enemy is equally likely in one
 							// pass.
-							if (enemy != null && enemy.b() && enemy.kfd < 0 && session.hhk.Next(++seen) == 0) chosen = enemy;
+							if (enemy != null && enemy.b() && enemy.Lane < 0 && session.hhk.Next(++seen) == 0) chosen = enemy;
 						}
 					}
 
 					// With an enemy available, 60% of strikes target it; otherwise the pillar
 					// lands 250 to 700 units from the player in a random direction.
 					if (chosen != null && session.hhk.NextDouble() < 0.6)
-						target = chosen.kfg;
+						target = chosen.Position;
 					else
 					{
 						double angle = session.hhk.NextDouble() * System.Math.PI * 2d;
@@ -517,7 +517,7 @@ internal static class AmbientEffects
 						{
 							// 32400 is 180 squared, matching the 180 radius of the shockwave ring
 							// drawn at the target.
-							if (enemy != null && enemy.b() && enemy.kfd < 0 && Vector2.DistanceSquared(enemy.kfg, target) <= 32400f)
+							if (enemy != null && enemy.b() && enemy.Lane < 0 && Vector2.DistanceSquared(enemy.Position, target) <= 32400f)
 								enemy.A(damage, EvvaBex.ElementType.Lightning, null, false, null, 1f, false, null, false);
 						}
 					}
@@ -685,20 +685,20 @@ internal static class AmbientEffects
 
 			foreach (Enemy enemy in session.hjc.GetEnemies().Values)
 			{
-				// The three-second check uses kqm as the time of the last hit, so regeneration
+				// The three-second check uses LastHitTime as the time of the last hit, so regeneration
 				// pauses while enemies are under attack.
-				if (enemy != null && enemy.b() && enemy.kfd < 0 && !enemy.kfu && enemy.A() < enemy.kfn && (now - enemy.kqm) >= 3.0)
+				if (enemy != null && enemy.b() && enemy.Lane < 0 && !enemy.IsVisible && enemy.A() < enemy.MaxHealth && (now - enemy.LastHitTime) >= 3.0)
 				{
 					// Heals RegenPerSecond of maximum health per second through a per-enemy
-					// accumulator; healing is capped at kfn.
-					enemy.kqn += (float)(enemy.kfn * modifiers.RegenPerSecond) * dt;
+					// accumulator; healing is capped at MaxHealth.
+					enemy.RegenBuffer += (float)(enemy.MaxHealth * modifiers.RegenPerSecond) * dt;
 
-					long heal = (long)enemy.kqn;
+					long heal = (long)enemy.RegenBuffer;
 
 					if (heal > 0L)
 					{
-						enemy.kqn -= heal;
-						enemy.A(System.Math.Min(enemy.kfn, enemy.A() + heal));
+						enemy.RegenBuffer -= heal;
+						enemy.A(System.Math.Min(enemy.MaxHealth, enemy.A() + heal));
 					}
 				}
 			}
@@ -799,7 +799,7 @@ internal static class AmbientEffects
 		GameSession session = GameSession.GetInstance();
 		Modifiers? modifiers = BiomeData.CurrentBiome();
 
-		if (modifiers == null || enemy == null || enemy.kfd >= 0) return;
+		if (modifiers == null || enemy == null || enemy.Lane >= 0) return;
 
 		Caster player = session.hkj;
 
@@ -808,16 +808,16 @@ internal static class AmbientEffects
 
 		if (modifiers.ExplodesOnDeath && !enemy.aD() && session.hje && player != null && !player.z())
 		{
-			session.d()?.SpawnExplosionParticles(enemy.kfg, 14, new Color(255, 110, 45), 1.3f);
-			session.d()?.SpawnShockwaveRing(enemy.kfg, 200f, new Color(255, 90, 40), 0.35f, 5f);
+			session.d()?.SpawnExplosionParticles(enemy.Position, 14, new Color(255, 110, 45), 1.3f);
+			session.d()?.SpawnShockwaveRing(enemy.Position, 200f, new Color(255, 90, 40), 0.35f, 5f);
 
 			// 40000 is 200 squared, matching the 200 radius of the shockwave ring; the player
-			// takes half of kfp.
-			if (Vector2.DistanceSquared(player.iyf, enemy.kfg) < 40000f)
-				player.A(System.Math.Max(1L, enemy.kfp / 2L), null, null);
+			// takes half of BaseDamage.
+			if (Vector2.DistanceSquared(player.iyf, enemy.Position) < 40000f)
+				player.A(System.Math.Max(1L, enemy.BaseDamage / 2L), null, null);
 		}
 
-		if (modifiers.HitsPerSpawn > 0 && session.hje && !enemy.aD() && !enemy.BK() && !enemy.kft && !enemy.kpi && !enemy.kfu)
+		if (modifiers.HitsPerSpawn > 0 && session.hje && !enemy.aD() && !enemy.BK() && !enemy.IsAirborne && !enemy.IsVisibleToEnemies && !enemy.IsVisible)
 		{
 			// The counter is shared across all enemies, so every HitsPerSpawn qualifying hits in
 			// total spawn one enemy.
@@ -830,8 +830,8 @@ internal static class AmbientEffects
 
 				if (spawned != null)
 				{
-					session.d()?.SpawnUpwardParticles(enemy.kfg, 10, new Color(170, 220, 255), 0.8f, 1f);
-					FloatingTextManager.Show($"{StringTable.ael()}{spawned.K()}", StringTable.aeM(), enemy.kfg + new Vector2(0f, -60f), new Color(170, 220, 255), false, false, null, false, false, 1f, false, 0f);
+					session.d()?.SpawnUpwardParticles(enemy.Position, 10, new Color(170, 220, 255), 0.8f, 1f);
+					FloatingTextManager.Show($"{StringTable.ael()}{spawned.K()}", StringTable.aeM(), enemy.Position + new Vector2(0f, -60f), new Color(170, 220, 255), false, false, null, false, false, 1f, false, 0f);
 				}
 			}
 		}

@@ -383,14 +383,14 @@ namespace Effects2
             {
                 if (enemy != null && enemy.b())
                 {
-                    float tileX = enemy.kfg.X / map.B();
-                    float tileY = enemy.kfg.Y / map.B();
+                    float tileX = enemy.Position.X / map.B();
+                    float tileY = enemy.Position.Y / map.B();
                     // Enemies outside the map bounds are skipped rather than clamped onto the
                     // edge.
                     if (tileX < 0f || tileY < 0f || tileX > map.A() || tileY > map.a()) continue;
                     // An enemy with a negative kfd is drawn in the inactive color. Inactive
                     // enemies are shown only when the kam value of their cell is nonzero.
-                    bool active = enemy.kfd >= 0;
+                    bool active = enemy.Lane >= 0;
                     if (!active && map.kam != null)
                     {
                         // The cell index is clamped because tileX can equal A() exactly, which
@@ -455,11 +455,11 @@ namespace Effects2
             {
                 if (enemy != null && enemy.G())
                 {
-                    Point key = new Point((int)(enemy.kfg.X / bucketSize), (int)(enemy.kfg.Y / bucketSize));
+                    Point key = new Point((int)(enemy.Position.X / bucketSize), (int)(enemy.Position.Y / bucketSize));
                     // For a missing key, TryGetValue leaves a default tuple, with count 0 and zero
                     // sum, so the first enemy starts the bucket.
                     clusterBuckets.TryGetValue(key, out var value);
-                    clusterBuckets[key] = (value.Count + 1, value.Sum + enemy.kfg);
+                    clusterBuckets[key] = (value.Count + 1, value.Sum + enemy.Position);
                 }
             }
 

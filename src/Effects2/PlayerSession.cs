@@ -115,7 +115,7 @@ namespace Effects2 {
 		private Color resultColor = Color.White;
 		private double lastShakeTime = -10.0;
 		private double lastSlowTime = -10.0;
-		private readonly List<Caster.bdd> projectiles = new List<Caster.bdd>();
+		private readonly List<Caster.HitInfo> projectiles = new List<Caster.HitInfo>();
 		public PlayerSession(PeerSession peer, bool isHost, string joinCode = null) {
 			this.peer = peer;
 			this.isHost = isHost;
@@ -314,11 +314,11 @@ namespace Effects2 {
 			if (wasReconnecting) {
 				PlayerSession.Log(this.IsHost() ? StringTable.aGq() : StringTable.aGQ());
 				Toasts.Dismiss(StringTable.aGR());
-				Toasts.Show(this.IsHost() ? StringTable.aGS() : StringTable.aGr(), StringTable.aGs(), t.a, 5f, null);
+				Toasts.Show(this.IsHost() ? StringTable.aGS() : StringTable.aGr(), StringTable.aGs(), ToastKind.Success, 5f, null);
 				return;
 			}
 			PlayerSession.Log(this.IsHost() ? StringTable.aGt() : StringTable.aGT());
-			Toasts.Show(this.IsHost() ? StringTable.aGu() : StringTable.aGU(), null, t.a, 4.5f, null);
+			Toasts.Show(this.IsHost() ? StringTable.aGu() : StringTable.aGU(), null, ToastKind.Success, 4.5f, null);
 		}
 		private void OnPeerLeft(int id) {
 			if (id != this.peerId) {
@@ -358,7 +358,7 @@ namespace Effects2 {
 				PlayerSession.Log(StringTable.aGX());
 			}
 		}
-		private void EndSession(string message, t kind = t.B) {
+		private void EndSession(string message, ToastKind kind = ToastKind.Warning) {
 			if (this.IsEnded()) {
 				return;
 			}
@@ -397,13 +397,13 @@ namespace Effects2 {
 			}
 			if (this.IsRunning()) {
 				if (this.clock < this.leaveConfirmUntil) {
-					this.EndSession(StringTable.aGy(), t.B);
+					this.EndSession(StringTable.aGy(), ToastKind.Warning);
 					return;
 				}
 				// Leaving during a reconnect takes two presses within 5s. The first press only
 				// arms the confirm.
 				this.leaveConfirmUntil = this.clock + RetryInterval;
-				Toasts.Show(StringTable.aGZ(), StringTable.aGz(), t.B, 5f, null);
+				Toasts.Show(StringTable.aGZ(), StringTable.aGz(), ToastKind.Warning, 5f, null);
 				return;
 			} else {
 				if (!this.IsPending()) {
@@ -461,23 +461,23 @@ namespace Effects2 {
 			}
 			if (this.IsRunning()) {
 				if (this.clock >= this.reconnectDeadline) {
-					this.EndSession(this.IsHost() ? StringTable.agD() : StringTable.agc(), t.B);
+					this.EndSession(this.IsHost() ? StringTable.agD() : StringTable.agc(), ToastKind.Warning);
 					return;
 				}
 				int remaining = this.RemainingReconnectSeconds();
 				if (remaining != this.lastCountdown) {
 					this.lastCountdown = remaining;
 					if (this.IsHost()) {
-						Toasts.Show(StringTable.agd(), StringTable.agE() + PlayerSession.FormatTime(remaining) + StringTable.age(), t.B, 2.5f, StringTable.aGR());
+						Toasts.Show(StringTable.agd(), StringTable.agE() + PlayerSession.FormatTime(remaining) + StringTable.age(), ToastKind.Warning, 2.5f, StringTable.aGR());
 					} else {
-						Toasts.Show(StringTable.agF(), StringTable.agf() + Math.Max(1, this.reconnectAttempts).ToString() + StringTable.agG() + PlayerSession.FormatTime(remaining) + StringTable.age(), t.b, 2.5f, StringTable.aGR());
+						Toasts.Show(StringTable.agF(), StringTable.agf() + Math.Max(1, this.reconnectAttempts).ToString() + StringTable.agG() + PlayerSession.FormatTime(remaining) + StringTable.age(), ToastKind.Info, 2.5f, StringTable.aGR());
 					}
 				}
 			}
 			// The guest gives up if it is still not connected 75s after start. This uses the
 			// session clock, not a per-attempt timer.
 			if (!this.IsHost() && !this.IsPending() && !this.IsRunning() && this.clock > ConnectTimeout) {
-				this.EndSession(StringTable.agg(), t.B);
+				this.EndSession(StringTable.agg(), ToastKind.Warning);
 				return;
 			}
 			if (this.IsQueued() && this.GetRole() != PlayerRole.Primary) {
@@ -619,7 +619,7 @@ namespace Effects2 {
 			switch (type) {
 			case MsgState: {
 				if (reader.GetByte() != ProtocolVersion) {
-					this.EndSession(StringTable.agH(), t.B);
+					this.EndSession(StringTable.agH(), ToastKind.Warning);
 					return;
 				}
 				bool wasKnown = this.remote.HasSnapshot;
@@ -658,7 +658,7 @@ namespace Effects2 {
 					if (local != null) {
 						FloatingTextManager.Show(StringTable.agJ(), StringTable.agj(), local.iyf + new Vector2(0f, -260f), color, false, false, null, false, false, 2.6f, false, 0f);
 					}
-					this.EndSession(StringTable.jR() + this.remote.Name + StringTable.agK(), t.a);
+					this.EndSession(StringTable.jR() + this.remote.Name + StringTable.agK(), ToastKind.Success);
 				}
 				if (this.needsSync && !this.IsEnded()) {
 					this.needsSync = false;
@@ -748,7 +748,7 @@ namespace Effects2 {
 				int count = Math.Min((int)reader.GetByte(), MaxProjectiles);
 				this.projectiles.Clear();
 				for (int i = 0; i < count; i++) {
-					var projectile = new Caster.bdd {
+					var projectile = new Caster.HitInfo {
 						A = reader.GetUShort(),
 						jkl = new Vector2(reader.GetFloat(), reader.GetFloat()),
 						a = new Vector2(reader.GetFloat(), reader.GetFloat()),
@@ -837,11 +837,11 @@ namespace Effects2 {
 				break;
 			}
 			case MsgLeave:
-				this.EndSession(StringTable.jR() + this.remote.Name + StringTable.agk(), t.B);
+				this.EndSession(StringTable.jR() + this.remote.Name + StringTable.agk(), ToastKind.Warning);
 				break;
 			case MsgReject:
 				if (!this.IsHost()) {
-					this.EndSession(StringTable.agL(), t.B);
+					this.EndSession(StringTable.agL(), ToastKind.Warning);
 				}
 				break;
 			}
@@ -1059,7 +1059,7 @@ namespace Effects2 {
 				// MaxProjectiles (24).
 				writer.Put((byte)this.projectiles.Count);
 				for (int i = 0; i < this.projectiles.Count; i++) {
-					Caster.bdd projectile = this.projectiles[i];
+					Caster.HitInfo projectile = this.projectiles[i];
 					writer.Put(projectile.A);
 					writer.Put(projectile.jkl.X);
 					writer.Put(projectile.jkl.Y);
@@ -1164,7 +1164,7 @@ namespace Effects2 {
 		}
 		private static void Log(string message) {
 			FileLogger.WriteLogLine(message);
-			PlayerSession.GetGame().h(message);
+			PlayerSession.GetGame().AddLogMessage(message);
 		}
 		public int DrawStatusPanel(SpriteBatch spriteBatch, SpriteFont font, Texture2D pixel, int x, int y) {
 			if (font == null || pixel == null) {

@@ -204,52 +204,52 @@ internal static class SpellEffects
                             continue;
                         }
 
-                        if (enemy.kix > 0f)
+                        if (enemy.SpellLockTimer > 0f)
                         {
-                            enemy.kix -= elapsed;
+                            enemy.SpellLockTimer -= elapsed;
                         }
 
-                        // kiy is the time left on the status held in kiz; kiz is cleared back to 0
-                        // once kiy runs out.
-                        if (enemy.kiy > 0f)
+                        // SpellStatusTimer is the time left on the status held in SpellStatus; SpellStatus is cleared back to 0
+                        // once SpellStatusTimer runs out.
+                        if (enemy.SpellStatusTimer > 0f)
                         {
-                            enemy.kiy -= elapsed;
+                            enemy.SpellStatusTimer -= elapsed;
 
                             // Status 3 is the self-buff from the frost cast: each frame it calls
-                            // kqx and regenerates 4% of kfn per second. At least 1 point is
-                            // restored per frame, so low-kfn enemies still regenerate.
-                            if (enemy.kiz == 3)
+                            // kqx and regenerates 4% of MaxHealth per second. At least 1 point is
+                            // restored per frame, so low-MaxHealth enemies still regenerate.
+                            if (enemy.SpellStatus == 3)
                             {
                                 enemy.kqx(0f, 0.2f);
 
-                                // Example: kfn 500 and elapsed 0.016 give 0.32, truncated to 0, so
-                                // the Math.Max floor restores 1; the result is clamped to kfn.
-                                enemy.A(Math.Min(enemy.kfn, enemy.A() + Math.Max(1L, (long)((float)enemy.kfn * 0.04f * elapsed))));
+                                // Example: MaxHealth 500 and elapsed 0.016 give 0.32, truncated to 0, so
+                                // the Math.Max floor restores 1; the result is clamped to MaxHealth.
+                                enemy.A(Math.Min(enemy.MaxHealth, enemy.A() + Math.Max(1L, (long)((float)enemy.MaxHealth * 0.04f * elapsed))));
 
                                 if (session.hhk.Next(3) == 0)
                                 {
-                                    session.d()?.SpawnParticles(enemy.kfg, 1, new Color(190, 230, 255), 0.5f);
+                                    session.d()?.SpawnParticles(enemy.Position, 1, new Color(190, 230, 255), 0.5f);
                                 }
                             }
 
-                            if (enemy.kiy <= 0f)
+                            if (enemy.SpellStatusTimer <= 0f)
                             {
-                                enemy.kiz = 0;
+                                enemy.SpellStatus = 0;
                             }
                         }
 
                         // Enemies failing these checks skip casting, but their status timers above
                         // still run down.
-                        if (enemy.kfd >= 0 || enemy.aD() || enemy.BK() || enemy.kft || enemy.kfu)
+                        if (enemy.Lane >= 0 || enemy.aD() || enemy.BK() || enemy.IsAirborne || enemy.IsVisible)
                         {
                             continue;
                         }
 
-                        if (enemy.kiw > 0f)
+                        if (enemy.SpellCooldown > 0f)
                         {
-                            enemy.kiw -= elapsed;
+                            enemy.SpellCooldown -= elapsed;
                         }
-                        else if (!(castCooldown > 0f) && CanCast(enemy) && !enemy.J() && !(Vector2.DistanceSquared(enemy.kfg, player.iyf) > 2560000f))
+                        else if (!(castCooldown > 0f) && CanCast(enemy) && !enemy.J() && !(Vector2.DistanceSquared(enemy.Position, player.iyf) > 2560000f))
                         {
                             // The pulse count is recorded so the sound at line 221 plays only for
                             // casts that did not queue a pulse. Pulses play their own sound when
@@ -260,11 +260,11 @@ internal static class SpellEffects
 
                             if (pulses.Count == pulseCount)
                             {
-                                Caster.A(session.hiz?.U(), enemy.kfg, 0.6f);
+                                Caster.A(session.hiz?.U(), enemy.Position, 0.6f);
                             }
 
                             // Each enemy waits a random 9 to 14 seconds before its next cast.
-                            enemy.kiw = 9f + (float)session.hhk.NextDouble() * 5f;
+                            enemy.SpellCooldown = 9f + (float)session.hhk.NextDouble() * 5f;
 
                             castCooldown = 0.45f;
                         }
@@ -275,7 +275,7 @@ internal static class SpellEffects
     }
 
     /// <summary>
-    /// Chooses one of three spells at random per biome behavior. power is the enemy's kfp, floored
+    /// Chooses one of three spells at random per biome behavior. power is the enemy's BaseDamage, floored
     /// at 1, and each spell scales it.
     /// </summary>
     private static void CastAbility(U behavior, Enemy enemy, Caster player, GameSession session)
@@ -286,9 +286,9 @@ internal static class SpellEffects
         // to 2.
         int roll = session.hhk.Next(3);
 
-        long power = Math.Max(1L, enemy.kfp);
+        long power = Math.Max(1L, enemy.BaseDamage);
 
-        Vector2 enemyPos = enemy.kfg;
+        Vector2 enemyPos = enemy.Position;
 
         Vector2 playerPos = player.iyf;
 
@@ -312,17 +312,17 @@ internal static class SpellEffects
                     int healed = 0;
 
                     // Heals at most three other wounded enemies within 450 units (202500 is 450
-                    // squared), each by 10% of kfn with a floor of 1. The order follows the enemy
+                    // squared), each by 10% of MaxHealth with a floor of 1. The order follows the enemy
                     // dictionary.
                     foreach (Enemy ally in session.hjc.GetEnemies().Values)
                     {
-                        if (ally != null && ally.b() && ally.kfd < 0 && ally != enemy && ally.A() < ally.kfn && !(Vector2.DistanceSquared(ally.kfg, enemyPos) > 202500f))
+                        if (ally != null && ally.b() && ally.Lane < 0 && ally != enemy && ally.A() < ally.MaxHealth && !(Vector2.DistanceSquared(ally.Position, enemyPos) > 202500f))
                         {
-                            ally.A(Math.Min(ally.kfn, ally.A() + Math.Max(1L, (long)(ally.kfn * 0.1f))));
+                            ally.A(Math.Min(ally.MaxHealth, ally.A() + Math.Max(1L, (long)(ally.MaxHealth * 0.1f))));
 
-                            particles?.SpawnTracerLine(enemyPos, ally.kfg, new Color(120, 240, 120), 14);
+                            particles?.SpawnTracerLine(enemyPos, ally.Position, new Color(120, 240, 120), 14);
 
-                            particles?.SpawnGlowingSpiralParticles(ally.kfg, 6, new Color(130, 240, 110), 0.8f);
+                            particles?.SpawnGlowingSpiralParticles(ally.Position, 6, new Color(130, 240, 110), 0.8f);
 
                             if (++healed >= 3)
                             {
@@ -342,9 +342,9 @@ internal static class SpellEffects
                 }
                 else if (roll == 1)
                 {
-                    // kix is only counted down in UpdateSpells; its effect on the enemy is outside
+                    // SpellLockTimer is only counted down in UpdateSpells; its effect on the enemy is outside
                     // this file.
-                    enemy.kix = 5f;
+                    enemy.SpellLockTimer = 5f;
 
                     particles?.SpawnFireNova(enemyPos, 220f, 24);
 
@@ -384,11 +384,11 @@ internal static class SpellEffects
                     }
 
                     // Teleports the enemy 170 units from the player on the side it came from.
-                    enemy.kfg = playerPos - away * 170f;
+                    enemy.Position = playerPos - away * 170f;
 
-                    particles?.SpawnGlowingSpiralParticles(enemy.kfg, 16, new Color(255, 170, 235), 1.1f);
+                    particles?.SpawnGlowingSpiralParticles(enemy.Position, 16, new Color(255, 170, 235), 1.1f);
 
-                    particles?.SpawnShockwaveRing(enemy.kfg, 160f, new Color(255, 190, 240), 0.3f, 5f);
+                    particles?.SpawnShockwaveRing(enemy.Position, 160f, new Color(255, 190, 240), 0.3f, 5f);
                 }
                 else if (roll == 1)
                 {
@@ -436,9 +436,9 @@ internal static class SpellEffects
                 {
                     // Status 3 with a 2-second timer starts the regeneration handled in
                     // UpdateSpells and also exempts the enemy from the Stasis ring.
-                    enemy.kiz = 3;
+                    enemy.SpellStatus = 3;
 
-                    enemy.kiy = 2f;
+                    enemy.SpellStatusTimer = 2f;
 
                     particles?.SpawnGlowingExplosionParticles(enemyPos, 18, new Color(200, 240, 255), 1f);
 
@@ -470,14 +470,14 @@ internal static class SpellEffects
                     {
                         particles?.SpawnImplosion(enemyPos, 200f, 18, new Color(90, 40, 140));
 
-                        particles?.SpawnGlowingExplosionParticles(summoned.kfg, 16, new Color(160, 80, 220), 1.1f);
+                        particles?.SpawnGlowingExplosionParticles(summoned.Position, 16, new Color(160, 80, 220), 1.1f);
                     }
                 }
                 else if (!player.W())
                 {
                     player.A(power, enemy);
 
-                    enemy.A(Math.Min(enemy.kfn, enemy.A() + power * 3));
+                    enemy.A(Math.Min(enemy.MaxHealth, enemy.A() + power * 3));
 
                     particles?.SpawnTracerLine(playerPos, enemyPos, new Color(200, 60, 160), 18);
 
@@ -501,15 +501,15 @@ internal static class SpellEffects
 
                         // Example: 500 units away gives min(300, 390) = 300, so the enemy ends 200
                         // units from the player.
-                        enemy.kfg = enemyPos + dash * Math.Min(300f, Math.Max(0f, distance - 110f));
+                        enemy.Position = enemyPos + dash * Math.Min(300f, Math.Max(0f, distance - 110f));
 
-                        particles?.SpawnNovaPulse(enemy.kfg, 180f, new Color(120, 220, 235), 26, 380f, 20, 0.9f);
+                        particles?.SpawnNovaPulse(enemy.Position, 180f, new Color(120, 220, 235), 26, 380f, 20, 0.9f);
 
-                        particles?.SpawnGlowingExplosionParticles(enemy.kfg, 12, new Color(150, 235, 245), 1f);
+                        particles?.SpawnGlowingExplosionParticles(enemy.Position, 12, new Color(150, 235, 245), 1f);
 
                         // 48400 is 220 squared, checked from the landing point, and the knockback
                         // pushes along the dash direction.
-                        if (!player.W() && Vector2.DistanceSquared(playerPos, enemy.kfg) <= 48400f)
+                        if (!player.W() && Vector2.DistanceSquared(playerPos, enemy.Position) <= 48400f)
                         {
                             player.A(Math.Max(1L, (long)((float)power * 0.8f)), enemy);
 
@@ -546,15 +546,15 @@ internal static class SpellEffects
                     }
 
                     // Leaps to 140 units from the player, then slams; 62500 is 250 squared.
-                    enemy.kfg = playerPos - leap * 140f;
+                    enemy.Position = playerPos - leap * 140f;
 
-                    particles?.SpawnFireNova(enemy.kfg, 240f, 36);
+                    particles?.SpawnFireNova(enemy.Position, 240f, 36);
 
-                    particles?.SpawnShockwaveRing(enemy.kfg, 240f, new Color(255, 120, 40), 0.4f, 8f);
+                    particles?.SpawnShockwaveRing(enemy.Position, 240f, new Color(255, 120, 40), 0.4f, 8f);
 
                     session.hju?.A(6f, 0.3f);
 
-                    if (!player.W() && Vector2.DistanceSquared(playerPos, enemy.kfg) <= 62500f)
+                    if (!player.W() && Vector2.DistanceSquared(playerPos, enemy.Position) <= 62500f)
                     {
                         player.A((long)((float)power * 1.2f), enemy);
                     }
@@ -582,17 +582,17 @@ internal static class SpellEffects
                     // (90000 is 300 squared).
                     foreach (Enemy ally in session.hjc.GetEnemies().Values)
                     {
-                        if (ally != null && ally.b() && ally.kfd < 0 && !(Vector2.DistanceSquared(ally.kfg, enemyPos) > 90000f))
+                        if (ally != null && ally.b() && ally.Lane < 0 && !(Vector2.DistanceSquared(ally.Position, enemyPos) > 90000f))
                         {
                             ally.I();
 
-                            particles?.SpawnGlowingUpwardParticles(ally.kfg, 4, new Color(255, 240, 180), 0.7f);
+                            particles?.SpawnGlowingUpwardParticles(ally.Position, 4, new Color(255, 240, 180), 0.7f);
                         }
                     }
                 }
                 else
                 {
-                    enemy.kix = 4f;
+                    enemy.SpellLockTimer = 4f;
 
                     Vector2 charge = playerPos - enemyPos;
 
@@ -608,7 +608,7 @@ internal static class SpellEffects
 
                         particles?.SpawnTracerLine(enemyPos, landing, new Color(255, 240, 190), 16);
 
-                        enemy.kfg = landing;
+                        enemy.Position = landing;
 
                         particles?.SpawnShockwaveRing(landing, 190f, new Color(255, 230, 150), 0.3f, 6f);
 
@@ -635,9 +635,9 @@ internal static class SpellEffects
                 }
                 else if (roll == 1)
                 {
-                    enemy.kiz = 2;
+                    enemy.SpellStatus = 2;
 
-                    enemy.kiy = 4f;
+                    enemy.SpellStatusTimer = 4f;
 
                     particles?.SpawnGlowingSpiralParticles(enemyPos, 14, new Color(255, 215, 110), 1f);
 
@@ -777,9 +777,9 @@ internal static class SpellEffects
 
                     if (isFireBiome)
                     {
-                        // The burn uses the caster's current kfp when the caster is alive, not the
+                        // The burn uses the caster's current BaseDamage when the caster is alive, not the
                         // power stored in the pulse.
-                        player.A(Math.Max(1L, source?.kfp ?? (pulse.Power / 2)), 3f);
+                        player.A(Math.Max(1L, source?.BaseDamage ?? (pulse.Power / 2)), 3f);
                     }
                 }
 
@@ -837,7 +837,7 @@ internal static class SpellEffects
             case PulseKind.Earth:
                 if (source != null && source.b())
                 {
-                    source.kfg = pulse.Center;
+                    source.Position = pulse.Center;
                 }
 
                 particles?.SpawnShockwaveRing(pulse.Center, pulse.Radius, new Color(230, 200, 130), 0.4f, 8f);
@@ -869,7 +869,7 @@ internal static class SpellEffects
             case PulseKind.Mist:
                 if (source != null && source.b())
                 {
-                    particles?.SpawnTracerLine(source.kfg, pulse.Center, new Color(170, 215, 255), 22);
+                    particles?.SpawnTracerLine(source.Position, pulse.Center, new Color(170, 215, 255), 22);
                 }
 
                 particles?.SpawnGlowingExplosionParticles(pulse.Center, 14, new Color(160, 210, 255), 1f);
@@ -941,7 +941,7 @@ internal static class SpellEffects
                     continue;
                 }
 
-                ring.Center = owner.kfg;
+                ring.Center = owner.Position;
             }
 
             ring.TickTimer += elapsed;
@@ -991,13 +991,13 @@ internal static class SpellEffects
                     {
                         // Enemies under status 3 are skipped, so the stasis does not replace the
                         // frost regeneration.
-                        if (target != null && target.b() && target.kfd < 0 && target.kiz != 3 && !(Vector2.DistanceSquared(target.kfg, ring.Center) > ring.Radius * ring.Radius))
+                        if (target != null && target.b() && target.Lane < 0 && target.SpellStatus != 3 && !(Vector2.DistanceSquared(target.Position, ring.Center) > ring.Radius * ring.Radius))
                         {
-                            target.kiz = 1;
+                            target.SpellStatus = 1;
 
                             // Refreshes status 1 to at least 0.5 seconds every 0.4 seconds,
                             // keeping it active without cutting a longer timer short.
-                            target.kiy = Math.Max(target.kiy, 0.5f);
+                            target.SpellStatusTimer = Math.Max(target.SpellStatusTimer, 0.5f);
                         }
                     }
                 }

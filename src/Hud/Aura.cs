@@ -1,6 +1,7 @@
 using App.Strings;
 using Core;
 using Items;
+using ItemDefinition = Items.ItemDefinition;
 
 namespace Hud;
 
@@ -21,7 +22,7 @@ internal class Aura : Combatant
 		IsReady = true;
 		Owner = owner;
 		Unit = unit;
-		string text = unit.Tags() ?? StringTable.BMk();
+		string text = unit.Tags ?? StringTable.BMk();
 		// Titles are cut to at most 12 characters.
 		Title = ((text.Length > 12) ? text.Substring(0, 12) : text);
 		Evasion = owner.Evasion;

@@ -286,7 +286,7 @@ namespace Hud
             // overshoot.
             this.scroll = Microsoft.Xna.Framework.MathHelper.Lerp(this.scroll, this.scrollTarget, ScrollLerp * elapsed);
 
-            var viewport = GameSession.GetInstance();
+            var viewport = GameSession.GetScreenViewport();
             var screenWidth = viewport.Width;
             var screenHeight = viewport.Height;
 
@@ -956,8 +956,8 @@ namespace Hud
 
             // Pulsing effects use session time, so they do not restart when the modal reopens.
             var time = (float)GameSession.GetInstance().D().TotalSeconds;
-            var screenWidth = GameSession.GetInstance().Width;
-            var screenHeight = GameSession.GetInstance().Height;
+            var screenWidth = GameSession.GetScreenViewport().Width;
+            var screenHeight = GameSession.GetScreenViewport().Height;
 
             // The full-screen dim fades in with the modal, up to 75% black.
             spriteBatch.Draw(this.pixel, new Microsoft.Xna.Framework.Rectangle(0, 0, screenWidth, screenHeight), Microsoft.Xna.Framework.Color.Black * (0.75f * this.fade));

@@ -12,6 +12,7 @@ using App.Strings;
 using Core;
 using Effects2;
 using Items;
+using ItemDefinition = Items.ItemDefinition;
 
 namespace Hud
 {
@@ -132,7 +133,7 @@ namespace Hud
         /// <summary>Requests the character list from the account service.</summary>
         private void Load()
         {
-            if (!Menus.PlayerProfile.HasStatusText())
+            if (!Menus.PlayerProfile.HasStatusText)
             {
                 errorText = StringTable.Bbh();
                 return;
@@ -517,11 +518,11 @@ namespace Hud
                 };
             }
             Rectangle scissorRectangle = graphicsDevice.ScissorRectangle;
-            float num2 = GameSession.GetInstance();
-            // The list rectangle is scaled by GameSession.GetInstance() and clipped to the viewport. Width
+            float num2 = GameSession.GetUiScale();
+            // The list rectangle is scaled by GameSession.GetUiScale() and clipped to the viewport. Width
             // and height are rounded up so the clip never cuts off the last pixel row or column.
             graphicsDevice.ScissorRectangle = Rectangle.Intersect(new Rectangle((int)(listRect.X * num2), (int)(listRect.Y * num2), (int)Math.Ceiling(listRect.Width * num2), (int)Math.Ceiling(listRect.Height * num2)), graphicsDevice.Viewport.Bounds);
-            batch.Begin(SpriteSortMode.Deferred, BlendState.AlphaBlend, SamplerState.LinearClamp, null, scissorState, null, GameSession.GetInstance());
+            batch.Begin(SpriteSortMode.Deferred, BlendState.AlphaBlend, SamplerState.LinearClamp, null, scissorState, null, GameSession.GetUiScaleMatrix());
 
             batch.Draw(pixel, listRect, PanelColor * (0.55f * num));
 
@@ -570,7 +571,7 @@ namespace Hud
             // The caller's scissor rectangle is restored, and the batch is reopened without the
             // scissor state for the footer and modal.
             graphicsDevice.ScissorRectangle = scissorRectangle;
-            batch.Begin(SpriteSortMode.Deferred, null, null, null, null, null, GameSession.GetInstance());
+            batch.Begin(SpriteSortMode.Deferred, null, null, null, null, null, GameSession.GetUiScaleMatrix());
 
             DrawOutline(batch, listRect, AccentColor * (0.35f * num), 1);
             Footer(batch, mouse, num);
@@ -647,13 +648,13 @@ namespace Hud
             if (iconAtlas != null)
             {
                 Rectangle destRect = new Rectangle(num4, num3 - 4, 54, 54);
-                GameSession.A(batch, iconAtlas, Menus.PlayerProfile.RoguelikeLevel(), destRect, a);
+                GameSession.A(batch, iconAtlas, Menus.PlayerProfile.RoguelikeLevel, destRect, a);
                 num4 += 66;
             }
 
             long points = Menus.PlayerProfile.RoguelikePoints;
             long nextThreshold = ProgressionTable.NextThreshold(points);
-            string text2 = StringTable.BbV() + Menus.PlayerProfile.RoguelikeLabel() + StringTable.Ct() + points.ToString(StringTable.DO()) + StringTable.aUN();
+            string text2 = StringTable.BbV() + Menus.PlayerProfile.RoguelikeLabel + StringTable.Ct() + points.ToString(StringTable.DO()) + StringTable.aUN();
             batch.DrawString(font, text2, new Vector2(num4, num3), TextColor * a, 0f, Vector2.Zero, 0.95f, SpriteEffects.None, 0f);
 
             string value2 = ((nextThreshold > 0) ? (StringTable.BbW() + nextThreshold.ToString(StringTable.DO()) + StringTable.Bbw()) : StringTable.Bbv());
@@ -772,9 +773,9 @@ namespace Hud
                     batch.Draw(pixel, new Rectangle(rectangle2.X - 1, rectangle2.Y - 1, rectangle2.Width + 2, rectangle2.Height + 2), color4 * (0.9f * a));
                     batch.Draw(pixel, rectangle2, new Color(12, 9, 12) * a);
                     ItemDefinition item3 = GetItem(c.Id, k, roguelikeSavedItem);
-                    if (item3?.Icon() != null)
+                    if (item3?.Icon != null)
                     {
-                        batch.Draw(item3.Icon(), rectangle2, Color.White * a);
+                        batch.Draw(item3.Icon, rectangle2, Color.White * a);
                     }
                     if (rectangle2.Contains(mouse.Position) && listRect.Contains(mouse.Position) && item3 != null)
                     {

@@ -357,7 +357,7 @@ internal class ChoiceOverlay
                             }
                         }
 
-                        Color flowColor = (LevelPlanner.IsMilestone(row + 1) ? MilestoneRed : ShrinePanel.A(kind));
+                        Color flowColor = (LevelPlanner.IsMilestone(row + 1) ? MilestoneRed : ShrinePanel.GetAccent(kind));
                         for (int p = 0; p < 3; p++)
                         {
                             // Three dots spaced a third apart, with a per-edge offset of 0.17 × i
@@ -406,7 +406,7 @@ internal class ChoiceOverlay
             {
                 float slotX = LaneX(slot.Lane, row, ref layout);
                 Point point = new Point((int)slotX, (int)rowY);
-                Color slotColor = (milestone ? MilestoneRed : ShrinePanel.A(slot.Kind));
+                Color slotColor = (milestone ? MilestoneRed : ShrinePanel.GetAccent(slot.Kind));
                 bool visited = passed && checkpoint.HasValue && checkpoint.Value == slot.Lane;
                 bool selectable = IsSelectable(row, slot.Lane, ref layout);
                 float slotAlpha = rowAlpha;
@@ -487,8 +487,8 @@ internal class ChoiceOverlay
                 }
 
                 // A slot without its own reward falls back to the default reward for that row.
-                G.bij reward = slot.Reward ?? G.A(row);
-                string iconKey = (milestone ? G.a(reward) : ShrinePanel.B(slot.Kind));
+                BattleRules.Reward reward = slot.Reward ?? BattleRules.DefaultReward(row);
+                string iconKey = (milestone ? BattleRules.GetRewardIcon(reward) : ShrinePanel.GetIconKey(slot.Kind));
                 Texture2D icon = session.hiv?.B(iconKey);
                 if (icon != null)
                 {
@@ -498,7 +498,7 @@ internal class ChoiceOverlay
 
                 if (selectable || milestone)
                 {
-                    string label = (milestone ? G.A(reward) : ShrinePanel.a(slot.Kind));
+                    string label = (milestone ? BattleRules.GetRewardLabel(reward) : ShrinePanel.GetName(slot.Kind));
                     float labelScale = (milestone ? 0.95f : 0.9f);
                     Vector2 labelSize = font.MeasureString(label) * labelScale;
                     DrawShadowedText(spriteBatch, font, label, new Vector2(slotX - labelSize.X / 2f, point.Y + (float)radius + 8f), labelScale, (milestone ? MilestoneRed : TextLight) * slotAlpha);
@@ -546,9 +546,9 @@ internal class ChoiceOverlay
         string footer;
         if (LevelPlanner.IsMilestone(row))
         {
-            G.bij reward = slot.Reward ?? G.A(row);
-            bool special = reward == G.bij.c;
-            title = G.A(reward);
+            BattleRules.Reward reward = slot.Reward ?? BattleRules.DefaultReward(row);
+            bool special = reward == BattleRules.Reward.Jackpot;
+            title = BattleRules.GetRewardLabel(reward);
             color = MilestoneRed;
             hint = (special ? StringTable.BEY() : StringTable.BEx());
             lines = (special ? new string[4]
@@ -568,11 +568,11 @@ internal class ChoiceOverlay
         }
         else
         {
-            title = ShrinePanel.a(slot.Kind);
-            color = ShrinePanel.A(slot.Kind);
-            hint = ShrinePanel.b(slot.Kind);
-            lines = ShrinePanel.C(slot.Kind);
-            footer = ShrinePanel.c(slot.Kind);
+            title = ShrinePanel.GetName(slot.Kind);
+            color = ShrinePanel.GetAccent(slot.Kind);
+            hint = ShrinePanel.GetSubtitle(slot.Kind);
+            lines = ShrinePanel.GetEffects(slot.Kind);
+            footer = ShrinePanel.GetQuip(slot.Kind);
         }
 
         float textWidth = font.MeasureString(title).X * 1.23f;

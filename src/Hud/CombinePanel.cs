@@ -5,6 +5,7 @@ using App.Strings;
 using Core;
 using Effects2;
 using Items;
+using ItemDefinition = Items.ItemDefinition;
 using Menus;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
@@ -144,17 +145,17 @@ namespace Hud
         {
             // Only offered when both inputs carry a model and their tooltips differ; otherwise
             // there is nothing to pick between.
-            return this.inputs[0] != null && this.inputs[1] != null && this.inputs[0].HasModel() && this.inputs[1].HasModel() && this.inputs[0].Tooltip() != this.inputs[1].Tooltip();
+            return this.inputs[0] != null && this.inputs[1] != null && this.inputs[0].HasModel && this.inputs[1].HasModel && this.inputs[0].Tooltip != this.inputs[1].Tooltip;
         }
 
         private bool HasTraitChoice()
         {
-            return this.inputs[0] != null && this.inputs[1] != null && this.inputs[0].Traits() != EvvaBex.ItemTrait.none && this.inputs[1].Traits() != EvvaBex.ItemTrait.none && this.inputs[0].Traits() != this.inputs[1].Traits();
+            return this.inputs[0] != null && this.inputs[1] != null && this.inputs[0].Traits != EvvaBex.ItemTrait.none && this.inputs[1].Traits != EvvaBex.ItemTrait.none && this.inputs[0].Traits != this.inputs[1].Traits;
         }
 
         private bool HasElementChoice()
         {
-            return this.inputs[0] != null && this.inputs[1] != null && this.inputs[0].Element() != EvvaBex.ElementType.none && this.inputs[1].Element() != EvvaBex.ElementType.none && this.inputs[0].Element() != this.inputs[1].Element();
+            return this.inputs[0] != null && this.inputs[1] != null && this.inputs[0].Element != EvvaBex.ElementType.none && this.inputs[1].Element != EvvaBex.ElementType.none && this.inputs[0].Element != this.inputs[1].Element;
         }
 
         /// <summary>
@@ -163,7 +164,7 @@ namespace Hud
         /// </summary>
         private int DefaultChoiceIndex()
         {
-            if (this.inputs[0] == null || this.inputs[1] == null || this.inputs[1].Rarity() <= this.inputs[0].Rarity())
+            if (this.inputs[0] == null || this.inputs[1] == null || this.inputs[1].Rarity <= this.inputs[0].Rarity)
             {
                 return 0;
             }
@@ -473,7 +474,7 @@ namespace Hud
                     {
                         if (!session.hjb.A(equipped))
                         {
-                            session.hmh.Add(new LootBeacon(equipped, caster.iyf, equipped.Icon()));
+                            session.hmh.Add(new LootBeacon(equipped, caster.iyf, equipped.Icon));
                         }
                         session.aO();
                         AudioManager.PlaySoundAt(session.hiz.O(), 1f);
@@ -493,7 +494,7 @@ namespace Hud
                     }
                     // Items with a single tag are not equipped: a left click closes the panel and
                     // hands the item to the session instead.
-                    if (item.HasTag())
+                    if (item.HasTag)
                     {
                         if (leftClick)
                         {
@@ -551,9 +552,9 @@ namespace Hud
         {
             GameSession session = GameSession.GetInstance();
             int cost = session.G(2) ? baseCost * 2 : baseCost;
-            if (BiomeData.Potency() != 1f)
+            if (BiomeData.Potency != 1f)
             {
-                cost = Math.Max(1, (int)Math.Round(cost * BiomeData.Potency()));
+                cost = Math.Max(1, (int)Math.Round(cost * BiomeData.Potency));
             }
             if (session.hre > 0f)
             {
@@ -611,9 +612,9 @@ namespace Hud
             {
                 return;
             }
-            if (item.HasTags())
+            if (item.HasTags)
             {
-                if ((this.inputs[0] as ItemDefinition)?.HasTags() == true || (this.inputs[1] as ItemDefinition)?.HasTags() == true)
+                if ((this.inputs[0] as ItemDefinition)?.HasTags == true || (this.inputs[1] as ItemDefinition)?.HasTags == true)
                 {
                     toInput = false;
                 }
@@ -638,7 +639,7 @@ namespace Hud
             }
             else if (!session.hjb.A(item))
             {
-                session.hmh.Add(new LootBeacon(item, caster.iyf, item.Icon()));
+                session.hmh.Add(new LootBeacon(item, caster.iyf, item.Icon));
             }
             session.aO();
             AudioManager.PlaySoundAt(session.hiz.O(), 1f);
@@ -653,7 +654,7 @@ namespace Hud
             }
             // Single-tag items cannot be merged and are refused with a message.
             ItemDefinition tagged = item as ItemDefinition;
-            if (tagged != null && tagged.HasTag())
+            if (tagged != null && tagged.HasTag)
             {
                 session.hij.Add(StringTable.Bek());
                 session.hik.Add(0f);
@@ -661,9 +662,9 @@ namespace Hud
             }
             ItemDefinition definition = item as ItemDefinition;
             // At most one multi-tagged item is allowed across both inputs.
-            if (definition != null && definition.HasTags())
+            if (definition != null && definition.HasTags)
             {
-                if ((this.inputs[0] as ItemDefinition)?.HasTags() == true || (this.inputs[1] as ItemDefinition)?.HasTags() == true)
+                if ((this.inputs[0] as ItemDefinition)?.HasTags == true || (this.inputs[1] as ItemDefinition)?.HasTags == true)
                 {
                     session.hij.Add(StringTable.BeL());
                     session.hik.Add(0f);
@@ -706,7 +707,7 @@ namespace Hud
             }
             else
             {
-                session.hmh.Add(new LootBeacon(item, session.hkj?.iyf ?? session.hjb.kwl, item.Icon()));
+                session.hmh.Add(new LootBeacon(item, session.hkj?.iyf ?? session.hjb.kwl, item.Icon));
             }
             session.aO();
             AudioManager.PlaySoundAt(session.hiz.O(), 1f);
@@ -729,7 +730,7 @@ namespace Hud
                     }
                     else
                     {
-                        session.hmh.Add(new LootBeacon(item, session.hkj?.iyf ?? session.hjb.kwl, item.Icon()));
+                        session.hmh.Add(new LootBeacon(item, session.hkj?.iyf ?? session.hjb.kwl, item.Icon));
                     }
                 }
             }
@@ -748,7 +749,7 @@ namespace Hud
             foreach (IItem entry in GameSession.GetInstance().hjb.g())
             {
                 ItemDefinition item = entry as ItemDefinition;
-                if (item != null && !item.HasTags())
+                if (item != null && !item.HasTags)
                 {
                     result.Add(item);
                 }
@@ -786,9 +787,9 @@ namespace Hud
             // Sources for look, trait and element are drawn at random from the backpack before the
             // merge loop, because the loop passes no sources and the result's own attributes are
             // overwritten afterwards.
-            List<ItemDefinition> withModel = items.FindAll((ItemDefinition p) => p.HasModel());
-            List<ItemDefinition> withTrait = items.FindAll((ItemDefinition p) => p.Traits() != EvvaBex.ItemTrait.none);
-            List<ItemDefinition> withElement = items.FindAll((ItemDefinition p) => p.HasElement());
+            List<ItemDefinition> withModel = items.FindAll((ItemDefinition p) => p.HasModel);
+            List<ItemDefinition> withTrait = items.FindAll((ItemDefinition p) => p.Traits != EvvaBex.ItemTrait.none);
+            List<ItemDefinition> withElement = items.FindAll((ItemDefinition p) => p.HasElement);
             ItemDefinition modelSource = withModel.Count > 0 ? withModel[session.hhk.Next(withModel.Count)] : null;
             ItemDefinition traitSource = withTrait.Count > 0 ? withTrait[session.hhk.Next(withTrait.Count)] : null;
             ItemDefinition elementSource = withElement.Count > 0 ? withElement[session.hhk.Next(withElement.Count)] : null;
@@ -808,19 +809,19 @@ namespace Hud
             }
             if (traitSource != null)
             {
-                result.Trait(traitSource.Traits());
+                result.Trait(traitSource.Traits);
             }
             if (elementSource != null)
             {
-                result.Element(elementSource.Element());
+                result.Element = elementSource.Element;
             }
             if (modelSource != null)
             {
-                result.Configure(modelSource.Model(), modelSource.Tooltip(), modelSource.Subtitle());
-                result.MaxCharges(modelSource.MaxCharges());
-                result.Grade(modelSource.Tier());
-                result.Radius(modelSource.Radius());
-                result.IsEnabled(modelSource.IsEnabled());
+                result.Configure(modelSource.Model(), modelSource.Tooltip, modelSource.Subtitle);
+                result.MaxCharges = modelSource.MaxCharges;
+                result.Grade(modelSource.Tier);
+                result.Radius = modelSource.Radius;
+                result.IsEnabled = modelSource.IsEnabled;
             }
             // Gold is taken and the source items are removed only after a non-null result is in
             // hand, so a failed merge changes nothing.
@@ -833,13 +834,13 @@ namespace Hud
             // or at the fallback position when there is no hero.
             if (!session.hjb.A(result))
             {
-                session.hmh.Add(new LootBeacon(result, session.hkj?.iyf ?? session.hjb.kwl, result.Icon()));
+                session.hmh.Add(new LootBeacon(result, session.hkj?.iyf ?? session.hjb.kwl, result.Icon));
             }
             session.aO();
             this.resultFlash = 1f;
             AudioManager.PlaySoundAt(session.hiz.k(), 1f);
             FloatingTextManager.Show(StringTable.Beo(), (StringTable.BeP() + items.Count + StringTable.bS()), new Vector2(this.resultSlotRect.Center.X, this.resultSlotRect.Y - 6f), new Color(255, 215, 90), false, false, null, false, false, 1.3f);
-            session.hij.Add(StringTable.Bep() + items.Count + StringTable.BeQ() + result.Name() + (modelSource != null ? StringTable.Beq() + result.Tooltip() : StringTable.t()) + (traitSource != null ? StringTable.BeR() + TraitUtility.GetTraitName(result.Traits()) + StringTable.BL() : StringTable.BL()));
+            session.hij.Add(StringTable.Bep() + items.Count + StringTable.BeQ() + result.Name + (modelSource != null ? StringTable.Beq() + result.Tooltip : StringTable.t()) + (traitSource != null ? StringTable.BeR() + TraitUtility.GetTraitName(result.Traits) + StringTable.BL() : StringTable.BL()));
             session.hik.Add(0f);
         }
 
@@ -893,16 +894,16 @@ namespace Hud
             {
                 // Picks the input that is not the rarer one; on equal rarity the second input is
                 // the one kept back.
-                IItem spared = (second.Rarity() > first.Rarity() ? second : first) == first ? second : first;
+                IItem spared = (second.Rarity > first.Rarity ? second : first) == first ? second : first;
                 // A spared item that is multi-tagged is not given back, and no message is shown
                 // for it.
-                if ((spared as ItemDefinition)?.HasTags() != true)
+                if ((spared as ItemDefinition)?.HasTags != true)
                 {
                     if (!session.hjb.A(spared as ItemDefinition))
                     {
-                        session.hmh.Add(new LootBeacon(spared, session.hkj?.iyf ?? session.hjb.kwl, spared.Icon()));
+                        session.hmh.Add(new LootBeacon(spared, session.hkj?.iyf ?? session.hjb.kwl, spared.Icon));
                     }
-                    session.hij.Add(StringTable.BeT() + spared.Name() + StringTable.Bet());
+                    session.hij.Add(StringTable.BeT() + spared.Name + StringTable.Bet());
                     session.hik.Add(0f);
                     FloatingTextManager.Show(StringTable.BeU(), StringTable.Beu(), new Vector2(this.inputSlotRects[0].Center.X, this.inputSlotRects[0].Y - 10), Violet, false, false, null, false, true);
                 }
@@ -911,20 +912,20 @@ namespace Hud
             // a beacon.
             if (session.hjb.A(result))
             {
-                session.hij.Add(StringTable.BeV() + result.Name() + StringTable.FJ() + result.Summarize() + StringTable.Bev() + cost.ToString(StringTable.DO()) + StringTable.BCO());
+                session.hij.Add(StringTable.BeV() + result.Name + StringTable.FJ() + result.Summarize() + StringTable.Bev() + cost.ToString(StringTable.DO()) + StringTable.BCO());
                 this.highlightedItem = result;
                 this.highlightTimer = 1.6f;
             }
             else
             {
-                session.hmh.Add(new LootBeacon(result, session.hkj?.iyf ?? session.hjb.kwl, result.Icon()));
-                session.hij.Add(StringTable.BeV() + result.Name() + StringTable.BdZ());
+                session.hmh.Add(new LootBeacon(result, session.hkj?.iyf ?? session.hjb.kwl, result.Icon));
+                session.hij.Add(StringTable.BeV() + result.Name + StringTable.BdZ());
             }
             session.hik.Add(0f);
             session.aO();
             this.resultFlash = 1f;
             AudioManager.PlaySoundAt(session.hiz.H(), 1f);
-            FloatingTextManager.Show(StringTable.BeW(), StringTable.Bew(), new Vector2(this.resultSlotRect.Center.X, this.resultSlotRect.Y - 6f), LootPicker.GetRarityColor(result.Rarity()), false, false, null, false, true);
+            FloatingTextManager.Show(StringTable.BeW(), StringTable.Bew(), new Vector2(this.resultSlotRect.Center.X, this.resultSlotRect.Y - 6f), LootPicker.GetRarityColor(result.Rarity), false, false, null, false, true);
         }
 
         #endregion Combining
@@ -1429,8 +1430,8 @@ namespace Hud
             {
                 IItem item = i < 2 ? this.inputs[i] : preview;
                 Rectangle slot = i < 2 ? this.inputSlotRects[i] : resultRect;
-                string label = (item != null) ? item.Name() : (i < 2 ? StringTable.JY() : StringTable.BFD());
-                Color labelColor = (item != null) ? Color.Lerp(LootPicker.GetRarityColor(item.Rarity()), Color.White, 0.35f) : TextMuted;
+                string label = (item != null) ? item.Name : (i < 2 ? StringTable.JY() : StringTable.BFD());
+                Color labelColor = (item != null) ? Color.Lerp(LootPicker.GetRarityColor(item.Rarity), Color.White, 0.35f) : TextMuted;
                 float labelScale = 0.58f;
                 Vector2 labelSize = font.MeasureString(label) * labelScale;
                 int maxWidth = slot.Width + 30;
@@ -1446,15 +1447,15 @@ namespace Hud
                 int defaultChoice = this.DefaultChoiceIndex();
                 if (this.HasModelChoice())
                 {
-                    this.DrawChoiceRow(spriteBatch, pixel, font, this.modelChoiceRects, StringTable.axN(), this.inputs[0].Tooltip() ?? StringTable.et(), this.inputs[1].Tooltip() ?? StringTable.et(), (this.modelChoice >= 0) ? this.modelChoice : defaultChoice, mousePos, alpha, pulse);
+                    this.DrawChoiceRow(spriteBatch, pixel, font, this.modelChoiceRects, StringTable.axN(), this.inputs[0].Tooltip ?? StringTable.et(), this.inputs[1].Tooltip ?? StringTable.et(), (this.modelChoice >= 0) ? this.modelChoice : defaultChoice, mousePos, alpha, pulse);
                 }
                 if (this.HasTraitChoice())
                 {
-                    this.DrawChoiceRow(spriteBatch, pixel, font, this.traitChoiceRects, StringTable.axm(), TraitUtility.GetTraitName(this.inputs[0].Traits()), TraitUtility.GetTraitName(this.inputs[1].Traits()), (this.traitChoice >= 0) ? this.traitChoice : defaultChoice, mousePos, alpha, pulse);
+                    this.DrawChoiceRow(spriteBatch, pixel, font, this.traitChoiceRects, StringTable.axm(), TraitUtility.GetTraitName(this.inputs[0].Traits), TraitUtility.GetTraitName(this.inputs[1].Traits), (this.traitChoice >= 0) ? this.traitChoice : defaultChoice, mousePos, alpha, pulse);
                 }
                 if (this.HasElementChoice())
                 {
-                    this.DrawChoiceRow(spriteBatch, pixel, font, this.elementChoiceRects, StringTable.BFd(), this.inputs[0].Element().ToString(), this.inputs[1].Element().ToString(), (this.elementChoice >= 0) ? this.elementChoice : defaultChoice, mousePos, alpha, pulse);
+                    this.DrawChoiceRow(spriteBatch, pixel, font, this.elementChoiceRects, StringTable.BFd(), this.inputs[0].Element.ToString(), this.inputs[1].Element.ToString(), (this.elementChoice >= 0) ? this.elementChoice : defaultChoice, mousePos, alpha, pulse);
                 }
             }
             bool hasResult = preview != null;
@@ -1526,10 +1527,10 @@ namespace Hud
 
         private void DrawSlot(SpriteBatch spriteBatch, Texture2D pixel, SpriteFont font, Rectangle rect, IItem item, bool hovered, float alpha, float pulse, int index, bool framed, bool isInput = false, bool isResult = false, bool isCasterStrip = false)
         {
-            Color rarityColor = (item != null) ? LootPicker.GetRarityColor(item.Rarity()) : SlotBorder;
+            Color rarityColor = (item != null) ? LootPicker.GetRarityColor(item.Rarity) : SlotBorder;
             // Godly items cycle through hues over time. Each slot index is offset so neighbouring
             // items do not pulse in step.
-            bool godly = item != null && item.Rarity() == EvvaBex.Interfaces.rarity.GODLY;
+            bool godly = item != null && item.Rarity == EvvaBex.Interfaces.rarity.GODLY;
             if (godly)
             {
                 rarityColor = LootPicker.HsvToColor((this.time * 0.25f + index * 0.07f) % 1f, 0.75f, 1f);
@@ -1579,23 +1580,23 @@ namespace Hud
                 return;
             }
             ItemDefinition definition = item as ItemDefinition;
-            bool tagged = definition != null && definition.HasTags();
+            bool tagged = definition != null && definition.HasTags;
             // Multi-tagged items get a thin padding so their icon fills most of the cell.
             int padding = tagged ? 4 : Math.Max(4, rect.Width / 8);
             Rectangle iconRect = new Rectangle(rect.X + padding, rect.Y + padding, rect.Width - padding * 2, rect.Height - padding * 2);
-            if (item.Icon() != null)
+            if (item.Icon != null)
             {
                 if (framed)
                 {
                     spriteBatch.Draw(pixel, iconRect, rarityColor * (0.18f * alpha));
                 }
-                spriteBatch.Draw(item.Icon(), iconRect, Color.White * alpha);
+                spriteBatch.Draw(item.Icon, iconRect, Color.White * alpha);
             }
-            if (!string.IsNullOrEmpty(item.Tooltip()))
+            if (!string.IsNullOrEmpty(item.Tooltip))
             {
                 spriteBatch.DrawString(font, StringTable.DT(), new Vector2(rect.X + 3, rect.Y + 1), Gold * alpha, 0f, Vector2.Zero, 0.6f, SpriteEffects.None, 0f);
             }
-            if (item.Traits() != EvvaBex.ItemTrait.none)
+            if (item.Traits != EvvaBex.ItemTrait.none)
             {
                 LootPicker.DrawDisc(spriteBatch, pixel, new Point(rect.Right - 7, rect.Y + 7), 3, Violet * alpha, Color.White * (0.9f * alpha));
             }

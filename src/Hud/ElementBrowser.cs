@@ -197,7 +197,7 @@ namespace Hud {
 
             // The viewport is re-read every frame so the panel follows window resizes; the layout
             // caches below compare panel bounds and rebuild on any change.
-            SetViewport(global::Core.GameSession.GetInstance().Width, global::Core.GameSession.GetInstance().Height);
+            SetViewport(global::Core.GameSession.GetScreenViewport().Width, global::Core.GameSession.GetScreenViewport().Height);
             UpdateParticles(dt);
 
             Microsoft.Xna.Framework.Input.MouseState mouse = global::App.Rendering.ScaledMouse.GetScaledState();
@@ -249,7 +249,7 @@ namespace Hud {
                 return;
             }
             global::App.Rendering.Skill skill = tab.Elements[index];
-            if (skill.IsMaxLevel()) {
+            if (skill.IsMaxLevel) {
                 global::Core.GameSession.GetInstance().hij.Add(App.Strings.StringTable.BfG() + skill.Title + App.Strings.StringTable.Bfg());
                 global::Core.GameSession.GetInstance().hik.Add(0f);
                 return;
@@ -432,7 +432,7 @@ namespace Hud {
                 // global scaling. The batch is restored at the end of Draw, and both sides must
                 // stay paired.
                 spriteBatch.End();
-                spriteBatch.Begin(Microsoft.Xna.Framework.Graphics.SpriteSortMode.Deferred, null, null, null, null, null, Microsoft.Xna.Framework.Matrix.CreateTranslation(-panel.Center.X, -panel.Center.Y, 0f) * Microsoft.Xna.Framework.Matrix.CreateScale(scale) * Microsoft.Xna.Framework.Matrix.CreateTranslation(panel.Center.X, panel.Center.Y, 0f) * global::Core.GameSession.GetInstance());
+                spriteBatch.Begin(Microsoft.Xna.Framework.Graphics.SpriteSortMode.Deferred, null, null, null, null, null, Microsoft.Xna.Framework.Matrix.CreateTranslation(-panel.Center.X, -panel.Center.Y, 0f) * Microsoft.Xna.Framework.Matrix.CreateScale(scale) * Microsoft.Xna.Framework.Matrix.CreateTranslation(panel.Center.X, panel.Center.Y, 0f) * global::Core.GameSession.GetUiScaleMatrix());
             }
 
             Microsoft.Xna.Framework.Graphics.Texture2D shadowTexture = global::Core.GameSession.GetInstance().hiv?.aM();
@@ -583,7 +583,7 @@ namespace Hud {
 
             if (popping) {
                 spriteBatch.End();
-                spriteBatch.Begin(Microsoft.Xna.Framework.Graphics.SpriteSortMode.Deferred, null, null, null, null, null, global::Core.GameSession.GetInstance());
+                spriteBatch.Begin(Microsoft.Xna.Framework.Graphics.SpriteSortMode.Deferred, null, null, null, null, null, global::Core.GameSession.GetUiScaleMatrix());
             }
         }
 
@@ -749,8 +749,8 @@ namespace Hud {
             bool hasElement = element != EvvaBex.ElementType.none;
             Microsoft.Xna.Framework.Color elementColor = hasElement ? global::Core.ElementSpread.ElementColor(element) : accentColor;
             Microsoft.Xna.Framework.Color dark = Microsoft.Xna.Framework.Color.Lerp(Microsoft.Xna.Framework.Color.Black, elementColor, 0.18f);
-            Microsoft.Xna.Framework.Color fill = skill.IsMaxLevel() ? Microsoft.Xna.Framework.Color.Lerp(dark, elementColor, 0.3f) : skill.IsUnlocked() ? Microsoft.Xna.Framework.Color.Lerp(dark, elementColor, 0.1f) : Microsoft.Xna.Framework.Color.Lerp(panelColor, elementColor, 0.1f);
-            Microsoft.Xna.Framework.Color border = skill.IsMaxLevel() ? Microsoft.Xna.Framework.Color.Lerp(highlightColor, elementColor, 0.5f) : skill.IsUnlocked() ? elementColor : Microsoft.Xna.Framework.Color.Lerp(Microsoft.Xna.Framework.Color.DimGray, elementColor, 0.4f);
+            Microsoft.Xna.Framework.Color fill = skill.IsMaxLevel ? Microsoft.Xna.Framework.Color.Lerp(dark, elementColor, 0.3f) : skill.IsUnlocked ? Microsoft.Xna.Framework.Color.Lerp(dark, elementColor, 0.1f) : Microsoft.Xna.Framework.Color.Lerp(panelColor, elementColor, 0.1f);
+            Microsoft.Xna.Framework.Color border = skill.IsMaxLevel ? Microsoft.Xna.Framework.Color.Lerp(highlightColor, elementColor, 0.5f) : skill.IsUnlocked ? elementColor : Microsoft.Xna.Framework.Color.Lerp(Microsoft.Xna.Framework.Color.DimGray, elementColor, 0.4f);
             if (hovered) {
                 border = Microsoft.Xna.Framework.Color.Lerp(highlightColor, elementColor, 0.35f);
             }
@@ -781,7 +781,7 @@ namespace Hud {
                     cardSkills[index] = skill;
                     cardLevels[index] = skill.Level;
                     cardLevelTexts[index] = $"{App.Strings.StringTable.Da()}{skill.Level}{App.Strings.StringTable.cp()}{skill.MaxLevel}";
-                    cardCostTexts[index] = skill.IsMaxLevel() ? App.Strings.StringTable.aYI() : $"{skill.Cost}{App.Strings.StringTable.Bfi()}";
+                    cardCostTexts[index] = skill.IsMaxLevel ? App.Strings.StringTable.aYI() : $"{skill.Cost}{App.Strings.StringTable.Bfi()}";
                 }
             }
             string levelText = cached ? cardLevelTexts[index] : $"{App.Strings.StringTable.Da()}{skill.Level}{App.Strings.StringTable.cp()}{skill.MaxLevel}";
@@ -818,18 +818,18 @@ namespace Hud {
             Microsoft.Xna.Framework.Vector2 descPos = new Microsoft.Xna.Framework.Vector2(rect.X + 8, rect.Y + 66);
             spriteBatch.DrawString(Font, description, descPos, descColor * fadeAlpha, 0f, Microsoft.Xna.Framework.Vector2.Zero, 0.84f, Microsoft.Xna.Framework.Graphics.SpriteEffects.None, 0f);
 
-            string costText = cached ? cardCostTexts[index] : skill.IsMaxLevel() ? App.Strings.StringTable.aYI() : $"{skill.Cost}{App.Strings.StringTable.Bfi()}";
+            string costText = cached ? cardCostTexts[index] : skill.IsMaxLevel ? App.Strings.StringTable.aYI() : $"{skill.Cost}{App.Strings.StringTable.Bfi()}";
             float costScale = 0.85f;
             Microsoft.Xna.Framework.Vector2 costSize = Font.MeasureString(costText) * costScale;
             Microsoft.Xna.Framework.Rectangle costRect = new Microsoft.Xna.Framework.Rectangle((int)(rect.Right - costSize.X - 18f), (int)(rect.Bottom - costSize.Y - 10f), (int)costSize.X + 14, (int)costSize.Y + 6);
             // The cost colour is recomputed each frame from current points, even though the text
             // is cached.
-            Microsoft.Xna.Framework.Color costColor = skill.IsMaxLevel() ? Microsoft.Xna.Framework.Color.DarkGoldenrod : hero.Capacity >= skill.Cost ? new Microsoft.Xna.Framework.Color(50, 130, 70) : new Microsoft.Xna.Framework.Color(120, 40, 35);
+            Microsoft.Xna.Framework.Color costColor = skill.IsMaxLevel ? Microsoft.Xna.Framework.Color.DarkGoldenrod : hero.Capacity >= skill.Cost ? new Microsoft.Xna.Framework.Color(50, 130, 70) : new Microsoft.Xna.Framework.Color(120, 40, 35);
             Microsoft.Xna.Framework.Rectangle costFrame = costRect;
             costFrame.Inflate(1, 1);
             spriteBatch.Draw(Pixel, costFrame, costColor * (0.6f * fadeAlpha));
             spriteBatch.Draw(Pixel, costRect, costColor * (0.3f * fadeAlpha));
-            Microsoft.Xna.Framework.Color costTextColor = skill.IsMaxLevel() ? Microsoft.Xna.Framework.Color.Gold : hero.Capacity >= skill.Cost ? Microsoft.Xna.Framework.Color.LightGreen : Microsoft.Xna.Framework.Color.Salmon;
+            Microsoft.Xna.Framework.Color costTextColor = skill.IsMaxLevel ? Microsoft.Xna.Framework.Color.Gold : hero.Capacity >= skill.Cost ? Microsoft.Xna.Framework.Color.LightGreen : Microsoft.Xna.Framework.Color.Salmon;
             spriteBatch.DrawString(Font, costText, new Microsoft.Xna.Framework.Vector2(costRect.X + 7, costRect.Y + 3), costTextColor * fadeAlpha, 0f, Microsoft.Xna.Framework.Vector2.Zero, costScale, Microsoft.Xna.Framework.Graphics.SpriteEffects.None, 0f);
         }
 
@@ -849,7 +849,7 @@ namespace Hud {
             }
             string description = tooltipDescription;
             if (tooltipCostText == null || tooltipLevel != skill.Level) {
-                tooltipCostText = !skill.IsMaxLevel() ? $"{App.Strings.StringTable.BfN()}{skill.Cost}{App.Strings.StringTable.Bfn()}" : App.Strings.StringTable.BfO();
+                tooltipCostText = !skill.IsMaxLevel ? $"{App.Strings.StringTable.BfN()}{skill.Cost}{App.Strings.StringTable.Bfn()}" : App.Strings.StringTable.BfO();
                 tooltipLevel = skill.Level;
             }
             string costText = tooltipCostText;
@@ -879,7 +879,7 @@ namespace Hud {
             spriteBatch.DrawString(Font, title, new Microsoft.Xna.Framework.Vector2(box.X + 12, box.Y + 8) + Microsoft.Xna.Framework.Vector2.One, Microsoft.Xna.Framework.Color.Black * (0.5f * fadeAlpha), 0f, Microsoft.Xna.Framework.Vector2.Zero, titleScale, Microsoft.Xna.Framework.Graphics.SpriteEffects.None, 0f);
             spriteBatch.DrawString(Font, title, new Microsoft.Xna.Framework.Vector2(box.X + 12, box.Y + 8), Microsoft.Xna.Framework.Color.Lerp(highlightColor, elementColor, 0.35f) * fadeAlpha, 0f, Microsoft.Xna.Framework.Vector2.Zero, titleScale, Microsoft.Xna.Framework.Graphics.SpriteEffects.None, 0f);
             spriteBatch.DrawString(Font, description, new Microsoft.Xna.Framework.Vector2(box.X + 12, box.Y + 8 + titleSize.Y + 4f), Microsoft.Xna.Framework.Color.LightGray * fadeAlpha, 0f, Microsoft.Xna.Framework.Vector2.Zero, textScale, Microsoft.Xna.Framework.Graphics.SpriteEffects.None, 0f);
-            spriteBatch.DrawString(Font, costText, new Microsoft.Xna.Framework.Vector2(box.X + 12, box.Y + 8 + titleSize.Y + descSize.Y + 10f), (skill.IsMaxLevel() ? Microsoft.Xna.Framework.Color.Gold : Microsoft.Xna.Framework.Color.LightGreen) * fadeAlpha, 0f, Microsoft.Xna.Framework.Vector2.Zero, textScale, Microsoft.Xna.Framework.Graphics.SpriteEffects.None, 0f);
+            spriteBatch.DrawString(Font, costText, new Microsoft.Xna.Framework.Vector2(box.X + 12, box.Y + 8 + titleSize.Y + descSize.Y + 10f), (skill.IsMaxLevel ? Microsoft.Xna.Framework.Color.Gold : Microsoft.Xna.Framework.Color.LightGreen) * fadeAlpha, 0f, Microsoft.Xna.Framework.Vector2.Zero, textScale, Microsoft.Xna.Framework.Graphics.SpriteEffects.None, 0f);
         }
 
         /// <summary>

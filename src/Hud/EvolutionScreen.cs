@@ -127,7 +127,7 @@ internal class EvolutionScreen
 
     private void Layout()
     {
-        var viewport = GameSession.GetInstance();
+        var viewport = GameSession.GetScreenViewport();
         var centerY  = (int)(viewport.Height * CenterYFraction);
         int arrowW   = 72;
         int arrowH   = 110;
@@ -280,7 +280,7 @@ internal class EvolutionScreen
     /// </summary>
     private void UpdateParticles(float deltaSeconds)
     {
-        var viewport = GameSession.GetInstance();
+        var viewport = GameSession.GetScreenViewport();
         var center   = new Vector2(viewport.Width / 2f, viewport.Height * CenterYFraction);
         var radius   = CoreSize();
         var path     = Selected;
@@ -420,7 +420,7 @@ internal class EvolutionScreen
     /// </summary>
     private float CoreSize()
     {
-        var viewport = GameSession.GetInstance();
+        var viewport = GameSession.GetScreenViewport();
         return Math.Min(viewport.Width, viewport.Height) * 0.17f;
     }
 
@@ -457,7 +457,7 @@ internal class EvolutionScreen
 
         Layout();
 
-        var viewport = GameSession.GetInstance();
+        var viewport = GameSession.GetScreenViewport();
         var t        = (float)GameSession.GetInstance().D().TotalSeconds;
         var textures = GameSession.GetInstance().hiv.cT();
         var paths    = BiomeData.Biomes;
@@ -469,7 +469,7 @@ internal class EvolutionScreen
         // The end of Draw restores a batch with default states.
         sb.End();
         sb.Begin(blendState: BlendState.AlphaBlend, samplerState: SamplerState.PointClamp,
-            transformMatrix: GameSession.GetInstance());
+            transformMatrix: GameSession.GetUiScaleMatrix());
 
         // -- Exit timeline: sweep, whiteout hold, fade --
         var sweep        = IsExiting ? Microsoft.Xna.Framework.MathHelper.Clamp(m_exitAt / SweepSeconds, 0f, 1f) : 0f;
@@ -701,7 +701,7 @@ internal class EvolutionScreen
         }
 
         sb.End();
-        sb.Begin(transformMatrix: GameSession.GetInstance());
+        sb.Begin(transformMatrix: GameSession.GetUiScaleMatrix());
     }
 
     private void DrawDetails(SpriteBatch sb, Viewport viewport, float t, Vector2 center, float coreSize)

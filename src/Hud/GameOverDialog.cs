@@ -43,7 +43,7 @@ namespace Hud
                            && prevMouse.LeftButton == ButtonState.Released
                            && _cancelRect.Contains(mouse.Position);
 
-            switch (UpdateChecker.Status())
+            switch (UpdateChecker.Status)
             {
                 case UpdateChecker.UpdateStatus.Ready:
                     // This timer starts at 4 seconds and runs down only while the update is Ready;
@@ -76,14 +76,14 @@ namespace Hud
             sb.Draw(_pixel, panel, _bgDark);
             sb.Draw(_pixel, new Rectangle(panel.X, panel.Y, panel.Width, 44), _panelBand);
 
-            bool failed = UpdateChecker.Status() == UpdateChecker.UpdateStatus.Failed;
+            bool failed = UpdateChecker.Status == UpdateChecker.UpdateStatus.Failed;
             Color titleColor = failed ? _errorRed : _textAccent;
 
             string title = failed ? StringTable.UpdateFailedTitle() : StringTable.UpdateTitle();
             DrawCenteredString(sb, title, panel.Center.X, panel.Y + 22, titleColor, 1.1f);
 
-            string subtitle = UpdateChecker.LatestVersion().Length > 0
-                ? StringTable.VersionFromPrefix() + UpdateChecker.InstalledVersion() + StringTable.VersionToSeparator() + UpdateChecker.LatestVersion()
+            string subtitle = UpdateChecker.LatestVersion.Length > 0
+                ? StringTable.VersionFromPrefix() + UpdateChecker.InstalledVersion + StringTable.VersionToSeparator() + UpdateChecker.LatestVersion
                 : StringTable.NoVersionText();
             // Nothing is drawn if the chosen text is empty.
             if (subtitle.Length > 0)
@@ -96,15 +96,15 @@ namespace Hud
 
             string status;
             string cancelText = null;
-            switch (UpdateChecker.Status())
+            switch (UpdateChecker.Status)
             {
                 case UpdateChecker.UpdateStatus.Downloading:
                 {
                     // The fill is clamped to 0..1 so it never leaves the bar. The percentage text
                     // below uses the raw value, so 0.456 shows as 45.
-                    int fillW = (int)(bar.Width * MathHelper.Clamp(UpdateChecker.Progress(), 0f, 1f));
+                    int fillW = (int)(bar.Width * MathHelper.Clamp(UpdateChecker.Progress, 0f, 1f));
                     sb.Draw(_pixel, new Rectangle(bar.X, bar.Y, fillW, bar.Height), _accent);
-                    status = StringTable.DownloadingPrefix() + (int)(UpdateChecker.Progress() * 100f) + StringTable.PercentSuffix();
+                    status = StringTable.DownloadingPrefix() + (int)(UpdateChecker.Progress * 100f) + StringTable.PercentSuffix();
                     break;
                 }
                 case UpdateChecker.UpdateStatus.Ready:

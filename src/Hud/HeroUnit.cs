@@ -4,6 +4,7 @@ using Core;
 using EvvaBex;
 using Microsoft.Xna.Framework;
 using Items;
+using ItemDefinition = Items.ItemDefinition;
 
 namespace Hud;
 
@@ -61,16 +62,16 @@ internal class HeroUnit : Combatant
 		foreach (ItemDefinition item in Units)
 		{
 			// Null items and items with tags add nothing to the sums.
-			if (item != null && !item.HasTags())
+			if (item != null && !item.HasTags)
 			{
-				itemPower += item.Weight();
-				itemDamage += item.Durability();
-				itemArmor += item.MaxStack();
-				powerBonus += item.MaxDamage();
-				damageBonus += item.Range();
-				evasionBonus += item.MinDamage();
-				critBonus += item.Value();
-				multiplier += item.Speed();
+				itemPower += item.Weight;
+				itemDamage += item.Durability;
+				itemArmor += item.MaxStack;
+				powerBonus += item.MaxDamage;
+				damageBonus += item.Range;
+				evasionBonus += item.MinDamage;
+				critBonus += item.Value;
+				multiplier += item.Speed;
 			}
 		}
 		int baseArmor = ((Kind == HeroClass.Tank) ? 30 : ((Kind == HeroClass.Warrior) ? 18 : ((Kind == HeroClass.Holy) ? 10 : 6)));

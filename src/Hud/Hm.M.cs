@@ -251,15 +251,15 @@ namespace Hud
             // Header plus rows plus padding; at scale 1 with five entries: 36 + 160 + 24 + 8 = 228
             // pixels.
             int panelHeight = (int)(36f * uiScale) + rowHeight * entries.Count + padding * 2 + (int)(8f * uiScale);
-            Effects2.MinimapPanel minimap = Core.GameSession.GetInstance().Minimap();
+            Effects2.MinimapPanel minimap = Core.GameSession.GetInstance().Minimap;
             int panelX;
             int panelY;
             if (minimap != null && EvvaBex.Settings.SettingsManager.Current.ShowMinimap)
             {
                 // With the minimap shown, the panel sits to its left with a 14-unit gap,
                 // top-aligned with it.
-                panelX = minimap.PanelX() - panelWidth - (int)(14f * uiScale);
-                panelY = minimap.PanelY();
+                panelX = minimap.PanelX - panelWidth - (int)(14f * uiScale);
+                panelY = minimap.PanelY;
             }
             else
             {

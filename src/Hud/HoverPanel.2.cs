@@ -575,7 +575,7 @@ public partial class HoverPanel {
 				// If no cell holds the target, FirstOrDefault gives a default pair, so the key is
 				// Point(0, 0).
 				Point key = GameSession.GetInstance().BuildingsByCell.FirstOrDefault((KeyValuePair<Point, Building> entry) => this.MatchesTarget(entry)).Key;
-				GameSession.GetInstance().ActiveDialog.NotifyElementChanged(key, this.target.CurrentIndex, this.target.PrimaryElement);
+				GameSession.GetInstance().ActiveDialog.SendObjectElement(key, this.target.CurrentIndex, this.target.PrimaryElement);
 			}
 			MouseState state = ScaledMouse.GetScaledState();
 			Vector2 mousePosition = new Vector2((float)state.X, (float)state.Y);

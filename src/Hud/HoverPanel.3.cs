@@ -10,6 +10,7 @@ using Core;
 using EvvaBex;
 using Effects2;
 using Items;
+using ItemDefinition = Items.ItemDefinition;
 using Menus;
 
 #pragma warning disable CA1416
@@ -211,7 +212,7 @@ namespace Hud
                 // The cell is found by reverse lookup on the building so the active dialog can be
                 // told about the change.
                 Point cell = GameSession.GetInstance().BuildingsByCell.FirstOrDefault((KeyValuePair<Point, Building> kvp) => kvp.Value == this.target).Key;
-                GameSession.GetInstance().ActiveDialog.a(cell, this.target.CurrentIndex, this.target.DisplayName ?? StringTable.t());
+                GameSession.GetInstance().ActiveDialog.SendObjectMessage(cell, this.target.CurrentIndex, this.target.DisplayName ?? StringTable.t());
             }
             string text = HoverPanel.FindElementName(this.pendingElementKey);
             GameSession.GetInstance().Messages.Add(StringTable.Biz() + text + StringTable.BL());
@@ -454,7 +455,7 @@ namespace Hud
             if (this.IsAdvancedType())
             {
                 // The footer text depends on whether the board has a link selected.
-                this.Catalog.Show(this.target, StringTable.BJE(), this.BuildRequirementRows(), (GameSession.GetInstance().Board != null && GameSession.GetInstance().Board.HasSelectedLink()) ? StringTable.BJF() : StringTable.BJe());
+                this.Catalog.Show(this.target, StringTable.BJE(), this.BuildRequirementRows(), (GameSession.GetInstance().Board != null && GameSession.GetInstance().Board.HasSelectedLink) ? StringTable.BJF() : StringTable.BJe());
                 return;
             }
             this.Catalog.Hide();
@@ -534,19 +535,19 @@ namespace Hud
         {
             InventoryPanel board = GameSession.GetInstance().Board;
             List<ToolbarButton> list = new List<ToolbarButton>();
-            foreach ((string, g, Color) row in new (string, g, Color)[]
+            foreach ((string, LinkType, Color) row in new (string, LinkType, Color)[]
             {
-                (StringTable.aUy(), g.a, Color.OrangeRed),
-                (StringTable.aUZ(), g.B, Color.LimeGreen),
-                (StringTable.aUz(), g.b, Color.Cyan)
+                (StringTable.aUy(), LinkType.Regen, Color.OrangeRed),
+                (StringTable.aUZ(), LinkType.Health, Color.LimeGreen),
+                (StringTable.aUz(), LinkType.Speed, Color.Cyan)
             })
             {
                 ToolbarButton button = new ToolbarButton();
-                button.Owner(Option.A);
-                button.Name(row.Item1);
-                button.Background(row.Item3);
+                button.Owner = Option.Left;
+                button.Name = row.Item1;
+                button.Background = row.Item3;
                 // The flag is true only for the row whose mode the board currently has selected.
-                button.IsVisible(board != null && board.selectedLink == row.Item2);
+                button.IsVisible = board != null && board.selectedLink == row.Item2;
                 // Each iteration gets its own row variable, so every callback selects its own
                 // mode.
                 button.Callback(delegate
@@ -558,7 +559,7 @@ namespace Hud
             return list;
         }
 
-        private void SelectMode(g mode)
+        private void SelectMode(LinkType mode)
         {
             InventoryPanel board = GameSession.GetInstance().Board;
             if (board == null || this.target == null)
@@ -584,25 +585,25 @@ namespace Hud
                 // Null item slots are skipped.
                 if (item != null)
                 {
-                    Color color = GetRarityColor(item.Rarity());
+                    Color color = GetRarityColor(item.Rarity);
                     string text = null;
                     Color white = Color.LightGray;
                     // Without a tooltip the row has no tooltip text and a light grey border.
-                    if (!string.IsNullOrEmpty(item.Tooltip()))
+                    if (!string.IsNullOrEmpty(item.Tooltip))
                     {
-                        text = item.Tooltip();
-                        white = item.ColorFor(item.Tooltip());
+                        text = item.Tooltip;
+                        white = item.ColorFor(item.Tooltip);
                     }
                     // BuildStatLines is reused here to list the item's own stats.
                     List<TextRun> lines = BuildStatLines(item);
                     ToolbarButton button = new ToolbarButton();
-                    button.Owner(Option.B);
-                    button.Name(item.Name());
-                    button.Icon(item.Icon());
-                    button.HoverColor(color);
-                    button.Tooltip(text);
-                    button.BorderColor(white);
-                    button.Lines(lines);
+                    button.Owner = Option.Right;
+                    button.Name = item.Name;
+                    button.Icon = item.Icon;
+                    button.HoverColor = color;
+                    button.Tooltip = text;
+                    button.BorderColor = white;
+                    button.Lines = lines;
                     list.Add(button);
                 }
             }

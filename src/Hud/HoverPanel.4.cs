@@ -8,6 +8,7 @@ using EvvaBex;
 using EvvaBex.Interfaces;
 using Effects2;
 using Items;
+using ItemDefinition = Items.ItemDefinition;
 using Menus;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
@@ -33,24 +34,24 @@ public partial class HoverPanel
         var blue = new Color(64, 156, 255);
         var purple = new Color(155, 89, 182);
 
-        if (item.Weight() > 0d)
-            lines.Add(new TextRun($"{StringTable.bm()}{(long)item.Weight()}{StringTable.BJf()}", red));
-        if (item.MaxDamage() > 0f)
-            lines.Add(new TextRun($"{StringTable.bm()}{(long)Math.Round(item.MaxDamage() * 100f)}{StringTable.bw()}", red));
-        if (item.Durability() > 0)
-            lines.Add(new TextRun($"{StringTable.bm()}{item.Durability()}{StringTable.hn()}", green));
-        if (item.Range() > 0f)
-            lines.Add(new TextRun($"{StringTable.bm()}{(int)Math.Round(item.Range() * 100f)}{StringTable.aLI()}", green));
-        if (item.MaxStack() > 0)
-            lines.Add(new TextRun($"{StringTable.bm()}{item.MaxStack()}{StringTable.BJG()}", gray));
-        if (item.Value() > 0f)
-            lines.Add(new TextRun($"{StringTable.bm()}{(int)Math.Round(item.Value() * 100f)}{StringTable.BJg()}", gold));
-        if (item.MinDamage() > 0f)
-            lines.Add(new TextRun(TimeFormatter.FormatRemainder(item.MinDamage()) + StringTable.BJH(), blue));
-        if (item.Speed() > 0f)
-            lines.Add(new TextRun($"{StringTable.bm()}{(int)Math.Round(item.Speed() * 100f)}{StringTable.axo()}", purple));
-        if (item.Traits() != ItemTrait.None)
-            lines.Add(new TextRun(TraitUtility.GetTraitName(item.Traits()), TraitUtility.GetTraitColor(item.Traits())));
+        if (item.Weight > 0d)
+            lines.Add(new TextRun($"{StringTable.bm()}{(long)item.Weight}{StringTable.BJf()}", red));
+        if (item.MaxDamage > 0f)
+            lines.Add(new TextRun($"{StringTable.bm()}{(long)Math.Round(item.MaxDamage * 100f)}{StringTable.bw()}", red));
+        if (item.Durability > 0)
+            lines.Add(new TextRun($"{StringTable.bm()}{item.Durability}{StringTable.hn()}", green));
+        if (item.Range > 0f)
+            lines.Add(new TextRun($"{StringTable.bm()}{(int)Math.Round(item.Range * 100f)}{StringTable.aLI()}", green));
+        if (item.MaxStack > 0)
+            lines.Add(new TextRun($"{StringTable.bm()}{item.MaxStack}{StringTable.BJG()}", gray));
+        if (item.Value > 0f)
+            lines.Add(new TextRun($"{StringTable.bm()}{(int)Math.Round(item.Value * 100f)}{StringTable.BJg()}", gold));
+        if (item.MinDamage > 0f)
+            lines.Add(new TextRun(TimeFormatter.FormatRemainder(item.MinDamage) + StringTable.BJH(), blue));
+        if (item.Speed > 0f)
+            lines.Add(new TextRun($"{StringTable.bm()}{(int)Math.Round(item.Speed * 100f)}{StringTable.axo()}", purple));
+        if (item.Traits != ItemTrait.None)
+            lines.Add(new TextRun(TraitUtility.GetTraitName(item.Traits), TraitUtility.GetTraitColor(item.Traits)));
 
         // Only the first three stats that apply are kept, in the order checked above, so a later
         // stat such as Traits shows only when fewer than three earlier stats apply.
@@ -269,7 +270,7 @@ public partial class HoverPanel
         // from CombineAndUpgrade below, after the coin check.
         var preview = ItemFactory.CombineItems(slotWidgets[0], slotWidgets[1], target.Level2, null, null, null);
         // A null preview costs 0.
-        int moneyCost = preview != null ? GetRarityCost(preview.Rarity()) : 0;
+        int moneyCost = preview != null ? GetRarityCost(preview.Rarity) : 0;
 
         if (GameSession.GetInstance().LocalPlayer.kwk < moneyCost)
         {
@@ -301,19 +302,19 @@ public partial class HoverPanel
         if (inv != null && inv.Count < 50)
         {
             inv.Add(combined);
-            GameSession.GetInstance().Messages.Add($"{StringTable.BJL()}{combined.Name()}{StringTable.FJ()}{combined.Summarize()}{StringTable.Bev()}{moneyCost}{StringTable.BCO()}");
+            GameSession.GetInstance().Messages.Add($"{StringTable.BJL()}{combined.Name}{StringTable.FJ()}{combined.Summarize()}{StringTable.Bev()}{moneyCost}{StringTable.BCO()}");
             GameSession.GetInstance().MessageTimes.Add(0f);
 
             var mouse = ScaledMouse.GetScaledState();
             var mousePos = new Vector2(mouse.X, mouse.Y);
-            FloatingTextManager.Show(StringTable.BJl(), StringTable.aEc(), mousePos, GetRarityColor(combined.Rarity()), false, false, null, false, true, 1f, false, 0f);
+            FloatingTextManager.Show(StringTable.BJl(), StringTable.aEc(), mousePos, GetRarityColor(combined.Rarity), false, false, null, false, true, 1f, false, 0f);
         }
         else
         {
-            var icon = GameSession.GetInstance().textures.GetTextureList()[combined.Charges()];
+            var icon = GameSession.GetInstance().textures.GetTextureList()[combined.Charges];
             GameSession.GetInstance().Rewards.Add(new LootBeacon(combined, target.Position, icon));
 
-            GameSession.GetInstance().Messages.Add(StringTable.BJM() + combined.Name() + StringTable.BJm());
+            GameSession.GetInstance().Messages.Add(StringTable.BJM() + combined.Name + StringTable.BJm());
             GameSession.GetInstance().MessageTimes.Add(0f);
         }
 
@@ -459,7 +460,7 @@ public partial class HoverPanel
         DrawButton(spriteBatch, BodyBounds, preview, StringTable.BJn(), mousePoint, true);
         DrawItemDetails(spriteBatch, BodyBounds, preview);
 
-        int moneyCost = preview != null ? GetRarityCost(preview.Rarity()) : 0;
+        int moneyCost = preview != null ? GetRarityCost(preview.Rarity) : 0;
         float levelScale = 0.62f;
         string levelText = target == null ? StringTable.t() : $"{target.Level2}{StringTable.BJO()}";
 
@@ -499,7 +500,7 @@ public partial class HoverPanel
     private void DrawItemDetails(SpriteBatch spriteBatch, Rectangle slotRect, IItem item)
     {
         if (item == null) return;
-        var nameColor = GetRarityColor(item.Rarity());
+        var nameColor = GetRarityColor(item.Rarity);
         float nameScale = 0.62f;
         float statScale = 0.58f;
         // Stat rows are spaced by the scaled line height plus 2 px.
@@ -509,7 +510,7 @@ public partial class HoverPanel
         int statsLeft = slotRect.Center.X - 88;
         float nameY = slotRect.Bottom + 6;
 
-        foreach (var line in WrapText(item.Name(), 168f, nameScale))
+        foreach (var line in WrapText(item.Name, 168f, nameScale))
         {
             var size = font.MeasureString(line) * nameScale;
             var pos = new Vector2(statsLeft + (176f - size.X) / 2f, nameY);
@@ -544,22 +545,22 @@ public partial class HoverPanel
         var lines = new List<(string text, Color color)>();
         if (s == null) return lines;
 
-        if (s.MaxDamage() > 0f)
-            lines.Add(($"{StringTable.bm()}{(s.MaxDamage() * 100f).ToString(StringTable.DQ())}{StringTable.aLg()}", Color.OrangeRed));
-        if (s.Value() > 0f)
-            lines.Add(($"{StringTable.bm()}{(s.Value() * 100f).ToString(StringTable.DO())}{StringTable.BEL()}", Color.Crimson));
-        if (s.MaxStack() > 0)
-            lines.Add(($"{StringTable.bm()}{s.MaxStack()}{StringTable.aLG()}", Color.BurlyWood));
-        if (s.Range() > 0f)
-            lines.Add(($"{StringTable.bm()}{(s.Range() * 100f).ToString(StringTable.DQ())}{StringTable.aVm()}", Color.GreenYellow));
-        if (s.MinDamage() > 0f)
-            lines.Add((TimeFormatter.FormatRemainder(s.MinDamage()) + StringTable.BJp(), Color.HotPink));
-        if (s.Speed() > 0f)
-            lines.Add(($"{StringTable.bm()}{(s.Speed() * 100f).ToString(StringTable.DQ())}{StringTable.axo()}", Color.MediumPurple));
-        if (s.HasModel())
-            lines.Add((StringTable.BJQ() + s.Tooltip(), Color.Cyan));
-        if (s.Traits() != ItemTrait.None)
-            lines.Add((StringTable.BJq() + TraitUtility.GetTraitName(s.Traits()), TraitUtility.GetTraitColor(s.Traits())));
+        if (s.MaxDamage > 0f)
+            lines.Add(($"{StringTable.bm()}{(s.MaxDamage * 100f).ToString(StringTable.DQ())}{StringTable.aLg()}", Color.OrangeRed));
+        if (s.Value > 0f)
+            lines.Add(($"{StringTable.bm()}{(s.Value * 100f).ToString(StringTable.DO())}{StringTable.BEL()}", Color.Crimson));
+        if (s.MaxStack > 0)
+            lines.Add(($"{StringTable.bm()}{s.MaxStack}{StringTable.aLG()}", Color.BurlyWood));
+        if (s.Range > 0f)
+            lines.Add(($"{StringTable.bm()}{(s.Range * 100f).ToString(StringTable.DQ())}{StringTable.aVm()}", Color.GreenYellow));
+        if (s.MinDamage > 0f)
+            lines.Add((TimeFormatter.FormatRemainder(s.MinDamage) + StringTable.BJp(), Color.HotPink));
+        if (s.Speed > 0f)
+            lines.Add(($"{StringTable.bm()}{(s.Speed * 100f).ToString(StringTable.DQ())}{StringTable.axo()}", Color.MediumPurple));
+        if (s.HasModel)
+            lines.Add((StringTable.BJQ() + s.Tooltip, Color.Cyan));
+        if (s.Traits != ItemTrait.None)
+            lines.Add((StringTable.BJq() + TraitUtility.GetTraitName(s.Traits), TraitUtility.GetTraitColor(s.Traits)));
 
         return lines;
     }

@@ -5,6 +5,7 @@ using App.Rendering;
 using App.Strings;
 using Core;
 using Items;
+using ItemDefinition = Items.ItemDefinition;
 using Menus;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
@@ -195,7 +196,7 @@ namespace Hud
             {
                 // If no entry matches, key is the default Point.
                 Point key = GameSession.GetInstance().BuildingsByCell.FirstOrDefault(MatchesTargetValue).Key;
-                GameSession.GetInstance().ActiveDialog.A(key, StringTable.eF(), target.CurrentIndex);
+                GameSession.GetInstance().ActiveDialog.SendObjectTag(key, StringTable.eF(), target.CurrentIndex);
             }
         }
 
@@ -259,7 +260,7 @@ namespace Hud
             }
             else
             {
-                GameSession.GetInstance().ActiveDialog.B(match.Key, GameSession.GetInstance().LocalPlayer.A());
+                GameSession.GetInstance().ActiveDialog.SendObjectDelete(match.Key, GameSession.GetInstance().LocalPlayer.A());
             }
         }
 

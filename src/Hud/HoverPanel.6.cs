@@ -51,7 +51,7 @@ public partial class HoverPanel
 		int visibleCount = 0;
 		foreach (MenuItem item in items)
 		{
-			if (item.IsVisible())
+			if (item.IsVisible)
 			{
 				visibleCount++;
 			}
@@ -132,21 +132,21 @@ public partial class HoverPanel
 		// The right column is pinned to the right edge of the content, unless that would overlap
 		// the middle column.
 		int rightX = Math.Max(middleX + middleWidth + gap, contentBounds.Right - rightWidth);
-		Slot5Bounds(new Rectangle(leftX, rowY, leftWidth, topHeight));
+		Slot5Bounds = new Rectangle(leftX, rowY, leftWidth, topHeight);
 		AnchorBounds = new Rectangle(middleX, rowY, middleWidth, topHeight);
 		// The icon and stats sections never grow past slotsHeight, even when the row is taller.
-		Slot2Bounds(new Rectangle(rightX, rowY, iconWidth, Math.Min(topHeight, slotsHeight)));
-		Slot1Bounds(new Rectangle(rightX + iconWidth + gap, rowY, statsWidth, Math.Min(topHeight, slotsHeight)));
+		Slot2Bounds = new Rectangle(rightX, rowY, iconWidth, Math.Min(topHeight, slotsHeight));
+		Slot1Bounds = new Rectangle(rightX + iconWidth + gap, rowY, statsWidth, Math.Min(topHeight, slotsHeight));
 		int buttonsY = rowY + topHeight + gap;
 		int buttonsX = contentBounds.X;
 		int index = 0;
 		foreach (MenuItem item in items)
 		{
-			if (item.IsVisible())
+			if (item.IsVisible)
 			{
 				int column = index % columns;
 				int row = index / columns;
-				item.Bounds(new Rectangle(buttonsX + column * (buttonWidth + buttonGap), buttonsY + row * (buttonHeight + buttonGap), buttonWidth, buttonHeight));
+				item.Bounds = new Rectangle(buttonsX + column * (buttonWidth + buttonGap), buttonsY + row * (buttonHeight + buttonGap), buttonWidth, buttonHeight);
 				index++;
 			}
 		}
@@ -155,13 +155,13 @@ public partial class HoverPanel
 			// The held area is right-aligned in the button row, so the buttons fill it from the
 			// left.
 			int heldX = contentBounds.Right - heldAreaWidth;
-			Slot4Bounds(new Rectangle(heldX, buttonsY, heldWidth, heldSize.Y));
-			Slot3Bounds(new Rectangle(heldX + heldWidth + gap, buttonsY, heldSize.X, heldSize.Y));
+			Slot4Bounds = new Rectangle(heldX, buttonsY, heldWidth, heldSize.Y);
+			Slot3Bounds = new Rectangle(heldX + heldWidth + gap, buttonsY, heldSize.X, heldSize.Y);
 		}
 		else
 		{
-			Slot4Bounds(Rectangle.Empty);
-			Slot3Bounds(Rectangle.Empty);
+			Slot4Bounds = Rectangle.Empty;
+			Slot3Bounds = Rectangle.Empty;
 		}
 	}
 
@@ -366,7 +366,7 @@ public partial class HoverPanel
 	private void DrawTooltip(SpriteBatch spriteBatch)
 	{
 		MenuItem unit = CurrentUnit;
-		if (unit == null || !unit.IsVisible() || UnitProgress < 0.4f)
+		if (unit == null || !unit.IsVisible || UnitProgress < 0.4f)
 		{
 			return;
 		}
@@ -378,7 +378,7 @@ public partial class HoverPanel
 		// shows a tooltip.
 		if (!unit.highlighted)
 		{
-			unit.tooltip = ToAsciiText(GetLocalizedKey(unit.Label()));
+			unit.tooltip = ToAsciiText(GetLocalizedKey(unit.Label));
 			unit.highlighted = true;
 		}
 		if (string.IsNullOrEmpty(unit.tooltip))
@@ -401,7 +401,7 @@ public partial class HoverPanel
 		float titleHeight = font.LineSpacing * 0.68f;
 		// The box width is the wider of the title at scale 0.68 and any line at scale 0.78, plus
 		// 10 px padding on each side.
-		float maxWidth = font.MeasureString(unit.Label()).X * 0.68f;
+		float maxWidth = font.MeasureString(unit.Label).X * 0.68f;
 		foreach (string line in labelList)
 		{
 			maxWidth = Math.Max(maxWidth, font.MeasureString(line).X * 0.78f);
@@ -409,17 +409,17 @@ public partial class HoverPanel
 		int width = (int)maxWidth + 20;
 		int height = (int)(titleHeight + 4f + (float)labelList.Count * (lineHeight + 2f)) + 20;
 		Viewport viewport = GameSession.GetScreenViewport();
-		int x = (int)(unit.Bounds().Center.X - width / 2);
+		int x = (int)(unit.Bounds.Center.X - width / 2);
 		x = MathHelper.Clamp(x, 8, Math.Max(8, viewport.Width - width - 8));
 		// The box sits above the item and slides up 6 px as it fades in. It flips below the item
 		// if it would start above y = 8.
-		int y = unit.Bounds().Y - height - 10 + (int)((1f - fade) * 6f);
+		int y = unit.Bounds.Y - height - 10 + (int)((1f - fade) * 6f);
 		if (y < 8)
 		{
-			y = unit.Bounds().Bottom + 10;
+			y = unit.Bounds.Bottom + 10;
 		}
 		Rectangle box = new Rectangle(x, y, width, height);
-		Color tint = unit.Tint();
+		Color tint = unit.Tint;
 		Rectangle border = box;
 		border.Inflate(2, 2);
 		spriteBatch.Draw(pixel, border, Color.Lerp(borderColor, tint, 0.55f) * (0.9f * fade));
@@ -427,8 +427,8 @@ public partial class HoverPanel
 		spriteBatch.Draw(pixel, new Rectangle(box.X, box.Y, box.Width, 2), Color.White * (0.07f * fade));
 		spriteBatch.Draw(pixel, new Rectangle(box.X, box.Y, 3, box.Height), tint * (0.8f * fade));
 		Vector2 position = new Vector2(box.X + 10, box.Y + 10);
-		spriteBatch.DrawString(font, unit.Label(), position + Vector2.One, Color.Black * (0.7f * fade), 0f, Vector2.Zero, 0.68f, SpriteEffects.None, 0f);
-		spriteBatch.DrawString(font, unit.Label(), position, Color.Lerp(tint, Color.White, 0.35f) * fade, 0f, Vector2.Zero, 0.68f, SpriteEffects.None, 0f);
+		spriteBatch.DrawString(font, unit.Label, position + Vector2.One, Color.Black * (0.7f * fade), 0f, Vector2.Zero, 0.68f, SpriteEffects.None, 0f);
+		spriteBatch.DrawString(font, unit.Label, position, Color.Lerp(tint, Color.White, 0.35f) * fade, 0f, Vector2.Zero, 0.68f, SpriteEffects.None, 0f);
 		position.Y += titleHeight + 4f;
 		for (int i = 0; i < labelList.Count; i++)
 		{
@@ -699,9 +699,9 @@ public partial class HoverPanel
 		}
 		// The 160x60 minimum must stay the same as in DrawHighlight. Otherwise the frames
 		// hit-tested here would differ from the ones drawn.
-		if (Slot5Bounds().Width >= 160 && Slot5Bounds().Height >= 60)
+		if (Slot5Bounds.Width >= 160 && Slot5Bounds.Height >= 60)
 		{
-			LayoutButtons(Slot5Bounds());
+			LayoutButtons(Slot5Bounds);
 			if (IconFrame.Contains(query.A))
 			{
 				ViewState = ListDirection.Horizontal;
@@ -714,7 +714,7 @@ public partial class HoverPanel
 			}
 			if (ViewState == ListDirection.Vertical)
 			{
-				LayoutBar(Slot5Bounds(), IconFrame.Bottom + 6);
+				LayoutBar(Slot5Bounds, IconFrame.Bottom + 6);
 				if (target.CollectTargetNames().Count > 0)
 				{
 					// BorderFrame steps backward. ShadowFrame and ButtonFrame both step forward.
@@ -750,7 +750,7 @@ public partial class HoverPanel
 	public Rectangle GetItemBounds(string key)
 	{
 		MenuItem item = FindItem(key);
-		return item?.Bounds() ?? Rectangle.Empty;
+		return item?.Bounds ?? Rectangle.Empty;
 	}
 
 	private MenuItem FindItem(string key)
@@ -842,7 +842,7 @@ public partial class HoverPanel
 		Draw4(spriteBatch);
 		foreach (MenuItem item in items)
 		{
-			if (item.IsVisible())
+			if (item.IsVisible)
 			{
 				DrawMenuItem(spriteBatch, item, time);
 			}
@@ -868,7 +868,7 @@ public partial class HoverPanel
 		border.qwp = this;
 		if (target != null)
 		{
-			border.A = Slot5Bounds();
+			border.A = Slot5Bounds;
 			// Below 160x60 no card is drawn. Clearing the card bounds keeps stale frames from
 			// being hit-tested.
 			if (border.A.Width < 160 || border.A.Height < 60)

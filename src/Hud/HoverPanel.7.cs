@@ -128,49 +128,49 @@ namespace Hud
                 {
                     // Levels are fractions shown as percentages. For example, 0.25 becomes 25
                     // before the suffix is added.
-                    if (rewards.FireLevel() > 0f)
+                    if (rewards.FireLevel > 0f)
                     {
-                        this.legendEntries.Add((StringTable.bm() + (rewards.FireLevel() * 100f).ToString(StringTable.DO()) + StringTable.aLg(), TooltipRenderer.GetElementColor(ElementType.Fire)));
+                        this.legendEntries.Add((StringTable.bm() + (rewards.FireLevel * 100f).ToString(StringTable.DO()) + StringTable.aLg(), TooltipRenderer.GetElementColor(ElementType.Fire)));
                     }
-                    if (rewards.IceLevel() > 0f)
+                    if (rewards.IceLevel > 0f)
                     {
-                        this.legendEntries.Add((StringTable.bm() + (rewards.IceLevel() * 100f).ToString(StringTable.DO()) + StringTable.Bfr(), TooltipRenderer.GetElementColor(ElementType.Ice)));
+                        this.legendEntries.Add((StringTable.bm() + (rewards.IceLevel * 100f).ToString(StringTable.DO()) + StringTable.Bfr(), TooltipRenderer.GetElementColor(ElementType.Ice)));
                     }
-                    if (rewards.PoisonLevel() > 0f)
+                    if (rewards.PoisonLevel > 0f)
                     {
-                        this.legendEntries.Add((StringTable.bm() + (rewards.PoisonLevel() * 100f).ToString(StringTable.DO()) + StringTable.BfS(), TooltipRenderer.GetElementColor(ElementType.Poison)));
+                        this.legendEntries.Add((StringTable.bm() + (rewards.PoisonLevel * 100f).ToString(StringTable.DO()) + StringTable.BfS(), TooltipRenderer.GetElementColor(ElementType.Poison)));
                     }
-                    if (rewards.EarthLevel() > 0f)
+                    if (rewards.EarthLevel > 0f)
                     {
-                        this.legendEntries.Add((StringTable.bm() + (rewards.EarthLevel() * 100f).ToString(StringTable.DO()) + StringTable.Bfs(), TooltipRenderer.GetElementColor(ElementType.Earth)));
+                        this.legendEntries.Add((StringTable.bm() + (rewards.EarthLevel * 100f).ToString(StringTable.DO()) + StringTable.Bfs(), TooltipRenderer.GetElementColor(ElementType.Earth)));
                     }
-                    if (rewards.LightningLevel() > 0f)
+                    if (rewards.LightningLevel > 0f)
                     {
-                        this.legendEntries.Add((StringTable.bm() + (rewards.LightningLevel() * 100f).ToString(StringTable.DO()) + StringTable.BfT(), TooltipRenderer.GetElementColor(ElementType.Lightning)));
+                        this.legendEntries.Add((StringTable.bm() + (rewards.LightningLevel * 100f).ToString(StringTable.DO()) + StringTable.BfT(), TooltipRenderer.GetElementColor(ElementType.Lightning)));
                     }
-                    if (rewards.RadiationLevel() > 0f)
+                    if (rewards.RadiationLevel > 0f)
                     {
-                        this.legendEntries.Add((StringTable.bm() + (rewards.RadiationLevel() * 100f).ToString(StringTable.DO()) + StringTable.Bft(), TooltipRenderer.GetElementColor(ElementType.Radiation)));
+                        this.legendEntries.Add((StringTable.bm() + (rewards.RadiationLevel * 100f).ToString(StringTable.DO()) + StringTable.Bft(), TooltipRenderer.GetElementColor(ElementType.Radiation)));
                     }
-                    if (rewards.EtherealLevel() > 0f)
+                    if (rewards.EtherealLevel > 0f)
                     {
-                        this.legendEntries.Add((StringTable.bm() + rewards.EtherealLevel().ToString(StringTable.DO()) + StringTable.BfU(), TooltipRenderer.GetElementColor(ElementType.Ethereal)));
+                        this.legendEntries.Add((StringTable.bm() + rewards.EtherealLevel.ToString(StringTable.DO()) + StringTable.BfU(), TooltipRenderer.GetElementColor(ElementType.Ethereal)));
                     }
-                    if (rewards.SpiritLevel() > 0f)
+                    if (rewards.SpiritLevel > 0f)
                     {
-                        this.legendEntries.Add((StringTable.bm() + (rewards.SpiritLevel() * 100f).ToString(StringTable.DO()) + StringTable.aLf(), TooltipRenderer.GetElementColor(ElementType.Spirit)));
+                        this.legendEntries.Add((StringTable.bm() + (rewards.SpiritLevel * 100f).ToString(StringTable.DO()) + StringTable.aLf(), TooltipRenderer.GetElementColor(ElementType.Spirit)));
                     }
-                    if (rewards.BloodLevel() > 0f)
+                    if (rewards.BloodLevel > 0f)
                     {
-                        this.legendEntries.Add((StringTable.bm() + (rewards.BloodLevel() * 100f).ToString(StringTable.DO()) + StringTable.Bfu(), TooltipRenderer.GetElementColor(ElementType.Blood)));
+                        this.legendEntries.Add((StringTable.bm() + (rewards.BloodLevel * 100f).ToString(StringTable.DO()) + StringTable.Bfu(), TooltipRenderer.GetElementColor(ElementType.Blood)));
                     }
-                    if (rewards.EnergyLevel() > 0f)
+                    if (rewards.EnergyLevel > 0f)
                     {
-                        this.legendEntries.Add((StringTable.bm() + (rewards.EnergyLevel() * 100f).ToString(StringTable.DO()) + StringTable.BfV(), TooltipRenderer.GetElementColor(ElementType.Energy)));
+                        this.legendEntries.Add((StringTable.bm() + (rewards.EnergyLevel * 100f).ToString(StringTable.DO()) + StringTable.BfV(), TooltipRenderer.GetElementColor(ElementType.Energy)));
                     }
-                    if (rewards.NatureLevel() > 0f)
+                    if (rewards.NatureLevel > 0f)
                     {
-                        this.legendEntries.Add((StringTable.bm() + (rewards.NatureLevel() * 100f).ToString(StringTable.DQ()) + StringTable.Bfv(), TooltipRenderer.GetElementColor(ElementType.Nature)));
+                        this.legendEntries.Add((StringTable.bm() + (rewards.NatureLevel * 100f).ToString(StringTable.DQ()) + StringTable.Bfv(), TooltipRenderer.GetElementColor(ElementType.Nature)));
                     }
                 }
             }
@@ -355,7 +355,7 @@ namespace Hud
         {
             for (int index = 0; index < this.secondaryItems.Count; index++)
             {
-                this.secondaryItems[index].Bounds(Rectangle.Empty);
+                this.secondaryItems[index].Bounds = Rectangle.Empty;
             }
         }
         /// <summary>
@@ -367,7 +367,7 @@ namespace Hud
         {
             Building tl = this.target;
             MenuItem sel = this.CurrentUnit;
-            if (tl == null || sel == null || !sel.IsVisible() || !tl.CanAct())
+            if (tl == null || sel == null || !sel.IsVisible || !tl.CanAct())
             {
                 return default(Notice);
             }
@@ -375,7 +375,7 @@ namespace Hud
             {
                 return default(Notice);
             }
-            string context = sel.Label();
+            string context = sel.Label;
             Notice stateToReturn = new Notice
             {
                 TextColor = Color.Gold

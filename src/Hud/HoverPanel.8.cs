@@ -5,6 +5,7 @@ using Microsoft.Xna.Framework.Graphics;
 using EvvaBex;
 using Effects2;
 using Items;
+using ItemDefinition = Items.ItemDefinition;
 using Core;
 using App.Rendering;
 using App.Strings;
@@ -26,13 +27,13 @@ public partial class HoverPanel
 		int stackTotal = 0;
 		foreach (ItemDefinition item in effects)
 		{
-			maxDamageTotal += item.MaxDamage();
-			valueTotal += item.Value();
+			maxDamageTotal += item.MaxDamage;
+			valueTotal += item.Value;
 			// checked makes an overflowing stack sum throw OverflowException instead of wrapping
 			// to a negative count.
-			stackTotal = checked(stackTotal + item.MaxStack());
-			rangeTotal += item.Range();
-			minDamageTotal += item.MinDamage();
+			stackTotal = checked(stackTotal + item.MaxStack);
+			rangeTotal += item.Range;
+			minDamageTotal += item.MinDamage;
 		}
 		// Item totals are fractions, so 0.25 shows as 25. The cast to float drops precision before
 		// the value widens back to double.
@@ -238,7 +239,7 @@ public partial class HoverPanel
 				// The badge is right-aligned 10 px inside its column and sized by the shared width
 				// layout.a.
 				Rectangle badgeBounds = new Rectangle((int)(rowX + columnWidth - 10f - layout.a), (int)(rowY + (rowHeight - (float)badgeHeight) / 2f), (int)layout.a, badgeHeight);
-				rowBadge.Bounds(badgeBounds);
+				rowBadge.Bounds = badgeBounds;
 				DrawBadge(spriteBatch, rowBadge, elapsed);
 			}
 		}
@@ -282,24 +283,24 @@ public partial class HoverPanel
 	/// </summary>
 	private float MeasureRowWidth(MenuItem item)
 	{
-		string text = item.subtitle ?? item.Label();
+		string text = item.subtitle ?? item.Label;
 		float width = 19f + font.MeasureString(text).X * 0.72f;
-		if (item.Level() > 0)
+		if (item.Level > 0)
 		{
-			width += 8f + font.MeasureString(item.Caption()).X * 0.72f;
+			width += 8f + font.MeasureString(item.Caption).X * 0.72f;
 		}
 		return width;
 	}
 
 	private void DrawBadge(SpriteBatch spriteBatch, MenuItem item, float time)
 	{
-		Rectangle bounds = item.Bounds();
-		float hover = item.Opacity();
+		Rectangle bounds = item.Bounds;
+		float hover = item.Opacity;
 		bool enabled = item.Callback() != null;
 		// An item with Level() ≤ 0 always counts as affordable. Otherwise its caption turns red
 		// when kwk is below the level.
-		bool affordable = item.Level() <= 0 || GameSession.GetInstance().LocalPlayer.kwk >= item.Level();
-		Color accent = (enabled ? item.Tint() : new Color(120, 130, 150));
+		bool affordable = item.Level <= 0 || GameSession.GetInstance().LocalPlayer.kwk >= item.Level;
+		Color accent = (enabled ? item.Tint : new Color(120, 130, 150));
 		// Hover grows the body by up to 2 px on every side.
 		int grow = (int)(hover * 2f);
 		Rectangle body = bounds;
@@ -366,15 +367,15 @@ public partial class HoverPanel
 			int sweepX = body.X + (int)(sweep * (float)body.Width);
 			spriteBatch.Draw(pixel, new Rectangle(sweepX, body.Y, Math.Max(2, body.Width / 10), body.Height), Color.White * (0.07f * hover));
 		}
-		string text = item.subtitle ?? item.Label();
+		string text = item.subtitle ?? item.Label;
 		Vector2 textSize = font.MeasureString(text) * 0.72f;
 		Vector2 position = new Vector2(body.X + 8, (float)body.Center.Y - textSize.Y / 2f);
 		Color textColor = (enabled ? Color.Lerp(accent, Color.White, 0.55f) : new Color(160, 170, 185));
 		spriteBatch.DrawString(font, text, position + Vector2.One, Color.Black * 0.6f, 0f, Vector2.Zero, 0.72f, SpriteEffects.None, 0f);
 		spriteBatch.DrawString(font, text, position, textColor, 0f, Vector2.Zero, 0.72f, SpriteEffects.None, 0f);
-		if (item.Level() > 0)
+		if (item.Level > 0)
 		{
-			string caption = item.Caption();
+			string caption = item.Caption;
 			Vector2 captionSize = font.MeasureString(caption) * 0.72f;
 			Vector2 captionPosition = new Vector2((float)body.Right - 8f - captionSize.X, (float)body.Center.Y - captionSize.Y / 2f);
 			Color captionColor = ((!affordable) ? new Color(235, 90, 90) : highlightColor);

@@ -185,7 +185,7 @@ namespace Hud {
          Rectangle bounds = Rectangle.Empty;
          string[] names = null;
          if (item != null) {
-            string label = item.Label();
+            string label = item.Label;
             if (label.Contains(StringTable.ayx())) {
                names = DamageAbilityNames;
             } else if (label.Contains(StringTable.Do())) {
@@ -199,23 +199,23 @@ namespace Hud {
             }
 
             if (names != null) {
-               bounds = item.Bounds();
+               bounds = item.Bounds;
             }
          } else {
             ItemGridPanel hud = GameSession.GetInstance()?.Hud;
             IItem hovered = hud?.HoveredItem();
             if (hovered != null) {
-               if (hovered.MaxDamage() > 0f) {
+               if (hovered.MaxDamage > 0f) {
                   names = SpeedAbilityNames;
-               } else if (hovered.Range() > 0f) {
+               } else if (hovered.Range > 0f) {
                   names = DamageAbilityNames;
-               } else if (hovered.MaxStack() > 0) {
+               } else if (hovered.MaxStack > 0) {
                   names = CostAbilityNames;
-               } else if (hovered.MinDamage() > 0f) {
+               } else if (hovered.MinDamage > 0f) {
                   names = SlowAbilityNames;
-               } else if (hovered.Value() > 0f) {
+               } else if (hovered.Value > 0f) {
                   names = RangeAbilityNames;
-               } else if (hovered.Speed() > 0f) {
+               } else if (hovered.Speed > 0f) {
                   names = ArmorAbilityNames;
                }
 

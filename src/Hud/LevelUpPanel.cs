@@ -6,6 +6,7 @@ using App.Strings;
 using Core;
 using Effects2;
 using Items;
+using ItemDefinition = Items.ItemDefinition;
 using Menus;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
@@ -51,8 +52,8 @@ namespace Hud
         {
             switch (tier)
             {
-                case Hud.Choice.a: return (new Color(178, 130, 255), new Color(206, 168, 255), new Color(228, 205, 255), StringTable.Bkh());
-                case Hud.Choice.B: return (new Color(255, 205, 90), new Color(255, 226, 130), new Color(255, 240, 180), StringTable.js());
+                case Hud.Choice.Second: return (new Color(178, 130, 255), new Color(206, 168, 255), new Color(228, 205, 255), StringTable.Bkh());
+                case Hud.Choice.Third: return (new Color(255, 205, 90), new Color(255, 226, 130), new Color(255, 240, 180), StringTable.js());
                 default: return (new Color(120, 180, 255), new Color(150, 205, 255), new Color(200, 230, 255), StringTable.jS());
             }
         }
@@ -80,26 +81,26 @@ namespace Hud
                 {
                     IItem item = ItemFactory.CreateItem(count, true, true, -1, EvvaBex.ItemTrait.None, null, null);
                     GameSession.GetInstance().hjb.a((ItemDefinition)item);
-                }, Hud.Choice.A, true),
-                new MenuItem2(StringTable.Bkj(), $"{StringTable.bm()}{ammo}{StringTable.BkK()}", GameSession.GetInstance().hiv.aP(), () => ApplyUpgrade(StringTable.Em(), ammo, level), Hud.Choice.A, true),
-                new MenuItem2(StringTable.Bkk(), StringTable.BkL(), GameSession.GetInstance().hiv.aR(), () => GameSession.GetInstance().hnj.a(), Hud.Choice.B, true),
-                new MenuItem2(StringTable.Bkl(), StringTable.BkM(), GameSession.GetInstance().hiv.aQ(), () => ApplyUpgrade(StringTable.En(), 30, level), Hud.Choice.A, true),
-                new MenuItem2(StringTable.Bkm(), $"{StringTable.bm()}{gold}{StringTable.BkN()}", GameSession.GetInstance().hiv.ap(), () => ApplyUpgrade(StringTable.EN(), gold, level), Hud.Choice.A, true),
-                new MenuItem2(StringTable.Bkn(), StringTable.BkO(), GameSession.GetInstance().hiv.ap(), () => ApplyUpgrade(StringTable.eF(), 3, level), Hud.Choice.a, true),
-                new MenuItem2(StringTable.Bko(), StringTable.BkP(), GameSession.GetInstance().hiv.aR(), () => GameSession.GetInstance().hkm++, Hud.Choice.a, true),
-                new MenuItem2(StringTable.Bkp(), StringTable.BkQ(), GameSession.GetInstance().hiv.aQ(), () => ApplyUpgrade(StringTable.EO(), 10000, level), Hud.Choice.A, true),
-                new MenuItem2(StringTable.Bkq(), StringTable.BkR(), GameSession.GetInstance().hiv.aQ(), () => ApplyUpgrade(StringTable.avx(), 5, level), Hud.Choice.a, false),
-                new MenuItem2(StringTable.Bkr(), StringTable.BkS(), GameSession.GetInstance().hiv.aQ(), () => ApplyUpgrade(StringTable.avm(), 1, level), Hud.Choice.a, true),
-                new MenuItem2(StringTable.Bks(), StringTable.BkT(), GameSession.GetInstance().hiv.aR(), () => ApplyUpgrade(StringTable.avn(), 1, level), Hud.Choice.B, false),
-                new MenuItem2(StringTable.Bkt(), StringTable.BkU(), GameSession.GetInstance().hiv.bs(), () => ApplyUpgrade(StringTable.Blj(), 1, level), Hud.Choice.a, true),
-                new MenuItem2(StringTable.Bku(), StringTable.BkV(), GameSession.GetInstance().hiv.aP(), () => ApplyUpgrade(StringTable.avr(), 1, level), Hud.Choice.A, false),
-                new MenuItem2(StringTable.Bkv(), StringTable.BkW(), GameSession.GetInstance().hiv.aR(), () => ApplyUpgrade(StringTable.avP(), 1, level), Hud.Choice.a, false),
-                new MenuItem2(StringTable.Wu(), StringTable.Bkw(), GameSession.GetInstance().hiv.aQ(), () => ApplyUpgrade(StringTable.Wu(), 1, level), Hud.Choice.a, false),
-                new MenuItem2(StringTable.BkX(), StringTable.Bkx(), GameSession.GetInstance().hiv.aQ(), () => ApplyUpgrade(StringTable.avV(), 1, level), Hud.Choice.a, true),
-                new MenuItem2(StringTable.BkY(), StringTable.Bky(), GameSession.GetInstance().hiv.ao(), () => ApplyUpgrade(StringTable.avU(), 1, level), Hud.Choice.A, false),
-                new MenuItem2(StringTable.BkZ(), StringTable.Bkz(), GameSession.GetInstance().hiv.ap(), () => ApplyUpgrade(StringTable.avS(), 1, level), Hud.Choice.A, true),
-                new MenuItem2(StringTable.avp(), StringTable.BLA(), GameSession.GetInstance().hiv.aq(), () => ApplyUpgrade(StringTable.avp(), 1, level), Hud.Choice.a, false),
-                new MenuItem2(StringTable.BLa(), StringTable.BLB(), GameSession.GetInstance().hiv.aR(), () => ApplyUpgrade(StringTable.avN(), 1, level), Hud.Choice.B, false)
+                }, Hud.Choice.First, true),
+                new MenuItem2(StringTable.Bkj(), $"{StringTable.bm()}{ammo}{StringTable.BkK()}", GameSession.GetInstance().hiv.aP(), () => ApplyUpgrade(StringTable.Em(), ammo, level), Hud.Choice.First, true),
+                new MenuItem2(StringTable.Bkk(), StringTable.BkL(), GameSession.GetInstance().hiv.aR(), () => GameSession.GetInstance().hnj.a(), Hud.Choice.Third, true),
+                new MenuItem2(StringTable.Bkl(), StringTable.BkM(), GameSession.GetInstance().hiv.aQ(), () => ApplyUpgrade(StringTable.En(), 30, level), Hud.Choice.First, true),
+                new MenuItem2(StringTable.Bkm(), $"{StringTable.bm()}{gold}{StringTable.BkN()}", GameSession.GetInstance().hiv.ap(), () => ApplyUpgrade(StringTable.EN(), gold, level), Hud.Choice.First, true),
+                new MenuItem2(StringTable.Bkn(), StringTable.BkO(), GameSession.GetInstance().hiv.ap(), () => ApplyUpgrade(StringTable.eF(), 3, level), Hud.Choice.Second, true),
+                new MenuItem2(StringTable.Bko(), StringTable.BkP(), GameSession.GetInstance().hiv.aR(), () => GameSession.GetInstance().hkm++, Hud.Choice.Second, true),
+                new MenuItem2(StringTable.Bkp(), StringTable.BkQ(), GameSession.GetInstance().hiv.aQ(), () => ApplyUpgrade(StringTable.EO(), 10000, level), Hud.Choice.First, true),
+                new MenuItem2(StringTable.Bkq(), StringTable.BkR(), GameSession.GetInstance().hiv.aQ(), () => ApplyUpgrade(StringTable.avx(), 5, level), Hud.Choice.Second, false),
+                new MenuItem2(StringTable.Bkr(), StringTable.BkS(), GameSession.GetInstance().hiv.aQ(), () => ApplyUpgrade(StringTable.avm(), 1, level), Hud.Choice.Second, true),
+                new MenuItem2(StringTable.Bks(), StringTable.BkT(), GameSession.GetInstance().hiv.aR(), () => ApplyUpgrade(StringTable.avn(), 1, level), Hud.Choice.Third, false),
+                new MenuItem2(StringTable.Bkt(), StringTable.BkU(), GameSession.GetInstance().hiv.bs(), () => ApplyUpgrade(StringTable.Blj(), 1, level), Hud.Choice.Second, true),
+                new MenuItem2(StringTable.Bku(), StringTable.BkV(), GameSession.GetInstance().hiv.aP(), () => ApplyUpgrade(StringTable.avr(), 1, level), Hud.Choice.First, false),
+                new MenuItem2(StringTable.Bkv(), StringTable.BkW(), GameSession.GetInstance().hiv.aR(), () => ApplyUpgrade(StringTable.avP(), 1, level), Hud.Choice.Second, false),
+                new MenuItem2(StringTable.Wu(), StringTable.Bkw(), GameSession.GetInstance().hiv.aQ(), () => ApplyUpgrade(StringTable.Wu(), 1, level), Hud.Choice.Second, false),
+                new MenuItem2(StringTable.BkX(), StringTable.Bkx(), GameSession.GetInstance().hiv.aQ(), () => ApplyUpgrade(StringTable.avV(), 1, level), Hud.Choice.Second, true),
+                new MenuItem2(StringTable.BkY(), StringTable.Bky(), GameSession.GetInstance().hiv.ao(), () => ApplyUpgrade(StringTable.avU(), 1, level), Hud.Choice.First, false),
+                new MenuItem2(StringTable.BkZ(), StringTable.Bkz(), GameSession.GetInstance().hiv.ap(), () => ApplyUpgrade(StringTable.avS(), 1, level), Hud.Choice.First, true),
+                new MenuItem2(StringTable.avp(), StringTable.BLA(), GameSession.GetInstance().hiv.aq(), () => ApplyUpgrade(StringTable.avp(), 1, level), Hud.Choice.Second, false),
+                new MenuItem2(StringTable.BLa(), StringTable.BLB(), GameSession.GetInstance().hiv.aR(), () => ApplyUpgrade(StringTable.avN(), 1, level), Hud.Choice.Third, false)
             };
             return (from offer in candidates
                     where offer.Heading != StringTable.Bks() || (!GameSession.GetInstance().hnv && !(GameSession.GetInstance().hjd < 40))
@@ -119,13 +120,13 @@ namespace Hud
             int goldAmount = GameSession.GetInstance().hjd * 1500;
             List<MenuItem2> choices = new List<MenuItem2>
             {
-                new MenuItem2(StringTable.BLb(), $"{StringTable.BLC()}{goldAmount}{StringTable.Bm()}", GameSession.GetInstance().hiv.aQ(), () => { GameSession.GetInstance().hjb.kwk += goldAmount; }, Hud.Choice.B, true),
-                new MenuItem2(StringTable.Bkk(), StringTable.BLc(), GameSession.GetInstance().hiv.aR(), () => GameSession.GetInstance().hnj.a(), Hud.Choice.B, true),
+                new MenuItem2(StringTable.BLb(), $"{StringTable.BLC()}{goldAmount}{StringTable.Bm()}", GameSession.GetInstance().hiv.aQ(), () => { GameSession.GetInstance().hjb.kwk += goldAmount; }, Hud.Choice.Third, true),
+                new MenuItem2(StringTable.Bkk(), StringTable.BLc(), GameSession.GetInstance().hiv.aR(), () => GameSession.GetInstance().hnj.a(), Hud.Choice.Third, true),
                 new MenuItem2(StringTable.BLD(), StringTable.BLd(), GameSession.GetInstance().hiv.ap(), () =>
                 {
                     GameSession.GetInstance().hns = true;
                     GameSession.GetInstance().hnt = 1.45f;
-                }, Hud.Choice.B, true)
+                }, Hud.Choice.Third, true)
             };
             return choices;
         }
@@ -152,7 +153,7 @@ namespace Hud
                 (StringTable.BLh(), () => { game.hyw *= 1.08f; }),
                 (StringTable.BLI(), () => { game.hyx *= 0.8f; })
             };
-            (string, Action)[] pool = tier == Hud.Choice.B ? combatBonuses : ((tier == Hud.Choice.A) ? economyBonuses : ((sharedRandom.Next(2) != 0) ? combatBonuses : economyBonuses));
+            (string, Action)[] pool = tier == Hud.Choice.Third ? combatBonuses : ((tier == Hud.Choice.First) ? economyBonuses : ((sharedRandom.Next(2) != 0) ? combatBonuses : economyBonuses));
             return pool[sharedRandom.Next(pool.Length)];
         }
 
@@ -163,16 +164,16 @@ namespace Hud
             int goldAmount = 1000 + game.hjd * 300;
             List<MenuItem2> list = new List<MenuItem2>
             {
-                new MenuItem2(StringTable.BLi(), StringTable.BLJ(), art.aP(), () => ApplyToPlayer(c => c.jaq += 0.15f), Hud.Choice.A, true),
-                new MenuItem2(StringTable.BLj(), StringTable.BLK(), art.ap(), () => ApplyToPlayer(c => c.jar += 0.2f), Hud.Choice.A, true),
-                new MenuItem2(StringTable.UJ(), StringTable.BLk(), art.aR(), () => ApplyToPlayer(c => c.jas += 0.1f), Hud.Choice.A, true),
-                new MenuItem2(StringTable.BLL(), StringTable.BLl(), art.aP(), () => ApplyToPlayer(c => c.jat += 0.12f), Hud.Choice.A, true),
-                new MenuItem2(StringTable.Bao(), StringTable.BLM(), art.ap(), () => ApplyToPlayer(c => c.jav += 0.005f), Hud.Choice.A, true),
-                new MenuItem2(StringTable.tw(), StringTable.BLm(), art.aR(), () => ApplyToPlayer(c => c.jau += 0.08f), Hud.Choice.a, true),
-                new MenuItem2(StringTable.BLN(), StringTable.BLn(), art.ao(), () => game.Q()?.d(5), Hud.Choice.A, true)
+                new MenuItem2(StringTable.BLi(), StringTable.BLJ(), art.aP(), () => ApplyToPlayer(c => c.jaq += 0.15f), Hud.Choice.First, true),
+                new MenuItem2(StringTable.BLj(), StringTable.BLK(), art.ap(), () => ApplyToPlayer(c => c.jar += 0.2f), Hud.Choice.First, true),
+                new MenuItem2(StringTable.UJ(), StringTable.BLk(), art.aR(), () => ApplyToPlayer(c => c.jas += 0.1f), Hud.Choice.First, true),
+                new MenuItem2(StringTable.BLL(), StringTable.BLl(), art.aP(), () => ApplyToPlayer(c => c.jat += 0.12f), Hud.Choice.First, true),
+                new MenuItem2(StringTable.Bao(), StringTable.BLM(), art.ap(), () => ApplyToPlayer(c => c.jav += 0.005f), Hud.Choice.First, true),
+                new MenuItem2(StringTable.tw(), StringTable.BLm(), art.aR(), () => ApplyToPlayer(c => c.jau += 0.08f), Hud.Choice.Second, true),
+                new MenuItem2(StringTable.BLN(), StringTable.BLn(), art.ao(), () => game.Q()?.d(5), Hud.Choice.First, true)
             };
-            list.Add(new MenuItem2(StringTable.BLO(), $"{StringTable.BLC()}{goldAmount}{StringTable.Bm()}", art.aQ(), () => { game.hjb.kwk += goldAmount; }, Hud.Choice.A, true));
-            list.Add(new MenuItem2(StringTable.Bko(), StringTable.BkP(), art.aR(), () => { game.hkm++; }, Hud.Choice.a, true));
+            list.Add(new MenuItem2(StringTable.BLO(), $"{StringTable.BLC()}{goldAmount}{StringTable.Bm()}", art.aQ(), () => { game.hjb.kwk += goldAmount; }, Hud.Choice.First, true));
+            list.Add(new MenuItem2(StringTable.Bko(), StringTable.BkP(), art.aR(), () => { game.hkm++; }, Hud.Choice.Second, true));
             list.Add(new MenuItem2(StringTable.BLo(), StringTable.BLP(), art.ao(), () =>
             {
                 ItemDefinition item = LootTable.RollItem(game.hhk, null, game.hjd);
@@ -182,14 +183,14 @@ namespace Hud
                 {
                     // The beacon appears at the caster's iyf when a caster exists, otherwise at
                     // hjb.kwl.
-                    game.hmh.Add(new LootBeacon(item, game.Q()?.iyf ?? game.hjb.kwl, item.Icon()));
+                    game.hmh.Add(new LootBeacon(item, game.Q()?.iyf ?? game.hjb.kwl, item.Icon));
                 }
                 game.aO();
-            }, Hud.Choice.a, true));
+            }, Hud.Choice.Second, true));
             // hxa is raised by one but held at or below hzj.
-            list.Add(new MenuItem2(StringTable.Zv(), StringTable.BLp(), art.ap(), () => { game.hxa = Math.Min(game.hzj, game.hxa + 1); }, Hud.Choice.B, false));
-            list.Add(new MenuItem2(StringTable.Bkk(), StringTable.BkL(), art.aR(), () => { game.hnj.a(); }, Hud.Choice.B, false));
-            list.Add(new MenuItem2(StringTable.BLQ(), StringTable.BLq(), art.aP(), () => ApplyToPlayer(c => c.jaq += 0.4f), Hud.Choice.a, true));
+            list.Add(new MenuItem2(StringTable.Zv(), StringTable.BLp(), art.ap(), () => { game.hxa = Math.Min(game.hzj, game.hxa + 1); }, Hud.Choice.Third, false));
+            list.Add(new MenuItem2(StringTable.Bkk(), StringTable.BkL(), art.aR(), () => { game.hnj.a(); }, Hud.Choice.Third, false));
+            list.Add(new MenuItem2(StringTable.BLQ(), StringTable.BLq(), art.aP(), () => ApplyToPlayer(c => c.jaq += 0.4f), Hud.Choice.Second, true));
             list.Add(new MenuItem2(StringTable.sb(), StringTable.BLR(), art.aP(), () =>
             {
                 Caster current = game.Q();
@@ -198,7 +199,7 @@ namespace Hud
                     current.jaw++;
                     current.A(true);
                 }
-            }, Hud.Choice.a, true));
+            }, Hud.Choice.Second, true));
             list.Add(new MenuItem2(StringTable.US(), StringTable.BLr(), art.aP(), () =>
             {
                 Caster current = game.Q();
@@ -206,7 +207,7 @@ namespace Hud
                 {
                     current.jax++;
                 }
-            }, Hud.Choice.a, true));
+            }, Hud.Choice.Second, true));
             list.Add(new MenuItem2(StringTable.UM(), StringTable.BLS(), art.aR(), () =>
             {
                 Caster current = game.Q();
@@ -226,7 +227,7 @@ namespace Hud
                     game.hij.Add(StringTable.GetString6805());
                     game.hik.Add(0f);
                 }
-            }, Hud.Choice.B, true));
+            }, Hud.Choice.Third, true));
             list.Add(new MenuItem2(StringTable.BLs(), StringTable.BLT(), art.aP(), () =>
             {
                 Caster current = game.Q();
@@ -234,7 +235,7 @@ namespace Hud
                 {
                     current.jaz++;
                 }
-            }, Hud.Choice.A, true));
+            }, Hud.Choice.First, true));
             list.Add(new MenuItem2(StringTable.sw(), StringTable.BLt(), art.ap(), () =>
             {
                 Caster current = game.Q();
@@ -242,7 +243,7 @@ namespace Hud
                 {
                     current.jba++;
                 }
-            }, Hud.Choice.a, true));
+            }, Hud.Choice.Second, true));
             list.Add(new MenuItem2(StringTable.sp(), StringTable.BLU(), art.ao(), () =>
             {
                 Caster current = game.Q();
@@ -251,7 +252,7 @@ namespace Hud
                     current.jbb++;
                     ApplyToPlayer(c => c.jbc += 5);
                 }
-            }, Hud.Choice.A, true));
+            }, Hud.Choice.First, true));
             list.Add(new MenuItem2(StringTable.tg(), StringTable.BLu(), art.aQ(), () =>
             {
                 Caster current = game.Q();
@@ -259,7 +260,7 @@ namespace Hud
                 {
                     current.jbe++;
                 }
-            }, Hud.Choice.a, true));
+            }, Hud.Choice.Second, true));
             List<MenuItem2> list2 = list;
             Caster player = game.Q();
             if (player != null)
@@ -273,7 +274,7 @@ namespace Hud
                         {
                             current.jbl = true;
                         }
-                    }, Hud.Choice.a, false));
+                    }, Hud.Choice.Second, false));
                 }
                 if (!player.jbm)
                 {
@@ -284,7 +285,7 @@ namespace Hud
                         {
                             current.jbm = true;
                         }
-                    }, Hud.Choice.a, false));
+                    }, Hud.Choice.Second, false));
                 }
                 if (!player.jbn)
                 {
@@ -295,7 +296,7 @@ namespace Hud
                         {
                             current.jbn = true;
                         }
-                    }, Hud.Choice.a, false));
+                    }, Hud.Choice.Second, false));
                 }
                 if (!player.jbo)
                 {
@@ -306,7 +307,7 @@ namespace Hud
                         {
                             current.jbo = true;
                         }
-                    }, Hud.Choice.a, false));
+                    }, Hud.Choice.Second, false));
                 }
                 if (!player.jbp)
                 {
@@ -317,7 +318,7 @@ namespace Hud
                         {
                             current.jbp = true;
                         }
-                    }, Hud.Choice.B, false));
+                    }, Hud.Choice.Third, false));
                 }
                 if (!player.jbq)
                 {
@@ -328,7 +329,7 @@ namespace Hud
                         {
                             current.jbq = true;
                         }
-                    }, Hud.Choice.B, false));
+                    }, Hud.Choice.Third, false));
                 }
                 if (!player.jbr)
                 {
@@ -339,7 +340,7 @@ namespace Hud
                         {
                             current.jbr = true;
                         }
-                    }, Hud.Choice.a, false));
+                    }, Hud.Choice.Second, false));
                 }
                 if (player.jbs < 5)
                 {
@@ -350,7 +351,7 @@ namespace Hud
                         {
                             current.jbs++;
                         }
-                    }, Hud.Choice.B, false));
+                    }, Hud.Choice.Third, false));
                 }
                 if (player.jbt < 3)
                 {
@@ -361,7 +362,7 @@ namespace Hud
                         {
                             current.jbt++;
                         }
-                    }, Hud.Choice.a, false));
+                    }, Hud.Choice.Second, false));
                 }
                 if (!player.jbu)
                 {
@@ -372,7 +373,7 @@ namespace Hud
                         {
                             current.jbu = true;
                         }
-                    }, Hud.Choice.B, false));
+                    }, Hud.Choice.Third, false));
                 }
                 if (!player.jbv)
                 {
@@ -383,7 +384,7 @@ namespace Hud
                         {
                             current.jbv = true;
                         }
-                    }, Hud.Choice.A, false));
+                    }, Hud.Choice.First, false));
                 }
                 if (!player.jbw)
                 {
@@ -394,7 +395,7 @@ namespace Hud
                         {
                             current.jbw = true;
                         }
-                    }, Hud.Choice.a, false));
+                    }, Hud.Choice.Second, false));
                 }
                 list2.Add(new MenuItem2(StringTable.Blc(), StringTable.BlD(), art.ao(), () =>
                 {
@@ -403,7 +404,7 @@ namespace Hud
                     {
                         current.jbx++;
                     }
-                }, Hud.Choice.a, false));
+                }, Hud.Choice.Second, false));
                 if (!player.jby)
                 {
                     list2.Add(new MenuItem2(StringTable.Bld(), StringTable.BlE(), art.ap(), () =>
@@ -413,7 +414,7 @@ namespace Hud
                         {
                             current.jby = true;
                         }
-                    }, Hud.Choice.B, false));
+                    }, Hud.Choice.Third, false));
                 }
                 if (!player.jbz)
                 {
@@ -424,7 +425,7 @@ namespace Hud
                         {
                             current.jbz = true;
                         }
-                    }, Hud.Choice.B, false));
+                    }, Hud.Choice.Third, false));
                 }
             }
             if (player != null && !player.jbd)
@@ -436,7 +437,7 @@ namespace Hud
                     {
                         current.jbd = true;
                     }
-                }, Hud.Choice.B, false));
+                }, Hud.Choice.Third, false));
             }
             if (game.hzh < 4f)
             {
@@ -445,14 +446,14 @@ namespace Hud
                     // Doubles hzh but never past 4, so 3 becomes 4, not 6; the offer disappears
                     // once 4 is reached.
                     game.hzh = Math.Min(4f, game.hzh * 2f);
-                }, Hud.Choice.A, true));
+                }, Hud.Choice.First, true));
             }
             if (game.hzi < 2)
             {
                 list2.Add(new MenuItem2(StringTable.BlH(), StringTable.Blh(), art.aQ(), () =>
                 {
                     game.hzi = Math.Min(2, game.hzi + 1);
-                }, Hud.Choice.a, false));
+                }, Hud.Choice.Second, false));
             }
             // Offered only while hzj is exactly 3, so it can raise hzj once to 4. The same pick
             // also raises hxa by one, clamped to the new hzj.
@@ -462,10 +463,10 @@ namespace Hud
                 {
                     game.hzj++;
                     game.hxa = Math.Min(game.hzj, game.hxa + 1);
-                }, Hud.Choice.B, false));
+                }, Hud.Choice.Third, false));
             }
             List<MenuItem2> list3 = (from offer in list2
-                                     orderby Math.Pow(GameSession.GetInstance().hhk.NextDouble(), 1.0 / (double)offer.Duration()) descending
+                                     orderby Math.Pow(GameSession.GetInstance().hhk.NextDouble(), 1.0 / (double)offer.Duration) descending
                                      select offer).Take(GameSession.GetInstance().U() ? 2 : 3).ToList();
             foreach (MenuItem2 offer in list3)
             {
@@ -755,7 +756,7 @@ namespace Hud
                 particleTimer -= particleInterval;
                 // Particles start 10 px below the bottom edge and move upward, because their
                 // vertical speed is negative.
-                Vector2 position = new Vector2(random.Next(0, GameSession.GetInstance().Width), (float)(GameSession.GetInstance().Height + 10));
+                Vector2 position = new Vector2(random.Next(0, GameSession.GetScreenViewport().Width), (float)(GameSession.GetScreenViewport().Height + 10));
                 float size = random.Next(4, 12);
                 float lifetime = RandomExtensions.NextFloat(random, 2.5f, 4.5f);
                 Vector2 velocity = new Vector2(RandomExtensions.NextFloat(random, -30f, 30f), 0f - RandomExtensions.NextFloat(random, 40f, 120f));
@@ -766,7 +767,7 @@ namespace Hud
             for (int i = particles.Count - 1; i >= 0; i--)
             {
                 particles[i].Advance(elapsed);
-                if (particles[i].IsExpired())
+                if (particles[i].IsExpired)
                 {
                     particles.RemoveAt(i);
                 }
@@ -1117,7 +1118,7 @@ namespace Hud
             spriteBatch.Draw(pixel, new Rectangle(0, 0, screenWidth, screenHeight), Color.Black * (0.75f * fadeIn));
             foreach (Particle particle in particles)
             {
-                float particleAlpha = particle.RemainingFraction() * fadeIn * 0.6f;
+                float particleAlpha = particle.RemainingFraction * fadeIn * 0.6f;
                 Color color = particle.Tint * particleAlpha;
                 Rectangle glowRect = new Rectangle((int)particle.Position.X - 2, (int)particle.Position.Y - 2, (int)particle.Size + 4, (int)particle.Size + 4);
                 spriteBatch.Draw(pixel, glowRect, color * 0.3f);
@@ -1278,7 +1279,7 @@ namespace Hud
             else
             {
                 int border = Math.Max(2, (int)(3f * uiScale));
-                float pulseDepth = ((offer.Style == Hud.Choice.B) ? 0.45f : 0.3f);
+                float pulseDepth = ((offer.Style == Hud.Choice.Third) ? 0.45f : 0.3f);
                 float pulse = 1f - pulseDepth + pulseDepth * (float)Math.Sin((double)(time * 3f + (float)index));
                 Color borderColor = (hovered ? highlightColor : Color.Lerp(baseColor * 0.55f, glowColor, pulse));
                 Rectangle borderRect = new Rectangle(bounds.X - border, bounds.Y - border, bounds.Width + border * 2, bounds.Height + border * 2);

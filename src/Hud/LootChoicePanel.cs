@@ -6,6 +6,7 @@ using EvvaBex;
 using EvvaBex.Interfaces;
 using Effects2;
 using Items;
+using ItemDefinition = Items.ItemDefinition;
 using Menus;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
@@ -207,12 +208,12 @@ internal class LootChoicePanel {
     // If A accepts the item, it goes straight to the player. Otherwise it is dropped as a
     // LootBeacon.
     if (item != null && dk.hjb.A(item))
-      dk.hij.Add(StringTable.BEM() + item.Name() + StringTable.FJ() + item.Summarize() + StringTable.BEm());
+      dk.hij.Add(StringTable.BEM() + item.Name + StringTable.FJ() + item.Summarize() + StringTable.BEm());
     else if (item != null) {
       // The drop uses hkj's position when hkj exists and falls back to kwl.
       Vector2 position = dk.hkj?.iyf ?? dk.hjb.kwl;
-      dk.hmh.Add(new LootBeacon(item, position, item.Icon()));
-      dk.hij.Add(StringTable.BEM() + item.Name() + StringTable.BdZ());
+      dk.hmh.Add(new LootBeacon(item, position, item.Icon));
+      dk.hij.Add(StringTable.BEM() + item.Name + StringTable.BdZ());
     }
 
     dk.hik.Add(0f);
@@ -413,10 +414,10 @@ internal class LootChoicePanel {
 
     // ---- the offered item ----
     if (item is not null) {
-      var rarityColor = LootPicker.GetRarityColor(item.Rarity());
+      var rarityColor = LootPicker.GetRarityColor(item.Rarity);
       // Godly items cycle through the hues once every 4 s. Each card is offset by 0.11 of a turn
       // so they don't flash in step.
-      if (item.Rarity() == rarity.GODLY) rarityColor = LootPicker.HsvToColor((time * 0.25f + index * 0.11f) % 1f, 0.75f, 1f);
+      if (item.Rarity == rarity.GODLY) rarityColor = LootPicker.HsvToColor((time * 0.25f + index * 0.11f) % 1f, 0.75f, 1f);
 
       // The icon box is at most 120 px, and smaller on narrow cards. For example, a 268 px card
       // gets 120, while a 150 px card gets 80.
@@ -431,14 +432,14 @@ internal class LootChoicePanel {
       sb.Draw(pixel, iconRect, CardBackground * (0.95f * appear));
       LootPicker.DrawBorder(sb, pixel, iconRect, 2, rarityColor * ((taken ? 0.4f : 1f) * appear));
 
-      if (item.Icon() != null) {
+      if (item.Icon != null) {
         var inner = iconRect; inner.Inflate(-12, -12);
-        sb.Draw(item.Icon(), inner, (taken ? new Color(90, 90, 100) : Color.White) * appear);
+        sb.Draw(item.Icon, inner, (taken ? new Color(90, 90, 100) : Color.White) * appear);
       }
 
       sb.Draw(pixel, new Rectangle(iconRect.X, iconRect.Bottom + 4, iconRect.Width, 5), rarityColor * ((taken ? 0.4f : 1f) * appear));
 
-      string name = item.Name() ?? StringTable.t();
+      string name = item.Name ?? StringTable.t();
       float nameScale = 0.66f;
       var nameSize = font.MeasureString(name) * nameScale;
       // Long names are scaled to fit inside a 10 px margin on each side. For example, a 300 px

@@ -7,6 +7,7 @@ using EvvaBex;
 using EvvaBex.Interfaces;
 using Effects2;
 using Items;
+using ItemDefinition = Items.ItemDefinition;
 using Menus;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
@@ -84,7 +85,7 @@ internal class LootPicker
 		this.resumeAfter = resumeAfter;
 		// Card count: 6 base plus non-negative bonus picks plus the biome spawn count, capped at
 		// 8. With 1 bonus pick and a biome count of 3, that is min(8, 10) = 8.
-		int count = Math.Min(MaxPicks, BasePicks + Math.Max(0, session.BonusPicks) + BiomeData.SpawnCount());
+		int count = Math.Min(MaxPicks, BasePicks + Math.Max(0, session.BonusPicks) + BiomeData.SpawnCount);
 		// A contract charge overrides the computed count and forces exactly three cards, even when
 		// the bonus picks would give more.
 		if (session.ContractCharges > 0)
@@ -97,7 +98,7 @@ internal class LootPicker
 
 		// The chance of a loot-table roll per card. Luck below 1 counts as 1, and the result is
 		// capped at 0.9. With luck 2 and frequency 1.5, that is min(0.9, 0.25·2·1.5) = 0.75.
-		float chance = Math.Min(0.9f, 0.25f * Math.Max(1f, session.LootLuck) * BiomeData.Frequency());
+		float chance = Math.Min(0.9f, 0.25f * Math.Max(1f, session.LootLuck) * BiomeData.Frequency);
 		this.level = level;
 		this.dealCount = count;
 		this.rollChance = chance;
@@ -149,9 +150,9 @@ internal class LootPicker
 				item = LootTable.RollItem(random, seenTags, this.level);
 			}
 
-			if (item != null && item.HasTags())
+			if (item != null && item.HasTags)
 			{
-				seenTags.Add(item.Tags());
+				seenTags.Add(item.Tags);
 			}
 
 			if (item == null)
@@ -202,7 +203,7 @@ internal class LootPicker
 		{
 			ItemDefinition current = this.items[i];
 			int j = i - 1;
-			while (j >= 0 && (int)items[j].Rarity() < (int)current.Rarity())
+			while (j >= 0 && (int)items[j].Rarity < (int)current.Rarity)
 			{
 				items[j + 1] = this.items[j];
 				j--;
@@ -372,9 +373,9 @@ internal class LootPicker
 		Caster player = session.Player;
 		// Equipping needs a living player with a free slot, and the item must have no tag. Any
 		// other case falls through to the stash, and then to a world drop.
-		if (!item.HasTag() && player != null && !player.IsDead() && player.HasFreeSlot() && player.TryEquip(item))
+		if (!item.HasTag && player != null && !player.IsDead && player.HasFreeSlot() && player.TryEquip(item))
 		{
-			session.Messages.Add($"{StringTable.ItemLabelPrefix()}{item.Name()}{StringTable.EquippedMiddle()}{player.Equipped.Count}{StringTable.SlotSeparator()}{player.SlotCount()}{StringTable.SlotSuffix()}");
+			session.Messages.Add($"{StringTable.ItemLabelPrefix()}{item.Name}{StringTable.EquippedMiddle()}{player.Equipped.Count}{StringTable.SlotSeparator()}{player.SlotCount()}{StringTable.SlotSuffix()}");
 			session.MessageTimers.Add(0f);
 			session.MarkDirty();
 			return;
@@ -382,13 +383,13 @@ internal class LootPicker
 
 		if (session.Stash.TryAdd(item))
 		{
-			session.Messages.Add(StringTable.ItemLabelPrefix() + item.Name() + StringTable.StoredSuffix());
+			session.Messages.Add(StringTable.ItemLabelPrefix() + item.Name + StringTable.StoredSuffix());
 		}
 		else
 		{
 			// With no player, the drop falls back to the stash's drop position.
 			Vector2 dropAt = session.Player?.Position ?? session.Stash.DropPosition;
-			session.LootBeacons.Add(new LootBeacon(item, dropAt, item.Icon()));
+			session.LootBeacons.Add(new LootBeacon(item, dropAt, item.Icon));
 			session.Messages.Add(StringTable.DroppedNotice());
 		}
 
@@ -537,10 +538,10 @@ internal class LootPicker
 		ItemDefinition item = items[index];
 		Rectangle card = cardRects[index];
 		float hot = hover[index];
-		Color rarityColor = GetRarityColor(item.Rarity());
+		Color rarityColor = GetRarityColor(item.Rarity);
 		// Cursed shares Godly's top tier, so it gets the same grid density, ember count and aura
 		// strength.
-		int tier = item.Rarity() switch
+		int tier = item.Rarity switch
 		{
 			rarity.RARE => 1,
 			rarity.MYTHIC => 2,
@@ -551,7 +552,7 @@ internal class LootPicker
 		};
 		// Godly cards cycle through the hue wheel once every 4 s. The per-card offset of 0.13
 		// keeps neighbouring cards out of step.
-		Color accent = ((item.Rarity() == rarity.GODLY) ? HsvToColor((elapsed * 0.25f + index * 0.13f) % 1f, 0.75f, 1f) : rarityColor);  // cycling hue for godly items
+		Color accent = ((item.Rarity == rarity.GODLY) ? HsvToColor((elapsed * 0.25f + index * 0.13f) % 1f, 0.75f, 1f) : rarityColor);  // cycling hue for godly items
 		Color highlight = Color.Lerp(accent, Color.White, 0.55f);   // highlight edge
 		Color shadow = Color.Lerp(accent, Color.Black, 0.55f);      // shadow edge
 
@@ -610,14 +611,14 @@ internal class LootPicker
 
 		// A tagged item takes the full-art layout. The same HasTags check picks the short line set
 		// in BuildTooltipLines.
-		if (item.HasTags())
+		if (item.HasTags)
 		{
 			// New item: the icon fills the square and a gilt tag marks it.
-			if (item.Icon() != null)
+			if (item.Icon != null)
 			{
 				Rectangle iconRect = art;
 				iconRect.Inflate(-6, -6);
-				spriteBatch.Draw(item.Icon(), iconRect, Color.White * alpha);
+				spriteBatch.Draw(item.Icon, iconRect, Color.White * alpha);
 			}
 
 			string tag = StringTable.NewTag();
@@ -627,7 +628,7 @@ internal class LootPicker
 			spriteBatch.Draw(pixel, tagRect, Color.Black * (0.75f * alpha));
 			spriteBatch.DrawString(font, tag, new Vector2(tagRect.X + 5, tagRect.Y + 2), Gilt * alpha, 0f, Vector2.Zero, tagScale, SpriteEffects.None, 0f);
 		}
-		else if (item.Icon() != null)
+		else if (item.Icon != null)
 		{
 			// Otherwise a small centred icon on a tinted plate.
 			int iconSize = Math.Min(52, art.Width / 2);
@@ -635,7 +636,7 @@ internal class LootPicker
 			Rectangle plate = iconRect;
 			plate.Inflate(4, 4);
 			spriteBatch.Draw(pixel, plate, rarityColor * (0.25f * alpha));
-			spriteBatch.Draw(item.Icon(), iconRect, Color.White * alpha);
+			spriteBatch.Draw(item.Icon, iconRect, Color.White * alpha);
 		}
 
 		spriteBatch.Draw(pixel, new Rectangle(art.X, art.Bottom - 1, art.Width, 1), shadow * (0.8f * alpha));   // bottom shadow
@@ -649,7 +650,7 @@ internal class LootPicker
 		}
 
 		// Name on a dark panel below the art.
-		string name = item.Name() ?? StringTable.UnknownName();
+		string name = item.Name ?? StringTable.UnknownName();
 		float nameScale = 0.85f;
 		Vector2 nameSize = font.MeasureString(name) * nameScale;
 		if (nameSize.X > card.Width - 28)
@@ -1270,103 +1271,103 @@ internal class LootPicker
 		Color giltColor = new Color(255, 220, 130);
 		// Tagged items show only the tag lines. BuildTooltipLines returns before any stat lines
 		// are added.
-		if (item.HasTags())
+		if (item.HasTags)
 		{
-			lines.Add((StringTable.NewItemPrefix() + item.Tags(), giltColor));
+			lines.Add((StringTable.NewItemPrefix() + item.Tags, giltColor));
 			lines.Add((StringTable.NewItemLine(), new Color(200, 190, 230)));
 			lines.Add((StringTable.NewItemFooter(), new Color(160, 150, 180)));
 			return lines;
 		}
 
-		if (item.Weight() > 0d)
+		if (item.Weight > 0d)
 		{
-			lines.Add(($"{StringTable.PlusSign()}{item.Weight().ToString(StringTable.WeightFormat())}{StringTable.WeightSuffix()}", statColor));
+			lines.Add(($"{StringTable.PlusSign()}{item.Weight.ToString(StringTable.WeightFormat())}{StringTable.WeightSuffix()}", statColor));
 		}
 
-		if (item.Durability() > 0)
+		if (item.Durability > 0)
 		{
-			lines.Add(($"{StringTable.PlusSign()}{item.Durability().ToString(StringTable.IntegerFormat())}{StringTable.DurabilitySuffix()}", statColor));
+			lines.Add(($"{StringTable.PlusSign()}{item.Durability.ToString(StringTable.IntegerFormat())}{StringTable.DurabilitySuffix()}", statColor));
 		}
 
-		if (item.MaxStack() > 0)
+		if (item.MaxStack > 0)
 		{
-			lines.Add(($"{StringTable.PlusSign()}{item.MaxStack().ToString(StringTable.IntegerFormat())}{StringTable.StackSuffix()}", statColor));
+			lines.Add(($"{StringTable.PlusSign()}{item.MaxStack.ToString(StringTable.IntegerFormat())}{StringTable.StackSuffix()}", statColor));
 		}
 
-		if (item.Value() > 0f)
+		if (item.Value > 0f)
 		{
-			lines.Add(($"{StringTable.PlusSign()}{(item.Value() * 100f).ToString(StringTable.PercentFormat())}{StringTable.ValueSuffix()}", statColor));
+			lines.Add(($"{StringTable.PlusSign()}{(item.Value * 100f).ToString(StringTable.PercentFormat())}{StringTable.ValueSuffix()}", statColor));
 		}
 
-		if (item.MinDamage() > 0f)
+		if (item.MinDamage > 0f)
 		{
-			lines.Add((TimeFormatter.FormatRemainder(item.MinDamage()) + StringTable.MinDamageSuffix(), statColor));
+			lines.Add((TimeFormatter.FormatRemainder(item.MinDamage) + StringTable.MinDamageSuffix(), statColor));
 		}
 
-		if (item.MaxDamage() > 0f)
+		if (item.MaxDamage > 0f)
 		{
-			lines.Add(($"{StringTable.PlusSign()}{(item.MaxDamage() * 100f).ToString(StringTable.PercentFormat())}{StringTable.MaxDamageSuffix()}", statColor));
+			lines.Add(($"{StringTable.PlusSign()}{(item.MaxDamage * 100f).ToString(StringTable.PercentFormat())}{StringTable.MaxDamageSuffix()}", statColor));
 		}
 
-		if (item.Range() > 0f)
+		if (item.Range > 0f)
 		{
-			lines.Add(($"{StringTable.PlusSign()}{(item.Range() * 100f).ToString(StringTable.PercentFormat())}{StringTable.RangeSuffix()}", statColor));
+			lines.Add(($"{StringTable.PlusSign()}{(item.Range * 100f).ToString(StringTable.PercentFormat())}{StringTable.RangeSuffix()}", statColor));
 		}
 
-		if (item.Speed() > 0f)
+		if (item.Speed > 0f)
 		{
-			lines.Add(($"{StringTable.PlusSign()}{(item.Speed() * 100f).ToString(StringTable.PercentFormat())}{StringTable.SpeedSuffix()}", statColor));
+			lines.Add(($"{StringTable.PlusSign()}{(item.Speed * 100f).ToString(StringTable.PercentFormat())}{StringTable.SpeedSuffix()}", statColor));
 		}
 
 		if (item is ItemDefinition sharpened)
 		{
-			if (sharpened.Sharpness() > 0f)
+			if (sharpened.Sharpness > 0f)
 			{
-				lines.Add(($"{StringTable.PlusSign()}{(sharpened.Sharpness() * 100f).ToString(StringTable.PercentFormat())}{StringTable.SharpnessSuffix()}", statColor));
+				lines.Add(($"{StringTable.PlusSign()}{(sharpened.Sharpness * 100f).ToString(StringTable.PercentFormat())}{StringTable.SharpnessSuffix()}", statColor));
 			}
 		}
 
 		// Penalties come after every bonus, so positive lines always come first and any penalties
 		// sit below them.
 		Color penaltyColor = new Color(255, 90, 90);
-		if (item.MaxDamage() < 0f)
+		if (item.MaxDamage < 0f)
 		{
-			lines.Add(($"{(item.MaxDamage() * 100f).ToString(StringTable.PercentFormat())}{StringTable.MaxDamageSuffix()}", penaltyColor));
+			lines.Add(($"{(item.MaxDamage * 100f).ToString(StringTable.PercentFormat())}{StringTable.MaxDamageSuffix()}", penaltyColor));
 		}
 
-		if (item.Value() < 0f)
+		if (item.Value < 0f)
 		{
-			lines.Add(($"{(item.Value() * 100f).ToString(StringTable.PercentFormat())}{StringTable.ValueSuffix()}", penaltyColor));
+			lines.Add(($"{(item.Value * 100f).ToString(StringTable.PercentFormat())}{StringTable.ValueSuffix()}", penaltyColor));
 		}
 
-		if (item.Range() < 0f)
+		if (item.Range < 0f)
 		{
-			lines.Add(($"{(item.Range() * 100f).ToString(StringTable.PercentFormat())}{StringTable.RangeSuffix()}", penaltyColor));
+			lines.Add(($"{(item.Range * 100f).ToString(StringTable.PercentFormat())}{StringTable.RangeSuffix()}", penaltyColor));
 		}
 
-		if (item.MaxStack() < 0)
+		if (item.MaxStack < 0)
 		{
-			lines.Add(($"{item.MaxStack().ToString(StringTable.IntegerFormat())}{StringTable.StackSuffix()}", penaltyColor));
+			lines.Add(($"{item.MaxStack.ToString(StringTable.IntegerFormat())}{StringTable.StackSuffix()}", penaltyColor));
 		}
 
-		if (item.Rarity() == rarity.CURSED)
+		if (item.Rarity == rarity.CURSED)
 		{
-			lines.Add((ItemDefinition.GetGradeDescription(item.Effect()), Color.DarkOrchid));
+			lines.Add((ItemDefinition.GetGradeDescription(item.Effect), Color.DarkOrchid));
 		}
 
-		if (item is ItemDefinition elemental && elemental.HasElement())
+		if (item is ItemDefinition elemental && elemental.HasElement)
 		{
-			lines.Add((ElementalEffects.DescribeElement(elemental), ElementalEffects.GetElementColor(elemental.Element())));
+			lines.Add((ElementalEffects.DescribeElement(elemental), ElementalEffects.GetElementColor(elemental.Element)));
 		}
 
-		if (item.Traits() != 0)
+		if (item.Traits != 0)
 		{
-			lines.Add((StringTable.TraitPrefix() + TraitUtility.GetTraitName(item.Traits()), new Color(200, 150, 255)));
+			lines.Add((StringTable.TraitPrefix() + TraitUtility.GetTraitName(item.Traits), new Color(200, 150, 255)));
 		}
 
-		if (!string.IsNullOrEmpty(item.Tooltip()))
+		if (!string.IsNullOrEmpty(item.Tooltip))
 		{
-			lines.Add((StringTable.TooltipPrefix() + item.Tooltip(), giltColor));
+			lines.Add((StringTable.TooltipPrefix() + item.Tooltip, giltColor));
 		}
 
 		// Stands in for an empty list, so the stats well never shows up blank.

@@ -12,6 +12,8 @@ using Effects2;
 
 using Items;
 
+using ItemDefinition = Items.ItemDefinition;
+
 using Menus;
 
 using Microsoft.Xna.Framework;
@@ -350,15 +352,15 @@ internal class LootSpinPanel
         var prefix = (isBust ? StringTable.Bdy() : StringTable.BdY());
         if (item != null && session.hjb.A(item))
         {
-            session.hij.Add(prefix + StringTable.DL() + item.Name() + StringTable.FJ() + item.Summarize() + StringTable.BCp());
+            session.hij.Add(prefix + StringTable.DL() + item.Name + StringTable.FJ() + item.Summarize() + StringTable.BCp());
         }
         else if (item != null)
         {
             // The drop happens when the inventory will not take the item. It lands at that
             // position if present, otherwise at the position read from hjb.
             Vector2 dropPosition = session.hkj?.iyf ?? session.hjb.kwl;
-            session.hmh.Add(new LootBeacon(item, dropPosition, item.Icon()));
-            session.hij.Add(prefix + StringTable.DL() + item.Name() + StringTable.BdZ());
+            session.hmh.Add(new LootBeacon(item, dropPosition, item.Icon));
+            session.hij.Add(prefix + StringTable.DL() + item.Name + StringTable.BdZ());
         }
         session.hik.Add(0f);
         session.aO();
@@ -527,8 +529,8 @@ internal class LootSpinPanel
         // above zero. That is about 1.25 s after a win.
         if (!isSpinning && wonItem != null && rewardClaimed && resultFlash > 0f)
         {
-            var resultText = wonItem.Name() + StringTable.fG() + wonItem.Summarize() + StringTable.cd();
-            var resultColor = (isBust ? Muted : LootPicker.GetRarityColor(wonItem.Rarity()));
+            var resultText = wonItem.Name + StringTable.fG() + wonItem.Summarize() + StringTable.cd();
+            var resultColor = (isBust ? Muted : LootPicker.GetRarityColor(wonItem.Rarity));
             var resultScale = 1f + 0.06f * MathF.Sin(this.time * 9f);
             var resultSize = font.MeasureString(resultText) * resultScale;
             spriteBatch.DrawString(font, resultText, new Vector2(panelRect.Center.X - resultSize.X / 2f, stripRect.Bottom + 14), Color.Lerp(resultColor, Color.White, 0.25f) * alpha, 0f, Vector2.Zero, resultScale, SpriteEffects.None, 0f);
@@ -570,8 +572,8 @@ internal class LootSpinPanel
                     continue;
                 }
                 var visible = new Rectangle(left, slot.Y, right - left, slot.Height);
-                var rarityColor = (item != null ? LootPicker.GetRarityColor(item.Rarity()) : SlotBackground);
-                if (item != null && item.Rarity() == rarity.GODLY)
+                var rarityColor = (item != null ? LootPicker.GetRarityColor(item.Rarity) : SlotBackground);
+                if (item != null && item.Rarity == rarity.GODLY)
                 {
                     // GODLY items cycle through hues over time. The per-index offset keeps
                     // neighbouring GODLY slots out of step.
@@ -595,10 +597,10 @@ internal class LootSpinPanel
                 DrawOutline(spriteBatch, pixel, visible, isWinner ? 3 : 1, (isWinner ? Color.Lerp(rarityColor, Color.White, 0.4f + 0.3f * MathF.Sin(time * 10f)) : (rarityColor * 0.8f)) * alpha);
                 // No icon is drawn in slots narrower than 20 px, where the padded area would be
                 // empty or negative.
-                if (item?.Icon() != null && visible.Width > 20)
+                if (item?.Icon != null && visible.Width > 20)
                 {
                     var padding = 10;
-                    spriteBatch.Draw(item.Icon(), new Rectangle(visible.X + padding, visible.Y + padding, visible.Width - padding * 2, visible.Height - padding * 2 - 5), Color.White * alpha);
+                    spriteBatch.Draw(item.Icon, new Rectangle(visible.X + padding, visible.Y + padding, visible.Width - padding * 2, visible.Height - padding * 2 - 5), Color.White * alpha);
                 }
                 if (isWinner)
                 {

@@ -7,6 +7,7 @@ using EvvaBex.Interfaces;
 using Microsoft.Xna.Framework.Graphics;
 using static App.Strings.StringTable;
 using Items;
+using ItemDefinition = Items.ItemDefinition;
 
 namespace Hud;
 
@@ -20,175 +21,175 @@ internal static class LootTable
 		list.Add(new LootEntry
 		{
 			ItemName = je(),
-			ItemType = G.b,
+			ItemType = TowerKind.Kind03,
 			Value = 500,
 			IconFactory = () => GameSession.GetInstance().hiv.Ba()
 		});
 		list.Add(new LootEntry
 		{
 			ItemName = jj(),
-			ItemType = G.c,
+			ItemType = TowerKind.Kind05,
 			Value = 500,
 			IconFactory = () => GameSession.GetInstance().hiv.BC()
 		});
 		list.Add(new LootEntry
 		{
 			ItemName = jD(),
-			ItemType = G.d,
+			ItemType = TowerKind.Kind07,
 			Value = 500,
 			IconFactory = () => GameSession.GetInstance().hiv.Bc()
 		});
 		list.Add(new LootEntry
 		{
 			ItemName = jF(),
-			ItemType = G.J,
+			ItemType = TowerKind.Kind18,
 			Value = 500,
 			IconFactory = () => GameSession.GetInstance().hiv.BK()
 		});
 		list.Add(new LootEntry
 		{
 			ItemName = jf(),
-			ItemType = G.m,
+			ItemType = TowerKind.Kind25,
 			Value = 500,
 			IconFactory = () => GameSession.GetInstance().hiv.BB()
 		});
 		list.Add(new LootEntry
 		{
 			ItemName = jJ(),
-			ItemType = G.D,
+			ItemType = TowerKind.Kind06,
 			Value = 500,
 			IconFactory = () => GameSession.GetInstance().hiv.Bg()
 		});
 		list.Add(new LootEntry
 		{
 			ItemName = jg(),
-			ItemType = G.O,
+			ItemType = TowerKind.Kind28,
 			Value = 500,
 			IconFactory = () => GameSession.GetInstance().hiv.BT()
 		});
 		list.Add(new LootEntry
 		{
 			ItemName = jA(),
-			ItemType = G.R,
+			ItemType = TowerKind.Kind34,
 			Value = 500,
 			IconFactory = () => GameSession.GetInstance().hiv.bB()
 		});
 		list.Add(new LootEntry
 		{
 			ItemName = fB(),
-			ItemType = G.p,
+			ItemType = TowerKind.Kind31,
 			Value = 150,
 			IconFactory = () => GameSession.GetInstance().hiv.BW()
 		});
 		list.Add(new LootEntry
 		{
 			ItemName = ja(),
-			ItemType = G.g,
+			ItemType = TowerKind.Kind13,
 			Value = 5000,
 			IconFactory = () => GameSession.GetInstance().hiv.BH()
 		});
 		list.Add(new LootEntry
 		{
 			ItemName = jG(),
-			ItemType = G.H,
+			ItemType = TowerKind.Kind14,
 			Value = 5000,
 			IconFactory = () => GameSession.GetInstance().hiv.BF()
 		});
 		list.Add(new LootEntry
 		{
 			ItemName = jd(),
-			ItemType = G.h,
+			ItemType = TowerKind.Kind15,
 			Value = 5000,
 			IconFactory = () => GameSession.GetInstance().hiv.BG()
 		});
 		list.Add(new LootEntry
 		{
 			ItemName = jk(),
-			ItemType = G.i,
+			ItemType = TowerKind.Kind17,
 			Value = 5000,
 			IconFactory = () => GameSession.GetInstance().hiv.BJ()
 		});
 		list.Add(new LootEntry
 		{
 			ItemName = jB(),
-			ItemType = G.j,
+			ItemType = TowerKind.Kind19,
 			Value = 5000,
 			IconFactory = () => GameSession.GetInstance().hiv.BL()
 		});
 		list.Add(new LootEntry
 		{
 			ItemName = jb(),
-			ItemType = G.K,
+			ItemType = TowerKind.Kind20,
 			Value = 5000,
 			IconFactory = () => GameSession.GetInstance().hiv.BM()
 		});
 		list.Add(new LootEntry
 		{
 			ItemName = jE(),
-			ItemType = G.L,
+			ItemType = TowerKind.Kind22,
 			Value = 5000,
 			IconFactory = () => GameSession.GetInstance().hiv.BO()
 		});
 		list.Add(new LootEntry
 		{
 			ItemName = jH(),
-			ItemType = G.o,
+			ItemType = TowerKind.Kind29,
 			Value = 5000,
 			IconFactory = () => GameSession.GetInstance().hiv.BU()
 		});
 		list.Add(new LootEntry
 		{
 			ItemName = jK(),
-			ItemType = G.n,
+			ItemType = TowerKind.Kind27,
 			Value = 7500,
 			IconFactory = () => GameSession.GetInstance().hiv.BP()
 		});
 		list.Add(new LootEntry
 		{
 			ItemName = jh(),
-			ItemType = G.P,
+			ItemType = TowerKind.Kind30,
 			Value = 5000,
 			IconFactory = () => GameSession.GetInstance().hiv.BV()
 		});
 		list.Add(new LootEntry
 		{
 			ItemName = jI(),
-			ItemType = G.q,
+			ItemType = TowerKind.Kind33,
 			Value = 5000,
 			IconFactory = () => GameSession.GetInstance().hiv.bA()
 		});
 		list.Add(new LootEntry
 		{
 			ItemName = jc(),
-			ItemType = G.Q,
+			ItemType = TowerKind.Kind32,
 			Value = 5000,
 			IconFactory = () => GameSession.GetInstance().hiv.BZ()
 		});
 		list.Add(new LootEntry
 		{
 			ItemName = ER(),
-			ItemType = G.e,
+			ItemType = TowerKind.Kind09,
 			Value = 1000,
 			IconFactory = () => GameSession.GetInstance().hiv.Bf()
 		});
 		list.Add(new LootEntry
 		{
 			ItemName = JZ(),
-			ItemType = G.l,
+			ItemType = TowerKind.Kind23,
 			Value = 5000,
 			IconFactory = () => GameSession.GetInstance().hiv.BQ()
 		});
 		list.Add(new LootEntry
 		{
 			ItemName = jC(),
-			ItemType = G.N,
+			ItemType = TowerKind.Kind26,
 			Value = 500,
 			IconFactory = () => GameSession.GetInstance().hiv.BS()
 		});
 		list.Add(new LootEntry
 		{
 			ItemName = Hu(),
-			ItemType = G.F,
+			ItemType = TowerKind.Kind10,
 			Value = 800,
 			IconFactory = () => GameSession.GetInstance().hiv.Bd(),
 			Weight = 3,
@@ -197,7 +198,7 @@ internal static class LootTable
 		list.Add(new LootEntry
 		{
 			ItemName = HV(),
-			ItemType = G.f,
+			ItemType = TowerKind.Kind11,
 			Value = 800,
 			IconFactory = () => GameSession.GetInstance().hiv.BD(),
 			Weight = 3,
@@ -232,9 +233,9 @@ internal static class LootTable
 		// The icon factory runs here, so the game session's icon source must be ready whenever an
 		// item is created.
 		ItemDefinition item = new ItemDefinition(0, entry.ItemName + BEf(), value, 0.0, entry.IconFactory(), 0f, 0, 0, 0f, 0, 5f, null, null, text, 0f, 0f, 0f);
-		item.Sockets(ItemFactory.CreateSeed());
-		item.Tags(entry.ItemName);
-		item.Rank(rank);
+		item.Sockets = ItemFactory.CreateSeed();
+		item.Tags = entry.ItemName;
+		item.Rank = rank;
 		return item;
 	}
 
@@ -284,7 +285,7 @@ internal static class LootTable
 	{
 		public string ItemName;
 
-		public G ItemType;
+		public TowerKind ItemType;
 
 		public int Value;
 

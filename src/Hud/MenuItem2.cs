@@ -39,7 +39,7 @@ class MenuItem2
 
     private string[] cachedLines;
 
-    public MenuItem2(string heading, string body, Texture2D icon, Action onClick, Choice style = Choice.A, bool isActive = true)
+    public MenuItem2(string heading, string body, Texture2D icon, Action onClick, Choice style = Choice.First, bool isActive = true)
     {
         Heading = heading;
         Body = body;
@@ -58,8 +58,8 @@ class MenuItem2
         {
             return Style switch
             {
-                Choice.a => 0.65,
-                Choice.B => 0.4,
+                Choice.Second => 0.65,
+                Choice.Third => 0.4,
                 _ => 1.0,
             };
         }

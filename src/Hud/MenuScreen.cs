@@ -270,7 +270,7 @@ namespace Hud {
         private void DrawCharacterSheet(SpriteBatch sb, float anim) {
             // The sheet relies on mainPanel, which Draw sets earlier in the same frame. It returns
             // at once when there is no current biome, font or texture.
-            Modifiers p = BiomeData.CurrentBiome();
+            Modifiers p = BiomeData.CurrentBiome;
             if (p == null || font == null || pixel == null) return;
 
             Color green = new Color(120, 230, 140);
@@ -355,7 +355,7 @@ namespace Hud {
                 // restarted with PointClamp. The same transform matrix is passed both times, so
                 // the portrait lines up with the rest of the sheet.
                 sb.End();
-                sb.Begin(SpriteSortMode.Deferred, BlendState.AlphaBlend, SamplerState.PointClamp, null, null, null, GameSession.GetInstance());
+                sb.Begin(SpriteSortMode.Deferred, BlendState.AlphaBlend, SamplerState.PointClamp, null, null, null, GameSession.GetUiScaleMatrix());
                 // The portrait is drawn from its centre and scaled so one frame fills
                 // portraitSize. With frameW 64 and portraitSize 190, the scale is about 2.97.
                 sb.Draw(portrait, new Vector2((float)bg.Center.X, cy + portraitSize / 2f), new Rectangle?(source), Color.White * anim, 0f, new Vector2(frameW / 2f), portraitSize / frameW, SpriteEffects.None, 0f);
@@ -363,7 +363,7 @@ namespace Hud {
                 // This restores a batch with default states so the text and rectangles after the
                 // portrait draw as before. The rest of Draw expects a batch that is still open, so
                 // a Begin is needed after every End here.
-                sb.Begin(SpriteSortMode.Deferred, null, null, null, null, null, GameSession.GetInstance());
+                sb.Begin(SpriteSortMode.Deferred, null, null, null, null, null, GameSession.GetUiScaleMatrix());
                 cy += portraitSize + headerGap * scale;
             }
 

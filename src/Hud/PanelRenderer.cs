@@ -503,7 +503,7 @@ internal static class PanelRenderer
     {
         if (shadow == null || pixel == null || bounds.Width <= 0 || bounds.Height <= 0) return false;
         int size = ComputeShadowSize(bounds);
-        Viewport viewport = GameSession.GetInstance();
+        Viewport viewport = GameSession.GetScreenViewport();
         // The shadow shrinks to fit the room between the bounds and the nearest viewport edge,
         // with a 2 px margin, but never below 6.
         int room = Math.Min(Math.Min(bounds.X, bounds.Y), Math.Min(viewport.Width - bounds.Right, viewport.Height - bounds.Bottom)) - 2;

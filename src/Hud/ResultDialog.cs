@@ -102,7 +102,7 @@ namespace Hud
 
         private void UpdateLayout()
         {
-            Viewport viewport = GameSession.GetInstance();
+            Viewport viewport = GameSession.GetScreenViewport();
             // Keeps at least a 20 px margin on each side of small viewports; above 760 px width
             // the panel is capped at 720.
             int panelWidth = Math.Min(720, viewport.Width - 40);
@@ -258,7 +258,7 @@ namespace Hud
 
             UpdateLayout();
 
-            Viewport viewport = GameSession.GetInstance();
+            Viewport viewport = GameSession.GetScreenViewport();
             float pulseSeconds = (float)(GameSession.GetInstance().D().TotalSeconds);
             Caster caster = GameSession.GetInstance().hkj;
             // Left badge counts P() plus o() from the caster; with no caster it shows none.
@@ -291,7 +291,7 @@ namespace Hud
                     Matrix.CreateTranslation(-panel.Center.X, -panel.Center.Y, 0f)
                     * Matrix.CreateScale(popScale)
                     * Matrix.CreateTranslation(panel.Center.X, panel.Center.Y, 0f)
-                    * GameSession.GetInstance());
+                    * GameSession.GetUiScaleMatrix());
             }
 
             // Panel chrome.
@@ -336,7 +336,7 @@ namespace Hud
                 sb.End();
                 // These Begin arguments have to match the batch the caller had open, otherwise
                 // everything drawn after the dialog changes render state.
-                sb.Begin(SpriteSortMode.Deferred, null, null, null, null, null, GameSession.GetInstance());
+                sb.Begin(SpriteSortMode.Deferred, null, null, null, null, null, GameSession.GetUiScaleMatrix());
             }
         }
 

@@ -43,8 +43,8 @@ namespace Hud
         {
             // With no status text the line is empty, and Draw then skips that row and its 30 px
             // step.
-            if (!PlayerProfile.HasStatusText()) return StringTable.Empty();
-            return StringTable.RoguelikeLabelPrefix() + PlayerProfile.RoguelikeLabel();
+            if (!PlayerProfile.HasStatusText) return StringTable.Empty();
+            return StringTable.RoguelikeLabelPrefix() + PlayerProfile.RoguelikeLabel;
         }
 
         private void Close()
@@ -53,7 +53,7 @@ namespace Hud
             var session = GameSession.GetInstance();
             // A null loot picker counts as closed. The cursor is hidden only when neither the loot
             // picker nor a menu still needs it.
-            if (!(session.LootPicker?.IsOpen() ?? false) && !session.IsMenuOpen())
+            if (!(session.LootPicker?.IsOpen() ?? false) && !session.IsMenuOpen)
             {
                 session.IsMouseVisible = false; // hide unless the loot picker or a menu is open
             }

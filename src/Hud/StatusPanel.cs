@@ -171,7 +171,7 @@ namespace Hud
                 {
                     GameSession.GetInstance()?.ConfirmReady();
                 }
-                else if (_panelBounds.Contains(mouse.Position) && _modifiers.HasModifiers())
+                else if (_panelBounds.Contains(mouse.Position) && _modifiers.HasModifiers)
                 {
                     _expanded = !_expanded;
                     // Resetting the timer restarts the 5 s auto-collapse countdown after a manual
@@ -206,7 +206,7 @@ namespace Hud
             int timerHeight = showTimer ? 54 : 0;
             
             // An empty stack still reserves 45 px for the "no modifiers" line.
-            int listHeight = _modifiers.HasModifiers() ? _modifiers.Modifiers().Count * 50 + 30 : 45;
+            int listHeight = _modifiers.HasModifiers ? _modifiers.Modifiers.Count * 50 + 30 : 45;
             int expandedHeight = 85 + listHeight + bottomMargin + timerHeight;
             
             int collapsedHeight = showTimer ? 72 : 55;
@@ -341,7 +341,7 @@ namespace Hud
             Rectangle glow = bounds;
             glow.Inflate(glowSize, glowSize);
             // The frame takes the first modifier's tint when there is one.
-            Color frameColor = _modifiers.HasModifiers() ? _modifiers.Modifiers()[0].Tint() : _borderColor;
+            Color frameColor = _modifiers.HasModifiers ? _modifiers.Modifiers[0].Tint : _borderColor;
             
             spriteBatch.Draw(_pixel, glow, frameColor * (0.15f * alpha * pulse));
             
@@ -422,7 +422,7 @@ namespace Hud
         {
             float y = bounds.Y + padding;
             
-            string title = $"{StringTable.RankPrefix()}{_modifiers.Rank()}";
+            string title = $"{StringTable.RankPrefix()}{_modifiers.Rank}";
             
             Vector2 titleSize = _font.MeasureString(title) * 1.2f;
             Vector2 titlePosition = new Vector2(bounds.X + (bounds.Width - titleSize.X) / 2, y);
@@ -457,7 +457,7 @@ namespace Hud
                 spriteBatch.Draw(_pixel, divider, _borderColor * (0.5f * contentAlpha));
                 y += 15f;
 
-                if (!_modifiers.HasModifiers())
+                if (!_modifiers.HasModifiers)
                 {
                     string emptyText = StringTable.NoModifiers();
                     Vector2 emptySize = _font.MeasureString(emptyText);
@@ -467,7 +467,7 @@ namespace Hud
                 }
                 else
                 {
-                    foreach (Modifier modifier in _modifiers.Modifiers())
+                    foreach (Modifier modifier in _modifiers.Modifiers)
                     {
                         DrawModifierRow(spriteBatch, bounds, (int)y, modifier, contentAlpha);
                         y += 50f;
@@ -651,7 +651,7 @@ namespace Hud
         {
             // The hint shows only when the panel is expanded, nearly settled, and has modifiers to
             // hide.
-            if (!_modifiers.HasModifiers() || !_expanded || _expandProgress < 0.9f) return;
+            if (!_modifiers.HasModifiers || !_expanded || _expandProgress < 0.9f) return;
 
             string hint = StringTable.CollapseHint();
             float hintScale = 0.6f;
@@ -674,20 +674,20 @@ namespace Hud
             int rowX = bounds.X + 20;
             
             Rectangle row = new Rectangle(rowX, y, rowWidth, rowHeight);
-            spriteBatch.Draw(_pixel, row, modifier.Tint() * (0.25f * alpha));
+            spriteBatch.Draw(_pixel, row, modifier.Tint * (0.25f * alpha));
             
-            spriteBatch.Draw(_pixel, new Rectangle(row.X, row.Y, row.Width, 2), modifier.Tint() * (0.8f * alpha));
-            spriteBatch.Draw(_pixel, new Rectangle(row.X, row.Bottom - 2, row.Width, 2), modifier.Tint() * (0.4f * alpha));
-            spriteBatch.Draw(_pixel, new Rectangle(row.X, row.Y, 4, row.Height), modifier.Tint() * alpha);
+            spriteBatch.Draw(_pixel, new Rectangle(row.X, row.Y, row.Width, 2), modifier.Tint * (0.8f * alpha));
+            spriteBatch.Draw(_pixel, new Rectangle(row.X, row.Bottom - 2, row.Width, 2), modifier.Tint * (0.4f * alpha));
+            spriteBatch.Draw(_pixel, new Rectangle(row.X, row.Y, 4, row.Height), modifier.Tint * alpha);
 
             float labelScale = 1f;
             Vector2 labelPosition = new Vector2(row.X + 12, row.Y + 5);
-            spriteBatch.DrawString(_font, modifier.Label(), labelPosition + Vector2.One, Color.Black * (0.5f * alpha), 0f, Vector2.Zero, labelScale, SpriteEffects.None, 0f);
-            spriteBatch.DrawString(_font, modifier.Label(), labelPosition, modifier.Tint() * alpha, 0f, Vector2.Zero, labelScale, SpriteEffects.None, 0f);
+            spriteBatch.DrawString(_font, modifier.Label, labelPosition + Vector2.One, Color.Black * (0.5f * alpha), 0f, Vector2.Zero, labelScale, SpriteEffects.None, 0f);
+            spriteBatch.DrawString(_font, modifier.Label, labelPosition, modifier.Tint * alpha, 0f, Vector2.Zero, labelScale, SpriteEffects.None, 0f);
 
             float descriptionScale = 0.75f;
             Vector2 descriptionPosition = new Vector2(row.X + 12, row.Y + 24);
-            spriteBatch.DrawString(_font, modifier.Description(), descriptionPosition, Color.White * (0.8f * alpha), 0f, Vector2.Zero, descriptionScale, SpriteEffects.None, 0f);
+            spriteBatch.DrawString(_font, modifier.Description, descriptionPosition, Color.White * (0.8f * alpha), 0f, Vector2.Zero, descriptionScale, SpriteEffects.None, 0f);
         }
 
         /// <summary>

@@ -117,9 +117,9 @@ namespace Hud {
         /// </summary>
         private int GetButtonHeight(ToolbarButton btn) {
             switch (btn.Owner) {
-                case Option.Label:
+                case Option.Middle:
                     return LabelHeight;
-                case Option.Card:
+                case Option.Right:
                     return GetCardHeight(btn);
                 default:
                     return ButtonHeight;
@@ -414,10 +414,10 @@ namespace Hud {
             Point currentMousePosition = ScaledMouse.GetScaledState().Position;
             foreach (ToolbarButton item in buttons) {
                 switch (item.Owner) {
-                    case Option.Label:
+                    case Option.Middle:
                         DrawLabel(batch, item);
                         break;
-                    case Option.Card:
+                    case Option.Right:
                         DrawCard(batch, item);
                         break;
                     default:

@@ -84,7 +84,7 @@ internal partial class TooltipRenderer
         for (int i = 0; i < items.Count; i++)
         {
             global::Items.ItemDefinition item = items[i];
-            speedTotal += item?.Speed() ?? 0;
+            speedTotal += item?.Speed ?? 0;
             if (item != null && item.Model() != null) buffs.Add(item);
         }
         // Turns the summed fraction into a percent: a total of 0.25 gives 25.
@@ -102,19 +102,19 @@ internal partial class TooltipRenderer
         {
             pendingStateA = profile;
             bonusLines.Clear();
-            if (profile.FireLevel() > 0f) bonusLines.Add(($"{App.Strings.StringTable.bm()}{(profile.FireLevel() * 100f).ToString(App.Strings.StringTable.DO())}{App.Strings.StringTable.aLg()}", GetElementColor(EvvaBex.ElementType.Fire)));
-            if (profile.IceLevel() > 0f) bonusLines.Add(($"{App.Strings.StringTable.bm()}{(profile.IceLevel() * 100f).ToString(App.Strings.StringTable.DO())}{App.Strings.StringTable.Bfr()}", GetElementColor(EvvaBex.ElementType.Ice)));
-            if (profile.PoisonLevel() > 0f) bonusLines.Add(($"{App.Strings.StringTable.bm()}{(profile.PoisonLevel() * 100f).ToString(App.Strings.StringTable.DO())}{App.Strings.StringTable.BfS()}", GetElementColor(EvvaBex.ElementType.Poison)));
-            if (profile.EarthLevel() > 0f) bonusLines.Add(($"{App.Strings.StringTable.bm()}{(profile.EarthLevel() * 100f).ToString(App.Strings.StringTable.DO())}{App.Strings.StringTable.Bfs()}", GetElementColor(EvvaBex.ElementType.Earth)));
-            if (profile.LightningLevel() > 0f) bonusLines.Add(($"{App.Strings.StringTable.bm()}{(profile.LightningLevel() * 100f).ToString(App.Strings.StringTable.DO())}{App.Strings.StringTable.BfT()}", GetElementColor(EvvaBex.ElementType.Lightning)));
-            if (profile.RadiationLevel() > 0f) bonusLines.Add(($"{App.Strings.StringTable.bm()}{(profile.RadiationLevel() * 100f).ToString(App.Strings.StringTable.DO())}{App.Strings.StringTable.Bft()}", GetElementColor(EvvaBex.ElementType.Radiation)));
+            if (profile.FireLevel > 0f) bonusLines.Add(($"{App.Strings.StringTable.bm()}{(profile.FireLevel * 100f).ToString(App.Strings.StringTable.DO())}{App.Strings.StringTable.aLg()}", GetElementColor(EvvaBex.ElementType.Fire)));
+            if (profile.IceLevel > 0f) bonusLines.Add(($"{App.Strings.StringTable.bm()}{(profile.IceLevel * 100f).ToString(App.Strings.StringTable.DO())}{App.Strings.StringTable.Bfr()}", GetElementColor(EvvaBex.ElementType.Ice)));
+            if (profile.PoisonLevel > 0f) bonusLines.Add(($"{App.Strings.StringTable.bm()}{(profile.PoisonLevel * 100f).ToString(App.Strings.StringTable.DO())}{App.Strings.StringTable.BfS()}", GetElementColor(EvvaBex.ElementType.Poison)));
+            if (profile.EarthLevel > 0f) bonusLines.Add(($"{App.Strings.StringTable.bm()}{(profile.EarthLevel * 100f).ToString(App.Strings.StringTable.DO())}{App.Strings.StringTable.Bfs()}", GetElementColor(EvvaBex.ElementType.Earth)));
+            if (profile.LightningLevel > 0f) bonusLines.Add(($"{App.Strings.StringTable.bm()}{(profile.LightningLevel * 100f).ToString(App.Strings.StringTable.DO())}{App.Strings.StringTable.BfT()}", GetElementColor(EvvaBex.ElementType.Lightning)));
+            if (profile.RadiationLevel > 0f) bonusLines.Add(($"{App.Strings.StringTable.bm()}{(profile.RadiationLevel * 100f).ToString(App.Strings.StringTable.DO())}{App.Strings.StringTable.Bft()}", GetElementColor(EvvaBex.ElementType.Radiation)));
             // Unlike every other line, the ethereal level is shown without being multiplied by
             // 100.
-            if (profile.EtherealLevel() > 0f) bonusLines.Add(($"{App.Strings.StringTable.bm()}{profile.EtherealLevel().ToString(App.Strings.StringTable.DO())}{App.Strings.StringTable.BfU()}", GetElementColor(EvvaBex.ElementType.Ethereal)));
-            if (profile.SpiritLevel() > 0f) bonusLines.Add(($"{App.Strings.StringTable.bm()}{(profile.SpiritLevel() * 100f).ToString(App.Strings.StringTable.DO())}{App.Strings.StringTable.aLf()}", GetElementColor(EvvaBex.ElementType.Spirit)));
-            if (profile.BloodLevel() > 0f) bonusLines.Add(($"{App.Strings.StringTable.bm()}{(profile.BloodLevel() * 100f).ToString(App.Strings.StringTable.DO())}{App.Strings.StringTable.Bfu()}", GetElementColor(EvvaBex.ElementType.Blood)));
-            if (profile.EnergyLevel() > 0f) bonusLines.Add(($"{App.Strings.StringTable.bm()}{(profile.EnergyLevel() * 100f).ToString(App.Strings.StringTable.DO())}{App.Strings.StringTable.BfV()}", GetElementColor(EvvaBex.ElementType.Energy)));
-            if (profile.NatureLevel() > 0f) bonusLines.Add(($"{App.Strings.StringTable.bm()}{(profile.NatureLevel() * 100f).ToString(App.Strings.StringTable.DQ())}{App.Strings.StringTable.Bfv()}", GetElementColor(EvvaBex.ElementType.Nature)));
+            if (profile.EtherealLevel > 0f) bonusLines.Add(($"{App.Strings.StringTable.bm()}{profile.EtherealLevel.ToString(App.Strings.StringTable.DO())}{App.Strings.StringTable.BfU()}", GetElementColor(EvvaBex.ElementType.Ethereal)));
+            if (profile.SpiritLevel > 0f) bonusLines.Add(($"{App.Strings.StringTable.bm()}{(profile.SpiritLevel * 100f).ToString(App.Strings.StringTable.DO())}{App.Strings.StringTable.aLf()}", GetElementColor(EvvaBex.ElementType.Spirit)));
+            if (profile.BloodLevel > 0f) bonusLines.Add(($"{App.Strings.StringTable.bm()}{(profile.BloodLevel * 100f).ToString(App.Strings.StringTable.DO())}{App.Strings.StringTable.Bfu()}", GetElementColor(EvvaBex.ElementType.Blood)));
+            if (profile.EnergyLevel > 0f) bonusLines.Add(($"{App.Strings.StringTable.bm()}{(profile.EnergyLevel * 100f).ToString(App.Strings.StringTable.DO())}{App.Strings.StringTable.BfV()}", GetElementColor(EvvaBex.ElementType.Energy)));
+            if (profile.NatureLevel > 0f) bonusLines.Add(($"{App.Strings.StringTable.bm()}{(profile.NatureLevel * 100f).ToString(App.Strings.StringTable.DQ())}{App.Strings.StringTable.Bfv()}", GetElementColor(EvvaBex.ElementType.Nature)));
         }
 
         // When the name key matches fc(), bonus lines and buffs are cleared. This runs after the
@@ -162,7 +162,7 @@ internal partial class TooltipRenderer
         {
             for (int i = 0; i < Actor.lvp.Count; i++)
             {
-                var trait = Actor.lvp[i]?.Traits() ?? EvvaBex.ItemTrait.None;
+                var trait = Actor.lvp[i]?.Traits ?? EvvaBex.ItemTrait.None;
                 if (trait != EvvaBex.ItemTrait.None) { traitCount++; traitHash += ((byte)trait + 7) * ((byte)trait + 13); }
             }
         }
@@ -195,8 +195,8 @@ internal partial class TooltipRenderer
         // up.
         float contentHeight = this.MeasureHeight(spacing, sectionGap, buffs, showDescription, descriptionLines.Count, bonusLines.Count, entries.Count, bonusLevel > 0, traitLineCount);
         Vector2 origin = position + iconSize;
-        Viewport viewport = global::Core.GameSession.GetInstance();
-        int screenWidth = viewport.Width; viewport = global::Core.GameSession.GetInstance();
+        Viewport viewport = global::Core.GameSession.GetScreenViewport();
+        int screenWidth = viewport.Width; viewport = global::Core.GameSession.GetScreenViewport();
         int screenHeight = viewport.Height;
         int panelWidth = (int)(width + 30f);
         int panelHeight = (int)(contentHeight + 25f);
@@ -320,7 +320,7 @@ internal partial class TooltipRenderer
             // percent plus the poison level as a percent. For example, Fire with 20 % speed and a
             // poison level of 0.1 gives 0.15 * 1.3 * 100 = 19.5 %.
             float baseChance = element switch { EvvaBex.ElementType.Fire => 0.15f, EvvaBex.ElementType.Poison => 0.10f, EvvaBex.ElementType.Blood => 0.50f, _ => 0.0f };
-            float chanceBonus = (float)(speedPercent + profile.PoisonLevel() * 100f);
+            float chanceBonus = (float)(speedPercent + profile.PoisonLevel * 100f);
             float chance = baseChance * (1f + chanceBonus / 100f) * 100f;
             string chanceText;
             Color chanceColor;
@@ -393,11 +393,11 @@ internal partial class TooltipRenderer
                 int buffSize = 22;
                 foreach (var buff in buffs)
                 {
-                    Color buffColor = buff.ColorFor(buff.Tooltip());
+                    Color buffColor = buff.ColorFor(buff.Tooltip);
                     Vector2 buffPosition = origin + cursor;
                     spriteBatch.Draw(buffTexture, new Rectangle((int)buffPosition.X, (int)buffPosition.Y, buffSize, buffSize), buffColor);
                     Vector2 buffTextPosition = buffPosition + new Vector2(buffSize + 5, (buffSize - font.LineSpacing) / 2f);
-                    string buffText = $"{buff.Tooltip()}{App.Strings.StringTable.FJ()}{buff.Tier()}{App.Strings.StringTable.BGc()}{buff.Radius()}{App.Strings.StringTable.aiC()}";
+                    string buffText = $"{buff.Tooltip}{App.Strings.StringTable.FJ()}{buff.Tier}{App.Strings.StringTable.BGc()}{buff.Radius}{App.Strings.StringTable.aiC()}";
                     spriteBatch.DrawString(font, buffText, buffTextPosition, Color.LightPink);
                     cursor.Y += buffSize + 5;
                 }

@@ -5,6 +5,7 @@ using App.Strings;
 using Core;
 using EvvaBex;
 using Items;
+using ItemDefinition = Items.ItemDefinition;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 

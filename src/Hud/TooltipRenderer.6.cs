@@ -12,6 +12,7 @@ using App.Rendering;
 using Effects2;
 using Menus;
 using Items;
+using ItemDefinition = Items.ItemDefinition;
 using App.Strings;
 
 namespace Hud
@@ -312,12 +313,12 @@ private void DrawEarth(SpriteBatch u, Rectangle v, float w, int x, float z)
                    if (ab.Contains(x) && z < GameSession.GetInstance().hjb.g().Count)
                   {
                          IItem ao = GameSession.GetInstance().hjb.g()[z];
-                         string ac = ao.Name();
+                         string ac = ao.Name;
                          StringBuilder ad = new StringBuilder();
                          ItemDefinition ae = ao as ItemDefinition;
                          if (!(ae is null))
                         {
-                               if (ae.MaxDamage() > 0f)
+                               if (ae.MaxDamage > 0f)
                               {
                                      StringBuilder ap = ad;
                                      StringBuilder.AppendInterpolatedStringHandler appendInterpolatedStringHandler;
@@ -325,102 +326,102 @@ private void DrawEarth(SpriteBatch u, Rectangle v, float w, int x, float z)
                                      // the literal text; output does not depend on it.
                                      appendInterpolatedStringHandler = new StringBuilder.AppendInterpolatedStringHandler(9, 1, ad);
                                      appendInterpolatedStringHandler.AppendLiteral(StringTable.bm());
-                                     appendInterpolatedStringHandler.AppendFormatted((ae.MaxDamage() * 100f).ToString(StringTable.DQ(), (IFormatProvider)System.Globalization.CultureInfo.InvariantCulture));
+                                     appendInterpolatedStringHandler.AppendFormatted((ae.MaxDamage * 100f).ToString(StringTable.DQ(), (IFormatProvider)System.Globalization.CultureInfo.InvariantCulture));
                                      appendInterpolatedStringHandler.AppendLiteral(StringTable.aLg());
                                      ap.AppendLine(ref appendInterpolatedStringHandler);
                               }
-                               if (ae.Value() > 0f)
+                               if (ae.Value > 0f)
                               {
                                      StringBuilder aq = ad;
                                      StringBuilder.AppendInterpolatedStringHandler appendInterpolatedStringHandler;
                                      appendInterpolatedStringHandler = new StringBuilder.AppendInterpolatedStringHandler(12, 1, ad);
                                      appendInterpolatedStringHandler.AppendLiteral(StringTable.bm());
-                                     appendInterpolatedStringHandler.AppendFormatted((ae.Value() * 100f).ToString(StringTable.DS(), (IFormatProvider)System.Globalization.CultureInfo.InvariantCulture));
+                                     appendInterpolatedStringHandler.AppendFormatted((ae.Value * 100f).ToString(StringTable.DS(), (IFormatProvider)System.Globalization.CultureInfo.InvariantCulture));
                                      appendInterpolatedStringHandler.AppendLiteral(StringTable.aVM());
                                      aq.AppendLine(ref appendInterpolatedStringHandler);
                               }
-                               if (ae.MaxStack() > 0)
+                               if (ae.MaxStack > 0)
                               {
                                      StringBuilder ar = ad;
                                      StringBuilder.AppendInterpolatedStringHandler appendInterpolatedStringHandler;
                                      appendInterpolatedStringHandler = new StringBuilder.AppendInterpolatedStringHandler(7, 1, ad);
                                      appendInterpolatedStringHandler.AppendLiteral(StringTable.bm());
-                                     appendInterpolatedStringHandler.AppendFormatted(ae.MaxStack());
+                                     appendInterpolatedStringHandler.AppendFormatted(ae.MaxStack);
                                      appendInterpolatedStringHandler.AppendLiteral(StringTable.aLG());
                                      ar.AppendLine(ref appendInterpolatedStringHandler);
                               }
-                               if (ae.Range() > 0f)
+                               if (ae.Range > 0f)
                               {
                                      StringBuilder @as = ad;
                                      StringBuilder.AppendInterpolatedStringHandler appendInterpolatedStringHandler;
                                      appendInterpolatedStringHandler = new StringBuilder.AppendInterpolatedStringHandler(9, 1, ad);
                                      appendInterpolatedStringHandler.AppendLiteral(StringTable.bm());
-                                     appendInterpolatedStringHandler.AppendFormatted((ae.Range() * 100f).ToString(StringTable.DQ(), (IFormatProvider)System.Globalization.CultureInfo.InvariantCulture));
+                                     appendInterpolatedStringHandler.AppendFormatted((ae.Range * 100f).ToString(StringTable.DQ(), (IFormatProvider)System.Globalization.CultureInfo.InvariantCulture));
                                      appendInterpolatedStringHandler.AppendLiteral(StringTable.aVm());
                                      @as.AppendLine(ref appendInterpolatedStringHandler);
                               }
-                               if (ae.MinDamage() > 0f)
+                               if (ae.MinDamage > 0f)
                               {
                                      StringBuilder at = ad;
                                      StringBuilder.AppendInterpolatedStringHandler appendInterpolatedStringHandler;
                                      appendInterpolatedStringHandler = new StringBuilder.AppendInterpolatedStringHandler(13, 1, ad);
-                                     appendInterpolatedStringHandler.AppendFormatted(TimeFormatter.FormatRemainder(ae.MinDamage()));
+                                     appendInterpolatedStringHandler.AppendFormatted(TimeFormatter.FormatRemainder(ae.MinDamage));
                                      appendInterpolatedStringHandler.AppendLiteral(StringTable.aVN());
                                      at.AppendLine(ref appendInterpolatedStringHandler);
                               }
-                               if (ae.Speed() > 0f)
+                               if (ae.Speed > 0f)
                               {
                                      StringBuilder au = ad;
                                      StringBuilder.AppendInterpolatedStringHandler appendInterpolatedStringHandler;
                                      appendInterpolatedStringHandler = new StringBuilder.AppendInterpolatedStringHandler(19, 1, ad);
                                      appendInterpolatedStringHandler.AppendLiteral(StringTable.bm());
-                                     appendInterpolatedStringHandler.AppendFormatted((ae.Speed() * 100f).ToString(StringTable.DQ(), (IFormatProvider)System.Globalization.CultureInfo.InvariantCulture));
+                                     appendInterpolatedStringHandler.AppendFormatted((ae.Speed * 100f).ToString(StringTable.DQ(), (IFormatProvider)System.Globalization.CultureInfo.InvariantCulture));
                                      appendInterpolatedStringHandler.AppendLiteral(StringTable.aVn());
                                      au.AppendLine(ref appendInterpolatedStringHandler);
                               }
-                               if (ae.Sharpness() > 0f)
+                               if (ae.Sharpness > 0f)
                               {
                                      StringBuilder av = ad;
                                      StringBuilder.AppendInterpolatedStringHandler appendInterpolatedStringHandler;
                                      appendInterpolatedStringHandler = new StringBuilder.AppendInterpolatedStringHandler(17, 1, ad);
                                      appendInterpolatedStringHandler.AppendLiteral(StringTable.bm());
-                                     appendInterpolatedStringHandler.AppendFormatted((ae.Sharpness() * 100f).ToString(StringTable.DQ(), (IFormatProvider)System.Globalization.CultureInfo.InvariantCulture));
+                                     appendInterpolatedStringHandler.AppendFormatted((ae.Sharpness * 100f).ToString(StringTable.DQ(), (IFormatProvider)System.Globalization.CultureInfo.InvariantCulture));
                                      appendInterpolatedStringHandler.AppendLiteral(StringTable.aVO());
                                      av.AppendLine(ref appendInterpolatedStringHandler);
                               }
-                               if (ae.HasModel())
+                               if (ae.HasModel)
                               {
                                      StringBuilder aw = ad;
                                      StringBuilder.AppendInterpolatedStringHandler appendInterpolatedStringHandler;
                                      appendInterpolatedStringHandler = new StringBuilder.AppendInterpolatedStringHandler(13, 2, ad);
-                                     appendInterpolatedStringHandler.AppendFormatted(ae.Tooltip());
+                                     appendInterpolatedStringHandler.AppendFormatted(ae.Tooltip);
                                      appendInterpolatedStringHandler.AppendLiteral(StringTable.ahZ());
-                                     appendInterpolatedStringHandler.AppendFormatted(ae.Tier());
+                                     appendInterpolatedStringHandler.AppendFormatted(ae.Tier);
                                      appendInterpolatedStringHandler.AppendLiteral(StringTable.aVP());
                                      aw.AppendLine(ref appendInterpolatedStringHandler);
                                      StringBuilder ax = ad;
                                      appendInterpolatedStringHandler = new StringBuilder.AppendInterpolatedStringHandler(0, 1, ad);
-                                     appendInterpolatedStringHandler.AppendFormatted(ae.Subtitle());
+                                     appendInterpolatedStringHandler.AppendFormatted(ae.Subtitle);
                                      ax.AppendLine(ref appendInterpolatedStringHandler);
                               }
                                // Item stats are shown only for ItemDefinition items. Other IItem
                                // types get the name and the closing line only.
-                               if (!ae.Traits().Equals(ItemTrait.None))
+                               if (!ae.Traits.Equals(ItemTrait.None))
                               {
                                      StringBuilder ay = ad;
                                      StringBuilder.AppendInterpolatedStringHandler appendInterpolatedStringHandler;
                                      appendInterpolatedStringHandler = new StringBuilder.AppendInterpolatedStringHandler(7, 1, ad);
                                      appendInterpolatedStringHandler.AppendLiteral(StringTable.aVp());
-                                     appendInterpolatedStringHandler.AppendFormatted(TraitUtility.GetTraitName(ae.Traits()));
+                                     appendInterpolatedStringHandler.AppendFormatted(TraitUtility.GetTraitName(ae.Traits));
                                      ay.AppendLine(ref appendInterpolatedStringHandler);
-                                     ad.AppendLine(TraitUtility.GetTraitDescription(ae.Traits()));
+                                     ad.AppendLine(TraitUtility.GetTraitDescription(ae.Traits));
                               }
                         }
                          // The closing line is always added, so the panel body is never empty even
                          // for items with no stats.
                          ad.AppendLine(StringTable.Bhf());
                          int af = 1000;
-                         Color ag = ao.Rarity() switch
+                         Color ag = ao.Rarity switch
                         {
                                rarity.COMMON => Color.White,
                                rarity.RARE => Color.DeepSkyBlue,
@@ -430,7 +431,7 @@ private void DrawEarth(SpriteBatch u, Rectangle v, float w, int x, float z)
                                rarity.CURSED => Color.DarkOrchid,
                                _ => Color.White,
                         };
-                         Vector2 ah = new Vector2((float)GameSession.GetInstance().Width, (float)GameSession.GetInstance().Height);
+                         Vector2 ah = new Vector2((float)GameSession.GetScreenViewport().Width, (float)GameSession.GetScreenViewport().Height);
                          this.DrawItemInfoPanel(u, ah, ac, ad.ToString(), af, ag);
                          return;
                   }

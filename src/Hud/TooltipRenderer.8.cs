@@ -7,6 +7,7 @@ using EvvaBex;
 using EvvaBex.Interfaces;
 using Effects2;
 using Items;
+using ItemDefinition = Items.ItemDefinition;
 using Menus;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
@@ -36,17 +37,17 @@ internal partial class TooltipRenderer
         float labelScale = 0.7f;       // row label scale
         float valueScale = 0.85f;      // right-aligned row value scale
         float textScale = 0.7f;        // body text scale
-        Color rarityColor = this.GetRarityColor(item.Rarity());
-        Color rarityBackground = this.GetRarityBackground(item.Rarity());
+        Color rarityColor = this.GetRarityColor(item.Rarity);
+        Color rarityBackground = this.GetRarityBackground(item.Rarity);
         Color labelColor = new Color(150, 165, 190);
         List<(Texture2D, string, string, Color, string)> rows = new List<(Texture2D, string, string, Color, string)>();
         ItemDefinition definition = item as ItemDefinition;
-        bool hasTags = definition != null && definition.HasTags();
-        string name = this.FilterChars(item.Name());
-        string rarityText = item.Rarity().ToString();
+        bool hasTags = definition != null && definition.HasTags;
+        string name = this.FilterChars(item.Name);
+        string rarityText = item.Rarity.ToString();
         // The tooltip section exists only for items with a model. A null tooltip falls back to a
         // string-table entry, so for those items this is never null.
-        string tooltip = item.HasModel() ? this.FilterChars(item.Tooltip() ?? StringTable.t()) : null;
+        string tooltip = item.HasModel ? this.FilterChars(item.Tooltip ?? StringTable.t()) : null;
         float nameHeight = font.LineSpacing * nameScale;
         float rarityHeight = font.LineSpacing * rarityScale;
         // The header must fit the name line, a 2px gap and the rarity line, plus 12px of padding,
@@ -69,37 +70,37 @@ internal partial class TooltipRenderer
         {
             // Positive values come first with a leading sign from the string table. Values stored
             // as fractions are multiplied by 100 for display, so 0.15 shows as 15 with the suffix.
-            if (item.MaxDamage() > 0f)
-                rows.Add((iconSecond, StringTable.Em(), StringTable.bm() + (item.MaxDamage() * 100f).ToString(StringTable.DQ()) + StringTable.Dq(), Color.OrangeRed, null));
-            if (item.Value() > 0f)
-                rows.Add((iconSixth, StringTable.BhG(), StringTable.bm() + (item.Value() * 100f).ToString(StringTable.DO()) + StringTable.Dq(), Color.Crimson, null));
-            if (item.MaxStack() > 0)
-                rows.Add((iconFirst, StringTable.EM(), StringTable.bm() + $"{item.MaxStack()}", Color.SandyBrown, null));
-            if (item.Range() > 0f)
-                rows.Add((iconThird, StringTable.Fh(), StringTable.bm() + (item.Range() * 100f).ToString(StringTable.DQ()) + StringTable.Dq(), Color.LimeGreen, null));
-            if (item.MinDamage() > 0f)
-                rows.Add((iconFifth, StringTable.axu(), TimeFormatter.FormatRemainder(item.MinDamage()), Color.DeepSkyBlue, null));
-            if (item.Speed() > 0f)
-                rows.Add((iconSeventh, StringTable.aeu(), StringTable.bm() + (item.Speed() * 100f).ToString(StringTable.DQ()) + StringTable.Dq(), Color.MediumPurple, null));
-            if (definition != null && definition.Sharpness() > 0f)
-                rows.Add((iconSeventh, StringTable.aYW(), StringTable.bm() + (definition.Sharpness() * 100f).ToString(StringTable.DQ()) + StringTable.Dq(), Color.MediumOrchid, null));
+            if (item.MaxDamage > 0f)
+                rows.Add((iconSecond, StringTable.Em(), StringTable.bm() + (item.MaxDamage * 100f).ToString(StringTable.DQ()) + StringTable.Dq(), Color.OrangeRed, null));
+            if (item.Value > 0f)
+                rows.Add((iconSixth, StringTable.BhG(), StringTable.bm() + (item.Value * 100f).ToString(StringTable.DO()) + StringTable.Dq(), Color.Crimson, null));
+            if (item.MaxStack > 0)
+                rows.Add((iconFirst, StringTable.EM(), StringTable.bm() + $"{item.MaxStack}", Color.SandyBrown, null));
+            if (item.Range > 0f)
+                rows.Add((iconThird, StringTable.Fh(), StringTable.bm() + (item.Range * 100f).ToString(StringTable.DQ()) + StringTable.Dq(), Color.LimeGreen, null));
+            if (item.MinDamage > 0f)
+                rows.Add((iconFifth, StringTable.axu(), TimeFormatter.FormatRemainder(item.MinDamage), Color.DeepSkyBlue, null));
+            if (item.Speed > 0f)
+                rows.Add((iconSeventh, StringTable.aeu(), StringTable.bm() + (item.Speed * 100f).ToString(StringTable.DQ()) + StringTable.Dq(), Color.MediumPurple, null));
+            if (definition != null && definition.Sharpness > 0f)
+                rows.Add((iconSeventh, StringTable.aYW(), StringTable.bm() + (definition.Sharpness * 100f).ToString(StringTable.DQ()) + StringTable.Dq(), Color.MediumOrchid, null));
             // Negative values are listed after all positive rows and carry no prefix, because the
             // number already holds its minus sign. Zero values produce no row at all.
             Color negativeColor = new Color(255, 90, 90);
-            if (item.MaxDamage() < 0f)
-                rows.Add((iconSecond, StringTable.Em(), (item.MaxDamage() * 100f).ToString(StringTable.DQ()) + StringTable.Dq(), negativeColor, null));
-            if (item.Value() < 0f)
-                rows.Add((iconSixth, StringTable.BhG(), (item.Value() * 100f).ToString(StringTable.DQ()) + StringTable.Dq(), negativeColor, null));
-            if (item.Range() < 0f)
-                rows.Add((iconThird, StringTable.Fh(), (item.Range() * 100f).ToString(StringTable.DQ()) + StringTable.Dq(), negativeColor, null));
-            if (item.MaxStack() < 0)
-                rows.Add((iconFirst, StringTable.EM(), $"{item.MaxStack()}", negativeColor, null));
+            if (item.MaxDamage < 0f)
+                rows.Add((iconSecond, StringTable.Em(), (item.MaxDamage * 100f).ToString(StringTable.DQ()) + StringTable.Dq(), negativeColor, null));
+            if (item.Value < 0f)
+                rows.Add((iconSixth, StringTable.BhG(), (item.Value * 100f).ToString(StringTable.DQ()) + StringTable.Dq(), negativeColor, null));
+            if (item.Range < 0f)
+                rows.Add((iconThird, StringTable.Fh(), (item.Range * 100f).ToString(StringTable.DQ()) + StringTable.Dq(), negativeColor, null));
+            if (item.MaxStack < 0)
+                rows.Add((iconFirst, StringTable.EM(), $"{item.MaxStack}", negativeColor, null));
         }
         else
         {
             // Tagged items show combat figures against a matched target instead of the stat rows.
             // If no target is found, the rows list stays empty.
-            Building target = OrbitalEffects.FindMonster(definition.Tags());
+            Building target = OrbitalEffects.FindMonster(definition.Tags);
             if (target != null)
             {
                 long hits = OrbitalEffects.ComputeOrbitalDamage(definition);
@@ -138,26 +139,26 @@ internal partial class TooltipRenderer
         List<string> subtitleLines = null;
         // The subtitle is wrapped under the tooltip section only when a tooltip exists. Wrapping
         // uses the width known at this point, so later width increases do not rewrap it.
-        if (tooltip != null && !string.IsNullOrEmpty(item.Subtitle()))
-            subtitleLines = this.WrapPlainText(this.FilterChars(item.Subtitle()), width - 28f, font, textScale);
+        if (tooltip != null && !string.IsNullOrEmpty(item.Subtitle))
+            subtitleLines = this.WrapPlainText(this.FilterChars(item.Subtitle), width - 28f, font, textScale);
         // A zero trait byte means there is no trait. The trait name can widen the panel before its
         // description is wrapped, so this block must stay after the row and tooltip widths.
-        string traitName = (byte)item.Traits() != 0 ? TraitUtility.GetTraitName(item.Traits()) : null;
+        string traitName = (byte)item.Traits != 0 ? TraitUtility.GetTraitName(item.Traits) : null;
         List<string> traitLines = null;
         if (traitName != null)
         {
             width = Math.Max(width, 14f + font.MeasureString(traitName).X * 0.8f + 14f);
-            traitLines = this.WrapPlainText(TraitUtility.GetTraitDescription(item.Traits()), width - 28f, font, textScale);
+            traitLines = this.WrapPlainText(TraitUtility.GetTraitDescription(item.Traits), width - 28f, font, textScale);
         }
         List<string> descriptionLines = null;
         // For tagged items without a model, the subtitle is shown as a description instead. The
         // two conditions keep the subtitle from appearing in both places.
-        if (hasTags && !item.HasModel() && !string.IsNullOrEmpty(item.Subtitle()))
-            descriptionLines = this.WrapPlainText(this.FilterChars(item.Subtitle()), width - 28f, font, textScale);
-        bool isCursed = item.Rarity() == rarity.CURSED;
+        if (hasTags && !item.HasModel && !string.IsNullOrEmpty(item.Subtitle))
+            descriptionLines = this.WrapPlainText(this.FilterChars(item.Subtitle), width - 28f, font, textScale);
+        bool isCursed = item.Rarity == rarity.CURSED;
         List<string> curseLines = null;
         if (isCursed)
-            curseLines = this.WrapPlainText(ItemDefinition.GetGradeName(item.Effect()) + StringTable.Bhj(), width - 28f, font, textScale);
+            curseLines = this.WrapPlainText(ItemDefinition.GetGradeName(item.Effect) + StringTable.Bhj(), width - 28f, font, textScale);
         List<List<(string, bool)>> elementLines = null;
         string elementHeader = null;
         Color elementColor = Color.White;
@@ -165,10 +166,10 @@ internal partial class TooltipRenderer
         // takes the taller step. The summed elementHeight must use the same test as the draw loop.
         int highlightLineHeight = (int)(font.LineSpacing * textScale * 1.6f + 2f);
         int elementHeight = 0;
-        if (item.Element() != ElementType.None && item is ItemDefinition elementItem)
+        if (item.Element != ElementType.None && item is ItemDefinition elementItem)
         {
-            elementHeader = $"{item.Element()}{StringTable.agQ()}{ElementalEffects.GetElementName(item.Element())}{StringTable.BhK()}{ElementalEffects.RarityTier(item.Rarity())}{StringTable.cd()}";
-            elementColor = ElementalEffects.GetElementColor(item.Element());
+            elementHeader = $"{item.Element}{StringTable.agQ()}{ElementalEffects.GetElementName(item.Element)}{StringTable.BhK()}{ElementalEffects.RarityTier(item.Rarity)}{StringTable.cd()}";
+            elementColor = ElementalEffects.GetElementColor(item.Element);
             elementLines = this.WrapRichText(ElementalEffects.BuildTooltip(elementItem, GameSession.GetInstance()?.hkj), width - 28f, textScale, 1.6f);
             foreach (List<(string, bool)> line in elementLines)
                 elementHeight += HasHighlightedSegment(line) ? highlightLineHeight : lineHeight;
@@ -181,18 +182,18 @@ internal partial class TooltipRenderer
         Building building = GameSession.GetInstance()?.O();
         if (building != null && building.aO())
         {
-            if (item.Value() > 0f)
+            if (item.Value > 0f)
             {
                 lockNote = StringTable.Bhk();
             }
             else
             {
                 int slot = -1;
-                if (item.MaxDamage() > 0f) slot = 0;
-                else if (item.Range() > 0f) slot = 1;
-                else if (item.MaxStack() > 0) slot = 2;
-                else if (item.MinDamage() > 0f) slot = 3;
-                else if (item.Speed() > 0f && building.aw() > 0.0) slot = 0;
+                if (item.MaxDamage > 0f) slot = 0;
+                else if (item.Range > 0f) slot = 1;
+                else if (item.MaxStack > 0) slot = 2;
+                else if (item.MinDamage > 0f) slot = 3;
+                else if (item.Speed > 0f && building.aw() > 0.0) slot = 0;
                 if (slot >= 0)
                 {
                     // A positive count in the slot selects the green note. Otherwise the note is
@@ -243,7 +244,7 @@ internal partial class TooltipRenderer
         // The placement callback receives the final size and may position the panel from it. The
         // result is then clamped to a 10px screen margin.
         Vector2 position = placement(new Point((int)width, (int)height));
-        int screenWidth = GameSession.GetInstance().Width, screenHeight = GameSession.GetInstance().Height;
+        int screenWidth = GameSession.GetScreenViewport().Width, screenHeight = GameSession.GetScreenViewport().Height;
         // Math.Max keeps the upper bound at least 10 when the panel is wider than the screen, so
         // Clamp never gets a max below its min and the panel pins to the left/top margin.
         position.X = MathHelper.Clamp(position.X, 10f, Math.Max(10f, screenWidth - width - 10f));
@@ -288,8 +289,8 @@ internal partial class TooltipRenderer
         iconFrame.Inflate(1, 1);
         batch.Draw(PixelTexture, iconFrame, rarityColor * (0.6f * alpha));
         batch.Draw(PixelTexture, iconBounds, BackColor * alpha);
-        if (item.Icon() != null)
-            batch.Draw(item.Icon(), iconBounds, Color.White * alpha);
+        if (item.Icon != null)
+            batch.Draw(item.Icon, iconBounds, Color.White * alpha);
         float textX = iconBounds.Right + 10;
         float textY = bounds.Y + (headerHeight - (nameHeight + 2f + rarityHeight)) / 2f;
         Vector2 namePosition = new Vector2(textX, textY);
@@ -389,8 +390,8 @@ internal partial class TooltipRenderer
         if (traitName != null)
         {
             state.Top += 8;
-            Color traitColor = TraitUtility.GetTraitColor(item.Traits());
-            this.DrawSeparator(batch, new Vector2((float)(bounds.X + 14), (float)state.Top), bounds.Width - 28, traitColor * alpha, TraitUtility.IsStandardTrait(item.Traits()) ? StringTable.BhN() : StringTable.axm());
+            Color traitColor = TraitUtility.GetTraitColor(item.Traits);
+            this.DrawSeparator(batch, new Vector2((float)(bounds.X + 14), (float)state.Top), bounds.Width - 28, traitColor * alpha, TraitUtility.IsStandardTrait(item.Traits) ? StringTable.BhN() : StringTable.axm());
             state.Top += separatorHeight + 8;
             Vector2 traitPosition = new Vector2((float)(bounds.X + 14), state.Top + (labelRowHeight - font.LineSpacing * 0.8f) / 2f);
             batch.DrawString(font, traitName, traitPosition + Vector2.One, Color.Black * (0.5f * alpha), 0f, Vector2.Zero, 0.8f, SpriteEffects.None, 0f);
@@ -411,7 +412,7 @@ internal partial class TooltipRenderer
             state.Top += 8;
             this.DrawSeparator(batch, new Vector2((float)(bounds.X + 14), (float)state.Top), bounds.Width - 28, Color.Cyan * alpha, StringTable.axN());
             state.Top += separatorHeight + 8;
-            Color tooltipColor = item.ColorFor(item.Tooltip());
+            Color tooltipColor = item.ColorFor(item.Tooltip);
             Texture2D tooltipIcon = GameSession.GetInstance().hiv.bQ();
             float tooltipX = bounds.X + 14;
             if (tooltipIcon != null)
@@ -429,8 +430,8 @@ internal partial class TooltipRenderer
             TextCursor cursor = default;
             cursor.Scale = 0.62f;
             cursor.X = bounds.X + 14;
-            DrawLabelPanel($"{item.Tier()}{StringTable.Bhn()}", new Color(100, 160, 235), ref state, ref cursor);
-            DrawLabelPanel(item.Radius().ToString(StringTable.DQ()) + StringTable.axV(), labelColor, ref state, ref cursor);
+            DrawLabelPanel($"{item.Tier}{StringTable.Bhn()}", new Color(100, 160, 235), ref state, ref cursor);
+            DrawLabelPanel(item.Radius.ToString(StringTable.DQ()) + StringTable.axV(), labelColor, ref state, ref cursor);
             state.Top += state.Height;
             if (subtitleLines != null)
             {
@@ -457,7 +458,7 @@ internal partial class TooltipRenderer
             float seconds = (float)totalSeconds;
             // The ember seed comes from the socket count for definitions, otherwise from the panel
             // X. Masked to 0..255.
-            int seed = (item as ItemDefinition)?.Sockets() ?? bounds.X;
+            int seed = (item as ItemDefinition)?.Sockets ?? bounds.X;
             LootPicker.DrawEmbers(batch, PixelTexture, bounds, Color.DarkOrchid, seconds, seed & 255, 14, alpha);
         }
     }

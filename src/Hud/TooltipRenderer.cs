@@ -7,6 +7,7 @@ using Core;
 using EvvaBex;
 using Effects2;
 using Items;
+using ItemDefinition = Items.ItemDefinition;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 namespace Hud;

@@ -336,8 +336,8 @@ namespace Hud
          LootPicker.DrawVerticalGradient(spriteBatch, pixel, new Rectangle((int)(headingPos.X + headingSize.X) + 26, rulerY - 1, rulerPad, 3), chamberGold, chamberGold, 0.55f * openness);
          LootPicker.DrawSweepGlint(spriteBatch, pixel, new Rectangle((int)headingPos.X, (int)headingPos.Y, (int)headingSize.X, (int)headingSize.Y), phaseTimer, 0.35f * openness);
 
-         string balance = Menus.PlayerProfile.HasStatusText()
-            ? "Host Gold: " + Menus.PlayerProfile.RoguelikeLabel() + "   •   Total Gold: " + Menus.PlayerProfile.RoguelikePoints.ToString("N0")
+         string balance = Menus.PlayerProfile.HasStatusText
+            ? "Host Gold: " + Menus.PlayerProfile.RoguelikeLabel + "   •   Total Gold: " + Menus.PlayerProfile.RoguelikePoints.ToString("N0")
             : "Offline run — gold earned here won't count.";
 
          Vector2 balanceSize = font.MeasureString(balance) * 0.9f;
@@ -381,7 +381,7 @@ namespace Hud
          if (orbIcon != null)
          {
             int iconSize = 104;
-            GameSession.DrawPlayerSprite(spriteBatch, orbIcon, Math.Clamp(Menus.PlayerProfile.RoguelikeLevel(), 0, 5), new Rectangle(player.X - iconSize / 2, player.Y - iconSize / 2, iconSize, iconSize),
+            GameSession.DrawPlayerSprite(spriteBatch, orbIcon, Math.Clamp(Menus.PlayerProfile.RoguelikeLevel, 0, 5), new Rectangle(player.X - iconSize / 2, player.Y - iconSize / 2, iconSize, iconSize),
                openness);
          }
          else

@@ -454,7 +454,7 @@ namespace Menus
         private int CountTeamBuildings(ActorState tower)
         {
             int count = 0;
-            foreach (Building building in _world.Buildings.Values)
+            foreach (Building building in _world.BuildingsByCell.Values)
             {
                 if (building != null && building.IsAlive() && building.Team == tower.Cutoff)
                 {
@@ -686,7 +686,7 @@ namespace Menus
             }
 
             int count = 0;
-            foreach (Building building in _world.Buildings.Values)
+            foreach (Building building in _world.BuildingsByCell.Values)
             {
                 if (building.IsAlive()
                     && building.Team == tower.Cutoff
@@ -712,7 +712,7 @@ namespace Menus
                 return;
             }
 
-            tower.Visited.Add(building.Position);
+            tower.Visited.Add(building.TilePoint());
             _userTiles[building.Id] = tower.Origin;
             if (building.Name == StringTable.HeadquartersBuilding())
             {
@@ -754,14 +754,14 @@ namespace Menus
             tower.Limit = 0;
             HashSet<Point> positions = _visitedBuffer;
             positions.Clear();
-            foreach (Building building in _world.Buildings.Values)
+            foreach (Building building in _world.BuildingsByCell.Values)
             {
                 if (building.IsAlive()
                     && building.Team == tower.Cutoff
                     && _userTiles.TryGetValue(building.Id, out Point coordinate)
                     && coordinate == tower.Origin)
                 {
-                    positions.Add(building.Position);
+                    positions.Add(building.TilePoint());
                     if (building.Name == StringTable.HeadquartersBuilding())
                     {
                         tower.IsReady = true;
@@ -895,7 +895,7 @@ namespace Menus
         private int CountNamedInSlot(Point point, string invocation)
         {
             int count = 0;
-            foreach (Building building in _world.Buildings.Values)
+            foreach (Building building in _world.BuildingsByCell.Values)
             {
                 if (building.IsAlive()
                     && IsAutoTeam(building.Team)
@@ -1106,7 +1106,7 @@ namespace Menus
                 yield break;
             }
 
-            foreach (Building building in _world.Buildings.Values)
+            foreach (Building building in _world.BuildingsByCell.Values)
             {
                 if (building.IsAlive()
                     && building.Team == tower.Cutoff
@@ -1282,20 +1282,20 @@ namespace Menus
 
             // Both buildings must still be the objects in the world dictionary at their positions
             // before the merge is carried out.
-            if (!_world.Buildings.TryGetValue(keeper.Position, out Building placedKeeper) || (object)placedKeeper != (object)keeper)
+            if (!_world.BuildingsByCell.TryGetValue(keeper.TilePoint(), out Building placedKeeper) || (object)placedKeeper != (object)keeper)
             {
                 return false;
             }
 
-            if (!_world.Buildings.TryGetValue(consumed.Position, out Building placedConsumed) || (object)placedConsumed != (object)consumed)
+            if (!_world.BuildingsByCell.TryGetValue(consumed.TilePoint(), out Building placedConsumed) || (object)placedConsumed != (object)consumed)
             {
                 return false;
             }
 
-            _world.MergeBuildings(keeper.Position, consumed.Position);
+            _world.MergeBuildingsAt(keeper.TilePoint(), consumed.TilePoint());
             if (_world.Network != null && _world.Network.IsHost)
             {
-                _world.Network.SendMerge(keeper.Position, consumed.Position);
+                _world.Network.SendMerge(keeper.TilePoint(), consumed.TilePoint());
             }
 
             tower.Delay -= invasionSettings.DurationMs;
@@ -1458,7 +1458,7 @@ namespace Menus
 
             if (_world.Network != null && _world.Network.IsHost)
             {
-                _world.Network.SendEffect(building.Position, effect, building.Id);
+                _world.Network.SendEffect(building.TilePoint(), effect, building.Id);
             }
         }
 
@@ -1521,7 +1521,7 @@ namespace Menus
 
             _lastGrowthWave = invasionTierValue;
 
-            foreach (Building building in _world.Buildings.Values)
+            foreach (Building building in _world.BuildingsByCell.Values)
             {
                 if (building == null || !building.IsAlive() || !IsAutoTeam(building.Team))
                 {
@@ -1610,7 +1610,7 @@ namespace Menus
 
             if (_world.Network != null && _world.Network.IsHost)
             {
-                _world.Network.SendItemEquipped(target.Position, item.Sockets, item);
+                _world.Network.SendItemEquipped(target.TilePoint(), item.Sockets, item);
             }
 
             return true;
@@ -1623,7 +1623,7 @@ namespace Menus
                 yield break;
             }
 
-            foreach (Building building in _world.Buildings.Values)
+            foreach (Building building in _world.BuildingsByCell.Values)
             {
                 if (building.IsAlive()
                     && building.Team == tower.Cutoff
@@ -1685,7 +1685,7 @@ namespace Menus
                 return;
             }
 
-            Building target = _world.Buildings.Values.FirstOrDefault(IsHeroTarget);
+            Building target = _world.BuildingsByCell.Values.FirstOrDefault(IsHeroTarget);
             Vector2 destination;
             if (target != null)
             {
@@ -1713,7 +1713,7 @@ namespace Menus
                 return false;
             }
 
-            Building target = _world.Buildings.Values.FirstOrDefault(IsHeroTarget);
+            Building target = _world.BuildingsByCell.Values.FirstOrDefault(IsHeroTarget);
             Vector2 destination;
             if (target != null)
             {
@@ -1799,7 +1799,7 @@ namespace Menus
             }
 
             List<Building> candidates = null;
-            foreach (Building building in _world.Buildings.Values)
+            foreach (Building building in _world.BuildingsByCell.Values)
             {
                 if (building != null && building.IsIdle() && IsAutoTeam(building.Team))
                 {
@@ -2032,7 +2032,7 @@ namespace Menus
                 return false;
             }
 
-            if (_world.Buildings.ContainsKey(cell))
+            if (_world.BuildingsByCell.ContainsKey(cell))
             {
                 return false;
             }
@@ -2141,7 +2141,7 @@ namespace Menus
             _endgamePhaseTransitionDone = true;
             _endgameHomeTile = lastSlot.Origin;
             int boostedBuildings = 0;
-            foreach (Building building in _world.Buildings.Values)
+            foreach (Building building in _world.BuildingsByCell.Values)
             {
                 if (building != null
                     && building.IsAlive()

@@ -126,13 +126,13 @@ internal class DeckBuilderDialog
                     inventory.Add((IItem)item);
                     // Called after every change to Units, in both directions.
                     _showingFor.Power();
-                    Toast(StringTable.aXj() + item.Name() + StringTable.BL());
+                    Toast(StringTable.aXj() + item.Name + StringTable.BL());
                 }
                 else
                 {
                     // Items for which HasTag() is true can never go from the stash into the
                     // loadout.
-                    if (item.HasTag())
+                    if (item.HasTag)
                     {
                         Toast(StringTable.aXK());
                         return;
@@ -145,7 +145,7 @@ internal class DeckBuilderDialog
                     inventory.Remove((IItem)item);
                     _showingFor.Units.Add(item);
                     _showingFor.Power();
-                    Toast(StringTable.aXL() + item.Name() + StringTable.BL());
+                    Toast(StringTable.aXL() + item.Name + StringTable.BL());
                 }
                 AudioManager.PlaySoundAt(GameSession.GetInstance().EffectHost.O(), 0.8f, null, null, 5000f);
                 // Only one item moves per click. Returning here also stops iteration straight
@@ -311,23 +311,23 @@ internal class DeckBuilderDialog
     {
         bool hovered = item is not null && bounds.Contains(mouse);
         spriteBatch.Draw(px, bounds, (hovered ? new Color(44, 38, 66) : new Color(20, 17, 34)) * 0.95f);
-        Color border = item is not null ? BattleScreen.GetRarityTint(item.Rarity()) : new Color(60, 54, 88);
+        Color border = item is not null ? BattleScreen.GetRarityTint(item.Rarity) : new Color(60, 54, 88);
         spriteBatch.Draw(px, new Rectangle(bounds.X, bounds.Y, bounds.Width, 2), border * 0.9f);
         spriteBatch.Draw(px, new Rectangle(bounds.X, bounds.Bottom - 2, bounds.Width, 2), border * 0.5f);
         spriteBatch.Draw(px, new Rectangle(bounds.X, bounds.Y, 2, bounds.Height), border * 0.4f);
         spriteBatch.Draw(px, new Rectangle(bounds.Right - 2, bounds.Y, 2, bounds.Height), border * 0.4f);
 
-        if (item?.Icon() is not null)
+        if (item?.Icon is not null)
         {
             // The smaller inset matches the smaller stash slots.
             int inset = isInventorySlot ? 5 : 7;
-            spriteBatch.Draw(item.Icon(),
+            spriteBatch.Draw(item.Icon,
                 new Rectangle(bounds.X + inset, bounds.Y + inset, bounds.Width - inset * 2, bounds.Height - inset * 2), Color.White);
         }
-        if (item is not null && item.HasTags())
+        if (item is not null && item.HasTags)
         {
-            string addon = item.HasTag() ? StringTable.aXq() : StringTable.aXQ();
-            DrawShadowedText(spriteBatch, font, addon, new Vector2(bounds.X + 3, bounds.Y + 1), 0.55f, item.HasTag() ? new Color(255, 150, 80) : new Color(150, 220, 255));
+            string addon = item.HasTag ? StringTable.aXq() : StringTable.aXQ();
+            DrawShadowedText(spriteBatch, font, addon, new Vector2(bounds.X + 3, bounds.Y + 1), 0.55f, item.HasTag ? new Color(255, 150, 80) : new Color(150, 220, 255));
         }
     }
 

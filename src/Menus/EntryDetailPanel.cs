@@ -545,11 +545,11 @@ namespace Menus
             // The description card is shown only for an effect definition that has a model and
             // whose tooltip equals the selected name; otherwise the stats box moves up to the
             // portrait.
-            if (!string.IsNullOrEmpty(effectName) && this.building.Effects != null)
+            if (!string.IsNullOrEmpty(effectName) && this.building.Effects2 != null)
             {
-                foreach (ItemDefinition definition in this.building.Effects)
+                foreach (ItemDefinition definition in this.building.Effects2)
                 {
-                    if (definition == null || !definition.HasModel() || !(definition.Tooltip() == effectName))
+                    if (definition == null || !definition.HasModel || !(definition.Tooltip == effectName))
                     {
                         continue;
                     }
@@ -557,10 +557,10 @@ namespace Menus
                     break;
                 }
             }
-            if (selected != null && !string.IsNullOrEmpty(selected.Subtitle()))
+            if (selected != null && !string.IsNullOrEmpty(selected.Subtitle))
             {
                 Microsoft.Xna.Framework.Color effectColor = selected.ColorFor(effectName);
-                this.WrapDescription(effectName, selected.Subtitle(), leftWidth - 28);
+                this.WrapDescription(effectName, selected.Subtitle, leftWidth - 28);
                 // Card height grows 22 pixels per wrapped line after a 40-pixel header, so at most
                 // 40 + 3 * 22 = 106.
                 int cardHeight = 40 + this.wrappedLines.Count * 22;
@@ -574,7 +574,7 @@ namespace Menus
                 this.DrawFrame(spriteBatch, card, 1, (effectColor * ((0.5f + 0.3f * pulse) * this.fade)));
                 spriteBatch.Draw(this.pixel, new Rectangle(card.X, card.Y, 4, card.Height), (effectColor * (0.9f * this.fade)));
                 this.DrawText(spriteBatch, effectName.ToUpperInvariant(), new Vector2(card.X + 14, card.Y + 7), (Microsoft.Xna.Framework.Color.Lerp(effectColor, Microsoft.Xna.Framework.Color.White, 0.35f) * this.fade), 0.78f);
-                string radiusText = StringTable.RadiusPrefix() + selected.Radius().ToString(StringTable.DecimalFormat()) + StringTable.RadiusSuffix();
+                string radiusText = StringTable.RadiusPrefix() + selected.Radius.ToString(StringTable.DecimalFormat()) + StringTable.RadiusSuffix();
                 Vector2 radiusSize = this.font.MeasureString(radiusText) * 0.64f;
                 this.DrawText(spriteBatch, radiusText, new Vector2(card.Right - 12 - radiusSize.X, card.Y + 10), (new Microsoft.Xna.Framework.Color(150, 165, 195) * this.fade), 0.64f);
                 for (int line = 0; line < this.wrappedLines.Count; line++)
@@ -821,5 +821,19 @@ namespace Menus
             spriteBatch.Draw(this.pixel, new Rectangle(area.X, area.Y, thickness, area.Height), color);
             spriteBatch.Draw(this.pixel, new Rectangle(area.Right - thickness, area.Y, thickness, area.Height), color);
         }
+    }
+
+    /// <summary>
+    /// The seven stat rows of the panel, in the order of Presets' label arrays.
+    /// </summary>
+    internal enum StatSlot
+    {
+        First,
+        Second,
+        Third,
+        Fourth,
+        Fifth,
+        Sixth,
+        Seventh
     }
 }

@@ -6,6 +6,7 @@ using EvvaBex.Interfaces;
 using EvvaBex.MapEditor;
 using Effects2;
 using Items;
+using ItemDefinition = Items.ItemDefinition;
 using LiteNetLib;
 using LiteNetLib.Utils;
 using Microsoft.Xna.Framework;
@@ -583,7 +584,7 @@ namespace Menus
 
 		private void SendBuildingsTo(int playerId)
 		{
-			foreach (KeyValuePair<Point, Building> item in GameSession.GetInstance().Buildings)
+			foreach (KeyValuePair<Point, Building> item in GameSession.GetInstance().BuildingsByCell)
 			{
 				Building value = item.Value;
 				if (value.IsPlaced())
@@ -598,19 +599,19 @@ namespace Menus
 					netDataWriter.Put(value.IsOpen());
 					netDataWriter.Put(value.ResetTimer());
 					peerSession.SendPacket(playerId, netDataWriter.Data, true);
-					if (!string.IsNullOrEmpty(value.GateKey))
+					if (!string.IsNullOrEmpty(value.DisplayName))
 					{
 						NetDataWriter netDataWriter2 = new NetDataWriter();
 						netDataWriter2.Put((byte)123);
 						netDataWriter2.Put(item.Key.X);
 						netDataWriter2.Put(item.Key.Y);
 						netDataWriter2.Put(value.Id);
-						netDataWriter2.Put(value.GateKey);
+						netDataWriter2.Put(value.DisplayName);
 						peerSession.SendPacket(playerId, netDataWriter2.Data, true);
 					}
 				}
 			}
-			logLines.Add(StringTable.SentBuildingsPrefix() + GameSession.GetInstance().Buildings.Count + StringTable.SentBuildingsMiddle() + playerId + StringTable.Period());
+			logLines.Add(StringTable.SentBuildingsPrefix() + GameSession.GetInstance().BuildingsByCell.Count + StringTable.SentBuildingsMiddle() + playerId + StringTable.Period());
 		}
 
 		private void SendHubModeTo(int playerId, bool hub)
@@ -940,7 +941,7 @@ namespace Menus
 
 		private void SendBuildingsTo(NetPeer peer)
 		{
-			foreach (KeyValuePair<Point, Building> item in GameSession.GetInstance().Buildings)
+			foreach (KeyValuePair<Point, Building> item in GameSession.GetInstance().BuildingsByCell)
 			{
 				Building value = item.Value;
 				if (value.IsPlaced())
@@ -955,19 +956,19 @@ namespace Menus
 					netDataWriter.Put(value.IsOpen());
 					netDataWriter.Put(value.ResetTimer());
 					peer.Send(netDataWriter, DeliveryMethod.ReliableOrdered);
-					if (!string.IsNullOrEmpty(value.GateKey))
+					if (!string.IsNullOrEmpty(value.DisplayName))
 					{
 						NetDataWriter netDataWriter2 = new NetDataWriter();
 						netDataWriter2.Put((byte)123);
 						netDataWriter2.Put(item.Key.X);
 						netDataWriter2.Put(item.Key.Y);
 						netDataWriter2.Put(value.Id);
-						netDataWriter2.Put(value.GateKey);
+						netDataWriter2.Put(value.DisplayName);
 						peer.Send(netDataWriter2, DeliveryMethod.ReliableOrdered);
 					}
 				}
 			}
-			logLines.Add(StringTable.SentToPeerPrefix() + GameSession.GetInstance().Buildings.Count + StringTable.SentBuildingsToPeerSuffix());
+			logLines.Add(StringTable.SentToPeerPrefix() + GameSession.GetInstance().BuildingsByCell.Count + StringTable.SentBuildingsToPeerSuffix());
 		}
 
 		public void OnPeerDisconnected(NetPeer peer, DisconnectInfo info)
@@ -1066,7 +1067,7 @@ namespace Menus
 				peerSession.BroadcastPacket(writer.Data, reliable);
 				return;
 			}
-			foreach (NetPeer item in netManager.ConnectedPeerList)
+			foreach (NetPeer item in netManager)
 			{
 				item.Send(writer, method);
 			}
@@ -1111,7 +1112,7 @@ namespace Menus
 				peerSession.SendPacketOrBroadcast(senderId, reader.RawData.Skip(reader.UserDataOffset).ToArray(), reliable);
 				return;
 			}
-			foreach (NetPeer item in netManager.ConnectedPeerList)
+			foreach (NetPeer item in netManager)
 			{
 				if (item != sender)
 				{
@@ -1182,7 +1183,7 @@ namespace Menus
 					}
 					else
 					{
-						foreach (NetPeer item in netManager.ConnectedPeerList)
+						foreach (NetPeer item in netManager)
 						{
 							if (item != sender)
 							{
@@ -1334,7 +1335,7 @@ namespace Menus
 				int x = reader.GetInt();
 				int y = reader.GetInt();
 				long xp = reader.GetLong();
-				if (!IsHost || !GameSession.GetInstance().Buildings.TryGetValue(new Point(x, y), out var building))
+				if (!IsHost || !GameSession.GetInstance().BuildingsByCell.TryGetValue(new Point(x, y), out var building))
 				{
 					break;
 				}
@@ -1574,7 +1575,7 @@ namespace Menus
 				new Point(reader.GetInt(), reader.GetInt());
 				string key = reader.GetString();
 				int id = reader.GetInt();
-				foreach (KeyValuePair<Point, Building> item in GameSession.GetInstance().Buildings)
+				foreach (KeyValuePair<Point, Building> item in GameSession.GetInstance().BuildingsByCell)
 				{
 					Building building = item.Value;
 					if (building.Id != id)
@@ -1631,9 +1632,9 @@ namespace Menus
 				int y = reader.GetInt();
 				int oldType = reader.GetInt();
 				Point point = new Point(x, y);
-				if (GameSession.GetInstance().Buildings.TryGetValue(point, out var building) && !string.Equals(building.TypeKey, StringTable.CoreTypeKey(), StringComparison.OrdinalIgnoreCase) && !(building.TypeKey == StringTable.SpawnTypeKey()) && !(building.TypeKey == StringTable.GateTypeKey()))
+				if (GameSession.GetInstance().BuildingsByCell.TryGetValue(point, out var building) && !string.Equals(building.TypeKey, StringTable.CoreTypeKey(), StringComparison.OrdinalIgnoreCase) && !(building.TypeKey == StringTable.SpawnTypeKey()) && !(building.TypeKey == StringTable.GateTypeKey()))
 				{
-					GameSession.GetInstance().Buildings.Remove(point);
+					GameSession.GetInstance().BuildingsByCell.Remove(point);
 					NetDataWriter netDataWriter = new NetDataWriter();
 					netDataWriter.Put((byte)105);
 					netDataWriter.Put(x);
@@ -1649,11 +1650,11 @@ namespace Menus
 				int y = reader.GetInt();
 				reader.GetInt();
 				Point point = new Point(x, y);
-				if (!GameSession.GetInstance().Buildings.TryGetValue(point, out var building))
+				if (!GameSession.GetInstance().BuildingsByCell.TryGetValue(point, out var building))
 				{
 					break;
 				}
-				GameSession.GetInstance().Buildings.Remove(point);
+				GameSession.GetInstance().BuildingsByCell.Remove(point);
 				if (ReferenceEquals(GameSession.GetInstance().SelectedBuilding(), building))
 				{
 					GameSession.GetInstance().SelectBuilding(null);
@@ -1783,10 +1784,10 @@ namespace Menus
 				int x = reader.GetInt();
 				int y = reader.GetInt();
 				Point key = new Point(x, y);
-				if (GameSession.GetInstance().Buildings.TryGetValue(key, out var building))
+				if (GameSession.GetInstance().BuildingsByCell.TryGetValue(key, out var building))
 				{
 					building.SetHealth(0L);
-					GameSession.GetInstance().Buildings.Remove(key);
+					GameSession.GetInstance().BuildingsByCell.Remove(key);
 				}
 				NetDataWriter netDataWriter = new NetDataWriter();
 				netDataWriter.Put((byte)12);
@@ -1844,7 +1845,7 @@ namespace Menus
 			{
 				Point point = new Point(reader.GetInt(), reader.GetInt());
 				long change = reader.GetLong();
-				if (GameSession.GetInstance().Buildings.TryGetValue(point, out var building))
+				if (GameSession.GetInstance().BuildingsByCell.TryGetValue(point, out var building))
 				{
 					building.ApplySpeedChange(change);
 				}
@@ -1856,12 +1857,12 @@ namespace Menus
 				int x = reader.GetInt();
 				int y = reader.GetInt();
 				Point point = new Point(x, y);
-				if (!GameSession.GetInstance().Buildings.TryGetValue(point, out var building))
+				if (!GameSession.GetInstance().BuildingsByCell.TryGetValue(point, out var building))
 				{
 					break;
 				}
 				building.SetHealth(0L);
-				GameSession.GetInstance().Buildings.Remove(point);
+				GameSession.GetInstance().BuildingsByCell.Remove(point);
 				break;
 			}
 			case 121:
@@ -1875,7 +1876,7 @@ namespace Menus
 			{
 				int id = reader.GetInt();
 				float scale = reader.GetFloat();
-				foreach (KeyValuePair<Point, Building> item in GameSession.GetInstance().Buildings)
+				foreach (KeyValuePair<Point, Building> item in GameSession.GetInstance().BuildingsByCell)
 				{
 					Building building = item.Value;
 					if (building != null && building.Id == id)
@@ -1894,7 +1895,7 @@ namespace Menus
 				{
 					break;
 				}
-				foreach (KeyValuePair<Point, Building> item in GameSession.GetInstance().Buildings)
+				foreach (KeyValuePair<Point, Building> item in GameSession.GetInstance().BuildingsByCell)
 				{
 					Building building = item.Value;
 					if (building.Id == id)
@@ -1956,7 +1957,7 @@ namespace Menus
 				long stasisTimer = reader.GetLong();
 				string portalId = reader.GetString();
 				int instanceCount = reader.GetInt();
-				if (!GameSession.GetInstance().Buildings.TryGetValue(new Point(x, y), out var building) || building == null)
+				if (!GameSession.GetInstance().BuildingsByCell.TryGetValue(new Point(x, y), out var building) || building == null)
 				{
 					break;
 				}
@@ -2026,7 +2027,7 @@ namespace Menus
 				int x = reader.GetInt();
 				int y = reader.GetInt();
 				long amount = reader.GetLong();
-				if (amount <= 0 || !GameSession.GetInstance().Buildings.TryGetValue(new Point(x, y), out var building))
+				if (amount <= 0 || !GameSession.GetInstance().BuildingsByCell.TryGetValue(new Point(x, y), out var building))
 				{
 					break;
 				}
@@ -2269,7 +2270,7 @@ namespace Menus
 				}
 				if (buildingId >= 0)
 				{
-					foreach (Building building in GameSession.GetInstance().Buildings.Values)
+					foreach (Building building in GameSession.GetInstance().BuildingsByCell.Values)
 					{
 						if (building != null && building.Id == buildingId)
 						{
@@ -2287,7 +2288,7 @@ namespace Menus
 			{
 				Point key = new Point(reader.GetInt(), reader.GetInt());
 				int effect = reader.GetInt();
-				GameSession.GetInstance().ApplyPointEffect(key, effect);
+				GameSession.GetInstance().SetLevelAt(key, effect);
 				break;
 			}
 			case 150:
@@ -2353,7 +2354,7 @@ namespace Menus
 				int rank = reader.GetInt();
 				ItemGrade grade = ItemDefinition.GradeFromByte(reader.GetByte());
 				Point point = new Point(x, y);
-				if (GameSession.GetInstance().Buildings.TryGetValue(point, out var building))
+				if (GameSession.GetInstance().BuildingsByCell.TryGetValue(point, out var building))
 				{
 					List<Texture2D> icons = GameSession.GetInstance().Assets.ItemIcons();
 					Texture2D texture = ((charges >= 0 && charges < icons.Count) ? icons[charges] : null);
@@ -2414,7 +2415,7 @@ namespace Menus
 				int y = reader.GetInt();
 				int itemId = reader.GetInt();
 				Point point = new Point(x, y);
-				if (GameSession.GetInstance().Buildings.TryGetValue(point, out var building))
+				if (GameSession.GetInstance().BuildingsByCell.TryGetValue(point, out var building))
 				{
 					ItemDefinition item = building.Items.FirstOrDefault(entry => entry.Sockets() == itemId);
 					if (item != null)
@@ -2594,7 +2595,7 @@ namespace Menus
 				Point fromKey = new Point(fromX, fromY);
 				Point toKey = new Point(toX, toY);
 				RoomLink roomLink = (RoomLink)property;
-				if (GameSession.GetInstance().Buildings.TryGetValue(fromKey, out var fromBuilding) && GameSession.GetInstance().Buildings.TryGetValue(toKey, out var toBuilding))
+				if (GameSession.GetInstance().BuildingsByCell.TryGetValue(fromKey, out var fromBuilding) && GameSession.GetInstance().BuildingsByCell.TryGetValue(toKey, out var toBuilding))
 				{
 					GameSession.GetInstance().LinkManager.Link(fromBuilding, toBuilding, roomLink);
 				}
@@ -2625,7 +2626,7 @@ namespace Menus
 					byte element = reader.GetByte();
 					byte extra = reader.GetByte();
 					bool echoed = reader.GetBool();
-					foreach (Building building in GameSession.GetInstance().Buildings.Values)
+					foreach (Building building in GameSession.GetInstance().BuildingsByCell.Values)
 					{
 						if (building.Id == id)
 						{
@@ -2651,7 +2652,7 @@ namespace Menus
 				long holdMs = reader.GetLong();
 				float rangeMul = reader.GetFloat();
 				Point key = new Point(keyX, keyY);
-				if (GameSession.GetInstance().Buildings.TryGetValue(key, out var building) && building != null)
+				if (GameSession.GetInstance().BuildingsByCell.TryGetValue(key, out var building) && building != null)
 				{
 					SeekingOrb orb = new SeekingOrb(new Vector2(x, y), building, null, holdMs, rangeMul, true);
 					GameSession.GetInstance().Spawner?.AddHazard(orb);
@@ -2664,11 +2665,11 @@ namespace Menus
 				reader.GetInt();
 				int id = reader.GetInt();
 				string label = reader.GetString();
-				foreach (KeyValuePair<Point, Building> item in GameSession.GetInstance().Buildings)
+				foreach (KeyValuePair<Point, Building> item in GameSession.GetInstance().BuildingsByCell)
 				{
 					if (item.Value.Id == id)
 					{
-						item.Value.SetLabelText(label, true);
+						item.Value.SetTargetName(label, true);
 						break;
 					}
 				}
@@ -2683,12 +2684,12 @@ namespace Menus
 				new Point(reader.GetInt(), reader.GetInt());
 				int id = reader.GetInt();
 				string gateKey = reader.GetString();
-				foreach (KeyValuePair<Point, Building> item in GameSession.GetInstance().Buildings)
+				foreach (KeyValuePair<Point, Building> item in GameSession.GetInstance().BuildingsByCell)
 				{
 					Building building = item.Value;
 					if (building.Id == id)
 					{
-						building.GateKey = (string.IsNullOrEmpty(gateKey) ? null : gateKey);
+						building.DisplayName = (string.IsNullOrEmpty(gateKey) ? null : gateKey);
 						break;
 					}
 				}
@@ -2703,7 +2704,7 @@ namespace Menus
 				new Point(reader.GetInt(), reader.GetInt());
 				int id = reader.GetInt();
 				ElementType element = (ElementType)reader.GetInt();
-				foreach (KeyValuePair<Point, Building> item in GameSession.GetInstance().Buildings)
+				foreach (KeyValuePair<Point, Building> item in GameSession.GetInstance().BuildingsByCell)
 				{
 					Building building = item.Value;
 					if (building.Id == id)
@@ -2732,7 +2733,7 @@ namespace Menus
 						array[i] = value;
 					}
 				}
-				foreach (KeyValuePair<Point, Building> item in GameSession.GetInstance().Buildings)
+				foreach (KeyValuePair<Point, Building> item in GameSession.GetInstance().BuildingsByCell)
 				{
 					Building building = item.Value;
 					if (building.Id == id)
@@ -3589,7 +3590,7 @@ namespace Menus
 			}
 			else
 			{
-				foreach (Building building in GameSession.GetInstance().Buildings.Values)
+				foreach (Building building in GameSession.GetInstance().BuildingsByCell.Values)
 				{
 					if (building.OwnerId != ownerId || key == null)
 					{
@@ -3648,7 +3649,7 @@ namespace Menus
 		private void HalveBuildingLevel(int ownerId)
 		{
 			GameSession.GetInstance().ApplyHalving(ownerId);
-			List<Building> list = GameSession.GetInstance().Buildings.Values.Where((building) => building.IsPlaced() && building.TypeKey == StringTable.ResettableTypeKey() && building.OwnerId == ownerId).OrderBy((building) => building.Id)
+			List<Building> list = GameSession.GetInstance().BuildingsByCell.Values.Where((building) => building.IsPlaced() && building.TypeKey == StringTable.ResettableTypeKey() && building.OwnerId == ownerId).OrderBy((building) => building.Id)
 				.ToList();
 			if (list.Count == 0)
 			{
@@ -4271,10 +4272,10 @@ namespace Menus
 		{
 			if (IsHost)
 			{
-				if (GameSession.GetInstance().Buildings.TryGetValue(point, out var building))
+				if (GameSession.GetInstance().BuildingsByCell.TryGetValue(point, out var building))
 				{
 					building.SetHealth(0L);
-					GameSession.GetInstance().Buildings.Remove(point);
+					GameSession.GetInstance().BuildingsByCell.Remove(point);
 				}
 				NetDataWriter netDataWriter = new NetDataWriter();
 				netDataWriter.Put((byte)12);
@@ -4296,13 +4297,13 @@ namespace Menus
 		{
 			if (IsHost)
 			{
-				if (GameSession.GetInstance().Buildings.TryGetValue(pt, out var value))
+				if (GameSession.GetInstance().BuildingsByCell.TryGetValue(pt, out var value))
 				{
 					if (string.Equals(value.TypeKey, StringTable.CoreTypeKey(), StringComparison.OrdinalIgnoreCase) || value.TypeKey == StringTable.SpawnTypeKey() || value.TypeKey == StringTable.GateTypeKey())
 					{
 						return;
 					}
-					GameSession.GetInstance().Buildings.Remove(pt);
+					GameSession.GetInstance().BuildingsByCell.Remove(pt);
 					if (ReferenceEquals(GameSession.GetInstance().SelectedBuilding(), value))
 					{
 						GameSession.GetInstance().SelectBuilding(null);
@@ -4359,7 +4360,7 @@ namespace Menus
 			{
 				return;
 			}
-			int num = ((!useRelay) ? netManager.ConnectedPeerList.Count : (peerSession?.PeerCount() ?? 0));
+			int num = ((!useRelay) ? netManager.ConnectedPeersCount : (peerSession?.PeerCount() ?? 0));
 			if (num == 0)
 			{
 				return;

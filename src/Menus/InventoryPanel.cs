@@ -293,7 +293,7 @@ internal class InventoryPanel
 		int padding = Math.Max(6, (int)(8f * scale));
 		int gap = Math.Max(8, (int)(10f * scale));
 		int margin = Math.Max(10, (int)(14f * scale));
-		Rectangle board = ((GameSession.GetInstance() != null) ? GameSession.GetInstance().get_Bounds() : Rectangle.Empty);
+		Rectangle board = ((GameSession.GetInstance() != null) ? GameSession.GetInstance().Bounds : Rectangle.Empty);
 		int top;
 		int panelWidth;
 		int left;

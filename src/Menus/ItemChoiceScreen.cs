@@ -260,7 +260,7 @@ internal class ItemChoiceScreen
 		for (int p = this.particles.Count - 1; p >= 0; p--)
 		{
 			this.particles[p].Advance(dt);
-			if (this.particles[p].IsExpired())
+			if (this.particles[p].IsExpired)
 			{
 				this.particles.RemoveAt(p);
 			}
@@ -356,7 +356,7 @@ internal class ItemChoiceScreen
 		spriteBatch.Draw(this.pixel, new Rectangle(0, 0, width, height), Color.Black * (ItemChoiceScreen.BackdropAlpha * this.fadeIn));
 		foreach (Particle particle in this.particles)
 		{
-			float particleAlpha = particle.RemainingFraction() * this.fadeIn * 0.7f;
+			float particleAlpha = particle.RemainingFraction * this.fadeIn * 0.7f;
 			Rectangle glowRect = new Rectangle((int)particle.Position.X - 2, (int)particle.Position.Y - 2, (int)particle.Size + 4, (int)particle.Size + 4);
 			spriteBatch.Draw(this.pixel, glowRect, particle.Tint * (particleAlpha * 0.3f));
 			spriteBatch.Draw(this.pixel, new Rectangle((int)particle.Position.X, (int)particle.Position.Y, (int)particle.Size, (int)particle.Size), particle.Tint * particleAlpha);

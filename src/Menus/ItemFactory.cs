@@ -89,6 +89,15 @@ internal class ItemFactory
   public static List<(Func<Callback>, string, string)> FallbackEntries => ItemFactory.FallbackPool;
 
   /// <summary>
+  /// Saved and received items find their spell by name: consumables first, then the fallback
+  /// spells, then the treasure abilities.
+  /// </summary>
+  public static List<(Func<Callback>, string, string)> SpellPool => ItemFactory.FallbackPool;
+  public static List<(Func<Callback>, string, string)> AbilityPool => ItemFactory.TreasurePool;
+  public static List<(Func<Callback>, string, string)> EquipmentPool => ItemFactory.FallbackPool;
+  public static List<(Func<Callback>, string, string)> TrinketPool => ItemFactory.TreasurePool;
+
+  /// <summary>
   /// The seed is the UTC tick count reduced modulo int.MaxValue, XORed with a random 1000–9999. It
   /// can repeat, and a repeat seed replaces the earlier entry in ItemsById.
   /// </summary>
@@ -153,17 +162,17 @@ internal class ItemFactory
       // passed again, so nothing rolled above is lost.
       item = new ItemDefinition(iconIndex, name, itemRarity, baseValue, icon, bonusB, flatBonus, stock, cappedBonus, 20, 10f, model, modelName, modelDescription, bonusA, bonusC, bonusD);
       // MaxCharges stores the pool index of the spell, not a charge count.
-      item.MaxCharges(new int?(modelIndex));
-      item.IsEnabled(true);
+      item.MaxCharges = new int?(modelIndex);
+      item.IsEnabled = true;
     }
-    item.Sockets(seed);
+    item.Sockets = seed;
     // Charges holds the icon index. Combine reads it back from primary.Charges() to pick the icon.
-    item.Charges(iconIndex);
-    item.Sharpness(sharpness);
+    item.Charges = iconIndex;
+    item.Sharpness = sharpness;
     // An explicit nonzero trait wins; otherwise a trait is rolled with a chance that depends on
     // rarity.
-    item.Trait((byte) trait != (byte) 0 ? trait : TraitUtility.RollTraitWithChance(itemRarity, ItemFactory.Rng));
-    item.Rank(level);
+    item.Traits = (byte) trait != (byte) 0 ? trait : TraitUtility.RollTraitWithChance(itemRarity, ItemFactory.Rng);
+    item.Rank = level;
     // The drawback is applied before the curse tier. ApplyRandomDrawback skips CURSED items
     // anyway.
     ItemFactory.ApplyRandomDrawback(item);
@@ -195,13 +204,13 @@ internal class ItemFactory
     if (model != null)
     {
       item = new ItemDefinition(iconIndex, name, itemRarity, baseValue, icon, bonusB, flatBonus, stock, cappedBonus, 20, 10f, model, modelName, modelDescription, bonusA, bonusC, bonusD);
-      item.MaxCharges(new int?(modelIndex));
+      item.MaxCharges = new int?(modelIndex);
     }
-    item.Sockets(seed);
-    item.Charges(iconIndex);
-    item.Sharpness(sharpness);
-    item.Trait(TraitUtility.RollTraitWithChance(itemRarity, ItemFactory.Rng));
-    item.Rank(level);
+    item.Sockets = seed;
+    item.Charges = iconIndex;
+    item.Sharpness = sharpness;
+    item.Traits = TraitUtility.RollTraitWithChance(itemRarity, ItemFactory.Rng);
+    item.Rank = level;
     ItemFactory.ApplyRandomDrawback(item);
     ElementalEffects.TryApplyRandomEffect(item, ItemFactory.Rng);
     // Unlike CreateItem, any CURSED roll here gets a random tier.
@@ -229,13 +238,13 @@ internal class ItemFactory
     if (model != null)
     {
       item = new ItemDefinition(iconIndex, name, itemRarity, baseValue, icon, bonusB, flatBonus, stock, cappedBonus, 20, 10f, model, modelName, modelDescription, bonusA, bonusC, bonusD);
-      item.MaxCharges(new int?(modelIndex));
+      item.MaxCharges = new int?(modelIndex);
     }
-    item.Sockets(seed);
-    item.Charges(iconIndex);
-    item.Sharpness(sharpness);
-    item.Trait(TraitUtility.RollTraitWithChance(itemRarity, ItemFactory.Rng));
-    item.Rank(level);
+    item.Sockets = seed;
+    item.Charges = iconIndex;
+    item.Sharpness = sharpness;
+    item.Traits = TraitUtility.RollTraitWithChance(itemRarity, ItemFactory.Rng);
+    item.Rank = level;
     ItemFactory.ApplyRandomDrawback(item);
     ElementalEffects.TryApplyRandomEffect(item, ItemFactory.Rng);
     // No tier is assigned here even for CURSED; CreateCursedItem adds it afterwards.
@@ -286,7 +295,7 @@ internal class ItemFactory
     float range = first.Range + second.Range;
     float speed = first.Speed + second.Speed;
     // Sharpness only counts for ItemDefinition inputs; any other IItem adds 0.
-    float sharpness = (!(first is ItemDefinition firstDefinition) ? 0.0f : firstDefinition.Sharpness()) + (!(second is ItemDefinition secondDefinition) ? 0.0f : secondDefinition.Sharpness());
+    float sharpness = (!(first is ItemDefinition firstDefinition) ? 0.0f : firstDefinition.Sharpness) + (!(second is ItemDefinition secondDefinition) ? 0.0f : secondDefinition.Sharpness);
     int iconIndex = primary.Charges;
     // If the primary has no icon, it is looked up from its stored icon index.
     Texture2D icon = primary.Icon ?? GameSession.GetInstance().hiv.bX()[iconIndex];
@@ -300,41 +309,41 @@ internal class ItemFactory
     {
       // The tier, radius, spell, text and charge index are copied from the spell source, not
       // rerolled.
-      item = new ItemDefinition(iconIndex, name, itemRarity, 0.0, icon, value, maxStack, durability, minDamage, modelSource.Tier, modelSource.Radius, modelSource.Model(), modelSource.Tooltip, modelSource.Subtitle(), maxDamage, range, speed);
-      item.MaxCharges(modelSource.MaxCharges);
+      item = new ItemDefinition(iconIndex, name, itemRarity, 0.0, icon, value, maxStack, durability, minDamage, modelSource.Tier, modelSource.Radius, modelSource.Model, modelSource.Tooltip, modelSource.Subtitle, maxDamage, range, speed);
+      item.MaxCharges = modelSource.MaxCharges;
       if (modelSource is ItemDefinition modelDefinition)
-        item.IsEnabled(modelDefinition.IsEnabled());
+        item.IsEnabled = modelDefinition.IsEnabled;
     }
-    item.Charges(iconIndex);
-    item.Rank(level);
-    item.Sharpness(sharpness);
+    item.Charges = iconIndex;
+    item.Rank = level;
+    item.Sharpness = sharpness;
     // Trait priority: a ring with a nonzero trait, then the primary's trait, then the other item's
     // trait, which may be zero.
-    item.Trait(ring != null && (byte) ring.Traits != (byte) 0 ? ring.Traits : ((byte) primary.Traits != (byte) 0 ? primary.Traits : ((object) primary == (object) first ? second.Traits : first.Traits)));
+    item.Traits = ring != null && (byte) ring.Traits != (byte) 0 ? ring.Traits : ((byte) primary.Traits != (byte) 0 ? primary.Traits : ((object) primary == (object) first ? second.Traits : first.Traits));
     // A CURSED result takes its grade from a cursed input, checking the primary first. If neither
     // input is cursed, which can happen after an upgrade, it uses second's Effect().
-    if (item.Rarity() == rarity.CURSED)
-      item.Grade(primary.Rarity == rarity.CURSED ? primary.Effect : (first.Rarity == rarity.CURSED ? first.Effect : second.Effect));
+    if (item.Rarity == rarity.CURSED)
+      item.Effect = primary.Rarity == rarity.CURSED ? primary.Effect : (first.Rarity == rarity.CURSED ? first.Effect : second.Effect);
     // Element priority mirrors trait: a charm with an element, then the primary, then the other
     // item.
-    item.Element(charm != null && (int) charm.Element != 0 ? charm.Element : ((int) primary.Element != 0 ? primary.Element : ((object) primary == (object) first ? second.Element : first.Element)));
+    item.Element = charm != null && (int) charm.Element != 0 ? charm.Element : ((int) primary.Element != 0 ? primary.Element : ((object) primary == (object) first ? second.Element : first.Element));
     // If either input has tags, first checked before second, they override the icon, icon index,
     // name and, when the subtitle is empty, the equip slot.
-    ItemDefinition? tagSource = first is ItemDefinition firstTagged && firstTagged.HasTags() ? firstTagged : (second is ItemDefinition secondTagged && secondTagged.HasTags() ? secondTagged : (ItemDefinition?) null);
+    ItemDefinition? tagSource = first is ItemDefinition firstTagged && firstTagged.HasTags ? firstTagged : (second is ItemDefinition secondTagged && secondTagged.HasTags ? secondTagged : (ItemDefinition?) null);
     if (tagSource != null)
     {
-      item.Tags(tagSource.Tags());
-      item.SetIcon(tagSource.Icon());
-      item.Charges(tagSource.Charges());
-      item.SetName(tagSource.Name());
-      if (string.IsNullOrEmpty(item.Subtitle()))
-        item.EquipSlot(tagSource.Subtitle());
+      item.Tags = tagSource.Tags;
+      item.SetIcon(tagSource.Icon);
+      item.Charges = tagSource.Charges;
+      item.SetName(tagSource.Name);
+      if (string.IsNullOrEmpty(item.Subtitle))
+        item.EquipSlot = tagSource.Subtitle;
     }
     // Only registered combines get a seed. Otherwise Sockets is never set on the result.
     if (register)
     {
       int seed = ItemFactory.CreateSeed();
-      item.Sockets(seed);
+      item.Sockets = seed;
       ItemFactory.ItemsById[seed] = (IItem) item;
     }
     return (IItem) item;
@@ -376,7 +385,7 @@ internal class ItemFactory
     if (item == null)
       return;
     item.Scale(2f);
-    item.Grade((ItemGrade) (byte) ItemFactory.Rng.Next(5));
+    item.Effect = (ItemGrade) (byte) ItemFactory.Rng.Next(5);
   }
 
   private static void ApplyRandomDrawback(ItemDefinition item)
@@ -384,11 +393,11 @@ internal class ItemFactory
     GameSession session = GameSession.GetInstance();
     // There is no drawback without a session, when bR() is false, when hza is 0 or less, for
     // tagged items, or for CURSED items.
-    if (session == null || !session.bR() || session.hza <= 0 || item == null || item.HasTags() || item.Rarity() == rarity.CURSED)
+    if (session == null || !session.bR() || session.hza <= 0 || item == null || item.HasTags || item.Rarity == rarity.CURSED)
       return;
     // Example: RARE at rank 0 gives 1.7 + 1.0 × 0.75 = 2.45, so a penalty of 0.03–0.09 becomes
     // 0.074–0.221 after rounding.
-    double scale = ItemFactory.GetRarityMultiplier(item.Rarity()) + (1.0 + (double) item.Rank() * 0.1) * 0.75;
+    double scale = ItemFactory.GetRarityMultiplier(item.Rarity) + (1.0 + (double) item.Rank * 0.1) * 0.75;
     switch (ItemFactory.Rng.Next(3))
     {
       case 0:
@@ -684,7 +693,7 @@ internal class ItemFactory
   {
     if (caster != null)
       FloatingTextManager.Show($"{caster.lqp}{StringTable.GetString6731()}", StringTable.GetString6732(), caster.ah() + new Vector2(0f, 55f), Color.Gray, false, false, null, false, false, 1f, false, 0f);
-    item.CooldownTimer(item.Radius());
+    item.CooldownTimer = item.Radius;
   }
 
   private static void CastInferno(Building caster, int cost, ItemDefinition item)
@@ -710,7 +719,7 @@ internal class ItemFactory
     // Here the cost and cooldown come after the damage, whereas most spells charge first. Either
     // way, both are applied only when a target exists.
     caster.c(cost);
-    item.CooldownTimer(item.Radius());
+    item.CooldownTimer = item.Radius;
     GameSession.GetInstance().d().SpawnFireNova(center, caster.J(), 70);
     GameSession.GetInstance().d().SpawnFlameJet(origin, 28);
     Vector2 labelPosition = caster.ah() + new Vector2(0f, 55f);
@@ -736,7 +745,7 @@ internal class ItemFactory
       FloatingTextManager.Show($"{caster.lqp}{StringTable.GetString6736()}", StringTable.GetString6737(), target.kfg, Color.LightBlue, false, false, null, false, false, 1f, false, 0f);
     }
     caster.c(cost);
-    item.CooldownTimer(item.Radius());
+    item.CooldownTimer = item.Radius;
     GameSession.GetInstance().d().SpawnSnowflakeBurst(center, caster.J(), Color.LightBlue, 6);
     GameSession.GetInstance().d().SpawnSnowfall(center, caster.J(), 35);
     Vector2 labelPosition = caster.ah() + new Vector2(0f, 55f);
@@ -750,7 +759,7 @@ internal class ItemFactory
     if (targets.Count <= 0)
       return;
     caster.c(cost);
-    item.CooldownTimer(item.Radius());
+    item.CooldownTimer = item.Radius;
     Random random = GameSession.GetInstance().hhk;
     Enemy target = targets[random.Next(targets.Count)];
     long baseDamage = (long) (caster.bF() * 2f);
@@ -779,7 +788,7 @@ internal class ItemFactory
     if (targets.Count <= 0)
       return;
     caster.c(cost);
-    item.CooldownTimer(item.Radius());
+    item.CooldownTimer = item.Radius;
     Random random = GameSession.GetInstance().hhk;
     Enemy target = targets[random.Next(targets.Count)];
     long baseAmount = (long) (caster.bF() * 2f);
@@ -808,7 +817,7 @@ internal class ItemFactory
     if (targets.Count <= 0)
       return;
     caster.c(cost);
-    item.CooldownTimer(item.Radius());
+    item.CooldownTimer = item.Radius;
     // The target is the enemy with the largest A() value; on ties, the first in list order.
     Enemy target = targets.OrderByDescending<Enemy, long>((Func<Enemy, long>) (enemy => enemy.A())).First<Enemy>();
     long baseDamage = (long) (caster.bF() * 4f);
@@ -834,7 +843,7 @@ internal class ItemFactory
     if (targets.Count <= 0)
       return;
     caster.c(cost);
-    item.CooldownTimer(item.Radius());
+    item.CooldownTimer = item.Radius;
     // Example: at hjd 10 the base restore is 20 + 10 × 2 = 40, before item scaling.
     int baseRestore = 20 + GameSession.GetInstance().hjd * 2;
     int restore = (int) item.ScaleFloat(caster, (float) baseRestore);
@@ -869,7 +878,7 @@ internal class ItemFactory
     if (targets.Count <= 0)
       return;
     caster.c(cost);
-    item.CooldownTimer(item.Radius());
+    item.CooldownTimer = item.Radius;
     long baseDamage = (long) (caster.bF() * 2f);
     long damage = item.ScaleLong(caster, baseDamage);
     long totalDealt = 0L;
@@ -903,7 +912,7 @@ internal class ItemFactory
     if (targets.Count <= 0)
       return;
     caster.c(cost);
-    item.CooldownTimer(item.Radius());
+    item.CooldownTimer = item.Radius;
     long baseDamage = (long) (caster.bF() * 3f);
     long damage = item.ScaleLong(caster, baseDamage);
     float slowDuration = item.ScaleFloat(caster, 3f);
@@ -925,9 +934,9 @@ internal class ItemFactory
       foreach (ItemDefinition equipped in ally.lvp)
       {
         // Only cooldowns still running are counted, so resets reflects real changes.
-        if (equipped.CooldownTimer() > 0f)
+        if (equipped.CooldownTimer > 0f)
         {
-          equipped.CooldownTimer(0f);
+          equipped.CooldownTimer = 0f;
           ++resets;
         }
       }
@@ -951,7 +960,7 @@ internal class ItemFactory
     if (targets.Count <= 0)
       return;
     caster.c(cost);
-    item.CooldownTimer(item.Radius());
+    item.CooldownTimer = item.Radius;
     Random random = GameSession.GetInstance().hhk;
     int maxJumps = 7;
     float jumpRange = 250f;
@@ -1001,7 +1010,7 @@ internal class ItemFactory
     if (targets.Count <= 0)
       return;
     caster.c(cost);
-    item.CooldownTimer(item.Radius());
+    item.CooldownTimer = item.Radius;
     Random random = GameSession.GetInstance().hhk;
     long baseDamage = (long) (caster.bF() * 3.5f);
     long damage = item.ScaleLong(caster, baseDamage);

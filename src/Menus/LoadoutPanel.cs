@@ -807,7 +807,7 @@ if (rect.Contains(mouse.Position))
 {
 // Tagged items cannot be equipped. A message and a zero entry are pushed to the session lists
 // instead, and the click is consumed.
-if (item.HasTag())
+if (item.HasTag)
 {
 GameSession.GetInstance().hij.Add(StringTable.aYC());
 GameSession.GetInstance().hik.Add(0f);
@@ -2283,7 +2283,7 @@ break;
 bool hovered = cell.Contains(mouse.Position);
 ItemDefinition item = items[i] as ItemDefinition;
 spriteBatch.Draw(pixel, cell, panelColor * (0.9f * fade));
-Color rarityColor = item != null ? GetRarityColor(item.Rarity()) : accentColor * 0.5f;
+Color rarityColor = item != null ? GetRarityColor(item.Rarity) : accentColor * 0.5f;
 DrawFrame(spriteBatch, cell, hovered ? 2 : 1, (hovered ? Color.Lerp(rarityColor, Color.White, 0.45f) : rarityColor * 0.85f) * fade);
 Texture2D icon = items[i]?.Icon;
 if (icon != null)
@@ -2319,16 +2319,16 @@ spriteBatch.Draw(pixel, cell, panelColor * (0.9f * fade));
 // Equipped items fill slots from the start, and the slots after the last item are drawn as empty
 // frames.
 ItemDefinition item = i < caster.izd.Count ? caster.izd[i] : null;
-Color rarityColor = item != null ? GetRarityColor(item.Rarity()) : accentColor * 0.5f;
+Color rarityColor = item != null ? GetRarityColor(item.Rarity) : accentColor * 0.5f;
 DrawFrame(spriteBatch, cell, hovered ? 2 : 1, (hovered ? Color.Lerp(rarityColor, Color.White, 0.45f) : rarityColor * 0.85f) * fade);
 if (i < caster.izd.Count)
 {
 ItemDefinition equippedItem = caster.izd[i];
-if (equippedItem.Icon() != null)
+if (equippedItem.Icon != null)
 {
-spriteBatch.Draw(equippedItem.Icon(), new Rectangle(cell.X + 4, cell.Y + 4, cell.Width - 8, cell.Height - 8), Color.White * fade);
+spriteBatch.Draw(equippedItem.Icon, new Rectangle(cell.X + 4, cell.Y + 4, cell.Width - 8, cell.Height - 8), Color.White * fade);
 }
-if (equippedItem.HasModel())
+if (equippedItem.HasModel)
 {
 spriteBatch.DrawString(font, StringTable.DT(), new Vector2(cell.X + 4, cell.Y + 2), Color.Gold * fade, 0f, Vector2.Zero, 0.7f, SpriteEffects.None, 0f);
 }

@@ -264,9 +264,9 @@ namespace Menus
                 }
                 // Tags of items already offered go into usedTags so later LootTable rolls in the
                 // same offer can avoid repeats.
-                if (item != null && item.HasTags())
+                if (item != null && item.HasTags)
                 {
-                    usedTags.Add(item.Tags());
+                    usedTags.Add(item.Tags);
                 }
                 if (item == null && this.cursedChance > 0f && random.NextDouble() < (double)this.cursedChance)
                 {
@@ -310,7 +310,7 @@ namespace Menus
             {
                 var key = this.offers[i];
                 int j = i - 1;
-                while (j >= 0 && this.offers[j].Rarity() < key.Rarity())
+                while (j >= 0 && this.offers[j].Rarity < key.Rarity)
                 {
                     this.offers[j + 1] = this.offers[j];
                     j--;
@@ -388,16 +388,16 @@ namespace Menus
                 ItemFactory.AssignRandomTier(item);
             }
 
-            // A form with fixedSlot false uses index as a preset in ItemFactory.A instead of a
+            // A form with fixedSlot false uses index as a preset in ItemFactory.FallbackPool instead of a
             // slot, so both meanings of index must stay in range of their tables.
             if (!fixedSlot)
             {
-                var preset = ItemFactory.A[index];
+                var preset = ItemFactory.FallbackPool[index];
                 item.Configure(preset.Item1(), preset.Item2, preset.Item3);
-                item.MaxCharges(index);
-                item.IsEnabled(false);
-                item.Quantity(20);
-                item.Radius(10f);
+                item.MaxCharges = index;
+                item.IsEnabled = false;
+                item.Quantity = 20;
+                item.Radius = 10f;
             }
 
             return item;
@@ -553,9 +553,9 @@ namespace Menus
             {
                 if (!session.hjb.A(item))
                 {
-                    session.hmh.Add(new LootBeacon(item, session.hjb.kwl, item.Icon()));
+                    session.hmh.Add(new LootBeacon(item, session.hjb.kwl, item.Icon));
                 }
-                session.hij.Add(StringTable.axg() + item.Name() + StringTable.BL());
+                session.hij.Add(StringTable.axg() + item.Name + StringTable.BL());
                 session.hik.Add(0f);
                 session.aO();
             }
@@ -870,8 +870,8 @@ namespace Menus
             {
                 return;
             }
-            Microsoft.Xna.Framework.Color rarityColor = LootPicker.GetRarityColor(item.Rarity());
-            int tier = item.Rarity() switch
+            Microsoft.Xna.Framework.Color rarityColor = LootPicker.GetRarityColor(item.Rarity);
+            int tier = item.Rarity switch
             {
                 rarity.MYTHIC => 2,
                 rarity.LEGENDARY => 3,
@@ -881,7 +881,7 @@ namespace Menus
             };
             // GODLY cards cycle their hue over 4 s, each card offset a little so they do not
             // match.
-            Microsoft.Xna.Framework.Color accent = item.Rarity() == rarity.GODLY ? LootPicker.HsvToColor(((time * 0.25f) + (index * 0.13f)) % 1f, 0.75f, 1f) : rarityColor;
+            Microsoft.Xna.Framework.Color accent = item.Rarity == rarity.GODLY ? LootPicker.HsvToColor(((time * 0.25f) + (index * 0.13f)) % 1f, 0.75f, 1f) : rarityColor;
             Microsoft.Xna.Framework.Color light = Microsoft.Xna.Framework.Color.Lerp(accent, Microsoft.Xna.Framework.Color.White, 0.55f);
             Microsoft.Xna.Framework.Color dark = Microsoft.Xna.Framework.Color.Lerp(accent, Microsoft.Xna.Framework.Color.Black, 0.55f);
             float glow = ((this.phase == SelectionPhase.Revealing && index == this.pickedIndex) ? 1f : hover);
@@ -1003,12 +1003,12 @@ namespace Menus
             {
                 LootPicker.DrawDisc(spriteBatch, pixel, point, 4, accent * (0.9f * alpha), light * alpha);
             }
-            if (item.Icon() is not null)
+            if (item.Icon is not null)
             {
-                spriteBatch.Draw(item.Icon(), new Microsoft.Xna.Framework.Rectangle(icon.X + 8, icon.Y + 8, iconSize, iconSize), Microsoft.Xna.Framework.Color.White * alpha);
+                spriteBatch.Draw(item.Icon, new Microsoft.Xna.Framework.Rectangle(icon.X + 8, icon.Y + 8, iconSize, iconSize), Microsoft.Xna.Framework.Color.White * alpha);
             }
             y = icon.Bottom + 12;
-            string name = item.Name() ?? StringTable.aqR();
+            string name = item.Name ?? StringTable.aqR();
             float nameScale = 1.05f;
             Microsoft.Xna.Framework.Vector2 nameSize = font.MeasureString(name) * nameScale;
             if (nameSize.X > (float)width)
@@ -1041,9 +1041,9 @@ namespace Menus
             }
             LootPicker.DrawOutlinedText(spriteBatch, font, stat, new Microsoft.Xna.Framework.Vector2((float)bounds.Center.X - statSize.X / 2f, y), statScale, StatBlue * alpha, Microsoft.Xna.Framework.Color.Black * (0.8f * alpha));
             y += statSize.Y + 14f;
-            if (item.IsCursed())
+            if (item.IsCursed)
             {
-                string curse = ItemDefinition.GetGradeDescription(item.Effect());
+                string curse = ItemDefinition.GetGradeDescription(item.Effect);
                 float curseScale = 0.85f;
                 Microsoft.Xna.Framework.Vector2 curseSize = font.MeasureString(curse) * curseScale;
                 if (curseSize.X > (float)width)
@@ -1054,8 +1054,8 @@ namespace Menus
                 LootPicker.DrawOutlinedText(spriteBatch, font, curse, new Microsoft.Xna.Framework.Vector2((float)bounds.Center.X - curseSize.X / 2f, y), curseScale, Microsoft.Xna.Framework.Color.DarkOrchid * alpha, Microsoft.Xna.Framework.Color.Black * (0.8f * alpha));
                 y += curseSize.Y + 12f;
             }
-            y = DrawSection(spriteBatch, pixel, font, bounds, left, y, width, alpha, StringTable.axm(), TraitPurple, TraitUtility.GetTraitName(item.Traits()), TraitUtility.GetTraitDescription(item.Traits()), accent, 4);
-            y = DrawSection(spriteBatch, pixel, font, bounds, left, y, width, alpha, StringTable.axN(), Gold, item.Tooltip() ?? StringTable.t(), item.Subtitle() ?? StringTable.t(), accent, 4);
+            y = DrawSection(spriteBatch, pixel, font, bounds, left, y, width, alpha, StringTable.axm(), TraitPurple, TraitUtility.GetTraitName(item.Traits), TraitUtility.GetTraitDescription(item.Traits), accent, 4);
+            y = DrawSection(spriteBatch, pixel, font, bounds, left, y, width, alpha, StringTable.axN(), Gold, item.Tooltip ?? StringTable.t(), item.Subtitle ?? StringTable.t(), accent, 4);
         }
 
         private void DrawOfferDetails(Microsoft.Xna.Framework.Graphics.SpriteBatch spriteBatch, Microsoft.Xna.Framework.Graphics.Texture2D pixel, Microsoft.Xna.Framework.Graphics.SpriteFont font, ItemDefinition item, int index, Microsoft.Xna.Framework.Rectangle bounds, Microsoft.Xna.Framework.Color rarityColor, Microsoft.Xna.Framework.Color accent, Microsoft.Xna.Framework.Color light, float alpha)
@@ -1064,8 +1064,8 @@ namespace Menus
             int left = bounds.X + padding;
             int width = bounds.Width - padding * 2;
             float y = bounds.Y + 14;
-            string header = (item.HasTags() ? StringTable.axn() : item.Summarize());
-            Microsoft.Xna.Framework.Color headerColor = (item.HasTags() ? Gold : rarityColor);
+            string header = (item.HasTags ? StringTable.axn() : item.Summarize());
+            Microsoft.Xna.Framework.Color headerColor = (item.HasTags ? Gold : rarityColor);
             float headerScale = 0.9f;
             Microsoft.Xna.Framework.Vector2 headerSize = font.MeasureString(header) * headerScale;
             if (headerSize.X > (float)width)
@@ -1092,13 +1092,13 @@ namespace Menus
             {
                 LootPicker.DrawDisc(spriteBatch, pixel, point, 4, accent * (0.9f * alpha), light * alpha);
             }
-            if (item.Icon() is not null)
+            if (item.Icon is not null)
             {
-                spriteBatch.Draw(item.Icon(), new Microsoft.Xna.Framework.Rectangle(icon.X + 8, icon.Y + 8, iconSize, iconSize), Microsoft.Xna.Framework.Color.White * alpha);
+                spriteBatch.Draw(item.Icon, new Microsoft.Xna.Framework.Rectangle(icon.X + 8, icon.Y + 8, iconSize, iconSize), Microsoft.Xna.Framework.Color.White * alpha);
             }
 
             y = icon.Bottom + 12;
-            string name = item.Name() ?? StringTable.aqR();
+            string name = item.Name ?? StringTable.aqR();
             float nameScale = 1.05f;
             Microsoft.Xna.Framework.Vector2 nameSize = font.MeasureString(name) * nameScale;
             if (nameSize.X > (float)width)
@@ -1111,14 +1111,14 @@ namespace Menus
 
             // Tagged items show their tags section and skip stats, drawback, element, traits and
             // tooltip.
-            if (item.HasTags())
+            if (item.HasTags)
             {
                 string summary = item.Summarize();
                 float summaryScale = 0.85f;
                 Microsoft.Xna.Framework.Vector2 summarySize = font.MeasureString(summary) * summaryScale;
                 LootPicker.DrawOutlinedText(spriteBatch, font, summary, new Microsoft.Xna.Framework.Vector2((float)bounds.Center.X - summarySize.X / 2f, y), summaryScale, Microsoft.Xna.Framework.Color.Lerp(rarityColor, Microsoft.Xna.Framework.Color.White, 0.35f) * alpha, Microsoft.Xna.Framework.Color.Black * (0.7f * alpha));
                 y += summarySize.Y + 12f;
-                DrawSection(spriteBatch, pixel, font, bounds, left, y, width, alpha, StringTable.axO(), Gold, item.Tags() ?? StringTable.t(), item.Subtitle() ?? StringTable.t(), accent, 8);
+                DrawSection(spriteBatch, pixel, font, bounds, left, y, width, alpha, StringTable.axO(), Gold, item.Tags ?? StringTable.t(), item.Subtitle ?? StringTable.t(), accent, 8);
                 return;
             }
             string stat = DescribeMainStat(item);
@@ -1134,9 +1134,9 @@ namespace Menus
 
             string drawback = DescribeDrawback(item);
             // A cursed item shows its grade text in place of any negative stat.
-            if (item.Rarity() == rarity.CURSED)
+            if (item.Rarity == rarity.CURSED)
             {
-                drawback = ItemDefinition.GetGradeDescription(item.Effect());
+                drawback = ItemDefinition.GetGradeDescription(item.Effect);
             }
             if (drawback is not null)
             {
@@ -1147,14 +1147,14 @@ namespace Menus
                     drawbackScale *= width / drawbackSize.X;
                     drawbackSize = font.MeasureString(drawback) * drawbackScale;
                 }
-                Microsoft.Xna.Framework.Color drawbackColor = (item.Rarity() == rarity.CURSED ? Microsoft.Xna.Framework.Color.DarkOrchid : new Microsoft.Xna.Framework.Color(255, 90, 90));
+                Microsoft.Xna.Framework.Color drawbackColor = (item.Rarity == rarity.CURSED ? Microsoft.Xna.Framework.Color.DarkOrchid : new Microsoft.Xna.Framework.Color(255, 90, 90));
                 LootPicker.DrawOutlinedText(spriteBatch, font, drawback, new Microsoft.Xna.Framework.Vector2((float)bounds.Center.X - drawbackSize.X / 2f, y), drawbackScale, drawbackColor * alpha, Microsoft.Xna.Framework.Color.Black * (0.8f * alpha));
                 y += drawbackSize.Y + 12f;
             }
-            if (item.HasElement())
+            if (item.HasElement)
             {
                 string element = ElementalEffects.DescribeElement(item);
-                Microsoft.Xna.Framework.Color elementColor = ElementalEffects.GetElementColor(item.Element());
+                Microsoft.Xna.Framework.Color elementColor = ElementalEffects.GetElementColor(item.Element);
                 float elementScale = 0.85f;
                 Microsoft.Xna.Framework.Vector2 elementSize = font.MeasureString(element) * elementScale;
                 if (elementSize.X > (float)width)
@@ -1165,13 +1165,13 @@ namespace Menus
                 LootPicker.DrawOutlinedText(spriteBatch, font, element, new Microsoft.Xna.Framework.Vector2((float)bounds.Center.X - elementSize.X / 2f, y), elementScale, Microsoft.Xna.Framework.Color.Lerp(elementColor, Microsoft.Xna.Framework.Color.White, 0.25f) * alpha, Microsoft.Xna.Framework.Color.Black * (0.8f * alpha));
                 y += elementSize.Y + 12f;
             }
-            if (item.Traits() != 0)
+            if (item.Traits != 0)
             {
-                y = DrawSection(spriteBatch, pixel, font, bounds, left, y, width, alpha, StringTable.axm(), TraitPurple, TraitUtility.GetTraitName(item.Traits()), TraitUtility.GetTraitDescription(item.Traits()), accent, 4);
+                y = DrawSection(spriteBatch, pixel, font, bounds, left, y, width, alpha, StringTable.axm(), TraitPurple, TraitUtility.GetTraitName(item.Traits), TraitUtility.GetTraitDescription(item.Traits), accent, 4);
             }
-            if (!string.IsNullOrEmpty(item.Tooltip()))
+            if (!string.IsNullOrEmpty(item.Tooltip))
             {
-                DrawSection(spriteBatch, pixel, font, bounds, left, y, width, alpha, StringTable.axN(), Gold, item.Tooltip(), item.Subtitle() ?? StringTable.t(), accent, 4);
+                DrawSection(spriteBatch, pixel, font, bounds, left, y, width, alpha, StringTable.axN(), Gold, item.Tooltip, item.Subtitle ?? StringTable.t(), accent, 4);
             }
         }
 
@@ -1222,36 +1222,36 @@ namespace Menus
             // Stats are checked in a fixed order and the first positive one wins, so an item with
             // several bonuses shows only the earliest; reordering these lines changes which stat a
             // card advertises.
-            if (item.Weight() > 0d) return $"{StringTable.bm()}{item.Weight().ToString(StringTable.DS())}{StringTable.auS()}";
-            if (item.Durability() > 0) return $"{StringTable.bm()}{item.Durability().ToString(StringTable.DO())}{StringTable.aur()}";
-            if (item.MaxDamage() > 0f) return $"{StringTable.bm()}{(item.MaxDamage() * 100f).ToString(StringTable.DQ())}{StringTable.aLg()}";
-            if (item.Value() > 0f) return $"{StringTable.bm()}{(item.Value() * 100f).ToString(StringTable.DQ())}{StringTable.aVM()}";
-            if (item.MaxStack() > 0) return $"{StringTable.bm()}{item.MaxStack().ToString(StringTable.DO())}{StringTable.aLG()}";
-            if (item.Range() > 0f) return $"{StringTable.bm()}{(item.Range() * 100f).ToString(StringTable.DQ())}{StringTable.aVm()}";
-            if (item.MinDamage() > 0f) return $"{TimeFormatter.FormatRemainder(item.MinDamage())}{StringTable.aVN()}";
-            if (item.Speed() > 0f) return $"{StringTable.bm()}{(item.Speed() * 100f).ToString(StringTable.DQ())}{StringTable.axo()}";
-            if (item.Sharpness() > 0f) return $"{StringTable.bm()}{(item.Sharpness() * 100f).ToString(StringTable.DQ())}{StringTable.aVO()}";
+            if (item.Weight > 0d) return $"{StringTable.bm()}{item.Weight.ToString(StringTable.DS())}{StringTable.auS()}";
+            if (item.Durability > 0) return $"{StringTable.bm()}{item.Durability.ToString(StringTable.DO())}{StringTable.aur()}";
+            if (item.MaxDamage > 0f) return $"{StringTable.bm()}{(item.MaxDamage * 100f).ToString(StringTable.DQ())}{StringTable.aLg()}";
+            if (item.Value > 0f) return $"{StringTable.bm()}{(item.Value * 100f).ToString(StringTable.DQ())}{StringTable.aVM()}";
+            if (item.MaxStack > 0) return $"{StringTable.bm()}{item.MaxStack.ToString(StringTable.DO())}{StringTable.aLG()}";
+            if (item.Range > 0f) return $"{StringTable.bm()}{(item.Range * 100f).ToString(StringTable.DQ())}{StringTable.aVm()}";
+            if (item.MinDamage > 0f) return $"{TimeFormatter.FormatRemainder(item.MinDamage)}{StringTable.aVN()}";
+            if (item.Speed > 0f) return $"{StringTable.bm()}{(item.Speed * 100f).ToString(StringTable.DQ())}{StringTable.axo()}";
+            if (item.Sharpness > 0f) return $"{StringTable.bm()}{(item.Sharpness * 100f).ToString(StringTable.DQ())}{StringTable.aVO()}";
             return StringTable.axP();
         }
 
         // The first negative stat of the item, or null when it has none.
         private static string DescribeDrawback(ItemDefinition item)
         {
-            if (item.MaxDamage() < 0f)
+            if (item.MaxDamage < 0f)
             {
-                return $"{(item.MaxDamage() * 100f).ToString(StringTable.DQ())}{StringTable.aLg()}";
+                return $"{(item.MaxDamage * 100f).ToString(StringTable.DQ())}{StringTable.aLg()}";
             }
-            if (item.Value() < 0f)
+            if (item.Value < 0f)
             {
-                return $"{(item.Value() * 100f).ToString(StringTable.DQ())}{StringTable.aVM()}";
+                return $"{(item.Value * 100f).ToString(StringTable.DQ())}{StringTable.aVM()}";
             }
-            if (item.Range() < 0f)
+            if (item.Range < 0f)
             {
-                return $"{(item.Range() * 100f).ToString(StringTable.DQ())}{StringTable.aVm()}";
+                return $"{(item.Range * 100f).ToString(StringTable.DQ())}{StringTable.aVm()}";
             }
-            if (item.MaxStack() < 0)
+            if (item.MaxStack < 0)
             {
-                return $"{item.MaxStack().ToString(StringTable.DO())}{StringTable.aLG()}";
+                return $"{item.MaxStack.ToString(StringTable.DO())}{StringTable.aLG()}";
             }
             return null;
         }

@@ -133,9 +133,9 @@ namespace Menus
 
             // With no session or no buildings, the totals stay zero but existing players remain
             // listed.
-            if (GameSession.GetInstance()?.Buildings == null) return;
+            if (GameSession.GetInstance()?.BuildingsByCell == null) return;
 
-            foreach (var building in GameSession.GetInstance().Buildings.Values)
+            foreach (var building in GameSession.GetInstance().BuildingsByCell.Values)
             {
                 if (!building.IsActive()) continue;
 

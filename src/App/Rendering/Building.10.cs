@@ -1227,7 +1227,7 @@ namespace App.Rendering
                             building.TryRunAction(true, true);
                             if (GameSession.GetInstance().ActiveDialog != null)
                             {
-                                GameSession.GetInstance().ActiveDialog.A(keyValuePair2.Key, StringTable.eF(), building.CurrentIndex);
+                                GameSession.GetInstance().ActiveDialog.SendObjectTag(keyValuePair2.Key, StringTable.eF(), building.CurrentIndex);
                             }
                             // This is the same offset used for this building's own particles at
                             // 1116, so the effect lines up on each neighbour.

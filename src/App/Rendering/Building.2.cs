@@ -108,7 +108,7 @@ namespace App.Rendering {
                 if (Group == GameSession.GetInstance().LocalPlayer.GroupId())
                     GameSession.GetInstance().LocalPlayer.Gold = (int)Math.Min(GameSession.GetInstance().LocalPlayer.Gold + gold, int.MaxValue);
                 else
-                    GameSession.GetInstance().ActiveDialog?.SendGold(Group, gold);
+                    GameSession.GetInstance().ActiveDialog?.SendHeroGoldChange(Group, gold);
                 GoldEarned += gold;
                 Duration += GoldEarned;
                 Vector2 goldPosition = GetCenter();
@@ -158,11 +158,11 @@ namespace App.Rendering {
                             RefreshAllAuras();
                         // The destroyed message goes out before the damage message for the same
                         // hit.
-                        GameSession.GetInstance().ActiveDialog.SendDestroyed(TilePoint());
+                        GameSession.GetInstance().ActiveDialog.SendObjectRemove(TilePoint());
                     }
 
                     hitFlash = 0.2f;
-                    GameSession.GetInstance().ActiveDialog.SendDamage(TilePoint(), damage, attacker != null ? attacker.Resistance : 0);
+                    GameSession.GetInstance().ActiveDialog.SendObjectSpeedChange(TilePoint(), damage, attacker != null ? attacker.Resistance : 0);
                 }
             }
             else {
@@ -753,7 +753,7 @@ namespace App.Rendering {
             if (healed > 0) {
                 FloatingTextManager.Show($"{CurrentIndex}{StringTable.ahF()}", $"{StringTable.bm()}{healed}", GetAnchorPoint() + new Vector2(0, -40), Color.CornflowerBlue, false, false, null, false, false, 1f, false, 0f);
                 // The healed amount is also sent to peers when a dialog is open.
-                GameSession.GetInstance().ActiveDialog?.SendHeal(TilePoint(), healed);
+                GameSession.GetInstance().ActiveDialog?.SendObjectHit(TilePoint(), healed);
             }
         }
     }

@@ -381,7 +381,7 @@ namespace App.Rendering
 					{
 						Point cache = GameSession.GetInstance().BuildingsByCell.FirstOrDefault(this.IsSelf).Key;
 						Point cache2 = GameSession.GetInstance().BuildingsByCell.FirstOrDefault(this.IsLinkedEntry).Key;
-						GameSession.GetInstance().ActiveDialog.A(cache, cache2, Menus.g.A);
+						GameSession.GetInstance().ActiveDialog.SendTileLink(cache, cache2, Menus.g.A);
 					}
 					GameSession.GetInstance().Board.A(this, this.Link, Menus.g.A);
 					this.Link = null;
@@ -462,7 +462,7 @@ namespace App.Rendering
 				projectile.A(this.PrimaryElement);
 				projectile.D(isCritical);
 				this.Projectiles.Add(projectile);
-				GameSession.GetInstance().ActiveDialog?.A(CurrentIndex, enemy.Position, vector, damage, false, false, 150f, (int)this.PrimaryElement, 0, isCritical);
+				GameSession.GetInstance().ActiveDialog?.SendWaveSpawn(CurrentIndex, enemy.Position, vector, damage, false, false, 150f, (int)this.PrimaryElement, 0, isCritical);
 			}
 			this.attackCooldown = this.AttackInterval();
 		}
@@ -548,7 +548,7 @@ namespace App.Rendering
 				item.D(isCritical2);
 				this.Projectiles.Add(item);
 				GameSession.GetInstance().GetParticleSystem().SpawnExplosionParticles(vector, 10, this.tint, 0.7f);
-				GameSession.GetInstance().ActiveDialog?.A(this.CurrentIndex, vector, value, damage2, false, true, this.DetectRange, (int)this.PrimaryElement, 1, isCritical2);
+				GameSession.GetInstance().ActiveDialog?.SendWaveSpawn(this.CurrentIndex, vector, value, damage2, false, true, this.DetectRange, (int)this.PrimaryElement, 1, isCritical2);
 			}
 			else if (attackType == StringTable.jc())
 			{
@@ -566,7 +566,7 @@ namespace App.Rendering
 				item2.D(isCritical3);
 				this.Projectiles.Add(item2);
 				GameSession.GetInstance().GetParticleSystem().SpawnExplosionParticles(vector, 14, this.tint, 0.8f);
-				GameSession.GetInstance().ActiveDialog?.A(this.CurrentIndex, vector, value, damage3, false, true, this.DetectRange, (int)this.PrimaryElement, 1, isCritical3);
+				GameSession.GetInstance().ActiveDialog?.SendWaveSpawn(this.CurrentIndex, vector, value, damage3, false, true, this.DetectRange, (int)this.PrimaryElement, 1, isCritical3);
 			}
 			else if (attackType == StringTable.jI())
 			{
@@ -581,7 +581,7 @@ namespace App.Rendering
 				this.Projectiles.Add(item3);
 				GameSession.GetInstance().GetParticleSystem().SpawnExplosionParticles(vector, 12, this.tint, 0.7f);
 				GameSession.GetInstance().GetParticleSystem().SpawnUpwardParticles(vector, 6, this.tint, 1.2f, 1f);
-				GameSession.GetInstance().ActiveDialog?.A(this.CurrentIndex, vector, value, damage4, false, false, 0f, (int)this.PrimaryElement, 1, isCritical4);
+				GameSession.GetInstance().ActiveDialog?.SendWaveSpawn(this.CurrentIndex, vector, value, damage4, false, false, 0f, (int)this.PrimaryElement, 1, isCritical4);
 			}
 			else if (this.IsSelected)
 			{
@@ -624,7 +624,7 @@ namespace App.Rendering
 				this.ApplyProjectileBuffs(l2);
 				this.SpawnFireProjectiles(l2, vector, value, num2, true, this.DetectRange);
 				this.ApplyTickEffects();
-				GameSession.GetInstance().ActiveDialog?.A(this.CurrentIndex, vector, value, num2, flag, true, this.DetectRange, (int)this.PrimaryElement, 0, isCritical5);
+				GameSession.GetInstance().ActiveDialog?.SendWaveSpawn(this.CurrentIndex, vector, value, num2, flag, true, this.DetectRange, (int)this.PrimaryElement, 0, isCritical5);
 			}
 			else
 			{
@@ -673,7 +673,7 @@ namespace App.Rendering
 				this.ApplyProjectileBuffs(l2);
 				this.SpawnFireProjectiles(l2, vector, value, num4, false, 0f);
 				this.ApplyTickEffects();
-				GameSession.GetInstance().ActiveDialog?.A(this.CurrentIndex, vector, value, num4, flag, false, 0f, (int)this.PrimaryElement, 0, isCritical6);
+				GameSession.GetInstance().ActiveDialog?.SendWaveSpawn(this.CurrentIndex, vector, value, num4, flag, false, 0f, (int)this.PrimaryElement, 0, isCritical6);
 			}
 		}
 

@@ -423,7 +423,7 @@ public partial class Building
           }
           HealTimer = 0f;
         }
-        if (!(GameSession.GetInstance().ActiveDialog == null || (GameSession.GetInstance().GetIsReady() && GameSession.GetInstance().ActiveDialog.AllowsSpawns)) ||
+        if (!(GameSession.GetInstance().ActiveDialog == null || (GameSession.GetInstance().GetIsReady() && GameSession.GetInstance().ActiveDialog.IsHost)) ||
             !GameSession.GetInstance().IsLevelActive || GameSession.GetInstance().ActionTaken || GameSession.GetInstance().ActiveLevel == null)
           return;
         SpawnTimer += elapsed;
@@ -675,7 +675,7 @@ public partial class Building
       this.Counts[index]++;
       if (!silent)
       {
-        GameSession.GetInstance().ActiveDialog?.SyncCounts(this.TilePoint(), this.CurrentIndex, this.Counts);
+        GameSession.GetInstance().ActiveDialog?.SendTileAttributes(this.TilePoint(), this.CurrentIndex, this.Counts);
       }
       return true;
   }
@@ -693,7 +693,7 @@ public partial class Building
       this.Counts[index] += added;
       if (!silent)
       {
-        GameSession.GetInstance().ActiveDialog?.SyncCounts(this.TilePoint(), this.CurrentIndex, this.Counts);
+        GameSession.GetInstance().ActiveDialog?.SendTileAttributes(this.TilePoint(), this.CurrentIndex, this.Counts);
       }
       return added;
   }
@@ -701,7 +701,7 @@ public partial class Building
       Array.Clear(this.Counts, 0, this.Counts.Length);
       if (!silent)
       {
-        GameSession.GetInstance().ActiveDialog?.SyncCounts(this.TilePoint(), this.CurrentIndex, this.Counts);
+        GameSession.GetInstance().ActiveDialog?.SendTileAttributes(this.TilePoint(), this.CurrentIndex, this.Counts);
       }
   }
   public void SetCounts(int[] counts) {

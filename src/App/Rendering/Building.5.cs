@@ -184,7 +184,7 @@ public partial class Building
         volley.SetElement(this.PrimaryElement());
         volley.SetCritical(volleyCrit);
         this.Projectiles.Add(volley);
-        GameSession.GetInstance().ActiveDialog?.BroadcastProjectile(this.CurrentIndex, screenCenter, v, volleyDamage, true, false, 0, (int)PrimaryElement(), 3, volleyCrit);
+        GameSession.GetInstance().ActiveDialog?.SendWaveSpawn(this.CurrentIndex, screenCenter, v, volleyDamage, true, false, 0, (int)PrimaryElement(), 3, volleyCrit);
     }
 
     private void FireSpreadVolley(Enemy enemy)
@@ -220,7 +220,7 @@ public partial class Building
                 first = bolt;
                 firstDamage = boltDamage;
             }
-            GameSession.GetInstance().ActiveDialog?.BroadcastProjectile(this.CurrentIndex, center, dir, boltDamage, false, false, 0, 5, 0, boltCrit);
+            GameSession.GetInstance().ActiveDialog?.SendWaveSpawn(this.CurrentIndex, center, dir, boltDamage, false, false, 0, 5, 0, boltCrit);
         }
 
         // Fire projectiles spawn once per volley, along the unspread aim line, using the first
@@ -260,7 +260,7 @@ public partial class Building
                 first = shard;
                 firstDamage = cDamage;
             }
-            GameSession.GetInstance().ActiveDialog?.BroadcastProjectile(this.CurrentIndex, center, dir, cDamage, false, false, 0, 5, 0, crl);
+            GameSession.GetInstance().ActiveDialog?.SendWaveSpawn(this.CurrentIndex, center, dir, cDamage, false, false, 0, 5, 0, crl);
         }
 
         if (first != null) this.SpawnFireProjectiles(first, center, v, firstDamage, false, 0f);
@@ -292,7 +292,7 @@ public partial class Building
         this.Projectiles.Add(wave);
         GameSession.GetInstance().GetParticleSystem().SpawnExplosionParticles(center, 16, this.tint, 1f);
         GameSession.GetInstance().GetParticleSystem().SpawnUpwardParticles(center, 8, this.tint, 1.4f, 1f);
-        GameSession.GetInstance().ActiveDialog?.BroadcastProjectile(this.CurrentIndex, center, v, depthDamage, false, true, DetectRange(), (int)PrimaryElement(), 0, depthCrit);
+        GameSession.GetInstance().ActiveDialog?.SendWaveSpawn(this.CurrentIndex, center, v, depthDamage, false, true, DetectRange(), (int)PrimaryElement(), 0, depthCrit);
         this.attackCooldown = AttackInterval();
     }
 
@@ -318,7 +318,7 @@ public partial class Building
         ApplyTickEffects();
         GameSession.GetInstance().GetParticleSystem().SpawnExplosionParticles(center, 14, tint, 0.9f);
         GameSession.GetInstance().GetParticleSystem().SpawnUpwardParticles(center, 8, Color.LightBlue, 1.2f, 1f);
-        GameSession.GetInstance().ActiveDialog?.BroadcastProjectile(this.CurrentIndex, center, v, damage, false, true, DetectRange(), (int)PrimaryElement(), 0, crit);
+        GameSession.GetInstance().ActiveDialog?.SendWaveSpawn(this.CurrentIndex, center, v, damage, false, true, DetectRange(), (int)PrimaryElement(), 0, crit);
         this.attackCooldown = AttackInterval();
     }
 
@@ -343,7 +343,7 @@ public partial class Building
         current.SetCritical(crit);
         this.Projectiles.Add(current);
         GameSession.GetInstance().GetParticleSystem().SpawnExplosionParticles(center, 10, this.tint, 0.7f);
-        GameSession.GetInstance().ActiveDialog?.BroadcastProjectile(this.CurrentIndex, center, v, damage, false, this.IsSelected(), DetectRange(), (int)PrimaryElement(), 0, crit);
+        GameSession.GetInstance().ActiveDialog?.SendWaveSpawn(this.CurrentIndex, center, v, damage, false, this.IsSelected(), DetectRange(), (int)PrimaryElement(), 0, crit);
         this.attackCooldown = AttackInterval();
     }
 
@@ -372,7 +372,7 @@ public partial class Building
         this.Projectiles.Add(slam);
         this.SpawnFireProjectiles(slam, origin, v, damage, true, this.DetectRange());
         ApplyTickEffects();
-        GameSession.GetInstance().ActiveDialog?.BroadcastProjectile(this.CurrentIndex, origin, v, damage, false, true, DetectRange(), (int)PrimaryElement(), 2, crit);
+        GameSession.GetInstance().ActiveDialog?.SendWaveSpawn(this.CurrentIndex, origin, v, damage, false, true, DetectRange(), (int)PrimaryElement(), 2, crit);
     }
 
     internal void FireBeamFan(Enemy enemy, int waves = 1, float spread = 0.3f, float spawnOff = 8f, float maxD = 500f, float speed = 1200f, float radius = 100f)
@@ -408,7 +408,7 @@ public partial class Building
             tsunami.SetBlocking(this.IsBlocking);
             tsunami.SetCritical(crit);
             this.Projectiles.Add(tsunami);
-            GameSession.GetInstance().ActiveDialog?.BroadcastProjectile(this.CurrentIndex, center, dir, waveDamage, false, this.IsSelected(), this.DetectRange(), (int)this.PrimaryElement(), 4, crit);
+            GameSession.GetInstance().ActiveDialog?.SendWaveSpawn(this.CurrentIndex, center, dir, waveDamage, false, this.IsSelected(), this.DetectRange(), (int)this.PrimaryElement(), 4, crit);
         }
     }
 
@@ -455,7 +455,7 @@ public partial class Building
             tsunami.SetTint(baseColor);
             tsunami.SetCritical(crit);
             this.Projectiles.Add(tsunami);
-            GameSession.GetInstance().ActiveDialog?.BroadcastProjectile(this.CurrentIndex, origin, dir, depthDamage, false, this.IsSelected(), this.DetectRange(), (int)this.PrimaryElement(), 4, crit);
+            GameSession.GetInstance().ActiveDialog?.SendWaveSpawn(this.CurrentIndex, origin, dir, depthDamage, false, this.IsSelected(), this.DetectRange(), (int)this.PrimaryElement(), 4, crit);
         }
     }
 

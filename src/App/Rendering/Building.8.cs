@@ -320,7 +320,7 @@ namespace App.Rendering
 				item.SlowFactor = this.DamageScale();
 				item.SlowDuration = 4f;
 				this.Projectiles.Add(item);
-				GameSession.GetInstance().ActiveDialog?.A(this.CurrentIndex, origin, direction, damage, true, false, 0f, (int)this.PrimaryElement(), 0, isCrit);
+				GameSession.GetInstance().ActiveDialog?.SendWaveSpawn(this.CurrentIndex, origin, direction, damage, true, false, 0f, (int)this.PrimaryElement(), 0, isCrit);
 			}
 			Building.Candidates.Clear();
 			GameSession.GetInstance().GetParticleSystem().SpawnExplosionParticles(origin, charged ? 26 : 12, Building.GlowColor, charged ? 1.4f : 0.8f);
@@ -824,7 +824,7 @@ namespace App.Rendering
 				if (!free && GameSession.GetInstance().ActiveDialog != null)
 				{
 					Point key = GameSession.GetInstance().BuildingsByCell.FirstOrDefault(new Func<KeyValuePair<Point, Building>, bool>(this.IsOwnEntry)).Key;
-					GameSession.GetInstance().ActiveDialog.A(key, StringTable.EN(), this.CurrentIndex);
+					GameSession.GetInstance().ActiveDialog.SendObjectTag(key, StringTable.EN(), this.CurrentIndex);
 					return;
 				}
 			}
@@ -856,7 +856,7 @@ namespace App.Rendering
 				if (!free && GameSession.GetInstance().ActiveDialog != null)
 				{
 					Point key = GameSession.GetInstance().BuildingsByCell.FirstOrDefault(new Func<KeyValuePair<Point, Building>, bool>(this.IsOwnedBy)).Key;
-					GameSession.GetInstance().ActiveDialog.A(key, StringTable.EO(), this.CurrentIndex);
+					GameSession.GetInstance().ActiveDialog.SendObjectTag(key, StringTable.EO(), this.CurrentIndex);
 					return;
 				}
 			}
@@ -946,7 +946,7 @@ namespace App.Rendering
 				if (!free && GameSession.GetInstance().ActiveDialog != null)
 				{
 					Point key = GameSession.GetInstance().BuildingsByCell.FirstOrDefault(new Func<KeyValuePair<Point, Building>, bool>(this.IsSameElement)).Key;
-					GameSession.GetInstance().ActiveDialog.A(key, StringTable.Em(), this.CurrentIndex);
+					GameSession.GetInstance().ActiveDialog.SendObjectTag(key, StringTable.Em(), this.CurrentIndex);
 					return;
 				}
 			}
@@ -987,7 +987,7 @@ namespace App.Rendering
 				if (!free && GameSession.GetInstance().ActiveDialog != null)
 				{
 					Point key = GameSession.GetInstance().BuildingsByCell.FirstOrDefault(new Func<KeyValuePair<Point, Building>, bool>(this.MatchesSelf)).Key;
-					GameSession.GetInstance().ActiveDialog.A(key, StringTable.aFC(), this.CurrentIndex);
+					GameSession.GetInstance().ActiveDialog.SendObjectTag(key, StringTable.aFC(), this.CurrentIndex);
 					return;
 				}
 			}
@@ -1053,7 +1053,7 @@ namespace App.Rendering
 				if (!free && GameSession.GetInstance().ActiveDialog != null)
 				{
 					Point key = GameSession.GetInstance().BuildingsByCell.FirstOrDefault(new Func<KeyValuePair<Point, Building>, bool>(this.HasSelfValue)).Key;
-					GameSession.GetInstance().ActiveDialog.A(key, StringTable.aIg(), this.CurrentIndex);
+					GameSession.GetInstance().ActiveDialog.SendObjectTag(key, StringTable.aIg(), this.CurrentIndex);
 					return;
 				}
 			}

@@ -38,7 +38,7 @@ namespace App.Rendering
 				{
 					// If no cell maps to this building, the default Point is used.
 					Point key = System.Linq.Enumerable.FirstOrDefault<System.Collections.Generic.KeyValuePair<Point, Building>>(GameSession.GetInstance().BuildingsByCell, ReferencesSelf).Key;
-					GameSession.GetInstance().ActiveDialog.A(key, StringTable.EM(), CurrentIndex);
+					GameSession.GetInstance().ActiveDialog.SendObjectTag(key, StringTable.EM(), CurrentIndex);
 				}
 			}
 			else

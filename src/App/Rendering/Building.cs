@@ -369,7 +369,7 @@ namespace App.Rendering
       this.targetCleared = this.targetName == null;
       if (silent)
         return;
-      GameSession.GetInstance().ActiveDialog?.A(this.TilePoint(), this.CurrentIndex, this.targetName ?? StringTable.t());
+      GameSession.GetInstance().ActiveDialog?.SendObjectLabel(this.TilePoint(), this.CurrentIndex, this.targetName ?? StringTable.t());
     }
 
     public List<string> CollectTargetNames()
@@ -453,7 +453,7 @@ namespace App.Rendering
         long applied = this.ApplyIncomingDamage(whole);
         if (applied <= 0L)
           return;
-        GameSession.GetInstance().ActiveDialog?.a(this.TilePoint(), applied);
+        GameSession.GetInstance().ActiveDialog?.SendObjectHit(this.TilePoint(), applied);
       }
     }
 

@@ -67,9 +67,9 @@ namespace App.Rendering
         public static bool HasSkill(Building building, string upgradeKey)
         {
             if (building == null) return false;
-            if (building.unlockedElementTreeSet != null && building.unlockedElementTreeSet.Contains(upgradeKey)) return true;
+            if (building.Tags != null && building.Tags.Contains(upgradeKey)) return true;
             var session = GameSession.GetInstance();
-            return session != null && session.HasWaveElement(building.playerHandle, upgradeKey);
+            return session != null && session.HasWaveElement(building.Group, upgradeKey);
         }
         public static bool HasSkillById(int playerHandle, string upgradeKey)
         {

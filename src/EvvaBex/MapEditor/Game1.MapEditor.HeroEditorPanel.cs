@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using Core;
-using EvvaBex.UnitManager;
 namespace EvvaBex.MapEditor
 {
     /// <summary>

@@ -5,7 +5,6 @@ using System.Linq;
 using System.Text.Json;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
-using EvvaBex.UnitManager;
 namespace EvvaBex.MapEditor
 {
     internal static class MapEditorSaveLoad

@@ -27,7 +27,9 @@ namespace EvvaBex.SaveLoad
             try
             {
                 var json  = JsonSerializer.Serialize(data);
-                var bytes = ProtectedData.Protect(Encoding.UTF8.GetBytes(json), null, DataProtectionScope.CurrentUser);
+                // DPAPI exists only on Windows; elsewhere the file in the user's own folder holds
+                // the JSON as it is.
+                var bytes = OperatingSystem.IsWindows() ? ProtectedData.Protect(Encoding.UTF8.GetBytes(json), null, DataProtectionScope.CurrentUser) : Encoding.UTF8.GetBytes(json);
                 File.WriteAllBytes(GetPath(), bytes);
             }
             catch (Exception) { }
@@ -40,7 +42,7 @@ namespace EvvaBex.SaveLoad
                 var path = GetPath();
                 if (!File.Exists(path)) return null;
                 var bytes = File.ReadAllBytes(path);
-                var json  = Encoding.UTF8.GetString(ProtectedData.Unprotect(bytes, null, DataProtectionScope.CurrentUser));
+                var json  = Encoding.UTF8.GetString(OperatingSystem.IsWindows() ? ProtectedData.Unprotect(bytes, null, DataProtectionScope.CurrentUser) : bytes);
                 var data  = JsonSerializer.Deserialize<AccountData>(json);
                 if (data == null || string.IsNullOrEmpty(data.Token)) return null;
                 return data;
