@@ -258,13 +258,13 @@ internal class ParticleSystem
         if (glowTex == null || activeParticles.Count == 0) return;
 
         sb.Begin(SpriteSortMode.Deferred, BlendState.Additive, SamplerState.LinearClamp,
-            null, null, null, GameSession.GetTransformationMatrix());
+            null, null, null, GameSession.GetUiScaleMatrix());
 
         int total = activeParticles.Count;
         for (int i = 0; i < total; i++)
         {
             Particle p = activeParticles[i];
-            if (p.IsDead()) continue;
+            if (p.IsDead) continue;
 
             // A non-positive MaxLife is treated as full life, so there is no division by zero.
             float lifeRatio = p.MaxLife > 0f ? MathHelper.Clamp(p.Life / p.MaxLife, 0f, 1f) : 1f;
@@ -756,7 +756,7 @@ internal class ParticleSystem
         for (int read = 0; read < total; read++)
         {
             Particle p = activeParticles[read];
-            if (p.IsDead())
+            if (p.IsDead)
             {
                 // A dead particle is returned to its pool in the same pass that removes it from
                 // the live list, so it is never in both.
@@ -784,7 +784,7 @@ internal class ParticleSystem
             if (p.IsSpawned)
             {
                 hasGlow = true;
-                if (p.Texture() != particleTexture) allGlowsShareTexture = false;
+                if (p.Texture != particleTexture) allGlowsShareTexture = false;
             }
             else
             {
@@ -795,7 +795,7 @@ internal class ParticleSystem
         if (!hasGlow) return;
 
         GameSession game = GameSession.GetInstance();
-        Effect fx = game != null ? game.Assets?.AdditiveGlowEffect : null;
+        Effect fx = game != null ? game.textures?.AdditiveGlowEffect : null;
         // Without the effect or a camera the batch is never ended or restarted, so the caller's
         // state is kept.
         if (fx == null || game.Camera == null)
@@ -826,9 +826,9 @@ internal class ParticleSystem
             foreach (Particle p in activeParticles)
             {
                 if (!p.IsSpawned) continue;
-                if (p.Texture() != boundTex)
+                if (p.Texture != boundTex)
                 {
-                    boundTex = p.Texture();
+                    boundTex = p.Texture;
                     fx.Parameters["TexSize"]?.SetValue(new Vector2(boundTex.Width, boundTex.Height));
                 }
                 p.Draw(spriteBatch);
@@ -895,7 +895,7 @@ internal class ParticleSystem
             Particle q = activeParticles[i];
             // Small, unboosted particles are skipped: a scale under 3 with a boost of 1 or less
             // adds no light.
-            if (q.IsDead() || q.Scale < 3f && q.Alpha <= 1f) continue;
+            if (q.IsDead || q.Scale < 3f && q.Alpha <= 1f) continue;
             float t = q.MaxLife > 0f ? MathHelper.Clamp(q.Life / q.MaxLife, 0f, 1f) : 1f;
             // Example: scale 10 gives a radius of 230, and a glowing particle gets 345.
             float f = 110f + q.Scale * 12f;
@@ -1115,7 +1115,7 @@ internal class ParticleSystem
     private void DrawRingWaves(SpriteBatch sb)
     {
         if (ringWaves.Count == 0) return;
-        Texture2D pixel = GameSession.GetInstance().Assets.PixelTexture();
+        Texture2D pixel = GameSession.GetInstance().textures.PixelTexture();
         if (pixel == null) return;
 
         foreach (RingWave w in ringWaves)

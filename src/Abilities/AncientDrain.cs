@@ -66,11 +66,11 @@ public class AncientDrain : Menus.Ability
                         // centre.
                         float t = i / (float)particleSteps;
                         Microsoft.Xna.Framework.Vector2 stepPos = Microsoft.Xna.Framework.Vector2.Lerp(playerCenter, bossCenter, t);
-                        Core.GameSession.GetInstance().GetParticles().SpawnExplosionParticles(stepPos, 3, this.Tint, 0.4f);
+                        Core.GameSession.GetInstance().GetParticleSystem().SpawnExplosionParticles(stepPos, 3, this.Tint, 0.4f);
                     }
 
                     // Drain effect on player
-                    Core.GameSession.GetInstance().GetParticles().SpawnUpwardParticles(playerCenter, 8, new Microsoft.Xna.Framework.Color(100, 50, 150), 40f, 1.0f);
+                    Core.GameSession.GetInstance().GetParticleSystem().SpawnUpwardParticles(playerCenter, 8, new Microsoft.Xna.Framework.Color(100, 50, 150), 40f, 1.0f);
                 }
             }
         }
@@ -81,7 +81,7 @@ public class AncientDrain : Menus.Ability
             bossObstacleData.Heal(healAmount);
 
             // Powerful purple healing burst
-            Core.GameSession.GetInstance().GetParticles().SpawnSpiralParticles(bossObstacleData.Position + new Microsoft.Xna.Framework.Vector2(125f, 125f), 30, this.Tint, 1.0f);
+            Core.GameSession.GetInstance().GetParticleSystem().SpawnSpiralParticles(bossObstacleData.Position + new Microsoft.Xna.Framework.Vector2(125f, 125f), 30, this.Tint, 1.0f);
 
             // Dark ability particles
             for (int i = 0; i < 12; i++)
@@ -91,7 +91,7 @@ public class AncientDrain : Menus.Ability
                     (float)System.Math.Cos(angle),
                     (float)System.Math.Sin(angle)
                 ) * 80f;
-                Core.GameSession.GetInstance().GetParticles().SpawnExplosionParticles(
+                Core.GameSession.GetInstance().GetParticleSystem().SpawnExplosionParticles(
                     bossObstacleData.Position + new Microsoft.Xna.Framework.Vector2(125f, 125f) + spawnOffset,
                     4,
                     Microsoft.Xna.Framework.Color.DarkMagenta,

@@ -42,7 +42,7 @@ namespace Abilities
 
                     // The particles are offset from each target's position by 150 on each axis.
                     Vector2 effectPos = enemyBullet.Position + new Vector2(150f, 150f);
-                    GameSession.GetInstance().d().SpawnExplosionParticles(effectPos, 15, Tint, 0.8f);
+                    GameSession.GetInstance().GetParticleSystem().SpawnExplosionParticles(effectPos, 15, Tint, 0.8f);
                 }
             }
 
@@ -52,8 +52,8 @@ namespace Abilities
                 return false;
             }
 
-            GameSession.GetInstance().d().SpawnExplosionParticles(p.Position, 30, Tint, 1.2f);
-            AudioManager.PlaySoundAt(GameSession.GetInstance().hiz.E(), 2f, p.Position, GameSession.GetInstance().hju.A(), 5000f);
+            GameSession.GetInstance().GetParticleSystem().SpawnExplosionParticles(p.Position, 30, Tint, 1.2f);
+            AudioManager.PlaySoundAt(GameSession.GetInstance().EffectHost.E(), 2f, p.Position, GameSession.GetInstance().Camera2.A(), 5000f);
 
             return true;
         }

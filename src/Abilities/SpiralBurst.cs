@@ -25,11 +25,11 @@ namespace Abilities
         /// </summary>
         public override bool Trigger(Enemy p, List<Creature> e)
         {
-            p.A(0.5f, 0.5f, 5f);
+            p.ApplyDamageReduction(0.5f, 0.5f, 5f);
 
             // The spiral centre is offset from p.Position by 125 on each axis; the ring below uses the
             // same centre.
-            GameSession.GetInstance().d().SpawnSpiralParticles(p.Position + new Vector2(125f, 125f),
+            GameSession.GetInstance().GetParticleSystem().SpawnSpiralParticles(p.Position + new Vector2(125f, 125f),
                 25, Tint, 1f);
 
             // Eight bursts are placed a quarter pi apart on a circle of radius 100; for example, i
@@ -38,11 +38,11 @@ namespace Abilities
             {
                 float angle = i * MathHelper.TwoPi / 8f;
                 Vector2 offset = new Vector2((float)System.Math.Cos(angle), (float)System.Math.Sin(angle)) * 100f;
-                GameSession.GetInstance().d().SpawnExplosionParticles(p.Position + new Vector2(125f, 125f) + offset,
+                GameSession.GetInstance().GetParticleSystem().SpawnExplosionParticles(p.Position + new Vector2(125f, 125f) + offset,
                     5, Color.Cyan, 0.5f);
             }
 
-            AudioManager.PlaySoundAt(GameSession.GetInstance().hiz.o(), 1.5f, p.Position, GameSession.GetInstance().hju.A(), 5000f);
+            AudioManager.PlaySoundAt(GameSession.GetInstance().EffectHost.o(), 1.5f, p.Position, GameSession.GetInstance().Camera2.A(), 5000f);
 
             return true;
         }

@@ -29,7 +29,7 @@ public class StoneQuake : Menus.Ability
     public override bool Trigger(Effects2.Enemy obstacleData, System.Collections.Generic.List<Effects2.Creature> players)
     {
         // Cap damage at 50
-        obstacleData.CapDamage(ObstacleSize, ObstacleDuration);
+        obstacleData.SetBoost(ObstacleSize, ObstacleDuration);
 
         // The cast to long truncates, so a MaxHealth below 20 heals 0 while the damage cap still
         // applies.
@@ -37,8 +37,8 @@ public class StoneQuake : Menus.Ability
         obstacleData.Heal(healAmount);
 
         // Ground erupts with stone debris!
-        Core.GameSession.GetInstance().GetParticles().SpawnUpwardParticles(obstacleData.Position + new Microsoft.Xna.Framework.Vector2(125f, 200f), 10, this.Tint, 60f, 1.0f);
-        Core.GameSession.GetInstance().GetParticles().SpawnExplosionParticles(obstacleData.Position + new Microsoft.Xna.Framework.Vector2(125f, 125f), 8, new Microsoft.Xna.Framework.Color(100, 80, 60), 0.6f);
+        Core.GameSession.GetInstance().GetParticleSystem().SpawnUpwardParticles(obstacleData.Position + new Microsoft.Xna.Framework.Vector2(125f, 200f), 10, this.Tint, 60f, 1.0f);
+        Core.GameSession.GetInstance().GetParticleSystem().SpawnExplosionParticles(obstacleData.Position + new Microsoft.Xna.Framework.Vector2(125f, 125f), 8, new Microsoft.Xna.Framework.Color(100, 80, 60), 0.6f);
 
         // Add notification
         Core.GameSession.GetInstance().Notifications.Add($"{App.Strings.StringTable.GetString6778()}{healAmount.ToString(App.Strings.StringTable.GetNumberFormat())}{App.Strings.StringTable.GetMessageSuffix()}");

@@ -37,9 +37,9 @@ public class ThornVolley : Menus.Ability
         long healAmount = System.Math.Max(50L, (long)(bossObstacleData.MaxHealth * HealRatio));
         // Clamped to at least 1 so a low-damage boss still yields a nonzero value; a Damage of 3
         // gives 0.6, raised to 1.
-        long healPerSecond = System.Math.Max(1L, (long)(bossObstacleData.Damage * Padding));
+        long healPerSecond = System.Math.Max(1L, (long)(bossObstacleData.BaseDamage * Padding));
         // Derived from the boss's Speed, not its health, plus 50.
-        int totemMaxHealth = bossObstacleData.Speed + 50;
+        int totemMaxHealth = bossObstacleData.BaseSpeed + 50;
 
         // Spawn 3 totems in a triangle pattern
         for (int i = 0; i < TotemArraySize; i++)
@@ -62,9 +62,9 @@ public class ThornVolley : Menus.Ability
 
             // Each totem carries half the boss reward, so all three together give one and a half
             // times it.
-            totem.SetStats(healAmount, totemMaxHealth, healPerSecond, bossObstacleData.GetReward() / 2L);
-            // A PathIndex of -1 and Kind 10 mark the totem apart from path-following enemies.
-            totem.PathIndex = -1;
+            totem.SetBaseStats(healAmount, totemMaxHealth, healPerSecond, bossObstacleData.GetLastHitTick() / 2L);
+            // A Lane of -1 and Kind 10 mark the totem apart from path-following enemies.
+            totem.Lane = -1;
             totem.Kind = 10;
 
             // Totems are queued rather than added at once, so they join the enemy list through the
@@ -72,11 +72,11 @@ public class ThornVolley : Menus.Ability
             totemManager.QueueEnemy(totem);
 
             // Totem spawn effect
-            Core.GameSession.GetInstance().GetParticles().SpawnExplosionParticles(spawnPosition, 10, this.Tint, 0.5f);
+            Core.GameSession.GetInstance().GetParticleSystem().SpawnExplosionParticles(spawnPosition, 10, this.Tint, 0.5f);
         }
 
         // Forest storm effect
-        Core.GameSession.GetInstance().GetParticles().SpawnSpiralParticles(bossObstacleData.Position + new Microsoft.Xna.Framework.Vector2(125f, 125f), 20, this.Tint, 1.0f);
+        Core.GameSession.GetInstance().GetParticleSystem().SpawnSpiralParticles(bossObstacleData.Position + new Microsoft.Xna.Framework.Vector2(125f, 125f), 20, this.Tint, 1.0f);
 
         // Play forest heal sound
         Effects2.AudioManager.PlaySoundAt(Core.GameSession.GetInstance().Sounds.GetRumbleSound(), 1.8f, bossObstacleData.Position, Core.GameSession.GetInstance().Camera.GetCenter(), 5000f);

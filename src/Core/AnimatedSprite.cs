@@ -135,7 +135,7 @@ public class AnimatedSprite
     {
         // Picks a random event sheet; EventNames must not be empty or Next(0) yields 0 and the
         // index throws.
-        this.currentSheet = this.spriteSet.EventNames[GameSession.GetInstance().hhk.Next(this.spriteSet.EventNames.Length)];
+        this.currentSheet = this.spriteSet.EventNames[GameSession.GetInstance().random.Next(this.spriteSet.EventNames.Length)];
         this.state = AnimationState.Playing;
         this.frame = 0;
         this.frameTimer = 0f;
@@ -146,7 +146,7 @@ public class AnimatedSprite
     public void StartMoving(Vector2 target, float duration = 1.1f)
     {
         this.FaceTowards(target);
-        this.currentSheet = this.spriteSet.EventNames[GameSession.GetInstance().hhk.Next(this.spriteSet.EventNames.Length)];
+        this.currentSheet = this.spriteSet.EventNames[GameSession.GetInstance().random.Next(this.spriteSet.EventNames.Length)];
         this.state = AnimationState.Playing;
         this.frame = 0;
         this.frameTimer = 0f;

@@ -203,12 +203,12 @@ public partial class ArtCatalog
 
 	public Texture2D GetTexture20()
 	{
-		return img;
+		return texture159;
 	}
 
 	private void SetTexture20(Texture2D fa)
 	{
-		img = fa;
+		texture159 = fa;
 	}
 
 	public Texture2D GetTexture212()
@@ -422,12 +422,12 @@ public partial class ArtCatalog
 
 	public Texture2D GetTexture412()
 	{
-		return inc;
+		return texture180;
 	}
 
 	private void SetTexture412(Texture2D fa)
 	{
-		inc = fa;
+		texture180 = fa;
 	}
 
 	public Texture2D GetTexture42()
@@ -618,12 +618,12 @@ public partial class ArtCatalog
 
 	public Texture2D GetTexture572()
 	{
-		return inv;
+		return texture196;
 	}
 
 	private void SetTexture572(Texture2D fa)
 	{
-		inv = fa;
+		texture196 = fa;
 	}
 
 	public Texture2D GetTexture582()

@@ -156,7 +156,7 @@ namespace Core
             // GetTexture632(), so both their count and their order matter to whatever indexes this
             // list. This has to stay below the loads of those textures and of tiles 02, 03 and 07,
             // or the list would capture unset values.
-            GetTileList().AddRange(new Texture2D[] { GetTexture612(), GetTexture612(), GetTexture612(), GetTexture612(), GetTexture612(), GetTexture612(), GetTexture612(), GetTile04(), GetTile04(), GetTile04(), GetTexture632(), GetTexture632(), GetTile02(), GetTile03(), GetTile07() });
+            GetFrameTextures().AddRange(new Texture2D[] { GetTexture612(), GetTexture612(), GetTexture612(), GetTexture612(), GetTexture612(), GetTexture612(), GetTexture612(), GetTile04(), GetTile04(), GetTile04(), GetTexture632(), GetTexture632(), GetTile02(), GetTile03(), GetTile07() });
             SetTile26(contentManager.Load<Texture2D>(StringTable.Lr()));
             SetTile27(contentManager.Load<Texture2D>(StringTable.LS()));
             SetTile28(contentManager.Load<Texture2D>(StringTable.Ls()));
@@ -419,7 +419,7 @@ namespace Core
             {
                 if (!GetTextureLookup().ContainsKey(upgrade.Name))
                 {
-                    GetTextureLookup()[upgrade.Name] = fa.Load<Texture2D>(upgrade.DisplayName());
+                    GetTextureLookup()[upgrade.Name] = fa.Load<Texture2D>(upgrade.DisplayName);
                 }
             }
 

@@ -349,15 +349,15 @@ namespace Core {
 			// With an active layout the reach is 3000; otherwise it is the scaled damage, but at
 			// least 400.
 			float num = GameSession.GetInstance().HasActiveLayout() ? 3000f : Math.Max(ScaledDamage(), 400f);
-			bool flag = Appearance.IsPlaying();
-			foreach (ItemDefinition item in Abilities) {
-				if (item.HasModel() || !string.IsNullOrEmpty(item.Tooltip())) {
-					if (item.CooldownTimer() > 0f) {
-						item.CooldownTimer(item.CooldownTimer() - ca);
+			bool flag = Appearance.IsPlaying;
+			foreach (Items.ItemDefinition item in Abilities) {
+				if (item.HasModel || !string.IsNullOrEmpty(item.Tooltip)) {
+					if (item.CooldownTimer > 0f) {
+						item.CooldownTimer = item.CooldownTimer - ca;
 						continue;
 					}
 					// This item is held back once more than 30% of the spawn ticks have elapsed.
-					if (item.Tooltip() == StringTable.WD() && GetSpawnTicks() > 0 && GetElapsedTicks() > (long)(GetSpawnTicks() * 0.3)) {
+					if (item.Tooltip == StringTable.WD() && GetSpawnTicks() > 0 && GetElapsedTicks() > (long)(GetSpawnTicks() * 0.3)) {
 						continue;
 					}
 					if (flag || curseTimer > 0f || FrostTimer4 > 0f) {
@@ -386,7 +386,7 @@ namespace Core {
 					BuffActive = true;
 					CastSpell(item, d, vector, num, tileMap);
 					BuffActive = false;
-					item.CooldownTimer(item.Radius());
+					item.CooldownTimer = item.Radius;
 				}
 			}
 		}

@@ -42,10 +42,10 @@ namespace Core
                     this.CurseTickTimer = 0.15f;
                     foreach (Enemy enemy in session.ActiveLevel.h().Values)
                     {
-                        if (enemy.IsAlive() && this.IsTargetable(enemy) && !(Vector2.Distance(this.Position, this.GetPosition(enemy)) > 170f))
+                        if (enemy.IsAlive() && this.IsTargetable(enemy) && !(Vector2.Distance(this.Position, GetPosition(enemy)) > 170f))
                         {
                             this.ApplyHitDamage(enemy, this.GetCriticalDamage());
-                            particles?.SpawnGlowingExplosionParticles(this.GetPosition(enemy), 6, curseColor, 0.8f);
+                            particles?.SpawnGlowingExplosionParticles(GetPosition(enemy), 6, curseColor, 0.8f);
                         }
                     }
                 }
@@ -89,7 +89,7 @@ namespace Core
                     long auraDamage = Math.Max(1L, (long)(this.GetCriticalDamage() * 0.3));
                     foreach (Enemy enemy in session.ActiveLevel.h().Values)
                     {
-                        if (enemy.IsAlive() && this.IsTargetable(enemy) && Vector2.Distance(this.BlastCenter, this.GetPosition(enemy)) <= 700f)
+                        if (enemy.IsAlive() && this.IsTargetable(enemy) && Vector2.Distance(this.BlastCenter, GetPosition(enemy)) <= 700f)
                         {
                             session.ApplyDamage(enemy, 1.1f, auraDamage);
                         }
@@ -109,7 +109,7 @@ namespace Core
                     Color frostColor = new Color(150, 225, 255);
                     foreach (Enemy enemy in session.ActiveLevel.h().Values)
                     {
-                        if (enemy.IsAlive() && this.IsTargetable(enemy) && Vector2.Distance(this.FrostCenter, this.GetPosition(enemy)) <= 800f)
+                        if (enemy.IsAlive() && this.IsTargetable(enemy) && Vector2.Distance(this.FrostCenter, GetPosition(enemy)) <= 800f)
                         {
                             session.ApplyKnockback(enemy, 0.4f, 0.6f);
                         }
@@ -171,7 +171,7 @@ namespace Core
                     }
                     else if (!anyOffLane)
                     {
-                        Vector2 victimPosition = this.GetPosition(victim);
+                        Vector2 victimPosition = GetPosition(victim);
                         particles?.SpawnImplosion(victimPosition, 160f, 10, new Color(130, 255, 150));
                         particles?.SpawnGlowingUpwardParticles(victimPosition, 8, new Color(130, 255, 150), 1.2f);
                         // Victims are finished here only while no living enemy has a negative
@@ -244,7 +244,7 @@ namespace Core
                     Enemy target = this.FindNearestTarget(this.Position, 1100f, session.Grid).Item1;
                     if (target != null)
                     {
-                        Vector2 targetPosition = this.GetPosition(target);
+                        Vector2 targetPosition = GetPosition(target);
                         Color pillarColor = new Color(215, 225, 255);
                         particles?.SpawnDivinePillar(targetPosition, 18, Color.White, pillarColor, 420f, 40f);
                         particles?.SpawnGlowingExplosionParticles(targetPosition, 10, pillarColor, 1f);
@@ -279,10 +279,10 @@ namespace Core
                     Color chainColor = new Color(200, 40, 70);
                     for (int link = 0; link < this.ChainedEnemies.Count; link++)
                     {
-                        Vector2 from = this.GetPosition(this.ChainedEnemies[link]);
+                        Vector2 from = GetPosition(this.ChainedEnemies[link]);
                         // The modulo wraps the last link back to the first, closing the loop; with
                         // two enemies the same pair is drawn in both directions.
-                        Vector2 to = this.GetPosition(this.ChainedEnemies[(link + 1) % this.ChainedEnemies.Count]);
+                        Vector2 to = GetPosition(this.ChainedEnemies[(link + 1) % this.ChainedEnemies.Count]);
                         particles?.SpawnTracerLine(from, to, chainColor, 10);
                         if (link == 0)
                         {
@@ -307,7 +307,7 @@ namespace Core
                     {
                         if (enemy.IsAlive() && this.IsTargetable(enemy))
                         {
-                            Vector2 enemyPosition = this.GetPosition(enemy);
+                            Vector2 enemyPosition = GetPosition(enemy);
                             Vector2 pull = this.ImplosionCenter - enemyPosition;
                             float distance = pull.Length();
                             // Only enemies between 50 and 900 units are pulled, so the division by
@@ -363,7 +363,7 @@ namespace Core
                         // the set is emptied only when the spin ends.
                         if (enemy.IsAlive() && this.IsTargetable(enemy) && !this.HitEnemyIds.Contains(enemy.Coins))
                         {
-                            Vector2 offset = this.GetPosition(enemy) - this.Position;
+                            Vector2 offset = GetPosition(enemy) - this.Position;
                             float distance = offset.Length();
                             if (!(distance > beamRange) && !(distance < 1f))
                             {
@@ -375,7 +375,7 @@ namespace Core
                                 {
                                     this.HitEnemyIds.Add(enemy.Coins);
                                     this.ApplyHitDamage(enemy, this.SpinDamage);
-                                    particles?.SpawnGlowingExplosionParticles(this.GetPosition(enemy), 6, beamColor, 0.8f);
+                                    particles?.SpawnGlowingExplosionParticles(GetPosition(enemy), 6, beamColor, 0.8f);
                                 }
                             }
                         }

@@ -154,22 +154,22 @@ namespace Core
 				for (int index = FrostMotes.Count - 1; index >= 0; index--)
 				{
 					FlameBolt mote = FrostMotes[index];
-					mote.jjs -= deltaTime;
-					if (mote.jjs <= 0f)
+					mote.Lifetime -= deltaTime;
+					if (mote.Lifetime <= 0f)
 					{
-						particles?.SpawnGlowingExplosionParticles(mote.A, 10, moteColor, 0.9f);
+						particles?.SpawnGlowingExplosionParticles(mote.Position, 10, moteColor, 0.9f);
 						FrostMotes.RemoveAt(index);
 						continue;
 					}
-					mote.B += deltaTime * 0.6f;
+					mote.Angle += deltaTime * 0.6f;
 					// The orbit is an ellipse 220 wide and 154 tall, turning at 0.6 rad/s.
-					Vector2 orbitPoint = Position + new Vector2(MathF.Cos(mote.B), MathF.Sin(mote.B) * 0.7f) * 220f;
+					Vector2 orbitPoint = Position + new Vector2(MathF.Cos(mote.Angle), MathF.Sin(mote.Angle) * 0.7f) * 220f;
 					// The blend factor is capped at 1 so a long frame lands on the orbit point
 					// rather than past it.
-					mote.A = Vector2.Lerp(mote.A, orbitPoint, Math.Min(1f, deltaTime * 5f));
+					mote.Position = Vector2.Lerp(mote.Position, orbitPoint, Math.Min(1f, deltaTime * 5f));
 
-					mote.a -= deltaTime;
-					if (mote.a > 0f)
+					mote.Cooldown -= deltaTime;
+					if (mote.Cooldown > 0f)
 					{
 						continue;
 					}
@@ -182,7 +182,7 @@ namespace Core
 							continue;
 						}
 
-						float distance = Vector2.Distance(mote.A, GetPosition(enemy));
+						float distance = Vector2.Distance(mote.Position, GetPosition(enemy));
 						if (distance < nearestDistance)
 						{
 							nearestDistance = distance;
@@ -197,37 +197,37 @@ namespace Core
 					}
 
 					// The refire delay never drops below 0.35 s, whatever the attack speed.
-					mote.a = Math.Max(0.35f, AttackSpeed() * 1.5f);
+					mote.Cooldown = Math.Max(0.35f, AttackSpeed() * 1.5f);
 					Vector2 targetPosition = GetPosition(nearest);
 					// Far targets, or any target while ShouldStopTimers holds, get a projectile.
 					// Near ones are hit directly.
 					if (ShouldStopTimers() || nearestDistance > 260f)
 					{
-						QueueStrike(mote.A, targetPosition - mote.A, moteDamage, 0.85f, 1600f);
+						QueueStrike(mote.Position, targetPosition - mote.Position, moteDamage, 0.85f, 1600f);
 					}
 					else
 					{
 						ApplyHitDamage(nearest, moteDamage);
 						SpawnRipple(targetPosition, false);
 					}
-					particles?.SpawnCustomParticle(mote.A, new Vector2(0, -60f), 0.25f, moteColor, 6f, 1f, 0f);
+					particles?.SpawnCustomParticle(mote.Position, new Vector2(0, -60f), 0.25f, moteColor, 6f, 1f, 0f);
 				}
 			}
 
 			for (int index = TargetMarkers.Count - 1; index >= 0; index--)
 			{
 				FrostShard shard = TargetMarkers[index];
-				shard.jjt -= deltaTime;
+				shard.Lifetime -= deltaTime;
 				Color shardColor = new Color(255, 200, 90);
-				if (shard.jjt <= 0f)
+				if (shard.Lifetime <= 0f)
 				{
-					particles?.SpawnGlowingExplosionParticles(shard.A, 14, shardColor, 1f);
-					particles?.SpawnShockwaveRing(shard.A, 200f, shardColor, 0.4f, 8f);
+					particles?.SpawnGlowingExplosionParticles(shard.Position, 14, shardColor, 1f);
+					particles?.SpawnShockwaveRing(shard.Position, 200f, shardColor, 0.4f, 8f);
 					TargetMarkers.RemoveAt(index);
 					continue;
 				}
-				shard.a -= deltaTime;
-				if (!(shard.a <= 0f))
+				shard.Cooldown -= deltaTime;
+				if (!(shard.Cooldown <= 0f))
 				{
 					continue;
 				}
@@ -241,7 +241,7 @@ namespace Core
 						continue;
 					}
 
-					float distance = Vector2.Distance(shard.A, GetPosition(enemy));
+					float distance = Vector2.Distance(shard.Position, GetPosition(enemy));
 					if (distance < nearestDistance)
 					{
 						nearestDistance = distance;
@@ -251,67 +251,67 @@ namespace Core
 				if (nearest == null)
 				{
 					// Retry the search after 0.1 s instead of every frame.
-					shard.a = 0.1f;
+					shard.Cooldown = 0.1f;
 					continue;
 				}
 
-				shard.a = BetaFactor;
-				QueueStrike(shard.A + new Vector2(0, -60f), GetPosition(nearest) - shard.A, GetCriticalDamage(), 0.9f, 1600f);
-				particles?.SpawnGlowingParticles(shard.A + new Vector2(0, -60f), 2, shardColor, 0.5f);
+				shard.Cooldown = BetaFactor;
+				QueueStrike(shard.Position + new Vector2(0, -60f), GetPosition(nearest) - shard.Position, GetCriticalDamage(), 0.9f, 1600f);
+				particles?.SpawnGlowingParticles(shard.Position + new Vector2(0, -60f), 2, shardColor, 0.5f);
 			}
 
 			for (int index = SpinningBolts.Count - 1; index >= 0; index--)
 			{
 				HomingFlame flame = SpinningBolts[index];
 				Color flameColor = new Color(255, 120, 40);
-				if (flame.jjv != null)
+				if (flame.Target != null)
 				{
 					// An attached flame is dropped as soon as its host dies.
-					if (!flame.jjv.IsAlive())
+					if (!flame.Target.IsAlive())
 					{
 						SpinningBolts.RemoveAt(index);
 						continue;
 					}
-					flame.jju -= deltaTime;
-					flame.A = GetPosition(flame.jjv) + new Vector2(0, -20f);
-					flame.jjw -= deltaTime;
-					if (flame.jjw <= 0f)
+					flame.Lifetime -= deltaTime;
+					flame.Position = GetPosition(flame.Target) + new Vector2(0, -20f);
+					flame.TickTimer -= deltaTime;
+					if (flame.TickTimer <= 0f)
 					{
-						flame.jjw = 0.5f;
+						flame.TickTimer = 0.5f;
 						// Each tick deals half of jjx, never less than 1.
-						ApplyHitDamage(flame.jjv, Math.Max(1L, flame.jjx / 2L));
-						if (flame.jjv.IsAlive())
+						ApplyHitDamage(flame.Target, Math.Max(1L, flame.Damage / 2L));
+						if (flame.Target.IsAlive())
 						{
-							session.ApplyKnockback(flame.jjv, 0.01f, 0.6f);
+							session.ApplyKnockback(flame.Target, 0.01f, 0.6f);
 						}
-						particles?.SpawnFlameJet(flame.A, 3);
+						particles?.SpawnFlameJet(flame.Position, 3);
 					}
-					if (flame.jju <= 0f)
+					if (flame.Lifetime <= 0f)
 					{
-						particles?.SpawnGlowingExplosionParticles(flame.A, 8, flameColor, 0.8f);
+						particles?.SpawnGlowingExplosionParticles(flame.Position, 8, flameColor, 0.8f);
 						SpinningBolts.RemoveAt(index);
 					}
 					continue;
 				}
 
-				flame.jju -= deltaTime;
-				flame.A += flame.a * 900f * deltaTime;
+				flame.Lifetime -= deltaTime;
+				flame.Position += flame.Velocity * 900f * deltaTime;
 				if (random.NextDouble() < 0.7)
 				{
-					particles?.SpawnCustomParticle(flame.A, -flame.a * 120f + new Vector2(0, -40f), BetaFactor, flameColor, 8f, 1f, 0f);
+					particles?.SpawnCustomParticle(flame.Position, -flame.Velocity * 120f + new Vector2(0, -40f), BetaFactor, flameColor, 8f, 1f, 0f);
 				}
 				bool attached = false;
 				foreach (Enemy enemy in session.ActiveLevel.h().Values)
 				{
-					if (!enemy.IsAlive() || !IsTargetable(enemy) || Vector2.Distance(flame.A, GetPosition(enemy)) > 90f + enemy.Level * 0.5f)
+					if (!enemy.IsAlive() || !IsTargetable(enemy) || Vector2.Distance(flame.Position, GetPosition(enemy)) > 90f + enemy.Level * 0.5f)
 					{
 						continue;
 					}
 
-					flame.jjv = enemy;
-					flame.jju = 4f;
+					flame.Target = enemy;
+					flame.Lifetime = 4f;
 					// Zeroing the tick timer makes the first burn land on the next frame.
-					flame.jjw = 0f;
+					flame.TickTimer = 0f;
 					session.ApplyKnockback(enemy, 0.01f, 4f);
 					particles?.SpawnGlowingExplosionParticles(GetPosition(enemy), 10, flameColor, 1f);
 					FloatingTextManager.Show($"{StringTable.Wg()}{enemy.Coins}", StringTable.WH(), GetPosition(enemy) + new Vector2(0, -90f), flameColor,
@@ -320,7 +320,7 @@ namespace Core
 					break;
 				}
 				// An attached flame gets a fresh 4 s, so only unattached flames expire here.
-				if (!attached && flame.jju <= 0f)
+				if (!attached && flame.Lifetime <= 0f)
 				{
 					SpinningBolts.RemoveAt(index);
 				}
@@ -408,8 +408,8 @@ namespace Core
 						Color.White, new Color(255, 150, 60));
 					delayedActions.Add(new DelayedAction
 					{
-						A = 0.4f,
-						jka = strike.Execute
+						Delay = 0.4f,
+						Callback = strike.Execute
 					});
 				}
 			}
@@ -530,15 +530,15 @@ namespace Core
 
 			int cursedCount = 0;
 			int plainCursedCount = 0;
-			foreach (ItemDefinition ability in Abilities)
+			foreach (Items.ItemDefinition ability in Abilities)
 			{
-				if (ability == null || !ability.IsCursed())
+				if (ability == null || !ability.IsCursed)
 				{
 					continue;
 				}
 
 				cursedCount++;
-				if (ability.Effect() == 0)
+				if (ability.Effect == 0)
 				{
 					plainCursedCount++;
 				}

@@ -122,7 +122,7 @@ public partial class Caster
                     SpawnRingParticles(Position, 220f, areaFlash.Tint);
                     // Runs 0.18 later. areaFlash keeps its Targeting and Tint for that call, so it
                     // must not be reused.
-                    delayedActions.Add(new() { A = 0.18f, jka = areaFlash.Execute });
+                    delayedActions.Add(new() { Delay = 0.18f, Callback = areaFlash.Execute });
                     FloatingTextManager.Show(StringTable.Wy() + GetLevel(), '+', selfH, Position + new Vector2(0f, -110f), areaFlash.Tint, false, false, null, false, false, 1f, false);
                     return;
                 }
@@ -277,8 +277,8 @@ public partial class Caster
                         // Meteors fall 0.25 apart: 0, 0.25, …, 1.75. Each one's effects follow 0.4
                         // later, so the last fires at 2.15.
                         float delay = meteor * 0.25f;
-                        delayedActions.Add(new() { A = delay, jka = strike.Execute });
-                        delayedActions.Add(new() { A = delay + 0.4f, jka = strike.ApplyEffects });
+                        delayedActions.Add(new() { Delay = delay, Callback = strike.Execute });
+                        delayedActions.Add(new() { Delay = delay + 0.4f, Callback = strike.ApplyEffects });
                     }
                     FloatingTextManager.Show(StringTable.Wz() + GetLevel(), StringTable.wA(), Position + new Vector2(0f, -190f), Color.OrangeRed, false, false, null, false, false, 1.4f, false, 0f);
                     return;
@@ -317,7 +317,7 @@ public partial class Caster
                         hit.State.Targeting.Particles?.SpawnGlowingSpiralParticles(GetPosition(hit.Target), 6, hit.State.Tint, 0.9f);
                         // Hit i fires at BetaFactor + 0.1 × i, so ten hits span 0.9 after the
                         // first.
-                        delayedActions.Add(new() { A = BetaFactor + hitIndex * 0.1f, jka = hit.Execute });
+                        delayedActions.Add(new() { Delay = BetaFactor + hitIndex * 0.1f, Callback = hit.Execute });
                     }
                     FloatingTextManager.Show(StringTable.wb() + GetLevel(), StringTable.wC(), Position + new Vector2(0f, -190f), meteorState.Tint, false, false, null, false, false, 1.4f, false, 0f);
                     return;
@@ -414,17 +414,17 @@ public partial class Caster
                     // The two motes sit 260 on either side of the caster, across the aim
                     // direction.
                     Vector2 perp = new Vector2(-far.Y, far.X) * 260f;
-                    ArcaneMote weaver = new() { A = Position + perp, jjy = 4f, jjz = targeting.ComputeDamage(2f) };
-                    ArcaneMote twin = new() { A = Position - perp, jjy = 4f, jjz = targeting.ComputeDamage(2f) };
+                    ArcaneMote weaver = new() { Position = Position + perp, Timer = 4f, Damage = targeting.ComputeDamage(2f) };
+                    ArcaneMote twin = new() { Position = Position - perp, Timer = 4f, Damage = targeting.ComputeDamage(2f) };
                     ArcaneMotes.Add(weaver);
                     ArcaneMotes.Add(twin);
                     int weaverIndex = 0;
                     foreach (var u in FindEnemiesInRange(Position, ChainRange))
-                        GameSession.GetInstance().MoveActorTo(u, weaverIndex++ % 2 == 0 ? weaver.A : twin.A, 4f);
-                    targeting.Particles?.SpawnShockwaveRing(weaver.A, 400f, arcColor, 0.5f, 10f);
-                    targeting.Particles?.SpawnShockwaveRing(twin.A, 400f, arcColor, 0.5f, 10f);
-                    targeting.Particles?.SpawnGlowingSpiralParticles(weaver.A, 12, arcColor, 1.3f);
-                    targeting.Particles?.SpawnGlowingSpiralParticles(twin.A, 12, arcColor, 1.3f);
+                        GameSession.GetInstance().MoveActorTo(u, weaverIndex++ % 2 == 0 ? weaver.Position : twin.Position, 4f);
+                    targeting.Particles?.SpawnShockwaveRing(weaver.Position, 400f, arcColor, 0.5f, 10f);
+                    targeting.Particles?.SpawnShockwaveRing(twin.Position, 400f, arcColor, 0.5f, 10f);
+                    targeting.Particles?.SpawnGlowingSpiralParticles(weaver.Position, 12, arcColor, 1.3f);
+                    targeting.Particles?.SpawnGlowingSpiralParticles(twin.Position, 12, arcColor, 1.3f);
                     FloatingTextManager.Show(StringTable.wf() + GetLevel(), StringTable.wG(), Position + new Vector2(0f, -190f), arcColor, false, false, null, false, false, 1.4f, false, 0f);
                     return;
                 }
@@ -540,7 +540,7 @@ public partial class Caster
                         // Places motes at 0°, 120° and 240°, each 220 out, with a start offset of
                         // BetaFactor × index.
                         float angle = MathF.PI * 2f * tIndex / 3f;
-                        FrostMotes.Add(new() { A = Position + new Vector2(MathF.Cos(angle), MathF.Sin(angle)) * 220f, jjs = 6f, a = BetaFactor * tIndex, B = angle });
+                        FrostMotes.Add(new() { Position = Position + new Vector2(MathF.Cos(angle), MathF.Sin(angle)) * 220f, Lifetime = 6f, Cooldown = BetaFactor * tIndex, Angle = angle });
                     }
                     targeting.Particles?.SpawnShockwaveRing(Position, 400f, thornColor, 0.5f, 10f);
                     targeting.Particles?.SpawnGlowingSpiralParticles(Position, 18, thornColor, 1.5f);
@@ -550,7 +550,7 @@ public partial class Caster
                 case var spell when spell == StringTable.Wq():
                 {
                     var brandColor = new Color(255, 200, 90);
-                    TargetMarkers.Add(new() { A = Position, jjt = 8f, a = 0.2f });
+                    TargetMarkers.Add(new() { Position = Position, Lifetime = 8f, Cooldown = 0.2f });
                     targeting.Particles?.SpawnUpwardParticles(Position, 14, brandColor, 1f, 1f);
                     targeting.Particles?.SpawnShockwaveRing(Position, 220f, brandColor, 0.4f, 8f);
                     FloatingTextManager.Show(StringTable.wP() + GetLevel(), StringTable.wp(), Position + new Vector2(0f, -190f), brandColor, false, false, null, false, false, 1.4f, false, 0f);
@@ -570,7 +570,7 @@ public partial class Caster
                     foreach (float offset in jetAngles)
                     {
                         var dir = new Vector2(MathF.Cos(baseAngle + offset), MathF.Sin(baseAngle + offset));
-                        SpinningBolts.Add(new() { A = Position + dir * 60f, a = dir, jju = 3f, jjx = burnDuration });
+                        SpinningBolts.Add(new() { Position = Position + dir * 60f, Velocity = dir, Lifetime = 3f, Damage = burnDuration });
                     }
                     targeting.Particles?.SpawnFlameJet(Position, 16);
                     FloatingTextManager.Show(StringTable.wQ() + GetLevel(), StringTable.wq(), Position + new Vector2(0f, -190f), breathColor, false, false, null, false, false, 1.4f, false, 0f);
@@ -916,7 +916,7 @@ public partial class Caster
             }
         // Uses the larger of Weight × 3 and GetCriticalDamage(), truncated to long. For example,
         // weight 40 gives 120, so a critical value of 150 wins.
-        long fallbackDamage = (long)Math.Max(targeting.Stats.Weight() * 3d, (double)GetCriticalDamage());
+        long fallbackDamage = (long)Math.Max(targeting.Stats.Weight * 3d, (double)GetCriticalDamage());
         SpawnTetherBeam(Position, targeting.Origin, textColor);
         SpawnBurstEffect(targeting.Origin, textColor, 1.6f);
 

@@ -170,7 +170,7 @@ namespace Core
             // Scales by 1 plus the cooldown timer: a timer of 0.5 gives 1.5x.
             if ((EchoActive || BuffActive) && GetCooldownTimer() > 0f && GameSession.GetInstance().HasActiveLayout())
                 cb = System.Math.Max(1L, (long)((double)cb * (1.0 + GetCooldownTimer())));
-            if (EchoActive && BiomeData.CurrentBiome() != null)
+            if (EchoActive && BiomeData.CurrentBiome != null)
                 cb = ApplyStatusEffect(ca, cb);
             // Health before the hit; Overkill below chains only the excess, e.g. a 500 hit on 120
             // health chains 380.
@@ -237,10 +237,10 @@ namespace Core
                     if (dd != null)
                     {
                         Vector2 de = GetPosition(ca);
-                        GameSession.GetInstance().Rewards.Add(new LootBeacon(dd, de, dd.Icon()));
+                        GameSession.GetInstance().Rewards.Add(new LootBeacon(dd, de, dd.Icon));
                         GameSession.GetInstance().GetParticleSystem()?.SpawnGlowingSpiralParticles(de, 12, new Color(255, 215, 90), 1.2f);
                         FloatingTextManager.Show($"{StringTable.Xj()}{ca.Coins}", StringTable.XK(), de + new Vector2(0f, -110f), new Color(255, 215, 90), false, false, null, false, false, 1.3f);
-                        GameSession.GetInstance().Messages.Add($"{StringTable.Xk()}{dd.Summarize()}{StringTable.DL()}{dd.Name()}{StringTable.XL()}");
+                        GameSession.GetInstance().Messages.Add($"{StringTable.Xk()}{dd.Summarize()}{StringTable.DL()}{dd.Name}{StringTable.XL()}");
                         GameSession.GetInstance().MessageTimes.Add(0f);
                     }
                 }
@@ -287,7 +287,7 @@ namespace Core
                             Speed = 1300f,
                             Range = 700f,
                             Damage = dp,
-                            Pierce = 1,
+                            MaxHits = 1,
                             Scale = 0.8f
                         });
                     }
@@ -421,9 +421,9 @@ namespace Core
                     if (cb != null && cb.IsAlive())
                     {
                         ChainStepCount++;
-                        foreach (ItemDefinition cd in Abilities)
+                        foreach (Items.ItemDefinition cd in Abilities)
                         {
-                            if (cd != null && !cd.HasTags() && cd.Element() != ElementType.None)
+                            if (cd != null && !cd.HasTags && cd.Element != ElementType.None)
                             {
                                 ApplyElement(cd, cb, 0.5f);
                                 // Stop applying further elements once the target is dead.

@@ -145,7 +145,7 @@ public partial class Caster
         // time. An 8s cooldown with 2 stacks loses 2.4s. It uses 10 when the catalog has no entry
         // and clamps at zero. It skips this ability, ones already ready, and recasts.
         int cascade = CountTrait(ItemTrait.Cascade);
-        if (cascade > 0 && !IsRecasting)
+        if (cascade > 0 && !isEchoCast)
         {
             string[] keys = AbilityKeys;
             foreach (string key in keys)
@@ -163,7 +163,7 @@ public partial class Caster
         if (HasBloodRitual)
         {
             damage = Math.Max(1L, (long)(damage * 1.6));
-            if (!IsRecasting)
+            if (!isEchoCast)
             {
                 // The cost is 5% of spawn ticks, at least 1, but always leaves at least 1 elapsed
                 // tick. With spawn 1000 and elapsed 30, the cost is min(50, 29) = 29. With elapsed
@@ -887,7 +887,7 @@ public partial class Caster
                 long strikeDamage = Math.Max(1L, (long)(damage * upgrade.Damage));
                 // The finisher threshold is 35%. A finisher doubles the strike damage through
                 // SaturatingAdd, scales up the visuals and shows extra text.
-                bool finisher = ((enemy != null) ? (enemy.Health <= (long)(enemy.MaxHealth * 0.35f)) : ((building != null) ? (building.MaxHealth() <= (long)(building.ComputeSurvivability() * 0.35f)) : (hero.Hp <= (long)(hero.MaxHp() * 0.35f))));
+                bool finisher = ((enemy != null) ? (enemy.Health <= (long)(enemy.MaxHealth * 0.35f)) : ((building != null) ? (building.MaxHealth() <= (long)(building.ComputeSurvivability() * 0.35f)) : (hero.Hp <= (long)(hero.MaxHp * 0.35f))));
                 if (finisher)
                 {
                     strikeDamage = EnemySpawner.SaturatingAdd(strikeDamage, strikeDamage);
@@ -1364,7 +1364,7 @@ public partial class Caster
                     delayedActions.Add(new DelayedAction
                     {
                         Delay = delay + 0.35f,
-                        Callback = pulse.OnFinishedWithEffects ?? (pulse.OnFinishedWithEffects = pulse.ExecuteWithEffects)
+                        Callback = pulse.FollowUp ?? (pulse.FollowUp = pulse.ExecuteWithEffects)
                     });
                 }
                 TriggerNovaBurst(pulse.Center, pulse.Radius, new Color(150, 240, 170));
@@ -1385,7 +1385,7 @@ public partial class Caster
                     Speed = 1700f,
                     Range = ComputeStrike(400f),
                     Damage = (long)(damage * upgrade.Damage),
-                    PierceCount = 999,
+                    MaxHits = 999,
                     Scale = 2.4f,
                     Piercing = true
                 });
@@ -1477,10 +1477,10 @@ public partial class Caster
             context.Particles?.SpawnGlowingSpiralParticles(center, 12, wellColor, 1.3f);
         }
         // HasEchoCast takes precedence over the Echo trait: 30% rather than 25%, and the two never
-        // add up. The roll is skipped while IsRecasting is set. The recast fires 0.4s later at the
+        // add up. The roll is skipped while isEchoCast is set. The recast fires 0.4s later at the
         // clamped target.
         double echoChance = (HasEchoCast ? 0.3 : ((CountTrait(ItemTrait.Echo) > 0) ? 0.25 : 0.0));
-        if (echoChance > 0.0 && !IsRecasting && GameSession.GetInstance().random.NextDouble() < echoChance)
+        if (echoChance > 0.0 && !isEchoCast && GameSession.GetInstance().random.NextDouble() < echoChance)
         {
             DamageTextPopup recast = new DamageTextPopup();
             recast.Context = context;

@@ -234,7 +234,7 @@ namespace Core {
     }
 
     public void DrawHero(SpriteBatch spriteBatch) {
-      this.Draw(spriteBatch);
+      Draw(spriteBatch);
       this.DrawTrails(spriteBatch);
       this.DrawOrbitRunes(spriteBatch);
       // Trails and orbit runes above are still drawn once the hero is invulnerable. Everything
@@ -256,7 +256,7 @@ namespace Core {
         // 0.8 draws at 0.5 alpha, and 1.6 or more draws fully transparent.
         var fade = MathHelper.Clamp(1f - this.DyingElapsed / 1.6f, 0f, 1f);
         var frames = SpriteCache.GetEntry(this.Appearance.Index(), this.AnimationName);
-        var frameTexture = frames.GetFrame(this.Appearance.Direction());
+        var frameTexture = frames.GetFrame(this.Appearance.Direction);
         AnimatedSprite.DrawFrame(spriteBatch, frameTexture, frames, this.FrameIndex, screenPos, 497f, Color.White * fade, 1f);
         return;
       }
@@ -270,21 +270,21 @@ namespace Core {
       foreach (var mote in this.ArcaneMotes) {
         // The lower clamp keeps motes at least faintly visible until they are removed from the
         // list.
-        var moteAlpha = MathHelper.Clamp(mote.jjy / 4f, 0.25f, 1f) * 0.8f;
-        var motePos = IsoGrid.IsometricEnabled ? IsoGrid.WorldToScreen(mote.A.X, mote.A.Y) : mote.A;
+        var moteAlpha = MathHelper.Clamp(mote.Timer / 4f, 0.25f, 1f) * 0.8f;
+        var motePos = IsoGrid.IsometricEnabled ? IsoGrid.WorldToScreen(mote.Position.X, mote.Position.Y) : mote.Position;
         this.Appearance.Draw(spriteBatch, motePos, 497f, new Color(190, 120, 255) * moteAlpha, 1f);
       }
       foreach (var frost in this.FrostMotes) {
-        var frostAlpha = MathHelper.Clamp(frost.jjs / 1.5f, 0.2f, 1f) * 0.6f;
-        var frostPos = IsoGrid.IsometricEnabled ? IsoGrid.WorldToScreen(frost.A.X, frost.A.Y) : frost.A;
+        var frostAlpha = MathHelper.Clamp(frost.Lifetime / 1.5f, 0.2f, 1f) * 0.6f;
+        var frostPos = IsoGrid.IsometricEnabled ? IsoGrid.WorldToScreen(frost.Position.X, frost.Position.Y) : frost.Position;
         this.Appearance.Draw(spriteBatch, frostPos, 447.3f, new Color(150, 200, 255) * frostAlpha, 1f);
       }
       var glowTexture = GameSession.GetInstance().textures.n();
       var pixelTexture = GameSession.GetInstance().textures.A();
       foreach (var marker in this.TargetMarkers) {
-        var markerPos = IsoGrid.IsometricEnabled ? IsoGrid.WorldToScreen(marker.A.X, marker.A.Y) : marker.A;
+        var markerPos = IsoGrid.IsometricEnabled ? IsoGrid.WorldToScreen(marker.Position.X, marker.Position.Y) : marker.Position;
         // Marker alpha never drops below 0.3 while the marker exists.
-        var markerAlpha = MathHelper.Clamp(marker.jjt / 1f, 0.3f, 1f);
+        var markerAlpha = MathHelper.Clamp(marker.Lifetime / 1f, 0.3f, 1f);
         if (pixelTexture != null) {
           var gold = new Color(255, 200, 90);
           spriteBatch.Draw(pixelTexture, new Rectangle((int)markerPos.X - 34, (int)markerPos.Y - 10, 68, 20), new Color(60, 45, 20) * markerAlpha);
@@ -304,9 +304,9 @@ namespace Core {
       if (glowTexture != null) {
         var boltOrigin = new Vector2(glowTexture.Width / 2f, glowTexture.Height / 2f);
         foreach (var bolt in this.SpinningBolts) {
-          var boltPos = IsoGrid.IsometricEnabled ? IsoGrid.WorldToScreen(bolt.A.X, bolt.A.Y) : bolt.A;
-          // The bolt sprite is stretched 2.2 × 1.2 and turned to face along bolt.a.
-          var angle = MathF.Atan2(bolt.a.Y, bolt.a.X);
+          var boltPos = IsoGrid.IsometricEnabled ? IsoGrid.WorldToScreen(bolt.Position.X, bolt.Position.Y) : bolt.Position;
+          // The bolt sprite is stretched 2.2 × 1.2 and turned to face along bolt.Velocity.
+          var angle = MathF.Atan2(bolt.Velocity.Y, bolt.Velocity.X);
           spriteBatch.Draw(glowTexture, boltPos, null, new Color(255, 120, 40) * 0.6f, angle, boltOrigin, new Vector2(2.2f, 1.2f), SpriteEffects.None, 0f);
           spriteBatch.Draw(glowTexture, boltPos, null, Color.White * 0.9f, angle, boltOrigin, new Vector2(1.1f, 0.6f), SpriteEffects.None, 0f);
         }
@@ -427,34 +427,34 @@ namespace Core {
       var glow = GameSession.GetInstance().textures.n();
       if (pixel == null) return;
       foreach (var rune in this.OrbitRunes) {
-        var progress = rune.jkb / 0.3f;
+        var progress = rune.Age / 0.3f;
         // Fade falls quadratically. jkb at 0.15 s gives progress 0.5 and fade 0.75, and 0.3 s
         // gives 0.
         var fade = 1f - (progress * progress);
-        var center = IsoGrid.IsometricEnabled ? IsoGrid.WorldToScreen(rune.A.X, rune.A.Y) : rune.A;
-        if (rune.jkd && glow != null) {
+        var center = IsoGrid.IsometricEnabled ? IsoGrid.WorldToScreen(rune.Position.X, rune.Position.Y) : rune.Position;
+        if (rune.Bright && glow != null) {
           var glowOrigin = new Vector2(glow.Width / 2f, glow.Height / 2f);
           var glowScale = 1.6f + 2.6f * progress;
-          spriteBatch.Draw(glow, center, null, rune.jkc * (0.55f * fade), rune.a + progress * 2f, glowOrigin, glowScale, SpriteEffects.None, 0f);
-          spriteBatch.Draw(glow, center, null, Color.White * (0.9f * fade), -rune.a, glowOrigin, 1.2f * (1f - progress * 0.5f), SpriteEffects.None, 0f);
+          spriteBatch.Draw(glow, center, null, rune.Tint * (0.55f * fade), rune.Angle + progress * 2f, glowOrigin, glowScale, SpriteEffects.None, 0f);
+          spriteBatch.Draw(glow, center, null, Color.White * (0.9f * fade), -rune.Angle, glowOrigin, 1.2f * (1f - progress * 0.5f), SpriteEffects.None, 0f);
         } else {
           // The seed comes from the rune position, so a rune that stays put keeps the same spark
           // layout every frame. The & 32767 keeps the hash non-negative.
-          var seed = ((int)(rune.A.X * 13f + rune.A.Y * 7f));
+          var seed = ((int)(rune.Position.X * 13f + rune.Position.Y * 7f));
           for (int slash = 0; slash < 2; slash++) {
-            float angle = rune.a + (slash == 0 ? 0.35f : -0.5f) + (progress * 0.25f) * (slash == 0 ? 1f : -1f);
+            float angle = rune.Angle + (slash == 0 ? 0.35f : -0.5f) + (progress * 0.25f) * (slash == 0 ? 1f : -1f);
             float length = (95f + 55f * progress) * (slash == 0 ? 1f : 0.7f);
             float thickness = MathHelper.Lerp(9f, 2.5f, progress) * (slash == 0 ? 1f : 0.7f);
             Vector2 direction = new Vector2(MathF.Cos(angle), MathF.Sin(angle));
             // The pixel is rotated about its left middle and stretched to length × thickness.
             // Starting half a length back centers the slash on the rune.
             Vector2 start = center - direction * length * 0.5f;
-            spriteBatch.Draw(pixel, start, null, rune.jkc * (0.85f * fade), angle, new Vector2(0f, 0.5f), new Vector2(length, thickness), SpriteEffects.None, 0f);
+            spriteBatch.Draw(pixel, start, null, rune.Tint * (0.85f * fade), angle, new Vector2(0f, 0.5f), new Vector2(length, thickness), SpriteEffects.None, 0f);
             spriteBatch.Draw(pixel, start, null, Color.White * (0.9f * fade), angle, new Vector2(0f, 0.5f), new Vector2(length, Math.Max(1.5f, thickness * 0.35f)), SpriteEffects.None, 0f);
             Vector2 tip = center + direction * (length * 0.5f + 8f * progress);
             spriteBatch.Draw(pixel, new Rectangle((int)tip.X - 2, (int)tip.Y - 2, 5, 5), Color.White * fade);
           }
-          Vector2 normal = new Vector2(-MathF.Sin(rune.a), MathF.Cos(rune.a));
+          Vector2 normal = new Vector2(-MathF.Sin(rune.Angle), MathF.Cos(rune.Angle));
           for (int spark = 0; spark < 6; spark++) {
             var hash = (seed + spark * 131) & 32767;
             // Sparks alternate sides of the slash line.
@@ -463,13 +463,13 @@ namespace Core {
             // ±0.45, the low 5 bits add 0 to 31 px of travel, the low 2 bits give a size of 2 to 5
             // px, and bit 2 picks white or the rune color.
             float skew = ((hash & 255) / 255f - 0.5f) * 0.9f;
-            Vector2 sparkDir = normal * side + new Vector2(MathF.Cos(rune.a), MathF.Sin(rune.a)) * skew;
+            Vector2 sparkDir = normal * side + new Vector2(MathF.Cos(rune.Angle), MathF.Sin(rune.Angle)) * skew;
             // This never divides by zero: normal has length 1 and the skew lies along the
             // perpendicular axis, so the length is at least 1.
             sparkDir.Normalize();
             Vector2 sparkPos = center + sparkDir * (14f + progress * (46f + (hash & 31)));
             int size = 2 + ((hash & 3));
-            Color sparkColor = (hash & 4) == 0 ? Color.White : rune.jkc;
+            Color sparkColor = (hash & 4) == 0 ? Color.White : rune.Tint;
             spriteBatch.Draw(pixel, new Rectangle((int)sparkPos.X, (int)sparkPos.Y, size, size), sparkColor * (0.9f * fade));
           }
         }

@@ -516,6 +516,8 @@ namespace Core
             public float Age;
             public float Lifetime;
             public float Size;
+            public float Angle;
+            public float Cooldown;
         }
 
         private class FrostShard
@@ -523,6 +525,7 @@ namespace Core
             public Vector2 Position;
             public float Age;
             public float Lifetime;
+            public float Cooldown;
         }
 
         private class HomingFlame
@@ -533,6 +536,8 @@ namespace Core
             public Enemy Target;
             public float Speed;
             public long Damage;
+            public float Lifetime;
+            public float TickTimer;
         }
 
         private class ArcaneMote
@@ -540,6 +545,7 @@ namespace Core
             public Vector2 Position;
             public float Age;
             public long Damage;
+            public float Timer;
         }
 
         private class DelayedAction
@@ -555,6 +561,7 @@ namespace Core
             public float Lifetime;
             public Color Tint;
             public bool Bright;
+            public float Angle;
         }
 
         private class ArcBolt
@@ -581,7 +588,7 @@ namespace Core
             public int Seed;
             public bool Piercing;
             public int Bounces;
-            public bool Exploded;
+            public bool IsPrimary;
             public bool FullIntensity;
             /// <summary>
             /// Each instance takes the next FrameTicks value when it is constructed.
@@ -589,6 +596,7 @@ namespace Core
             public readonly ushort Id = ++FrameTicks;
             public int MaxHits = 1;
             public float Scale = 1f;
+            public float DamageScale = 1f;
             public readonly HashSet<int> HitTargets = new HashSet<int>();
             public readonly HashSet<int> ChainedTargets = new HashSet<int>();
             public readonly HashSet<int> SplashedTargets = new HashSet<int>();

@@ -160,7 +160,7 @@ namespace Core
                 // This uses the larger of the item weight and the owner's critical damage, scales
                 // it by ca, truncates toward zero and floors at 1. Weight 40, crit 55 and ca 0.5
                 // give 27.5, then 27. A zero or negative ca still yields 1.
-                return Math.Max(1L, (long)(Math.Max((double)Stats.Weight(), (double)Owner.GetCriticalDamage()) * ca));
+                return Math.Max(1L, (long)(Math.Max((double)Stats.Weight, (double)Owner.GetCriticalDamage()) * ca));
             }
 
             internal int CompareByDistance(Enemy ca, Enemy cb)
@@ -663,8 +663,8 @@ namespace Core
                     Speed = 1650f,
                     Range = Flash.Flash.Context.Owner.ComputeStrike(450f),
                     Damage = Flash.Damage,
-                    PierceCount = 1 + Flash.Flash.Context.Owner.CountTrait(ItemTrait.Piercing),
-                    MarkPower = Flash.Flash.Context.Owner.ComputeMarkPower(),
+                    MaxHits = 1 + Flash.Flash.Context.Owner.CountTrait(ItemTrait.Piercing),
+                    Bounces = Flash.Flash.Context.Owner.ComputeMarkPower(),
                     Scale = 1.3f
                 });
                 GameSession.GetInstance().GetParticleSystem()?.SpawnGlowingExplosionParticles(Flash.Flash.Context.Owner.Position, 6, Flash.Flash.Context.Tint, 0.5f);
@@ -736,7 +736,7 @@ namespace Core
                 }
                 else
                 {
-                    if (Data.Weapon.IsDead())
+                    if (Data.Weapon.IsDead)
                     {
                         return;
                     }

@@ -489,8 +489,8 @@ namespace Core {
             int count = 0;
 
             // Null slots are skipped. Only cursed items whose Effect equals the grade are counted.
-            foreach (ItemDefinition item in Abilities)
-                if (item != null && item.IsCursed() && item.Effect() == grade)
+            foreach (Items.ItemDefinition item in Abilities)
+                if (item != null && item.IsCursed && item.Effect == grade)
                     count++;
 
             return count;

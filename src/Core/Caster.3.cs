@@ -74,7 +74,7 @@ namespace Core
 							else
 							{
 								long previousMax = GetSpawnTicks();
-								jar += grant.Amount;
+								MaxHealthMultiplier += grant.Amount;
 								// Recalculated here, in the middle of the loop, because the new
 								// value of GetSpawnTicks is needed on the next line. Line 240
 								// recalculates once more after all grants.
@@ -370,7 +370,7 @@ namespace Core
         /// </summary>
         private long ScaleCostWithBuffs(long amount)
 		{
-			float num = BiomeData.Volatility();
+			float num = BiomeData.Volatility;
 			if (num != 1f)
 			{
 				amount = Math.Max(1L, (long)((float)amount * num));
@@ -407,7 +407,7 @@ namespace Core
 			// an overflow of 100 banks only 50.
 			if (num > num2)
 			{
-				int num3 = CountTrait(EvvaBex.ItemTrait.OverflowRestoration) + (BiomeData.IsRadiant() ? 1 : 0);
+				int num3 = CountTrait(EvvaBex.ItemTrait.OverflowRestoration) + (BiomeData.IsRadiant ? 1 : 0);
 				if (num3 > 0)
 				{
 					long num4 = (long)(0.2f * (float)GetSpawnTicks() * (float)num3);
@@ -772,10 +772,10 @@ namespace Core
 				Position = origin,
 				Direction = direction,
 				Speed = 1500f,
-				MaxRange = range,
+				Range = range,
 				Damage = Math.Max(1L, damage),
-				PierceCount = 1 + CountTrait(EvvaBex.ItemTrait.SniperRifle),
-				MarkPower = ComputeMarkPower(),
+				MaxHits = 1 + CountTrait(EvvaBex.ItemTrait.SniperRifle),
+				Bounces = ComputeMarkPower(),
 				Scale = scale
 			});
 		}
@@ -953,7 +953,7 @@ namespace Core
 
         public int GetResourceCount()
 		{
-			return Appearance.Direction();
+			return Appearance.Direction;
 		}
 
         internal Vector2 GetLastMoveDirection()

@@ -13,7 +13,7 @@ namespace Core {
 		private float attackSpeedFactor = 1.2f;
 		private readonly List<Enemy> enemies = new List<Enemy>();
 		private float alpha = 600f;
-		public readonly List<ItemDefinition> Abilities = new List<ItemDefinition>();
+		public readonly List<Items.ItemDefinition> Abilities = new List<Items.ItemDefinition>();
 		private readonly Stats2 Balance = new Stats2();
 		private readonly Dictionary<string, int> HitCounters = new Dictionary<string, int>();
 		private readonly int[] ItemCounts = new int[114];
@@ -67,26 +67,26 @@ namespace Core {
 		private readonly List<ArcPoint> healingQueue = new List<ArcPoint>();
 		private float LastSoundTime = -10f;
 		private readonly List<QuadSegment> modifierHistory = new List<QuadSegment>();
-		public bool IsAtMaxLevel() { return Appearance.IsPlaying(); }
-		internal float GetDefense() { return Appearance.Progress(); }
-		internal Vector2 GetMoveVector() { return Appearance.Position(); }
+		public bool IsAtMaxLevel() { return Appearance.IsPlaying; }
+		internal float GetDefense() { return Appearance.Progress; }
+		internal Vector2 GetMoveVector() { return Appearance.Position; }
 		internal void FillDamageEvents(List<PolygonVertex> vertices, int max) {
 			// This appends to the caller's list, stops at max and skips null entries.
 			for (int i = 0; i < projectiles.Count && vertices.Count < max; i++) {
 				ProjectileData p = projectiles[i];
 				if (p != null) {
 					PolygonVertex v = default(PolygonVertex);
-					v.Index = p.Index;
-					v.Start = p.Start;
-					v.End = p.End;
-					v.Width = p.Width;
-					v.Thickness = p.Thickness;
-					v.Fade = p.Fade;
-					// Brightness is the remaining lifetime, never negative.
-					v.Brightness = System.Math.Max(0f, p.Duration - p.Elapsed);
-					v.IsFilled = p.IsFilled;
-					v.IsOutlined = p.IsOutlined;
-					v.OutlineTint = p.OutlineTint;
+					v.Index = p.Id;
+					v.Start = p.Position;
+					v.End = p.Direction;
+					v.Width = p.Speed;
+					v.Thickness = p.Scale;
+					v.Fade = p.Size;
+					// Brightness is the remaining range, never negative.
+					v.Brightness = System.Math.Max(0f, p.Range - p.Traveled);
+					v.IsFilled = p.IsFlame;
+					v.IsOutlined = p.FullIntensity;
+					v.OutlineTint = p.Tint;
 					vertices.Add(v);
 				}
 			}
@@ -143,7 +143,7 @@ namespace Core {
 			int amethystStacks = this.CountTrait(ItemTrait.AmethystCrown);
 			if (amethystStacks > 0) {
 				int amethystOrbs = 0;
-				foreach (var it in Abilities) { if (it != null && it.IsCursed()) { amethystOrbs++; } }
+				foreach (var it in Abilities) { if (it != null && it.IsCursed) { amethystOrbs++; } }
 				// Amethyst gives 12% per stack per cursed item. Two stacks and three cursed items
 				// give 1.72. This feeds damage, health, attack speed and armour.
 				amethystMult = 1f + 0.12f * amethystStacks * amethystOrbs;
@@ -164,15 +164,15 @@ namespace Core {
 			float new_speed_factor = 0f;
 			foreach (var item in Abilities) {
 				// Items with tags add nothing to these flat sums.
-				if (!item.HasTags()) {
-				    new_max_hp += (long)item.Weight();
-				    new_max_toughness += item.Durability();
-				    new_base_max_mp += item.MaxStack();
-				    HPLvl2stat += item.MaxDamage();
-				    TOLvl2stat += item.Range();
-				    MPLvl2stat += item.MinDamage();
-				    new_dodge_percent += item.Value();
-				    new_speed_factor += item.Sharpness();
+				if (!item.HasTags) {
+				    new_max_hp += (long)item.Weight;
+				    new_max_toughness += item.Durability;
+				    new_base_max_mp += item.MaxStack;
+				    HPLvl2stat += item.MaxDamage;
+				    TOLvl2stat += item.Range;
+				    MPLvl2stat += item.MinDamage;
+				    new_dodge_percent += item.Value;
+				    new_speed_factor += item.Sharpness;
 				}
 			}
 			this.SetCooldownTimer(new_speed_factor);
@@ -210,13 +210,13 @@ namespace Core {
 			SetDamage(System.Math.Min(4f, System.Math.Max(0f, this.GetTimer() / celoSpiRaw - 1f)));
 			// This is the speed gain over the class base. Base 1.2 at a raw time of 0.6 gives 1.
 			SetRadius(System.Math.Max(0f, baseAttackTime / celoSpiRaw - 1f));
-			SetAlpha(attackRange * holyPower2 * SpeedMultiplier * BiomeData.Reach());
+			SetAlpha(attackRange * holyPower2 * SpeedMultiplier * BiomeData.Reach);
 			var ruleX = this.CountTrait(ItemTrait.LongReach);
 			// LongReach turns the surplus into range, at most doubling it.
 			if (ruleX > 0 && GetDamage() > 0f) { SetAlpha(this.GetAlpha() * (1f + System.Math.Min(1f, GetDamage() * ruleX))); }
 			// Each Heavy item cuts range by 15%. Four or more items reach the 0.4 floor.
 			int auraDmgPct = this.CountCategory(ItemGrade.Heavy); if (auraDmgPct > 0) { SetAlpha(this.GetAlpha() * System.Math.Max(0.4f, 1f - 0.15f * auraDmgPct)); }
-			SetCooldown(System.Math.Max(0f, new_dodge_percent + BonusFlatArmor + celoS.CritBonus + ArmorBonus + (float)BiomeData.BurnRate() + (this.IsStatUnlocked(Direction.Precision) ? 0.25f * this.GetStatMultiplier(Direction.Precision) : 0f)));
+			SetCooldown(System.Math.Max(0f, new_dodge_percent + BonusFlatArmor + celoS.CritBonus + ArmorBonus + (float)BiomeData.BurnRate + (this.IsStatUnlocked(Direction.Precision) ? 0.25f * this.GetStatMultiplier(Direction.Precision) : 0f)));
 			SetCharge(System.Math.Min(this.GetCooldown(), 1f));
 			SetSpawnTicks(GetSpawnTicks() + HealthBonus);
 			SetEndTicks(GetEndTicks() + ShieldBonus);
@@ -334,7 +334,7 @@ namespace Core {
 			FloatingTextManager.Show($"{StringTable.BindingPrefix()}{this.GetLevel()}", StringTable.BindingLabel(), Position + new Vector2(0f, -150f), new Color(255, 80, 200), false, false, null, false, false, 1.1f, false, 0f);
 		}
 		public void ApplyKnockback(Vector2 pos, float xPerSec) {
-			xPerSec = xPerSec * BiomeData.Range();
+			xPerSec = xPerSec * BiomeData.Range;
 			// Normalize on a zero vector gives NaN, so a push with no direction is dropped.
 			if (pos == Vector2.Zero) { return; }
 			if (ChannelTimer > 0f) { return; }

@@ -237,7 +237,7 @@ namespace Core
 
         public bool TryAttackAt(Vector2 target)
         {
-            if (IsDead2() || LockoutTimer > 0f || Appearance.IsPlaying()) return false;
+            if (IsDead2() || LockoutTimer > 0f || Appearance.IsPlaying) return false;
             if (ChillTimer > 0f) return false;
             if (CountTrait(ItemTrait.WindStride) > 0) return false;
 
@@ -268,7 +268,7 @@ namespace Core
         {
             // The target is recorded even when the hero can't turn to face it.
             TargetPoint = moveTo;
-            if (IsDead2() || IsStealthed() || Appearance.IsPlaying())
+            if (IsDead2() || IsStealthed() || Appearance.IsPlaying)
             {
                 return;
             }
@@ -365,11 +365,11 @@ namespace Core
             if (row == null || row.Hero != GetHeroClass()) return false;
             if (UnlockedAbilities.Contains(row.Name)) return false;
             if (GetLevel2() < row.Level) return false;
-            if (GetExperience() < row.Tier()) return false;
+            if (GetExperience() < row.Tier) return false;
             UnlockedAbilities.Add(row.Name);
             // Spends row.Tier() ability points. Only special rows change stats and need a
             // recalculation.
-            ScaleCostWithBuffs(GetExperience() - row.Tier());
+            ScaleCostWithBuffs(GetExperience() - row.Tier);
             if (row.IsSpecial)
                 RecalculateStats();
             SetIsActive(true);
@@ -510,7 +510,7 @@ namespace Core
             data.TalentTraitBonus = (int[])ItemCounts.Clone();
             data.TalentSpecials = new List<string>(AppliedTags);
             data.RunDamageMult = BonusHealing;
-            data.RunHealthMult = jar;
+            data.RunHealthMult = MaxHealthMultiplier;
             data.RunSpeedMult = SpeedMultiplier;
             data.RunAttackSpeedMult = AttackSpeedMultiplier;
             data.RunCritBonus = BonusFlatArmor;
@@ -601,7 +601,7 @@ namespace Core
             }
 
             BonusHealing = data.RunDamageMult;
-            jar = data.RunHealthMult;
+            MaxHealthMultiplier = data.RunHealthMult;
             SpeedMultiplier = data.RunSpeedMult;
             AttackSpeedMultiplier = data.RunAttackSpeedMult;
             BonusFlatArmor = data.RunCritBonus;
@@ -708,7 +708,7 @@ namespace Core
             // Untagged items are counted against the base capacity. Tagged items may also use the
             // extra slots.
             foreach (var r in Abilities)
-                if (r != null && !r.HasTags()) count++;
+                if (r != null && !r.HasTags) count++;
             return count;
         }
 
@@ -723,13 +723,13 @@ namespace Core
             return true;
         }
 
-        public bool TryAddItem(ItemDefinition r)
+        public bool TryAddItem(Items.ItemDefinition r)
         {
             if (r == null || !HasInventorySpace()) return false;
             if (ShowLockedMessage()) return false;
             // An untagged item is refused once untagged items fill the base capacity, even if a
             // TandemSpellWell slot is free.
-            if (!r.HasTags() && CountActiveItems() >= BaseInventoryCapacity())
+            if (!r.HasTags && CountActiveItems() >= BaseInventoryCapacity())
             {
                 var gm = GameSession.GetInstance();
                 gm.Messages.Add(StringTable.Vy());
@@ -742,7 +742,7 @@ namespace Core
             return true;
         }
 
-        public bool TryRemoveItem(ItemDefinition r)
+        public bool TryRemoveItem(Items.ItemDefinition r)
         {
             if (r == null || !Abilities.Contains(r)) return false;
             if (ShowLockedMessage()) return false;
@@ -761,18 +761,18 @@ namespace Core
             bool weStashed = false;
             while (Abilities.Count > GetInventoryCapacity())
             {
-                ItemDefinition dest = null;
+                Items.ItemDefinition dest = null;
                 // The last tagged item is dropped first. Only if there is none does the last item
                 // go.
                 for (int i = Abilities.Count - 1; i >= 0; i--)
-                    if (Abilities[i] != null && Abilities[i].HasTags()) { dest = Abilities[i]; break; }
+                    if (Abilities[i] != null && Abilities[i].HasTags) { dest = Abilities[i]; break; }
                 if (dest == null) dest = Abilities[Abilities.Count - 1];
                 Abilities.Remove(dest);
                 // If LocalPlayer can't take the item, it is dropped as a LootBeacon at this hero's
                 // position.
                 if (!gm.LocalPlayer.TryAddItem(dest))
-                    gm.Rewards.Add(new LootBeacon(dest, Position, dest.Icon()));
-                gm.Messages.Add(StringTable.iO() + dest.Name() + StringTable.VZ());
+                    gm.Rewards.Add(new LootBeacon(dest, Position, dest.Icon));
+                gm.Messages.Add(StringTable.iO() + dest.Name + StringTable.VZ());
                 gm.MessageTimes.Add(0f);
                 weStashed = true;
             }

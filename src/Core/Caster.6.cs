@@ -76,8 +76,8 @@ namespace Core
             if (attacker != null && DamageOverTime.TryGetValue(attacker.Coins, out float markedUntil) && markedUntil > pulsePhase)
                 damage = Math.Max(1L, (long)(damage * (1d - 0.4f)));
 
-            if (attacker != null && BiomeData.Gloom() > 0f)
-                ApplyCurse(BiomeData.Gloom());
+            if (attacker != null && BiomeData.Gloom > 0f)
+                ApplyCurse(BiomeData.Gloom);
 
             if (IsStatUnlocked(Direction.Fortify))
             {
@@ -103,9 +103,9 @@ namespace Core
             long taken = Math.Max(1L, damage - ComputeTotalDivineBonus());
             if (GameSession.GetInstance().CoinScale > 1f && GameSession.GetInstance().HasActiveLayout())
                 taken = Math.Max(1L, (long)(taken * GameSession.GetInstance().CoinScale));
-            if (BiomeData.Weight() != 1f)
-                taken = Math.Max(1L, (long)(taken * BiomeData.Weight()));
-            if (GameSession.GetInstance().HasActiveLayout() && GameSession.GetInstance().FragilityLevel > 0)
+            if (BiomeData.Weight != 1f)
+                taken = Math.Max(1L, (long)(taken * BiomeData.Weight));
+            if (GameSession.GetInstance().HasActiveLayout() && GameSession.GetInstance().SpawnLimit > 0)
                 taken = Math.Max(1L, (long)(taken * 1.15));
 
             int fragile = CountCategory(ItemGrade.Fragile);
@@ -299,13 +299,13 @@ namespace Core
             if (CountTrait(ItemTrait.Quickening) > 0 && GameSession.GetInstance().random.NextDouble() < 0.25)
             {
                 bool reduced = false;
-                foreach (ItemDefinition ability in Abilities)
+                foreach (Items.ItemDefinition ability in Abilities)
                 {
-                    if (ability.HasModel() && ability.CooldownTimer() > 0f)
+                    if (ability.HasModel && ability.CooldownTimer > 0f)
                     {
                         // Each cooldown that is running drops by 1 second, never below 0. This
                         // happens on 25% of hits.
-                        ability.CooldownTimer(Math.Max(0f, ability.CooldownTimer() - 1f));
+                        ability.CooldownTimer = Math.Max(0f, ability.CooldownTimer - 1f);
                         reduced = true;
                     }
                 }
@@ -568,7 +568,7 @@ namespace Core
                         regen += GetSpawnTicks() * 0.01f * sanctified;
                 }
                 if (GameSession.GetInstance().HasActiveLayout())
-                    regen *= GameSession.GetInstance().GemScale * BiomeData.Volatility();
+                    regen *= GameSession.GetInstance().GemScale * BiomeData.Volatility;
 
                 // The fraction is carried between frames. Example: 2.5 per second at dt 0.016 adds
                 // 0.04 per frame, healing 1 about every 25 frames.
@@ -581,7 +581,7 @@ namespace Core
                 }
             }
 
-            if (GameSession.GetInstance().HasActiveLayout() && GameSession.GetInstance().HealthCapLevel > 0)
+            if (GameSession.GetInstance().HasActiveLayout() && GameSession.GetInstance().SpawnedCount > 0)
             {
                 // Example: GetSpawnTicks 1000 caps the value at 700. Healing above the cap is cut
                 // back every frame.
@@ -590,7 +590,7 @@ namespace Core
                     SetElapsedTicks(cap);
             }
 
-            if (GameSession.GetInstance().HasActiveLayout() && GameSession.GetInstance().BleedLevel > 0 && GameSession.GetInstance().IsLevelActive && !IsDead2())
+            if (GameSession.GetInstance().HasActiveLayout() && GameSession.GetInstance().SpawnWave > 0 && GameSession.GetInstance().IsLevelActive && !IsDead2())
             {
                 bleedTimer += dt;
                 if (bleedTimer >= 0.5f)
@@ -628,7 +628,7 @@ namespace Core
             bool levelActive = GameSession.GetInstance().IsLevelActive;
             // Fires only on the frame the level stops being active, because wasLevelActive holds
             // the previous frame's state.
-            if (autoMode && wasLevelActive && !levelActive && !manualControl)
+            if (AutoAttack && wasLevelActive && !levelActive && !manualControl)
                 JumpToAnchor();
             wasLevelActive = levelActive;
 
@@ -655,7 +655,7 @@ namespace Core
                 if (HasRecallFlag)
                     ChaseNearestTarget(enemies);
             }
-            else if (autoMode & levelActive)
+            else if (AutoAttack & levelActive)
             {
                 AcquireTarget(enemies, dt);
             }

@@ -386,19 +386,19 @@ public partial class Caster
 		for (int i = projectiles.Count - 1; i >= 0; i--)
 		{
 			ProjectileData inst = projectiles[i];
-			float cStep = inst.jks * elapsed;
-			inst.jkr += inst.a * cStep;
-			inst.B += cStep;
-			inst.jlh.Add(inst.jkr);
+			float cStep = inst.Speed * elapsed;
+			inst.Position += inst.Direction * cStep;
+			inst.Traveled += cStep;
+			inst.Trail.Add(inst.Position);
 			// The jlh history keeps at most 18 entries and drops the oldest.
-			if (inst.jlh.Count > 18)
+			if (inst.Trail.Count > 18)
 			{
-				inst.jlh.RemoveAt(0);
+				inst.Trail.RemoveAt(0);
 			}
-			SpawnTrailParticle(inst.jkr, inst.a, inst.b, inst.jkx, inst.jky, ++inst.jkz);
-			if (inst.jld)
+			SpawnTrailParticle(inst.Position, inst.Direction, inst.Scale, inst.IsFlame, inst.Tint, ++inst.Seed);
+			if (inst.FullIntensity)
 			{
-				Vector2 toPlayer = Position - inst.jkr;
+				Vector2 toPlayer = Position - inst.Position;
 				float dist = toPlayer.Length();
 				// Once jld is set, the instance homes on Position and is removed within 70. Past
 				// that distance, dist is nonzero for the division.
@@ -407,30 +407,30 @@ public partial class Caster
 					projectiles.RemoveAt(i);
 					continue;
 				}
-				inst.a = toPlayer / dist;
+				inst.Direction = toPlayer / dist;
 			}
 			bool removed = false;
 			foreach (Enemy m in GameSession.GetInstance().ActiveLevel.h().Values)
 			{
 				// jlf holds m.Coins of enemies already hit, so an enemy counts once until jlf is
 				// cleared.
-				if (!m.IsAlive() || !IsTargetable(m) || inst.jlf.Contains(m.Coins))
+				if (!m.IsAlive() || !IsTargetable(m) || inst.ChainedTargets.Contains(m.Coins))
 				{
 					continue;
 				}
 				// The radius is max(90, Level/2) plus a term set by jkx. When jkx is true the term
 				// is 40 + 45*b, giving 85 at b=1. Otherwise it is 35*(b-1), which is zero at b=1
 				// and -3.5 for fan bolts (b=0.9).
-				if (Vector2.Distance(inst.jkr, GetPosition(m)) <= Math.Max(90f, m.Level * 0.5f) + ((!inst.jkx) ? (35f * (inst.b - 1f)) : (40f + 45f * inst.b)))
+				if (Vector2.Distance(inst.Position, GetPosition(m)) <= Math.Max(90f, m.Level * 0.5f) + ((!inst.IsFlame) ? (35f * (inst.Scale - 1f)) : (40f + 45f * inst.Scale)))
 				{
-					inst.jlf.Add(m.Coins);
-					long dmg = inst.jku;
+					inst.ChainedTargets.Add(m.Coins);
+					long dmg = (long)(inst.Damage * inst.DamageScale);
 					int cframe = CountTrait((ItemTrait)74);
 					if (cframe > 0)
 					{
 						// The bonus grows with B and caps at 0.8 per trait. For B=1000 and one
 						// trait, the raw 1.0 is capped, giving 1.8x.
-						dmg = (long)(dmg * (1.0 + Math.Min(0.8f * cframe, inst.B / 10f * 0.01f * cframe)));
+						dmg = (long)(dmg * (1.0 + Math.Min(0.8f * cframe, inst.Traveled / 10f * 0.01f * cframe)));
 					}
 					int cplate = CountTrait((ItemTrait)75);
 					// The distance to the caster is measured after subtracting Level/2.
@@ -444,9 +444,9 @@ public partial class Caster
 					SpawnRipple(GetPosition(m), true);
 					ChainFromTarget(GetPosition(m), dmg, m);
 					TryChainLightning(m, dmg);
-					inst.jkw++;
+					inst.HitCount++;
 					// Either branch breaks, so at most one enemy is hit per frame.
-					if (inst.jkw >= inst.jkv)
+					if (inst.HitCount >= inst.MaxHits)
 					{
 						removed = true;
 						break;
@@ -456,14 +456,14 @@ public partial class Caster
 			}
 			if (!removed)
 			{
-				Hero u = FindNearestHazard(inst.jkr, 100f);
-				if (u != null && !inst.jlg.Contains(u.Id()))
+				Hero u = FindNearestHazard(inst.Position, 100f);
+				if (u != null && !inst.SplashedTargets.Contains(u.Id))
 				{
-					inst.jlg.Add(u.Id());
-					u.TakeDamage(inst.jku);
-					ProcessPassiveEffects(inst.jku);
+					inst.SplashedTargets.Add(u.Id);
+					u.TakeDamage(inst.Damage);
+					ProcessPassiveEffects(inst.Damage);
 					SpawnRipple(u.Position, true);
-					if (++inst.jkw >= inst.jkv)
+					if (++inst.HitCount >= inst.MaxHits)
 					{
 						removed = true;
 					}
@@ -472,13 +472,13 @@ public partial class Caster
 
 			if (!removed)
 			{
-				var ub = FindClosestTarget(inst.jkr, 100f);
-				if (ub.HasValue && !inst.jlg.Contains(ub.Value.Key))
+				var ub = FindClosestTarget(inst.Position, 100f);
+				if (ub.HasValue && !inst.SplashedTargets.Contains(ub.Value.Key))
 				{
-					inst.jlg.Add(ub.Value.Key);
-					ApplyDamageToId(ub.Value.Key, inst.jku);
+					inst.SplashedTargets.Add(ub.Value.Key);
+					ApplyDamageToId(ub.Value.Key, inst.Damage);
 					SpawnRipple(ub.Value.Value.jpu, true);
-					if (++inst.jkw >= inst.jkv)
+					if (++inst.HitCount >= inst.MaxHits)
 					{
 						removed = true;
 					}
@@ -486,23 +486,23 @@ public partial class Caster
 			}
 			// Buildings are checked only with jla set or before any hit. Without jla, a building
 			// hit ends the instance.
-			if (!removed && (inst.jla || inst.jkw == 0))
+			if (!removed && (inst.Piercing || inst.HitCount == 0))
 			{
 				foreach (Building o in GameSession.GetInstance().BuildingsByCell.Values)
 				{
-					if (!IsOwnedProjectile(o) || inst.jle.Contains(o.CurrentIndex))
+					if (!IsOwnedProjectile(o) || inst.HitTargets.Contains(o.CurrentIndex))
 					{
 						continue;
 					}
 					Vector2 fc = o.Position + new Vector2(size / 2f, size / 2f);
-					if (Vector2.Distance(inst.jkr, fc) <= size * 0.6f)
+					if (Vector2.Distance(inst.Position, fc) <= size * 0.6f)
 					{
-						inst.jle.Add(o.CurrentIndex);
-						ApplyProjectileDamage(o, inst.jku);
+						inst.HitTargets.Add(o.CurrentIndex);
+						ApplyProjectileDamage(o, inst.Damage);
 						SpawnRipple(fc, true);
-						if (inst.jla)
+						if (inst.Piercing)
 						{
-							inst.jkw++;
+							inst.HitCount++;
 						}
 						else
 						{
@@ -515,17 +515,17 @@ public partial class Caster
 			// An exhausted instance with jlb left is redirected to the nearest unhit enemy within
 			// 700. jlf is kept, so it cannot re-hit earlier enemies. Each leg deals 0.8x: 1000,
 			// then 800, then 640.
-			if (removed && inst.jlb > 0)
+			if (removed && inst.Bounces > 0)
 			{
 				Enemy forward = null;
 				float bestF = 700f;
 				foreach (Enemy m in GameSession.GetInstance().ActiveLevel.h().Values)
 				{
-					if (!m.IsAlive() || !IsTargetable(m) || inst.jlf.Contains(m.Coins))
+					if (!m.IsAlive() || !IsTargetable(m) || inst.ChainedTargets.Contains(m.Coins))
 					{
 						continue;
 					}
-					float d2 = Vector2.Distance(inst.jkr, GetPosition(m));
+					float d2 = Vector2.Distance(inst.Position, GetPosition(m));
 					if (d2 < bestF)
 					{
 						bestF = d2;
@@ -534,19 +534,19 @@ public partial class Caster
 				}
 				if (forward != null)
 				{
-					Vector2 nd = GetPosition(forward) - inst.jkr;
+					Vector2 nd = GetPosition(forward) - inst.Position;
 					if (nd != Vector2.Zero)
 					{
 						nd.Normalize();
 					}
-					inst.a = nd;
-					inst.jlb--;
-					inst.jkw = 0;
-					inst.B = 0f;
-					inst.jkt = 900f;
-					inst.jku = Math.Max(1L, (long)(inst.jku * 0.8f));
-					GameSession.GetInstance().GetParticleSystem()?.SpawnGlowingExplosionParticles(inst.jkr, 6, GetHeroColor(), 0.7f);
-					GameSession.GetInstance().GetParticleSystem()?.SpawnTracerLine(inst.jkr, inst.jkr + nd * 160f, Color.White, 8);
+					inst.Direction = nd;
+					inst.Bounces--;
+					inst.HitCount = 0;
+					inst.Traveled = 0f;
+					inst.Range = 900f;
+					inst.Damage = Math.Max(1L, (long)(inst.Damage * 0.8f));
+					GameSession.GetInstance().GetParticleSystem()?.SpawnGlowingExplosionParticles(inst.Position, 6, GetHeroColor(), 0.7f);
+					GameSession.GetInstance().GetParticleSystem()?.SpawnTracerLine(inst.Position, inst.Position + nd * 160f, Color.White, 8);
 					// Clearing removed keeps the instance alive for its new leg of 900.
 					removed = false;
 				}
@@ -554,28 +554,28 @@ public partial class Caster
 			// This runs once per instance: jlc is cleared, and jkt = MaxValue stops removal by
 			// distance. All hit sets are emptied, so targets can be struck again on the way back
 			// at 0.6x damage.
-			if (!removed && inst.B >= inst.jkt && inst.jlc && !inst.jld && CountTrait((ItemTrait)76) > 0)
+			if (!removed && inst.Traveled >= inst.Range && inst.IsPrimary && !inst.FullIntensity && CountTrait((ItemTrait)76) > 0)
 			{
-				inst.jld = true;
-				inst.jlc = false;
-				inst.jlf.Clear();
-				inst.jle.Clear();
-				inst.jlg.Clear();
-				inst.jkw = 0;
-				inst.B = 0f;
-				inst.jkt = float.MaxValue;
-				inst.jku = Math.Max(1L, (long)(inst.jku * 0.6f));
-				GameSession.GetInstance().GetParticleSystem()?.SpawnGlowingExplosionParticles(inst.jkr, 6, GetHeroColor(), 0.7f);
+				inst.FullIntensity = true;
+				inst.IsPrimary = false;
+				inst.ChainedTargets.Clear();
+				inst.HitTargets.Clear();
+				inst.SplashedTargets.Clear();
+				inst.HitCount = 0;
+				inst.Traveled = 0f;
+				inst.Range = float.MaxValue;
+				inst.Damage = Math.Max(1L, (long)(inst.Damage * 0.6f));
+				GameSession.GetInstance().GetParticleSystem()?.SpawnGlowingExplosionParticles(inst.Position, 6, GetHeroColor(), 0.7f);
 			}
 			else
 			{
 				// A pillar is queued only when the leg ended with no hits.
-				if (!removed && inst.B >= inst.jkt && inst.jkw == 0 && inst.jlc && CountTrait((ItemTrait)77) > 0)
+				if (!removed && inst.Traveled >= inst.Range && inst.HitCount == 0 && inst.IsPrimary && CountTrait((ItemTrait)77) > 0)
 				{
-					PillarQueue.Add((inst.jkr, 3f, Math.Max(1L, (long)(inst.jku * 0.4f * CountTrait((ItemTrait)77))), 0f));
-					GameSession.GetInstance().GetParticleSystem()?.SpawnUpwardParticles(inst.jkr, 6, GetHeroColor(), 0.6f, 1f);
+					PillarQueue.Add((inst.Position, 3f, Math.Max(1L, (long)(inst.Damage * 0.4f * CountTrait((ItemTrait)77))), 0f));
+					GameSession.GetInstance().GetParticleSystem()?.SpawnUpwardParticles(inst.Position, 6, GetHeroColor(), 0.6f, 1f);
 				}
-				if (removed || inst.B >= inst.jkt)
+				if (removed || inst.Traveled >= inst.Range)
 				{
 					projectiles.RemoveAt(i);
 				}
@@ -603,15 +603,15 @@ public partial class Caster
 			float a = angles[i];
 			Vector2 sd = new Vector2(MathF.Cos(spread + a), MathF.Sin(spread + a));
 			ProjectileData inst = new ProjectileData();
-			inst.jkr = Position;
-			inst.a = sd;
-			inst.jks = 1500f;
-			inst.jkt = ComputeStrike(450f);
-			inst.jku = damage;
+			inst.Position = Position;
+			inst.Direction = sd;
+			inst.Speed = 1500f;
+			inst.Range = ComputeStrike(450f);
+			inst.Damage = damage;
 			// Fan bolts leave jkx unset, so they use the smaller hit radius.
-			inst.jkv = 1 + CountTrait((ItemTrait)18);
-			inst.jlb = ComputeMarkPower();
-			inst.b = 0.9f;
+			inst.MaxHits = 1 + CountTrait((ItemTrait)18);
+			inst.Bounces = ComputeMarkPower();
+			inst.Scale = 0.9f;
 			projectiles.Add(inst);
 		}
 		GameSession.GetInstance().GetParticleSystem()?.SpawnGlowingExplosionParticles(Position + direction * 80f, 10, GetHeroColor(), 0.9f);
@@ -630,18 +630,18 @@ public partial class Caster
 			direction.Normalize();
 		}
 		ProjectileData inst = new ProjectileData();
-		inst.jkr = Position;
-		inst.a = direction;
-		inst.jks = 1250f;
-		inst.jkt = range;
-		inst.jku = damage;
-		inst.jkv = pierce;
-		inst.jlb = ComputeMarkPower();
-		inst.b = scale;
-		inst.jkx = true;
-		inst.C = extra;
-		inst.jky = ArcColor;
-		inst.jlc = canCollapse;
+		inst.Position = Position;
+		inst.Direction = direction;
+		inst.Speed = 1250f;
+		inst.Range = range;
+		inst.Damage = damage;
+		inst.MaxHits = pierce;
+		inst.Bounces = ComputeMarkPower();
+		inst.Scale = scale;
+		inst.IsFlame = true;
+		inst.Size = extra;
+		inst.Tint = ArcColor;
+		inst.IsPrimary = canCollapse;
 		projectiles.Add(inst);
 		GameSession.GetInstance().GetParticleSystem()?.SpawnCustomParticle(Position + direction * 100f, direction * 520f, 0.14f, Color.White, 8f, 1f, 0f);
 	}

@@ -33,7 +33,7 @@ public partial class Caster
         if (BurnLevel > 0f) { lights.AddLight(Position, 700f, new Color(255, 70, 55), 0.45f * BurnLevel * BurnLevel); }
         if (FireTimer > 0f) { lights.AddLight(Position, 1100f, new Color(255, 130, 40), 0.8f + 0.2f * MathF.Sin(pulsePhase * 11f)); }
         if (MarkTimer > 0f) { lights.AddLight(Position, 1000f, new Color(190, 120, 255), MathHelper.Clamp(MarkTimer / 0.55f, 0f, 1f)); }
-        if (GameSession.GetInstance().IsAuraActive()) { lights.AddLight(Position, 900f, AuraTint, BetaFactor + 0.1f * MathF.Sin(pulsePhase * 2.2f)); }
+        if (GameSession.GetInstance().HasBossLevelFive()) { lights.AddLight(Position, 900f, AuraTint, BetaFactor + 0.1f * MathF.Sin(pulsePhase * 2.2f)); }
         if (ChillTimer2 > 0f) { lights.AddLight(Position, 900f, ChillColor, 0.7f); }
         if (VoidTimer > 0f) { lights.AddLight(VoidCenter, VoidRadius * 1.6f, new Color(120, 60, 200), 0.85f); }
         if (LockedTarget != null && LockedTarget.IsAlive()) { lights.AddLight(GetPosition(LockedTarget), 500f, AuraTint, 0.8f); }
@@ -58,7 +58,7 @@ public partial class Caster
         int lit = 0;
         foreach (ProjectileData projectile in projectiles)
         {
-            lights.AddLight(projectile.Position, 320f * projectile.Life, projectile.Tint ?? new Color(140, 235, 170), 0.9f);
+            lights.AddLight(projectile.Position, 320f * projectile.Scale, projectile.Tint ?? new Color(140, 235, 170), 0.9f);
             // Caps projectile lights at 40 per frame.
             if (++lit >= 40) { break; }
         }
@@ -272,7 +272,7 @@ public partial class Caster
     {
         if (!GameSession.GetInstance().HasActiveLayout() || IsDead2()) { return; }
         if (IsoGrid.ExternalProjectorEnabled) { return; }
-        if (!Appearance.IsPlaying())
+        if (!Appearance.IsPlaying)
         {
             // Reset so the next playing frame emits at once: the timer is already expired and -1
             // never equals a real frame.
@@ -438,7 +438,7 @@ public partial class Caster
     private void ChaseNearestTarget(List<Enemy> enemies)
     {
         // Does nothing while dead, locked out or mid-animation.
-        if (IsDead2() || LockoutTimer > 0f || Appearance.IsPlaying()) { return; }
+        if (IsDead2() || LockoutTimer > 0f || Appearance.IsPlaying) { return; }
         float reach = ComputeReachRadius();
         Enemy nearest = null;
         float nearestGap = reach;

@@ -47,7 +47,7 @@ namespace Core
 
                         float dist = Vector2.Distance(Position, enemyPos);
 
-                        if (dist > bZ)
+                        if (dist > flareRadius)
                             continue;
 
                         session.SetActorSpeed(enemy, 1.2f);
@@ -64,8 +64,8 @@ namespace Core
                             particles?.SpawnTetherParticles(enemyPos, Position, color, 0.4f, 1.1f);
                     }
 
-                    particles?.SpawnImplosion(Position, bZ, 30, color);
-                    particles?.SpawnShockwaveRing(Position, bZ, color, 0.45f, 8f);
+                    particles?.SpawnImplosion(Position, flareRadius, 30, color);
+                    particles?.SpawnShockwaveRing(Position, flareRadius, color, 0.45f, 8f);
 
                     session.Camera2?.Shake(3f, 0.2f);
                 }
@@ -98,16 +98,16 @@ namespace Core
                     SetElapsedTicks(GetSpawnTicks());
 
                     EchoActive = true;
-                    DamageInArea(Position, bZ, damage, 0f, session.Grid, int.MaxValue);
+                    DamageInArea(Position, flareRadius, damage, 0f, session.Grid, int.MaxValue);
                     EchoActive = false;
 
                     SpawnBurstEffect(Position, color, 2.4f);
 
-                    particles?.SpawnNovaPulse(Position, bZ, color, 80, 520f, 40, 1.3f);
-                    particles?.SpawnFireNova(Position, bZ, 70);
+                    particles?.SpawnNovaPulse(Position, flareRadius, color, 80, 520f, 40, 1.3f);
+                    particles?.SpawnFireNova(Position, flareRadius, 70);
                     particles?.SpawnDivinePillar(Position, 40, Color.White, color, 620f, 70f);
 
-                    TriggerNovaBurst(Position, bZ, color);
+                    TriggerNovaBurst(Position, flareRadius, color);
 
                     session.Camera2?.Shake(9f, 0.45f);
 
@@ -733,13 +733,13 @@ namespace Core
                 // unlocked, plus Multishot. For example, 10 steps and 1 Multishot give 5.
                 projectiles.Add(new ProjectileData
                 {
-                    Origin = Position,
-                    Heading = direction,
+                    Position = Position,
+                    Direction = direction,
                     Speed = 1500f,
                     Range = range,
                     Damage = damage,
-                    Pierce = tetherTimer > 0f ? 99 : (IsStatUnlocked(Direction.Pierce) ? 2 + GetStatBonusSteps(Direction.Pierce) / 5 : 1) + CountTrait(ItemTrait.Multishot),
-                    MarkPower = ComputeMarkPower(),
+                    MaxHits = tetherTimer > 0f ? 99 : (IsStatUnlocked(Direction.Pierce) ? 2 + GetStatBonusSteps(Direction.Pierce) / 5 : 1) + CountTrait(ItemTrait.Multishot),
+                    Bounces = ComputeMarkPower(),
                     IsPrimary = true
                 });
 
@@ -760,13 +760,13 @@ namespace Core
 
                         projectiles.Add(new ProjectileData
                         {
-                            Origin = Position,
-                            Heading = spreadDir,
+                            Position = Position,
+                            Direction = spreadDir,
                             Speed = 1500f,
                             Range = range,
                             Damage = damage,
-                            Pierce = 99,
-                            MarkPower = ComputeMarkPower(),
+                            MaxHits = 99,
+                            Bounces = ComputeMarkPower(),
                             DamageScale = 0.95f
                         });
                     }

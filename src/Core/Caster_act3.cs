@@ -49,7 +49,7 @@ namespace Core
                 {
                     return;
                 }
-                if (!item2.IsDead() && !(Vector2.Distance(center, item2.Position) > radius))
+                if (!item2.IsDead && !(Vector2.Distance(center, item2.Position) > radius))
                 {
                     item2.TakeDamage(damage);
                     ProcessPassiveEffects(damage);
@@ -109,7 +109,7 @@ namespace Core
             float num = maxDistance;
             foreach (Hero item in global::Core.GameSession.GetInstance().Agents)
             {
-                if (item.IsDead())
+                if (item.IsDead)
                 {
                     continue;
                 }
@@ -391,8 +391,8 @@ namespace Core
             // The strike runs through delayedActions with A = 0.12.
             DelayedAction item = new DelayedAction
             {
-                A = 0.12f,
-                jka = strike.Execute
+                Delay = 0.12f,
+                Callback = strike.Execute
             };
             list.Add(item);
         }
@@ -634,15 +634,15 @@ namespace Core
             // ExecuteInstant with A = 0.24, after the immediate half-radius ring.
             DelayedAction item = new DelayedAction
             {
-                A = 0.12f,
-                jka = flash.Execute
+                Delay = 0.12f,
+                Callback = flash.Execute
             };
             list.Add(item);
             List<DelayedAction> list2 = delayedActions;
             DelayedAction item2 = new DelayedAction
             {
-                A = 0.24f,
-                jka = flash.ExecuteInstant
+                Delay = 0.24f,
+                Callback = flash.ExecuteInstant
             };
             list2.Add(item2);
         }
@@ -676,8 +676,8 @@ namespace Core
             List<DelayedAction> list = delayedActions;
             DelayedAction item = new DelayedAction
             {
-                A = 0.16f,
-                jka = effect.Execute
+                Delay = 0.16f,
+                Callback = effect.Execute
             };
             list.Add(item);
             for (int i = 0; i < 8; i++)

@@ -216,7 +216,7 @@ internal static class ChainLightning
 	/// <param name="enemy">The enemy spawned by the game.</param>
 	public static void Attach(Enemy enemy)
 	{
-		Random random = GameSession.GetInstance().hhk;
+		Random random = GameSession.GetInstance().random;
 		ChainTarget target = new ChainTarget();
 		target.Enemy = enemy;
 		// Effects has 7 values and traits 6, so 3 distinct picks each always fill the array.
@@ -240,8 +240,8 @@ internal static class ChainLightning
 		GameSession session = GameSession.GetInstance();
 		// hij and hik are filled in pairs, one message and one 0f, here and in Update; keep them
 		// paired.
-		session.hij.Add(StringTable.R() + string.Join(StringTable.r(), target.Effects) + StringTable.S() + string.Join(StringTable.r(), target.Traits));
-		session.hik.Add(0f);
+		session.Messages.Add(StringTable.R() + string.Join(StringTable.r(), target.Effects) + StringTable.S() + string.Join(StringTable.r(), target.Traits));
+		session.MessageTimes.Add(0f);
 	}
 
 	/// <summary>
@@ -295,11 +295,11 @@ internal static class ChainLightning
 	/// <param name="damage">Damage amount.</param>
 	private static void Strike(ChainTarget target, Caster caster, long damage)
 	{
-		if (caster.W())
+		if (caster.IsInvulnerable())
 		{
 			return;
 		}
-		caster.A(damage, target.Enemy, (Building)null);
+		caster.TakeDamage(damage, target.Enemy, (Building)null);
 		if (HasTrait(target, ChainTrait.Siphon))
 		{
 			// Siphon returns 40% of the damage: a 25-point hit heals 10.
@@ -327,7 +327,7 @@ internal static class ChainLightning
 	public static void ChainFrom(Vector2 origin)
 	{
 		GameSession session = GameSession.GetInstance();
-		if (!session.bR() || targets.Count == 0)
+		if (!session.HasActiveLayout() || targets.Count == 0)
 		{
 			return;
 		}
@@ -346,7 +346,7 @@ internal static class ChainLightning
 				}
 				val.Normalize();
 				// Perpendicular to the away direction, with the side picked at random.
-				Vector2 val2 = new Vector2(0f - val.Y, val.X) * ((session.hhk.Next(2) == 0) ? 1f : (-1f));
+				Vector2 val2 = new Vector2(0f - val.Y, val.X) * ((session.random.Next(2) == 0) ? 1f : (-1f));
 				// The blink moves 420 units sideways and 120 units further away from origin.
 				Blink(target, target.Enemy.kfg + val2 * 420f + val * 120f);
 				target.retargetTimer = (HasTrait(target, ChainTrait.Tethered) ? 2f : 4.5f);
@@ -357,7 +357,7 @@ internal static class ChainLightning
 	private static void Blink(ChainTarget target, Vector2 destination)
 	{
 		GameSession session = GameSession.GetInstance();
-		TileMap map = session.hja;
+		TileMap map = session.Grid;
 		// A P() of zero or less skips the clamp.
 		if (map != null && map.P() > 0f)
 		{
@@ -371,7 +371,7 @@ internal static class ChainLightning
 			}
 		}
 		Vector2 start = target.Enemy.kfg;
-		ParticleSystem particleSystem = session.d();
+		ParticleSystem particleSystem = session.GetParticleSystem();
 		// Start-point effects are spawned before kfg changes, so they appear where the enemy left
 		// from.
 		particleSystem?.SpawnTracerLine(start, destination, chainColor, 12);
@@ -387,20 +387,20 @@ internal static class ChainLightning
 	private static void Implode(ChainTarget target, Caster caster)
 	{
 		GameSession session = GameSession.GetInstance();
-		ParticleSystem particleSystem = session.d();
+		ParticleSystem particleSystem = session.GetParticleSystem();
 		Color flashColor = new Color(235, 70, 45);
 		Color dustColor = new Color(210, 175, 110);
-		Caster.A(target.Enemy.kfg, flashColor, 1.8f);
+		Caster.SpawnBurstEffect(target.Enemy.kfg, flashColor, 1.8f);
 		particleSystem?.SpawnMeteorShockwave(target.Enemy.kfg, 300f, dustColor, new Color(140, 105, 60), 1.1f);
-		Caster.a(target.Enemy.kfg, 300f, dustColor);
-		Caster.B(target.Enemy.kfg, 0.8f);
-		session.hju?.A(4f, 0.2f);
+		Caster.SpawnRingParticles(target.Enemy.kfg, 300f, dustColor);
+		Caster.PlayHitSound(target.Enemy.kfg, 0.8f);
+		session.Camera2?.A(4f, 0.2f);
 		// Hits only a caster within 300 units of the landing point, the same radius as the
 		// shockwave.
-		if (caster != null && !caster.z() && Vector2.Distance(target.Enemy.kfg, caster.iyf) <= 300f)
+		if (caster != null && !caster.IsDead2() && Vector2.Distance(target.Enemy.kfg, caster.Position) <= 300f)
 		{
 			Strike(target, caster, ScaleDamage(target, 2.0));
-			caster.a(0.35f, 1.2f);
+			caster.ApplySlow(0.35f, 1.2f);
 		}
 	}
 
@@ -504,21 +504,21 @@ internal static class ChainLightning
 			return;
 		}
 		GameSession session = GameSession.GetInstance();
-		if (!session.bR())
+		if (!session.HasActiveLayout())
 		{
 			// Clears all state as soon as bR() is false.
 			Reset();
 			return;
 		}
-		Caster caster = session.hkj;
+		Caster caster = session.player;
 		elapsed += deltaTime;
 		if (elapsed >= 120f)
 		{
 			if (!decayAnnounced)
 			{
 				decayAnnounced = true;
-				session.hij.Add(StringTable.s());
-				session.hik.Add(0f);
+				session.Messages.Add(StringTable.s());
+				session.MessageTimes.Add(0f);
 			}
 			decayTimer -= deltaTime;
 			if (decayTimer <= 0f)
@@ -532,7 +532,7 @@ internal static class ChainLightning
 						// loses 1.
 						long num2 = Math.Max(1L, item.Enemy.kfn / 100L);
 						item.Enemy.A(num2, ElementType.None, (Building)null, true, (Color?)null, 1f, false, (Enemy)null, false);
-						session.d()?.SpawnGlowingUpwardParticles(item.Enemy.kfg, 4, chainColor, 1.1f);
+						session.GetParticleSystem()?.SpawnGlowingUpwardParticles(item.Enemy.kfg, 4, chainColor, 1.1f);
 					}
 				}
 			}
@@ -545,9 +545,9 @@ internal static class ChainLightning
 			{
 				if (target.Enemy != null)
 				{
-					session.hij.Add(StringTable.T());
-					session.hik.Add(0f);
-					session.d()?.SpawnGlowingSpiralParticles(target.Enemy.kfg, 18, chainColor, 1.5f);
+					session.Messages.Add(StringTable.T());
+					session.MessageTimes.Add(0f);
+					session.GetParticleSystem()?.SpawnGlowingSpiralParticles(target.Enemy.kfg, 18, chainColor, 1.5f);
 				}
 				targets.RemoveAt(num3);
 				continue;
@@ -592,7 +592,7 @@ internal static class ChainLightning
 				{
 					target.implodeProgress = 0f;
 					target.Enemy.kow = 0f;
-					Implode(target, session.hkj);
+					Implode(target, session.player);
 				}
 				// Refreshing lastHealth during the leap keeps Regenerate from healing damage taken
 				// while in the air.
@@ -616,49 +616,49 @@ internal static class ChainLightning
 				target.novaTimer -= deltaTime;
 				// The timer keeps counting below zero while there is no caster, so the ring fires
 				// as soon as one exists.
-				if (target.novaTimer <= 0f && caster != null && !caster.z())
+				if (target.novaTimer <= 0f && caster != null && !caster.IsDead2())
 				{
 					target.novaTimer = 6f;
 					for (int j = 0; j < 4; j++)
 					{
 						// Four bolts a quarter turn apart, each shifted by up to 0.5 radians.
-						float num5 = (float)Math.PI * 2f * (float)j / 4f + (float)session.hhk.NextDouble() * 0.5f;
+						float num5 = (float)Math.PI * 2f * (float)j / 4f + (float)session.random.NextDouble() * 0.5f;
 						BoltEffects.FireBolt(target.Enemy.kfg, new Vector2(MathF.Cos(num5), MathF.Sin(num5)), 420f, BoltEffects.BoltKind.Gold, Math.Max(1L, target.Enemy.kfp / 2L), 3f, 22f, 0, 0, 0f, 0f, false);
 					}
-					Caster.a(target.Enemy.kfg, 220f, new Color(255, 245, 120));
+					Caster.SpawnRingParticles(target.Enemy.kfg, 220f, new Color(255, 245, 120));
 				}
 			}
-			if (caster == null || caster.z())
+			if (caster == null || caster.IsDead2())
 			{
 				continue;
 			}
-			float num6 = Vector2.Distance(target.Enemy.kfg, caster.iyf);
+			float num6 = Vector2.Distance(target.Enemy.kfg, caster.Position);
 			// The strike is checked before the leap and the other abilities, so a close caster
 			// always gets it first.
 			if (target.reactTimer <= 0f && num6 < 340f)
 			{
-				Vector2 normalizedDirection_ = caster.iyf - target.Enemy.kfg;
+				Vector2 normalizedDirection_ = caster.Position - target.Enemy.kfg;
 				if (normalizedDirection_ == Vector2.Zero)
 				{
 					normalizedDirection_ = new Vector2(1f, 0f);
 				}
 				normalizedDirection_.Normalize();
 				// Lands 260 units past the caster on the line from the enemy, then strikes.
-				Blink(target, caster.iyf + normalizedDirection_ * 260f);
+				Blink(target, caster.Position + normalizedDirection_ * 260f);
 				Strike(target, caster, ScaleDamage(target, 1.0));
-				Caster.A(caster.iyf, chainColor, 1.1f);
-				Caster.B(caster.iyf, 0.7f);
+				Caster.SpawnBurstEffect(caster.Position, chainColor, 1.1f);
+				Caster.PlayHitSound(caster.Position, 0.7f);
 				// 35% of the time the next strike can come after 0.4 s; otherwise it waits 6 s.
-				target.reactTimer = session.hhk.NextDouble() < 0.35 ? 0.4f : 6f;
+				target.reactTimer = session.random.NextDouble() < 0.35 ? 0.4f : 6f;
 			}
 			else if (target.strikeCooldown <= 0f && num6 > 280f && num6 < 1000f)
 			{
 				// A tiny positive value starts the leap, since zero means no leap is running.
 				target.implodeProgress = 0.0001f;
 				target.implodeFrom = target.Enemy.kfg;
-				target.implodeTo = caster.iyf;
+				target.implodeTo = caster.Position;
 				target.strikeCooldown = 8f;
-				GameSession.GetInstance().d()?.SpawnImplosion(target.Enemy.kfg, 160f, 16, new Color(235, 70, 45));
+				GameSession.GetInstance().GetParticleSystem()?.SpawnImplosion(target.Enemy.kfg, 160f, 16, new Color(235, 70, 45));
 			}
 			else
 			{
@@ -666,7 +666,7 @@ internal static class ChainLightning
 				// at least 290.
 				if (target.DamageInfo <= 0f && num6 > 450f)
 				{
-					Vector2 normalizedDirection_2 = caster.iyf - target.Enemy.kfg;
+					Vector2 normalizedDirection_2 = caster.Position - target.Enemy.kfg;
 					normalizedDirection_2.Normalize();
 					Blink(target, target.Enemy.kfg + normalizedDirection_2 * Math.Min(560f, num6 - 160f));
 					target.DamageInfo = 2.5f;
@@ -693,7 +693,7 @@ internal static class ChainLightning
 	private static bool TryUseEffect(ChainTarget target, int index, Caster caster, float dist)
 	{
 		GameSession session = GameSession.GetInstance();
-		ParticleSystem particleSystem = session.d();
+		ParticleSystem particleSystem = session.GetParticleSystem();
 		Enemy enemy = target.Enemy;
 		ChainEffect effect = target.Effects[index];
 		switch (effect)
@@ -704,17 +704,17 @@ internal static class ChainLightning
 				return false;
 			}
 			particleSystem?.SpawnImplosion(enemy.kfg, 180f, 22, chainColor);
-			Vector2 normalizedDirection_ = caster.iyf - enemy.kfg;
+			Vector2 normalizedDirection_ = caster.Position - enemy.kfg;
 			// Normalizes only a non-zero direction; on zero the blink lands on the caster.
 			if (normalizedDirection_ != Vector2.Zero)
 			{
 				normalizedDirection_.Normalize();
 			}
 			// Lands 140 units short of the caster, on the enemy's side.
-			Blink(target, caster.iyf - normalizedDirection_ * 140f);
+			Blink(target, caster.Position - normalizedDirection_ * 140f);
 			Strike(target, caster, ScaleDamage(target, 2.5));
-			Caster.A(caster.iyf, chainColor, 1.3f);
-			Caster.B(caster.iyf, 0.7f);
+			Caster.SpawnBurstEffect(caster.Position, chainColor, 1.3f);
+			Caster.PlayHitSound(caster.Position, 0.7f);
 			target.cooldowns[index] = 11f;
 			return true;
 		case ChainEffect.Spark:
@@ -724,9 +724,9 @@ internal static class ChainLightning
 				return false;
 			}
 			Color color = new Color(255, 225, 120);
-			Caster.A(enemy.kfg, caster.iyf, color);
+			Caster.SpawnTetherBeam(enemy.kfg, caster.Position, color);
 			Strike(target, caster, ScaleDamage(target, 2.5));
-			Caster.A(caster.iyf, color, 1.1f);
+			Caster.SpawnBurstEffect(caster.Position, color, 1.1f);
 			target.cooldowns[index] = 10f;
 			return true;
 		}
@@ -737,10 +737,10 @@ internal static class ChainLightning
 				return false;
 			}
 			Color frostColor = new Color(150, 225, 255);
-			Caster.A(enemy.kfg, caster.iyf, frostColor);
+			Caster.SpawnTetherBeam(enemy.kfg, caster.Position, frostColor);
 			Strike(target, caster, ScaleDamage(target, 1.5));
-			caster.a(0.45f, 2.5f);
-			Caster.A(caster.iyf, frostColor, 1.1f);
+			caster.ApplySlow(0.45f, 2.5f);
+			Caster.SpawnBurstEffect(caster.Position, frostColor, 1.1f);
 			target.cooldowns[index] = 9f;
 			return true;
 		}
@@ -751,10 +751,10 @@ internal static class ChainLightning
 				return false;
 			}
 			Color hexColor = new Color(255, 80, 200);
-			Caster.A(enemy.kfg, caster.iyf, hexColor);
+			Caster.SpawnTetherBeam(enemy.kfg, caster.Position, hexColor);
 			Strike(target, caster, ScaleDamage(target, 1.5));
-			caster.B(0.4f, 3f);
-			Caster.A(caster.iyf, hexColor, 1.1f);
+			caster.ApplyBinding(0.4f, 3f);
+			Caster.SpawnBurstEffect(caster.Position, hexColor, 1.1f);
 			target.cooldowns[index] = 13f;
 			return true;
 		}
@@ -764,20 +764,20 @@ internal static class ChainLightning
 			{
 				return false;
 			}
-			Vector2 normalizedDirection_3 = caster.iyf - enemy.kfg;
+			Vector2 normalizedDirection_3 = caster.Position - enemy.kfg;
 			if (normalizedDirection_3 == Vector2.Zero)
 			{
 				normalizedDirection_3 = new Vector2(1f, 0f);
 			}
 			float num = MathF.Atan2(normalizedDirection_3.Y, normalizedDirection_3.X);
-			BoltEffects.BoltKind kind = (BoltEffects.BoltKind)session.hhk.Next(6);
+			BoltEffects.BoltKind kind = (BoltEffects.BoltKind)session.random.Next(6);
 			for (int i = -2; i <= 2; i++)
 			{
 				// Five bolts 11 degrees apart, covering 44 degrees centered on the caster.
 				float num2 = num + (float)i * MathHelper.ToRadians(11f);
 				BoltEffects.FireBolt(enemy.kfg, new Vector2(MathF.Cos(num2), MathF.Sin(num2)), 560f, kind, Math.Max(1L, ScaleDamage(target, 0.8)), 3.2f, 22f, 0, 0, 0f, 0f, false);
 			}
-			Caster.A(enemy.kfg, BoltEffects.ColorFor(kind), 0.9f);
+			Caster.SpawnBurstEffect(enemy.kfg, BoltEffects.ColorFor(kind), 0.9f);
 			target.cooldowns[index] = 9f;
 			return true;
 		}
@@ -790,7 +790,7 @@ internal static class ChainLightning
 			Color color2 = new Color(70, 25, 120);
 			particleSystem?.SpawnImplosion(enemy.kfg, 300f, 26, color2);
 			particleSystem?.SpawnNovaPulse(enemy.kfg, 320f, chainColor, 46, 420f, 22, 1f);
-			Caster.a(enemy.kfg, 320f, chainColor);
+			Caster.SpawnRingParticles(enemy.kfg, 320f, chainColor);
 			Strike(target, caster, ScaleDamage(target, 2.0));
 			target.cooldowns[index] = 10f;
 			return true;
@@ -804,7 +804,7 @@ internal static class ChainLightning
 			// Heals 18% of kfn: kfn 500 heals 90.
 			Heal(target, (long)(enemy.kfn * 0.18));
 			particleSystem?.SpawnUpwardParticles(enemy.kfg, 22, new Color(255, 245, 180), 2f, 1f);
-			Caster.a(enemy.kfg, 240f, new Color(255, 245, 180));
+			Caster.SpawnRingParticles(enemy.kfg, 240f, new Color(255, 245, 180));
 			target.cooldowns[index] = 24f;
 			return true;
 		default:

@@ -65,15 +65,15 @@ internal static class ElementalEffects
 	/// Only items with no tags can be given an element, and only when the session check passes and
 	/// a roll falls under the biome's chance, defaulting to 0.25.
 	/// </summary>
-	public static void TryApplyRandomEffect(ItemDefinition item, Random random)
+	public static void TryApplyRandomEffect(Items.ItemDefinition item, Random random)
 	{
-		if (item != null && !item.HasTags())
+		if (item != null && !item.HasTags)
 		{
 			if (!(GameSession.GetInstance()?.bR() == true) || !(random.NextDouble() < BiomeData.BiomeValueOr(0.25f)))
 			{
 				return;
 			}
-			item.Element(BiomeData.RandomElement(random));
+			item.Element = BiomeData.RandomElement(random);
 		}
 	}
 
@@ -124,9 +124,9 @@ internal static class ElementalEffects
 		return $"{(value * 100f).ToString(StringTable.DQ())}{StringTable.Dq()}";
 	}
 
-	public static string DescribeElement(ItemDefinition item)
+	public static string DescribeElement(Items.ItemDefinition item)
 	{
-		return $"{item.Element().ToString().ToUpperInvariant()}{StringTable.q()}{GetElementName(item.Element())}{StringTable.yR()}{RarityTier(item.Rarity())}{StringTable.cd()}";
+		return $"{item.Element.ToString().ToUpperInvariant()}{StringTable.q()}{GetElementName(item.Element)}{StringTable.yR()}{RarityTier(item.Rarity)}{StringTable.cd()}";
 	}
 
 	/// <summary>
@@ -134,9 +134,9 @@ internal static class ElementalEffects
 	/// name (Ice shows lightning damage, Poison shows ice damage); keep each pairing when editing a
 	/// line.
 	/// </summary>
-	public static string BuildTooltip(ItemDefinition item, Caster caster)
+	public static string BuildTooltip(Items.ItemDefinition item, Caster caster)
 	{
-		ElementType elementType = item.Element();
+		ElementType elementType = item.Element;
 		string text = elementType switch
 		{
 			ElementType.Fire => $"{StringTable.yr()}{FormatPercent(GetPrimaryScaling(item))}{StringTable.yS()}{FormatDamageOverTime((caster != null) ? CalculateFireDamage(caster, item) : 0)}{StringTable.bU()}{3f.ToString(StringTable.DS())}{StringTable.IS()}", 
@@ -151,7 +151,7 @@ internal static class ElementalEffects
 		};
 		// The mastery line is added only when the multiplier is above 1, so it never appears
 		// without a caster, without mastery, or outside a matching biome.
-		float num = GetElementalBonusMultiplier(caster, item.Element());
+		float num = GetElementalBonusMultiplier(caster, item.Element);
 		if (!(num <= 1f))
 		{
 			string prefix = text;
@@ -182,66 +182,66 @@ internal static class ElementalEffects
 	/// <summary>
 	/// Negative speed counts as zero; a speed of 0.05 adds 0.1 to every scaling that uses this.
 	/// </summary>
-	private static float SpeedBonus(ItemDefinition item)
+	private static float SpeedBonus(Items.ItemDefinition item)
 	{
-		return Math.Max(0f, item.Speed()) * 2f;
+		return Math.Max(0f, item.Speed) * 2f;
 	}
 
 	/// <summary>
 	/// Example: tier 2 with speed 0 gives 0.06 + 0.08 = 0.14.
 	/// </summary>
-	public static float GetPrimaryScaling(ItemDefinition item)
+	public static float GetPrimaryScaling(Items.ItemDefinition item)
 	{
-		return 0.06f + 0.04f * RarityTier(item.Rarity()) + SpeedBonus(item);
+		return 0.06f + 0.04f * RarityTier(item.Rarity) + SpeedBonus(item);
 	}
 
-	public static float GetSecondaryScaling(ItemDefinition item)
+	public static float GetSecondaryScaling(Items.ItemDefinition item)
 	{
-		return 0.04f + 0.025f * RarityTier(item.Rarity()) + SpeedBonus(item);
+		return 0.04f + 0.025f * RarityTier(item.Rarity) + SpeedBonus(item);
 	}
 
-	public static float GetTertiaryScaling(ItemDefinition item)
+	public static float GetTertiaryScaling(Items.ItemDefinition item)
 	{
-		return 0.05f + 0.03f * RarityTier(item.Rarity()) + SpeedBonus(item);
+		return 0.05f + 0.03f * RarityTier(item.Rarity) + SpeedBonus(item);
 	}
 
 	/// <summary>
 	/// Speed is not counted here, and the value never exceeds 0.6; tier 13 would give 0.58.
 	/// </summary>
-	public static float GetCappedScaling(ItemDefinition item)
+	public static float GetCappedScaling(Items.ItemDefinition item)
 	{
-		return Math.Min(0.6f, 0.06f + 0.04f * RarityTier(item.Rarity()));
+		return Math.Min(0.6f, 0.06f + 0.04f * RarityTier(item.Rarity));
 	}
 
-	public static float GetBaseScaling(ItemDefinition item)
+	public static float GetBaseScaling(Items.ItemDefinition item)
 	{
-		return 0.02f * RarityTier(item.Rarity()) + SpeedBonus(item);
+		return 0.02f * RarityTier(item.Rarity) + SpeedBonus(item);
 	}
 
-	public static float GetCappedBonus(ItemDefinition item)
+	public static float GetCappedBonus(Items.ItemDefinition item)
 	{
-		return Math.Min(0.6f, 0.03f * RarityTier(item.Rarity()) + SpeedBonus(item));
+		return Math.Min(0.6f, 0.03f * RarityTier(item.Rarity) + SpeedBonus(item));
 	}
 
 	/// <summary>
 	/// Speed counts one and a half times here; tier 3 with speed 0.05 gives 0.3 + 0.15 = 0.45.
 	/// </summary>
-	public static float GetHeavyScaling(ItemDefinition item)
+	public static float GetHeavyScaling(Items.ItemDefinition item)
 	{
-		return 0.1f * RarityTier(item.Rarity()) + 1.5f * SpeedBonus(item);
+		return 0.1f * RarityTier(item.Rarity) + 1.5f * SpeedBonus(item);
 	}
 
-	public static float GetMinorScaling(ItemDefinition item)
+	public static float GetMinorScaling(Items.ItemDefinition item)
 	{
-		return 0.01f * RarityTier(item.Rarity());
+		return 0.01f * RarityTier(item.Rarity);
 	}
 
-	public static float GetCappedMinor(ItemDefinition item)
+	public static float GetCappedMinor(Items.ItemDefinition item)
 	{
-		return Math.Min(0.15f, 0.015f * RarityTier(item.Rarity()));
+		return Math.Min(0.15f, 0.015f * RarityTier(item.Rarity));
 	}
 
-	public static float GetRawBonus(ItemDefinition item)
+	public static float GetRawBonus(Items.ItemDefinition item)
 	{
 		return SpeedBonus(item);
 	}
@@ -249,9 +249,9 @@ internal static class ElementalEffects
 	/// <summary>
 	/// Never more than 0.25; tier 5 with speed 0.1 gives 0.05 + 0.01 = 0.06.
 	/// </summary>
-	public static float GetCappedTotal(ItemDefinition item)
+	public static float GetCappedTotal(Items.ItemDefinition item)
 	{
-		return Math.Min(0.25f, 0.01f * RarityTier(item.Rarity()) + 0.05f * SpeedBonus(item));
+		return Math.Min(0.25f, 0.01f * RarityTier(item.Rarity) + 0.05f * SpeedBonus(item));
 	}
 
 	/// <summary>
@@ -264,12 +264,12 @@ internal static class ElementalEffects
 		{
 			return 1f;
 		}
-		int num = caster.A(ItemTrait.ElementalMastery);
+		int num = caster.CountTrait(ItemTrait.ElementalMastery);
 		if (num <= 0)
 		{
 			return 1f;
 		}
-		Modifiers modifiers = BiomeData.CurrentBiome();
+		Modifiers modifiers = BiomeData.CurrentBiome;
 		if (modifiers == null || Array.IndexOf(modifiers.lib, element) < 0)
 		{
 			return 1f;
@@ -281,37 +281,37 @@ internal static class ElementalEffects
 	/// Power times scaling times mastery, truncated, but never below 1, so even zero scaling or
 	/// zero power deals 1 damage.
 	/// </summary>
-	private static long ScaleDamage(Caster caster, ItemDefinition item, float scaling)
+	private static long ScaleDamage(Caster caster, Items.ItemDefinition item, float scaling)
 	{
-		return Math.Max(1L, (long)((double)caster.aF() * (double)scaling * (double)GetElementalBonusMultiplier(caster, item.Element())));
+		return Math.Max(1L, (long)((double)caster.GetCriticalDamage() * (double)scaling * (double)GetElementalBonusMultiplier(caster, item.Element)));
 	}
 
-	public static long CalculateFireDamage(Caster caster, ItemDefinition item)
+	public static long CalculateFireDamage(Caster caster, Items.ItemDefinition item)
 	{
 		return ScaleDamage(caster, item, GetPrimaryScaling(item));
 	}
 
-	public static long CalculateIceDamage(Caster caster, ItemDefinition item)
+	public static long CalculateIceDamage(Caster caster, Items.ItemDefinition item)
 	{
 		return ScaleDamage(caster, item, GetSecondaryScaling(item));
 	}
 
-	public static long CalculatePoisonDamage(Caster caster, ItemDefinition item)
+	public static long CalculatePoisonDamage(Caster caster, Items.ItemDefinition item)
 	{
 		return ScaleDamage(caster, item, GetTertiaryScaling(item));
 	}
 
-	public static long CalculateLightningDamage(Caster caster, ItemDefinition item)
+	public static long CalculateLightningDamage(Caster caster, Items.ItemDefinition item)
 	{
 		return ScaleDamage(caster, item, GetBaseScaling(item));
 	}
 
-	public static long CalculateBloodDamage(Caster caster, ItemDefinition item)
+	public static long CalculateBloodDamage(Caster caster, Items.ItemDefinition item)
 	{
 		return ScaleDamage(caster, item, GetHeavyScaling(item));
 	}
 
-	public static long CalculateHolyDamage(Caster caster, ItemDefinition item)
+	public static long CalculateHolyDamage(Caster caster, Items.ItemDefinition item)
 	{
 		return ScaleDamage(caster, item, GetRawBonus(item));
 	}

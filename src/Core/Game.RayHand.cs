@@ -11,6 +11,7 @@ using Hud;
 using Menus;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
+using BossController = App.Rendering.BossController;
 
 namespace Core
 {
@@ -326,8 +327,8 @@ namespace Core
                 health *= BiomeData.MoveSpeed();
                 attack *= BiomeData.Density();
                 speed = (int)Math.Min((double)speed * (double)BiomeData.Resistance(), int.MaxValue);
-                health *= GetEncounterScale();
-                attack *= GetEncounterScale();
+                health *= GetRageMultiplier();
+                attack *= GetRageMultiplier();
             }
             long enemyHealth = ToTicks(health);
             long enemyAttack = ToTicks(attack);
@@ -407,7 +408,7 @@ namespace Core
             // A special wave runs every third floor, when forced, or under modifier 4. Random.Next
             // excludes its upper bound, so with ActionLimit 27 the wave size is 1–12. Swarm rooms
             // run two waves.
-            if (HasActiveLayout() && level > 0 && (level % 3 == 0 || ForceSpecial || IsModifierActive(4)))
+            if (HasActiveLayout() && level > 0 && (level % 3 == 0 || ForceSpecial || IsFlagUnlocked(4)))
             {
                 int waves = CurrentRoomKind == Setting.Swarm ? 2 : 1;
                 ActiveLevel.StartWave(random.Next(1, Math.Max(2, ActionLimit / 2)), waves);
@@ -475,7 +476,7 @@ namespace Core
             {
                 spawnInterval = Math.Max(0.15, spawnInterval / EnemyScale);
             }
-            if (IsModifierActive(1))
+            if (IsFlagUnlocked(1))
             {
                 spawnInterval = Math.Max(0.15, spawnInterval / 1.5);
             }
@@ -634,7 +635,7 @@ namespace Core
                     {
                         shieldBonus -= 30f;
                     }
-                    if (IsModifierActive(1))
+                    if (IsFlagUnlocked(1))
                     {
                         shieldBonus += 30f;
                     }
@@ -655,7 +656,7 @@ namespace Core
             }
             // && binds tighter than ||. Elites spawn every fifth floor below 60, every even floor
             // from 60, or when forced. A boss already spawned on this floor blocks the elite.
-            if (level % 5 == 0 && level < 60 || level % 2 == 0 && level >= 60 || IsEliteForced())
+            if (level % 5 == 0 && level < 60 || level % 2 == 0 && level >= 60 || HasFortifiedDefense())
             {
                 if (!SpecialSpawned)
                 {
@@ -711,7 +712,7 @@ namespace Core
             // the dictionary changes throws, so the loop does not depend on what TryRunAction
             // does.
             List<Building> stale = GetInstance().BuildingsByCell.Values
-                .Where(DelegateCache.matchActorOther ?? (DelegateCache.matchActorOther = DelegateCache.Instance.MatchActorOther))
+                .Where(DelegateCache.matchActorOther ?? (DelegateCache.matchActorOther = DelegateCache.Instance.IsLivingTower))
                 .ToList();
             foreach (Building building in stale)
             {

@@ -85,7 +85,7 @@ namespace Core
 
         private void UpdateShake()
         {
-            float totalSeconds = (float) GameSession.GetInstance().D().TotalSeconds;
+            float totalSeconds = (float) GameSession.GetInstance().GetElapsedTime().TotalSeconds;
             // Delta is capped at 0.1 s so a long pause or the first call, with lastShakeTime at
             // zero, cannot consume the whole shake in one frame.
             float num = MathHelper.Clamp(totalSeconds - this.lastShakeTime, 0.0f, 0.1f);
@@ -107,7 +107,7 @@ namespace Core
                     // Amplitude falls with the square of the remaining fraction: at half time left
                     // it is a quarter of the full intensity.
                     float num2 = this.shakeIntensity * x * x;
-                    Random random = GameSession.GetInstance().hhk;
+                    Random random = GameSession.GetInstance().random;
                     // Dividing by zoom keeps the shake the same size on screen; the 0.01 floor
                     // avoids dividing by zero or near-zero zoom.
                     this.shakeOffset = new Vector2(((float) random.NextDouble() * 2f - 1f) * num2, ((float) random.NextDouble() * 2f - 1f) * num2) / Math.Max(0.01f, this.Zoom);
@@ -127,7 +127,7 @@ namespace Core
             // keeps the start zoom positive.
             this.transitionStartZoom = Math.Max(0.02f, this.targetZoom * zoomFactor);
             this.Zoom = this.transitionStartZoom;
-            this.lastTransitionTime = (float) GameSession.GetInstance().D().TotalSeconds;
+            this.lastTransitionTime = (float) GameSession.GetInstance().GetElapsedTime().TotalSeconds;
         }
 
         public void Update(Hero hero)
@@ -151,7 +151,7 @@ namespace Core
 
             if ((double) this.transitionElapsed >= 0.0)
             {
-                float totalSeconds = (float) GameSession.GetInstance().D().TotalSeconds;
+                float totalSeconds = (float) GameSession.GetInstance().GetElapsedTime().TotalSeconds;
                 float num2 = MathHelper.Clamp(totalSeconds - this.lastTransitionTime, 0.0f, 0.1f);
                 this.lastTransitionTime = totalSeconds;
                 this.transitionElapsed += num2;
@@ -198,7 +198,7 @@ namespace Core
                 vector = IsoGrid.ExternalProjectorEnabled ? hero.Position : (IsoGrid.IsometricEnabled ? IsoGrid.WorldToScreen(hero.Position.X, hero.Position.Y) : hero.Position);
             else
                 vector = this.panTarget;
-            float num5 = MathHelper.Clamp((float) GameSession.GetInstance().D().TotalSeconds - this.lastUpdateTime, 0.0f, 0.1f);
+            float num5 = MathHelper.Clamp((float) GameSession.GetInstance().GetElapsedTime().TotalSeconds - this.lastUpdateTime, 0.0f, 0.1f);
             // With the external projector, smoothing is frame-rate independent: factor = 1 -
             // e^(-6*dt); at dt = 1/60 that is about 0.095 per frame, and a full 0.1 s step gives
             // about 0.45. Otherwise a fixed 0.1 per call is used, so follow speed depends on how
@@ -209,10 +209,10 @@ namespace Core
             if (IsoGrid.ExternalProjectorEnabled)
             {
                 GameSession session = GameSession.GetInstance();
-                Caster caster = session.q() && session.hkj != null && !session.hkj.z() ? session.hkj : null;
+                Caster caster = session.q() && session.player != null && !session.player.z() ? session.player : null;
                 object obj = caster == null ? (!this.FollowEnabled ? null : (object) hero) : (object) caster;
-                Vector2 vector2_1 = caster != null ? caster.iyf : hero.Position;
-                float totalSeconds = (float) session.D().TotalSeconds;
+                Vector2 vector2_1 = caster != null ? caster.Position : hero.Position;
+                float totalSeconds = (float) session.GetElapsedTime().TotalSeconds;
                 Vector2 vector2_2 = Vector2.Zero;
                 KeyboardState state1 = Keyboard.GetState();
                 if (session.IsActive && !session.bw() && !session.CA())
@@ -333,7 +333,7 @@ namespace Core
         }
 
         public Vector2 ScreenToWorld(Vector2 screenPosition) =>
-            Vector2.Transform(screenPosition * GameSession.GetInstance(), Matrix.Invert(this.Transform));
+            Vector2.Transform(screenPosition * GameSession.GetUiScale(), Matrix.Invert(this.Transform));
 
         public Vector2 WorldToScreen(Vector2 worldPosition) =>
             Vector2.Transform(worldPosition, this.Transform);
@@ -345,5 +345,45 @@ namespace Core
             // In projector mode the bounds are centered on the origin, not on Position.
             return IsoGrid.ExternalProjectorEnabled ? new Rectangle((int) (-num1 / 2f), (int) (-num2 / 2f), (int) num1, (int) num2) : new Rectangle((int) (this.Position.X - num1 / 2f), (int) (this.Position.Y - num2 / 2f), (int) num1, (int) num2);
         }
+
+        /// <summary>
+        /// The world point at the centre of the view. In flat isometric mode Position is kept in
+        /// screen space, so it is projected back first. A is the short name other classes use.
+        /// </summary>
+        public Vector2 GetCenter() =>
+            (IsoGrid.IsometricEnabled && !IsoGrid.ExternalProjectorEnabled) ? IsoGrid.ScreenToWorld(this.Position.X, this.Position.Y) : this.Position;
+
+        public Vector2 A() => this.GetCenter();
+
+        public Vector2 GetPosition() => this.Position;
+
+        /// <summary>
+        /// Shake and A(intensity, duration) start a screen shake; see StartShake.
+        /// </summary>
+        public void Shake(float intensity, float duration) => this.StartShake(intensity, duration);
+
+        public void A(float intensity, float duration) => this.StartShake(intensity, duration);
+
+        /// <summary>
+        /// Stops following and pans to target; see MoveTo.
+        /// </summary>
+        public void FocusOn(Vector2 target) => this.MoveTo(target);
+
+        /// <summary>
+        /// True while the camera is held on the hero and free panning is off.
+        /// </summary>
+        public bool IsLocked() => this.FollowEnabled;
+
+        public void Pan(Vector2 direction) => this.PanBy(direction);
+
+        public Vector2 Project(Vector2 worldPosition) => this.WorldToScreen(worldPosition);
+
+        /// <summary>
+        /// The view matrix (a) and the visible world rectangle (e), by the names the draw passes
+        /// read them.
+        /// </summary>
+        public Matrix a() => this.Transform;
+
+        public Rectangle e() => this.GetVisibleBounds();
     }
 }

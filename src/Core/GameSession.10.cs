@@ -244,7 +244,18 @@ namespace Core
             // MaxY to be read correctly.
             const int SpiGetWorkArea = 48;
             GridBounds workArea = default;
-            SystemParametersInfo(SpiGetWorkArea, 0, ref workArea, 0);
+            try
+            {
+                SystemParametersInfo(SpiGetWorkArea, 0, ref workArea, 0);
+            }
+            catch (DllNotFoundException)
+            {
+                // Without user32 (any platform but Windows) the whole display stands in for the
+                // work area.
+                DisplayMode display = GraphicsAdapter.DefaultAdapter.CurrentDisplayMode;
+                workArea.MaxX = display.Width;
+                workArea.MaxY = display.Height;
+            }
 
             int width = workArea.MaxX - workArea.MinX;
             int height = workArea.MaxY - workArea.MinY;
@@ -480,12 +491,12 @@ namespace Core
             {
                 foreach (var item in source.Effects2)
                 {
-                    target.Regen(target.Regen() + (long)item.Weight() / 2);
-                    target.Speed(target.Speed() + item.Value() / 2f);
-                    target.Experience(target.Experience() + item.MaxStack() / 2);
-                    target.Health(target.Health() + item.Durability() / 2);
+                    target.Regen(target.Regen() + (long)item.Weight / 2);
+                    target.Speed(target.Speed() + item.Value / 2f);
+                    target.Experience(target.Experience() + item.MaxStack / 2);
+                    target.Health(target.Health() + item.Durability / 2);
                     // Each folded effect shrinks the target by its MinDamage, but never below 0.2.
-                    target.Scale = Math.Max(0.2f, target.Scale - item.MinDamage());
+                    target.Scale = Math.Max(0.2f, target.Scale - item.MinDamage);
                 }
             }
 
@@ -577,11 +588,11 @@ namespace Core
             {
                 foreach (var item in source.Effects2)
                 {
-                    target.Regen(target.Regen() + (long)item.Weight() / 2);
-                    target.Speed(target.Speed() + item.Value() / 2f);
-                    target.Experience(target.Experience() + item.MaxStack() / 2);
-                    target.Health(target.Health() + item.Durability() / 2);
-                    target.Scale = Math.Max(0.2f, target.Scale - item.MinDamage());
+                    target.Regen(target.Regen() + (long)item.Weight / 2);
+                    target.Speed(target.Speed() + item.Value / 2f);
+                    target.Experience(target.Experience() + item.MaxStack / 2);
+                    target.Health(target.Health() + item.Durability / 2);
+                    target.Scale = Math.Max(0.2f, target.Scale - item.MinDamage);
                 }
                 Messages.Add(StringTable.fE());
             }

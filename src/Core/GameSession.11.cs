@@ -101,7 +101,7 @@ namespace Core
                 this.spriteBatch.Draw(this.textures.GetTexture01(), outline, outlineColor * 0.8f); Color fill = background * 0.8f;
                 if (filled)
                 {
-                    fill = building.Effects2[i].Rarity() switch
+                    fill = building.Effects2[i].Rarity switch
                     {
                         EvvaBex.Interfaces.rarity.COMMON => new Color(60, 60, 60),
                         EvvaBex.Interfaces.rarity.RARE => new Color(30, 50, 80),
@@ -130,10 +130,10 @@ namespace Core
 
                 if (filled)
                 {
-                    ItemDefinition item = building.Effects2[i]; Rectangle iconRect = slot; iconRect.Inflate(-4, -4);
-                    this.spriteBatch.Draw(item.Icon(), iconRect, Color.White);
+                    global::Items.ItemDefinition item = building.Effects2[i]; Rectangle iconRect = slot; iconRect.Inflate(-4, -4);
+                    this.spriteBatch.Draw(item.Icon, iconRect, Color.White);
                     // COMMON items get a fill colour but no glow overlay.
-                    Color rarityGlow = item.Rarity() switch
+                    Color rarityGlow = item.Rarity switch
                     {
                         EvvaBex.Interfaces.rarity.RARE => Color.DeepSkyBlue,
                         EvvaBex.Interfaces.rarity.MYTHIC => Color.MediumPurple,

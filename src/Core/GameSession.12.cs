@@ -918,12 +918,12 @@ public partial class GameSession : Microsoft.Xna.Framework.Game
         // No dismiss callback is passed for this menu.
         this.StartSequence(new (string, System.Action)[]
         {
-            (StringTable.CustomMapOption1(), new System.Action(loader.PlayOption)),
-            (StringTable.CustomMapOption2(), new System.Action(loader.LoadOption)),
-            (StringTable.CustomMapOption3(), new System.Action(loader.EditOption)),
-            (StringTable.CustomMapOption4(), new System.Action(loader.CopyOption)),
-            (StringTable.CustomMapOption5(), new System.Action(loader.PreviewOption)),
-            (StringTable.CustomMapOption6(), new System.Action(loader.HostOption)),
+            (StringTable.CustomMapOption1(), new System.Action(loader.PrepareGrid)),
+            (StringTable.CustomMapOption2(), new System.Action(loader.LoadTmx)),
+            (StringTable.CustomMapOption3(), new System.Action(loader.PlaceMobSpawners)),
+            (StringTable.CustomMapOption4(), new System.Action(loader.PlacePlayerSpawns)),
+            (StringTable.CustomMapOption5(), new System.Action(loader.CreateSpawner)),
+            (StringTable.CustomMapOption6(), new System.Action(loader.CreateInterface)),
             (StringTable.CustomMapOption7(), new System.Action(loader.FindStartPosition)),
             (StringTable.CustomMapOption8(), new System.Action(loader.InitializePathfinder)),
             (StringTable.CustomMapOption9(), new System.Action(loader.ApplyCustomMap)),

@@ -27,7 +27,7 @@ namespace Core
       this.Embers.Clear();
       this.Grid = new TileMap(this.Content, this.GraphicsDevice);
       this.ActiveLevel = new EnemySpawner(this.Grid.DecorBounds);
-      if (this.IsOnline && this.SaveSlotSource != null)
+      if (this.pendingResize && this.SaveSlotSource != null)
       {
         this.ActiveDialog = new GameNetwork(true, this.SaveSlotSource);
         // Messages and MessageTimes are parallel lists. Each added line is paired with a start
@@ -36,12 +36,12 @@ namespace Core
         this.MessageTimes.Add(0.0f);
       }
       else
-        this.ActiveDialog = new GameNetwork(true, this.IsOnline);
+        this.ActiveDialog = new GameNetwork(true, this.pendingResize);
       this.ActiveDialog.ConnectAsync(StringTable.fy());
       this.Grid.Generate();
       // Sized only after Generate, from the generated grid, so the table matches the grid cell for
       // cell.
-      this.TileKinds = new TileKind[this.Grid.grid.GetLength(0), this.Grid.grid.GetLength(1)];
+      this.tileKinds = new TileKind[this.Grid.grid.GetLength(0), this.Grid.grid.GetLength(1)];
       this.Grid.BuildRoomRects();
       this.RefreshEncounter();
       this.ActiveDialog.SetHostMap(this.Grid);
@@ -59,7 +59,7 @@ namespace Core
       this.overlayTexture.SetData<Color>(new Color[1]{ Color.White });
       this.Board = new InventoryPanel(this.overlayTexture, this.ScreenWidth, this.ScreenHeight, new Color(33, 28, 28), this.textures, this.Font);
       if (this.ActiveDialog != null)
-        this.LocalPlayer.Energy = 2000f;
+        this.LocalPlayer.Energy = 2000L;
       this.Minimap = new MinimapPanel(this.Grid, this.textures.GetWhiteTexture());
       this.Minimap.UpdateLayout(this.ScreenWidth, this.ScreenHeight);
       this.AudioManager = new LeaderboardOverlay();
@@ -128,16 +128,16 @@ namespace Core
         if (mapData.Decorations != null && mapData.Decorations.Count > 0)
           this.Grid.SetDecorations(mapData.Decorations);
         this.ActiveLevel = new EnemySpawner(this.Grid.DecorBounds);
-        if (this.IsOnline && this.SaveSlotSource != null)
+        if (this.pendingResize && this.SaveSlotSource != null)
         {
           this.ActiveDialog = new GameNetwork(true, this.SaveSlotSource);
           this.Messages.Add(StringTable.fx());
           this.MessageTimes.Add(0.0f);
         }
         else
-          this.ActiveDialog = new GameNetwork(true, this.IsOnline);
+          this.ActiveDialog = new GameNetwork(true, this.pendingResize);
         this.ActiveDialog.ConnectAsync(StringTable.fy());
-        this.TileKinds = new TileKind[this.Grid.GetWidth(), this.Grid.GetHeight()];
+        this.tileKinds = new TileKind[this.Grid.GetWidth(), this.Grid.GetHeight()];
         this.Grid.BuildRoomRects();
         this.ActiveDialog.SetHostMap(this.Grid);
         this.RefreshEncounter();
@@ -154,7 +154,7 @@ namespace Core
         this.overlayTexture = new Texture2D(this.GraphicsDevice, 1, 1);
         this.overlayTexture.SetData<Color>(new Color[1]{ Color.White });
         this.Board = new InventoryPanel(this.overlayTexture, this.ScreenWidth, this.ScreenHeight, new Color(33, 28, 28), this.textures, this.Font);
-        this.LocalPlayer.Energy = 2000f;
+        this.LocalPlayer.Energy = 2000L;
         this.Minimap = new MinimapPanel(this.Grid, this.textures.GetWhiteTexture());
         this.Minimap.UpdateLayout(this.ScreenWidth, this.ScreenHeight);
         this.AudioManager = new LeaderboardOverlay();
@@ -173,18 +173,18 @@ namespace Core
       this.Camera2 = new GameCamera(this.GraphicsDevice.Viewport);
       this.Embers.Clear();
       this.Grid = new TileMap(this.Content, this.GraphicsDevice);
-      this.TileKinds = new TileKind[this.Grid.GetWidth(), this.Grid.GetHeight()];
+      this.tileKinds = new TileKind[this.Grid.GetWidth(), this.Grid.GetHeight()];
       this.ActiveLevel = new EnemySpawner(new Dictionary<Point, Rectangle>());
       // The blank level has no connect call, no spawn points and no minimap, so code using it must
       // cope with a null Minimap and an empty spawner.
-      this.ActiveDialog = new GameNetwork(false, this.IsOnline);
+      this.ActiveDialog = new GameNetwork(false, this.pendingResize);
       this.showMessage = true;
       this.Caption = StringTable.t();
       this.overlayTexture = new Texture2D(this.GraphicsDevice, 1, 1);
       this.overlayTexture.SetData<Color>(new Color[1]{ Color.White });
       this.Board = new InventoryPanel(this.overlayTexture, this.ScreenWidth, this.ScreenHeight, new Color(33, 28, 28), this.textures, this.Font);
       if (this.ActiveDialog != null)
-        this.LocalPlayer.Energy = 2000f;
+        this.LocalPlayer.Energy = 2000L;
       this.Minimap = (MinimapPanel) null;
       this.AudioManager = new LeaderboardOverlay();
       this.AudioManager.SetAssets(this.textures.GetWhiteTexture(), this.Font);
@@ -249,7 +249,7 @@ namespace Core
         this.ActiveDialog?.UnwireCallbacks();
         this.ActiveDialog = (GameNetwork) null;
         this.Board = (InventoryPanel) null;
-        this.SetSelectedBuilding((Building) null);
+        this.SetPendingEntity((Building) null);
         this.BuildingsByCell.Clear();
         this.chatPanelVisible = false;
         TriggerRunner.Clear();
@@ -283,7 +283,7 @@ namespace Core
         this.CommandBar = null;
         this.HintPanel?.Close();
         this.HintPanel = null;
-        this.DiscoveredSet = null;
+        this.Sidebar = null;
         ShockwaveEffect.Clear();
         this.Hud?.Reset();
         this.ResetRound2();
@@ -479,7 +479,7 @@ namespace Core
                 if (!PlayerProfile.HasStatusText() || string.IsNullOrWhiteSpace(PlayerProfile.PrimaryLabel))
                   sender = $"{StringTable.Gk()}{this.LocalPlayer.PlayerNumber()}";
                 else
-                  sender = this.StripNonPrintable(PlayerProfile.PrimaryLabel);
+                  sender = GameSession.StripNonPrintable(PlayerProfile.PrimaryLabel);
                 string message = StringTable.GL() + sender + StringTable.Fx() + this.Title;
                 if (this.ActiveDialog != null)
                 {
@@ -547,7 +547,7 @@ namespace Core
         Point spawn = this.Grid.Connectors[Math.Clamp(this.LocalPlayer.PlayerNumber() - 1, 0, this.Grid.Connectors.Count - 1)];
         Point cell = this.Grid.FindNearestOpenCell(spawn, 12);
         this.LocalPlayer.Position = this.CellCenter(cell);
-        this.LocalPlayer.Energy = 2000f;
+        this.LocalPlayer.Energy = 2000L;
       }
     }
 
@@ -557,7 +557,7 @@ namespace Core
       // The 0.5 offset moves from the cell's top-left corner to its centre: with 32 px tiles, cell
       // (32, 24) becomes (1040, 784). Only the player's position and energy change here.
       this.LocalPlayer.Position = new Vector2(((float) cell.X + 0.5f) * tileSize, ((float) cell.Y + 0.5f) * tileSize);
-      this.LocalPlayer.Energy = 2000f;
+      this.LocalPlayer.Energy = 2000L;
     }
 
     private bool RunChatCommand(string input)
@@ -628,7 +628,7 @@ namespace Core
         }
         else
         {
-          this.player.SetLevel(this.Grid.GetOffset2());
+          this.player.Relocate(this.Grid.GetOffset2());
           this.Camera2?.MoveTo(this.player.Position);
           this.Messages.Add(StringTable.GZ());
         }
@@ -807,7 +807,7 @@ namespace Core
           this.IsLoading = false;
           this.IsCursorVisible = false;
           this.TimeLimit = 10.0;
-          this.isWaveCleared = false;
+          this.levelLoaded = false;
           this.IsDeckDealt = false;
           this.SpecialSpawned = false;
           this.AdvanceTurn(this.stage);

@@ -15,6 +15,7 @@ using Menus;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
+using Enemy = Effects2.Enemy;
 
 namespace Core;
 
@@ -544,7 +545,7 @@ public partial class GameSession : Microsoft.Xna.Framework.Game
                     }
                     if (!placingHeld)
                         LocalPlayer.Gold = LocalPlayer.Gold - building.Level;
-                    building.TilePoint = cell;
+                    building.TilePoint(cell);
                     building.AssignId();
                     // TutorialShown (the amplify flag) and ZoomFactor are also sent to peers below, so they apply
                     // the same amplification.
@@ -564,7 +565,7 @@ public partial class GameSession : Microsoft.Xna.Framework.Game
                         if (salvageLevel > 0 && random.NextDouble() < Math.Min(0.9, 0.3f * salvageLevel)) {
                             LootTable.LootEntry entry = LootTable.FindEntry(Held.Tags);
                             if (entry != null) {
-                                ItemDefinition item = LootTable.CreateItem(entry, Math.Max(1, Held.Rank));
+                                global::Items.ItemDefinition item = LootTable.CreateItem(entry, Math.Max(1, Held.Rank));
                                 Vector2 dropPosition = player?.Center ?? LocalPlayer.Position;
                                 if (!LocalPlayer.TryAddItem(item))
                                     Rewards.Add(new LootBeacon(item, dropPosition, item.Icon));
@@ -699,9 +700,9 @@ public partial class GameSession : Microsoft.Xna.Framework.Game
         Attackers.Add(id);
         NextAttackTimes[id] = 0.0;
         foreach (Building item in BuildingsByCell.Values)
-            if (item.Group == id && item.Experience > 0L) {
-                int amount = Math.Max(1, (int)Math.Ceiling(item.Experience * 0.1f));
-                item.Experience = Math.Max(0L, item.Experience - amount);
+            if (item.Group == id && item.Experience() > 0L) {
+                int amount = Math.Max(1, (int)Math.Ceiling(item.Experience() * 0.1f));
+                item.Experience(Math.Max(0L, item.Experience() - amount));
             }
         Messages.Add(StringTable.he());
         MessageTimes.Add(0f);
@@ -715,11 +716,11 @@ public partial class GameSession : Microsoft.Xna.Framework.Game
     }
     internal void ApplyErosion(int id) {
         foreach (Building item in BuildingsByCell.Values)
-            if (item.Group == id && item.Experience > 0L) {
+            if (item.Group == id && item.Experience() > 0L) {
                 // Same as decay but at 15%: 20 loses 3 and becomes 17, and 1 loses 1 and becomes
                 // 0.
-                int amount = Math.Max(1, (int)Math.Ceiling(item.Experience * 0.15f));
-                item.Experience = Math.Max(0L, item.Experience - amount);
+                int amount = Math.Max(1, (int)Math.Ceiling(item.Experience() * 0.15f));
+                item.Experience(Math.Max(0L, item.Experience() - amount));
             }
         Messages.Add(StringTable.hf());
         MessageTimes.Add(0f);

@@ -25,8 +25,8 @@ namespace Core
             if (!IsSentinel(id))
             {
                 // Imp below 1 still adds one stack. The message shows twice the new count.
-                CountByCell[id] = GetCountFor(id) + Math.Max(1, Imp);
-                Messages.Add(StringTable.hJ() + (GetCountFor(id) * 2) + StringTable.hj());
+                CountByCell[id] = GetCellCount(id) + Math.Max(1, Imp);
+                Messages.Add(StringTable.hJ() + (GetCellCount(id) * 2) + StringTable.hj());
                 MessageTimes.Add(0f);
             }
         }
@@ -36,7 +36,7 @@ namespace Core
             if (!IsSentinel(id))
             {
                 // The tier is capped at 4 whatever Imp is; the message shows the tier times 10.
-                int club_ = Math.Min(4, GetLevelFor(id) + Math.Max(1, Imp));
+                int club_ = Math.Min(4, GetCellLevel(id) + Math.Max(1, Imp));
 
                 LevelByCell[id] = club_;
                 Messages.Add(StringTable.hK() + (club_ * 10) + StringTable.hk());
@@ -50,7 +50,7 @@ namespace Core
             {
                 // Keeps a longer remaining count rather than shortening it; it then counts down in
                 // DecayEffects.
-                hot[id] = Math.Max(GetCount(hot, id), 1);
+                BonusByCell[id] = Math.Max(GetCount(BonusByCell, id), 1);
                 Messages.Add(StringTable.hL());
                 MessageTimes.Add(0f);
             }
@@ -125,7 +125,7 @@ namespace Core
             if (LocalPlayer == null)
                 return;
 
-            int num = GetCountFor(LocalPlayer.Level());
+            int num = GetCellCount(LocalPlayer.Level());
             if (num <= 0 || LocalPlayer.Target <= 0)
                 return;
 
@@ -245,7 +245,7 @@ namespace Core
             TickEffects(ShockTimers);
             TickEffects(RangeByCell);
             TickEffects(CostByCell);
-            TickEffects(hot);
+            TickEffects(BonusByCell);
         }
 
         private static int GetCount(Dictionary<int, int> map, int id) => map.TryGetValue(id, out var value) ? value : 0;
@@ -449,7 +449,7 @@ namespace Core
         {
             // The flag is recomputed each call, but the projector and camera are touched only when
             // it changes.
-            bool flag = EvvaBex.Settings.SettingsManager.Current.Render3D && IsoGrid.IsometricEnabled && Mode != Alignment.C && !HasExit();
+            bool flag = EvvaBex.Settings.SettingsManager.Current.Render3D && IsoGrid.IsometricEnabled && Mode != Alignment.MapEditor && !HasExit();
 
             if (flag != IsoGrid.ExternalProjectorEnabled)
             {
@@ -472,13 +472,13 @@ namespace Core
 
             // The layer numbers given here must match the cases in DrawCommand.
             foreach (Building item in Buildings)
-                this.AddDrawEntry(6, item, item.Position, false, 0.99f, ref state);
+                this.QueueDrawEntry(6, item, item.Position, false, 0.99f, ref state);
 
             EnemySpawner spawner = ActiveLevel;
             if (spawner != null)
             {
-                foreach (Enemy item2 in spawner.GetEnemies())
-                    this.AddDrawEntry(0, item2, item2.Position, false, 0f, ref state);
+                foreach (Enemy item2 in spawner.GetEnemies().Values)
+                    this.QueueDrawEntry(0, item2, item2.Position, false, 0f, ref state);
             }
 
             if (LocalPlayer != null && !HasActiveLayout())
@@ -486,7 +486,7 @@ namespace Core
                 Rectangle playerBounds = LocalPlayer.Bounds();
                 Vector2 center = new Vector2(playerBounds.Center.X, playerBounds.Center.Y);
                 // Layer 1 carries no tag; DrawCommand draws LocalPlayer directly.
-                this.AddDrawEntry(1, null, center, false, 0.02f, ref state);
+                this.QueueDrawEntry(1, null, center, false, 0.02f, ref state);
             }
 
             GameNetwork network = ActiveDialog;
@@ -497,32 +497,32 @@ namespace Core
                 // Item3 is passed as a non-null tag, which DrawCommand reads back as the heal
                 // flag.
                 foreach (KeyValuePair<int, (Vector2, bool, bool)> epu in ActiveDialog.HeroStates)
-                    this.AddDrawEntry(2, epu.Value.Item3 ? HighlightMarker : null, epu.Value.Item1, epu.Value.Item2, 0.02f, ref state);
+                    this.QueueDrawEntry(2, epu.Value.Item3 ? HighlightMarker : null, epu.Value.Item1, epu.Value.Item2, 0.02f, ref state);
             }
 
             Caster h = player;
             if (h != null)
-                this.AddDrawEntry(3, h, h.Position, false, 0.01f, ref state);
+                this.QueueDrawEntry(3, h, h.Position, false, 0.01f, ref state);
 
             h = FallbackScreen;
             if (h != null)
-                this.AddDrawEntry(3, h, h.Position, false, 0.01f, ref state);
+                this.QueueDrawEntry(3, h, h.Position, false, 0.01f, ref state);
 
             GameNetwork network2 = ActiveDialog;
             if (network2 != null)
             {
                 foreach (HeroActor item3 in ActiveDialog.GetHeroesById().Values)
-                    this.AddDrawEntry(4, item3, item3.Position, false, 0.01f, ref state);
+                    this.QueueDrawEntry(4, item3, item3.Position, false, 0.01f, ref state);
                 foreach (HeroActor item4 in ActiveDialog.GetPendingHeroes().Values)
-                    this.AddDrawEntry(4, item4, item4.Position, false, 0.01f, ref state);
+                    this.QueueDrawEntry(4, item4, item4.Position, false, 0.01f, ref state);
             }
 
             List<Hero> list = Agents;
             foreach (Hero item5 in list)
-                this.AddDrawEntry(5, item5, item5.Position, false, 0.01f, ref state);
+                this.QueueDrawEntry(5, item5, item5.Position, false, 0.01f, ref state);
 
             if (ActiveDialog2?.Hero() != null)
-                this.AddDrawEntry(4, ActiveDialog2.Hero(), ActiveDialog2.Hero().Position, false, 0.01f, ref state);
+                this.QueueDrawEntry(4, ActiveDialog2.Hero(), ActiveDialog2.Hero().Position, false, 0.01f, ref state);
         }
 
         private void DrawCommand(SpriteBatch sb, in DrawEntry e)

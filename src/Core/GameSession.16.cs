@@ -10,6 +10,8 @@ using Menus;
 
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
+using Enemy = Effects2.Enemy;
+using BossController = App.Rendering.BossController;
 
 
 
@@ -375,8 +377,8 @@ namespace Core
             FrontierCells.Clear();
             PlayerScore = 0L;
             RivalScore = 0L;
-            enemyGateDestroyed = false;
-            enemySpawnDestroyed = false;
+            scoreSynced = false;
+            scoreChanged = false;
         }
 
         private void ExtendLifetime(Building building)
@@ -402,7 +404,7 @@ namespace Core
         private void UpdateCompletionFlags()
         {
             var hunt = Grid;
-            if (!CanSpawnEnemies() || !HasStartTime || hunt == null || (enemyGateDestroyed && enemySpawnDestroyed))
+            if (!CanSpawnEnemies() || !HasStartTime || hunt == null || (scoreSynced && scoreChanged))
             {
                 return;
             }
@@ -414,13 +416,13 @@ namespace Core
             Point seekerS = ((teamNumber == 0) ? hunt.SpawnA() : hunt.SpawnB());
             // A gate counts as destroyed if it is missing, has no health, or is now owned by
             // another group. Once set, the flag stays true until ResetRound.
-            if (!enemyGateDestroyed && (!BuildingsByCell.TryGetValue(seekerW, out Building wall) || wall == null || !wall.HasHealth() || wall.Group != seekPlayerId))
+            if (!scoreSynced && (!BuildingsByCell.TryGetValue(seekerW, out Building wall) || wall == null || !wall.HasHealth() || wall.Group != seekPlayerId))
             {
-                enemyGateDestroyed = true;
+                scoreSynced = true;
             }
-            if (!enemySpawnDestroyed && (!BuildingsByCell.TryGetValue(seekerS, out var wall2) || wall2 == null || !wall2.HasHealth() || wall2.Group != seekPlayerId))
+            if (!scoreChanged && (!BuildingsByCell.TryGetValue(seekerS, out var wall2) || wall2 == null || !wall2.HasHealth() || wall2.Group != seekPlayerId))
             {
-                enemySpawnDestroyed = true;
+                scoreChanged = true;
             }
         }
 
@@ -469,10 +471,10 @@ namespace Core
                         break;
                     }
                 case GameConfig.Tier.HighMuted:
-                    progress = (enemyGateDestroyed ? 1 : 0);
+                    progress = (scoreSynced ? 1 : 0);
                     break;
                 case GameConfig.Tier.Max:
-                    progress = (enemySpawnDestroyed ? 1 : 0);
+                    progress = (scoreChanged ? 1 : 0);
                     break;
                 case GameConfig.Tier.MaxMuted:
                     // This counts whole minutes since the round started. For example, 150 s gives
@@ -710,7 +712,7 @@ namespace Core
             }
             if (ForceTreasure)
             {
-                if (ItemFactory.CreateItemOfRarity(Math.Max(1, level), rarity.GODLY, false) is ItemDefinition shareItem)
+                if (ItemFactory.CreateItemOfRarity(Math.Max(1, level), rarity.GODLY, false) is global::Items.ItemDefinition shareItem)
                 {
                     // If the item cannot be added, it drops as a beacon at the caster or, failing
                     // that, at the player.
@@ -732,7 +734,7 @@ namespace Core
                 // Gamble rewards are rarity 2 with probability 75% and rarity 3 with probability
                 // 25%.
                 rarity gambPool = (rarity)(random.NextDouble() < 0.75 ? 2 : 3);
-                if (ItemFactory.CreateItemOfRarity(Math.Max(1, level), gambPool, false) is ItemDefinition gambItem)
+                if (ItemFactory.CreateItemOfRarity(Math.Max(1, level), gambPool, false) is global::Items.ItemDefinition gambItem)
                 {
                     if (LocalPlayer.TryAddItem(gambItem))
                     {
@@ -752,7 +754,7 @@ namespace Core
                 double jr = random.NextDouble();
                 // Jewel rarity is 1 at 60%, 2 at 30% and 3 at 10%.
                 rarity jewelPool = (rarity)((jr < 0.6) ? 1 : ((jr < 0.9) ? 2 : 3));
-                if (ItemFactory.CreateItemOfRarity(Math.Max(1, level), jewelPool, false) is ItemDefinition jewelItem)
+                if (ItemFactory.CreateItemOfRarity(Math.Max(1, level), jewelPool, false) is global::Items.ItemDefinition jewelItem)
                 {
                     if (LocalPlayer.TryAddItem(jewelItem))
                     {
@@ -805,7 +807,7 @@ namespace Core
             {
                 // Rounds start only on standard or campaign maps that are not tutorial, endless,
                 // arena, board or exit layouts, and with no overlay pending.
-                return pendingOverlay == null;
+                return Tutorial == null;
             }
             return false;
         }
@@ -1194,7 +1196,7 @@ namespace Core
                     var network = ActiveDialog;
                     if (network != null && network.IsHost && rList.Targets != null)
                     {
-                        foreach (ItemDefinition r in rList.Targets)
+                        foreach (global::Items.ItemDefinition r in rList.Targets)
                         {
                             ActiveDialog.SendItemSpawn(cell, r.Sockets(), r);
                         }

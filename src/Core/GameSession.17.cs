@@ -9,6 +9,8 @@ using Items;
 using Menus;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
+using Enemy = Effects2.Enemy;
+using BossController = App.Rendering.BossController;
 
 namespace Core;
 
@@ -90,7 +92,7 @@ public partial class GameSession : Game
 		Array values = Enum.GetValues(typeof(LoreKey));
 		Particles = (from key in values.Cast<LoreKey>()
 			where key != LoreKey.bpj && key != LoreKey.bpk && key != LoreKey.bpx && key != LoreKey.bqk
-			orderby LoreSortKey(key)
+			orderby RollLoreIndex(key)
 			select key).ToList();
 		RoomIndex = 0;
 	}
@@ -201,9 +203,9 @@ public partial class GameSession : Game
 		if (IsLoading)
 		{
 			TimeLimit -= gameTime.ElapsedGameTime.TotalSeconds;
-			if (TimeLimit <= 4.0 && !countdownWarned)
+			if (TimeLimit <= 4.0 && !levelLoaded)
 			{
-				countdownWarned = true;
+				levelLoaded = true;
 				AudioManager.PlaySoundAt(EffectHost.B(), 1f, null, null, 5000f);
 			}
 
@@ -249,13 +251,13 @@ public partial class GameSession : Game
 				{
 					AdvanceTurn(stage);
 					IsLevelActive = true;
-					TotalScore += ScoreValue;
+					ScoreTarget += ScoreValue;
 					ScoreValue = 0;
 					SaveRoguelikeRun(false);
 				}
 
 				IsLoading = false;
-				countdownWarned = false;
+				levelLoaded = false;
 			}
 
 			return;
@@ -308,7 +310,7 @@ public partial class GameSession : Game
 		}
 
 		// A repeated stage keeps the stage number, gives no reward and only posts a message.
-		bool repeatStage = HasActiveLayout() && repeatWave;
+		bool repeatStage = HasActiveLayout() && turnEnded;
 		if (!repeatStage)
 		{
 			stage++;
@@ -333,7 +335,7 @@ public partial class GameSession : Game
 			OrbEffects.Reset();
 			SpellEffects.ClearAll();
 			BossController.ResetBossState();
-			bool skipLobby = IsEndingSequence() && finishedStage >= 30;
+			bool skipLobby = GetIsReady() && finishedStage >= 30;
 			// The lobby runs between stages, with ResetState as its callback. It is skipped after
 			// a repeat, in the ending sequence after stage 30, and when the new stage is a
 			// multiple of 5. In those cases ResetState runs at once.
@@ -480,7 +482,7 @@ public partial class GameSession : Game
 			IsoGrid.DrawTileAtPosition(spriteBatch, textures.a(), GetPendingEntity().Position.X, GetPendingEntity().Position.Y, Color.LimeGreen * 0.6f);
 		}
 
-		if (highlightedDestination.HasValue && LocalPlayer != null)
+		if (hoveredCell.HasValue && LocalPlayer != null)
 		{
 			TimeSpan highlightTime = GetElapsedTime();
 			// The alpha swings between 0.35 and 0.65, with a period of about 1.6 s.
@@ -490,7 +492,7 @@ public partial class GameSession : Game
 			{
 				// Destination is in pixels and is turned into a cell before being compared with
 				// the highlighted cell.
-				if (building == null || !building.HasHealth() || building.Group != LocalPlayer.A() || !building.Destination.HasValue || !(new Point((int)(building.Destination.Value.X / (float)Grid.B()), (int)(building.Destination.Value.Y / (float)Grid.B())) == highlightedDestination.Value))
+				if (building == null || !building.HasHealth() || building.Group != LocalPlayer.A() || !building.Destination.HasValue || !(new Point((int)(building.Destination.Value.X / (float)Grid.B()), (int)(building.Destination.Value.Y / (float)Grid.B())) == hoveredCell.Value))
 				{
 					continue;
 				}
@@ -611,7 +613,7 @@ public partial class GameSession : Game
 			if (entry.Value.Kind == StringTable.fc() && entry.Value.Group == LocalPlayer.A() && entry.Value.Effects2.Count > 0)
 			{
 				int recovered = 0;
-				foreach (ItemDefinition item in entry.Value.Effects2)
+				foreach (global::Items.ItemDefinition item in entry.Value.Effects2)
 				{
 					if (LocalPlayer.g().Count >= 50)
 					{
@@ -639,8 +641,8 @@ public partial class GameSession : Game
 			// Losing the local player's headquarters ends the run and saves.
 			if (entry.Value.Kind == StringTable.fH() && entry.Value.Group == LocalPlayer.A())
 			{
-				Mode = Alignment.a;
-				ReturnToMenuAsync(false);
+				Mode = Alignment.Ended;
+				SubmitRankedResult(false);
 				TrySave(IsGameOver2);
 			}
 		}
@@ -723,7 +725,7 @@ public partial class GameSession : Game
 		if (!BuildingsByCell.ContainsKey(cell))
 		{
 			Vector2 from = new Vector2(cell.X * Grid.B(), cell.Y * Grid.B());
-			Texture2D texture = TextureForKind(kind);
+			Texture2D texture = GetBuildingTexture(kind);
 			Building value = new Building((int)from.X, (int)from.Y, kind, texture, null);
 			value.Group = group;
 			value.TilePoint(cell);
@@ -756,7 +758,7 @@ public partial class GameSession : Game
 	{
 		if (!IsBoardReady())
 		{
-			return AnimationQueue?.A() == true || ClickHandler?.A() == true || Collision?.A() == true || Economy?.A() == true || Hud3?.A() == true || OverlayMenu?.A() == true || Leaderboard?.B() == true || helmet?.a() == true || TutorialOverlay?.A() == true || AnimationPlayer?.A() == true || BannerOverlay?.E() == true || MusicPlayer?.A() == true || EventBanner?.A() == true || CommandBar?.B() == true || HintPanel?.B() == true || Sound?.A() == true || ScoreBoard?.A() == true || quests?.A() == true || ActionPanel?.A() == true || (Lobby?.a()).GetValueOrDefault();
+			return AnimationQueue?.A() == true || ClickHandler?.A() == true || Collision?.A() == true || Economy?.A() == true || Hud3?.A() == true || OverlayMenu?.A() == true || Leaderboard?.B() == true || helmet?.a() == true || Tutorial?.IsOpen() == true || AnimationPlayer?.A() == true || BannerOverlay?.E() == true || MusicPlayer?.A() == true || EventBanner?.A() == true || CommandBar?.B() == true || HintPanel?.B() == true || Sound?.A() == true || ScoreBoard?.A() == true || quests?.A() == true || ActionPanel?.A() == true || (Lobby?.a()).GetValueOrDefault();
 		}
 
 		return true;
@@ -788,12 +790,12 @@ public partial class GameSession : Game
 		player = new Caster(heroClass, vector, home);
 		player.SetLevel(LocalPlayer.A());
 		FallbackScreen = null;
-		// pendingHeroLevel is set by TryUpgradeHero and is used once. A value of 1 or less leaves
+		// retryCount (the pending hero level) is set by TryUpgradeHero and is used once. A value of 1 or less leaves
 		// the level unchanged.
-		if (pendingHeroLevel > 1)
+		if (retryCount > 1)
 		{
-			player.SetLevel2(pendingHeroLevel);
-			pendingHeroLevel = 0;
+			player.SetLevel2(retryCount);
+			retryCount = 0;
 		}
 
 		if (HasActiveLayout())
@@ -818,10 +820,10 @@ public partial class GameSession : Game
 			SetAimMode(true);
 			// The opening wave is queued only once per session, and only before stage 2 while no
 			// level is active.
-			if (!openingWaveQueued && !IsLevelActive && stage <= 1)
+			if (!isClosing && !IsLevelActive && stage <= 1)
 			{
-				openingWaveQueued = true;
-				int waveCount = (IsDoubleOpening() ? 2 : 1);
+				isClosing = true;
+				int waveCount = (HasBossLevelFour() ? 2 : 1);
 				Messages.Add((waveCount > 1) ? StringTable.iQ() : StringTable.ip());
 				MessageTimes.Add(0f);
 				Lobby?.A(Math.Max(1, stage), waveCount, null, true);
@@ -831,7 +833,7 @@ public partial class GameSession : Game
 
 	/// <summary>
 	/// Costs 100000 coins. The hero's abilities go back to the inventory. Its level is kept in
-	/// pendingHeroLevel for the next SpawnHero.
+	/// retryCount for the next SpawnHero.
 	/// </summary>
 	internal bool TryUpgradeHero()
 	{
@@ -851,8 +853,8 @@ public partial class GameSession : Game
 		}
 
 		LocalPlayer.kwk -= 100000;
-		pendingHeroLevel = hero.GetLevel2();
-		foreach (ItemDefinition item in hero.Abilities)
+		retryCount = hero.GetLevel2();
+		foreach (global::Items.ItemDefinition item in hero.Abilities)
 		{
 			LocalPlayer.g().Add(item);
 		}
@@ -860,7 +862,7 @@ public partial class GameSession : Game
 		CloseOverlay();
 		player = null;
 		FallbackScreen = null;
-		Messages.Add(StringTable.iO() + hero.GetClassName() + StringTable.ir() + pendingHeroLevel + StringTable.iS());
+		Messages.Add(StringTable.iO() + hero.GetClassName() + StringTable.ir() + retryCount + StringTable.iS());
 		MessageTimes.Add(0f);
 		return true;
 	}
@@ -871,7 +873,7 @@ public partial class GameSession : Game
 	/// </summary>
 	internal Vector2 HeroPosition(Building home)
 	{
-		Point point = Grid.A(new Point(home.TilePoint().X, home.TilePoint().Y + 1), 12);
+		Point point = Grid.FindNearestOpenCell(new Point(home.TilePoint().X, home.TilePoint().Y + 1), 12);
 		return new Vector2(point.X * Grid.B() + (float)Grid.B() / 2f, point.Y * Grid.B() + (float)Grid.B() / 2f);
 	}
 
@@ -896,7 +898,7 @@ public partial class GameSession : Game
 			Building home = FallbackScreen.GetCaster();
 			if (home == null || !home.HasHealth() || !BuildingsByCell.ContainsValue(home))
 			{
-				home = BuildingsByCell.Values.FirstOrDefault((Building building) => CanHostHero(building));
+				home = BuildingsByCell.Values.FirstOrDefault((Building building) => IsOwnLivingDefenseAlt(building));
 				if (home == null)
 				{
 					return;
@@ -918,7 +920,7 @@ public partial class GameSession : Game
 
 	private void UpdateHeroAura(float elapsed)
 	{
-		Building source = auraSource;
+		Building source = focusedBuilding;
 		if (!HasActiveLayout() || source == null || !source.HasHealth())
 		{
 			return;
@@ -930,8 +932,8 @@ public partial class GameSession : Game
 		// it keeps working.
 		if (hero == null || hero.IsDead2() || (!isCorrupted && hero.GetElapsedTicks() >= hero.GetSpawnTicks()))
 		{
-			auraHealBuffer = 0f;
-			auraTextTimer = 0f;
+			focusTimer = 0f;
+			focusDuration = 0f;
 			return;
 		}
 
@@ -941,8 +943,8 @@ public partial class GameSession : Game
 		float radius = 7f * tileSize;
 		if (Vector2.DistanceSquared(hero.Position, center) > radius * radius)
 		{
-			auraHealBuffer = 0f;
-			auraTextTimer = 0f;
+			focusTimer = 0f;
+			focusDuration = 0f;
 			return;
 		}
 
@@ -956,18 +958,18 @@ public partial class GameSession : Game
 				return;
 			}
 
-			auraHealBuffer += (float)((double)hero.GetElapsedTicks() * 0.02) * elapsed;
-			long drained = (long)auraHealBuffer;
+			focusTimer += (float)((double)hero.GetElapsedTicks() * 0.02) * elapsed;
+			long drained = (long)focusTimer;
 			if (drained > 0)
 			{
-				auraHealBuffer -= drained;
+				focusTimer -= drained;
 				hero.SetElapsedTicks(Math.Max(floor, hero.GetElapsedTicks() - drained));
 			}
 
-			auraTextTimer -= elapsed;
-			if (auraTextTimer <= 0f)
+			focusDuration -= elapsed;
+			if (focusDuration <= 0f)
 			{
-				auraTextTimer = 1f;
+				focusDuration = 1f;
 				FloatingTextManager.Show(StringTable.iT(), StringTable.it(), hero.Position, new Color(200, 80, 235), false, false, null, false, false, 1f, false, 0f);
 				ParticleSystem particleSystem = GetParticleSystem();
 				particleSystem?.SpawnUpwardParticles(hero.Position, 6, new Color(160, 60, 200), 0.7f, 1f);
@@ -977,18 +979,18 @@ public partial class GameSession : Game
 		{
 			// Heals 1000 per second. The fraction carries over: at 60 fps each frame adds about
 			// 16.67, so 16 is applied and 0.67 is kept.
-			auraHealBuffer += 1000f * elapsed;
-			long healed = (long)auraHealBuffer;
+			focusTimer += 1000f * elapsed;
+			long healed = (long)focusTimer;
 			if (healed > 0)
 			{
-				auraHealBuffer -= healed;
+				focusTimer -= healed;
 				hero.SetElapsedTicks(Math.Min(hero.GetSpawnTicks(), hero.GetElapsedTicks() + healed));
 			}
 
-			auraTextTimer -= elapsed;
-			if (auraTextTimer <= 0f)
+			focusDuration -= elapsed;
+			if (focusDuration <= 0f)
 			{
-				auraTextTimer = 1f;
+				focusDuration = 1f;
 				FloatingTextManager.Show(StringTable.iT(), StringTable.iU(), hero.Position, Color.LimeGreen, false, false, null, false, false, 1f, false, 0f);
 				GetParticleSystem()?.SpawnExplosionParticles(hero.Position, 8, new Color(120, 255, 150), 0.8f);
 			}
@@ -1005,7 +1007,7 @@ public partial class GameSession : Game
 			LocalPlayer.kwk = Math.Max(0, LocalPlayer.kwk - 10);
 			Vector2 center = guard.Position + new Vector2((float)Grid.B() / 2f, (float)Grid.B() / 2f);
 			// The running counter gives each popup its own key.
-			string key = StringTable.iu() + coinTextCounter++;
+			string key = StringTable.iu() + guardIndex++;
 			string text = StringTable.bZ() + 10 + StringTable.iV();
 			FloatingTextManager.Show(key, text, center + new Vector2(0f, -140f), new Color(255, 200, 60), false, false, null, false, false, 1.3f, false, 0f);
 			GetParticleSystem()?.SpawnGlowingExplosionParticles(center, 6, Color.Gold, 0.7f);

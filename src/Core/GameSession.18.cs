@@ -9,6 +9,8 @@ using Hud;
 using Items;
 using Menus;
 using Microsoft.Xna.Framework;
+using Enemy = Effects2.Enemy;
+using BossController = App.Rendering.BossController;
 
 namespace Core;
 
@@ -305,7 +307,7 @@ public partial class GameSession : Game
             ScoreBoard?.A(stage);
             ActiveLevel?.M();
             IsLevelActive = false;
-            Mode = Alignment.a;
+            Mode = Alignment.Ended;
             ActiveDialog2?.ResetSession();
             SaveRoguelikeRun(true);
             return;
@@ -513,7 +515,7 @@ public partial class GameSession : Game
             // animation.
             ApplyRoundRewards(completedStage);
             SaveRoguelikeRun(false);
-            if (IsEndingSequence() && completedStage >= 30)
+            if (GetIsReady() && completedStage >= 30)
             {
                 TimeUp();
             }
@@ -541,9 +543,9 @@ public partial class GameSession : Game
 
     private void RequestSaveLoad()
     {
-        if (pendingTransition != null)
+        if (Sidebar != null)
         {
-            pendingTransition.A(OnTransitionDone);
+            Sidebar.A(ReopenDifficultyMenu);
         }
         else
         {
@@ -647,7 +649,7 @@ public partial class GameSession : Game
         }
         Quest.c(difficultyLevel);
         SetDifficulty(difficultyLevel);
-        rankTreeChanged = false;
+        bonusAnnounced = false;
         // Stage is at least 1 even for a zero or negative saved wave.
         stage = Math.Max(1, faData.Wave);
         IsLevelActive = false;
@@ -685,10 +687,10 @@ public partial class GameSession : Game
         player.LoadFrom(faData);
         if (faData.Equipped != null)
         {
-            List<ItemDefinition> list = new List<ItemDefinition>();
+            List<global::Items.ItemDefinition> list = new List<global::Items.ItemDefinition>();
             foreach (SaveLoad.RoguelikeSavedItem item in faData.Equipped)
             {
-                ItemDefinition built = BuildItem(item);
+                global::Items.ItemDefinition built = BuildItem(item);
                 if (built != null)
                 {
                     list.Add(built);
@@ -696,8 +698,8 @@ public partial class GameSession : Game
             }
             // Items are added in Icon order. Any item that neither the hero nor the bag accepts is
             // dropped on the field as a LootBeacon, so it is not lost.
-            list.Sort((ItemDefinition faA, ItemDefinition faB) => faA.Icon().CompareTo(faB.Icon()));
-            foreach (ItemDefinition item2 in list)
+            list.Sort((global::Items.ItemDefinition faA, global::Items.ItemDefinition faB) => faA.Icon().CompareTo(faB.Icon()));
+            foreach (global::Items.ItemDefinition item2 in list)
             {
                 if (!player.TryAddItem(item2) && !LocalPlayer.A(item2))
                 {
@@ -709,7 +711,7 @@ public partial class GameSession : Game
         {
             foreach (SaveLoad.RoguelikeSavedItem item3 in faData.Bag)
             {
-                ItemDefinition bagItem = BuildItem(item3);
+                global::Items.ItemDefinition bagItem = BuildItem(item3);
                 if (bagItem != null)
                 {
                     LocalPlayer.A(bagItem);
@@ -724,7 +726,7 @@ public partial class GameSession : Game
                 bank.Effects2.Clear();
                 foreach (SaveLoad.RoguelikeSavedItem item4 in faData.BankItems)
                 {
-                    ItemDefinition bankItem = BuildItem(item4);
+                    global::Items.ItemDefinition bankItem = BuildItem(item4);
                     // The bank holds at most 100 items, and saved items past that are skipped.
                     if (bankItem != null && bank.Effects2.Count < 100)
                     {
@@ -764,7 +766,7 @@ public partial class GameSession : Game
                 // Towers that fail both attempts are skipped.
                 if (!TryPlaceEntity(faTile, item5.Type, LocalPlayer.A(), false, out var faTower, true) || faTower == null)
                 {
-                    faTile = Grid.A(faTile, 24);
+                    faTile = Grid.FindNearestOpenCell(faTile, 24);
                     if (!TryPlaceEntity(faTile, item5.Type, LocalPlayer.A(), false, out faTower, true) || faTower == null)
                     {
                         continue;
@@ -839,7 +841,7 @@ public partial class GameSession : Game
             }
         }
         caster.SaveTo(roguelikeSaveData);
-        foreach (ItemDefinition item in caster.Abilities)
+        foreach (global::Items.ItemDefinition item in caster.Abilities)
         {
             roguelikeSaveData.Equipped.Add(ToSavedItem(item));
         }
@@ -847,7 +849,7 @@ public partial class GameSession : Game
         {
             foreach (IItem item2 in LocalPlayer.g())
             {
-                if (item2 is ItemDefinition faItem)
+                if (item2 is global::Items.ItemDefinition faItem)
                 {
                     roguelikeSaveData.Bag.Add(ToSavedItem(faItem));
                 }
@@ -857,7 +859,7 @@ public partial class GameSession : Game
         if (bank != null)
         {
             roguelikeSaveData.BankName = bank.FallbackLabel ?? StringTable.t();
-            foreach (ItemDefinition item3 in bank.Effects2)
+            foreach (global::Items.ItemDefinition item3 in bank.Effects2)
             {
                 roguelikeSaveData.BankItems.Add(ToSavedItem(item3));
             }
@@ -930,7 +932,7 @@ public partial class GameSession : Game
         }
         foreach (var (point, tower) in list)
         {
-            Point start = Grid.A(point, 24);
+            Point start = Grid.FindNearestOpenCell(point, 24);
             Point target = start;
             bool found = false;
             // Searches squares of growing half-width from 0 to 5 around the start. It takes the
@@ -977,7 +979,7 @@ public partial class GameSession : Game
         return null;
     }
 
-    private static SaveLoad.RoguelikeSavedItem ToSavedItem(ItemDefinition faItem)
+    private static SaveLoad.RoguelikeSavedItem ToSavedItem(global::Items.ItemDefinition faItem)
     {
         // Each saved field takes the getter listed here, not a like-named one, for example Damage
         // from Weight(). Changing a pair changes what existing saves mean. The byte casts keep

@@ -15,10 +15,12 @@ using Items;
 using Menus;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
+using Enemy = Effects2.Enemy;
+using BossController = App.Rendering.BossController;
 
 public partial class GameSession : Game
 {
-    internal ItemDefinition BuildItem(RoguelikeSavedItem savedItem)
+    internal global::Items.ItemDefinition BuildItem(RoguelikeSavedItem savedItem)
     {
         var filter = new AbilityFilter();
         filter.savedItem = savedItem;
@@ -46,7 +48,7 @@ public partial class GameSession : Game
         }
 
         var itemRarity = (rarity)savedItem.Rarity;
-        var item = new ItemDefinition(savedItem.ItemId, StripNonPrintable(savedItem.Name ?? StringTable.DefaultItemName()), itemRarity,
+        var item = new global::Items.ItemDefinition(savedItem.ItemId, StripNonPrintable(savedItem.Name ?? StringTable.DefaultItemName()), itemRarity,
             savedItem.Damage, icon, savedItem.Crit, savedItem.Armor, savedItem.Health, savedItem.AttackSpeed, savedItem.ManaCost,
             savedItem.Cooldown, null, null, null, savedItem.DamagePct, savedItem.HealthPct, savedItem.DoTPct);
         item.Sockets(ItemFactory.CreateSeed());
@@ -54,7 +56,7 @@ public partial class GameSession : Game
         item.Sharpness(savedItem.AbilityPct);
         // The saved trait is checked against the rarity rather than applied as stored.
         item.Trait(TraitUtility.ValidateTrait((ItemTrait)savedItem.Trait, itemRarity));
-        item.Grade(ItemDefinition.GradeFromByte(savedItem.Curse));
+        item.Grade(global::Items.ItemDefinition.GradeFromByte(savedItem.Curse));
         item.Element(ElementalEffects.ToElementType(savedItem.Element));
         item.Rank(savedItem.WaveLevel);
         item.Tags(string.IsNullOrEmpty(savedItem.TowerType) ? null : savedItem.TowerType);
@@ -64,7 +66,7 @@ public partial class GameSession : Game
         if (savedItem.AbilityId >= 0 && !string.IsNullOrEmpty(savedItem.AbilityName))
         {
             Callback ability = null;
-            var consumable = ItemFactory.ConsumablePool.FirstOrDefault(filter.MatchesConsumable);
+            var consumable = ItemFactory.ConsumablePool.FirstOrDefault(filter.MatchesAbility);
             // A missing match shows up as a null Item1. The lookup order is consumables, then
             // spells, then other abilities, and only a consumable enables the item.
             if (consumable.Item1 != null)
@@ -74,7 +76,7 @@ public partial class GameSession : Game
             }
             else
             {
-                var spell = ItemFactory.SpellPool.FirstOrDefault(filter.MatchesSpell);
+                var spell = ItemFactory.SpellPool.FirstOrDefault(filter.MatchesAbilityAlt);
                 if (spell.Item1 != null)
                 {
                     ability = spell.Item1.Invoke();

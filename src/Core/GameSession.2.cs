@@ -160,7 +160,7 @@ namespace Core
         private bool IsDirty = true;
         private float LastAlpha = -1f;
         private readonly List<Enemy> Animations = new List<Enemy>();
-        private readonly List<(Rectangle Bounds, ItemDefinition Item)> DirtyRects = new List<(Rectangle, ItemDefinition)>();
+        private readonly List<(Rectangle Bounds, global::Items.ItemDefinition Item)> DirtyRects = new List<(Rectangle, global::Items.ItemDefinition)>();
         private Rectangle ViewBounds = Rectangle.Empty;
         private float LastScale = -1f;
         public GameSession()
@@ -191,7 +191,7 @@ namespace Core
             if (EvvaBex.Settings.SettingsManager.Current.IsFullscreen)
             {
                 base.Window.IsBorderless = true;
-                CenterWindow();
+                FitToWorkArea();
                 return;
             }
 
@@ -199,8 +199,18 @@ namespace Core
             base.Window.IsBorderless = false;
             GridBounds screen = default;
             // Fills screen with the work area. The return value is ignored, and the 1024x576
-            // floors below still bound the size.
-            SystemParametersInfo(0x0030, 0, ref screen, 0);
+            // floors below still bound the size. Without user32 (any platform but Windows) the
+            // whole display stands in for the work area.
+            try
+            {
+                SystemParametersInfo(0x0030, 0, ref screen, 0);
+            }
+            catch (DllNotFoundException)
+            {
+                DisplayMode display = GraphicsAdapter.DefaultAdapter.CurrentDisplayMode;
+                screen.MaxX = display.Width;
+                screen.MaxY = display.Height;
+            }
             int sw = screen.MaxX - screen.MinX;
             int sh = screen.MaxY - screen.MinY;
             // For example, a 1920x1040 work area gives a 1344x728 window. Anything smaller than
@@ -341,7 +351,7 @@ namespace Core
                 EvvaBex.Interfaces.rarity _legendaryTierChest2 = EvvaBex.Interfaces.rarity.LEGENDARY;
                 // The item tier is at least 1, even on stage 0.
                 int _tierOffsetChest2 = System.Math.Max(1, stage);
-                var _legendaryItem2 = ItemFactory.CreateItemOfRarity(_tierOffsetChest2, _legendaryTierChest2, false) as ItemDefinition;
+                var _legendaryItem2 = ItemFactory.CreateItemOfRarity(_tierOffsetChest2, _legendaryTierChest2, false) as global::Items.ItemDefinition;
                 if (_legendaryItem2 != null)
                 {
                     // If the item cannot be added, it is dropped as a beacon at the player's
@@ -350,7 +360,7 @@ namespace Core
                     // only when an item exists.
                     if (!LocalPlayer.AddItem(_legendaryItem2))
                     {
-                        Rewards.Add(new LootBeacon(_legendaryItem2, player?.Position ?? LocalPlayer.Position, _legendaryItem2.Icon()));
+                        Rewards.Add(new LootBeacon(_legendaryItem2, player?.Position ?? LocalPlayer.Position, _legendaryItem2.Icon));
                     }
                     Messages.Add(StringTable.dO() + _legendaryItem2.Name + StringTable.@do());
                     MessageTimes.Add(0f);

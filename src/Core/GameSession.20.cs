@@ -9,6 +9,8 @@ using Menus;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
+using Enemy = Effects2.Enemy;
+using BossController = App.Rendering.BossController;
 
 namespace Core;
 public partial class GameSession : Game
@@ -116,7 +118,7 @@ public partial class GameSession : Game
         spriteBatch.DrawString(Font, text, position, color, 0f, Vector2.Zero, scale, SpriteEffects.None, 0f);
     }
 
-    internal void UseItem(ItemDefinition item)
+    internal void UseItem(global::Items.ItemDefinition item)
     {
         if (item == null || !item.HasTags() || Board == null)
         {
@@ -473,12 +475,12 @@ public partial class GameSession : Game
             }
         }
 
-        SetAimFlag(enabled);
+        SetIsFading(enabled);
         // A half-picked targeted ability is dropped on either change.
         pendingTarget = null;
         if (enabled)
         {
-            SelectBuilding(null);
+            SetPendingEntity(null);
             Actions?.Dismiss();
             Board!.IsEnabled(false);
             Camera2.MoveTo(player.Position);
@@ -700,7 +702,7 @@ public partial class GameSession : Game
     {
         // Level is at least 1, even at stage 0. A result that is not an ItemDefinition ends the
         // call.
-        var item = ItemFactory.CreateCursedItem(Math.Max(1, stage)) as ItemDefinition;
+        var item = ItemFactory.CreateCursedItem(Math.Max(1, stage)) as global::Items.ItemDefinition;
         if (item == null)
         {
             return;

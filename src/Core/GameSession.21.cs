@@ -191,14 +191,14 @@ namespace Core
             Vector2 vector = Font.MeasureString(text) * 0.6f;
             spriteBatch.DrawString(Font, text, new Vector2(ViewBounds.X + 4, ViewBounds.Y - vector.Y - 2f), new Color(200, 190, 230), 0f, Vector2.Zero, 0.6f, SpriteEffects.None, 0f);
 
-            ItemDefinition item = null;
+            global::Items.ItemDefinition item = null;
             Rectangle r = Rectangle.Empty;
             for (int i = 0; i < num4; i++)
             {
                 Rectangle rectangle = new Rectangle(num + i * (num5 + 8), num2, num5, num5);
                 // Capacity can exceed the number of abilities held; the extra cells are drawn
                 // empty.
-                ItemDefinition item2 = i < player.Abilities.Count ? player.Abilities[i] : null;
+                global::Items.ItemDefinition item2 = i < player.Abilities.Count ? player.Abilities[i] : null;
                 bool flag = rectangle.Contains(mouseState.Position);
                 var itemColor = item2 != null ? RarityColor(item2.Rarity()) : (new Color(70, 80, 105));
                 spriteBatch.Draw(asTexture, rectangle, new Color(18, 24, 44) * 0.95f);

@@ -32,7 +32,7 @@ namespace Core
         /// Multiplying a Color scales all four channels, alpha included.
         /// </summary>
         private static readonly Microsoft.Xna.Framework.Color dimWhite = Microsoft.Xna.Framework.Color.White * 0.95f;
-        private static readonly Comparison<DrawEntry> entryComparer = GameSession.DelegateCache.Instance.A;
+        private static readonly Comparison<DrawEntry> entryComparer = GameSession.DelegateCache.Instance.CompareDrawEntries;
         /// <summary>
         /// These are the eight surrounding cells; (0, 0) is not among them.
         /// </summary>
@@ -43,7 +43,7 @@ namespace Core
             new Microsoft.Xna.Framework.Point(-1, 1),  new Microsoft.Xna.Framework.Point(0, 1),  new Microsoft.Xna.Framework.Point(1, 1)
         };
         private static readonly object HighlightMarker = new object();
-        private static readonly Comparison<TileEntry> pieceComparer = GameSession.DelegateCache.Instance.A;
+        private static readonly Comparison<TileEntry> pieceComparer = GameSession.DelegateCache.Instance.CompareTileEntries;
         private static readonly string[] labelNames = BuildNumberStrings();
 
         internal Microsoft.Xna.Framework.Graphics.Texture2D GetBuildingTexture(string kind)
@@ -102,7 +102,7 @@ namespace Core
         internal bool TryPlaceEntity(Microsoft.Xna.Framework.Point cell, string kind, int owner, bool broadcast, out global::App.Rendering.Building placed, bool ignoreLimit = false)
         {
             GameSession.OwnerFilter filter = new GameSession.OwnerFilter();
-            filter.ico = owner;
+            filter.ownerGroup = owner;
             filter.abilityName = kind;
             // placed is set before the first check, so it is null on every false return.
             placed = null;
@@ -116,19 +116,19 @@ namespace Core
             // still face the bounds, free-tile, occupancy and outside-board checks.
             bool isExempt = filter.abilityName == StringTable.fb() || filter.abilityName == StringTable.fC();
             if (IsBoardCell(cell) && !isExempt) return false;
-            if (!isExempt && IsWalkable(cell, filter.ico)) return false;
+            if (!isExempt && IsWalkable(cell, filter.ownerGroup)) return false;
             if (IsOutsideBoard(cell)) return false;
             if (HasBoard() && IsSpecialKey(filter.abilityName)) return false;
             // While enemies can spawn, HP is never placed. Outside auto-play, nothing is placed
             // for owners 0 and above either.
             if (CanSpawnEnemies() && filter.abilityName == StringTable.HP()) return false;
-            if (CanSpawnEnemies() && !isAutoPlay && filter.ico >= 0) return false;
+            if (CanSpawnEnemies() && !isAutoPlay && filter.ownerGroup >= 0) return false;
             // ignoreLimit lifts only this cap on eT. The HO, HP, special-kind and AutoBuilder caps
             // below still apply.
             if (filter.abilityName == StringTable.eT() && !ignoreLimit)
             {
-                int count = Enumerable.Count<global::App.Rendering.Building>(BuildingsByCell.Values, filter.A);
-                if (global::Menus.AutoBuilder.D(filter.ico))
+                int count = Enumerable.Count<global::App.Rendering.Building>(BuildingsByCell.Values, filter.IsOwnedTower);
+                if (global::Menus.AutoBuilder.IsAutoTeam(filter.ownerGroup))
                 {
                     // AutoBuilder owners get a fixed cap of two. Others are capped by their threat
                     // level, so a threat level of 0 or less blocks eT for them entirely.
@@ -136,29 +136,29 @@ namespace Core
                 }
                 else
                 {
-                    if (count >= GetThreatLevel(filter.ico)) return false;
+                    if (count >= GetThreatLevel(filter.ownerGroup)) return false;
                 }
             }
             // HO is capped at three and HP at one, counted through the filter's predicates;
             // ignoreLimit does not lift these caps.
-            if (filter.abilityName == StringTable.HO() && Enumerable.Count<global::App.Rendering.Building>(BuildingsByCell.Values, filter.a) >= 3) return false;
-            if (filter.abilityName == StringTable.HP() && Enumerable.Count<global::App.Rendering.Building>(BuildingsByCell.Values, filter.B) >= 1) return false;
-            // Owners for which AutoBuilder.D is false are refused a special-key kind once the
-            // count through filter.b reaches six.
-            if (!global::Menus.AutoBuilder.D(filter.ico) && IsSpecialKey(filter.abilityName) && Enumerable.Count<global::App.Rendering.Building>(BuildingsByCell.Values, filter.b) >= 6) return false;
-            if (global::Menus.AutoBuilder.D(filter.ico) && !isExempt)
+            if (filter.abilityName == StringTable.HO() && Enumerable.Count<global::App.Rendering.Building>(BuildingsByCell.Values, filter.IsOwnedSupport) >= 3) return false;
+            if (filter.abilityName == StringTable.HP() && Enumerable.Count<global::App.Rendering.Building>(BuildingsByCell.Values, filter.IsOwnedDefense) >= 1) return false;
+            // Owners for which AutoBuilder.IsAutoTeam is false are refused a special-key kind once the
+            // count through filter.IsOwnedSpecial reaches six.
+            if (!global::Menus.AutoBuilder.IsAutoTeam(filter.ownerGroup) && IsSpecialKey(filter.abilityName) && Enumerable.Count<global::App.Rendering.Building>(BuildingsByCell.Values, filter.IsOwnedSpecial) >= 6) return false;
+            if (global::Menus.AutoBuilder.IsAutoTeam(filter.ownerGroup) && !isExempt)
             {
                 // Without an Encounter the cap falls back to 3. Exempt kinds never reach this
                 // check.
                 int limit = Encounter?.Capacity() ?? 3;
-                if (Enumerable.Count<global::App.Rendering.Building>(BuildingsByCell.Values, filter.C) >= limit) return false;
+                if (Enumerable.Count<global::App.Rendering.Building>(BuildingsByCell.Values, filter.IsOwnedNamed) >= limit) return false;
             }
             // The pixel origin is cell times tile size. With a tile size of 32, cell (3, 5) lands
             // at (96, 160).
             Microsoft.Xna.Framework.Vector2 position = new Microsoft.Xna.Framework.Vector2(cell.X * Grid.GetTileSize(), cell.Y * Grid.GetTileSize());
             Microsoft.Xna.Framework.Graphics.Texture2D texture = GetBuildingTexture(filter.abilityName);
             global::App.Rendering.Building created = new global::App.Rendering.Building((int)position.X, (int)position.Y, filter.abilityName, texture, null);
-            created.Group = filter.ico;
+            created.Group = filter.ownerGroup;
             created.TilePoint(cell);
             global::App.Rendering.Building building = created;
             // The id is assigned before the building is stored and sent, because the host message
@@ -167,11 +167,11 @@ namespace Core
             ExtendLifetime(building);
             BuildingsByCell.Add(cell, building);
             placed = building;
-            Profiler.AddNote(StringTable.jL() + filter.abilityName + StringTable.jl() + cell.X + StringTable.ce() + cell.Y + StringTable.jM() + filter.ico + StringTable.jm() + BuildingsByCell.Count + StringTable.cd());
+            Profiler.AddNote(StringTable.jL() + filter.abilityName + StringTable.jl() + cell.X + StringTable.ce() + cell.Y + StringTable.jM() + filter.ownerGroup + StringTable.jm() + BuildingsByCell.Count + StringTable.cd());
             // Only a host with an active dialog sends the placement, even when broadcast is true.
             if (broadcast && ActiveDialog != null && ActiveDialog.IsHost)
             {
-                ActiveDialog.SendObjectDamage(cell, filter.abilityName, filter.ico, building.CurrentIndex, false, 1.45f);
+                ActiveDialog.SendObjectDamage(cell, filter.abilityName, filter.ownerGroup, building.CurrentIndex, false, 1.45f);
             }
             return true;
         }

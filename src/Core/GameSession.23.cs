@@ -67,7 +67,7 @@ namespace Core
 
             internal void ApplyCustomMap()
             {
-                Owner.activeCustomMap = MapData;
+                Owner.CurrentMap = MapData;
                 CustomMapTowerSpawner.SpawnAll(MapData);
             }
 
@@ -432,7 +432,7 @@ namespace Core
                 // For stage 4 the stage bonus is 4² * 100 = 1600. With bonusValue + ScoreValue =
                 // 150, the score bonus is 300 and the base score is 1000 + 1600 + 300 + 4 = 2904.
                 int stageBonus = (int)(Math.Pow(stage, 2d) * 100d);
-                int scoreBonus = (bonusValue + ScoreValue) * 2;
+                int scoreBonus = (ScoreTarget + ScoreValue) * 2;
                 // The floor of 1 keeps the division below from dividing by zero when stages take
                 // under a second each. For example, stage 4 at 200 s gives 50 s per stage, so the
                 // speed bonus is 4 * 50 / 50 = 4.

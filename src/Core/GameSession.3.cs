@@ -26,7 +26,7 @@ public partial class GameSession : Microsoft.Xna.Framework.Game
         // menu buttons below are built from them. Keep this call first.
         base.Initialize();
         Window.AllowUserResizing = true;
-        CenterWindow();
+        FitToWorkArea();
         Window.ClientSizeChanged += OnWindowResized;
         int buttonWidth = 320;
         int buttonHeight = 60;
@@ -120,11 +120,11 @@ public partial class GameSession : Microsoft.Xna.Framework.Game
             }
             Trees = new TreeRenderer(GraphicsDevice);
             Trees.TryLoadModel(Content, StringTable.TreeModelAsset());
-            Trees.BuildGeometry().Add(new Vector2(0f, 0f));
-            Trees.BuildGeometry().Add(new Vector2(200f, -80f));
-            Trees.BuildGeometry().Add(new Vector2(-180f, 60f));
-            Trees.BuildGeometry().Add(new Vector2(100f, 180f));
-            Trees.BuildGeometry().Add(new Vector2(-260f, -200f));
+            Trees.Positions.Add(new Vector2(0f, 0f));
+            Trees.Positions.Add(new Vector2(200f, -80f));
+            Trees.Positions.Add(new Vector2(-180f, 60f));
+            Trees.Positions.Add(new Vector2(100f, 180f));
+            Trees.Positions.Add(new Vector2(-260f, -200f));
             Cache = new RenderCache(GraphicsDevice);
             global::Menus.MapLoader.WriteReport(global::Menus.MapLoader.LoadMap(StringTable.StartMapName(), null));
         }
@@ -210,8 +210,8 @@ public partial class GameSession : Microsoft.Xna.Framework.Game
         NameInputDialog.AddExitRequested(ResetGame);
         NameInputDialog.AddProfileRequested(SubmitScore);
         // The cached delegates are created once and reused on every reset.
-        NameInputDialog.AddSliderChanged(DelegateCache.onVolumeChanged ??= DelegateCache.Instance.ChangeVolume);
-        NameInputDialog.AddToggleChanged(DelegateCache.onPlain ??= DelegateCache.Instance.OnToggle);
+        NameInputDialog.AddSliderChanged(DelegateCache.onVolumeChanged ??= DelegateCache.Instance.SetSfxVolume);
+        NameInputDialog.AddToggleChanged(DelegateCache.onPlain ??= DelegateCache.Instance.ToggleMusicMute);
         FloatingTextManager.Initialize(HudFont);
     }
 
@@ -787,7 +787,7 @@ public partial class GameSession : Microsoft.Xna.Framework.Game
         Positions.Clear();
         if (ActiveLevel != null)
         {
-            foreach (var enemy in ActiveLevel.GetEnemies())
+            foreach (var enemy in ActiveLevel.GetEnemies().Values)
             {
                 if (enemy != null && enemy.IsAlive())
                 {

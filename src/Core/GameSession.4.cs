@@ -145,7 +145,7 @@ namespace Core
                     base.Update(gameTime);
                     return;
                 }
-                if (isConfirmShown && mapSelect?.IsOpen() is true)
+                if (isConfirmShown && mapSelect?.IsActive is true)
                 {
                     mapSelect.Update(gameTime, mouse, PreviousMouse, keyboard, previousKeyboard);
                     previousKeyboard = keyboard;
@@ -525,7 +525,7 @@ namespace Core
                         else if (CanStartRound())
                         {
                             IsSaveLoading = true;
-                            Lobby.Open();
+                            Lobby.OpenStarterOffer();
                         }
                         else
                         {
@@ -663,7 +663,7 @@ namespace Core
                 bool leftClick = mouse.LeftButton == ButtonState.Pressed && PreviousMouse.LeftButton != ButtonState.Pressed && !interactionHandled;
                 // Any open modal panel, or the pointer over the shop, swallows the left click for
                 // every world handler below.
-                if (AnimationQueue.IsOpen || ClickHandler.IsOpen || Collision.IsOpen || Economy.IsOpen() || Hud3.IsOpen || (Lobby?.IsOpen() is true) || (helmet?.IsOpen is true) || (AnimationPlayer?.IsOpen is true) || (BannerOverlay?.IsOpen() is true) || (MusicPlayer?.IsOpen is true) || (EventBanner?.IsOpen is true) || (CommandBar?.IsOpen is true) || (HintPanel?.IsOpen is true) || (Sound?.IsOpen() is true) || (ScoreBoard?.IsOpen() is true) || (OverlayMenu?.IsOpen is true) || Shop.Contains(mouse.Position))
+                if (AnimationQueue.IsOpen || ClickHandler.IsOpen || Collision.IsOpen || Economy.IsOpen() || Hud3.IsOpen || (Lobby?.IsShowing is true) || (helmet?.IsOpen is true) || (AnimationPlayer?.IsOpen is true) || (BannerOverlay?.IsOpen() is true) || (MusicPlayer?.IsOpen is true) || (EventBanner?.IsOpen is true) || (CommandBar?.IsOpen is true) || (HintPanel?.IsOpen is true) || (Sound?.IsOpen() is true) || (ScoreBoard?.IsOpen() is true) || (OverlayMenu?.IsOpen is true) || Shop.Contains(mouse.Position))
                 {
                     leftClick = false;
                 }
@@ -727,14 +727,14 @@ namespace Core
                     foreach (var entry in DirtyRects)
                     {
                         Rectangle slotBounds = entry.Item1;
-                        ItemDefinition item = entry.Item2;
+                        global::Items.ItemDefinition item = entry.Item2;
                         if (slotBounds.Contains(mouse.Position))
                         {
                             if (player.TryDropItem(item))
                             {
                                 if (!LocalPlayer.TryAddItem(item))
                                 {
-                                    Rewards.Add(new LootBeacon(item, player.Position, item.Icon()));
+                                    Rewards.Add(new LootBeacon(item, player.Position, item.Icon));
                                 }
                                 CloseOverlay();
                                 global::Effects2.AudioManager.PlaySoundAt(EffectHost.GetClickSound(), 1f, null, null, 5000f);
@@ -964,7 +964,7 @@ namespace Core
             {
                 OverlayMenu.Update(gameTime);
             }
-            else if (quests != null && quests.IsOpen())
+            else if (quests != null && quests.IsActive)
             {
                 quests.Update(mouse, gameTime);
             }
@@ -996,7 +996,7 @@ namespace Core
             {
                 EventBanner.Update(gameTime);
             }
-            else if (Lobby != null && Lobby.IsOpen())
+            else if (Lobby != null && Lobby.IsShowing)
             {
                 Lobby.Update(gameTime);
             }
@@ -1084,13 +1084,13 @@ namespace Core
                         // The predicate delegate is created once and cached through ??=.
                         InstanceMatch match = new InstanceMatch
                         {
-                            target = BuildingsByCell.Values.FirstOrDefault(DelegateCache.matchActor ??= new Func<Building, bool>(DelegateCache.Instance.IsActivatable))
+                            target = BuildingsByCell.Values.FirstOrDefault(DelegateCache.matchActor ??= new Func<Building, bool>(DelegateCache.Instance.IsTower))
                         };
                         if (ActiveDialog != null)
                         {
                             // If no entry matches, FirstOrDefault yields the default pair and the
                             // cell sent is (0,0).
-                            Microsoft.Xna.Framework.Point cell = BuildingsByCell.FirstOrDefault(match.IsTarget).Key;
+                            Microsoft.Xna.Framework.Point cell = BuildingsByCell.FirstOrDefault(match.Matches).Key;
                             // Activation commands are throttled: nothing is sent or run until
                             // LocalPlayer.TicksSinceAction reaches MaxSpawnInterval.
                             if (LocalPlayer.TicksSinceAction < GetInstance().MaxSpawnInterval)

@@ -70,17 +70,17 @@ namespace Core
                         Rectangle slotBounds = new Rectangle((int)slot.GetPosition().X, (int)slot.GetPosition().Y, slot.width, slot.height);
                         // Slot index i addresses the player's item list directly. An item is
                         // deposited only if it exists and the container has room.
-                        if (slotBounds.Contains(mouseState.Position) && i < LocalPlayer.Items().Count && GetPendingEntity() != null && GetPendingEntity().StoredItems.Count < GetPendingEntity().GetCapacity())
+                        if (slotBounds.Contains(mouseState.Position) && i < LocalPlayer.Items.Count && GetPendingEntity() != null && GetPendingEntity().StoredItems.Count < GetPendingEntity().GetCapacity())
                         {
-                            ItemDefinition item = (ItemDefinition)LocalPlayer.Items()[i];
+                            global::Items.ItemDefinition item = (global::Items.ItemDefinition)LocalPlayer.Items[i];
                             GetPendingEntity().StoredItems.Add(item);
                             // Chunk key is the container position divided by 300, so (650, 920)
                             // gives (2, 3).
                             Point chunkKey = new Point((int)(GetPendingEntity().Position.X / 300f), (int)(GetPendingEntity().Position.Y / 300f));
-                            ActiveDialog?.SendItemSpawn(chunkKey, item.Sockets(), item);
+                            ActiveDialog?.SendItemSpawn(chunkKey, item.Sockets, item);
                             // Removed only after the item is stored and sent. The loop breaks
                             // because removal shifts the later indices.
-                            LocalPlayer.Items().RemoveAt(i);
+                            LocalPlayer.Items.RemoveAt(i);
                             Board.RefreshMode();
                             break;
                         }
@@ -103,7 +103,7 @@ namespace Core
                     {
                         // Inventory holds at most 50 items. When it is full, the container is left
                         // untouched.
-                        if (LocalPlayer.Items().Count >= 50)
+                        if (LocalPlayer.Items.Count >= 50)
                         {
                             Messages.Add(StringTable.InventoryFullMessage());
                             // MessageTimes runs parallel to Messages, so every message needs a
@@ -112,13 +112,13 @@ namespace Core
                             break;
                         }
 
-                        ItemDefinition item = GetPendingEntity().StoredItems[j];
+                        global::Items.ItemDefinition item = GetPendingEntity().StoredItems[j];
                         // Taken out of the container before it is given to the player, so it is
                         // never in both lists. Only one item moves per click.
                         GetPendingEntity().StoredItems.RemoveAt(j);
-                        LocalPlayer.Items().Add(item);
+                        LocalPlayer.Items.Add(item);
                         Point chunkKey2 = new Point((int)(GetPendingEntity().Position.X / Grid.GetTileSize()), (int)(GetPendingEntity().Position.Y / Grid.GetTileSize()));
-                        ActiveDialog?.SendItemRemove(chunkKey2, item.Sockets());
+                        ActiveDialog?.SendItemRemove(chunkKey2, item.Sockets);
                         Hud?.RebuildSlots();
                         Messages.Add($"{StringTable.ItemTakenPrefix()}" + item.Name + $"{StringTable.ItemTakenFrom()}" + GetPendingEntity().Name);
                         MessageTimes.Add(0f);

@@ -563,7 +563,7 @@ namespace Core
                         // The item is added to the bag before it is removed from the loot, and the
                         // loop ends right after, so only one item moves per click and the shifted
                         // indices after RemoveAt are never read.
-                        ItemDefinition value2 = this.GetPendingEntity().Loot[i];
+                        global::Items.ItemDefinition value2 = this.GetPendingEntity().Loot[i];
                         this.LocalPlayer.Items.Add(value2);
                         this.GetPendingEntity().Loot.RemoveAt(i);
                         // The cell is the entity position divided by 300 on each axis. For
@@ -606,16 +606,16 @@ namespace Core
                         // cell. An empty slot past the end of Loot just appends.
                         if (i < this.GetPendingEntity().Loot.Count)
                         {
-                            ItemDefinition cs = this.GetPendingEntity().Loot[i];
+                            global::Items.ItemDefinition cs = this.GetPendingEntity().Loot[i];
                             this.LocalPlayer.Items.Add(cs);
-                            this.GetPendingEntity().Loot[i] = (ItemDefinition)this.DraggedItem;
+                            this.GetPendingEntity().Loot[i] = (global::Items.ItemDefinition)this.DraggedItem;
                             this.ActiveDialog?.SendItemRemove(this.GetPendingEntity().GridCell(), cs.Sockets);
-                            this.ActiveDialog?.SendItemSpawn(this.GetPendingEntity().GridCell(), this.DraggedItem.Sockets, (ItemDefinition)this.DraggedItem);
+                            this.ActiveDialog?.SendItemSpawn(this.GetPendingEntity().GridCell(), this.DraggedItem.Sockets, (global::Items.ItemDefinition)this.DraggedItem);
                         }
                         else
                         {
-                            this.GetPendingEntity().Loot.Add((ItemDefinition)this.DraggedItem);
-                            this.ActiveDialog?.SendItemSpawn(this.GetPendingEntity().GridCell(), this.DraggedItem.Sockets, (ItemDefinition)this.DraggedItem);
+                            this.GetPendingEntity().Loot.Add((global::Items.ItemDefinition)this.DraggedItem);
+                            this.ActiveDialog?.SendItemSpawn(this.GetPendingEntity().GridCell(), this.DraggedItem.Sockets, (global::Items.ItemDefinition)this.DraggedItem);
                         }
                         // Items.Add above appends at the end of the bag, so SelectedIndex2 still
                         // points at the dragged item when it is removed here, provided it was a

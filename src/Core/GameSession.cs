@@ -639,7 +639,7 @@ namespace Core
         /// </summary>
         internal float GetMarkedFactor(int id) => !this.HasMarkedId(id) ? 0.5f : 0.75f;
 
-        internal bool IsMarked(int id) => this.GetCount(this.MarkCounts, id) > 0;
+        internal bool IsMarked(int id) => GetCount(this.BonusByCell, id) > 0;
 
         /// <summary>
         /// Sentinel ids always get 1, with no damage scale applied. Otherwise a mark halves the

@@ -27,7 +27,7 @@ namespace Core
         public Vector2 Position;
         public long Hp;
 
-        public readonly List<ItemDefinition> Loot = new List<ItemDefinition>();
+        public readonly List<Items.ItemDefinition> Loot = new List<Items.ItemDefinition>();
 
         internal bool AutoLevel;
         internal long BonusMaxHp;
@@ -96,8 +96,8 @@ namespace Core
             Id = id;
             SpawnPosition = spawnPosition;
             Position = spawnPosition;
-            random = GameSession.GetInstance().hhk;
-            sprite = new AnimatedSprite(Caster.a(heroClass));
+            random = GameSession.GetInstance().random;
+            sprite = new AnimatedSprite(Caster.GetPortraitId(heroClass));
 
             // Archer and any class not listed here take the default branch: 25 attack and ranged
             // reach. Tank and Holy keep the base 300 HP.
@@ -135,7 +135,7 @@ namespace Core
             Hp = MaxHp;
         }
 
-        public string DisplayName => StringTable.cw() + Caster.B(Class);
+        public string DisplayName => StringTable.cw() + Caster.GetHeroNameKey(Class);
 
         /// <summary>
         /// This order matters. A dead hero is revived at its spawn point first, then levelled, then
@@ -214,13 +214,13 @@ namespace Core
 
         private void GrantGodlyItem(int wave)
         {
-            ItemDefinition item = ItemFactory.CreateItemOfRarity(wave, rarity.GODLY, false) as ItemDefinition;
+            Items.ItemDefinition item = ItemFactory.CreateItemOfRarity(wave, rarity.GODLY, false) as Items.ItemDefinition;
             if (item != null)
             {
                 Loot.Add(item);
                 RecalculateStats();
-                GameSession.GetInstance().hij.Add(StringTable.cX() + DisplayName + StringTable.cx() + item.Name + StringTable.bS());
-                GameSession.GetInstance().hik.Add(0f);
+                GameSession.GetInstance().Messages.Add(StringTable.cX() + DisplayName + StringTable.cx() + item.Name + StringTable.bS());
+                GameSession.GetInstance().MessageTimes.Add(0f);
             }
         }
 
@@ -235,7 +235,7 @@ namespace Core
         {
             long attackBonus = 0, maxHpBonus = 0, defenseBonus = 0;
             float cooldownBonus = 0f, attackPercent = 0f, maxHpPercent = 0f;
-            foreach (ItemDefinition item in Loot)
+            foreach (Items.ItemDefinition item in Loot)
             {
                 attackBonus += item.Weight;
                 maxHpBonus += item.Durability;
@@ -294,9 +294,9 @@ namespace Core
                 deathFrameTimer = 0f;
                 deathFadeTimer = 0f;
                 deathFinished = false;
-                GameSession.GetInstance().hij.Add(StringTable.cX() + DisplayName + StringTable.cZ());
-                GameSession.GetInstance().hik.Add(0f);
-                GameSession.GetInstance().hkj?.E(10);
+                GameSession.GetInstance().Messages.Add(StringTable.cX() + DisplayName + StringTable.cZ());
+                GameSession.GetInstance().MessageTimes.Add(0f);
+                GameSession.GetInstance().player?.E(10);
             }
         }
 
@@ -337,8 +337,8 @@ namespace Core
             IsChasing = chasePath != null && chasePath.Count > 0;
             if (IsChasing)
             {
-                GameSession.GetInstance().hij.Add(StringTable.cX() + DisplayName + StringTable.cz());
-                GameSession.GetInstance().hik.Add(0f);
+                GameSession.GetInstance().Messages.Add(StringTable.cX() + DisplayName + StringTable.cz());
+                GameSession.GetInstance().MessageTimes.Add(0f);
             }
         }
 
@@ -361,7 +361,7 @@ namespace Core
             Point start = new Point((int)(from.X / map.B()), (int)(from.Y / map.B()));
             Point goal = new Point((int)(to.X / map.B()), (int)(to.Y / map.B()));
 
-            var structures = GameSession.GetInstance().hmr;
+            var structures = GameSession.GetInstance().BuildingsByCell;
             // The start maps to itself so it is never queued again, and so the rebuild loop below
             // knows where to stop.
             var cameFrom = new Dictionary<Point, Point> { [start] = start };
@@ -462,7 +462,7 @@ namespace Core
             Vector2? moveTarget = null;
             if (enemy != null || boss || building != null)
             {
-                Vector2 targetPosition = enemy != null ? enemy.kfg : boss ? GameSession.GetInstance().hkj.iyf
+                Vector2 targetPosition = enemy != null ? enemy.kfg : boss ? GameSession.GetInstance().player.Position
                     : building.lqz + new Vector2((map?.B() ?? 300) / 2f, (map?.B() ?? 300) / 2f);
                 float targetRadius = enemy != null ? enemy.a() * 0.5f
                     : (boss ? 60f : (map?.B() ?? 300) * 0.5f);
@@ -613,7 +613,7 @@ namespace Core
             Enemy nearestEnemy = null;
             float nearestEnemyDistance = SeekRadius;
 
-            foreach (Enemy enemy in GameSession.GetInstance().hjc.h().Values)
+            foreach (Enemy enemy in GameSession.GetInstance().ActiveLevel.h().Values)
             {
                 if (enemy.b() && enemy.kfd >= 0)
                 {
@@ -626,8 +626,8 @@ namespace Core
                 }
             }
 
-            Caster boss = GameSession.GetInstance().hkj;
-            float bossDistance = (boss != null && !boss.z()) ? Vector2.Distance(origin, boss.iyf) : float.MaxValue;
+            Caster boss = GameSession.GetInstance().player;
+            float bossDistance = (boss != null && !boss.IsDead2()) ? Vector2.Distance(origin, boss.Position) : float.MaxValue;
 
             if (bossDistance <= SeekRadius && bossDistance < nearestEnemyDistance)
             {
@@ -641,7 +641,7 @@ namespace Core
             float nearestBuildingDistance = SeekRadius;
             int tileSize = map?.B() ?? 300;
 
-            foreach (Building building in GameSession.GetInstance().hmr.Values)
+            foreach (Building building in GameSession.GetInstance().BuildingsByCell.Values)
             {
                 if (building != null && building.W() && building.lqo >= 0)
                 {
@@ -683,29 +683,29 @@ namespace Core
             {
                 Vector2 target = pendingEnemy != null
                     ? pendingEnemy.kfg
-                    : (pendingBoss && GameSession.GetInstance().hkj != null
-                        ? GameSession.GetInstance().hkj.iyf
+                    : (pendingBoss && GameSession.GetInstance().player != null
+                        ? GameSession.GetInstance().player.Position
                         : (pendingBuilding != null ? pendingBuilding.ah() : Position));
-                Caster.A(Position, target, Class == HeroClass.Holy ? Caster.jip : new Color(255, 120, 100));
+                Caster.SpawnTetherBeam(Position, target, Class == HeroClass.Holy ? Caster.ArcColor : new Color(255, 120, 100));
             }
 
             if (pendingEnemy != null && pendingEnemy.b())
             {
                 pendingEnemy.A(Attack, ElementType.None, null, false, null, 1f, false, null, false);
-                Caster.B(pendingEnemy.kfg, 0.7f);
+                Caster.PlayHitSound(pendingEnemy.kfg, 0.7f);
             }
-            else if (pendingBoss && GameSession.GetInstance().hkj != null && !GameSession.GetInstance().hkj.z())
+            else if (pendingBoss && GameSession.GetInstance().player != null && !GameSession.GetInstance().player.IsDead2())
             {
-                if (Vector2.Distance(Position, GameSession.GetInstance().hkj.iyf) <= Range + 260f)
+                if (Vector2.Distance(Position, GameSession.GetInstance().player.Position) <= Range + 260f)
                 {
-                    GameSession.GetInstance().hkj.A(Attack, null, null);
-                    Caster.B(GameSession.GetInstance().hkj.iyf, 0.7f);
+                    GameSession.GetInstance().player.TakeDamage(Attack, null, null);
+                    Caster.PlayHitSound(GameSession.GetInstance().player.Position, 0.7f);
                 }
             }
             else if (pendingBuilding != null && pendingBuilding.W())
             {
                 pendingBuilding.A(Attack, null);
-                Caster.B(pendingBuilding.ah(), 0.6f);
+                Caster.PlayHitSound(pendingBuilding.ah(), 0.6f);
             }
 
             // Clearing the pending targets here means a resolved hit cannot be applied twice.
@@ -729,14 +729,14 @@ namespace Core
                             enemy.A(Attack * 2L, ElementType.None, null, false, null, 1f, false, null, false);
                             if (enemy.b()) enemy.kqx(0.01f, 1.2f);
                         }
-                        Caster.A(Position, dust, 1.8f);
-                        Caster.a(Position, 320f, dust);
+                        Caster.SpawnBurstEffect(Position, dust, 1.8f);
+                        Caster.SpawnRingParticles(Position, 320f, dust);
                     }
                     else if (secondarySkillCooldown <= 0f)
                     {
                         secondarySkillCooldown = 22f;
                         foreach (Enemy enemy in EnemiesNear(Position, 300f)) enemy.A(3f, Attack, null, int.MinValue);
-                        Caster.a(Position, 300f, new Color(255, 110, 30));
+                        Caster.SpawnRingParticles(Position, 300f, new Color(255, 110, 30));
                     }
                     break;
                 }
@@ -747,7 +747,7 @@ namespace Core
                     {
                         // The cooldown is used even if nothing is in range to hit.
                         primarySkillCooldown = 12f;
-                        Color light = Caster.jip;
+                        Color light = Caster.ArcColor;
                         int hits = 0;
                         foreach (Enemy enemy in EnemiesNear(targetPosition, 300f))
                         {
@@ -755,21 +755,21 @@ namespace Core
                             // but the only check after the loop is whether it is zero.
                             if (hits++ >= 3) break;
                             enemy.A((long)(Attack * 2.5f), ElementType.None, null, false, null, 1f, false, null, false);
-                            Caster.A(Position, enemy.kfg, light);
-                            Caster.A(enemy.kfg, light, 1f);
+                            Caster.SpawnTetherBeam(Position, enemy.kfg, light);
+                            Caster.SpawnBurstEffect(enemy.kfg, light, 1f);
                         }
                         // The boss is struck only when no enemy was hit.
-                        if (hits == 0 && GameSession.GetInstance().hkj != null && !GameSession.GetInstance().hkj.z() && Vector2.Distance(Position, GameSession.GetInstance().hkj.iyf) <= 600f)
+                        if (hits == 0 && GameSession.GetInstance().player != null && !GameSession.GetInstance().player.IsDead2() && Vector2.Distance(Position, GameSession.GetInstance().player.Position) <= 600f)
                         {
-                            GameSession.GetInstance().hkj.A((long)(Attack * 2.5f), null, null);
-                            Caster.A(Position, GameSession.GetInstance().hkj.iyf, light);
+                            GameSession.GetInstance().player.A((long)(Attack * 2.5f), null, null);
+                            Caster.SpawnTetherBeam(Position, GameSession.GetInstance().player.Position, light);
                         }
                     }
                     else if (secondarySkillCooldown <= 0f && Hp < MaxHp / 2)
                     {
                         secondarySkillCooldown = 30f;
                         Hp = Math.Min(MaxHp, Hp + (long)(MaxHp * 0.25f));
-                        GameSession.GetInstance().d()?.SpawnUpwardParticles(Position, 24, new Color(255, 245, 180), 2f, 1f);
+                        GameSession.GetInstance().GetParticleSystem()?.SpawnUpwardParticles(Position, 24, new Color(255, 245, 180), 2f, 1f);
                     }
                     break;
                 }
@@ -787,10 +787,10 @@ namespace Core
                         {
                             leapTarget = victim.kfg;
                         }
-                        else if (GameSession.GetInstance().hkj != null && !GameSession.GetInstance().hkj.z() && Vector2.Distance(Position, GameSession.GetInstance().hkj.iyf) <= 600f)
+                        else if (GameSession.GetInstance().player != null && !GameSession.GetInstance().player.IsDead2() && Vector2.Distance(Position, GameSession.GetInstance().player.Position) <= 600f)
                         {
-                            boss = GameSession.GetInstance().hkj;
-                            leapTarget = boss.iyf;
+                            boss = GameSession.GetInstance().player;
+                            leapTarget = boss.Position;
                         }
                         // The cooldown is spent only when there is an enemy or a boss within 600
                         // units to leap to. Otherwise the skill stays ready.
@@ -803,8 +803,8 @@ namespace Core
                             // The hero lands 120 units short of the target along the approach
                             // line, clamped against the session map rather than the map passed to
                             // Update.
-                            Vector2 landing = ClampMove(GameSession.GetInstance().hja, leapTarget.Value - direction * 120f);
-                            ParticleSystem particles = GameSession.GetInstance().d();
+                            Vector2 landing = ClampMove(GameSession.GetInstance().Grid, leapTarget.Value - direction * 120f);
+                            ParticleSystem particles = GameSession.GetInstance().GetParticleSystem();
                             particles?.SpawnImplosion(start, 180f, 24, glow);
                             particles?.SpawnTracerLine(start, landing, glow, 14);
                             Position = landing;
@@ -815,14 +815,14 @@ namespace Core
                             if (victim != null)
                             {
                                 victim.A(damage, ElementType.None, null, false, null, 1f, false, null, false);
-                                Caster.A(victim.kfg, glow, 1.2f);
+                                Caster.SpawnBurstEffect(victim.kfg, glow, 1.2f);
                             }
                             else
                             {
-                                boss.A(damage, null, null);
-                                Caster.A(boss.iyf, glow, 1.2f);
+                                boss.TakeDamage(damage, null, null);
+                                Caster.SpawnBurstEffect(boss.Position, glow, 1.2f);
                             }
-                            Caster.B(landing, 0.7f);
+                            Caster.PlayHitSound(landing, 0.7f);
                         }
                     }
                     else if (secondarySkillCooldown <= 0f)
@@ -834,10 +834,10 @@ namespace Core
                             if (enemy.b()) enemy.kqx(0.4f, 2f);
                             hits++;
                         }
-                        Caster boss = GameSession.GetInstance().hkj;
-                        if (boss != null && !boss.z() && Vector2.Distance(Position, boss.iyf) <= 300f)
+                        Caster boss = GameSession.GetInstance().player;
+                        if (boss != null && !boss.IsDead2() && Vector2.Distance(Position, boss.Position) <= 300f)
                         {
-                            boss.A(Attack * 2L, null, null);
+                            boss.TakeDamage(Attack * 2L, null, null);
                             hits++;
                         }
 
@@ -846,10 +846,10 @@ namespace Core
                         if (hits > 0)
                         {
                             secondarySkillCooldown = 18f;
-                            ParticleSystem particles = GameSession.GetInstance().d();
+                            ParticleSystem particles = GameSession.GetInstance().GetParticleSystem();
                             particles?.SpawnImplosion(Position, 300f, 30, shade);
-                            Caster.A(Position, glow, 1.6f);
-                            Caster.a(Position, 300f, glow);
+                            Caster.SpawnBurstEffect(Position, glow, 1.6f);
+                            Caster.SpawnRingParticles(Position, 300f, glow);
                             particles?.SpawnNovaPulse(Position, 300f, glow, 50, 420f, 24, 1f);
                         }
                     }
@@ -865,8 +865,8 @@ namespace Core
                         Vector2? leapTarget = null;
                         Enemy victim = target != null && target.b() ? target : null;
                         if (victim != null) leapTarget = victim.kfg;
-                        else if (GameSession.GetInstance().hkj != null && !GameSession.GetInstance().hkj.z() && Vector2.Distance(Position, GameSession.GetInstance().hkj.iyf) <= 600f)
-                            leapTarget = GameSession.GetInstance().hkj.iyf;
+                        else if (GameSession.GetInstance().player != null && !GameSession.GetInstance().player.IsDead2() && Vector2.Distance(Position, GameSession.GetInstance().player.Position) <= 600f)
+                            leapTarget = GameSession.GetInstance().player.Position;
                         if (leapTarget.HasValue)
                         {
                             primarySkillCooldown = 11f;
@@ -874,8 +874,8 @@ namespace Core
                             // This clamps toward the target itself, not short of it. The impact
                             // then hits every enemy within 260 units of where the hero actually
                             // lands.
-                            Vector2 landing = ClampMove(GameSession.GetInstance().hja, leapTarget.Value);
-                            ParticleSystem particles = GameSession.GetInstance().d();
+                            Vector2 landing = ClampMove(GameSession.GetInstance().Grid, leapTarget.Value);
+                            ParticleSystem particles = GameSession.GetInstance().GetParticleSystem();
                             particles?.SpawnImplosion(start, 150f, 14, ember);
                             particles?.SpawnTracerLine(start, landing, ember, 12);
                             Position = landing;
@@ -886,25 +886,25 @@ namespace Core
                                 enemy.A(damage, ElementType.None, null, false, null, 1f, false, null, false);
                                 if (enemy.b()) enemy.kqx(0.01f, 0.7f);
                             }
-                            Caster boss = GameSession.GetInstance().hkj;
-                            if (boss != null && !boss.z() && Vector2.Distance(landing, boss.iyf) <= 260f)
+                            Caster boss = GameSession.GetInstance().player;
+                            if (boss != null && !boss.IsDead2() && Vector2.Distance(landing, boss.Position) <= 260f)
                             {
-                                boss.A(damage, null, null);
+                                boss.TakeDamage(damage, null, null);
                             }
-                            Caster.A(landing, ember, 1.8f);
+                            Caster.SpawnBurstEffect(landing, ember, 1.8f);
                             particles?.SpawnMeteorShockwave(landing, 260f, dust, new Color(140, 105, 60), 1.1f);
-                            Caster.a(landing, 260f, dust);
-                            Caster.B(landing, 0.7f);
+                            Caster.SpawnRingParticles(landing, 260f, dust);
+                            Caster.PlayHitSound(landing, 0.7f);
                         }
                     }
                     else if (secondarySkillCooldown <= 0f && Hp < MaxHp / 2)
                     {
                         secondarySkillCooldown = 22f;
-                        ParticleSystem particles = GameSession.GetInstance().d();
+                        ParticleSystem particles = GameSession.GetInstance().GetParticleSystem();
                         Hp = Math.Min(MaxHp, Hp + (long)(MaxHp * 0.15f));
                         particles?.SpawnNovaPulse(Position, 380f, ember, 60, 460f, 30, 1.1f);
-                        Caster.A(Position, ember, 1.5f);
-                        Caster.a(Position, 380f, ember);
+                        Caster.SpawnBurstEffect(Position, ember, 1.5f);
+                        Caster.SpawnRingParticles(Position, 380f, ember);
                     }
                     break;
                 }
@@ -919,8 +919,8 @@ namespace Core
                         Color frost = new Color(150, 225, 255);
                         target.A(Attack * 3L, ElementType.None, null, false, null, 1f, false, null, false);
                         if (target.b()) target.kqx(0.1f, 2.5f);
-                        Caster.A(Position, target.kfg, frost);
-                        Caster.A(target.kfg, frost, 1.3f);
+                        Caster.SpawnTetherBeam(Position, target.kfg, frost);
+                        Caster.SpawnBurstEffect(target.kfg, frost, 1.3f);
                     }
                     else if (secondarySkillCooldown <= 0f)
                     {
@@ -933,8 +933,8 @@ namespace Core
                             if (hits++ >= 5) break;
                             enemy.A((long)(Attack * 1.5f), ElementType.None, null, false, null, 1f, false, null, false);
                         }
-                        Caster.a(targetPosition, 280f, volley);
-                        Caster.A(targetPosition, volley, 1.2f);
+                        Caster.SpawnRingParticles(targetPosition, 280f, volley);
+                        Caster.SpawnBurstEffect(targetPosition, volley, 1.2f);
                     }
                     break;
                 }
@@ -943,7 +943,7 @@ namespace Core
 
         private IEnumerable<Enemy> EnemiesNear(Vector2 center, float radius)
         {
-            foreach (Enemy enemy in GameSession.GetInstance().hjc.h().Values)
+            foreach (Enemy enemy in GameSession.GetInstance().ActiveLevel.h().Values)
             {
                 // The same liveness and kfd checks as in FindTarget, so skills only touch enemies
                 // that can also be targeted.
@@ -997,10 +997,10 @@ namespace Core
 
         public void Draw(SpriteBatch spriteBatch)
         {
-            TileMap map = GameSession.GetInstance().hja;
+            TileMap map = GameSession.GetInstance().Grid;
             // Under this condition, the hero is drawn only while standing on a TileKind.B cell,
             // and not at all outside the grid.
-            if (map?.kam != null && GameSession.GetInstance().hig == null)
+            if (map?.kam != null && GameSession.GetInstance().ActiveDialog == null)
             {
                 var cell = new Point((int)(Position.X / map.B()), (int)(Position.Y / map.B()));
                 if (cell.X < 0 || cell.Y < 0 || cell.X >= map.A() || cell.Y >= map.a()) return;
@@ -1024,7 +1024,7 @@ namespace Core
             if (!IsoGrid.ExternalProjectorEnabled)
             {
                 // The body is tinted 35% of the way toward red.
-                Caster.A(sprite, spriteBatch, drawPosition, DrawScale, Color.Lerp(Color.White, new Color(255, 90, 90), 0.35f), 1f);
+                Caster.DrawOutlined(sprite, spriteBatch, drawPosition, DrawScale, Color.Lerp(Color.White, new Color(255, 90, 90), 0.35f), 1f);
             }
         }
 
@@ -1032,8 +1032,8 @@ namespace Core
         {
             if (IsDead) return;
 
-            TileMap map = GameSession.GetInstance().hja;
-            if (map?.kam != null && GameSession.GetInstance().hig == null)
+            TileMap map = GameSession.GetInstance().Grid;
+            if (map?.kam != null && GameSession.GetInstance().ActiveDialog == null)
             {
                 var cell = new Point((int)(Position.X / map.B()), (int)(Position.Y / map.B()));
                 if (cell.X < 0 || cell.Y < 0 || cell.X >= map.A() || cell.Y >= map.a()) return;
@@ -1045,8 +1045,8 @@ namespace Core
 
         private void DrawHealthBar(SpriteBatch spriteBatch, Vector2 anchor)
         {
-            Texture2D pixel = GameSession.GetInstance().hiv.A();
-            SpriteFont font = GameSession.GetInstance().hia;
+            Texture2D pixel = GameSession.GetInstance().textures.A();
+            SpriteFont font = GameSession.GetInstance().Font;
             int left = (int)(anchor.X - 120f);
             int top = (int)(anchor.Y - 233.59f);
             float fill = MathHelper.Clamp((float)Hp / MaxHp, 0f, 1f);

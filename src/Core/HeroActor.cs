@@ -36,7 +36,7 @@ public class HeroActor
 
     public readonly List<string> UpgradeNames = new List<string>();
 
-    public readonly List<ItemDefinition> Equipment = new List<ItemDefinition>();
+    public readonly List<Items.ItemDefinition> Equipment = new List<Items.ItemDefinition>();
 
     private readonly AnimatedSprite sprite;
 
@@ -58,7 +58,7 @@ public class HeroActor
 
     private bool alternateSpin;
 
-    private readonly List<Caster.Particle> afterimages = [];
+    private readonly List<Caster.SpriteParticle> afterimages = [];
 
     private float afterimageTimer;
 
@@ -80,7 +80,7 @@ public class HeroActor
         Position = position;
         targetPosition = position;
         SlotIndex = slotIndex;
-        sprite = new AnimatedSprite(Caster.a(heroClass));
+        sprite = new AnimatedSprite(Caster.GetPortraitId(heroClass));
     }
 
     public HeroClass GetHeroClass()
@@ -90,25 +90,25 @@ public class HeroActor
 
     public int GetFacing()
     {
-        return sprite.Direction();
+        return sprite.Direction;
     }
 
     public bool IsSpriteReady()
     {
-        return sprite.IsPlaying();
+        return sprite.IsPlaying;
     }
 
     internal float GetSpriteScale()
     {
-        return sprite.Progress();
+        return sprite.Progress;
     }
 
     internal Vector2 GetSpritePosition()
     {
-        return sprite.Position();
+        return sprite.Position;
     }
 
-    public void SetLoadout(int level, int upgradePoints, List<string> upgradeNames, List<ItemDefinition> equipment)
+    public void SetLoadout(int level, int upgradePoints, List<string> upgradeNames, List<Items.ItemDefinition> equipment)
     {
         Level = level;
         UpgradePoints = upgradePoints;
@@ -135,20 +135,20 @@ public class HeroActor
     /// lingering ones left unmatched. Hits with zero velocity are skipped, so a lingering shot with
     /// no live hit in the batch is removed.
     /// </summary>
-    internal void SyncProjectiles(List<Caster.HitInfo> hits)
+    internal void SyncProjectiles(List<Caster.PolygonVertex> hits)
     {
         foreach (Projectile projectile in projectiles)
         {
             projectile.IsActive = false;
         }
-        foreach (Caster.HitInfo item in hits)
+        foreach (Caster.PolygonVertex item in hits)
         {
-            if (!(item.a == Vector2.Zero))
+            if (!(item.End == Vector2.Zero))
             {
                 Projectile match = null;
                 foreach (Projectile candidate in projectiles)
                 {
-                    if (candidate.IsLingering && candidate.Id == item.A)
+                    if (candidate.IsLingering && candidate.Id == item.Index)
                     {
                         match = candidate;
                         break;
@@ -158,9 +158,9 @@ public class HeroActor
                 {
                     match = new Projectile
                     {
-                        Id = item.A,
+                        Id = item.Index,
                         IsLingering = true,
-                        Position = item.jkl
+                        Position = item.Start
                     };
                     projectiles.Add(match);
                 }
@@ -168,19 +168,19 @@ public class HeroActor
                 {
                     // Corrections over 250 units (62500 squared) snap; smaller ones move halfway,
                     // so a lingering shot does not jump on each sync.
-                    match.Position = Vector2.DistanceSquared(match.Position, item.jkl) > 62500f ? item.jkl : Vector2.Lerp(match.Position, item.jkl, 0.5f);
+                    match.Position = Vector2.DistanceSquared(match.Position, item.Start) > 62500f ? item.Start : Vector2.Lerp(match.Position, item.Start, 0.5f);
                 }
                 match.IsActive = true;
-                match.Velocity = item.a;
-                match.Speed = item.jkm;
-                match.Scale = item.jkn;
-                match.Spin = item.B;
-                match.IsGlowing = item.jko;
-                match.IsFading = item.jkp;
-                match.TintColor = item.jkq;
+                match.Velocity = item.End;
+                match.Speed = item.Width;
+                match.Scale = item.Thickness;
+                match.Spin = item.Fade;
+                match.IsGlowing = item.IsFilled;
+                match.IsFading = item.IsOutlined;
+                match.TintColor = item.OutlineTint;
                 // Range is stored as total travel, so adding the current age gives the remaining
                 // distance counted from now.
-                match.Range = match.Age + item.b;
+                match.Range = match.Age + item.Brightness;
             }
         }
         // Walks backwards so RemoveAt does not shift unvisited items. Local (non-lingering) shots
@@ -211,7 +211,7 @@ public class HeroActor
             return;
         }
         Vector2 direction = (to - from) / distance;
-        sprite.FaceTowards(Caster.B(from, to));
+        sprite.FaceTowards(Caster.ToScreenOffset(from, to));
         var (texture, frames, frame) = sprite.GetFrameInfo();
         Texture2D frameTexture = texture;
         FrameTextureCache frameCache = frames;
@@ -226,20 +226,20 @@ public class HeroActor
                 // to 6/7, and later ones live longer (0.26 to 0.62 s).
                 float t = (i + 1f) / (count + 1f);
                 float life = 0.26f + 0.36f * t;
-                afterimages.Add(new Caster.Particle
+                afterimages.Add(new Caster.SpriteParticle
                 {
-                    A = Vector2.Lerp(from, to, t),
-                    jjl = life,
-                    a = life,
-                    B = t,
-                    jjm = frameTexture,
-                    jjn = frameCache,
-                    jjo = frameIndex
+                    Position = Vector2.Lerp(from, to, t),
+                    Scale = life,
+                    Speed = life,
+                    Lifetime = t,
+                    Sprite = frameTexture,
+                    Layer = frameCache,
+                    Frame = frameIndex
                 });
             }
             TrimAfterimages();
         }
-        ParticleSystem particleSystem = GameSession.GetInstance().d();
+        ParticleSystem particleSystem = GameSession.GetInstance().GetParticleSystem();
         if (particleSystem != null)
         {
             Color glow = new Color(190, 120, 255);
@@ -275,9 +275,9 @@ public class HeroActor
         // changing the local alone would not persist.
         for (int i = afterimages.Count - 1; i >= 0; i--)
         {
-            Caster.Particle particle = afterimages[i];
-            particle.jjl -= elapsed;
-            if (particle.jjl <= 0f)
+            Caster.SpriteParticle particle = afterimages[i];
+            particle.Scale -= elapsed;
+            if (particle.Scale <= 0f)
             {
                 afterimages.RemoveAt(i);
             }
@@ -287,7 +287,7 @@ public class HeroActor
             }
         }
         // Resetting the frame marker makes the next eligible tick emit at once.
-        if (IsDead || IsoGrid.ExternalProjectorEnabled || !GameSession.GetInstance().bR() || !sprite.IsPlaying())
+        if (IsDead || IsoGrid.ExternalProjectorEnabled || !GameSession.GetInstance().HasActiveLayout() || !sprite.IsPlaying)
         {
             afterimageTimer = 0f;
             lastAfterimageFrame = -1;
@@ -309,18 +309,18 @@ public class HeroActor
         }
         lastAfterimagePosition = Position;
         lastAfterimageFrame = frame;
-        afterimages.Add(new Caster.Particle
+        afterimages.Add(new Caster.SpriteParticle
         {
-            A = Position,
-            jjl = 0.42f,
-            a = 0.42f,
-            B = 0f,
-            jjm = texture,
-            jjn = cache,
-            jjo = frame,
-            jjp = true,
-            jjq = Caster.b(GetHeroClass()),
-            jjr = -facing * 44f
+            Position = Position,
+            Scale = 0.42f,
+            Speed = 0.42f,
+            Lifetime = 0f,
+            Sprite = texture,
+            Layer = cache,
+            Frame = frame,
+            IsVisible = true,
+            Tint = Caster.GetClassColor(GetHeroClass()),
+            Velocity = -facing * 44f
         });
         TrimAfterimages();
     }
@@ -337,7 +337,7 @@ public class HeroActor
             }
             if (Vector2.DistanceSquared(target, Position) > 1f)
             {
-                sprite.FaceTowards(Caster.B(Position, target));
+                sprite.FaceTowards(Caster.ToScreenOffset(Position, target));
             }
             sprite.Restart();
         }
@@ -359,7 +359,7 @@ public class HeroActor
         {
             direction.Normalize();
         }
-        sprite.FaceTowards(Caster.B(Position, target));
+        sprite.FaceTowards(Caster.ToScreenOffset(Position, target));
         sprite.Restart();
         facing = direction;
         if (spawnProjectile)
@@ -376,7 +376,7 @@ public class HeroActor
                     Scale = 1.25f,
                     IsGlowing = true,
                     Spin = (alternateSpin ? (-0.5f) : 0.5f),
-                    TintColor = Caster.jip
+                    TintColor = Caster.ArcColor
                 });
             }
             else
@@ -437,7 +437,7 @@ public class HeroActor
             {
                 projectile.Trail.RemoveAt(0);
             }
-            Caster.A(projectile.Position, projectile.Velocity, projectile.Scale, projectile.IsGlowing, projectile.TintColor, ++projectile.FrameCount);
+            Caster.SpawnTrailParticle(projectile.Position, projectile.Velocity, projectile.Scale, projectile.IsGlowing, projectile.TintColor, ++projectile.FrameCount);
         }
         UpdateAfterimages(elapsed);
         // Clearing the flag while alive lets the next death pick a new animation.
@@ -450,9 +450,9 @@ public class HeroActor
             if (!deathStarted)
             {
                 deathStarted = true;
-                string[] animationNames = sprite.Sheet().AnimationNames;
+                string[] animationNames = sprite.Sheet.AnimationNames;
                 // The death animation is picked at random once per death.
-                deathAnimation = animationNames[GameSession.GetInstance().hhk.Next(animationNames.Length)];
+                deathAnimation = animationNames[GameSession.GetInstance().random.Next(animationNames.Length)];
                 deathFrame = 0;
                 deathTimer = 0f;
             }
@@ -477,7 +477,7 @@ public class HeroActor
 
     public void Draw(SpriteBatch spriteBatch)
     {
-        Caster.A(spriteBatch);
+        Caster.Draw(spriteBatch);
         Vector2 screenPosition = (IsoGrid.IsometricEnabled ? IsoGrid.WorldToScreen(Position.X, Position.Y) : Position);
         if (IsDead && deathAnimation != null)
         {
@@ -486,7 +486,7 @@ public class HeroActor
                 return;
             }
             FrameTextureCache cache = SpriteCache.GetEntry(sprite.Index(), deathAnimation);
-            Texture2D resolved = cache.GetFrame(sprite.Direction());
+            Texture2D resolved = cache.GetFrame(sprite.Direction);
             AnimatedSprite.DrawFrame(spriteBatch, resolved, cache, deathFrame, screenPosition, 497f, Color.White, 1f);
             return;
         }
@@ -494,11 +494,11 @@ public class HeroActor
         Color color = (IsHighlighted() ? Color.Lerp(Color.White, new Color(255, 90, 90), 0.35f) : Color.Lerp(Color.White, Color.Gold, 0.35f));
         if (!IsoGrid.ExternalProjectorEnabled)
         {
-            Caster.A(spriteBatch, afterimages, 497f);
+            Caster.SpawnBurstEffect(spriteBatch, afterimages, 497f);
         }
         if (!IsoGrid.ExternalProjectorEnabled)
         {
-            Caster.A(sprite, spriteBatch, screenPosition, 497f, color, 1f);
+            Caster.DrawOutlined(sprite, spriteBatch, screenPosition, 497f, color, 1f);
         }
         DrawProjectiles(spriteBatch);
     }
@@ -512,7 +512,7 @@ public class HeroActor
         GameSession session = GameSession.GetInstance();
         // Highlight needs a valid slot, a non-null hig and a false w(), and applies when
         // AutoBuilder.A rejects this slot.
-        return SlotIndex >= 0 && session.hig != null && !session.w() && !Menus.AutoBuilder.A(SlotIndex, session.hjb.A());
+        return SlotIndex >= 0 && session.ActiveDialog != null && !session.w() && !Menus.AutoBuilder.A(SlotIndex, session.LocalPlayer.A());
     }
 
     private void DrawProjectiles(SpriteBatch spriteBatch)
@@ -521,12 +521,12 @@ public class HeroActor
         {
             return;
         }
-        Texture2D glowTexture = GameSession.GetInstance().hiv.A();
-        Texture2D streakTexture = GameSession.GetInstance().hiv.n();
-        float time = (float)GameSession.GetInstance().D().TotalSeconds;
+        Texture2D glowTexture = GameSession.GetInstance().textures.A();
+        Texture2D streakTexture = GameSession.GetInstance().textures.n();
+        float time = (float)GameSession.GetInstance().GetElapsedTime().TotalSeconds;
         foreach (Projectile item in projectiles)
         {
-            Caster.A(spriteBatch, glowTexture, streakTexture, time, item.Position, item.Velocity, item.Scale, item.IsGlowing, item.Spin, item.TintColor, item.Trail, item.FrameCount, item.Age, item.Range, item.IsFading);
+            Caster.DrawTrailSegment(spriteBatch, glowTexture, streakTexture, time, item.Position, item.Velocity, item.Scale, item.IsGlowing, item.Spin, item.TintColor, item.Trail, item.FrameCount, item.Age, item.Range, item.IsFading);
         }
     }
 
@@ -535,7 +535,7 @@ public class HeroActor
         if (!IsDead)
         {
             Vector2 screenPosition = (IsoGrid.IsometricEnabled ? IsoGrid.WorldToScreen(Position.X, Position.Y) : Position);
-            Caster.A(spriteBatch, screenPosition, Charge, MaxCharge, ChargeTick, Level);
+            Caster.DrawGaugeBar(spriteBatch, screenPosition, Charge, MaxCharge, ChargeTick, Level);
         }
     }
 

@@ -64,7 +64,7 @@ internal class LootBeacon {
 
         // Pickup is tested against the bobbing position within 115 units; a full inventory makes
         // AddItem fail and the item stays, still counting down.
-        if (Vector2.Distance(Position, p.Position) <= trigger && p.AddItem((ItemDefinition)Item)) {
+        if (Vector2.Distance(Position, p.Position) <= trigger && p.AddItem((Items.ItemDefinition)Item)) {
             GameSession.GetInstance().Messages.Add($"Unlocked [c={Item.Summarize()}]{Item.Name}[/c]!");
 
             GameSession.GetInstance().Timers.Add(0);

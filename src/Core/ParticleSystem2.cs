@@ -63,7 +63,7 @@ public static class ParticleSystem2
         particles.Add(new Particle
         {
             Sheet = sprite.Index,
-            clip = array[GameSession.GetInstance().hhk.Next(array.Length)],
+            clip = array[GameSession.GetInstance().random.Next(array.Length)],
             Direction = sprite.Direction,
             Position = enemy.kfg,
             Scale = Math.Max(enemy.a(), enemy.B()) * sprite.Scale,
@@ -163,7 +163,7 @@ public static class ParticleSystem2
         {
             return;
         }
-        TileMap map = GameSession.GetInstance().hja;
+        TileMap map = GameSession.GetInstance().Grid;
         foreach (Particle item in particles)
         {
             // Bursts outside the map grid are skipped before indexing kam, which would otherwise
@@ -173,7 +173,7 @@ public static class ParticleSystem2
             {
                 continue;
             }
-            if (GameSession.GetInstance().hig == null && map.kam[point.X, point.Y] != Effects2.TileKind.B)
+            if (GameSession.GetInstance().ActiveDialog == null && map.kam[point.X, point.Y] != Effects2.TileKind.B)
             {
                 continue;
             }

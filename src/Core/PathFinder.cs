@@ -45,7 +45,7 @@ namespace Core
         private static SearchState GetState(int id, Microsoft.Xna.Framework.Vector2 start, TileMap map)
         {
             Point startTile = new((int)(start.X / map.B()), (int)(start.Y / map.B()));
-            double now = GameSession.GetInstance().D().TotalSeconds;
+            double now = GameSession.GetInstance().GetElapsedTime().TotalSeconds;
             if (Cache.TryGetValue(id, out SearchState state))
             {
                 // Reuse needs the same start tile and an age under 0.4 seconds; a moved enemy or
@@ -79,7 +79,7 @@ namespace Core
                 state.Version = 0;
             }
             int stamp = ++state.Version;
-            context.Occupants = GameSession.GetInstance().hmr;
+            context.Occupants = GameSession.GetInstance().BuildingsByCell;
             context.Width = context.Map.jxp.GetLength(0);
             context.Height = context.Map.jxp.GetLength(1);
             int minX = state.MinX, minY = state.MinY;

@@ -114,7 +114,7 @@ namespace Core
                 {
                     return 400f;
                 }
-                return GameSession.GetInstance().hjc.ksq;
+                return GameSession.GetInstance().ActiveLevel.ksq;
             }
         }
 
@@ -138,7 +138,7 @@ namespace Core
 
         private void SyncBody()
         {
-            TileMap map = GameSession.GetInstance().hja;
+            TileMap map = GameSession.GetInstance().Grid;
 
             // When no map is loaded a 300-unit tile is assumed, so the body can still be placed
             // before the map exists.
@@ -163,8 +163,8 @@ namespace Core
             FloatingTextManager.Show($"{StringTable.Dl()}{GetHashCode()}", '\0', dealt, hitPosition, critical ? Color.OrangeRed : Color.Khaki, true, false, null, false, false, 1f, critical);
             if (!this.IsAlive)
             {
-                GameSession.GetInstance().d().SpawnExplosionParticles(hitPosition, 22, Color.OrangeRed, 1f);
-                GameSession.GetInstance().d().SpawnExplosionParticles(hitPosition, 14, Color.Gray, 0.8f);
+                GameSession.GetInstance().GetParticleSystem().SpawnExplosionParticles(hitPosition, 22, Color.OrangeRed, 1f);
+                GameSession.GetInstance().GetParticleSystem().SpawnExplosionParticles(hitPosition, 14, Color.Gray, 0.8f);
                 attacker?.A(this.Position, this.VisualTop);
             }
         }
@@ -212,7 +212,7 @@ namespace Core
             if (wasCharging && !this.Body.aK())
             {
                 float spriteSize = IsoGrid.IsometricEnabled ? 144f : BaseSpriteSize;
-                GameSession.GetInstance().d().SpawnEnergyDissipation(Projectile.A(this.Position, this.HoverHeight), spriteSize * 0.32f, this.Body.aL(), 11);
+                GameSession.GetInstance().GetParticleSystem().SpawnEnergyDissipation(Projectile.A(this.Position, this.HoverHeight), spriteSize * 0.32f, this.Body.aL(), 11);
             }
         }
 
@@ -254,7 +254,7 @@ namespace Core
             }
             this.targetSeeker = null;
 
-            TileMap map = GameSession.GetInstance().hja;
+            TileMap map = GameSession.GetInstance().Grid;
             int tileSize = map.B();
             int width = map.kam.GetLength(0);
             int height = map.kam.GetLength(1);
@@ -289,7 +289,7 @@ namespace Core
 
             // Lane restriction applies only when the seeker was spawned at an explicit position
             // that gave it a lane (laneIndex stays -1 otherwise) and the session reports bj().
-            bool restrictToLane = this.laneIndex >= 0 && GameSession.GetInstance().bj();
+            bool restrictToLane = this.laneIndex >= 0 && GameSession.GetInstance().HasPlayerAgents();
             Rectangle laneArea = default(Rectangle);
             Rectangle baseArea = default(Rectangle);
             float laneTileSize = 1f;
@@ -303,7 +303,7 @@ namespace Core
             }
             Building nearestBuilding = null;
             float bestBuildingDistance = float.MaxValue;
-            foreach (Building building in GameSession.GetInstance().hmr.Values)
+            foreach (Building building in GameSession.GetInstance().BuildingsByCell.Values)
             {
                 // Buildings count only if they are alive, are not flagged lvg, and are not
                 // friendly. For team 0 and above they must also pass AutoBuilder.D; a negative
@@ -367,7 +367,7 @@ namespace Core
                 this.Body.aM();
                 return true;
             }
-            TileMap map = GameSession.GetInstance().hja;
+            TileMap map = GameSession.GetInstance().Grid;
             int tileSize = map.B();
             int width = map.kam.GetLength(0);
             int height = map.kam.GetLength(1);
@@ -586,7 +586,7 @@ namespace Core
             // The outline width is divided by the sprite scale so it stays the same thickness on
             // screen. The scale is floored at 0.05 to keep the width finite.
             float outlineWidth = (3.6f + 10.2f * charge) / System.Math.Max(0.05f, scale);
-            effect.Parameters[StringTable.a()]?.SetValue((float)GameSession.GetInstance().D().TotalSeconds);
+            effect.Parameters[StringTable.a()]?.SetValue((float)GameSession.GetInstance().GetElapsedTime().TotalSeconds);
             effect.Parameters[StringTable.B()]?.SetValue(outlineWidth);
             effect.Parameters[StringTable.b()]?.SetValue(0f);
             effect.Parameters[StringTable.DM()]?.SetValue(1f);
@@ -650,7 +650,7 @@ namespace Core
 
         private void DrawHeightGuide(SpriteBatch spriteBatch, Vector2 groundPosition)
         {
-            Texture2D pixel = GameSession.GetInstance().hiv?.A();
+            Texture2D pixel = GameSession.GetInstance().textures?.A();
             if (pixel == null)
                 return;
             float height = this.HoverHeight;
@@ -673,7 +673,7 @@ namespace Core
                 return;
             GameSession session = GameSession.GetInstance();
             Vector2 bodyPosition = screenPosition - new Vector2(0f, this.HoverHeight);
-            ArtCatalog art = session.hiv;
+            ArtCatalog art = session.textures;
             Texture2D pixel = art.A();
             if (pixel != null)
             {
@@ -795,8 +795,8 @@ namespace Core
         private void DrawStatsCard(SpriteBatch spriteBatch, Vector2 anchor, float lift)
         {
             GameSession session = GameSession.GetInstance();
-            Texture2D pixel = session.hiv.A();
-            SpriteFont font = session.hib ?? session.hia;
+            Texture2D pixel = session.textures.A();
+            SpriteFont font = session.HudFont ?? session.Font;
             if (pixel == null || font == null) {
                 return;
             }
@@ -897,19 +897,19 @@ namespace Core
             for (int slot = 0; slot < 6; slot++)
             {
                 Vector2 slotPosition = cursor + new Vector2(slot * 31f, 0f);
-                ItemDefinition item = (this.Body.lvp != null && slot < this.Body.lvp.Count) ? this.Body.lvp[slot] : null;
-                Color slotColor = (item != null) ? RarityColor(item.Rarity()) : (CardAccent * 0.3f);
+                Items.ItemDefinition item = (this.Body.lvp != null && slot < this.Body.lvp.Count) ? this.Body.lvp[slot] : null;
+                Color slotColor = (item != null) ? RarityColor(item.Rarity) : (CardAccent * 0.3f);
                 spriteBatch.Draw(pixel, slotPosition + new Vector2(2f, 2f), null, Color.Black * 0.4f, 0f, Vector2.Zero, new Vector2(26f, 26f), SpriteEffects.None, 0f);
                 spriteBatch.Draw(pixel, slotPosition, null, slotColor, 0f, Vector2.Zero, new Vector2(26f, 26f), SpriteEffects.None, 0f);
                 spriteBatch.Draw(pixel, slotPosition + new Vector2(2f, 2f), null, CardBackground, 0f, Vector2.Zero, new Vector2(22f, 22f), SpriteEffects.None, 0f);
                 if (item != null)
                 {
                     spriteBatch.Draw(pixel, slotPosition + new Vector2(2f, 2f), null, slotColor * 0.18f, 0f, Vector2.Zero, new Vector2(22f, 22f), SpriteEffects.None, 0f);
-                    if (item.Icon() != null)
+                    if (item.Icon != null)
                     {
-                        float iconScale = 20f / System.Math.Max(item.Icon().Width, item.Icon().Height);
-                        Vector2 iconSize = new Vector2(item.Icon().Width, item.Icon().Height) * iconScale;
-                        spriteBatch.Draw(item.Icon(), slotPosition + new Vector2(13f, 13f) - iconSize / 2f, null, Color.White, 0f, Vector2.Zero, iconScale, SpriteEffects.None, 0f);
+                        float iconScale = 20f / System.Math.Max(item.Icon.Width, item.Icon.Height);
+                        Vector2 iconSize = new Vector2(item.Icon.Width, item.Icon.Height) * iconScale;
+                        spriteBatch.Draw(item.Icon, slotPosition + new Vector2(13f, 13f) - iconSize / 2f, null, Color.White, 0f, Vector2.Zero, iconScale, SpriteEffects.None, 0f);
                     }
                 }
             }

@@ -726,7 +726,7 @@ namespace Core
         {
             if (texture is null || catalog is null || !CacheFolderExists()) return -1;
             int index = -1;
-            if (texture == catalog.P() || texture == catalog.aB() || texture == catalog.ad() || texture == catalog.Z() || texture == catalog.z() || texture == catalog.aa() || texture == catalog.aA() || texture == catalog.ab() || texture == catalog.aC() || texture == catalog.ac() || texture == catalog.p()) index = b(GameSession.GetInstance().hjd);
+            if (texture == catalog.P() || texture == catalog.aB() || texture == catalog.ad() || texture == catalog.Z() || texture == catalog.z() || texture == catalog.aa() || texture == catalog.aA() || texture == catalog.ab() || texture == catalog.aC() || texture == catalog.ac() || texture == catalog.p()) index = b(GameSession.GetInstance().stage);
             else if (texture == catalog.aD()) index = 6;
             else if (texture == catalog.av()) index = 7;
             else if (texture == catalog.au()) index = 8;

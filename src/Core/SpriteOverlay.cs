@@ -45,11 +45,11 @@ public class SpriteOverlay {
         GameSession session = GameSession.GetInstance();
         if (map == null || blockers == null) return;
         passCount = 0;
-        GameNetwork network = session.hig;
+        GameNetwork network = session.ActiveDialog;
         // Only the host simulates seekers; without a network the session runs them locally.
         if (network != null && !network.IsHost) return;
         // Either condition wipes every seeker and claim, so a later round starts empty.
-        if (session.bQ() || session.bR()) {
+        if (session.HasBoard() || session.HasActiveLayout()) {
             if (seekers.Count > 0 || claimed.Count > 0) Clear();
             return;
         }
@@ -57,10 +57,10 @@ public class SpriteOverlay {
             if (seekers.Count > 0 || claimed.Count > 0) Clear();
             return;
         }
-        foreach (Building first in session.hmr.Values) {
+        foreach (Building first in session.BuildingsByCell.Values) {
             if (first != null && first.aI() && !claimed.Contains(first)) {
                 Vector2? second = null;
-                if (session.bj()) {
+                if (session.HasPlayerAgents()) {
                     List<Building> targets = session.ae(first.lqo);
                     // A building with no targets stays unclaimed and is tried again on the next
                     // update.
@@ -124,18 +124,18 @@ public class SpriteOverlay {
 
     private void DrawBodies(SpriteBatch spriteBatch) {
         if (seekers.Count == 0) return;
-        Effect effect = GameSession.GetInstance().hiv?.iro;
+        Effect effect = GameSession.GetInstance().textures?.iro;
         if (effect == null) return;
         // The batch must be restarted to bind the effect; Immediate mode applies it to each draw
         // as it is issued.
         spriteBatch.End();
-        spriteBatch.Begin(SpriteSortMode.Immediate, BlendState.AlphaBlend, SamplerState.PointClamp, null, null, effect, GameSession.GetInstance().hju.Transform);
+        spriteBatch.Begin(SpriteSortMode.Immediate, BlendState.AlphaBlend, SamplerState.PointClamp, null, null, effect, GameSession.GetInstance().Camera2.Transform);
         for (int i = 0; i < seekers.Count; i++) seekers[i].DrawBody(spriteBatch, effect);
         spriteBatch.End();
         // Restarts a plain deferred batch with the camera transform, because the caller expects a
         // batch to stay open; this state is restored even though the caller's original settings
         // are not known here.
-        spriteBatch.Begin(SpriteSortMode.Deferred, BlendState.AlphaBlend, SamplerState.PointClamp, null, null, null, GameSession.GetInstance().hju.Transform);
+        spriteBatch.Begin(SpriteSortMode.Deferred, BlendState.AlphaBlend, SamplerState.PointClamp, null, null, null, GameSession.GetInstance().Camera2.Transform);
     }
 
     internal void Clear() {

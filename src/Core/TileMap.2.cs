@@ -20,7 +20,7 @@ namespace Core
 		{
 			if (IsEditing())
 			{
-				Modifiers modifiers = BiomeData.CurrentBiome();
+				Modifiers modifiers = BiomeData.CurrentBiome;
 				if (modifiers != null && modifiers.ShadowColor.HasValue)
 				{
 					return modifiers.ShadowColor.Value;
@@ -467,7 +467,7 @@ namespace Core
 			}
 			if (animatedProps.Count > 0)
 			{
-				Texture2D[] frames = GameSession.GetInstance().textures?.FillFrames();
+				Texture2D[] frames = GameSession.GetInstance().textures?.FillFrames;
 				// Animated props are skipped entirely when no frames are loaded. The index wraps
 				// by modulo and must be non-negative.
 				if (frames != null && frames.Length != 0)
@@ -561,7 +561,7 @@ namespace Core
 				}
 				// A tint with zero alpha means no tint. Otherwise it is mixed 35% into white.
 				Color tint = ((entry.Tint.A > 0) ? Color.Lerp(Color.White, entry.Tint, 0.35f) : Color.White);
-				Color accent = BiomeData.AccentColor();
+				Color accent = BiomeData.AccentColor;
 				if (accent != Color.White)
 				{
 					// The biome accent then pulls further, 85% for flipped entries and 60% for the
@@ -583,7 +583,7 @@ namespace Core
 			}
 			if (entry.Layer == 4)
 			{
-				Modifiers modifiers = BiomeData.CurrentBiome();
+				Modifiers modifiers = BiomeData.CurrentBiome;
 				// With no current biome both ends are the same grey, so the shade stays grey.
 				Color shade = Color.Lerp(new Color(172, 170, 190), modifiers?.PrimaryColor ?? new Color(172, 170, 190), 0.3f);
 				float propWidth = 424f * entry.Scale;
@@ -605,24 +605,24 @@ namespace Core
 				return;
 			}
 			ArtCatalog catalog = GameSession.GetInstance().textures;
-			Texture2D header = catalog.HeaderTexture();
-			Texture2D panel = catalog.PanelTexture();
+			Texture2D header = catalog.HeaderTexture;
+			Texture2D panel = catalog.PanelTexture;
 			Color glow = Color.White;
 			// The dirty state always uses the shadow panel. Biome styling applies only when not
 			// dirty and ambient, and only Desert changes the glow.
 			if (GetIsDirty())
 			{
-				panel = catalog.ShadowTexture() ?? panel;
+				panel = catalog.ShadowTexture ?? panel;
 			}
 			else if (IsAmbient())
 			{
 				switch (Biome)
 				{
 				case EvvaBex.RoguelikeBiome.Ice:
-					panel = catalog.ShadowTexture() ?? panel;
+					panel = catalog.ShadowTexture ?? panel;
 					break;
 				case EvvaBex.RoguelikeBiome.Desert:
-					panel = catalog.ShadowTexture() ?? panel;
+					panel = catalog.ShadowTexture ?? panel;
 					glow = new Color(255, 130, 240);
 					break;
 				}

@@ -15,26 +15,26 @@ public partial class TileMap
         // Fixed seed: for the same grid, decoration comes out the same on every call, whatever
         // seed Regenerate was given.
         Random random = new Random(20261111);
-        Texture2D[] crystals = BiomeData.WeatherKind() switch
+        Texture2D[] crystals = BiomeData.WeatherKind switch
         {
-            WeatherType.Ash => textures.SliderFrames(),
-            WeatherType.Frost => textures.ScrollFrames(),
-            WeatherType.Storm => textures.EdgeFrames(),
-            _ => textures.ButtonFrames()
+            WeatherType.Ash => textures.SliderFrames,
+            WeatherType.Frost => textures.ScrollFrames,
+            WeatherType.Storm => textures.EdgeFrames,
+            _ => textures.ButtonFrames
         };
-        if (crystals == null || crystals.Length == 0) crystals = textures.ButtonFrames();
+        if (crystals == null || crystals.Length == 0) crystals = textures.ButtonFrames;
         // An external projector disables crystals and glows; crystals can still be null here if
         // ButtonFrames is.
         bool hasCrystals = !IsoGrid.ExternalProjectorEnabled && (crystals != null ? crystals.Length : 0) > 0;
-        bool hasGlows = !IsoGrid.ExternalProjectorEnabled && (textures.ToggleFrames()?.Length ?? 0) > 0;
+        bool hasGlows = !IsoGrid.ExternalProjectorEnabled && (textures.ToggleFrames?.Length ?? 0) > 0;
         animatedProps.Clear();
         blockedCells.Clear();
-        if (GameSession.GetInstance().textures?.FillFrames() is { Length: > 0 })
+        if (GameSession.GetInstance().textures?.FillFrames is { Length: > 0 })
         {
             // Works out to x 2 to min(42, width-3) and y 2 to 38 around (22, 18).
             int minX = Math.Max(2, 22 - 20), maxX = Math.Min(width - 3, 22 + 20);
             int minY = Math.Max(2, 18 - 20), maxY = Math.Min(41, 18 + 20);
-            int frameCount = GameSession.GetInstance().textures.FillFrames().Length;
+            int frameCount = GameSession.GetInstance().textures.FillFrames.Length;
             for (int x = minX; x <= maxX; x++)
             {
                 for (int y = minY; y <= maxY; y++)
@@ -93,7 +93,7 @@ public partial class TileMap
                         if (hasCrystals && random.NextDouble() <= 0.55)
                         {
                             Texture2D crystal = crystals[random.Next(crystals.Length)];
-                            float scale = crystal == textures.CornerTexture() ? 1.9f : 1.32f;
+                            float scale = crystal == textures.CornerTexture ? 1.9f : 1.32f;
                             Highlights[cell] = (crystal, scale, true, default(Color));
                         }
                         else Highlights.Remove(cell);
@@ -109,7 +109,7 @@ public partial class TileMap
                         // placing a glow or not never shifts the sequence for later cells.
                         bool hit = random.NextDouble() <= 0.100; int colorPick = random.Next(3), frameRoll = random.Next(1000);
                         if (hit && hasGlows && !IsOccupied(cell))
-                            Highlights[cell] = (textures.ToggleFrames()[frameRoll % textures.ToggleFrames().Length], 0.96f, false, colorPick == 0 ? new Color(255, 60, 50) : colorPick == 1 ? new Color(190, 80, 255) : new Color(90, 255, 110));
+                            Highlights[cell] = (textures.ToggleFrames[frameRoll % textures.ToggleFrames.Length], 0.96f, false, colorPick == 0 ? new Color(255, 60, 50) : colorPick == 1 ? new Color(190, 80, 255) : new Color(90, 255, 110));
                     }
                     else if (distance < 10.1f)
                     {
@@ -192,7 +192,7 @@ public partial class TileMap
         context.Owner = this;
         context.Random = new Random(seed);
         Random random = context.Random;
-        bool special = BiomeData.IsSpecial();
+        bool special = BiomeData.IsSpecial;
         Markers.RemoveAll(SortHelpers.Instance.IsInPlayableBounds);
         for (int x = 45 - 37; x < 45 + 37; x++)
             for (int y = 81 - 37; y < 81 + 37; y++)
@@ -285,17 +285,17 @@ public partial class TileMap
                     else { grid[x, y] = 2; Openings.Remove(cell); }
                 }
             }
-        Texture2D[] floorVariants = textures.HeaderFrames() != null && textures.HeaderFrames().Length > 0 ? textures.HeaderFrames() : textures.GetTextureArray2();
-        Texture2D[] crystals = BiomeData.WeatherKind() switch
+        Texture2D[] floorVariants = textures.HeaderFrames != null && textures.HeaderFrames.Length > 0 ? textures.HeaderFrames : textures.GetTextureArray2();
+        Texture2D[] crystals = BiomeData.WeatherKind switch
         {
-            WeatherType.Ash => textures.SliderFrames(),
-            WeatherType.Frost => textures.ScrollFrames(),
-            WeatherType.Storm => textures.EdgeFrames(),
-            _ => textures.ButtonFrames()
+            WeatherType.Ash => textures.SliderFrames,
+            WeatherType.Frost => textures.ScrollFrames,
+            WeatherType.Storm => textures.EdgeFrames,
+            _ => textures.ButtonFrames
         };
-        if (crystals == null || crystals.Length == 0) crystals = textures.ButtonFrames();
+        if (crystals == null || crystals.Length == 0) crystals = textures.ButtonFrames;
         bool hasCrystals = !IsoGrid.ExternalProjectorEnabled && (crystals != null ? crystals.Length : 0) > 0;
-        bool hasGlows = !IsoGrid.ExternalProjectorEnabled && (textures.ToggleFrames()?.Length ?? 0) > 0;
+        bool hasGlows = !IsoGrid.ExternalProjectorEnabled && (textures.ToggleFrames?.Length ?? 0) > 0;
         // Built only when crystals can be placed; it is null otherwise and read only behind
         // hasCrystals.
         HashSet<Point> wallEdges = hasCrystals ? new HashSet<Point>(Markers) : null;
@@ -308,7 +308,7 @@ public partial class TileMap
                     if (hasCrystals && wallEdges.Contains(cell) && random.NextDouble() <= 0.7)
                     {
                         Texture2D crystal = crystals[random.Next(crystals.Length)];
-                        float scale = crystal == textures.CornerTexture() ? 1.9f : 1.32f;
+                        float scale = crystal == textures.CornerTexture ? 1.9f : 1.32f;
                         Highlights[cell] = (crystal, scale, true, default(Color));
                     }
                     else if (Openings.Contains(cell) && random.NextDouble() <= 0.03) decorations[cell] = PickRandomTexture(random);
@@ -336,7 +336,7 @@ public partial class TileMap
                     {
                         int colorPick = random.Next(3);
                         Color glow = colorPick switch { 0 => new Color(255, 60, 50), 1 => new Color(190, 80, 255), _ => new Color(90, 255, 110) };
-                        Highlights[cell] = (textures.ToggleFrames()[random.Next(textures.ToggleFrames().Length)], 0.96f, false, glow);
+                        Highlights[cell] = (textures.ToggleFrames[random.Next(textures.ToggleFrames.Length)], 0.96f, false, glow);
                     }
                     else if (openNeighbours == 8 && !nearCenter && floorVariants != null && floorVariants.Length > 0 && random.NextDouble() <= 0.035) floorTextures[cell] = floorVariants[random.Next(floorVariants.Length)];
                     else if (random.NextDouble() <= 0.12)

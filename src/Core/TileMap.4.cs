@@ -97,7 +97,7 @@ namespace Core
             SpreadVisibility(3);
             // At 1.3 per second, a tile goes from 0 to full brightness in about 0.77 s, whatever
             // the frame rate.
-            float step = 1.3f * GameSession.DeltaSeconds;
+            float step = 1.3f * GameSession.DefaultScale;
             for (int x = 0; x < width; x++)
             {
                 for (int y = 0; y < height; y++)

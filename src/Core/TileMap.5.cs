@@ -117,7 +117,7 @@ namespace Core
                         Color highlightColor = IsSpecial() ? GetBackdropColor() : new Color(255, 237, 173);
                         anchorEffect.Parameters[StringTable.abM()]?.SetValue(highlightColor.ToVector4());
                         // This is zero except while editing.
-                        anchorEffect.Parameters[StringTable.abm()]?.SetValue(IsEditing() ? BiomeData.Opacity() : 0f);
+                        anchorEffect.Parameters[StringTable.abm()]?.SetValue(IsEditing() ? BiomeData.Opacity : 0f);
                         bool molten = IsLocked() || GetIsDirty() || (IsSpecial() && this.Biome == RoguelikeBiome.Lava);
                         bool watery = IsSpecial() && this.Biome == RoguelikeBiome.Water;
                         float lighting = GameSession.GetInstance().GetLightingLevel();
@@ -132,7 +132,7 @@ namespace Core
                         anchorEffect.Parameters[StringTable.abO()]?.SetValue((Texture)(useLightMap ? lights.GetLightMap() : anchorTexture));
                         if (useLightMap)
                         {
-                            Matrix transform = GameSession.GetInstance().Camera2.Transform();
+                            Matrix transform = GameSession.GetInstance().Camera2.Transform;
                             // The camera scale (M11, M22) and translation (M41, M42) are divided
                             // by four times the light map size. For example, with a 320-pixel-wide
                             // light map, M11 of 2 becomes 2 / 1280.
@@ -146,7 +146,7 @@ namespace Core
                         // change before every tile. In Deferred mode all queued tiles would be
                         // drawn with whatever values were set last.
                         spriteBatch.End();
-                        spriteBatch.Begin(SpriteSortMode.Immediate, BlendState.AlphaBlend, SamplerState.PointClamp, null, null, anchorEffect, GameSession.GetInstance().Camera2.Transform());
+                        spriteBatch.Begin(SpriteSortMode.Immediate, BlendState.AlphaBlend, SamplerState.PointClamp, null, null, anchorEffect, GameSession.GetInstance().Camera2.Transform);
 
                         EffectParameter sheetOriginParam = anchorEffect.Parameters[StringTable.aBh()];
                         EffectParameter sheetSizeParam = anchorEffect.Parameters[StringTable.aBI()];
@@ -172,7 +172,7 @@ namespace Core
                         }
                         // Reserved holds hazard tiles only while editing. Blocked is false for a
                         // null or empty set, so Contains is never called on null.
-                        blockers.Reserved = IsEditing() ? AmbientEffects.HazardTiles() : null;
+                        blockers.Reserved = IsEditing() ? AmbientEffects.HazardTiles : null;
                         blockers.Blocked = blockers.Reserved != null && blockers.Reserved.Count > 0;
 
                         for (int x = fromX; x <= toX; x++)
@@ -256,7 +256,7 @@ namespace Core
                         // Deferred alpha blending is restored here because the following passes
                         // rely on normal batching without the effect.
                         spriteBatch.End();
-                        spriteBatch.Begin(SpriteSortMode.Deferred, BlendState.AlphaBlend, SamplerState.PointClamp, null, null, null, GameSession.GetInstance().Camera2.Transform());
+                        spriteBatch.Begin(SpriteSortMode.Deferred, BlendState.AlphaBlend, SamplerState.PointClamp, null, null, null, GameSession.GetInstance().Camera2.Transform);
                     }
                 }
             }
@@ -324,7 +324,7 @@ namespace Core
 
                                 // Below zoom 0.5 the glint cells are twice as large, which keeps
                                 // the draw count down.
-                                bool anchorHalfWideStep = GameSession.GetInstance().Camera2.Zoom() < 0.5f;
+                                bool anchorHalfWideStep = GameSession.GetInstance().Camera2.Zoom < 0.5f;
                                 int cellWidth = anchorHalfWideStep ? 31 : 62;
                                 int cellHeight = anchorHalfWideStep ? 17 : 34;
                                 float radiusX = 212f;
@@ -432,11 +432,11 @@ namespace Core
 
             // This is null unless editing with at least one hazard tile. The floor and glow passes
             // skip these tiles, and the dense pass below draws them instead.
-            HashSet<Point> hazardTiles = this.IsEditing() && AmbientEffects.HazardTiles().Count > 0 ? AmbientEffects.HazardTiles() : null;
-            if (this.IsEditing() && BiomeData.IsDense())
+            HashSet<Point> hazardTiles = this.IsEditing() && AmbientEffects.HazardTiles.Count > 0 ? AmbientEffects.HazardTiles : null;
+            if (this.IsEditing() && BiomeData.IsDense)
             {
                 VisitedState visited = default;
-                visited.Visited = AmbientEffects.HazardTiles();
+                visited.Visited = AmbientEffects.HazardTiles;
                 for (int x = startX; x <= endX; x++)
                 {
                     for (int y = startY; y <= endY; y++)
@@ -486,7 +486,7 @@ namespace Core
                         if (IsoGrid.IsometricEnabled)
                         {
                             Texture2D floorTexture = GetCellTexture(x, y);
-                            if (this.IsEditing() && BossController.HasHazards())
+                            if (this.IsEditing() && BossController.HasHazards)
                             {
                                 Color bossTint = floorTint;
                                 float lift;
@@ -514,7 +514,7 @@ namespace Core
                                 }
                                 // Lift is 0 unless blast rings exist, so tiles stay flat by
                                 // default.
-                                lift = BossController.HasBlastRings() ? BossController.GetBlastDamage(x, y) : 0f;
+                                lift = BossController.HasBlastRings ? BossController.GetBlastDamage(x, y) : 0f;
                                 IsoGrid.DrawTileRaised(spriteBatch, floorTexture, x, y, bossTint, lift);
                             }
                             else
@@ -593,10 +593,10 @@ namespace Core
             Effect glowEffect = GameSession.GetInstance().textures.postEffect11;
             // Diagnostics are written at most once, because initialized is set before the write. A
             // failed write is swallowed so drawing continues.
-            bool logDiagnostics = this.GlowEnabled && !this.initialized && this.IsEditing();
+            bool logDiagnostics = GlowEnabled && !initialized && this.IsEditing();
             int glowTileCount = 0;
 
-            if (this.GlowEnabled && this.IsEditing() && IsoGrid.IsometricEnabled && glowEffect != null)
+            if (GlowEnabled && this.IsEditing() && IsoGrid.IsometricEnabled && glowEffect != null)
             {
                 Texture2D glowTexture = this.GetTopTexture() ?? GameSession.GetInstance().textures.PickTileInGroupByHash(this.GetTile(0, 0), 0, 0);
                 if (glowTexture != null)
@@ -620,14 +620,14 @@ namespace Core
                     Viewport viewport = GameSession.GetInstance().GraphicsDevice.Viewport;
                     // This combines the camera transform with a viewport projection that has y
                     // pointing down, with 0 at the top.
-                    glowEffect.Parameters[StringTable.aBH()]?.SetValue(GameSession.GetInstance().Camera2.Transform() * Matrix.CreateOrthographicOffCenter(0f, viewport.Width, viewport.Height, 0f, 0f, 1f));
+                    glowEffect.Parameters[StringTable.aBH()]?.SetValue(GameSession.GetInstance().Camera2.Transform * Matrix.CreateOrthographicOffCenter(0f, viewport.Width, viewport.Height, 0f, 0f, 1f));
                     glowEffect.Parameters[StringTable.aBg()]?.SetValue(glowTexture);
                     // Origin and parallax are passed in tile units.
                     glowEffect.Parameters[StringTable.aBf()]?.SetValue(this.GetOrigin() / (float)this.GetTileSize());
                     glowEffect.Parameters[StringTable.aBG()]?.SetValue(this.GetParallax() / this.GetTileSize());
                     spriteBatch.End();
                     // Additive blending adds the glow on top of the floors already drawn.
-                    spriteBatch.Begin(SpriteSortMode.Immediate, BlendState.Additive, SamplerState.PointClamp, null, null, glowEffect, GameSession.GetInstance().Camera2.Transform());
+                    spriteBatch.Begin(SpriteSortMode.Immediate, BlendState.Additive, SamplerState.PointClamp, null, null, glowEffect, GameSession.GetInstance().Camera2.Transform);
 
                     EffectParameter glowOriginParam = glowEffect.Parameters[StringTable.aBh()];
                     EffectParameter glowSizeParam = glowEffect.Parameters[StringTable.aBI()];
@@ -659,13 +659,13 @@ namespace Core
                         }
                     }
                     spriteBatch.End();
-                    spriteBatch.Begin(SpriteSortMode.Deferred, BlendState.AlphaBlend, SamplerState.PointClamp, null, null, null, GameSession.GetInstance().Camera2.Transform());
+                    spriteBatch.Begin(SpriteSortMode.Deferred, BlendState.AlphaBlend, SamplerState.PointClamp, null, null, null, GameSession.GetInstance().Camera2.Transform);
                 }
             }
 
             if (logDiagnostics)
             {
-                this.initialized = true;
+                initialized = true;
                 try
                 {
                     string diagnosticsPath = Path.Combine(AppContext.BaseDirectory, StringTable.abR());
@@ -863,7 +863,7 @@ namespace Core
                 if (propEffect != null)
                 {
                     spriteBatch.End();
-                    spriteBatch.Begin(SpriteSortMode.Immediate, BlendState.AlphaBlend, SamplerState.PointClamp, null, null, propEffect, camera.Transform());
+                    spriteBatch.Begin(SpriteSortMode.Immediate, BlendState.AlphaBlend, SamplerState.PointClamp, null, null, propEffect, camera.Transform);
                     // The effect parameters set here and per prop are read one draw at a time,
                     // because the batch is in Immediate mode.
                     propEffect.Parameters[StringTable.abJ()].SetValue(3f);
@@ -905,7 +905,7 @@ namespace Core
                     spriteBatch.End();
                     // The batch returns to Deferred mode with the default blend state for whatever
                     // draws next.
-                    spriteBatch.Begin(SpriteSortMode.Deferred, null, SamplerState.PointClamp, null, null, null, camera.Transform());
+                    spriteBatch.Begin(SpriteSortMode.Deferred, null, SamplerState.PointClamp, null, null, null, camera.Transform);
                 }
             }
         }

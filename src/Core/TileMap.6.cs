@@ -247,8 +247,8 @@ namespace Core
         {
             // The editor biome takes precedence over the ambient biome. Otherwise a neutral
             // default with no tint is used.
-            if (IsEditing() && BiomeData.CurrentBiome() != null)
-                return (BiomeData.CurrentBiome().TerrainKind, BiomeData.CurrentBiome().TerrainTint);
+            if (IsEditing() && BiomeData.CurrentBiome != null)
+                return (BiomeData.CurrentBiome.TerrainKind, BiomeData.CurrentBiome.TerrainTint);
 
             if (IsAmbient())
                 return TileRenderer.BiomeStyle(Biome);

@@ -164,7 +164,7 @@ public partial class TileMap
 
         // A solid cell stays blocking unless the map is editing, the biome is dense and the cell
         // was painted. Only all three together open it.
-        if (grid[tileX, tileY] != 0 && (!IsEditing() || !BiomeData.IsDense() || !Openings.Contains(new Point(tileX, tileY))))
+        if (grid[tileX, tileY] != 0 && (!IsEditing() || !BiomeData.IsDense || !Openings.Contains(new Point(tileX, tileY))))
         {
             return true;
         }
@@ -339,7 +339,7 @@ public partial class TileMap
 
     internal bool IsEditorPainted(int x, int y)
     {
-        if (IsEditing() && BiomeData.IsDense())
+        if (IsEditing() && BiomeData.IsDense)
         {
             return Openings.Contains(new Point(x, y));
         }
@@ -413,12 +413,12 @@ public partial class TileMap
     internal (Texture2D ringTexture, Color tint) GetBackdrop()
     {
         ArtCatalog art = GameSession.GetInstance().textures;
-        Texture2D ringTexture = art.PanelTexture();
+        Texture2D ringTexture = art.PanelTexture;
         Color tint = Color.White;
         // The dirty state takes precedence over the ambient biome choices.
         if (GetIsDirty())
         {
-            ringTexture = art.ShadowTexture() ?? ringTexture;
+            ringTexture = art.ShadowTexture ?? ringTexture;
         }
         else if (IsAmbient())
         {
@@ -427,10 +427,10 @@ public partial class TileMap
             switch (Biome)
             {
                 case RoguelikeBiome.Ice:
-                    ringTexture = art.ShadowTexture() ?? ringTexture;
+                    ringTexture = art.ShadowTexture ?? ringTexture;
                     break;
                 case RoguelikeBiome.Desert:
-                    ringTexture = art.ShadowTexture() ?? ringTexture;
+                    ringTexture = art.ShadowTexture ?? ringTexture;
                     tint = new Color(255, 130, 240);
                     break;
             }
@@ -671,7 +671,7 @@ public partial class TileMap
 
     private void RefreshThemeTextures()
     {
-        Modifiers theme = BiomeData.CurrentBiome();
+        Modifiers theme = BiomeData.CurrentBiome;
         ThemeVariant variant = (ThemeVariant)(theme != null ? (int)theme.Behavior : -1);
         // Textures are reloaded only when the variant changes. A null theme maps to -1, so losing
         // the theme clears the cached textures once.
@@ -801,7 +801,7 @@ public partial class TileMap
         effect.Parameters[StringTable.aBg()]?.SetValue(texture);
         // Applies the camera first, then scales by 0.25, then maps viewport pixels to clip space
         // with the top edge at 0 and the bottom at the viewport height.
-        effect.Parameters[StringTable.aBH()]?.SetValue(camera.Transform() * Matrix.CreateScale(0.25f) * Matrix.CreateOrthographicOffCenter(0f, viewport.Width, viewport.Height, 0f, 0f, 1f));
+        effect.Parameters[StringTable.aBH()]?.SetValue(camera.Transform * Matrix.CreateScale(0.25f) * Matrix.CreateOrthographicOffCenter(0f, viewport.Width, viewport.Height, 0f, 0f, 1f));
         EffectParameter offsetParam = effect.Parameters[StringTable.aBh()];
         EffectParameter scaleParam = effect.Parameters[StringTable.aBI()];
         // Immediate mode draws each sprite as it is submitted, so the offset and scale set just
@@ -851,7 +851,7 @@ public partial class TileMap
     {
         if (IsEditing())
         {
-            Modifiers theme = BiomeData.CurrentBiome();
+            Modifiers theme = BiomeData.CurrentBiome;
             if (theme != null && theme.CoreColor.HasValue)
             {
                 // A theme overrides the biome palette only when it sets a core colour. A missing

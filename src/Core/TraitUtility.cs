@@ -761,7 +761,7 @@ namespace Core
             for (int i = 0; i < items.Count; i++)
             {
                 if (items[i] == null) continue;
-                ItemTrait current = items[i].Traits();
+                ItemTrait current = items[i].Traits;
                 if (current == trait) count++;
             }
             return count;
@@ -869,7 +869,7 @@ namespace Core
             if (origin == null || damage <= 0) return;
             EnemySpawner spawner = GameSession.GetInstance()?.hjc;
             if (spawner == null) return;
-            GameNetwork network = GameSession.GetInstance().hig;
+            GameNetwork network = GameSession.GetInstance().ActiveDialog;
             // The origin is seeded as already struck, so the search never picks it as a target.
             HashSet<Enemy> struck = new HashSet<Enemy> { origin };
             Vector2 from = origin.kfg;
@@ -905,7 +905,7 @@ namespace Core
                 // the host, the damage is applied directly to the target.
                 if (network != null && !network.IsHost) { network.SendItemDrop(target.K(), remaining); }
                 else target.A(remaining, element, null, false, new Color(255, 160, 60), 1f, false, null, false);
-                ParticleSystem particles = GameSession.GetInstance().d();
+                ParticleSystem particles = GameSession.GetInstance().GetParticleSystem();
                 Color arcColor = new Color(255, 140, 40);
                 particles?.SpawnLightningArc(from, target.kfg, arcColor, 1.2f + 0.25f * jump);
                 particles?.SpawnGlowingExplosionParticles(target.kfg, 8 + 2 * jump, arcColor, 0.8f);

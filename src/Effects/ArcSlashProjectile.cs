@@ -43,9 +43,9 @@ namespace Effects
             Building philosophy)
             : base(startPosition, direction, damage, speed, bulletID, texture, philosophy)
         {
-            base.A(true);
+            TrackingStart = true;
 
-            this.E(true);
+            MaxSpeed = true;
         }
 
         /// <summary>
@@ -83,29 +83,29 @@ namespace Effects
             for (int i = enemies.Count - 1; i >= 0; i--)
             {
                 Enemy enemy = enemies[i];
-                if (!enemy.b()) continue;
+                if (!enemy.IsAlive()) continue;
                 // Enemies whose kfd equals Tint().lqo are never hit.
-                if (Tint() != null && enemy.Lane == Tint().lqo) continue;
+                if (Tint != null && enemy.Lane == Tint.lqo) continue;
 
-                Vector2 enemyCenter = enemy.BH().Center.ToVector2();
+                Vector2 enemyCenter = enemy.GetBounds().Center.ToVector2();
                 if (!IsNearSegment(enemyCenter, tail, head, SWEEP_RADIUS)) continue;
 
                 // An enemy staying inside the sweep can be hit at most about ten times per second.
-                if (_lastHitTimes.TryGetValue(enemy.K(), out float lastHit) && _time - lastHit < HIT_INTERVAL) continue;
+                if (_lastHitTimes.TryGetValue(enemy.get_Coins(), out float lastHit) && _time - lastHit < HIT_INTERVAL) continue;
 
                 // The time is recorded even when Piercing() suppresses damage, so the cosmetic
                 // effect follows the same interval.
-                _lastHitTimes[enemy.K()] = _time;
+                _lastHitTimes[enemy.get_Coins()] = _time;
 
-                if (!Piercing())
+                if (!Piercing)
                 {
-                    A(enemy, Tint());
+                    ApplyHit(enemy, Tint);
                 }
 
                 // Enemy hit effect (cosmetic only)
-                if (GameSession.GetInstance().hhk.NextDouble() < 0.25)
+                if (GameSession.GetInstance().random.NextDouble() < 0.25)
                 {
-                    GameSession.GetInstance().d().SpawnExplosionParticles(enemyCenter, 6, new Color(255, 235, 145), 0.45f);
+                    GameSession.GetInstance().GetParticleSystem().SpawnExplosionParticles(enemyCenter, 6, new Color(255, 235, 145), 0.45f);
                 }
             }
         }
@@ -150,7 +150,7 @@ namespace Effects
                 return;
             }
 
-            Random random = GameSession.GetInstance().hhk;
+            Random random = GameSession.GetInstance().random;
 
             Vector2 forward = Direction;
             // A zero direction would make Normalize yield NaN, so forward falls back to +X.
@@ -178,7 +178,7 @@ namespace Effects
                 float particleSize = 5.2f + (float)random.NextDouble() * 3.9f;
                 Color particleColor = i % 2 == 0 ? new Color(80, 180, 255) : new Color(255, 236, 150);
 
-                GameSession.GetInstance().d()
+                GameSession.GetInstance().GetParticleSystem()
                     .SpawnCustomParticle(particlePos, particleVelocity, lifetime, particleColor, particleSize, 1f, 0f);
             }
         }
@@ -201,7 +201,7 @@ namespace Effects
                 return;
             }
 
-            Random random = GameSession.GetInstance().hhk;
+            Random random = GameSession.GetInstance().random;
 
             Vector2 forward = Direction;
             if (forward.LengthSquared() <= 0.0001f)
@@ -250,8 +250,8 @@ namespace Effects
                 outerVelocity += side * (((float)random.NextDouble() - 0.5f) * 16f);
                 innerVelocity += side * (((float)random.NextDouble() - 0.5f) * 12f);
 
-                GameSession.GetInstance().d().SpawnCustomParticle(outerPoint, outerVelocity, 0.16f + (float)random.NextDouble() * 0.14f, new Color(55, 140, 255), 5.2f + (float)random.NextDouble() * 2.5f, 1f, 0f);
-                GameSession.GetInstance().d().SpawnCustomParticle(midPoint, innerVelocity, 0.12f + (float)random.NextDouble() * 0.1f, new Color(255, 241, 170), 4.2f + (float)random.NextDouble() * 2.1f, 1f, 0f);
+                GameSession.GetInstance().GetParticleSystem().SpawnCustomParticle(outerPoint, outerVelocity, 0.16f + (float)random.NextDouble() * 0.14f, new Color(55, 140, 255), 5.2f + (float)random.NextDouble() * 2.5f, 1f, 0f);
+                GameSession.GetInstance().GetParticleSystem().SpawnCustomParticle(midPoint, innerVelocity, 0.12f + (float)random.NextDouble() * 0.1f, new Color(255, 241, 170), 4.2f + (float)random.NextDouble() * 2.1f, 1f, 0f);
             }
         }
 
@@ -260,7 +260,7 @@ namespace Effects
         /// </summary>
         private bool IsOnFloor(Vector2 worldPosition)
         {
-            TileMap map = GameSession.GetInstance().hja;
+            TileMap map = GameSession.GetInstance().Grid;
             if (map == null)
             {
                 return false;

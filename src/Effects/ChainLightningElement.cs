@@ -43,18 +43,18 @@ namespace Effects
 
         private bool AcquireTarget(Vector2 origin, float range)
         {
-            Enemy found = Enumerable.FirstOrDefault(Enumerable.OrderBy(Enumerable.Where(GameSession.GetInstance().hjc.h().Values, delegate (Enemy enemy)
+            Enemy found = Enumerable.FirstOrDefault(Enumerable.OrderBy(Enumerable.Where(GameSession.GetInstance().ActiveLevel.h().Values, delegate (Enemy enemy)
             {
-                if (!enemy.b())
+                if (!enemy.IsAlive())
                 {
                     return false;
                 }
-                return (!AutoBuilder.A(enemy.Lane, Tint().lqo)) ? (Vector2.Distance(origin, enemy.BH().Center.ToVector2()) <= range) : false;
-            }), (Enemy enemy) => Vector2.Distance(origin, enemy.BH().Center.ToVector2())));
+                return (!AutoBuilder.A(enemy.Lane, Tint.lqo)) ? (Vector2.Distance(origin, enemy.GetBounds().Center.ToVector2()) <= range) : false;
+            }), (Enemy enemy) => Vector2.Distance(origin, enemy.GetBounds().Center.ToVector2())));
             if (found != null)
             {
                 target = found;
-                Vector2 targetCenter = target.BH().Center.ToVector2();
+                Vector2 targetCenter = target.GetBounds().Center.ToVector2();
                 // If the target's center equals Position, Normalize yields NaN; Update guards this
                 // case but the constructor does not.
                 Direction = Vector2.Normalize(targetCenter - Position);
@@ -82,7 +82,7 @@ namespace Effects
             }
             // A lost target triggers a new search from the orb's current spot within 800 units; if
             // that fails, the orb fizzles and is removed.
-            if (target == null || !target.b())
+            if (target == null || !target.IsAlive())
             {
                 if (!AcquireTarget(Position, 800f))
                 {
@@ -90,7 +90,7 @@ namespace Effects
                     return true;
                 }
             }
-            Vector2 targetCenter = target.BH().Center.ToVector2();
+            Vector2 targetCenter = target.GetBounds().Center.ToVector2();
             Vector2 toTarget = targetCenter - Position;
             float distance = toTarget.Length();
             if (distance > 0f)
@@ -109,8 +109,8 @@ namespace Effects
                 {
                     trail.RemoveAt(0);
                 }
-                Color color = Color.Lerp(Color.Pink, Color.White, (float)GameSession.GetInstance().hhk.NextDouble() * 0.5f);
-                GameSession.GetInstance().d().SpawnUpwardParticles(Position, 1, color, 0.4f, 1f);
+                Color color = Color.Lerp(Color.Pink, Color.White, (float)GameSession.GetInstance().random.NextDouble() * 0.5f);
+                GameSession.GetInstance().GetParticleSystem().SpawnUpwardParticles(Position, 1, color, 0.4f, 1f);
             }
             // When this frame's step would reach or overshoot the target, the orb snaps onto it
             // instead of passing through.
@@ -132,19 +132,19 @@ namespace Effects
                 return;
             }
             // Enemies that match the tint's lqo value take no damage and spawn no fragments.
-            if (target.Lane != Tint().lqo)
+            if (target.Lane != Tint.lqo)
             {
                 Vector2 hitPosition = Position;
-                target.A(Damage, Tint().K(), Tint(), false, null, 1f, HitInterval());
-                if (target.b())
+                target.TakeHit(Damage, Tint.K(), Tint, false, null, 1f, HitInterval);
+                if (target.IsAlive())
                 {
                     // This only happens if the target survived the hit.
-                    target.B(Tint().luy);
+                    target.AddStack(Tint.luy);
                 }
-                Tint().luz += Damage;
-                AudioManager.PlaySoundAt(GameSession.GetInstance().hiz.Effect10(), 0.4f, hitPosition, GameSession.GetInstance().hju.Position(), 5000f);
-                GameSession.GetInstance().d().SpawnExplosionParticles(hitPosition, 15, Color.Pink, 1f);
-                GameSession.GetInstance().d().SpawnSpiralParticles(hitPosition, 8, Color.LightPink, 0.8f);
+                Tint.luz += Damage;
+                AudioManager.PlaySoundAt(GameSession.GetInstance().EffectHost.Effect10(), 0.4f, hitPosition, GameSession.GetInstance().Camera2.Position(), 5000f);
+                GameSession.GetInstance().GetParticleSystem().SpawnExplosionParticles(hitPosition, 15, Color.Pink, 1f);
+                GameSession.GetInstance().GetParticleSystem().SpawnSpiralParticles(hitPosition, 8, Color.LightPink, 0.8f);
                 SpawnChainBolts(hitPosition);
             }
         }
@@ -153,26 +153,26 @@ namespace Effects
         {
             // Picks up to MaxChainTargets living enemies within ChainRange of the impact, nearest
             // first, leaving out the enemy just hit.
-            List<Enemy> targets = Enumerable.ToList(Enumerable.Take(Enumerable.OrderBy(Enumerable.Where(Enumerable.Where(GameSession.GetInstance().hjc.h().Values, delegate (Enemy enemy)
+            List<Enemy> targets = Enumerable.ToList(Enumerable.Take(Enumerable.OrderBy(Enumerable.Where(Enumerable.Where(GameSession.GetInstance().ActiveLevel.h().Values, delegate (Enemy enemy)
             {
-                if (!enemy.b())
+                if (!enemy.IsAlive())
                 {
                     return false;
                 }
-                return enemy != target && enemy.Lane != Tint().lqo;
-            }), (Enemy enemy) => Vector2.Distance(center, enemy.BH().Center.ToVector2()) <= ChainRange), (Enemy enemy) => Vector2.Distance(center, enemy.BH().Center.ToVector2())), MaxChainTargets));
+                return enemy != target && enemy.Lane != Tint.lqo;
+            }), (Enemy enemy) => Vector2.Distance(center, enemy.GetBounds().Center.ToVector2()) <= ChainRange), (Enemy enemy) => Vector2.Distance(center, enemy.GetBounds().Center.ToVector2())), MaxChainTargets));
             if (targets.Count == 0)
             {
                 return;
             }
             // Fragments are attached to the building whose lqp matches the tint's; if none is
             // found, no fragments spawn.
-            Building caster = Enumerable.FirstOrDefault(GameSession.GetInstance().hmr.Values, (Building building) => building.lqp == Tint().lqp);
+            Building caster = Enumerable.FirstOrDefault(GameSession.GetInstance().BuildingsByCell.Values, (Building building) => building.lqp == Tint.lqp);
             if (caster == null)
             {
                 return;
             }
-            Random random = GameSession.GetInstance().hhk;
+            Random random = GameSession.GetInstance().random;
             foreach (Enemy victim in targets)
             {
                 // Each fragment leaves in a random direction and then curves toward its own
@@ -181,22 +181,22 @@ namespace Effects
                 Vector2 forward = new Vector2((float)Math.Cos(angle), (float)Math.Sin(angle));
                 // Fragments deal half the orb's damage, rounded down through integer division,
                 // e.g. 25 becomes 12.
-                HomingProjectile bolt = new HomingProjectile(center, forward, victim, 500f, 800f, Damage / 2, Tint().X(), caster);
-                bolt.Duration(12f);
-                bolt.b(0.05f);
-                bolt.C(100f);
-                bolt.c(900f);
-                ((Projectile)bolt).A(Tint().K());
-                bolt.A((Color?)Color.HotPink);
-                bolt.a(true);
+                HomingProjectile bolt = new HomingProjectile(center, forward, victim, 500f, 800f, Damage / 2, Tint.X(), caster);
+                bolt.TurnRate = 12f;
+                bolt.TrackingStart = 0.05f;
+                bolt.Acceleration = 100f;
+                bolt.MaxSpeed = 900f;
+                ((Projectile)bolt).TrackingEnd = Tint.K();
+                bolt.Tint = (Color?)Color.HotPink;
+                bolt.Piercing = true;
                 caster.lzs(bolt);
             }
-            GameSession.GetInstance().d().SpawnExplosionParticles(center, 8, Color.HotPink, 0.6f);
+            GameSession.GetInstance().GetParticleSystem().SpawnExplosionParticles(center, 8, Color.HotPink, 0.6f);
         }
 
         private void Fizzle(Vector2 position)
         {
-            GameSession.GetInstance().d().SpawnUpwardParticles(position, 5, Color.Pink * 0.6f, 0.5f, 1f);
+            GameSession.GetInstance().GetParticleSystem().SpawnUpwardParticles(position, 5, Color.Pink * 0.6f, 0.5f, 1f);
         }
 
         internal override Body BuildInfo()
@@ -233,7 +233,7 @@ namespace Effects
             {
                 Position.Y -= HeightOffset;
             }
-            Texture2D pixel = GameSession.GetInstance().hiv.A();
+            Texture2D pixel = GameSession.GetInstance().textures.A();
             for (int i = 0; i < trail.Count; i++)
             {
                 // Older points come first in the list, so the trail fades and shrinks toward its

@@ -44,11 +44,11 @@ namespace Effects
 
         bool IsLightningChain()
         {
-            if (TrackingEnd() == EvvaBex.ElementType.Lightning)
+            if (TrackingEnd == EvvaBex.ElementType.Lightning)
             {
                 return true;
             }
-            if (Tint() != null && (Tint().K() == EvvaBex.ElementType.Lightning || Tint().lrb == StringTable.jj()))
+            if (Tint != null && (Tint.K() == EvvaBex.ElementType.Lightning || Tint.lrb == StringTable.jj()))
             {
                 return true;
             }
@@ -76,14 +76,14 @@ namespace Effects
             for (int m = 0; m <= ChainLength; m++)
             {
                 // Range is read again on each hop; without a Tint the fallback reach is 900.
-                float range = (Tint() != null) ? Tint().Q() : 900f;
+                float range = (Tint != null) ? Tint.Q() : 900f;
                 Enemy next = Enumerable.Where(hit_tiles, delegate (Enemy enemy)
                 {
-                    if (!enemy.b())
+                    if (!enemy.IsAlive())
                     {
                         return false;
                     }
-                    if (Tint() != null && AutoBuilder.A(enemy.Lane, Tint().lqo))
+                    if (Tint != null && AutoBuilder.A(enemy.Lane, Tint.lqo))
                     {
                         return false;
                     }
@@ -95,26 +95,26 @@ namespace Effects
                     }
                     // Range is measured from the last enemy hit, not from the caster, so the chain
                     // can reach well beyond the building.
-                    return Vector2.Distance(from, enemy.BH().Center.ToVector2()) <= range;
+                    return Vector2.Distance(from, enemy.GetBounds().Center.ToVector2()) <= range;
                 }).OrderBy(delegate (Enemy enemy)
                 {
-                    return Vector2.Distance(from, enemy.BH().Center.ToVector2());
+                    return Vector2.Distance(from, enemy.GetBounds().Center.ToVector2());
                 }).FirstOrDefault();
                 if (next != null)
                 {
-                    Vector2 to = next.BH().Center.ToVector2();
+                    Vector2 to = next.GetBounds().Center.ToVector2();
                     // Tint() is dereferenced here without a null check, unlike the range lookup
                     // above.
-                    next.A(Damage, Tint().K(), Tint(), false, null, 1f, HitInterval());
+                    next.TakeHit(Damage, Tint.K(), Tint, false, null, 1f, HitInterval);
                     // Adds the damage dealt to the caster's running damage total.
-                    Tint().luz += Damage;
+                    Tint.luz += Damage;
                     hitEnemies.Add(next);
                     // The sound plays once per tether, on the first hop only, not on every jump.
                     if (m == 0)
                     {
-                        SoundBank sounds = GameSession.GetInstance().hiz;
+                        Core.SoundBank sounds = GameSession.GetInstance().EffectHost;
                         SoundEffect sound;
-                        string kind = Tint()?.B();
+                        string kind = Tint?.B();
                         if (kind == StringTable.jj())
                         {
                             sound = sounds.Effect12();
@@ -127,19 +127,19 @@ namespace Effects
                         {
                             sound = sounds.Effect01();
                         }
-                        AudioManager.PlaySoundAt(sound, 0.9f, Position, GameSession.GetInstance().hju.Position(), 5000f);
+                        AudioManager.PlaySoundAt(sound, 0.9f, Position, GameSession.GetInstance().Camera2.Position(), 5000f);
                     }
                     if (lightning)
                     {
                         segments.Add((from, to, m == 0));
-                        GameSession.GetInstance().d().SpawnExplosionParticles(to, 18, Color.White, 0.9f);
+                        GameSession.GetInstance().GetParticleSystem().SpawnExplosionParticles(to, 18, Color.White, 0.9f);
                     }
                     else
                     {
                         segments.Add((from, to, m == 0));
-                        GameSession.GetInstance().d().SpawnTetherParticles(from, to, Color.Aquamarine, 1.5f, 4f);
-                        GameSession.GetInstance().d().SpawnAOEBurningEffect(to, 120f, Color.Aquamarine, 1.5f);
-                        GameSession.GetInstance().d().SpawnExplosionParticles(to, 18, Color.White, 0.9f);
+                        GameSession.GetInstance().GetParticleSystem().SpawnTetherParticles(from, to, Color.Aquamarine, 1.5f, 4f);
+                        GameSession.GetInstance().GetParticleSystem().SpawnAOEBurningEffect(to, 120f, Color.Aquamarine, 1.5f);
+                        GameSession.GetInstance().GetParticleSystem().SpawnExplosionParticles(to, 18, Color.White, 0.9f);
                     }
                     // The next hop searches from this enemy's center.
                     from = to;
@@ -193,7 +193,7 @@ namespace Effects
                         start.Y -= HeightOffset;
                         first = false;
                     }
-                    Projectile.A(sprite_batch, start, end, Color.Yellow, alpha);
+                    Projectile.DrawLightning(sprite_batch, start, end, Color.Yellow, alpha);
                 }
             }
             else
@@ -210,7 +210,7 @@ namespace Effects
                 {
                     return;
                 }
-                Texture2D pixel = GameSession.GetInstance().hiv.A();
+                Texture2D pixel = GameSession.GetInstance().textures.A();
                 if (pixel == null)
                 {
                     base.Draw(sprite_batch);

@@ -79,7 +79,7 @@ namespace Effects
 
             // When any of these base-class states are set, movement and hits are handed to the
             // base Update. The charge keeps ramping either way.
-            if (this.g() != null || this.H() != null || this.h() != null || this.I() != null)
+            if (this.TargetBuilding != null || this.TargetSeeker != null || this.TargetCaster != null || this.TargetHero != null)
             {
                 return base.Update(game_tyme, hit_tiles, foe_hitboxes);
             }
@@ -93,13 +93,13 @@ namespace Effects
             this.Position += this.Direction * step;
             this.DistanceTravelled += step;
             Color color = GetChargeColor();
-            if (GameSession.GetInstance().hhk.NextDouble() < 0.3)
+            if (GameSession.GetInstance().random.NextDouble() < 0.3)
             {
-                GameSession.GetInstance().d().SpawnParticles(this.Position, 1, color, 0.4f);
+                GameSession.GetInstance().GetParticleSystem().SpawnParticles(this.Position, 1, color, 0.4f);
             }
 
             Rectangle bounds = new Rectangle((int)(this.Position.X - 4f), (int)(this.Position.Y - 4f), 8, 8);
-            if (!Projectile.IsPlayfieldLocked())
+            if (!Projectile.IsPlayfieldLocked)
             {
                 foreach (var hitbox in foe_hitboxes.Values)
                 {
@@ -116,12 +116,12 @@ namespace Effects
             // any.
             for (int j = hit_tiles.Count - 1; j >= 0; j--)
             {
-                if (!hit_tiles[j].b())
+                if (!hit_tiles[j].IsAlive())
                 {
                     hit_tiles.RemoveAt(j);
                     continue;
                 }
-                if (bounds.Intersects(hit_tiles[j].BH()))
+                if (bounds.Intersects(hit_tiles[j].GetBounds()))
                 {
                     this.ApplyHit(hit_tiles[j], hit_tiles);
                     this.PlayImpactSound();
@@ -170,7 +170,7 @@ namespace Effects
         private void ApplyHit(Enemy hit_tile, List<Enemy> hit_tiles)
         {
             // A piercing bolt applies no damage here.
-            if (this.Piercing())
+            if (this.Piercing)
             {
                 return;
             }
@@ -179,45 +179,45 @@ namespace Effects
             // Below the threshold, the bonus scales with how far under it the enemy is. With
             // threshold 0.5 and bonus 0.2, an enemy at 25% of kfn has ratio 0.5 and takes 1.1×
             // damage.
-            if (hit_tile.A() < hit_tile.MaxHealth * this.RetargetOnLoss())
+            if (hit_tile.get_Health() < hit_tile.MaxHealth * this.RetargetOnLoss())
             {
-                float healthRatio = hit_tile.A() / (float)(hit_tile.MaxHealth * this.RetargetOnLoss());
+                float healthRatio = hit_tile.get_Health() / (float)(hit_tile.MaxHealth * this.RetargetOnLoss());
                 float multiplier = 1f + this.TrackingEnd() * (1f - healthRatio);
                 // The cast to int truncates, so very large damage values would wrap around.
                 damage = (int)((float)damage * multiplier);
             }
 
-            if (base.Target())
+            if (base.Target)
             {
                 // The splash reaches every living enemy in the list within base.TurnRate() of the
                 // impact, including the enemy struck, and works out each one's low-health bonus
                 // separately.
                 foreach (Enemy item in hit_tiles)
                 {
-                    if (item.b() && Vector2.Distance(item.Position, this.Position) <= base.TurnRate())
+                    if (item.IsAlive() && Vector2.Distance(item.Position, this.Position) <= base.TurnRate)
                     {
                         long splashDamage = damage;
-                        if (item.A() < item.MaxHealth * this.RetargetOnLoss())
+                        if (item.get_Health() < item.MaxHealth * this.RetargetOnLoss())
                         {
-                            float itemHealthRatio = item.A() / (float)(item.MaxHealth * this.RetargetOnLoss());
+                            float itemHealthRatio = item.get_Health() / (float)(item.MaxHealth * this.RetargetOnLoss());
                             float itemMultiplier = 1f + this.TrackingEnd() * (1f - itemHealthRatio);
                             splashDamage = (int)((float)splashDamage * itemMultiplier);
                         }
 
-                        item.A(splashDamage, base.TrackingEnd(), this.Tint(), false, null, 1f, this.HitInterval());
+                        item.TakeHit(splashDamage, base.TrackingEnd, this.Tint, false, null, 1f, this.HitInterval);
                     }
                 }
             }
             else
             {
-                hit_tile.A(damage, base.TrackingEnd(), this.Tint(), false, null, 1f, this.HitInterval());
+                hit_tile.TakeHit(damage, base.TrackingEnd, this.Tint, false, null, 1f, this.HitInterval);
             }
         }
 
         private void SpawnImpactParticles()
         {
             Color color = this.GetChargeColor();
-            GameSession.GetInstance().d().SpawnExplosionParticles(this.Position, 15, color, 1f);
+            GameSession.GetInstance().GetParticleSystem().SpawnExplosionParticles(this.Position, 15, color, 1f);
         }
 
         internal override Body BuildInfo()
@@ -237,7 +237,7 @@ namespace Effects
                 return;
             }
 
-            TileMap map = GameSession.GetInstance().hja;
+            TileMap map = GameSession.GetInstance().Grid;
             int tileSize = map.B();
             Point tile = new Point((int)(Position.X / tileSize), (int)(Position.Y / tileSize));
             // The bolt is not drawn while its tile lies outside the map or isn't TileKind.B.
@@ -279,16 +279,16 @@ namespace Effects
                 int trailSize = System.Math.Max(1, (int)((3f + 2f * lifeRatio) * (this.SeekRange())));
                 Vector2 screenPoint = IsoGrid.IsometricEnabled ? IsoGrid.WorldToScreen(point.Position.X, point.Position.Y) : point.Position;
                 Rectangle trailRect = new Rectangle((int)(screenPoint.X - (float)trailSize / 2f), (int)(screenPoint.Y - (float)trailSize / 2f), trailSize, trailSize);
-                sprite_batch.Draw(GameSession.GetInstance().hiv.A(), trailRect, trailColor);
+                sprite_batch.Draw(GameSession.GetInstance().textures.A(), trailRect, trailColor);
             }
 
             Color color = this.GetChargeColor();
             int coreSize = System.Math.Max(1, (int)(6f * SeekRange()));
             Rectangle coreRect = new Rectangle((int)(Position.X - (float)coreSize / 2f), (int)(Position.Y - (float)coreSize / 2f), coreSize, coreSize);
-            sprite_batch.Draw(GameSession.GetInstance().hiv.A(), coreRect, color);
+            sprite_batch.Draw(GameSession.GetInstance().textures.A(), coreRect, color);
             int glowSize = System.Math.Max(1, (int)(12f * SeekRange()));
             Rectangle glowRect = new Rectangle((int)(Position.X - (float)glowSize / 2f), (int)(Position.Y - (float)glowSize / 2f), glowSize, glowSize);
-            sprite_batch.Draw(GameSession.GetInstance().hiv.A(), glowRect, color * 0.3f);
+            sprite_batch.Draw(GameSession.GetInstance().textures.A(), glowRect, color * 0.3f);
             Position = savedPosition;
         }
 

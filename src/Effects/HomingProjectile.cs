@@ -51,7 +51,7 @@ namespace Effects
             // Calculate initial trajectory
             if (initialTarget != null && initialTarget.IsAlive())
             {
-                Vector2 direction = initialTarget.Bounds().Center.ToVector2() - position;
+                Vector2 direction = initialTarget.GetBounds().Center.ToVector2() - position;
                 if (direction != Vector2.Zero)
                 {
                     direction.Normalize();
@@ -128,7 +128,7 @@ namespace Effects
                 // Set on every steered tick but never cleared here.
                 this.hasLockedOn = true;
 
-                Vector2 directionToTarget = this.Target.Bounds().Center.ToVector2() - this.Position;
+                Vector2 directionToTarget = this.Target.GetBounds().Center.ToVector2() - this.Position;
 
                 if (directionToTarget != Vector2.Zero)
                 {
@@ -160,7 +160,7 @@ namespace Effects
             this.EmitTrail(deltaTime);
 
             // Check collision with obstacle tiles
-            if (!PassesWalls() && !Projectile.IsPlayfieldLocked())
+            if (!base.MaxSpeed && !Projectile.IsPlayfieldLocked)
             {
                 Rectangle projectileBBox = this.GetBounds();
                 foreach (var rect in obstacleTiles.Values)
@@ -186,9 +186,9 @@ namespace Effects
                 if (!monster.IsAlive()) continue;
                 // Units on the owner's side are ignored, so a projectile never collides with a
                 // friendly unit.
-                if (base.Tint() != null && AutoBuilder.IsSameSide(monster.OwnerId, base.Tint().OwnerId)) continue;
+                if (base.Tint != null && AutoBuilder.IsSameSide(monster.Lane, base.Tint.Lane)) continue;
 
-                if (currentBoundingBox.Intersects(monster.Bounds()))
+                if (currentBoundingBox.Intersects(monster.GetBounds()))
                 {
                     // While piercing, any overlap during the cooldown is ignored, so one enemy
                     // cannot be hit on every frame it overlaps.
@@ -198,13 +198,13 @@ namespace Effects
                     }
                     this.InitiateRetreat(monster);
 
-                    if (base.Target())
+                    if (base.Target)
                     {
                         this.ApplyDamageAOE(allMonsters);
                     }
-                    else if (!base.Piercing())
+                    else if (!base.Piercing)
                     {
-                        this.ApplyHit(monster, base.Tint());
+                        this.ApplyHit(monster, base.Tint);
                     }
                     PlayImpactSound();
 
@@ -250,7 +250,7 @@ namespace Effects
             {
                 // Without a custom tint, the colour comes from the owner's theme, or from the
                 // default theme when there is no owner.
-                explosionColor = ThemeColor(base.Tint()?.Theme ?? StringTable.DefaultTheme());
+                explosionColor = ColorForBuilding(base.Tint?.Theme ?? StringTable.DefaultTheme());
             }
 
             if (this.Piercing) // If piercing
@@ -264,16 +264,16 @@ namespace Effects
                 GameSession.GetInstance().Particles().SpawnExplosionParticles(Position, 15, explosionColor, 0.8f);
             }
 
-            if (base.Target())
+            if (base.Target)
             {
                 // Spawn a burning zone particle effect at the current location
-                GameSession.GetInstance().Particles().SpawnAOEBurningEffect(Position, base.TurnRate(), explosionColor, 0.5f);
+                GameSession.GetInstance().Particles().SpawnAOEBurningEffect(Position, base.TurnRate, explosionColor, 0.5f);
             }
         }
 
         private void ApplyDamageAOE(List<Enemy> allMonsters)
         {
-            if (base.Piercing())
+            if (base.Piercing)
             {
                 return;
             }
@@ -282,12 +282,12 @@ namespace Effects
             {
                 if (!monster.IsAlive()) continue;
                 // This test compares owner ids directly, unlike the side check used for collision.
-                if (base.Tint() != null && monster.OwnerId == base.Tint().OwnerId) continue;
+                if (base.Tint != null && monster.Lane == base.Tint.Lane) continue;
                 // The radius check uses the enemy Position, not the centre of its bounds as the
                 // collision test does.
-                if (Vector2.Distance(monster.Position, Position) <= base.TurnRate())
+                if (Vector2.Distance(monster.Position, Position) <= base.TurnRate)
                 {
-                    this.ApplyHit(monster, base.Tint());
+                    this.ApplyHit(monster, base.Tint);
                 }
             }
         }
@@ -302,7 +302,7 @@ namespace Effects
                 Color? customColor = this.Tint;
                 // Colour priority is the custom tint, then the owner theme, then orange; BuildInfo
                 // uses the same order.
-                trailColor = (customColor.HasValue ? customColor.Value : (base.Tint() != null ? ThemeColor(base.Tint().Theme) : Color.Orange));
+                trailColor = (customColor.HasValue ? customColor.Value : (base.Tint != null ? ColorForBuilding(base.Tint.Theme) : Color.Orange));
                 // Particles appear 10 pixels behind the head, along the flight direction.
                 Vector2 spawnPosition = this.Position - this.Direction * 10f;
                 GameSession.GetInstance().Particles().SpawnExplosionParticles(spawnPosition, 2, trailColor * 0.7f, 0.3f);
@@ -329,7 +329,7 @@ namespace Effects
             Body info = base.BuildInfo();
             info.Owner = Shape.Bolt;
             Color? customColor = this.Tint;
-            info.Tint = (customColor.HasValue ? customColor.Value : (base.Tint() != null ? ThemeColor(base.Tint().Theme) : Color.Orange));
+            info.Tint = (customColor.HasValue ? customColor.Value : (base.Tint != null ? ColorForBuilding(base.Tint.Theme) : Color.Orange));
             info.Size = 9f;
             return info;
         }
@@ -368,7 +368,7 @@ namespace Effects
 
                 // Calculate rotation based on direction
                 float rotation = (float)Math.Atan2(this.Direction.Y, this.Direction.X);
-                Texture2D texture = GameSession.GetInstance().Art.ProjectileTexture();
+                Texture2D texture = GameSession.GetInstance().textures.ProjectileTexture();
                 Color color;
                 Color? customColor = this.Tint;
                 color = (customColor.HasValue ? customColor.Value : Color.White);
@@ -384,7 +384,7 @@ namespace Effects
         private bool isValidTarget(Enemy monster)
         {
             if (!monster.IsAlive()) return false;
-            if (base.Tint() != null && AutoBuilder.IsSameSide(monster.OwnerId, base.Tint().OwnerId)) return false;
+            if (base.Tint != null && AutoBuilder.IsSameSide(monster.Lane, base.Tint.Lane)) return false;
             return Vector2.Distance(this.Position, monster.Position) <= this.SeekRange;
         }
 

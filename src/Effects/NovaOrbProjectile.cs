@@ -56,11 +56,11 @@ namespace Effects
             : base(startPosition, direction, damage, speed, bulletID, texture, philosophy)
         {
             // Load star texture
-            _starTexture = GameSession.GetInstance().hiv.A();
+            _starTexture = GameSession.GetInstance().textures.A();
             
-            base.A(true);
+            TrackingStart = true;
 
-            this.E(true);
+            MaxSpeed = true;
         }
 
         /// <summary>
@@ -80,7 +80,7 @@ namespace Effects
             _damageTimer += dt;
 
             // Movement is left to the base class when any of these is set
-            if (g() != null || H() != null || h() != null || I() != null)
+            if (TargetBuilding != null || TargetSeeker != null || TargetCaster != null || TargetHero != null)
             {
                 // Trail effects keep spawning on this path so the orb stays visible. Overlap
                 // damage and the range check happen only on the straight-flight path below.
@@ -115,22 +115,22 @@ namespace Effects
 
             foreach (var enemy in enemies)
             {
-                if (!enemy.b()) continue;
+                if (!enemy.IsAlive()) continue;
 
                 // Condition: star bounds intersect with enemy bounds
-                if (starBounds.Intersects(enemy.BH()))
+                if (starBounds.Intersects(enemy.GetBounds()))
                 {
                     // Only damage is gated by the cooldown. The cosmetic hit effect below can fire
                     // on any overlapping frame.
-                    if (canDamage && !Piercing())
+                    if (canDamage && !Piercing)
                     {
-                        A(enemy, Tint());
+                        ApplyHit(enemy, Tint);
                     }
 
                     // Enemy hit effect (cosmetic only)
-                    if (GameSession.GetInstance().hhk.NextDouble() < 0.3f)
+                    if (GameSession.GetInstance().random.NextDouble() < 0.3f)
                     {
-                        GameSession.GetInstance().d().SpawnExplosionParticles(enemy.Position + new Vector2(0f, -20f), 6, _starColors[GameSession.GetInstance().hhk.Next(_starColors.Length)], 0.4f);
+                        GameSession.GetInstance().GetParticleSystem().SpawnExplosionParticles(enemy.Position + new Vector2(0f, -20f), 6, _starColors[GameSession.GetInstance().random.Next(_starColors.Length)], 0.4f);
                     }
                 }
             }
@@ -160,25 +160,25 @@ namespace Effects
         private void Explode(List<Enemy> enemies)
         {
             // TurnRate() is the burst radius here. The second pulse uses 70% of it.
-            GameSession.GetInstance().d().SpawnNovaPulse(Position, TurnRate(), Color.White, 120, 600f, 80, 2f);
-            GameSession.GetInstance().d().SpawnNovaPulse(Position, TurnRate() * 0.7f, new Color(150, 180, 255), 80, 400f, 40, 1.5f);
-            GameSession.GetInstance().d().SpawnExplosionParticles(Position, 60, Color.White, 2.5f);
-            GameSession.GetInstance().d().SpawnExplosionParticles(Position, 40, new Color(150, 180, 255), 2f);
-            GameSession.GetInstance().d().SpawnExplosionParticles(Position, 30, new Color(255, 200, 150), 1.8f);
-            GameSession.GetInstance().d().SpawnAOEBurningEffect(Position, TurnRate(), Color.White, 1.5f);
-            GameSession.GetInstance().d().SpawnSpiralParticles(Position, 25, Color.White, 1.2f);
+            GameSession.GetInstance().GetParticleSystem().SpawnNovaPulse(Position, TurnRate, Color.White, 120, 600f, 80, 2f);
+            GameSession.GetInstance().GetParticleSystem().SpawnNovaPulse(Position, TurnRate * 0.7f, new Color(150, 180, 255), 80, 400f, 40, 1.5f);
+            GameSession.GetInstance().GetParticleSystem().SpawnExplosionParticles(Position, 60, Color.White, 2.5f);
+            GameSession.GetInstance().GetParticleSystem().SpawnExplosionParticles(Position, 40, new Color(150, 180, 255), 2f);
+            GameSession.GetInstance().GetParticleSystem().SpawnExplosionParticles(Position, 30, new Color(255, 200, 150), 1.8f);
+            GameSession.GetInstance().GetParticleSystem().SpawnAOEBurningEffect(Position, TurnRate, Color.White, 1.5f);
+            GameSession.GetInstance().GetParticleSystem().SpawnSpiralParticles(Position, 25, Color.White, 1.2f);
 
             // Every live enemy inside the radius is hit once by the burst, independent of the
             // flight cooldown.
-            if (!Piercing())
+            if (!Piercing)
             {
                 foreach (var enemy in enemies)
                 {
                     // Uses the enemy's kfg point and a circular radius, while in-flight hits test
                     // BH() bounds against a square.
-                    if (enemy.b() && Vector2.Distance(enemy.Position, Position) <= TurnRate())
+                    if (enemy.IsAlive() && Vector2.Distance(enemy.Position, Position) <= TurnRate)
                     {
-                        A(enemy, Tint());
+                        ApplyHit(enemy, Tint);
                     }
                 }
             }
@@ -197,7 +197,7 @@ namespace Effects
                 // Reset to zero rather than subtracting, so leftover time is dropped and at most
                 // one batch spawns per frame.
                 _particleTimer = 0;
-                Random rng = GameSession.GetInstance().hhk;
+                Random rng = GameSession.GetInstance().random;
                 for (int i = 0; i < 3; i++)
                 {
                     Vector2 side = new Vector2(-Direction.Y, Direction.X);
@@ -208,7 +208,7 @@ namespace Effects
 
                     Color sparkleColor = _starColors[rng.Next(_starColors.Length)] * 0.8f;
 
-                    GameSession.GetInstance().d()
+                    GameSession.GetInstance().GetParticleSystem()
                               .SpawnExplosionParticles(particlePos, 4, sparkleColor, 0.5f);
                 }
             }
@@ -223,7 +223,7 @@ namespace Effects
             if (_auxiliaryEffectTimer >= AUXILIARY_EFFECT_INTERVAL)
             {
                 _auxiliaryEffectTimer = 0;
-                Random rng = GameSession.GetInstance().hhk;
+                Random rng = GameSession.GetInstance().random;
                 // The spawn distance oscillates between 20 and 60 units from the orb.
                 float particleAngle = _rotation * 2f + (float)(rng.NextDouble() * MathHelper.TwoPi);
                 float distance = 40f + (float)Math.Sin(_time * 2f) * 20f;
@@ -232,7 +232,7 @@ namespace Effects
                     (float)Math.Sin(particleAngle) * distance
                 );
                 Color particleColor = _starColors[rng.Next(_starColors.Length)];
-                GameSession.GetInstance().d().SpawnUpwardParticles(particlePos, 2, particleColor, 0.4f, 1f);
+                GameSession.GetInstance().GetParticleSystem().SpawnUpwardParticles(particlePos, 2, particleColor, 0.4f, 1f);
             }
         }
 
@@ -245,9 +245,9 @@ namespace Effects
             if (_burstEffectTimer >= BURST_EFFECT_INTERVAL)
             {
                 _burstEffectTimer = 0;
-                Random rng = GameSession.GetInstance().hhk;
+                Random rng = GameSession.GetInstance().random;
                 Color pulseColor = _starColors[rng.Next(_starColors.Length)];
-                GameSession.GetInstance().d().SpawnNovaPulse(Position, 120f, pulseColor, 24, 200f, 12, 0.6f);
+                GameSession.GetInstance().GetParticleSystem().SpawnNovaPulse(Position, 120f, pulseColor, 24, 200f, 12, 0.6f);
 
                 for (int i = 0; i < 4; i++)
                 {
@@ -258,10 +258,10 @@ namespace Effects
                         (float)Math.Sin(burstAngle) * 50f
                     );
                     Color burstColor = _starColors[rng.Next(_starColors.Length)];
-                    GameSession.GetInstance().d().SpawnExplosionParticles(burstPos, 8, burstColor, 0.8f);
+                    GameSession.GetInstance().GetParticleSystem().SpawnExplosionParticles(burstPos, 8, burstColor, 0.8f);
                 }
 
-                GameSession.GetInstance().d().SpawnExplosionParticles(Position, 15, Color.White, 0.6f);
+                GameSession.GetInstance().GetParticleSystem().SpawnExplosionParticles(Position, 15, Color.White, 0.6f);
             }
         }
 
@@ -315,7 +315,7 @@ namespace Effects
                 ParticleRenderer.Emit(in data);
                 return;
             }
-            TileMap flag = GameSession.GetInstance().hja;
+            TileMap flag = GameSession.GetInstance().Grid;
             if (flag == null)
                 return;
             // The cast truncates toward zero, so positions between -width and 0 map to tile 0 and

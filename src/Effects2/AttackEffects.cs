@@ -17,7 +17,7 @@ namespace Effects2
 
 		public static void Launch(Vector2 FromWorld, Enemy To, float DurationSeconds, Action Landed)
 		{
-			Launch(FromWorld, To, null, To.Center, DurationSeconds, Landed);
+			Launch(FromWorld, To, null, To.Position, DurationSeconds, Landed);
 		}
 
 		public static void Launch(Vector2 FromWorld, Building To, float DurationSeconds, Action Landed)
@@ -87,7 +87,7 @@ namespace Effects2
 				// stays at its last known position.
 				if (P.Source != null && P.Source.IsAlive())
 				{
-					P.Destination = P.Source.Center;
+					P.Destination = P.Source.Position;
 				}
 				else if (P.Target != null && P.Target.IsRipEnemy())
 				{

@@ -138,7 +138,7 @@ internal static class AudioManager
                 {
                     continue;
                 }
-                sound.fadeElapsed += GameSession.hhl;
+                sound.fadeElapsed += GameSession.DefaultScale;
                 // Fading starts at 60% of the clip length and ramps to 20% of base volume by its
                 // end: a 1 s clip holds full volume to 0.6 s, then is at 0.6× base at 0.8 s.
                 float fadeStart = sound.duration * 0.6f;

@@ -148,14 +148,14 @@ namespace Effects2
         public static void Update(float elapsedTimeInSeconds)
         {
             var game = GameSession.GetInstance();
-            if (!game.bR())
+            if (!game.HasActiveLayout())
             {
                 if (SpiralProjectiles.Count > 0) { Clear(); }
                 return;
             }
-            var battle = game.hkj;
-            var particles = game.d();
-            var playerShip = game.hja;
+            var battle = game.player;
+            var particles = game.GetParticleSystem();
+            var playerShip = game.Grid;
             var playerPos = playerShip.o();
             float playerRadius = playerShip.P();
             bool defensiveBoon = battle != null && !battle.z() && battle.A(EvvaBex.ItemTrait.CurseProof) > 0;
@@ -359,7 +359,7 @@ namespace Effects2
             particles?.SpawnNovaPulse(proj.Position, 220f, bCol, 30, 360f, 12, 0.8f);
 
             // A random starting angle keeps successive bursts from lining up on the same headings.
-            float pelletBase = (float)(GameSession.GetInstance().hhk.NextDouble() * MathHelper.TwoPi); // jitter off the ring
+            float pelletBase = (float)(GameSession.GetInstance().random.NextDouble() * MathHelper.TwoPi); // jitter off the ring
             float pelletSpeed = proj.Speed * 0.85f;
             float pelletRadius = Math.Max(20f, proj.Radius * 0.75f);
             // Callers only reach this with Splits > 0, so the subtraction cannot wrap below zero.
@@ -427,7 +427,7 @@ namespace Effects2
         public static void Draw(SpriteBatch b)
         {
             if (SpiralProjectiles.Count == 0) { return; }
-            Texture2D sprite = GameSession.GetInstance().hiv.A();
+            Texture2D sprite = GameSession.GetInstance().textures.A();
             if (sprite == null) { return; }
             // A looping clock in seconds for the flicker; the modulo keeps the float small so
             // precision holds over long sessions.

@@ -51,23 +51,23 @@ internal static class BonusHud
 
     private static bool CanTrack(GameSession session)
     {
-        if (!session.bR())
+        if (!session.HasActiveLayout())
         {
             return false;
         }
-        if (session.hig is not null)
+        if (session.ActiveDialog is not null)
         {
             return false;
         }
-        if (session.hja is null || session.hjc is null)
+        if (session.Grid is null || session.ActiveLevel is null)
         {
             return false;
         }
-        if (session.hkj is null || session.hkj.z())
+        if (session.player is null || session.player.z())
         {
             return false;
         }
-        if (!session.hjh)
+        if (!session.IsLevelActive)
         {
             return false;
         }
@@ -97,20 +97,20 @@ internal static class BonusHud
         }
         // The target is respawned whenever it is missing or the registry entry under its key is a
         // different object.
-        if (target is null || !session.hjc.h().TryGetValue(target.K(), out var value) || value != target)
+        if (target is null || !session.ActiveLevel.h().TryGetValue(target.get_Coins(), out var value) || value != target)
         {
             // The registry is cleared before spawning, so only one target exists at a time.
-            session.hjc.j();
-            int cellSize = session.hja.B();
+            session.ActiveLevel.j();
+            int cellSize = session.Grid.B();
             // The spawn point is three cells below the anchor point; the cell found from it is
             // then passed with 6.
-            Vector2 anchor = session.hja.y() + new Vector2(0f, 3 * cellSize);
-            Point cell = session.hja.A(new Point((int)(anchor.X / cellSize), (int)(anchor.Y / cellSize)), 6);
+            Vector2 anchor = session.Grid.y() + new Vector2(0f, 3 * cellSize);
+            Point cell = session.Grid.A(new Point((int)(anchor.X / cellSize), (int)(anchor.Y / cellSize)), 6);
             Vector2 cellCenter = new Vector2((cell.X + 0.5f) * cellSize, (cell.Y + 0.5f) * cellSize);
             // The value read is clamped before multiplying by 10 so the product cannot overflow
             // long; the capacity is at least 10000.
-            long capacity = Math.Max(10000L, Math.Min(0x07FFFFFFFFFFFFFFL, session.hkj.c()) * 10);
-            target = session.hjc.A(cellCenter, capacity);
+            long capacity = Math.Max(10000L, Math.Min(0x07FFFFFFFFFFFFFFL, session.player.c()) * 10);
+            target = session.ActiveLevel.A(cellCenter, capacity);
             ResetCounters();
         }
         long gained = target.BankedDamage;
@@ -167,11 +167,11 @@ internal static class BonusHud
             return;
         }
         GameSession session = GameSession.GetInstance();
-        if (!session.bR() || session.hjc == null || !session.hjc.h().TryGetValue(target.K(), out var value) || value != target)
+        if (!session.HasActiveLayout() || session.ActiveLevel == null || !session.ActiveLevel.h().TryGetValue(target.get_Coins(), out var value) || value != target)
         {
             return;
         }
-        SpriteFont font = session.hia;
+        SpriteFont font = session.Font;
         if (font == null)
         {
             return;
@@ -225,8 +225,8 @@ internal static class BonusHud
         float width = Math.Max(MinPanelWidth, maxWidth + 68f);
         float height = totalHeight + 44f;
         // The panel sits 90 px above the target's top edge, with half of B() taken as its radius.
-        Rectangle panel = new Rectangle((int)MathF.Round(anchor.X - width / 2f), (int)MathF.Round(anchor.Y - target.B() * 0.5f - 90f - height), (int)MathF.Round(width), (int)MathF.Round(height));
-        Texture2D whitePixel = session.hiv?.A();
+        Rectangle panel = new Rectangle((int)MathF.Round(anchor.X - width / 2f), (int)MathF.Round(anchor.Y - target.Charges * 0.5f - 90f - height), (int)MathF.Round(width), (int)MathF.Round(height));
+        Texture2D whitePixel = session.textures?.A();
         if (whitePixel != null)
         {
             Rectangle border = panel;

@@ -25,8 +25,8 @@ public class Creature
 		// Vitality skips this.
 		if (Vitality?.MaxHealth() <= 0L)
 		{
-			GameSession.GetInstance().ActiveLevel.RemoveCreature(this);
-			foreach (Enemy item in GameSession.GetInstance().ActiveLevel.GetEnemies())
+			GameSession.GetInstance().ActiveLevel.ClearTargetsAt(this);
+			foreach (Enemy item in GameSession.GetInstance().ActiveLevel.GetEnemies().Values)
 			{
 				item.Disable();
 			}

@@ -128,7 +128,7 @@ public partial class Enemy
 				isDebugMode = true;
 				try
 				{
-					player.QueueHitTarget(this, finalDamage);
+					player.QueueHitTarget(this, finalDamage, healthBefore > 0 && !(Health > 0));
 				}
 				finally
 				{
@@ -151,7 +151,7 @@ public partial class Enemy
 			if (!GameSession.GetInstance().HasBonusSlots() && GameSession.GetInstance().random.NextDouble() < 0.0033 * (double)(GameSession.GetInstance().HasActiveLayout() ? (GameSession.GetInstance().BossScale * (1f + GameSession.GetInstance().SpeedBonus)) : 1f))
 			{
 				IItem item = ItemFactory.CreateItemForLevel(GameSession.GetInstance().stage);
-				Texture2D icon = GameSession.GetInstance().textures.GetItemTextures()[item.Quantity()];
+				Texture2D icon = GameSession.GetInstance().textures.GetItemTextures()[item.Quantity];
 				LootBeacon beacon = new LootBeacon(item, Position, icon);
 				GameSession.GetInstance().Rewards.Add(beacon);
 				GameSession.GetInstance().Messages.Add(string.Concat(StringTable.add(), item.Summarize(), StringTable.adE()));
@@ -199,7 +199,7 @@ public partial class Enemy
 		{
 			ActiveElement = ElementType.Fire;
 			float burnDuration = 3f;
-			float burnScale = 1f + ((source == null) ? 0f : source.Stats().DamageBonus()) + ((source == null) ? 0f : source.ArmorRating());
+			float burnScale = 1f + ((source == null) ? 0f : source.Stats().PoisonLevel) + ((source == null) ? 0f : source.ArmorRating());
 			// dealt 200, multiplier 1.1, scale 1.5: 200 * 0.15 * 1.1 * 1.5 = 49.5, giving 49.
 			long burnDamage = Math.Max(1L, (long)(dealtDamage * 0.15 * multiplier * burnScale));
 			if (source != null && source.HasSize())
@@ -257,7 +257,7 @@ public partial class Enemy
 		{
 			ActiveElement = ElementType.Poison;
 			float poisonDuration = (SpellKeys.HasSkill(source, StringTable.adl()) ? 8f : 4f);
-			float poisonScale = 1f + ((source == null) ? 0f : source.Stats().DamageBonus()) + ((source == null) ? 0f : source.ArmorRating());
+			float poisonScale = 1f + ((source == null) ? 0f : source.Stats().PoisonLevel) + ((source == null) ? 0f : source.ArmorRating());
 			// dealt 300 with scale 1.2 gives 36 per application.
 			long poisonDamage = Math.Max(1L, (long)((double)dealtDamage * 0.1 * (double)poisonScale));
 			ApplyPoison(poisonDuration, poisonDamage);
@@ -274,7 +274,7 @@ public partial class Enemy
 				// Spreads to at most 3 living enemies within 160, each taking half the dealt
 				// damage, at least 1.
 				int spreadCount = 0;
-				foreach (Enemy other in GameSession.GetInstance().ActiveLevel.GetEnemies())
+				foreach (Enemy other in GameSession.GetInstance().ActiveLevel.GetEnemies().Values)
 				{
 					if (other != this && other.IsAlive() && !(Vector2.Distance(other.Position, Position) > 160f))
 					{
@@ -341,7 +341,7 @@ public partial class Enemy
 				{
 					// Hits at most 2 other living enemies within 220.
 					int chainCount = 0;
-					foreach (Enemy other in GameSession.GetInstance().ActiveLevel.GetEnemies())
+					foreach (Enemy other in GameSession.GetInstance().ActiveLevel.GetEnemies().Values)
 					{
 						if (other != this && other.IsAlive() && !(Vector2.Distance(other.Position, Position) > 220f))
 						{
@@ -476,7 +476,7 @@ public partial class Enemy
 				if (SpellKeys.HasSkill(source, StringTable.adw()))
 				{
 					int falloutCount = 0;
-					foreach (Enemy other in GameSession.GetInstance().ActiveLevel.GetEnemies())
+					foreach (Enemy other in GameSession.GetInstance().ActiveLevel.GetEnemies().Values)
 					{
 						if (other != this && other.IsAlive() && !(Vector2.Distance(other.Position, Position) > 180f))
 						{
@@ -547,7 +547,7 @@ public partial class Enemy
 				// Adds 0.5% of MaxHealth on top of half the dealt damage.
 				bleedDamage += Math.Max(1L, (long)((float)MaxHealth * 0.005f));
 			}
-			float bleedScale = 1f + ((source == null) ? 0f : source.Stats().DamageBonus()) + ((source == null) ? 0f : source.ArmorRating());
+			float bleedScale = 1f + ((source == null) ? 0f : source.Stats().PoisonLevel) + ((source == null) ? 0f : source.ArmorRating());
 			bleedDamage = Math.Max(1L, (long)((double)bleedDamage * (double)bleedScale));
 			// Without a source the third argument is 1.
 			ApplySlow(4f, bleedDamage, source?.Stacks() ?? 1);
@@ -745,7 +745,7 @@ public partial class Enemy
 	{
 		this.SetIsBoss(value: true);
 		SetBossType(bossType);
-		SetStatus(new BossController(this, bossType));
+		SetStatus(new Menus.BossController(this, bossType));
 	}
 
 	/// <summary>

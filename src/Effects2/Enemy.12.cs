@@ -1,4 +1,8 @@
+using App.Rendering;
 using Core;
+using EvvaBex;
+using EvvaBex.Bosses;
+using Microsoft.Xna.Framework;
 
 namespace Effects2;
 
@@ -35,4 +39,89 @@ public partial class Enemy
 	/// Fraction of a health point carried between regeneration frames.
 	/// </summary>
 	internal float RegenBuffer;
+
+	/// <summary>
+	/// Spawn kind tag; 10 marks a boss totem, which also has no lane.
+	/// </summary>
+	internal int Kind;
+
+	// Short names that other classes read these members by.
+
+	internal int kfd { get => Lane; set => Lane = value; }
+
+	internal Vector2 kfg { get => Position; set => Position = value; }
+
+	internal long kfm { get => FrozenBacklog; set => FrozenBacklog = value; }
+
+	internal long kfn { get => MaxHealth; set => MaxHealth = value; }
+
+	internal int kfo { get => BaseSpeed; set => BaseSpeed = value; }
+
+	internal long kfp { get => BaseDamage; set => BaseDamage = value; }
+
+	internal int kfq { get => Resistance; set => Resistance = value; }
+
+	internal int kfr { get => BonusScore; set => BonusScore = value; }
+
+	internal string kll { get => Label; set => Label = value; }
+
+	internal float kmf { get => Weight; set => Weight = value; }
+
+	internal int OwnerId { get => Lane; set => Lane = value; }
+
+	internal int PathIndex { get => Lane; set => Lane = value; }
+
+	internal int Id => Coins;
+
+	internal long Damage { get => BaseDamage; set => BaseDamage = value; }
+
+	internal int Speed { get => BaseSpeed; set => BaseSpeed = value; }
+
+	internal long A() => get_Health();
+
+	internal void A(long value) => set_Health(value);
+
+	internal void A(long damage, ElementType element, Building tower, bool hidePopup, Color? color, float textScale, bool isCritical, Enemy attacker, bool fromNetwork) => TakeHit(damage, element, tower, hidePopup, color, textScale, isCritical, attacker, fromNetwork);
+
+	internal void A(float duration, long damage, Caster caster, int casterId) => ApplyBurn(duration, damage, caster, casterId);
+
+	internal int a() => get_Level();
+
+	internal int B() => Charges;
+
+	internal bool b() => IsAlive();
+
+	internal void BI() => ClearPath();
+
+	internal bool BK() => GetIsBoss();
+
+	internal AnimatedSprite g() => Controller;
+
+	internal int K() => get_Coins();
+
+	internal SpecialType N() => GetSpecialType();
+
+	internal ElementType q() => GetPrimaryElement();
+
+	internal ElementType R() => GetSecondaryElement();
+
+	internal int S() => GetTier();
+
+	internal float U() => GetEtherealBonus();
+
+	internal void kqx(float factor, float duration) => ApplyChill(factor, duration);
+
+	internal void SetHealth(long value) => set_Health(value);
+
+	internal void SetStats(long health, int speed, long damage, long lastHitTick = 0L) => SetBaseStats(health, speed, damage, lastHitTick);
+
+	internal bool IsBoss() => GetIsBoss();
+
+	internal void MakeBoss(BossType bossType) => InitializeBoss(bossType);
+
+	internal ElementType GetElement() => GetPrimaryElement();
+
+	internal ElementType GetSubElement() => GetSecondaryElement();
+
+	internal Color Tint() => GetTint();
 }

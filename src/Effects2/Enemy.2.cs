@@ -566,12 +566,12 @@ namespace Effects2
             decayRate = rate;
         }
 
-        public BossController GetStatus()
+        public Menus.BossController GetStatus()
         {
             return bossData;
         }
 
-        private void SetStatus(BossController controller)
+        private void SetStatus(Menus.BossController controller)
         {
             bossData = controller;
         }
@@ -855,7 +855,7 @@ namespace Effects2
                 }
             }
 
-            var size = (float)Math.Max(width, height) * 1.1f * FervorMultiplier() * (CanUseController ? AnimatedSprite.Scale() : 1f);
+            var size = (float)Math.Max(width, height) * 1.1f * FervorMultiplier() * (CanUseController ? AnimatedSprite.Scale : 1f);
             var spread = size * 0.32f;
             var minOffsetY = -size * 0.42f;
             var maxOffsetY = size * 0.30f;

@@ -360,7 +360,7 @@ public partial class Enemy
 
     private Creature FindClosestTarget(List<Creature> creatures, TileMap map)
     {
-        Dictionary<Point, Creature> slotMap = GameSession.GetInstance().ActiveLevel?.GetSlotMap();
+        Dictionary<Point, Creature> slotMap = GameSession.GetInstance().ActiveLevel?.GetSlotMap;
         // Without a slot map, the first valid creature in list order that is in range is returned,
         // not the nearest.
         if (slotMap == null)
@@ -459,9 +459,9 @@ public partial class Enemy
         // Distances are compared squared to skip the square root. A unit exactly at range still
         // counts.
         float rangeSquared = range * range;
-        if (!spawner.IsGridReady())
+        if (!spawner.IsGridReady)
         {
-            foreach (Enemy candidate in spawner.d())
+            foreach (Enemy candidate in spawner.ActiveEnemies)
             {
                 if (!IsOpposingUnit(candidate))
                 {
@@ -469,7 +469,7 @@ public partial class Enemy
                 }
                 float distance = Vector2.DistanceSquared(Position, candidate.Position);
                 // This path has no Serial tie-break. On equal distances the first unit in
-                // spawner.d() order wins.
+                // spawner.ActiveEnemies order wins.
                 if (!(distance > rangeSquared) && distance < bestDistance)
                 {
                     bestDistance = distance;
@@ -525,7 +525,7 @@ public partial class Enemy
         // radius is inclusive.
         long splashDamage = Math.Max(1L, (long)((float)damage * 0.5f));
         bool hitAny = false;
-        foreach (Enemy item in spawner.d())
+        foreach (Enemy item in spawner.ActiveEnemies)
         {
             if (item != origin && IsOpposingUnit(item) && !(Vector2.Distance(Position, item.Position) > 180f))
             {
@@ -600,7 +600,7 @@ public partial class Enemy
         {
             return list;
         }
-        foreach (Enemy item in spawner.d())
+        foreach (Enemy item in spawner.ActiveEnemies)
         {
             if (IsOpposingUnit(item) && !(Vector2.Distance(Position, item.Position) > range))
             {
@@ -636,7 +636,7 @@ public partial class Enemy
         EnemySpawner spawner = GameSession.GetInstance()?.ActiveLevel;
         if (spawner != null)
         {
-            foreach (Enemy item in spawner.d())
+            foreach (Enemy item in spawner.ActiveEnemies)
             {
                 if (IsOpposingUnit(item) && !(Vector2.Distance(Position, item.Position) > range))
                 {
@@ -675,7 +675,7 @@ public partial class Enemy
         building.TakeDamage(damage, this);
     }
 
-    private void Heal(long amount)
+    internal void Heal(long amount)
     {
         // Zero or negative amounts do nothing, so a heal never lowers Health.
         if (amount <= 0)

@@ -199,7 +199,7 @@ public partial class Enemy
 		{
 			return list;
 		}
-		foreach (Enemy item in spawner.GetAllUnits())
+		foreach (Enemy item in spawner.ActiveEnemies)
 		{
 			if (item != null && item.IsAlive())
 			{
@@ -230,7 +230,7 @@ public partial class Enemy
 		{
 			return null;
 		}
-		foreach (Enemy item in spawner.GetAllUnits())
+		foreach (Enemy item in spawner.ActiveEnemies)
 		{
 			if (!IsOpposingUnit(item))
 			{

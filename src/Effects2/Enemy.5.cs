@@ -547,7 +547,7 @@ namespace Effects2
                 AnimatedSprite.Update(dt, 0f);
                 return;
             }
-            if (AnimatedSprite.IsPlaying())
+            if (AnimatedSprite.IsPlaying)
             {
                 anchorPosition = Position;
             }

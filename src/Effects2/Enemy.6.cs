@@ -39,7 +39,7 @@ public partial class Enemy
             Microsoft.Xna.Framework.Point cell = new Microsoft.Xna.Framework.Point((int)(this.Position.X / map.GetTileSize()), (int)(this.Position.Y / map.GetTileSize()));
             float tileSize = map.GetTileSize();
             float rangeSquared = tileSize * tileSize;
-            var grid = GameSession.GetInstance().ActiveLevel?.e();
+            var grid = GameSession.GetInstance().ActiveLevel?.GetSlotMap;
             if (grid != null)
             {
                 int cellX = (int)System.Math.Floor((double)(this.Position.X / map.GetTileSize()));
@@ -88,7 +88,7 @@ public partial class Enemy
         }
 
         Microsoft.Xna.Framework.Point ownCell = new Microsoft.Xna.Framework.Point((int)(this.Position.X / map.GetTileSize()), (int)(this.Position.Y / map.GetTileSize()));
-        var cellGrid = GameSession.GetInstance().ActiveLevel?.e();
+        var cellGrid = GameSession.GetInstance().ActiveLevel?.GetSlotMap;
         if (cellGrid != null)
         {
             if (cellGrid.TryGetValue(ownCell, out Creature occupant) && IsValidEnemy(occupant)) isAwake = true;
@@ -151,7 +151,7 @@ public partial class Enemy
         // attacks, runs only on the host.
         if ((GameSession.GetInstance().ActiveDialog?.IsHost ?? true) == false) return;
 
-        this.GetStatus()?.A(gameTime, creatures);
+        this.GetStatus()?.Update(gameTime, creatures);
         float elapsed = (float)gameTime.ElapsedGameTime.TotalSeconds;
         if (LeapCooldown > 0) LeapCooldown -= elapsed;
         if (DashTimer > 0) AdvanceDash(elapsed);
@@ -398,7 +398,7 @@ public partial class Enemy
                 // example, a structure with CurrentIndex 5 gives (1L << 32) + 5 = 4294967301.
                 var rawDamage = AbsorbDamage(BaseDamage, out var isCritical, 3L << 32);
                 var damage = ReduceCost(rawDamage);
-                if (GoalTarget != null) { if (!GoalTarget.IsDead()) GoalTarget.TakeDamage(damage); } else if (GoalIsEntity)
+                if (GoalTarget != null) { if (!GoalTarget.IsDead) GoalTarget.TakeDamage(damage); } else if (GoalIsEntity)
                 {
                     GameSession.GetInstance().player?.TakeDamage(damage, this, null); ApplyHealing(damage);
                 }
@@ -424,14 +424,14 @@ public partial class Enemy
                 var rawDamage = AbsorbDamage(BaseDamage, out var isCritical, 3L << 32);
                 // GoalTarget receives the raw value here. Only the player and hero paths go
                 // through ReduceCost, and the crit popup shows the raw value.
-                if (GoalTarget != null) { if (!GoalTarget.IsDead()) GoalTarget.TakeDamage(rawDamage); }
+                if (GoalTarget != null) { if (!GoalTarget.IsDead) GoalTarget.TakeDamage(rawDamage); }
                 else
                 {
                     var damage = ReduceCost(rawDamage);
                     if (GoalIsEntity)
                     {
                         GameSession.GetInstance().player?.TakeDamage(damage, this, null);
-                        if (IsBoosted()) BossController.DrainPlayerHealth(damage);
+                        if (IsBoosted()) App.Rendering.BossController.DrainPlayerHealth(damage);
                         ApplyHealing(damage);
                     }
                     else GameSession.GetInstance().ActiveDialog?.SendHeroHeal(GoalId, damage);
@@ -510,7 +510,7 @@ public partial class Enemy
         }
 
         TryShootProjectile(gameTime, creatures, map);
-        if (GetIsBoss() && GetStatus() != null) { GetStatus().A(gameTime, creatures); }
+        if (GetIsBoss() && GetStatus() != null) { GetStatus().Update(gameTime, creatures); }
 
         UpdateTimers(gameTime);
     }
@@ -552,7 +552,7 @@ public partial class Enemy
             Vector2 origin = Position + direction * (System.Math.Max(width, height) * 0.3f);
             long damage = AbsorbDamage(ModifyDamage(BaseDamage), out var isCritical, (2L << 32) + opponent.Coins);
             ElementalBolt bolt = new ElementalBolt(origin, opponent, this, damage, 700f, GetPrimaryElement(), boltColor, isCritical);
-            GameSession.GetInstance().ActiveLevel?.A(bolt);
+            GameSession.GetInstance().ActiveLevel?.AddEffect(bolt);
             if (CanUseController) { Vector2 facing = IsoGrid.IsometricEnabled ? IsoGrid.WorldToScreen(opponent.Position.X, opponent.Position.Y) - IsoGrid.WorldToScreen(Position.X, Position.Y) : opponent.Position - Position; AnimatedSprite.StartMoving(facing, 1.1f); }
             UpdateAura();
             jumpHeight = CastInterval();
@@ -567,9 +567,9 @@ public partial class Enemy
             {
                 Seeker seeker = seekers[index];
                 if (seeker == null) continue;
-                if (!seeker.IsAlive()) continue;
+                if (!seeker.IsAlive) continue;
                 // Seekers for which AutoBuilder.TryCraftItem returns true are skipped.
-                if (AutoBuilder.TryCraftItem(seeker.Team(), Lane)) continue;
+                if (AutoBuilder.TryCraftItem(seeker.Team, Lane)) continue;
                 var distance = Vector2.DistanceSquared(Position, seeker.Position);
                 if (distance < nearestDistance) { nearestDistance = distance; nearestSeeker = seeker; }
             }
@@ -582,7 +582,7 @@ public partial class Enemy
                 Vector2 origin = Position + direction * (System.Math.Max(width, height) * 0.3f);
                 long damage = AbsorbDamage(ModifyDamage(BaseDamage), out var isCritical, -((2L << 32) + nearestSeeker.GetHashCode()));
                 ElementalBolt bolt = new ElementalBolt(origin, nearestSeeker, this, damage, 700f, GetPrimaryElement(), boltColor, isCritical);
-                GameSession.GetInstance().ActiveLevel?.A(bolt);
+                GameSession.GetInstance().ActiveLevel?.AddEffect(bolt);
                 if (CanUseController) { Vector2 facing = IsoGrid.IsometricEnabled ? IsoGrid.WorldToScreen(nearestSeeker.Position.X, nearestSeeker.Position.Y) - IsoGrid.WorldToScreen(Position.X, Position.Y) : nearestSeeker.Position - Position; AnimatedSprite.StartMoving(facing, 1.1f); }
                 UpdateAura();
                 jumpHeight = CastInterval();
@@ -605,7 +605,7 @@ public partial class Enemy
         float bestDistance = (float)GetDecayRate() * (float)GetDecayRate();
         Vector2 origin2 = Position;
 
-        var grid = GameSession.GetInstance().ActiveLevel?.e();
+        var grid = GameSession.GetInstance().ActiveLevel?.GetSlotMap;
         int ringRadius = GetCellRange(GetDecayRate(), tileSize);
         int requiredArea = (2 * ringRadius + 1) * (2 * ringRadius + 1);
 
@@ -651,7 +651,7 @@ public partial class Enemy
         var orbDamage = ModifyDamage(BaseDamage);
         // The orb takes ModifyDamage alone, without AbsorbDamage, so it has no critical roll.
         SeekingOrb orb = new SeekingOrb(origin2, target.Vitality, this, orbDamage, 700f, false);
-        GameSession.GetInstance().ActiveLevel?.A(orb);
+        GameSession.GetInstance().ActiveLevel?.AddHazard(orb);
         // Only the host broadcasts the shot, and only when the target has a Vitality to locate.
         if (network != null && network.IsHost && target.Vitality != null)
         {
@@ -678,7 +678,7 @@ public partial class Enemy
             if (TintBlend <= 0f)
             {
                 TintBlend = 0f;
-                var radius = System.Math.Max(width, height) * 1.1f * FervorMultiplier() * (CanUseController ? AnimatedSprite.Scale() : 1f);
+                var radius = System.Math.Max(width, height) * 1.1f * FervorMultiplier() * (CanUseController ? AnimatedSprite.Scale : 1f);
                 GameSession.GetInstance().GetParticleSystem().SpawnEnergyDissipation(Position, radius * 0.32f, AuraColor, GetIsBoss() ? 20 : 11);
             }
         }
@@ -699,7 +699,7 @@ public partial class Enemy
 
         for (var i = attachments.Count - 1; i >= 0; i--)
         {
-            attachments[i].Update(gameTime); if (attachments[i].IsExpired()) attachments.RemoveAt(i);
+            attachments[i].Update(gameTime); if (attachments[i].IsExpired) attachments.RemoveAt(i);
         }
     }
 

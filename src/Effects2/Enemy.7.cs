@@ -83,7 +83,7 @@ public partial class Enemy
 				float bestDistance = (hadGoal ? 650f : 500f);
 				foreach (global::Core.Hero hero in global::Core.GameSession.GetInstance().Agents)
 				{
-					if (!hero.IsDead())
+					if (!hero.IsDead)
 					{
 						float distance = Vector2.Distance(Position, hero.Position);
 						if (!(distance >= bestDistance))
@@ -107,7 +107,7 @@ public partial class Enemy
 					HasGoal = true;
 					GoalPosition = nearestHero.Position;
 					GoalIsEntity = false;
-					GoalId = nearestHero.Id();
+					GoalId = nearestHero.Id;
 					GoalTarget = nearestHero;
 					if (!hadGoal)
 					{
@@ -122,7 +122,7 @@ public partial class Enemy
 				// below.
 				float bestDistance = (frozen ? float.MaxValue : (hadGoal ? 650f : 500f));
 				global::Core.GameSession session = global::Core.GameSession.GetInstance();
-				if (session.player != null && !session.player.IsDead())
+				if (session.player != null && !session.player.IsDead)
 				{
 					float playerDistance = Vector2.Distance(Position, session.player.Position);
 					if (!(playerDistance >= bestDistance))
@@ -451,9 +451,9 @@ public partial class Enemy
 		// On the grid path, ties in distance go to the lower Serial so the choice does not depend
 		// on cell order. The linear fallback keeps the first candidate found.
 		int bestSerial = int.MaxValue;
-		if (!spawner.IsGridReady())
+		if (!spawner.IsGridReady)
 		{
-			foreach (Enemy candidate in spawner.GetActiveEnemies())
+			foreach (Enemy candidate in spawner.ActiveEnemies)
 			{
 				if (IsOpposingUnit(candidate))
 				{
@@ -684,7 +684,7 @@ public partial class Enemy
 		state.SameKind = null;
 		state.NearestDistanceSq = float.MaxValue;
 		state.SameKindDistanceSq = float.MaxValue;
-		if (spawner != null && spawner.IsGridReady())
+		if (spawner != null && spawner.IsGridReady)
 		{
 			int centerColumn = spawner.GetColumn(Position.X);
 			int centerRow = spawner.GetRow(Position.Y);
@@ -704,7 +704,7 @@ public partial class Enemy
 		}
 		else if (spawner != null)
 		{
-			foreach (Enemy other in spawner.GetActiveEnemies())
+			foreach (Enemy other in spawner.ActiveEnemies)
 			{
 				ConsiderNearest(other, ref state);
 			}
@@ -767,9 +767,9 @@ public partial class Enemy
 		}
 		state.Radius = System.Math.Max(width, height) * 0.5f;
 		state.Steering = Vector2.Zero;
-		if (!spawner.IsGridReady())
+		if (!spawner.IsGridReady)
 		{
-			foreach (Enemy other in spawner.GetActiveEnemies())
+			foreach (Enemy other in spawner.ActiveEnemies)
 			{
 				PushApart(other, ref state);
 			}
@@ -804,7 +804,7 @@ public partial class Enemy
 			return false;
 		}
 		// Bosses with a primary element are never targetable.
-		if (GetPrimaryElement() != ElementType.None && GetIsBoss())
+		if (GetPrimaryElement() != EvvaBex.ElementType.None && GetIsBoss())
 		{
 			return false;
 		}
@@ -849,14 +849,14 @@ public partial class Enemy
 		OffsetParam?.SetValue(0f);
 		FlashParam?.SetValue(1f);
 		ColorParam?.SetValue(tint.ToVector4());
-		Vector2 frameSize = ((!CanUseController) ? new Vector2((float)Sprite.FrameWidth(), (float)Sprite.FrameHeight()) : AnimatedSprite.FrameSize());
+		Vector2 frameSize = ((!CanUseController) ? new Vector2((float)Sprite.FrameWidth, (float)Sprite.FrameHeight) : AnimatedSprite.FrameSize);
 		offsetParam?.SetValue(frameSize);
 		ShaderPass.Apply();
 		Vector2 screenPosition = (global::Effects2.IsoGrid.IsometricEnabled ? global::Effects2.IsoGrid.WorldToScreen(Position.X, Position.Y) : Position);
 		float scaleMultiplier = GetScaleMultiplier();
 		if (CanUseController)
 		{
-			AnimatedSprite.Draw(spriteBatch, screenPosition, System.Math.Max(width, height) * AnimatedSprite.Scale() * 1.1f * FervorMultiplier() * scaleMultiplier, Color.White, 1f);
+			AnimatedSprite.Draw(spriteBatch, screenPosition, System.Math.Max(width, height) * AnimatedSprite.Scale * 1.1f * FervorMultiplier() * scaleMultiplier, Color.White, 1f);
 		}
 		else
 		{

@@ -42,7 +42,7 @@ public partial class Enemy
             // The radius is the longest side times 1.1, times the animated sprite scale when one
             // is used, times the fervor multiplier. For example, 64 px at scale 1 and fervor 1
             // gives 70.4. The centre is pushed down by 0.28 of the radius, about 19.7 px here.
-            float auraRadius = (CanUseController ? Math.Max(width, height) * AnimatedSprite.Scale() * 1.1f : Math.Max(width, height) * 1.1f) * FervorMultiplier();
+            float auraRadius = (CanUseController ? Math.Max(width, height) * AnimatedSprite.Scale * 1.1f : Math.Max(width, height) * 1.1f) * FervorMultiplier();
             Color auraColour = Label == StringTable.ji() && GetPrimaryElement() != default
                 ? ElementSpread.ElementColor(GetPrimaryElement())
                 : profile.Color;
@@ -52,7 +52,7 @@ public partial class Enemy
         // Soft halo behind the active unit's sprite.
         if (GameSession.GetInstance().GetActiveEntity() == this)
         {
-            float selfBacklightRadius = (CanUseController ? Math.Max(width, height) * AnimatedSprite.Scale() * 1.1f : Math.Max(width, height) * 1.1f) * FervorMultiplier();
+            float selfBacklightRadius = (CanUseController ? Math.Max(width, height) * AnimatedSprite.Scale * 1.1f : Math.Max(width, height) * 1.1f) * FervorMultiplier();
             Color selfBacklightColour = GetPrimaryElement() != default
                 ? ElementSpread.ElementColor(GetPrimaryElement())
                 : new Color(130, 205, 255);
@@ -73,7 +73,7 @@ public partial class Enemy
             }
             else
             {
-                float pulseRadius = (CanUseController ? Math.Max(width, height) * AnimatedSprite.Scale() * 1.1f : Math.Max(width, height) * 1.1f) * FervorMultiplier();
+                float pulseRadius = (CanUseController ? Math.Max(width, height) * AnimatedSprite.Scale * 1.1f : Math.Max(width, height) * 1.1f) * FervorMultiplier();
                 LightGlow.DrawGlowPulse(spriteBatch, new Vector2(Position.X, Position.Y + pulseRadius * 0.28f), LastPulseRange, HealTint, elapsed);
             }
         }
@@ -133,7 +133,7 @@ public partial class Enemy
             ColorParam?.SetValue(outlineColour);
             // This passes the frame size of whichever sprite path is drawn below: the animated
             // frame or the static sprite frame.
-            Vector2 outlineTextureSize = CanUseController ? AnimatedSprite.FrameSize() : new Vector2(Sprite.FrameWidth(), Sprite.FrameHeight());
+            Vector2 outlineTextureSize = CanUseController ? AnimatedSprite.FrameSize : new Vector2(Sprite.FrameWidth, Sprite.FrameHeight);
             offsetParam?.SetValue(outlineTextureSize);
             // Immediate mode submits each draw at once, using the effect and parameter values set
             // above.
@@ -178,7 +178,7 @@ public partial class Enemy
         }
         if (IsEmittingEmbers())
         {
-            float auraSize = Math.Max(width, height) * 1.1f * FervorMultiplier() * spawnAlpha * (CanUseController ? AnimatedSprite.Scale() : 1f);
+            float auraSize = Math.Max(width, height) * 1.1f * FervorMultiplier() * spawnAlpha * (CanUseController ? AnimatedSprite.Scale : 1f);
             DrawAura(spriteBatch, Position, auraSize);
         }
         // With the external projector on, units that CreatureRenderer reports as visible are drawn
@@ -234,7 +234,7 @@ public partial class Enemy
                         }
                     }
                 }
-                AnimatedSprite.Draw(spriteBatch, position, Math.Max(width, height) * AnimatedSprite.Scale() * 1.1f * FervorMultiplier() * spawnAlpha, color, 1f);
+                AnimatedSprite.Draw(spriteBatch, position, Math.Max(width, height) * AnimatedSprite.Scale * 1.1f * FervorMultiplier() * spawnAlpha, color, 1f);
             }
             else
             {
@@ -258,7 +258,7 @@ public partial class Enemy
         }
         if (Shield > 0L)
         {
-            float flareRadius = (CanUseController ? Math.Max(width, height) * AnimatedSprite.Scale() * 1.1f : Math.Max(width, height) * 1.1f) * FervorMultiplier();
+            float flareRadius = (CanUseController ? Math.Max(width, height) * AnimatedSprite.Scale * 1.1f : Math.Max(width, height) * 1.1f) * FervorMultiplier();
             FlareRenderer.DrawFlare(spriteBatch, Position, flareRadius * 0.28f, Coins);
         }
         if (IsFrozen() && Health > 0L)
@@ -294,7 +294,7 @@ public partial class Enemy
         if (HasStacks())
             DrawMarker(spriteBatch);
         if (GetIsBoss() && GetStatus() != null)
-            GetStatus().A(spriteBatch, Position, width);
+            GetStatus().Draw(spriteBatch, Position, width);
         foreach (FloatingText text in attachments)
             text.Draw(spriteBatch, GameSession.GetInstance().HudFont);
         // Restores the world position saved before the isometric projection. Position must hold

@@ -146,9 +146,9 @@ namespace Effects2
 
                 damage = (long)(damage * (double)this.GetHitMultiplier());
 
-                if (Lane < 0 && !IsFrozen2 && BiomeData.Stamina() != 1)
+                if (Lane < 0 && !IsFrozen2 && BiomeData.Stamina != 1)
                 {
-                    damage = Math.Max(1, (long)(damage * (double)BiomeData.Stamina()));
+                    damage = Math.Max(1, (long)(damage * (double)BiomeData.Stamina));
                 }
 
                 if (dashTime > 0 && GameSession.GetInstance().HasActiveLayout())
@@ -432,7 +432,7 @@ namespace Effects2
                     if (GameSession.GetInstance().random.NextDouble() < 0.0033 * (GameSession.GetInstance().HasActiveLayout() ? GameSession.GetInstance().BossScale * (1 + GameSession.GetInstance().SpeedBonus) : 1))
                     {
                         var item = ItemFactory.CreateItemForLevel(GameSession.GetInstance().stage);
-                        var icon = GameSession.GetInstance().textures.bX()[item.Quantity()];
+                        var icon = GameSession.GetInstance().textures.bX()[item.Quantity];
 
                         var beacon = new LootBeacon(item, Position, icon);
                         GameSession.GetInstance().Rewards.Add(beacon);
@@ -460,7 +460,7 @@ namespace Effects2
 
                         GameSession.GetInstance().GetParticleSystem().SpawnExplosionParticles(Position, 25, Color.OrangeRed, 2f);
 
-                        foreach (var other in GameSession.GetInstance().ActiveLevel.d())
+                        foreach (var other in GameSession.GetInstance().ActiveLevel.ActiveEnemies)
                         {
                             if (other != this && other.IsAlive() &&
                                 Vector2.Distance(other.Position, Position) <= 180f)
@@ -483,7 +483,7 @@ namespace Effects2
 
                             GameSession.GetInstance().GetParticleSystem().SpawnExplosionParticles(Position, 30, Color.LimeGreen, 2.2f);
 
-                            foreach (var other in GameSession.GetInstance().ActiveLevel.d())
+                            foreach (var other in GameSession.GetInstance().ActiveLevel.ActiveEnemies)
                             {
                                 if (other != this && other.IsAlive() &&
                                     Vector2.Distance(other.Position, Position) <= 220f)
@@ -633,7 +633,7 @@ namespace Effects2
             var arcsLeft = 4;
             try
             {
-                foreach (var other in spawner.d())
+                foreach (var other in spawner.ActiveEnemies)
                 {
                     if (other == null || other == this || !other.IsAlive())
                     {

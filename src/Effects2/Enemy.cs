@@ -65,7 +65,7 @@ public partial class Enemy
 
 	private int GoalId;
 
-	private Hero GoalTarget;
+	private global::Core.Hero GoalTarget;
 
 	private float RepathTimer;
 
@@ -367,7 +367,7 @@ public partial class Enemy
 
 	private bool baseStatsCaptured;
 
-	private BossController bossData;
+	private Menus.BossController bossData;
 
 	private EvvaBex.Bosses.BossType bossType;
 
@@ -600,7 +600,7 @@ public partial class Enemy
 
 	public bool IsAlive() => this.get_Health() > 0;
 
-	public bool get_IsDisabled() => isBurning;
+	public bool IsDisabled => isBurning;
 
 	public void Nudge(Vector2 offset)
 	{
@@ -650,7 +650,7 @@ public partial class Enemy
 
 	internal Stats2 TraitState => rune ?? (rune = new Stats2());
 
-	public void ApplyItems(List<ItemDefinition> items)
+	public void ApplyItems(List<global::Items.ItemDefinition> items)
 	{
 		if (items == null)
 		{
@@ -660,7 +660,7 @@ public partial class Enemy
 		for (int i = 0; i < items.Count; i++)
 		{
 			// Null items count as having no trait.
-			EvvaBex.ItemTrait itemTrait = items[i]?.Traits() ?? EvvaBex.ItemTrait.None;
+			EvvaBex.ItemTrait itemTrait = items[i]?.Traits ?? EvvaBex.ItemTrait.None;
 			if (itemTrait == EvvaBex.ItemTrait.GlassCannon)
 			{
 				glassCannonCount++;
@@ -740,14 +740,17 @@ public partial class Enemy
 		};
 	}
 
-	public Vector2? get_CastTarget()
+	public Vector2? CastTarget
 	{
-		// Only the meteor's target is exposed, and only during its windup.
-		if (Ability != SlotIndex.Slot1 || !(castTimer > 0f))
+		get
 		{
-			return null;
+			// Only the meteor's target is exposed, and only during its windup.
+			if (Ability != SlotIndex.Slot1 || !(castTimer > 0f))
+			{
+				return null;
+			}
+			return castTarget;
 		}
-		return castTarget;
 	}
 
 	/// <summary>
@@ -860,7 +863,7 @@ public partial class Enemy
 							// Travel time scales with distance and is floored at 0.35 s. For
 							// example, 520 units gives 0.85 s.
 							float travelTime = Math.Max(0.35f, length / 520f * 0.85f);
-							BoltEffects.FireBolt(Position, toPlayer, 520f, BoltEffects.BoltKind.Ember, Math.Max(1L, BaseDamage * 2), 6f, 46f, 2, 0, 0f, travelTime, particlesOnly: true);
+							BoltEffects.FireBolt(Position, toPlayer, 520f, BoltEffects.BoltKind.Ember, Math.Max(1L, BaseDamage * 2), 6f, 46f, 2, 0, 0f, travelTime, boosted: true);
 							particleSystem?.SpawnGlowingExplosionParticles(Position, 12, GetAbilityColor(Ability), 0.9f);
 						}
 						abilityCooldown = 7f + (float)session.random.NextDouble() * 3f;
@@ -886,7 +889,7 @@ public partial class Enemy
 								// Three bolts fly at -35°, 0° and +35° around the heading to the
 								// player.
 								float angle = baseAngle + (float)j * MathHelper.ToRadians(35f);
-								BoltEffects.FireBolt(Position, new Vector2(MathF.Cos(angle), MathF.Sin(angle)), 260f, BoltEffects.BoltKind.Arcane, Math.Max(1L, (long)((double)BaseDamage * 1.5)), 6.5f, 42f, 0, 0, 1.7f, 0f, particlesOnly: true);
+								BoltEffects.FireBolt(Position, new Vector2(MathF.Cos(angle), MathF.Sin(angle)), 260f, BoltEffects.BoltKind.Arcane, Math.Max(1L, (long)((double)BaseDamage * 1.5)), 6.5f, 42f, 0, 0, 1.7f, 0f, boosted: true);
 							}
 							particleSystem?.SpawnImplosion(Position, 300f, 24, GetAbilityColor(Ability));
 						}
@@ -917,7 +920,7 @@ public partial class Enemy
 						if (player != null && !player.IsDead2())
 						{
 							Vector2 direction = player.Position - Position;
-							BoltEffects.FireBolt(Position, direction, 380f, BoltEffects.BoltKind.Rose, Math.Max(1L, (long)((double)BaseDamage * 1.5)), 9f, 48f, 0, 3, 0f, 0f, particlesOnly: true);
+							BoltEffects.FireBolt(Position, direction, 380f, BoltEffects.BoltKind.Rose, Math.Max(1L, (long)((double)BaseDamage * 1.5)), 9f, 48f, 0, 3, 0f, 0f, boosted: true);
 							particleSystem?.SpawnGlowingSpiralParticles(Position, 16, GetAbilityColor(Ability), 1f);
 						}
 						abilityCooldown = 7f + (float)session.random.NextDouble() * 3f;
@@ -981,7 +984,7 @@ public partial class Enemy
 						particleSystem?.SpawnNovaPulse(Position, 500f, healColor, 50, 440f, 24, 1f);
 						particleSystem?.SpawnGlowingUpwardParticles(Position, 10, healColor, 1.2f);
 						int healedCount = 0;
-						foreach (Enemy ally in session.ActiveLevel.h().Values)
+						foreach (Enemy ally in session.ActiveLevel.GetEnemies().Values)
 						{
 							// Same-lane allies within 500 units, the caster included, regain 10%
 							// of max health (at least 1), capped at max. This goes through

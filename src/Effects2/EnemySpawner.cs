@@ -19,7 +19,7 @@ namespace Effects2
     /// Owns every live enemy keyed by id, plus the queued spawns, seeking orbs and bolts. Each
     /// frame it rebuilds a bucket grid over the map so hit tests can read enemies cell by cell.
     /// </summary>
-    internal class EnemySpawner
+    internal partial class EnemySpawner
     {
         private Texture2D texture;
         private Dictionary<Point, Rectangle> spawnAreas;
@@ -71,7 +71,7 @@ namespace Effects2
             get
             {
                 var session = GameSession.GetInstance();
-                if (!session.bR()) return SpecialChanceBase;
+                if (!session.HasActiveLayout()) return SpecialChanceBase;
                 float chance = SpecialChanceBase * (session.hyv > 0 ? 2.0f : 1.0f) * session.hyf;
                 return Math.Min(0.90f, chance);
             }
@@ -160,8 +160,8 @@ namespace Effects2
 
             // With no map or a zero tile size, no cell lookup is built and slotsByCell stays
             // empty.
-            int tileSize = session.hja != null ? session.hja.B() : 0;
-            foreach (var building in session.hmr.Values)
+            int tileSize = session.Grid != null ? session.Grid.B() : 0;
+            foreach (var building in session.BuildingsByCell.Values)
             {
                 if (!slotsByBuilding.TryGetValue(building, out var slot))
                 {
@@ -254,7 +254,7 @@ namespace Effects2
             var session = GameSession.GetInstance();
 
             // map footprint in cells; a single cell when no tile map is loaded
-            var map = session.hja;
+            var map = session.Grid;
             int columns = 1, rows = 1;
             if (map != null && map.jxp != null && map.B() > 0)
             {
@@ -343,7 +343,7 @@ namespace Effects2
         public void Update(GameTime gameTime, Vector2 focus)
         {
             var session = GameSession.GetInstance();
-            if (session.hja?.jxp == null) { return; }
+            if (session.Grid?.jxp == null) { return; }
 
             spawnTimer += gameTime.ElapsedGameTime.TotalSeconds;
             if (spawnTimer >= spawnInterval)
@@ -353,9 +353,9 @@ namespace Effects2
                 spawnTimer = 0;
                 // Spawning runs in single player, or when the first session check holds and the
                 // multiplayer object has its ntm flag set.
-                if (session.hig == null || (session.w() && session.hig.ntm))
+                if (session.ActiveDialog == null || (session.w() && session.ActiveDialog.ntm))
                 {
-                    if (!session.hjp && !session.bS())
+                    if (!session.ActionTaken && !session.bS())
                     {
                         SpawnTick();
                     }
@@ -372,7 +372,7 @@ namespace Effects2
 
             foreach (var entry in enemies)
             {
-                entry.Value.Update(gameTime, slots, session.hja);
+                entry.Value.Update(gameTime, slots, session.Grid);
                 UpdateGridCell(entry.Value);
                 if (entry.Value.get_Health() <= 0)
                 {
@@ -405,12 +405,12 @@ namespace Effects2
                     {
                         int xp = 1 + deadEnemy.GetTier();
                         xpGained += xp;
-                        session.hjl += xp;
+                        session.ScoreValue += xp;
                     }
 
-                    if (session.w() || session.bK())
+                    if (session.w() || session.CanSpawnEnemies())
                     {
-                        if (session.hig != null && session.hig.ntm) { session.hig.F(id); }
+                        if (session.ActiveDialog != null && session.ActiveDialog.ntm) { session.ActiveDialog.F(id); }
                     }
                 }
             }
@@ -418,19 +418,19 @@ namespace Effects2
             // Merging runs after the dead are removed, so a dead enemy is never merged into.
             MergeEnemies(gameTime);
 
-            if (session.hig != null && session.hig.ntm)
-                session.hig.A(enemies, gameTime);
+            if (session.ActiveDialog != null && session.ActiveDialog.ntm)
+                session.ActiveDialog.A(enemies, gameTime);
 
             for (int i = seekingOrbs.Count - 1; i >= 0; i--)
             {
                 seekingOrbs[i].Update(gameTime);
-                if (seekingOrbs[i].Expired()) { seekingOrbs.RemoveAt(i); }
+                if (seekingOrbs[i].Expired) { seekingOrbs.RemoveAt(i); }
             }
 
             for (int i = bolts.Count - 1; i >= 0; i--)
             {
                 bolts[i].Update(gameTime);
-                if (bolts[i].Done()) { bolts.RemoveAt(i); }
+                if (bolts[i].Done) { bolts.RemoveAt(i); }
             }
 
             ParticleSystem2.Update(gameTime);
@@ -445,13 +445,13 @@ namespace Effects2
                 int id = nextId++;
                 enemies.Add(id, queued);
 
-                if (session.w() && session.hig != null && session.hig.ntm)
+                if (session.w() && session.ActiveDialog != null && session.ActiveDialog.ntm)
                 {
                     // A queued enemy's own targetIndex slot wins over the slot resolved from the session
                     // when it is not negative.
-                    int slot = queued.targetIndex >= 0 ? queued.targetIndex : EntryTable.ResolveSlot(session.hjd);
+                    int slot = queued.targetIndex >= 0 ? queued.targetIndex : EntryTable.ResolveSlot(session.stage);
 
-                    session.hig.A(slot, queued.Position, queued.MaxHealth, queued.BaseSpeed, queued.BaseDamage, queued.Resistance, queued.BonusScore, queued.Lane, id, true, queued.GetEtherealBonus(), queued.IsHeld(), queued.GetCooldownTicks(), false, 0, 0, false, 0, 0, -1);
+                    session.ActiveDialog.A(slot, queued.Position, queued.MaxHealth, queued.BaseSpeed, queued.BaseDamage, queued.Resistance, queued.BonusScore, queued.Lane, id, true, queued.GetEtherealBonus(), queued.IsHeld(), queued.GetCooldownTicks(), false, 0, 0, false, 0, 0, -1);
                 }
             }
 
@@ -501,7 +501,7 @@ namespace Effects2
         private void DrawGlowingEnemies(SpriteBatch spriteBatch)
         {
             var session = GameSession.GetInstance();
-            var shader = session.hiv?.iro;
+            var shader = session.textures?.iro;
             if (shader is null) { return; }
 
             bool anyGlowing = false;
@@ -519,7 +519,7 @@ namespace Effects2
             // AlphaBlend, PointClamp mode with the session transform, whatever mode it was in
             // before.
             spriteBatch.End();
-            spriteBatch.Begin(SpriteSortMode.Immediate, BlendState.AlphaBlend, SamplerState.PointClamp, null, null, shader, session.hju.a());
+            spriteBatch.Begin(SpriteSortMode.Immediate, BlendState.AlphaBlend, SamplerState.PointClamp, null, null, shader, session.Camera2.a());
 
             foreach (var enemy in enemies.Values)
             {
@@ -530,7 +530,7 @@ namespace Effects2
             }
 
             spriteBatch.End();
-            spriteBatch.Begin(SpriteSortMode.Deferred, BlendState.AlphaBlend, SamplerState.PointClamp, null, null, null, session.hju.a());
+            spriteBatch.Begin(SpriteSortMode.Deferred, BlendState.AlphaBlend, SamplerState.PointClamp, null, null, null, session.Camera2.a());
         }
 
         public void DrawShadows(SpriteBatch spriteBatch)
@@ -564,14 +564,14 @@ namespace Effects2
         /// </summary>
         private void SpawnTick()
         {
-            if (GameSession.GetInstance().hig == null && enemies.Count >= 200) { return; }
+            if (GameSession.GetInstance().ActiveDialog == null && enemies.Count >= 200) { return; }
 
             Vector2 position;
             Enemy enemy;
 
             if (AutoBuilder.D(spawnType))
             {
-                if (GameSession.GetInstance().bj()) { return; }
+                if (GameSession.GetInstance().HasPlayerAgents()) { return; }
                 var building = GameSession.GetInstance().X()?.D();
                 if (building is not null)
                 {
@@ -606,11 +606,11 @@ namespace Effects2
 
             if (spawnType != int.MinValue)
                 enemy.Lane = spawnType;
-            else if (GameSession.GetInstance().hig != null)
+            else if (GameSession.GetInstance().ActiveDialog != null)
                 if (GameSession.GetInstance().w())
                     enemy.Lane = -1;
                 else
-                    enemy.Lane = GameSession.GetInstance().hjb.A();
+                    enemy.Lane = GameSession.GetInstance().LocalPlayer.A();
 
             enemy.SetBaseStats(baseHealth, baseSpeed, baseDamage, extraDamage);
             enemy.SetElementStatus(element);
@@ -631,13 +631,13 @@ namespace Effects2
             {
                 var roll = random.NextDouble();
                 // Special type is split evenly by thirds of a second roll.
-                var special = (roll < 1d / 3d) ? Enemy.SpecialType.Dasher : ((roll < 2d / 3d) ? Enemy.SpecialType.Haunter : Enemy.SpecialType.Decay);
+                var special = (roll < 1d / 3d) ? Enemy.SpecialType.ShadowBlink : ((roll < 2d / 3d) ? Enemy.SpecialType.FlameDasher : Enemy.SpecialType.Juggernaut);
                 enemy.ApplySpecialType(special);
             }
 
-            if (GameSession.GetInstance() != null && GameSession.GetInstance().hig != null)
+            if (GameSession.GetInstance() != null && GameSession.GetInstance().ActiveDialog != null)
             {
-                int owner = spawnType != int.MinValue ? spawnType : GameSession.GetInstance().w() ? -1 : GameSession.GetInstance().hjb.A();
+                int owner = spawnType != int.MinValue ? spawnType : GameSession.GetInstance().w() ? -1 : GameSession.GetInstance().LocalPlayer.A();
 
                 // The id is the absolute owner's digits followed by the counter's digits. For
                 // example, owner 2 and counter 15 give 215. int.Parse throws OverflowException
@@ -645,10 +645,10 @@ namespace Effects2
                 int id = (int.Parse(Math.Abs(owner).ToString() + nextId++.ToString()));
                 enemies.Add(id, enemy);
 
-                if (GameSession.GetInstance().w() && GameSession.GetInstance().hig.ntm)
+                if (GameSession.GetInstance().w() && GameSession.GetInstance().ActiveDialog.ntm)
                 {
-                    int slot = EntryTable.ResolveSlot(GameSession.GetInstance().hjd);
-                    GameSession.GetInstance().hig.A(slot, position, baseHealth, baseSpeed, baseDamage, 0, ArmorBonus, owner, id, true, ShieldBonus, ExplodeOnDeath, enemy.V(), false, 0, (int)enemy.GetSpecialType(), false, 0, 0, -1);
+                    int slot = EntryTable.ResolveSlot(GameSession.GetInstance().stage);
+                    GameSession.GetInstance().ActiveDialog.A(slot, position, baseHealth, baseSpeed, baseDamage, 0, ArmorBonus, owner, id, true, ShieldBonus, ExplodeOnDeath, enemy.GetCooldownTicks(), false, 0, (int)enemy.GetSpecialType(), false, 0, 0, -1);
                 }
             }
             else
@@ -656,7 +656,7 @@ namespace Effects2
                 enemies.Add(nextId++, enemy);
             }
 
-            if (GameSession.GetInstance().bR())
+            if (GameSession.GetInstance().HasActiveLayout())
             {
                 if (GameSession.GetInstance().bg())
                 {
@@ -749,7 +749,7 @@ namespace Effects2
         {
             if (texture == null) { return; }
 
-            if (GameSession.GetInstance().hig == null && enemies.Count >= 200) { return; }
+            if (GameSession.GetInstance().ActiveDialog == null && enemies.Count >= 200) { return; }
 
             int duplicates = 0;
 
@@ -821,26 +821,26 @@ namespace Effects2
             var session = GameSession.GetInstance();
             // Owner-specific session checks stack multiplicatively. For example, checks 0 and 1
             // together give damage times 1.25 * 1.15, about 1.44.
-            if (session.bK() && owner >= 0)
+            if (session.CanSpawnEnemies() && owner >= 0)
             {
-                if (session.c(owner, 0))
+                if (session.HasUpgrade(owner, 0))
                 {
                     damage = Math.Max(1, (long)(damage * 1.25));
                 }
-                if (session.c(owner, 1))
+                if (session.HasUpgrade(owner, 1))
                 {
                     damage = Math.Max(1, (long)(damage * 1.15));
                     speed = (int)(speed * 1.1f);
                 }
-                if (session.c(owner, 2))
+                if (session.HasUpgrade(owner, 2))
                 {
                     extraArmor += 15;
                 }
-                if (session.c(owner, 4))
+                if (session.HasUpgrade(owner, 4))
                 {
                     health = Math.Max(1, (long)(health * 1.3));
                 }
-                if (session.c(owner, 8))
+                if (session.HasUpgrade(owner, 8))
                 {
                     speed = (int)(speed * 1.25f);
                 }
@@ -873,7 +873,7 @@ namespace Effects2
             }
 
             enemy.SetEtherealBonus(ShieldBonus);
-            if (session.bK() && owner >= 0 && session.c(owner, 5))
+            if (session.CanSpawnEnemies() && owner >= 0 && session.HasUpgrade(owner, 5))
                 enemy.SetEtherealBonus(enemy.GetEtherealBonus() + Math.Max(1f, enemy.MaxHealth * 0.02f));
             enemy.SetHeld(ExplodeOnDeath);
             enemy.SetCooldownTicks((long)(enemy.MaxHealth * (ExplosionPercent / 100f)));
@@ -904,33 +904,33 @@ namespace Effects2
                 enemy.SetDecayRate(eliteValue);
             }
 
-            if (GameSession.f(ownerName))
+            if (GameSession.IsSpecialKey(ownerName))
             {
-                int sprite = GameSession.GetInstance().bR() ? -1 : SpriteCache.PickRandomSprite(random);
-                enemy.kqx(sprite >= 0 ? sprite : random.Next(2) == 0 ? 3 : 4);
+                int sprite = GameSession.GetInstance().HasActiveLayout() ? -1 : SpriteCache.PickRandomSprite(random);
+                enemy.EquipSpell(sprite >= 0 ? sprite : random.Next(2) == 0 ? 3 : 4);
             }
 
             if (random.NextDouble() < SpecialChance)
             {
                 var roll = random.NextDouble();
-                var special = (roll < 1d / 3d) ? Enemy.SpecialType.Dasher : ((roll < 2d / 3d) ? Enemy.SpecialType.Haunter : Enemy.SpecialType.Decay);
+                var special = (roll < 1d / 3d) ? Enemy.SpecialType.ShadowBlink : ((roll < 2d / 3d) ? Enemy.SpecialType.FlameDasher : Enemy.SpecialType.Juggernaut);
                 enemy.ApplySpecialType(special);
             }
 
             // Ids are concatenated as in SpawnTick. Assigning by index lets a repeated id replace
             // the existing enemy instead of throwing.
-            int id = (GameSession.GetInstance().hig == null) ? nextId++ : (int.Parse(Math.Abs(owner).ToString() + nextId++.ToString()));
+            int id = (GameSession.GetInstance().ActiveDialog == null) ? nextId++ : (int.Parse(Math.Abs(owner).ToString() + nextId++.ToString()));
             enemy.set_Coins(id);
             enemies[id] = enemy;
 
             if (broadcast)
             {
-                if (GameSession.GetInstance().w() || GameSession.GetInstance().bK())
+                if (GameSession.GetInstance().w() || GameSession.GetInstance().CanSpawnEnemies())
                 {
-                    if (GameSession.GetInstance().hig != null && GameSession.GetInstance().hig.ntm)
+                    if (GameSession.GetInstance().ActiveDialog != null && GameSession.GetInstance().ActiveDialog.ntm)
                     {
-                        int slot = EntryTable.ResolveSlot(GameSession.GetInstance().hjd);
-                        GameSession.GetInstance().hig.A(slot, position, enemy.MaxHealth, enemy.BaseSpeed, enemy.BaseDamage, enemy.Resistance, enemy.BonusScore, owner, id, true, enemy.GetEtherealBonus(), ExplodeOnDeath, enemy.GetCooldownTicks(), false, 0, (int)enemy.GetSpecialType(), false, (int)enemy.GetPrimaryElement(), (int)enemy.GetSecondaryElement(), enemy.GetSpellId());
+                        int slot = EntryTable.ResolveSlot(GameSession.GetInstance().stage);
+                        GameSession.GetInstance().ActiveDialog.A(slot, position, enemy.MaxHealth, enemy.BaseSpeed, enemy.BaseDamage, enemy.Resistance, enemy.BonusScore, owner, id, true, enemy.GetEtherealBonus(), ExplodeOnDeath, enemy.GetCooldownTicks(), false, 0, (int)enemy.GetSpecialType(), false, (int)enemy.GetPrimaryElement(), (int)enemy.GetSecondaryElement(), enemy.GetSpellId());
                     }
                 }
             }
@@ -967,11 +967,11 @@ namespace Effects2
 
             if (spawnType != int.MinValue)
                 boss.Lane = spawnType;
-            else if (GameSession.GetInstance().hig != null)
+            else if (GameSession.GetInstance().ActiveDialog != null)
                 if (GameSession.GetInstance().w())
                     boss.Lane = -1;
                 else
-                    boss.Lane = GameSession.GetInstance().hjb.A();
+                    boss.Lane = GameSession.GetInstance().LocalPlayer.A();
 
             boss.SetBaseStats(health >= 0 ? health : baseHealth, speed >= 0 ? speed : baseSpeed, damage >= 0 ? damage : baseDamage, extra >= 0 ? extra : extraDamage);
             boss.BonusScore = ArmorBonus;
@@ -988,39 +988,39 @@ namespace Effects2
                 boss.SetDecayRate(600f + (float)random.NextDouble() * 300f);
             }
 
-            if (GameSession.GetInstance() != null && GameSession.GetInstance().hig != null)
+            if (GameSession.GetInstance() != null && GameSession.GetInstance().ActiveDialog != null)
             {
-                int owner = spawnType != int.MinValue ? spawnType : (GameSession.GetInstance().w() ? -1 : GameSession.GetInstance().hjb.A());
+                int owner = spawnType != int.MinValue ? spawnType : (GameSession.GetInstance().w() ? -1 : GameSession.GetInstance().LocalPlayer.A());
                 int id = (int.Parse(Math.Abs(owner).ToString() + nextId++.ToString()));
                 enemies.Add(id, boss);
 
-                if (GameSession.GetInstance().w() && GameSession.GetInstance().hig.ntm)
+                if (GameSession.GetInstance().w() && GameSession.GetInstance().ActiveDialog.ntm)
                 {
                     // The slot and boss type sent to peers are chosen by reference identity of the
                     // texture. Any texture not matched below is sent as slot 9, Golem.
                     var slot = 9;
                     var bossType = BossType.Golem;
-                    if (ReferenceEquals(bossTexture, GameSession.GetInstance().hiv.av()))
+                    if (ReferenceEquals(bossTexture, GameSession.GetInstance().textures.av()))
                     {
                         slot = 10;
                         bossType = BossType.Tree;
                     }
-                    else if (ReferenceEquals(bossTexture, GameSession.GetInstance().hiv.aV()))
+                    else if (ReferenceEquals(bossTexture, GameSession.GetInstance().textures.aV()))
                     {
                         slot = 11;
                         bossType = BossType.Stone;
                     }
-                    else if (ReferenceEquals(bossTexture, GameSession.GetInstance().hiv.au()))
+                    else if (ReferenceEquals(bossTexture, GameSession.GetInstance().textures.au()))
                     {
                         slot = 12;
                         bossType = BossType.Crystal;
                     }
-                    else if (ReferenceEquals(bossTexture, GameSession.GetInstance().hiv.aW()))
+                    else if (ReferenceEquals(bossTexture, GameSession.GetInstance().textures.aW()))
                     {
                         slot = 16;
                         bossType = BossType.Ancient;
                     }
-                    GameSession.GetInstance().hig.A(slot, position, boss.MaxHealth, boss.BaseSpeed, boss.BaseDamage, 0, ArmorBonus, owner, id, true, boss.U(), boss.u(), boss.V(), true, (int)bossType, 0, false, 0, 0, -1);
+                    GameSession.GetInstance().ActiveDialog.A(slot, position, boss.MaxHealth, boss.BaseSpeed, boss.BaseDamage, 0, ArmorBonus, owner, id, true, boss.GetEtherealBonus(), boss.IsHeld(), boss.GetCooldownTicks(), true, (int)bossType, 0, false, 0, 0, -1);
                 }
             }
             else
@@ -1105,7 +1105,7 @@ namespace Effects2
         public Enemy QueueSummon(Vector2 position, long health, int speed, long damage, int size = 190)
         {
             var summon = new Enemy(position, texture, size, size, 8, 64, 64);
-            summon.Lane = GameSession.GetInstance().hjb?.A() ?? 0;
+            summon.Lane = GameSession.GetInstance().LocalPlayer?.A() ?? 0;
             summon.IsVisibleToEnemies = true;
             summon.SetBaseStats(health, speed, damage, 0);
 
@@ -1261,9 +1261,9 @@ namespace Effects2
             if (dead.GetIsBoss()) { return; }
             if (dead.Lane >= 0) { return; }
 
-            bool singlePlayer = GameSession.GetInstance().hig == null;
+            bool singlePlayer = GameSession.GetInstance().ActiveDialog == null;
             bool multiplayerHost = !singlePlayer
-                                   && GameSession.GetInstance().hig.ntm;
+                                   && GameSession.GetInstance().ActiveDialog.ntm;
 
             if (!singlePlayer && !multiplayerHost) { return; }
 
@@ -1296,8 +1296,8 @@ namespace Effects2
                     int id = int.Parse(Math.Abs(owner).ToString() + nextId++.ToString());
                     AddEnemyWithId(minion, id);
 
-                    int slot = EntryTable.ResolveSlot(GameSession.GetInstance().hjd);
-                    GameSession.GetInstance().hig.A(slot, position, health, speed, damage, 0, 0, owner, id, true, 0f, false, 0L, false, 0, 0, true, 0, 0, -1);
+                    int slot = EntryTable.ResolveSlot(GameSession.GetInstance().stage);
+                    GameSession.GetInstance().ActiveDialog.A(slot, position, health, speed, damage, 0, 0, owner, id, true, 0f, false, 0L, false, 0, 0, true, 0, 0, -1);
                 }
             }
         }
@@ -1312,9 +1312,9 @@ namespace Effects2
             if (dead.Lane < 0) { return; }
 
             var session = GameSession.GetInstance();
-            if (!session.bK()) { return; }
-            if (!session.c(dead.Lane, 11)) { return; }
-            if (session.hig is null || !session.hig.ntm) { return; }
+            if (!session.CanSpawnEnemies()) { return; }
+            if (!session.HasUpgrade(dead.Lane, 11)) { return; }
+            if (session.ActiveDialog is null || !session.ActiveDialog.ntm) { return; }
 
             int size = Math.Max(40, (int)(dead.get_Level() * 0.6f));
             long health = Math.Max(1, (long)(dead.MaxHealth * 0.08f));
@@ -1333,8 +1333,8 @@ namespace Effects2
                 int id = int.Parse(dead.Lane.ToString() + nextId++.ToString());
                 AddEnemyWithId(minion, id);
 
-                int slot = EntryTable.ResolveSlot(GameSession.GetInstance().hjd);
-                session.hig.A(slot, position, health, speed, damage, 0, 0, dead.Lane, id, true, 0f, false, 0L, false, 0, 0, true, 0, 0, -1);
+                int slot = EntryTable.ResolveSlot(GameSession.GetInstance().stage);
+                session.ActiveDialog.A(slot, position, health, speed, damage, 0, 0, dead.Lane, id, true, 0f, false, 0L, false, 0, 0, true, 0, 0, -1);
             }
         }
 
@@ -1350,8 +1350,8 @@ namespace Effects2
         /// </summary>
         private void MergeEnemies(GameTime gameTime)
         {
-            bool singlePlayer = GameSession.GetInstance().hig == null;
-            bool host = !singlePlayer && GameSession.GetInstance().hig.ntm;
+            bool singlePlayer = GameSession.GetInstance().ActiveDialog == null;
+            bool host = !singlePlayer && GameSession.GetInstance().ActiveDialog.ntm;
             if (!singlePlayer && !host) { return; }
 
             mergeTimer += gameTime.ElapsedGameTime.TotalSeconds;
@@ -1403,7 +1403,7 @@ namespace Effects2
                     // one can still absorb more until it reaches the cap.
                     if (merged.Contains(other.Key)) { continue; }
                     if (otherEnemy.Lane != enemy.Lane) { continue; }
-                    if (otherEnemy.S() >= 3) { continue; }
+                    if (otherEnemy.GetTier() >= 3) { continue; }
 
                     float distance = Vector2.DistanceSquared(enemy.Position, otherEnemy.Position);
                     if (distance > maxDistanceSquared || distance >= bestDistance) { continue; }
@@ -1422,7 +1422,7 @@ namespace Effects2
 
                 if (host)
                 {
-                    GameSession.GetInstance().hig.A(targetId, id, target.GetTier(), (int)target.GetSpecialType(), (int)target.GetPrimaryElement(), (int)target.GetSecondaryElement());
+                    GameSession.GetInstance().ActiveDialog.A(targetId, id, target.GetTier(), (int)target.GetSpecialType(), (int)target.GetPrimaryElement(), (int)target.GetSecondaryElement());
                 }
             }
 
@@ -1441,7 +1441,7 @@ namespace Effects2
 
         public void PlayImplosion(Vector2 position, ElementType elementType)
         {
-            var particles = GameSession.GetInstance().d();
+            var particles = GameSession.GetInstance().GetParticleSystem();
             if (particles is null) { return; }
 
             Color color = (elementType != ElementType.None) ? ElementSpread.ElementColor(elementType) : new Color(150, 220, 255);
@@ -1451,7 +1451,7 @@ namespace Effects2
 
         public void PlayMergeEffect(Vector2 position)
         {
-            var particles = GameSession.GetInstance().d();
+            var particles = GameSession.GetInstance().GetParticleSystem();
             if (particles is not null)
             {
                 particles.SpawnDivinePillar(position, 44, Color.White, new Color(255, 226, 120), 520f, 42f);
@@ -1475,7 +1475,7 @@ namespace Effects2
         public void UpdateEnemiesOnly(GameTime gameTime, Vector2 focus)
         {
             var session = GameSession.GetInstance();
-            if (session.hja?.jxp == null) { return; }
+            if (session.Grid?.jxp == null) { return; }
 
             var dead = deadIds;
             dead.Clear();
@@ -1487,7 +1487,7 @@ namespace Effects2
 
             foreach (var entry in enemies)
             {
-                entry.Value.Update(gameTime, slots, session.hja);
+                entry.Value.Update(gameTime, slots, session.Grid);
                 entry.Value.Glide(elapsed);
                 UpdateGridCell(entry.Value);
                 if (entry.Value.get_Health() <= 0)
@@ -1511,12 +1511,12 @@ namespace Effects2
             for (int i = seekingOrbs.Count - 1; i >= 0; i--)
             {
                 seekingOrbs[i].Update(gameTime);
-                if (seekingOrbs[i].Expired()) { seekingOrbs.RemoveAt(i); }
+                if (seekingOrbs[i].Expired) { seekingOrbs.RemoveAt(i); }
             }
             for (int i = bolts.Count - 1; i >= 0; i--)
             {
                 bolts[i].Update(gameTime);
-                if (bolts[i].Done()) { bolts.RemoveAt(i); }
+                if (bolts[i].Done) { bolts.RemoveAt(i); }
             }
 
             ParticleSystem2.Update(gameTime);
@@ -1537,11 +1537,11 @@ namespace Effects2
         /// </summary>
         public void ClearTargetsAt(Creature slot)
         {
-            Rectangle tileBounds = new Rectangle((int)slot.Position.X, (int)slot.Position.Y, GameSession.GetInstance().hja.B(), GameSession.GetInstance().hja.B());
+            Rectangle tileBounds = new Rectangle((int)slot.Position.X, (int)slot.Position.Y, GameSession.GetInstance().Grid.B(), GameSession.GetInstance().Grid.B());
             foreach (var enemy in enemies.Values)
             {
                 bool overlaps = enemy.GetBounds().Intersects(tileBounds);
-                bool sameTile = enemy.CurrentWaypoint() == (new Point((int)(slot.Position.X / GameSession.GetInstance().hja.B()), (int)(slot.Position.Y / GameSession.GetInstance().hja.B())));
+                bool sameTile = enemy.CurrentWaypoint() == (new Point((int)(slot.Position.X / GameSession.GetInstance().Grid.B()), (int)(slot.Position.Y / GameSession.GetInstance().Grid.B())));
 
                 if (overlaps || sameTile)
                 {
@@ -1562,20 +1562,20 @@ namespace Effects2
             float radius = enemy.GetShieldLimit();
             long blastDamage = enemy.GetCooldownTicks();
 
-            GameSession.GetInstance().d().SpawnExplosionParticles(pos, 30, Color.OrangeRed, 1f);
-            GameSession.GetInstance().d().SpawnExplosionParticles(pos, 20, Color.Yellow, 1f);
+            GameSession.GetInstance().GetParticleSystem().SpawnExplosionParticles(pos, 30, Color.OrangeRed, 1f);
+            GameSession.GetInstance().GetParticleSystem().SpawnExplosionParticles(pos, 20, Color.Yellow, 1f);
 
-            foreach (var building in GameSession.GetInstance().hmr.Values)
+            foreach (var building in GameSession.GetInstance().BuildingsByCell.Values)
             {
                 if (!building.W() || building.lvg) continue;
-                if (GameSession.GetInstance().bQ() && building.lrb != StringTable.fH()) { continue; }
+                if (GameSession.GetInstance().HasBoard() && building.lrb != StringTable.fH()) { continue; }
 
-                Vector2 center = building.lqz + new Vector2(GameSession.GetInstance().hja.B() / 2f, GameSession.GetInstance().hja.B() / 2f);
+                Vector2 center = building.lqz + new Vector2(GameSession.GetInstance().Grid.B() / 2f, GameSession.GetInstance().Grid.B() / 2f);
                 if (Vector2.Distance(pos, center) <= radius)
                 {
                     long hit = blastDamage;
                     building.A(hit, null);
-                    FloatingTextManager.Show($"{StringTable.aED()}{building.lqp}", $"{StringTable.bZ()}{hit}", building.lqz + new Vector2(GameSession.GetInstance().hja.B() / 2f, 0), Color.OrangeRed, false, false, null, false, false, 1f, false, 0f);
+                    FloatingTextManager.Show($"{StringTable.aED()}{building.lqp}", $"{StringTable.bZ()}{hit}", building.lqz + new Vector2(GameSession.GetInstance().Grid.B() / 2f, 0), Color.OrangeRed, false, false, null, false, false, 1f, false, 0f);
                 }
             }
         }

@@ -76,7 +76,7 @@ internal static class AmbientEffects
 	private static float ComputeHazardLevel()
 	{
 		GameSession session = GameSession.GetInstance();
-		if (session.hja == null || !session.hje || !session.hxg) return 0f;
+		if (session.Grid == null || !session.levelLoaded || !session.hxg) return 0f;
 
 		// Progress runs 0 to 1 as hxe falls toward zero against hxf; Max(1, hxf) avoids dividing
 		// by zero, and hxi forces full progress. Example: hxe 30 of hxf 120 gives 0.75, so a level
@@ -92,9 +92,9 @@ internal static class AmbientEffects
 	/// </summary>
 	private static void RebuildHazardZone()
 	{
-		TileMap? tileMap = GameSession.GetInstance().hja;
+		TileMap? tileMap = GameSession.GetInstance().Grid;
 
-		if (!BiomeData.IsCold() || tileMap == null || !tileMap.n())
+		if (!BiomeData.IsCold || tileMap == null || !tileMap.n())
 		{
 			if (hazardTiles.Count > 0) hazardTiles.Clear();
 
@@ -153,12 +153,12 @@ internal static class AmbientEffects
 	{
 		GameSession session = GameSession.GetInstance();
 		float scale = 3.5f;
-		float radius = scale * (session.hja?.B() ?? 100f);
+		float radius = scale * (session.Grid?.B() ?? 100f);
 
-		if (session.hja == null || !session.hje || !session.hxg) return radius;
+		if (session.Grid == null || !session.levelLoaded || !session.hxg) return radius;
 
 		float progress = session.hxi ? 1f : 1f - session.hxe / System.Math.Max(1f, session.hxf);
-		float target = session.hja.P() * 0.7f;
+		float target = session.Grid.P() * 0.7f;
 
 		return MathHelper.Lerp(radius, System.Math.Max(radius, target), MathHelper.Clamp(progress, 0f, 1f));
 	}
@@ -168,9 +168,9 @@ internal static class AmbientEffects
 	{
 		GameSession session = GameSession.GetInstance();
 
-		if (!BiomeData.IsElectric() || !session.bR()) return 0f;
+		if (!BiomeData.IsElectric || !session.HasActiveLayout()) return 0f;
 
-		if (!session.hje || !session.hxg) return 0f;
+		if (!session.levelLoaded || !session.hxg) return 0f;
 
 		return MathHelper.Clamp(session.hxi ? 1f : 1f - session.hxe / System.Math.Max(1f, session.hxf), 0f, 1f);
 	}
@@ -183,7 +183,7 @@ internal static class AmbientEffects
 	{
 		GameSession session = GameSession.GetInstance();
 
-		if (!BiomeData.IsElectric())
+		if (!BiomeData.IsElectric)
 		{
 			if (motes.Count > 0) motes.Clear();
 
@@ -207,7 +207,7 @@ internal static class AmbientEffects
 
 		if (motes.Count > wanted) motes.RemoveRange(wanted, motes.Count - wanted);
 
-		float time = (float)session.D().TotalSeconds;
+		float time = (float)session.GetElapsedTime().TotalSeconds;
 		// Two sine terms of different periods give an uneven gust factor between roughly 0.5 and
 		// 1.5.
 		float gust = 1f + 0.35f * System.MathF.Sin(time * 0.8f) + 0.15f * System.MathF.Sin(time * 2.3f);
@@ -221,7 +221,7 @@ internal static class AmbientEffects
 
 			// Off-screen motes past a 40-pixel margin are replaced by ones entering from the left
 			// edge (75%) or the top, as they drift right and down.
-			if (mote.Position.X > session.hid + 40 || mote.Position.Y > session.hie + 40) mote = CreateMote(false);
+			if (mote.Position.X > session.ScreenWidth + 40 || mote.Position.Y > session.ScreenHeight + 40) mote = CreateMote(false);
 
 			motes[i] = mote;
 		}
@@ -230,16 +230,16 @@ internal static class AmbientEffects
 	private static Mote CreateMote(bool anywhere)
 	{
 		GameSession session = GameSession.GetInstance();
-		Vector2 position = anywhere ? new Vector2(session.hhk.Next(session.hid), session.hhk.Next(session.hie)) :
-			session.hhk.NextDouble() < 0.75 ? new Vector2(-40f, session.hhk.Next(session.hie)) : new Vector2(session.hhk.Next(session.hid), -40f);
+		Vector2 position = anywhere ? new Vector2(session.random.Next(session.ScreenWidth), session.random.Next(session.ScreenHeight)) :
+			session.random.NextDouble() < 0.75 ? new Vector2(-40f, session.random.Next(session.ScreenHeight)) : new Vector2(session.random.Next(session.ScreenWidth), -40f);
 		Mote mote = new Mote
 		{
 			Position = position,
-			Speed = 420f + (float)session.hhk.NextDouble() * 520f,
-			Thickness = 2f + (float)session.hhk.NextDouble() * 2f,
-			Length = 14f + (float)session.hhk.NextDouble() * 26f,
-			Phase = (float)session.hhk.NextDouble() * MathHelper.TwoPi,
-			Alpha = 0.45f + (float)session.hhk.NextDouble() * 0.45f
+			Speed = 420f + (float)session.random.NextDouble() * 520f,
+			Thickness = 2f + (float)session.random.NextDouble() * 2f,
+			Length = 14f + (float)session.random.NextDouble() * 26f,
+			Phase = (float)session.random.NextDouble() * MathHelper.TwoPi,
+			Alpha = 0.45f + (float)session.random.NextDouble() * 0.45f
 		};
 
 		return mote;
@@ -252,19 +252,19 @@ internal static class AmbientEffects
 	{
 		GameSession session = GameSession.GetInstance();
 
-		if (frostIntensity <= 0.01f || !session.hit) return;
+		if (frostIntensity <= 0.01f || !session.IsTyping) return;
 
-		Texture2D? pixel = session.hiv?.A();
+		Texture2D? pixel = session.textures?.A();
 
 		if (pixel == null) return;
 
 		float intensity = frostIntensity;
 		float haze = 0.85f * intensity;
 		Color tint = new Color(236, 243, 250);
-		float time = (float)session.D().TotalSeconds;
+		float time = (float)session.GetElapsedTime().TotalSeconds;
 		float alpha = haze * (0.94f + 0.06f * System.MathF.Sin(time * 1.1f));
 
-		spriteBatch.Draw(pixel, new Rectangle(0, 0, session.hid, session.hie), tint * alpha);
+		spriteBatch.Draw(pixel, new Rectangle(0, 0, session.ScreenWidth, session.ScreenHeight), tint * alpha);
 
 		// Motes are drawn along a fixed slant matching their average drift direction.
 		float angle = System.MathF.Atan2(0.33f, 1f);
@@ -284,9 +284,9 @@ internal static class AmbientEffects
 	private static void UpdateOrbitParticles(float dt)
 	{
 		GameSession session = GameSession.GetInstance();
-		TileMap? tileMap = session.hja;
+		TileMap? tileMap = session.Grid;
 
-		if (!BiomeData.IsSpecial() || tileMap == null || !tileMap.n())
+		if (!BiomeData.IsSpecial || tileMap == null || !tileMap.n())
 		{
 			if (orbitParticles.Count > 0) orbitParticles.Clear();
 
@@ -299,17 +299,17 @@ internal static class AmbientEffects
 
 		for (int i = 0; i < 2 && orbitParticles.Count < 90; i++)
 		{
-			float angle = (float)(session.hhk.NextDouble() * System.Math.PI * 2d);
+			float angle = (float)(session.random.NextDouble() * System.Math.PI * 2d);
 			// New particles spawn between 1.5 and 2.9 aura radii out, moving tangentially so they
 			// orbit before being pulled in.
-			float distance = radius * (1.5f + (float)session.hhk.NextDouble() * 1.4f);
+			float distance = radius * (1.5f + (float)session.random.NextDouble() * 1.4f);
 			Vector2 direction = new Vector2(System.MathF.Cos(angle), System.MathF.Sin(angle));
 
 			orbitParticles.Add(new OrbitParticle
 			{
 				Position = center + direction * distance,
-				Velocity = new Vector2(-direction.Y, direction.X) * (tileSize * (1.1f + (float)session.hhk.NextDouble() * 1.2f)),
-				Seed = (float)session.hhk.NextDouble() * 1000f
+				Velocity = new Vector2(-direction.Y, direction.X) * (tileSize * (1.1f + (float)session.random.NextDouble() * 1.2f)),
+				Seed = (float)session.random.NextDouble() * 1000f
 			});
 		}
 
@@ -346,12 +346,12 @@ internal static class AmbientEffects
 	private static void ApplyStandingEffects(float dt)
 	{
 		GameSession session = GameSession.GetInstance();
-		Modifiers? modifiers = BiomeData.CurrentBiome();
+		Modifiers? modifiers = BiomeData.CurrentBiome;
 
-		if (modifiers == null || !session.hje) return;
+		if (modifiers == null || !session.levelLoaded) return;
 
-		Caster player = session.hkj;
-		TileMap tileMap = session.hja;
+		Caster player = session.player;
+		TileMap tileMap = session.Grid;
 
 		popupTimer -= dt;
 
@@ -385,7 +385,7 @@ internal static class AmbientEffects
 				if (showPopup)
 				{
 					FloatingTextManager.Show(StringTable.aef(), StringTable.Vq(), player.iyf, new Color(255, 140, 60));
-					session.d()?.SpawnUpwardParticles(player.iyf, 4, Color.OrangeRed, 0.5f, 1f);
+					session.GetParticleSystem()?.SpawnUpwardParticles(player.iyf, 4, Color.OrangeRed, 0.5f, 1f);
 				}
 			}
 
@@ -431,7 +431,7 @@ internal static class AmbientEffects
 					if (showPopup)
 					{
 						FloatingTextManager.Show(StringTable.aeG(), $"{StringTable.aeg()}{stillStacks}", player.iyf, new Color(120, 230, 90));
-						session.d()?.SpawnUpwardParticles(player.iyf, 2 + stillStacks, new Color(110, 220, 80), 0.5f, 1f);
+						session.GetParticleSystem()?.SpawnUpwardParticles(player.iyf, 2 + stillStacks, new Color(110, 220, 80), 0.5f, 1f);
 					}
 				}
 			}
@@ -459,7 +459,7 @@ internal static class AmbientEffects
 						if (showPopup)
 						{
 							FloatingTextManager.Show(StringTable.aeH(), StringTable.aeh(), player.iyf, new Color(120, 220, 235));
-							session.d()?.SpawnParticles(player.iyf, 5, new Color(160, 235, 245), 0.4f);
+							session.GetParticleSystem()?.SpawnParticles(player.iyf, 5, new Color(160, 235, 245), 0.4f);
 						}
 					}
 					else hazardPushTimer = 0f;
@@ -476,10 +476,10 @@ internal static class AmbientEffects
 
 				if (pillarTimer <= 0f)
 				{
-					pillarTimer = 4f + (float)session.hhk.NextDouble() * 3f;
+					pillarTimer = 4f + (float)session.random.NextDouble() * 3f;
 
 					Vector2 target = player.iyf;
-					Dictionary<int, Enemy>.ValueCollection? enemies = session.hjc?.GetEnemies().Values;
+					Dictionary<int, Enemy>.ValueCollection? enemies = session.ActiveLevel?.GetEnemies().Values;
 					Enemy? chosen = null;
 
 					if (enemies != null)
@@ -491,23 +491,23 @@ internal static class AmbientEffects
 							// Reservoir sampling: the n-th eligible enemy replaces the choice with
 							// probability 1/n, so every eligible enemy is equally likely in one
 							// pass.
-							if (enemy != null && enemy.b() && enemy.Lane < 0 && session.hhk.Next(++seen) == 0) chosen = enemy;
+							if (enemy != null && enemy.IsAlive() && enemy.Lane < 0 && session.random.Next(++seen) == 0) chosen = enemy;
 						}
 					}
 
 					// With an enemy available, 60% of strikes target it; otherwise the pillar
 					// lands 250 to 700 units from the player in a random direction.
-					if (chosen != null && session.hhk.NextDouble() < 0.6)
+					if (chosen != null && session.random.NextDouble() < 0.6)
 						target = chosen.Position;
 					else
 					{
-						double angle = session.hhk.NextDouble() * System.Math.PI * 2d;
-						target = player.iyf + new Vector2((float)System.Math.Cos(angle), (float)System.Math.Sin(angle)) * (250f + (float)session.hhk.NextDouble() * 450f);
+						double angle = session.random.NextDouble() * System.Math.PI * 2d;
+						target = player.iyf + new Vector2((float)System.Math.Cos(angle), (float)System.Math.Sin(angle)) * (250f + (float)session.random.NextDouble() * 450f);
 					}
 
-					session.d()?.SpawnDivinePillar(target, 20, Color.White, new Color(255, 225, 130), 420f, 36f);
-					session.d()?.SpawnExplosionParticles(target, 14, new Color(255, 240, 180), 1.2f);
-					session.d()?.SpawnShockwaveRing(target, 180f, new Color(255, 225, 130), 0.3f, 5f);
+					session.GetParticleSystem()?.SpawnDivinePillar(target, 20, Color.White, new Color(255, 225, 130), 420f, 36f);
+					session.GetParticleSystem()?.SpawnExplosionParticles(target, 14, new Color(255, 240, 180), 1.2f);
+					session.GetParticleSystem()?.SpawnShockwaveRing(target, 180f, new Color(255, 225, 130), 0.3f, 5f);
 
 					long damage = System.Math.Max(1L, player.E() * 2L);
 
@@ -517,8 +517,8 @@ internal static class AmbientEffects
 						{
 							// 32400 is 180 squared, matching the 180 radius of the shockwave ring
 							// drawn at the target.
-							if (enemy != null && enemy.b() && enemy.Lane < 0 && Vector2.DistanceSquared(enemy.Position, target) <= 32400f)
-								enemy.A(damage, EvvaBex.ElementType.Lightning, null, false, null, 1f, false, null, false);
+							if (enemy != null && enemy.IsAlive() && enemy.Lane < 0 && Vector2.DistanceSquared(enemy.Position, target) <= 32400f)
+								enemy.TakeHit(damage, EvvaBex.ElementType.Lightning, null, false, null, 1f, false, null, false);
 						}
 					}
 
@@ -543,15 +543,15 @@ internal static class AmbientEffects
 
 				if (blossomTimer <= 0f)
 				{
-					blossomTimer = 7f + (float)session.hhk.NextDouble() * 4f;
+					blossomTimer = 7f + (float)session.random.NextDouble() * 4f;
 					// tileMap is not null-checked on this path; the blossoms need the tile size.
 					float tileSize = tileMap.B();
 
-					for (int count = 3 + session.hhk.Next(3), i = 0; i < count; i++)
+					for (int count = 3 + session.random.Next(3), i = 0; i < count; i++)
 					{
-						double angle = session.hhk.NextDouble() * System.Math.PI * 2d;
+						double angle = session.random.NextDouble() * System.Math.PI * 2d;
 
-						App.Rendering.G.b(player.iyf + new Vector2((float)System.Math.Cos(angle), (float)System.Math.Sin(angle)) * ((2f + (float)session.hhk.NextDouble() * 4f) * tileSize), 1, 4f);
+						App.Rendering.BossController.QueueNovaA(player.iyf + new Vector2((float)System.Math.Cos(angle), (float)System.Math.Sin(angle)) * ((2f + (float)session.random.NextDouble() * 4f) * tileSize), 1, 4f);
 					}
 				}
 			}
@@ -588,9 +588,9 @@ internal static class AmbientEffects
 
 							// Each open neighbour has a 50% chance per cycle, so the bloom thins
 							// out instead of filling every tile.
-							if (session.hhk.NextDouble() > 0.5) continue;
+							if (session.random.NextDouble() > 0.5) continue;
 
-							App.Rendering.G.b(new Vector2(x * tileSize + tileSize / 2f, y * tileSize + tileSize / 2f), 0, 5f);
+							App.Rendering.BossController.QueueNovaA(new Vector2(x * tileSize + tileSize / 2f, y * tileSize + tileSize / 2f), 0, 5f);
 							spawned++;
 						}
 					}
@@ -600,8 +600,8 @@ internal static class AmbientEffects
 
 				if (spawned > 0)
 				{
-					session.hij.Add(StringTable.aeJ());
-					session.hik.Add(0f);
+					session.Messages.Add(StringTable.aeJ());
+					session.MessageTimes.Add(0f);
 				}
 			}
 		}
@@ -642,7 +642,7 @@ internal static class AmbientEffects
 				if (showPopup)
 				{
 					FloatingTextManager.Show(StringTable.aej(), StringTable.aeK(), player.iyf, new Color(170, 90, 255));
-					session.d()?.SpawnImplosion(player.iyf, 180f, 8, new Color(160, 85, 255));
+					session.GetParticleSystem()?.SpawnImplosion(player.iyf, 180f, 8, new Color(160, 85, 255));
 				}
 			}
 			else auraPushTimer = 0f;
@@ -669,7 +669,7 @@ internal static class AmbientEffects
 				if (showPopup && intensity > 0.4f)
 				{
 					FloatingTextManager.Show(StringTable.aek(), StringTable.aeL(), player.iyf, new Color(200, 230, 255));
-					session.d()?.SpawnParticles(player.iyf, 4, new Color(225, 240, 255), 0.4f);
+					session.GetParticleSystem()?.SpawnParticles(player.iyf, 4, new Color(225, 240, 255), 0.4f);
 				}
 			}
 			else coldPushTimer = 0f;
@@ -679,15 +679,15 @@ internal static class AmbientEffects
 		// Enemy regeneration: damaged enemies heal a share of their maximum health per second, starting three
 		// seconds after they were last hit.
 		//
-		if (modifiers.RegenPerSecond > 0f && session.hjc != null)
+		if (modifiers.RegenPerSecond > 0f && session.ActiveLevel != null)
 		{
-			double now = session.D().TotalSeconds;
+			double now = session.GetElapsedTime().TotalSeconds;
 
-			foreach (Enemy enemy in session.hjc.GetEnemies().Values)
+			foreach (Enemy enemy in session.ActiveLevel.GetEnemies().Values)
 			{
 				// The three-second check uses LastHitTime as the time of the last hit, so regeneration
 				// pauses while enemies are under attack.
-				if (enemy != null && enemy.b() && enemy.Lane < 0 && !enemy.IsVisible && enemy.A() < enemy.MaxHealth && (now - enemy.LastHitTime) >= 3.0)
+				if (enemy != null && enemy.IsAlive() && enemy.Lane < 0 && !enemy.IsVisible && enemy.get_Health() < enemy.MaxHealth && (now - enemy.LastHitTime) >= 3.0)
 				{
 					// Heals RegenPerSecond of maximum health per second through a per-enemy
 					// accumulator; healing is capped at MaxHealth.
@@ -698,7 +698,7 @@ internal static class AmbientEffects
 					if (heal > 0L)
 					{
 						enemy.RegenBuffer -= heal;
-						enemy.A(System.Math.Min(enemy.MaxHealth, enemy.A() + heal));
+						enemy.set_Health(System.Math.Min(enemy.MaxHealth, enemy.get_Health() + heal));
 					}
 				}
 			}
@@ -746,13 +746,13 @@ internal static class AmbientEffects
 	internal static void DrawAuraRings(SpriteBatch spriteBatch)
 	{
 		GameSession session = GameSession.GetInstance();
-		TileMap? tileMap = session.hja;
+		TileMap? tileMap = session.Grid;
 
-		if (!session.bR() || !BiomeData.IsSpecial()) return;
+		if (!session.HasActiveLayout() || !BiomeData.IsSpecial) return;
 
 		if (tileMap == null || !tileMap.n() || !IsoGrid.IsometricEnabled) return;
 
-		Texture2D? pixel = session.hiv?.A();
+		Texture2D? pixel = session.textures?.A();
 		Texture2D ring = GetAuraTexture(session.GraphicsDevice);
 
 		if (ring == null) return;
@@ -768,7 +768,7 @@ internal static class AmbientEffects
 		// edge onto the aura radius.
 		float scaleX = screenRadius / (0.78f * origin);
 		float scaleY = scaleX * 0.5660377f;
-		float breathe = 1f + 0.025f * System.MathF.Sin((float)session.D().TotalSeconds * 1.4f);
+		float breathe = 1f + 0.025f * System.MathF.Sin((float)session.GetElapsedTime().TotalSeconds * 1.4f);
 
 		spriteBatch.Draw(ring, screenCenter, null, Color.White, 0f, new Vector2(origin), new Vector2(scaleX * breathe, scaleY * breathe), SpriteEffects.None, 0f);
 
@@ -797,19 +797,19 @@ internal static class AmbientEffects
 	internal static void OnEnemyHit(Enemy enemy)
 	{
 		GameSession session = GameSession.GetInstance();
-		Modifiers? modifiers = BiomeData.CurrentBiome();
+		Modifiers? modifiers = BiomeData.CurrentBiome;
 
 		if (modifiers == null || enemy == null || enemy.Lane >= 0) return;
 
-		Caster player = session.hkj;
+		Caster player = session.player;
 
 		if (modifiers.RegenRatio > 0f && player != null && !player.z())
 			player.D(System.Math.Max(1L, (long)(player.c() * modifiers.RegenRatio)));
 
-		if (modifiers.ExplodesOnDeath && !enemy.aD() && session.hje && player != null && !player.z())
+		if (modifiers.ExplodesOnDeath && !enemy.IsFrozen() && session.levelLoaded && player != null && !player.z())
 		{
-			session.d()?.SpawnExplosionParticles(enemy.Position, 14, new Color(255, 110, 45), 1.3f);
-			session.d()?.SpawnShockwaveRing(enemy.Position, 200f, new Color(255, 90, 40), 0.35f, 5f);
+			session.GetParticleSystem()?.SpawnExplosionParticles(enemy.Position, 14, new Color(255, 110, 45), 1.3f);
+			session.GetParticleSystem()?.SpawnShockwaveRing(enemy.Position, 200f, new Color(255, 90, 40), 0.35f, 5f);
 
 			// 40000 is 200 squared, matching the 200 radius of the shockwave ring; the player
 			// takes half of BaseDamage.
@@ -817,7 +817,7 @@ internal static class AmbientEffects
 				player.A(System.Math.Max(1L, enemy.BaseDamage / 2L), null, null);
 		}
 
-		if (modifiers.HitsPerSpawn > 0 && session.hje && !enemy.aD() && !enemy.BK() && !enemy.IsAirborne && !enemy.IsVisibleToEnemies && !enemy.IsVisible)
+		if (modifiers.HitsPerSpawn > 0 && session.levelLoaded && !enemy.IsFrozen() && !enemy.GetIsBoss() && !enemy.IsAirborne && !enemy.IsVisibleToEnemies && !enemy.IsVisible)
 		{
 			// The counter is shared across all enemies, so every HitsPerSpawn qualifying hits in
 			// total spawn one enemy.
@@ -826,12 +826,12 @@ internal static class AmbientEffects
 				// The counter resets even if no enemy was spawned.
 				hitCounter = 0;
 
-				Enemy? spawned = session.hjc?.b(enemy);
+				Enemy? spawned = session.ActiveLevel?.b(enemy);
 
 				if (spawned != null)
 				{
-					session.d()?.SpawnUpwardParticles(enemy.Position, 10, new Color(170, 220, 255), 0.8f, 1f);
-					FloatingTextManager.Show($"{StringTable.ael()}{spawned.K()}", StringTable.aeM(), enemy.Position + new Vector2(0f, -60f), new Color(170, 220, 255), false, false, null, false, false, 1f, false, 0f);
+					session.GetParticleSystem()?.SpawnUpwardParticles(enemy.Position, 10, new Color(170, 220, 255), 0.8f, 1f);
+					FloatingTextManager.Show($"{StringTable.ael()}{spawned.get_Coins()}", StringTable.aeM(), enemy.Position + new Vector2(0f, -60f), new Color(170, 220, 255), false, false, null, false, false, 1f, false, 0f);
 				}
 			}
 		}
@@ -859,7 +859,7 @@ internal static class AmbientEffects
 /// <summary>Per-biome configuration of the ambient effects.</summary>
 internal sealed class Modifiers
 {
-	public U Behavior;
+	public BiomeKind Behavior;
 	public string DisplayName;
 	public string Summary;
 	public string Tag;
@@ -872,7 +872,7 @@ internal sealed class Modifiers
 	public string Caption;
 	public string Subtitle;
 	public App.Rendering.Kind Loot;
-	public u Trigger;
+	public WeatherType Trigger;
 	public string Label;
 	public Color? CoreColor;
 	public Color? GlowColor;

@@ -20,7 +20,7 @@ public static class FlareRenderer
 
         EnsureTexture();
 
-        float lsTime = (float)GameSession.GetInstance().D().TotalSeconds;
+        float lsTime = (float)GameSession.GetInstance().GetElapsedTime().TotalSeconds;
         // phase offsets the pulse per flare, so neighbouring flares do not throb in step.
         float lsNorm = 0.5f + 0.5f * (float)Math.Sin(lsTime * 2.4f + phase * 1.7f);
         // The size pulses by at most 3.5%; tint alpha ranges 0.3 to 0.38.

@@ -24,7 +24,7 @@ public static class GlowRenderer
         if (IsoGrid.ExternalProjectorEnabled)
         {
             Vector2 lvWorld = IsoGrid.ScreenToWorld(position.X, position.Y);
-            float lvTime = (float)GameSession.GetInstance().D().TotalSeconds;
+            float lvTime = (float)GameSession.GetInstance().GetElapsedTime().TotalSeconds;
             // The projector path pulses the radius directly with the raw sine (±5%), unlike the
             // screen path below, which remaps it to 0..1 first.
             ParticleRenderer.QueueRing(lvWorld, radius * (1f + 0.05f * (float)Math.Sin(lvTime * 3.2f)), Math.Max(6f, radius * 0.12f), Color.Lerp(color, Color.White, 0.35f) * 0.8f, 0f);
@@ -38,7 +38,7 @@ public static class GlowRenderer
         {
             // Isometric mode stretches the disc into an ellipse 424:240 wide to tall, scaled by √2
             // over the grid cell size, so the glow matches the projected footprint.
-            float lsSquashRatio = (float)Math.Sqrt(2.0) / GameSession.GetInstance().hja.B();
+            float lsSquashRatio = (float)Math.Sqrt(2.0) / GameSession.GetInstance().Grid.B();
             lsOuterA = radius * 424f * lsSquashRatio * 0.5f;
             lsOuterB = radius * 240f * lsSquashRatio * 0.5f;
         }
@@ -47,7 +47,7 @@ public static class GlowRenderer
             lsOuterA = lsOuterB = radius;
         }
 
-        float lsTime = (float)GameSession.GetInstance().D().TotalSeconds;
+        float lsTime = (float)GameSession.GetInstance().GetElapsedTime().TotalSeconds;
         // lsNorm runs 0..1, so the glow breathes between 100% and 105% of its size and the ring
         // alpha between 0.7 and 1.
         float lsNorm = 0.5f + 0.5f * (float)Math.Sin(lsTime * 3.2f);

@@ -248,12 +248,12 @@ public class Hero
 		Vigor = 0.1f;
 		Labels = new Dictionary<Texture2D, string>
 		{
-			{ GameSession.GetInstance().hiv.ap(), $"{StringTable.aEl()}{Energy}{StringTable.cp()}{MaxEnergy}" },
-			{ GameSession.GetInstance().hiv.aP(), $"{StringTable.aEM()}{Reserve}" },
-			{ GameSession.GetInstance().hiv.aq(), $"{StringTable.aEm()}{attackCooldown}" },
-			{ GameSession.GetInstance().hiv.aR(), $"{StringTable.aEN()}{Vigor * 100f}" },
-			{ GameSession.GetInstance().hiv.ao(), $"{StringTable.aEn()}{Strength}" },
-			{ GameSession.GetInstance().hiv.aQ(), $"{StringTable.aEO()}{Wealth}" }
+			{ GameSession.GetInstance().textures.ap(), $"{StringTable.aEl()}{Energy}{StringTable.cp()}{MaxEnergy}" },
+			{ GameSession.GetInstance().textures.aP(), $"{StringTable.aEM()}{Reserve}" },
+			{ GameSession.GetInstance().textures.aq(), $"{StringTable.aEm()}{attackCooldown}" },
+			{ GameSession.GetInstance().textures.aR(), $"{StringTable.aEN()}{Vigor * 100f}" },
+			{ GameSession.GetInstance().textures.ao(), $"{StringTable.aEn()}{Strength}" },
+			{ GameSession.GetInstance().textures.aQ(), $"{StringTable.aEO()}{Wealth}" }
 		};
 	}
 
@@ -279,7 +279,7 @@ public class Hero
 
 	public void HandleInput(KeyboardState keyboard, GameTime gameTime)
 	{
-		if (!GameSession.GetInstance().hjv.d() && !GameSession.GetInstance().hjv.k() && (GameSession.GetInstance().hnp == null || !GameSession.GetInstance().hnp.h() || !GameSession.GetInstance().hnp.c(ScaledMouse.GetScaledState().Position)))
+		if (!GameSession.GetInstance().Board.d() && !GameSession.GetInstance().Board.k() && (GameSession.GetInstance().Actions == null || !GameSession.GetInstance().Actions.h() || !GameSession.GetInstance().Actions.c(ScaledMouse.GetScaledState().Position)))
 		{
 			// The cooldown starts when the dash starts, so with dashDuration 0.1 and dashCooldown
 			// 1 there are 0.9 s between the end of one dash and the next.
@@ -362,12 +362,12 @@ public class Hero
 		KeyboardState keyboard = Keyboard.GetState();
 		// Blanks the keyboard state so HandleInput and movement see no keys. Only the first branch
 		// also drops the click destination.
-		if (GameSession.GetInstance().q() || GameSession.GetInstance().bR())
+		if (GameSession.GetInstance().q() || GameSession.GetInstance().HasActiveLayout())
 		{
 			keyboard = default(KeyboardState);
 			destination = null;
 		}
-		else if (GameSession.GetInstance().hju != null && !GameSession.GetInstance().hju.b())
+		else if (GameSession.GetInstance().Camera2 != null && !GameSession.GetInstance().Camera2.b())
 		{
 			keyboard = default(KeyboardState);
 		}
@@ -483,10 +483,10 @@ public class Hero
 		MouseState mouseState = ScaledMouse.GetScaledState();
 		if (mouseState.LeftButton == ButtonState.Pressed)
 		{
-			GameSession.GetInstance().hjv.k();
+			GameSession.GetInstance().Board.k();
 		}
-		TileMap map = GameSession.GetInstance().hja;
-		if (GameSession.GetInstance().hig != null || map == null)
+		TileMap map = GameSession.GetInstance().Grid;
+		if (GameSession.GetInstance().ActiveDialog != null || map == null)
 		{
 			Position = next;
 		}
@@ -644,7 +644,7 @@ public class Hero
 		int margin = 40;
 		long currentEnergy = Energy;
 		long currentMaxEnergy = MaxEnergy;
-		int screenWidth = GameSession.GetInstance().Width;
+		int screenWidth = GameSession.GetInstance().ScreenWidth;
 		// Clamped so an energy value above the maximum, or below zero, can't overdraw or invert
 		// the bar.
 		float fill = MathHelper.Clamp((float)currentEnergy / (float)currentMaxEnergy, 0f, 1f);
@@ -667,7 +667,7 @@ public class Hero
 		{
 			// If the cursor maps exactly onto Position, the aim falls back to facing right so
 			// Normalize gets a nonzero vector.
-			Vector2 aim = GameSession.GetInstance().hju.b(ScaledMouse.GetScaledState().Position.ToVector2()) - Position;
+			Vector2 aim = GameSession.GetInstance().Camera2.b(ScaledMouse.GetScaledState().Position.ToVector2()) - Position;
 			if (aim == Vector2.Zero)
 			{
 				aim = new Vector2(1f, 0f);
@@ -694,7 +694,7 @@ public class Hero
 			// which perks raise through RefreshStats.
 			Vector2 spawn = new Vector2(Position.X + (float)(Width / 2), Position.Y + (float)(Height / 2));
 			projectiles.Add(new Projectile(spawn, aim, 1100f, 5500f, Reserve, projectileTexture, null));
-			GameSession.GetInstance().hig?.A(spawn, aim, Reserve);
+			GameSession.GetInstance().ActiveDialog?.A(spawn, aim, Reserve);
 			isAttacking = true;
 			currentAnimation.Restart();
 			attackTimer = attackCooldown;
@@ -713,7 +713,7 @@ public class Hero
 		}
 	}
 
-	public bool AddItem(ItemDefinition item)
+	public bool AddItem(global::Items.ItemDefinition item)
 	{
 		// The 50 matches MaxItems.
 		if (Items.Count >= 50)
@@ -724,7 +724,7 @@ public class Hero
 		return true;
 	}
 
-	public bool TryAddItem(ItemDefinition item)
+	public bool TryAddItem(global::Items.ItemDefinition item)
 	{
 		if (Items.Count >= 50)
 		{
@@ -769,7 +769,7 @@ public class Hero
 		attackCooldown = 0.3f;
 		foreach (IItem item in Perks)
 		{
-			Reserve += item.Weight;
+			Reserve += (long)item.Weight;
 			Vigor += item.Value;
 			Strength += item.MaxStack;
 			MaxEnergy += item.Durability;
@@ -783,12 +783,12 @@ public class Hero
 		// call or the constructor.
 		Labels = new Dictionary<Texture2D, string>
 		{
-			{ GameSession.GetInstance().hiv.ap(), $"{StringTable.aEl()}{Energy}{StringTable.cp()}{MaxEnergy}" },
-			{ GameSession.GetInstance().hiv.aP(), $"{StringTable.aEM()}{Reserve}" },
-			{ GameSession.GetInstance().hiv.aq(), $"{StringTable.aEm()}{attackCooldown}" },
-			{ GameSession.GetInstance().hiv.aR(), $"{StringTable.aEN()}{Vigor * 100f}" },
-			{ GameSession.GetInstance().hiv.ao(), $"{StringTable.aEn()}{Strength}" },
-			{ GameSession.GetInstance().hiv.aQ(), $"{StringTable.aEO()}{Wealth}" }
+			{ GameSession.GetInstance().textures.ap(), $"{StringTable.aEl()}{Energy}{StringTable.cp()}{MaxEnergy}" },
+			{ GameSession.GetInstance().textures.aP(), $"{StringTable.aEM()}{Reserve}" },
+			{ GameSession.GetInstance().textures.aq(), $"{StringTable.aEm()}{attackCooldown}" },
+			{ GameSession.GetInstance().textures.aR(), $"{StringTable.aEN()}{Vigor * 100f}" },
+			{ GameSession.GetInstance().textures.ao(), $"{StringTable.aEn()}{Strength}" },
+			{ GameSession.GetInstance().textures.aQ(), $"{StringTable.aEO()}{Wealth}" }
 		};
 	}
 }

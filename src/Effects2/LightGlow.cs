@@ -24,7 +24,7 @@ public static class LightGlow
         if (IsoGrid.ExternalProjectorEnabled)
         {
             Vector2 wp = IsoGrid.ScreenToWorld(center.X, center.Y);
-            float tt = (float)GameSession.GetInstance().D().TotalSeconds;
+            float tt = (float)GameSession.GetInstance().GetElapsedTime().TotalSeconds;
             Color cp = Color.Lerp(color, Color.White, 0.15f);
             ParticleRenderer.QueueRing(wp, radius, 9f, cp * (0.55f + 0.1f * (float)Math.Sin((double)(tt * 2.1f))), 0.12f);
             // Fraction 0..1 through the current pulse period, so the wave restarts every 3.4
@@ -39,7 +39,7 @@ public static class LightGlow
         GetDiscHalfSize(radius, out float halfW, out float halfH);
         color = Color.Lerp(color, Color.White, 0.15f);
         Color ringColor = Color.Lerp(color, Color.White, 0.35f);
-        float time = (float)GameSession.GetInstance().D().TotalSeconds;
+        float time = (float)GameSession.GetInstance().GetElapsedTime().TotalSeconds;
         float breathe = 0.5f + 0.5f * (float)Math.Sin((double)(time * 2.1f));
         DrawDisc(sb, haloTexture, center, halfW, halfH, color * 0.17f);
         DrawDisc(sb, ringTexture, center, halfW, halfH, ringColor * (0.34f + 0.1f * breathe));
@@ -82,7 +82,7 @@ public static class LightGlow
         {
             // The iso diamond footprint (424x240 per tile) gives an elliptical disc; sqrt(2) over
             // the divisor sets the size per radius unit.
-            float s = (float)Math.Sqrt(2.0) / GameSession.GetInstance().hja.B();
+            float s = (float)Math.Sqrt(2.0) / GameSession.GetInstance().Grid.B();
             halfW = radius * 424f * s * 0.5f;
             halfH = radius * 240f * s * 0.5f;
             return;

@@ -238,7 +238,7 @@ namespace Effects2
                 return;
             }
 
-            float time = GameSession.GetInstance() != null ? (float)GameSession.GetInstance().D().TotalSeconds : 0f;
+            float time = GameSession.GetInstance() != null ? (float)GameSession.GetInstance().GetElapsedTime().TotalSeconds : 0f;
             float pulse = (float)((Math.Sin(time * 2f) * 0.5) + 0.5);
             float glow = 0.12f + (pulse * 0.08f);
             Rectangle outerGlow = glowArea;
@@ -263,7 +263,7 @@ namespace Effects2
 
             if (GameSession.GetInstance()?.hia != null)
             {
-                SpriteFont font = GameSession.GetInstance().hia;
+                SpriteFont font = GameSession.GetInstance().Font;
                 string title = StringTable.abw();
                 if (IsExpanded)
                 {
@@ -344,7 +344,7 @@ namespace Effects2
             {
                 if (GameSession.GetInstance()?.hia != null)
                 {
-                    SpriteFont hintFont = GameSession.GetInstance().hia;
+                    SpriteFont hintFont = GameSession.GetInstance().Font;
                     float hintScale = 0.6f;
                     Vector2 hintSize = hintFont.MeasureString(StringTable.aby()) * hintScale;
                     Vector2 hintPosition = new Vector2(panel.X + ((panel.Width - hintSize.X) / 2f), panel.Bottom - hintSize.Y - 4f);
@@ -362,15 +362,15 @@ namespace Effects2
             spriteBatch.Draw(pixel, new Rectangle(legendX + ((legendSize + legendGap) * 2), legendY - legendSize, legendSize, legendSize), hazardColor);
             if (GameSession.GetInstance() != null && GameSession.GetInstance().w() && combatMeter != null)
             {
-                if (GameSession.GetInstance().hia != null)
+                if (GameSession.GetInstance().Font != null)
                 {
                     // The meter is reloaded with the session font every frame it is shown, so it
                     // follows font changes made after SetFont.
-                    combatMeter.Load(pixel, GameSession.GetInstance().hia);
+                    combatMeter.Load(pixel, GameSession.GetInstance().Font);
                 }
 
                 Rectangle meterArea = new Rectangle((int)position.X, (int)position.Y, panelWidth, panelHeight);
-                combatMeter.Draw(spriteBatch, meterArea, GameSession.GetInstance().hid, GameSession.GetInstance().hie);
+                combatMeter.Draw(spriteBatch, meterArea, GameSession.GetInstance().ScreenWidth, GameSession.GetInstance().ScreenHeight);
             }
         }
 
@@ -381,7 +381,7 @@ namespace Effects2
             int size = Math.Max(2, (int)(tileWidth * 0.45f));
             foreach (Enemy enemy in enemies.Values)
             {
-                if (enemy != null && enemy.b())
+                if (enemy != null && enemy.IsAlive())
                 {
                     float tileX = enemy.Position.X / map.B();
                     float tileY = enemy.Position.Y / map.B();
@@ -453,7 +453,7 @@ namespace Effects2
             float bucketSize = map.B() * 4f;
             foreach (Enemy enemy in enemies.Values)
             {
-                if (enemy != null && enemy.G())
+                if (enemy != null && enemy.get_IsEngaged())
                 {
                     Point key = new Point((int)(enemy.Position.X / bucketSize), (int)(enemy.Position.Y / bucketSize));
                     // For a missing key, TryGetValue leaves a default tuple, with count 0 and zero
@@ -518,9 +518,9 @@ namespace Effects2
 
             // -999 serves as the team when no hjb exists. Targets are only considered for
             // buildings whose lqo matches the team.
-            int team = session.hjb != null ? session.hjb.A() : -999;
-            Texture2D icon = session.hiv?.am();
-            foreach (Building building in session.hmr.Values)
+            int team = session.LocalPlayer != null ? session.LocalPlayer.A() : -999;
+            Texture2D icon = session.textures?.am();
+            foreach (Building building in session.BuildingsByCell.Values)
             {
                 if (building.W() && building.lqo == team && building.lro.HasValue)
                 {
@@ -564,9 +564,9 @@ namespace Effects2
                 return;
             }
 
-            int team = session.hjb != null ? session.hjb.A() : -999;
+            int team = session.LocalPlayer != null ? session.LocalPlayer.A() : -999;
             drawnTargets.Clear();
-            foreach (Building building in session.hmr.Values)
+            foreach (Building building in session.BuildingsByCell.Values)
             {
                 if (building.W() && building.lqo == team && building.lro.HasValue)
                 {
@@ -625,7 +625,7 @@ namespace Effects2
             float tileX = MathHelper.Clamp(caster.iyf.X / map.B(), 0f, map.A());
             float tileY = MathHelper.Clamp(caster.iyf.Y / map.B(), 0f, map.a());
             Vector2 marker = ToMinimap(tileX, tileY);
-            float pulse = (float)((Math.Sin((float)GameSession.GetInstance().D().TotalSeconds * 5f) * 0.5) + 0.5);
+            float pulse = (float)((Math.Sin((float)GameSession.GetInstance().GetElapsedTime().TotalSeconds * 5f) * 0.5) + 0.5);
             Color color = new Color(90, 220, 255);
             int size = Math.Max(5, (int)(tileSize * 1.3f));
             int glowSize = (int)((size * 1.5f) + (pulse * 3f));
@@ -640,7 +640,7 @@ namespace Effects2
             tileX = MathHelper.Clamp(tileX, 0f, map.A());
             tileY = MathHelper.Clamp(tileY, 0f, map.a());
             Vector2 marker = ToMinimap(tileX, tileY);
-            float pulse = (float)((Math.Sin((GameSession.GetInstance() != null ? (float)GameSession.GetInstance().D().TotalSeconds : 0f) * 4f) * 0.5) + 0.5);
+            float pulse = (float)((Math.Sin((GameSession.GetInstance() != null ? (float)GameSession.GetInstance().GetElapsedTime().TotalSeconds : 0f) * 4f) * 0.5) + 0.5);
             int size = Math.Max(5, (int)(tileSize * 1.3f));
             Rectangle rectangle = new Rectangle((int)(marker.X - (size / 2)), (int)(marker.Y - (size / 2)), size, size);
             int glowSize = (int)((size * 1.5f) + (pulse * 3f));
@@ -659,7 +659,7 @@ namespace Effects2
                 return;
             }
 
-            foreach (Building building in GameSession.GetInstance().hmr.Values)
+            foreach (Building building in GameSession.GetInstance().BuildingsByCell.Values)
             {
                 if (building.W())
                 {
@@ -674,7 +674,7 @@ namespace Effects2
                     // pulsing gold outline.
                     if (IsExpanded && GameSession.GetInstance() != null && GameSession.GetInstance().a(building))
                     {
-                        float highlight = (float)((Math.Sin((float)GameSession.GetInstance().D().TotalSeconds * 4f) * 0.5) + 0.5);
+                        float highlight = (float)((Math.Sin((float)GameSession.GetInstance().GetElapsedTime().TotalSeconds * 4f) * 0.5) + 0.5);
                         Rectangle highlightRect = rectangle;
                         highlightRect.Inflate(2 + (int)(highlight * 2f), 2 + (int)(highlight * 2f));
                         spriteBatch.Draw(pixel, highlightRect, Color.Gold * (0.45f + (highlight * 0.25f)));
@@ -687,7 +687,7 @@ namespace Effects2
                     Color color = isSpecial ? isAuto ? autoSpecialBuildingColor : specialBuildingColor : isAuto ? autoBuildingColor : buildingColor;
                     if (isSpecial)
                     {
-                        float pulse = (float)((Math.Sin((GameSession.GetInstance() != null ? (float)GameSession.GetInstance().D().TotalSeconds : 0f) * 3f) * 0.5) + 0.5);
+                        float pulse = (float)((Math.Sin((GameSession.GetInstance() != null ? (float)GameSession.GetInstance().GetElapsedTime().TotalSeconds : 0f) * 3f) * 0.5) + 0.5);
                         Rectangle glowRect = rectangle;
                         glowRect.Inflate(2 + (int)(pulse * 2f), 2 + (int)(pulse * 2f));
                         spriteBatch.Draw(pixel, glowRect, color * (0.3f + (pulse * 0.2f)));
@@ -705,7 +705,7 @@ namespace Effects2
                 return;
             }
 
-            float pulse = (float)((Math.Sin((GameSession.GetInstance() != null ? (float)GameSession.GetInstance().D().TotalSeconds : 0f) * 2.5) * 0.5) + 0.5);
+            float pulse = (float)((Math.Sin((GameSession.GetInstance() != null ? (float)GameSession.GetInstance().GetElapsedTime().TotalSeconds : 0f) * 2.5) * 0.5) + 0.5);
             foreach (KeyValuePair<Point, Rectangle> keyValuePair in map.jxj)
             {
                 Vector2 marker = ToMinimap(keyValuePair.Key.X + 0.5f, keyValuePair.Key.Y + 0.5f);
@@ -727,7 +727,7 @@ namespace Effects2
                 return;
             }
 
-            foreach (LootBeacon loot in GameSession.GetInstance().hmh)
+            foreach (LootBeacon loot in GameSession.GetInstance().Rewards)
             {
                 if (!loot.IsExpired)
                 {
@@ -768,7 +768,7 @@ namespace Effects2
                     Rectangle rectangle = new Rectangle((int)(marker.X - (size / 2)), (int)(marker.Y - (size / 2)), size, size);
                     // This pulse swings from 0.2 to 1.0. Loot markers therefore fade but never
                     // fully vanish.
-                    float pulse = 0.6f + (0.4f * (float)Math.Sin(GameSession.GetInstance().D().TotalSeconds * 4.0));
+                    float pulse = 0.6f + (0.4f * (float)Math.Sin(GameSession.GetInstance().GetElapsedTime().TotalSeconds * 4.0));
                     spriteBatch.Draw(pixel, new Rectangle(rectangle.X - 3, rectangle.Y - 3, rectangle.Width + 6, rectangle.Height + 6), color * (0.2f * pulse));
                     spriteBatch.Draw(pixel, new Rectangle(rectangle.X - 1, rectangle.Y - 1, rectangle.Width + 2, rectangle.Height + 2), color * (0.4f * pulse));
                     spriteBatch.Draw(pixel, rectangle, color * pulse);

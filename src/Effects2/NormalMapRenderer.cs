@@ -133,9 +133,9 @@ namespace Effects2
 			Rectangle bounds = camera.GetVisibleBounds();
 			IsoGrid.GetTileBounds(bounds, out var minX, out var minY, out var maxX, out var maxY);
 			int startX = System.Math.Max(0, minX);
-			int endX = System.Math.Min(map.Width - 1, maxX);
+			int endX = System.Math.Min(map.Width() - 1, maxX);
 			int startY = System.Math.Max(0, minY);
-			int endY = System.Math.Min(map.Height - 1, maxY);
+			int endY = System.Math.Min(map.Height() - 1, maxY);
 			spriteBatch.Begin(SpriteSortMode.Deferred, BlendState.AlphaBlend, SamplerState.PointClamp, null, null, null, camera.Transform);
 			for (int x = startX; x <= endX; x++)
 			{
@@ -145,7 +145,7 @@ namespace Effects2
 					// keep the flat normal for this frame.
 					if (map.Walls[x, y] == 0 && (int)map.Floors[x, y] != 0 && IsoGrid.IsTileVisible(x, y, bounds))
 					{
-						Texture2D albedo = map.GetFloorTexture(x, y);
+						Texture2D albedo = map.GetCellTexture(x, y);
 						Texture2D texture = GetNormalMap(albedo);
 						if (texture != null)
 						{

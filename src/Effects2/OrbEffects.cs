@@ -97,19 +97,19 @@ namespace Effects2
         public static void Update(float elapsedTimeInSeconds)
         {
             var game = GameSession.GetInstance();
-            if (!game.bR())
+            if (!game.HasActiveLayout())
             {
                 if (SupersonicProjectiles.Count > 0) { Reset(); }
                 return;
             }
-            var arena = game.hja;
-            var battle = game.hkj;
-            var particles = game.d();
+            var arena = game.Grid;
+            var battle = game.player;
+            var particles = game.GetParticleSystem();
             Vector2 arenaCenter = arena.o();
             float arenaRadius = arena.P();
-            Random rng = game.hhk;
-            bool biomeAllows = BiomeData.CurrentBiome() == null || BiomeData.CurrentKind == BiomeKind.Standard;
-            if (game.hje && !BattleRules.a() && biomeAllows)
+            Random rng = game.random;
+            bool biomeAllows = BiomeData.CurrentBiome == null || BiomeData.CurrentKind == BiomeKind.Standard;
+            if (game.levelLoaded && !BattleRules.a() && biomeAllows)
             {
                 SupersonicSpawnTimer -= elapsedTimeInSeconds;
                 if (SupersonicSpawnTimer <= 0f)
@@ -128,7 +128,7 @@ namespace Effects2
                     direction.Normalize();
                     // Speed is twice the session value with a floor of 300, so at least 600 units
                     // per second; 430 is used when none is set.
-                    float speed = 2f * Math.Max(300f, (float)(game.hjc?.ksq ?? 430));
+                    float speed = 2f * Math.Max(300f, (float)(game.ActiveLevel?.ksq ?? 430));
                     OrbKind kind = (OrbKind)rng.Next(3);
                     SupersonicProjectiles.Add(new Orb
                     {
@@ -155,8 +155,8 @@ namespace Effects2
                     }
                     // The two lists are appended together so the message and its timer stay at
                     // matching indices.
-                    game.hij.Add(announcement);
-                    game.hik.Add(0f);
+                    game.Messages.Add(announcement);
+                    game.MessageTimes.Add(0f);
                 }
             }
 
@@ -189,18 +189,18 @@ namespace Effects2
                     Color hit = MainColor(orb.Kind);
                     particles?.SpawnShockwaveRing(battle.iyf, 300f, hit, 0.5f, 9f);
                     particles?.SpawnGlowingExplosionParticles(battle.iyf, 24, hit, 1.4f);
-                    game.hju?.A(8f, 0.35f);
+                    game.Camera2?.A(8f, 0.35f);
                     if (!battle.W())
                     {
                         if (BiomeData.CurrentKind == BiomeKind.Standard)
                         {
-                            battle.A(Math.Max(1L, game.hjc?.ksr ?? 1L), 3f);
+                            battle.A(Math.Max(1L, game.ActiveLevel?.ksr ?? 1L), 3f);
                         }
                         switch (orb.Kind)
                         {
                             case OrbKind.Flame:
-                                battle.A(Math.Max(1L, (game.hjc?.ksr ?? 1L) * 3L), null, (Building)null);
-                                battle.A(Math.Max(1L, game.hjc?.ksr ?? 1L), 2f);
+                                battle.A(Math.Max(1L, (game.ActiveLevel?.ksr ?? 1L) * 3L), null, (Building)null);
+                                battle.A(Math.Max(1L, game.ActiveLevel?.ksr ?? 1L), 2f);
                                 break;
                             case OrbKind.Ice:
                                 battle.E(3f);
@@ -274,7 +274,7 @@ namespace Effects2
         public static void Draw(SpriteBatch batch)
         {
             if (SupersonicProjectiles.Count == 0) { return; }
-            if (GameSession.GetInstance().hiv.A() == null) { return; }
+            if (GameSession.GetInstance().textures.A() == null) { return; }
             foreach (var orb in SupersonicProjectiles)
             {
                 Vector2 center = IsoGrid.IsometricEnabled ? IsoGrid.WorldToScreen(orb.Position.X, orb.Position.Y) : orb.Position;

@@ -266,7 +266,7 @@ namespace Effects2 {
 			this.peer.RemoveConnectionListener(this.connectedHandler);
 			this.peer.RemovePeerLeftListener(this.peerLeftHandler);
 			try {
-				PlayerSession.GetGame().hjc?.K();
+				PlayerSession.GetGame().ActiveLevel?.K();
 			} catch {
 			}
 			OrbitalEffects.LoadHalos(StringTable.t());
@@ -511,7 +511,7 @@ namespace Effects2 {
 			this.SendState(elapsed);
 		}
 		private void UpdateLobby(GameTime gameTime, double elapsed) {
-			Caster local = PlayerSession.GetGame().hkj;
+			Caster local = PlayerSession.GetGame().player;
 			// The local player's state is shared every 0.1s while they are alive and not
 			// Secondary. When sharing stops, one reliable hidden snapshot follows, so the peer is
 			// sure to remove the ghost.
@@ -547,8 +547,8 @@ namespace Effects2 {
 			Caster local = game.Q();
 			byte heroClassId = (local != null) ? (byte)local.B() : byte.MaxValue;
 			int seed = local?.N() ?? 1;
-			int level = game.Cr();
-			int rounds = game.hxa;
+			int level = game.stage();
+			int rounds = game.MaxLives;
 			byte role = (byte)this.GetRole();
 			// The summary is only used to detect changes and is never sent. It has to cover every
 			// field written below, or a change would go unsent.
@@ -623,7 +623,7 @@ namespace Effects2 {
 					return;
 				}
 				bool wasKnown = this.remote.HasSnapshot;
-				this.remote.Name = GameSession.F(reader.GetString(64));
+				this.remote.Name = GameSession.StripNonPrintable(reader.GetString(64));
 				if (string.IsNullOrWhiteSpace(this.remote.Name)) {
 					this.remote.Name = StringTable.agh();
 				}
@@ -784,12 +784,12 @@ namespace Effects2 {
 				break;
 			case MsgBanner:
 				if (this.Hero() != null) {
-					string text = GameSession.F(reader.GetString(64));
+					string text = GameSession.StripNonPrintable(reader.GetString(64));
 					var color = new Color((int)reader.GetByte(), (int)reader.GetByte(), (int)reader.GetByte());
 					if (text.Length > 0) {
 						FloatingTextManager.Show(StringTable.Wh() + NoSlot.ToString(), text, this.Hero().jpu + new Vector2(0f, -150f), color, false, false, null, false, false, 1f, false, 0f);
 					}
-					ParticleSystem particles = PlayerSession.GetGame().d();
+					ParticleSystem particles = PlayerSession.GetGame().GetParticleSystem();
 					particles?.SpawnGlowingSpiralParticles(this.Hero().jpu, 12, color, 1.1f);
 					particles?.SpawnUpwardParticles(this.Hero().jpu, 12, color, 1.4f, 1f);
 				}
@@ -810,7 +810,7 @@ namespace Effects2 {
 			case MsgDamage: {
 				long damage = reader.GetLong();
 				if (this.State() == MatchState.Running && damage > 0L) {
-					Caster local = PlayerSession.GetGame().hkj;
+					Caster local = PlayerSession.GetGame().player;
 					if (local != null && !local.z()) {
 						// Incoming damage is capped at 2^61-1 before it is scaled, so the double
 						// product stays well inside the long range. Any positive amount lands at
@@ -825,7 +825,7 @@ namespace Effects2 {
 				float amount = reader.GetFloat();
 				float duration = reader.GetFloat();
 				if (this.State() == MatchState.Running) {
-					Caster local = PlayerSession.GetGame().hkj;
+					Caster local = PlayerSession.GetGame().player;
 					if (local != null && !local.z()) {
 						if (kind == 0) {
 							local.a(MathHelper.Clamp(amount, 0.05f, 0.6f), MathHelper.Clamp(duration, 0.2f, 3f));
@@ -875,13 +875,13 @@ namespace Effects2 {
 			this.resultText = StringTable.t();
 			this.lastSnapshotTime = this.clock;
 			game.g(this.IsHost());
-			Vector2 spawn = game.hja.E(!this.IsHost());
+			Vector2 spawn = game.Grid.E(!this.IsHost());
 			EvvaBex.HeroClass heroClass = System.Enum.IsDefined(typeof(EvvaBex.HeroClass), (int)this.remote.HeroClassId) ? ((EvvaBex.HeroClass)((int)this.remote.HeroClassId)) : default(EvvaBex.HeroClass);
 			this.SetHero(new HeroActor(heroClass, spawn, NoSlot) { jqk = true });
 			// Health 1/1 is a placeholder until the first snapshot arrives.
 			this.Hero().ApplyState(spawn, false, 0, false, 1L, 1L, 0L, this.remote.Seed, false);
-			game.hjc?.K();
-			this.opponent = game.hjc?.a(spawn);
+			game.ActiveLevel?.K();
+			this.opponent = game.ActiveLevel?.a(spawn);
 			this.SetState(MatchState.Countdown);
 			this.phaseTimer = CountdownSeconds;
 			PlayerSession.Log(StringTable.agM() + this.remote.Name + StringTable.agm());
@@ -909,10 +909,10 @@ namespace Effects2 {
 				if (this.phaseTimer <= 0f) {
 					this.SetState(MatchState.Running);
 					this.phaseTimer = MatchSeconds;
-					Caster local = game.hkj;
+					Caster local = game.player;
 					if (local != null) {
 						FloatingTextManager.Show(StringTable.agN(), StringTable.agn(), local.iyf + new Vector2(0f, -260f), new Color(255, 90, 70), false, false, null, false, false, 2.8f, false, 0f);
-						game.d()?.SpawnShockwaveRing(local.iyf, 520f, new Color(255, 90, 70), 0.7f, 14f);
+						game.GetParticleSystem()?.SpawnShockwaveRing(local.iyf, 520f, new Color(255, 90, 70), 0.7f, 14f);
 					}
 				}
 				break;
@@ -952,7 +952,7 @@ namespace Effects2 {
 				// and a gap under 1% is a draw. Example: 0.50 vs 0.495 is a draw, while 0.50 vs
 				// 0.48 goes to the host.
 				if (this.IsHost() && this.State() == MatchState.Running && this.phaseTimer <= 0f) {
-					Caster local = game.hkj;
+					Caster local = game.player;
 					double ownRatio = (local != null && local.c() > 0L) ? ((double)local.D() / (double)local.c()) : 0.0;
 					double otherRatio = (this.Hero() != null && this.Hero().jpx > 0L) ? ((double)this.Hero().jpw / (double)this.Hero().jpx) : 0.0;
 					this.ReportResult((Math.Abs(ownRatio - otherRatio) < 0.01) ? ResultDraw : ((ownRatio >= otherRatio) ? ResultHost : ResultGuest));
@@ -991,7 +991,7 @@ namespace Effects2 {
 				this.SetSecondScore(this.SecondScore() + 1);
 			}
 			this.lostLast = lost;
-			PlayerSession.GetGame().hjc?.K();
+			PlayerSession.GetGame().ActiveLevel?.K();
 			this.opponent = null;
 			this.pendingDamage = 0L;
 			this.resultText = (won ? StringTable.cK() : (lost ? StringTable.ago() : StringTable.agO()));
@@ -1007,7 +1007,7 @@ namespace Effects2 {
 			PlayerSession.Log(message);
 			Caster local = PlayerSession.GetGame().Q();
 			if (local != null) {
-				PlayerSession.GetGame().d()?.SpawnShockwaveRing(local.iyf, 620f, this.resultColor, 0.8f, 16f);
+				PlayerSession.GetGame().GetParticleSystem()?.SpawnShockwaveRing(local.iyf, 620f, this.resultColor, 0.8f, 16f);
 			}
 			this.SetState(MatchState.Finished);
 			this.phaseTimer = ResultSeconds;
@@ -1015,7 +1015,7 @@ namespace Effects2 {
 		private void FinishRound() {
 			this.SetState(MatchState.Waiting);
 			this.SetHero(null);
-			PlayerSession.GetGame().hjc?.K();
+			PlayerSession.GetGame().ActiveLevel?.K();
 			this.opponent = null;
 			PlayerSession.GetGame().H(this.lostLast);
 			this.lostLast = false;

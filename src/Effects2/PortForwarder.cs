@@ -21,7 +21,7 @@ internal class PortForwarder
                 StringTable.GetString6717());
             // Each log line gets a matching timer starting at zero; the two lists must grow
             // together.
-            GameSession.GetInstance().LogLineTimers.Add(0f);
+            GameSession.GetInstance().MessageTimes.Add(0f);
             return true;
         }
         catch (Exception ex)
@@ -29,7 +29,7 @@ internal class PortForwarder
             // Any failure, including no UPnP device found, is logged and reported as false rather
             // than thrown.
             network.GetLogLines().Add(StringTable.GetString6718() + ex.Message + StringTable.GetPortMapFailedSuffix());
-            GameSession.GetInstance().LogLineTimers.Add(0f);
+            GameSession.GetInstance().MessageTimes.Add(0f);
             return false;
         }
     }

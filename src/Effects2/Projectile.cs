@@ -88,7 +88,7 @@ internal class Projectile
     public Building TargetBuilding { get; set; }
     public Seeker TargetSeeker { get; set; }
     public Caster TargetCaster { get; set; }
-    public Hero TargetHero { get; set; }
+    public global::Core.Hero TargetHero { get; set; }
     public bool IsBeam { get; set; }
     public bool BeamIgnoresWalls { get; set; }
 
@@ -146,7 +146,7 @@ internal class Projectile
 
             foreach (Enemy enemy in enemies)
             {
-                if (CanHit(enemy) && arcBounds.Intersects(enemy.Bounds))
+                if (CanHit(enemy) && arcBounds.Intersects(enemy.GetBounds()))
                 {
                     // The first overlap only triggers the blast. Every enemy within TurnRate of
                     // the shell is then hit, including the one that overlapped.
@@ -172,7 +172,7 @@ internal class Projectile
         {
             // The element colour wins over the per-building colour; the colour is still chosen
             // once the beam has fired, so alternating beams keep flickering while they fade.
-            Color baseColor = Tint.Element != ElementType.None ? ElementSpread.ElementColor(Tint.Element) : ColorForBuilding(Tint.Name);
+            Color baseColor = Tint.Element() != ElementType.None ? ElementSpread.ElementColor(Tint.Element()) : ColorForBuilding(Tint.Name);
             Color altColor = Tint.AltColor;
             Color beamColor;
 
@@ -229,7 +229,7 @@ internal class Projectile
             {
                 if (CanHit(enemy))
                 {
-                    float distance = RaycastRectangle(beamStart, Direction, enemy.Bounds, 2f, Range);
+                    float distance = RaycastRectangle(beamStart, Direction, enemy.GetBounds(), 2f, Range);
                     if (distance < enemyDistance)
                     {
                         enemyDistance = distance;
@@ -359,17 +359,17 @@ internal class Projectile
             // while iterating.
             for (int i = enemies.Count - 1; i >= 0; i--)
             {
-                if (!enemies[i].IsAlive)
+                if (!enemies[i].IsAlive())
                 {
                     enemies.RemoveAt(i);
                 }
-                else if (CanHit(enemies[i]) && bounds.Intersects(enemies[i].Bounds))
+                else if (CanHit(enemies[i]) && bounds.Intersects(enemies[i].GetBounds()))
                 {
                     // With TrackingStart the projectile pierces. Each enemy Id is damaged at most
                     // once, and the projectile keeps flying until Range runs out.
                     if (TrackingStart)
                     {
-                        if (hitEnemyIds.Add(enemies[i].Id))
+                        if (hitEnemyIds.Add(enemies[i].Coins))
                         {
                             ApplyHit(enemies[i], Tint);
                             PlayImpactSound();
@@ -577,7 +577,7 @@ internal class Projectile
     /// Exactly one target is damaged, checked in the order caster, hero, seeker, building. Each
     /// branch adds the full damage to the attacker's TotalDamage, not the amount actually lost.
     /// </summary>
-    internal static void DamageTarget(Building attacker, Building building, Seeker seeker, long damage, bool special, Vector2 position, float height, Caster caster = null, Hero hero = null)
+    internal static void DamageTarget(Building attacker, Building building, Seeker seeker, long damage, bool special, Vector2 position, float height, Caster caster = null, global::Core.Hero hero = null)
     {
         Color color;
 
@@ -624,16 +624,16 @@ internal class Projectile
             {
                 if (GameSession.GetInstance()?.Spawner != null)
                 {
-                    foreach (Enemy enemy in GameSession.GetInstance().Spawner.LiveEnemies)
+                    foreach (Enemy enemy in GameSession.GetInstance().Spawner.ActiveEnemies)
                     {
-                        enemy.Retarget();
+                        enemy.ClearPath();
                     }
                 }
             }
         }
 
-        color = attacker != null && attacker.Element != ElementType.None
-            ? ElementSpread.ElementColor(attacker.Element)
+        color = attacker != null && attacker.Element() != ElementType.None
+            ? ElementSpread.ElementColor(attacker.Element())
             : attacker != null ? ColorForBuilding(attacker.Name) : Color.White;
 
         GameSession.GetInstance().Particles.SpawnExplosionParticles(ApplyHeightOffset(position, height), 12, color, 0.6f);
@@ -700,7 +700,7 @@ internal class Projectile
             Color trailColor = color;
             if (trailColor == Color.White && Tint.Element != ElementType.None)
             {
-                trailColor = ElementSpread.ElementColor(Tint.Element);
+                trailColor = ElementSpread.ElementColor(Tint.Element());
             }
 
             GameSession.GetInstance().Particles.SpawnExplosionParticles(drawPosition, 2, trailColor, 0.35f);
@@ -710,7 +710,7 @@ internal class Projectile
     private void DrawSegment(SpriteBatch spriteBatch)
     {
         TileMap map = GameSession.GetInstance().Map;
-        int tileSize = map.TileSize;
+        int tileSize = map.TileSize();
         Point tile = new Point((int)(SegmentStart.X / tileSize), (int)(SegmentStart.Y / tileSize));
 
         // Nothing is drawn unless the segment start lies on a floor tile inside the map.
@@ -776,7 +776,7 @@ internal class Projectile
         if (Tint == null)
             return;
 
-        SoundBank sounds = GameSession.GetInstance().Sounds;
+        Core.SoundBank sounds = GameSession.GetInstance().Sounds;
         GameCamera camera = GameSession.GetInstance().Camera;
         string name = Tint.Name;
 
@@ -806,7 +806,7 @@ internal class Projectile
         if (Tint == null)
             return;
 
-        SoundBank sounds = GameSession.GetInstance().Sounds;
+        Core.SoundBank sounds = GameSession.GetInstance().Sounds;
         GameCamera camera = GameSession.GetInstance().Camera;
         string name = Tint.Name;
 
@@ -888,31 +888,31 @@ internal class Projectile
         if (Piercing)
             return;
 
-        if (Tint != null && enemy != null && AutoBuilder.IsFriendly(enemy.Team, Tint.Team))
+        if (Tint != null && enemy != null && AutoBuilder.IsFriendly(enemy.Lane, Tint.Team))
             return;
 
         if (Tint != null && Tint.Name == StringTable.jk())
         {
             // The bonus taken-damage multiplier grows 0.005 per tower level, for example 0.05 at
             // level 10. Level 0 falls back to 1.005.
-            float multiplier = 0.005f * Tint.Level;
+            float multiplier = 0.005f * Tint.Level();
             if (multiplier == 0f)
             {
                 multiplier = 1.005f;
             }
 
             // Each entry is a multiplier and a duration, here 2 s.
-            enemy.DamageTakenMultipliers.Add((multiplier, 2f));
+            enemy.Effects.Add((multiplier, 2f));
         }
 
         TriggerChainShards(enemy);
 
         long healthBefore = enemy.Health;
-        enemy.TakeDamage(Damage, TrackingEnd, tower, false, null, 1f, HitInterval, null, false);
+        enemy.TakeHit(Damage, TrackingEnd, tower, false, null, 1f, HitInterval, null, false);
 
-        if (ApplySlow && enemy.IsAlive)
+        if (ApplySlow && enemy.IsAlive())
         {
-            enemy.ApplySlow(SlowDuration, SlowFactor);
+            enemy.ApplyShock(SlowDuration, SlowFactor);
         }
 
         Building source = Tint ?? tower;
@@ -939,13 +939,13 @@ internal class Projectile
 
     private bool CanHit(Enemy enemy)
     {
-        if (enemy == null || !enemy.IsAlive)
+        if (enemy == null || !enemy.IsAlive())
             return false;
 
         if (Tint == null)
             return true;
 
-        return !AutoBuilder.IsFriendly(enemy.Team, Tint.Team);
+        return !AutoBuilder.IsFriendly(enemy.Lane, Tint.Team);
     }
 
     /// <summary>
@@ -1052,9 +1052,9 @@ internal class Projectile
             return;
 
         // Up to two nearest other enemies within 260 of the victim are chosen, closest first.
-        List<Enemy> nearest = spawner.LiveEnemies
-            .Where(other => !ReferenceEquals(other, enemy) && other.IsAlive)
-            .Where(other => Tint == null || !(other.Team == Tint.Team))
+        List<Enemy> nearest = spawner.ActiveEnemies
+            .Where(other => !ReferenceEquals(other, enemy) && other.IsAlive())
+            .Where(other => Tint == null || !(other.Lane == Tint.Team))
             .Where(other => Vector2.Distance(other.Position, enemy.Position) <= 260f)
             .OrderBy(other => Vector2.Distance(other.Position, enemy.Position))
             .Take(2)
@@ -1131,7 +1131,7 @@ internal class Projectile
         // avoid dividing by zero.
         Body body = new Body { Count = GetHashCode(), Age = DistanceTravelled / Math.Max(1f, Speed), Alpha = 1f };
 
-        float tileSize = GameSession.GetInstance()?.Map?.TileSize ?? 300;
+        float tileSize = GameSession.GetInstance()?.Map?.TileSize() ?? 300;
         body.Offset = new Vector2(tileSize * 0.4f, tileSize * 0.4f);
 
         if (IsSegment)
@@ -1264,7 +1264,7 @@ internal class Projectile
         }
 
         TileMap map = GameSession.GetInstance().Map;
-        int tileSize = map.TileSize;
+        int tileSize = map.TileSize();
         Point tile = new Point((int)(Position.X / tileSize), (int)(Position.Y / tileSize));
 
         if (tile.X >= 0 && tile.Y >= 0 && tile.X < map.Tiles.GetLength(0) && tile.Y < map.Tiles.GetLength(1)
@@ -1366,7 +1366,7 @@ internal class Projectile
     private void DrawHealerOrb(SpriteBatch spriteBatch)
     {
         Texture2D pixel = GameSession.GetInstance().Textures.Pixel;
-        float time = (float)GameSession.GetInstance().TotalTime.TotalSeconds;
+        float time = (float)GameSession.GetInstance().TotalTime().TotalSeconds;
         float spin = DistanceTravelled * 0.05f + time * 6f;
         Vector2 center = Position;
         Vector2 origin = new Vector2(0.5f, 0.5f);

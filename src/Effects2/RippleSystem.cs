@@ -225,7 +225,7 @@ namespace Effects2
             device.SetRenderTarget(distortionTarget);
             device.Clear(new Color(128, 128, 128, 255));   // 中性（无偏移）
 
-            float time = (float)GameSession.GetInstance().D().TotalSeconds;
+            float time = (float)GameSession.GetInstance().GetElapsedTime().TotalSeconds;
             float zoom = camera.Zoom;
             int targetWidth = distortionTarget.Width;
             int targetHeight = distortionTarget.Height;

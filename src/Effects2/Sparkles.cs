@@ -89,7 +89,7 @@ namespace Effects2 {
         return;
       }
 
-      var pixel = global::Core.GameSession.GetInstance().Art?.Pixel();
+      var pixel = global::Core.GameSession.GetInstance().textures?.Pixel();
       if (pixel == null) {
         return;
       }

@@ -128,11 +128,11 @@ internal static class SpellEffects
     /// </summary>
     private static bool CanCast(Enemy enemy)
     {
-        if (!enemy.ac())
+        if (!enemy.HasSpecialType())
         {
             // Multiplying by 2654435761 and truncating to uint spreads consecutive ids across the
             // range before the modulo, so neighbouring ids do not all pass or all fail together.
-            return (uint)(enemy.K() * 2654435761L) % 100u < 30;
+            return (uint)(enemy.get_Coins() * 2654435761L) % 100u < 30;
         }
 
         return true;
@@ -148,7 +148,7 @@ internal static class SpellEffects
 
         // Outside an active session, all effects are dropped so nothing carries over into the next
         // run.
-        if (!session.bR() || session.hja == null)
+        if (!session.HasActiveLayout() || session.Grid == null)
         {
             if (pulses.Count > 0 || rings.Count > 0 || beams.Count > 0)
             {
@@ -158,7 +158,7 @@ internal static class SpellEffects
             return;
         }
 
-        Caster player = session.hkj;
+        Caster player = session.player;
 
         // jbj is a curse timer on the player, set to 4 seconds by a cast below; it only counts
         // down here, with a purple particle on roughly one frame in four.
@@ -166,9 +166,9 @@ internal static class SpellEffects
         {
             player.jbj -= elapsed;
 
-            if (session.hhk.Next(4) == 0)
+            if (session.random.Next(4) == 0)
             {
-                session.d()?.SpawnUpwardParticles(player.iyf, 1, new Color(200, 80, 235), 0.5f, 1f);
+                session.GetParticleSystem()?.SpawnUpwardParticles(player.iyf, 1, new Color(200, 80, 235), 0.5f, 1f);
             }
         }
 
@@ -185,21 +185,21 @@ internal static class SpellEffects
 
         UpdateBeams(elapsed, session, player);
 
-        Modifiers modifiers = BiomeData.CurrentBiome();
+        Modifiers modifiers = BiomeData.CurrentBiome;
 
         // Cast timers, the regeneration buff and cooldowns only count down while these conditions
         // hold, so they freeze whenever casting is blocked.
-        if (modifiers != null && session.hje && player != null && !player.z())
+        if (modifiers != null && session.levelLoaded && player != null && !player.z())
         {
-            if (!App.Rendering.G.a())
+            if (App.Rendering.BossController.CurrentBoss == null)
             {
-                EnemySpawner spawner = session.hjc;
+                EnemySpawner spawner = session.ActiveLevel;
 
                 if (spawner != null)
                 {
                     foreach (Enemy enemy in spawner.GetEnemies().Values)
                     {
-                        if (enemy == null || !enemy.b())
+                        if (enemy == null || !enemy.IsAlive())
                         {
                             continue;
                         }
@@ -220,15 +220,15 @@ internal static class SpellEffects
                             // restored per frame, so low-MaxHealth enemies still regenerate.
                             if (enemy.SpellStatus == 3)
                             {
-                                enemy.kqx(0f, 0.2f);
+                                enemy.ApplyChill(0f, 0.2f);
 
                                 // Example: MaxHealth 500 and elapsed 0.016 give 0.32, truncated to 0, so
                                 // the Math.Max floor restores 1; the result is clamped to MaxHealth.
-                                enemy.A(Math.Min(enemy.MaxHealth, enemy.A() + Math.Max(1L, (long)((float)enemy.MaxHealth * 0.04f * elapsed))));
+                                enemy.set_Health(Math.Min(enemy.MaxHealth, enemy.get_Health() + Math.Max(1L, (long)((float)enemy.MaxHealth * 0.04f * elapsed))));
 
-                                if (session.hhk.Next(3) == 0)
+                                if (session.random.Next(3) == 0)
                                 {
-                                    session.d()?.SpawnParticles(enemy.Position, 1, new Color(190, 230, 255), 0.5f);
+                                    session.GetParticleSystem()?.SpawnParticles(enemy.Position, 1, new Color(190, 230, 255), 0.5f);
                                 }
                             }
 
@@ -240,7 +240,7 @@ internal static class SpellEffects
 
                         // Enemies failing these checks skip casting, but their status timers above
                         // still run down.
-                        if (enemy.Lane >= 0 || enemy.aD() || enemy.BK() || enemy.IsAirborne || enemy.IsVisible)
+                        if (enemy.Lane >= 0 || enemy.IsFrozen() || enemy.GetIsBoss() || enemy.IsAirborne || enemy.IsVisible)
                         {
                             continue;
                         }
@@ -249,7 +249,7 @@ internal static class SpellEffects
                         {
                             enemy.SpellCooldown -= elapsed;
                         }
-                        else if (!(castCooldown > 0f) && CanCast(enemy) && !enemy.J() && !(Vector2.DistanceSquared(enemy.Position, player.iyf) > 2560000f))
+                        else if (!(castCooldown > 0f) && CanCast(enemy) && !enemy.IsDashing() && !(Vector2.DistanceSquared(enemy.Position, player.iyf) > 2560000f))
                         {
                             // The pulse count is recorded so the sound at line 221 plays only for
                             // casts that did not queue a pulse. Pulses play their own sound when
@@ -260,11 +260,11 @@ internal static class SpellEffects
 
                             if (pulses.Count == pulseCount)
                             {
-                                Caster.A(session.hiz?.U(), enemy.Position, 0.6f);
+                                Caster.A(session.EffectHost?.U(), enemy.Position, 0.6f);
                             }
 
                             // Each enemy waits a random 9 to 14 seconds before its next cast.
-                            enemy.SpellCooldown = 9f + (float)session.hhk.NextDouble() * 5f;
+                            enemy.SpellCooldown = 9f + (float)session.random.NextDouble() * 5f;
 
                             castCooldown = 0.45f;
                         }
@@ -278,13 +278,13 @@ internal static class SpellEffects
     /// Chooses one of three spells at random per biome behavior. power is the enemy's BaseDamage, floored
     /// at 1, and each spell scales it.
     /// </summary>
-    private static void CastAbility(U behavior, Enemy enemy, Caster player, GameSession session)
+    private static void CastAbility(BiomeKind behavior, Enemy enemy, Caster player, GameSession session)
     {
-        ParticleSystem particles = session.d();
+        ParticleSystem particles = session.GetParticleSystem();
 
         // The roll is taken before the switch, so every behavior uses the same random value from 0
         // to 2.
-        int roll = session.hhk.Next(3);
+        int roll = session.random.Next(3);
 
         long power = Math.Max(1L, enemy.BaseDamage);
 
@@ -294,16 +294,16 @@ internal static class SpellEffects
 
         switch (behavior)
         {
-            case U.a:
+            case BiomeKind.Toxic:
                 if (roll == 0)
                 {
                     // Nature pulse: half power, but AddPulse floors it at 1, so a power of 1 still
                     // deals 1.
-                    AddPulse(playerPos, 0.8f, 200f, new Color(110, 220, 90), PulseKind.Nature, enemy.K(), power / 2L);
+                    AddPulse(playerPos, 0.8f, 200f, new Color(110, 220, 90), PulseKind.Nature, enemy.get_Coins(), power / 2L);
                 }
                 else if (roll == 1)
                 {
-                    AddRing(playerPos, 4.5f, 210f, RingKind.Verdant, Math.Max(1L, power / 2L), enemy.K());
+                    AddRing(playerPos, 4.5f, 210f, RingKind.Verdant, Math.Max(1L, power / 2L), enemy.get_Coins());
 
                     particles?.SpawnGlowingUpwardParticles(playerPos, 14, new Color(120, 230, 90), 1f);
                 }
@@ -314,11 +314,11 @@ internal static class SpellEffects
                     // Heals at most three other wounded enemies within 450 units (202500 is 450
                     // squared), each by 10% of MaxHealth with a floor of 1. The order follows the enemy
                     // dictionary.
-                    foreach (Enemy ally in session.hjc.GetEnemies().Values)
+                    foreach (Enemy ally in session.ActiveLevel.GetEnemies().Values)
                     {
-                        if (ally != null && ally.b() && ally.Lane < 0 && ally != enemy && ally.A() < ally.MaxHealth && !(Vector2.DistanceSquared(ally.Position, enemyPos) > 202500f))
+                        if (ally != null && ally.IsAlive() && ally.Lane < 0 && ally != enemy && ally.get_Health() < ally.MaxHealth && !(Vector2.DistanceSquared(ally.Position, enemyPos) > 202500f))
                         {
-                            ally.A(Math.Min(ally.MaxHealth, ally.A() + Math.Max(1L, (long)(ally.MaxHealth * 0.1f))));
+                            ally.set_Health(Math.Min(ally.MaxHealth, ally.get_Health() + Math.Max(1L, (long)(ally.MaxHealth * 0.1f))));
 
                             particles?.SpawnTracerLine(enemyPos, ally.Position, new Color(120, 240, 120), 14);
 
@@ -335,7 +335,7 @@ internal static class SpellEffects
                 }
 
                 break;
-            case U.B:
+            case BiomeKind.Inferno:
                 if (roll == 0)
                 {
                     LaunchBeam(enemyPos, playerPos, 520f, BeamKind.Blaze, power);
@@ -365,11 +365,11 @@ internal static class SpellEffects
                 {
                     // The Blaze pulse carries double power and, in the fire biome, adds a burn on
                     // detonation.
-                    AddPulse(playerPos, 1f, 260f, new Color(255, 150, 50), PulseKind.Blaze, enemy.K(), power * 2L);
+                    AddPulse(playerPos, 1f, 260f, new Color(255, 150, 50), PulseKind.Blaze, enemy.get_Coins(), power * 2L);
                 }
 
                 break;
-            case U.b:
+            case BiomeKind.Bloom:
                 if (roll == 0)
                 {
                     particles?.SpawnImplosion(enemyPos, 160f, 14, new Color(255, 165, 230));
@@ -394,7 +394,7 @@ internal static class SpellEffects
                 {
                     particles?.SpawnGlowingSpiralParticles(enemyPos, 10, new Color(170, 215, 255), 0.8f);
 
-                    AddPulse(playerPos, 0.45f, 130f, new Color(160, 210, 255), PulseKind.Mist, enemy.K(), (long)((float)power * 1.2f));
+                    AddPulse(playerPos, 0.45f, 130f, new Color(160, 210, 255), PulseKind.Mist, enemy.get_Coins(), (long)((float)power * 1.2f));
                 }
                 else
                 {
@@ -415,7 +415,7 @@ internal static class SpellEffects
                 }
 
                 break;
-            case U.C:
+            case BiomeKind.Frost:
                 if (roll == 0)
                 {
                     particles?.SpawnShockwaveRing(enemyPos, 280f, new Color(170, 220, 255), 0.4f, 8f);
@@ -446,11 +446,11 @@ internal static class SpellEffects
                 }
                 else
                 {
-                    AddPulse(playerPos, 0.9f, 240f, new Color(200, 235, 255), PulseKind.Frost, enemy.K(), (long)((float)power * 1.5f));
+                    AddPulse(playerPos, 0.9f, 240f, new Color(200, 235, 255), PulseKind.Frost, enemy.get_Coins(), (long)((float)power * 1.5f));
                 }
 
                 break;
-            case U.c:
+            case BiomeKind.Cursed:
                 if (roll == 0)
                 {
                     player.jbj = 4f;
@@ -464,7 +464,7 @@ internal static class SpellEffects
                 else if (roll == 1)
                 {
                     // Summon via b(enemy); visuals play only if an enemy was returned.
-                    Enemy summoned = session.hjc?.b(enemy);
+                    Enemy summoned = session.ActiveLevel?.IsAlive(enemy);
 
                     if (summoned != null)
                     {
@@ -477,7 +477,7 @@ internal static class SpellEffects
                 {
                     player.A(power, enemy);
 
-                    enemy.A(Math.Min(enemy.MaxHealth, enemy.A() + power * 3));
+                    enemy.set_Health(Math.Min(enemy.MaxHealth, enemy.get_Health() + power * 3));
 
                     particles?.SpawnTracerLine(playerPos, enemyPos, new Color(200, 60, 160), 18);
 
@@ -485,7 +485,7 @@ internal static class SpellEffects
                 }
 
                 break;
-            case U.D:
+            case BiomeKind.Tidal:
                 if (roll == 0)
                 {
                     // Dash to stop 110 units short of the player, moving at most 300 units. When
@@ -523,16 +523,16 @@ internal static class SpellEffects
                 }
                 else
                 {
-                    AddPulse(playerPos, 0.7f, 200f, new Color(90, 230, 210), PulseKind.Tide, enemy.K(), (long)((float)power * 1.5f));
+                    AddPulse(playerPos, 0.7f, 200f, new Color(90, 230, 210), PulseKind.Tide, enemy.get_Coins(), (long)((float)power * 1.5f));
                 }
 
                 break;
-            case U.d:
+            case BiomeKind.Volcanic:
                 if (roll == 0)
                 {
                     // Ember ring is centered on the caster and follows it each tick in
                     // UpdateRings.
-                    AddRing(enemyPos, 6f, 200f, RingKind.Ember, Math.Max(1L, power / 2L), enemy.K());
+                    AddRing(enemyPos, 6f, 200f, RingKind.Ember, Math.Max(1L, power / 2L), enemy.get_Coins());
                 }
                 else if (roll == 1)
                 {
@@ -552,7 +552,7 @@ internal static class SpellEffects
 
                     particles?.SpawnShockwaveRing(enemy.Position, 240f, new Color(255, 120, 40), 0.4f, 8f);
 
-                    session.hju?.A(6f, 0.3f);
+                    session.Camera2?.A(6f, 0.3f);
 
                     if (!player.W() && Vector2.DistanceSquared(playerPos, enemy.Position) <= 62500f)
                     {
@@ -563,16 +563,16 @@ internal static class SpellEffects
                 {
                     // Stasis ring has zero power: it deals no damage and only applies status 1 to
                     // enemies inside it.
-                    AddRing(enemyPos, 5f, 260f, RingKind.Stasis, 0L, enemy.K());
+                    AddRing(enemyPos, 5f, 260f, RingKind.Stasis, 0L, enemy.get_Coins());
 
                     particles?.SpawnUpwardParticles(enemyPos, 18, new Color(70, 65, 70), 1.2f);
                 }
 
                 break;
-            case U.E:
+            case BiomeKind.Radiant:
                 if (roll == 0)
                 {
-                    AddPulse(playerPos, 1f, 230f, new Color(255, 225, 130), PulseKind.Solar, enemy.K(), (long)((float)power * 2.5f));
+                    AddPulse(playerPos, 1f, 230f, new Color(255, 225, 130), PulseKind.Solar, enemy.get_Coins(), (long)((float)power * 2.5f));
                 }
                 else if (roll == 1)
                 {
@@ -580,11 +580,11 @@ internal static class SpellEffects
 
                     // Calls I() on every enemy within 300 units, including the caster itself
                     // (90000 is 300 squared).
-                    foreach (Enemy ally in session.hjc.GetEnemies().Values)
+                    foreach (Enemy ally in session.ActiveLevel.GetEnemies().Values)
                     {
-                        if (ally != null && ally.b() && ally.Lane < 0 && !(Vector2.DistanceSquared(ally.Position, enemyPos) > 90000f))
+                        if (ally != null && ally.IsAlive() && ally.Lane < 0 && !(Vector2.DistanceSquared(ally.Position, enemyPos) > 90000f))
                         {
-                            ally.I();
+                            ally.RefreshState();
 
                             particles?.SpawnGlowingUpwardParticles(ally.Position, 4, new Color(255, 240, 180), 0.7f);
                         }
@@ -620,7 +620,7 @@ internal static class SpellEffects
                 }
 
                 break;
-            case U.e:
+            case BiomeKind.Dune:
                 if (roll == 0)
                 {
                     particles?.SpawnImplosion(enemyPos, 180f, 16, new Color(220, 190, 120));
@@ -629,9 +629,9 @@ internal static class SpellEffects
 
                     // The Earth pulse lands up to 130 units off the player on each axis. On
                     // detonation it teleports the caster to its center.
-                    AddPulse(playerPos + new Vector2(((float)session.hhk.NextDouble() - 0.5f) * 260f, ((float)session.hhk.NextDouble() - 0.5f) * 260f), 0.8f, 200f, new Color(230, 200, 130), PulseKind.Earth, enemy.K(), power);
+                    AddPulse(playerPos + new Vector2(((float)session.random.NextDouble() - 0.5f) * 260f, ((float)session.random.NextDouble() - 0.5f) * 260f), 0.8f, 200f, new Color(230, 200, 130), PulseKind.Earth, enemy.get_Coins(), power);
 
-                    enemy.kqx(0f, 0.8f);
+                    enemy.ApplyChill(0f, 0.8f);
                 }
                 else if (roll == 1)
                 {
@@ -649,7 +649,7 @@ internal static class SpellEffects
                 }
 
                 break;
-            case U.F:
+            case BiomeKind.Void:
                 if (roll == 0)
                 {
                     particles?.SpawnImplosion(playerPos, 260f, 26, new Color(160, 85, 255));
@@ -667,13 +667,13 @@ internal static class SpellEffects
                 }
                 else if (roll == 1)
                 {
-                    AddPulse(enemyPos, 0.8f, 280f, new Color(170, 90, 255), PulseKind.Arcane, enemy.K(), (long)((float)power * 1.5f));
+                    AddPulse(enemyPos, 0.8f, 280f, new Color(170, 90, 255), PulseKind.Arcane, enemy.get_Coins(), (long)((float)power * 1.5f));
                 }
                 else
                 {
                     // Dusk ring has zero power; it calls F(1.2f) on the player instead of dealing
                     // damage.
-                    AddRing(playerPos, 4f, 230f, RingKind.Dusk, 0L, enemy.K());
+                    AddRing(playerPos, 4f, 230f, RingKind.Dusk, 0L, enemy.get_Coins());
                 }
 
                 break;
@@ -706,7 +706,7 @@ internal static class SpellEffects
 
     private static void UpdatePulses(float elapsed, GameSession session, Caster player)
     {
-        ParticleSystem particles = session.d();
+        ParticleSystem particles = session.GetParticleSystem();
 
         // Iterates backward so RemoveAt does not skip the next element.
         for (int i = pulses.Count - 1; i >= 0; i--)
@@ -744,9 +744,9 @@ internal static class SpellEffects
 
     private static void DetonatePulse(Pulse pulse, GameSession session, Caster player)
     {
-        Caster.A(session.hiz?.U(), pulse.Center, 0.75f);
+        Caster.A(session.EffectHost?.U(), pulse.Center, 0.75f);
 
-        ParticleSystem particles = session.d();
+        ParticleSystem particles = session.GetParticleSystem();
 
         // The radius check is inclusive, and the player is tested at the moment of detonation, not
         // when the pulse was cast.
@@ -756,9 +756,9 @@ internal static class SpellEffects
 
         // source stays null if the caster is gone; damage then has no source, and the burn falls
         // back to half the pulse power.
-        session.hjc?.GetEnemies().TryGetValue(pulse.TargetId, out source);
+        session.ActiveLevel?.GetEnemies().TryGetValue(pulse.TargetId, out source);
 
-        bool isFireBiome = BiomeData.CurrentKind == U.B;
+        bool isFireBiome = BiomeData.CurrentKind == BiomeKind.Inferno;
 
         switch (pulse.Kind)
         {
@@ -769,7 +769,7 @@ internal static class SpellEffects
 
                 particles?.SpawnShockwaveRing(pulse.Center, pulse.Radius, new Color(255, 120, 40), 0.4f, 8f);
 
-                session.hju?.A(7f, 0.3f);
+                session.Camera2?.A(7f, 0.3f);
 
                 if (hitsPlayer)
                 {
@@ -789,7 +789,7 @@ internal static class SpellEffects
                 {
                     // Eight visual strikes are scattered within 0.7 times the radius per axis;
                     // damage is still applied by the single radius check.
-                    Vector2 strike = pulse.Center + new Vector2(((float)session.hhk.NextDouble() - 0.5f) * pulse.Radius * 1.4f, ((float)session.hhk.NextDouble() - 0.5f) * pulse.Radius * 1.4f);
+                    Vector2 strike = pulse.Center + new Vector2(((float)session.random.NextDouble() - 0.5f) * pulse.Radius * 1.4f, ((float)session.random.NextDouble() - 0.5f) * pulse.Radius * 1.4f);
 
                     particles?.SpawnTracerLine(strike + new Vector2(60f, -420f), strike, new Color(220, 240, 255), 10);
 
@@ -811,7 +811,7 @@ internal static class SpellEffects
 
                 particles?.SpawnNovaPulse(pulse.Center, pulse.Radius, new Color(255, 240, 180), 40, 440f, 28, 1.1f);
 
-                session.hju?.A(6f, 0.3f);
+                session.Camera2?.A(6f, 0.3f);
 
                 if (hitsPlayer)
                 {
@@ -835,7 +835,7 @@ internal static class SpellEffects
 
                 break;
             case PulseKind.Earth:
-                if (source != null && source.b())
+                if (source != null && source.IsAlive())
                 {
                     source.Position = pulse.Center;
                 }
@@ -844,7 +844,7 @@ internal static class SpellEffects
 
                 particles?.SpawnExplosionParticles(pulse.Center, 20, new Color(210, 180, 115), 1.2f);
 
-                session.hju?.A(5f, 0.25f);
+                session.Camera2?.A(5f, 0.25f);
 
                 if (hitsPlayer)
                 {
@@ -867,7 +867,7 @@ internal static class SpellEffects
 
                 break;
             case PulseKind.Mist:
-                if (source != null && source.b())
+                if (source != null && source.IsAlive())
                 {
                     particles?.SpawnTracerLine(source.Position, pulse.Center, new Color(170, 215, 255), 22);
                 }
@@ -914,7 +914,7 @@ internal static class SpellEffects
 
     private static void UpdateRings(float elapsed, GameSession session, Caster player)
     {
-        ParticleSystem particles = session.d();
+        ParticleSystem particles = session.GetParticleSystem();
 
         // Iterates backward for removal. Rings expire quietly, without any final effect.
         for (int i = rings.Count - 1; i >= 0; i--)
@@ -932,9 +932,9 @@ internal static class SpellEffects
 
             // An Ember ring is dropped when its owner is null or not alive. If the owner id is no
             // longer in the dictionary, the ring stays where it last was.
-            if (ring.Kind == RingKind.Ember && session.hjc != null && session.hjc.GetEnemies().TryGetValue(ring.TargetId, out var owner))
+            if (ring.Kind == RingKind.Ember && session.ActiveLevel != null && session.ActiveLevel.GetEnemies().TryGetValue(ring.TargetId, out var owner))
             {
-                if (owner == null || !owner.b())
+                if (owner == null || !owner.IsAlive())
                 {
                     rings.RemoveAt(i);
 
@@ -983,15 +983,15 @@ internal static class SpellEffects
             {
                 ring.ProcTimer += elapsed;
 
-                if (ring.ProcTimer >= 0.4f && session.hjc != null)
+                if (ring.ProcTimer >= 0.4f && session.ActiveLevel != null)
                 {
                     ring.ProcTimer = 0f;
 
-                    foreach (Enemy target in session.hjc.GetEnemies().Values)
+                    foreach (Enemy target in session.ActiveLevel.GetEnemies().Values)
                     {
                         // Enemies under status 3 are skipped, so the stasis does not replace the
                         // frost regeneration.
-                        if (target != null && target.b() && target.Lane < 0 && target.SpellStatus != 3 && !(Vector2.DistanceSquared(target.Position, ring.Center) > ring.Radius * ring.Radius))
+                        if (target != null && target.IsAlive() && target.Lane < 0 && target.SpellStatus != 3 && !(Vector2.DistanceSquared(target.Position, ring.Center) > ring.Radius * ring.Radius))
                         {
                             target.SpellStatus = 1;
 
@@ -1041,7 +1041,7 @@ internal static class SpellEffects
     {
         // Points are spread over a square of 0.8 times the radius per axis, so some fall slightly
         // outside the circle near the corners.
-        return ring.Center + new Vector2(((float)session.hhk.NextDouble() - 0.5f) * ring.Radius * 1.6f, ((float)session.hhk.NextDouble() - 0.5f) * ring.Radius * 1.6f);
+        return ring.Center + new Vector2(((float)session.random.NextDouble() - 0.5f) * ring.Radius * 1.6f, ((float)session.random.NextDouble() - 0.5f) * ring.Radius * 1.6f);
     }
 
     private static void LaunchBeam(Vector2 from, Vector2 to, float speed, BeamKind kind, long power)
@@ -1074,9 +1074,9 @@ internal static class SpellEffects
 
     private static void UpdateBeams(float elapsed, GameSession session, Caster player)
     {
-        ParticleSystem particles = session.d();
+        ParticleSystem particles = session.GetParticleSystem();
 
-        bool isFireBiome = BiomeData.CurrentKind == U.B;
+        bool isFireBiome = BiomeData.CurrentKind == BiomeKind.Inferno;
 
         for (int i = beams.Count - 1; i >= 0; i--)
         {
@@ -1145,7 +1145,7 @@ internal static class SpellEffects
             switch (beam.Kind)
             {
                 case BeamKind.Blaze:
-                    App.Rendering.G.b(beam.Position, 1, 4f);
+                    App.Rendering.BossController.QueueNovaA(beam.Position, 1, 4f);
 
                     particles?.SpawnFireNova(beam.Position, 190f, 24);
 

@@ -74,9 +74,9 @@ namespace Hud
         private readonly Microsoft.Xna.Framework.Color border = new Microsoft.Xna.Framework.Color(30, 60, 120);
         private readonly Microsoft.Xna.Framework.Color background = new Microsoft.Xna.Framework.Color(12, 18, 34);
 
-        private Action<BuildOption> onPick;
+        private Action<TowerKind> onPick;
 
-        private BuildMenu owner;
+        private InventoryPanel owner;
 
         // The card currently under the mouse (or null).
         private Item hoveredEntry;
@@ -111,7 +111,7 @@ namespace Hud
         // Highlighted section heading in the detail pane.
         private Microsoft.Xna.Framework.Rectangle detailHeaderRect;
 
-        public BuildingCodex(SpriteFont font, Texture2D pixel, BuildMenu owner)
+        public BuildingCodex(SpriteFont font, Texture2D pixel, InventoryPanel owner)
         {
             this.font = font;
             this.pixel = pixel;
@@ -179,7 +179,7 @@ namespace Hud
         }
 
         /// <param name="onPick">Invoked with the chosen building when a card is clicked.</param>
-        public void Open(Action<BuildOption> onPick)
+        public void Open(Action<TowerKind> onPick)
         {
             this.onPick = onPick;
             this.isOpen = true;
@@ -366,7 +366,7 @@ namespace Hud
             this.previousKeyboard = keyboard;
 
             // A fresh click selects a category row or picks a card.
-            if (this.clickDelay <= 0f && mouse.LeftButton == Microsoft.Xna.Framework.Input.ButtonState.Pressed && GameSession.GetInstance().hkc.LeftButton == Microsoft.Xna.Framework.Input.ButtonState.Released)
+            if (this.clickDelay <= 0f && mouse.LeftButton == Microsoft.Xna.Framework.Input.ButtonState.Pressed && GameSession.GetInstance().PreviousMouse.LeftButton == Microsoft.Xna.Framework.Input.ButtonState.Released)
             {
                 for (var row = 0; row < this.categories.Count; row++)
                 {
@@ -401,7 +401,7 @@ namespace Hud
             }
 
             // Wheel-scroll the active category's card grid.
-            var wheelDelta = mouse.ScrollWheelValue - GameSession.GetInstance().hkc.ScrollWheelValue;
+            var wheelDelta = mouse.ScrollWheelValue - GameSession.GetInstance().PreviousMouse.ScrollWheelValue;
             if (wheelDelta != 0 && this.gridRect.Contains(mousePosition))
             {
                 // The grid scrolls 0.3 px per wheel unit; a delta of 120 moves 36 px. Wheel up
@@ -473,76 +473,76 @@ namespace Hud
             this.categories.Clear();
             // Each entry's last argument before the option is its rank gate. 0 means free from the
             // start; otherwise the player's kwk must reach it.
-            var art = GameSession.GetInstance().hiv;
+            var art = GameSession.GetInstance().textures;
 
             var basics = new Group(StringTable.aLy(), Microsoft.Xna.Framework.Color.LimeGreen);
-            basics.Items.Add(this.CreateEntry(StringTable.aDx(), StringTable.Bhr(), art.BI(), 0, BuildOption.Basic1));
-            basics.Items.Add(this.CreateEntry(StringTable.eT(), StringTable.BhS(), art.BE(), 0, BuildOption.Basic2));
-            basics.Items.Add(this.CreateEntry(StringTable.aly(), StringTable.Bhs(), art.Be(), 800, BuildOption.Basic3));
+            basics.Items.Add(this.CreateEntry(StringTable.aDx(), StringTable.Bhr(), art.BI(), 0, TowerKind.Kind04));
+            basics.Items.Add(this.CreateEntry(StringTable.eT(), StringTable.BhS(), art.BE(), 0, TowerKind.Kind08));
+            basics.Items.Add(this.CreateEntry(StringTable.aly(), StringTable.Bhs(), art.Be(), 800, TowerKind.Kind12));
             // This basic building is listed only when neither bQ() nor bK() holds.
-            if (!GameSession.GetInstance().bQ() && !GameSession.GetInstance().bK())
+            if (!GameSession.GetInstance().HasBoard() && !GameSession.GetInstance().CanSpawnEnemies())
             {
-                basics.Items.Add(this.CreateEntry(StringTable.HP(), StringTable.BhT(), art.bD(), 0, BuildOption.Basic4));
+                basics.Items.Add(this.CreateEntry(StringTable.HP(), StringTable.BhT(), art.bD(), 0, TowerKind.Kind36));
             }
             this.categories.Add(basics);
 
             // The whole resources group is omitted when bQ() holds. That shifts the digit shortcut
             // of every later category down by one.
-            if (!GameSession.GetInstance().bQ())
+            if (!GameSession.GetInstance().HasBoard())
             {
                 var resources = new Group(StringTable.alF(), Microsoft.Xna.Framework.Color.SandyBrown);
-                resources.Items.Add(this.CreateEntry(StringTable.hp(), StringTable.Bht(), art.Bh(), 150, BuildOption.Resource1));
-                resources.Items.Add(this.CreateEntry(StringTable.hQ(), StringTable.BhU(), art.bO(), 600, BuildOption.Resource2));
-                resources.Items.Add(this.CreateEntry(StringTable.hq(), StringTable.Bhu(), art.bP(), 800, BuildOption.Resource3));
-                resources.Items.Add(this.CreateEntry(StringTable.hR(), StringTable.BhV(), art.BR(), 800, BuildOption.Resource4));
+                resources.Items.Add(this.CreateEntry(StringTable.hp(), StringTable.Bht(), art.Bh(), 150, TowerKind.Kind00));
+                resources.Items.Add(this.CreateEntry(StringTable.hQ(), StringTable.BhU(), art.bO(), 600, TowerKind.Kind01));
+                resources.Items.Add(this.CreateEntry(StringTable.hq(), StringTable.Bhu(), art.bP(), 800, TowerKind.Kind02));
+                resources.Items.Add(this.CreateEntry(StringTable.hR(), StringTable.BhV(), art.BR(), 800, TowerKind.Kind24));
                 this.categories.Add(resources);
             }
 
             var attack = new Group(StringTable.alI(), Microsoft.Xna.Framework.Color.OrangeRed);
-            attack.Items.Add(this.CreateEntry(StringTable.je(), StringTable.Bhv(), art.Ba(), 500, BuildOption.Attack1));
-            attack.Items.Add(this.CreateEntry(StringTable.jj(), StringTable.BhW(), art.BC(), 500, BuildOption.Attack2));
-            attack.Items.Add(this.CreateEntry(StringTable.jD(), StringTable.Bhw(), art.Bc(), 500, BuildOption.Attack3));
-            attack.Items.Add(this.CreateEntry(StringTable.jF(), StringTable.BhX(), art.BK(), 500, BuildOption.Attack4));
-            attack.Items.Add(this.CreateEntry(StringTable.jf(), StringTable.Bhx(), art.BB(), 500, BuildOption.Attack5));
-            attack.Items.Add(this.CreateEntry(StringTable.jJ(), StringTable.BhY(), art.Bg(), 500, BuildOption.Attack6));
-            attack.Items.Add(this.CreateEntry(StringTable.jg(), StringTable.Bhy(), art.BT(), 500, BuildOption.Attack7));
-            attack.Items.Add(this.CreateEntry(StringTable.jA(), StringTable.BhZ(), art.bB(), 500, BuildOption.Attack8));
-            attack.Items.Add(this.CreateEntry(StringTable.ja(), StringTable.Bhz(), art.BH(), 5000, BuildOption.Attack9));
-            attack.Items.Add(this.CreateEntry(StringTable.jG(), StringTable.BIA(), art.BF(), 5000, BuildOption.Attack10));
-            attack.Items.Add(this.CreateEntry(StringTable.fB(), StringTable.BIa(), art.BW(), 150, BuildOption.Attack11));
+            attack.Items.Add(this.CreateEntry(StringTable.je(), StringTable.Bhv(), art.Ba(), 500, TowerKind.Kind03));
+            attack.Items.Add(this.CreateEntry(StringTable.jj(), StringTable.BhW(), art.BC(), 500, TowerKind.Kind05));
+            attack.Items.Add(this.CreateEntry(StringTable.jD(), StringTable.Bhw(), art.Bc(), 500, TowerKind.Kind07));
+            attack.Items.Add(this.CreateEntry(StringTable.jF(), StringTable.BhX(), art.BK(), 500, TowerKind.Kind18));
+            attack.Items.Add(this.CreateEntry(StringTable.jf(), StringTable.Bhx(), art.BB(), 500, TowerKind.Kind25));
+            attack.Items.Add(this.CreateEntry(StringTable.jJ(), StringTable.BhY(), art.Bg(), 500, TowerKind.Kind06));
+            attack.Items.Add(this.CreateEntry(StringTable.jg(), StringTable.Bhy(), art.BT(), 500, TowerKind.Kind28));
+            attack.Items.Add(this.CreateEntry(StringTable.jA(), StringTable.BhZ(), art.bB(), 500, TowerKind.Kind34));
+            attack.Items.Add(this.CreateEntry(StringTable.ja(), StringTable.Bhz(), art.BH(), 5000, TowerKind.Kind13));
+            attack.Items.Add(this.CreateEntry(StringTable.jG(), StringTable.BIA(), art.BF(), 5000, TowerKind.Kind14));
+            attack.Items.Add(this.CreateEntry(StringTable.fB(), StringTable.BIa(), art.BW(), 150, TowerKind.Kind31));
             this.categories.Add(attack);
 
             var elite = new Group(StringTable.aHX(), Microsoft.Xna.Framework.Color.DeepPink);
-            elite.Items.Add(this.CreateEntry(StringTable.jd(), StringTable.BIB(), art.BG(), 5000, BuildOption.Elite1));
-            elite.Items.Add(this.CreateEntry(StringTable.jk(), StringTable.BIb(), art.BJ(), 5000, BuildOption.Elite2));
-            elite.Items.Add(this.CreateEntry(StringTable.jB(), StringTable.BIC(), art.BL(), 5000, BuildOption.Elite3));
-            elite.Items.Add(this.CreateEntry(StringTable.jb(), StringTable.BIc(), art.BM(), 5000, BuildOption.Elite4));
-            elite.Items.Add(this.CreateEntry(StringTable.jE(), StringTable.BID(), art.BO(), 5000, BuildOption.Elite5));
-            elite.Items.Add(this.CreateEntry(StringTable.jH(), StringTable.BId(), art.BU(), 5000, BuildOption.Elite6));
-            elite.Items.Add(this.CreateEntry(StringTable.jK(), StringTable.BIE(), art.BP(), 7500, BuildOption.Elite7));
-            elite.Items.Add(this.CreateEntry(StringTable.jh(), StringTable.BIe(), art.BV(), 5000, BuildOption.Elite8));
-            elite.Items.Add(this.CreateEntry(StringTable.jI(), StringTable.BIF(), art.bA(), 5000, BuildOption.Elite9));
-            elite.Items.Add(this.CreateEntry(StringTable.jc(), StringTable.BIf(), art.BZ(), 5000, BuildOption.Elite10));
+            elite.Items.Add(this.CreateEntry(StringTable.jd(), StringTable.BIB(), art.BG(), 5000, TowerKind.Kind15));
+            elite.Items.Add(this.CreateEntry(StringTable.jk(), StringTable.BIb(), art.BJ(), 5000, TowerKind.Kind17));
+            elite.Items.Add(this.CreateEntry(StringTable.jB(), StringTable.BIC(), art.BL(), 5000, TowerKind.Kind19));
+            elite.Items.Add(this.CreateEntry(StringTable.jb(), StringTable.BIc(), art.BM(), 5000, TowerKind.Kind20));
+            elite.Items.Add(this.CreateEntry(StringTable.jE(), StringTable.BID(), art.BO(), 5000, TowerKind.Kind22));
+            elite.Items.Add(this.CreateEntry(StringTable.jH(), StringTable.BId(), art.BU(), 5000, TowerKind.Kind29));
+            elite.Items.Add(this.CreateEntry(StringTable.jK(), StringTable.BIE(), art.BP(), 7500, TowerKind.Kind27));
+            elite.Items.Add(this.CreateEntry(StringTable.jh(), StringTable.BIe(), art.BV(), 5000, TowerKind.Kind30));
+            elite.Items.Add(this.CreateEntry(StringTable.jI(), StringTable.BIF(), art.bA(), 5000, TowerKind.Kind33));
+            elite.Items.Add(this.CreateEntry(StringTable.jc(), StringTable.BIf(), art.BZ(), 5000, TowerKind.Kind32));
             this.categories.Add(elite);
 
             var special = new Group(StringTable.BIG(), Microsoft.Xna.Framework.Color.Cyan);
             // This gate comes from session state rather than a constant, and is read again on each
             // open.
-            special.Items.Add(this.CreateEntry(StringTable.ER(), StringTable.BIg(), art.Bf(), GameSession.GetInstance().hlj, BuildOption.Special1));
-            special.Items.Add(this.CreateEntry(StringTable.fa(), StringTable.BIH(), art.Bb(), 5000, BuildOption.Special2));
-            special.Items.Add(this.CreateEntry(StringTable.JZ(), StringTable.BIh(), art.BQ(), 5000, BuildOption.Special3));
-            special.Items.Add(this.CreateEntry(StringTable.jC(), StringTable.BII(), art.BS(), 500, BuildOption.Special4));
-            special.Items.Add(this.CreateEntry(StringTable.ji(), StringTable.BIi(), art.bC(), 1000, BuildOption.Special5));
-            special.Items.Add(this.CreateEntry(StringTable.fc(), StringTable.BIJ(), art.BY(), 1000, BuildOption.Special6));
+            special.Items.Add(this.CreateEntry(StringTable.ER(), StringTable.BIg(), art.Bf(), GameSession.GetInstance().hlj, TowerKind.Kind09));
+            special.Items.Add(this.CreateEntry(StringTable.fa(), StringTable.BIH(), art.Bb(), 5000, TowerKind.Kind16));
+            special.Items.Add(this.CreateEntry(StringTable.JZ(), StringTable.BIh(), art.BQ(), 5000, TowerKind.Kind23));
+            special.Items.Add(this.CreateEntry(StringTable.jC(), StringTable.BII(), art.BS(), 500, TowerKind.Kind26));
+            special.Items.Add(this.CreateEntry(StringTable.ji(), StringTable.BIi(), art.bC(), 1000, TowerKind.Kind35));
+            special.Items.Add(this.CreateEntry(StringTable.fc(), StringTable.BIJ(), art.BY(), 1000, TowerKind.Kind37));
             this.categories.Add(special);
 
             var support = new Group(StringTable.BIj(), Microsoft.Xna.Framework.Color.LightBlue);
-            support.Items.Add(this.CreateEntry(StringTable.Hu(), StringTable.BIK(), art.Bd(), 800, BuildOption.Support1));
-            support.Items.Add(this.CreateEntry(StringTable.HV(), StringTable.BIk(), art.BD(), 800, BuildOption.Support2));
+            support.Items.Add(this.CreateEntry(StringTable.Hu(), StringTable.BIK(), art.Bd(), 800, TowerKind.Kind10));
+            support.Items.Add(this.CreateEntry(StringTable.HV(), StringTable.BIk(), art.BD(), 800, TowerKind.Kind11));
             this.categories.Add(support);
         }
 
-        private Item CreateEntry(string name, string description, Texture2D icon, int rank, BuildOption option)
+        private Item CreateEntry(string name, string description, Texture2D icon, int rank, TowerKind option)
         {
             var entry = new Item(name, description, icon, rank, option) { Segments = this.BuildSegments(name) };
             // Kind falls back to ElementType.None when no building is found under the resolved
@@ -557,7 +557,7 @@ namespace Hud
         // Stat lines shown in the detail pane for a building: element, cost, damage, rates and notes.
         private List<(Texture2D, string, Microsoft.Xna.Framework.Color?)> BuildSegments(string name)
         {
-            var art = GameSession.GetInstance().hiv;
+            var art = GameSession.GetInstance().textures;
             var segments = new List<(Texture2D, string, Microsoft.Xna.Framework.Color?)>();
             var buildingName = ResolveBuildingName(name);
             var building = Building.lzs(buildingName);
@@ -661,11 +661,11 @@ namespace Hud
                 }
             }
 
-            if (GameSession.GetInstance().hns)
+            if (GameSession.GetInstance().TutorialShown)
             {
                 // hnt is a multiplier shown as a whole percentage. For example, 1.25 gives 25 and
                 // 1.004 rounds to 0.
-                var bonus = (int)System.Math.Round((GameSession.GetInstance().hnt - 1f) * 100f);
+                var bonus = (int)System.Math.Round((GameSession.GetInstance().ZoomFactor - 1f) * 100f);
                 segments.Add((art.ap(), StringTable.bm() + bonus + StringTable.auu(), Microsoft.Xna.Framework.Color.LimeGreen));
             }
 
@@ -855,16 +855,16 @@ namespace Hud
             var session = GameSession.GetInstance();
             // With no profile or building map, the tally stays empty and every card shows only its
             // limit, if it has one.
-            if (session?.hjb == null || session.hmr == null)
+            if (session?.hjb == null || session.BuildingsByCell == null)
             {
                 return;
             }
 
-            foreach (Building building in session.hmr.Values)
+            foreach (Building building in session.BuildingsByCell.Values)
             {
                 // Only buildings for which W() holds and whose lqo matches the current profile's
                 // A() are counted.
-                if (building == null || !building.W() || building.lqo != session.hjb.A())
+                if (building == null || !building.W() || building.lqo != session.LocalPlayer.A())
                 {
                     continue;
                 }
@@ -896,9 +896,9 @@ namespace Hud
             // are capped at 3.
             return name == StringTable.aDx() ? 1
                 : (name == StringTable.HP() ? 1
-                : (name == StringTable.eT() ? (session?.hjb != null ? session.v(session.hjb.A()) : 1)
+                : (name == StringTable.eT() ? (session?.hjb != null ? session.v(session.LocalPlayer.A()) : 1)
                 : (name == StringTable.HO() ? 3
-                : (GameSession.f(name) ? 3 : 0))));
+                : (GameSession.IsSpecialKey(name) ? 3 : 0))));
         }
         #endregion
 
@@ -955,7 +955,7 @@ namespace Hud
             }
 
             // Pulsing effects use session time, so they do not restart when the modal reopens.
-            var time = (float)GameSession.GetInstance().D().TotalSeconds;
+            var time = (float)GameSession.GetInstance().GetElapsedTime().TotalSeconds;
             var screenWidth = GameSession.GetScreenViewport().Width;
             var screenHeight = GameSession.GetScreenViewport().Height;
 
@@ -995,7 +995,7 @@ namespace Hud
 
             // Outer glow + accent border.
             var glow = Microsoft.Xna.Framework.Color.Lerp(this.accent, tint, 0.25f);
-            var frameTexture = GameSession.GetInstance().hiv?.aM();
+            var frameTexture = GameSession.GetInstance().textures?.aM();
             // When the textured drop shadow is drawn, the flat glow, border, header rule and
             // corner brackets below are all skipped.
             var framed = PanelRenderer.DrawDropShadow(spriteBatch, frameTexture, this.pixel, bounds, tint, 0.4f, this.fade);
@@ -1057,7 +1057,7 @@ namespace Hud
             this.DrawOutlined(spriteBatch, title, titlePosition, titleScale, Microsoft.Xna.Framework.Color.Lerp(new Microsoft.Xna.Framework.Color(238, 248, 255), highlight, 0.35f));
 
             // This reads hjb without a null check, unlike CountPlacedBuildings.
-            long progress = GameSession.GetInstance().hjb.kwk;
+            long progress = GameSession.GetInstance().LocalPlayer.kwk;
 
             // Current progression, centred over the detail column.
             if (this.progressText == null || this.progressTextValue != progress)
@@ -1256,7 +1256,7 @@ namespace Hud
 
             var categoryTint = this.categories[this.activeCategory].Tint;
             // Rank 0 is always unlocked; otherwise the current kwk must be at least the rank.
-            var unlocked = entry.Rank == 0 || GameSession.GetInstance().hjb.kwk >= entry.Rank;
+            var unlocked = entry.Rank == 0 || GameSession.GetInstance().LocalPlayer.kwk >= entry.Rank;
 
             // Elemental buildings wear their element tint; the rest keep the category's accent.
             var tint = entry.Kind != ElementType.None ? this.ElementTint(entry.Kind) : categoryTint;
@@ -1296,7 +1296,7 @@ namespace Hud
                 float themeAlpha = (0.4f + 0.25f * hover) * alpha;
                 // The source value times 37 varies the theme pattern per building. The detail pane
                 // uses 53 so the two do not repeat the same pattern.
-                GameSession.GetInstance().hkd?.A(spriteBatch, card, entry.Kind, (int)entry.Source * 37, themeAlpha);
+                GameSession.GetInstance().SelectionController?.A(spriteBatch, card, entry.Kind, (int)entry.Source * 37, themeAlpha);
             }
 
             // Icon tile, centred on the top of the card.
@@ -1587,7 +1587,7 @@ namespace Hud
             if (hasElement)
             {
                 PanelRenderer.DrawInnerGlow(spriteBatch, this.pixel, pane, shade, (int)(pane.Width * 0.45f), (int)(pane.Height * 0.25f), 0.75f * this.fade, false);
-                GameSession.GetInstance().hkd?.A(spriteBatch, pane, entry.Kind, (int)entry.Source * 53, 0.6f * this.fade);
+                GameSession.GetInstance().SelectionController?.A(spriteBatch, pane, entry.Kind, (int)entry.Source * 53, 0.6f * this.fade);
             }
 
             spriteBatch.Draw(this.pixel, new Microsoft.Xna.Framework.Rectangle(pane.X, pane.Y, pane.Width, pane.Height / 5), Microsoft.Xna.Framework.Color.White * (0.04f * this.fade));
@@ -1634,7 +1634,7 @@ namespace Hud
             var badge = GetRankBadge(entry);
             // This uses the same unlock rule as the cards, so the pane and card badge always
             // agree.
-            var unlocked = entry.Rank == 0 || GameSession.GetInstance().hjb.kwk >= entry.Rank;
+            var unlocked = entry.Rank == 0 || GameSession.GetInstance().LocalPlayer.kwk >= entry.Rank;
             var badgeHeight = this.font.LineSpacing * 0.85f + 8f;
             var footerHeight = (int)badgeHeight + 16;
             var footerY = pane.Bottom - footerHeight;
@@ -1653,7 +1653,7 @@ namespace Hud
 
             var status = unlocked
                 ? StringTable.BiN()
-                : StringTable.aYU() + (entry.Rank - GameSession.GetInstance().hjb.kwk).ToString(StringTable.DO()) + StringTable.Bin();
+                : StringTable.aYU() + (entry.Rank - GameSession.GetInstance().LocalPlayer.kwk).ToString(StringTable.DO()) + StringTable.Bin();
             var statusSize = this.font.MeasureString(status) * 0.62f;
             spriteBatch.DrawString(this.font, status, new Microsoft.Xna.Framework.Vector2(pane.Right - 14 - statusSize.X, badgeRect.Center.Y - statusSize.Y / 2f),
                 (unlocked ? Microsoft.Xna.Framework.Color.LightGray * 0.7f : Microsoft.Xna.Framework.Color.Salmon * 0.95f) * this.fade, 0f, Microsoft.Xna.Framework.Vector2.Zero, 0.62f, Microsoft.Xna.Framework.Graphics.SpriteEffects.None, 0f);

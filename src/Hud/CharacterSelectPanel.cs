@@ -143,7 +143,7 @@ namespace Hud
 
             loading = true;
             errorText = StringTable.t();
-            listTask = EvvabexAccountApi.ListRoguelikeCharactersAsync(Menus.PlayerProfile.off);
+            listTask = EvvabexAccountApi.ListRoguelikeCharactersAsync(Menus.PlayerProfile.SessionToken);
         }
 
         /// <summary>
@@ -154,7 +154,7 @@ namespace Hud
         {
             if (deleteTask != null && !deleteTask.IsCompleted) return;
             pendingDeleteId = 0L;
-            deleteTask = EvvabexAccountApi.DeleteRoguelikeCharacterAsync(Menus.PlayerProfile.off, characterId);
+            deleteTask = EvvabexAccountApi.DeleteRoguelikeCharacterAsync(Menus.PlayerProfile.SessionToken, characterId);
         }
 
         /// <summary>Harvest finished list/delete tasks on the update thread.</summary>
@@ -329,7 +329,7 @@ namespace Hud
 
             // Layout must run before any hit test. Update uses the session's screen size, while
             // Draw uses the size passed to it.
-            Layout(GameSession.GetInstance().hid, GameSession.GetInstance().hie);
+            Layout(GameSession.GetInstance().ScreenWidth, GameSession.GetInstance().ScreenHeight);
             Pump();
 
             // Escape closes only the modal when one is open. A second press closes the panel.
@@ -579,7 +579,7 @@ namespace Hud
             // Hover is collected by DrawCard during this frame's list pass, so the tooltip is
             // drawn after the list batch to keep it unclipped.
             if (hoveredItem != null && modalCharacter == null)
-                GameSession.GetInstance().hkd?.A(batch, hoveredItemRect, hoveredItem, num);
+                GameSession.GetInstance().SelectionController?.A(batch, hoveredItemRect, hoveredItem, num);
             if (modalCharacter != null)
                 Modal(batch, mouse, num);
         }
@@ -688,7 +688,7 @@ namespace Hud
             }
 
             Rectangle rectangle = new Rectangle(rect.X + 16, rect.Y + 14, 90, 90);
-            Texture2D[] array = GameSession.GetInstance().hiv?.cT();
+            Texture2D[] array = GameSession.GetInstance().textures?.cT();
             Texture2D texture2D = ((array != null && c.Planet >= 0 && c.Planet < array.Length) ? array[c.Planet] : null);
             batch.Draw(pixel, new Rectangle(rectangle.X - 2, rectangle.Y - 2, rectangle.Width + 4, rectangle.Height + 4), color2 * (0.25f * a));
             if (texture2D != null)

@@ -62,7 +62,7 @@ internal class ChoiceOverlay
     /// <summary>
     /// An explicitly assigned Tree takes priority over the session's planner.
     /// </summary>
-    private LevelPlanner CurrentTree => Tree ?? GameSession.GetInstance().hyb;
+    private LevelPlanner CurrentTree => Tree ?? GameSession.GetInstance().Lighting;
 
     private bool HasChoiceHandler => Confirmed != null;
 
@@ -76,7 +76,7 @@ internal class ChoiceOverlay
         GameSession session = GameSession.GetInstance();
         // Without an explicit Tree, the overlay only opens when the session allows it. Otherwise
         // Open does nothing and leaves the state untouched.
-        if (!session.bR() && Tree == null)
+        if (!session.HasActiveLayout() && Tree == null)
         {
             return;
         }
@@ -105,8 +105,8 @@ internal class ChoiceOverlay
             }
         }
 
-        session.hnl?.d();
-        AudioManager.PlaySoundAt(session.hiz.k(), 0.7f, null, null, 5000f);
+        session.Hud?.d();
+        AudioManager.PlaySoundAt(session.EffectHost.k(), 0.7f, null, null, 5000f);
     }
 
     public void Close() => open = false;
@@ -171,7 +171,7 @@ internal class ChoiceOverlay
                 // only selects it.
                 if (node.Lane == selectedLane)
                 {
-                    AudioManager.PlaySoundAt(GameSession.GetInstance().hiz.O(), 1.0f, null, null, 5000f);
+                    AudioManager.PlaySoundAt(GameSession.GetInstance().EffectHost.O(), 1.0f, null, null, 5000f);
                     // Close runs before the callback, so a handler that reopens the overlay is not
                     // undone by it.
                     Close();
@@ -181,7 +181,7 @@ internal class ChoiceOverlay
 
                 selectedLane = node.Lane;
                 selectedSlot = node;
-                AudioManager.PlaySoundAt(GameSession.GetInstance().hiz.O(), 0.8f, null, null, 5000f);
+                AudioManager.PlaySoundAt(GameSession.GetInstance().EffectHost.O(), 0.8f, null, null, 5000f);
                 return;
             }
         }
@@ -196,15 +196,15 @@ internal class ChoiceOverlay
                 {
                     return;               // no node chosen yet
                 }
-                AudioManager.PlaySoundAt(session.hiz.O(), 1.0f, null, null, 5000f);
+                AudioManager.PlaySoundAt(session.EffectHost.O(), 1.0f, null, null, 5000f);
                 Close();
                 Confirmed(currentRow, selectedSlot);
             }
             else
             {
-                AudioManager.PlaySoundAt(session.hiz.O(), 1.0f, null, null, 5000f);
+                AudioManager.PlaySoundAt(session.EffectHost.O(), 1.0f, null, null, 5000f);
                 Close();
-                session.aG(currentRow);
+                session.StartHeroWave(currentRow);
             }
         }
     }
@@ -223,15 +223,15 @@ internal class ChoiceOverlay
         }
 
         GameSession session = GameSession.GetInstance();
-        Texture2D pixel = session.hiv?.A();
-        SpriteFont font = session.hia;
+        Texture2D pixel = session.textures?.A();
+        SpriteFont font = session.Font;
         if (pixel == null || font == null)
         {
             return;
         }
 
-        layout.ViewWidth = session.hid;
-        int viewHeight = session.hie;
+        layout.ViewWidth = session.ScreenWidth;
+        int viewHeight = session.ScreenHeight;
         layout.Alpha = Math.Min(1f, animTime * 4f);             // quick 0.25s fade-in
 
         Point mousePos = ScaledMouse.GetScaledState().Position;
@@ -249,7 +249,7 @@ internal class ChoiceOverlay
         LootPicker.DrawVerticalGradient(spriteBatch, pixel, panel, new Color(20, 16, 36), PanelShade, 0.96f * layout.Alpha);
 
         // backdrop spans the whole panel
-        Texture2D backdrop = session.hiv?.B(StringTable.BEs());
+        Texture2D backdrop = session.textures?.B(StringTable.BEs());
         if (backdrop != null)
         {
             // aspect-fill crop inside the panel
@@ -489,7 +489,7 @@ internal class ChoiceOverlay
                 // A slot without its own reward falls back to the default reward for that row.
                 BattleRules.Reward reward = slot.Reward ?? BattleRules.DefaultReward(row);
                 string iconKey = (milestone ? BattleRules.GetRewardIcon(reward) : ShrinePanel.GetIconKey(slot.Kind));
-                Texture2D icon = session.hiv?.B(iconKey);
+                Texture2D icon = session.textures?.B(iconKey);
                 if (icon != null)
                 {
                     int iconHalf = radius - 10;

@@ -235,7 +235,7 @@ namespace Hud
         /// </summary>
         public void Open(Building target)
         {
-            if (target == null || !GameSession.GetInstance().bR())
+            if (target == null || !GameSession.GetInstance().HasActiveLayout())
             {
                 return;
             }
@@ -257,8 +257,8 @@ namespace Hud
             this.toggleHover = this.combineHover = this.returnHover = 0f;
             this.resultFlash = 0f;
             this.previousMouse = ScaledMouse.GetScaledState();
-            GameSession.GetInstance().hnl?.d();
-            AudioManager.PlaySoundAt(GameSession.GetInstance().hiz.H(), 0.8f);
+            GameSession.GetInstance().Hud?.d();
+            AudioManager.PlaySoundAt(GameSession.GetInstance().EffectHost.H(), 0.8f);
         }
 
         /// <summary>Closes the panel and returns both inputs to the backpack.</summary>
@@ -310,7 +310,7 @@ namespace Hud
             }
             // Closes itself if the building goes away or the hero is gone; Close returns the
             // inputs first.
-            if (this.building == null || !this.building.W() || session.hkj == null)
+            if (this.building == null || !this.building.W() || session.player == null)
             {
                 this.Close();
                 return;
@@ -348,13 +348,13 @@ namespace Hud
             }
             if (leftClick && this.closeButtonRect.Contains(mousePos))
             {
-                AudioManager.PlaySoundAt(session.hiz.O(), 1f);
+                AudioManager.PlaySoundAt(session.EffectHost.O(), 1f);
                 this.Close();
                 return;
             }
             if (leftClick && this.modeToggleRect.Contains(mousePos))
             {
-                AudioManager.PlaySoundAt(session.hiz.O(), 1f);
+                AudioManager.PlaySoundAt(session.EffectHost.O(), 1f);
                 if (this.combineMode)
                 {
                     // Leaving combine mode puts the inputs back first, so they are not left
@@ -366,7 +366,7 @@ namespace Hud
                 this.combineMode = true;
                 return;
             }
-            Caster caster = session.hkj;
+            Caster caster = session.player;
             if (this.combineMode)
             {
                 if (leftClick && this.combineButtonRect.Contains(mousePos))
@@ -385,7 +385,7 @@ namespace Hud
                         return;
                     }
                     this.combineAllConfirmTimer = 2.5f;
-                    AudioManager.PlaySoundAt(session.hiz.O(), 0.8f);
+                    AudioManager.PlaySoundAt(session.EffectHost.O(), 0.8f);
                     return;
                 }
                 // The choice rows exist only while both inputs are filled. The checks run per
@@ -397,26 +397,26 @@ namespace Hud
                         if (this.HasModelChoice() && this.modelChoiceRects[i].Contains(mousePos))
                         {
                             this.modelChoice = i;
-                            AudioManager.PlaySoundAt(session.hiz.O(), 0.9f);
+                            AudioManager.PlaySoundAt(session.EffectHost.O(), 0.9f);
                             return;
                         }
                         else if (this.HasTraitChoice() && this.traitChoiceRects[i].Contains(mousePos))
                         {
                             this.traitChoice = i;
-                            AudioManager.PlaySoundAt(session.hiz.O(), 0.9f);
+                            AudioManager.PlaySoundAt(session.EffectHost.O(), 0.9f);
                             return;
                         }
                         else if (this.HasElementChoice() && this.elementChoiceRects[i].Contains(mousePos))
                         {
                             this.elementChoice = i;
-                            AudioManager.PlaySoundAt(session.hiz.O(), 0.9f);
+                            AudioManager.PlaySoundAt(session.EffectHost.O(), 0.9f);
                             return;
                         }
                     }
                 }
                 if (leftClick && this.returnButtonRect.Contains(mousePos))
                 {
-                    AudioManager.PlaySoundAt(session.hiz.O(), 1f);
+                    AudioManager.PlaySoundAt(session.EffectHost.O(), 1f);
                     this.ReturnAllInputs();
                     this.combineMode = false;
                     return;
@@ -447,7 +447,7 @@ namespace Hud
                         }
                     }
                 }
-                List<IItem> backpackItems = session.hjb.g();
+                List<IItem> backpackItems = session.LocalPlayer.g();
                 for (int i = 0; i < backpackItems.Count && i < this.backpackSlotRects.Length; i++)
                 {
                     if (this.backpackSlotRects[i].Contains(mousePos))
@@ -472,17 +472,17 @@ namespace Hud
                     ItemDefinition equipped = caster.izd[i];
                     if (caster.a(equipped))
                     {
-                        if (!session.hjb.A(equipped))
+                        if (!session.LocalPlayer.A(equipped))
                         {
-                            session.hmh.Add(new LootBeacon(equipped, caster.iyf, equipped.Icon));
+                            session.Rewards.Add(new LootBeacon(equipped, caster.iyf, equipped.Icon));
                         }
-                        session.aO();
-                        AudioManager.PlaySoundAt(session.hiz.O(), 1f);
+                        session.CloseOverlay();
+                        AudioManager.PlaySoundAt(session.EffectHost.O(), 1f);
                     }
                     return;
                 }
             }
-            List<IItem> backpack = session.hjb.g();
+            List<IItem> backpack = session.LocalPlayer.g();
             for (int i = 0; i < backpack.Count && i < this.backpackSlotRects.Length; i++)
             {
                 if (this.backpackSlotRects[i].Contains(mousePos))
@@ -507,22 +507,22 @@ namespace Hud
                     // free capacity. The message shows the capacity value.
                     if (caster.z())
                     {
-                        session.hij.Add(StringTable.BeJ());
-                        session.hik.Add(0f);
+                        session.Messages.Add(StringTable.BeJ());
+                        session.MessageTimes.Add(0f);
                         return;
                     }
                     if (!caster.al())
                     {
-                        session.hij.Add(StringTable.Bej() + caster.aL() + StringTable.BeK());
-                        session.hik.Add(0f);
+                        session.Messages.Add(StringTable.Bej() + caster.aL() + StringTable.BeK());
+                        session.MessageTimes.Add(0f);
                         return;
                     }
                     if (caster.A(item))
                     {
                         // The item leaves the backpack only after the hero has accepted it.
                         backpack.Remove(item);
-                        session.aO();
-                        AudioManager.PlaySoundAt(session.hiz.O(), 1f);
+                        session.CloseOverlay();
+                        AudioManager.PlaySoundAt(session.EffectHost.O(), 1f);
                     }
                     return;
                 }
@@ -561,7 +561,7 @@ namespace Hud
                 cost = Math.Max(1, (int)Math.Round(cost * (1f - Math.Min(0.5f, session.hre))));
             }
             // The hero may adjust the final cost; with no hero the computed value stands.
-            return session.hkj?.B(cost) ?? cost;
+            return session.player?.B(cost) ?? cost;
         }
 
         #endregion Costs
@@ -607,7 +607,7 @@ namespace Hud
         private void TakeFromCaster(ItemDefinition item, bool toInput)
         {
             GameSession session = GameSession.GetInstance();
-            Caster caster = session.hkj;
+            Caster caster = session.player;
             if (caster == null || item == null)
             {
                 return;
@@ -637,12 +637,12 @@ namespace Hud
                     }
                 }
             }
-            else if (!session.hjb.A(item))
+            else if (!session.LocalPlayer.A(item))
             {
-                session.hmh.Add(new LootBeacon(item, caster.iyf, item.Icon));
+                session.Rewards.Add(new LootBeacon(item, caster.iyf, item.Icon));
             }
-            session.aO();
-            AudioManager.PlaySoundAt(session.hiz.O(), 1f);
+            session.CloseOverlay();
+            AudioManager.PlaySoundAt(session.EffectHost.O(), 1f);
         }
 
         private void PlaceInInput(IItem item)
@@ -656,8 +656,8 @@ namespace Hud
             ItemDefinition tagged = item as ItemDefinition;
             if (tagged != null && tagged.HasTag)
             {
-                session.hij.Add(StringTable.Bek());
-                session.hik.Add(0f);
+                session.Messages.Add(StringTable.Bek());
+                session.MessageTimes.Add(0f);
                 return;
             }
             ItemDefinition definition = item as ItemDefinition;
@@ -666,8 +666,8 @@ namespace Hud
             {
                 if ((this.inputs[0] as ItemDefinition)?.HasTags == true || (this.inputs[1] as ItemDefinition)?.HasTags == true)
                 {
-                    session.hij.Add(StringTable.BeL());
-                    session.hik.Add(0f);
+                    session.Messages.Add(StringTable.BeL());
+                    session.MessageTimes.Add(0f);
                     return;
                 }
             }
@@ -679,14 +679,14 @@ namespace Hud
                 {
                     this.inputs[i] = item;
                     this.ResetChoices();
-                    session.hjb.g().Remove(item);
-                    session.aO();
-                    AudioManager.PlaySoundAt(session.hiz.O(), 1f);
+                    session.LocalPlayer.g().Remove(item);
+                    session.CloseOverlay();
+                    AudioManager.PlaySoundAt(session.EffectHost.O(), 1f);
                     return;
                 }
             }
-            session.hij.Add(StringTable.Bel());
-            session.hik.Add(0f);
+            session.Messages.Add(StringTable.Bel());
+            session.MessageTimes.Add(0f);
         }
 
         private void ReturnInput(int index)
@@ -701,16 +701,16 @@ namespace Hud
             this.ResetChoices();
             // 50 matches the backpack grid size; beyond it the item drops as a beacon, so a
             // returned input is never lost.
-            if (session.hjb.g().Count < 50)
+            if (session.LocalPlayer.g().Count < 50)
             {
-                session.hjb.g().Add(item);
+                session.LocalPlayer.g().Add(item);
             }
             else
             {
-                session.hmh.Add(new LootBeacon(item, session.hkj?.iyf ?? session.hjb.kwl, item.Icon));
+                session.Rewards.Add(new LootBeacon(item, session.player?.iyf ?? session.LocalPlayer.kwl, item.Icon));
             }
-            session.aO();
-            AudioManager.PlaySoundAt(session.hiz.O(), 1f);
+            session.CloseOverlay();
+            AudioManager.PlaySoundAt(session.EffectHost.O(), 1f);
         }
 
         private void ReturnAllInputs()
@@ -724,19 +724,19 @@ namespace Hud
                 {
                     this.inputs[i] = null;
                     changed = true;
-                    if (session.hjb.g().Count < 50)
+                    if (session.LocalPlayer.g().Count < 50)
                     {
-                        session.hjb.g().Add(item);
+                        session.LocalPlayer.g().Add(item);
                     }
                     else
                     {
-                        session.hmh.Add(new LootBeacon(item, session.hkj?.iyf ?? session.hjb.kwl, item.Icon));
+                        session.Rewards.Add(new LootBeacon(item, session.player?.iyf ?? session.LocalPlayer.kwl, item.Icon));
                     }
                 }
             }
             if (changed)
             {
-                session.aO();
+                session.CloseOverlay();
             }
         }
 
@@ -746,7 +746,7 @@ namespace Hud
         private List<ItemDefinition> GetCombinableItems()
         {
             List<ItemDefinition> result = new List<ItemDefinition>();
-            foreach (IItem entry in GameSession.GetInstance().hjb.g())
+            foreach (IItem entry in GameSession.GetInstance().LocalPlayer.g())
             {
                 ItemDefinition item = entry as ItemDefinition;
                 if (item != null && !item.HasTags)
@@ -769,18 +769,18 @@ namespace Hud
             // without charging.
             if (items.Count < 2)
             {
-                session.hij.Add(StringTable.BeM());
-                session.hik.Add(0f);
+                session.Messages.Add(StringTable.BeM());
+                session.MessageTimes.Add(0f);
                 this.shakeTimer = 1f;
                 return;
             }
             // Merging n items takes n - 1 pairwise merges, each at the scaled single cost. With a
             // scaled cost of 1000 and 5 items, that is 4000.
             int cost = ScaleCost(1000) * (items.Count - 1);
-            if (session.hjb.kwk < cost)
+            if (session.LocalPlayer.kwk < cost)
             {
-                session.hij.Add(StringTable.Bem() + cost.ToString(StringTable.DO()) + StringTable.BeN() + (cost - session.hjb.kwk).ToString(StringTable.DO()) + StringTable.Ben());
-                session.hik.Add(0f);
+                session.Messages.Add(StringTable.Bem() + cost.ToString(StringTable.DO()) + StringTable.BeN() + (cost - session.LocalPlayer.kwk).ToString(StringTable.DO()) + StringTable.Ben());
+                session.MessageTimes.Add(0f);
                 this.shakeTimer = 1f;
                 return;
             }
@@ -790,9 +790,9 @@ namespace Hud
             List<ItemDefinition> withModel = items.FindAll((ItemDefinition p) => p.HasModel);
             List<ItemDefinition> withTrait = items.FindAll((ItemDefinition p) => p.Traits != EvvaBex.ItemTrait.none);
             List<ItemDefinition> withElement = items.FindAll((ItemDefinition p) => p.HasElement);
-            ItemDefinition modelSource = withModel.Count > 0 ? withModel[session.hhk.Next(withModel.Count)] : null;
-            ItemDefinition traitSource = withTrait.Count > 0 ? withTrait[session.hhk.Next(withTrait.Count)] : null;
-            ItemDefinition elementSource = withElement.Count > 0 ? withElement[session.hhk.Next(withElement.Count)] : null;
+            ItemDefinition modelSource = withModel.Count > 0 ? withModel[session.random.Next(withModel.Count)] : null;
+            ItemDefinition traitSource = withTrait.Count > 0 ? withTrait[session.random.Next(withTrait.Count)] : null;
+            ItemDefinition elementSource = withElement.Count > 0 ? withElement[session.random.Next(withElement.Count)] : null;
             // Folds the list left to right: the result of each merge becomes the first operand of
             // the next.
             IItem combined = items[0];
@@ -803,8 +803,8 @@ namespace Hud
             ItemDefinition result = combined as ItemDefinition;
             if (result == null)
             {
-                session.hij.Add(StringTable.BeO());
-                session.hik.Add(0f);
+                session.Messages.Add(StringTable.BeO());
+                session.MessageTimes.Add(0f);
                 return;
             }
             if (traitSource != null)
@@ -817,7 +817,7 @@ namespace Hud
             }
             if (modelSource != null)
             {
-                result.Configure(modelSource.Model(), modelSource.Tooltip, modelSource.Subtitle);
+                result.Configure(modelSource.Model, modelSource.Tooltip, modelSource.Subtitle);
                 result.MaxCharges = modelSource.MaxCharges;
                 result.Grade(modelSource.Tier);
                 result.Radius = modelSource.Radius;
@@ -825,23 +825,23 @@ namespace Hud
             }
             // Gold is taken and the source items are removed only after a non-null result is in
             // hand, so a failed merge changes nothing.
-            session.hjb.kwk -= cost;
+            session.LocalPlayer.kwk -= cost;
             foreach (ItemDefinition item in items)
             {
-                session.hjb.g().Remove(item);
+                session.LocalPlayer.g().Remove(item);
             }
             // If the backpack refuses the result it is dropped as a beacon at the hero's position,
             // or at the fallback position when there is no hero.
-            if (!session.hjb.A(result))
+            if (!session.LocalPlayer.A(result))
             {
-                session.hmh.Add(new LootBeacon(result, session.hkj?.iyf ?? session.hjb.kwl, result.Icon));
+                session.Rewards.Add(new LootBeacon(result, session.player?.iyf ?? session.LocalPlayer.kwl, result.Icon));
             }
-            session.aO();
+            session.CloseOverlay();
             this.resultFlash = 1f;
-            AudioManager.PlaySoundAt(session.hiz.k(), 1f);
+            AudioManager.PlaySoundAt(session.EffectHost.k(), 1f);
             FloatingTextManager.Show(StringTable.Beo(), (StringTable.BeP() + items.Count + StringTable.bS()), new Vector2(this.resultSlotRect.Center.X, this.resultSlotRect.Y - 6f), new Color(255, 215, 90), false, false, null, false, false, 1.3f);
-            session.hij.Add(StringTable.Bep() + items.Count + StringTable.BeQ() + result.Name + (modelSource != null ? StringTable.Beq() + result.Tooltip : StringTable.t()) + (traitSource != null ? StringTable.BeR() + TraitUtility.GetTraitName(result.Traits) + StringTable.BL() : StringTable.BL()));
-            session.hik.Add(0f);
+            session.Messages.Add(StringTable.Bep() + items.Count + StringTable.BeQ() + result.Name + (modelSource != null ? StringTable.Beq() + result.Tooltip : StringTable.t()) + (traitSource != null ? StringTable.BeR() + TraitUtility.GetTraitName(result.Traits) + StringTable.BL() : StringTable.BL()));
+            session.MessageTimes.Add(0f);
         }
 
         /// <summary>
@@ -858,39 +858,39 @@ namespace Hud
             // Both inputs are needed; with one missing the button only shakes.
             if (this.inputs[0] == null || this.inputs[1] == null)
             {
-                session.hij.Add(StringTable.Ber());
-                session.hik.Add(0f);
+                session.Messages.Add(StringTable.Ber());
+                session.MessageTimes.Add(0f);
                 this.shakeTimer = 1f;
                 return;
             }
             int cost = ScaleCost(1000);
-            if (session.hjb.kwk < cost)
+            if (session.LocalPlayer.kwk < cost)
             {
-                session.hij.Add(StringTable.BeS() + (cost - session.hjb.kwk).ToString(StringTable.DO()) + StringTable.Ben());
-                session.hik.Add(0f);
+                session.Messages.Add(StringTable.BeS() + (cost - session.LocalPlayer.kwk).ToString(StringTable.DO()) + StringTable.Ben());
+                session.MessageTimes.Add(0f);
                 this.shakeTimer = 1f;
                 return;
             }
             ItemDefinition result = ItemFactory.CombineAndUpgrade(this.inputs[0], this.inputs[1], this.building.luy, this.ModelSource(), this.TraitSource(), this.ElementSource()) as ItemDefinition;
             if (result == null)
             {
-                session.hij.Add(StringTable.Bes());
-                session.hik.Add(0f);
+                session.Messages.Add(StringTable.Bes());
+                session.MessageTimes.Add(0f);
                 return;
             }
             // Gold is deducted only once a result exists; if the merge returns null the player
             // pays nothing.
-            session.hjb.kwk -= cost;
+            session.LocalPlayer.kwk -= cost;
             IItem first = this.inputs[0];
             IItem second = this.inputs[1];
             // Inputs are cleared only after the merge succeeded, so a failed merge leaves both
             // items in their slots and the gold untouched.
             this.inputs[0] = this.inputs[1] = null;
             this.ResetChoices();
-            int baneCount = session.hkj?.A(EvvaBex.ItemTrait.banes) ?? 0;
+            int baneCount = session.player?.A(EvvaBex.ItemTrait.banes) ?? 0;
             // Each bane adds a 50% chance, capped at 90%: one bane gives 0.5, two or more give
             // 0.9.
-            if (baneCount > 0 && session.hhk.NextDouble() < Math.Min(0.9f, 0.5f * baneCount))
+            if (baneCount > 0 && session.random.NextDouble() < Math.Min(0.9f, 0.5f * baneCount))
             {
                 // Picks the input that is not the rarer one; on equal rarity the second input is
                 // the one kept back.
@@ -899,32 +899,32 @@ namespace Hud
                 // for it.
                 if ((spared as ItemDefinition)?.HasTags != true)
                 {
-                    if (!session.hjb.A(spared as ItemDefinition))
+                    if (!session.LocalPlayer.A(spared as ItemDefinition))
                     {
-                        session.hmh.Add(new LootBeacon(spared, session.hkj?.iyf ?? session.hjb.kwl, spared.Icon));
+                        session.Rewards.Add(new LootBeacon(spared, session.player?.iyf ?? session.LocalPlayer.kwl, spared.Icon));
                     }
-                    session.hij.Add(StringTable.BeT() + spared.Name + StringTable.Bet());
-                    session.hik.Add(0f);
+                    session.Messages.Add(StringTable.BeT() + spared.Name + StringTable.Bet());
+                    session.MessageTimes.Add(0f);
                     FloatingTextManager.Show(StringTable.BeU(), StringTable.Beu(), new Vector2(this.inputSlotRects[0].Center.X, this.inputSlotRects[0].Y - 10), Violet, false, false, null, false, true);
                 }
             }
             // The result is highlighted only when the backpack accepted it; otherwise it drops as
             // a beacon.
-            if (session.hjb.A(result))
+            if (session.LocalPlayer.A(result))
             {
-                session.hij.Add(StringTable.BeV() + result.Name + StringTable.FJ() + result.Summarize() + StringTable.Bev() + cost.ToString(StringTable.DO()) + StringTable.BCO());
+                session.Messages.Add(StringTable.BeV() + result.Name + StringTable.FJ() + result.Summarize() + StringTable.Bev() + cost.ToString(StringTable.DO()) + StringTable.BCO());
                 this.highlightedItem = result;
                 this.highlightTimer = 1.6f;
             }
             else
             {
-                session.hmh.Add(new LootBeacon(result, session.hkj?.iyf ?? session.hjb.kwl, result.Icon));
-                session.hij.Add(StringTable.BeV() + result.Name + StringTable.BdZ());
+                session.Rewards.Add(new LootBeacon(result, session.player?.iyf ?? session.LocalPlayer.kwl, result.Icon));
+                session.Messages.Add(StringTable.BeV() + result.Name + StringTable.BdZ());
             }
-            session.hik.Add(0f);
-            session.aO();
+            session.MessageTimes.Add(0f);
+            session.CloseOverlay();
             this.resultFlash = 1f;
-            AudioManager.PlaySoundAt(session.hiz.H(), 1f);
+            AudioManager.PlaySoundAt(session.EffectHost.H(), 1f);
             FloatingTextManager.Show(StringTable.BeW(), StringTable.Bew(), new Vector2(this.resultSlotRect.Center.X, this.resultSlotRect.Y - 6f), LootPicker.GetRarityColor(result.Rarity), false, false, null, false, true);
         }
 
@@ -935,8 +935,8 @@ namespace Hud
         private void UpdateLayout()
         {
             GameSession session = GameSession.GetInstance();
-            int screenWidth = session.hid;
-            int screenHeight = session.hie;
+            int screenWidth = session.ScreenWidth;
+            int screenHeight = session.ScreenHeight;
             // The panel is capped at 1180x720 and keeps a 30 px border on each side on smaller
             // screens.
             int panelWidth = Math.Min(1180, screenWidth - 60);
@@ -959,7 +959,7 @@ namespace Hud
             int toggleY = this.portraitRect.Bottom + 80;
             this.modeToggleRect = new Rectangle(leftColumn.X + 10, toggleY, leftColumn.Width - 20, toggleHeight);
             // Slot rows are laid out for the hero's capacity, or 4 when there is no hero.
-            int capacity = session.hkj?.aL() ?? 4;
+            int capacity = session.player?.aL() ?? 4;
             int slotSize = 84;
             int slotGap = 16;
             int casterHeight = slotSize + 62;
@@ -1042,8 +1042,8 @@ namespace Hud
                 return;
             }
             GameSession session = GameSession.GetInstance();
-            Texture2D pixel = session.hiv.A();
-            SpriteFont font = session.hia;
+            Texture2D pixel = session.textures.A();
+            SpriteFont font = session.Font;
             if (pixel == null || font == null)
             {
                 return;
@@ -1051,8 +1051,8 @@ namespace Hud
             // Layout is rebuilt here as well, so drawing does not depend on Update having run
             // first this frame.
             this.UpdateLayout();
-            int screenWidth = session.hid;
-            int screenHeight = session.hie;
+            int screenWidth = session.ScreenWidth;
+            int screenHeight = session.ScreenHeight;
             // Fades in over the first 0.2 s after opening.
             float alpha = MathHelper.Clamp(this.openTime * 5f, 0f, 1f);
             float pulse = (float)(Math.Sin(this.time * 2.5) * 0.5 + 0.5);
@@ -1145,25 +1145,25 @@ namespace Hud
             // The section tooltip wins over the backpack tooltip; only one tooltip is drawn.
             if (hoveredItem != null)
             {
-                session.hkd?.A(spriteBatch, hoveredRect, hoveredItem, alpha);
+                session.SelectionController?.A(spriteBatch, hoveredRect, hoveredItem, alpha);
                 return;
             }
             if (backpackItem != null)
             {
-                session.hkd?.A(spriteBatch, backpackRect, backpackItem, alpha);
+                session.SelectionController?.A(spriteBatch, backpackRect, backpackItem, alpha);
             }
         }
 
         internal static void DrawGoldCounter(SpriteBatch spriteBatch, Texture2D pixel, SpriteFont font, Vector2 position, float alpha)
         {
             GameSession session = GameSession.GetInstance();
-            string text = session.hjb.kwk.ToString(StringTable.DO());
+            string text = session.LocalPlayer.kwk.ToString(StringTable.DO());
             float scale = 0.95f;
             Vector2 textSize = font.MeasureString(text) * scale;
             int iconSize = 26;
             Rectangle box = new Rectangle((int)position.X, (int)position.Y, iconSize + 14 + (int)textSize.X + 16, Math.Max(iconSize, (int)textSize.Y) + 10);
             LootPicker.DrawRoundedFill(spriteBatch, pixel, box, Color.Lerp(DeepColor, Gold, 0.3f) * (0.95f * alpha), GoldLight * (0.6f * alpha));
-            Texture2D coin = session.hiv.cI();
+            Texture2D coin = session.textures.cI();
             Rectangle iconRect = new Rectangle(box.X + 10, box.Y + (box.Height - iconSize) / 2, iconSize, iconSize);
             if (coin != null)
             {
@@ -1190,7 +1190,7 @@ namespace Hud
             spriteBatch.Draw(pixel, portrait, new Color(25, 20, 40) * alpha);
             Point center = portrait.Center;
             LootPicker.DrawRadialRays(spriteBatch, pixel, center.ToVector2(), portrait, Gold, alpha, this.time, 3, 0.35f + 0.65f * this.portraitPulse);
-            Texture2D art = session.hiv.@as();
+            Texture2D art = session.textures.@as();
             if (art != null)
             {
                 Rectangle area = portrait;
@@ -1284,7 +1284,7 @@ namespace Hud
             {
                 Color costColor = enabled ? GoldLight : new Color(230, 110, 110);
                 Vector2 costPos = new Vector2(rect.X + (rect.Width - costSize.X) / 2f, titleY + titleSize.Y + 2f);
-                Texture2D coin = GameSession.GetInstance().hiv.cI();
+                Texture2D coin = GameSession.GetInstance().textures.cI();
                 if (coin != null)
                 {
                     int coinSize = (int)costSize.Y;
@@ -1331,7 +1331,7 @@ namespace Hud
         {
             hoveredItem = null;
             hoveredRect = Rectangle.Empty;
-            Caster caster = GameSession.GetInstance().hkj;
+            Caster caster = GameSession.GetInstance().player;
             int capacity = caster?.aL() ?? 4;
             int count = caster != null ? caster.izd.Count : 0;
             string casterName = caster != null ? caster.aE() : StringTable.aua();
@@ -1358,7 +1358,7 @@ namespace Hud
             int level = this.building?.luy ?? 1;
             // The shown level is capped at 100, which is DisplayCountCap.
             this.DrawSectionHeader(spriteBatch, pixel, font, this.combineSectionRect, StringTable.BFC(), Math.Min(100, level) + StringTable.BFc(), alpha);
-            Caster caster = session.hkj;
+            Caster caster = session.player;
             // The return value is not used.
             caster?.aL();
             if (this.combineCasterSlotRects.Count > 0)
@@ -1461,7 +1461,7 @@ namespace Hud
             bool hasResult = preview != null;
             // The merge button is enabled only when a preview exists and the player can pay the
             // single cost.
-            bool canAfford = session.hjb.kwk >= ScaleCost(1000);
+            bool canAfford = session.LocalPlayer.kwk >= ScaleCost(1000);
             this.DrawButton(spriteBatch, pixel, font, this.combineButtonRect, StringTable.BFC(), ScaleCost(1000).ToString(StringTable.DO()) + StringTable.iV(), StringTable.t(), Gold, hasResult && canAfford, this.combineHover, alpha, pulse);
             this.DrawButton(spriteBatch, pixel, font, this.returnButtonRect, StringTable.BFE(), StringTable.t(), StringTable.t(), TextMuted, true, this.returnHover, alpha, pulse);
             int combinableCount = this.GetCombinableItems().Count;
@@ -1469,7 +1469,7 @@ namespace Hud
             // Same n - 1 pricing as CombineAll, so the label matches what will be charged.
             int combineAllCost = canCombineAll ? ScaleCost(1000) * (combinableCount - 1) : 0;
             bool confirming = this.combineAllConfirmTimer > 0f;
-            this.DrawButton(spriteBatch, pixel, font, this.combineAllButtonRect, confirming ? StringTable.BCe() : StringTable.BFe(), !canCombineAll ? StringTable.BFF() : (combinableCount + StringTable.BFf() + combineAllCost.ToString(StringTable.DO()) + StringTable.iV()), StringTable.t(), confirming ? new Color(255, 120, 60) : Violet, canCombineAll && session.hjb.kwk >= combineAllCost, this.combineAllHover, alpha, pulse);
+            this.DrawButton(spriteBatch, pixel, font, this.combineAllButtonRect, confirming ? StringTable.BCe() : StringTable.BFe(), !canCombineAll ? StringTable.BFF() : (combinableCount + StringTable.BFf() + combineAllCost.ToString(StringTable.DO()) + StringTable.iV()), StringTable.t(), confirming ? new Color(255, 120, 60) : Violet, canCombineAll && session.LocalPlayer.kwk >= combineAllCost, this.combineAllHover, alpha, pulse);
         }
 
         private void DrawChoiceRow(SpriteBatch spriteBatch, Texture2D pixel, SpriteFont font, Rectangle[] rects, string label, string firstText, string secondText, int selected, Point mousePos, float alpha, float pulse)
@@ -1509,7 +1509,7 @@ namespace Hud
         {
             hoveredItem = null;
             hoveredRect = Rectangle.Empty;
-            List<IItem> items = GameSession.GetInstance().hjb.g();
+            List<IItem> items = GameSession.GetInstance().LocalPlayer.g();
             this.DrawSectionHeader(spriteBatch, pixel, font, this.backpackSectionRect, StringTable.BFG(), items.Count + StringTable.cp() + 50, alpha);
             for (int i = 0; i < this.backpackSlotRects.Length; i++)
             {

@@ -26,7 +26,7 @@ namespace Hud {
         public void Open(int value) {
             Core.GameSession session = Core.GameSession.GetInstance();
             resultValue = value;
-            sessionValue = session.hjm;
+            sessionValue = session.ScoreTarget;
             string currentMap = App.Rendering.G.B();
             locationText = currentMap != null ? App.Strings.StringTable.BCJ() + currentMap : App.Strings.StringTable.BCi();
             showNotice = session.CD();
@@ -38,7 +38,7 @@ namespace Hud {
             // same press could count as the first click on the overlay.
             waitForRelease = true;
             previousMouse = App.Rendering.ScaledMouse.GetScaledState();
-            session.hne = true;
+            session.IsSaveLoading = true;
         }
 
         public bool BlocksPoint(Point point) => open;
@@ -66,7 +66,7 @@ namespace Hud {
             if (!clicked || fadeTime < ClickDelay) return;
             if (buttonRect.Contains(cMS.Position)) {
                 Core.GameSession session = Core.GameSession.GetInstance();
-                Effects2.AudioManager.PlaySoundAt(session.hiz.O(), 1f, null, null, 5000f);
+                Effects2.AudioManager.PlaySoundAt(session.EffectHost.O(), 1f, null, null, 5000f);
                 // Closed before handing control back, so anything session.BX does sees the overlay
                 // as already shut.
                 open = false;
@@ -75,7 +75,7 @@ namespace Hud {
         }
 
         Rectangle GetPanelRect() {
-            int screenWidth = Core.GameSession.GetInstance().hid, screenHeight = Core.GameSession.GetInstance().hie;
+            int screenWidth = Core.GameSession.GetInstance().ScreenWidth, screenHeight = Core.GameSession.GetInstance().ScreenHeight;
             // Panel is capped at 720x460 and keeps a 60 px side and 80 px top/bottom margin on
             // smaller screens; at 1280x720 it is 720x460 at (280, 130).
             int panelWidth = Math.Min(720, screenWidth - 120), panelHeight = Math.Min(460, screenHeight - 160);
@@ -93,12 +93,12 @@ namespace Hud {
         public void Draw(SpriteBatch spriteBatch) {
             if (!open) return;
             Core.GameSession session = Core.GameSession.GetInstance();
-            Texture2D pixel = session.hiv.A();
-            SpriteFont font = session.hia;
+            Texture2D pixel = session.textures.A();
+            SpriteFont font = session.Font;
             // Nothing is drawn until both the pixel texture and the font are available.
             if (pixel == null || font == null) return;
             UpdateButtonRect();
-            int width = session.hid, height = session.hie;
+            int width = session.ScreenWidth, height = session.ScreenHeight;
             // Fade reaches full opacity after about 0.71 s (1/1.4), well before clicks are
             // accepted at 1.2 s.
             float fade = MathHelper.Clamp(fadeTime * 1.4f, 0f, 1f);

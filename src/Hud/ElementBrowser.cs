@@ -88,9 +88,9 @@ namespace Hud {
         private string tooltipCostText;
         private int tooltipLevel = -2147483648;
 
-        private Microsoft.Xna.Framework.Graphics.SpriteFont Font => global::Core.GameSession.GetInstance().hia;
+        private Microsoft.Xna.Framework.Graphics.SpriteFont Font => global::Core.GameSession.GetInstance().Font;
 
-        private Microsoft.Xna.Framework.Graphics.Texture2D Pixel => global::Core.GameSession.GetInstance().hiv.A();
+        private Microsoft.Xna.Framework.Graphics.Texture2D Pixel => global::Core.GameSession.GetInstance().textures.A();
 
         public bool IsOpen { get; private set; }
 
@@ -143,8 +143,8 @@ namespace Hud {
             // the full list. An empty result leaves the window closed and only posts a message.
             System.Collections.Generic.List<global::App.Rendering.TutorialTarget> matches = allTabs.FindAll(filter.Matches);
             if (matches.Count == 0) {
-                global::Core.GameSession.GetInstance().hij.Add(App.Strings.StringTable.Bff());
-                global::Core.GameSession.GetInstance().hik.Add(0f);
+                global::Core.GameSession.GetInstance().Messages.Add(App.Strings.StringTable.Bff());
+                global::Core.GameSession.GetInstance().MessageTimes.Add(0f);
                 return;
             }
             // Filtered opening slides the panel up from the bottom (slideProgress starts at 0) and
@@ -250,15 +250,15 @@ namespace Hud {
             }
             global::App.Rendering.Skill skill = tab.Elements[index];
             if (skill.IsMaxLevel) {
-                global::Core.GameSession.GetInstance().hij.Add(App.Strings.StringTable.BfG() + skill.Title + App.Strings.StringTable.Bfg());
-                global::Core.GameSession.GetInstance().hik.Add(0f);
+                global::Core.GameSession.GetInstance().Messages.Add(App.Strings.StringTable.BfG() + skill.Title + App.Strings.StringTable.Bfg());
+                global::Core.GameSession.GetInstance().MessageTimes.Add(0f);
                 return;
             }
             // Capacity equal to Cost is enough; it can reach exactly 0 but never goes negative
             // here.
             if (hero.Capacity < skill.Cost) {
-                global::Core.GameSession.GetInstance().hij.Add(App.Strings.StringTable.BfH() + skill.Title + App.Strings.StringTable.BL());
-                global::Core.GameSession.GetInstance().hik.Add(0f);
+                global::Core.GameSession.GetInstance().Messages.Add(App.Strings.StringTable.BfH() + skill.Title + App.Strings.StringTable.BL());
+                global::Core.GameSession.GetInstance().MessageTimes.Add(0f);
                 return;
             }
             hero.Capacity -= skill.Cost;
@@ -435,7 +435,7 @@ namespace Hud {
                 spriteBatch.Begin(Microsoft.Xna.Framework.Graphics.SpriteSortMode.Deferred, null, null, null, null, null, Microsoft.Xna.Framework.Matrix.CreateTranslation(-panel.Center.X, -panel.Center.Y, 0f) * Microsoft.Xna.Framework.Matrix.CreateScale(scale) * Microsoft.Xna.Framework.Matrix.CreateTranslation(panel.Center.X, panel.Center.Y, 0f) * global::Core.GameSession.GetUiScaleMatrix());
             }
 
-            Microsoft.Xna.Framework.Graphics.Texture2D shadowTexture = global::Core.GameSession.GetInstance().hiv?.aM();
+            Microsoft.Xna.Framework.Graphics.Texture2D shadowTexture = global::Core.GameSession.GetInstance().textures?.aM();
             // When the drop shadow draws a frame, the hand-drawn halo, border, fill, divider and
             // corner marks are skipped to avoid doubling the frame.
             bool framed = global::Hud.PanelRenderer.DrawDropShadow(spriteBatch, shadowTexture, Pixel, panel, currentTint, 0.45f, fadeAlpha);
@@ -470,7 +470,7 @@ namespace Hud {
                 spriteBatch.Draw(Pixel, new Microsoft.Xna.Framework.Rectangle(panel.Right - cornerThickness, panel.Bottom - cornerLength, cornerThickness, cornerLength), cornerColor);
             }
 
-            float time = (float)global::Core.GameSession.GetInstance().D().TotalSeconds;
+            float time = (float)global::Core.GameSession.GetInstance().GetElapsedTime().TotalSeconds;
             string title = isFiltered ? App.Strings.StringTable.BfI() : App.Strings.StringTable.Bfh();
             float titleScale = 1.6f;
             Microsoft.Xna.Framework.Vector2 titleSize = Font.MeasureString(title) * titleScale;

@@ -174,7 +174,7 @@ internal class EvolutionScreen
             if (!m_cameraKicked && m_exitAt >= SweepSeconds + HoldSeconds)
             {
                 m_cameraKicked = true;
-                var camera = GameSession.GetInstance().hju;
+                var camera = GameSession.GetInstance().Camera2;
                 camera?.BeginZoomTransition(2.6f, 0.18f);
                 camera?.StartShake(10f, 0.6f);
             }
@@ -245,12 +245,12 @@ internal class EvolutionScreen
         BiomeData.CurrentKind = Selected.Behavior;
 
         var session = GameSession.GetInstance();
-        if (session.hja != null)
+        if (session.Grid != null)
         {
-            session.hja.jzj = Selected.Biome;
+            session.Grid.jzj = Selected.Biome;
         }
-        session.hja?.A(session.hhk.Next());
-        session.hja?.aq();
+        session.Grid?.A(session.random.Next());
+        session.Grid?.aq();
 
         // The cap is only ever raised, never lowered. Paths with MaxStacks of 0 or less leave the
         // building untouched, as does a missing building.
@@ -263,14 +263,14 @@ internal class EvolutionScreen
             }
         }
 
-        session.hij.Add($"{StringTable.BaD()}{Selected.DisplayName}{StringTable.agQ()}{Selected.Summary}{StringTable.BL()}");
-        session.hik.Add(0f);
+        session.Messages.Add($"{StringTable.BaD()}{Selected.DisplayName}{StringTable.agQ()}{Selected.Summary}{StringTable.BL()}");
+        session.MessageTimes.Add(0f);
 
         // Starting the exit here makes the next Update skip input and begin the timeline.
         m_exitAt       = 0f;
         // Continues from the frame the idle animation was showing (t·20 + index·25, matching
         // Draw), so the sprite does not jump when the spin starts.
-        m_spinFrame    = (float)session.D().TotalSeconds * 20f + WrappedIndex * 25f;
+        m_spinFrame    = (float)session.GetElapsedTime().TotalSeconds * 20f + WrappedIndex * 25f;
         m_cameraKicked = false;
     }
 
@@ -436,12 +436,12 @@ internal class EvolutionScreen
         // Font and pixel come from the session lazily. Drawing is skipped until both exist.
         if (m_font is null)
         {
-            m_font = GameSession.GetInstance().hia;
+            m_font = GameSession.GetInstance().Font;
         }
 
         if (m_pixel is null)
         {
-            m_pixel = GameSession.GetInstance().hiv.A();
+            m_pixel = GameSession.GetInstance().textures.A();
         }
 
         if (m_font is null || m_pixel is null)
@@ -458,8 +458,8 @@ internal class EvolutionScreen
         Layout();
 
         var viewport = GameSession.GetScreenViewport();
-        var t        = (float)GameSession.GetInstance().D().TotalSeconds;
-        var textures = GameSession.GetInstance().hiv.cT();
+        var t        = (float)GameSession.GetInstance().GetElapsedTime().TotalSeconds;
+        var textures = GameSession.GetInstance().textures.cT();
         var paths    = BiomeData.Biomes;
         var count    = paths.Length;
         var coreSize = CoreSize();

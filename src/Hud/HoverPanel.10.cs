@@ -353,6 +353,24 @@ namespace Hud
             spriteBatch.DrawString(font, modifierText, modifierPos, new Color(198, 214, 236), 0f, Vector2.Zero, textScale, SpriteEffects.None, 0f);
         }
 
+        /// <summary>
+        /// One element badge: a tinted plate in the element's colour with its name inside.
+        /// padding is the room around the text (half on each side), so the plate is sized by the
+        /// caller as the text plus padding. The primary badge is drawn stronger than the secondary.
+        /// </summary>
+        private void DrawElementTextBadge(SpriteBatch spriteBatch, Rectangle rect, string text, Vector2 padding, bool primary, float scale)
+        {
+            Color color = GetElementColor(primary ? target.PrimaryElement() : target.SecondaryElement());
+            spriteBatch.Draw(pixel, rect, color * (primary ? 0.35f : 0.22f));
+            spriteBatch.Draw(pixel, new Rectangle(rect.X, rect.Y, rect.Width, 1), color);
+            spriteBatch.Draw(pixel, new Rectangle(rect.X, rect.Bottom - 1, rect.Width, 1), color);
+            spriteBatch.Draw(pixel, new Rectangle(rect.X, rect.Y, 1, rect.Height), color);
+            spriteBatch.Draw(pixel, new Rectangle(rect.Right - 1, rect.Y, 1, rect.Height), color);
+            Vector2 position = new Vector2(rect.X + padding.X / 2f, rect.Y + (rect.Height - font.LineSpacing * scale) / 2f);
+            spriteBatch.DrawString(font, text, position + new Vector2(1f, 1f), Color.Black * 0.8f, 0f, Vector2.Zero, scale, SpriteEffects.None, 0f);
+            spriteBatch.DrawString(font, text, position, primary ? Color.White : Color.White * 0.85f, 0f, Vector2.Zero, scale, SpriteEffects.None, 0f);
+        }
+
         private string TruncateText(string text, float scale, int maxWidth)
         {
             // Null or empty text, or text that already fits, is returned unchanged.

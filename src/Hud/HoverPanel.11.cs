@@ -305,6 +305,12 @@ namespace Hud
       public float Top;
       public float Right;
       public float Bottom;
+      // A fog cell lands once the corruption passes Threshold, drifting by OffsetX/OffsetY and
+      // turning by Spin on the way.
+      public float Threshold;
+      public float OffsetX;
+      public float OffsetY;
+      public float Spin;
     }
     private enum ListDirection
     {
@@ -314,9 +320,9 @@ namespace Hud
     private struct Notice
     {
       public bool IsActive;
-      public double StartTime;
-      public double EndTime;
-      public float Alpha;
+      public double HealthRatio;
+      public double PowerRatio;
+      public float Fill;
       public string Text;
       public Color Tint;
     }
@@ -596,7 +602,7 @@ namespace Hud
 
     private sealed class ActionContext
     {
-      public Menus.PlacementMode upgrade;
+      public LinkType upgrade;
       public HoverPanel owner;
       internal void Apply() => owner.SelectMode(upgrade);
     }

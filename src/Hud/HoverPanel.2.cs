@@ -111,7 +111,7 @@ public partial class HoverPanel {
                     spriteBatch.DrawString(this.font, modText, modPos, Color.Lerp(typeColor, Color.White, 0.45f), 0f, Vector2.Zero, 0.85f, SpriteEffects.None, 0f);
 
                     // ── Card ──
-                    target.Stats.CopyFrom(pending.Stats);
+                    target.Stats().CopyFrom(pending.Stats());
                     // The card shows target, whose stats were overwritten with pending's just
                     // above. The copy runs on every frame while the dialog is open.
                     this.RangeRenderer.Draw(spriteBatch, new Vector2((float)(centerX - 230), viewport.Height / 2f - 270f));
@@ -169,8 +169,8 @@ public partial class HoverPanel {
 
         public Rectangle Slot5Bounds
         {
-            get { return this.qty; }
-            private set { this.qty = value; }
+            get { return this.PressedBounds; }
+            private set { this.PressedBounds = value; }
         }
 
         public Building Target
@@ -559,15 +559,15 @@ public partial class HoverPanel {
 			GameSession.GetInstance().LocalPlayer.Gold -= this.GetLimit();
 			// Kept before the overwrite so the change message can show both the old and the new
 			// element.
-			ElementType previous = this.target.PrimaryElement;
-			this.target.PrimaryElement = this.ElementKind;
+			ElementType previous = this.target.PrimaryElement();
+			this.target.PrimaryElement(this.ElementKind);
 			if (this.UseAltElements)
 			{
-				GameSession.GetInstance().Messages.Add($"{StringTable.ElementSetPrefix()}{this.target.PrimaryElement}{StringTable.ElementSetJoiner()}{Building.ElementName(this.target.PrimaryElement)}{StringTable.ElementSetMiddle()}{this.target.PrimaryElement}{StringTable.ElementSetSuffix()}");
+				GameSession.GetInstance().Messages.Add($"{StringTable.ElementSetPrefix()}{this.target.PrimaryElement()}{StringTable.ElementSetJoiner()}{Building.ElementName(this.target.PrimaryElement())}{StringTable.ElementSetMiddle()}{this.target.PrimaryElement()}{StringTable.ElementSetSuffix()}");
 			}
 			else
 			{
-				GameSession.GetInstance().Messages.Add($"{StringTable.ElementChangePrefix()}{previous}{StringTable.ElementChangeArrow()}{this.target.PrimaryElement}{StringTable.ElementChangeSuffix()}");
+				GameSession.GetInstance().Messages.Add($"{StringTable.ElementChangePrefix()}{previous}{StringTable.ElementChangeArrow()}{this.target.PrimaryElement()}{StringTable.ElementChangeSuffix()}");
 			}
 			GameSession.GetInstance().MessageTimes.Add(0f);
 			if (GameSession.GetInstance().ActiveDialog != null)
@@ -575,11 +575,11 @@ public partial class HoverPanel {
 				// If no cell holds the target, FirstOrDefault gives a default pair, so the key is
 				// Point(0, 0).
 				Point key = GameSession.GetInstance().BuildingsByCell.FirstOrDefault((KeyValuePair<Point, Building> entry) => this.MatchesTarget(entry)).Key;
-				GameSession.GetInstance().ActiveDialog.SendObjectElement(key, this.target.CurrentIndex, this.target.PrimaryElement);
+				GameSession.GetInstance().ActiveDialog.SendObjectElement(key, this.target.CurrentIndex, this.target.PrimaryElement());
 			}
 			MouseState state = ScaledMouse.GetScaledState();
 			Vector2 mousePosition = new Vector2((float)state.X, (float)state.Y);
-			FloatingTextManager.Show(StringTable.ElementChangedPopupText(), StringTable.ElementChangedPopupTag(), mousePosition, this.GetElementColor(this.target.PrimaryElement), false, false, null, false, true, 1f, false, 0f);
+			FloatingTextManager.Show(StringTable.ElementChangedPopupText(), StringTable.ElementChangedPopupTag(), mousePosition, this.GetElementColor(this.target.PrimaryElement()), false, false, null, false, true, 1f, false, 0f);
 			this.ClosePanel();
 			// Rebuilt after closing so the menu reflects the new element.
 			this.RebuildMenu();

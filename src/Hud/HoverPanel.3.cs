@@ -192,7 +192,7 @@ namespace Hud
                 this.CloseOptions();
                 return;
             }
-            int cost = this.GetElementLimit(this.pendingElementKey);
+            int cost = HoverPanel.GetElementLimit(this.pendingElementKey);
             if (GameSession.GetInstance().LocalPlayer.kwk < cost)
             {
                 GameSession.GetInstance().Messages.Add($"{StringTable.Bit()}{cost.ToString(StringTable.DO())}{StringTable.BiZ()}");
@@ -414,7 +414,7 @@ namespace Hud
                 spriteBatch.DrawString(this.font, text, vector3 + new Vector2(1f, 1f), Color.Black * 0.8f, 0f, Vector2.Zero, costScale, SpriteEffects.None, 0f);
                 spriteBatch.DrawString(this.font, text, vector3, org, 0f, Vector2.Zero, costScale, SpriteEffects.None, 0f);
             }
-            int cost = this.GetElementLimit(this.pendingElementKey);
+            int cost = HoverPanel.GetElementLimit(this.pendingElementKey);
             bool canAfford = GameSession.GetInstance().LocalPlayer.kwk >= cost;
             // This compares keys against DisplayName. DrawPanel instead compares ElementKind with
             // PrimaryElement.
@@ -500,7 +500,7 @@ namespace Hud
             {
                 return null;
             }
-            string text = Player.C(Player.b(building.Kind));
+            string text = BuildingCodex.GetBuildingNotes(BuildingCodex.ResolveBuildingName(building.Kind));
             // Whitespace-only text counts as no description.
             if (string.IsNullOrWhiteSpace(text))
             {
@@ -550,10 +550,10 @@ namespace Hud
                 button.IsVisible = board != null && board.selectedLink == row.Item2;
                 // Each iteration gets its own row variable, so every callback selects its own
                 // mode.
-                button.Callback(delegate
+                button.Callback = delegate
                 {
                     this.SelectMode(row.Item2);
-                });
+                };
                 list.Add(button);
             }
             return list;

@@ -91,7 +91,7 @@ namespace Hud
         {
             // The gold and cyan entries appear only when the element is non-zero. The cyan one
             // also requires that HasHeavyShield() is false.
-            if ((int)target.PrimaryElement == 0)
+            if ((int)target.PrimaryElement() == 0)
             {
                 items.Add(new MenuItem(StringTable.BiY(), 0, Color.MediumPurple, () => ShowActions(), false));
             }
@@ -246,7 +246,7 @@ namespace Hud
             // The reward is added before the two branches below, so it is paid in both. Level 5
             // with multiplier 1.5 adds (int)7.5 = 7.
             float multiplier = GameSession.GetInstance().QueueTower(GameSession.GetInstance().LocalPlayer.A());
-            GameSession.GetInstance().LocalPlayer.kwk += (int)(match.Value.Level * multiplier);
+            GameSession.GetInstance().LocalPlayer.kwk += (int)(match.Value.Level() * multiplier);
             // The building is removed locally only when there is no active dialog. Otherwise the
             // cell is handed to ActiveDialog.B.
             if (GameSession.GetInstance().ActiveDialog == null)
@@ -382,7 +382,7 @@ namespace Hud
                     {
                         // Choosing an option sorts the target's Effects2 by that option's key,
                         // then closes the menu.
-                        ItemGridPanel.A<ItemDefinition>(target.Effects2, ItemGridPanel.sortOptions[i].Item1);
+                        ItemGridPanel.SortBy<ItemDefinition>(target.Effects2, ItemGridPanel.sortOptions[i].Item1);
                     }
                     IsHovered = false;
                     return true;

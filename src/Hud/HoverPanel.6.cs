@@ -450,7 +450,7 @@ public partial class HoverPanel
 		}
 		HandleNameInput();
 		DragState state = default(DragState);
-		state.qwi = (float)gameTime.ElapsedGameTime.TotalSeconds;
+		state.DeltaSeconds = (float)gameTime.ElapsedGameTime.TotalSeconds;
 		if (PreviousProgress > 0f && !IsEnabledFlag)
 		{
 			if (target.IsMoving)
@@ -487,7 +487,7 @@ public partial class HoverPanel
 		}
 		// Closing runs at 5 per second. Opening uses fadeRate. For example, at 60 fps a close step
 		// is about 0.083.
-		float step = ((PreviousProgress > Progress) ? 5f : fadeRate) * state.qwi;
+		float step = ((PreviousProgress > Progress) ? 5f : fadeRate) * state.DeltaSeconds;
 		Progress = ((Progress < PreviousProgress) ? Math.Min(Progress + step, PreviousProgress) : ((!(Progress > PreviousProgress)) ? Progress : Math.Max(Progress - step, PreviousProgress)));
 		// Once it has fully faded out with nothing pending, the panel drops its target and items.
 		// Nothing later in the frame runs for it.
@@ -501,36 +501,36 @@ public partial class HoverPanel
 		LayoutMenu();
 		if (ShowElementIcons || HasPendingRefresh)
 		{
-			animationProgress = MathHelper.Clamp(animationProgress + state.qwi * 4.5f, 0f, 1f);
+			animationProgress = MathHelper.Clamp(animationProgress + state.DeltaSeconds * 4.5f, 0f, 1f);
 		}
 		MouseState mouseState = ScaledMouse.GetScaledState();
-		state.A = mouseState.Position;
-		state.qwj = null;
+		state.Mouse = mouseState.Position;
+		state.Hovered = null;
 		UpdateHover(items, ref state);
 		UpdateHover(secondaryItems, ref state);
 		// Any open sub-state suppresses hover, so no tooltip shows over a dialog or dropdown.
 		bool blocked = ShowElementIcons || HasPendingRefresh || IsEnabledFlag || IsInitialized || IsKeyHeld || IsShowingRange;
 		if (blocked)
 		{
-			state.qwj = null;
+			state.Hovered = null;
 		}
 		// UnitProgress counts the seconds on the same item and restarts when the hovered item
 		// changes. DrawTooltip's delay reads this value.
-		if ((object)state.qwj != CurrentUnit)
+		if ((object)state.Hovered != CurrentUnit)
 		{
-			CurrentUnit = state.qwj;
+			CurrentUnit = state.Hovered;
 			UnitProgress = 0f;
 		}
-		else if (state.qwj != null)
+		else if (state.Hovered != null)
 		{
-			UnitProgress += state.qwi;
+			UnitProgress += state.DeltaSeconds;
 		}
-		UpdatePopup(state.qwi, state.qwj);
+		UpdatePopup(state.DeltaSeconds, state.Hovered);
 		bool pressed = mouseState.LeftButton == ButtonState.Pressed || mouseState.RightButton == ButtonState.Pressed;
 		// Holding a mouse button sets this to 0.8, and it then decays by 1 per second. Damage
 		// gains show only in that window after a click.
-		DisplayAlpha = (pressed ? 0.8f : Math.Max(0f, DisplayAlpha - state.qwi));
-		AppearProgress = Math.Max(0f, AppearProgress - state.qwi * 1.4f);
+		DisplayAlpha = (pressed ? 0.8f : Math.Max(0f, DisplayAlpha - state.DeltaSeconds));
+		AppearProgress = Math.Max(0f, AppearProgress - state.DeltaSeconds * 1.4f);
 		bool canAct = target != null && target.CanAct();
 		long damage = (canAct ? target.GetBaseDamage() : 0);
 		long elementalDamage = (canAct ? target.GetElementalDamage() : 0);
@@ -580,13 +580,13 @@ public partial class HoverPanel
 	public bool HandleMouse(MouseState mouse, bool held)
 	{
 		AutoRepeatQuery query = default(AutoRepeatQuery);
-		query.qwk = held;
-		query.qwl = this;
-		query.A = mouse.Position;
+		query.IsRepeat = held;
+		query.Owner = this;
+		query.Mouse = mouse.Position;
 		if (IsShowingRange)
 		{
 			GameSession session = GameSession.GetInstance();
-			if (RangeBounds.Contains(query.A))
+			if (RangeBounds.Contains(query.Mouse))
 			{
 				// These are read before Hide(). The tower is checked again, for health and for
 				// still being on the grid, before the action is queued.
@@ -603,13 +603,13 @@ public partial class HoverPanel
 					session.MessageTimes.Add(0f);
 				}
 			}
-			else if (RangeClip.Contains(query.A))
+			else if (RangeClip.Contains(query.Mouse))
 			{
 				Hide();
 				session.Messages.Add(StringTable.BjT());
 				session.MessageTimes.Add(0f);
 			}
-			else if (RangeAnchor.Contains(query.A))
+			else if (RangeAnchor.Contains(query.Mouse))
 			{
 				Hide();
 				ClaimReward();
@@ -623,22 +623,22 @@ public partial class HoverPanel
 		{
 			return false;
 		}
-		if (HandleDropdownClick(query.A))
+		if (HandleDropdownClick(query.Mouse))
 		{
 			return true;
 		}
 		if (IsKeyHeld)
 		{
 			LayoutDialog();
-			if (ClipBounds.Contains(query.A))
+			if (ClipBounds.Contains(query.Mouse))
 			{
 				CommitName();
 			}
-			else if (OuterBounds.Contains(query.A))
+			else if (OuterBounds.Contains(query.Mouse))
 			{
 				IsKeyHeld = false;
 			}
-			else if (!ContentBounds.Contains(query.A))
+			else if (!ContentBounds.Contains(query.Mouse))
 			{
 				IsKeyHeld = false;
 			}
@@ -647,13 +647,13 @@ public partial class HoverPanel
 		if (IsInitialized)
 		{
 			LayoutPanel2();
-			if (!panelBounds.Contains(query.A))
+			if (!panelBounds.Contains(query.Mouse))
 			{
 				IsInitialized = false;
 			}
 			return true;
 		}
-		if (buttonBounds != Rectangle.Empty && buttonBounds.Contains(query.A) && MinionRegistry.Contains(target.Kind))
+		if (buttonBounds != Rectangle.Empty && buttonBounds.Contains(query.Mouse) && MinionRegistry.Contains(target.Kind))
 		{
 			IsInitialized = true;
 			return true;
@@ -661,11 +661,11 @@ public partial class HoverPanel
 		if (HasPendingRefresh)
 		{
 			LayoutOptions();
-			if (HandleClick(query.A))
+			if (HandleClick(query.Mouse))
 			{
 				return true;
 			}
-			if (!SlotBounds.Contains(query.A))
+			if (!SlotBounds.Contains(query.Mouse))
 			{
 				CloseOptions();
 			}
@@ -674,11 +674,11 @@ public partial class HoverPanel
 		if (ShowElementIcons)
 		{
 			LayoutPanel();
-			if (TryPick(query.A))
+			if (TryPick(query.Mouse))
 			{
 				return true;
 			}
-			if (!ElementBounds.Contains(query.A))
+			if (!ElementBounds.Contains(query.Mouse))
 			{
 				ClosePanel();
 			}
@@ -687,13 +687,13 @@ public partial class HoverPanel
 		if (IsEnabledFlag)
 		{
 			LayoutBounds();
-			if (TitleBounds.Contains(query.A))
+			if (TitleBounds.Contains(query.Mouse))
 			{
-				HandleClick2(query.A);
+				HandleClick2(query.Mouse);
 				return true;
 			}
 		}
-		if (Catalog != null && Catalog.TryClick(query.A))
+		if (Catalog != null && Catalog.TryClick(query.Mouse))
 		{
 			return true;
 		}
@@ -702,12 +702,12 @@ public partial class HoverPanel
 		if (Slot5Bounds.Width >= 160 && Slot5Bounds.Height >= 60)
 		{
 			LayoutButtons(Slot5Bounds);
-			if (IconFrame.Contains(query.A))
+			if (IconFrame.Contains(query.Mouse))
 			{
 				ViewState = ListDirection.Horizontal;
 				return true;
 			}
-			if (TextFrame.Contains(query.A))
+			if (TextFrame.Contains(query.Mouse))
 			{
 				ViewState = ListDirection.Vertical;
 				return true;
@@ -718,17 +718,17 @@ public partial class HoverPanel
 				if (target.CollectTargetNames().Count > 0)
 				{
 					// BorderFrame steps backward. ShadowFrame and ButtonFrame both step forward.
-					if (BorderFrame.Contains(query.A))
+					if (BorderFrame.Contains(query.Mouse))
 					{
 						CycleOption(-1);
 						return true;
 					}
-					if (ShadowFrame.Contains(query.A))
+					if (ShadowFrame.Contains(query.Mouse))
 					{
 						CycleOption(1);
 						return true;
 					}
-					if (ButtonFrame.Contains(query.A))
+					if (ButtonFrame.Contains(query.Mouse))
 					{
 						CycleOption(1);
 						return true;
@@ -756,8 +756,8 @@ public partial class HoverPanel
 	private MenuItem FindItem(string key)
 	{
 		LookupState lookup = default(LookupState);
-		lookup.A = this;
-		lookup.qwm = key;
+		lookup.Owner = this;
+		lookup.Key = key;
 		return FindItem(items, ref lookup) ?? FindItem(secondaryItems, ref lookup);
 	}
 
@@ -844,7 +844,7 @@ public partial class HoverPanel
 		{
 			if (item.IsVisible)
 			{
-				DrawMenuItem(spriteBatch, item, time);
+				DrawItemCard(spriteBatch, item, time);
 			}
 		}
 		DrawHighlight(spriteBatch);
@@ -864,57 +864,57 @@ public partial class HoverPanel
 	private void DrawHighlight(SpriteBatch spriteBatch)
 	{
 		BorderDraw border = default(BorderDraw);
-		border.qwo = spriteBatch;
-		border.qwp = this;
+		border.Batch = spriteBatch;
+		border.Owner = this;
 		if (target != null)
 		{
-			border.A = Slot5Bounds;
+			border.Bounds = Slot5Bounds;
 			// Below 160x60 no card is drawn. Clearing the card bounds keeps stale frames from
 			// being hit-tested.
-			if (border.A.Width < 160 || border.A.Height < 60)
+			if (border.Bounds.Width < 160 || border.Bounds.Height < 60)
 			{
 				ClearCardBounds();
 				return;
 			}
 			TextEntries.Clear();
-			DrawGlows(border.qwo, (float)GameSession.GetInstance().GetElapsedTime().TotalSeconds);
+			DrawGlows(border.Batch, (float)GameSession.GetInstance().GetElapsedTime().TotalSeconds);
 			Notice notice = GetStatusInfo();
-			bool noticeActive = notice.A && ViewState == ListDirection.Horizontal;
+			bool noticeActive = notice.IsActive && ViewState == ListDirection.Horizontal;
 			float time = (float)GameSession.GetInstance().GetElapsedTime().TotalSeconds;
 			// While a notice is active the pulse swings from 0.2 to 0.9. A recent damage gain
 			// (AppearProgress) can lift it above that.
-			border.qwn = Math.Max(AppearProgress, notice.A ? (0.55f + 0.35f * (float)Math.Sin(time * 6f)) : 0f);
-			if (border.qwn > 0.01f)
+			border.Pulse = Math.Max(AppearProgress, notice.IsActive ? (0.55f + 0.35f * (float)Math.Sin(time * 6f)) : 0f);
+			if (border.Pulse > 0.01f)
 			{
 				// Three passes go from widest and faintest to narrowest and strongest.
 				DrawBorder(11, 0.1f, ref border);
 				DrawBorder(8, 0.18f, ref border);
 				DrawBorder(5, 0.3f, ref border);
 			}
-			Rectangle frame = border.A;
+			Rectangle frame = border.Bounds;
 			frame.Inflate(2, 2);
 			Color color = borderColor * 0.7f;
-			if (border.qwn > 0.01f)
+			if (border.Pulse > 0.01f)
 			{
-				color = Color.Lerp(color, Color.Gold, 0.65f * border.qwn);
+				color = Color.Lerp(color, Color.Gold, 0.65f * border.Pulse);
 			}
 			spriteBatch.Draw(pixel, frame, color);
-			spriteBatch.Draw(pixel, border.A, fillColor * 0.85f);
-			spriteBatch.Draw(pixel, new Rectangle(border.A.X, border.A.Y, border.A.Width, 2), Color.White * 0.05f);
-			LayoutButtons(border.A);
+			spriteBatch.Draw(pixel, border.Bounds, fillColor * 0.85f);
+			spriteBatch.Draw(pixel, new Rectangle(border.Bounds.X, border.Bounds.Y, border.Bounds.Width, 2), Color.White * 0.05f);
+			LayoutButtons(border.Bounds);
 			Point mouse = ScaledMouse.GetScaledState().Position;
 			DrawButton(spriteBatch, IconFrame, StringTable.jv(), ViewState == ListDirection.Horizontal && !noticeActive, mouse, 0f);
 			// An active notice shows the vertical view without changing ViewState. The horizontal
 			// button is drawn unselected meanwhile.
-			DrawButton(spriteBatch, TextFrame, StringTable.BjU(), ViewState == ListDirection.Vertical | noticeActive, mouse, border.qwn);
+			DrawButton(spriteBatch, TextFrame, StringTable.BjU(), ViewState == ListDirection.Vertical | noticeActive, mouse, border.Pulse);
 			int contentTop = IconFrame.Bottom + 6;
 			if (ViewState == ListDirection.Horizontal && !noticeActive)
 			{
-				DrawPanel(spriteBatch, border.A, contentTop);
+				DrawPanel(spriteBatch, border.Bounds, contentTop);
 				return;
 			}
 			ClearCardBounds();
-			DrawTooltip(spriteBatch, border.A, contentTop, in notice);
+			DrawTooltip(spriteBatch, border.Bounds, contentTop, in notice);
 		}
 	}
 }

@@ -378,11 +378,11 @@ namespace Hud
             string context = sel.Label;
             Notice stateToReturn = new Notice
             {
-                TextColor = Color.Gold
+                Tint = Color.Gold
             };
             if (context.Contains(StringTable.Bip()))
             {
-                stateToReturn.Visible = true;
+                stateToReturn.IsActive = true;
                 int level = tl.GetMaxAmmo();
                 if (this.glowBuffer.TryUpdate(level, 0L))
                 {
@@ -394,7 +394,7 @@ namespace Hud
             }
             else if (context.Contains(StringTable.aZR()))
             {
-                stateToReturn.Visible = true;
+                stateToReturn.IsActive = true;
                 int pts = tl.GetFreeSlots();
                 if (this.chargeLabel.TryUpdate(pts, 0L))
                 {
@@ -412,23 +412,23 @@ namespace Hud
                     this.chargeLabel.tag = text;
                 }
                 stateToReturn.Text = this.chargeLabel.tag;
-                stateToReturn.TextColor = ((pts > 0) ? Color.Gold : new Color(150, 220, 255));
+                stateToReturn.Tint = ((pts > 0) ? Color.Gold : new Color(150, 220, 255));
             }
             else if (context.Contains(StringTable.ayx()))
             {
-                stateToReturn.Visible = true;
+                stateToReturn.IsActive = true;
                 // The amount scales with level. For example, level 4 passes 25 * 4 = 100.
                 stateToReturn.HealthRatio = tl.ScaleByCurrentHealth(25L * tl.Level2);
                 // Below 0.5% the bar is treated as empty and grey fallback text is shown instead.
                 if ((double)stateToReturn.HealthRatio < 0.005)
                 {
                     stateToReturn.Text = StringTable.Bjy();
-                    stateToReturn.TextColor = new Color(150, 165, 190);
+                    stateToReturn.Tint = new Color(150, 165, 190);
                 }
             }
             else if (context.Contains(StringTable.Do()))
             {
-                stateToReturn.Visible = true;
+                stateToReturn.IsActive = true;
                 // One building kind uses the current stage, at least 1, in place of the building
                 // level.
                 long cost = (tl.Kind == StringTable.fb()) ? Math.Max(1, GameSession.GetInstance().stage) : tl.Level2;
@@ -436,18 +436,18 @@ namespace Hud
                 if ((double)stateToReturn.PowerRatio < 0.005)
                 {
                     stateToReturn.Text = StringTable.BjZ();
-                    stateToReturn.TextColor = new Color(150, 165, 190);
+                    stateToReturn.Tint = new Color(150, 165, 190);
                 }
             }
             else if (context.Contains(StringTable.aFC()))
             {
-                stateToReturn.Visible = true;
+                stateToReturn.IsActive = true;
                 stateToReturn.Fill = 1f;
                 stateToReturn.Text = StringTable.Bjz();
             }
             else if (context.Contains(StringTable.Fi()))
             {
-                stateToReturn.Visible = true;
+                stateToReturn.IsActive = true;
                 stateToReturn.Text = StringTable.BKA();
             }
             return stateToReturn;

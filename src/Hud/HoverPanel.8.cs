@@ -17,7 +17,7 @@ public partial class HoverPanel
 	private void DrawPanel(SpriteBatch spriteBatch, Rectangle bounds, int top)
 	{
 		TextLayout layout = default(TextLayout);
-		layout.qwq = this;
+		layout.Owner = this;
 		ArtCatalog catalog = GameSession.GetInstance()?.textures;
 		List<ItemDefinition> effects = target.Effects2;
 		double maxDamageTotal = 0.0;
@@ -91,14 +91,14 @@ public partial class HoverPanel
 		{
 			detailBuffer.tag = ((stackBonus > 0.0) ? $"{StringTable.BGf()}{stackBonus.ToString(StringTable.DO())}{StringTable.cd()}" : null);
 		}
-		layout.A = rows;
+		layout.Entries = rows;
 		// rows is reused across frames, so it must be cleared before the rows are added again.
-		layout.A.Clear();
-		layout.A.Add((catalog?.GetSprite11(), StringTable.aEl(), goldTextBuffer.tag, new Color(80, 200, 120), rangeLabel.tag));
+		layout.Entries.Clear();
+		layout.Entries.Add((catalog?.GetSprite11(), StringTable.aEl(), goldTextBuffer.tag, new Color(80, 200, 120), rangeLabel.tag));
 		// Falls back to Sprite10 when there is no primary element or no texture exists for it.
 		Texture2D elementIcon = ((target.PrimaryElement() != 0) ? (GetElementTexture(target.PrimaryElement()) ?? catalog?.GetSprite10()) : catalog?.GetSprite10());
-		layout.A.Add((elementIcon, StringTable.BKB(), healthLabel.tag, new Color(231, 76, 60), buttonBuffer.tag));
-		layout.A.Add((catalog?.GetSprite14(), StringTable.aEN(), critLabel.tag, new Color(255, 196, 0), labelBuffer.tag));
+		layout.Entries.Add((elementIcon, StringTable.BKB(), healthLabel.tag, new Color(231, 76, 60), buttonBuffer.tag));
+		layout.Entries.Add((catalog?.GetSprite14(), StringTable.aEN(), critLabel.tag, new Color(255, 196, 0), labelBuffer.tag));
 		// This row exists only while a badge with this exact key is present, so the row count can
 		// change between frames.
 		if (FindBadgeByKey(StringTable.aIg()) != null)
@@ -111,15 +111,15 @@ public partial class HoverPanel
 			{
 				hintBuffer.tag = ((target.EnhanceCount > 0) ? $"{StringTable.gB()}{target.EnhanceCount}{StringTable.BGS()}" : null);
 			}
-			layout.A.Add((catalog?.GetSprite09(), StringTable.BKb(), bonusBuffer.tag, new Color(0, 200, 200), hintBuffer.tag));
+			layout.Entries.Add((catalog?.GetSprite09(), StringTable.BKb(), bonusBuffer.tag, new Color(0, 200, 200), hintBuffer.tag));
 		}
 		if (costLabel.TryUpdate(target.Level2, 0L))
 		{
 			costLabel.tag = $"{target.Level2}";
 		}
-		layout.A.Add((catalog?.GetTexture472(), StringTable.BKC(), costLabel.tag, new Color(255, 215, 0), null));
-		layout.A.Add((catalog?.GetSprite13(), StringTable.BKc(), descriptionBuffer.tag, new Color(120, 190, 255), reachLabel.tag));
-		layout.A.Add((catalog?.GetSprite09(), StringTable.aEn(), armorLabel.tag, new Color(176, 190, 197), detailBuffer.tag));
+		layout.Entries.Add((catalog?.GetTexture472(), StringTable.BKC(), costLabel.tag, new Color(255, 215, 0), null));
+		layout.Entries.Add((catalog?.GetSprite13(), StringTable.BKc(), descriptionBuffer.tag, new Color(120, 190, 255), reachLabel.tag));
+		layout.Entries.Add((catalog?.GetSprite09(), StringTable.aEn(), armorLabel.tag, new Color(176, 190, 197), detailBuffer.tag));
 		// Only Fire, Poison and Blood get a status row. Every other element gives 0, and the row
 		// is left out.
 		float statusFactor = target.PrimaryElement() switch
@@ -141,32 +141,32 @@ public partial class HoverPanel
 			{
 				auraLabel.tag = ((armorPercent > 0f) ? $"{StringTable.BGf()}{armorPercent.ToString(StringTable.DQ())}{StringTable.aDZ()}" : null);
 			}
-			layout.A.Add((catalog?.GetTexture50(), StringTable.BKD(), bonusLabel.tag, new Color(155, 89, 182), auraLabel.tag));
+			layout.Entries.Add((catalog?.GetTexture50(), StringTable.BKD(), bonusLabel.tag, new Color(155, 89, 182), auraLabel.tag));
 		}
-		layout.qwr = 1f;
+		layout.Scale = 1f;
 		ClearCardBounds();
 		items2.Clear();
 		bool hasBadges = false;
-		// items2 runs parallel to layout.A by index, and the drawing loop reads items2[l] for row
+		// items2 runs parallel to layout.Entries by index, and the drawing loop reads items2[l] for row
 		// l.
-		for (int i = 0; i < layout.A.Count; i++)
+		for (int i = 0; i < layout.Entries.Count; i++)
 		{
-			MenuItem badge = FindBadgeByPrefix(layout.A[i].Item2);
+			MenuItem badge = FindBadgeByPrefix(layout.Entries[i].Item2);
 			items2.Add(badge);
 			hasBadges |= badge != null;
 		}
 		// All badges share one width, the widest secondary item, even those with no matching row.
 		// It stays 0 when no row has a badge.
-		layout.a = 0f;
+		layout.Spacing = 0f;
 		if (hasBadges)
 		{
 			for (int j = 0; j < secondaryItems.Count; j++)
 			{
-				layout.a = Math.Max(layout.a, MeasureRowWidth(secondaryItems[j]));
+				layout.Spacing = Math.Max(layout.Spacing, MeasureRowWidth(secondaryItems[j]));
 			}
 		}
 		float widestEntry = 0f;
-		for (int k = 0; k < layout.A.Count; k++)
+		for (int k = 0; k < layout.Entries.Count; k++)
 		{
 			widestEntry = Math.Max(widestEntry, MeasureEntryWidth(k, ref layout) + GetEntryPadding(k, ref layout));
 		}
@@ -176,13 +176,13 @@ public partial class HoverPanel
 		int columns = ((!(widestEntry <= halfWidth - 8f)) ? 1 : 2);
 		// Rows fill column-major. Seven rows in two columns give 4 per column, so rows 0–3 go left
 		// and 4–6 go right.
-		int rowsPerColumn = (int)Math.Ceiling((float)layout.A.Count / (float)columns);
+		int rowsPerColumn = (int)Math.Ceiling((float)layout.Entries.Count / (float)columns);
 		float columnWidth = ((columns == 2) ? halfWidth : ((float)(bounds.Width - 16)));
 		// Row height is capped at 40. The Max(1, …) keeps the divisor nonzero.
 		float rowHeight = Math.Min(40f, (float)(bounds.Bottom - top - 8) / (float)Math.Max(1, rowsPerColumn));
 		int iconSize = (int)MathHelper.Clamp(rowHeight - 6f, 16f, 28f);
 		float elapsed = (float)GameSession.GetInstance().GetElapsedTime().TotalSeconds;
-		for (int l = 0; l < layout.A.Count; l++)
+		for (int l = 0; l < layout.Entries.Count; l++)
 		{
 			int column = l / rowsPerColumn;
 			int row = l % rowsPerColumn;
@@ -197,8 +197,8 @@ public partial class HoverPanel
 			{
 				fit = Math.Max(0.6f, available / needed);
 			}
-			float scale = layout.qwr * fit;
-			var (icon, label, value, color, bonus) = layout.A[l];
+			float scale = layout.Scale * fit;
+			var (icon, label, value, color, bonus) = layout.Entries[l];
 			float textX = rowX;
 			if (icon != null)
 			{
@@ -237,8 +237,8 @@ public partial class HoverPanel
 			{
 				int badgeHeight = (int)MathHelper.Clamp(rowHeight - 4f, 18f, 26f);
 				// The badge is right-aligned 10 px inside its column and sized by the shared width
-				// layout.a.
-				Rectangle badgeBounds = new Rectangle((int)(rowX + columnWidth - 10f - layout.a), (int)(rowY + (rowHeight - (float)badgeHeight) / 2f), (int)layout.a, badgeHeight);
+				// layout.Spacing.
+				Rectangle badgeBounds = new Rectangle((int)(rowX + columnWidth - 10f - layout.Spacing), (int)(rowY + (rowHeight - (float)badgeHeight) / 2f), (int)layout.Spacing, badgeHeight);
 				rowBadge.Bounds = badgeBounds;
 				DrawBadge(spriteBatch, rowBadge, elapsed);
 			}
@@ -296,7 +296,7 @@ public partial class HoverPanel
 	{
 		Rectangle bounds = item.Bounds;
 		float hover = item.Opacity;
-		bool enabled = item.Callback() != null;
+		bool enabled = item.Callback != null;
 		// An item with Level() ≤ 0 always counts as affordable. Otherwise its caption turns red
 		// when kwk is below the level.
 		bool affordable = item.Level <= 0 || GameSession.GetInstance().LocalPlayer.kwk >= item.Level;
@@ -424,19 +424,19 @@ public partial class HoverPanel
 		}
 		return new ElementState
 		{
-			A = health,
-			a = damage,
-			qvu = range,
-			B = extra,
-			qvv = defense,
-			qvw = interval,
-			qvx = statBonus,
-			qvy = chance,
-			b = building.AuraPower(),
-			qvz = level?.B() ?? false,
-			qwa = level?.C() ?? false,
-			qwb = building.PrimaryElement(),
-			qwc = building.SecondaryElement()
+			BaseDamage = health,
+			BonusDamage = damage,
+			Range = range,
+			Cost = extra,
+			Armor = defense,
+			Speed = interval,
+			Slow = statBonus,
+			Splash = chance,
+			Chain = building.AuraPower(),
+			HasPrimary = level?.B() ?? false,
+			HasSecondary = level?.C() ?? false,
+			PrimaryElement = building.PrimaryElement(),
+			SecondaryElement = building.SecondaryElement()
 		};
 	}
 

@@ -30,79 +30,79 @@ namespace Hud
             string powerSuffix = null;
             string percentSuffix = null;
             // Gains below 0.005 get no suffix, so the row shows no rising gain.
-            if (hover.DollarsGain >= 0.005)
+            if (hover.HealthRatio >= 0.005)
             {
                 // Each cached text is reformatted only when TryUpdate reports a changed key.
                 // Otherwise the previous tag is reused and no new string is built that frame.
-                if (hoverValue1Text.TryUpdate(DoubleBits(hover.DollarsGain), 0L))
+                if (hoverValue1Text.TryUpdate(DoubleBits(hover.HealthRatio), 0L))
                 {
-                    hoverValue1Text.tag = FormatNumber(hover.DollarsGain);
+                    hoverValue1Text.tag = FormatNumber(hover.HealthRatio);
                 }
                 dollarsSuffix = hoverValue1Text.tag;
             }
-            if (hover.PowerGain >= 0.005)
+            if (hover.PowerRatio >= 0.005)
             {
-                if (captionBuffer.TryUpdate(DoubleBits(hover.PowerGain), 0L))
+                if (captionBuffer.TryUpdate(DoubleBits(hover.PowerRatio), 0L))
                 {
-                    captionBuffer.tag = FormatNumber(hover.PowerGain);
+                    captionBuffer.tag = FormatNumber(hover.PowerRatio);
                 }
                 powerSuffix = captionBuffer.tag;
             }
-            if (hover.PercentGain > 0f)
+            if (hover.Fill > 0f)
             {
-                if (hoverValue3Text.TryUpdate(FloatBits(hover.PercentGain), 0L))
+                if (hoverValue3Text.TryUpdate(FloatBits(hover.Fill), 0L))
                 {
-                    hoverValue3Text.tag = StringTable.bm() + hover.PercentGain.ToString(StringTable.DS()) + StringTable.Dq();
+                    hoverValue3Text.tag = StringTable.bm() + hover.Fill.ToString(StringTable.DS()) + StringTable.Dq();
                 }
                 percentSuffix = hoverValue3Text.tag;
             }
-            if (primaryValueText.TryUpdate(run.DollarsEarned, 0L))
+            if (primaryValueText.TryUpdate(run.BaseDamage, 0L))
             {
-                primaryValueText.tag = run.DollarsEarned.ToString(StringTable.DO());
+                primaryValueText.tag = run.BaseDamage.ToString(StringTable.DO());
             }
-            if (flashBuffer.TryUpdate(run.PowerEarned, 0L))
+            if (flashBuffer.TryUpdate(run.BonusDamage, 0L))
             {
-                flashBuffer.tag = run.PowerEarned.ToString(StringTable.DO());
+                flashBuffer.tag = run.BonusDamage.ToString(StringTable.DO());
             }
-            if (distanceText.TryUpdate(FloatBits(run.ExperienceEarned), 0L))
+            if (distanceText.TryUpdate(FloatBits(run.Speed), 0L))
             {
-                distanceText.tag = TimeFormatter.FormatRate(run.ExperienceEarned);
+                distanceText.tag = TimeFormatter.FormatRate(run.Speed);
             }
-            if (errorBuffer.TryUpdate(run.KillCount, 0L))
+            if (errorBuffer.TryUpdate(run.Range, 0L))
             {
-                errorBuffer.tag = run.KillCount.ToString(StringTable.DO());
+                errorBuffer.tag = run.Range.ToString(StringTable.DO());
             }
-            if (countText.TryUpdate(run.DamageDealt, 0L))
+            if (countText.TryUpdate(run.Cost, 0L))
             {
-                countText.tag = run.DamageDealt.ToString(StringTable.DO());
+                countText.tag = run.Cost.ToString(StringTable.DO());
             }
-            measure.Rows = iconRows;
+            measure.Entries = iconRows;
             // The row list is shared across frames and must be cleared before it is refilled.
-            measure.Rows.Clear();
-            measure.Rows.Add((lk?.GetSprite11(), StringTable.aEl(), primaryValueText.tag, new Microsoft.Xna.Framework.Color(80, 200, 120), dollarsSuffix));
-            measure.Rows.Add((lk?.GetSprite10(), StringTable.BKB(), flashBuffer.tag, new Microsoft.Xna.Framework.Color(231, 76, 60), powerSuffix));
-            measure.Rows.Add((lk?.GetSprite13(), StringTable.BKd(), distanceText.tag, new Microsoft.Xna.Framework.Color(120, 190, 255), (string)null));
-            measure.Rows.Add((lk?.GetSprite09(), StringTable.aEn(), errorBuffer.tag, new Microsoft.Xna.Framework.Color(176, 190, 197), (string)null));
-            measure.Rows.Add((lk?.GetSprite06(), StringTable.BKE(), countText.tag, new Microsoft.Xna.Framework.Color(150, 220, 255), (string)null));
+            measure.Entries.Clear();
+            measure.Entries.Add((lk?.GetSprite11(), StringTable.aEl(), primaryValueText.tag, new Microsoft.Xna.Framework.Color(80, 200, 120), dollarsSuffix));
+            measure.Entries.Add((lk?.GetSprite10(), StringTable.BKB(), flashBuffer.tag, new Microsoft.Xna.Framework.Color(231, 76, 60), powerSuffix));
+            measure.Entries.Add((lk?.GetSprite13(), StringTable.BKd(), distanceText.tag, new Microsoft.Xna.Framework.Color(120, 190, 255), (string)null));
+            measure.Entries.Add((lk?.GetSprite09(), StringTable.aEn(), errorBuffer.tag, new Microsoft.Xna.Framework.Color(176, 190, 197), (string)null));
+            measure.Entries.Add((lk?.GetSprite06(), StringTable.BKE(), countText.tag, new Microsoft.Xna.Framework.Color(150, 220, 255), (string)null));
             // The percent row also appears when only a percent gain is pending, even if
             // DamagePercent is still zero.
-            if (run.DamagePercent > 0f || percentSuffix != null)
+            if (run.Splash > 0f || percentSuffix != null)
             {
-                if (chanceText.TryUpdate(FloatBits(run.DamagePercent), 0L))
+                if (chanceText.TryUpdate(FloatBits(run.Splash), 0L))
                 {
                     // DamagePercent is a fraction, so 0.25 is shown as 25 followed by the percent
                     // text.
-                    chanceText.tag = (run.DamagePercent * 100f).ToString(StringTable.DO()) + StringTable.Dq();
+                    chanceText.tag = (run.Splash * 100f).ToString(StringTable.DO()) + StringTable.Dq();
                 }
-                measure.Rows.Add((lk?.GetSprite14(), StringTable.aEN(), chanceText.tag, new Microsoft.Xna.Framework.Color(255, 196, 0), percentSuffix));
+                measure.Entries.Add((lk?.GetSprite14(), StringTable.aEN(), chanceText.tag, new Microsoft.Xna.Framework.Color(255, 196, 0), percentSuffix));
             }
-            if (run.Block > 0)
+            if (run.Armor > 0)
             {
-                if (bonusCountText.TryUpdate(run.Block, 0L))
+                if (bonusCountText.TryUpdate(run.Armor, 0L))
                 {
-                    bonusCountText.tag = StringTable.bm() + run.Block + StringTable.Dq();
+                    bonusCountText.tag = StringTable.bm() + run.Armor + StringTable.Dq();
                 }
-                measure.Rows.Add((lk?.GetSprite09(), StringTable.BKe(), bonusCountText.tag, new Microsoft.Xna.Framework.Color(255, 140, 60), (string)null));
+                measure.Entries.Add((lk?.GetSprite09(), StringTable.BKe(), bonusCountText.tag, new Microsoft.Xna.Framework.Color(255, 140, 60), (string)null));
             }
             // Tags, joined into a single line below the element lines.
             List<(string, Microsoft.Xna.Framework.Color)> tags = plainLines;
@@ -115,59 +115,59 @@ namespace Hud
                 {
                     tags.Add((StringTable.BKF(), new Microsoft.Xna.Framework.Color(150, 220, 255)));
                 }
-                else if (!run.Debuffed)
+                else if (!run.HasSecondary)
                 {
                     tags.Add((StringTable.BKf(), new Microsoft.Xna.Framework.Color(210, 180, 120)));
                 }
             }
-            if (run.SellPriceDrop > 0f)
+            if (run.Slow > 0f)
             {
-                if (armorText.TryUpdate(FloatBits(run.SellPriceDrop), 0L))
+                if (armorText.TryUpdate(FloatBits(run.Slow), 0L))
                 {
-                    armorText.tag = StringTable.BKG() + run.SellPriceDrop.ToString(StringTable.DQ()) + StringTable.Dq();
+                    armorText.tag = StringTable.BKG() + run.Slow.ToString(StringTable.DQ()) + StringTable.Dq();
                 }
                 tags.Add((armorText.tag, new Microsoft.Xna.Framework.Color(200, 80, 80)));
             }
-            if (run.FriendlyFireBonus > 0f)
+            if (run.Chain > 0f)
             {
-                if (dodgeText.TryUpdate(FloatBits(run.FriendlyFireBonus), 0L))
+                if (dodgeText.TryUpdate(FloatBits(run.Chain), 0L))
                 {
                     // The bonus is a fraction scaled by 100 for display, like the damage percent.
-                    dodgeText.tag = StringTable.BKg() + (run.FriendlyFireBonus * 100f).ToString(StringTable.DQ()) + StringTable.BKH();
+                    dodgeText.tag = StringTable.BKg() + (run.Chain * 100f).ToString(StringTable.DQ()) + StringTable.BKH();
                 }
                 tags.Add((dodgeText.tag, new Microsoft.Xna.Framework.Color(120, 220, 150)));
             }
-            if (run.MultiPlayerOnly)
+            if (run.HasPrimary)
             {
                 tags.Add((StringTable.BKh(), new Microsoft.Xna.Framework.Color(255, 150, 60)));
             }
-            if (run.Debuffed)
+            if (run.HasSecondary)
             {
                 tags.Add((StringTable.BKI(), new Microsoft.Xna.Framework.Color(180, 120, 230)));
             }
             // Element affinities, one line each; a placeholder when there are none.
             List<(string, Microsoft.Xna.Framework.Color)> rge = colorLines;
             rge.Clear();
-            if (run.Offensive == EvvaBex.ElementType.Normal && run.Defensive == EvvaBex.ElementType.Normal)
+            if (run.PrimaryElement == EvvaBex.ElementType.Normal && run.SecondaryElement == EvvaBex.ElementType.Normal)
             {
                 rge.Add((StringTable.BKi(), Microsoft.Xna.Framework.Color.Gray));
             }
             else
             {
-                if (counterBuffer.TryUpdate((int)run.Offensive, 0L))
+                if (counterBuffer.TryUpdate((int)run.PrimaryElement, 0L))
                 {
-                    counterBuffer.tag = run.Offensive + StringTable.q() + ElementName(run.Offensive);
+                    counterBuffer.tag = run.PrimaryElement + StringTable.q() + ElementName(run.PrimaryElement);
                 }
-                rge.Add((counterBuffer.tag, GetElementColor(run.Offensive)));
+                rge.Add((counterBuffer.tag, GetElementColor(run.PrimaryElement)));
                 // At most two element lines: the defensive one is skipped when it is Normal or
                 // equal to the offensive one.
-                if (run.Defensive != EvvaBex.ElementType.Normal && run.Defensive != run.Offensive)
+                if (run.SecondaryElement != EvvaBex.ElementType.Normal && run.SecondaryElement != run.PrimaryElement)
                 {
-                    if (legendBuffer.TryUpdate((int)run.Defensive, 0L))
+                    if (legendBuffer.TryUpdate((int)run.SecondaryElement, 0L))
                     {
-                        legendBuffer.tag = run.Defensive + StringTable.q() + ElementName(run.Defensive);
+                        legendBuffer.tag = run.SecondaryElement + StringTable.q() + ElementName(run.SecondaryElement);
                     }
-                    rge.Add((legendBuffer.tag, GetElementColor(run.Defensive)));
+                    rge.Add((legendBuffer.tag, GetElementColor(run.SecondaryElement)));
                 }
             }
             // Slot usage line at the very bottom; gold while free slots remain.
@@ -187,9 +187,9 @@ namespace Hud
             }
             // The message goes into the element list after the affinities, so it is counted in
             // hudCount and drawn with those lines.
-            if (!string.IsNullOrEmpty(hover.Message))
+            if (!string.IsNullOrEmpty(hover.Text))
             {
-                rge.Add((hover.Message, hover.MessageColor));
+                rge.Add((hover.Text, hover.Tint));
             }
             const float capSize = 0.78f, detSize = 0.92f;
             int capH = (int)(font.LineSpacing * capSize) + 2;
@@ -207,16 +207,16 @@ namespace Hud
             // rows share the remaining height up to 36 pixels each.
             measure.Scale = 0.96f;
             float ml = 0f;
-            for (int q = 0; q < measure.Rows.Count; q++)
+            for (int q = 0; q < measure.Entries.Count; q++)
                 ml = Math.Max(ml, MeasureLabelWidth(q, ref measure));
             float rW = (bounds.Width - 16) / 2f;
             // The 8-pixel margin leaves a gap between the two columns.
             int cols = (ml <= rW - 8f) ? 2 : 1;
             // A single column that would be too cramped falls back to two.
-            if (cols == 1 && (statsTop - y0) / (float)measure.Rows.Count < font.LineSpacing * measure.Scale + 2f) cols = 2;
+            if (cols == 1 && (statsTop - y0) / (float)measure.Entries.Count < font.LineSpacing * measure.Scale + 2f) cols = 2;
             // Rows per column, rounded up. For example, 7 rows in 2 columns give R = 4, and item 5
             // lands in column 1, row 1.
-            int R = (int)Math.Ceiling(measure.Rows.Count / (float)cols);
+            int R = (int)Math.Ceiling(measure.Entries.Count / (float)cols);
             float cW = (cols == 2) ? rW : (bounds.Width - 16);
             // Cells are capped at 36 pixels, and Math.Max keeps the division defined when there
             // are no rows.
@@ -226,7 +226,7 @@ namespace Hud
             int tex = (int)Microsoft.Xna.Framework.MathHelper.Clamp(cellH - 6f, 16f, 26f);
 
             // Column-major: rows fill the left column first, then the right one.
-            for (int i = 0; i < measure.Rows.Count; i++)
+            for (int i = 0; i < measure.Entries.Count; i++)
             {
                 int col = i / R, row = i % R;
                 float x = bounds.X + 8 + col * cW, y = y0 + row * cellH;
@@ -237,7 +237,7 @@ namespace Hud
                 if (full > cW - 8f)
                     scale = Math.Max(0.6f, (cW - 8f) / full);
                 float rowScale = measure.Scale * scale;
-                var (icon, label, value, accent, suffix) = measure.Rows[i];
+                var (icon, label, value, accent, suffix) = measure.Entries[i];
                 float textX = x;
                 // The icon is drawn centred in the cell when present.
                 if (icon != null)
@@ -323,7 +323,7 @@ namespace Hud
             spriteBatch.Draw(pixel, ButtonFrame, fillColor * 0.9f);
             spriteBatch.Draw(pixel, new Microsoft.Xna.Framework.Rectangle(ButtonFrame.X, ButtonFrame.Y, ButtonFrame.Width, 1), borderColor * 0.6f);
             bool hasChars = target.CollectTargetNames().Count > 0;
-            string sel = target.TargetName;
+            string sel = target.TargetName();
             // Without any names the bar shows its own grey text. With names but none selected it
             // shows the placeholder in light grey.
             string text = !hasChars ? StringTable.BKM() : StringTable.BKl() + (string.IsNullOrEmpty(sel) ? StringTable.et() : sel);
@@ -364,7 +364,7 @@ namespace Hud
             // Only the null entry means there is nothing to cycle, so the current target is left
             // as is.
             if (s.Count <= 1) return;
-            int i = s.IndexOf(target.TargetName);
+            int i = s.IndexOf(target.TargetName());
             if (i < 0) i = 0;
             // Double modulo keeps the index in range for negative steps too. With 4 entries, index
             // 0 and step -1 give ((-1 % 4) + 4) % 4 = 3, so stepping back from none wraps to the

@@ -56,5 +56,22 @@ namespace Hud
         /// yields an empty sequence.
         /// </summary>
         public static IEnumerable<PlayerProfile> ItemsInGroup(int w) { foreach (var x in Items) if (x.Wins == w) yield return x; }
+
+        /// <summary>
+        /// One card: Wins is its group and Losses its position in the group, Rank the most copies
+        /// that can be bought and Priority the gold each costs. Notes is the name shown in
+        /// messages, Title and Summary the card texts.
+        /// </summary>
+        internal sealed class PlayerProfile
+        {
+            public string Name;
+            public int Wins;
+            public int Losses;
+            public string Notes;
+            public string Title;
+            public int Rank;
+            public int Priority;
+            public string Summary;
+        }
     }
 }

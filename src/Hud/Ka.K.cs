@@ -37,7 +37,7 @@ namespace Hud
         public string Description;
         public Texture2D Icon;
         public int Rank;
-        public ItemSource Source;
+        public TowerKind Source;
         public Rectangle Bounds;
         public float Progress;
         public List<(Texture2D Texture, string Caption, Color? CaptionColor)> Segments;
@@ -54,7 +54,7 @@ namespace Hud
         internal int CachedY = int.MinValue;
         internal int CachedScale = int.MinValue;
 
-        public Item(string name, string description, Texture2D icon, int rank, ItemSource source)
+        public Item(string name, string description, Texture2D icon, int rank, TowerKind source)
         {
             Name = name;
             Description = description;

@@ -71,61 +71,61 @@ namespace Hud
 
         internal List<MenuItem2> BuildPrimaryOffers()
         {
-            int count = GameSession.GetInstance().hjd * 3;
-            int ammo = GameSession.GetInstance().hjd;
-            int gold = GameSession.GetInstance().hjd * 65;
-            int level = GameSession.GetInstance().hjb.A();
+            int count = GameSession.GetInstance().stage * 3;
+            int ammo = GameSession.GetInstance().stage;
+            int gold = GameSession.GetInstance().stage * 65;
+            int level = GameSession.GetInstance().LocalPlayer.A();
             List<MenuItem2> candidates = new List<MenuItem2>
             {
-                new MenuItem2(StringTable.BkI(), $"{StringTable.Bki()}{count}{StringTable.BkJ()}", GameSession.GetInstance().hiv.ao(), () =>
+                new MenuItem2(StringTable.BkI(), $"{StringTable.Bki()}{count}{StringTable.BkJ()}", GameSession.GetInstance().textures.ao(), () =>
                 {
                     IItem item = ItemFactory.CreateItem(count, true, true, -1, EvvaBex.ItemTrait.None, null, null);
-                    GameSession.GetInstance().hjb.a((ItemDefinition)item);
+                    GameSession.GetInstance().LocalPlayer.a((ItemDefinition)item);
                 }, Hud.Choice.First, true),
-                new MenuItem2(StringTable.Bkj(), $"{StringTable.bm()}{ammo}{StringTable.BkK()}", GameSession.GetInstance().hiv.aP(), () => ApplyUpgrade(StringTable.Em(), ammo, level), Hud.Choice.First, true),
-                new MenuItem2(StringTable.Bkk(), StringTable.BkL(), GameSession.GetInstance().hiv.aR(), () => GameSession.GetInstance().hnj.a(), Hud.Choice.Third, true),
-                new MenuItem2(StringTable.Bkl(), StringTable.BkM(), GameSession.GetInstance().hiv.aQ(), () => ApplyUpgrade(StringTable.En(), 30, level), Hud.Choice.First, true),
-                new MenuItem2(StringTable.Bkm(), $"{StringTable.bm()}{gold}{StringTable.BkN()}", GameSession.GetInstance().hiv.ap(), () => ApplyUpgrade(StringTable.EN(), gold, level), Hud.Choice.First, true),
-                new MenuItem2(StringTable.Bkn(), StringTable.BkO(), GameSession.GetInstance().hiv.ap(), () => ApplyUpgrade(StringTable.eF(), 3, level), Hud.Choice.Second, true),
-                new MenuItem2(StringTable.Bko(), StringTable.BkP(), GameSession.GetInstance().hiv.aR(), () => GameSession.GetInstance().hkm++, Hud.Choice.Second, true),
-                new MenuItem2(StringTable.Bkp(), StringTable.BkQ(), GameSession.GetInstance().hiv.aQ(), () => ApplyUpgrade(StringTable.EO(), 10000, level), Hud.Choice.First, true),
-                new MenuItem2(StringTable.Bkq(), StringTable.BkR(), GameSession.GetInstance().hiv.aQ(), () => ApplyUpgrade(StringTable.avx(), 5, level), Hud.Choice.Second, false),
-                new MenuItem2(StringTable.Bkr(), StringTable.BkS(), GameSession.GetInstance().hiv.aQ(), () => ApplyUpgrade(StringTable.avm(), 1, level), Hud.Choice.Second, true),
-                new MenuItem2(StringTable.Bks(), StringTable.BkT(), GameSession.GetInstance().hiv.aR(), () => ApplyUpgrade(StringTable.avn(), 1, level), Hud.Choice.Third, false),
-                new MenuItem2(StringTable.Bkt(), StringTable.BkU(), GameSession.GetInstance().hiv.bs(), () => ApplyUpgrade(StringTable.Blj(), 1, level), Hud.Choice.Second, true),
-                new MenuItem2(StringTable.Bku(), StringTable.BkV(), GameSession.GetInstance().hiv.aP(), () => ApplyUpgrade(StringTable.avr(), 1, level), Hud.Choice.First, false),
-                new MenuItem2(StringTable.Bkv(), StringTable.BkW(), GameSession.GetInstance().hiv.aR(), () => ApplyUpgrade(StringTable.avP(), 1, level), Hud.Choice.Second, false),
-                new MenuItem2(StringTable.Wu(), StringTable.Bkw(), GameSession.GetInstance().hiv.aQ(), () => ApplyUpgrade(StringTable.Wu(), 1, level), Hud.Choice.Second, false),
-                new MenuItem2(StringTable.BkX(), StringTable.Bkx(), GameSession.GetInstance().hiv.aQ(), () => ApplyUpgrade(StringTable.avV(), 1, level), Hud.Choice.Second, true),
-                new MenuItem2(StringTable.BkY(), StringTable.Bky(), GameSession.GetInstance().hiv.ao(), () => ApplyUpgrade(StringTable.avU(), 1, level), Hud.Choice.First, false),
-                new MenuItem2(StringTable.BkZ(), StringTable.Bkz(), GameSession.GetInstance().hiv.ap(), () => ApplyUpgrade(StringTable.avS(), 1, level), Hud.Choice.First, true),
-                new MenuItem2(StringTable.avp(), StringTable.BLA(), GameSession.GetInstance().hiv.aq(), () => ApplyUpgrade(StringTable.avp(), 1, level), Hud.Choice.Second, false),
-                new MenuItem2(StringTable.BLa(), StringTable.BLB(), GameSession.GetInstance().hiv.aR(), () => ApplyUpgrade(StringTable.avN(), 1, level), Hud.Choice.Third, false)
+                new MenuItem2(StringTable.Bkj(), $"{StringTable.bm()}{ammo}{StringTable.BkK()}", GameSession.GetInstance().textures.aP(), () => ApplyUpgrade(StringTable.Em(), ammo, level), Hud.Choice.First, true),
+                new MenuItem2(StringTable.Bkk(), StringTable.BkL(), GameSession.GetInstance().textures.aR(), () => GameSession.GetInstance().quests.a(), Hud.Choice.Third, true),
+                new MenuItem2(StringTable.Bkl(), StringTable.BkM(), GameSession.GetInstance().textures.aQ(), () => ApplyUpgrade(StringTable.En(), 30, level), Hud.Choice.First, true),
+                new MenuItem2(StringTable.Bkm(), $"{StringTable.bm()}{gold}{StringTable.BkN()}", GameSession.GetInstance().textures.ap(), () => ApplyUpgrade(StringTable.EN(), gold, level), Hud.Choice.First, true),
+                new MenuItem2(StringTable.Bkn(), StringTable.BkO(), GameSession.GetInstance().textures.ap(), () => ApplyUpgrade(StringTable.eF(), 3, level), Hud.Choice.Second, true),
+                new MenuItem2(StringTable.Bko(), StringTable.BkP(), GameSession.GetInstance().textures.aR(), () => GameSession.GetInstance().hkm++, Hud.Choice.Second, true),
+                new MenuItem2(StringTable.Bkp(), StringTable.BkQ(), GameSession.GetInstance().textures.aQ(), () => ApplyUpgrade(StringTable.EO(), 10000, level), Hud.Choice.First, true),
+                new MenuItem2(StringTable.Bkq(), StringTable.BkR(), GameSession.GetInstance().textures.aQ(), () => ApplyUpgrade(StringTable.avx(), 5, level), Hud.Choice.Second, false),
+                new MenuItem2(StringTable.Bkr(), StringTable.BkS(), GameSession.GetInstance().textures.aQ(), () => ApplyUpgrade(StringTable.avm(), 1, level), Hud.Choice.Second, true),
+                new MenuItem2(StringTable.Bks(), StringTable.BkT(), GameSession.GetInstance().textures.aR(), () => ApplyUpgrade(StringTable.avn(), 1, level), Hud.Choice.Third, false),
+                new MenuItem2(StringTable.Bkt(), StringTable.BkU(), GameSession.GetInstance().textures.bs(), () => ApplyUpgrade(StringTable.Blj(), 1, level), Hud.Choice.Second, true),
+                new MenuItem2(StringTable.Bku(), StringTable.BkV(), GameSession.GetInstance().textures.aP(), () => ApplyUpgrade(StringTable.avr(), 1, level), Hud.Choice.First, false),
+                new MenuItem2(StringTable.Bkv(), StringTable.BkW(), GameSession.GetInstance().textures.aR(), () => ApplyUpgrade(StringTable.avP(), 1, level), Hud.Choice.Second, false),
+                new MenuItem2(StringTable.Wu(), StringTable.Bkw(), GameSession.GetInstance().textures.aQ(), () => ApplyUpgrade(StringTable.Wu(), 1, level), Hud.Choice.Second, false),
+                new MenuItem2(StringTable.BkX(), StringTable.Bkx(), GameSession.GetInstance().textures.aQ(), () => ApplyUpgrade(StringTable.avV(), 1, level), Hud.Choice.Second, true),
+                new MenuItem2(StringTable.BkY(), StringTable.Bky(), GameSession.GetInstance().textures.ao(), () => ApplyUpgrade(StringTable.avU(), 1, level), Hud.Choice.First, false),
+                new MenuItem2(StringTable.BkZ(), StringTable.Bkz(), GameSession.GetInstance().textures.ap(), () => ApplyUpgrade(StringTable.avS(), 1, level), Hud.Choice.First, true),
+                new MenuItem2(StringTable.avp(), StringTable.BLA(), GameSession.GetInstance().textures.aq(), () => ApplyUpgrade(StringTable.avp(), 1, level), Hud.Choice.Second, false),
+                new MenuItem2(StringTable.BLa(), StringTable.BLB(), GameSession.GetInstance().textures.aR(), () => ApplyUpgrade(StringTable.avN(), 1, level), Hud.Choice.Third, false)
             };
             return (from offer in candidates
-                    where offer.Heading != StringTable.Bks() || (!GameSession.GetInstance().hnv && !(GameSession.GetInstance().hjd < 40))
+                    where offer.Heading != StringTable.Bks() || (!GameSession.GetInstance().HintShown && !(GameSession.GetInstance().stage < 40))
                     where offer.Heading != StringTable.Bku() || !GameSession.GetInstance().A(level)
                     where offer.Heading != StringTable.Bkv() || !GameSession.GetInstance().a(level)
                     where offer.Heading != StringTable.BkY() || !GameSession.GetInstance().b(level)
                     where offer.Heading != StringTable.avp() || !GameSession.GetInstance().C(level)
-                    where offer.Heading != StringTable.BLa() || !GameSession.GetInstance().c(level)
-                    where offer.Heading != StringTable.BkZ() || GameSession.GetInstance().d(level) < 4
+                    where offer.Heading != StringTable.BLa() || !GameSession.GetInstance().HasUpgrade(level)
+                    where offer.Heading != StringTable.BkZ() || GameSession.GetInstance().GetParticleSystem(level) < 4
                     where offer.Heading != StringTable.avp() && offer.Heading != StringTable.BLa() && offer.Heading != StringTable.Bko() || GameSession.GetInstance().Q() != null
-                    orderby Math.Pow(GameSession.GetInstance().hhk.NextDouble(), 1.0 / (double)offer.Duration()) descending
+                    orderby Math.Pow(GameSession.GetInstance().random.NextDouble(), 1.0 / (double)offer.Duration()) descending
                     select offer).Take(GameSession.GetInstance().U() ? 2 : 3).ToList();
         }
 
         internal List<MenuItem2> BuildSecondaryOffers()
         {
-            int goldAmount = GameSession.GetInstance().hjd * 1500;
+            int goldAmount = GameSession.GetInstance().stage * 1500;
             List<MenuItem2> choices = new List<MenuItem2>
             {
-                new MenuItem2(StringTable.BLb(), $"{StringTable.BLC()}{goldAmount}{StringTable.Bm()}", GameSession.GetInstance().hiv.aQ(), () => { GameSession.GetInstance().hjb.kwk += goldAmount; }, Hud.Choice.Third, true),
-                new MenuItem2(StringTable.Bkk(), StringTable.BLc(), GameSession.GetInstance().hiv.aR(), () => GameSession.GetInstance().hnj.a(), Hud.Choice.Third, true),
-                new MenuItem2(StringTable.BLD(), StringTable.BLd(), GameSession.GetInstance().hiv.ap(), () =>
+                new MenuItem2(StringTable.BLb(), $"{StringTable.BLC()}{goldAmount}{StringTable.Bm()}", GameSession.GetInstance().textures.aQ(), () => { GameSession.GetInstance().LocalPlayer.kwk += goldAmount; }, Hud.Choice.Third, true),
+                new MenuItem2(StringTable.Bkk(), StringTable.BLc(), GameSession.GetInstance().textures.aR(), () => GameSession.GetInstance().quests.a(), Hud.Choice.Third, true),
+                new MenuItem2(StringTable.BLD(), StringTable.BLd(), GameSession.GetInstance().textures.ap(), () =>
                 {
-                    GameSession.GetInstance().hns = true;
-                    GameSession.GetInstance().hnt = 1.45f;
+                    GameSession.GetInstance().TutorialShown = true;
+                    GameSession.GetInstance().ZoomFactor = 1.45f;
                 }, Hud.Choice.Third, true)
             };
             return choices;
@@ -141,16 +141,16 @@ namespace Hud
             (string, Action)[] economyBonuses = new (string, Action)[5]
             {
                 (StringTable.BLE(), () => { game.hza += 10; }),
-                (StringTable.BLe(), () => { game.hzb = true; }),
-                (StringTable.BLF(), () => { game.hzc++; }),
-                (StringTable.BLf(), () => { game.hzc++; }),
-                (StringTable.BLG(), () => { game.CL(); })
+                (StringTable.BLe(), () => { game.LootPending = true; }),
+                (StringTable.BLF(), () => { game.PendingSpawns++; }),
+                (StringTable.BLf(), () => { game.PendingSpawns++; }),
+                (StringTable.BLG(), () => { game.SpawnBonusItem(); })
             };
             (string, Action)[] combatBonuses = new (string, Action)[4]
             {
-                (StringTable.BLg(), () => { game.hyr *= 1.15f; }),
-                (StringTable.BLH(), () => { game.hys *= 1.1f; }),
-                (StringTable.BLh(), () => { game.hyw *= 1.08f; }),
+                (StringTable.BLg(), () => { game.DropChance *= 1.15f; }),
+                (StringTable.BLH(), () => { game.CoinScale *= 1.1f; }),
+                (StringTable.BLh(), () => { game.ChestScale *= 1.08f; }),
                 (StringTable.BLI(), () => { game.hyx *= 0.8f; })
             };
             (string, Action)[] pool = tier == Hud.Choice.Third ? combatBonuses : ((tier == Hud.Choice.First) ? economyBonuses : ((sharedRandom.Next(2) != 0) ? combatBonuses : economyBonuses));
@@ -160,8 +160,8 @@ namespace Hud
         internal List<MenuItem2> BuildShopOffers()
         {
             GameSession game = GameSession.GetInstance();
-            ArtCatalog art = game.hiv;
-            int goldAmount = 1000 + game.hjd * 300;
+            ArtCatalog art = game.textures;
+            int goldAmount = 1000 + game.stage * 300;
             List<MenuItem2> list = new List<MenuItem2>
             {
                 new MenuItem2(StringTable.BLi(), StringTable.BLJ(), art.aP(), () => ApplyToPlayer(c => c.jaq += 0.15f), Hud.Choice.First, true),
@@ -172,24 +172,24 @@ namespace Hud
                 new MenuItem2(StringTable.tw(), StringTable.BLm(), art.aR(), () => ApplyToPlayer(c => c.jau += 0.08f), Hud.Choice.Second, true),
                 new MenuItem2(StringTable.BLN(), StringTable.BLn(), art.ao(), () => game.Q()?.d(5), Hud.Choice.First, true)
             };
-            list.Add(new MenuItem2(StringTable.BLO(), $"{StringTable.BLC()}{goldAmount}{StringTable.Bm()}", art.aQ(), () => { game.hjb.kwk += goldAmount; }, Hud.Choice.First, true));
+            list.Add(new MenuItem2(StringTable.BLO(), $"{StringTable.BLC()}{goldAmount}{StringTable.Bm()}", art.aQ(), () => { game.LocalPlayer.kwk += goldAmount; }, Hud.Choice.First, true));
             list.Add(new MenuItem2(StringTable.Bko(), StringTable.BkP(), art.aR(), () => { game.hkm++; }, Hud.Choice.Second, true));
             list.Add(new MenuItem2(StringTable.BLo(), StringTable.BLP(), art.ao(), () =>
             {
-                ItemDefinition item = LootTable.RollItem(game.hhk, null, game.hjd);
+                ItemDefinition item = LootTable.RollItem(game.random, null, game.stage);
                 // An item is dropped as a beacon only when one was rolled and hjb.A does not
                 // report it. aO() runs in both cases.
-                if (item != null && !game.hjb.A(item))
+                if (item != null && !game.LocalPlayer.A(item))
                 {
                     // The beacon appears at the caster's iyf when a caster exists, otherwise at
                     // hjb.kwl.
-                    game.hmh.Add(new LootBeacon(item, game.Q()?.iyf ?? game.hjb.kwl, item.Icon));
+                    game.Rewards.Add(new LootBeacon(item, game.Q()?.iyf ?? game.LocalPlayer.kwl, item.Icon));
                 }
-                game.aO();
+                game.CloseOverlay();
             }, Hud.Choice.Second, true));
             // hxa is raised by one but held at or below hzj.
-            list.Add(new MenuItem2(StringTable.Zv(), StringTable.BLp(), art.ap(), () => { game.hxa = Math.Min(game.hzj, game.hxa + 1); }, Hud.Choice.Third, false));
-            list.Add(new MenuItem2(StringTable.Bkk(), StringTable.BkL(), art.aR(), () => { game.hnj.a(); }, Hud.Choice.Third, false));
+            list.Add(new MenuItem2(StringTable.Zv(), StringTable.BLp(), art.ap(), () => { game.MaxLives = Math.Min(game.hzj, game.MaxLives + 1); }, Hud.Choice.Third, false));
+            list.Add(new MenuItem2(StringTable.Bkk(), StringTable.BkL(), art.aR(), () => { game.quests.a(); }, Hud.Choice.Third, false));
             list.Add(new MenuItem2(StringTable.BLQ(), StringTable.BLq(), art.aP(), () => ApplyToPlayer(c => c.jaq += 0.4f), Hud.Choice.Second, true));
             list.Add(new MenuItem2(StringTable.sb(), StringTable.BLR(), art.aP(), () =>
             {
@@ -224,8 +224,8 @@ namespace Hud
                     current.jgp = true;
                     // Messages go to hij with a matching 0 in hik; both lists are added to
                     // together so they stay the same length.
-                    game.hij.Add(StringTable.GetString6805());
-                    game.hik.Add(0f);
+                    game.Messages.Add(StringTable.GetString6805());
+                    game.MessageTimes.Add(0f);
                 }
             }, Hud.Choice.Third, true));
             list.Add(new MenuItem2(StringTable.BLs(), StringTable.BLT(), art.aP(), () =>
@@ -462,11 +462,11 @@ namespace Hud
                 list2.Add(new MenuItem2(StringTable.BlI(), StringTable.Bli(), art.ap(), () =>
                 {
                     game.hzj++;
-                    game.hxa = Math.Min(game.hzj, game.hxa + 1);
+                    game.MaxLives = Math.Min(game.hzj, game.MaxLives + 1);
                 }, Hud.Choice.Third, false));
             }
             List<MenuItem2> list3 = (from offer in list2
-                                     orderby Math.Pow(GameSession.GetInstance().hhk.NextDouble(), 1.0 / (double)offer.Duration) descending
+                                     orderby Math.Pow(GameSession.GetInstance().random.NextDouble(), 1.0 / (double)offer.Duration) descending
                                      select offer).Take(GameSession.GetInstance().U() ? 2 : 3).ToList();
             foreach (MenuItem2 offer in list3)
             {
@@ -539,7 +539,7 @@ namespace Hud
                 handled = true;
                 if (upgrade == StringTable.avm())
                 {
-                    GameSession.GetInstance().hnu += amount;
+                    GameSession.GetInstance().HintIndex += amount;
                 }
                 else if (upgrade == StringTable.avN())
                 {
@@ -547,7 +547,7 @@ namespace Hud
                 }
                 else if (upgrade == StringTable.avn())
                 {
-                    GameSession.GetInstance().hnv = true;
+                    GameSession.GetInstance().HintShown = true;
                 }
                 else if (upgrade == StringTable.avO())
                 {
@@ -555,7 +555,7 @@ namespace Hud
                 }
                 else if (upgrade == StringTable.Blj())
                 {
-                    GameSession.GetInstance().hjb.kvx += 5;
+                    GameSession.GetInstance().LocalPlayer.kvx += 5;
                 }
                 else if (upgrade == StringTable.avq())
                 {
@@ -636,7 +636,7 @@ namespace Hud
             }
             if (!handled)
             {
-                foreach (Building building in GameSession.GetInstance().hmr.Values)
+                foreach (Building building in GameSession.GetInstance().BuildingsByCell.Values)
                 {
                     // Only buildings of this owner are changed; a null upgrade name touches
                     // nothing here but is still passed on to hig below.
@@ -698,7 +698,7 @@ namespace Hud
                 }
             }
             // hig, when set, is told about every upgrade, handled or not, including null names.
-            GameSession.GetInstance().hig?.A(upgrade, amount, ownerId);
+            GameSession.GetInstance().ActiveDialog?.A(upgrade, amount, ownerId);
         }
 
         /// <summary>
@@ -709,7 +709,7 @@ namespace Hud
         public void Open(List<MenuItem2> choices)
         {
             offers = choices;
-            AssignSecondaryChoices(GameSession.GetInstance().hjb.A());
+            AssignSecondaryChoices(GameSession.GetInstance().LocalPlayer.A());
             rerollAllAvailable = pendingRerollAll;
             pendingRerollAll = false;
             rerollAllUsed = false;
@@ -730,7 +730,7 @@ namespace Hud
             }
             // hne flags the panel as open to the session; it is cleared on pick unless hnj reports
             // it still needs it.
-            GameSession.GetInstance().hne = true;
+            GameSession.GetInstance().IsSaveLoading = true;
         }
 
         public void Update(MouseState mouse, GameTime gameTime)
@@ -789,7 +789,7 @@ namespace Hud
             // A click counts only on the frame the left button goes down: pressed now while the
             // stored previous state hkc was released. It also needs the click delay to have
             // elapsed.
-            if (!(clickDelay <= 0f) || mouse.LeftButton != ButtonState.Pressed || GameSession.GetInstance().hkc.LeftButton != ButtonState.Released)
+            if (!(clickDelay <= 0f) || mouse.LeftButton != ButtonState.Pressed || GameSession.GetInstance().PreviousMouse.LeftButton != ButtonState.Released)
             {
                 return;
             }
@@ -805,8 +805,8 @@ namespace Hud
                         ApplyBonus(item);
                     }
                 }
-                GameSession.GetInstance().hij.Add(StringTable.BlK());
-                GameSession.GetInstance().hik.Add(0f);
+                GameSession.GetInstance().Messages.Add(StringTable.BlK());
+                GameSession.GetInstance().MessageTimes.Add(0f);
                 return;
             }
             foreach (MenuItem2 item in offers)
@@ -823,8 +823,8 @@ namespace Hud
                     }
                     else if (item.Heading == StringTable.BLD())
                     {
-                        GameSession.GetInstance().hns = true;
-                        GameSession.GetInstance().hnt = 1.6f;
+                        GameSession.GetInstance().TutorialShown = true;
+                        GameSession.GetInstance().ZoomFactor = 1.6f;
                     }
                     else
                     {
@@ -836,9 +836,9 @@ namespace Hud
                     // The secondary choice, if any, runs after the main effect.
                     item.OnSecondary?.Invoke();
                     isOpen = false;
-                    if (GameSession.GetInstance().hnj?.A() != true)
+                    if (GameSession.GetInstance().quests?.A() != true)
                     {
-                        GameSession.GetInstance().hne = false;
+                        GameSession.GetInstance().IsSaveLoading = false;
                     }
                     break;
                 }
@@ -846,9 +846,9 @@ namespace Hud
                 {
                     item.OnClick?.Invoke();
                     isOpen = false;
-                    if (GameSession.GetInstance().hnj?.A() != true)
+                    if (GameSession.GetInstance().quests?.A() != true)
                     {
-                        GameSession.GetInstance().hne = false;
+                        GameSession.GetInstance().IsSaveLoading = false;
                     }
                     break;
                 }
@@ -859,11 +859,11 @@ namespace Hud
         {
             // Uses the session RNG. A win runs the action three times, a loss once; the BLD
             // heading instead sets hnt to 1.9 on a win and 1.45 on a loss.
-            bool won = GameSession.GetInstance().hhk.NextDouble() < 0.5;
+            bool won = GameSession.GetInstance().random.NextDouble() < 0.5;
             if (offer.Heading == StringTable.BLD())
             {
-                GameSession.GetInstance().hns = true;
-                GameSession.GetInstance().hnt = (won ? 1.9f : 1.45f);
+                GameSession.GetInstance().TutorialShown = true;
+                GameSession.GetInstance().ZoomFactor = (won ? 1.9f : 1.45f);
             }
             else
             {
@@ -873,8 +873,8 @@ namespace Hud
                     offer.OnClick?.Invoke();
                 }
             }
-            GameSession.GetInstance().hij.Add(won ? (StringTable.Bll() + offer.Heading + StringTable.BlM()) : (StringTable.Blk() + offer.Heading + StringTable.BlL()));
-            GameSession.GetInstance().hik.Add(0f);
+            GameSession.GetInstance().Messages.Add(won ? (StringTable.Bll() + offer.Heading + StringTable.BlM()) : (StringTable.Blk() + offer.Heading + StringTable.BlL()));
+            GameSession.GetInstance().MessageTimes.Add(0f);
         }
 
         /// <summary>
@@ -903,13 +903,13 @@ namespace Hud
                 Choice.Reroll
             };
             // Bulwark joins the pool only when hkj exists and its z() is false.
-            if (GameSession.GetInstance().hkj != null && !GameSession.GetInstance().hkj.z())
+            if (GameSession.GetInstance().player != null && !GameSession.GetInstance().player.z())
             {
                 pool.Add(Choice.Bulwark);
             }
             // Sharpen and Focus need at least one W() building of type eT owned by this player,
             // plus their own session checks.
-            if (GameSession.GetInstance().hmr.Values.Any((Building building) => building.W() && building.lrb == StringTable.eT() && building.lqo == ownerId))
+            if (GameSession.GetInstance().BuildingsByCell.Values.Any((Building building) => building.W() && building.lrb == StringTable.eT() && building.lqo == ownerId))
             {
                 if (!GameSession.GetInstance().bB())
                 {
@@ -1015,9 +1015,9 @@ namespace Hud
                     GameSession.GetInstance().j(ownerId);
                     break;
                 case Choice.Shield:
-                    GameSession.GetInstance().hnw += 3;
-                    GameSession.GetInstance().hij.Add(StringTable.BlV());
-                    GameSession.GetInstance().hik.Add(0f);
+                    GameSession.GetInstance().HintCount += 3;
+                    GameSession.GetInstance().Messages.Add(StringTable.BlV());
+                    GameSession.GetInstance().MessageTimes.Add(0f);
                     break;
                 case Choice.Sharpen:
                     ApplyUpgrade(StringTable.avW(), 1, ownerId);
@@ -1070,7 +1070,7 @@ namespace Hud
         private void HalveUnitLevel(int ownerId)
         {
             GameSession.GetInstance().V(ownerId);
-            List<Building> list = GameSession.GetInstance().hmr.Values.Where((Building building) => building.W() && building.lrb == StringTable.eT() && building.lqo == ownerId).OrderBy((Building building) => building.lqp).ToList();
+            List<Building> list = GameSession.GetInstance().BuildingsByCell.Values.Where((Building building) => building.W() && building.lrb == StringTable.eT() && building.lqo == ownerId).OrderBy((Building building) => building.lqp).ToList();
             if (list.Count == 0)
             {
                 return;
@@ -1086,9 +1086,9 @@ namespace Hud
             // The cost is reset to match the new level, so it does not keep the higher level's
             // price.
             unit.lum = GetUpgradeCost(newLevel);
-            unit.lrd = ((newLevel > 1) ? GameSession.GetInstance().hiv.T() : GameSession.GetInstance().hiv.s());
-            GameSession.GetInstance().hij.Add($"{StringTable.Blv()}{oldLevel}{StringTable.aZA()}{newLevel}{StringTable.BlW()}");
-            GameSession.GetInstance().hik.Add(0f);
+            unit.lrd = ((newLevel > 1) ? GameSession.GetInstance().textures.T() : GameSession.GetInstance().textures.s());
+            GameSession.GetInstance().Messages.Add($"{StringTable.Blv()}{oldLevel}{StringTable.aZA()}{newLevel}{StringTable.BlW()}");
+            GameSession.GetInstance().MessageTimes.Add(0f);
         }
 
         /// <summary>
@@ -1096,7 +1096,7 @@ namespace Hud
         /// </summary>
         private int GetUpgradeCost(int level)
         {
-            if (GameSession.GetInstance().hig != null && !GameSession.GetInstance().w())
+            if (GameSession.GetInstance().ActiveDialog != null && !GameSession.GetInstance().w())
             {
                 return 100 + 25 * (level - 1);
             }
@@ -1109,7 +1109,7 @@ namespace Hud
             {
                 return;
             }
-            float time = (float)GameSession.GetInstance().D().TotalSeconds;
+            float time = (float)GameSession.GetInstance().GetElapsedTime().TotalSeconds;
             // Scale follows the tighter of the two axes against 1920x1080 and is clamped to
             // 0.55..1.3. For example, 1280x720 gives 0.667.
             uiScale = MathHelper.Clamp(Math.Min((float)screenWidth / 1920f, (float)screenHeight / 1080f), 0.55f, 1.3f);
@@ -1146,7 +1146,7 @@ namespace Hud
             int areaTop = (int)(titlePosition.Y + titleSize.Y + 24f * uiScale);
             int areaHeight = screenHeight - areaTop - (int)(70f * uiScale);
             int footerHeight;
-            Texture2D frame = GameSession.GetInstance().hiv?.a(0);
+            Texture2D frame = GameSession.GetInstance().textures?.a(0);
             if (frame != null && frame.Height > 0)
             {
                 float aspect = (float)frame.Width / (float)frame.Height;
@@ -1206,7 +1206,7 @@ namespace Hud
             }
             if (rerollAllAvailable && !rerollAllUsed)
             {
-                Texture2D buttonTexture = GameSession.GetInstance().hiv.A();
+                Texture2D buttonTexture = GameSession.GetInstance().textures.A();
                 int buttonWidth = 300;
                 int buttonHeight = 46;
                 // The button sits 14 px below the footer and is stored for Update's click test.
@@ -1242,7 +1242,7 @@ namespace Hud
         /// </summary>
         private int PanelHeight()
         {
-            if (GameSession.GetInstance().hiv?.aL() != null)
+            if (GameSession.GetInstance().textures?.aL() != null)
             {
                 return Math.Max((int)(56f * uiScale), (int)((float)cardWidth / BannerAspect * (BannerBottomRatio - BannerTopRatio)));
             }
@@ -1251,7 +1251,7 @@ namespace Hud
 
         private int BannerTopHeight()
         {
-            if (GameSession.GetInstance().hiv?.aL() != null)
+            if (GameSession.GetInstance().textures?.aL() != null)
             {
                 return (int)((float)cardWidth / BannerAspect * 0.186f);
             }
@@ -1270,7 +1270,7 @@ namespace Hud
         private void DrawCard(SpriteBatch spriteBatch, Rectangle bounds, MenuItem2 offer, bool hovered, float hover, float alpha, float time, int index)
         {
             var (baseColor, glowColor, highlightColor, label) = GetTierStyle(offer.Style);
-            Texture2D frame = GameSession.GetInstance().hiv?.a((int)offer.Style);
+            Texture2D frame = GameSession.GetInstance().textures?.a((int)offer.Style);
             if (frame != null)
             {
                 float brightness = 0.86f + 0.14f * hover;
@@ -1366,7 +1366,7 @@ namespace Hud
             }
             if (!string.IsNullOrWhiteSpace(offer.Subtitle))
             {
-                Texture2D banner = GameSession.GetInstance().hiv?.aL();
+                Texture2D banner = GameSession.GetInstance().textures?.aL();
                 int textTop;
                 int textWidth;
                 Rectangle panel;

@@ -71,7 +71,7 @@ internal class LootChoicePanel {
   /// <summary>
   /// opens the panel for the given owner and rolls the offered items.</summary>
   public void Open(Building player) {
-    if (player == null || !GameSession.GetInstance().bR()) return;
+    if (player == null || !GameSession.GetInstance().HasActiveLayout()) return;
 
     owner = player;
     isOpen = true;
@@ -89,8 +89,8 @@ internal class LootChoicePanel {
 
     RollChoices();
 
-    GameSession.GetInstance().hnl?.d();
-    AudioManager.PlaySoundAt(GameSession.GetInstance().hiz.H(), 0.8f, null, null, 5000f);
+    GameSession.GetInstance().Hud?.d();
+    AudioManager.PlaySoundAt(GameSession.GetInstance().EffectHost.H(), 0.8f, null, null, 5000f);
   }
 
   /// <summary>close the panel.</summary>
@@ -108,7 +108,7 @@ internal class LootChoicePanel {
   /// <summary>rolls the four offered items.</summary>
   private void RollChoices() {
     var dk = GameSession.GetInstance();
-    int luck = DMath.Max(1, dk.hjd);
+    int luck = DMath.Max(1, dk.stage);
 
     // RollChoices runs on every Update, so this guard keeps the offers fixed until the luck value
     // changes. The slots[0] check forces the first roll. Luck is clamped to at least 1, so the
@@ -123,13 +123,13 @@ internal class LootChoicePanel {
 
       // A pooled card picks one entry from its own pool with equal odds, since Next(Length)
       // returns 0 to Length-1.
-      if (slot.Pool != null) item = ItemFactory.CreateItem(0, false, true, -1, ItemTrait.None, slot.Pool[dk.hhk.Next(slot.Pool.Length)], null);
+      if (slot.Pool != null) item = ItemFactory.CreateItem(0, false, true, -1, ItemTrait.None, slot.Pool[dk.random.Next(slot.Pool.Length)], null);
       else {
         // Starting from null makes the loop condition true on the first pass. After 30 attempts
         // the last created item is kept even if it still has no model.
         item = null;
         // retry until the item comes with a model
-        for (int k = 0; k < 30 && (item as ItemDefinition)?.Model() == null; k++) item = ItemFactory.CreateItem(0, false, true, -1, ItemTrait.None, StringTable.asL(), null);
+        for (int k = 0; k < 30 && (item as ItemDefinition)?.Model == null; k++) item = ItemFactory.CreateItem(0, false, true, -1, ItemTrait.None, StringTable.asL(), null);
       }
 
       // A slot that ended up with no item is marked taken, so its button ignores clicks and draws
@@ -150,7 +150,7 @@ internal class LootChoicePanel {
 
     // The panel closes itself when the owner is gone or not valid, or when hkj is null. hkj also
     // supplies the drop position in TryUnlock.
-    if (owner == null || !owner.W() || dk.hkj == null) { Close(); return; }
+    if (owner == null || !owner.W() || dk.player == null) { Close(); return; }
 
     RollChoices();
     UpdateLayout();
@@ -192,38 +192,38 @@ internal class LootChoicePanel {
 
     // When the player can't afford it, nothing is spent. A message is shown and this card shakes
     // instead.
-    if (dk.hjb.kwk < UnlockCost) {
-      dk.hij.Add(StringTable.BEl() + UnlockCost.ToString(StringTable.DO()) + StringTable.BL());
-      dk.hik.Add(0f);
+    if (dk.LocalPlayer.kwk < UnlockCost) {
+      dk.Messages.Add(StringTable.BEl() + UnlockCost.ToString(StringTable.DO()) + StringTable.BL());
+      dk.MessageTimes.Add(0f);
       shake = 1; shakeIndex = index;
       return;
     }
 
     // The cost is paid and the slot marked taken before delivery, so the card cannot be bought
     // twice whichever delivery path runs.
-    dk.hjb.kwk -= UnlockCost;
+    dk.LocalPlayer.kwk -= UnlockCost;
     slot.Taken = true;
 
     var item = slot.Item as ItemDefinition;
     // If A accepts the item, it goes straight to the player. Otherwise it is dropped as a
     // LootBeacon.
-    if (item != null && dk.hjb.A(item))
-      dk.hij.Add(StringTable.BEM() + item.Name + StringTable.FJ() + item.Summarize() + StringTable.BEm());
+    if (item != null && dk.LocalPlayer.A(item))
+      dk.Messages.Add(StringTable.BEM() + item.Name + StringTable.FJ() + item.Summarize() + StringTable.BEm());
     else if (item != null) {
       // The drop uses hkj's position when hkj exists and falls back to kwl.
-      Vector2 position = dk.hkj?.iyf ?? dk.hjb.kwl;
-      dk.hmh.Add(new LootBeacon(item, position, item.Icon));
-      dk.hij.Add(StringTable.BEM() + item.Name + StringTable.BdZ());
+      Vector2 position = dk.player?.iyf ?? dk.LocalPlayer.kwl;
+      dk.Rewards.Add(new LootBeacon(item, position, item.Icon));
+      dk.Messages.Add(StringTable.BEM() + item.Name + StringTable.BdZ());
     }
 
-    dk.hik.Add(0f);
-    dk.aO();
-    AudioManager.PlaySoundAt(dk.hiz.k(), 1f, null, null, 5000f);
+    dk.MessageTimes.Add(0f);
+    dk.CloseOverlay();
+    AudioManager.PlaySoundAt(dk.EffectHost.k(), 1f, null, null, 5000f);
   }
 
   private void UpdateLayout() {
     var dk = GameSession.GetInstance();
-    int viewW = dk.hid, viewH = dk.hie;
+    int viewW = dk.ScreenWidth, viewH = dk.ScreenHeight;
 
     // The panel is capped at 1220x620 and keeps at least 40 px of margin at the sides and 30 px at
     // the top and bottom. For example, a 1280x720 view gives a 1200x620 panel at (40, 50).
@@ -262,8 +262,8 @@ internal class LootChoicePanel {
 
     var dk = GameSession.GetInstance();
 
-    var pixel = dk.hiv.A();
-    var font = dk.hia;
+    var pixel = dk.textures.A();
+    var font = dk.Font;
     if (pixel is null || font is null) return;
 
     // Layout is rebuilt here as well, so the shake offset and view size are current at draw time,
@@ -276,7 +276,7 @@ internal class LootChoicePanel {
     float breathe = (float)(DMath.Sin(time * 2.5) * 0.5 + 0.5);
 
     // dim the world behind it
-    sb.Draw(pixel, new Rectangle(0, 0, dk.hid, dk.hie), Color.Black * (0.62f * appear));
+    sb.Draw(pixel, new Rectangle(0, 0, dk.ScreenWidth, dk.ScreenHeight), Color.Black * (0.62f * appear));
 
     var panel = panelBounds;
 
@@ -367,7 +367,7 @@ internal class LootChoicePanel {
       if (cardBounds[i].Contains(mp) && !(slots[i]?.Taken ?? true)) hoveredIndex = i;
     }
 
-    if (hoveredIndex >= 0 && slots[hoveredIndex]?.Item is { } hovered) dk.hkd?.A(sb, cardBounds[hoveredIndex], hovered, appear);
+    if (hoveredIndex >= 0 && slots[hoveredIndex]?.Item is { } hovered) dk.SelectionController?.A(sb, cardBounds[hoveredIndex], hovered, appear);
   }
 
   private void DrawCard(SpriteBatch sb, Texture2D pixel, SpriteFont font, int index, float appear) {
@@ -378,7 +378,7 @@ internal class LootChoicePanel {
 
     bool taken = data?.Taken ?? true;
     var item = data?.Item;
-    var icons = dk.hiv.ija;
+    var icons = dk.textures.ija;
     // Kind selects the card's background icon. A missing array or an out-of-range Kind just leaves
     // the card without one.
     var texture = icons is not null && slot.Kind < icons.Length ? icons[slot.Kind] : null;
@@ -470,7 +470,7 @@ internal class LootChoicePanel {
 
     // Affordability is checked again every frame, so the button turns gold as soon as the balance
     // reaches UnlockCost.
-    bool canAfford = dk.hjb.kwk >= UnlockCost;
+    bool canAfford = dk.LocalPlayer.kwk >= UnlockCost;
 
     var buttonColor = canAfford ? Color.Lerp(new Color(55, 42, 14), Gold, 0.18f + 0.25f * buttonHover[index]) : new(45, 38, 26);
     sb.Draw(pixel, button, buttonColor * appear);

@@ -373,7 +373,7 @@ internal class LootPicker
 		Caster player = session.Player;
 		// Equipping needs a living player with a free slot, and the item must have no tag. Any
 		// other case falls through to the stash, and then to a world drop.
-		if (!item.HasTag && player != null && !player.IsDead && player.HasFreeSlot() && player.TryEquip(item))
+		if (!item.HasTag && player != null && !player.IsDead2() && player.HasFreeSlot() && player.TryEquip(item))
 		{
 			session.Messages.Add($"{StringTable.ItemLabelPrefix()}{item.Name}{StringTable.EquippedMiddle()}{player.Equipped.Count}{StringTable.SlotSeparator()}{player.SlotCount()}{StringTable.SlotSuffix()}");
 			session.MessageTimers.Add(0f);
@@ -389,7 +389,7 @@ internal class LootPicker
 		{
 			// With no player, the drop falls back to the stash's drop position.
 			Vector2 dropAt = session.Player?.Position ?? session.Stash.DropPosition;
-			session.LootBeacons.Add(new LootBeacon(item, dropAt, item.Icon));
+			session.Rewards.Add(new LootBeacon(item, dropAt, item.Icon));
 			session.Messages.Add(StringTable.DroppedNotice());
 		}
 
@@ -739,7 +739,7 @@ internal class LootPicker
 
 	// Fourteen rays from the centre out to the square's edges, alternating long and
 	// short, each drawn in three tapering layers.
-	internal static void DrawRadialRays(SpriteBatch spriteBatch, Texture2D pixel, Vector2 center, Rectangle bounds, Color color, float alpha, float time, int seed, float hot)
+	internal static void DrawRadialRays(SpriteBatch spriteBatch, Texture2D pixel, Vector2 center, Rectangle bounds, Color color, float alpha, float time, int seed = 0, float hot = 1f)
 	{
 		if (alpha <= 0.01f)
 		{
@@ -811,7 +811,7 @@ internal class LootPicker
 	}
 
 	// Top-to-bottom gradient in 24 bands.
-	internal static void DrawVerticalGradient(SpriteBatch spriteBatch, Texture2D pixel, Rectangle bounds, Color top, Color bottom, float alpha)
+	internal static void DrawVerticalGradient(SpriteBatch spriteBatch, Texture2D pixel, Rectangle bounds, Color top, Color bottom, float alpha = 1f)
 	{
 		// The band height is at least 1 px. For bounds under 24 px tall, the loop stops once the
 		// bands pass the bottom.

@@ -116,7 +116,7 @@ internal class LootSpinPanel
 
     public void Open(Building target)
     {
-        if (target == null || !GameSession.GetInstance().bR())
+        if (target == null || !GameSession.GetInstance().HasActiveLayout())
         {
             return;
         }
@@ -131,8 +131,8 @@ internal class LootSpinPanel
         shakeTimer = 0f;
         resultFlash = 0f;
         previousMouse = ScaledMouse.GetScaledState();
-        GameSession.GetInstance().hnl?.d();
-        AudioManager.PlaySoundAt(GameSession.GetInstance().hiz.H(), 0.8f, null, null, 5000f);
+        GameSession.GetInstance().Hud?.d();
+        AudioManager.PlaySoundAt(GameSession.GetInstance().EffectHost.H(), 0.8f, null, null, 5000f);
     }
 
     public void Close()
@@ -180,7 +180,7 @@ internal class LootSpinPanel
         }
         // The panel closes itself, paying any pending prize, once the building is no longer valid
         // or hkj is missing.
-        if (building == null || !building.W() || session.hkj == null)
+        if (building == null || !building.W() || session.player == null)
         {
             Close();
             return;
@@ -199,7 +199,7 @@ internal class LootSpinPanel
             if (slot != lastTickSlot)
             {
                 lastTickSlot = slot;
-                var soundEffect = session.hiz?.K();
+                var soundEffect = session.EffectHost?.K();
                 if (soundEffect != null)
                 {
                     AudioManager.PlaySoundAt(soundEffect, 0.5f, null, null, 5000f);
@@ -210,7 +210,7 @@ internal class LootSpinPanel
                 isSpinning = false;
                 AwardPrize();
                 resultFlash = 1f;
-                AudioManager.PlaySoundAt(session.hiz.k(), 1f, null, null, 5000f);
+                AudioManager.PlaySoundAt(session.EffectHost.k(), 1f, null, null, 5000f);
             }
         }
         if (waitForRelease)
@@ -243,7 +243,7 @@ internal class LootSpinPanel
         if (toggleArea.Contains(position))
         {
             instantSpin = !instantSpin;
-            AudioManager.PlaySoundAt(session.hiz.O(), 0.8f, null, null, 5000f);
+            AudioManager.PlaySoundAt(session.EffectHost.O(), 0.8f, null, null, 5000f);
         }
         else if (spinButtonRect.Contains(position) && !isSpinning)
         {
@@ -254,15 +254,15 @@ internal class LootSpinPanel
     private void Spin()
     {
         GameSession session = GameSession.GetInstance();
-        if (session.hjb.kwk < 2000)
+        if (session.LocalPlayer.kwk < 2000)
         {
-            session.hij.Add(StringTable.Bdx() + SpinCost.ToString(StringTable.DO()) + StringTable.BL());
-            session.hik.Add(0f);
+            session.Messages.Add(StringTable.Bdx() + SpinCost.ToString(StringTable.DO()) + StringTable.BL());
+            session.MessageTimes.Add(0f);
             shakeTimer = 1f;
             return;
         }
-        session.hjb.kwk -= 2000;
-        var roll = session.hhk.NextDouble();
+        session.LocalPlayer.kwk -= 2000;
+        var roll = session.random.NextDouble();
         isBust = false;
         rarity tier;
         // Odds per spin: 10% top tier, and only 20% of that is GODLY, so 2% GODLY and 8% MYTHIC. A
@@ -270,7 +270,7 @@ internal class LootSpinPanel
         // which counts as a bust.
         if (roll < 0.1)
         {
-            tier = ((session.hhk.NextDouble() < 0.2) ? rarity.GODLY : rarity.MYTHIC);
+            tier = ((session.random.NextDouble() < 0.2) ? rarity.GODLY : rarity.MYTHIC);
         }
         else if (roll < 0.4)
         {
@@ -285,13 +285,13 @@ internal class LootSpinPanel
             tier = rarity.COMMON;
             isBust = true;
         }
-        var level = Math.Max(1, session.hjd);
+        var level = Math.Max(1, session.stage);
         wonItem = ItemFactory.CreateItemOfRarity(level, tier, false);
         // If no item can be made, the cost is refunded and the reel is left as it was, so nothing
         // is charged for nothing.
         if (wonItem == null)
         {
-            session.hjb.kwk += 2000;
+            session.LocalPlayer.kwk += 2000;
             return;
         }
         reelItems.Clear();
@@ -304,13 +304,13 @@ internal class LootSpinPanel
                 reelItems.Add(wonItem);
                 continue;
             }
-            var fillerRoll = session.hhk.NextDouble();
+            var fillerRoll = session.random.NextDouble();
             // Filler slots only decorate the reel. They never roll GODLY and use their own odds
             // (10% MYTHIC, 30% EPIC, 50% RARE, 10% COMMON), which do not match the prize odds.
             var fillerTier = ((fillerRoll < 0.1) ? rarity.MYTHIC : ((fillerRoll < 0.4) ? rarity.EPIC : ((fillerRoll < 0.9) ? rarity.RARE : rarity.COMMON)));
             reelItems.Add(ItemFactory.CreateItemOfRarity(level, fillerTier, false));
         }
-        landingJitter = ((float)session.hhk.NextDouble() * 2f - 1f) * 0.35f;
+        landingJitter = ((float)session.random.NextDouble() * 2f - 1f) * 0.35f;
         rewardClaimed = false;
         // -1 forces the first frame of the spin to tick.
         lastTickSlot = -1;
@@ -323,14 +323,14 @@ internal class LootSpinPanel
             spinProgress = 1f;
             AwardPrize();
             resultFlash = 1f;
-            AudioManager.PlaySoundAt(session.hiz.k(), 1f, null, null, 5000f);
+            AudioManager.PlaySoundAt(session.EffectHost.k(), 1f, null, null, 5000f);
         }
         else
         {
             isSpinning = true;
             spinProgress = 0f;
             // Falls back to the opening sound when no dedicated spin sound exists.
-            var soundEffect = session.hiz?.j() ?? session.hiz?.H();
+            var soundEffect = session.EffectHost?.j() ?? session.EffectHost?.H();
             if (soundEffect != null)
             {
                 AudioManager.PlaySoundAt(soundEffect, 1f, null, null, 5000f);
@@ -350,20 +350,20 @@ internal class LootSpinPanel
         var session = GameSession.GetInstance();
         var item = wonItem as ItemDefinition;
         var prefix = (isBust ? StringTable.Bdy() : StringTable.BdY());
-        if (item != null && session.hjb.A(item))
+        if (item != null && session.LocalPlayer.A(item))
         {
-            session.hij.Add(prefix + StringTable.DL() + item.Name + StringTable.FJ() + item.Summarize() + StringTable.BCp());
+            session.Messages.Add(prefix + StringTable.DL() + item.Name + StringTable.FJ() + item.Summarize() + StringTable.BCp());
         }
         else if (item != null)
         {
             // The drop happens when the inventory will not take the item. It lands at that
             // position if present, otherwise at the position read from hjb.
-            Vector2 dropPosition = session.hkj?.iyf ?? session.hjb.kwl;
-            session.hmh.Add(new LootBeacon(item, dropPosition, item.Icon));
-            session.hij.Add(prefix + StringTable.DL() + item.Name + StringTable.BdZ());
+            Vector2 dropPosition = session.player?.iyf ?? session.LocalPlayer.kwl;
+            session.Rewards.Add(new LootBeacon(item, dropPosition, item.Icon));
+            session.Messages.Add(prefix + StringTable.DL() + item.Name + StringTable.BdZ());
         }
-        session.hik.Add(0f);
-        session.aO();
+        session.MessageTimes.Add(0f);
+        session.CloseOverlay();
     }
 
     private float ScrollOffset()
@@ -399,8 +399,8 @@ internal class LootSpinPanel
     private void UpdateLayout()
     {
         GameSession session = GameSession.GetInstance();
-        var screenWidth = session.hid;
-        var screenHeight = session.hie;
+        var screenWidth = session.ScreenWidth;
+        var screenHeight = session.ScreenHeight;
         // Keeps a 40 px margin each side on narrow screens and caps the width at 960. The height
         // is fixed at 430.
         int width = Math.Min(960, screenWidth - 80);
@@ -428,8 +428,8 @@ internal class LootSpinPanel
             return;
         }
         GameSession session = GameSession.GetInstance();
-        var pixel = session.hiv.A();
-        var font = session.hia;
+        var pixel = session.textures.A();
+        var font = session.Font;
         if (pixel == null || font == null)
         {
             return;
@@ -440,7 +440,7 @@ internal class LootSpinPanel
         // Fades the whole panel in over the first 0.25 s after opening.
         var alpha = Math.Min(1f, this.openTime * 4f);
         var pulse = (float)(Math.Sin(this.time * 2.5) * 0.5 + 0.5);
-        spriteBatch.Draw(pixel, new Rectangle(0, 0, session.hid, session.hie), Color.Black * (0.62f * alpha));
+        spriteBatch.Draw(pixel, new Rectangle(0, 0, session.ScreenWidth, session.ScreenHeight), Color.Black * (0.62f * alpha));
         var panel = this.panelRect;
         var outerGlow = panel;
         outerGlow.Inflate(18, 18);
@@ -500,7 +500,7 @@ internal class LootSpinPanel
         var closeSize = font.MeasureString(StringTable.awl()) * 0.9f;
         spriteBatch.DrawString(font, StringTable.awl(), new Vector2(closeButtonRect.Center.X - closeSize.X / 2f, closeButtonRect.Center.Y - closeSize.Y / 2f), closeColor * alpha, 0f, Vector2.Zero, 0.9f, SpriteEffects.None, 0f);
         DrawReel(spriteBatch, pixel, font, alpha);
-        var coins = session.hjb.kwk;
+        var coins = session.LocalPlayer.kwk;
         // Mirrors the check in Spin, so the button looks disabled exactly when a click would be
         // refused.
         var canSpin = !isSpinning && coins >= 2000;
@@ -539,7 +539,7 @@ internal class LootSpinPanel
         // clipped out of view.
         if (!isSpinning && rewardClaimed && wonItem != null && winnerSlotRect != Rectangle.Empty)
         {
-            session.hkd?.A(spriteBatch, winnerSlotRect, wonItem, alpha);
+            session.SelectionController?.A(spriteBatch, winnerSlotRect, wonItem, alpha);
         }
     }
 

@@ -23,175 +23,175 @@ internal static class LootTable
 			ItemName = je(),
 			ItemType = TowerKind.Kind03,
 			Value = 500,
-			IconFactory = () => GameSession.GetInstance().hiv.Ba()
+			IconFactory = () => GameSession.GetInstance().textures.Ba()
 		});
 		list.Add(new LootEntry
 		{
 			ItemName = jj(),
 			ItemType = TowerKind.Kind05,
 			Value = 500,
-			IconFactory = () => GameSession.GetInstance().hiv.BC()
+			IconFactory = () => GameSession.GetInstance().textures.BC()
 		});
 		list.Add(new LootEntry
 		{
 			ItemName = jD(),
 			ItemType = TowerKind.Kind07,
 			Value = 500,
-			IconFactory = () => GameSession.GetInstance().hiv.Bc()
+			IconFactory = () => GameSession.GetInstance().textures.Bc()
 		});
 		list.Add(new LootEntry
 		{
 			ItemName = jF(),
 			ItemType = TowerKind.Kind18,
 			Value = 500,
-			IconFactory = () => GameSession.GetInstance().hiv.BK()
+			IconFactory = () => GameSession.GetInstance().textures.BK()
 		});
 		list.Add(new LootEntry
 		{
 			ItemName = jf(),
 			ItemType = TowerKind.Kind25,
 			Value = 500,
-			IconFactory = () => GameSession.GetInstance().hiv.BB()
+			IconFactory = () => GameSession.GetInstance().textures.BB()
 		});
 		list.Add(new LootEntry
 		{
 			ItemName = jJ(),
 			ItemType = TowerKind.Kind06,
 			Value = 500,
-			IconFactory = () => GameSession.GetInstance().hiv.Bg()
+			IconFactory = () => GameSession.GetInstance().textures.Bg()
 		});
 		list.Add(new LootEntry
 		{
 			ItemName = jg(),
 			ItemType = TowerKind.Kind28,
 			Value = 500,
-			IconFactory = () => GameSession.GetInstance().hiv.BT()
+			IconFactory = () => GameSession.GetInstance().textures.BT()
 		});
 		list.Add(new LootEntry
 		{
 			ItemName = jA(),
 			ItemType = TowerKind.Kind34,
 			Value = 500,
-			IconFactory = () => GameSession.GetInstance().hiv.bB()
+			IconFactory = () => GameSession.GetInstance().textures.bB()
 		});
 		list.Add(new LootEntry
 		{
 			ItemName = fB(),
 			ItemType = TowerKind.Kind31,
 			Value = 150,
-			IconFactory = () => GameSession.GetInstance().hiv.BW()
+			IconFactory = () => GameSession.GetInstance().textures.BW()
 		});
 		list.Add(new LootEntry
 		{
 			ItemName = ja(),
 			ItemType = TowerKind.Kind13,
 			Value = 5000,
-			IconFactory = () => GameSession.GetInstance().hiv.BH()
+			IconFactory = () => GameSession.GetInstance().textures.BH()
 		});
 		list.Add(new LootEntry
 		{
 			ItemName = jG(),
 			ItemType = TowerKind.Kind14,
 			Value = 5000,
-			IconFactory = () => GameSession.GetInstance().hiv.BF()
+			IconFactory = () => GameSession.GetInstance().textures.BF()
 		});
 		list.Add(new LootEntry
 		{
 			ItemName = jd(),
 			ItemType = TowerKind.Kind15,
 			Value = 5000,
-			IconFactory = () => GameSession.GetInstance().hiv.BG()
+			IconFactory = () => GameSession.GetInstance().textures.BG()
 		});
 		list.Add(new LootEntry
 		{
 			ItemName = jk(),
 			ItemType = TowerKind.Kind17,
 			Value = 5000,
-			IconFactory = () => GameSession.GetInstance().hiv.BJ()
+			IconFactory = () => GameSession.GetInstance().textures.BJ()
 		});
 		list.Add(new LootEntry
 		{
 			ItemName = jB(),
 			ItemType = TowerKind.Kind19,
 			Value = 5000,
-			IconFactory = () => GameSession.GetInstance().hiv.BL()
+			IconFactory = () => GameSession.GetInstance().textures.BL()
 		});
 		list.Add(new LootEntry
 		{
 			ItemName = jb(),
 			ItemType = TowerKind.Kind20,
 			Value = 5000,
-			IconFactory = () => GameSession.GetInstance().hiv.BM()
+			IconFactory = () => GameSession.GetInstance().textures.BM()
 		});
 		list.Add(new LootEntry
 		{
 			ItemName = jE(),
 			ItemType = TowerKind.Kind22,
 			Value = 5000,
-			IconFactory = () => GameSession.GetInstance().hiv.BO()
+			IconFactory = () => GameSession.GetInstance().textures.BO()
 		});
 		list.Add(new LootEntry
 		{
 			ItemName = jH(),
 			ItemType = TowerKind.Kind29,
 			Value = 5000,
-			IconFactory = () => GameSession.GetInstance().hiv.BU()
+			IconFactory = () => GameSession.GetInstance().textures.BU()
 		});
 		list.Add(new LootEntry
 		{
 			ItemName = jK(),
 			ItemType = TowerKind.Kind27,
 			Value = 7500,
-			IconFactory = () => GameSession.GetInstance().hiv.BP()
+			IconFactory = () => GameSession.GetInstance().textures.BP()
 		});
 		list.Add(new LootEntry
 		{
 			ItemName = jh(),
 			ItemType = TowerKind.Kind30,
 			Value = 5000,
-			IconFactory = () => GameSession.GetInstance().hiv.BV()
+			IconFactory = () => GameSession.GetInstance().textures.BV()
 		});
 		list.Add(new LootEntry
 		{
 			ItemName = jI(),
 			ItemType = TowerKind.Kind33,
 			Value = 5000,
-			IconFactory = () => GameSession.GetInstance().hiv.bA()
+			IconFactory = () => GameSession.GetInstance().textures.bA()
 		});
 		list.Add(new LootEntry
 		{
 			ItemName = jc(),
 			ItemType = TowerKind.Kind32,
 			Value = 5000,
-			IconFactory = () => GameSession.GetInstance().hiv.BZ()
+			IconFactory = () => GameSession.GetInstance().textures.BZ()
 		});
 		list.Add(new LootEntry
 		{
 			ItemName = ER(),
 			ItemType = TowerKind.Kind09,
 			Value = 1000,
-			IconFactory = () => GameSession.GetInstance().hiv.Bf()
+			IconFactory = () => GameSession.GetInstance().textures.Bf()
 		});
 		list.Add(new LootEntry
 		{
 			ItemName = JZ(),
 			ItemType = TowerKind.Kind23,
 			Value = 5000,
-			IconFactory = () => GameSession.GetInstance().hiv.BQ()
+			IconFactory = () => GameSession.GetInstance().textures.BQ()
 		});
 		list.Add(new LootEntry
 		{
 			ItemName = jC(),
 			ItemType = TowerKind.Kind26,
 			Value = 500,
-			IconFactory = () => GameSession.GetInstance().hiv.BS()
+			IconFactory = () => GameSession.GetInstance().textures.BS()
 		});
 		list.Add(new LootEntry
 		{
 			ItemName = Hu(),
 			ItemType = TowerKind.Kind10,
 			Value = 800,
-			IconFactory = () => GameSession.GetInstance().hiv.Bd(),
+			IconFactory = () => GameSession.GetInstance().textures.Bd(),
 			Weight = 3,
 			RarityOverride = rarity.LEGENDARY
 		});
@@ -200,7 +200,7 @@ internal static class LootTable
 			ItemName = HV(),
 			ItemType = TowerKind.Kind11,
 			Value = 800,
-			IconFactory = () => GameSession.GetInstance().hiv.BD(),
+			IconFactory = () => GameSession.GetInstance().textures.BD(),
 			Weight = 3,
 			RarityOverride = rarity.LEGENDARY
 		});

@@ -75,7 +75,7 @@ namespace Hud
             uiPrevMouse = ScaledMouse.GetScaledState();
             uiPrevKeyboard = Keyboard.GetState();
             // Set while the dialog is open; Close clears it again under the bU() check.
-            GameSession.GetInstance().hne = true;
+            GameSession.GetInstance().IsSaveLoading = true;
         }
 
         public void Close()
@@ -85,7 +85,7 @@ namespace Hud
             // it keeps it set.
             if (!GameSession.GetInstance().bU())
             {
-                GameSession.GetInstance().hne = false;
+                GameSession.GetInstance().IsSaveLoading = false;
             }
         }
 
@@ -244,11 +244,11 @@ namespace Hud
 
             if (fontTitle == null)
             {
-                fontTitle = GameSession.GetInstance().hia;
+                fontTitle = GameSession.GetInstance().Font;
             }
             if (uiPix == null)
             {
-                uiPix = GameSession.GetInstance().hiv.A();
+                uiPix = GameSession.GetInstance().textures.A();
             }
             // Until both assets are available the whole dialog is skipped for this frame.
             if (fontTitle == null || uiPix == null)
@@ -259,11 +259,11 @@ namespace Hud
             UpdateLayout();
 
             Viewport viewport = GameSession.GetScreenViewport();
-            float pulseSeconds = (float)(GameSession.GetInstance().D().TotalSeconds);
-            Caster caster = GameSession.GetInstance().hkj;
+            float pulseSeconds = (float)(GameSession.GetInstance().GetElapsedTime().TotalSeconds);
+            Caster caster = GameSession.GetInstance().player;
             // Left badge counts P() plus o() from the caster; with no caster it shows none.
             int leftCount = caster != null ? caster.P() + caster.o() : 0;
-            int rightCount = GameSession.GetInstance().hzr;
+            int rightCount = GameSession.GetInstance().MaxSlots;
 
             // Background fills before any transform lands.
             sb.Draw(uiPix,

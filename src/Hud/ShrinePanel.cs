@@ -163,7 +163,7 @@ namespace Hud
         public void Open(int floor)
         {
             GameSession session = GameSession.GetInstance();
-            if (!session.bR())
+            if (!session.HasActiveLayout())
             {
                 return;
             }
@@ -191,7 +191,7 @@ namespace Hud
                 pool.Remove(Setting.C);
             }
             // The wager blessing is dropped when the player can't afford even the smallest stake.
-            if (session.hjb.kwk < WagerCosts[0])
+            if (session.LocalPlayer.kwk < WagerCosts[0])
             {
                 pool.Remove(Setting.c);
             }
@@ -232,8 +232,8 @@ namespace Hud
                 hoverAmounts[i] = 0f;
             }
             // The null-conditional makes this call a no-op when session.hnl isn't set.
-            session.hnl?.d();
-            AudioManager.PlaySoundAt(session.hiz.k(), 0.7f, null, null, 5000f);
+            session.Hud?.d();
+            AudioManager.PlaySoundAt(session.EffectHost.k(), 0.7f, null, null, 5000f);
         }
 
         public void Close()
@@ -292,7 +292,7 @@ namespace Hud
                 previousMouse = current;
                 if (pressed && sinceOpened > InputDelay && buttonRect.Contains(current.Position))
                 {
-                    AudioManager.PlaySoundAt(GameSession.GetInstance().hiz.O(), 1f, null, null, 5000f);
+                    AudioManager.PlaySoundAt(GameSession.GetInstance().EffectHost.O(), 1f, null, null, 5000f);
                     Close();
                 }
                 return;
@@ -316,7 +316,7 @@ namespace Hud
             // all cards.
             if (hovered != hoveredIndex && hovered >= 0)
             {
-                AudioManager.PlaySoundAt(GameSession.GetInstance().hiz.n(), 0.6f, null, null, 5000f);
+                AudioManager.PlaySoundAt(GameSession.GetInstance().EffectHost.n(), 0.6f, null, null, 5000f);
             }
             hoveredIndex = hovered;
             if (waitForRelease)
@@ -389,9 +389,9 @@ namespace Hud
             GameSession session = GameSession.GetInstance();
             // session.hij and session.hik are appended in pairs throughout this class. Each
             // message line gets a 0f entry at the same index.
-            session.hij.Add(StringTable.HW() + reason);
-            session.hik.Add(0f);
-            AudioManager.PlaySoundAt(session.hiz.O(), 0.8f, null, null, 5000f);
+            session.Messages.Add(StringTable.HW() + reason);
+            session.MessageTimes.Add(0f);
+            AudioManager.PlaySoundAt(session.EffectHost.O(), 0.8f, null, null, 5000f);
             Close();
         }
 
@@ -399,6 +399,9 @@ namespace Hud
         {
             Apply(card.Passive, level);
         }
+
+        /// <summary>Opens the panel on the given blessing for a floor (see Apply).</summary>
+        internal void Open(Setting passive, int floor) => Apply(passive, floor);
 
         /// <summary>
         /// Applies the blessing's state and, for the three branching blessings, switches the panel
@@ -413,23 +416,23 @@ namespace Hud
             // Overwrites the panel's floor, so later pact gold costs and treasure tiers use this
             // floor.
             level = floor;
-            AudioManager.PlaySoundAt(session.hiz.O(), 1f, null, null, 5000f);
+            AudioManager.PlaySoundAt(session.EffectHost.O(), 1f, null, null, 5000f);
             lastPassive = card.Passive;
             ChosenLevel = level;
             // session.bs() runs before the per-blessing values are written, so those values land
             // after whatever it does.
             session.bs();
-            session.hyd = card.Passive;
+            session.CurrentRoomKind = card.Passive;
             // Setting.A gets no backdrop tint; every other blessing sets the card's backdrop
             // colour.
-            session.hyq = card.Passive != Setting.A ? card.Backdrop : (Color?)null;
+            session.OverrideTint = card.Passive != Setting.A ? card.Backdrop : (Color?)null;
             // Blessings without a case here only set the common fields above.
             switch (card.Passive)
             {
                 case Setting.a:
                     session.hye = 0.5f;
                     session.hyf = 3f;
-                    session.hyk = true;
+                    session.ForceElite = true;
                     break;
                 case Setting.B:
                     session.hye = 2f;
@@ -439,34 +442,34 @@ namespace Hud
                     break;
                 case Setting.D:
                     session.hyf = 2f;
-                    session.hyj = true;
-                    session.hyl = true;
+                    session.ForceSpecial = true;
+                    session.ForceTreasure = true;
                     break;
                 case Setting.d:
-                    session.hyk = true;
+                    session.ForceElite = true;
                     break;
                 case Setting.E:
-                    session.hyk = true;
+                    session.ForceElite = true;
                     break;
                 case Setting.e:
-                    session.hym = true;
+                    session.ForceRest = true;
                     break;
                 case Setting.G:
-                    session.hyk = true;
+                    session.ForceElite = true;
                     break;
                 case Setting.g:
-                    session.hyn = true;
+                    session.ImplodeQueued = true;
                     break;
                 case Setting.h:
                     session.hye = 0.5f;
                     session.hyi = 0f;
-                    session.hyo = true;
+                    session.ImplodeArmed = true;
                     break;
             }
             // The log line is added before the mode switch, so it is recorded even when a
             // sub-choice follows.
-            session.hij.Add(StringTable.BCN() + card.Name + StringTable.BL());
-            session.hik.Add(0f);
+            session.Messages.Add(StringTable.BCN() + card.Name + StringTable.BL());
+            session.MessageTimes.Add(0f);
             switch (card.Passive)
             {
                 case Setting.b:
@@ -506,7 +509,7 @@ namespace Hud
         /// </summary>
         private void FillTreasures()
         {
-            Random random = GameSession.GetInstance().hhk;
+            Random random = GameSession.GetInstance().random;
             // Floors below 1 are treated as tier 1.
             int tier = Math.Max(1, level);
             List<TreasureOffer> list = new List<TreasureOffer>();
@@ -544,25 +547,25 @@ namespace Hud
             sinceOpened = 0f;
             if (offer.Gold > 0)
             {
-                session.hjb.kwk += offer.Gold;
-                session.hij.Add(StringTable.BCn() + offer.Gold + StringTable.BCO());
-                AudioManager.PlaySoundAt(session.hiz.H(), 1f, null, null, 5000f);
+                session.LocalPlayer.kwk += offer.Gold;
+                session.Messages.Add(StringTable.BCn() + offer.Gold + StringTable.BCO());
+                AudioManager.PlaySoundAt(session.EffectHost.H(), 1f, null, null, 5000f);
             }
             else if (offer.Item != null)
             {
                 GrantItem(offer.Item, StringTable.BCo());
-                AudioManager.PlaySoundAt(session.hiz.d(), 0.9f, null, null, 5000f);
+                AudioManager.PlaySoundAt(session.EffectHost.d(), 0.9f, null, null, 5000f);
             }
             // The curse applies in addition to the item, setting the same session flag that
             // Setting.D sets in Apply.
             if (offer.Cursed)
             {
-                session.hyj = true;
-                session.hij.Add(StringTable.BCP());
-                session.hik.Add(0f);
-                session.hju?.A(6f, 0.4f);
+                session.ForceSpecial = true;
+                session.Messages.Add(StringTable.BCP());
+                session.MessageTimes.Add(0f);
+                session.Camera2?.A(6f, 0.4f);
             }
-            session.hik.Add(0f);
+            session.MessageTimes.Add(0f);
         }
 
         /// <summary>
@@ -573,16 +576,16 @@ namespace Hud
         private static void GrantItem(ItemDefinition item, string prefix)
         {
             GameSession session = GameSession.GetInstance();
-            if (session.hjb.A(item))
+            if (session.LocalPlayer.A(item))
             {
-                session.hij.Add(prefix + StringTable.DL() + item.Name + StringTable.FJ() + item.Summarize() + StringTable.BCp());
+                session.Messages.Add(prefix + StringTable.DL() + item.Name + StringTable.FJ() + item.Summarize() + StringTable.BCp());
             }
             else
             {
-                session.hmh.Add(new LootBeacon(item, session.hkj?.iyf ?? session.hjb.kwl, item.Icon));
-                session.hij.Add(prefix + StringTable.BCQ() + item.Name + StringTable.id());
+                session.Rewards.Add(new LootBeacon(item, session.player?.iyf ?? session.LocalPlayer.kwl, item.Icon));
+                session.Messages.Add(prefix + StringTable.BCQ() + item.Name + StringTable.id());
             }
-            session.aO();
+            session.CloseOverlay();
         }
 
         /// <summary>
@@ -591,7 +594,7 @@ namespace Hud
         /// </summary>
         private void FillPacts()
         {
-            Random random = GameSession.GetInstance().hhk;
+            Random random = GameSession.GetInstance().random;
             List<PactCost> costs = new List<PactCost> { PactCost.Gold, PactCost.Life, PactCost.Weakness, PactCost.Slowness, PactCost.Blindness, PactCost.Frailty };
             List<PactBoon> boons = new List<PactBoon> { PactBoon.Might, PactBoon.ExtraLife, PactBoon.Relic, PactBoon.Swiftness, PactBoon.Vitality, PactBoon.Fortune };
             for (int n = 0; n < 3; n++)
@@ -650,11 +653,11 @@ namespace Hud
         private static bool CanAfford(PactCost cost, int floor)
         {
             GameSession session = GameSession.GetInstance();
-            Caster caster = session.hkj;
+            Caster caster = session.player;
             switch (cost)
             {
-                case PactCost.Gold: return session.hjb.kwk >= GetGoldCost(floor);
-                case PactCost.Life: return session.hxa > 1;
+                case PactCost.Gold: return session.LocalPlayer.kwk >= GetGoldCost(floor);
+                case PactCost.Life: return session.MaxLives > 1;
                 case PactCost.Weakness:
                 case PactCost.Slowness:
                 case PactCost.Blindness:
@@ -666,26 +669,26 @@ namespace Hud
         private void TakePact(PactOffer pact)
         {
             GameSession session = GameSession.GetInstance();
-            Caster caster = session.hkj;
+            Caster caster = session.player;
             // The caster is checked separately because the boons below dereference it even for
             // gold and life costs.
             if (caster == null || !CanAfford(pact.Cost, level))
             {
                 shake = 1f;
-                session.hij.Add(StringTable.BCw());
-                session.hik.Add(0f);
+                session.Messages.Add(StringTable.BCw());
+                session.MessageTimes.Add(0f);
                 return;
             }
             switch (pact.Cost)
             {
-                case PactCost.Gold: session.hjb.kwk -= GetGoldCost(level); break;
-                case PactCost.Life: session.hxa--; break;
+                case PactCost.Gold: session.LocalPlayer.kwk -= GetGoldCost(level); break;
+                case PactCost.Life: session.MaxLives--; break;
                 // Math.Max only raises these levels, so taking a pact never lowers a stronger
                 // effect already in place.
-                case PactCost.Weakness: session.hzd = Math.Max(session.hzd, 2); break;
-                case PactCost.Slowness: session.hze = Math.Max(session.hze, 2); break;
-                case PactCost.Blindness: session.hzg = true; break;
-                case PactCost.Frailty: session.hzf = Math.Max(session.hzf, 1); break;
+                case PactCost.Weakness: session.SpawnedCount = Math.Max(session.SpawnedCount, 2); break;
+                case PactCost.Slowness: session.SpawnLimit = Math.Max(session.SpawnLimit, 2); break;
+                case PactCost.Blindness: session.ImplosionPending = true; break;
+                case PactCost.Frailty: session.SpawnWave = Math.Max(session.SpawnWave, 1); break;
             }
             // With the DoubleBargain trait the boon is applied twice while the cost is paid once.
             int repeats = (caster.A(EvvaBex.ItemTrait.DoubleBargain) > 0) ? 2 : 1;
@@ -697,7 +700,7 @@ namespace Hud
                         caster.jaq += 0.2f;
                         break;
                     case PactBoon.ExtraLife:
-                        session.hzr++;
+                        session.MaxSlots++;
                         break;
                     case PactBoon.Relic:
                         {
@@ -719,24 +722,24 @@ namespace Hud
             }
             if (repeats > 1)
             {
-                session.hij.Add(StringTable.BCx());
-                session.hik.Add(0f);
+                session.Messages.Add(StringTable.BCx());
+                session.MessageTimes.Add(0f);
             }
             // caster.ad() runs after all boon changes, so it sees the final values of every field
             // changed above.
             caster.ad();
             // Runs only for Vitality, after caster.ad(), passing the result of caster.c().
             if (pact.Boon == PactBoon.Vitality) caster.a(caster.c());
-            session.hij.Add(StringTable.BCY() + DescribeCost(pact.Cost, level) + StringTable.BCy() + DescribeBoon(pact.Boon) + StringTable.BL());
-            session.hik.Add(0f);
-            ParticleSystem particles = session.d();
+            session.Messages.Add(StringTable.BCY() + DescribeCost(pact.Cost, level) + StringTable.BCy() + DescribeBoon(pact.Boon) + StringTable.BL());
+            session.MessageTimes.Add(0f);
+            ParticleSystem particles = session.GetParticleSystem();
             if (caster != null && particles != null)
             {
                 particles.SpawnImplosion(caster.iyf, 260f, 30, new Color(70, 25, 120));
                 particles.SpawnDivinePillar(caster.iyf, 30, Color.White, Purple, 560f, 56f);
                 particles.SpawnGlowingSpiralParticles(caster.iyf, 18, Purple, 1.3f);
             }
-            AudioManager.PlaySoundAt(session.hiz.k(), 1f, null, null, 5000f);
+            AudioManager.PlaySoundAt(session.EffectHost.k(), 1f, null, null, 5000f);
             Close();
         }
 
@@ -745,20 +748,20 @@ namespace Hud
             GameSession session = GameSession.GetInstance();
             // Too little gold shakes the card and logs a message. The panel stays open for another
             // choice.
-            if (session.hjb.kwk < cost)
+            if (session.LocalPlayer.kwk < cost)
             {
                 shake = 1f;
-                session.hij.Add(StringTable.BCZ());
-                session.hik.Add(0f);
+                session.Messages.Add(StringTable.BCZ());
+                session.MessageTimes.Add(0f);
                 return;
             }
-            session.hjb.kwk -= cost;
+            session.LocalPlayer.kwk -= cost;
             // Records the stake in session.hyp. Nothing here resolves the bet; this method only
             // takes the gold.
-            session.hyp = cost;
-            session.hij.Add(StringTable.BCz() + cost + StringTable.BcA() + cost * 3 + StringTable.BL());
-            session.hik.Add(0f);
-            AudioManager.PlaySoundAt(session.hiz.H(), 1f, null, null, 5000f);
+            session.ImplodeCount = cost;
+            session.Messages.Add(StringTable.BCz() + cost + StringTable.BcA() + cost * 3 + StringTable.BL());
+            session.MessageTimes.Add(0f);
+            AudioManager.PlaySoundAt(session.EffectHost.H(), 1f, null, null, 5000f);
             Close();
         }
 
@@ -768,8 +771,8 @@ namespace Hud
         /// </summary>
         private void LayoutCards()
         {
-            int screenWidth = GameSession.GetInstance().hid;
-            int screenHeight = GameSession.GetInstance().hie;
+            int screenWidth = GameSession.GetInstance().ScreenWidth;
+            int screenHeight = GameSession.GetInstance().ScreenHeight;
             bool tall = mode == PanelMode.Passives;
             int count = CardCount;
             // Passive cards are capped at 310 px wide and other cards at 340, and they shrink to
@@ -813,15 +816,15 @@ namespace Hud
                 return;
             }
             GameSession session = GameSession.GetInstance();
-            Texture2D pixel = session.hiv.A();
-            SpriteFont font = session.hia;
+            Texture2D pixel = session.textures.A();
+            SpriteFont font = session.Font;
             if (pixel == null || font == null)
             {
                 return;
             }
             LayoutCards();
-            int screenWidth = session.hid;
-            int screenHeight = session.hie;
+            int screenWidth = session.ScreenWidth;
+            int screenHeight = session.ScreenHeight;
             // Reaches full opacity 0.25 s after each mode starts.
             float fade = MathHelper.Clamp(sinceOpened * 4f, 0f, 1f);
             float pulse = (float)(Math.Sin(elapsed * 2.5) * 0.5 + 0.5);
@@ -920,7 +923,7 @@ namespace Hud
 
         private static void DrawGlow(SpriteBatch spriteBatch, Vector2 center, float radius, Color color, float alpha)
         {
-            Texture2D glow = GameSession.GetInstance().hiv.n();
+            Texture2D glow = GameSession.GetInstance().textures.n();
             if (glow == null || alpha <= 0f)
             {
                 return;
@@ -987,7 +990,7 @@ namespace Hud
 
         private void DrawPassiveIcon(SpriteBatch spriteBatch, Texture2D pixel, PassiveCard card, Vector2 center, int size, Color accent, Color light, float reveal, float hover, float alpha)
         {
-            Texture2D icon = GameSession.GetInstance().hiv.B(card.IconKey);
+            Texture2D icon = GameSession.GetInstance().textures.B(card.IconKey);
             if (icon == null)
             {
                 DrawFallbackIcon(spriteBatch, pixel, card.Passive, center, size, Color.Lerp(accent, Color.Black, 0.8f), light, alpha);
@@ -1470,7 +1473,7 @@ namespace Hud
                 DrawGlow(spriteBatch, prizePosition, 40f, glow, 0.5f * fade);
                 if (offer.Gold > 0)
                 {
-                    Texture2D coins = GameSession.GetInstance().hiv.cI();
+                    Texture2D coins = GameSession.GetInstance().textures.cI();
                     if (coins != null)
                     {
                         spriteBatch.Draw(coins, new Rectangle((int)prizePosition.X - 24, (int)prizePosition.Y - 24, 48, 48), Color.White * fade);
@@ -1611,7 +1614,7 @@ namespace Hud
             int cost = WagerCosts[index];
             Rectangle rect = cardRects[index];
             float hover = hoverAmounts[index];
-            bool affordable = GameSession.GetInstance().hjb.kwk >= cost;
+            bool affordable = GameSession.GetInstance().LocalPlayer.kwk >= cost;
             Color accent = Catalog[Setting.c].Accent;
             int jitter = !affordable && shake > 0f && hover > 0.5f ? (int)(Math.Sin((double)(elapsed * 60f)) * 5d * shake) : 0;
             rect.X += jitter;

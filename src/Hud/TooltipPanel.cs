@@ -261,7 +261,7 @@ namespace Hud {
                 return;
             }
 
-            var viewport = GameSession.GetViewport();
+            var viewport = GameSession.GetScreenViewport();
             int num = 0;
             for (int i = 0; i < buttons.Count; i++) {
                 num += GetButtonHeight(buttons[i]);
@@ -331,8 +331,8 @@ namespace Hud {
             anchor = Vector2.Zero;
             zoom = 1f;
             Building building = target;
-            GameCamera camera = GameSession.GetActive()?.Camera;
-            TileMap map = GameSession.GetActive()?.Map;
+            GameCamera camera = GameSession.GetInstance()?.Camera;
+            TileMap map = GameSession.GetInstance()?.Map;
             if (building == null || camera == null || map == null) {
                 return false;
             }

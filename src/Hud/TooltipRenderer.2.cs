@@ -15,7 +15,7 @@ internal partial class TooltipRenderer
         Extent extent;
         const float spacing = 10f;
         const float sectionGap = 14f;
-        bool showRank = global::Core.GameSession.GetInstance().hig != null;
+        bool showRank = global::Core.GameSession.GetInstance().ActiveDialog != null;
 
         // Rebuilds the heading only when the actor reference, its name key, element, level, the
         // two flags or rank, or whether rank is shown has changed; otherwise the cached string is
@@ -85,7 +85,7 @@ internal partial class TooltipRenderer
         {
             global::Items.ItemDefinition item = items[i];
             speedTotal += item?.Speed ?? 0;
-            if (item != null && item.Model() != null) buffs.Add(item);
+            if (item != null && item.Model != null) buffs.Add(item);
         }
         // Turns the summed fraction into a percent: a total of 0.25 gives 25.
         double speedPercent = (float)speedTotal * 100f;
@@ -123,7 +123,7 @@ internal partial class TooltipRenderer
         if (hideExtras) { bonusLines.Clear(); buffs.Clear(); }
 
         System.Collections.Generic.List<(string, EvvaBex.ElementType, string)> entries = this.CollectEntries();
-        int bonusLevel = global::Core.GameSession.GetInstance().hnu;
+        int bonusLevel = global::Core.GameSession.GetInstance().HintIndex;
 
         // The panel is at least 380 wide and grows to fit the title plus 80, the status plus 40,
         // each description line plus 40 when shown, and each entry. An entry takes 18 plus its
@@ -250,12 +250,12 @@ internal partial class TooltipRenderer
         // every row lines up.
         float halfWidth = innerWidth / 2f;
         extent.Width = 0f; extent.Height = 0f;
-        this.ExpandExtent(iconFirst, ref extent);
-        this.ExpandExtent(iconSecond, ref extent);
-        this.ExpandExtent(iconSixth, ref extent);
-        this.ExpandExtent(iconFifth, ref extent);
-        this.ExpandExtent(iconSeventh, ref extent);
-        this.ExpandExtent(iconFourth, ref extent);
+        ExpandExtent(iconFirst, ref extent);
+        ExpandExtent(iconSecond, ref extent);
+        ExpandExtent(iconSixth, ref extent);
+        ExpandExtent(iconFifth, ref extent);
+        ExpandExtent(iconSeventh, ref extent);
+        ExpandExtent(iconFourth, ref extent);
 
         float labelOffset = extent.Width + 6f;
         float labelWidth = System.Math.Max(System.Math.Max(font.MeasureString(App.Strings.StringTable.BfX()).X, font.MeasureString(App.Strings.StringTable.Bfx()).X),
@@ -389,7 +389,7 @@ internal partial class TooltipRenderer
             {
                 this.DrawDivider(spriteBatch, origin + cursor, bounds.Width, App.Strings.StringTable.aYw());
                 cursor.Y += font.LineSpacing * 0.8f + spacing;
-                Texture2D buffTexture = global::Core.GameSession.GetInstance().hiv.bQ();
+                Texture2D buffTexture = global::Core.GameSession.GetInstance().textures.bQ();
                 int buffSize = 22;
                 foreach (var buff in buffs)
                 {

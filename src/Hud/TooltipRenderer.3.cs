@@ -150,7 +150,7 @@ namespace Hud
                     rankColor = Actor.lws > 5 ? Color.OrangeRed : Color.GreenYellow;
                     break;
             }
-            Color accent = A(out bool hasAccent);
+            Color accent = GetElementAccentColor(out bool hasAccent);
             // With an accent, glow and border blend 45% of the way from the tier colour towards
             // the accent.
             Color glowColor = hasAccent ? Color.Lerp(rankColor, accent, 0.45f) : rankColor;
@@ -160,7 +160,7 @@ namespace Hud
             spriteBatch.Draw(PixelTexture, outer, glowColor * 0.85f);
             if (hasAccent)
             {
-                Color fillTint = A(accent);
+                Color fillTint = DarkenColor(accent);
                 spriteBatch.Draw(PixelTexture, bounds, Color.Lerp(BackColor, fillTint, 0.42f) * 0.96f);
                 PanelRenderer.DrawInnerGlow(spriteBatch, PixelTexture, bounds, fillTint, (int)(bounds.Width * 0.45f), (int)(bounds.Height * 0.32f), 0.75f, false);
             }
@@ -184,7 +184,7 @@ namespace Hud
             spriteBatch.Draw(PixelTexture, new Rectangle(bounds.X, bounds.Bottom - cornerLength, cornerThickness, cornerLength), cornerColor);
             spriteBatch.Draw(PixelTexture, new Rectangle(bounds.Right - cornerLength, bounds.Bottom - cornerThickness, cornerLength, cornerThickness), cornerColor);
             spriteBatch.Draw(PixelTexture, new Rectangle(bounds.Right - cornerThickness, bounds.Bottom - cornerLength, cornerThickness, cornerLength), cornerColor);
-            B(spriteBatch, outer);
+            DrawRainbowBorder(spriteBatch, outer);
         }
         /// <summary>
         /// Estimates the tooltip height. Each term has to follow the drawing code's layout; if a

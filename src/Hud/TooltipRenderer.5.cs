@@ -15,7 +15,7 @@ internal partial class TooltipRenderer
     private void EnsureTextures()
     {
         this.EnsureGlowTexture();
-        GraphicsDevice u = GameSession.GetGame().GraphicsDevice;
+        GraphicsDevice u = GameSession.GetInstance().GraphicsDevice;
         if (cornerTexture == null)
         {
             // flame shape: narrow at the top, widening downwards.
@@ -191,20 +191,20 @@ internal partial class TooltipRenderer
                 this.DrawSpiritWisps(u, v, w, z, aa);
                 break;
             case ElementType.Earth:
-                this.DrawEarthEffect(u, v, w, z, aa);
+                this.DrawCracks(u, v, w, z, aa);
                 break;
             case ElementType.Blood:
-                this.DrawBloodEffect(u, v, w, z, aa);
+                this.DrawBloodDrips(u, v, w, z, aa);
                 break;
             case ElementType.Holy:
-                this.DrawHolyEffect(u, v, w, z, aa);
+                this.DrawHolyRays(u, v, w, z, aa);
                 this.DrawMotes(u, v, w, MotionKind.Primary, Color.Gold, Color.White, (int)(5f * aa), z + 7);
                 break;
             case ElementType.Nature:
                 this.DrawTintedOrbs(u, v, w, z, aa, new Color(120, 210, 110), new Color(70, 160, 70));
                 // z + 13 keeps the nature particles decorrelated from the orbs drawn with the same
                 // base seed.
-                this.DrawNatureEffect(u, v, w, z + 13, aa);
+                this.DrawNatureLeaves(u, v, w, z + 13, aa);
                 break;
         }
     }

@@ -140,14 +140,14 @@ private void DrawEarth(SpriteBatch u, Rectangle v, float w, int x, float z)
                                float an = 1f - (float)(al - 1) / 6f;
                                int ao = (int)(aj * (float)v.Height / 6f) + 6;
                                Rectangle ap = new Rectangle(v.X + (int)(ah * (float)v.Width) - 3, v.Y + (int)(am * (float)v.Height) - ao / 2, 6, ao);
-                               this.ClampToBounds(ref ap, v);
+                               ClampToBounds(ref ap, v);
                                u.Draw(borderTexture, ap, ak * (0.5f * z * an));
                         }
                   }
                    if (ai <= 1f)
                   {
                          Rectangle aq = new Rectangle(v.X + (int)(ah * (float)v.Width) - 5, v.Y + (int)(ai * (float)v.Height) - 8, 10, 16);
-                         this.ClampToBounds(ref aq, v);
+                         ClampToBounds(ref aq, v);
                          u.Draw(borderTexture, aq, ak * (0.7f * z));
                          Rectangle ar = new Rectangle(aq.X + 2, aq.Y + 3, 4, 5);
                          u.Draw(borderTexture, ar, Color.White * (0.18f * z));
@@ -310,9 +310,9 @@ private void DrawEarth(SpriteBatch u, Rectangle v, float w, int x, float z)
                    // Button index z is also the item index, so buttons beyond the item count show
                    // no tooltip. Only the first hovered button is used, because the method returns
                    // at once.
-                   if (ab.Contains(x) && z < GameSession.GetInstance().hjb.g().Count)
+                   if (ab.Contains(x) && z < GameSession.GetInstance().LocalPlayer.g().Count)
                   {
-                         IItem ao = GameSession.GetInstance().hjb.g()[z];
+                         IItem ao = GameSession.GetInstance().LocalPlayer.g()[z];
                          string ac = ao.Name;
                          StringBuilder ad = new StringBuilder();
                          ItemDefinition ae = ao as ItemDefinition;
@@ -588,7 +588,7 @@ private void DrawEarth(SpriteBatch u, Rectangle v, float w, int x, float z)
              float ak = ag.Y + ah.Y + ai.Y + af;
              // The panel is centred horizontally in v and placed 40 pixels above the point given
              // by hjv.f(), so a tall body pushes it upward.
-             Vector2 al = new Vector2((v.X - (aj + ae)) / 2f, GameSession.GetInstance().hjv.f().Y - ak - 40f);
+             Vector2 al = new Vector2((v.X - (aj + ae)) / 2f, GameSession.GetInstance().Board.f().Y - ak - 40f);
              Rectangle am = new Rectangle((int)al.X, (int)al.Y, (int)(aj + ae), (int)(ak + ae));
              u.Draw(PixelTexture, am, Color.Black * 0.85f);
              Vector2 an = al + new Vector2(ae / 2f, ae / 2f);

@@ -255,7 +255,7 @@ internal partial class TooltipRenderer
         {
             // The pulse is a 0..1 sine at 2.2 rad/s. It also drives the glow and border below, and
             // stays 0 for non-cursed items.
-            pulse = (float)(Math.Sin((float)GameSession.GetInstance().D().TotalSeconds * 2.2) * 0.5 + 0.5);
+            pulse = (float)(Math.Sin((float)GameSession.GetInstance().GetElapsedTime().TotalSeconds * 2.2) * 0.5 + 0.5);
             Rectangle aura = new Rectangle(bounds.X, bounds.Y, bounds.Width, bounds.Height);
             aura.Inflate(12 + (int)(pulse * 5f), 12 + (int)(pulse * 5f));
             batch.Draw(PixelTexture, aura, Color.DarkOrchid * ((0.1f + 0.12f * pulse) * alpha));
@@ -413,7 +413,7 @@ internal partial class TooltipRenderer
             this.DrawSeparator(batch, new Vector2((float)(bounds.X + 14), (float)state.Top), bounds.Width - 28, Color.Cyan * alpha, StringTable.axN());
             state.Top += separatorHeight + 8;
             Color tooltipColor = item.ColorFor(item.Tooltip);
-            Texture2D tooltipIcon = GameSession.GetInstance().hiv.bQ();
+            Texture2D tooltipIcon = GameSession.GetInstance().textures.bQ();
             float tooltipX = bounds.X + 14;
             if (tooltipIcon != null)
             {
@@ -454,7 +454,7 @@ internal partial class TooltipRenderer
         }
         if (isCursed)
         {
-            double totalSeconds = GameSession.GetInstance().D().TotalSeconds;
+            double totalSeconds = GameSession.GetInstance().GetElapsedTime().TotalSeconds;
             float seconds = (float)totalSeconds;
             // The ember seed comes from the socket count for definitions, otherwise from the panel
             // X. Masked to 0..255.

@@ -27,7 +27,7 @@ internal partial class TooltipRenderer
 
 	private Building Actor;
 
-	private Enemy activeSource;
+	private global::Effects2.Enemy activeSource;
 
 	private Vector2 iconSize = new Vector2(20f, 20f);
 
@@ -233,14 +233,14 @@ internal partial class TooltipRenderer
 
 	public void RefreshTextures()
 	{
-		iconFirst = GameSession.GetInstance().hiv.ao();
-		iconSecond = GameSession.GetInstance().hiv.aP();
-		iconThird = GameSession.GetInstance().hiv.ap();
-		iconFourth = GameSession.GetInstance().hiv.aQ();
-		iconFifth = GameSession.GetInstance().hiv.aq();
-		iconSixth = GameSession.GetInstance().hiv.aR();
-		iconSeventh = GameSession.GetInstance().hiv.bS();
-		iconEighth = GameSession.GetInstance().hiv.aP();
+		iconFirst = GameSession.GetInstance().textures.ao();
+		iconSecond = GameSession.GetInstance().textures.aP();
+		iconThird = GameSession.GetInstance().textures.ap();
+		iconFourth = GameSession.GetInstance().textures.aQ();
+		iconFifth = GameSession.GetInstance().textures.aq();
+		iconSixth = GameSession.GetInstance().textures.aR();
+		iconSeventh = GameSession.GetInstance().textures.bS();
+		iconEighth = GameSession.GetInstance().textures.aP();
 	}
 
 	public void SetProgress(Building actor)
@@ -248,7 +248,7 @@ internal partial class TooltipRenderer
 		Actor = actor;
 	}
 
-	public void SetProfile(Enemy source)
+	public void SetProfile(global::Effects2.Enemy source)
 	{
 		activeSource = source;
 	}
@@ -277,8 +277,8 @@ internal partial class TooltipRenderer
 			};
 			batch.DrawString(font, text, position + offset, Color.Black * 0.85f, 0f, Vector2.Zero, scale, SpriteEffects.None, 0f);
 		}
-		// The fill colour goes through AdjustColor with 0.62 instead of being drawn as passed in.
-		batch.DrawString(font, text, position, AdjustColor(color, 0.62f), 0f, Vector2.Zero, scale, SpriteEffects.None, 0f);
+		// The fill colour goes through EnsureReadable with 0.62 instead of being drawn as passed in.
+		batch.DrawString(font, text, position, EnsureReadable(color, 0.62f), 0f, Vector2.Zero, scale, SpriteEffects.None, 0f);
 	}
 
 	private void DrawPanelBackground(SpriteBatch batch, Vector2 position, int width, float height)

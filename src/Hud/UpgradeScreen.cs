@@ -118,7 +118,7 @@ namespace Hud
          return GetFirstRowY() + rowCount * GetRowSpacing(height) + GetCardSize(height) + 30;
       }
 
-      private Point GetCardPosition(PlayerProfile card, int width, int height)
+      private Point GetCardPosition(ItemCatalog.PlayerProfile card, int width, int height)
       {
          // Losses is used as the row index and Wins as the lane. Both must be small non-negative
          // integers, because Wins also indexes GroupColors, GroupNames and GroupLabels.
@@ -221,7 +221,7 @@ namespace Hud
          }
       }
 
-      private void TrySpawn(PlayerProfile card, Vector2 burstCenter)
+      private void TrySpawn(ItemCatalog.PlayerProfile card, Vector2 burstCenter)
       {
          var world = GameSession.GetInstance();
 
@@ -258,7 +258,7 @@ namespace Hud
 
          cloneBursts.Add(new Burst { Origin = burstCenter, Tint = ItemCatalog.GroupColors[card.Wins], Age = 0f });
 
-         AudioManager.PlaySoundAt(world.Assets.GetRandomCashSound(), 0.9f, null, null, 5000f);
+         AudioManager.PlaySoundAt(world.textures.GetRandomCashSound(), 0.9f, null, null, 5000f);
 
          // The count is read again after Add, so the message shows the new total.
          world.PrintMessages.Add($"{card.Notes} Cloned! {world.Count(card.Name)}/{card.Rank}");
@@ -302,7 +302,7 @@ namespace Hud
 
          for (int lane = 0; lane < 3; lane++)
          {
-            PlayerProfile laneCard = null;
+            ItemCatalog.PlayerProfile laneCard = null;
 
             foreach (var card in ItemCatalog.ItemsInGroup(lane))
             {
@@ -392,8 +392,8 @@ namespace Hud
          for (int lane = 0; lane < 3; lane++)
          {
             Color laneTint = ItemCatalog.GroupColors[lane];
-            PlayerProfile earlierCard = null;
-            PlayerProfile earlierLaneCard = null;
+            ItemCatalog.PlayerProfile earlierCard = null;
+            ItemCatalog.PlayerProfile earlierLaneCard = null;
 
             foreach (var card in ItemCatalog.ItemsInGroup(lane))
             {
@@ -563,13 +563,13 @@ namespace Hud
       private void DrawCard(SpriteBatch spriteBatch, Texture2D pixel, SpriteFont font, int index, float openness, float pulse)
       {
          var world = GameSession.GetInstance();
-         PlayerProfile card = ItemCatalog.Items[index];
+         ItemCatalog.PlayerProfile card = ItemCatalog.Items[index];
          Rectangle rect = cardRect[index];
          Point center = rect.Center;
          Color tint = ItemCatalog.GroupColors[card.Wins];
 
          int have = world.Count(card.Name);
-         PlayerProfile requiredPrevious = ItemCatalog.FindPrerequisite(card);
+         ItemCatalog.PlayerProfile requiredPrevious = ItemCatalog.FindPrerequisite(card);
          bool prereqMet = requiredPrevious == null || world.Count(requiredPrevious.Name) > 0;
          bool atCap = have >= card.Rank;
          // A card is highlighted as buyable only when all three TrySpawn checks would pass.
@@ -662,11 +662,11 @@ namespace Hud
          }
       }
 
-      private void DrawTooltip(SpriteBatch spriteBatch, Texture2D pixel, SpriteFont font, PlayerProfile card, Rectangle rect, int width, int height, float openness)
+      private void DrawTooltip(SpriteBatch spriteBatch, Texture2D pixel, SpriteFont font, ItemCatalog.PlayerProfile card, Rectangle rect, int width, int height, float openness)
       {
          var world = GameSession.GetInstance();
          int have = world.Count(card.Name);
-         PlayerProfile requiredPrevious = ItemCatalog.FindPrerequisite(card);
+         ItemCatalog.PlayerProfile requiredPrevious = ItemCatalog.FindPrerequisite(card);
          bool prereqMet = requiredPrevious == null || world.Count(requiredPrevious.Name) > 0;
          bool atCap = have >= card.Rank;
 

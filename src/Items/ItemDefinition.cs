@@ -27,7 +27,7 @@ namespace Items
 
         public int Quantity
         {
-            get; private set;
+            get; set;
         }
 
         public int? MaxCharges
@@ -295,6 +295,11 @@ namespace Items
             get; set;
         }
 
+        public string EquipSlot
+        {
+            get; set;
+        }
+
         public Callback Model
         {
             get; set;
@@ -351,10 +356,10 @@ namespace Items
             {
                 return;
             }
-            SoundEffect sound = GameSession.GetInstance().hiz?.k();
+            SoundEffect sound = GameSession.GetInstance().EffectHost?.k();
             if (sound != null)
             {
-                AudioManager.PlaySoundAt(sound, 0.9f, building.ah(), GameSession.GetInstance().hju.A(), 5000f);
+                AudioManager.PlaySoundAt(sound, 0.9f, building.ah(), GameSession.GetInstance().Camera2.A(), 5000f);
             }
             Model?.Invoke(building, count, this);
             // Cooldown starts only after the callback has run. For the special building kind it

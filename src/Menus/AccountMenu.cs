@@ -566,7 +566,7 @@ namespace Menus
                 {
                     int size = 84;
                     Rectangle frame = new Rectangle(panel.Center.X - size / 2, cardY, size, size);
-                    GameSession.DrawRankEmblem(batch, avatar, PlayerProfile.Division, frame, textAlpha);
+                    GameSession.DrawFrame(batch, avatar, PlayerProfile.Division, frame, textAlpha);
                     cardY += size + 4;
                 }
                 // Division 5 and above shows points only; lower divisions show the rank title with

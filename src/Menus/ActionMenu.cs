@@ -115,6 +115,8 @@ public class ActionMenu
         IsOpen = false;
     }
 
+    public void Close() => Hide();
+
     public bool ContainsPoint(Point point)
     {
         return IsOpen && panel.Contains(point);
@@ -158,7 +160,7 @@ public class ActionMenu
         Point position = mouse.Position;
         if (closeButton.Contains(position))
         {
-            AudioManager.PlaySoundAt(GameSession.GetInstance().hiz.O(), 1f, null, null, 5000f);
+            AudioManager.PlaySoundAt(GameSession.GetInstance().EffectHost.O(), 1f, null, null, 5000f);
             Hide();
             return;
         }
@@ -181,7 +183,7 @@ public class ActionMenu
                 }
 
                 entry.onClick();
-                AudioManager.PlaySoundAt(GameSession.GetInstance().hiz.O(), 1f, null, null, 5000f);
+                AudioManager.PlaySoundAt(GameSession.GetInstance().EffectHost.O(), 1f, null, null, 5000f);
                 return;
             }
         }
@@ -202,7 +204,7 @@ public class ActionMenu
     private void UpdateLayout()
     {
         Viewport viewport = GameSession.GetScreenViewport();
-        ArtCatalog art = GameSession.GetInstance().hiv;
+        ArtCatalog art = GameSession.GetInstance().textures;
         BuildActions(art);
         int shown = Math.Min(selected.Count, GridColumns() * GridRows);
         int columns = GridColumns();
@@ -347,16 +349,16 @@ public class ActionMenu
                         // checked against the gold at that moment, so once gold runs low the later
                         // buildings are skipped rather than the whole action failing.
                         if (!IsBelowLimit(building) ||
-                            GameSession.GetInstance().hjb.kwk < CostFor(building) ||
+                            GameSession.GetInstance().LocalPlayer.kwk < CostFor(building) ||
                             !building.C(false, false))
                         {
                             continue;
                         }
 
                         used++;
-                        if (GameSession.GetInstance().hig != null)
+                        if (GameSession.GetInstance().ActiveDialog != null)
                         {
-                            GameSession.GetInstance().hig.A(building.lzs(),
+                            GameSession.GetInstance().ActiveDialog.A(building.lzs(),
                                 StringTable.eF(),
                                 building.lqp);
                         }
@@ -367,7 +369,7 @@ public class ActionMenu
             });
         }
 
-        if (selected[0].aO() && !session.bQ() && !session.bR())
+        if (selected[0].aO() && !session.HasBoard() && !session.HasActiveLayout())
         {
             // The level total sums au over all selected buildings and is shown in the section
             // header.
@@ -466,7 +468,7 @@ public class ActionMenu
                 foreach (Building building in selected)
                 {
                     if (canApply(building) &&
-                        GameSession.GetInstance().hjb.kwk >= getCost(building))
+                        GameSession.GetInstance().LocalPlayer.kwk >= getCost(building))
                     {
                         applyEffect(building, true);
                         applied++;
@@ -499,11 +501,11 @@ public class ActionMenu
             return;
         }
 
-        GameSession.GetInstance().hij.Add(
+        GameSession.GetInstance().Messages.Add(
             StringTable.azY() + label + StringTable.azy() + count + StringTable.aUK() + typeName +
             StringTable.BL());
         // hik receives a 0 entry alongside each hij message.
-        GameSession.GetInstance().hik.Add(0f);
+        GameSession.GetInstance().MessageTimes.Add(0f);
         // The text is placed at the mouse position from the last Update, which is where the click
         // occurred.
         Vector2 position = new Vector2(previousMouse.X, previousMouse.Y);
@@ -521,12 +523,12 @@ public class ActionMenu
 
         if (font == null)
         {
-            font = GameSession.GetInstance().hia;
+            font = GameSession.GetInstance().Font;
         }
 
         if (pixel == null)
         {
-            pixel = GameSession.GetInstance().hiv.A();
+            pixel = GameSession.GetInstance().textures.A();
         }
 
         // Font or pixel can still be unavailable early on; drawing is skipped rather than failing,
@@ -582,7 +584,7 @@ public class ActionMenu
             Color.White * openProgress, 0.8f);
         DrawGrid(spriteBatch);
         MouseState mouse = ScaledMouse.GetScaledState();
-        long gold = GameSession.GetInstance().hjb.kwk;
+        long gold = GameSession.GetInstance().LocalPlayer.kwk;
         for (int index = 0; index < entries.Count; index++)
         {
             MenuEntry entry;

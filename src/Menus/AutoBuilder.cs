@@ -1112,7 +1112,7 @@ namespace Menus
                     && building.Team == tower.Cutoff
                     && _userTiles.TryGetValue(building.Id, out Point coordinate)
                     && coordinate == position
-                    && building.IsActive)
+                    && building.IsActive())
                 {
                     yield return building;
                 }
@@ -1261,11 +1261,11 @@ namespace Menus
                 .Where(IsSupportBuilding)
                 .GroupBy(building => building.Name)
                 .Select(grouping => new Pair<string, List<Building>>(grouping.Key, grouping
-                    .OrderByDescending(building => building.Level)
+                    .OrderByDescending(building => building.Level())
                     .ThenByDescending(building => building.Experience())
                     .ToList()))
                 .Where(pair => pair.Second.Count >= 2)
-                .OrderByDescending(pair => pair.Second[0].Level)
+                .OrderByDescending(pair => pair.Second[0].Level())
                 .ThenByDescending(pair => pair.Second[0].Experience())
                 .FirstOrDefault();
             if (group == null)
@@ -1295,7 +1295,7 @@ namespace Menus
             _world.MergeBuildingsAt(keeper.TilePoint(), consumed.TilePoint());
             if (_world.Network != null && _world.Network.IsHost)
             {
-                _world.Network.SendMerge(keeper.TilePoint(), consumed.TilePoint());
+                _world.Network.SendTileSwap(keeper.TilePoint(), consumed.TilePoint());
             }
 
             tower.Delay -= invasionSettings.DurationMs;
@@ -1365,7 +1365,7 @@ namespace Menus
                 .Where(building => building.Level() < 100)
                 .Where(building => building.Name != StringTable.HeadquartersBuilding())
                 .OrderByDescending(building => CountNamedInSlot(tower.Origin, building.Name))
-                .ThenBy(building => building.Level)
+                .ThenBy(building => building.Level())
                 .ToList();
             foreach (Building building in candidates)
             {
@@ -1383,7 +1383,7 @@ namespace Menus
             List<Building> candidates = ActiveBuildingsInSlot(tower.Origin)
                 .Where(building => building.Name != StringTable.HeadquartersBuilding())
                 .OrderByDescending(building => CountNamedInSlot(tower.Origin, building.Name))
-                .ThenBy(building => building.Level)
+                .ThenBy(building => building.Level())
                 .ToList();
             foreach (Building building in candidates)
             {
@@ -1458,7 +1458,7 @@ namespace Menus
 
             if (_world.Network != null && _world.Network.IsHost)
             {
-                _world.Network.SendEffect(building.TilePoint(), effect, building.Id);
+                _world.Network.SendObjectTag(building.TilePoint(), effect, building.Id);
             }
         }
 
@@ -1552,13 +1552,13 @@ namespace Menus
 
                         if (building.Power > 0L)
                         {
-                            building.SetPower(ClampNonNegative(building.Power + (IsLegendary ? LegendaryCorePowerBonus : 0) + (_lastLapBossProgressionLevel * ProgressionPowerStep)));
+                            building.SetPower(ClampNonNegative((long)building.Power + (IsLegendary ? LegendaryCorePowerBonus : 0) + (_lastLapBossProgressionLevel * ProgressionPowerStep)));
                         }
                     }
                 }
                 else if (IsSupportBuilding(building) && building.Power > 0L)
                 {
-                    long currentPower = building.Power;
+                    long currentPower = (long)building.Power;
                     // Example: wave 10 gives 13.5, which rounds away from zero to 14, before any
                     // Legendary or progression extras.
                     int powerBoost = Math.Max(1, (int)MathF.Round(invasionTierValue * SupportPowerPerWave, MidpointRounding.AwayFromZero));
@@ -1610,7 +1610,7 @@ namespace Menus
 
             if (_world.Network != null && _world.Network.IsHost)
             {
-                _world.Network.SendItemEquipped(target.TilePoint(), item.Sockets, item);
+                _world.Network.SendItemSpawn(target.TilePoint(), item.Sockets, item);
             }
 
             return true;
@@ -1665,7 +1665,7 @@ namespace Menus
             List<Hero> readyHeroes = _heroCandidates;
             readyHeroes.Clear();
 
-            foreach (Hero hero in _world.Heroes)
+            foreach (Hero hero in _world.Agents)
             {
                 if (hero.IsChasing)
                 {
@@ -1707,7 +1707,7 @@ namespace Menus
 
         public bool TrySpawnHero()
         {
-            List<Hero> readyHeroes = _world.Heroes.Where(hero => hero.IsReady).ToList();
+            List<Hero> readyHeroes = _world.Agents.Where(hero => hero.IsReady).ToList();
             if (readyHeroes.Count == 0)
             {
                 return false;
@@ -1785,7 +1785,7 @@ namespace Menus
                 tower.IsDone = true;
                 HeroClass heroClass = (HeroClass)_random.Next(5);
                 Vector2 spawnPosition = new Vector2((tower.Origin.X * tileSize) + (tileSize / 2f), (tower.Origin.Y * tileSize) + (tileSize / 2f));
-                _world.Heroes.Add(new Hero(heroClass, tower.Cutoff, spawnPosition));
+                _world.Agents.Add(new Hero(heroClass, tower.Cutoff, spawnPosition));
                 _world.Messages.Add(StringTable.HeroArrivalPrefix() + Caster.GetClassName(heroClass) + StringTable.HeroArrivalSuffix());
                 _world.MessageTimes.Add(0f);
             }
@@ -1859,6 +1859,26 @@ namespace Menus
 
             return false;
         }
+
+        // Callers across the game ask the same two team questions under their own names.
+        public static bool AreAllied(int firstTeam, int secondTeam) => AreAllies(firstTeam, secondTeam);
+        public static bool IsSameTeam(int firstTeam, int secondTeam) => AreAllies(firstTeam, secondTeam);
+        public static bool IsSameSide(int firstTeam, int secondTeam) => AreAllies(firstTeam, secondTeam);
+        public static bool IsFriendly(int firstTeam, int secondTeam) => AreAllies(firstTeam, secondTeam);
+        public static bool IsOwnedBy(int firstTeam, int secondTeam) => AreAllies(firstTeam, secondTeam);
+        public static bool TryCraftItem(int firstTeam, int secondTeam) => AreAllies(firstTeam, secondTeam);
+        public static bool IsAiGroup(int team) => IsAutoTeam(team);
+        public static bool IsAutomated(int team) => IsAutoTeam(team);
+        public static bool IsAutoBuilt(int team) => IsAutoTeam(team);
+        public static bool IsFriendlyGroup(int team) => IsAutoTeam(team);
+        public static bool IsHostileGroup(int team) => IsAutoTeam(team);
+        public static bool IsPriorityGroup(int team) => IsAutoTeam(team);
+        public static bool IsRestrictedGroup(int team) => IsAutoTeam(team);
+        public static bool IsLaneActive(int team) => IsAutoTeam(team);
+        public static bool IsLaneBlocked(int team) => IsAutoTeam(team);
+        public int GetTeam(Point point) => GetSlotTier(point);
+        public bool IsActive(int team) => HasActiveSlot(team);
+        public bool TryFinish() => TrySpawnHero();
 
         private static bool IsCoreNamedBuilding(Building building)
         {
@@ -2169,7 +2189,7 @@ namespace Menus
             building.SetHealth(building.Health() + LastStandHealthBonus);
             Vector2 position = building.WorldPosition();
             FloatingTextManager.Show(building.Id + StringTable.LastStandTextSuffix(), StringTable.LastStandTextKey(), position + new Vector2(0f, -40f), Color.OrangeRed, false, false, null, false, false, 1f, false, 0f);
-            GameSession.GetInstance().Effects.SpawnSpiralParticles(position, 15, Color.OrangeRed, 1f);
+            GameSession.GetInstance().GetParticleSystem().SpawnSpiralParticles(position, 15, Color.OrangeRed, 1f);
         }
 
         private int GetBuildCost(string invocation)

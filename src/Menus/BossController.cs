@@ -37,6 +37,13 @@ public class BossController
     private void SetKind(Bosses.BossType value) => this.kind = value;
     
     public Ability? GetAttack() => this.attack;
+
+    // The HUD's boss block reads the ability and its charge bar under these names.
+    public Ability? GetAbility() => this.attack;
+
+    public float GetHealth() => this.charge;
+
+    public float GetMaxHealth() => this.maxCharge;
     
     private void SetAttack(Ability? value) => this.attack = value;
 

@@ -97,8 +97,8 @@ namespace Menus
             pulseTime += elapsed;
             // Opening takes a quarter second: four units of progress per second, capped at 1.
             if (openProgress < 1f) openProgress = Math.Min(1f, openProgress + elapsed * 4f);
-            int screenWidth = GameSession.GetInstance().hid;
-            int screenHeight = GameSession.GetInstance().hie;
+            int screenWidth = GameSession.GetInstance().ScreenWidth;
+            int screenHeight = GameSession.GetInstance().ScreenHeight;
             Rectangle panel = GetPanelBounds(screenWidth, screenHeight);
             Rectangle content = GetContentBounds(panel);
             // Recomputed every frame from the live screen size, so a resize shrinks or grows the
@@ -126,7 +126,7 @@ namespace Menus
             // The previous keyboard state comes from the session rather than a parameter, so
             // Escape closes only on the frame it goes down; returning skips the outside-click test
             // that could otherwise close a second time.
-            if (keyboard.IsKeyDown(Keys.Escape) && GameSession.GetInstance().hir.IsKeyUp(Keys.Escape))
+            if (keyboard.IsKeyDown(Keys.Escape) && GameSession.GetInstance().previousKeyboard.IsKeyUp(Keys.Escape))
             { Close(); return; }
             // Each click check fires on the press edge only. A click on the license link lies
             // inside the panel, so it opens the page without closing the dialog.
@@ -141,7 +141,7 @@ namespace Menus
             Hide();
             OnClose?.Invoke();
             // The sound is skipped when the session or its sound source is absent.
-            if (GameSession.GetInstance()?.hiz?.O() != null) AudioManager.PlaySoundAt(GameSession.GetInstance().hiz.O(), 1f, null, null, 5000f);
+            if (GameSession.GetInstance()?.hiz?.O() != null) AudioManager.PlaySoundAt(GameSession.GetInstance().EffectHost.O(), 1f, null, null, 5000f);
         }
 
         private Rectangle GetPanelBounds(int sw, int sh)

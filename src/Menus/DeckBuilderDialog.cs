@@ -188,7 +188,7 @@ internal class DeckBuilderDialog
 
         the.PanelWidth = 330;
         DrawShadowedText(the.Batch, the.Font, $"{_showingFor.Title}{StringTable.aXl()}{_showingFor.Tier}", new Vector2(the.Bounds.X + 24, the.Bounds.Y + 16), 1.1f, GoldColor);
-        _showingFor.Items?.A(the.Batch, new Vector2(the.Bounds.X + the.PanelWidth / 2 + 10, the.Bounds.Y + 180), 280f, Color.White, 1f);
+        _showingFor.Items?.Draw(the.Batch, new Vector2(the.Bounds.X + the.PanelWidth / 2 + 10, the.Bounds.Y + 180), 280f, Color.White, 1f);
 
         the.CursorY = the.Bounds.Y + 310;
         string devP = StringTable.Fh(), devS = $"{_showingFor.Combo}{StringTable.cp()}{_showingFor.Damage}";

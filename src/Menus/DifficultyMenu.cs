@@ -482,7 +482,7 @@ namespace Menus
         {
             if (selectedSacrifices.Remove(index)) return;
 
-            int maxSacrifices = GameSession.GetInstance().MaxSacrifices();
+            int maxSacrifices = GameSession.GetInstance().GetNextLevelCap();
             if (selectedSacrifices.Count >= maxSacrifices) {
                 GameSession.GetInstance().notifications.Add(
                     StringTable.SacrificeLimitStart() + maxSacrifices + StringTable.SacrificeLimitMiddle()
@@ -499,7 +499,7 @@ namespace Menus
         {
             // The set is passed before the difficulty is applied, so Apply's RefreshSacrifices
             // sees the new choices.
-            GameSession.GetInstance().SetSacrifices(selectedSacrifices);
+            GameSession.GetInstance().ApplyUnlocks(selectedSacrifices);
             SetSelectedDifficulty(DifficultyLevel.Legendary);
             SetImpossibleLevel(1);
             SetLegendaryLevel(1);
@@ -610,20 +610,20 @@ namespace Menus
             // In legendary-only mode the impossible and legendary flags are always cleared. The
             // mode instead sets SacrificePlus when Legendary is picked.
             if (legendaryOnly) {
-                GameSession.GetInstance().impossible = false;
-                GameSession.GetInstance().impossibleExtra = 1;
+                GameSession.GetInstance().HasShield = false;
+                GameSession.GetInstance().ImpossibleTier = 1;
 
-                GameSession.GetInstance().legendary = false;
-                GameSession.GetInstance().legendaryExtra = 1;
+                GameSession.GetInstance().HasBoost = false;
+                GameSession.GetInstance().BoostLevel = 1;
 
                 GameSession.GetInstance().SacrificePlus = this.GetSelectedDifficulty() == DifficultyLevel.Legendary;
                 GameSession.GetInstance().RefreshSacrifices();
             } else {
-                GameSession.GetInstance().impossible = this.GetSelectedDifficulty() == DifficultyLevel.Impossible;
-                GameSession.GetInstance().impossibleExtra = this.GetSelectedDifficulty() == DifficultyLevel.Impossible ? this.GetImpossibleLevel() : 1;
+                GameSession.GetInstance().HasShield = this.GetSelectedDifficulty() == DifficultyLevel.Impossible;
+                GameSession.GetInstance().ImpossibleTier = this.GetSelectedDifficulty() == DifficultyLevel.Impossible ? this.GetImpossibleLevel() : 1;
 
-                GameSession.GetInstance().legendary = this.GetSelectedDifficulty() == DifficultyLevel.Legendary;
-                GameSession.GetInstance().legendaryExtra = this.GetSelectedDifficulty() == DifficultyLevel.Legendary ? this.GetLegendaryLevel() : 1;
+                GameSession.GetInstance().HasBoost = this.GetSelectedDifficulty() == DifficultyLevel.Legendary;
+                GameSession.GetInstance().BoostLevel = this.GetSelectedDifficulty() == DifficultyLevel.Legendary ? this.GetLegendaryLevel() : 1;
             }
 
             // Called last, after every session field has been written.
@@ -660,6 +660,20 @@ namespace Menus
         /// <summary>Gets a value indicating whether the menu is currently open.</summary>
         public bool GetIsOpen() { return isOpen; }
 
+        // GameSession reads the same state under these names: the chosen difficulty, whether a
+        // choice has been made since the menu opened, and whether the open menu holds the frame.
+        public DifficultyLevel GetDifficulty() { return GetSelectedDifficulty(); }
+
+        public DifficultyLevel GetSelection() { return GetSelectedDifficulty(); }
+
+        public bool IsActive() { return GetShowPreview(); }
+
+        public bool IsComplete() { return GetShowPreview(); }
+
+        public bool IsFinished() { return GetShowPreview(); }
+
+        public bool IsModal() { return GetIsOpen(); }
+
         /// <summary>
         /// Runs once per frame while open. Hover and scale animate toward targets; a left press
         /// selects only on the frame it goes from released to pressed, and only after clickCooldown
@@ -671,7 +685,7 @@ namespace Menus
 
             // Every timer in this method advances by the session's frame delta, so animation and
             // cooldown speed follow game time and not the frame count.
-            float dt = GameSession.deltaTime;
+            float dt = GameSession.DefaultScale;
 
             // Stops growing once it reaches entryDuration. Draw clamps the fade to 1 and the
             // per-card delays are measured against this value.
@@ -809,7 +823,7 @@ namespace Menus
 
             string title = choosingSacrifices ? StringTable.SacrificeTitle()
                 : showingOptions ? optionsSource.ToString().ToUpper()
-                : legendaryOnly && GameSession.GetInstance().IsLegendaryUnlocked() ? StringTable.LegendaryUnlockedTitle()
+                : legendaryOnly && GameSession.GetInstance().IsRankedRunActive() ? StringTable.LegendaryUnlockedTitle()
                 : legendaryOnly ? StringTable.LegendaryOnlyTitle()
                 : StringTable.DifficultyTitle();
             DrawTitle(spriteBatch, panelX, panelY, panelWidth, time, alpha, title);
@@ -867,7 +881,7 @@ namespace Menus
 
             if (choosingSacrifices)
             {
-                int maxSacrifices = GameSession.GetInstance().MaxSacrifices();
+                int maxSacrifices = GameSession.GetInstance().GetNextLevelCap();
                 int chosen = selectedSacrifices.Count;
 
                 string counter = StringTable.SacrificeCounterStart() + chosen + StringTable.OutOf() + maxSacrifices + StringTable.SacrificeCounterEnd();
@@ -1203,7 +1217,7 @@ namespace Menus
 
         private void DrawLegendaryBadge(SpriteBatch spriteBatch, LevelSelection card, Rectangle rect, float time, float alpha)
         {
-            bool unlocked = GameSession.GetInstance().IsLegendaryUnlocked();
+            bool unlocked = GameSession.GetInstance().IsRankedRunActive();
             float multiplier = ProgressionTable.GetMultiplier((int)card.Difficulty);
             string text = StringTable.MultiplierPrefix() + multiplier.ToString(StringTable.MultiplierFormat()) + StringTable.RewardSuffix();
             float scale = 0.62f;

@@ -166,6 +166,7 @@ namespace Menus
         {
             this.IsOpen = false;
         }
+        public void Close() => this.Hide();
         /// <summary>Whether the popup is open and a screen point lies within its frame.</summary>
         public bool IsOverPanel(Point point)
         {
@@ -436,7 +437,7 @@ namespace Menus
             }
             if (this.pixel == null)
             {
-                this.pixel = GameSession.GetInstance().Assets.GetPixel();
+                this.pixel = GameSession.GetInstance().textures.GetPixel();
             }
             if (this.font == null || this.pixel == null)
             {
@@ -450,7 +451,7 @@ namespace Menus
             Rectangle bounds = this.GetPanelBounds();
             MouseState mouse = ScaledMouse.GetScaledState();
             Point mousePoint = new Point(mouse.X, mouse.Y);
-            float time = (float)GameSession.GetInstance().GetTotalTime().TotalSeconds;
+            float time = (float)GameSession.GetInstance().GetElapsedTime().TotalSeconds;
             Microsoft.Xna.Framework.Color elementColor = ((this.building.PrimaryElement() != EvvaBex.ElementType.None) ? ElementSpread.ElementColor(this.building.PrimaryElement()) : this.highlightColor);
             // The screen dimmer and burst are drawn before the scale begins, so they do not shrink
             // with the panel.

@@ -105,7 +105,7 @@ namespace Menus
             RemoveExisting(targetKey);
             // The last flag is set only for a plain number with no prefix, no custom duration and
             // not huge, and only while a session exists and reports true.
-            bool show = prefix == '\0' && !hasCustomDuration && !huge && GameSession.GetInstance() != null && GameSession.GetInstance().bR();
+            bool show = prefix == '\0' && !hasCustomDuration && !huge && GameSession.GetInstance() != null && GameSession.GetInstance().HasActiveLayout();
             FloatingText item = Rent();
             item.ShowNumber(targetKey, prefix, damage, position, color, font, isCritical, isBlocked, icon, hasCustomDuration, huge, scale, summon, show);
             active.Add(item);

@@ -1530,7 +1530,7 @@ namespace Menus
 					ItemTrait trait = (ItemTrait)reader.GetByte();
 					int rank = reader.GetInt();
 					ItemGrade grade = ItemDefinition.GradeFromByte(reader.GetByte());
-					List<Texture2D> icons = GameSession.GetInstance().Assets.ItemIcons();
+					List<Texture2D> icons = GameSession.GetInstance().textures.ItemIcons();
 					Texture2D texture = ((iconIndex >= 0 && iconIndex < icons.Count) ? icons[iconIndex] : null);
 					ItemDefinition item = new ItemDefinition(itemId, name, itemRarity, weight, texture, value, maxStack, durability, minDamage, 0, 5f, null, null, null, maxDamage, range, speed);
 					item.Charges(iconIndex);
@@ -2356,7 +2356,7 @@ namespace Menus
 				Point point = new Point(x, y);
 				if (GameSession.GetInstance().BuildingsByCell.TryGetValue(point, out var building))
 				{
-					List<Texture2D> icons = GameSession.GetInstance().Assets.ItemIcons();
+					List<Texture2D> icons = GameSession.GetInstance().textures.ItemIcons();
 					Texture2D texture = ((charges >= 0 && charges < icons.Count) ? icons[charges] : null);
 					ItemDefinition item = new ItemDefinition(itemId, name, itemRarity, weight, texture, value, maxStack, durability, minDamage, 0, 5f, null, null, null, maxDamage, range, speed);
 					if (maxCharges >= 0 && tier > 0 && radius > 0f)
@@ -3662,7 +3662,7 @@ namespace Menus
 			{
 				obj.Level = num;
 				obj.UpgradeCost = ((GameSession.GetInstance().Campaign != null && !GameSession.GetInstance().IsVersusMode()) ? (100 + 25 * (num - 1)) : (7 + 9 * (num - 1)));
-				obj.Texture = ((num > 1) ? GameSession.GetInstance().Assets.UpgradedTexture() : GameSession.GetInstance().Assets.BaseTexture());
+				obj.Texture = ((num > 1) ? GameSession.GetInstance().textures.UpgradedTexture() : GameSession.GetInstance().textures.BaseTexture());
 			}
 		}
 

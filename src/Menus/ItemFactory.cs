@@ -122,13 +122,13 @@ internal class ItemFactory
     bool special = forceSpecial || ItemFactory.Rng.Next(5) == 0;
     double rarityMultiplier = ItemFactory.GetRarityMultiplier(itemRarity);
     // The level multiplier is 1 + level × 0.1, so level 5 gives 1.5.
-    double levelMultiplier = 1.0 + (double) GameSession.GetInstance().hjd * 0.1;
+    double levelMultiplier = 1.0 + (double) GameSession.GetInstance().stage * 0.1;
     double baseValue = 0.0;
     // The icon index is 0–99 and indexes the texture list directly, so that list needs at least
     // 100 entries.
     int iconIndex = ItemFactory.Rng.Next(0, 100);
-    Texture2D icon = GameSession.GetInstance().hiv.bX()[iconIndex];
-    int level = GameSession.GetInstance().hjd;
+    Texture2D icon = GameSession.GetInstance().textures.bX()[iconIndex];
+    int level = GameSession.GetInstance().stage;
     string name = ItemFactory.BuildItemName(itemRarity, level);
     int stock = 0;
     ItemFactory.RollStats(special, rarityMultiplier, levelMultiplier, out float bonusA, out float bonusB, out int flatBonus, out float bonusC, out float cappedBonus, out float bonusD, out float sharpness, stat);
@@ -194,8 +194,8 @@ internal class ItemFactory
     double levelMultiplier = 1.0 + (double) itemLevel * 0.1;
     double baseValue = 0.0;
     int iconIndex = ItemFactory.Rng.Next(0, 100);
-    Texture2D icon = GameSession.GetInstance().hiv.bX()[iconIndex];
-    int level = GameSession.GetInstance().hjd;
+    Texture2D icon = GameSession.GetInstance().textures.bX()[iconIndex];
+    int level = GameSession.GetInstance().stage;
     string name = ItemFactory.BuildItemName(itemRarity, level);
     int stock = 0;
     ItemFactory.RollStats(special, rarityMultiplier, levelMultiplier, out float bonusA, out float bonusB, out int flatBonus, out float bonusC, out float cappedBonus, out float bonusD, out float sharpness, (string?) null);
@@ -228,8 +228,8 @@ internal class ItemFactory
     double levelMultiplier = 1.0 + (double) itemLevel * 0.1;
     double baseValue = 0.0;
     int iconIndex = ItemFactory.Rng.Next(0, 100);
-    Texture2D icon = GameSession.GetInstance().hiv.bX()[iconIndex];
-    int level = GameSession.GetInstance().hjd;
+    Texture2D icon = GameSession.GetInstance().textures.bX()[iconIndex];
+    int level = GameSession.GetInstance().stage;
     string name = ItemFactory.BuildItemName(itemRarity, level);
     int stock = 0;
     ItemFactory.RollStats(special, rarityMultiplier, levelMultiplier, out float bonusA, out float bonusB, out int flatBonus, out float bonusC, out float cappedBonus, out float bonusD, out float sharpness, (string?) null);
@@ -298,7 +298,7 @@ internal class ItemFactory
     float sharpness = (!(first is ItemDefinition firstDefinition) ? 0.0f : firstDefinition.Sharpness) + (!(second is ItemDefinition secondDefinition) ? 0.0f : secondDefinition.Sharpness);
     int iconIndex = primary.Charges;
     // If the primary has no icon, it is looked up from its stored icon index.
-    Texture2D icon = primary.Icon ?? GameSession.GetInstance().hiv.bX()[iconIndex];
+    Texture2D icon = primary.Icon ?? GameSession.GetInstance().textures.bX()[iconIndex];
     int level = Math.Max(first.Rank, second.Rank);
     string name = ItemFactory.BuildItemName(itemRarity, level);
     ItemDefinition item = new ItemDefinition(iconIndex, name, itemRarity, 0.0, icon, value, maxStack, durability, minDamage, 0, 5f, null, null, null, maxDamage, range, speed);
@@ -393,7 +393,7 @@ internal class ItemFactory
     GameSession session = GameSession.GetInstance();
     // There is no drawback without a session, when bR() is false, when hza is 0 or less, for
     // tagged items, or for CURSED items.
-    if (session == null || !session.bR() || session.hza <= 0 || item == null || item.HasTags || item.Rarity == rarity.CURSED)
+    if (session == null || !session.HasActiveLayout() || session.hza <= 0 || item == null || item.HasTags || item.Rarity == rarity.CURSED)
       return;
     // Example: RARE at rank 0 gives 1.7 + 1.0 × 0.75 = 2.45, so a penalty of 0.03–0.09 becomes
     // 0.074–0.221 after rounding.
@@ -665,7 +665,7 @@ internal class ItemFactory
   /// <summary>
   /// Range uses a strict less-than on distance from origin to kfg.
   /// </summary>
-  private static List<Enemy> FindTargetsInRange(Building caster, Vector2 origin, float radius) => GameSession.GetInstance().hjc.h().Values.Where<Enemy>((Func<Enemy, bool>) (enemy => ItemFactory.IsValidTarget(caster, enemy) && Vector2.Distance(enemy.kfg, origin) < radius)).ToList<Enemy>();
+  private static List<Enemy> FindTargetsInRange(Building caster, Vector2 origin, float radius) => GameSession.GetInstance().ActiveLevel.h().Values.Where<Enemy>((Func<Enemy, bool>) (enemy => ItemFactory.IsValidTarget(caster, enemy) && Vector2.Distance(enemy.kfg, origin) < radius)).ToList<Enemy>();
 
   private static Callback InfernoSpell() => new Callback(ItemFactory.CastInferno);
 
@@ -713,15 +713,15 @@ internal class ItemFactory
     {
       long dealt = caster.B(damage, target);
       target.A(dealt, ElementType.Fire, caster, false, default (Color?), 1f, false, (Enemy?) null, false);
-      GameSession.GetInstance().d().SpawnUpwardParticles(target.kfg, particles, Color.OrangeRed, 0.4f, 1f);
+      GameSession.GetInstance().GetParticleSystem().SpawnUpwardParticles(target.kfg, particles, Color.OrangeRed, 0.4f, 1f);
       FloatingTextManager.Show($"{caster.lqp}{StringTable.GetString6733()}", StringTable.GetString6734(), target.kfg, Color.MonoGameOrange, false, false, null, false, false, 1f, false, 0f);
     }
     // Here the cost and cooldown come after the damage, whereas most spells charge first. Either
     // way, both are applied only when a target exists.
     caster.c(cost);
     item.CooldownTimer = item.Radius;
-    GameSession.GetInstance().d().SpawnFireNova(center, caster.J(), 70);
-    GameSession.GetInstance().d().SpawnFlameJet(origin, 28);
+    GameSession.GetInstance().GetParticleSystem().SpawnFireNova(center, caster.J(), 70);
+    GameSession.GetInstance().GetParticleSystem().SpawnFlameJet(origin, 28);
     Vector2 labelPosition = caster.ah() + new Vector2(0f, 55f);
     FloatingTextManager.Show($"{caster.lqp}{StringTable.GetString6735()}", StringTable.e(), labelPosition, Color.Orange, false, false, null, false, false, 1f, false, 0f);
   }
@@ -741,13 +741,13 @@ internal class ItemFactory
       long dealt = caster.A(damage, out bool critical, target);
       target.A(dealt, ElementType.Ice, caster, false, default (Color?), 1f, critical, (Enemy?) null, false);
       target.kqx(0.4f, freezeDuration);
-      GameSession.GetInstance().d().SpawnFrostShards(target.kfg, particles, Color.AliceBlue);
+      GameSession.GetInstance().GetParticleSystem().SpawnFrostShards(target.kfg, particles, Color.AliceBlue);
       FloatingTextManager.Show($"{caster.lqp}{StringTable.GetString6736()}", StringTable.GetString6737(), target.kfg, Color.LightBlue, false, false, null, false, false, 1f, false, 0f);
     }
     caster.c(cost);
     item.CooldownTimer = item.Radius;
-    GameSession.GetInstance().d().SpawnSnowflakeBurst(center, caster.J(), Color.LightBlue, 6);
-    GameSession.GetInstance().d().SpawnSnowfall(center, caster.J(), 35);
+    GameSession.GetInstance().GetParticleSystem().SpawnSnowflakeBurst(center, caster.J(), Color.LightBlue, 6);
+    GameSession.GetInstance().GetParticleSystem().SpawnSnowfall(center, caster.J(), 35);
     Vector2 labelPosition = caster.ah() + new Vector2(0f, 55f);
     FloatingTextManager.Show($"{caster.lqp}{StringTable.GetString6738()}", StringTable.F(), labelPosition, Color.LightBlue, false, false, null, false, false, 1f, false, 0f);
   }
@@ -760,7 +760,7 @@ internal class ItemFactory
       return;
     caster.c(cost);
     item.CooldownTimer = item.Radius;
-    Random random = GameSession.GetInstance().hhk;
+    Random random = GameSession.GetInstance().random;
     Enemy target = targets[random.Next(targets.Count)];
     long baseDamage = (long) (caster.bF() * 2f);
     long damage = item.ScaleLong(caster, baseDamage);
@@ -769,13 +769,13 @@ internal class ItemFactory
     target.A(dealt, ElementType.Ice, caster, false, default (Color?), 1f, critical, (Enemy?) null, false);
     target.kqx(0f, freezeDuration);
     Vector2 origin = ItemFactory.GetCasterPosition(caster);
-    GameSession.GetInstance().d().SpawnTracerLine(origin, target.kfg, Color.Cyan, 24);
-    GameSession.GetInstance().d().SpawnCrystalCage(target.kfg, freezeDuration, Color.Cyan, 8, 26f, 46f);
-    GameSession.GetInstance().d().SpawnImplosion(target.kfg, 90f, 16, Color.AliceBlue);
+    GameSession.GetInstance().GetParticleSystem().SpawnTracerLine(origin, target.kfg, Color.Cyan, 24);
+    GameSession.GetInstance().GetParticleSystem().SpawnCrystalCage(target.kfg, freezeDuration, Color.Cyan, 8, 26f, 46f);
+    GameSession.GetInstance().GetParticleSystem().SpawnImplosion(target.kfg, 90f, 16, Color.AliceBlue);
     Vector2 labelPosition = caster.ah() + new Vector2(0f, 45f);
     FloatingTextManager.Show($"{caster.lqp}{StringTable.GetString6739()}", StringTable.g(), labelPosition, Color.Cyan, false, false, null, false, false, 1f, false, 0f);
     FloatingTextManager.Show($"{caster.lqp}{StringTable.GetString6740()}", StringTable.GetString6741(), target.kfg, Color.Cyan, false, false, null, false, false, 1f, false, 0f);
-    GameSession.GetInstance().d().SpawnUpwardParticles(origin, 10, Color.Cyan, 2f, 1f);
+    GameSession.GetInstance().GetParticleSystem().SpawnUpwardParticles(origin, 10, Color.Cyan, 2f, 1f);
   }
 
   private static void CastDivinePillar(Building caster, int cost, ItemDefinition item)
@@ -784,12 +784,12 @@ internal class ItemFactory
     List<Enemy> targets = ItemFactory.FindTargetsInRange(caster, center, caster.J());
     // Wounded allies are those within range whose C() is below e(). They are healed only if an
     // enemy target exists.
-    List<Building> woundedAllies = GameSession.GetInstance().hmr.Values.Where<Building>((Func<Building, bool>) (ally => Vector2.Distance(ally.lqz, center) < caster.J() && ally.C() < ally.e())).ToList<Building>();
+    List<Building> woundedAllies = GameSession.GetInstance().BuildingsByCell.Values.Where<Building>((Func<Building, bool>) (ally => Vector2.Distance(ally.lqz, center) < caster.J() && ally.C() < ally.e())).ToList<Building>();
     if (targets.Count <= 0)
       return;
     caster.c(cost);
     item.CooldownTimer = item.Radius;
-    Random random = GameSession.GetInstance().hhk;
+    Random random = GameSession.GetInstance().random;
     Enemy target = targets[random.Next(targets.Count)];
     long baseAmount = (long) (caster.bF() * 2f);
     long amount = item.ScaleLong(caster, baseAmount);
@@ -798,15 +798,15 @@ internal class ItemFactory
     // caster.A or B.
     target.A(amount, ElementType.Energy, caster, false, default (Color?), 1f, false, (Enemy?) null, false);
     Vector2 origin = ItemFactory.GetCasterPosition(caster);
-    GameSession.GetInstance().d().SpawnDivinePillar(target.kfg, 70, Color.White, Color.Gold, 550f, 44f);
-    GameSession.GetInstance().d().SpawnExplosionParticles(target.kfg, 12, Color.White, 1f);
+    GameSession.GetInstance().GetParticleSystem().SpawnDivinePillar(target.kfg, 70, Color.White, Color.Gold, 550f, 44f);
+    GameSession.GetInstance().GetParticleSystem().SpawnExplosionParticles(target.kfg, 12, Color.White, 1f);
     // Max(1) keeps the division safe when no ally is wounded.
     int particles = Math.Clamp(30 / Math.Max(1, woundedAllies.Count), 3, 8);
     foreach (Building ally in woundedAllies)
-      GameSession.GetInstance().d().SpawnUpwardParticles(ally.ah(), particles, Color.LightGreen, 0.4f, 1f);
+      GameSession.GetInstance().GetParticleSystem().SpawnUpwardParticles(ally.ah(), particles, Color.LightGreen, 0.4f, 1f);
     Vector2 labelPosition = caster.ah() + new Vector2(0f, 55f);
     FloatingTextManager.Show($"{caster.lqp}{StringTable.GetString6742()}", StringTable.f(), labelPosition, Color.White, false, false, null, false, false, 1f, false, 0f);
-    GameSession.GetInstance().d().SpawnUpwardParticles(origin, 15, Color.White, 2f, 1f);
+    GameSession.GetInstance().GetParticleSystem().SpawnUpwardParticles(origin, 15, Color.White, 2f, 1f);
     FloatingTextManager.Show($"{caster.lqp}{StringTable.GetString6743()}", StringTable.WY(), target.kfg, Color.White, false, false, null, false, false, 1f, false, 0f);
   }
 
@@ -825,14 +825,14 @@ internal class ItemFactory
     long dealt = caster.A(damage, out bool critical, target);
     target.A(dealt, ElementType.None, caster, false, default (Color?), 1f, critical, (Enemy?) null, false);
     Vector2 origin = ItemFactory.GetCasterPosition(caster);
-    GameSession.GetInstance().d().SpawnExplosionParticles(origin, 6, Color.White, 0.4f);
-    GameSession.GetInstance().d().SpawnTracerLine(origin, target.kfg, Color.YellowGreen, 24);
-    GameSession.GetInstance().d().SpawnExplosionParticles(target.kfg, 14, Color.YellowGreen, 1.1f);
-    GameSession.GetInstance().d().SpawnExplosionParticles(target.kfg, 6, Color.White, 0.5f);
+    GameSession.GetInstance().GetParticleSystem().SpawnExplosionParticles(origin, 6, Color.White, 0.4f);
+    GameSession.GetInstance().GetParticleSystem().SpawnTracerLine(origin, target.kfg, Color.YellowGreen, 24);
+    GameSession.GetInstance().GetParticleSystem().SpawnExplosionParticles(target.kfg, 14, Color.YellowGreen, 1.1f);
+    GameSession.GetInstance().GetParticleSystem().SpawnExplosionParticles(target.kfg, 6, Color.White, 0.5f);
     Vector2 labelPosition = caster.ah() + new Vector2(0f, 55f);
     FloatingTextManager.Show($"{caster.lqp}{StringTable.GetString6744()}", StringTable.GetString6745(), labelPosition, Color.YellowGreen, false, false, null, false, false, 1f, false, 0f);
     FloatingTextManager.Show($"{caster.lqp}{StringTable.GetString6746()}", StringTable.WZ(), target.kfg, Color.YellowGreen, false, false, null, false, false, 1f, false, 0f);
-    GameSession.GetInstance().d().SpawnUpwardParticles(origin, 10, Color.YellowGreen, 3f, 1f);
+    GameSession.GetInstance().GetParticleSystem().SpawnUpwardParticles(origin, 10, Color.YellowGreen, 3f, 1f);
   }
 
   private static void CastSolarNova(Building caster, int cost, ItemDefinition item)
@@ -845,7 +845,7 @@ internal class ItemFactory
     caster.c(cost);
     item.CooldownTimer = item.Radius;
     // Example: at hjd 10 the base restore is 20 + 10 × 2 = 40, before item scaling.
-    int baseRestore = 20 + GameSession.GetInstance().hjd * 2;
+    int baseRestore = 20 + GameSession.GetInstance().stage * 2;
     int restore = (int) item.ScaleFloat(caster, (float) baseRestore);
     // The restore is clamped to aA(), so restored is the actual gain and may be 0.
     long newValue = Math.Min(caster.z() + restore, caster.aA());
@@ -859,15 +859,15 @@ internal class ItemFactory
     {
       long dealt = caster.A(damage, out bool critical, target);
       target.A(dealt, ElementType.Energy, caster, false, default (Color?), 1f, critical, (Enemy?) null, false);
-      GameSession.GetInstance().d().SpawnExplosionParticles(target.kfg, particles, Color.Gold, 0.8f);
+      GameSession.GetInstance().GetParticleSystem().SpawnExplosionParticles(target.kfg, particles, Color.Gold, 0.8f);
     }
-    GameSession.GetInstance().d().SpawnNovaPulse(origin, Math.Min(radius, 500f), Color.Gold, 60, 380f, 20, 0.9f);
-    GameSession.GetInstance().d().SpawnImplosion(caster.ah(), 150f, 24, Color.DeepSkyBlue);
+    GameSession.GetInstance().GetParticleSystem().SpawnNovaPulse(origin, Math.Min(radius, 500f), Color.Gold, 60, 380f, 20, 0.9f);
+    GameSession.GetInstance().GetParticleSystem().SpawnImplosion(caster.ah(), 150f, 24, Color.DeepSkyBlue);
     Vector2 labelPosition = caster.ah() + new Vector2(0f, 55f);
     FloatingTextManager.Show($"{caster.lqp}{StringTable.GetString6747()}", StringTable.H(), labelPosition, Color.Gold, false, false, null, false, false, 1f, false, 0f);
     string restoreKey = $"{caster.lqp}{StringTable.GetString6748()}";
     FloatingTextManager.Show(restoreKey, $"{StringTable.bm()}{restored}{StringTable.ahD()}", caster.ah(), Color.DeepSkyBlue, false, false, null, false, false, 1f, false, 0f);
-    GameSession.GetInstance().d().SpawnSpiralParticles(caster.ah(), 15, Color.DeepSkyBlue, 1f);
+    GameSession.GetInstance().GetParticleSystem().SpawnSpiralParticles(caster.ah(), 15, Color.DeepSkyBlue, 1f);
   }
 
   private static void CastHealingBurst(Building caster, int cost, ItemDefinition item)
@@ -889,9 +889,9 @@ internal class ItemFactory
       long dealt = caster.A(damage, out bool critical, target);
       target.A(dealt, ElementType.None, caster, false, default (Color?), 1f, critical, (Enemy?) null, false);
       totalDealt += dealt;
-      GameSession.GetInstance().d().SpawnHealingBoltParticles(target.kfg, origin, particles, Color.Crimson);
+      GameSession.GetInstance().GetParticleSystem().SpawnHealingBoltParticles(target.kfg, origin, particles, Color.Crimson);
     }
-    GameSession.GetInstance().d().SpawnNovaPulse(origin, Math.Min(radius, 450f), Color.DarkViolet, 45, 380f, 15, 0.7f);
+    GameSession.GetInstance().GetParticleSystem().SpawnNovaPulse(origin, Math.Min(radius, 450f), Color.DarkViolet, 45, 380f, 15, 0.7f);
     float leech = item.ScaleFloat(caster, 0.1f);
     // Example: 1000 total damage with a leech of 0.1 heals 100. The cast truncates any fraction.
     long healed = (long) (totalDealt * leech);
@@ -900,8 +900,8 @@ internal class ItemFactory
     FloatingTextManager.Show($"{caster.lqp}{StringTable.GetString6749()}", StringTable.h(), labelPosition, Color.Purple, false, false, null, false, false, 1f, false, 0f);
     string healKey = $"{caster.lqp}{StringTable.aEW()}";
     FloatingTextManager.Show(healKey, $"{StringTable.bm()}{healed}{StringTable.hn()}", caster.ah(), Color.Crimson, false, false, null, false, false, 1f, false, 0f);
-    GameSession.GetInstance().d().SpawnUpwardParticles(ItemFactory.GetCasterPosition(caster), 20, Color.DarkViolet, 2f, 1f);
-    GameSession.GetInstance().d().SpawnSpiralParticles(caster.ah(), 15, Color.Crimson, 1f);
+    GameSession.GetInstance().GetParticleSystem().SpawnUpwardParticles(ItemFactory.GetCasterPosition(caster), 20, Color.DarkViolet, 2f, 1f);
+    GameSession.GetInstance().GetParticleSystem().SpawnSpiralParticles(caster.ah(), 15, Color.Crimson, 1f);
   }
 
   private static void CastVoidImplosion(Building caster, int cost, ItemDefinition item)
@@ -923,11 +923,11 @@ internal class ItemFactory
       long dealt = caster.A(damage, out bool critical, target);
       target.A(dealt, ElementType.Energy, caster, false, default (Color?), 1f, critical, (Enemy?) null, false);
       target.kqx(0.1f, slowDuration);
-      GameSession.GetInstance().d().SpawnParticles(target.kfg, particles, Color.LightSteelBlue, 0.25f);
+      GameSession.GetInstance().GetParticleSystem().SpawnParticles(target.kfg, particles, Color.LightSteelBlue, 0.25f);
     }
-    GameSession.GetInstance().d().SpawnImplosion(origin, Math.Min(radius, 420f), 45, Color.MediumPurple);
+    GameSession.GetInstance().GetParticleSystem().SpawnImplosion(origin, Math.Min(radius, 420f), 45, Color.MediumPurple);
     // The caster is excluded, so it never resets its own cooldowns.
-    List<Building> allies = GameSession.GetInstance().hmr.Values.Where<Building>((Func<Building, bool>) (ally => Vector2.Distance(ally.lqz, center) < radius && !ReferenceEquals(ally, caster))).ToList<Building>();
+    List<Building> allies = GameSession.GetInstance().BuildingsByCell.Values.Where<Building>((Func<Building, bool>) (ally => Vector2.Distance(ally.lqz, center) < radius && !ReferenceEquals(ally, caster))).ToList<Building>();
     int resets = 0;
     foreach (Building ally in allies)
     {
@@ -948,8 +948,8 @@ internal class ItemFactory
       string resetKey = $"{caster.lqp}{StringTable.GetString6751()}";
       FloatingTextManager.Show(resetKey, $"{resets}{StringTable.GetString6752()}", caster.ah(), Color.Cyan, false, false, null, false, false, 1f, false, 0f);
     }
-    GameSession.GetInstance().d().SpawnUpwardParticles(ItemFactory.GetCasterPosition(caster), 25, Color.MediumPurple, 2f, 1f);
-    GameSession.GetInstance().d().SpawnSpiralParticles(caster.ah(), 20, Color.DarkViolet, 1f);
+    GameSession.GetInstance().GetParticleSystem().SpawnUpwardParticles(ItemFactory.GetCasterPosition(caster), 25, Color.MediumPurple, 2f, 1f);
+    GameSession.GetInstance().GetParticleSystem().SpawnSpiralParticles(caster.ah(), 20, Color.DarkViolet, 1f);
   }
 
   private static void CastChainLightning(Building caster, int cost, ItemDefinition item)
@@ -961,7 +961,7 @@ internal class ItemFactory
       return;
     caster.c(cost);
     item.CooldownTimer = item.Radius;
-    Random random = GameSession.GetInstance().hhk;
+    Random random = GameSession.GetInstance().random;
     int maxJumps = 7;
     float jumpRange = 250f;
     float damageMultiplier = 1f;
@@ -986,8 +986,8 @@ internal class ItemFactory
         // The jump number is in the key so each stun shows its own text.
         FloatingTextManager.Show($"{caster.lqp}{StringTable.GetString6753()}{jump}", StringTable.GetString6754(), current.kfg, Color.Yellow, false, false, null, false, false, 1f, false, 0f);
       }
-      GameSession.GetInstance().d().SpawnLightningArc(lastPosition, current.kfg, Color.Cyan, 1f);
-      GameSession.GetInstance().d().SpawnExplosionParticles(current.kfg, 8, Color.Cyan, 0.8f);
+      GameSession.GetInstance().GetParticleSystem().SpawnLightningArc(lastPosition, current.kfg, Color.Cyan, 1f);
+      GameSession.GetInstance().GetParticleSystem().SpawnExplosionParticles(current.kfg, 8, Color.Cyan, 0.8f);
       lastPosition = current.kfg;
       damageMultiplier += multiplierStep;
       // The next link is the nearest enemy not yet hit within 250 of the last one. With none, the
@@ -998,8 +998,8 @@ internal class ItemFactory
     FloatingTextManager.Show($"{caster.lqp}{StringTable.GetString6755()}", StringTable.GetString6756(), labelPosition, Color.Cyan, false, false, null, false, false, 1f, false, 0f);
     string countKey = $"{caster.lqp}{StringTable.GetString6757()}";
     FloatingTextManager.Show(countKey, $"{hit.Count}{StringTable.GetString6758()}", caster.ah(), Color.Yellow, false, false, null, false, false, 1f, false, 0f);
-    GameSession.GetInstance().d().SpawnUpwardParticles(ItemFactory.GetCasterPosition(caster), 20, Color.Cyan, 2f, 1f);
-    GameSession.GetInstance().d().SpawnSpiralParticles(caster.ah(), 15, Color.Yellow, 1f);
+    GameSession.GetInstance().GetParticleSystem().SpawnUpwardParticles(ItemFactory.GetCasterPosition(caster), 20, Color.Cyan, 2f, 1f);
+    GameSession.GetInstance().GetParticleSystem().SpawnSpiralParticles(caster.ah(), 15, Color.Yellow, 1f);
   }
 
   private static void CastMeteorRain(Building caster, int cost, ItemDefinition item)
@@ -1011,7 +1011,7 @@ internal class ItemFactory
       return;
     caster.c(cost);
     item.CooldownTimer = item.Radius;
-    Random random = GameSession.GetInstance().hhk;
+    Random random = GameSession.GetInstance().random;
     long baseDamage = (long) (caster.bF() * 3.5f);
     long damage = item.ScaleLong(caster, baseDamage);
     int baseMeteors = 3;
@@ -1029,8 +1029,8 @@ internal class ItemFactory
       float height = 500f + (float) random.NextDouble() * 150f;
       float drift = ((float) random.NextDouble() - 0.5f) * 100f;
       Vector2 start = impact + new Vector2(drift, -height);
-      GameSession.GetInstance().d().SpawnMeteorFallParticles(start, impact, 20, Color.Yellow, Color.OrangeRed);
-      GameSession.GetInstance().d().SpawnMeteorShockwave(impact, impactRadius * 1.5f, Color.Orange, Color.DarkOrange, 0.9f);
+      GameSession.GetInstance().GetParticleSystem().SpawnMeteorFallParticles(start, impact, 20, Color.Yellow, Color.OrangeRed);
+      GameSession.GetInstance().GetParticleSystem().SpawnMeteorShockwave(impact, impactRadius * 1.5f, Color.Orange, Color.DarkOrange, 0.9f);
       foreach (Enemy victim in ItemFactory.FindTargetsInRange(caster, impact, impactRadius))
       {
         // Each enemy is damaged at most once, even when impact areas overlap.
@@ -1049,7 +1049,7 @@ internal class ItemFactory
     FloatingTextManager.Show($"{caster.lqp}{StringTable.GetString6760()}", StringTable.GetString6761(), labelPosition, Color.Orange, false, false, null, false, false, 1f, false, 0f);
     string countKey = $"{caster.lqp}{StringTable.GetString6762()}";
     FloatingTextManager.Show(countKey, $"{meteorsFallen}{StringTable.GetString6763()}", caster.ah(), Color.Yellow, false, false, null, false, false, 1f, false, 0f);
-    GameSession.GetInstance().d().SpawnUpwardParticles(ItemFactory.GetCasterPosition(caster), 25, Color.OrangeRed, 2f, 1f);
-    GameSession.GetInstance().d().SpawnSpiralParticles(caster.ah(), 20, Color.Orange, 1f);
+    GameSession.GetInstance().GetParticleSystem().SpawnUpwardParticles(ItemFactory.GetCasterPosition(caster), 25, Color.OrangeRed, 2f, 1f);
+    GameSession.GetInstance().GetParticleSystem().SpawnSpiralParticles(caster.ah(), 20, Color.Orange, 1f);
   }
 }

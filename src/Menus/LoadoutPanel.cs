@@ -387,7 +387,7 @@ return new Color(120, 220, 130);
 
 private static Texture2D GetClassPortrait(HeroClass heroClass)
 {
-ArtCatalog art = GameSession.GetInstance().hiv;
+ArtCatalog art = GameSession.GetInstance().textures;
 switch (heroClass)
 {
 case HeroClass.Tank:
@@ -557,17 +557,17 @@ hoveredHero = i;
 // rests on one and not when it leaves all cards.
 if (hoveredHero != lastHoveredHero && hoveredHero >= 0)
 {
-AudioManager.PlaySoundAt(GameSession.GetInstance().hiz.n(), 0.8f, null, null, 5000f);
+AudioManager.PlaySoundAt(GameSession.GetInstance().EffectHost.n(), 0.8f, null, null, 5000f);
 }
 if (clicked && hoveredHero >= 0)
 {
-AudioManager.PlaySoundAt(GameSession.GetInstance().hiz.O(), 1f, null, null, 5000f);
+AudioManager.PlaySoundAt(GameSession.GetInstance().EffectHost.O(), 1f, null, null, 5000f);
 // Choosing a class is handed to the session together with the building the panel was opened for.
 GameSession.GetInstance().A(HeroClasses[hoveredHero], building);
 }
 lastHoveredHero = hoveredHero;
 }
-else if (GameSession.GetInstance().bR() && !inventoryView)
+else if (GameSession.GetInstance().HasActiveLayout() && !inventoryView)
 {
 int wheel = mouse.ScrollWheelValue - previousMouse.ScrollWheelValue;
 if (wheel != 0 && scrollArea.Contains(mouse.Position))
@@ -620,7 +620,7 @@ if (rect.Contains(mouse.Position))
 {
 if (caster.A(offer))
 {
-AudioManager.PlaySoundAt(GameSession.GetInstance().hiz.O(), 1f, null, null, 5000f);
+AudioManager.PlaySoundAt(GameSession.GetInstance().EffectHost.O(), 1f, null, null, 5000f);
 }
 handled = true;
 break;
@@ -634,7 +634,7 @@ if (rect.Contains(mouse.Position))
 {
 if (caster.a(offer))
 {
-AudioManager.PlaySoundAt(GameSession.GetInstance().hiz.d(), 0.9f, null, null, 5000f);
+AudioManager.PlaySoundAt(GameSession.GetInstance().EffectHost.d(), 0.9f, null, null, 5000f);
 }
 handled = true;
 break;
@@ -649,7 +649,7 @@ if (rect.Contains(mouse.Position))
 {
 if (caster.a(stat))
 {
-AudioManager.PlaySoundAt(GameSession.GetInstance().hiz.O(), 1f, null, null, 5000f);
+AudioManager.PlaySoundAt(GameSession.GetInstance().EffectHost.O(), 1f, null, null, 5000f);
 }
 handled = true;
 break;
@@ -666,7 +666,7 @@ Rectangle slot = slotBounds[i];
 if (slot.Contains(mouse.Position) && caster.jad[i] != null)
 {
 caster.F(i);
-AudioManager.PlaySoundAt(GameSession.GetInstance().hiz.O(), 1f, null, null, 5000f);
+AudioManager.PlaySoundAt(GameSession.GetInstance().EffectHost.O(), 1f, null, null, 5000f);
 handled = true;
 }
 }
@@ -677,25 +677,25 @@ if (!handled)
 // repeated here against a rectangle left over from an earlier frame.
 if (startButton != Rectangle.Empty && startButton.Contains(mouse.Position) && !caster.z())
 {
-AudioManager.PlaySoundAt(GameSession.GetInstance().hiz.O(), 1f, null, null, 5000f);
+AudioManager.PlaySoundAt(GameSession.GetInstance().EffectHost.O(), 1f, null, null, 5000f);
 GameSession.GetInstance().G(true);
 Close();
 }
 else if (inventoryButton.Contains(mouse.Position))
 {
-AudioManager.PlaySoundAt(GameSession.GetInstance().hiz.O(), 1f, null, null, 5000f);
+AudioManager.PlaySoundAt(GameSession.GetInstance().EffectHost.O(), 1f, null, null, 5000f);
 inventoryView = true;
 }
 else if (bonusButton != Rectangle.Empty && bonusButton.Contains(mouse.Position))
 {
-if (GameSession.GetInstance().Ck())
+if (GameSession.GetInstance().TryBuyUpgrade())
 {
-AudioManager.PlaySoundAt(GameSession.GetInstance().hiz.O(), 1f, null, null, 5000f);
+AudioManager.PlaySoundAt(GameSession.GetInstance().EffectHost.O(), 1f, null, null, 5000f);
 }
 }
-else if (prestigeButton != Rectangle.Empty && prestigeButton.Contains(mouse.Position) && GameSession.GetInstance().Ca())
+else if (prestigeButton != Rectangle.Empty && prestigeButton.Contains(mouse.Position) && GameSession.GetInstance().TryUpgradeHero())
 {
-AudioManager.PlaySoundAt(GameSession.GetInstance().hiz.O(), 1f, null, null, 5000f);
+AudioManager.PlaySoundAt(GameSession.GetInstance().EffectHost.O(), 1f, null, null, 5000f);
 }
 }
 }
@@ -709,7 +709,7 @@ Rectangle slot = slotBounds[i];
 if (slot.Contains(mouse.Position))
 {
 caster.A(i, draggedUpgrade);
-AudioManager.PlaySoundAt(GameSession.GetInstance().hiz.O(), 1f, null, null, 5000f);
+AudioManager.PlaySoundAt(GameSession.GetInstance().EffectHost.O(), 1f, null, null, 5000f);
 break;
 }
 }
@@ -751,7 +751,7 @@ if (rect.Contains(mouse.Position))
 {
 if (caster.A(offer))
 {
-AudioManager.PlaySoundAt(GameSession.GetInstance().hiz.O(), 1f, null, null, 5000f);
+AudioManager.PlaySoundAt(GameSession.GetInstance().EffectHost.O(), 1f, null, null, 5000f);
 }
 break;
 }
@@ -764,13 +764,13 @@ Rectangle slot = slotBounds[i];
 if (slot.Contains(mouse.Position) && caster.jad[i] != null)
 {
 caster.F(i);
-AudioManager.PlaySoundAt(GameSession.GetInstance().hiz.O(), 1f, null, null, 5000f);
+AudioManager.PlaySoundAt(GameSession.GetInstance().EffectHost.O(), 1f, null, null, 5000f);
 }
 }
 }
 if (backButton.Contains(mouse.Position))
 {
-AudioManager.PlaySoundAt(GameSession.GetInstance().hiz.O(), 1f, null, null, 5000f);
+AudioManager.PlaySoundAt(GameSession.GetInstance().EffectHost.O(), 1f, null, null, 5000f);
 upgradesView = false;
 }
 }
@@ -782,7 +782,7 @@ Rectangle slot = slotBounds[i];
 if (slot.Contains(mouse.Position))
 {
 caster.A(i, draggedUpgrade);
-AudioManager.PlaySoundAt(GameSession.GetInstance().hiz.O(), 1f, null, null, 5000f);
+AudioManager.PlaySoundAt(GameSession.GetInstance().EffectHost.O(), 1f, null, null, 5000f);
 break;
 }
 }
@@ -809,17 +809,17 @@ if (rect.Contains(mouse.Position))
 // instead, and the click is consumed.
 if (item.HasTag)
 {
-GameSession.GetInstance().hij.Add(StringTable.aYC());
-GameSession.GetInstance().hik.Add(0f);
+GameSession.GetInstance().Messages.Add(StringTable.aYC());
+GameSession.GetInstance().MessageTimes.Add(0f);
 break;
 }
 // Only a successful equip moves the item out of the stash list, so a failed equip leaves the stash
 // unchanged.
 if (caster.A(item))
 {
-GameSession.GetInstance().hjb.g().Remove((IItem)item);
-GameSession.GetInstance().aO();
-AudioManager.PlaySoundAt(GameSession.GetInstance().hiz.O(), 1f, null, null, 5000f);
+GameSession.GetInstance().LocalPlayer.g().Remove((IItem)item);
+GameSession.GetInstance().CloseOverlay();
+AudioManager.PlaySoundAt(GameSession.GetInstance().EffectHost.O(), 1f, null, null, 5000f);
 }
 break;
 }
@@ -831,48 +831,48 @@ if (rect.Contains(mouse.Position))
 // Unequipping hands the item back to the stash only if the caster accepts the removal.
 if (caster.a(item))
 {
-GameSession.GetInstance().hjb.g().Add((IItem)item);
-GameSession.GetInstance().aO();
-AudioManager.PlaySoundAt(GameSession.GetInstance().hiz.O(), 1f, null, null, 5000f);
+GameSession.GetInstance().LocalPlayer.g().Add((IItem)item);
+GameSession.GetInstance().CloseOverlay();
+AudioManager.PlaySoundAt(GameSession.GetInstance().EffectHost.O(), 1f, null, null, 5000f);
 }
 break;
 }
 }
 if (backButton.Contains(mouse.Position))
 {
-AudioManager.PlaySoundAt(GameSession.GetInstance().hiz.O(), 1f, null, null, 5000f);
+AudioManager.PlaySoundAt(GameSession.GetInstance().EffectHost.O(), 1f, null, null, 5000f);
 inventoryView = false;
 }
 }
 }
 else if (clicked && startButton != Rectangle.Empty && startButton.Contains(mouse.Position) && !caster.z())
 {
-AudioManager.PlaySoundAt(GameSession.GetInstance().hiz.O(), 1f, null, null, 5000f);
+AudioManager.PlaySoundAt(GameSession.GetInstance().EffectHost.O(), 1f, null, null, 5000f);
 GameSession.GetInstance().G(true);
 Close();
 }
 else if (clicked && upgradesButton.Contains(mouse.Position))
 {
-AudioManager.PlaySoundAt(GameSession.GetInstance().hiz.O(), 1f, null, null, 5000f);
+AudioManager.PlaySoundAt(GameSession.GetInstance().EffectHost.O(), 1f, null, null, 5000f);
 upgradesView = true;
 }
 else if (clicked && inventoryButton.Contains(mouse.Position))
 {
-AudioManager.PlaySoundAt(GameSession.GetInstance().hiz.O(), 1f, null, null, 5000f);
+AudioManager.PlaySoundAt(GameSession.GetInstance().EffectHost.O(), 1f, null, null, 5000f);
 inventoryView = true;
 }
 else if (clicked && bonusButton != Rectangle.Empty && bonusButton.Contains(mouse.Position))
 {
-if (GameSession.GetInstance().Ck())
+if (GameSession.GetInstance().TryBuyUpgrade())
 {
-AudioManager.PlaySoundAt(GameSession.GetInstance().hiz.O(), 1f, null, null, 5000f);
+AudioManager.PlaySoundAt(GameSession.GetInstance().EffectHost.O(), 1f, null, null, 5000f);
 }
 }
 else if (clicked && prestigeButton != Rectangle.Empty && prestigeButton.Contains(mouse.Position))
 {
-if (GameSession.GetInstance().Ca())
+if (GameSession.GetInstance().TryUpgradeHero())
 {
-AudioManager.PlaySoundAt(GameSession.GetInstance().hiz.O(), 1f, null, null, 5000f);
+AudioManager.PlaySoundAt(GameSession.GetInstance().EffectHost.O(), 1f, null, null, 5000f);
 }
 }
 else if (clicked)
@@ -883,7 +883,7 @@ if (rect.Contains(mouse.Position))
 {
 if (caster.a(stat))
 {
-AudioManager.PlaySoundAt(GameSession.GetInstance().hiz.O(), 1f, null, null, 5000f);
+AudioManager.PlaySoundAt(GameSession.GetInstance().EffectHost.O(), 1f, null, null, 5000f);
 }
 break;
 }
@@ -916,11 +916,11 @@ return;
 }
 if (font == null)
 {
-font = GameSession.GetInstance().hia;
+font = GameSession.GetInstance().Font;
 }
 if (pixel == null)
 {
-pixel = GameSession.GetInstance().hiv.A();
+pixel = GameSession.GetInstance().textures.A();
 }
 // If either resource is still unavailable, nothing is drawn, and the hit rectangles keep their
 // previous values.
@@ -941,7 +941,7 @@ spriteBatch.Draw(pixel, new Rectangle(panel.X, panel.Y + 80, panel.Width, 2), ac
 DrawCornerAccents(spriteBatch, panel);
 Caster caster = GameSession.GetInstance().Q();
 bool choosingHero = caster == null;
-bool dashboard = GameSession.GetInstance().bR() && !choosingHero && !inventoryView;
+bool dashboard = GameSession.GetInstance().HasActiveLayout() && !choosingHero && !inventoryView;
 string title = choosingHero ? StringTable.aYe() : dashboard ? StringTable.aYE() : upgradesView ? StringTable.aYd() : inventoryView ? StringTable.aYD() : StringTable.aYc();
 float titleScale = 1.6f;
 Vector2 titleSize = font.MeasureString(title) * titleScale;
@@ -975,7 +975,7 @@ else
 DrawOverview(spriteBatch, panel, caster);
 }
 // The dragged icon is drawn last so it appears above every view, centred on the pointer.
-if (draggedUpgrade != null && GameSession.GetInstance().hiv.bf().TryGetValue(draggedUpgrade, out Texture2D dragIcon) && dragIcon != null)
+if (draggedUpgrade != null && GameSession.GetInstance().textures.bf().TryGetValue(draggedUpgrade, out Texture2D dragIcon) && dragIcon != null)
 {
 Point mousePosition = ScaledMouse.GetScaledState().Position;
 spriteBatch.Draw(dragIcon, new Rectangle(mousePosition.X - 28, mousePosition.Y - 28, 56, 56), Color.White * 0.9f);
@@ -1191,7 +1191,7 @@ rows[5] = (StringTable.aYL(), GetRegenText(caster), Color.SpringGreen, Priority.
 bool rangeUpgradable = !caster.Y() && caster.A(Priority.D) < 40;
 rows[6] = (StringTable.aIg(), GetRangeText(caster), Color.LightSkyBlue, rangeUpgradable ? Priority.D : (Priority?)null);
 rows[7] = (StringTable.aFC(), GetCritText(caster), Color.Crimson, null);
-float pulse = 0.5f + 0.5f * (float)Math.Sin(GameSession.GetInstance().D().TotalSeconds * 5d);
+float pulse = 0.5f + 0.5f * (float)Math.Sin(GameSession.GetInstance().GetElapsedTime().TotalSeconds * 5d);
 for (int i = 0; i < rows.Length; i++)
 {
 int column = i % 2;
@@ -1218,7 +1218,7 @@ prestigeButton = new Rectangle(side.X + 24, side.Bottom - 176, side.Width - 48, 
 bool prestigeHovered = prestigeButton.Contains(ScaledMouse.GetScaledState().Position);
 // The currency thresholds here only change the label colour. The purchase itself is decided by the
 // session call on click.
-bool canAffordPrestige = GameSession.GetInstance().hjb.kwk >= 100000;
+bool canAffordPrestige = GameSession.GetInstance().LocalPlayer.kwk >= 100000;
 Color prestigeColor = new Color(200, 120, 60);
 spriteBatch.Draw(pixel, prestigeButton, prestigeColor * ((prestigeHovered ? 0.5f : 0.22f) * fade));
 DrawFrame(spriteBatch, prestigeButton, prestigeHovered ? 2 : 1, prestigeColor * ((prestigeHovered ? 1f : 0.65f) * fade));
@@ -1241,7 +1241,7 @@ if (caster.N() >= 50)
 {
 bonusButton = new Rectangle(side.X + 24, side.Bottom - 128, side.Width - 48, 40);
 bool bonusHovered = bonusButton.Contains(ScaledMouse.GetScaledState().Position);
-bool canAffordBonus = GameSession.GetInstance().hjb.kwk >= 5000;
+bool canAffordBonus = GameSession.GetInstance().LocalPlayer.kwk >= 5000;
 Color bonusColor = new Color(200, 165, 60);
 spriteBatch.Draw(pixel, bonusButton, bonusColor * ((bonusHovered ? 0.5f : 0.25f) * fade));
 DrawFrame(spriteBatch, bonusButton, bonusHovered ? 2 : 1, bonusColor * ((bonusHovered ? 1f : 0.7f) * fade));
@@ -1269,7 +1269,7 @@ Rectangle iconRect = new Rectangle(contentX + i * (iconSize + 14), iconTop, icon
 bool owned = caster.C(upgrade.Name);
 spriteBatch.Draw(pixel, iconRect, panelColor * (0.85f * fade));
 DrawFrame(spriteBatch, iconRect, 1, (owned ? classColor : accentColor * 0.4f) * fade);
-if (GameSession.GetInstance().hiv.bf().TryGetValue(upgrade.Name, out Texture2D icon) && icon != null)
+if (GameSession.GetInstance().textures.bf().TryGetValue(upgrade.Name, out Texture2D icon) && icon != null)
 {
 Rectangle inner = new Rectangle(iconRect.X + 4, iconRect.Y + 4, iconRect.Width - 8, iconRect.Height - 8);
 spriteBatch.Draw(icon, inner, Color.White * ((owned ? 1f : 0.28f) * fade));
@@ -1381,7 +1381,7 @@ bool dropTarget = draggedUpgrade != null && slot.Contains(mouse.Position);
 spriteBatch.Draw(pixel, slot, new Color(11, 16, 30) * (0.9f * fade));
 DrawFrame(spriteBatch, slot, dropTarget ? 2 : 1, (dropTarget ? Color.Gold : classColor) * ((dropTarget ? 1f : 0.55f) * fade));
 string slotted = caster.jad[i];
-if (slotted != null && GameSession.GetInstance().hiv.bf().TryGetValue(slotted, out Texture2D icon) && icon != null)
+if (slotted != null && GameSession.GetInstance().textures.bf().TryGetValue(slotted, out Texture2D icon) && icon != null)
 {
 Rectangle inner = new Rectangle(slot.X + 4, slot.Y + 4, slot.Width - 8, slot.Height - 8);
 spriteBatch.Draw(icon, inner, Color.White * fade);
@@ -1416,7 +1416,7 @@ int iconSize = row.Height - 12;
 Rectangle iconRect = new Rectangle(row.X + 6, row.Y + 6, iconSize, iconSize);
 spriteBatch.Draw(pixel, iconRect, deepColor * (0.6f * fade));
 DrawFrame(spriteBatch, iconRect, 1, border * (0.7f * fade));
-if (GameSession.GetInstance().hiv.bf().TryGetValue(upgrade.Name, out Texture2D icon) && icon != null)
+if (GameSession.GetInstance().textures.bf().TryGetValue(upgrade.Name, out Texture2D icon) && icon != null)
 {
 spriteBatch.Draw(icon, iconRect, Color.White * ((owned | affordable ? 1f : 0.4f) * fade));
 }
@@ -1584,7 +1584,7 @@ bool prestigeHovered = prestigeButton.Contains(mouse.Position);
 Color prestigeColor = new Color(200, 120, 60);
 spriteBatch.Draw(pixel, prestigeButton, prestigeColor * ((prestigeHovered ? 0.5f : 0.2f) * fade));
 DrawFrame(spriteBatch, prestigeButton, prestigeHovered ? 2 : 1, prestigeColor * ((prestigeHovered ? 1f : 0.6f) * fade));
-DrawCenteredText(spriteBatch, PrestigeLabel, prestigeButton, GameSession.GetInstance().hjb.kwk >= 100000 ? new Color(255, 210, 160) : Color.Gray, 0.78f);
+DrawCenteredText(spriteBatch, PrestigeLabel, prestigeButton, GameSession.GetInstance().LocalPlayer.kwk >= 100000 ? new Color(255, 210, 160) : Color.Gray, 0.78f);
 bonusButton = Rectangle.Empty;
 if (bonusAvailable)
 {
@@ -1593,7 +1593,7 @@ bool bonusHovered = bonusButton.Contains(mouse.Position);
 Color bonusColor = new Color(200, 165, 60);
 spriteBatch.Draw(pixel, bonusButton, bonusColor * ((bonusHovered ? 0.5f : 0.22f) * fade));
 DrawFrame(spriteBatch, bonusButton, bonusHovered ? 2 : 1, bonusColor * ((bonusHovered ? 1f : 0.65f) * fade));
-DrawCenteredText(spriteBatch, StringTable.aYm(), bonusButton, GameSession.GetInstance().hjb.kwk >= 5000 ? new Color(255, 230, 150) : Color.Gray, 0.78f);
+DrawCenteredText(spriteBatch, StringTable.aYm(), bonusButton, GameSession.GetInstance().LocalPlayer.kwk >= 5000 ? new Color(255, 230, 150) : Color.Gray, 0.78f);
 }
 int columnsTop = header.Bottom + 16;
 int columnsHeight = buttonY - 14 - columnsTop;
@@ -1756,7 +1756,7 @@ spriteBatch.Draw(pixel, glow, goldTint * ((0.18f + 0.12f * pulse) * fade));
 spriteBatch.Draw(pixel, slot, new Color(11, 16, 30) * (0.9f * fade));
 DrawFrame(spriteBatch, slot, dropTarget ? 2 : 1, (dropTarget ? Color.Gold : lastSlot ? goldTint : classColor) * ((dropTarget ? 1f : 0.55f + (draggedUpgrade != null ? 0.35f * pulse : 0f)) * fade));
 string slotted = caster.jad[i];
-if (slotted != null && GameSession.GetInstance().hiv.bf().TryGetValue(slotted, out Texture2D icon) && icon != null)
+if (slotted != null && GameSession.GetInstance().textures.bf().TryGetValue(slotted, out Texture2D icon) && icon != null)
 {
 spriteBatch.Draw(icon, new Rectangle(slot.X + 4, slot.Y + 4, slot.Width - 8, slot.Height - 8), Color.White * fade);
 }
@@ -1783,7 +1783,7 @@ int iconSize = row.Height - 10;
 Rectangle iconRect = new Rectangle(row.X + 5, row.Y + 5, iconSize, iconSize);
 spriteBatch.Draw(pixel, iconRect, deepColor * (0.6f * fade));
 DrawFrame(spriteBatch, iconRect, 1, border * (0.7f * fade));
-if (GameSession.GetInstance().hiv.bf().TryGetValue(upgrade.Name, out Texture2D icon) && icon != null)
+if (GameSession.GetInstance().textures.bf().TryGetValue(upgrade.Name, out Texture2D icon) && icon != null)
 {
 spriteBatch.Draw(icon, iconRect, Color.White * ((owned ? 1f : 0.4f) * fade));
 }
@@ -1923,7 +1923,7 @@ int starSize = (hash & 768u) == 0u ? 2 : 1;
 Color starColor = (hash & 12288u) == 0u ? Color.Lerp(biome.PrimaryColor, Color.White, 0.5f) : Color.White;
 spriteBatch.Draw(pixel, new Rectangle(area.X + (int)(starX * area.Width), area.Y + (int)(starY * area.Height), starSize, starSize), starColor * (0.35f * twinkle * fade));
 }
-Texture2D[] sheets = GameSession.GetInstance().hiv.cT();
+Texture2D[] sheets = GameSession.GetInstance().textures.cT();
 // The biome's behaviour value indexes the sheet array. A negative or out-of-range value, or a
 // missing array, skips the animated sheet but keeps the gradient and stars.
 Texture2D sheet = sheets != null && (int)biome.Behavior >= 0 && (int)biome.Behavior < sheets.Length ? sheets[(int)biome.Behavior] : null;
@@ -2268,7 +2268,7 @@ DrawSectionHeader(spriteBatch, StringTable.ayf(), leftX, gridTop - 26, columnWid
 int cellSize = 64;
 int cellGap = 10;
 int columns = Math.Max(1, (columnWidth + cellGap) / (cellSize + cellGap));
-List<IItem> items = GameSession.GetInstance().hjb.g();
+List<IItem> items = GameSession.GetInstance().LocalPlayer.g();
 for (int i = 0; i < items.Count; i++)
 {
 int column = i % columns;
@@ -2375,7 +2375,7 @@ foreach (var (rect, item) in equippedCells)
 {
 if (rect.Contains(mouse.Position))
 {
-GameSession.GetInstance().hkd?.DrawInBounds(spriteBatch, rect, (IItem)item, fade);
+GameSession.GetInstance().SelectionController?.DrawInBounds(spriteBatch, rect, (IItem)item, fade);
 return;
 }
 }
@@ -2388,7 +2388,7 @@ continue;
 List<ItemDefinition> equipped = caster.izd;
 if (equipped.Count == 0)
 {
-GameSession.GetInstance().hkd?.DrawInBounds(spriteBatch, rect, (IItem)item, fade);
+GameSession.GetInstance().SelectionController?.DrawInBounds(spriteBatch, rect, (IItem)item, fade);
 return;
 }
 // Wraps the comparison index into the range of equipped items, including negative values from
@@ -2403,7 +2403,7 @@ Rectangle highlight = equippedCells[compareIndex].rect;
 highlight.Inflate(4, 4);
 DrawFrame(spriteBatch, highlight, 2, Color.Gold * fade);
 }
-GameSession.GetInstance().hnl?.A(spriteBatch, (IItem)item, (IItem)compared, mouse.Position);
+GameSession.GetInstance().Hud?.A(spriteBatch, (IItem)item, (IItem)compared, mouse.Position);
 if (equipped.Count > 1)
 {
 if (cycleText == null || cycleIndex != compareIndex || cycleCount != equipped.Count)

@@ -14,8 +14,8 @@ namespace Menus;
 
 internal class MapSelectMenu {
     public MapSelectMenu() {
-        this.pixel = GameSession.GetInstance().hiv.A();
-        this.font = GameSession.GetInstance().hia;
+        this.pixel = GameSession.GetInstance().textures.A();
+        this.font = GameSession.GetInstance().Font;
     }
 
     public bool IsActive {
@@ -62,8 +62,8 @@ internal class MapSelectMenu {
     }
 
     private void UpdateLayout() {
-        int screenWidth = GameSession.GetInstance().hid;
-        int screenHeight = GameSession.GetInstance().hie;
+        int screenWidth = GameSession.GetInstance().ScreenWidth;
+        int screenHeight = GameSession.GetInstance().ScreenHeight;
         int panelWidth = this.showingMapList ? 700 : 500;
         int panelHeight = this.showingMapList ? 580 : (this.showingEditorMenu ? 740 : 460);
         this.panelBounds = new Rectangle((screenWidth - panelWidth) / 2, (screenHeight - panelHeight) / 2, panelWidth, panelHeight);
@@ -362,8 +362,8 @@ internal class MapSelectMenu {
                     this.UpdateLayout();
                     return;
                 }
-                GameSession.GetInstance().hij.Add(StringTable.aWu());
-                GameSession.GetInstance().hik.Add(0f);
+                GameSession.GetInstance().Messages.Add(StringTable.aWu());
+                GameSession.GetInstance().MessageTimes.Add(0f);
                 return;
             } else {
                 if (this.CanBrowse && this.browseButton.Contains(point)) {
@@ -445,8 +445,8 @@ internal class MapSelectMenu {
             }
             return;
         }
-        GameSession.GetInstance().hij.Add(StringTable.aWV() + entry.Name);
-        GameSession.GetInstance().hik.Add(0f);
+        GameSession.GetInstance().Messages.Add(StringTable.aWV() + entry.Name);
+        GameSession.GetInstance().MessageTimes.Add(0f);
     }
 
     public void Draw(SpriteBatch spriteBatch) {
@@ -456,7 +456,7 @@ internal class MapSelectMenu {
         float alpha = this.fadeIn;
         // The whole screen is dimmed behind the panel, and it fades in together with the panel
         // through alpha.
-        spriteBatch.Draw(this.pixel, new Rectangle(0, 0, GameSession.GetInstance().hid, GameSession.GetInstance().hie), Color.Black * (0.8f * alpha));
+        spriteBatch.Draw(this.pixel, new Rectangle(0, 0, GameSession.GetInstance().ScreenWidth, GameSession.GetInstance().ScreenHeight), Color.Black * (0.8f * alpha));
         // The glow pulse goes from 0 to 1, so the glow strength moves between 0.15 and 0.25.
         float pulse = (float)(Math.Sin(this.elapsed * 2.5) * 0.5 + 0.5);
         float glow = 0.15f + pulse * 0.1f;
@@ -486,12 +486,12 @@ internal class MapSelectMenu {
             this.DrawRenderToggle(spriteBatch, mouseState, alpha);
         }
         if (this.showingEditorMenu) {
-            this.DrawButton(spriteBatch, this.newMapButton, StringTable.aWv(), mouseState, GameSession.GetInstance().hiv.G(), false, alpha);
-            this.DrawButton(spriteBatch, this.playMapButton, StringTable.aWW(), mouseState, GameSession.GetInstance().hiv.ar(), false, alpha);
-            this.DrawButton(spriteBatch, this.editMapButton, StringTable.aWw(), mouseState, GameSession.GetInstance().hiv.BI(), false, alpha);
-            this.DrawButton(spriteBatch, this.duplicateMapButton, StringTable.jn(), mouseState, GameSession.GetInstance().hiv.co(), false, alpha);
-            this.DrawButton(spriteBatch, this.deleteMapButton, StringTable.aWX(), mouseState, GameSession.GetInstance().hiv.ar(), false, alpha);
-            float totalSeconds = (float)GameSession.GetInstance().D().TotalSeconds;
+            this.DrawButton(spriteBatch, this.newMapButton, StringTable.aWv(), mouseState, GameSession.GetInstance().textures.G(), false, alpha);
+            this.DrawButton(spriteBatch, this.playMapButton, StringTable.aWW(), mouseState, GameSession.GetInstance().textures.ar(), false, alpha);
+            this.DrawButton(spriteBatch, this.editMapButton, StringTable.aWw(), mouseState, GameSession.GetInstance().textures.BI(), false, alpha);
+            this.DrawButton(spriteBatch, this.duplicateMapButton, StringTable.jn(), mouseState, GameSession.GetInstance().textures.co(), false, alpha);
+            this.DrawButton(spriteBatch, this.deleteMapButton, StringTable.aWX(), mouseState, GameSession.GetInstance().textures.ar(), false, alpha);
+            float totalSeconds = (float)GameSession.GetInstance().GetElapsedTime().TotalSeconds;
             string tagText = StringTable.aWx();
             float tagScale = 0.72f + 0.06f * (float)Math.Sin(totalSeconds * 3.2f);
             float bob = (float)Math.Sin(totalSeconds * 2.1f) * 3f;
@@ -507,19 +507,19 @@ internal class MapSelectMenu {
             return;
         }
         if (!this.showingMapList) {
-            this.DrawButton(spriteBatch, this.playButton, StringTable.aQN(), mouseState, GameSession.GetInstance().hiv.ar(), false, alpha);
+            this.DrawButton(spriteBatch, this.playButton, StringTable.aQN(), mouseState, GameSession.GetInstance().textures.ar(), false, alpha);
             // Load looks disabled when there are no maps, but it can still be clicked so the
             // no-maps message is shown.
-            this.DrawButton(spriteBatch, this.loadButton, StringTable.aWy(), mouseState, GameSession.GetInstance().hiv.G(), this.maps.Count == 0, alpha);
+            this.DrawButton(spriteBatch, this.loadButton, StringTable.aWy(), mouseState, GameSession.GetInstance().textures.G(), this.maps.Count == 0, alpha);
             if (this.CanBrowse) {
-                this.DrawButton(spriteBatch, this.browseButton, StringTable.aWZ(), mouseState, GameSession.GetInstance().hiv.BI(), false, alpha);
+                this.DrawButton(spriteBatch, this.browseButton, StringTable.aWZ(), mouseState, GameSession.GetInstance().textures.BI(), false, alpha);
             }
             this.DrawButton(spriteBatch, this.backButton, StringTable.aWY(), mouseState, null, false, alpha);
             return;
         }
         this.DrawMapList(spriteBatch, mouseState, alpha);
         bool hasSelection = this.selectedIndex >= 0;
-        this.DrawButton(spriteBatch, this.confirmButton, StringTable.EA(), mouseState, GameSession.GetInstance().hiv.ar(), !hasSelection, alpha);
+        this.DrawButton(spriteBatch, this.confirmButton, StringTable.EA(), mouseState, GameSession.GetInstance().textures.ar(), !hasSelection, alpha);
         this.DrawButton(spriteBatch, this.backButton, StringTable.aWY(), mouseState, null, false, alpha);
     }
 
@@ -587,7 +587,7 @@ internal class MapSelectMenu {
             }
             Rectangle iconBounds = new Rectangle(rowBounds.X + 12, rowBounds.Y + 10, 48, 48);
             spriteBatch.Draw(this.pixel, iconBounds, this.accentColor * (0.3f * alpha));
-            spriteBatch.Draw(GameSession.GetInstance().hiv.G(), iconBounds, Color.White * alpha);
+            spriteBatch.Draw(GameSession.GetInstance().textures.G(), iconBounds, Color.White * alpha);
             string name = this.SanitizeText(entry.Name);
             spriteBatch.DrawString(this.font, name, new Vector2(rowBounds.X + 75, rowBounds.Y + 10) + Vector2.One, Color.Black * (0.4f * alpha), 0f, Vector2.Zero, 1.1f, SpriteEffects.None, 0f);
             spriteBatch.DrawString(this.font, name, new Vector2(rowBounds.X + 75, rowBounds.Y + 10), (selected ? this.highlightColor : Color.White) * alpha, 0f, Vector2.Zero, 1.1f, SpriteEffects.None, 0f);

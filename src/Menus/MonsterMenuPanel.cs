@@ -89,7 +89,7 @@ namespace Menus
                 // Listeners are told about the click before any check, so they fire even when the
                 // summon is then refused for lack of gold or a missing building.
                 Owner.selectionListeners?.Invoke(Monster);
-                Hero hero = GameSession.GetInstance().Hero;
+                Hero hero = GameSession.GetInstance().LocalPlayer;
                 // Reads gold from hero.Target and refuses when it is below the monster's cost, so
                 // the balance after the purchase is never negative. A null hero also lands here
                 // and gets the same message.
@@ -135,7 +135,7 @@ namespace Menus
                     // Health uses HealthBonus, which the upgrade panel sells and shows under the
                     // speed upgrade. This keeps the speed purchase tied to summoned health.
                     int health = (int)MathF.Round((float)Monster.BaseHealth * healthScale);
-                    int level = GameSession.GetInstance().Hero.Level;
+                    int level = GameSession.GetInstance().LocalPlayer.Level;
                     if (building != null)
                     {
                         // The id is advanced before it is read, so every spawned monster gets a
@@ -380,7 +380,7 @@ namespace Menus
             titleLabel.TextColor = Color.Gold;
             titleLabel.Padding = new Thickness(0, 6);
             titleLabel.GridColumn = 1;
-            int rank = GameSession.GetInstance().Hero?.Rank ?? 0;
+            int rank = GameSession.GetInstance().LocalPlayer?.Rank ?? 0;
             rankLabel = new Label(StringTable.StyleName())
             {
                 Text = StringTable.RankPrefix() + rank
@@ -395,7 +395,7 @@ namespace Menus
             rankStack.Padding = new Thickness(8, 0);
             rankStack.Widgets.Add(new Image
             {
-                Renderable = new TextureRegion(GameSession.GetInstance().Art.GoldIcon()),
+                Renderable = new TextureRegion(GameSession.GetInstance().textures.GoldIcon()),
                 Width = 18,
                 Height = 18
             });
@@ -509,7 +509,7 @@ namespace Menus
             {
                 return;
             }
-            Hero hero = GameSession.GetInstance().Hero;
+            Hero hero = GameSession.GetInstance().LocalPlayer;
             int rank = hero?.Rank ?? 0;
             // With no hero, a default Facing is used, so the labels show the default bonuses
             // instead of throwing.
@@ -569,7 +569,7 @@ namespace Menus
 
         private void PurchaseUpgrade(UpgradeKind upgrade)
         {
-            Hero hero = GameSession.GetInstance().Hero;
+            Hero hero = GameSession.GetInstance().LocalPlayer;
             if (hero == null)
             {
                 GameSession.GetInstance().Messages.Add(StringTable.NoHeroMessage());
@@ -835,7 +835,7 @@ namespace Menus
 
         public static void Show(Desktop desktop, MonsterMenuPanel panel)
         {
-            ArtCatalog art = GameSession.GetInstance().Art;
+            ArtCatalog art = GameSession.GetInstance().textures;
             List<MonsterDefinition> monsters = new List<MonsterDefinition>
             {
                 new MonsterDefinition
@@ -1035,11 +1035,87 @@ namespace Menus
                 GameSession.GetInstance().Messages.Add(StringTable.MissingSpriteMessage());
                 return;
             }
-            Enemy enemy = new Enemy(position, sprite.Texture, sprite.FrameCount, sprite.FrameWidth, sprite.FrameHeight, sprite.FrameTime, sprite.Scale);
+            Enemy enemy = new Enemy(position, sprite.Texture, sprite.Width, sprite.Height, sprite.FrameCount, sprite.FrameWidth, sprite.FrameHeight);
             enemy.ApplyStats(attack, health, defense, 0L);
             enemy.OwnerId = ownerId;
             enemy.SetLoreKey(LoreKey.None);
             GameSession.GetInstance().Spawner.AddEnemyDirect(enemy);
+        }
+
+        /// <summary>
+        /// A card is one button: the monster's icon, its name, the attack and defense figures and
+        /// its gold cost. Clicking it summons the monster through a SummonHandler. The attack and
+        /// defense labels are registered in monsterStatLabels, so UpdateMonsterStats rewrites them
+        /// with the boosted values.
+        /// </summary>
+        private Widget CreateMonsterCard(MonsterDefinition monster)
+        {
+            VerticalStackPanel content = new VerticalStackPanel();
+            content.Spacing = 4;
+            content.HorizontalAlignment = HorizontalAlignment.Center;
+            if (monster.Icon != null)
+            {
+                content.Widgets.Add(new Image
+                {
+                    Renderable = monster.SourceRect.HasValue ? new TextureRegion(monster.Icon, monster.SourceRect.Value) : new TextureRegion(monster.Icon),
+                    Width = monster.IconWidth,
+                    Height = monster.IconHeight,
+                    HorizontalAlignment = HorizontalAlignment.Center
+                });
+            }
+            Label nameLabel = new Label(StringTable.StyleName())
+            {
+                Text = monster.Name,
+                TextColor = Color.Gold,
+                HorizontalAlignment = HorizontalAlignment.Center
+            };
+            content.Widgets.Add(nameLabel);
+            Label attackLabel = new Label(StringTable.StyleName())
+            {
+                Text = monster.BaseAttack.ToString(),
+                TextColor = Color.IndianRed
+            };
+            Label defenseLabel = new Label(StringTable.StyleName())
+            {
+                Text = monster.BaseDefense.ToString(),
+                TextColor = Color.LightSkyBlue
+            };
+            HorizontalStackPanel stats = new HorizontalStackPanel();
+            stats.Spacing = 10;
+            stats.HorizontalAlignment = HorizontalAlignment.Center;
+            stats.Widgets.Add(attackLabel);
+            stats.Widgets.Add(defenseLabel);
+            content.Widgets.Add(stats);
+            HorizontalStackPanel cost = new HorizontalStackPanel();
+            cost.Spacing = 4;
+            cost.HorizontalAlignment = HorizontalAlignment.Center;
+            cost.Widgets.Add(new Image
+            {
+                Renderable = new TextureRegion(GameSession.GetInstance().textures.GoldIcon()),
+                Width = 14,
+                Height = 14
+            });
+            cost.Widgets.Add(new Label(StringTable.StyleName())
+            {
+                Text = monster.Cost.ToString(),
+                TextColor = Color.Gold
+            });
+            content.Widgets.Add(cost);
+            Button card = new Button(StringTable.StyleName());
+            card.Content = content;
+            card.Width = cellSize.X;
+            card.Height = cellSize.Y;
+            card.Margin = cellMargin;
+            card.Tooltip = monster.Tooltip ?? monster.Description;
+            card.Background = new SolidBrush(Color.Black * 0.55f);
+            card.OverBackground = new SolidBrush(new Color(60, 50, 90) * 0.8f);
+            card.PressedBackground = new SolidBrush(new Color(40, 34, 64) * 0.9f);
+            SummonHandler handler = new SummonHandler();
+            handler.Owner = this;
+            handler.Monster = monster;
+            card.Click += handler.OnClick;
+            monsterStatLabels.Add((monster, attackLabel, defenseLabel));
+            return card;
         }
 
         private Widget CreateUpgradeRow(string title, out Label valueLabel, out Button button, UpgradeKind upgrade)

@@ -184,7 +184,7 @@ namespace Menus
 
         public void OpenStarterOffer()
         {
-            System.Random random = GameSession.GetInstance().hhk;
+            System.Random random = GameSession.GetInstance().random;
             this.isLevelOffer = false;
             this.visibleCount = BaseChoiceCount;
             this.passesLeft = 1;
@@ -214,8 +214,8 @@ namespace Menus
             {
                 session.hyy--;
                 count = BaseChoiceCount;
-                session.hij.Add(StringTable.axE());
-                session.hik.Add(0f);
+                session.Messages.Add(StringTable.axE());
+                session.MessageTimes.Add(0f);
             }
             this.rollCount = count;
             // Treasure chance is the 0.25 base times a multiplier of at least 1 and the biome
@@ -224,7 +224,7 @@ namespace Menus
             this.passesLeft = System.Math.Max(1, passes);
             // The ExtraOffer trait adds one more pass on top of the requested passes, which are
             // clamped to at least 1.
-            if ((session.hkj?.A(ItemTrait.ExtraOffer) ?? 0) > 0)
+            if ((session.player?.A(ItemTrait.ExtraOffer) ?? 0) > 0)
             {
                 this.passesLeft++;
             }
@@ -248,7 +248,7 @@ namespace Menus
         private void RollOffers()
         {
             GameSession session = GameSession.GetInstance();
-            System.Random random = session.hhk;
+            System.Random random = session.random;
             this.offers.Clear();
             System.Collections.Generic.HashSet<string> usedTags = new System.Collections.Generic.HashSet<string>();
             for (int i = 0; i < this.rollCount; i++)
@@ -283,7 +283,7 @@ namespace Menus
             }
             // Bonus relics are rolled after the normal picks so they can displace a normal card; a
             // quarter are GODLY, the rest LEGENDARY.
-            int bonus = session.hkj?.A(ItemTrait.BonusRelics) ?? 0;
+            int bonus = session.player?.A(ItemTrait.BonusRelics) ?? 0;
             for (int n = 0; n < bonus; n++)
             {
                 rarity bonusRarity = random.NextDouble() < 0.25
@@ -301,8 +301,8 @@ namespace Menus
             }
             if (bonus > 0)
             {
-                session.hij.Add($"{StringTable.axe()}{bonus}{StringTable.axF()}{(bonus > 1 ? StringTable.Is() : StringTable.t())}{StringTable.axf()}");
-                session.hik.Add(0f);
+                session.Messages.Add($"{StringTable.axe()}{bonus}{StringTable.axF()}{(bonus > 1 ? StringTable.Is() : StringTable.t())}{StringTable.axf()}");
+                session.MessageTimes.Add(0f);
             }
             // Insertion sort by rarity, highest first and stable, so equal-rarity items keep their
             // rolled order; e.g. rarities [1,3,2] become [3,2,1].
@@ -329,7 +329,7 @@ namespace Menus
             this.sparks.Clear();
             this.motes.Clear();
             ResetSelection();
-            GameSession.GetInstance().hne = true;
+            GameSession.GetInstance().IsSaveLoading = true;
         }
 
         private void ResetSelection()
@@ -440,7 +440,7 @@ namespace Menus
             // it keeps it raised.
             if (!GameSession.GetInstance().bU())
             {
-                GameSession.GetInstance().hne = false;
+                GameSession.GetInstance().IsSaveLoading = false;
             }
             // Same take-then-clear order as in Open: the callback may open the overlay again and
             // set a new onClosed.
@@ -490,7 +490,7 @@ namespace Menus
             if (hovered != this.hoveredIndex && hovered >= 0)
             {
                 // A new card came under the cursor - play a tick so the player knows it's pickable.
-                AudioManager.PlaySoundAt(GameSession.GetInstance().hiz?.n(), 0.5f, default(Microsoft.Xna.Framework.Vector2?), default(Microsoft.Xna.Framework.Vector2?), 5000f);
+                AudioManager.PlaySoundAt(GameSession.GetInstance().EffectHost?.n(), 0.5f, default(Microsoft.Xna.Framework.Vector2?), default(Microsoft.Xna.Framework.Vector2?), 5000f);
             }
             this.hoveredIndex = hovered;
             if (this.waitForRelease)
@@ -525,8 +525,8 @@ namespace Menus
                     return;
                 }
                 ResetSelection();
-                GameSession.GetInstance().hij.Add(StringTable.axG());
-                GameSession.GetInstance().hik.Add(0f);
+                GameSession.GetInstance().Messages.Add(StringTable.axG());
+                GameSession.GetInstance().MessageTimes.Add(0f);
                 return;
             }
             if (hovered < 0)
@@ -551,17 +551,17 @@ namespace Menus
             }
             else
             {
-                if (!session.hjb.A(item))
+                if (!session.LocalPlayer.A(item))
                 {
-                    session.hmh.Add(new LootBeacon(item, session.hjb.kwl, item.Icon));
+                    session.Rewards.Add(new LootBeacon(item, session.LocalPlayer.kwl, item.Icon));
                 }
-                session.hij.Add(StringTable.axg() + item.Name + StringTable.BL());
-                session.hik.Add(0f);
-                session.aO();
+                session.Messages.Add(StringTable.axg() + item.Name + StringTable.BL());
+                session.MessageTimes.Add(0f);
+                session.CloseOverlay();
             }
-            AudioManager.PlaySoundAt(session.hiz?.I(), 1f, default(Microsoft.Xna.Framework.Vector2?), default(Microsoft.Xna.Framework.Vector2?), 5000f);
-            AudioManager.PlaySoundAt(session.hiz?.k(), 0.8f, default(Microsoft.Xna.Framework.Vector2?), default(Microsoft.Xna.Framework.Vector2?), 5000f);
-            System.Random random = session.hhk;
+            AudioManager.PlaySoundAt(session.EffectHost?.I(), 1f, default(Microsoft.Xna.Framework.Vector2?), default(Microsoft.Xna.Framework.Vector2?), 5000f);
+            AudioManager.PlaySoundAt(session.EffectHost?.k(), 0.8f, default(Microsoft.Xna.Framework.Vector2?), default(Microsoft.Xna.Framework.Vector2?), 5000f);
+            System.Random random = session.random;
             Microsoft.Xna.Framework.Rectangle rectangle = cardBounds[index];
             // A burst off all four edges of the card, with the odd white, gold or violet spark.
             for (int i = 0; i < 150; i++)
@@ -632,9 +632,9 @@ namespace Menus
 
         private void UpdateMotes(float dt)
         {
-            int screenWidth = GameSession.GetInstance().hid;
-            int screenHeight = GameSession.GetInstance().hie;
-            System.Random random = GameSession.GetInstance().hhk;
+            int screenWidth = GameSession.GetInstance().ScreenWidth;
+            int screenHeight = GameSession.GetInstance().ScreenHeight;
+            System.Random random = GameSession.GetInstance().random;
             moteTimer += dt;
             // Motes spawn every 0.05 s, about 20 a second, and only while selecting; the timer
             // keeps running in the reveal, so a backlog does not burst out later.
@@ -670,15 +670,15 @@ namespace Menus
         // pick animation lines up exactly.
         private void LayoutCards()
         {
-            int screenWidth = GameSession.GetInstance().hid;
-            int screenHeight = GameSession.GetInstance().hie;
+            int screenWidth = GameSession.GetInstance().ScreenWidth;
+            int screenHeight = GameSession.GetInstance().ScreenHeight;
             // At least one column is assumed so the division below never divides by zero when
             // there are no offers.
             int count = System.Math.Max(1, visibleCount);
             int gap = count > 3 ? 24 : 34;
             int margin = count > 3 ? 60 : 80;
             // Work out how tall a card is allowed to be before scaling.
-            Microsoft.Xna.Framework.Graphics.Texture2D art = GameSession.GetInstance().hiv.A(0);
+            Microsoft.Xna.Framework.Graphics.Texture2D art = GameSession.GetInstance().textures.A(0);
             // Card shape follows the first art texture, falling back to 0.72 width to height when
             // none is loaded.
             float aspect = ((art != null) ? ((float)art.Width / (float)art.Height) : 0.72f);
@@ -743,14 +743,14 @@ namespace Menus
             {
                 return;
             }
-            Microsoft.Xna.Framework.Graphics.Texture2D pixel = GameSession.GetInstance().hiv.A();
-            Microsoft.Xna.Framework.Graphics.SpriteFont font = GameSession.GetInstance().hia;
+            Microsoft.Xna.Framework.Graphics.Texture2D pixel = GameSession.GetInstance().textures.A();
+            Microsoft.Xna.Framework.Graphics.SpriteFont font = GameSession.GetInstance().Font;
             if (pixel is null || font is null)
             {
                 return;
             }
-            int screenWidth = GameSession.GetInstance().hid;
-            int screenHeight = GameSession.GetInstance().hie;
+            int screenWidth = GameSession.GetInstance().ScreenWidth;
+            int screenHeight = GameSession.GetInstance().ScreenHeight;
             // The screen fades in over about a third of a second.
             float fade = Microsoft.Xna.Framework.MathHelper.Clamp(this.openTime * 3f, 0f, 1f);
             if (this.phase == SelectionPhase.Revealing && this.revealTime > FadeOutStart)
@@ -854,8 +854,8 @@ namespace Menus
 
         private void DrawCard(Microsoft.Xna.Framework.Graphics.SpriteBatch spriteBatch, int index, float fade, float pulse)
         {
-            Microsoft.Xna.Framework.Graphics.Texture2D pixel = GameSession.GetInstance().hiv.A();
-            Microsoft.Xna.Framework.Graphics.SpriteFont font = GameSession.GetInstance().hia;
+            Microsoft.Xna.Framework.Graphics.Texture2D pixel = GameSession.GetInstance().textures.A();
+            Microsoft.Xna.Framework.Graphics.SpriteFont font = GameSession.GetInstance().Font;
             ItemDefinition item = offers[index];
             Microsoft.Xna.Framework.Rectangle rectangle = cardBounds[index];
             float hover = hoverAmounts[index];
@@ -903,7 +903,7 @@ namespace Menus
             spriteBatch.Draw(pixel, new Microsoft.Xna.Framework.Rectangle(frame.Right - 1, frame.Y, 1, frame.Height), dark * (0.9f * alpha));
             // Level offers reuse the three art textures in turn; starter cards have exactly three,
             // one per card.
-            Microsoft.Xna.Framework.Graphics.Texture2D art = GameSession.GetInstance().hiv.A(isLevelOffer ? index % 3 : index);
+            Microsoft.Xna.Framework.Graphics.Texture2D art = GameSession.GetInstance().textures.A(isLevelOffer ? index % 3 : index);
             if (art is not null)
             {
                 // Crop the art to the card's shape.

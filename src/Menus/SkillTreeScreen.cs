@@ -62,7 +62,7 @@ namespace Menus
         {
             // Without a hero the screen refuses to open and queues a message instead. The paired
             // zero is added alongside each message, as everywhere else in this file.
-            if (GameSession.GetInstance().Q() == null) { GameSession.GetInstance().hij.Add(StringTable.ayP()); GameSession.GetInstance().hik.Add(0f); return; }
+            if (GameSession.GetInstance().Q() == null) { GameSession.GetInstance().Messages.Add(StringTable.ayP()); GameSession.GetInstance().MessageTimes.Add(0f); return; }
             isOpen = true;
             sinceOpened = 0f;
             awaitingRelease = true;                                   // Ignore the click that opened the screen.
@@ -70,6 +70,16 @@ namespace Menus
         }
 
         public void Close() { isOpen = false; }
+
+        /// <summary>
+        /// A new run starts with the screen closed and no unlock bursts left over.
+        /// </summary>
+        public void Reset()
+        {
+            bursts.Clear();
+            hovered = null;
+            Close();
+        }
 
         /// <summary>
         /// While open, every point counts as inside, so the overlay takes all pointer input.
@@ -131,7 +141,7 @@ namespace Menus
 
             // The layout is rebuilt every frame so it follows virtual-resolution changes. It must
             // run before the hover pass, which indexes nodePositions by every node key.
-            LayoutNodes(hero.B(), session.hid, session.hie);
+            LayoutNodes(hero.B(), session.ScreenWidth, session.ScreenHeight);
 
             MouseState mouse = ScaledMouse.GetScaledState();
             Point cursor = mouse.Position;
@@ -176,22 +186,22 @@ namespace Menus
             {
                 // Maxed is checked first so a capped node reports as maxed and not as locked,
                 // since CanUnlock returns false for both.
-                session.hij.Add(hero.A(hovered.Key) >= hovered.Quantity ? StringTable.ayp() + hovered.Name + StringTable.ayq() : StringTable.ayp() + hovered.Name + StringTable.ayQ());
-                session.hik.Add(0f);
+                session.Messages.Add(hero.A(hovered.Key) >= hovered.Quantity ? StringTable.ayp() + hovered.Name + StringTable.ayq() : StringTable.ayp() + hovered.Name + StringTable.ayQ());
+                session.MessageTimes.Add(0f);
                 return;
             }
             // Unlock rules are checked before the point balance, so a locked or maxed node reports
             // its own reason even when no points remain.
-            if (session.hzr <= 0) { session.hij.Add(StringTable.ayR()); session.hik.Add(0f); return; }
+            if (session.MaxSlots <= 0) { session.Messages.Add(StringTable.ayR()); session.MessageTimes.Add(0f); return; }
 
             // The point is taken from the pool before it is applied to the hero. The confirmation
             // message then reads back the new level.
-            session.hzr--;
+            session.MaxSlots--;
             hero.A(hovered);
             bursts.Add(new UnlockBurst { Position = nodePositions[hovered.Key].ToVector2(), Tint = ItemCatalog.GetClassColor(hero.B()) });
-            AudioManager.PlaySoundAt(session.hiz.O(), 1f, null, null, 5000f);
-            session.hij.Add($"{StringTable.ayp()}{hovered.Name}{StringTable.ayr()}{hero.A(hovered.Key)}{StringTable.cp()}{hovered.Quantity}{StringTable.gF()}");
-            session.hik.Add(0f);
+            AudioManager.PlaySoundAt(session.EffectHost.O(), 1f, null, null, 5000f);
+            session.Messages.Add($"{StringTable.ayp()}{hovered.Name}{StringTable.ayr()}{hero.A(hovered.Key)}{StringTable.cp()}{hovered.Quantity}{StringTable.gF()}");
+            session.MessageTimes.Add(0f);
         }
 
         // ===== Rendering =====
@@ -201,12 +211,12 @@ namespace Menus
             GameSession session = GameSession.GetInstance();
             Caster hero = session.Q();
             if (hero == null) return;
-            Texture2D pixel = session.hiv.A();
-            SpriteFont font = session.hia;
+            Texture2D pixel = session.textures.A();
+            SpriteFont font = session.Font;
             if (pixel == null || font == null) return;
 
-            int virtualWidth = session.hid;
-            int virtualHeight = session.hie;
+            int virtualWidth = session.ScreenWidth;
+            int virtualHeight = session.ScreenHeight;
             // Reaches full opacity 0.25 seconds after opening. Every draw call scales by this
             // value, so the whole overlay fades in together.
             float appear = MathHelper.Clamp(sinceOpened * 4f, 0f, 1f);      // Quick 0.25s fade-in once interactable.
@@ -248,11 +258,11 @@ namespace Menus
                 captionScale, new Color(200, 190, 230) * appear, Color.Black * (0.7f * appear));
             at += font.MeasureString(counterCaption).Y * captionScale + 2f;
 
-            string counter = session.hzr.ToString();
+            string counter = session.MaxSlots.ToString();
             float counterPulse = 0.5f + 0.5f * (float)Math.Sin(elapsed * 3f);
-            Color counterColor = session.hzr > 0 ? Color.Lerp(Gold, Color.White, 0.3f * counterPulse) : Color.Gray;
+            Color counterColor = session.MaxSlots > 0 ? Color.Lerp(Gold, Color.White, 0.3f * counterPulse) : Color.Gray;
             Vector2 counterMetrics = font.MeasureString(counter) * 2.4f;
-            if (session.hzr > 0)                          // Soft glow behind the number when points remain to spend.
+            if (session.MaxSlots > 0)                          // Soft glow behind the number when points remain to spend.
             {
                 Vector2 center = new Vector2(panelLeft + counterMetrics.X / 2f, at + counterMetrics.Y / 2f);
                 float radius = Math.Max(counterMetrics.X, counterMetrics.Y) / 2f + 14f + counterPulse * 4f;
@@ -370,7 +380,7 @@ namespace Menus
             FillCircle(spriteBatch, pixel, center, radius - 3f, Color.Lerp(VoidColor, ring, lit ? 0.35f : open ? 0.18f : 0.06f) * alpha);   // Inner fill.
 
             // The route's glyph, centered on the orb.
-            Texture2D glyph = GameSession.GetInstance().hiv.B(node.Category);
+            Texture2D glyph = GameSession.GetInstance().textures.B(node.Category);
             if (glyph != null)
             {
                 int glyphSize = (int)((radius - 6f) * 2f);
@@ -447,10 +457,10 @@ namespace Menus
             int plateX = cursor.X + 22, plateY = cursor.Y - plateHeight / 2;
             // Flips the plate to the left of the cursor when it would run past the right edge,
             // keeping a 10-pixel margin.
-            if (plateX + plateWidth > GameSession.GetInstance().hid - 10) plateX = cursor.X - plateWidth - 22;
+            if (plateX + plateWidth > GameSession.GetInstance().ScreenWidth - 10) plateX = cursor.X - plateWidth - 22;
             // Math.Clamp throws when the minimum exceeds the maximum, which happens when the plate
             // is taller than the view minus 20.
-            plateY = Math.Clamp(plateY, 10, GameSession.GetInstance().hie - plateHeight - 10);
+            plateY = Math.Clamp(plateY, 10, GameSession.GetInstance().ScreenHeight - plateHeight - 10);
             Rectangle bounds = new Rectangle(plateX, plateY, plateWidth, plateHeight);
 
             spriteBatch.Draw(pixel, new Rectangle(bounds.X - 3, bounds.Y - 3, bounds.Width + 6, bounds.Height + 6), accent * (0.55f * alpha));

@@ -21,5 +21,15 @@ namespace Menus
         public float Outline { get; set; } = 1f;
 
         public float Thickness { get; set; }
+
+        // A difficulty profile received from the host fills the name and the three scales that
+        // the host sends: gold (Scale), health (Spacing) and speed (Opacity).
+        public void SetName(string name) { FontName = name; }
+
+        public void SetGoldScale(float scale) { Scale = scale; }
+
+        public void SetPrimaryScale(float scale) { Spacing = scale; }
+
+        public void SetSecondaryScale(float scale) { Opacity = scale; }
     }
 }

@@ -41,10 +41,10 @@ namespace Menus
             // Empty or null messages are ignored, so no blank card is queued.
             if (string.IsNullOrEmpty(message)) return;
 
-            message = GameSession.F(message);
+            message = GameSession.StripNonPrintable(message);
             // An empty detail is normalised to null, and Draw relies on null to select the
             // one-line layout.
-            detail = string.IsNullOrEmpty(detail) ? null : GameSession.F(detail);
+            detail = string.IsNullOrEmpty(detail) ? null : GameSession.StripNonPrintable(detail);
 
             if (key != null)
             {

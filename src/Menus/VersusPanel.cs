@@ -84,8 +84,8 @@ namespace Menus
         {
             // The texture and font come from the running GameSession, so the panel can only be
             // built after that session exists.
-            pixel = GameSession.GetInstance().hiv.A();
-            font = GameSession.GetInstance().hia;
+            pixel = GameSession.GetInstance().textures.A();
+            font = GameSession.GetInstance().Font;
         }
         public void Open()
         {
@@ -169,8 +169,8 @@ namespace Menus
 
         private void UpdateLayout()
         {
-            int screenWidth = GameSession.GetInstance().hid;
-            int screenHeight = GameSession.GetInstance().hie;
+            int screenWidth = GameSession.GetInstance().ScreenWidth;
+            int screenHeight = GameSession.GetInstance().ScreenHeight;
             int panelWidth = 750;
             int panelHeight = 720;
             // The panel is centered on screen. On screens smaller than 750×720 the origin goes
@@ -436,7 +436,7 @@ namespace Menus
             }
             // The backdrop reaches at most 85% black.
             float overlayAlpha = fade * 0.85f;
-            spriteBatch.Draw(pixel, new Rectangle(0, 0, GameSession.GetInstance().hid, GameSession.GetInstance().hie), Color.Black * overlayAlpha);
+            spriteBatch.Draw(pixel, new Rectangle(0, 0, GameSession.GetInstance().ScreenWidth, GameSession.GetInstance().ScreenHeight), Color.Black * overlayAlpha);
             DrawPanelFrame(spriteBatch);
             string title = (GetVersusMode() ? StringTable.aXV() : StringTable.aXu());
             Vector2 titleSize = font.MeasureString(title);

@@ -40,5 +40,23 @@ namespace App.Rendering
 		public List<(Vector2 start, Vector2 end, bool isLower)> Segments;
 
 		public Vector2 Target;
+		public float Size;
+		public float StartHeight;
+		public float EndHeight;
+		public Vector2 Offset;
+		public float Alpha;
+		public Vector2 Direction;
+		public bool Glow;
+		public bool Jagged;
+		public Vector2 Source { get => Start; set => Start = value; }
+		public Vector2 SourceOffset { get => Offset; set => Offset = value; }
+		public float SourceHeight { get => StartHeight; set => StartHeight = value; }
+		public float TargetHeight { get => EndHeight; set => EndHeight = value; }
+		public float Intensity { get => Alpha; set => Alpha = value; }
+		public float mva { get => Size; set => Size = value; }
+		public float mvb { get => StartHeight; set => StartHeight = value; }
+		public float mvc { get => EndHeight; set => EndHeight = value; }
+		public bool mvd { get => Jagged; set => Jagged = value; }
+		public float C { get => Alpha; set => Alpha = value; }
 	}
 }

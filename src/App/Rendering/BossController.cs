@@ -3001,7 +3001,7 @@ internal static class BossController
 				fireDamageTimer = 0.5f;
 				// The BiomeData value scales both the hit and the burn while the player stands in
 				// fire. Ticks come every 0.5 s.
-				double num3 = BiomeData.Armor();
+				double num3 = BiomeData.Armor;
 				if (TryHitPlayer(0.3 * num3, player.Position))
 				{
 					player.ApplyFireDamage(ScaledDamage(0.1 * num3), 3f);
@@ -3108,7 +3108,7 @@ internal static class BossController
 			IItem item = ItemFactory.CreateItemOfRarity(bossLevel, EvvaBex.Interfaces.rarity.GODLY, false);
 			session.LocalPlayer.g().Add(item);
 			session.CloseOverlay();
-			text2 = StringTable.aks() + item.Name() + StringTable.akT() + num + StringTable.iV();
+			text2 = StringTable.aks() + item.Name + StringTable.akT() + num + StringTable.iV();
 		}
 		else
 		{

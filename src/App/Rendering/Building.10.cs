@@ -35,7 +35,7 @@ namespace App.Rendering
                 // This is decided once, before any branch. Only a paid run (not a preview or
                 // upgrade check) counts. The building's Group must equal LocalPlayer.A() and hnw
                 // must be above 0. Later changes to hnw in this call do not affect it.
-                bool isChained = !isUpgradeCheck && !isPreviewCheck && Group == GameSession.GetInstance().LocalPlayer.A() && GameSession.GetInstance().hnw > 0;
+                bool isChained = !isUpgradeCheck && !isPreviewCheck && Group == GameSession.GetInstance().LocalPlayer.A() && GameSession.GetInstance().HintCount > 0;
                 // These two kinds have extra gates that run before the shared cap at 50. Because
                 // they apply to every call, chained previews are also held to the cap of 5.
                 if (Kind == StringTable.fH() || Kind == StringTable.ahH())
@@ -224,7 +224,7 @@ namespace App.Rendering
                 {
                     // This check comes before the deduction, so a refused run takes no currency.
                     // It applies to previews and upgrade checks too.
-                    if (PrimaryElement() == ElementType.None)
+                    if (PrimaryElement() == EvvaBex.ElementType.None)
                     {
                         if (!isPreviewCheck)
                         {
@@ -1192,7 +1192,7 @@ namespace App.Rendering
                 Vector2 spiralCenter = new Vector2(Position.X + 150.0f, Position.Y + 20.0f);
                 GameSession.GetInstance().GetParticleSystem().SpawnSpiralParticles(spiralCenter, 8, Color.Cyan, 1f);
 
-                if (!isPreviewCheck && !isUpgradeCheck && GameSession.GetInstance().hnv)
+                if (!isPreviewCheck && !isUpgradeCheck && GameSession.GetInstance().HintShown)
                 {
                     NeighborFilter neighborFilter = new NeighborFilter();
                     neighborFilter.Owner = this;
@@ -1251,7 +1251,7 @@ namespace App.Rendering
                         GameSession.GetInstance().LocalPlayer.kwk = Math.Max(0, GameSession.GetInstance().LocalPlayer.kwk - reduction);
                         // hnw is used up only when something was actually spent, and it never goes
                         // below 0. A free run (spent 0) leaves it unchanged.
-                        GameSession.GetInstance().hnw = Math.Max(0, GameSession.GetInstance().hnw - 1);
+                        GameSession.GetInstance().HintCount = Math.Max(0, GameSession.GetInstance().HintCount - 1);
                         GameSession.GetInstance().Messages.Add("Cost Reduced by: " + reduction.ToString() + " for upgrade chaining.");
                         GameSession.GetInstance().MessageTimes.Add(0.0f);
                     }

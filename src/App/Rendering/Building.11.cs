@@ -11,6 +11,7 @@ using Menus;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
+using ItemDefinition = Items.ItemDefinition;
 
 namespace App.Rendering
 {
@@ -57,7 +58,7 @@ namespace App.Rendering
             double total = 0.0;
             for (int i = 0; i < effects.Count; i++)
             {
-                total += effects[i].MaxDamage();
+                total += effects[i].MaxDamage;
             }
             return (float)total;
         }
@@ -72,7 +73,7 @@ namespace App.Rendering
             double total = 0.0;
             for (int i = 0; i < effects.Count; i++)
             {
-                total += effects[i].Weight();
+                total += effects[i].Weight;
             }
             return total;
         }
@@ -87,7 +88,7 @@ namespace App.Rendering
             double total = 0.0;
             for (int i = 0; i < effects.Count; i++)
             {
-                total += effects[i].Value();
+                total += effects[i].Value;
             }
             return (float)total;
         }
@@ -106,7 +107,7 @@ namespace App.Rendering
                 int total = 0;
                 for (int i = 0; i < effects.Count; i++)
                 {
-                    total += effects[i].MaxStack();
+                    total += effects[i].MaxStack;
                 }
                 return total;
             }
@@ -122,7 +123,7 @@ namespace App.Rendering
             double total = 0.0;
             for (int i = 0; i < effects.Count; i++)
             {
-                total += effects[i].Range();
+                total += effects[i].Range;
             }
             return (float)total;
         }
@@ -137,7 +138,7 @@ namespace App.Rendering
             double total = 0.0;
             for (int i = 0; i < effects.Count; i++)
             {
-                total += effects[i].Speed();
+                total += effects[i].Speed;
             }
             return (float)total;
         }
@@ -152,7 +153,7 @@ namespace App.Rendering
             double total = 0.0;
             for (int i = 0; i < effects.Count; i++)
             {
-                total += effects[i].MinDamage();
+                total += effects[i].MinDamage;
             }
             return (float)total;
         }
@@ -171,9 +172,9 @@ namespace App.Rendering
             double armorMultiplier = 1.0;
             // Applies only once ArmorValue has reached Damage2. Each point of hnu adds 10%, so hnu
             // 3 gives 1.3.
-            if (GameSession.GetInstance().hnu > 0 && ArmorValue() >= Damage2())
+            if (GameSession.GetInstance().HintIndex > 0 && ArmorValue() >= Damage2())
             {
-                armorMultiplier = 1.0 + GameSession.GetInstance().hnu * 0.1;
+                armorMultiplier = 1.0 + GameSession.GetInstance().HintIndex * 0.1;
 
             }
             double etherealMultiplier = 1.0;
@@ -467,14 +468,14 @@ namespace App.Rendering
                     projectile.A(new Color(180, 20, 20));
                     projectile.GrowthRate(1.6f);
                     projectile.A(true);
-                    projectile.Duration(projectile.TurnRate() + 60f);
+                    projectile.Duration(projectile.TurnRate + 60f);
                 }
                 if (SpellKeys.HasSkill(this, StringTable.aJl()))
                 {
                     projectile.Speed *= 1.5f;
                     // Recolours only a projectile still at White, so a colour set by an earlier
                     // perk is kept.
-                    if (projectile.SeekRange() == Color.White)
+                    if (projectile.SeekRange == Color.White)
                     {
                         projectile.A(Color.Orange);
                     }
@@ -485,13 +486,13 @@ namespace App.Rendering
                 if (SpellKeys.HasSkill(this, StringTable.aJM()))
                 {
                     projectile.A(true);
-                    projectile.Duration(projectile.TurnRate() + 40f);
+                    projectile.Duration(projectile.TurnRate + 40f);
                     projectile.GrowthRate(1.4f);
                 }
                 if (SpellKeys.HasSkill(this, StringTable.aJm()))
                 {
                     projectile.A(true);
-                    projectile.Duration(projectile.TurnRate() + 40f);
+                    projectile.Duration(projectile.TurnRate + 40f);
                 }
             }
             if (HasElement(EvvaBex.ElementType.Energy) && SpellKeys.HasSkill(this, StringTable.adI()))
@@ -504,7 +505,7 @@ namespace App.Rendering
                 // Doubles the damage, truncated back to long.
                 projectile.Damage = (long)((float)projectile.Damage * 2f);
                 // Raises growth to at least 1.5 and keeps any larger value.
-                projectile.GrowthRate(Math.Max(projectile.RetargetOnLoss(), 1.5f));
+                projectile.GrowthRate(Math.Max(projectile.RetargetOnLoss, 1.5f));
                 projectile.A(new Color(140, 0, 0));
             }
         }
@@ -536,7 +537,7 @@ namespace App.Rendering
                         arc.A(PrimaryElement());
                         arc.A(enabled);
                         arc.Duration(duration);
-                        arc.D(source.HitInterval());
+                        arc.D(source.HitInterval);
                         arc.E(IsBlocking);
                         spawned = arc;
                     }
@@ -546,8 +547,8 @@ namespace App.Rendering
                         shot.A(enabled);
                         shot.Duration(duration);
                         shot.A(PrimaryElement());
-                        shot.A(source.SeekRange());
-                        shot.GrowthRate(source.RetargetOnLoss());
+                        shot.A(source.SeekRange);
+                        shot.GrowthRate(source.RetargetOnLoss);
                         spawned = shot;
                     }
                     Projectiles.Add(spawned);
@@ -771,7 +772,7 @@ namespace App.Rendering
         private void UpdateIsolation(float deltaSeconds, GameSession session)
         {
             bool checkIsolation = session.A(Group);
-            bool checkPlayer = session.c(Group);
+            bool checkPlayer = session.HasUpgrade(Group);
             if (!checkIsolation && !checkPlayer)
             {
                 IsIsolated = false;
@@ -839,9 +840,9 @@ namespace App.Rendering
             bool reduced = false;
             foreach (ItemDefinition item in Effects2)
             {
-                if (item != null && item.CooldownTimer() > 0f)
+                if (item != null && item.CooldownTimer > 0f)
                 {
-                    item.CooldownTimer(Math.Max(0f, item.CooldownTimer() - 1f));
+                    item.CooldownTimer = Math.Max(0f, item.CooldownTimer - 1f);
                     reduced = true;
                 }
             }
@@ -933,12 +934,12 @@ namespace App.Rendering
         /// </summary>
         private int SumBonusFor(string key)
         {
-            Hero hero = GameSession.GetInstance()?.LocalPlayer;
-            if (hero == null || hero.Tallies() == null || hero.Tallies().Count == 0)
+            Effects2.Hero hero = GameSession.GetInstance()?.LocalPlayer;
+            if (hero == null || hero.Tallies == null || hero.Tallies.Count == 0)
             {
                 return 0;
             }
-            if (hero.Level() != Group)
+            if (hero.Level != Group)
             {
                 return 0;
             }
@@ -950,7 +951,7 @@ namespace App.Rendering
             int primary = (int)PrimaryElement();
             int secondary = (int)SecondaryElement();
             int itemCount = Effects2?.Count ?? 0;
-            List<TextEntry> entries = ParseTags(hero.Tallies());
+            List<TextEntry> entries = ParseTags(hero.Tallies);
             for (int i = 0; i < entries.Count; i++)
             {
                 TextEntry entry = entries[i];
@@ -1030,7 +1031,7 @@ namespace App.Rendering
                     }
                 }
             }
-            if (Effects2 != null && Effects2.Any(br => br.CooldownTimer() > 0f))
+            if (Effects2 != null && Effects2.Any(br => br.CooldownTimer > 0f))
             {
                 GameNetwork network = GameSession.GetInstance().ActiveDialog;
                 if (network == null || network.IsHost)

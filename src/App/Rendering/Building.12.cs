@@ -9,6 +9,7 @@ using Items;
 using Menus;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
+using ItemDefinition = Items.ItemDefinition;
 
 namespace App.Rendering
 {
@@ -107,10 +108,10 @@ namespace App.Rendering
         /// The texture takes precedence, then the animation frame, then 64 when both are null.
         /// </summary>
         private int GetWidth(Texture2D? texture, FrameAnimation? animation) =>
-            texture == null ? animation?.FrameWidth() ?? 64 : texture.Width;
+            texture == null ? animation?.FrameWidth ?? 64 : texture.Width;
 
         private int GetHeight(Texture2D? texture, FrameAnimation? animation) =>
-            texture == null ? animation?.FrameHeight() ?? 64 : texture.Height;
+            texture == null ? animation?.FrameHeight ?? 64 : texture.Height;
 
         public int GetCapacity()
         {
@@ -147,11 +148,11 @@ namespace App.Rendering
         {
             string vorld = GameSession.GetInstance().LocalPlayer.A().ToString();
 
-            GameSession.GetInstance().hnr++;
+            GameSession.GetInstance().TutorialStep++;
             // The id is the local player's A() digits followed by the incremented counter, so
             // player 3 with counter 41 gives 341. int.Parse throws OverflowException once the
             // joined digits exceed int range, and hnr has already been incremented by then.
-            this.CurrentIndex = int.Parse(vorld + GameSession.GetInstance().hnr.ToString());
+            this.CurrentIndex = int.Parse(vorld + GameSession.GetInstance().TutorialStep.ToString());
         }
         /// <summary>
         /// Distance is measured to a point 150px left of and above the other building's position,
@@ -311,7 +312,7 @@ namespace App.Rendering
             internal long Elapsed;
             internal long Duration;
             internal long Cooldown;
-            internal float Progress;
+            internal float RangeBonus;
             internal float Offset;
         }
 
@@ -323,7 +324,7 @@ namespace App.Rendering
 
             internal bool Matches(ItemDefinition item)
             {
-                return item != null && item.Tooltip() == StringTable.H();
+                return item != null && item.Tooltip == StringTable.H();
             }
         }
 

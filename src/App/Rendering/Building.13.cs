@@ -454,5 +454,20 @@ namespace App.Rendering
         internal float EnhanceReadiness() => GetChargeRatio();
 
         internal void Initialize() => AssignId();
+
+        /// <summary>
+        /// Damage this building has dealt, for the end-of-game tally.
+        /// </summary>
+        private long damageDealt;
+
+        internal long TotalDamage { get => damageDealt; set => damageDealt = value; }
+
+        internal long DamageDealt => damageDealt;
+
+        internal long HealingDone => TotalHealing;
+
+        internal long DamageTaken => AccumulatedDamage;
+
+        internal void RecordDamage(long amount) => damageDealt += amount;
     }
 }

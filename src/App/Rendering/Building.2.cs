@@ -8,6 +8,7 @@ using Effects2;
 using Menus;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
+using ItemDefinition = Items.ItemDefinition;
 
 namespace App.Rendering {
     public partial class Building {
@@ -228,13 +229,13 @@ namespace App.Rendering {
                 bool idsStillPresent = true;
                 // If any building id held by cachedStats is no longer alive, the cache is
                 // replaced. Otherwise the new profile is merged into it.
-                if (cachedStats != null && cachedStats.ElementIds().Count > 0) {
+                if (cachedStats != null && cachedStats.ElementIds.Count > 0) {
                     var ids = occupiedIds;
                     ids.Clear();
                     foreach (var building in GameSession.GetInstance().BuildingsByCell.Values) {
                         if (building != null && building.HasHealth()) ids.Add(building.CurrentIndex);
                     }
-                    foreach (int id in cachedStats.ElementIds()) {
+                    foreach (int id in cachedStats.ElementIds) {
                         if (!ids.Contains(id)) {
                             idsStillPresent = false;
                             break;
@@ -357,12 +358,12 @@ namespace App.Rendering {
                 }
 
                 if (!enemyInRange) {
-                    Hero nearestHero = null;
+                    Core.Hero nearestHero = null;
                     // Starting at rangeSquared with a strict compare leaves out a hero at exactly
                     // the range edge, though the enemy check above includes that edge.
                     float heroDistance = rangeSquared;
                     foreach (var hero in GameSession.GetInstance().Agents) {
-                        if (hero.IsDead()) continue;
+                        if (hero.IsDead) continue;
                         float distance = Vector2.DistanceSquared(anchor, hero.Position);
                         if (distance >= heroDistance) continue;
                         heroDistance = distance;
@@ -510,7 +511,7 @@ namespace App.Rendering {
                     float seekerDistance = rangeSquared;
 
                     foreach (Seeker seeker in seekers) {
-                        if (seeker == null || !seeker.IsAlive() || AutoBuilder.AreAllied(seeker.Team(), Group))
+                        if (seeker == null || !seeker.IsAlive || AutoBuilder.AreAllied(seeker.Team, Group))
                             continue;
 
                         float distance = Vector2.DistanceSquared(seeker.Position, center);
@@ -576,7 +577,7 @@ namespace App.Rendering {
             // Effects get one last update before an expired one is removed.
             for (int i = Effects.Count - 1; i >= 0; i--) {
                 Effects[i].Update(gameTime);
-                if (Effects[i].IsExpired()) Effects.RemoveAt(i);
+                if (Effects[i].IsExpired) Effects.RemoveAt(i);
             }
         }
 

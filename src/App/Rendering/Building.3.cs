@@ -9,6 +9,7 @@ using Effects2;
 using Items;
 using Menus;
 using Microsoft.Xna.Framework;
+using ItemDefinition = Items.ItemDefinition;
 
 namespace App.Rendering
 {
@@ -26,8 +27,8 @@ namespace App.Rendering
 			// with one, the building must sit on an in-bounds tile of kind B.
 			if (((grid != null) ? grid.Cells : null) != null)
 			{
-				int tileX = this.TilePoint.X;
-				int tileY = this.TilePoint.Y;
+				int tileX = this.TilePoint().X;
+				int tileY = this.TilePoint().Y;
 				if (tileX < 0 || tileY < 0 || tileX >= grid.Cells.GetLength(0) || tileY >= grid.Cells.GetLength(1) || grid.Cells[tileX, tileY] != TileKind.B)
 				{
 					return;
@@ -181,7 +182,7 @@ namespace App.Rendering
 			for (int i = 0; i < source.Count; i++)
 			{
 				Enemy enemy = source[i];
-				if (this.IsHostileProjectile(enemy) && !(Vector2.Distance(center, enemy.Position) > this.AttackRange))
+				if (this.IsHostileProjectile(enemy) && !(Vector2.Distance(center, enemy.Position) > this.AttackRange()))
 				{
 					Point point = new Point((int)(enemy.Position.X / tileSize), (int)(enemy.Position.Y / tileSize));
 					if (point.X >= 0 && point.Y >= 0 && point.X < length && point.Y < length2 && map.Cells[point.X, point.Y] == TileKind.B)
@@ -217,7 +218,7 @@ namespace App.Rendering
 				{
 					long healthBefore = enemy.get_Health();
 					long damage = this.ComputeDamageFull(this.Damage(), out var isCritical, enemy);
-					enemy.TakeHit(damage, this.PrimaryElement, this, false, null, 1f, isCritical, null, false);
+					enemy.TakeHit(damage, this.PrimaryElement(), this, false, null, 1f, isCritical, null, false);
 					// Damage dealt is measured as the drop in health, floored at 0, rather than as
 					// the requested damage.
 					long num2 = System.Math.Max(0L, healthBefore - enemy.get_Health());
@@ -286,7 +287,7 @@ namespace App.Rendering
 				{
 					long healthBefore = enemy.get_Health();
 					long damage = this.ComputeDamageFull(this.Damage(), out var isCritical, enemy);
-					enemy.TakeHit(damage, this.PrimaryElement, this, false, null, 1f, isCritical, null, false);
+					enemy.TakeHit(damage, this.PrimaryElement(), this, false, null, 1f, isCritical, null, false);
 					long num2 = System.Math.Max(0L, healthBefore - enemy.get_Health());
 					if (this.GetStatSpeed() > 0f && num2 > 0)
 					{
@@ -307,15 +308,15 @@ namespace App.Rendering
 				}
 			}
 			// The pulse and sound play even when no enemy was hit.
-			GameSession.GetInstance().GetParticleSystem().SpawnNovaPulse(position, this.AttackRange, Color.Orange, 72, 260f, 40, 1f);
-			AudioManager.PlaySoundAt(sounds.Effect02, 0.7f, vector, camera.Position, 5000f);
+			GameSession.GetInstance().GetParticleSystem().SpawnNovaPulse(position, this.AttackRange(), Color.Orange, 72, 260f, 40, 1f);
+			AudioManager.PlaySoundAt(sounds.Effect02(), 0.7f, vector, camera.Position, 5000f);
 		}
 
 		public void UpdateTethers(GameTime gameTime)
 		{
 			foreach (ItemDefinition item in this.Effects2)
 			{
-				if (item.HasModel() && item.CooldownTimer > 0f)
+				if (item.HasModel && item.CooldownTimer > 0f)
 				{
 					// The cooldown counts down and is clamped at 0. Activate still runs every
 					// frame for every item with a model, whatever its cooldown.
@@ -325,7 +326,7 @@ namespace App.Rendering
 						item.CooldownTimer = 0f;
 					}
 				}
-				if (item.HasModel())
+				if (item.HasModel)
 				{
 					item.Activate(this);
 				}
@@ -342,7 +343,7 @@ namespace App.Rendering
 				long num = 0L;
 				foreach (Building value in GameSession.GetInstance().BuildingsByCell.Values)
 				{
-					if (!((object)value == (object)this) && value.HasHealth() && !(Vector2.Distance(this.Position, value.Position) > this.AttackRange))
+					if (!((object)value == (object)this) && value.HasHealth() && !(Vector2.Distance(this.Position, value.Position) > this.AttackRange()))
 					{
 						long num2 = value.Damage();
 						if (num2 > num)
@@ -381,11 +382,11 @@ namespace App.Rendering
 					{
 						Point cache = GameSession.GetInstance().BuildingsByCell.FirstOrDefault(this.IsSelf).Key;
 						Point cache2 = GameSession.GetInstance().BuildingsByCell.FirstOrDefault(this.IsLinkedEntry).Key;
-						GameSession.GetInstance().ActiveDialog.SendTileLink(cache, cache2, Menus.g.A);
+						GameSession.GetInstance().ActiveDialog.SendTileLink(cache, cache2, LinkType.None);
 					}
-					GameSession.GetInstance().Board.A(this, this.Link, Menus.g.A);
+					GameSession.GetInstance().Board.ApplyLink(this, this.Link, LinkType.None);
 					this.Link = null;
-					this.ActiveArena = Menus.g.A;
+					this.ActiveArena = LinkType.None;
 				}
 			}
 			if (this.IsAlternateType() && this.HasHealth())
@@ -402,15 +403,15 @@ namespace App.Rendering
 						// with 96-pixel tiles that is (48, 32).
 						Vector2 vector = this.Position + new Vector2(GameSession.GetInstance().Grid.GetTileSize() / 2f, GameSession.GetInstance().Grid.GetTileSize() / 3f);
 						Vector2 vector2 = this.Link.Position + new Vector2(GameSession.GetInstance().Grid.GetTileSize() / 2f, GameSession.GetInstance().Grid.GetTileSize() / 3f);
-						if (this.ActiveArena == Menus.g.a)
+						if (this.ActiveArena == LinkType.Regen)
 						{
 							GameSession.GetInstance().GetParticleSystem().SpawnTetherParticles(vector, vector2, Color.LightPink, 0.1f, 0.6f);
 						}
-						else if (this.ActiveArena == Menus.g.B)
+						else if (this.ActiveArena == LinkType.Health)
 						{
 							GameSession.GetInstance().GetParticleSystem().SpawnTetherParticles(vector, vector2, Color.LightGreen, 0.1f, 0.6f);
 						}
-						else if (this.ActiveArena == Menus.g.b)
+						else if (this.ActiveArena == LinkType.Speed)
 						{
 							GameSession.GetInstance().GetParticleSystem().SpawnTetherParticles(vector, vector2, Color.Yellow, 0.1f, 0.6f);
 						}
@@ -445,7 +446,7 @@ namespace App.Rendering
 			Vector2 targetPosition = enemy.Position;
 			// Particle count is AttackRange / 10 clamped to 50–100. Range 300 gives 50, and 1200
 			// gives 100.
-			int count = (int)System.Math.Clamp(this.AttackRange / 10f, 50f, 100f);
+			int count = (int)System.Math.Clamp(this.AttackRange() / 10f, 50f, 100f);
 			GameSession.GetInstance().GetParticleSystem().SpawnHealingBoltParticles(cache, targetPosition, count, Color.Orange);
 			for (int i = 0; i < 6; i++)
 			{
@@ -462,7 +463,7 @@ namespace App.Rendering
 				projectile.A(this.PrimaryElement);
 				projectile.D(isCritical);
 				this.Projectiles.Add(projectile);
-				GameSession.GetInstance().ActiveDialog?.SendWaveSpawn(CurrentIndex, enemy.Position, vector, damage, false, false, 150f, (int)this.PrimaryElement, 0, isCritical);
+				GameSession.GetInstance().ActiveDialog?.SendWaveSpawn(CurrentIndex, enemy.Position, vector, damage, false, false, 150f, (int)this.PrimaryElement(), 0, isCritical);
 			}
 			this.attackCooldown = this.AttackInterval();
 		}
@@ -548,7 +549,7 @@ namespace App.Rendering
 				item.D(isCritical2);
 				this.Projectiles.Add(item);
 				GameSession.GetInstance().GetParticleSystem().SpawnExplosionParticles(vector, 10, this.tint, 0.7f);
-				GameSession.GetInstance().ActiveDialog?.SendWaveSpawn(this.CurrentIndex, vector, value, damage2, false, true, this.DetectRange, (int)this.PrimaryElement, 1, isCritical2);
+				GameSession.GetInstance().ActiveDialog?.SendWaveSpawn(this.CurrentIndex, vector, value, damage2, false, true, this.DetectRange(), (int)this.PrimaryElement(), 1, isCritical2);
 			}
 			else if (attackType == StringTable.jc())
 			{
@@ -566,7 +567,7 @@ namespace App.Rendering
 				item2.D(isCritical3);
 				this.Projectiles.Add(item2);
 				GameSession.GetInstance().GetParticleSystem().SpawnExplosionParticles(vector, 14, this.tint, 0.8f);
-				GameSession.GetInstance().ActiveDialog?.SendWaveSpawn(this.CurrentIndex, vector, value, damage3, false, true, this.DetectRange, (int)this.PrimaryElement, 1, isCritical3);
+				GameSession.GetInstance().ActiveDialog?.SendWaveSpawn(this.CurrentIndex, vector, value, damage3, false, true, this.DetectRange(), (int)this.PrimaryElement(), 1, isCritical3);
 			}
 			else if (attackType == StringTable.jI())
 			{
@@ -581,9 +582,9 @@ namespace App.Rendering
 				this.Projectiles.Add(item3);
 				GameSession.GetInstance().GetParticleSystem().SpawnExplosionParticles(vector, 12, this.tint, 0.7f);
 				GameSession.GetInstance().GetParticleSystem().SpawnUpwardParticles(vector, 6, this.tint, 1.2f, 1f);
-				GameSession.GetInstance().ActiveDialog?.SendWaveSpawn(this.CurrentIndex, vector, value, damage4, false, false, 0f, (int)this.PrimaryElement, 1, isCritical4);
+				GameSession.GetInstance().ActiveDialog?.SendWaveSpawn(this.CurrentIndex, vector, value, damage4, false, false, 0f, (int)this.PrimaryElement(), 1, isCritical4);
 			}
-			else if (this.IsSelected)
+			else if (this.IsSelected())
 			{
 				float num = 1f;
 				if (this.PrimaryElement == ElementType.Ice)
@@ -607,9 +608,9 @@ namespace App.Rendering
 					flag = true;
 					// Element 0 falls back to a per-kind beam color: AliceBlue for hP, Yellow
 					// otherwise.
-					if (this.PrimaryElement != 0)
+					if (this.PrimaryElement() != 0)
 					{
-						l2.BeamColor = ElementSpread.ElementColor(this.PrimaryElement);
+						l2.BeamColor = ElementSpread.ElementColor(this.PrimaryElement());
 					}
 					else if (attackType == StringTable.hP())
 					{
@@ -622,9 +623,9 @@ namespace App.Rendering
 				}
 				this.Projectiles.Add(l2);
 				this.ApplyProjectileBuffs(l2);
-				this.SpawnFireProjectiles(l2, vector, value, num2, true, this.DetectRange);
+				this.SpawnFireProjectiles(l2, vector, value, num2, true, this.DetectRange());
 				this.ApplyTickEffects();
-				GameSession.GetInstance().ActiveDialog?.SendWaveSpawn(this.CurrentIndex, vector, value, num2, flag, true, this.DetectRange, (int)this.PrimaryElement, 0, isCritical5);
+				GameSession.GetInstance().ActiveDialog?.SendWaveSpawn(this.CurrentIndex, vector, value, num2, flag, true, this.DetectRange(), (int)this.PrimaryElement(), 0, isCritical5);
 			}
 			else
 			{
@@ -656,9 +657,9 @@ namespace App.Rendering
 					l2.d(true);
 					l2.E(true);
 					flag = true;
-					if (this.PrimaryElement != 0)
+					if (this.PrimaryElement() != 0)
 					{
-						l2.BeamColor = ElementSpread.ElementColor(this.PrimaryElement);
+						l2.BeamColor = ElementSpread.ElementColor(this.PrimaryElement());
 					}
 					else if (attackType == StringTable.hP())
 					{
@@ -673,7 +674,7 @@ namespace App.Rendering
 				this.ApplyProjectileBuffs(l2);
 				this.SpawnFireProjectiles(l2, vector, value, num4, false, 0f);
 				this.ApplyTickEffects();
-				GameSession.GetInstance().ActiveDialog?.SendWaveSpawn(this.CurrentIndex, vector, value, num4, flag, false, 0f, (int)this.PrimaryElement, 0, isCritical6);
+				GameSession.GetInstance().ActiveDialog?.SendWaveSpawn(this.CurrentIndex, vector, value, num4, flag, false, 0f, (int)this.PrimaryElement(), 0, isCritical6);
 			}
 		}
 
@@ -837,19 +838,19 @@ namespace App.Rendering
 				IsMoving = true,
 				Group = Group
 			};
-			clone.TilePoint = this.TilePoint;
+			clone.TilePoint(this.TilePoint());
 			clone.Level2 = Level2;
 			clone.Level3 = Level3;
-			clone.PrimaryElement = this.PrimaryElement;
-			clone.SecondaryElement = this.SecondaryElement;
-			clone.Stacks = this.Stacks;
+			clone.PrimaryElement(this.PrimaryElement());
+			clone.SecondaryElement(this.SecondaryElement());
+			clone.Stacks(this.Stacks());
 			clone.DisplayName = DisplayName;
-			clone.Speed = this.Speed;
+			clone.Speed(this.Speed());
 			clone.Power = Power;
-			clone.AttackRange = this.AttackRange;
-			clone.DetectRange = this.DetectRange;
-			clone.IsSelected = this.IsSelected;
-			clone.IsHiddenState = this.IsHiddenState;
+			clone.AttackRange(this.AttackRange());
+			clone.DetectRange(this.DetectRange());
+			clone.IsSelected(this.IsSelected());
+			clone.IsHiddenState(this.IsHiddenState());
 			clone.Scale = Scale;
 			clone.projectileTexture = projectileTexture;
 			if (clone.Sprite == null)
@@ -858,15 +859,15 @@ namespace App.Rendering
 			}
 			// Regen and Health are cut to 10%, at least 1 (2500 health gives 250). Experience is
 			// cut to 10% with no floor, so it can reach 0.
-			clone.Regen = System.Math.Max(1L, ToSafeLong(this.Regen * 0.1));
-			clone.Experience = ToSafeLong(this.Experience * 0.1);
-			clone.Health = System.Math.Max(1L, ToSafeLong(this.Health * 0.1));
+			clone.Regen(System.Math.Max(1L, ToSafeLong(this.Regen() * 0.1)));
+			clone.Experience(ToSafeLong(this.Experience() * 0.1));
+			clone.Health(System.Math.Max(1L, ToSafeLong(this.Health() * 0.1)));
 			if (Effects2 != null)
 			{
 				clone.Effects2.AddRange(Effects2);
 			}
 			// MaxHealth is recomputed last, after the items are added, so that it reflects them.
-			clone.MaxHealth = clone.ComputeSurvivability();
+			clone.MaxHealth(clone.ComputeSurvivability());
 			return clone;
 		}
 	}

@@ -9,6 +9,7 @@ using Items;
 using Menus;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
+using ItemDefinition = Items.ItemDefinition;
 
 namespace App.Rendering;
 
@@ -49,12 +50,12 @@ public partial class Building
         foreach (ItemDefinition item in other.Effects2) {
           // Each half uses integer division where the operands are integers, so odd values round
           // down. For example, a Weight of 5 adds 2.
-          merged.Regen(merged.Regen() + (long) item.Weight() / 2L);
-          merged.Speed(merged.Speed() + item.Value() / 2f);
-          merged.Experience(merged.Experience() + item.MaxStack() / 2);
-          merged.Health(merged.Health() + item.Durability() / 2);
+          merged.Regen(merged.Regen() + (long) item.Weight / 2L);
+          merged.Speed(merged.Speed() + item.Value / 2f);
+          merged.Experience(merged.Experience() + item.MaxStack / 2);
+          merged.Health(merged.Health() + item.Durability / 2);
           // Each absorbed item shrinks the scale by its MinDamage, never below 0.2.
-          merged.Scale = System.Math.Max(0.2f, merged.Scale - item.MinDamage());
+          merged.Scale = System.Math.Max(0.2f, merged.Scale - item.MinDamage);
         }
       if ((object) merged.Sprite == null) merged.Sprite = GameSession.GetInstance().GetTexture(Kind);
       merged.AssignSprite();
@@ -90,13 +91,13 @@ public partial class Building
       }
       attackCooldown = AttackInterval();
   }
-  internal void FireAt(Building targetBuilding, Seeker seeker, float startHeight, Caster caster = null, Hero hero = null) {
+  internal void FireAt(Building targetBuilding, Seeker seeker, float startHeight, Caster caster = null, Core.Hero hero = null) {
       Vector2 origin = this.GetAnchorPoint();
       // The target position is chosen in a fixed order: seeker first, then caster, then hero, and
       // the building only when all three are null.
       Vector2 destination = seeker != null ? seeker.Position : caster != null ? caster.Position : hero != null ? hero.Position : targetBuilding.GetCenter2();
       // Only a seeker gives a raised impact point; every other target is hit at ground height.
-      float endHeight = seeker != null ? seeker.VisualTop() : 0f;
+      float endHeight = seeker != null ? seeker.VisualTop : 0f;
       Vector2 direction = destination - origin;
       // Normalizing a zero vector gives NaN, so a target on top of the origin falls back to firing
       // along +X.
@@ -297,7 +298,7 @@ public partial class Building
       }
       for (int j = this.Effects.Count - 1; j >= 0; j--) {
         this.Effects[j].Update(gameTime);
-        if (this.Effects[j].IsExpired()) this.Effects.RemoveAt(j);
+        if (this.Effects[j].IsExpired) this.Effects.RemoveAt(j);
       }
   }
   internal bool IsReloaded() {
@@ -514,7 +515,7 @@ public partial class Building
       if (!(enemy == null || enemy == source || !enemy.IsAlive() || Vector2.Distance(origin, enemy.Position) > radius))
             enemy.TakeHit(splash, PrimaryElement(), this, false, null, .8f, false, null, false);
   }
-  private void SpreadBlast(long damage, Building sourceBuilding, Seeker sourceSeeker, Caster sourceCaster, Hero sourceHero, float factor) {
+  private void SpreadBlast(long damage, Building sourceBuilding, Seeker sourceSeeker, Caster sourceCaster, Core.Hero sourceHero, float factor) {
     long blastDamage = Math.Max(1L, (long)(damage * factor));
     Vector2 origin = GetAnchorPoint();
     // Squared distances are compared so no square root is needed per target.
@@ -542,9 +543,9 @@ public partial class Building
     {
       foreach (Seeker seeker in seekers)
       {
-        if (seeker != null && seeker != sourceSeeker && seeker.IsAlive() && !AutoBuilder.AreAllied(seeker.Team(), this.Group) && !(Vector2.DistanceSquared(origin, seeker.Position) > radiusSquared))
+        if (seeker != null && seeker != sourceSeeker && seeker.IsAlive && !AutoBuilder.AreAllied(seeker.Team, this.Group) && !(Vector2.DistanceSquared(origin, seeker.Position) > radiusSquared))
         {
-          Projectile.StrikeInstant(this, null, seeker, blastDamage, false, seeker.Position, seeker.VisualTop(), null, null);
+          Projectile.StrikeInstant(this, null, seeker, blastDamage, false, seeker.Position, seeker.VisualTop, null, null);
         }
       }
     }
@@ -560,9 +561,9 @@ public partial class Building
     }
     else if (this.Group >= 0)
     {
-      foreach (Hero hero in GameSession.GetInstance().Agents)
+      foreach (Core.Hero hero in GameSession.GetInstance().Agents)
       {
-        if (hero != null && !hero.IsDead() && hero != sourceHero && !(Vector2.DistanceSquared(origin, hero.Position) > radiusSquared))
+        if (hero != null && !hero.IsDead && hero != sourceHero && !(Vector2.DistanceSquared(origin, hero.Position) > radiusSquared))
         {
           Projectile.StrikeInstant(this, null, null, blastDamage, false, hero.Position, 0f, null, hero);
         }
@@ -600,14 +601,14 @@ public partial class Building
               ItemDefinition item = neighbor.Effects2[k];
               // Only items whose Traits equal Banner exactly count, and each gives 10% of the
               // matching stats.
-              if (item != null && item.Traits() == ItemTrait.Banner)
+              if (item != null && item.Traits == ItemTrait.Banner)
               {
-                this.sensitivity += item.MaxDamage() * 0.1f;
-                this.BuffSpeed += item.Range() * 0.1f;
-                this.BuffRange += item.Speed() * 0.1f;
-                this.BuffBonus += (long)System.Math.Round((double)(item.MaxStack() * 0.1f));
-                this.AuraBonus += item.Value() * 0.1f;
-                this.BuffRecovery += item.MinDamage() * 0.1f;
+                this.sensitivity += item.MaxDamage * 0.1f;
+                this.BuffSpeed += item.Range * 0.1f;
+                this.BuffRange += item.Speed * 0.1f;
+                this.BuffBonus += (long)System.Math.Round((double)(item.MaxStack * 0.1f));
+                this.AuraBonus += item.Value * 0.1f;
+                this.BuffRecovery += item.MinDamage * 0.1f;
               }
             }
             int pierCount = neighbor.CountItemTrait(ItemTrait.Pier);
@@ -723,7 +724,7 @@ public partial class Building
       {
         return;
       }
-      SlotKind[] order = Presets.Select(this.IsBombardType());
+      PresetKind[] order = Presets.Select(this.IsBombardType());
       int used = this.GetUsedSlots();
       for (int i = 0; i < free; i++)
       {
@@ -741,7 +742,7 @@ public partial class Building
       }
       return 0.001;
   }
-  private double GetWeightedCount(SlotKind kind) {
+  private double GetWeightedCount(StatKind kind) {
       return this.Counts[(int)kind] * this.GetBaseRate();
   }
 }

@@ -95,7 +95,7 @@ public partial class Building
         EnemySpawner dm = GameSession.GetInstance().ActiveLevel;
         // The wait between shots is ten times the spawner's interval, held between 2 and 12
         // seconds. An interval of 0.5 gives 5 s, 0.1 gives 2 s and 2.0 gives 12 s.
-        float telegraphDuration = Microsoft.Xna.Framework.MathHelper.Clamp((float)(dm.GetSpawnInterval() * 10.0), 2.0f, 12.0f);
+        float telegraphDuration = Microsoft.Xna.Framework.MathHelper.Clamp((float)(dm.GetSpawnInterval * 10.0), 2.0f, 12.0f);
         if (MinDistance < telegraphDuration)
             return;
         // The timer resets to zero rather than subtracting the period, so any overshoot is
@@ -418,7 +418,7 @@ public partial class Building
         var spawn = this.GetAnchorPoint();
         var sounds = GameSession.GetInstance().EffectHost;
         var camera = GameSession.GetInstance().Camera2;
-        AudioManager.PlaySoundAt(sounds.Effect10(), .5f, this.Position, camera.Position(), 5000);
+        AudioManager.PlaySoundAt(sounds.Effect10(), .5f, this.Position, camera.Position, 5000);
         GameSession.GetInstance().GetParticleSystem().SpawnExplosionParticles(spawn, 18, tint, 1f);
         GameSession.GetInstance().GetParticleSystem().SpawnUpwardParticles(spawn, 10, tint, 1.5f, 1);
         for (var i = 0; i < waves; i++)

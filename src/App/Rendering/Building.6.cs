@@ -136,8 +136,8 @@ namespace App.Rendering
             {
                 if (this.Emitter() != null)
                 {
-                    Vector2 emitterOffset = new Vector2((currentTileSize - this.Emitter().A()) / 2f, (currentTileSize - this.Emitter().a()) / 2f);
-                    this.Emitter().A(spriteBatch, this.Position + emitterOffset, false, emitterScale, colour, 1f);
+                    Vector2 emitterOffset = new Vector2((currentTileSize - this.Emitter().FrameWidth) / 2f, (currentTileSize - this.Emitter().FrameHeight) / 2f);
+                    this.Emitter().Draw(spriteBatch, this.Position + emitterOffset, false, emitterScale, colour, 1f);
                 }
                 else if (IsoGrid.IsometricEnabled && this.Kind == StringTable.fC())
                 {
@@ -310,7 +310,7 @@ namespace App.Rendering
                 bool cached = false;
                 bool changed = false;
 
-                if (this.ActiveArena == ArenaMode.Glow)
+                if (this.ActiveArena == LinkType.Regen)
                 {
                     title = StringTable.aho();
                     int glowAmount = (int)Math.Round((double)this.Link.Glow, MidpointRounding.AwayFromZero);
@@ -322,7 +322,7 @@ namespace App.Rendering
                     value = RangeStat.Text;
                     cached = true;
                 }
-                else if (this.ActiveArena == ArenaMode.LinkCount)
+                else if (this.ActiveArena == LinkType.Health)
                 {
                     title = StringTable.ahP();
                     long linkCount = this.Link.LinkCount;
@@ -334,7 +334,7 @@ namespace App.Rendering
                     value = RangeStat.Text;
                     cached = true;
                 }
-                else if (this.ActiveArena == ArenaMode.Jump)
+                else if (this.ActiveArena == LinkType.Speed)
                 {
                     title = StringTable.ahp();
                     float jump = this.Link.Jump;
@@ -367,7 +367,7 @@ namespace App.Rendering
         private void BeginShaded(SpriteBatch spriteBatch, Effect effect)
         {
             Vector2 spriteSize = this.Emitter() != null
-                ? new Vector2((float)this.Emitter().A(), (float)this.Emitter().a())
+                ? new Vector2((float)this.Emitter().FrameWidth, (float)this.Emitter().FrameHeight)
                 : new Vector2(this.Sprite.Width, this.Sprite.Height);
             effect.Parameters[StringTable.C()]?.SetValue(spriteSize);
             // Immediate mode lets the parameters set before this call and the pass applied next

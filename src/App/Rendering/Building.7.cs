@@ -229,10 +229,10 @@ namespace App.Rendering
             multiplier = Math.Max(1f, multiplier);
             SetCooldown(multiplier);
             // Casts truncate. For example, MaxHealth 150 at 1.45 gives 217, not 217.5.
-            MaxHealth = (long)(MaxHealth * multiplier);
-            Health = (long)(Health * multiplier);
-            Experience = (int)(Experience * multiplier);
-            Regen = (long)(Regen * multiplier);
+            MaxHealth((long)(MaxHealth() * multiplier));
+            Health((long)(Health() * multiplier));
+            Experience((int)(Experience() * multiplier));
+            Regen((long)(Regen() * multiplier));
             BaseDamage2 = (int)(BaseDamage2 * multiplier);
             // HealAmount is scaled for this one type only.
             if (Kind == StringTable.ER())
@@ -247,133 +247,133 @@ namespace App.Rendering
         private void SetCooldown(float value) => Threshold = value;
         private void ConfigureSpirit()
         {
-            AttackRange = 1400f;
-            MaxHealth = 1500L;
-            Health = 1500L;
-            Experience = 5L;
-            Regen = 5L;
+            AttackRange(1400f);
+            MaxHealth(1500L);
+            Health(1500L);
+            Experience(5L);
+            Regen(5L);
             Scale = 0.5f;
-            IsHiddenState = true;
+            IsHiddenState(true);
             projectileTexture = GameSession.GetInstance().textures.n();
-            IsSelected = true;
-            PrimaryElement = ElementType.Spirit;
-            Level = 800;
+            IsSelected(true);
+            PrimaryElement(ElementType.Spirit);
+            Level(800);
             HasSpecialAttack = true;
             IsBlocking = true;
         }
         private void ConfigureFire()
         {
-            AttackRange = 1200f;
-            MaxHealth = 50L;
-            Health = 50L;
-            Experience = 0L;
-            Regen = 165L;
+            AttackRange(1200f);
+            MaxHealth(50L);
+            Health(50L);
+            Experience(0L);
+            Regen(165L);
             Scale = 3f;
-            IsHiddenState = false;
+            IsHiddenState(false);
             projectileTexture = GameSession.GetInstance().textures.aU();
-            IsSelected = true;
-            PrimaryElement = ElementType.Fire;
-            Speed = 0f;
+            IsSelected(true);
+            PrimaryElement(ElementType.Fire);
+            Speed(0f);
             HasSpecialAttack = true;
-            Level = 5000;
+            Level(5000);
             IsBlocking = true;
         }
         private void ConfigureEthereal()
         {
-            AttackRange = 1400f;
-            MaxHealth = 50L;
-            Health = 50L;
-            Experience = 0L;
-            Regen = 5L;
+            AttackRange(1400f);
+            MaxHealth(50L);
+            Health(50L);
+            Experience(0L);
+            Regen(5L);
             Scale = 1f;
-            IsHiddenState = true;
+            IsHiddenState(true);
             projectileTexture = GameSession.GetInstance().textures.n();
-            IsSelected = true;
-            PrimaryElement = ElementType.Ethereal;
-            Level = 5000;
+            IsSelected(true);
+            PrimaryElement(ElementType.Ethereal);
+            Level(5000);
             HasSpecialAttack = true;
             IsBlocking = false;
         }
         private void ConfigureEnergy()
         {
-            AttackRange = 1100f;
-            MaxHealth = 100L;
-            Health = 100L;
-            Experience = 0L;
-            Regen = 6L;
+            AttackRange(1100f);
+            MaxHealth(100L);
+            Health(100L);
+            Experience(0L);
+            Regen(6L);
             Scale = 1f;
-            IsHiddenState = true;
+            IsHiddenState(true);
             projectileTexture = GameSession.GetInstance().textures.n();
-            IsSelected = false;
-            PrimaryElement = ElementType.Energy;
-            Level = 500;
+            IsSelected(false);
+            PrimaryElement(ElementType.Energy);
+            Level(500);
             HasSpecialAttack = true;
             IsBlocking = true;
         }
         private void ConfigureHeavyEnergy()
         {
-            AttackRange = 1800f;
-            MaxHealth = 150L;
-            Health = 150L;
-            Experience = 5L;
-            Regen = 200L;
+            AttackRange(1800f);
+            MaxHealth(150L);
+            Health(150L);
+            Experience(5L);
+            Regen(200L);
             Scale = 20f;
-            IsHiddenState = true;
+            IsHiddenState(true);
             projectileTexture = GameSession.GetInstance().textures.A();
-            IsSelected = true;
-            DetectRange = 500f;
-            PrimaryElement = ElementType.Energy;
-            Level = 7500;
+            IsSelected(true);
+            DetectRange(500f);
+            PrimaryElement(ElementType.Energy);
+            Level(7500);
             HasSpecialAttack = true;
             IsBlocking = true;
         }
         private void ConfigureBlood()
         {
-            AttackRange = 1200f;
-            MaxHealth = 60L;
-            Health = 60L;
-            Experience = 0L;
-            Regen = 2L;
+            AttackRange(1200f);
+            MaxHealth(60L);
+            Health(60L);
+            Experience(0L);
+            Regen(2L);
             Scale = 1f;
-            IsHiddenState = true;
+            IsHiddenState(true);
             projectileTexture = GameSession.GetInstance().textures.aU();
-            IsSelected = false;
-            PrimaryElement = ElementType.Blood;
-            Level = 500;
+            IsSelected(false);
+            PrimaryElement(ElementType.Blood);
+            Level(500);
             HasSpecialAttack = true;
             IsBlocking = true;
         }
         private void ConfigureEtherealBurst()
         {
-            AttackRange = 1000f;
-            MaxHealth = 80L;
-            Health = 80L;
-            Experience = 0L;
-            Regen = 105L;
+            AttackRange(1000f);
+            MaxHealth(80L);
+            Health(80L);
+            Experience(0L);
+            Regen(105L);
             Scale = 1.2f;
-            IsHiddenState = true;
+            IsHiddenState(true);
             projectileTexture = GameSession.GetInstance().textures.n();
-            IsSelected = false;
-            PrimaryElement = ElementType.Ethereal;
-            Level = 5000;
+            IsSelected(false);
+            PrimaryElement(ElementType.Ethereal);
+            Level(5000);
             HasSpecialAttack = true;
             IsBlocking = true;
-            BaseDamage = 100;
+            BaseDamage(100);
             BasePower = 2;
         }
         private void ConfigureEmber()
         {
-            AttackRange = 1400f;
-            MaxHealth = 70L;
-            Health = 70L;
-            Experience = 0L;
-            Regen = 110L;
+            AttackRange(1400f);
+            MaxHealth(70L);
+            Health(70L);
+            Experience(0L);
+            Regen(110L);
             Scale = 1.5f;
-            IsHiddenState = true;
+            IsHiddenState(true);
             projectileTexture = GameSession.GetInstance().textures.A();
-            IsSelected = false;
-            PrimaryElement = ElementType.Fire;
-            Level = 500;
+            IsSelected(false);
+            PrimaryElement(ElementType.Fire);
+            Level(500);
             HasSpecialAttack = true;
             IsBlocking = false;
         }
@@ -437,34 +437,34 @@ namespace App.Rendering
         }
         private void ConfigureNeutral()
         {
-            AttackRange = 2000f;
-            MaxHealth = 150L;
-            Health = 150L;
-            Experience = 0L;
-            Regen = 5L;
+            AttackRange(2000f);
+            MaxHealth(150L);
+            Health(150L);
+            Experience(0L);
+            Regen(5L);
             Scale = 1.5f;
-            IsHiddenState = true;
+            IsHiddenState(true);
             projectileTexture = GameSession.GetInstance().textures.A();
-            IsSelected = false;
-            PrimaryElement = ElementType.None;
-            Level = 150;
+            IsSelected(false);
+            PrimaryElement(ElementType.None);
+            Level(150);
             HasSpecialAttack = true;
             IsBlocking = true;
         }
         private void ConfigureNeutralBoost()
         {
-            AttackRange = 1200f;
-            MaxHealth = 750L;
-            Health = 750L;
-            Experience = 5L;
-            Regen = 10L;
+            AttackRange(1200f);
+            MaxHealth(750L);
+            Health(750L);
+            Experience(5L);
+            Regen(10L);
             Scale = 1.2f;
-            IsHiddenState = true;
+            IsHiddenState(true);
             projectileTexture = GameSession.GetInstance().textures.A();
-            IsSelected = true;
-            DetectRange = 300f;
-            PrimaryElement = ElementType.None;
-            Level = 100;
+            IsSelected(true);
+            DetectRange(300f);
+            PrimaryElement(ElementType.None);
+            Level(100);
             HasSpecialAttack = false;
             IsBlocking = true;
             Scale2 = 1.5f;
@@ -474,16 +474,16 @@ namespace App.Rendering
         /// </summary>
         private void ConfigureInert()
         {
-            AttackRange = 0f;
-            MaxHealth = 2000L;
-            Health = 2000L;
-            Experience = 10L;
-            Regen = 0L;
+            AttackRange(0f);
+            MaxHealth(2000L);
+            Health(2000L);
+            Experience(10L);
+            Regen(0L);
             Scale = 999f;
-            IsHiddenState = false;
-            IsSelected = false;
-            PrimaryElement = ElementType.None;
-            Level = 100;
+            IsHiddenState(false);
+            IsSelected(false);
+            PrimaryElement(ElementType.None);
+            Level(100);
             HasSpecialAttack = false;
         }
         /// <summary>

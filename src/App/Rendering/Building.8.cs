@@ -888,7 +888,7 @@ namespace App.Rendering
 				}
 				// Indexes the texture array by the item's Quantity(), so each possible quantity
 				// needs an entry.
-				Texture2D tex = GameSession.GetInstance().textures.bX()[element.Quantity()];
+				Texture2D tex = GameSession.GetInstance().textures.bX()[element.Quantity];
 				LootBeacon item = new LootBeacon(element, this.Position, tex);
 				GameSession.GetInstance().Rewards.Add(item);
 				return;

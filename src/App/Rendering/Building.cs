@@ -6,6 +6,7 @@ using Effects2;
 using Items;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
+using ItemDefinition = Items.ItemDefinition;
 
 #nullable disable
 namespace App.Rendering
@@ -108,7 +109,7 @@ namespace App.Rendering
     public Building Link;
     private float shrink;
     private float Multiplier = 1f;
-    public Menus.g ActiveArena;
+    public LinkType ActiveArena;
     public float AuraScaling;
     private float GoldTimer;
     private float HealTimer;
@@ -328,7 +329,7 @@ namespace App.Rendering
     /// Saturated through ToSafeLong. For example, health 100, no shield, earth 0.5, BuffSpeed 0,
     /// multiplier 1, rate scale 1 and BuffHealing 0 give 150.
     /// </summary>
-    public long ComputeSurvivability() => ToSafeLong((double) this.EffectiveHealth() * (1.0 + (double) this.Stats().EarthLevel() + this.BuffSpeed)
+    public long ComputeSurvivability() => ToSafeLong((double) this.EffectiveHealth() * (1.0 + (double) this.Stats().EarthLevel + this.BuffSpeed)
                   * this.GetMultiplier(StringTable.EN()) * (double) this.GetRateScale() + (double) this.BuffHealing);
 
     public int ArmorValue() => this.armorValue;
@@ -381,8 +382,8 @@ namespace App.Rendering
       {
         // Keeps only items with a model, in item order, with duplicate tooltips collapsed to the
         // first.
-        if (item != null && item.HasModel() && !string.IsNullOrEmpty(item.Tooltip()) && !list.Contains(item.Tooltip()))
-          list.Add(item.Tooltip());
+        if (item != null && item.HasModel && !string.IsNullOrEmpty(item.Tooltip) && !list.Contains(item.Tooltip))
+          list.Add(item.Tooltip);
       }
       return list;
     }
@@ -396,8 +397,8 @@ namespace App.Rendering
         return 5f;
       foreach (ItemDefinition item in this.Effects2)
       {
-        if (item != null && item.HasModel() && item.Tooltip() == name)
-          return item.Radius();
+        if (item != null && item.HasModel && item.Tooltip == name)
+          return item.Radius;
       }
       return 5f;
     }
@@ -573,7 +574,7 @@ namespace App.Rendering
 
     public float ComputeDamage()
     {
-      float damage = this.AttackRange() * (1f + this.Stats().LightningLevel()) * GameSession.GetInstance().GetWeakenModifier(this.Group) * GameSession.GetInstance().GetBoostMultiplier() * this.GetEmpowerMultiplier();
+      float damage = this.AttackRange() * (1f + this.Stats().LightningLevel) * GameSession.GetInstance().GetWeakenModifier(this.Group) * GameSession.GetInstance().GetBoostMultiplier() * this.GetEmpowerMultiplier();
       // While a burst window is open, the larger of the normal figure and the burst amount is
       // used.
       return (double) this.cooldownLeft > 0.0 ? Math.Max(damage, this.burstDamage) : damage;
@@ -602,11 +603,11 @@ namespace App.Rendering
     /// </summary>
     public void ScheduleBurstTo(Vector2 point) => this.ApplyBurst(Vector2.Distance(this.GetCenter2(), point) + 300f);
 
-    public float GetTotalSpeed() => this.Speed() + this.Stats().PoisonResist();
+    public float GetTotalSpeed() => this.Speed() + this.Stats().PoisonResist;
 
     public float ComputeOutgoingDamage()
     {
-      float damage = this.Power * (1f + this.Stats().BloodLevel());
+      float damage = this.Power * (1f + this.Stats().BloodLevel);
       if (this.HasElement(EvvaBex.ElementType.Ethereal) && SpellKeys.HasSkill(this, StringTable.aHV()))
         damage *= 1f + (float) (this.Streak / 10) * 0.01f;
       return damage;
@@ -626,15 +627,15 @@ namespace App.Rendering
     /// Earth level is applied again on top of survivability. With earth 0.5, survivability 150
     /// gives 225.
     /// </summary>
-    public long GetMaxTotalHealth() => (long) ((double) this.ComputeSurvivability() * (1.0 + (double) this.Stats().EarthLevel()));
+    public long GetMaxTotalHealth() => (long) ((double) this.ComputeSurvivability() * (1.0 + (double) this.Stats().EarthLevel));
 
-    public float GetStatSpeed() => this.Stats().SpiritLevel();
+    public float GetStatSpeed() => this.Stats().SpiritLevel;
 
-    public float GetStatPower() => this.Stats().RadiationLevel();
+    public float GetStatPower() => this.Stats().RadiationLevel;
 
-    public float GetStatDefense() => this.Stats().EtherealLevel();
+    public float GetStatDefense() => this.Stats().EtherealLevel;
 
-    public float GetStatRange() => this.Stats().EnergyLevel();
+    public float GetStatRange() => this.Stats().EnergyLevel;
 
     public float GetHitRadius() => 0.5f + this.GetStatRange();
 

@@ -104,8 +104,8 @@ namespace App.Rendering
 
             Effect ??= new BasicEffect(gd) { VertexColorEnabled = true, LightingEnabled = false, TextureEnabled = false };
             Effect.World = Matrix.Identity;
-            Effect.View = OrbitCamera.View();
-            Effect.Projection = OrbitCamera.ShadowProjection();
+            Effect.View = OrbitCamera.View;
+            Effect.Projection = OrbitCamera.ShadowProjection;
             // Depth is tested but not written, so world geometry still hides beams while
             // overlapping translucent quads never block each other.
             gd.DepthStencilState = DepthStencilState.DepthRead; // always-on-top beams would hide the game

@@ -113,14 +113,14 @@ namespace App.Rendering
             this.Position += this.direction * num3;
             try
             {
-                GameSession.GetInstance().Particles().SpawnExplosionParticles(this.Position, 2, this.color, 0.3f);
+                GameSession.GetInstance().GetParticleSystem().SpawnExplosionParticles(this.Position, 2, this.color, 0.3f);
             }
             catch { }
         }
 
         private void UpdateSeeker(float deltaTime)
         {
-            if (this.lifetime <= 0f || !this.seekerTarget.IsAlive())
+            if (this.lifetime <= 0f || !this.seekerTarget.IsAlive)
             {
                 this.done = true;
                 return;
@@ -131,7 +131,7 @@ namespace App.Rendering
             float num2 = vector.Length();
 
             // Rise toward the target's height as the bolt closes in
-            this.height = this.seekerTarget.VisualTop() * MathHelper.Clamp(1f - num2 / this.startDistance, 0f, 1f);
+            this.height = this.seekerTarget.VisualTop * MathHelper.Clamp(1f - num2 / this.startDistance, 0f, 1f);
 
             float step = this.speed * deltaTime;
             if (num2 <= step)
@@ -139,7 +139,7 @@ namespace App.Rendering
                 this.Position = targetPosition;
                 // The burst appears at the target's full visual height, whatever the last blended
                 // value was.
-                this.height = this.seekerTarget.VisualTop();
+                this.height = this.seekerTarget.VisualTop;
                 this.HitSeeker();
                 return;
             }
@@ -149,7 +149,7 @@ namespace App.Rendering
             this.Position += this.direction * step;
             try
             {
-                GameSession.GetInstance().Particles().SpawnExplosionParticles(Projectile.RaiseByHeight(this.Position, this.height), 2, this.color, 0.3f);
+                GameSession.GetInstance().GetParticleSystem().SpawnExplosionParticles(Projectile.RaiseByHeight(this.Position, this.height), 2, this.color, 0.3f);
             }
             catch { }
         }
@@ -160,7 +160,7 @@ namespace App.Rendering
             // ends the bolt.
             this.done = true;
 
-            if (this.seekerTarget == null || !this.seekerTarget.IsAlive())
+            if (this.seekerTarget == null || !this.seekerTarget.IsAlive)
             return;
 
             var network = GameSession.GetInstance()?.Network;
@@ -173,7 +173,7 @@ namespace App.Rendering
 
             try
             {
-                GameSession.GetInstance().Particles().SpawnExplosionParticles(Projectile.RaiseByHeight(this.Position, this.height), 12, this.color, 0.9f);
+                GameSession.GetInstance().GetParticleSystem().SpawnExplosionParticles(Projectile.RaiseByHeight(this.Position, this.height), 12, this.color, 0.9f);
             }
             catch { }
         }
@@ -200,7 +200,7 @@ namespace App.Rendering
 
             try
             {
-                GameSession.GetInstance().Particles().SpawnExplosionParticles(this.Position, 12, this.color, 0.9f);
+                GameSession.GetInstance().GetParticleSystem().SpawnExplosionParticles(this.Position, 12, this.color, 0.9f);
             }
             catch { }
         }

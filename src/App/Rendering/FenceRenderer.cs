@@ -58,7 +58,7 @@ namespace App.Rendering
 		{
 			EnsureRegions();
 			GameSession session = GameSession.GetInstance();
-			if (((session != null) ? session.hja : null) == null)
+			if (((session != null) ? session.Grid : null) == null)
 			{
 				return;
 			}
@@ -66,7 +66,7 @@ namespace App.Rendering
 			// edge is 1 - exp(-7.5 * delta): about 0.12 at 1/60 s and about 0.53 at the 0.1 cap.
 			float delta = MathHelper.Clamp(time - lastSparkTime, 0f, 0.1f);
 			lastSparkTime = time;
-			int tileSize = session.hja.B();
+			int tileSize = session.Grid.B();
 			foreach (FenceRegion region in regions)
 			{
 				foreach (Point cell in region.cells)
@@ -107,19 +107,19 @@ namespace App.Rendering
 						float baseHeight = world.GetTileHeight(cell.X, cell.Y);
 						// The box is padded 12 units sideways and 110 units up so edges whose glow
 						// and sparks rise above the ground still count as visible.
-						if (OrbitCamera.Frustum().Contains(new BoundingBox(new Vector3(Math.Min(start.X, end.X) - 12f, baseHeight, Math.Min(start.Y, end.Y) - 12f), new Vector3(Math.Max(start.X, end.X) + 12f, baseHeight + 110f, Math.Max(start.Y, end.Y) + 12f))) == ContainmentType.Disjoint)
+						if (OrbitCamera.Frustum.Contains(new BoundingBox(new Vector3(Math.Min(start.X, end.X) - 12f, baseHeight, Math.Min(start.Y, end.Y) - 12f), new Vector3(Math.Max(start.X, end.X) + 12f, baseHeight + 110f, Math.Max(start.Y, end.Y) + 12f))) == ContainmentType.Disjoint)
 						{
 							continue;
 						}
 						DebugRenderer.AddBeam(start, end, baseHeight, region.isHot, time);
 						// A spark spawns only when the roll falls below the frame-rate-independent
 						// chance above.
-						if (!session.I() && session.d() != null && !(session.hhk.NextDouble() >= 1f - MathF.Exp(-7.5f * delta)))
+						if (!session.I() && session.GetParticleSystem() != null && !(session.random.NextDouble() >= 1f - MathF.Exp(-7.5f * delta)))
 						{
-							Vector2 position = Vector2.Lerp(start, end, (float)session.hhk.NextDouble());
-							double roll = session.hhk.NextDouble();
+							Vector2 position = Vector2.Lerp(start, end, (float)session.random.NextDouble());
+							double roll = session.random.NextDouble();
 							Color tint = (roll < 0.15) ? Color.White : (region.isHot ? ((roll < 0.6) ? new Color(255, 170, 150) : new Color(255, 110, 90)) : ((roll < 0.6) ? new Color(180, 245, 255) : new Color(120, 210, 255)));
-							session.d().Spawn3D(new Vector3(position.X, baseHeight + 83f, position.Y), new Vector3(((float)session.hhk.NextDouble() - 0.5f) * 25f, 110f + (float)session.hhk.NextDouble() * 110f, 0f), 0.9f + (float)session.hhk.NextDouble() * 0.9f, tint, 3f + (float)session.hhk.NextDouble() * 3f, useAddForRedDust: true);
+							session.GetParticleSystem().Spawn3D(new Vector3(position.X, baseHeight + 83f, position.Y), new Vector3(((float)session.random.NextDouble() - 0.5f) * 25f, 110f + (float)session.random.NextDouble() * 110f, 0f), 0.9f + (float)session.random.NextDouble() * 0.9f, tint, 3f + (float)session.random.NextDouble() * 3f, useAddForRedDust: true);
 						}
 					}
 				}
@@ -128,7 +128,7 @@ namespace App.Rendering
 
 		private static bool IsValidTile(GameSession session, int x, int y)
 		{
-			TileKind[,] tiles = session.hja?.kam;
+			TileKind[,] tiles = session.Grid?.kam;
 			if (tiles == null)
 			{
 				// With no tile array every cell is accepted. Outside its bounds, or on any kind
@@ -166,7 +166,7 @@ namespace App.Rendering
 					spriteBatch.Draw(pixel, position, null, layerColor * alpha, angle, lineOrigin, new Vector2(length, layerThickness), SpriteEffects.None, 0f);
 				}
 				GameSession session = GameSession.GetInstance();
-				float seconds = (float)((session != null) ? session.D().TotalSeconds : 0.0);
+				float seconds = (float)((session != null) ? session.GetElapsedTime().TotalSeconds : 0.0);
 				// The sweep band moves between the base and the top at 2 rad/s.
 				float sweep = 0.5f + 0.5f * (float)Math.Sin(seconds * 2.0);
 				float sweepOffset = -EdgeHeight * sweep;
@@ -263,7 +263,7 @@ namespace App.Rendering
 		{
 			if (building != null)
 			{
-				return building.p();
+				return building.CanAct();
 			}
 			return false;
 		}
@@ -309,15 +309,15 @@ namespace App.Rendering
 				}
 				if (building != null)
 				{
-					if (entry.wasLit != building.W())
+					if (entry.wasLit != building.HasHealth())
 					{
 						return false;
 					}
-					if (entry.wasActive != building.p())
+					if (entry.wasActive != building.CanAct())
 					{
 						return false;
 					}
-					if (entry.level != building.lqo)
+					if (entry.level != building.Group)
 					{
 						return false;
 					}
@@ -338,9 +338,9 @@ namespace App.Rendering
 					{
 						Cell = pair.Key,
 						Tile = building,
-						wasLit = (building != null && building.W()),
-						wasActive = (building != null && building.p()),
-						level = ((building != null) ? building.lqo : 0)
+						wasLit = (building != null && building.HasHealth()),
+						wasActive = (building != null && building.CanAct()),
+						level = ((building != null) ? building.Group : 0)
 					});
 				}
 			}
@@ -354,7 +354,7 @@ namespace App.Rendering
 			{
 				return;
 			}
-			double totalSeconds = session.D().TotalSeconds;
+			double totalSeconds = session.GetElapsedTime().TotalSeconds;
 			// Regions are checked at most once per distinct session time. lastFrameTime starts as
 			// NaN, which never compares equal, so the first call always proceeds.
 			if (totalSeconds == lastFrameTime)
@@ -362,7 +362,7 @@ namespace App.Rendering
 				return;
 			}
 			lastFrameTime = totalSeconds;
-			Dictionary<Point, Building> buildings = session.hmr;
+			Dictionary<Point, Building> buildings = session.BuildingsByCell;
 			// The rebuild happens before the snapshot is taken, so the snapshot reflects the same
 			// state the regions were built from.
 			if (!IsSnapshotCurrent(buildings))
@@ -414,7 +414,7 @@ namespace App.Rendering
 			queue.Clear();
 			foreach (KeyValuePair<Point, Building> pair in buildings)
 			{
-				if (seen.Contains(pair.Key) || pair.Value == null || !pair.Value.W())
+				if (seen.Contains(pair.Key) || pair.Value == null || !pair.Value.HasHealth())
 				{
 					continue;
 				}
@@ -428,7 +428,7 @@ namespace App.Rendering
 					Point point = queue.Dequeue();
 					// A start cell is always valid here, but this re-check keeps the loop correct
 					// for any queued point.
-					if (!buildings.TryGetValue(point, out var building) || building == null || !building.W())
+					if (!buildings.TryGetValue(point, out var building) || building == null || !building.HasHealth())
 					{
 						continue;
 					}
@@ -443,7 +443,7 @@ namespace App.Rendering
 						Point neighbor = new Point(point.X + NeighborDx[i], point.Y + NeighborDy[i]);
 						// Only orthogonal neighbours with the same lqo join a region. Adjacent
 						// buildings at different lqo values form separate fences.
-						if (!seen.Contains(neighbor) && buildings.TryGetValue(neighbor, out var neighborBuilding) && neighborBuilding != null && neighborBuilding.W() && building.lqo == neighborBuilding.lqo)
+						if (!seen.Contains(neighbor) && buildings.TryGetValue(neighbor, out var neighborBuilding) && neighborBuilding != null && neighborBuilding.HasHealth() && building.Group == neighborBuilding.Group)
 						{
 							seen.Add(neighbor);
 							queue.Enqueue(neighbor);
@@ -452,7 +452,7 @@ namespace App.Rendering
 				}
 				foreach (Building tile in region.tiles)
 				{
-					if (AutoBuilder.D(tile.lqo))
+					if (AutoBuilder.D(tile.Group))
 					{
 						region.isHot = true;
 						break;
@@ -494,7 +494,7 @@ namespace App.Rendering
 			// that will actually receive it.
 			for (int i = 0; i < activeTiles.Count; i++)
 			{
-				if (activeTiles[i] != null && activeTiles[i].W())
+				if (activeTiles[i] != null && activeTiles[i].HasHealth())
 				{
 					count++;
 				}
@@ -516,9 +516,9 @@ namespace App.Rendering
 			{
 				foreach (Building tile in activeTiles)
 				{
-					if (tile != null && tile.W())
+					if (tile != null && tile.HasHealth())
 					{
-						tile.A(share, attacker);
+						tile.TakeDamage(share, attacker);
 					}
 				}
 			}
@@ -530,8 +530,8 @@ namespace App.Rendering
 			// applied and damage must still be zeroed.
 			try
 			{
-				Vector2 position = building.ah();
-				FloatingTextManager.Show($"{building.lqp}" + StringTable.ajO(), isActive ? StringTable.ajP() : StringTable.ajo(), position + new Vector2(0f, -50f), Color.Cyan, true, false, null, false, false, 1f, false, 0f);
+				Vector2 position = building.GetCenter();
+				FloatingTextManager.Show($"{building.CurrentIndex}" + StringTable.ajO(), isActive ? StringTable.ajP() : StringTable.ajo(), position + new Vector2(0f, -50f), Color.Cyan, true, false, null, false, false, 1f, false, 0f);
 			}
 			catch
 			{
@@ -569,13 +569,13 @@ namespace App.Rendering
 				return;
 			}
 			GameSession session = GameSession.GetInstance();
-			if (((session != null) ? session.hiv?.A() : null) == null || session.hja == null)
+			if (((session != null) ? session.textures?.A() : null) == null || session.Grid == null)
 			{
 				return;
 			}
-			Texture2D pixel = session.hiv.A();
-			int tileSize = session.hja.B();
-			float seconds = (float)session.D().TotalSeconds;
+			Texture2D pixel = session.textures.A();
+			int tileSize = session.Grid.B();
+			float seconds = (float)session.GetElapsedTime().TotalSeconds;
 			float pulse = 0.65f + 0.35f * (float)Math.Sin(seconds * 5.0);
 			float breath = 0.5f + 0.5f * (float)Math.Sin(seconds * 3.0);
 			Color cold1 = new Color(150, 240, 255) * pulse;
@@ -590,8 +590,8 @@ namespace App.Rendering
 			Color warmSpark = new Color(255, 170, 150);
 			Color warmSparkDeep = new Color(255, 110, 90);
 			Color warmFlash = Color.White;
-			Random random = session.hhk;
-			ParticleSystem particles = session.d();
+			Random random = session.random;
+			ParticleSystem particles = session.GetParticleSystem();
 			bool drawLeading = pass == DrawPass2.Leading || pass == DrawPass2.Both;
 			bool drawTrailing = pass == DrawPass2.Trailing || pass == DrawPass2.Both;
 			foreach (FenceRegion region in regions)
@@ -631,7 +631,7 @@ namespace App.Rendering
 
 			bool IsDrawableTile(int x, int y)
 			{
-				TileKind[,] tiles = session.hja?.kam;
+				TileKind[,] tiles = session.Grid?.kam;
 				if (tiles == null)
 				{
 					return true;
@@ -658,12 +658,12 @@ namespace App.Rendering
 				return;
 			}
 			GameSession session = GameSession.GetInstance();
-			if (((session != null) ? session.hiv?.A() : null) == null || session.hja == null)
+			if (((session != null) ? session.textures?.A() : null) == null || session.Grid == null)
 			{
 				return;
 			}
-			int tileSize = session.hja.B();
-			float seconds = (float)session.D().TotalSeconds;
+			int tileSize = session.Grid.B();
+			float seconds = (float)session.GetElapsedTime().TotalSeconds;
 			float pulse = 0.65f + 0.35f * (float)Math.Sin(seconds * 5.0);
 			float breath = 0.5f + 0.5f * (float)Math.Sin(seconds * 3.0);
 			// These colours are stored in fields because DrawNextSegment runs later and reads
@@ -774,11 +774,11 @@ namespace App.Rendering
 			{
 				if (segment.isHot)
 				{
-					DrawEdge(spriteBatch, pixel, segment.X1, segment.Y1, segment.X2, segment.Y2, hotCore, hotGlow, hotHalo, session.d(), session.hhk, hotSpark, hotSparkDeep, hotFlash, hot: true);
+					DrawEdge(spriteBatch, pixel, segment.X1, segment.Y1, segment.X2, segment.Y2, hotCore, hotGlow, hotHalo, session.GetParticleSystem(), session.random, hotSpark, hotSparkDeep, hotFlash, hot: true);
 				}
 				else
 				{
-					DrawEdge(spriteBatch, pixel, segment.X1, segment.Y1, segment.X2, segment.Y2, coolCore, coolGlow, coolHalo, session.d(), session.hhk, coolSpark, coolSparkDeep, coolFlash);
+					DrawEdge(spriteBatch, pixel, segment.X1, segment.Y1, segment.X2, segment.Y2, coolCore, coolGlow, coolHalo, session.GetParticleSystem(), session.random, coolSpark, coolSparkDeep, coolFlash);
 				}
 			}
 		}

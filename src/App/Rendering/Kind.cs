@@ -10,6 +10,13 @@ namespace App.Rendering
 		Ember,
 		Flash,
 		Ring,
-		Trail
+		Trail,
+		Motes,
+		Bubbles,
+		Snowflakes,
+		Sand,
+		Glints,
+		Default = Spark,
+		Embers = Ember
 	}
 }

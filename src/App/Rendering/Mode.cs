@@ -15,6 +15,24 @@ namespace App.Rendering
 		Nova,
 		Rain,
 		Wave,
-		Summon
+		Summon,
+		HeavyShot,
+		Rapid,
+		Pierce,
+		Range,
+		Haste,
+		Cooldown,
+		Lifetime,
+		PiercingShot,
+		PrisonKey,
+		Potion,
+		Cookie,
+		Journal,
+		DragonKey,
+		DeathNote,
+		Mercury,
+		Metronome,
+		Key,
+		Soul
 	}
 }

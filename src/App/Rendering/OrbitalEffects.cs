@@ -89,7 +89,7 @@ namespace App.Rendering
             }
             if (!monsterCache.TryGetValue(id, out var monster))
             {
-                monster = global::App.Rendering.Building.lzs(id);
+                monster = global::App.Rendering.Building.Create(id);
                 // A null result is cached too, so an unknown id is looked up only once.
                 monsterCache[id] = monster;
             }
@@ -98,14 +98,14 @@ namespace App.Rendering
 
         public static long ComputeOrbitalDamage(global::Items.ItemDefinition item)
         {
-            Building monster = FindMonster(item?.Tags());
+            Building monster = FindMonster(item?.Tags);
             if (monster == null)
             {
                 return 1L;
             }
-            global::Hud.LootTable.LootEntry entry = global::Hud.LootTable.FindEntry(item.Tags());
+            global::Hud.LootTable.LootEntry entry = global::Hud.LootTable.FindEntry(item.Tags);
             // The scale is floored at 0.15 so that a low aF() cannot zero out damage.
-            float scale = Math.Max(0.15f, monster.aF());
+            float scale = Math.Max(0.15f, monster.Scale);
             global::Core.Caster caster = global::Core.GameSession.GetInstance()?.Q();
             if (caster == null)
             {
@@ -123,19 +123,19 @@ namespace App.Rendering
         {
             // The item's MaxDamage and Speed add to a multiplier of 1. For example, 0.5 and 0.2
             // give 1.7 times the orbital damage.
-            return Math.Max(1L, (long)(ComputeOrbitalDamage(item) * (1d + item.MaxDamage() + item.Speed())));
+            return Math.Max(1L, (long)(ComputeOrbitalDamage(item) * (1d + item.MaxDamage + item.Speed)));
         }
 
         public static float GetItemDamageMultiplier(global::Items.ItemDefinition item)
         {
-            Building monster = FindMonster(item?.Tags());
+            Building monster = FindMonster(item?.Tags);
             if (monster == null)
             {
                 return 1f;
             }
             // Dividing by 1 + MinDamage + inventory bonus lowers the multiplier as those grow,
             // with a floor of 0.15.
-            return Math.Max(0.15f, monster.aF() / (1f + item.MinDamage() + GetInventoryBonus()));
+            return Math.Max(0.15f, monster.Scale / (1f + item.MinDamage + GetInventoryBonus()));
         }
 
         public static float GetInventoryBonus()
@@ -157,13 +157,13 @@ namespace App.Rendering
 
         public static float GetCoverage(global::Items.ItemDefinition item)
         {
-            Building monster = FindMonster(item?.Tags());
+            Building monster = FindMonster(item?.Tags);
             if (monster == null)
             {
                 return 0f;
             }
             // Coverage is kept within 0 to 1 whatever aF-side and item values add up to.
-            return MathHelper.Clamp(monster.i() + item.Value(), 0f, 1f);
+            return MathHelper.Clamp(monster.Speed() + item.Value, 0f, 1f);
         }
 
         // Drop all live spirits.
@@ -176,7 +176,7 @@ namespace App.Rendering
         // capped at MaxSpirits.
         public static string BuildInventorySignature()
         {
-            global::Core.Caster caster = global::Core.GameSession.GetInstance().hkj;
+            global::Core.Caster caster = global::Core.GameSession.GetInstance().player;
             if (caster == null)
             {
                 return global::App.Strings.StringTable.t();
@@ -185,7 +185,7 @@ namespace App.Rendering
             int count = 0;
             foreach (global::Items.ItemDefinition item in caster.izd)
             {
-                if (item == null || !item.HasTags() || item.HasTag() || string.IsNullOrEmpty(item.Tags()))
+                if (item == null || !item.HasTags || item.HasTag || string.IsNullOrEmpty(item.Tags))
                 {
                     continue;
                 }
@@ -200,7 +200,7 @@ namespace App.Rendering
                 {
                     builder.Append('|');
                 }
-                builder.Append(item.Tags());
+                builder.Append(item.Tags);
             }
             return builder.ToString();
         }
@@ -239,7 +239,7 @@ namespace App.Rendering
                 halos.Add(new OrbitalHalo
                 {
                     Texture = icon,
-                    Tint = monster != null ? global::Core.ElementSpread.ElementColor(monster.K()) : Color.White,
+                    Tint = monster != null ? global::Core.ElementSpread.ElementColor(monster.PrimaryElement()) : Color.White,
                     Anchor = new Vector2(float.MinValue, float.MinValue),
                     PhaseOffset = (float)random.NextDouble() * 6.2831855f
                 });
@@ -283,7 +283,7 @@ namespace App.Rendering
         {
             global::Core.GameSession session = global::Core.GameSession.GetInstance();
             // Spirits are dropped and the clock is frozen while bR() is false.
-            if (!session.bR())
+            if (!session.HasActiveLayout())
             {
                 if (spirits.Count > 0)
                 {
@@ -292,7 +292,7 @@ namespace App.Rendering
                 return;
             }
             clock += elapsed;
-            global::Core.Caster caster = session.hkj;
+            global::Core.Caster caster = session.player;
             if (caster == null)
             {
                 if (spirits.Count > 0)
@@ -312,7 +312,7 @@ namespace App.Rendering
             }
             foreach (global::Items.ItemDefinition item in caster.izd)
             {
-                if (item == null || !item.HasTags() || item.HasTag())
+                if (item == null || !item.HasTags || item.HasTag)
                 {
                     continue;
                 }
@@ -329,31 +329,31 @@ namespace App.Rendering
                 {
                     continue;
                 }
-                Building monster = global::App.Rendering.Building.lzs(item.Tags());
+                Building monster = global::App.Rendering.Building.Create(item.Tags);
                 if (monster == null)
                 {
                     continue;
                 }
                 // Both flags are set before the spirit is stored, so they are already in place
                 // when its first update runs.
-                monster.lrw = true;
-                monster.lze = true;
+                monster.IsPinned = true;
+                monster.IsCollidable = true;
                 spirits.Add(new OrbitalSpirit
                 {
                     Source = item,
                     Monster = monster,
-                    Offset = monster.ah() - monster.lqz,
+                    Offset = monster.GetCenter() - monster.Position,
                     Position = caster.iyf + new Vector2(random.Next(-60, 61), random.Next(-60, 61)),
                     Phase = (float)random.NextDouble() * 6.2831855f
                 });
-                session.d()?.SpawnGlowingSpiralParticles(caster.iyf, 10, global::Core.ElementSpread.ElementColor(monster.K()), 1f);
+                session.GetParticleSystem()?.SpawnGlowingSpiralParticles(caster.iyf, 10, global::Core.ElementSpread.ElementColor(monster.PrimaryElement()), 1f);
             }
             if (spirits.Count == 0)
             {
                 return;
             }
 
-            global::Effects2.EnemySpawner spawner = session.hjc;
+            global::Effects2.EnemySpawner spawner = session.ActiveLevel;
             bool canCast = !caster.z();
             targets.Clear(); // reused scratch list — avoids a per-frame List allocation
             if (spawner != null)
@@ -414,9 +414,9 @@ namespace App.Rendering
                 // Wake particles, two per 0.06 seconds.
                 if (spirit.Elapsed >= 0.06f)
                 {
-                    ParticleSystem particles = session.d();
-                    System.Random rng = session.hhk;
-                    Color baseColor = global::Core.ElementSpread.ElementColor(spirit.Monster.K());
+                    ParticleSystem particles = session.GetParticleSystem();
+                    System.Random rng = session.random;
+                    Color baseColor = global::Core.ElementSpread.ElementColor(spirit.Monster.PrimaryElement());
                     Color lightColor = Color.Lerp(baseColor, Color.White, 0.6f);
                     Color darkColor = Color.Lerp(baseColor, Color.Black, 0.4f);
                     float bob = 8f * (float)System.Math.Sin((clock * 2.2f) + spirit.Phase);
@@ -455,28 +455,28 @@ namespace App.Rendering
 
                 // This must run before the per-frame update below, so the monster acts from the
                 // spirit's current trail position.
-                spirit.Monster.lqz = spirit.Position - spirit.Offset;
-                spirit.Monster.lxh = HoverHeight;
-                spirit.Monster.b(ComputeCriticalDamage(spirit.Source));
-                spirit.Monster.lzs(GetCoverage(spirit.Source));
-                spirit.Monster.lrx = GetItemDamageMultiplier(spirit.Source);
+                spirit.Monster.Position = spirit.Position - spirit.Offset;
+                spirit.Monster.OrbitRadius = HoverHeight;
+                spirit.Monster.Regen(ComputeCriticalDamage(spirit.Source));
+                spirit.Monster.Speed(GetCoverage(spirit.Source));
+                spirit.Monster.Scale = GetItemDamageMultiplier(spirit.Source);
                 // Rebuilt every frame so the monster always sees the caster's current non-null
                 // equipment.
-                spirit.Monster.lvp.Clear();
+                spirit.Monster.Effects2.Clear();
                 foreach (global::Items.ItemDefinition equipped in caster.izd)
                 {
                     if (equipped != null)
                     {
-                        spirit.Monster.lvp.Add(equipped);
+                        spirit.Monster.Effects2.Add(equipped);
                     }
                 }
-                spirit.Monster.lzs(gameTime, targets, neighborScratch);
+                spirit.Monster.Update(gameTime, targets, neighborScratch);
 
-                if (canCast && spirit.Monster.aJ())
+                if (canCast && spirit.Monster.IsReloaded())
                 {
                     float multiplier = GetItemDamageMultiplier(spirit.Source);
-                    double bonus = 1d + spirit.Source.MaxDamage() + spirit.Source.Speed();
-                    if (spirit.Monster.lrb == global::App.Strings.StringTable.ER())
+                    double bonus = 1d + spirit.Source.MaxDamage + spirit.Source.Speed;
+                    if (spirit.Monster.Kind == global::App.Strings.StringTable.ER())
                     {
                         // Support cast: restore the owner's health.
                         if (caster.D() < caster.c())
@@ -486,12 +486,12 @@ namespace App.Rendering
                             double heal = Math.Max(5d, caster.E() * 0.04 * bonus);
                             long amount = Math.Max(1L, (long)(heal * multiplier));
                             caster.D(amount);
-                            session.d()?.SpawnHealingBoltParticles(spirit.Position, caster.iyf, 5, Color.LimeGreen);
+                            session.GetParticleSystem()?.SpawnHealingBoltParticles(spirit.Position, caster.iyf, 5, Color.LimeGreen);
                             spirit.Cooldown = 0.15f;
                         }
-                        spirit.Monster.aM();
+                        spirit.Monster.ResetReload();
                     }
-                    else if (spirit.Monster.lrb == global::App.Strings.StringTable.jC())
+                    else if (spirit.Monster.Kind == global::App.Strings.StringTable.jC())
                     {
                         // Support cast: restore the owner's other pool.
                         double restore = Math.Max(5d, caster.E() * 0.04 * bonus);
@@ -501,10 +501,10 @@ namespace App.Rendering
                         long cap = Math.Max(1L, (long)(caster.E() * 3d * bonus));
                         if (caster.A(amount, cap))
                         {
-                            session.d()?.SpawnHealingBoltParticles(spirit.Position, caster.iyf, 4, new Color(150, 210, 255));
+                            session.GetParticleSystem()?.SpawnHealingBoltParticles(spirit.Position, caster.iyf, 4, new Color(150, 210, 255));
                             spirit.Cooldown = 0.15f;
                         }
-                        spirit.Monster.aM();
+                        spirit.Monster.ResetReload();
                     }
                     else
                     {
@@ -513,7 +513,7 @@ namespace App.Rendering
                         // The search starts at J(), so only enemies strictly closer than that
                         // range can be chosen. With no such enemy, nothing is cast and the
                         // cooldown is not set.
-                        float nearestDistance = spirit.Monster.J();
+                        float nearestDistance = spirit.Monster.AttackRange();
                         for (int candidate = 0; candidate < targets.Count; candidate++)
                         {
                             float distance = Vector2.Distance(targets[candidate].kfg, spirit.Position);
@@ -527,15 +527,15 @@ namespace App.Rendering
                         {
                             // The charge is read before the cast call and then passed to A
                             // afterwards.
-                            int charge = spirit.Monster.am();
-                            spirit.Monster.lzs(nearest, targets);
-                            spirit.Monster.A(charge, HoverHeight);
-                            if (spirit.Monster.aJ())
+                            int charge = spirit.Monster.GetProjectileCount();
+                            spirit.Monster.AttackEnemies(nearest, targets);
+                            spirit.Monster.ChargeProjectiles(charge, HoverHeight);
+                            if (spirit.Monster.IsReloaded())
                             {
-                                spirit.Monster.aM();
+                                spirit.Monster.ResetReload();
                             }
-                            Color color = global::Core.ElementSpread.ElementColor(spirit.Monster.K());
-                            session.d()?.SpawnGlowingExplosionParticles(spirit.Monster.ah(), 3, color, 0.5f);
+                            Color color = global::Core.ElementSpread.ElementColor(spirit.Monster.PrimaryElement());
+                            session.GetParticleSystem()?.SpawnGlowingExplosionParticles(spirit.Monster.GetCenter(), 3, color, 0.5f);
                             spirit.Cooldown = 0.15f;
                         }
                     }
@@ -563,7 +563,7 @@ namespace App.Rendering
             {
                 return;
             }
-            Texture2D glow = global::Core.GameSession.GetInstance().hiv?.O();
+            Texture2D glow = global::Core.GameSession.GetInstance().textures?.O();
             if (glow == null)
             {
                 return;
@@ -596,7 +596,7 @@ namespace App.Rendering
             {
                 return;
             }
-            Texture2D glow = global::Core.GameSession.GetInstance().hiv?.O();
+            Texture2D glow = global::Core.GameSession.GetInstance().textures?.O();
             if (halosActive)
             {
                 foreach (OrbitalHalo halo in halos)
@@ -623,7 +623,7 @@ namespace App.Rendering
                 Vector2 screen = ToScreen(spirit.Position);
                 float bob = 8f * (float)System.Math.Sin((clock * 2.2f) + spirit.Phase);
                 Vector2 center = screen + new Vector2(0f, -74f - bob);
-                Color tint = global::Core.ElementSpread.ElementColor(spirit.Monster.K());
+                Color tint = global::Core.ElementSpread.ElementColor(spirit.Monster.PrimaryElement());
                 if (glow != null)
                 {
                     // The flash fades from 1 to 0 over the 0.15 second cooldown, so the outer glow
@@ -635,9 +635,9 @@ namespace App.Rendering
                     spriteBatch.Draw(glow, new Rectangle((int)center.X - inner / 2, (int)center.Y - inner / 2, inner, inner),
                         Color.Lerp(tint, Color.White, 0.3f) * (0.06f + (0.08f * flash)));
                 }
-                if (spirit.Source.Icon() != null)
+                if (spirit.Source.Icon != null)
                 {
-                    Texture2D icon = GetFadedTexture(spirit.Source.Icon()) ?? spirit.Source.Icon();
+                    Texture2D icon = GetFadedTexture(spirit.Source.Icon) ?? spirit.Source.Icon;
                     spriteBatch.Draw(icon, new Rectangle((int)center.X - 32, (int)center.Y - 32, 64, 64), Color.White);
                 }
             }
@@ -645,7 +645,7 @@ namespace App.Rendering
             // icon.
             foreach (OrbitalSpirit spirit in spirits)
             {
-                spirit.Monster.C(spriteBatch);
+                spirit.Monster.Draw(spriteBatch);
             }
         }
 
@@ -664,7 +664,7 @@ namespace App.Rendering
             }
             foreach (OrbitalSpirit spirit in spirits)
             {
-                Color tint = global::Core.ElementSpread.ElementColor(spirit.Monster.K());
+                Color tint = global::Core.ElementSpread.ElementColor(spirit.Monster.PrimaryElement());
                 float flash = spirit.Cooldown > 0f ? spirit.Cooldown / 0.15f : 0f;
                 float pulse = 0.85f + (0.15f * (float)System.Math.Sin((clock * 9f) + (spirit.Phase * 3f)));
                 // A fresh cast widens the light radius from 300 up to 460 before the pulse is

@@ -65,7 +65,7 @@ namespace App.Rendering
             var gm = GameSession.GetInstance();
             // Particles are updated and spawned only while the canvas reports IsTrialOfDestiny and
             // a local player exists.
-            if (gm == null || gm.CanvasMan == null || !gm.CanvasMan.IsTrialOfDestiny)
+            if (gm == null || gm.Grid == null || !gm.Grid.IsTrialOfDestiny)
                 return;
             if (gm.YourPlayer == null)
                 return;
@@ -136,7 +136,7 @@ namespace App.Rendering
                 Point tilePos = IsoGrid.WorldToTile(x, y);
                 // A negative value means there is no kind for that cell; the slot is dropped and
                 // not retried, so fewer than the burst may appear.
-                int ltCfid = gm.CanvasMan.GetLootTokenCfidAt(tilePos.X, tilePos.Y);
+                int ltCfid = gm.Grid.GetLootTokenCfidAt(tilePos.X, tilePos.Y);
                 if (ltCfid < 0) continue;
 
                 _particles.Add(CreateParticle(ltCfid, new Vector2(x, y)));
@@ -227,6 +227,49 @@ namespace App.Rendering
                     Rectangle r = new Rectangle((int)(p.Position.X - s / 2f), (int)(p.Position.Y - s / 2f), s, s);
                     sb.Draw(tex, r, c);
                 }
+            }
+        }
+
+        /// <summary>
+        /// The building that carries the ember glow, or null when none does. While it is null the
+        /// two draws below do nothing.
+        /// </summary>
+        private static Building target;
+
+        public static Building Target() => target;
+
+        /// <summary>
+        /// Embers rising over the target building in the world pass.
+        /// </summary>
+        public static void DrawTarget(SpriteBatch sb)
+        {
+            if (target == null || !target.HasHealth()) return;
+            Vector2 center = target.GetCenter();
+            DrawEmbers(sb, new Rectangle((int)center.X - 40, (int)center.Y - 80, 80, 80));
+        }
+
+        /// <summary>
+        /// The same embers over a portrait, inside the rectangle the sprite was drawn to.
+        /// </summary>
+        public static void DrawInRect(SpriteBatch sb, Rectangle rect)
+        {
+            if (target == null) return;
+            DrawEmbers(sb, rect);
+        }
+
+        private static void DrawEmbers(SpriteBatch sb, Rectangle area)
+        {
+            Texture2D tex = GameSession.GetInstance()?.WhitePixel?.GetCrispTexture();
+            if (tex == null || area.Width <= 0 || area.Height <= 0) return;
+            float time = (float)GameSession.GetInstance().GetElapsedTime().TotalSeconds;
+            // Twelve embers loop upward through the area, each on its own phase, fading as they rise.
+            for (int i = 0; i < 12; i++)
+            {
+                float rise = (time * 0.6f + i * 0.083f) % 1f;
+                float x = area.X + area.Width * (0.5f + 0.4f * (float)Math.Sin(i * 2.3f + time * 1.5f));
+                float y = area.Bottom - rise * area.Height;
+                int size = 2 + i % 3;
+                sb.Draw(tex, new Rectangle((int)x, (int)y, size, size), Color.Lerp(Color.Orange, Color.OrangeRed, i / 12f) * (1f - rise));
             }
         }
 

@@ -289,10 +289,10 @@ internal static class CreatureRenderer
             return;
         }
         context.TileSize = context.Grid.TileSize();
-        context.View = OrbitCamera.View();
+        context.View = OrbitCamera.View;
         // ShadowProjection is used as the projection for the model draws.
-        context.Projection = OrbitCamera.ShadowProjection();
-        BoundingFrustum frustum = OrbitCamera.Frustum();
+        context.Projection = OrbitCamera.ShadowProjection;
+        BoundingFrustum frustum = OrbitCamera.Frustum;
         context.Device.SamplerStates[0] = SamplerState.PointWrap;
         context.Device.BlendState = BlendState.Opaque;
         context.Device.DepthStencilState = DepthStencilState.Default;
@@ -417,9 +417,9 @@ internal static class CreatureRenderer
                 DrawHero(rival, rival.GetHeroClass(), rival.Position, rival.GetFacing() * 22.5f, rival.GetSpriteScale(), rival.IsDead, 497f, Color.Lerp(Color.White, new Color(255, 90, 90), 0.35f), 1f, 0f, rival.GetSpritePosition(), ref context);
             }
         }
-        foreach (Core.Hero hero in session.Heroes)
+        foreach (Core.Hero hero in session.Agents)
         {
-            DrawHero(hero, hero.Class(), hero.Position, hero.Frame() * 22.5f, hero.ClipDuration(), hero.IsDead(), 497f, Color.Lerp(Color.White, new Color(255, 90, 90), 0.35f), 1f, 0f, hero.VisualOffset(), ref context);
+            DrawHero(hero, hero.Class, hero.Position, hero.Frame * 22.5f, hero.ClipDuration, hero.IsDead, 497f, Color.Lerp(Color.White, new Color(255, 90, 90), 0.35f), 1f, 0f, hero.VisualOffset, ref context);
         }
         HeroActor? opponent = session.Duel?.GetRival();
         if (opponent != null)
@@ -448,7 +448,7 @@ internal static class CreatureRenderer
                 // movement turn because TurnTowards sets HasAngle itself.
                 if (!state.HasAngle)
                 {
-                    state.Angle = builder.FacingLeft() ? -MathHelper.PiOver2 : MathHelper.PiOver2;
+                    state.Angle = builder.FacingLeft ? -MathHelper.PiOver2 : MathHelper.PiOver2;
                     state.HasAngle = true;
                 }
                 UpdateMotion(state, position, size, context.Time);

@@ -21,5 +21,17 @@ namespace App.Rendering
 		public float Phase;
 
 		public Weight Mode;
+		public bool Animated;
+		public float Intensity;
+		public float Action;
+		public float Glow;
+		public float Lift;
+		public bool A => Animated;
+		public float a => Intensity;
+		public float mxp => Phase;
+		public float B => Action;
+		public float b => Time;
+		public float C => Glow;
+		public float c => Lift;
 	}
 }

@@ -12,7 +12,7 @@ namespace App.Rendering
         public static MouseState GetScaledState()
         {
             MouseState raw = Microsoft.Xna.Framework.Input.Mouse.GetState();
-            var upscale = GameSession.GetInternalResolutionUpscale();
+            var upscale = GameSession.GetUiScale();
             // At an exact 1× upscale, the raw state is returned unchanged.
             if (upscale == 1f)
             {

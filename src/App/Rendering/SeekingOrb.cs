@@ -20,7 +20,7 @@ namespace App.Rendering
         private readonly int attackerId;
         private bool expired;
         private readonly long ownerPuid;
-        private readonly Monster owner;
+        private readonly Building owner;
         private readonly Enemy attacker;
 
         private const int TrailLength = 14;
@@ -35,7 +35,7 @@ namespace App.Rendering
 
         public bool SpellCaster => this.spellCaster;
 
-        public SeekingOrb(Vector2 texturePosition, Monster owner, Enemy attacker, long ownerPuid, float speed = 600f, bool spellCaster = false)
+        public SeekingOrb(Vector2 texturePosition, Building owner, Enemy attacker, long ownerPuid, float speed = 600f, bool spellCaster = false)
         {
             this.lifetime = 5f;
             this.trail = new LinkedList<Vector2>();
@@ -63,8 +63,8 @@ namespace App.Rendering
             // created.
             try
             {
-                GameSession.GetInstance().Particles().SpawnExplosionParticles(this.Position, 10, new Color(190, 130, 255), 0.7f);
-                GameSession.GetInstance().Particles().SpawnSpiralParticles(this.Position, 6, new Color(220, 170, 255), 1f);
+                GameSession.GetInstance().GetParticleSystem().SpawnExplosionParticles(this.Position, 10, new Color(190, 130, 255), 0.7f);
+                GameSession.GetInstance().GetParticleSystem().SpawnSpiralParticles(this.Position, 6, new Color(220, 170, 255), 1f);
             }
             catch { }
         }
@@ -86,7 +86,7 @@ namespace App.Rendering
             
             // The orb expires quietly when time runs out or the unit is gone; it then deals no
             // damage and shows no impact burst.
-            if (this.lifetime <= 0f || this.owner == null || !this.owner.IsAlive())
+            if (this.lifetime <= 0f || this.owner == null || !this.owner.HasHealth())
             {
                 this.expired = true;
                 return;
@@ -135,7 +135,7 @@ namespace App.Rendering
                 this.sparkleTimer = 0f;
                 try
                 {
-                    GameSession.GetInstance().Particles().SpawnParticles(this.Position, 1, new Color(200, 140, 255), 0.5f);
+                    GameSession.GetInstance().GetParticleSystem().SpawnParticles(this.Position, 1, new Color(200, 140, 255), 0.5f);
                 }
                 catch { }
             }
@@ -146,7 +146,7 @@ namespace App.Rendering
             // Marked expired first, so the orb ends even if the hit or the effects below throw.
             this.expired = true;
             
-            if (this.owner == null || !this.owner.IsAlive())
+            if (this.owner == null || !this.owner.HasHealth())
             {
                 return;
             }
@@ -161,7 +161,7 @@ namespace App.Rendering
                 {
                     try
                     {
-                        this.owner.TakeHit(this.ownerPuid, this.attacker);
+                        this.owner.TakeDamage(this.ownerPuid, this.attacker);
                         this.attacker?.RegisterHit(this.ownerPuid);
                     }
                     catch { }
@@ -170,7 +170,7 @@ namespace App.Rendering
 
             try
             {
-                GameSession.GetInstance().Particles().SpawnExplosionParticles(this.Position, 12, new Color(180, 100, 255), 0.9f);
+                GameSession.GetInstance().GetParticleSystem().SpawnExplosionParticles(this.Position, 12, new Color(180, 100, 255), 0.9f);
             }
             catch { }
         }

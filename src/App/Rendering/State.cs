@@ -23,6 +23,26 @@ namespace App.Rendering
 		Dying,
 		Dead,
 		Celebrating,
-		Hidden
+		Hidden,
+		a = Idle,
+		A = Spawning,
+		b = Walking,
+		B = Running,
+		c = Attacking,
+		C = Casting,
+		d = Charging,
+		D = Blocking,
+		e = Dodging,
+		E = Stunned,
+		f = Frozen,
+		F = Burning,
+		g = Poisoned,
+		G = Fleeing,
+		h = Hurt,
+		H = Dying,
+		i = Dead,
+		I = Celebrating,
+		j = Hidden,
+		J
 	}
 }

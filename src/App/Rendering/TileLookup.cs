@@ -33,7 +33,7 @@ public static class TileLookup {
         // When no session or catalog is available the texture pass is skipped entirely and only
         // the name can select a sprite.
         global::Core.ArtCatalog? catalog = global::Core.GameSession.GetInstance()?.hiv;
-        Texture2D? texture = building.lrd;
+        Texture2D? texture = building.Sprite;
         if (catalog != null && texture != null) {
             // Texture checks use reference identity, not content, so a building only matches when
             // it holds the very instance the catalog returns; an equal copy loaded separately
@@ -78,7 +78,7 @@ public static class TileLookup {
         }
         // Texture matches take precedence: a building whose texture is in the catalog never
         // reaches the name checks, even when its name would pick a different sprite or width.
-        string? name = building.lrb;
+        string? name = building.Kind;
         // A null name skips every comparison and goes straight to the default sprite.
         if (name != null) {
             // Comparisons use string equality, which is ordinal and case-sensitive, so names must

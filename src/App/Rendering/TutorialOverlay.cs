@@ -83,8 +83,8 @@ namespace App.Rendering
 
 		public TutorialOverlay()
 		{
-			font = GameSession.GetInstance().hia;
-			pixel = GameSession.GetInstance().hiv.A();
+			font = GameSession.GetInstance().Font;
+			pixel = GameSession.GetInstance().textures.A();
 			previousKeyboard = Keyboard.GetState();
 		}
 
@@ -95,7 +95,7 @@ namespace App.Rendering
 				return;
 			}
 			GameSession session = GameSession.GetInstance();
-			if (session == null || session.hjb == null)
+			if (session == null || session.LocalPlayer == null)
 			{
 				return;
 			}
@@ -229,7 +229,7 @@ namespace App.Rendering
 				title = StringTable.alO();
 				body = StringTable.alo();
 				hint = StringTable.alP();
-				if (session.hnp != null && session.hnp.h())
+				if (session.Actions != null && session.Actions.h())
 				{
 					SetStep(TutorialStep.WaitForTarget);
 				}
@@ -240,7 +240,7 @@ namespace App.Rendering
 				{
 					SetStep(TutorialStep.ShowTarget);
 				}
-				else if (session.hnp == null || !session.hnp.h())
+				else if (session.Actions == null || !session.Actions.h())
 				{
 					// Falling back uses a direct assignment instead of SetStep, so no baseline or
 					// side effect from SetStep runs on the way back.
@@ -248,7 +248,7 @@ namespace App.Rendering
 				}
 				else
 				{
-					highlight = session.hnp.c(StringTable.alQ());
+					highlight = session.Actions.c(StringTable.alQ());
 					if (highlight == Rectangle.Empty)
 					{
 						body = StringTable.alq();
@@ -278,14 +278,14 @@ namespace App.Rendering
 				title = StringTable.alU();
 				body = StringTable.alu();
 				hint = StringTable.alV();
-				if (session.hnp != null && session.hnp.h() && session.hnp.k().Width > 0)
+				if (session.Actions != null && session.Actions.h() && session.Actions.k().Width > 0)
 				{
 					SetStep(TutorialStep.LightTarget);
 				}
 				break;
 			case TutorialStep.LightTarget:
 				title = StringTable.alv();
-				if (session.hnp == null || !session.hnp.h())
+				if (session.Actions == null || !session.Actions.h())
 				{
 					// The light baseline stays as it was when this step was first entered, so
 					// returning here later compares against the old total.
@@ -294,7 +294,7 @@ namespace App.Rendering
 				}
 				body = StringTable.alW();
 				hint = StringTable.alw();
-				highlight = session.hnp.k();
+				highlight = session.Actions.k();
 				// lightBaseline starts at -1 and is set only by SetStep. The step therefore
 				// advances only after it was entered through SetStep and the light total has risen
 				// above the captured value.
@@ -329,17 +329,17 @@ namespace App.Rendering
 				}
 				// Once the hmh collection has entries, only the text changes and nothing is
 				// highlighted.
-				if (session.hmh.Count > 0)
+				if (session.Rewards.Count > 0)
 				{
 					body = StringTable.aMa();
 					hint = StringTable.aMB();
 					break;
 				}
-				if (session.hnp != null && session.hnp.h() && session.hnp.L() != null && session.hnp.L().lrb == StringTable.ee())
+				if (session.Actions != null && session.Actions.h() && session.Actions.L() != null && session.Actions.L().lrb == StringTable.ee())
 				{
 					body = StringTable.aMb();
 					hint = StringTable.aMC();
-					highlight = session.hnp.c(StringTable.aMc());
+					highlight = session.Actions.c(StringTable.aMc());
 				}
 				else
 				{
@@ -356,11 +356,11 @@ namespace App.Rendering
 					SetStep(TutorialStep.ElementCheck);
 					break;
 				}
-				if (session.hnp != null && session.hnp.h() && session.hnp.j().Width > 0)
+				if (session.Actions != null && session.Actions.h() && session.Actions.j().Width > 0)
 				{
 					body = StringTable.aMe();
 					hint = StringTable.aMF();
-					highlight = session.hnp.j();
+					highlight = session.Actions.j();
 				}
 				else
 				{
@@ -388,20 +388,20 @@ namespace App.Rendering
 					break;
 				}
 				title = StringTable.aMI();
-				Player player = GameSession.GetInstance().am();
-				if (player.b() != StringTable.alI())
+				BuildingCodex player = GameSession.GetInstance().am();
+				if (player.ActiveCategoryTitle != StringTable.alI())
 				{
 					body = StringTable.aMi();
 					hint = StringTable.aMJ();
-					highlight = player.A(StringTable.alI());
+					highlight = player.GetCategoryBounds(StringTable.alI());
 					break;
 				}
 				body = StringTable.aMj();
 				hint = StringTable.aMK();
 				pulseHint = true;
-				Rectangle selected = player.a();
+				Rectangle selected = player.DetailHeaderBounds;
 				// When nothing is selected, the highlight falls back to player.B().
-				highlight = ((selected != Rectangle.Empty) ? selected : player.B());
+				highlight = ((selected != Rectangle.Empty) ? selected : player.DetailBounds);
 				if (confirm)
 				{
 					SetStep(TutorialStep.Complete);
@@ -434,9 +434,9 @@ namespace App.Rendering
 			if (next == TutorialStep.RewardStage && !rewardGranted)
 			{
 				rewardGranted = true;
-				session.hjb.kwk += 1000000;
-				session.hij.Add(StringTable.aMM());
-				session.hik.Add(0f);
+				session.LocalPlayer.kwk += 1000000;
+				session.Messages.Add(StringTable.aMM());
+				session.MessageTimes.Add(0f);
 			}
 			if (next == TutorialStep.LightTarget)
 			{
@@ -452,7 +452,7 @@ namespace App.Rendering
 			}
 			if (next == TutorialStep.Complete)
 			{
-				session.hne = false;
+				session.IsSaveLoading = false;
 			}
 		}
 
@@ -467,66 +467,66 @@ namespace App.Rendering
 		private void GuideBuild(string category, string item, string placingKey, string selectText, string placingText)
 		{
 			GameSession session = GameSession.GetInstance();
-			Player player = session.am();
+			BuildingCodex player = session.am();
 			// Once placement of the matching item is under way, the placing text takes over and no
 			// highlight is shown.
-			if (session.hjv != null && session.hjv.d() && (placingKey == null || session.hjv.E() == placingKey))
+			if (session.Board != null && session.Board.IsPlacing() && (placingKey == null || session.Board.SelectedKind() == placingKey))
 			{
 				body = placingText;
 				hint = StringTable.aMN();
 				return;
 			}
-			if (player == null || !player.A())
+			if (player == null || !player.IsOpen)
 			{
 				body = selectText;
 				hint = StringTable.aMh();
 				highlight = GetMenuButtonRect();
 				return;
 			}
-			if (player.b() != category)
+			if (player.ActiveCategoryTitle != category)
 			{
 				// The first hint names the category to open. Once that category is active, the
 				// hint names the item inside it.
 				body = StringTable.aMn() + category.ToUpperInvariant() + StringTable.aMO();
 				hint = StringTable.aMo() + category + StringTable.aMP();
-				highlight = player.A(category);
+				highlight = player.GetCategoryBounds(category);
 			}
 			else
 			{
 				body = selectText;
 				hint = StringTable.aMo() + item + StringTable.aMp();
-				highlight = player.a(item);
+				highlight = player.GetEntryBounds(item);
 			}
 		}
 
 		private static bool IsBuildPanelOpen()
 		{
-			Player player = GameSession.GetInstance().am();
+			BuildingCodex player = GameSession.GetInstance().am();
 			if (player != null)
 			{
-				return player.A();
+				return player.IsOpen;
 			}
 			return false;
 		}
 
 		private static Rectangle GetMenuButtonRect()
 		{
-			F menu = GameSession.GetInstance().hjv;
+			InventoryPanel menu = GameSession.GetInstance().Board;
 			if (menu == null)
 			{
 				return Rectangle.Empty;
 			}
-			return menu.a(StringTable.aMQ());
+			return menu.FindButtonBounds(StringTable.aMQ());
 		}
 
 		private static Building FindOwnedBuilding(string key)
 		{
 			GameSession session = GameSession.GetInstance();
-			foreach (Building building in session.hmr.Values)
+			foreach (Building building in session.BuildingsByCell.Values)
 			{
 				// Only the first match is returned, so any owned building with this key satisfies
 				// a step.
-				if (building != null && building.W() && building.lqo == session.hjb.A() && building.lrb == key)
+				if (building != null && building.HasHealth() && building.Group == session.LocalPlayer.A() && building.Kind == key)
 				{
 					return building;
 				}
@@ -542,11 +542,11 @@ namespace App.Rendering
 			{
 				return false;
 			}
-			foreach (Building building in session.hmr.Values)
+			foreach (Building building in session.BuildingsByCell.Values)
 			{
 				// This is a Chebyshev distance of at most 1 on the grid, so the eight surrounding
 				// cells count, including diagonals, but the center building itself does not.
-				if (building != null && building.W() && building.lqo == session.hjb.A() && building != center && AdjacentTypes.Contains(building.lrb) && Math.Abs(building.lzs().X - center.lzs().X) <= 1 && Math.Abs(building.lzs().Y - center.lzs().Y) <= 1)
+				if (building != null && building.HasHealth() && building.Group == session.LocalPlayer.A() && building != center && AdjacentTypes.Contains(building.Kind) && Math.Abs(building.TilePoint().X - center.TilePoint().X) <= 1 && Math.Abs(building.TilePoint().Y - center.TilePoint().Y) <= 1)
 				{
 					return true;
 				}
@@ -557,9 +557,9 @@ namespace App.Rendering
 		private static bool AnyBuildingActive()
 		{
 			GameSession session = GameSession.GetInstance();
-			foreach (Building building in session.hmr.Values)
+			foreach (Building building in session.BuildingsByCell.Values)
 			{
-				if (building != null && building.W() && building.lqo == session.hjb.A() && building.lwk)
+				if (building != null && building.HasHealth() && building.Group == session.LocalPlayer.A() && building.IsInvulnerable)
 				{
 					return true;
 				}
@@ -571,11 +571,11 @@ namespace App.Rendering
 		{
 			GameSession session = GameSession.GetInstance();
 			int total = 0;
-			foreach (Building building in session.hmr.Values)
+			foreach (Building building in session.BuildingsByCell.Values)
 			{
-				if (building != null && building.W() && building.lqo == session.hjb.A())
+				if (building != null && building.HasHealth() && building.Group == session.LocalPlayer.A())
 				{
-					total += building.lux;
+					total += building.DamageLevel;
 				}
 			}
 			return total;
@@ -584,7 +584,7 @@ namespace App.Rendering
 		private static int InventoryCount()
 		{
 			// A missing hjb counts as an empty inventory, not as an error.
-			List<IItem> items = GameSession.GetInstance().hjb?.g();
+			List<IItem> items = GameSession.GetInstance().LocalPlayer?.g();
 			if (items == null)
 			{
 				return 0;
@@ -596,11 +596,11 @@ namespace App.Rendering
 		{
 			GameSession session = GameSession.GetInstance();
 			int total = 0;
-			foreach (Building building in session.hmr.Values)
+			foreach (Building building in session.BuildingsByCell.Values)
 			{
-				if (building != null && building.W() && building.lqo == session.hjb.A() && building.lvp != null)
+				if (building != null && building.HasHealth() && building.Group == session.LocalPlayer.A() && building.Effects2 != null)
 				{
-					total += building.lvp.Count;
+					total += building.Effects2.Count;
 				}
 			}
 			return total;
@@ -621,7 +621,7 @@ namespace App.Rendering
 
 		private void DrawPanel(SpriteBatch spriteBatch)
 		{
-			Viewport viewport = GameSession.GetInstance();
+			Viewport viewport = GameSession.GetInstance().GraphicsDevice.Viewport;
 			int screenWidth = viewport.Width;
 			// The panel is at most 860 pixels wide and leaves at least 30 pixels of margin on each
 			// side. On a 1280-wide screen it is 860 wide and sits at x = 210.
@@ -693,9 +693,9 @@ namespace App.Rendering
 
 		private void DrawPointer(SpriteBatch spriteBatch, Rectangle target)
 		{
-			Viewport viewport = GameSession.GetInstance();
+			Viewport viewport = GameSession.GetInstance().GraphicsDevice.Viewport;
 			int width = viewport.Width;
-			int height = GameSession.GetInstance().Height;
+			int height = GameSession.GetInstance().ScreenHeight;
 			Vector2 center = new Vector2(target.Center.X, target.Center.Y);
 			float spaceAbove = target.Top;
 			float spaceBelow = height - target.Bottom;

@@ -172,8 +172,8 @@ public class UnitInfoPanel
     /// </summary>
     private void LayoutRects()
     {
-        var screenW = GameSession.GetInstance().hid;
-        var screenH = GameSession.GetInstance().hie;
+        var screenW = GameSession.GetInstance().ScreenWidth;
+        var screenH = GameSession.GetInstance().ScreenHeight;
         var margin = 16;
         var width = screenW - margin * 2;
         var height = Math.Min(220, (int)(screenH * 0.34f));
@@ -251,7 +251,7 @@ public class UnitInfoPanel
     /// <param name="accent">The element accent of the unit.</param>
     private void DrawIdentity(SpriteBatch spriteBatch, Color accent)
     {
-        var assets = GameSession.GetInstance().hiv;
+        var assets = GameSession.GetInstance().textures;
 
         var x = _infoRect.X;
         var y = _infoRect.Y;
@@ -407,7 +407,7 @@ public class UnitInfoPanel
     private void ResolveAssignee()
     {
         var assigneeId = _unit.kfd;
-        var playerId = GameSession.GetInstance().hjb.A();
+        var playerId = GameSession.GetInstance().LocalPlayer.A();
 
         if (_assigneeText != null && _assigneeId == assigneeId && _playerId == playerId)
         {
@@ -603,7 +603,7 @@ public class UnitInfoPanel
             return _loreLines;
         }
 
-        var spawner = GameSession.GetInstance().hjc;
+        var spawner = GameSession.GetInstance().ActiveLevel;
 
         _loreLines.Clear();
 
@@ -1186,7 +1186,7 @@ public class UnitInfoPanel
     {
         var id = _unit.kfd;
 
-        if (id == GameSession.GetInstance().hjb.A())
+        if (id == GameSession.GetInstance().LocalPlayer.A())
         {
             return (StringTable.aKc(), new Color(60, 180, 110));
         }

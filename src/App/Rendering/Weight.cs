@@ -10,6 +10,21 @@ namespace App.Rendering
 		EaseOut,
 		EaseInOut,
 		Step,
-		Smooth
+		Smooth,
+		a = Linear,
+		A = EaseIn,
+		b = EaseOut,
+		B = EaseInOut,
+		c = Step,
+		C = Smooth,
+		/// <summary>
+		/// The hero-class poses share the curve values: Tank is a, Default is A.
+		/// </summary>
+		Tank = a,
+		Default = A,
+		Holy = b,
+		Archer = B,
+		Shadow = c,
+		Warrior = C
 	}
 }

@@ -601,7 +601,7 @@ public sealed class WorldRenderer
         {
             if (texture == null)
             {
-                texture = GameSession.GetInstance().hiv.A();
+                texture = GameSession.GetInstance().textures.A();
             }
             if (!meshCache.TryGetValue((texture, wrapped), out ChunkMesh? found))
             {
@@ -781,7 +781,7 @@ public sealed class WorldRenderer
         {
             return State.C;
         }
-        Texture2D[] catalog = GameSession.GetInstance().hiv.ah();
+        Texture2D[] catalog = GameSession.GetInstance().textures.ah();
         // When the texture is null or not in the catalog, the tile hash chooses one of the five
         // instead, which keeps the choice stable per tile.
         int index = ((catalog != null) ? Array.IndexOf(catalog, texture) : (-1));
@@ -820,7 +820,7 @@ public sealed class WorldRenderer
                 }
             }
         }
-        Texture2D[] catalog = GameSession.GetInstance().hiv.aH();
+        Texture2D[] catalog = GameSession.GetInstance().textures.aH();
         int index = ((catalog != null) ? Array.IndexOf(catalog, texture) : (-1));
         if (index >= 0)
         {
@@ -934,7 +934,7 @@ public sealed class WorldRenderer
 
     private void PlaceDecorations()
     {
-        ArtCatalog art = GameSession.GetInstance().hiv;
+        ArtCatalog art = GameSession.GetInstance().textures;
         foreach (var (tile, _) in this.map.d())
         {
             this.AddDebris(tile, 0f, 0f, 1f, 101);
@@ -1208,7 +1208,7 @@ public sealed class WorldRenderer
             return 0f;
         }
         float light = this.map.c(x, y);
-        Dictionary<Point, Building>? buildings = GameSession.GetInstance().hmr;
+        Dictionary<Point, Building>? buildings = GameSession.GetInstance().BuildingsByCell;
         if (buildings != null && this.map.jxp[x, y] == 0 && buildings.ContainsKey(new Point(x, y)))
         {
             light *= 0.5f;
@@ -1310,7 +1310,7 @@ public sealed class WorldRenderer
         {
             return;
         }
-        OrbitCamera.UpdateView(camera.Position(), device.Viewport.Width, device.Viewport.Height, camera.Zoom());
+        OrbitCamera.UpdateView(camera.Position, device.Viewport.Width, device.Viewport.Height, camera.Zoom);
         this.currentTime = time;
         // Only depth is cleared, so whatever was drawn earlier in the frame stays behind the 3D
         // terrain.
@@ -1319,8 +1319,8 @@ public sealed class WorldRenderer
         device.RasterizerState = RasterizerState.CullNone;
         device.BlendState = BlendState.Opaque;
         device.SamplerStates[0] = SamplerState.LinearClamp;
-        this.terrainEffect.View = OrbitCamera.View();
-        this.terrainEffect.Projection = OrbitCamera.ShadowProjection();
+        this.terrainEffect.View = OrbitCamera.View;
+        this.terrainEffect.Projection = OrbitCamera.ShadowProjection;
         this.terrainEffect.World = Matrix.Identity;
         (Color, Color) tuple = level.j();
         Color glowLow = tuple.Item1;
@@ -1335,7 +1335,7 @@ public sealed class WorldRenderer
         int firstY = Math.Max(0, (top - this.chunkOrigin) / ChunkSize);
         int lastY = Math.Min(this.chunkCountY - 1, (bottom - this.chunkOrigin) / ChunkSize);
         this.VisibleChunkCount = 0;
-        BoundingFrustum frustum = OrbitCamera.Frustum();
+        BoundingFrustum frustum = OrbitCamera.Frustum;
         for (int cy = firstY; cy <= lastY; cy++)
         {
             for (int cx = firstX; cx <= lastX; cx++)
@@ -1396,8 +1396,8 @@ public sealed class WorldRenderer
     {
         FenceRenderer.UpdateSparks(this, time);
         DebugRenderer.Flush(device, this);
-        ParticleRenderer.Draw(device, particles, OrbitCamera.View(), OrbitCamera.ShadowProjection(), time);
-        ParticleRenderer2.Draw(device, particles, OrbitCamera.View(), OrbitCamera.ShadowProjection());
+        ParticleRenderer.Draw(device, particles, OrbitCamera.View, OrbitCamera.ShadowProjection, time);
+        ParticleRenderer2.Draw(device, particles, OrbitCamera.View, OrbitCamera.ShadowProjection);
         device.SetVertexBuffer(null);
         device.Indices = null;
         device.DepthStencilState = DepthStencilState.None;
@@ -1427,7 +1427,7 @@ public sealed class WorldRenderer
             {
                 continue;
             }
-            this.models.DrawModel(decoration.Kind, decoration.Transform, OrbitCamera.View(), OrbitCamera.ShadowProjection(), decoration.Scale * light, decoration.Offset * light, 1f, time, Hash(decoration.Tile.X, decoration.Tile.Y, 21) * MathHelper.TwoPi, decoration.Tint);
+            this.models.DrawModel(decoration.Kind, decoration.Transform, OrbitCamera.View, OrbitCamera.ShadowProjection, decoration.Scale * light, decoration.Offset * light, 1f, time, Hash(decoration.Tile.X, decoration.Tile.Y, 21) * MathHelper.TwoPi, decoration.Tint);
             this.VisibleDecorationCount++;
             if (decoration.EmitsGlow)
             {
@@ -1448,11 +1448,11 @@ public sealed class WorldRenderer
         float tileSize = this.map.B();
         foreach (Building building in buildings.Values)
         {
-            if (building == null || !building.W())
+            if (building == null || !building.HasHealth())
             {
                 continue;
             }
-            Point tile = building.lzs();
+            Point tile = building.TilePoint();
             if (tile.X < left || tile.X > right || tile.Y < top || tile.Y > bottom)
             {
                 continue;
@@ -1472,27 +1472,27 @@ public sealed class WorldRenderer
             float groundHeight = this.GetTileHeight(tile.X, tile.Y);
             // Building rise is eased with an out-quadratic curve. A progress of 0.5 gives 0.75
             // risen, so the model sinks by a quarter of its scale.
-            float progress = (building.aB() ? 1f : building.ab());
+            float progress = (building.IsFullyCharged() ? 1f : building.GetChargeRatio());
             float eased = 1f - (1f - progress) * (1f - progress);
             float sink = (1f - eased) * this.models.GetScaleForWidth(modelName, width);
-            float stretch = 1f + 0.12f * building.ac();
+            float stretch = 1f + 0.12f * building.GetShakeWave();
             Matrix world = this.models.GetScaledWorldMatrix(modelName, x, z, groundHeight - sink, width, 0f, stretch);
             if (frustum.Contains(this.models.GetBoundingSphereForWidth(modelName, x, z, groundHeight, width)) == ContainmentType.Disjoint)
             {
                 continue;
             }
-            Vector3 diffuse = building.ad().ToVector3() * light;
-            float flash = building.aC();
-            Vector3 emissive = ((flash > 0f) ? (building.aD().ToVector3() * (0.45f * flash * light)) : Vector3.Zero);
+            Vector3 diffuse = building.ComputeTint().ToVector3() * light;
+            float flash = building.GetShakeRatio();
+            Vector3 emissive = ((flash > 0f) ? (building.GetElementColor().ToVector3() * (0.45f * flash * light)) : Vector3.Zero);
             float phase = Hash(tile.X, tile.Y, 33) * MathHelper.TwoPi;
             // AddModelGlow runs as a DrawModel callback and reads currentLight, so the light must
             // be set before the call.
             this.currentLight = light;
-            this.models.DrawModel(modelName, world, OrbitCamera.View(), OrbitCamera.ShadowProjection(), diffuse, emissive, time, phase, new Handler(this.AddModelGlow), 1f, default(Sample), default(Vector3));
+            this.models.DrawModel(modelName, world, OrbitCamera.View, OrbitCamera.ShadowProjection, diffuse, emissive, time, phase, new Handler(this.AddModelGlow), 1f, default(Sample), default(Vector3));
             this.VisibleBillboardCount++;
             // Fire blobs are drawn only on the ember target, and only when 200 vertices of
             // headroom remain below MaxGlowVertices.
-            if (EmberField.Target() != building || this.glowVertices.Count + 200 >= MaxGlowVertices)
+            if (ParticleField.Target() != building || this.glowVertices.Count + 200 >= MaxGlowVertices)
             {
                 continue;
             }
@@ -1505,7 +1505,7 @@ public sealed class WorldRenderer
     private Vector3 GetLampGlowColor()
     {
         var (texture, tint) = this.map.K();
-        ArtCatalog art = GameSession.GetInstance().hiv;
+        ArtCatalog art = GameSession.GetInstance().textures;
         return ((texture != null && texture == art.cU()) ? new Vector3(0.45f, 0.65f, 1f) : new Vector3(1f, 0.55f, 0.15f)) * tint.ToVector3();
     }
 
@@ -1552,8 +1552,8 @@ public sealed class WorldRenderer
         // blobs all show.
         device.DepthStencilState = DepthStencilState.DepthRead;
         device.RasterizerState = RasterizerState.CullNone;
-        this.glowEffect.View = OrbitCamera.View();
-        this.glowEffect.Projection = OrbitCamera.ShadowProjection();
+        this.glowEffect.View = OrbitCamera.View;
+        this.glowEffect.Projection = OrbitCamera.ShadowProjection;
         this.glowEffect.World = Matrix.Identity;
         // The staged lists are copied into arrays every frame because DrawUserIndexedPrimitives
         // takes arrays.

@@ -69,7 +69,7 @@ namespace EvvaBex.MapEditor
             var hero = Selected!;
             Header($"Hero  ({hero.TileX},{hero.TileY})", Color.Gold);
             // Class icon preview, then the Class / Owner rows under it.
-            PreviewRow(ClassIconFor(hero.HeroClass), x: 96);
+            PreviewRow(ClassIconFor(hero.HeroClass), null, 96);
 
             if (CycleRow("Class", hero.HeroClass, out int dir) && dir != 0)
             {

@@ -116,7 +116,7 @@ namespace EvvaBex.MapEditor
 
             Enemy.SpecialType special;
             if (Enum.TryParse(pm.SpecialType, true, out special))
-                placed.SetSpecialType(special);
+                placed.ApplySpecialType(special);
 
             ElementType element;
             if (Enum.TryParse(pm.Element, true, out element))
@@ -192,7 +192,7 @@ namespace EvvaBex.MapEditor
             hero.IsEditorPlaced = true;
             hero.BonusHealth = ph.BonusHealth;
             hero.BonusDamage = ph.BonusDamage;
-            hero.BonusArmor = ph.BonusArmor;
+            hero.BonusArmor = (int)ph.BonusArmor;
             hero.BonusMoveSpeed = ph.BonusMoveSpeed;
             if (ph.Abilities != null)
                 foreach (string hab in ph.Abilities)
@@ -257,7 +257,7 @@ namespace EvvaBex.MapEditor
             // Apply elements, including an optional sub-element.
             ElementType el;
             if (Enum.TryParse(pt.Element, true, out el))
-                tower.SetElement(el);
+                tower.PrimaryElement(el);
             ElementType sub;
             if (Enum.TryParse(pt.SubElement, true, out sub) && sub != ElementType.None)
                 tower.SetSubElement(sub);
@@ -336,12 +336,12 @@ namespace EvvaBex.MapEditor
                 critPct, flatArmor, flatHealth,
                 atkSpeedPct, 0, 5f, null, null, null,
                 flatDamage, healthPct, dotPct);
-            item.Sockets(ItemFactory.CreateSeed());
-            item.Charges(iconSeed);
+            item.Sockets = ItemFactory.CreateSeed();
+            item.Charges = iconSeed;
 
             // A trait that does not parse leaves the item without one.
             if (Enum.TryParse(spec.Trait, true, out ItemTrait tr))
-                item.Trait(tr);
+                item.Traits = tr;
 
             return item;
         }

@@ -149,8 +149,8 @@ namespace EvvaBex.MapEditor
         /// </summary>
         public MapEditorScreen()
         {
-            _pixel = GameSession.GetInstance().assets.GetPixel();
-            _font = GameSession.GetInstance().defaultFont;
+            _pixel = GameSession.GetInstance().textures.GetPixel();
+            _font = GameSession.GetInstance().Font;
             InitializeToolButtons();
             InitializeAvailableDecorations();
             InitializeAvailableTowers();
@@ -249,7 +249,7 @@ namespace EvvaBex.MapEditor
         {
             _availableMonsters.Clear();
             _monsterEntryById.Clear();
-            EntryTable.Populate(GameSession.GetInstance().assets);
+            EntryTable.Populate(GameSession.GetInstance().textures);
             foreach (MonsterType t in System.Enum.GetValues(typeof(MonsterType)))
             {
                 // Only the first frame of the sprite sheet is used (FrameW by FrameH) for the
@@ -266,7 +266,7 @@ namespace EvvaBex.MapEditor
         {
             _availableTowers.Clear();
             _towerTexByKey.Clear();
-            ArtCatalog a = GameSession.GetInstance().assets;
+            ArtCatalog a = GameSession.GetInstance().textures;
             AddTowerEntry("Tree of Life", a.GetTreeOfLifeTexture());
             AddTowerEntry("Gold Mine", a.GetGoldMineTexture());
             AddTowerEntry("Healing Tower", a.GetHealingTowerTexture());
@@ -316,7 +316,7 @@ namespace EvvaBex.MapEditor
             int startY = 120;
             int startX = 20;
 
-            ArtCatalog a = GameSession.GetInstance().assets;
+            ArtCatalog a = GameSession.GetInstance().textures;
             _toolButtons.Add(new ToolButton { Tool = EditorTool.SelectTower, Label = "Cursor", Bounds = new Rectangle(startX, startY, buttonSize, buttonSize), Hotkey = "C", Icon = null });
             _toolButtons.Add(new ToolButton { Tool = EditorTool.PlaceWall, Label = "Wall", Bounds = new Rectangle(startX, startY + (buttonSize + padding), buttonSize, buttonSize), Hotkey = "1", Icon = a.GetWallTexture() });
             _toolButtons.Add(new ToolButton { Tool = EditorTool.PlaceWalkable, Label = "Path", Bounds = new Rectangle(startX, startY + (buttonSize + padding) * 2, buttonSize, buttonSize), Hotkey = "2", Icon = a.GetGrassTexture() }); // path uses grass
@@ -359,7 +359,7 @@ namespace EvvaBex.MapEditor
         {
             _availableDecorations.Clear();
             _decoTexByKey.Clear();
-            ArtCatalog a = GameSession.GetInstance().assets;
+            ArtCatalog a = GameSession.GetInstance().textures;
             AddDecoration("treeoflife", "Tree of Life", a.GetTreeOfLifeTexture());
             AddDecoration("healingtower", "Healing Tower", a.GetHealingTowerTexture());
             AddDecoration("goldmine", "Gold Mine", a.GetGoldMineTexture());
@@ -523,7 +523,7 @@ namespace EvvaBex.MapEditor
 
             MapLoader.TileMap tmx;
             try { tmx = MapLoader.LoadMap(tmxPath, null); }
-            catch (System.Exception ex) { GameSession.GetInstance().hint.Add("[Map Editor] Failed to load TMX: " + ex.Message); GameSession.GetInstance().hintTimeout.Add(0f); Show(null); return; }
+            catch (System.Exception ex) { GameSession.GetInstance().Messages.Add("[Map Editor] Failed to load TMX: " + ex.Message); GameSession.GetInstance().MessageTimes.Add(0f); Show(null); return; }
 
             _tmxPath = tmxPath;
             _isoView = false;
@@ -1328,13 +1328,13 @@ namespace EvvaBex.MapEditor
 
             if (saved)
             {
-                GameSession.GetInstance().hint.Add("[Map Editor] Map '" + _currentMap.Name + "' saved!");
-                GameSession.GetInstance().hintTimeout.Add(0f);
+                GameSession.GetInstance().Messages.Add("[Map Editor] Map '" + _currentMap.Name + "' saved!");
+                GameSession.GetInstance().MessageTimes.Add(0f);
             }
             else
             {
-                GameSession.GetInstance().hint.Add("[Map Editor] Failed to save map.");
-                GameSession.GetInstance().hintTimeout.Add(0f);
+                GameSession.GetInstance().Messages.Add("[Map Editor] Failed to save map.");
+                GameSession.GetInstance().MessageTimes.Add(0f);
             }
         }
 
@@ -1379,7 +1379,7 @@ namespace EvvaBex.MapEditor
             spriteBatch.End();
 
             // Second pass: UI
-            spriteBatch.Begin(SpriteSortMode.Deferred, BlendState.AlphaBlend, SamplerState.PointClamp, null, null, null, GameSession.GetScreenMatrix());
+            spriteBatch.Begin(SpriteSortMode.Deferred, BlendState.AlphaBlend, SamplerState.PointClamp, null, null, null, GameSession.GetUiScaleMatrix());
 
             DrawToolPanel(spriteBatch);
             DrawSavePanel(spriteBatch);
@@ -1652,7 +1652,7 @@ namespace EvvaBex.MapEditor
 
         private void DrawGridIso(SpriteBatch spriteBatch)
         {
-            ArtCatalog gt = GameSession.GetInstance().assets;
+            ArtCatalog gt = GameSession.GetInstance().textures;
 
             // Visible tile range from the camera (world-space grid)
             IsoGrid.GetTileBounds(_camera.GetVisibleBounds(), out int minX, out int minY, out int maxX, out int maxY);
@@ -1749,7 +1749,7 @@ namespace EvvaBex.MapEditor
 
         private void DrawSpawnsIso(SpriteBatch spriteBatch)
         {
-            ArtCatalog gt = GameSession.GetInstance().assets;
+            ArtCatalog gt = GameSession.GetInstance().textures;
 
             foreach (Point spawner in _mobSpawners)
             {

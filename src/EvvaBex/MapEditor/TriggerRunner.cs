@@ -76,8 +76,8 @@ namespace EvvaBex.MapEditor
             {
                 Enemy m => m.IsAlive(),
                 Building t => t.IsPlaced() && GameSession.GetInstance().TowerSpots.ContainsValue(t),
-                Caster p => !p.IsDead(),
-                Core.Hero np => !np.IsDead(),
+                Caster p => !p.IsDead2(),
+                Core.Hero np => !np.IsDead,
                 _ => false
             };
         }
@@ -150,7 +150,7 @@ namespace EvvaBex.MapEditor
                     case "HeroEntersTile":
                     {
                         var hp = gs.player;
-                        bool inside = hp != null && !hp.IsDead()
+                        bool inside = hp != null && !hp.IsDead2()
                             && (int)(hp.Position.X / gs.Map.TileSize()) == d.EventTileX
                             && (int)(hp.Position.Y / gs.Map.TileSize()) == d.EventTileY;
                         // Fires on entry only. The hero must leave the tile, or die, before the
@@ -205,8 +205,8 @@ namespace EvvaBex.MapEditor
                     "TimeAtLeast" => _elapsed >= c.A,
                     "UnitAlive" => IsUnitAlive(c.UnitId),
                     "UnitDead" => !IsUnitAlive(c.UnitId),
-                    "HeroAlive" => gs.player != null && !gs.player.IsDead(),
-                    "HeroDead" => gs.player == null || gs.player.IsDead(),
+                    "HeroAlive" => gs.player != null && !gs.player.IsDead2(),
+                    "HeroDead" => gs.player == null || gs.player.IsDead2(),
                     _ => true
                 };
                 if (!ok) return false;
@@ -284,8 +284,8 @@ namespace EvvaBex.MapEditor
                     // Adding as long avoids int overflow. The sum is capped at int.MaxValue before
                     // narrowing.
                     gs.wallet.gold = (int)Math.Min(gs.wallet.gold + amt, int.MaxValue);
-                    gs.chatLines.Add($"[Map] +{amt} gold");
-                    gs.chatNewAge.Add(0);
+                    gs.Messages.Add($"[Map] +{amt} gold");
+                    gs.MessageTimes.Add(0);
                     // -1 is passed as the first argument to SendHeroGoldChange.
                     host?.SendHeroGoldChange(-1, amt);
                     break;
@@ -349,21 +349,21 @@ namespace EvvaBex.MapEditor
         {
             // The shake is clamped again here, so a networked value outside 1 to 40 is bounded as
             // well.
-            GameSession.GetInstance().Camera?.Shake(Math.Clamp(intensity, 1, 40), 0.6f);
+            GameSession.GetInstance().Camera2?.StartShake(Math.Clamp(intensity, 1, 40), 0.6f);
         }
 
         private static void FxFlash(Vector2 world, long radius)
         {
             // A flash radius is never below 400, whether it comes from an action or from the
             // network.
-            GameSession.GetInstance().GetLighting()?.AddLight(world, Math.Max(400f, radius),
+            GameSession.GetInstance().GetCamera()?.AddLight(world, Math.Max(400f, radius),
                 new Color(255, 240, 200), 0.8f);
         }
 
         private static void FxChat(string msg)
         {
-            GameSession.GetInstance().chatLines.Add(msg);
-            GameSession.GetInstance().chatNewAge.Add(0);
+            GameSession.GetInstance().Messages.Add(msg);
+            GameSession.GetInstance().MessageTimes.Add(0);
         }
 
         private static void FxBuffMonsters(long dmgPct, long hpPct)

@@ -43,8 +43,8 @@ namespace EvvaBex.SaveLoad
             Directory.CreateDirectory(Path.GetDirectoryName(path));
 
             File.WriteAllBytes(path, encryptedData);
-            GameSession.GetInstance().hij.Add("[Save] Character Saved.");
-            GameSession.GetInstance().hik.Add(0f);
+            GameSession.GetInstance().Messages.Add("[Save] Character Saved.");
+            GameSession.GetInstance().MessageTimes.Add(0f);
         }
 
         public static SaveData LoadData()

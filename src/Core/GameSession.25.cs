@@ -1,0 +1,58 @@
+using App.Rendering;
+using Effects2;
+using Menus;
+
+#nullable disable
+namespace Core;
+
+public partial class GameSession : Microsoft.Xna.Framework.Game
+{
+    // The panels, projectiles and the network layer read the session's state under these names.
+    internal TileMap Map => Grid;
+
+    internal EnemySpawner Spawner => ActiveLevel;
+
+    internal System.Random Random => random;
+
+    internal System.Random Rng => random;
+
+    internal GameNetwork Network => ActiveDialog;
+
+    internal SoundBank Sounds => EffectHost;
+
+    internal ArtCatalog Textures => textures;
+
+    internal Caster Player => player;
+
+    internal Microsoft.Xna.Framework.Input.MouseState previousMouseState => PreviousMouse;
+
+    internal int screenWidth => ScreenWidth;
+
+    internal int screenHeight => ScreenHeight;
+
+    // Messages and MessageTimes stay parallel lists under every name, so each caller that adds a
+    // line through one of these names adds its age through the matching one.
+    internal System.Collections.Generic.List<string> Notifications => Messages;
+
+    internal System.Collections.Generic.List<string> notifications => Messages;
+
+    internal System.Collections.Generic.List<float> MessageTimers => MessageTimes;
+
+    internal System.Collections.Generic.List<float> NotificationTimers => MessageTimes;
+
+    internal System.Collections.Generic.List<float> notificationsAge => MessageTimes;
+
+    internal System.TimeSpan TotalTime() => GetElapsedTime();
+
+    /// <summary>
+    /// Called by the network layer after it has killed and despawned an enemy. An enemy that was
+    /// being inspected is dropped together with its info panel, as when the panel is closed.
+    /// </summary>
+    internal void OnEnemyRemoved(global::Effects2.Enemy enemy)
+    {
+        if (enemy == null || GetActiveEntity() != enemy)
+            return;
+        SetActiveEntity(null);
+        hudPanel?.Hide();
+    }
+}

@@ -1,0 +1,58 @@
+using System.Collections.Generic;
+using Core;
+using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Graphics;
+
+namespace Effects2
+{
+    /// <summary>
+    /// The names other classes read the spawner by; each forwards to the member that does the
+    /// work.
+    /// </summary>
+    internal partial class EnemySpawner
+    {
+        internal Dictionary<int, Enemy> h() => GetEnemies();
+
+        internal Dictionary<int, Enemy> Enemies() => GetEnemies();
+
+        internal Dictionary<int, Enemy>.ValueCollection d() => ActiveEnemies;
+
+        internal Dictionary<int, Enemy>.ValueCollection GetActiveEnemies() => ActiveEnemies;
+
+        internal Dictionary<int, Enemy>.ValueCollection AliveEnemies() => ActiveEnemies;
+
+        internal Dictionary<int, Enemy>.ValueCollection EnumerateEnemies() => ActiveEnemies;
+
+        internal Dictionary<int, Enemy>.ValueCollection LiveEnemies => ActiveEnemies;
+
+        internal Dictionary<Point, Creature> e() => GetSlotMap;
+
+        internal bool E() => HasEnemies;
+
+        internal void M() => Reset();
+
+        internal long ksp { get => baseHealth; set => baseHealth = value; }
+
+        internal int ksq { get => baseSpeed; set => baseSpeed = value; }
+
+        internal long ksr { get => baseDamage; set => baseDamage = value; }
+
+        internal Vector2? SpawnOverride { get => spawnOverride; set => spawnOverride = value; }
+
+        internal Enemy A(Vector2 position, long health, int speed, long damage, int sprite = -1, int size = 190) => QueueMinion(position, health, speed, damage, sprite, size);
+
+        internal void AddEnemy(Enemy enemy, int id) => AddEnemyWithId(enemy, id);
+
+        internal void AddBoss(Enemy boss) => AddEnemyDirect(boss);
+
+        internal Enemy SpawnCustom(Texture2D bossTexture, int frames, int frameWidth, int frameHeight, bool large, long health, int speed, long damage, long extra) => SpawnBoss(bossTexture, frames, frameWidth, frameHeight, large, health, speed, damage, extra);
+
+        internal void UpdateIdle(GameTime gameTime, Vector2 focus) => UpdateEnemiesOnly(gameTime, focus);
+
+        internal void RemoveCreature(Creature slot) => ClearTargetsAt(slot);
+
+        internal Color GetElementColor(LoreKey key) => KeyColor(key);
+
+        internal string GetElementHint(LoreKey key) => KeyLabel(key);
+    }
+}
