@@ -608,7 +608,7 @@ public partial class Caster
 			inst.Speed = 1500f;
 			inst.Range = ComputeStrike(450f);
 			inst.Damage = damage;
-			// Fan bolts leave jkx unset, so they use the smaller hit radius.
+			// Fan bolts leave IsFlame unset, so they use the smaller hit radius.
 			inst.MaxHits = 1 + CountTrait((ItemTrait)18);
 			inst.Bounces = ComputeMarkPower();
 			inst.Scale = 0.9f;

@@ -44,6 +44,21 @@ public partial class GameSession : Microsoft.Xna.Framework.Game
 
     internal System.TimeSpan TotalTime() => GetElapsedTime();
 
+    internal int Wave => stage;
+
+    /// <summary>
+    /// The hero the local player controls, or the one still waiting to be placed.
+    /// </summary>
+    internal Caster Q() => GetCurrentScreen();
+
+    /// <summary>
+    /// True while the session runs behind the transition screen (see SetTransitionActive).
+    /// </summary>
+    internal bool w() => IsTransitionActive();
+
+    internal bool TryPlaceBuilding(Microsoft.Xna.Framework.Point cell, string kind, int owner, bool broadcast, out Building placed, bool ignoreLimit = false)
+        => TryPlaceEntity(cell, kind, owner, broadcast, out placed, ignoreLimit);
+
     /// <summary>
     /// Called by the network layer after it has killed and despawned an enemy. An enemy that was
     /// being inspected is dropped together with its info panel, as when the panel is closed.

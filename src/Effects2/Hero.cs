@@ -791,4 +791,46 @@ public class Hero
 			{ GameSession.GetInstance().textures.aQ(), $"{StringTable.aEO()}{Wealth}" }
 		};
 	}
+
+	// Short names that other classes read the avatar by. Level holds the player's id.
+
+	internal int A() => Level;
+
+	internal int GetId() => Level;
+
+	internal int GroupId() => Level;
+
+	internal int GetGroup() => Level;
+
+	internal int GetLane() => Level;
+
+	internal int PlayerNumber() => Level;
+
+	internal int GetPlayerIndex() => Level;
+
+	internal int Gold { get => Target; set => Target = value; }
+
+	internal int Credits => Target;
+
+	internal int kwk { get => Target; set => Target = value; }
+
+	internal int kvx { get => Capacity; set => Capacity = value; }
+
+	internal Vector2 kwl => Position;
+
+	internal List<Projectile> kxm => projectiles;
+
+	internal List<IItem> g() => Items;
+
+	internal List<IItem> GetItems() => Items;
+
+	internal List<IItem> GetInventory() => Items;
+
+	internal Dictionary<Texture2D, string> StatusIcons => Labels;
+
+	internal bool GetFacing() => IsMoving;
+
+	internal bool GetState() => isDashing;
+
+	internal void MoveTo(Vector2 target) => SetDestination(target);
 }

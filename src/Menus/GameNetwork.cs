@@ -2594,7 +2594,7 @@ namespace Menus
 				int property = reader.GetInt();
 				Point fromKey = new Point(fromX, fromY);
 				Point toKey = new Point(toX, toY);
-				RoomLink roomLink = (RoomLink)property;
+				LinkType roomLink = (LinkType)property;
 				if (GameSession.GetInstance().BuildingsByCell.TryGetValue(fromKey, out var fromBuilding) && GameSession.GetInstance().BuildingsByCell.TryGetValue(toKey, out var toBuilding))
 				{
 					GameSession.GetInstance().LinkManager.Link(fromBuilding, toBuilding, roomLink);
@@ -3222,7 +3222,7 @@ namespace Menus
 			SendToServer(netDataWriter, DeliveryMethod.ReliableOrdered);
 		}
 
-		public void SendTileLink(Point key, Point to, RoomLink link)
+		public void SendTileLink(Point key, Point to, LinkType link)
 		{
 			NetDataWriter netDataWriter = new NetDataWriter();
 			netDataWriter.Put((byte)20);
