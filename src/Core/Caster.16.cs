@@ -192,7 +192,7 @@ namespace Core {
 
     private void UpdateAnimation(float elapsed) {
       if (IsInvulnerable()) return;
-      var frameCount = SpriteCache.GetEntry(Appearance.Index(), AnimationName).EnsureWidth();
+      var frameCount = SpriteCache.GetEntry(Appearance.Index, AnimationName).EnsureWidth();
       FrameTimer += elapsed;
       // Advance in fixed 0.06 s steps so a long frame catches up on every missed step. For
       // example, elapsed 0.15 gives two steps and carries 0.03 into the next call. Once the last
@@ -255,7 +255,7 @@ namespace Core {
         // The fade runs in step with the threshold in UpdateAnimation. For example, DyingElapsed
         // 0.8 draws at 0.5 alpha, and 1.6 or more draws fully transparent.
         var fade = MathHelper.Clamp(1f - this.DyingElapsed / 1.6f, 0f, 1f);
-        var frames = SpriteCache.GetEntry(this.Appearance.Index(), this.AnimationName);
+        var frames = SpriteCache.GetEntry(this.Appearance.Index, this.AnimationName);
         var frameTexture = frames.GetFrame(this.Appearance.Direction);
         AnimatedSprite.DrawFrame(spriteBatch, frameTexture, frames, this.FrameIndex, screenPos, 497f, Color.White * fade, 1f);
         return;

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using Effects2;
 using EvvaBex;
 using Microsoft.Xna.Framework;
@@ -195,6 +196,87 @@ namespace Core
         {
             PlaySoundAt(GameSession.GetInstance().EffectHost?.Effects01(), position, volume * 1.45f);
         }
+        /// <summary>
+        /// Extra bolts on a basic attack, one per ExtraStrikes. A melee class spends one on a
+        /// straight bolt along the swing; each other bolt seeks the nearest enemy not yet claimed
+        /// within ScaledDamage + 400, or fans out on alternating sides when none is left.
+        /// </summary>
+        private void LaunchHomingOrbs(Vector2 direction, long damage)
+        {
+            if (ExtraStrikes <= 0)
+            {
+                return;
+            }
+            if (IsNotSupportClass())
+            {
+                projectiles.Add(new ProjectileData
+                {
+                    Position = Position,
+                    Direction = direction,
+                    Speed = 2800f,
+                    Range = ComputeStrike(300f),
+                    Damage = damage,
+                    MaxHits = 1 + CountTrait((ItemTrait)18),
+                    Bounces = ComputeMarkPower()
+                });
+            }
+            int extraCount = IsNotSupportClass() ? ExtraStrikes - 1 : ExtraStrikes;
+            if (extraCount <= 0)
+            {
+                return;
+            }
+            // Each enemy is claimed by its id, so two bolts never seek the same one.
+            HashSet<int> taken = new HashSet<int>();
+            float searchRange = ScaledDamage() + 400f;
+            for (int index = 0; index < extraCount; index++)
+            {
+                Enemy nearest = null;
+                float nearestDistance = searchRange;
+                foreach (Enemy candidate in GameSession.GetInstance().ActiveLevel.GetEnemies().Values)
+                {
+                    if (candidate.IsAlive() && IsTargetable(candidate) && !taken.Contains(candidate.Coins))
+                    {
+                        float distance = Vector2.Distance(Position, GetPosition(candidate));
+                        if (distance < nearestDistance)
+                        {
+                            nearestDistance = distance;
+                            nearest = candidate;
+                        }
+                    }
+                }
+                Vector2 heading;
+                if (nearest != null)
+                {
+                    taken.Add(nearest.Coins);
+                    heading = GetPosition(nearest) - Position;
+                    // A target standing on the hero falls back to the swing direction.
+                    if (heading == Vector2.Zero)
+                    {
+                        heading = direction;
+                    }
+                    heading.Normalize();
+                }
+                else
+                {
+                    // +0.22, -0.44, +0.66 radians and so on from the swing direction.
+                    float angle = MathF.Atan2(direction.Y, direction.X) + (index + 1) * 0.22f * (index % 2 == 0 ? 1f : -1f);
+                    heading = new Vector2(MathF.Cos(angle), MathF.Sin(angle));
+                }
+                projectiles.Add(new ProjectileData
+                {
+                    Position = Position,
+                    Direction = heading,
+                    Speed = 2800f,
+                    Range = ComputeStrike(300f),
+                    Damage = damage,
+                    MaxHits = 1 + CountTrait((ItemTrait)18),
+                    Bounces = ComputeMarkPower(),
+                    Scale = 0.9f
+                });
+            }
+            GameSession.GetInstance().GetParticleSystem()?.SpawnGlowingExplosionParticles(Position, 5, GetHeroColor(), 0.5f);
+        }
+
         /// <summary>
         /// The order abilities unlock in: by level, then by name, so the order does not depend on
         /// how the catalogue enumerates. The delegate is created once and cached.

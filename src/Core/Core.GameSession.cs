@@ -1125,7 +1125,7 @@ public partial class GameSession : Game
 			return;
 		}
 		pendingResize = true;
-		if (GetIsReady())
+		if (IsTransitionActive())
 		{
 			ShowEditorMapsMenu();
 		}
@@ -1146,7 +1146,7 @@ public partial class GameSession : Game
 			pendingDialogTrigger = null;
 			ShowCharacterSelect();
 		}
-		else if (GetIsReady())
+		else if (IsTransitionActive())
 		{
 			ShowExtendedMenu();
 		}

@@ -168,6 +168,7 @@ namespace Core
             Graphics = new GraphicsDeviceManager(this);
             Graphics.IsFullScreen = false;
             Content.RootDirectory = StringTable.Cf();
+            Content = new PlaceholderContentManager(Services, Content.RootDirectory);
             IsMouseVisible = true;
             SetInstance(this);
             Leaderboard2 = new EvvaBex.Leaderboard.EvvabexLeaderboard();

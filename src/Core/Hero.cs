@@ -237,7 +237,7 @@ namespace Core
             float cooldownBonus = 0f, attackPercent = 0f, maxHpPercent = 0f;
             foreach (Items.ItemDefinition item in Loot)
             {
-                attackBonus += item.Weight;
+                attackBonus += (long)item.Weight;
                 maxHpBonus += item.Durability;
                 defenseBonus += item.MaxStack;
                 cooldownBonus += item.MinDamage;
@@ -286,7 +286,7 @@ namespace Core
                 Hp = 0;
                 IsDead = true;
                 IsChasing = false;
-                string[] clips = sprite.Sheet.jrn;
+                string[] clips = sprite.Sheet.AnimationNames;
                 // One death clip is picked at random from the sheet's list, which therefore has to
                 // be non-empty.
                 deathClip = clips[random.Next(clips.Length)];
@@ -761,7 +761,7 @@ namespace Core
                         // The boss is struck only when no enemy was hit.
                         if (hits == 0 && GameSession.GetInstance().player != null && !GameSession.GetInstance().player.IsDead2() && Vector2.Distance(Position, GameSession.GetInstance().player.Position) <= 600f)
                         {
-                            GameSession.GetInstance().player.A((long)(Attack * 2.5f), null, null);
+                            GameSession.GetInstance().player.TakeDamage((long)(Attack * 2.5f), null, null);
                             Caster.SpawnTetherBeam(Position, GameSession.GetInstance().player.Position, light);
                         }
                     }

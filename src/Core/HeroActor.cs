@@ -456,7 +456,7 @@ public class HeroActor
                 deathFrame = 0;
                 deathTimer = 0f;
             }
-            int frameCount = SpriteCache.GetEntry(sprite.Index(), deathAnimation).EnsureWidth();
+            int frameCount = SpriteCache.GetEntry(sprite.Index, deathAnimation).EnsureWidth();
             deathTimer += elapsed;
             // Advances one frame per 0.06 s, repeating for long steps, and holds on the last
             // frame.
@@ -485,7 +485,7 @@ public class HeroActor
             {
                 return;
             }
-            FrameTextureCache cache = SpriteCache.GetEntry(sprite.Index(), deathAnimation);
+            FrameTextureCache cache = SpriteCache.GetEntry(sprite.Index, deathAnimation);
             Texture2D resolved = cache.GetFrame(sprite.Direction);
             AnimatedSprite.DrawFrame(spriteBatch, resolved, cache, deathFrame, screenPosition, 497f, Color.White, 1f);
             return;
@@ -494,7 +494,7 @@ public class HeroActor
         Color color = (IsHighlighted() ? Color.Lerp(Color.White, new Color(255, 90, 90), 0.35f) : Color.Lerp(Color.White, Color.Gold, 0.35f));
         if (!IsoGrid.ExternalProjectorEnabled)
         {
-            Caster.SpawnBurstEffect(spriteBatch, afterimages, 497f);
+            Caster.DrawTrails(spriteBatch, afterimages, 497f);
         }
         if (!IsoGrid.ExternalProjectorEnabled)
         {

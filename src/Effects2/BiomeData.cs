@@ -143,9 +143,9 @@ internal static class BiomeData
 		// example, Frost (favoured Ice and Radiation) with N elements overall gives Ice 0.3 +
 		// 0.4·(1/N) from the two paths, plus a share of any remapped rolls of its excluded
 		// element.
-		if (biome.FavoredElements.Length != 0 && random.NextDouble() < 0.6f)
+		if (biome.Elements.Length != 0 && random.NextDouble() < 0.6f)
 		{
-			return biome.FavoredElements[random.Next(biome.FavoredElements.Length)];
+			return biome.Elements[random.Next(biome.Elements.Length)];
 		}
 		ElementType elementType = ElementalEffects.AllElements[random.Next(ElementalEffects.AllElements.Length)];
 		// The excluded element is never returned for a biome with favoured elements. A uniform
@@ -153,7 +153,7 @@ internal static class BiomeData
 		// Fire, and Inferno and Dune never yield Ice.
 		if (elementType == biome.Element)
 		{
-			elementType = ((biome.FavoredElements.Length == 0) ? ElementType.Fire : biome.FavoredElements[random.Next(biome.FavoredElements.Length)]);
+			elementType = ((biome.Elements.Length == 0) ? ElementType.Fire : biome.Elements[random.Next(biome.Elements.Length)]);
 		}
 		return elementType;
 	}
@@ -307,7 +307,7 @@ internal static class BiomeData
 				Tag = StringTable.ToxicTag(),
 				PrimaryColor = new Color(110, 220, 120),
 				SecondaryColor = new Color(10, 36, 18),
-				FavoredElements = new ElementType[2]
+				Elements = new ElementType[2]
 				{
 					ElementType.Earth,
 					ElementType.Poison
@@ -355,7 +355,7 @@ internal static class BiomeData
 				Tag = StringTable.InfernoTag(),
 				PrimaryColor = new Color(255, 120, 50),
 				SecondaryColor = new Color(42, 12, 6),
-				FavoredElements = new ElementType[2]
+				Elements = new ElementType[2]
 				{
 					ElementType.Fire,
 					ElementType.Blood
@@ -403,7 +403,7 @@ internal static class BiomeData
 				Tag = StringTable.BloomTag(),
 				PrimaryColor = new Color(255, 150, 220),
 				SecondaryColor = new Color(36, 14, 38),
-				FavoredElements = new ElementType[2]
+				Elements = new ElementType[2]
 				{
 					ElementType.Holy,
 					ElementType.Lightning
@@ -455,7 +455,7 @@ internal static class BiomeData
 				Tag = StringTable.FrostTag(),
 				PrimaryColor = new Color(140, 210, 255),
 				SecondaryColor = new Color(10, 24, 44),
-				FavoredElements = new ElementType[2]
+				Elements = new ElementType[2]
 				{
 					ElementType.Ice,
 					ElementType.Radiation
@@ -509,7 +509,7 @@ internal static class BiomeData
 				Tag = StringTable.CursedTag(),
 				PrimaryColor = new Color(200, 80, 235),
 				SecondaryColor = new Color(34, 6, 26),
-				FavoredElements = new ElementType[2]
+				Elements = new ElementType[2]
 				{
 					ElementType.Fire,
 					ElementType.Blood
@@ -558,7 +558,7 @@ internal static class BiomeData
 				Tag = StringTable.TidalTag(),
 				PrimaryColor = new Color(70, 220, 200),
 				SecondaryColor = new Color(6, 36, 40),
-				FavoredElements = new ElementType[2]
+				Elements = new ElementType[2]
 				{
 					ElementType.Poison,
 					ElementType.Lightning
@@ -614,7 +614,7 @@ internal static class BiomeData
 				Tag = StringTable.VolcanicTag(),
 				PrimaryColor = new Color(255, 85, 40),
 				SecondaryColor = new Color(30, 8, 10),
-				FavoredElements = new ElementType[2]
+				Elements = new ElementType[2]
 				{
 					ElementType.Fire,
 					ElementType.Radiation
@@ -665,7 +665,7 @@ internal static class BiomeData
 				Tag = StringTable.RadiantTag(),
 				PrimaryColor = new Color(255, 225, 130),
 				SecondaryColor = new Color(40, 34, 16),
-				FavoredElements = new ElementType[2]
+				Elements = new ElementType[2]
 				{
 					ElementType.Holy,
 					ElementType.Ice
@@ -722,7 +722,7 @@ internal static class BiomeData
 				Tag = StringTable.DuneTag(),
 				PrimaryColor = new Color(235, 180, 90),
 				SecondaryColor = new Color(40, 24, 8),
-				FavoredElements = new ElementType[2]
+				Elements = new ElementType[2]
 				{
 					ElementType.Earth,
 					ElementType.Fire
@@ -773,7 +773,7 @@ internal static class BiomeData
 				Tag = StringTable.VoidTag(),
 				PrimaryColor = new Color(170, 90, 255),
 				SecondaryColor = new Color(12, 4, 22),
-				FavoredElements = new ElementType[2]
+				Elements = new ElementType[2]
 				{
 					ElementType.Blood,
 					ElementType.Lightning

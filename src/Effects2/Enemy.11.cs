@@ -62,6 +62,11 @@ public partial class Enemy
 
 	public struct PathNode
 	{
+		/// <summary>The world position other classes read the node by; the same as Center.</summary>
+		public Vector2 Position => Center;
+
+		public Vector2 kqz => Center;
+
 		public Point Cell;
 
 		public Vector2 Center;
@@ -84,6 +89,8 @@ public partial class Enemy
 
 	public static class PathFinder
 	{
+		public static bool A() => CanSearch();
+
 		public const int MaxSearches = 6;
 
 		private static int SearchCount;

@@ -924,4 +924,11 @@ internal sealed class Modifiers
 	public string[] Lines = System.Array.Empty<string>();
 	public string[] Cues = System.Array.Empty<string>();
 	public string[] Hints = System.Array.Empty<string>();
+
+	// Names other classes read these fields by.
+	internal EvvaBex.ElementType[] lib => Elements;
+	internal App.Rendering.Kind TerrainKind => Loot;
+	internal Color TerrainTint => BaseTint;
+	internal string TopTextureName => Caption;
+	internal string SideTextureName => Subtitle;
 }

@@ -36,6 +36,13 @@ namespace Effects2
         private static readonly int[] TargetLanes = new[] { 1, 3, 5 };
         private static readonly int[] StartLanes = new[] { 1, 3, 5 };
 
+        // Short names other classes call the planner by.
+        internal void Regenerate(int newSeed, int difficulty) => Configure(newSeed, difficulty);
+
+        internal Slot[] c(int level) => GetVisibleSlots(level);
+
+        internal void b(int level, int lane) => SetCheckpoint(level, lane);
+
         public void Configure(int newSeed, int difficulty)
         {
             seed = newSeed;

@@ -78,6 +78,11 @@ namespace Effects2
             combatMeter?.Load(pixel, spriteFont);
         }
 
+        // Short names other classes call the layout and draw steps by.
+        internal void A(int screenWidth, int screenHeight) => UpdateLayout(screenWidth, screenHeight);
+
+        internal void A(SpriteBatch spriteBatch, Vector2 playerPosition) => Draw(spriteBatch, playerPosition);
+
         public void UpdateLayout(int screenWidth, int screenHeight)
         {
             float scale = SettingsManager.Current.MinimapScale;

@@ -1296,7 +1296,7 @@ namespace Hud
                 float themeAlpha = (0.4f + 0.25f * hover) * alpha;
                 // The source value times 37 varies the theme pattern per building. The detail pane
                 // uses 53 so the two do not repeat the same pattern.
-                GameSession.GetInstance().SelectionController?.A(spriteBatch, card, entry.Kind, (int)entry.Source * 37, themeAlpha);
+                GameSession.GetInstance().SelectionController?.Draw(spriteBatch, card, entry.Kind, (int)entry.Source * 37, themeAlpha);
             }
 
             // Icon tile, centred on the top of the card.
@@ -1587,7 +1587,7 @@ namespace Hud
             if (hasElement)
             {
                 PanelRenderer.DrawInnerGlow(spriteBatch, this.pixel, pane, shade, (int)(pane.Width * 0.45f), (int)(pane.Height * 0.25f), 0.75f * this.fade, false);
-                GameSession.GetInstance().SelectionController?.A(spriteBatch, pane, entry.Kind, (int)entry.Source * 53, 0.6f * this.fade);
+                GameSession.GetInstance().SelectionController?.Draw(spriteBatch, pane, entry.Kind, (int)entry.Source * 53, 0.6f * this.fade);
             }
 
             spriteBatch.Draw(this.pixel, new Microsoft.Xna.Framework.Rectangle(pane.X, pane.Y, pane.Width, pane.Height / 5), Microsoft.Xna.Framework.Color.White * (0.04f * this.fade));

@@ -579,7 +579,7 @@ namespace Hud
             // Hover is collected by DrawCard during this frame's list pass, so the tooltip is
             // drawn after the list batch to keep it unclipped.
             if (hoveredItem != null && modalCharacter == null)
-                GameSession.GetInstance().SelectionController?.A(batch, hoveredItemRect, hoveredItem, num);
+                GameSession.GetInstance().SelectionController?.DrawInBounds(batch, hoveredItemRect, hoveredItem, num);
             if (modalCharacter != null)
                 Modal(batch, mouse, num);
         }

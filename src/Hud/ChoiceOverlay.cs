@@ -105,7 +105,7 @@ internal class ChoiceOverlay
             }
         }
 
-        session.Hud?.d();
+        session.Hud?.Collapse();
         AudioManager.PlaySoundAt(session.EffectHost.k(), 0.7f, null, null, 5000f);
     }
 

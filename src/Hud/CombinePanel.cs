@@ -257,7 +257,7 @@ namespace Hud
             this.toggleHover = this.combineHover = this.returnHover = 0f;
             this.resultFlash = 0f;
             this.previousMouse = ScaledMouse.GetScaledState();
-            GameSession.GetInstance().Hud?.d();
+            GameSession.GetInstance().Hud?.Collapse();
             AudioManager.PlaySoundAt(GameSession.GetInstance().EffectHost.H(), 0.8f);
         }
 
@@ -1145,12 +1145,12 @@ namespace Hud
             // The section tooltip wins over the backpack tooltip; only one tooltip is drawn.
             if (hoveredItem != null)
             {
-                session.SelectionController?.A(spriteBatch, hoveredRect, hoveredItem, alpha);
+                session.SelectionController?.DrawInBounds(spriteBatch, hoveredRect, hoveredItem, alpha);
                 return;
             }
             if (backpackItem != null)
             {
-                session.SelectionController?.A(spriteBatch, backpackRect, backpackItem, alpha);
+                session.SelectionController?.DrawInBounds(spriteBatch, backpackRect, backpackItem, alpha);
             }
         }
 

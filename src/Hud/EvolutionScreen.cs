@@ -249,7 +249,7 @@ internal class EvolutionScreen
         {
             session.Grid.jzj = Selected.Biome;
         }
-        session.Grid?.A(session.random.Next());
+        session.Grid?.Regenerate(session.random.Next());
         session.Grid?.aq();
 
         // The cap is only ever raised, never lowered. Paths with MaxStacks of 0 or less leave the

@@ -251,7 +251,7 @@ namespace Hud
             // Header plus rows plus padding; at scale 1 with five entries: 36 + 160 + 24 + 8 = 228
             // pixels.
             int panelHeight = (int)(36f * uiScale) + rowHeight * entries.Count + padding * 2 + (int)(8f * uiScale);
-            Effects2.MinimapPanel minimap = Core.GameSession.GetInstance().Minimap;
+            Effects2.MinimapPanel minimap = Core.GameSession.GetInstance().GetGameState();
             int panelX;
             int panelY;
             if (minimap != null && EvvaBex.Settings.SettingsManager.Current.ShowMinimap)

@@ -89,7 +89,7 @@ public partial class HoverPanel {
                     this.DrawHeaderBanner(spriteBatch, panel, StringTable.Blank(), time);
 
                     // ── Title with glow, then the combined kinds line ──
-                    Color typeColor = ElementSpread.ElementColor(target.PrimaryElement != ElementType.None ? target.PrimaryElement : target.SecondaryElement);
+                    Color typeColor = ElementSpread.ElementColor(target.PrimaryElement() != ElementType.None ? target.PrimaryElement() : target.SecondaryElement());
                     Vector2 typePos = new Vector2((float)centerX - typeSize.X / 2f, (float)(panel.Y + 14));
                     // An eight-neighbour halo, skipping the centre. It has a tinted ring at 4 px
                     // and a dark ring at 2 px, drawn before the main text so it sits beneath it.
@@ -522,7 +522,7 @@ public partial class HoverPanel {
 			this.animationProgress = 0f;
 			// The current element is preselected, and animationProgress 0 starts the slide-in from
 			// the bottom.
-			this.ElementKind = this.target.PrimaryElement;
+			this.ElementKind = this.target.PrimaryElement();
 		}
 
 		private void ClosePanel()
@@ -539,7 +539,7 @@ public partial class HoverPanel {
 			}
 			// ElementKind starts as the current element (see OpenPanel). Confirming without a pick
 			// lands here: no gold is taken and the panel closes.
-			if (this.ElementKind == this.target.PrimaryElement)
+			if (this.ElementKind == this.target.PrimaryElement())
 			{
 				GameSession.GetInstance().Messages.Add(StringTable.SameElementMessage());
 				// Each message gets a matching entry in MessageTimes, keeping the two lists the
@@ -579,7 +579,7 @@ public partial class HoverPanel {
 			}
 			MouseState state = ScaledMouse.GetScaledState();
 			Vector2 mousePosition = new Vector2((float)state.X, (float)state.Y);
-			FloatingTextManager.Show(StringTable.ElementChangedPopupText(), StringTable.ElementChangedPopupTag(), mousePosition, this.GetElementColor(this.target.PrimaryElement()), false, false, null, false, true, 1f, false, 0f);
+			FloatingTextManager.Show(StringTable.ElementChangedPopupText(), StringTable.ElementChangedPopupTag(), mousePosition, GetElementColor(this.target.PrimaryElement()), false, false, null, false, true, 1f, false, 0f);
 			this.ClosePanel();
 			// Rebuilt after closing so the menu reflects the new element.
 			this.RebuildMenu();

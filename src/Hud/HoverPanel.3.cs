@@ -58,7 +58,7 @@ namespace Hud
                 Rectangle innerBounds = bounds;
                 innerBounds.Inflate(-3, -3);
                 spriteBatch.Draw(this.pixel, innerBounds, elementColor * (selected ? 0.35f : (hovered ? 0.25f : 0.15f)));
-                Texture2D icon = this.GetElementTexture(key);
+                Texture2D icon = GetElementTexture(key);
                 if (icon != null)
                 {
                     int padding = 8;

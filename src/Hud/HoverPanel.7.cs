@@ -73,7 +73,7 @@ namespace Hud
             }
             if (tl.PrimaryElement() != ElementType.None)
             {
-                yb = this.DrawHeader(spriteBatch, box, yb, StringTable.BjV(), accent, this.GetElementTexture(tl.PrimaryElement()));
+                yb = this.DrawHeader(spriteBatch, box, yb, StringTable.BjV(), accent, GetElementTexture(tl.PrimaryElement()));
                 string abilityText = tl.GetDescription();
                 if (tl.PrimaryElement() == ElementType.Ice)
                 {

@@ -89,7 +89,7 @@ internal class LootChoicePanel {
 
     RollChoices();
 
-    GameSession.GetInstance().Hud?.d();
+    GameSession.GetInstance().Hud?.Collapse();
     AudioManager.PlaySoundAt(GameSession.GetInstance().EffectHost.H(), 0.8f, null, null, 5000f);
   }
 
@@ -367,7 +367,7 @@ internal class LootChoicePanel {
       if (cardBounds[i].Contains(mp) && !(slots[i]?.Taken ?? true)) hoveredIndex = i;
     }
 
-    if (hoveredIndex >= 0 && slots[hoveredIndex]?.Item is { } hovered) dk.SelectionController?.A(sb, cardBounds[hoveredIndex], hovered, appear);
+    if (hoveredIndex >= 0 && slots[hoveredIndex]?.Item is { } hovered) dk.SelectionController?.DrawInBounds(sb, cardBounds[hoveredIndex], hovered, appear);
   }
 
   private void DrawCard(SpriteBatch sb, Texture2D pixel, SpriteFont font, int index, float appear) {

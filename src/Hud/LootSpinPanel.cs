@@ -131,7 +131,7 @@ internal class LootSpinPanel
         shakeTimer = 0f;
         resultFlash = 0f;
         previousMouse = ScaledMouse.GetScaledState();
-        GameSession.GetInstance().Hud?.d();
+        GameSession.GetInstance().Hud?.Collapse();
         AudioManager.PlaySoundAt(GameSession.GetInstance().EffectHost.H(), 0.8f, null, null, 5000f);
     }
 
@@ -539,7 +539,7 @@ internal class LootSpinPanel
         // clipped out of view.
         if (!isSpinning && rewardClaimed && wonItem != null && winnerSlotRect != Rectangle.Empty)
         {
-            session.SelectionController?.A(spriteBatch, winnerSlotRect, wonItem, alpha);
+            session.SelectionController?.DrawInBounds(spriteBatch, winnerSlotRect, wonItem, alpha);
         }
     }
 

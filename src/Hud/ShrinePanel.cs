@@ -232,7 +232,7 @@ namespace Hud
                 hoverAmounts[i] = 0f;
             }
             // The null-conditional makes this call a no-op when session.hnl isn't set.
-            session.Hud?.d();
+            session.Hud?.Collapse();
             AudioManager.PlaySoundAt(session.EffectHost.k(), 0.7f, null, null, 5000f);
         }
 

@@ -331,7 +331,7 @@ namespace Hud {
             anchor = Vector2.Zero;
             zoom = 1f;
             Building building = target;
-            GameCamera camera = GameSession.GetInstance()?.Camera;
+            GameCamera camera = GameSession.GetInstance()?.Camera2;
             TileMap map = GameSession.GetInstance()?.Map;
             if (building == null || camera == null || map == null) {
                 return false;

@@ -381,7 +381,7 @@ internal partial class TooltipRenderer
 		vector2.X += font.MeasureString(text2).X;
 		DrawOutlinedText(batch, text3, vector2, Color.White);
 		vector2.X += font.MeasureString(text3).X;
-		DrawOutlinedText(batch, text4, vector2, GetRarityColor(Actor.k()));
+		DrawOutlinedText(batch, text4, vector2, GetElementColor(Actor.k()));
 	}
 
 	/// <summary>

@@ -47,9 +47,11 @@ namespace Menus
         /// <summary>
         /// wallLayers names the tile layers whose tiles are walls; null takes every layer whose
         /// name contains "wall". A map with no such layer has walls where no layer has a tile.
+        /// A missing file gives null.
         /// </summary>
         public static TileMap LoadMap(string path, HashSet<string> wallLayers)
         {
+            if (!File.Exists(path)) return null;
             XElement root = XDocument.Load(path).Root;
             if (root == null || root.Name.LocalName != "map") throw new InvalidDataException(path);
             string folder = System.IO.Path.GetDirectoryName(System.IO.Path.GetFullPath(path));
