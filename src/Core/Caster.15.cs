@@ -827,7 +827,7 @@ public partial class Caster
                 leapBonusHit = upgrade.Duration;
                 queuedTarget = null;
                 pendingEffects?.Clear();
-                Appearance?.A(StringTable.XX(), 0.47f, false);
+                Appearance?.PlayOverride(StringTable.XX(), 0.47f, false);
                 context.Particles?.SpawnImplosion(Position, 150f, 16, ArcaneGlow);
                 context.Particles?.SpawnUpwardParticles(Position, 14, new Color(180, 150, 110), 1.4f, 1f);
                 SpawnRingParticles(Position, 120f, ArcaneGlow);
@@ -865,7 +865,7 @@ public partial class Caster
                     DivineBank += Math.Max(1L, (long)(damage * 1.5f)) * nearby;
                     DivineTimer = Math.Max(DivineTimer, upgrade.Duration);
                 }
-                Appearance?.A(StringTable.Xx(), 0.7f, false);
+                Appearance?.PlayOverride(StringTable.Xx(), 0.7f, false);
                 SpawnHeroAura(ArcaneGlow);
                 SpawnBurstEffect(Position, context.Tint, 1.6f);
                 context.Particles?.SpawnNovaPulse(Position, radius, ArcaneGlow, 70, 480f, 36, 1.2f);
@@ -909,7 +909,7 @@ public partial class Caster
                 // Half the strike damage, at least 1, passes through ScaleCostWithBuffs and is
                 // added to elapsed ticks, capped at spawn ticks.
                 SetElapsedTicks(Math.Min(GetSpawnTicks(), GetElapsedTicks() + ScaleCostWithBuffs(Math.Max(1L, strikeDamage / 2))));
-                Appearance.A(ToScreenOffset(Position, strikePoint), 0.25f);
+                Appearance.StartMoving(ToScreenOffset(Position, strikePoint), 0.25f);
                 SpawnRipple(strikePoint, false);
                 SpawnBurstEffect(strikePoint, context.Tint, finisher ? 2.4f : 1.8f);
                 context.Particles?.SpawnTracerLine(Position, strikePoint, EmberColor, 10);
@@ -953,7 +953,7 @@ public partial class Caster
             {
                 BuffTimer = upgrade.Duration;
                 beamTickTimer = 0f;
-                Appearance?.A(StringTable.Xx(), 0.9f, false);
+                Appearance?.PlayOverride(StringTable.Xx(), 0.9f, false);
                 SpawnHeroAura(EmberColor);
                 SpawnBurstEffect(Position, EmberColor, 2.2f);
                 context.Particles?.SpawnDivinePillar(Position, 44, Color.White, EmberColor, 620f, 70f);
@@ -1174,7 +1174,7 @@ public partial class Caster
                 // The same pattern appears in Immolation, SolarFlare, Concentration and Cataclysm.
                 orbDamageScale = Math.Max(0.1f, upgrade.Damage);
                 healingQueue.Clear();
-                int segments = Appearance.G().Item3;
+                int segments = Appearance.GetFrameInfo().Item3;
                 for (int side = -1; side <= 1; side += 2)
                 {
                     // There are two arc points, 60 to each side. Length carries the side (−1 or
@@ -1205,7 +1205,7 @@ public partial class Caster
                 healingTimer = 0f;
                 pushVelocity = Vector2.Zero;
                 QueueShockwave(0.6f, BetaFactor);
-                Appearance?.A(StringTable.Xx(), 0.9f, false);
+                Appearance?.PlayOverride(StringTable.Xx(), 0.9f, false);
                 SpawnHeroAura(EmberColor);
                 SpawnBurstEffect(Position, EmberColor, 2f);
                 context.Particles?.SpawnNovaPulse(Position, 400f, EmberColor, 70, 500f, 36, 1.2f);
@@ -1271,7 +1271,7 @@ public partial class Caster
                 else
                 {
                     float boltRange = ComputeStrike(500f);
-                    Appearance.A(ToScreenOffset(Position, target), 0.25f);
+                    Appearance.StartMoving(ToScreenOffset(Position, target), 0.25f);
                     SpawnSlash(target, 0.28f);
                     PlaySoundAt(GameSession.GetInstance().EffectHost?.Q(), Position, 0.95f);
                     FireBolt(aim, volley.Damage, 3f, boltRange, 999, false, 0f);

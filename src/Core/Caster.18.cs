@@ -147,7 +147,7 @@ namespace Core
 
         private sealed class TargetingState
         {
-            public ItemDefinition Stats;
+            public Items.ItemDefinition Stats;
 
             public Caster Owner;
 
@@ -653,7 +653,7 @@ namespace Core
                 {
                     return;
                 }
-                Flash.Flash.Context.Owner.Appearance.A(Caster.ToScreenOffset(Flash.Flash.Context.Owner.Position, Flash.Flash.Context.Owner.Position + Direction), 0.12f);
+                Flash.Flash.Context.Owner.Appearance.StartMoving(Caster.ToScreenOffset(Flash.Flash.Context.Owner.Position, Flash.Flash.Context.Owner.Position + Direction), 0.12f);
                 // Range comes from ComputeStrike(450). Pierce is 1 plus one for each Piercing
                 // trait, so with no such trait the projectile hits one extra target.
                 Flash.Flash.Context.Owner.projectiles.Add(new ProjectileData
@@ -744,7 +744,7 @@ namespace Core
                     Data.Weapon.TakeDamage(Data.Damage);
                     Data.Context.Owner.ProcessPassiveEffects(Data.Damage);
                 }
-                Data.Context.Owner.Appearance.A(Caster.ToScreenOffset(Data.Context.Owner.Position, ca), 0.18f);
+                Data.Context.Owner.Appearance.StartMoving(Caster.ToScreenOffset(Data.Context.Owner.Position, ca), 0.18f);
                 Data.Context.Owner.SpawnRipple(ca, false);
                 Data.Context.Particles?.SpawnTracerLine(Data.Context.Owner.Position, ca, AuraTint, 6);
                 // An empowered strike raises the particle count from 6 to 16 and adds a burst, a
@@ -861,7 +861,7 @@ namespace Core
                 // 60, slid against walls. A Level of 40 stops 80 units short.
                 Context.Owner.ResetHeroState(Context.Owner.SlideAlongWalls(Context.Source, cd - ce * (cc.Level * 0.5f + 60f)), Context.Source);
                 Caster.SpawnLeapTrail(cg, Context.Owner.Position);
-                Context.Owner.Appearance.A(Caster.ToScreenOffset(Context.Owner.Position, cd), 0.2f);
+                Context.Owner.Appearance.StartMoving(Caster.ToScreenOffset(Context.Owner.Position, cd), 0.2f);
                 Context.Owner.ApplyHitDamage(cc, Damage);
                 Context.Owner.ApplyElements(cc);
                 Context.Owner.SpawnRipple(cd, false);

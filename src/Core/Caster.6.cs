@@ -484,7 +484,7 @@ namespace Core
             // Emptying the bank here also caps DrainReserve, which TakeDamage keeps at or below
             // DivineBank.
             DivineBank = 0L;
-            string[] animations = Appearance.GetProfile().DeathAnimations;
+            string[] animations = Appearance.Sheet.AnimationNames;
             // DeathAnimations must not be empty. With length 0, Next returns 0 and indexing
             // throws.
             AnimationName = animations[GameSession.GetInstance().random.Next(animations.Length)];
@@ -738,7 +738,7 @@ namespace Core
                 if (ReflectTimer > 0f)
                     speedScale *= 1f + ShockwaveSource;
 
-                float weightScale = Appearance.IsHeavy() ? 0.7f : 1f;
+                float weightScale = Appearance.HasOverride ? 0.7f : 1f;
                 // healingTimer or FrostTimer4 stops movement completely. Otherwise frostTimer
                 // reduces it by slowAmount.
                 float slowScale = healingTimer > 0f || FrostTimer4 > 0f ? 0f : frostTimer > 0f ? 1f - slowAmount : 1f;
@@ -755,16 +755,16 @@ namespace Core
                 }
                 Position = next;
 
-                if (Appearance.IsHeavy() && speed > 1f)
+                if (Appearance.HasOverride && speed > 1f)
                     EmitSparks(heading, dt);
                 else
                     spawnAccumulator = 0f;
 
-                // Heavy appearances do not update their move direction or facing here.
-                if (!Appearance.IsHeavy())
+                // While an override animation plays, the hero does not update their move direction or facing here.
+                if (!Appearance.HasOverride)
                 {
                     SetLastMoveDirection(heading);
-                    Appearance.SetFacing(facing);
+                    Appearance.FaceTowards(facing);
                 }
             }
 

@@ -477,7 +477,7 @@ public partial class Caster
 				{
 					inst.SplashedTargets.Add(ub.Value.Key);
 					ApplyDamageToId(ub.Value.Key, inst.Damage);
-					SpawnRipple(ub.Value.Value.jpu, true);
+					SpawnRipple(ub.Value.Value.Position, true);
 					if (++inst.HitCount >= inst.MaxHits)
 					{
 						removed = true;

@@ -68,9 +68,9 @@ namespace Core
                         return;
                     }
                     HeroActor value = item3.Value;
-                    if (value != null && !value.jqa && IsIdTargetable(item3.Key))
+                    if (value != null && !value.IsDead && IsIdTargetable(item3.Key))
                     {
-                        Vector2 position2 = value.jpu;
+                        Vector2 position2 = value.Position;
                         if (!(Vector2.Distance(center, position2) > radius))
                         {
                             ApplyDamageToId(item3.Key, damage);

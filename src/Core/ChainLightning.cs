@@ -358,16 +358,16 @@ internal static class ChainLightning
 	{
 		GameSession session = GameSession.GetInstance();
 		TileMap map = session.Grid;
-		// A P() of zero or less skips the clamp.
-		if (map != null && map.P() > 0f)
+		// A GetParallax() of zero or less skips the clamp.
+		if (map != null && map.GetParallax() > 0f)
 		{
-			Vector2 val = destination - map.o();
-			// Keeps the destination at least 200 units inside the map radius around o().
-			float num = map.P() - 200f;
+			Vector2 val = destination - map.GetOrigin();
+			// Keeps the destination at least 200 units inside the map radius around GetOrigin().
+			float num = map.GetParallax() - 200f;
 			if (val.Length() > num)
 			{
 				val.Normalize();
-				destination = map.o() + val * num;
+				destination = map.GetOrigin() + val * num;
 			}
 		}
 		Vector2 start = target.Enemy.kfg;

@@ -69,7 +69,7 @@ internal static class ElementalEffects
 	{
 		if (item != null && !item.HasTags)
 		{
-			if (!(GameSession.GetInstance()?.bR() == true) || !(random.NextDouble() < BiomeData.BiomeValueOr(0.25f)))
+			if (!(GameSession.GetInstance()?.HasActiveLayout() == true) || !(random.NextDouble() < BiomeData.BiomeValueOr(0.25f)))
 			{
 				return;
 			}

@@ -108,10 +108,10 @@ public class FrameTextureCache
         // Width 0 marks dimensions as unset, so only the first stored frame sets them.
         if (GetWidth() == 0)
         {
-            SetWidth(data.B);
-            SetHeight(data.b);
-            SetOffsetX(data.C);
-            SetOffsetY(data.c);
+            SetWidth(data.FrameCount);
+            SetHeight(data.Columns);
+            SetOffsetX(data.CellWidth);
+            SetOffsetY(data.CellHeight);
         }
     }
 

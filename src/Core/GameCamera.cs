@@ -301,7 +301,7 @@ namespace Core
         /// </summary>
         private void ClampPanTarget()
         {
-            TileMap tileMap = GameSession.GetInstance()?.hja;
+            TileMap tileMap = GameSession.GetInstance()?.Grid;
             if (tileMap == null)
                 return;
             float num1 = tileMap.A() * tileMap.B();

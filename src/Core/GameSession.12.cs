@@ -351,7 +351,7 @@ public partial class GameSession : Microsoft.Xna.Framework.Game
         Grid.BuildRoomRects();
         ActiveLevel = new EnemySpawner(Grid.DecorBounds);
         // An existing peer session is reused when online. Otherwise a new network object is
-        // created from the isOnline flag, and the log line records that flag.
+        // created from the pendingResize (online) flag, and the log line records that flag.
         if (pendingResize && SaveSlotSource != null)
         {
             ActiveDialog = new GameNetwork(true, SaveSlotSource);
@@ -583,7 +583,7 @@ public partial class GameSession : Microsoft.Xna.Framework.Game
         Mode = Alignment.Playing;
         Effects.Clear();
         this.ResetLevel();
-        // This path does not call ResetUi. Instead it builds a fresh monster menu panel.
+        // This path does not call SetTransitionActive. Instead it builds a fresh monster menu panel.
         Menu = new MonsterMenuPanel(Desktop, 6, new Microsoft.Xna.Framework.Point?(), new Myra.Graphics2D.Thickness?());
         Camera2 = new GameCamera(this.GraphicsDevice.Viewport);
         Embers?.Clear();
@@ -668,11 +668,11 @@ public partial class GameSession : Microsoft.Xna.Framework.Game
 
     private void OpenTemplateMap(string mapName)
     {
-        // Empty or whitespace names are ignored, and in that case isOnline is left unchanged.
+        // Empty or whitespace names are ignored, and in that case pendingResize (the online flag) is left unchanged.
         if (string.IsNullOrWhiteSpace(mapName))
             return;
         pendingResize = true;
-        if (this.GetIsReady())
+        if (this.IsTransitionActive())
         {
             this.StartEditorMap();
             // Caption must be set after StartEditorMap, because that method resets Caption to the
@@ -691,9 +691,9 @@ public partial class GameSession : Microsoft.Xna.Framework.Game
         if (string.IsNullOrWhiteSpace(mapName))
             return;
         pendingResize = true;
-        // GetIsReady decides between joining as a local map and joining as a hosted map. Both
+        // IsTransitionActive decides between joining as a local map and joining as a hosted map. Both
         // reuse the existing peer session.
-        if (this.GetIsReady())
+        if (this.IsTransitionActive())
             this.StartLocalMap(mapName);
         else
             this.StartHostedMap(mapName);

@@ -529,8 +529,8 @@ public partial class GameSession : Microsoft.Xna.Framework.Game
                 else
                     building = new Building((int)cellPosition.X, (int)cellPosition.Y, Board.SelectedKind(), Board.SelectedOption(), null);
                 bool placingHeld = Held != null && Held.Tags == Board.SelectedKind();
-                // building.Level is the gold cost. Placing the held item costs nothing.
-                if (placingHeld || LocalPlayer.Gold >= building.Level) {
+                // building.Level() is the gold cost. Placing the held item costs nothing.
+                if (placingHeld || LocalPlayer.Gold >= building.Level()) {
                     if (building.Kind == StringTable.eT() && previousWheel < barrierPieceCap)
                         previousWheel++;
                     if (!placingHeld && building.Kind == StringTable.ER()) {
@@ -544,7 +544,7 @@ public partial class GameSession : Microsoft.Xna.Framework.Game
                         SpawnInterval += 1000;
                     }
                     if (!placingHeld)
-                        LocalPlayer.Gold = LocalPlayer.Gold - building.Level;
+                        LocalPlayer.Gold = LocalPlayer.Gold - building.Level();
                     building.TilePoint(cell);
                     building.AssignId();
                     // TutorialShown (the amplify flag) and ZoomFactor are also sent to peers below, so they apply

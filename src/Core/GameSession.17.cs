@@ -341,7 +341,7 @@ public partial class GameSession : Game
 			// multiple of 5. In those cases ResetState runs at once.
 			if (!repeatStage && !skipLobby && stage % 5 != 0 && Lobby != null)
 			{
-				Lobby.A(stage, 1, new Action(ResetState), false);
+				Lobby.Open(stage, 1, new Action(ResetState), false);
 			}
 			else
 			{
@@ -742,12 +742,12 @@ public partial class GameSession : Game
 
 	public void RegisterTower(Building building)
 	{
-		AnimationQueue.A(building);
+		AnimationQueue.Open(building);
 	}
 
 	internal bool HasPendingAction()
 	{
-		return AnimationQueue.A();
+		return AnimationQueue.IsOpen;
 	}
 
 	/// <summary>
@@ -758,7 +758,7 @@ public partial class GameSession : Game
 	{
 		if (!IsBoardReady())
 		{
-			return AnimationQueue?.A() == true || ClickHandler?.A() == true || Collision?.A() == true || Economy?.A() == true || Hud3?.A() == true || OverlayMenu?.A() == true || Leaderboard?.B() == true || helmet?.a() == true || Tutorial?.IsOpen() == true || AnimationPlayer?.A() == true || BannerOverlay?.E() == true || MusicPlayer?.A() == true || EventBanner?.A() == true || CommandBar?.B() == true || HintPanel?.B() == true || Sound?.A() == true || ScoreBoard?.A() == true || quests?.A() == true || ActionPanel?.A() == true || (Lobby?.a()).GetValueOrDefault();
+			return AnimationQueue?.IsOpen == true || ClickHandler?.IsOpen == true || Collision?.IsOpen == true || Economy?.IsOpen() == true || Hud3?.IsOpen == true || OverlayMenu?.A() == true || Leaderboard?.B() == true || helmet?.a() == true || Tutorial?.IsOpen() == true || AnimationPlayer?.A() == true || BannerOverlay?.E() == true || MusicPlayer?.A() == true || EventBanner?.A() == true || CommandBar?.B() == true || HintPanel?.B() == true || Sound?.A() == true || ScoreBoard?.A() == true || quests?.IsActive == true || ActionPanel?.A() == true || (Lobby?.IsShowing).GetValueOrDefault();
 		}
 
 		return true;
@@ -768,7 +768,7 @@ public partial class GameSession : Game
 	{
 		if (!HasBoard())
 		{
-			ClickHandler.A(building);
+			ClickHandler.Show(building);
 		}
 	}
 
@@ -816,7 +816,7 @@ public partial class GameSession : Game
 		ActiveDialog?.SendInventory(LocalPlayer.A(), player);
 		if (HasActiveLayout())
 		{
-			AnimationQueue.B();
+			AnimationQueue.Close();
 			SetAimMode(true);
 			// The opening wave is queued only once per session, and only before stage 2 while no
 			// level is active.
@@ -826,7 +826,7 @@ public partial class GameSession : Game
 				int waveCount = (HasBossLevelFour() ? 2 : 1);
 				Messages.Add((waveCount > 1) ? StringTable.iQ() : StringTable.ip());
 				MessageTimes.Add(0f);
-				Lobby?.A(Math.Max(1, stage), waveCount, null, true);
+				Lobby?.Open(Math.Max(1, stage), waveCount, null, true);
 			}
 		}
 	}

@@ -545,11 +545,11 @@ public partial class GameSession : Game
     {
         if (Sidebar != null)
         {
-            Sidebar.A(ReopenDifficultyMenu);
+            Sidebar.Run(ReopenDifficultyMenu);
         }
         else
         {
-            Quest?.d();
+            Quest?.Open();
         }
     }
 
@@ -647,7 +647,7 @@ public partial class GameSession : Game
         {
             ApplyUnlocks(faData.Contracts ?? new List<int>());
         }
-        Quest.c(difficultyLevel);
+        Quest.SelectDifficulty(difficultyLevel);
         SetDifficulty(difficultyLevel);
         bonusAnnounced = false;
         // Stage is at least 1 even for a zero or negative saved wave.
@@ -805,7 +805,7 @@ public partial class GameSession : Game
         SaveLoad.RoguelikeSaveData roguelikeSaveData = new SaveLoad.RoguelikeSaveData
         {
             Wave = Math.Max(1, stage),
-            Difficulty = (int)(Quest?.A() ?? DifficultyLevel.Normal),
+            Difficulty = (int)(Quest?.GetSelectedDifficulty() ?? DifficultyLevel.Normal),
             Lives = MaxLives,
             Gold = (LocalPlayer?.kwk ?? 0),
             Planet = (int)BiomeData.CurrentKind,

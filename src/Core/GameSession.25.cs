@@ -1,5 +1,6 @@
 using App.Rendering;
 using Effects2;
+using EvvaBex.MapEditor;
 using Menus;
 
 #nullable disable
@@ -58,6 +59,12 @@ public partial class GameSession : Microsoft.Xna.Framework.Game
 
     internal bool TryPlaceBuilding(Microsoft.Xna.Framework.Point cell, string kind, int owner, bool broadcast, out Building placed, bool ignoreLimit = false)
         => TryPlaceEntity(cell, kind, owner, broadcast, out placed, ignoreLimit);
+
+    // The map list, the map editor and the network layer leave to the main menu and open the
+    // editor under these names.
+    public void ReturnToMenu() => ResetGame();
+
+    public void EnterEditor(CustomMapData map) => ShowMapEditor(map);
 
     /// <summary>
     /// Called by the network layer after it has killed and despawned an enemy. An enemy that was

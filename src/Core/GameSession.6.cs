@@ -72,7 +72,7 @@ public partial class GameSession : Microsoft.Xna.Framework.Game
             base.GraphicsDevice.Clear(Color.Black);
             this.GetCamera().ResetRedraw();
             this.spriteBatch.Begin(SpriteSortMode.Deferred, null, null, null, null, null, new Matrix?(GameSession.GetUiScaleMatrix()));
-            this.InputController.A(this.spriteBatch);
+            this.InputController.Draw(this.spriteBatch);
             this.DrawChatPanel();
             this.spriteBatch.End();
             base.Draw(gameTime);
@@ -121,19 +121,19 @@ public partial class GameSession : Microsoft.Xna.Framework.Game
             }
             if (this.credits != null && this.creditsOpen)
             {
-                this.credits.A(this.spriteBatch, this.ScreenWidth, this.ScreenHeight);
+                this.credits.Draw(this.spriteBatch, this.ScreenWidth, this.ScreenHeight);
             }
             if (this.accountMenu != null && this.accountMenuOpen)
             {
-                this.accountMenu.A(this.spriteBatch, this.ScreenWidth, this.ScreenHeight);
+                this.accountMenu.Draw(this.spriteBatch, this.ScreenWidth, this.ScreenHeight);
             }
             if (this.characterSelect != null && this.isWaitingInput)
             {
                 this.characterSelect.A(this.spriteBatch, this.ScreenWidth, this.ScreenHeight);
             }
-            if (this.isConfirmShown && this.mapSelect != null && this.mapSelect.A())
+            if (this.isConfirmShown && this.mapSelect != null && this.mapSelect.IsActive)
             {
-                this.mapSelect.A(this.spriteBatch);
+                this.mapSelect.Draw(this.spriteBatch);
             }
             if (this.versusOpen && this.versusPanel != null && this.versusPanel.A())
             {
@@ -516,17 +516,17 @@ public partial class GameSession : Microsoft.Xna.Framework.Game
         }
         if (this.Board != null)
         {
-            this.Board.A(this.spriteBatch);
+            this.Board.Draw(this.spriteBatch);
             bool showQuest = this.IsNoDialog() || (this.GetIsReady() && this.ActiveDialog != null && this.ActiveDialog.IsHost);
             if (this.Quest != null && showQuest)
             {
-                this.Quest.A(this.spriteBatch);
-                this.Quest.a(this.spriteBatch);
+                this.Quest.Draw(this.spriteBatch);
+                this.Quest.DrawOverlay(this.spriteBatch);
             }
             this.Leaderboard.A(this.spriteBatch);
-            this.Economy.A(this.spriteBatch);
-            this.Shop.a(this.spriteBatch);
-            this.Hud3.A(this.spriteBatch);
+            this.Economy.Draw(this.spriteBatch);
+            this.Shop.DrawSlotSelection(this.spriteBatch);
+            this.Hud3.Draw(this.spriteBatch);
             this.DrawHud();
         }
         // Sampled once, so both halves below agree within the frame. When actions can show, the
@@ -553,7 +553,7 @@ public partial class GameSession : Microsoft.Xna.Framework.Game
         App.Rendering.BossController.DrawBossHud(this.spriteBatch);
         this.DrawMessage();
         this.UpdateTurnState();
-        this.Board?.C(this.spriteBatch);
+        this.Board?.DrawTooltip(this.spriteBatch);
         if (this.DraggedItem != null)
         {
             MouseState mouse = ScaledMouse.GetScaledState();
@@ -565,8 +565,8 @@ public partial class GameSession : Microsoft.Xna.Framework.Game
             }
         }
         this.ActionPanel?.A(this.spriteBatch, this.ScreenWidth, this.ScreenHeight);
-        this.Lobby?.A(this.spriteBatch);
-        this.quests?.A(this.spriteBatch, this.ScreenWidth, this.ScreenHeight);
+        this.Lobby?.Draw(this.spriteBatch);
+        this.quests?.Draw(this.spriteBatch, this.ScreenWidth, this.ScreenHeight);
         this.BannerOverlay?.A(this.spriteBatch);
         this.MusicPlayer?.A(this.spriteBatch);
         this.EventBanner?.A(this.spriteBatch);
@@ -574,7 +574,7 @@ public partial class GameSession : Microsoft.Xna.Framework.Game
         this.AnimationPlayer?.A(this.spriteBatch);
         this.CommandBar?.A(this.spriteBatch);
         this.HintPanel?.A(this.spriteBatch);
-        this.Sidebar?.A(this.spriteBatch);
+        this.Sidebar?.Draw(this.spriteBatch);
         this.OverlayMenu?.A(this.spriteBatch);
         this.Sound?.A(this.spriteBatch);
         this.ScoreBoard?.A(this.spriteBatch);
@@ -607,9 +607,9 @@ public partial class GameSession : Microsoft.Xna.Framework.Game
         this.Actions?.Draw3(this.spriteBatch);
         this.Actions?.DrawAnimated(this.spriteBatch);
         this.Actions?.DrawFront(this.spriteBatch);
-        this.AnimationQueue.A(this.spriteBatch);
-        this.ClickHandler.A(this.spriteBatch);
-        this.Collision.A(this.spriteBatch);
+        this.AnimationQueue.Draw(this.spriteBatch);
+        this.ClickHandler.Draw(this.spriteBatch);
+        this.Collision.Draw(this.spriteBatch);
         this.ProcessPointerRelease();
         this.Hud2?.A(this.spriteBatch, this.ScreenWidth, this.ScreenHeight);
         Toasts.Draw(this.spriteBatch);
@@ -637,7 +637,7 @@ public partial class GameSession : Microsoft.Xna.Framework.Game
             this.DrawMenuOverlay();
         }
         // While the shop reports true, DrawChatPanel and the name input are drawn again so they sit above it.
-        if (this.Shop.A(this.spriteBatch))
+        if (this.Shop.DrawMenu(this.spriteBatch))
         {
             this.DrawChatPanel();
             if (this.isDialogPending && this.NameInputDialog != null && this.NameInputDialog.A())

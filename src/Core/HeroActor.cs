@@ -32,6 +32,13 @@ public class HeroActor
 
     public bool IsDead;
 
+    /// <summary>
+    /// Short names other classes read IsDead and Position by.
+    /// </summary>
+    public bool jqa => IsDead;
+
+    public Vector2 jpu => Position;
+
     public int UpgradePoints;
 
     public readonly List<string> UpgradeNames = new List<string>();

@@ -31,12 +31,12 @@ internal class LootBeacon {
         this.backgroundTexture = backgroundTexture;
 
         // Spawn effects are skipped when no session exists, but Update needs one.
-        ParticleSystem particles = GameSession.GetInstance()?.Projectiles;
+        ParticleSystem particles = GameSession.GetInstance()?.GetParticleSystem();
         if (particles != null) {
             Color rarityColor = GetRarityColor(item.Rarity);
             particles.SpawnDivinePillar(position, 16, Color.White, rarityColor, height: 320f, width: 30f);
-            particles.SpawnGlowingExplosionParticles(position, 10, rarityColor, lifetime: 0.9f);
-            particles.SpawnUpwardParticles(position, 14, Color.Lerp(rarityColor, Color.White, 0.4f), lifetime: 0.8f, speedScale: 1f);
+            particles.SpawnGlowingExplosionParticles(position, 10, rarityColor, spread: 0.9f);
+            particles.SpawnUpwardParticles(position, 14, Color.Lerp(rarityColor, Color.White, 0.4f), spread: 0.8f, lightBoost: 1f);
         }
     }
 
@@ -63,8 +63,8 @@ internal class LootBeacon {
 
 
         // Pickup is tested against the bobbing position within 115 units; a full inventory makes
-        // AddItem fail and the item stays, still counting down.
-        if (Vector2.Distance(Position, p.Position) <= trigger && p.AddItem((Items.ItemDefinition)Item)) {
+        // TryAddItem fail and the item stays, still counting down.
+        if (Vector2.Distance(Position, p.Position) <= trigger && p.TryAddItem((Items.ItemDefinition)Item)) {
             GameSession.GetInstance().Messages.Add($"Unlocked [c={Item.Summarize()}]{Item.Name}[/c]!");
 
             GameSession.GetInstance().Timers.Add(0);

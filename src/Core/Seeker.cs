@@ -110,7 +110,7 @@ namespace Core
         {
             get
             {
-                if (GameSession.GetInstance()?.hjc == null)
+                if (GameSession.GetInstance()?.ActiveLevel == null)
                 {
                     return 400f;
                 }
@@ -448,7 +448,7 @@ namespace Core
                     this.trail[index] = spark;
                 }
             }
-            ParticleSystem particleSystem = GameSession.GetInstance()?.d();
+            ParticleSystem particleSystem = GameSession.GetInstance()?.GetParticleSystem();
             if (particleSystem == null)
             {
                 return;
@@ -557,7 +557,7 @@ namespace Core
                 {
                     // Seekers of team 0 and above are coloured as own when they match the local
                     // team (0 if unknown) and as allies otherwise. Negative teams are hostile.
-                    int localTeam = GameSession.GetInstance()?.hjb?.A() ?? 0;
+                    int localTeam = GameSession.GetInstance()?.LocalPlayer?.A() ?? 0;
                     if (this.Team != localTeam)
                     {
                         return AllyColor;
@@ -601,7 +601,7 @@ namespace Core
         private bool TryGetScreenPosition(out Vector2 screenPosition)
         {
             screenPosition = Vector2.Zero;
-            TileMap map = GameSession.GetInstance()?.hja;
+            TileMap map = GameSession.GetInstance()?.Grid;
             if (map == null)
             {
                 return false;

@@ -772,10 +772,10 @@ namespace Core
 
         internal static Texture2D CreateTexture(in VertexData d)
         {
-            // The array comes from ArrayPool and may be longer than Stride × a. Only that many
+            // The array comes from ArrayPool and may be longer than Stride × Height. Only that many
             // elements are uploaded.
-            var texture = new Texture2D(GameSession.GetInstance().GraphicsDevice, d.Stride, d.a);
-            texture.SetData(d.Colors, 0, d.Stride * d.a);
+            var texture = new Texture2D(GameSession.GetInstance().GraphicsDevice, d.Stride, d.Height);
+            texture.SetData(d.Colors, 0, d.Stride * d.Height);
             // The colour array goes back to the pool right after upload. After this call, d.Colors
             // must not be read or returned a second time.
             ArrayPool<Color>.Shared.Return(d.Colors, false);
@@ -810,11 +810,11 @@ namespace Core
                 {
                     Colors = pixels,
                     Stride = width,
-                    a = height,
-                    b = columns,
-                    C = cellWidth,
-                    c = cellHeight,
-                    B = CountUsedFrames(pixels, width, columns, rows, cellWidth, cellHeight)
+                    Height = height,
+                    Columns = columns,
+                    CellWidth = cellWidth,
+                    CellHeight = cellHeight,
+                    FrameCount = CountUsedFrames(pixels, width, columns, rows, cellWidth, cellHeight)
                 };
             }
 
@@ -845,11 +845,11 @@ namespace Core
             {
                 Colors = scaled,
                 Stride = scaledWidth,
-                a = scaledHeight,
-                b = columns,
-                C = cellWidth,
-                c = cellHeight,
-                B = CountUsedFrames(scaled, scaledWidth, columns, rows, cellWidth, cellHeight)
+                Height = scaledHeight,
+                Columns = columns,
+                CellWidth = cellWidth,
+                CellHeight = cellHeight,
+                FrameCount = CountUsedFrames(scaled, scaledWidth, columns, rows, cellWidth, cellHeight)
             };
         }
 
@@ -895,11 +895,11 @@ namespace Core
             {
                 Colors = pixels,
                 Stride = sheetWidth,
-                a = sheetHeight,
-                b = columns,
-                C = cellWidth,
-                c = cellHeight,
-                B = frameCount
+                Height = sheetHeight,
+                Columns = columns,
+                CellWidth = cellWidth,
+                CellHeight = cellHeight,
+                FrameCount = frameCount
             };
         }
 

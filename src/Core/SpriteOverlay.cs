@@ -99,7 +99,7 @@ public class SpriteOverlay {
     }
 
     private void UpdateHover() {
-        GameCamera camera = GameSession.GetInstance()?.hju;
+        GameCamera camera = GameSession.GetInstance()?.Camera2;
         Seeker hovered = null;
         if (camera != null) {
             MouseState mouseState = ScaledMouse.GetScaledState();

@@ -47,7 +47,7 @@ namespace Core
 
         private float ComputeLowerBound()
         {
-            Hero player = GameSession.GetInstance()?.LocalPlayer;
+            Effects2.Hero player = GameSession.GetInstance()?.LocalPlayer;
             if (player == null || tileSize <= 0)
                 return float.PositiveInfinity;
 
@@ -58,7 +58,7 @@ namespace Core
 
         private float ComputeUpperBound()
         {
-            Hero player = GameSession.GetInstance()?.LocalPlayer;
+            Effects2.Hero player = GameSession.GetInstance()?.LocalPlayer;
             if (player == null || tileSize <= 0)
                 return float.PositiveInfinity;
 
@@ -352,7 +352,7 @@ namespace Core
 
         private struct SortEntry
         {
-            public int Order;
+            public float Order;
             public Point Position;
             public byte Layer;
             public Texture2D Texture;

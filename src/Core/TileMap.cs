@@ -300,7 +300,7 @@ public partial class TileMap
         return Markers;
     }
 
-    internal IReadOnlyList<MapEditor.MapDecoration> GetDecorations2()
+    internal IReadOnlyList<EvvaBex.MapEditor.MapDecoration> GetDecorations2()
     {
         return decorations2;
     }
@@ -672,7 +672,7 @@ public partial class TileMap
     private void RefreshThemeTextures()
     {
         Modifiers theme = BiomeData.CurrentBiome;
-        ThemeVariant variant = (ThemeVariant)(theme != null ? (int)theme.Behavior : -1);
+        TileVariant variant = (TileVariant)(theme != null ? (int)theme.Behavior : -1);
         // Textures are reloaded only when the variant changes. A null theme maps to -1, so losing
         // the theme clears the cached textures once.
         if (variant == currentVariant)

@@ -721,7 +721,7 @@ namespace Core
         {
             // When there is no session, or bR() is false, the capstone-era pools are skipped and
             // the older common and godly pools are used.
-            bool hasCapstonePool = GameSession.GetInstance()?.bR() ?? false;
+            bool hasCapstonePool = GameSession.GetInstance()?.HasActiveLayout() ?? false;
             if (itemRarity == rarity.GODLY || itemRarity == rarity.CURSED)
             {
                 return hasCapstonePool ? CapstoneTraits[random.Next(CapstoneTraits.Length)] : GodlyTraitPool[random.Next(GodlyTraitPool.Length)];
@@ -867,7 +867,7 @@ namespace Core
         public static void ChainLightning(Enemy origin, long damage, ElementType element)
         {
             if (origin == null || damage <= 0) return;
-            EnemySpawner spawner = GameSession.GetInstance()?.hjc;
+            EnemySpawner spawner = GameSession.GetInstance()?.ActiveLevel;
             if (spawner == null) return;
             GameNetwork network = GameSession.GetInstance().ActiveDialog;
             // The origin is seeded as already struck, so the search never picks it as a target.

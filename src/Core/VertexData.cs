@@ -3,8 +3,9 @@ using Microsoft.Xna.Framework;
 namespace Core
 {
 	/// <summary>
-	/// Stride, Width and Height are kept separately from Colors, so Colors.Length is not the only
-	/// size to check when indexing.
+	/// Stride and Height are kept separately from Colors, so Colors.Length is not the only size to
+	/// check when indexing. Columns, CellWidth and CellHeight give the frame grid on the sheet,
+	/// and FrameCount how many of its cells hold a frame.
 	/// </summary>
 	internal struct VertexData
 	{
@@ -12,14 +13,14 @@ namespace Core
 
 		public int Stride;
 
-		public int Width;
+		public int Columns;
 
 		public int Height;
 
-		public int OffsetX;
+		public int CellWidth;
 
-		public int OffsetY;
+		public int CellHeight;
 
-		public int Frame;
+		public int FrameCount;
 	}
 }

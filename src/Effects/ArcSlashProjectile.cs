@@ -43,9 +43,9 @@ namespace Effects
             Building philosophy)
             : base(startPosition, direction, damage, speed, bulletID, texture, philosophy)
         {
-            TrackingStart = true;
+            Target = true;
 
-            MaxSpeed = true;
+            BeamIgnoresWalls = true;
         }
 
         /// <summary>

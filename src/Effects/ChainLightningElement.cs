@@ -142,7 +142,7 @@ namespace Effects
                     target.AddStack(Tint.luy);
                 }
                 Tint.luz += Damage;
-                AudioManager.PlaySoundAt(GameSession.GetInstance().EffectHost.Effect10(), 0.4f, hitPosition, GameSession.GetInstance().Camera2.Position(), 5000f);
+                AudioManager.PlaySoundAt(GameSession.GetInstance().EffectHost.Effect10(), 0.4f, hitPosition, GameSession.GetInstance().Camera2.Position, 5000f);
                 GameSession.GetInstance().GetParticleSystem().SpawnExplosionParticles(hitPosition, 15, Color.Pink, 1f);
                 GameSession.GetInstance().GetParticleSystem().SpawnSpiralParticles(hitPosition, 8, Color.LightPink, 0.8f);
                 SpawnChainBolts(hitPosition);

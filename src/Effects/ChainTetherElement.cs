@@ -127,7 +127,7 @@ namespace Effects
                         {
                             sound = sounds.Effect01();
                         }
-                        AudioManager.PlaySoundAt(sound, 0.9f, Position, GameSession.GetInstance().Camera2.Position(), 5000f);
+                        AudioManager.PlaySoundAt(sound, 0.9f, Position, GameSession.GetInstance().Camera2.Position, 5000f);
                     }
                     if (lightning)
                     {

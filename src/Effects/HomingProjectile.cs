@@ -43,6 +43,22 @@ namespace Effects
         private float hitCooldownTimer = 0f; // Time since the last hit while piercing
         public Color? Tint { get; set; } // Optional custom color for particles and sprite
 
+        // Setters by the names other classes call them; these reach this class's own homing
+        // settings rather than the base projectile's.
+        internal new void Duration(float turnRate) => TurnRate = turnRate;
+
+        internal new void SetPiercing(bool piercing) => Piercing = piercing;
+
+        internal new void SetTint(Color color) => Tint = color;
+
+        internal void SetSeekRadius(float radius) => SeekRange = radius;
+
+        internal void SetTrackingDelay(float delay) => TrackingStart = delay;
+
+        internal void SetHoming(bool retarget) => RetargetOnLoss = retarget;
+
+        internal void SetRange(float range) => Range = range;
+
         public HomingProjectile(Vector2 position, Enemy initialTarget, float initialSpeed, float damage, long ownerPuid, Texture2D texture, Building owner) : base(position, Vector2.Zero, initialSpeed, damage, ownerPuid, texture, owner)
         {
             Target = initialTarget;
@@ -160,7 +176,7 @@ namespace Effects
             this.EmitTrail(deltaTime);
 
             // Check collision with obstacle tiles
-            if (!base.MaxSpeed && !Projectile.IsPlayfieldLocked)
+            if (!base.BeamIgnoresWalls && !Projectile.IsPlayfieldLocked)
             {
                 Rectangle projectileBBox = this.GetBounds();
                 foreach (var rect in obstacleTiles.Values)

@@ -58,9 +58,9 @@ namespace Effects
             // Load star texture
             _starTexture = GameSession.GetInstance().textures.A();
             
-            TrackingStart = true;
+            Target = true;
 
-            MaxSpeed = true;
+            BeamIgnoresWalls = true;
         }
 
         /// <summary>

@@ -100,7 +100,7 @@ internal static class BonusHud
         if (target is null || !session.ActiveLevel.h().TryGetValue(target.get_Coins(), out var value) || value != target)
         {
             // The registry is cleared before spawning, so only one target exists at a time.
-            session.ActiveLevel.j();
+            session.ActiveLevel.RemoveDecoys();
             int cellSize = session.Grid.B();
             // The spawn point is three cells below the anchor point; the cell found from it is
             // then passed with 6.
@@ -110,7 +110,7 @@ internal static class BonusHud
             // The value read is clamped before multiplying by 10 so the product cannot overflow
             // long; the capacity is at least 10000.
             long capacity = Math.Max(10000L, Math.Min(0x07FFFFFFFFFFFFFFL, session.player.c()) * 10);
-            target = session.ActiveLevel.A(cellCenter, capacity);
+            target = session.ActiveLevel.AddDecoy(cellCenter, capacity);
             ResetCounters();
         }
         long gained = target.BankedDamage;
@@ -144,7 +144,7 @@ internal static class BonusHud
         // Cleanup errors are ignored so stopping always clears local state.
         try
         {
-            GameSession.GetInstance()?.hjc?.j();
+            GameSession.GetInstance()?.ActiveLevel?.j();
         }
         catch
         {

@@ -826,7 +826,7 @@ internal static class AmbientEffects
 				// The counter resets even if no enemy was spawned.
 				hitCounter = 0;
 
-				Enemy? spawned = session.ActiveLevel?.b(enemy);
+				Enemy? spawned = session.ActiveLevel?.QueueIceClone(enemy);
 
 				if (spawned != null)
 				{

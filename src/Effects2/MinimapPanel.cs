@@ -266,7 +266,7 @@ namespace Effects2
             spriteBatch.Draw(pixel, new Rectangle(panel.Right - cornerLength, panel.Bottom - cornerThickness, cornerLength, cornerThickness), accentColor * 0.9f);
             spriteBatch.Draw(pixel, new Rectangle(panel.Right - cornerThickness, panel.Bottom - cornerLength, cornerThickness, cornerLength), accentColor * 0.9f);
 
-            if (GameSession.GetInstance()?.hia != null)
+            if (GameSession.GetInstance()?.Font != null)
             {
                 SpriteFont font = GameSession.GetInstance().Font;
                 string title = StringTable.abw();
@@ -330,7 +330,7 @@ namespace Effects2
             DrawPlayer(spriteBatch, playerPosition, tileWidth, tileHeight);
             DrawCaster(spriteBatch, tileWidth);
             // Clusters are neither refreshed nor drawn while bj() is true.
-            if (!(GameSession.GetInstance()?.bj() ?? false))
+            if (!(GameSession.GetInstance()?.HasPlayerAgents() ?? false))
             {
                 // Clusters are rebuilt at most once every ClusterRefreshInterval seconds, measured
                 // on the session clock. Between rebuilds the cached centers are drawn.
@@ -347,7 +347,7 @@ namespace Effects2
             DrawCameraView(spriteBatch);
             if (IsExpanded)
             {
-                if (GameSession.GetInstance()?.hia != null)
+                if (GameSession.GetInstance()?.Font != null)
                 {
                     SpriteFont hintFont = GameSession.GetInstance().Font;
                     float hintScale = 0.6f;
@@ -381,7 +381,7 @@ namespace Effects2
 
         private void DrawEnemies(SpriteBatch spriteBatch)
         {
-            Dictionary<int, Enemy> enemies = GameSession.GetInstance()?.hjc?.GetEnemies();
+            Dictionary<int, Enemy> enemies = GameSession.GetInstance()?.ActiveLevel?.GetEnemies();
             if (enemies == null || map == null) return;
             int size = Math.Max(2, (int)(tileWidth * 0.45f));
             foreach (Enemy enemy in enemies.Values)
@@ -413,7 +413,7 @@ namespace Effects2
 
         private void DrawCameraView(SpriteBatch spriteBatch)
         {
-            GameCamera camera = GameSession.GetInstance()?.hju;
+            GameCamera camera = GameSession.GetInstance()?.Camera2;
             if (camera == null || map == null) return;
             Rectangle rectangle = camera.GetVisibleBounds();
             // The camera's visible rectangle is converted corner by corner into world space. Its
@@ -451,7 +451,7 @@ namespace Effects2
         {
             clusters.Clear();
             clusterBuckets.Clear();
-            Dictionary<int, Enemy> enemies = GameSession.GetInstance()?.hjc?.GetEnemies();
+            Dictionary<int, Enemy> enemies = GameSession.GetInstance()?.ActiveLevel?.GetEnemies();
             if (enemies == null || map == null) return;
             // Enemies are grouped into square buckets four tiles wide. Two close enemies on either
             // side of a bucket border count toward different clusters.
@@ -514,7 +514,7 @@ namespace Effects2
         {
             HoveredCell = null;
             GameSession session = GameSession.GetInstance();
-            if (session?.hmr == null || map == null) return null;
+            if (session?.BuildingsByCell == null || map == null) return null;
             Rectangle hitArea = mapArea;
             // The hit area extends 48 pixels above and below the map because target icons are
             // drawn upward from the marker point and can stick out of the map area.
@@ -564,7 +564,7 @@ namespace Effects2
         private void DrawTargets(SpriteBatch spriteBatch, float time)
         {
             GameSession session = GameSession.GetInstance();
-            if (session?.hmr == null || map == null)
+            if (session?.BuildingsByCell == null || map == null)
             {
                 return;
             }
@@ -606,7 +606,7 @@ namespace Effects2
             int glowSize = Math.Max(3, (int)(tileWidth * (0.8f + (pulse * 0.4f)) * scale));
             Rectangle glowRect = new Rectangle((int)(marker.X - (glowSize / 2)), (int)(marker.Y - (glowSize / 2)), glowSize, glowSize);
             spriteBatch.Draw(pixel, glowRect, Color.Gold * ((0.5f + (0.3f * pulse)) * alpha));
-            Texture2D icon = GameSession.GetInstance()?.hiv?.am();
+            Texture2D icon = GameSession.GetInstance()?.textures?.am();
             if (icon != null)
             {
                 float iconHeight = Math.Max(16f, tileWidth * 5f) * scale;
@@ -621,7 +621,7 @@ namespace Effects2
 
         private void DrawCaster(SpriteBatch spriteBatch, float tileSize)
         {
-            Caster caster = GameSession.GetInstance()?.hkj;
+            Caster caster = GameSession.GetInstance()?.player;
             if (caster == null || caster.z())
             {
                 return;
@@ -659,7 +659,7 @@ namespace Effects2
 
         private void DrawBuildings(SpriteBatch spriteBatch, float tileSize, float tileDepth)
         {
-            if (GameSession.GetInstance()?.hmr == null)
+            if (GameSession.GetInstance()?.BuildingsByCell == null)
             {
                 return;
             }
@@ -727,7 +727,7 @@ namespace Effects2
 
         private void DrawLoot(SpriteBatch spriteBatch, float tileSize, float tileDepth)
         {
-            if (GameSession.GetInstance()?.hmh == null)
+            if (GameSession.GetInstance()?.Rewards == null)
             {
                 return;
             }
@@ -785,7 +785,7 @@ namespace Effects2
         {
             // While bR() is true, nothing counts as inside the panel, so hover previews and click
             // conversion are disabled.
-            if (GameSession.GetInstance()?.bR() ?? false)
+            if (GameSession.GetInstance()?.HasActiveLayout() ?? false)
             {
                 return false;
             }

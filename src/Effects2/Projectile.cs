@@ -96,6 +96,48 @@ internal class Projectile
 
     internal bool IsHealer => Tint != null && Tint.Name == StringTable.fb();
 
+    // Setters and helpers by the names other classes call them. SetPiercing is the flag kept
+    // in Target, SetCritical the one in HitInterval, SetBlocking the one in BeamIgnoresWalls.
+    internal void SetElement(ElementType element) => TrackingEnd = element;
+
+    internal void A(ElementType element) => TrackingEnd = element;
+
+    internal void SetCritical(bool critical) => HitInterval = critical;
+
+    internal void D(bool critical) => HitInterval = critical;
+
+    internal void SetPiercing(bool piercing) => Target = piercing;
+
+    internal void A(bool piercing) => Target = piercing;
+
+    internal void SetBlocking(bool blocking) => BeamIgnoresWalls = blocking;
+
+    internal void E(bool blocking) => BeamIgnoresWalls = blocking;
+
+    internal void B(bool value) => Acceleration = value;
+
+    internal void c(bool value) => Piercing = value;
+
+    internal void d(bool beam) => IsBeam = beam;
+
+    internal void SetTarget(Building building) => TargetBuilding = building;
+
+    internal void SetTint(Color color) => SeekRange = color;
+
+    internal void A(Color color) => SeekRange = color;
+
+    internal void Duration(float value) => TurnRate = value;
+
+    internal void GrowthRate(float value) => RetargetOnLoss = value;
+
+    internal static void StrikeInstant(Building attacker, Building building, Seeker seeker, long damage, bool special, Vector2 position, float height, Caster caster = null, global::Core.Hero hero = null) => DamageTarget(attacker, building, seeker, damage, special, position, height, caster, hero);
+
+    internal static Vector2 LiftPoint(Vector2 position, float height) => ApplyHeightOffset(position, height);
+
+    internal static Vector2 RaiseByHeight(Vector2 position, float height) => ApplyHeightOffset(position, height);
+
+    internal static Color GetKindColor(string name) => ColorForBuilding(name);
+
     public Projectile(Vector2 position, Vector2 direction, float speed, float range, long damage, Texture2D texture, Building tower = null)
     {
         Position = position;
@@ -274,7 +316,7 @@ internal class Projectile
                     ApplyHit(hitEnemy, Tint);
                 }
 
-                if (Tint.Element == ElementType.None)
+                if (Tint.Element() == ElementType.None)
                 {
                     Vector2 textPosition = hitEnemy.Position + new Vector2(0f, -30f);
                     FloatingTextManager.Show(StringTable.aEv(), '\0', Damage, textPosition, Color.MonoGameOrange, true, false, null, false, false, 1f, false);
@@ -282,7 +324,7 @@ internal class Projectile
 
                 PlayImpactSound();
 
-                if (Tint.Element == ElementType.Lightning || Tint.Name == StringTable.jj())
+                if (Tint.Element() == ElementType.Lightning || Tint.Name == StringTable.jj())
                 {
                     particles.SpawnExplosionParticles(beamEnd, 12, Color.White, 0.8f);
                     if (IsLightning)
@@ -313,7 +355,7 @@ internal class Projectile
             {
                 beamFired = true;
                 beamEnd = beamStart + Direction * Range;
-                if (Tint.Element != ElementType.Lightning && Tint.Name != StringTable.jj())
+                if (Tint.Element() != ElementType.Lightning && Tint.Name != StringTable.jj())
                 {
                     particles.SpawnAOEBurningEffect(beamEnd, 120f, beamColor, 1.5f);
                     particles.SpawnTetherParticles(beamStart, beamEnd, beamColor, 1.2f, 4f);
@@ -698,7 +740,7 @@ internal class Projectile
         if (TargetBuilding != null || TargetSeeker != null)
         {
             Color trailColor = color;
-            if (trailColor == Color.White && Tint.Element != ElementType.None)
+            if (trailColor == Color.White && Tint.Element() != ElementType.None)
             {
                 trailColor = ElementSpread.ElementColor(Tint.Element());
             }
@@ -734,7 +776,7 @@ internal class Projectile
             return;
         }
 
-        Texture2D pixel = GameSession.GetInstance().Textures.Pixel;
+        Texture2D pixel = GameSession.GetInstance().Textures.Pixel();
         if (pixel == null)
             return;
 
@@ -782,22 +824,22 @@ internal class Projectile
 
         if (name == StringTable.jB())
         {
-            AudioManager.PlaySoundAt(sounds.Effect10, 0.2f, Position, camera.Position, 5000f);
+            AudioManager.PlaySoundAt(sounds.Effect10(), 0.2f, Position, camera.Position, 5000f);
         }
         else if (name == StringTable.jh())
         {
-            AudioManager.PlaySoundAt(sounds.Effect05, 0.4f, Position, camera.Position, 5000f);
+            AudioManager.PlaySoundAt(sounds.Effect05(), 0.4f, Position, camera.Position, 5000f);
         }
         else if (name == StringTable.jK())
         {
-            AudioManager.PlaySoundAt(sounds.Effect05, 0.7f, Position, camera.Position, 5000f);
+            AudioManager.PlaySoundAt(sounds.Effect05(), 0.7f, Position, camera.Position, 5000f);
         }
         else if (name == StringTable.je() || name == StringTable.El() || name == StringTable.jF()
                  || name == StringTable.jD() || name == StringTable.jd() || name == StringTable.JZ()
                  || name == StringTable.jJ() || name == StringTable.hP() || name == StringTable.jf()
                  || name == StringTable.jk() || name == StringTable.jb())
         {
-            AudioManager.PlaySoundAt(sounds.Effect05, 0.5f, Position, camera.Position, 5000f);
+            AudioManager.PlaySoundAt(sounds.Effect05(), 0.5f, Position, camera.Position, 5000f);
         }
     }
 
@@ -817,58 +859,58 @@ internal class Projectile
             || name == StringTable.jD() || name == StringTable.jf() || name == StringTable.El()
             || name == StringTable.jF() || name == StringTable.jJ() || name == StringTable.jd())
         {
-            effect = sounds.Effect04;
+            effect = sounds.Effect04();
             volume = 0.9f;
         }
         else if (name == StringTable.jj())
         {
-            effect = sounds.Effect12;
+            effect = sounds.Effect12();
             volume = 0.9f;
         }
         else if (name == StringTable.eT() || name == StringTable.ER() || name == StringTable.ee()
                  || name == StringTable.fa() || name == StringTable.jk())
         {
-            effect = sounds.Effect01;
+            effect = sounds.Effect01();
             volume = 0.9f;
         }
         else if (name == StringTable.ja())
         {
-            effect = sounds.Effect18;
+            effect = sounds.Effect18();
             volume = 0.9f;
         }
         else if (name == StringTable.jG() || name == StringTable.jE())
         {
-            effect = sounds.Effect02;
+            effect = sounds.Effect02();
             volume = 0.9f;
         }
         else if (name == StringTable.Hu() || name == StringTable.HV())
         {
-            effect = sounds.Effect06;
+            effect = sounds.Effect06();
             volume = 0.9f;
         }
         else if (name == StringTable.jB())
         {
-            effect = sounds.Effect06;
+            effect = sounds.Effect06();
             volume = 0.8f;
         }
         else if (name == StringTable.jh() || name == StringTable.fB())
         {
-            effect = sounds.Effect04;
+            effect = sounds.Effect04();
             volume = 0.8f;
         }
         else if (name == StringTable.jb())
         {
-            effect = sounds.Effect02;
+            effect = sounds.Effect02();
             volume = 0.8f;
         }
         else if (name == StringTable.jc())
         {
-            effect = sounds.Effect12;
+            effect = sounds.Effect12();
             volume = 0.7f;
         }
         else if (name == StringTable.jK())
         {
-            effect = sounds.Effect02;
+            effect = sounds.Effect02();
             volume = 1f;
         }
         else
@@ -1039,7 +1081,7 @@ internal class Projectile
         if (Tint == null || enemy == null)
             return;
 
-        if (Tint.Element != ElementType.Ice && Tint.SecondaryElement != ElementType.Ice)
+        if (Tint.Element() != ElementType.Ice && Tint.SecondaryElement() != ElementType.Ice)
             return;
 
         if (!SpellKeys.HasSkill(Tint, StringTable.aEw()))
@@ -1365,7 +1407,7 @@ internal class Projectile
 
     private void DrawHealerOrb(SpriteBatch spriteBatch)
     {
-        Texture2D pixel = GameSession.GetInstance().Textures.Pixel;
+        Texture2D pixel = GameSession.GetInstance().Textures.Pixel();
         float time = (float)GameSession.GetInstance().TotalTime().TotalSeconds;
         float spin = DistanceTravelled * 0.05f + time * 6f;
         Vector2 center = Position;
@@ -1508,7 +1550,7 @@ internal class Projectile
 
     internal static void DrawLightning(SpriteBatch spriteBatch, Vector2 start, Vector2 end, Color color, float alpha)
     {
-        Texture2D pixel = GameSession.GetInstance().Textures.Pixel;
+        Texture2D pixel = GameSession.GetInstance().Textures.Pixel();
         if (pixel == null)
             return;
 

@@ -463,8 +463,8 @@ internal static class SpellEffects
                 }
                 else if (roll == 1)
                 {
-                    // Summon via b(enemy); visuals play only if an enemy was returned.
-                    Enemy summoned = session.ActiveLevel?.IsAlive(enemy);
+                    // Summon via QueueIceClone(enemy); visuals play only if an enemy was returned.
+                    Enemy summoned = session.ActiveLevel?.QueueIceClone(enemy);
 
                     if (summoned != null)
                     {

@@ -764,7 +764,7 @@ namespace Hud
 
         private Texture2D ElementIcon(ElementType element)
         {
-            var art = GameSession.GetInstance()?.hiv;
+            var art = GameSession.GetInstance()?.textures;
             if (art == null)
             {
                 return null;
@@ -855,7 +855,7 @@ namespace Hud
             var session = GameSession.GetInstance();
             // With no profile or building map, the tally stays empty and every card shows only its
             // limit, if it has one.
-            if (session?.hjb == null || session.BuildingsByCell == null)
+            if (session?.LocalPlayer == null || session.BuildingsByCell == null)
             {
                 return;
             }
@@ -896,7 +896,7 @@ namespace Hud
             // are capped at 3.
             return name == StringTable.aDx() ? 1
                 : (name == StringTable.HP() ? 1
-                : (name == StringTable.eT() ? (session?.hjb != null ? session.v(session.LocalPlayer.A()) : 1)
+                : (name == StringTable.eT() ? (session?.LocalPlayer != null ? session.v(session.LocalPlayer.A()) : 1)
                 : (name == StringTable.HO() ? 3
                 : (GameSession.IsSpecialKey(name) ? 3 : 0))));
         }

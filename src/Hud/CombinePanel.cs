@@ -472,7 +472,7 @@ namespace Hud
                     ItemDefinition equipped = caster.izd[i];
                     if (caster.a(equipped))
                     {
-                        if (!session.LocalPlayer.A(equipped))
+                        if (!session.LocalPlayer.AddItem(equipped))
                         {
                             session.Rewards.Add(new LootBeacon(equipped, caster.iyf, equipped.Icon));
                         }
@@ -637,7 +637,7 @@ namespace Hud
                     }
                 }
             }
-            else if (!session.LocalPlayer.A(item))
+            else if (!session.LocalPlayer.AddItem(item))
             {
                 session.Rewards.Add(new LootBeacon(item, caster.iyf, item.Icon));
             }
@@ -832,7 +832,7 @@ namespace Hud
             }
             // If the backpack refuses the result it is dropped as a beacon at the hero's position,
             // or at the fallback position when there is no hero.
-            if (!session.LocalPlayer.A(result))
+            if (!session.LocalPlayer.AddItem(result))
             {
                 session.Rewards.Add(new LootBeacon(result, session.player?.iyf ?? session.LocalPlayer.kwl, result.Icon));
             }
@@ -899,7 +899,7 @@ namespace Hud
                 // for it.
                 if ((spared as ItemDefinition)?.HasTags != true)
                 {
-                    if (!session.LocalPlayer.A(spared as ItemDefinition))
+                    if (!session.LocalPlayer.AddItem(spared as ItemDefinition))
                     {
                         session.Rewards.Add(new LootBeacon(spared, session.player?.iyf ?? session.LocalPlayer.kwl, spared.Icon));
                     }
@@ -910,7 +910,7 @@ namespace Hud
             }
             // The result is highlighted only when the backpack accepted it; otherwise it drops as
             // a beacon.
-            if (session.LocalPlayer.A(result))
+            if (session.LocalPlayer.AddItem(result))
             {
                 session.Messages.Add(StringTable.BeV() + result.Name + StringTable.FJ() + result.Summarize() + StringTable.Bev() + cost.ToString(StringTable.DO()) + StringTable.BCO());
                 this.highlightedItem = result;

@@ -179,7 +179,7 @@ namespace Hud
                 ItemDefinition item = LootTable.RollItem(game.random, null, game.stage);
                 // An item is dropped as a beacon only when one was rolled and hjb.A does not
                 // report it. aO() runs in both cases.
-                if (item != null && !game.LocalPlayer.A(item))
+                if (item != null && !game.LocalPlayer.AddItem(item))
                 {
                     // The beacon appears at the caster's iyf when a caster exists, otherwise at
                     // hjb.kwl.

@@ -207,7 +207,7 @@ internal class LootChoicePanel {
     var item = slot.Item as ItemDefinition;
     // If A accepts the item, it goes straight to the player. Otherwise it is dropped as a
     // LootBeacon.
-    if (item != null && dk.LocalPlayer.A(item))
+    if (item != null && dk.LocalPlayer.AddItem(item))
       dk.Messages.Add(StringTable.BEM() + item.Name + StringTable.FJ() + item.Summarize() + StringTable.BEm());
     else if (item != null) {
       // The drop uses hkj's position when hkj exists and falls back to kwl.

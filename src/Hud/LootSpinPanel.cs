@@ -350,7 +350,7 @@ internal class LootSpinPanel
         var session = GameSession.GetInstance();
         var item = wonItem as ItemDefinition;
         var prefix = (isBust ? StringTable.Bdy() : StringTable.BdY());
-        if (item != null && session.LocalPlayer.A(item))
+        if (item != null && session.LocalPlayer.AddItem(item))
         {
             session.Messages.Add(prefix + StringTable.DL() + item.Name + StringTable.FJ() + item.Summarize() + StringTable.BCp());
         }

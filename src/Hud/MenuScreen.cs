@@ -287,7 +287,7 @@ namespace Hud {
             foreach (string f in p.Cues) lines.Add((StringTable.aUk() + f, 0.58f, green));
             foreach (string f in p.Hints) lines.Add((StringTable.BAO() + f, 0.58f, red));
 
-            Texture2D[] sheetTextures = GameSession.GetInstance()?.hiv?.cT();
+            Texture2D[] sheetTextures = GameSession.GetInstance()?.textures?.cT();
             // The Behavior value picks a texture from the sheet array. Values outside the array,
             // or a missing array, leave the portrait null, and the sheet is then text only.
             Texture2D portrait = sheetTextures != null && (int)p.Behavior >= 0 && (int)p.Behavior < sheetTextures.Length
@@ -452,12 +452,12 @@ namespace Hud {
             // when they overlap the viewport, since this batch has no clipping, so a line partly
             // out of view can spill over the header or footer.
             float textY = statsViewport.Y - statsScroll;
-            Texture2D idleSheetTex = GameSession.GetInstance()?.hiv?.Bh();
+            Texture2D idleSheetTex = GameSession.GetInstance()?.textures?.Bh();
             if (idleSheetTex == null) {
-                idleSheetTex = GameSession.GetInstance()?.hiv?.bO() ?? GameSession.GetInstance()?.hiv?.bP();
+                idleSheetTex = GameSession.GetInstance()?.textures?.bO() ?? GameSession.GetInstance()?.textures?.bP();
             }
             Texture2D thoughtsSheetTex = idleSheetTex;
-            Texture2D miniDoomSheetTex = GameSession.GetInstance()?.hiv?.Bf();
+            Texture2D miniDoomSheetTex = GameSession.GetInstance()?.textures?.Bf();
             statsContentHeight = 0f;
 
             for (int i = 0; i < statsLines.Length; i++) {
@@ -521,7 +521,7 @@ namespace Hud {
             textY += backstoryHeadingSize.Y + 10f;
             statsContentHeight += backstoryHeadingSize.Y + 10f;
 
-            var lore = GameSession.GetInstance()?.hiv;
+            var lore = GameSession.GetInstance()?.textures;
             var loreEntries = new[] {
                 (StringTable.bg(), Color.OrangeRed, lore?.bT(), StringTable.BAr()),
                 (StringTable.bf(), Color.LightBlue, lore?.bt(), StringTable.BAS()),

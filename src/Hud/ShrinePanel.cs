@@ -576,7 +576,7 @@ namespace Hud
         private static void GrantItem(ItemDefinition item, string prefix)
         {
             GameSession session = GameSession.GetInstance();
-            if (session.LocalPlayer.A(item))
+            if (session.LocalPlayer.AddItem(item))
             {
                 session.Messages.Add(prefix + StringTable.DL() + item.Name + StringTable.FJ() + item.Summarize() + StringTable.BCp());
             }

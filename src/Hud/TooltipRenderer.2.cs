@@ -271,7 +271,7 @@ internal partial class TooltipRenderer
         this.DrawPanelBackground(spriteBatch, origin + cursor, innerWidth, (rowCount - 1) * rowHeight + iconHeight + 8f);
 
         float textOffsetY = (iconHeight - font.LineSpacing) / 2f;
-        Texture2D elementIcon = Actor.K() == EvvaBex.ElementType.None ? iconFirst : (global::Core.GameSession.GetInstance()?.hiv?.A(Actor.K()) ?? iconFirst);
+        Texture2D elementIcon = Actor.K() == EvvaBex.ElementType.None ? iconFirst : (global::Core.GameSession.GetInstance()?.textures?.A(Actor.K()) ?? iconFirst);
         this.DrawIconLabel(spriteBatch, elementIcon, App.Strings.StringTable.BfX(), Color.OrangeRed, origin + cursor, iconHeight, labelOffset, 0f, null, null);
 
         {

@@ -170,7 +170,7 @@ internal partial class TooltipRenderer
         {
             elementHeader = $"{item.Element}{StringTable.agQ()}{ElementalEffects.GetElementName(item.Element)}{StringTable.BhK()}{ElementalEffects.RarityTier(item.Rarity)}{StringTable.cd()}";
             elementColor = ElementalEffects.GetElementColor(item.Element);
-            elementLines = this.WrapRichText(ElementalEffects.BuildTooltip(elementItem, GameSession.GetInstance()?.hkj), width - 28f, textScale, 1.6f);
+            elementLines = this.WrapRichText(ElementalEffects.BuildTooltip(elementItem, GameSession.GetInstance()?.player), width - 28f, textScale, 1.6f);
             foreach (List<(string, bool)> line in elementLines)
                 elementHeight += HasHighlightedSegment(line) ? highlightLineHeight : lineHeight;
         }

@@ -417,7 +417,7 @@ internal class ItemFactory
   {
     // When bR() is true, one extra slot is added past the end of BaseNames; landing on it picks
     // the sharpness stat.
-    int length = ItemFactory.BaseNames.Length + (GameSession.GetInstance()?.bR() ?? false ? 1 : 0);
+    int length = ItemFactory.BaseNames.Length + (GameSession.GetInstance()?.HasActiveLayout() ?? false ? 1 : 0);
     int index = ItemFactory.Rng.Next(length);
     return index >= ItemFactory.BaseNames.Length ? StringTable.asL() : ItemFactory.BaseNames[index];
   }
@@ -468,7 +468,7 @@ internal class ItemFactory
       flatBonus = (int) Math.Max(1.0, Math.Round((double) (2 + ItemFactory.Rng.Next(1, 4)) * scale));
       if (special)
         flatBonus *= 2;
-      if (GameSession.GetInstance()?.bR() ?? false)
+      if (GameSession.GetInstance()?.HasActiveLayout() ?? false)
         flatBonus = Math.Max(1, flatBonus / 4);
     }
     else if (chosen == StringTable.Fh())
@@ -611,7 +611,7 @@ internal class ItemFactory
     // always get one.
     if (ItemFactory.Rng.Next(5) != 0 && itemRarity < rarity.LEGENDARY)
       return ((Callback?) null, (string?) null, (string?) null, -1);
-    if ((GameSession.GetInstance()?.bR() ?? false) && ItemFactory.Rng.Next(2) == 0)
+    if ((GameSession.GetInstance()?.HasActiveLayout() ?? false) && ItemFactory.Rng.Next(2) == 0)
     {
       int index;
       // This redraws until the name is not excluded. It needs at least one entry whose name is

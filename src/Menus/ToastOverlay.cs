@@ -62,7 +62,7 @@ namespace Menus
                 // toast is taken.
                 current = pending.Dequeue();
                 elapsed = 0f;
-                SoundEffect sound = GameSession.GetInstance()?.hiz?.i();
+                SoundEffect sound = GameSession.GetInstance()?.EffectHost?.i();
                 if (sound != null) { AudioManager.PlaySoundAt(sound, 0.8f, null, null, 5000f); }
                 // Returning here means elapsed starts counting on the next frame, not with this
                 // frame's delta.
@@ -83,8 +83,8 @@ namespace Menus
             Upgrade upgrade = current;
             if (upgrade == null) { return; }
             GameSession session = GameSession.GetInstance();
-            SpriteFont font = session?.hia;
-            Texture2D pixel = session?.hiv?.A();
+            SpriteFont font = session?.Font;
+            Texture2D pixel = session?.textures?.A();
             if (font == null || pixel == null) { return; }
             float alpha = 1f;
             float slide = 1f;

@@ -69,7 +69,7 @@ namespace Menus
 
             SoundEffect sound;
             if (kind == ToastKind.Success)
-                sound = GameSession.GetInstance()?.hiz?.i() ?? null;
+                sound = GameSession.GetInstance()?.EffectHost?.i() ?? null;
             else
                 sound = null;
 
@@ -113,8 +113,8 @@ namespace Menus
         {
             if (Items.Count == 0) return;
             GameSession session = GameSession.GetInstance();
-            SpriteFont font = session?.hia;
-            Texture2D tex = session?.hiv?.A();
+            SpriteFont font = session?.Font;
+            Texture2D tex = session?.textures?.A();
             // Drawing is skipped until both the font and the texture are available.
             if (font == null || tex == null) return;
 

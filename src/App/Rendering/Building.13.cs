@@ -427,11 +427,11 @@ namespace App.Rendering
 
         internal bool TryLevelUp(bool isPreviewCheck, bool isUpgradeCheck) => TryRunAction(isPreviewCheck, isUpgradeCheck);
 
-        internal void UpgradeTier(bool isPreviewCheck, bool isUpgradeCheck) => TryRunAction(isPreviewCheck, isUpgradeCheck);
+        internal void UpgradeTier(bool free, bool silent) => UpgradeDamage(free, silent);
 
         internal void UpgradeHealth(bool free, bool silent) => UpgradeFirepower(free, silent);
 
-        internal void UpgradeAttack(bool free) => UpgradeDamage(free);
+        internal void UpgradeAttack(bool free) => Upgrade(free);
 
         internal void UpgradeAttackSpeed(bool free) => UpgradeSpeed(free);
 

@@ -234,7 +234,7 @@ namespace App.Rendering
 					}
 					// Only enemies whose runtime type is exactly Enemy are chilled; derived types
 					// are not.
-					if (this.PrimaryElement == ElementType.Ice && enemy.GetType() == typeof(Enemy))
+					if (this.PrimaryElement() == ElementType.Ice && enemy.GetType() == typeof(Enemy))
 					{
 						enemy.ApplyChill(1f - Chance, 4f);
 					}
@@ -459,8 +459,8 @@ namespace App.Rendering
 				long damage = this.ComputeDamageFull(this.Damage() / 2, out var isCritical, enemy);
 				Projectile projectile = new Projectile(enemy.Position, vector, 800f, this.GetScaledRange(), damage, GameSession.GetInstance().textures.aU(), this);
 				projectile.A(false);
-				projectile.Duration = 150f;
-				projectile.A(this.PrimaryElement);
+				projectile.Duration(150f);
+				projectile.A(this.PrimaryElement());
 				projectile.D(isCritical);
 				this.Projectiles.Add(projectile);
 				GameSession.GetInstance().ActiveDialog?.SendWaveSpawn(CurrentIndex, enemy.Position, vector, damage, false, false, 150f, (int)this.PrimaryElement(), 0, isCritical);
@@ -544,8 +544,8 @@ namespace App.Rendering
 				long damage2 = this.ComputeDamageFull(this.Damage(), out isCritical2, target);
 				ChainTetherElement item = new ChainTetherElement(vector, value, 700f, this.GetScaledRange(), damage2, this.projectileTexture, this);
 				item.A(true);
-				item.Duration = this.DetectRange;
-				item.A(this.PrimaryElement);
+				item.Duration(this.DetectRange());
+				item.A(this.PrimaryElement());
 				item.D(isCritical2);
 				this.Projectiles.Add(item);
 				GameSession.GetInstance().GetParticleSystem().SpawnExplosionParticles(vector, 10, this.tint, 0.7f);
@@ -562,8 +562,8 @@ namespace App.Rendering
 				ChainTetherElement item2 = new ChainTetherElement(vector, value, 700f, this.GetScaledRange(), damage3, this.projectileTexture, this);
 				item2.ChainLength = 3;
 				item2.A(true);
-				item2.Duration = this.DetectRange;
-				item2.A(this.PrimaryElement);
+				item2.Duration(this.DetectRange());
+				item2.A(this.PrimaryElement());
 				item2.D(isCritical3);
 				this.Projectiles.Add(item2);
 				GameSession.GetInstance().GetParticleSystem().SpawnExplosionParticles(vector, 14, this.tint, 0.8f);
@@ -577,7 +577,7 @@ namespace App.Rendering
 				item3.MaxChainTargets = 5;
 				item3.max = 400f;
 				((Projectile)item3).A(false);
-				((Projectile)item3).A(this.PrimaryElement);
+				((Projectile)item3).A(this.PrimaryElement());
 				item3.D(isCritical4);
 				this.Projectiles.Add(item3);
 				GameSession.GetInstance().GetParticleSystem().SpawnExplosionParticles(vector, 12, this.tint, 0.7f);
@@ -587,7 +587,7 @@ namespace App.Rendering
 			else if (this.IsSelected())
 			{
 				float num = 1f;
-				if (this.PrimaryElement == ElementType.Ice)
+				if (this.PrimaryElement() == ElementType.Ice)
 				{
 					num = this.GetFinisherMultiplier(target);
 				}
@@ -597,8 +597,8 @@ namespace App.Rendering
 				long num2 = this.ComputeDamageFull((long)((this.Damage() + this.Bonus) * num), out isCritical5, target);
 				Projectile l2 = new Projectile(vector, value, 800f, this.GetScaledRange(), num2, this.projectileTexture, this);
 				l2.A(true);
-				l2.Duration = this.DetectRange;
-				l2.A(this.PrimaryElement);
+				l2.Duration(this.DetectRange());
+				l2.A(this.PrimaryElement());
 				l2.D(isCritical5);
 				bool flag = false;
 				if (attackType == StringTable.jj() || attackType == StringTable.ja() || attackType == StringTable.hP())
@@ -630,7 +630,7 @@ namespace App.Rendering
 			else
 			{
 				float num3 = 1f;
-				if (this.PrimaryElement == ElementType.Ice)
+				if (this.PrimaryElement() == ElementType.Ice)
 				{
 					num3 = this.GetFinisherMultiplier(target);
 				}
@@ -638,7 +638,7 @@ namespace App.Rendering
 				long num4 = this.ComputeDamageFull((long)((this.Damage() + this.Bonus) * num3), out isCritical6, target);
 				Projectile item5 = new Projectile(vector, value, 800f, this.GetScaledRange(), num4, this.projectileTexture, this);
 				item5.A(false);
-				item5.A(this.PrimaryElement);
+				item5.A(this.PrimaryElement());
 				item5.D(isCritical6);
 				Projectile l2 = item5;
 				bool flag = false;
@@ -650,7 +650,7 @@ namespace App.Rendering
 						// the replacement is added.
 						Projectile item6 = new Projectile(vector, value, 800f, this.GetScaledRange(), num4, GameSession.GetInstance().textures.aU(), this);
 						item6.A(false);
-						item6.A(this.PrimaryElement);
+						item6.A(this.PrimaryElement());
 						item6.D(isCritical6);
 						l2 = item6;
 					}
@@ -808,7 +808,7 @@ namespace App.Rendering
 			Vector2 vector = this.Position + new Vector2(num * 0.5f, num * 0.5f);
 			if (IsMoving && OrbitRadius > 0f)
 			{
-				return Projectile.A(vector, OrbitRadius);
+				return Projectile.RaiseByHeight(vector, OrbitRadius);
 			}
 			return vector;
 		}
@@ -819,7 +819,7 @@ namespace App.Rendering
 			Vector2 vector = this.Position + new Vector2(num * 0.1f, num * 0.1f);
 			if (IsMoving && OrbitRadius > 0f)
 			{
-				return Projectile.A(vector, OrbitRadius);
+				return Projectile.RaiseByHeight(vector, OrbitRadius);
 			}
 			return vector;
 		}

@@ -57,7 +57,7 @@ public partial class Building
           // Each absorbed item shrinks the scale by its MinDamage, never below 0.2.
           merged.Scale = System.Math.Max(0.2f, merged.Scale - item.MinDamage);
         }
-      if ((object) merged.Sprite == null) merged.Sprite = GameSession.GetInstance().GetTexture(Kind);
+      if ((object) merged.Sprite == null) merged.Sprite = GameSession.GetInstance().GetBuildingTexture(Kind);
       merged.AssignSprite();
       // MaxHealth is computed last, after every stat and the sprite are set, because it is derived
       // from them.

@@ -212,7 +212,7 @@ namespace App.Rendering
                 return;
             }
 
-            var cache = GameSession.GetInstance()?.Art;
+            var cache = GameSession.GetInstance()?.textures;
             var pixel = cache?.ArrowTexture() ?? cache?.Pixel();
             if (pixel == null)
             {

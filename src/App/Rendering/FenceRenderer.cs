@@ -119,7 +119,7 @@ namespace App.Rendering
 							Vector2 position = Vector2.Lerp(start, end, (float)session.random.NextDouble());
 							double roll = session.random.NextDouble();
 							Color tint = (roll < 0.15) ? Color.White : (region.isHot ? ((roll < 0.6) ? new Color(255, 170, 150) : new Color(255, 110, 90)) : ((roll < 0.6) ? new Color(180, 245, 255) : new Color(120, 210, 255)));
-							session.GetParticleSystem().Spawn3D(new Vector3(position.X, baseHeight + 83f, position.Y), new Vector3(((float)session.random.NextDouble() - 0.5f) * 25f, 110f + (float)session.random.NextDouble() * 110f, 0f), 0.9f + (float)session.random.NextDouble() * 0.9f, tint, 3f + (float)session.random.NextDouble() * 3f, useAddForRedDust: true);
+							session.GetParticleSystem().Spawn3D(new Vector3(position.X, baseHeight + 83f, position.Y), new Vector3(((float)session.random.NextDouble() - 0.5f) * 25f, 110f + (float)session.random.NextDouble() * 110f, 0f), 0.9f + (float)session.random.NextDouble() * 0.9f, tint, 3f + (float)session.random.NextDouble() * 3f, glow: true);
 						}
 					}
 				}
@@ -403,7 +403,7 @@ namespace App.Rendering
 			// Resetting the pool index before rentals lets every pooled region be reused. Regions
 			// rejected below still consume a slot until the next rebuild.
 			regionPoolIndex = 0;
-			Dictionary<Point, Building> buildings = GameSession.GetInstance()?.hmr;
+			Dictionary<Point, Building> buildings = GameSession.GetInstance()?.BuildingsByCell;
 			if (buildings == null || buildings.Count == 0)
 			{
 				return;
@@ -766,7 +766,7 @@ namespace App.Rendering
 				return;
 			}
 			GameSession session = GameSession.GetInstance();
-			Texture2D pixel = session?.hiv?.A();
+			Texture2D pixel = session?.textures?.A();
 			// The index advances even without a texture, so a caller looping until MaxValue still
 			// terminates.
 			EdgeSegment segment = segments[segmentIndex++];

@@ -182,7 +182,7 @@ namespace App.Rendering
                 return;
             }
 
-            var cache = GameSession.GetInstance()?.Art;
+            var cache = GameSession.GetInstance()?.textures;
             if (cache == null)
             {
                 return;

@@ -32,7 +32,7 @@ public static class TileLookup {
         }
         // When no session or catalog is available the texture pass is skipped entirely and only
         // the name can select a sprite.
-        global::Core.ArtCatalog? catalog = global::Core.GameSession.GetInstance()?.hiv;
+        global::Core.ArtCatalog? catalog = global::Core.GameSession.GetInstance()?.textures;
         Texture2D? texture = building.Sprite;
         if (catalog != null && texture != null) {
             // Texture checks use reference identity, not content, so a building only matches when

@@ -1439,7 +1439,7 @@ public sealed class WorldRenderer
     private void DrawBuildings(GraphicsDevice device, BoundingFrustum frustum, int left, int top, int right, int bottom, float time)
     {
         this.VisibleBillboardCount = 0;
-        Dictionary<Point, Building>? buildings = GameSession.GetInstance()?.hmr;
+        Dictionary<Point, Building>? buildings = GameSession.GetInstance()?.BuildingsByCell;
         if (buildings == null || buildings.Count == 0)
         {
             return;

@@ -3,7 +3,7 @@ namespace App.Strings
 	internal partial class StringTable
 	{
 		// Every index has a slot; the slots start empty, so each accessor reaches rdp.
-		private static readonly string[] CachedStrings = new string[13345];
+		private static readonly string[] CachedStrings = new string[13352];
 
 		/// <summary>
 		/// Stands in for the string data, which is not in the tree: it decodes nothing and gives the
@@ -32908,6 +32908,42 @@ namespace App.Strings
 		public static string GetThousandSuffix()
 		{
 			return CachedStrings[13344] ?? rdp(13344, 217775, 7);
+		}
+	
+
+		public static string BEc()
+		{
+			return CachedStrings[13345] ?? rdp(13345, 217782, 7);
+		}
+
+		public static string BEd()
+		{
+			return CachedStrings[13346] ?? rdp(13346, 217789, 7);
+		}
+
+		public static string BED()
+		{
+			return CachedStrings[13347] ?? rdp(13347, 217796, 7);
+		}
+
+		public static string BEe()
+		{
+			return CachedStrings[13348] ?? rdp(13348, 217803, 7);
+		}
+
+		public static string BEE()
+		{
+			return CachedStrings[13349] ?? rdp(13349, 217810, 7);
+		}
+
+		public static string BEf()
+		{
+			return CachedStrings[13350] ?? rdp(13350, 217817, 7);
+		}
+
+		public static string BEF()
+		{
+			return CachedStrings[13351] ?? rdp(13351, 217824, 7);
 		}
 	}
 }

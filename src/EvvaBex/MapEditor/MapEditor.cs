@@ -243,7 +243,7 @@ namespace EvvaBex.MapEditor
             Vector2 pos = new Vector2(
                 tile.X * worldMap.GetTileSize(),
                 tile.Y * worldMap.GetTileSize());
-            Building tower = new Building((int)pos.X, (int)pos.Y, pt.Type, session.GetSpriteFor(pt.Type), null);
+            Building tower = new Building((int)pos.X, (int)pos.Y, pt.Type, session.GetBuildingTexture(pt.Type), null);
             tower.SetTile(tile);
             // Enemy-owned editor towers join the enemy side.
             if (pt.EnemyOwned)
