@@ -16,4 +16,12 @@ public partial class ArtCatalog
     public Texture2D GetWhiteTexture() => GetTexture01();
 
     public Texture2D A() => GetTexture01();
+
+    /// <summary>
+    /// The soft white radial gradient built for the light map (circleTexture). Drawn tinted and
+    /// scaled it gives a glow; GetGlow and n are the names the effects ask for it by.
+    /// </summary>
+    public Texture2D GetGlow() => circleTexture;
+
+    public Texture2D n() => circleTexture;
 }

@@ -22,7 +22,7 @@ namespace Core
             if (!(size <= 0f))
             {
                 EnsureTextures();
-                float time = (float)GameSession.GetInstance().PlayTime().TotalSeconds;
+                float time = (float)GameSession.GetInstance().GetElapsedTime().TotalSeconds;
                 // Pulse runs 0..1; only the low 8 bits of the seed shift its phase.
                 float pulse = 0.5f + 0.5f * (float)Math.Sin((double)(time * 2.2f + (float)(seed & 0xFF) * 0.245f));
                 Vector2 glowOrigin = new Vector2((float)glowTexture.Width / 2f, (float)glowTexture.Height / 2f);

@@ -29,18 +29,18 @@ public partial class Caster
         targeting.Particles = GameSession.GetInstance().GetParticleSystem();
         // The colour is worked out even for an empty tooltip, because the generic blast at the end
         // uses it too.
-        Color textColor = targeting.Stats.ColorFor(targeting.Stats.Tooltip());
-        if (!string.IsNullOrEmpty(targeting.Stats.Tooltip()))
+        Color textColor = targeting.Stats.ColorFor(targeting.Stats.Tooltip);
+        if (!string.IsNullOrEmpty(targeting.Stats.Tooltip))
         {
-            FloatingTextManager.Show(StringTable.Wh() + GetLevel(), targeting.Stats.Tooltip(), Position + new Vector2(0f, -150f), textColor, false, false, null, false, false, 1f, false, 0f);
-            GameSession.GetInstance().ActiveDialog2?.SendBanner(targeting.Stats.Tooltip(), textColor);
+            FloatingTextManager.Show(StringTable.Wh() + GetLevel(), targeting.Stats.Tooltip, Position + new Vector2(0f, -150f), textColor, false, false, null, false, false, 1f, false, 0f);
+            GameSession.GetInstance().ActiveDialog2?.SendBanner(targeting.Stats.Tooltip, textColor);
         }
         SoundEffect cast = GameSession.GetInstance().EffectHost?.k();
         if (cast != null) AudioManager.PlaySoundAt(cast, 0.9f, Position, GameSession.GetInstance().Camera2.A(), 5000f);
         // A null target or an empty tooltip skips every named spell. Cases that later read target,
         // such as the single-target picks, depend on this guard for a non-null start value.
-        if (target != null && !string.IsNullOrEmpty(targeting.Stats.Tooltip()))
-            switch (targeting.Stats.Tooltip())
+        if (target != null && !string.IsNullOrEmpty(targeting.Stats.Tooltip))
+            switch (targeting.Stats.Tooltip)
             {
                 case var spell when spell == StringTable.e():
                 {
@@ -206,7 +206,7 @@ public partial class Caster
                     foreach (string key in buffTimers.Keys)
                         expiredStatuses.Add(key);
                     foreach (string key in expiredStatuses)
-                        if (UpgradeCatalog.FindByName(key)?.ivt != true) buffTimers[key] = 0f;
+                        if (UpgradeCatalog.FindByName(key)?.IsRare != true) buffTimers[key] = 0f;
                     var dispelColor = new Color(180, 120, 255);
                     targeting.Particles?.SpawnImplosion(Position, radius * 0.8f, 40, dispelColor);
                     SpawnBlastWave(Position, radius, dispelColor);
@@ -698,7 +698,7 @@ public partial class Caster
                     foreach (Building ally in GameSession.GetInstance().BuildingsByCell.Values)
                     {
                         // Only living allied buildings whose Group equals GetLevel() respond.
-                        if (ally == null || !ally.HasHealth() || ally.Group != GetLevel() || !IsAlliedBuilding(ally)) continue;
+                        if (ally == null || !ally.HasHealth() || ally.Group != GetLevel() || !IsOrdinaryBuilding(ally)) continue;
                         var ap = ally.GetAnchorPoint();
                         Enemy nearest = null;
                         // Looks for an enemy within 2500 of the building. Aggro is still raised

@@ -347,7 +347,7 @@ namespace Core
                     }
                 }
                 if (OrbitTimer > 0f && !ca.IsVisibleToEnemies && !ca.IsVisible && !ca.IsBoosted() && ImplodedEnemies.Count < 10)
-                    CaptureEnemy(ca);
+                    SpawnImplodedCopy(ca);
                 TickAbilities();
                 // Cycles 0 to 4.
                 sigilIndex = (sigilIndex + 1) % 5;
@@ -466,7 +466,7 @@ namespace Core
                 int ce = GameSession.GetInstance().Grid?.GetCellSize() ?? 300;
                 foreach (Building cg in GameSession.GetInstance().BuildingsByCell.Values)
                 {
-                    if (cg == null || !cg.HasHealth() || cg.Group != (int)GetLevel() || !IsHealTarget(cg))
+                    if (cg == null || !cg.HasHealth() || cg.Group != (int)GetLevel() || !IsOrdinaryBuilding(cg))
                         continue;
                     // Building positions are cell corners; adding half a cell measures from the
                     // centre. Cell size falls back to 300 without a grid.

@@ -497,11 +497,11 @@ namespace Core
             float right = point.X + 40f;
             float top = point.Y - 28f;
             float bottom = point.Y + 28f;
-            return probe.Source.IsBlocked(left, top)
-                || probe.Source.IsBlocked(right, top)
-                || probe.Source.IsBlocked(left, bottom)
-                || probe.Source.IsBlocked(right, bottom)
-                || probe.Source.IsBlocked(point.X, point.Y);
+            return probe.Source.IsBlockedAt(left, top)
+                || probe.Source.IsBlockedAt(right, top)
+                || probe.Source.IsBlockedAt(left, bottom)
+                || probe.Source.IsBlockedAt(right, bottom)
+                || probe.Source.IsBlockedAt(point.X, point.Y);
         }
 
         static Vector2 GetOrbitPoint(float angle, ref PositionHandle handle)

@@ -4,6 +4,7 @@ using Effects2;
 using EvvaBex;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Audio;
+using App.Rendering;
 
 namespace Core
 {
@@ -277,9 +278,51 @@ namespace Core
             GameSession.GetInstance().GetParticleSystem()?.SpawnGlowingExplosionParticles(Position, 5, GetHeroColor(), 0.5f);
         }
 
+        // Short names the draw, menu and network code call these members by.
+
+        public Vector2 iyf => Position;
+
+        internal static Color jip => ArcColor;
+
+        public bool z() => IsDead2();
+
+        public bool W() => IsInvulnerable();
+
+        public HeroClass B() => GetHeroClass();
+
+        public int A(ItemTrait trait) => CountTrait(trait);
+
+        public int A(Priority stat) => CountStat(stat);
+
+        public void A(long damage, Enemy attacker, Building source = null) => TakeDamage(damage, attacker, source);
+
+        public void A(Vector2 position, float strength) => ApplyKnockback(position, strength);
+
+        public void a(float amount, float duration) => ApplySlow(amount, duration);
+
+        public void B(float amount, float duration) => ApplyBinding(amount, duration);
+
+        public static (long Damage, long Health, float AttackTime, float Range, bool IsRanged) A(HeroClass heroClass) => GetClassStats(heroClass);
+
+        internal static void A(Vector2 position, Color color, float scale) => SpawnBurstEffect(position, color, scale);
+
+        internal static void A(Vector2 from, Vector2 to, Color color) => SpawnTetherBeam(from, to, color);
+
+        internal static void a(Vector2 center, float radius, Color color) => SpawnRingParticles(center, radius, color);
+
+        internal static int a(HeroClass heroClass) => GetPortraitId(heroClass);
+
+        public static string B(HeroClass heroClass) => GetHeroNameKey(heroClass);
+
+        internal static void B(Vector2 position, float volume) => PlayHitSound(position, volume);
+
+        internal static Vector2 B(Vector2 from, Vector2 to) => ToScreenOffset(from, to);
+
+        internal static Color b(HeroClass heroClass) => GetClassColor(heroClass);
+
         /// <summary>
-        /// The order abilities unlock in: by level, then by name, so the order does not depend on
-        /// how the catalogue enumerates. The delegate is created once and cached.
+        /// The order abilities unlock in: by level, with ordinary abilities before special ones
+        /// at the same level. The delegate is created once and cached.
         /// </summary>
         [Serializable]
         private sealed class Comparers
@@ -293,7 +336,7 @@ namespace Core
                 int result = first.Level.CompareTo(second.Level);
                 if (result == 0)
                 {
-                    return string.CompareOrdinal(first.Name, second.Name);
+                    return first.IsSpecial.CompareTo(second.IsSpecial);
                 }
                 return result;
             }

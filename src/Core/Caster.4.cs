@@ -196,7 +196,7 @@ namespace Core {
 			int dmgSpirit = this.CountStat(Priority.Strength) * vigDivisor;
 			long dmg = System.Math.Max(1L, (long)((baseDamage + dmgSpirit + new_max_hp) * holyDefMult * (1f + HPLvl2stat) * BonusHealing * celoS.DefenseMultiplier));
 			SetEndTicks(dmg);
-			SetStartTicks((long)((double)(baseArmor + this.CountStat(Priority.Toughness) + new_base_max_mp + BonusArmor + celoS.ArmorFlatBonus) * (double)amethystMult));
+			SetStartTicks((long)((double)(baseArmor + this.CountStat(Priority.Toughness) + new_base_max_mp + BonusArmor + celoS.GoldBonus) * (double)amethystMult));
 			float vip_spi_amount = this.CountStat(Priority.Dexterity) * 0.05f;
 			// Attack time is base minus 0.05 per Dexterity and item reductions, divided by every
 			// speed factor, with a floor of 0.02. Base 1.2, Dexterity 4 and total speed 2 give

@@ -62,7 +62,7 @@ namespace Core
         /// </summary>
         public static List<Building> GetAdjacentTiles(Building building)
         {
-            if (building == null || GameSession.GetInstance()?.Buildings == null)
+            if (building == null || GameSession.GetInstance()?.BuildingsByCell == null)
             {
                 return new List<Building>();
             }
@@ -70,7 +70,7 @@ namespace Core
             List<Building> adjacent = new List<Building>();
             foreach (Point cell in cells)
             {
-                if (GameSession.GetInstance().Buildings.TryGetValue(cell, out var neighbor) && neighbor.IsPlaced() && neighbor != building)
+                if (GameSession.GetInstance().BuildingsByCell.TryGetValue(cell, out var neighbor) && neighbor.IsPlaced() && neighbor != building)
                 {
                     adjacent.Add(neighbor);
                 }
@@ -100,7 +100,7 @@ namespace Core
             {
                 return;
             }
-            Dictionary<Point, Building> buildings = GameSession.GetInstance()?.Buildings;
+            Dictionary<Point, Building> buildings = GameSession.GetInstance()?.BuildingsByCell;
             if (buildings == null)
             {
                 return;

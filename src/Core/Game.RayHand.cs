@@ -26,7 +26,7 @@ namespace Core
         private void AdvanceTurn(int level)
         {
             SpawnTileByCode(level);
-            if (GetIsReady() && ActiveDialog != null && ActiveDialog.IsHost)
+            if (IsTransitionActive() && ActiveDialog != null && ActiveDialog.IsHost)
             {
                 // Only the host announces the floor, so clients don't show it twice.
                 Messages.Add($"{StringTable.hS()}{level}{StringTable.hs()}");
@@ -337,7 +337,7 @@ namespace Core
             bool extraShots = false;
             // Boss floors never roll encounter modifiers. Otherwise the stack scales health,
             // attack and speed, and sets the projectile extras for this floor.
-            if (Encounter2 != null && (IsNoDialog() || GetIsReady()) && !bossFloor)
+            if (Encounter2 != null && (IsNoDialog() || IsTransitionActive()) && !bossFloor)
             {
                 ModifierStack stack = Encounter2.RollForLevel(level);
                 extraShots = stack.TotalExtraShots() > 0;
@@ -355,7 +355,7 @@ namespace Core
                 ActiveLevel.SetExplosive(stack.HasExplosive());
                 Hud2?.Open(stack, false);
                 ActionLimit += stack.TotalExtraShots();
-                if (GetIsReady() && ActiveDialog != null && ActiveDialog.IsHost)
+                if (IsTransitionActive() && ActiveDialog != null && ActiveDialog.IsHost)
                 {
                     ActiveDialog.SendHeroRoster(level, stack, ActionLimit);
                 }
@@ -467,7 +467,7 @@ namespace Core
             // The base spawn gap of 0.8 s is divided by each speed-up, down to a floor. A scale
             // multiplier of 2 gives 0.4 s, and modifier 1 then gives about 0.27 s.
             double spawnInterval = 0.8;
-            if (Encounter2?.CurrentStack() != null && (IsNoDialog() || GetIsReady()))
+            if (Encounter2?.CurrentStack() != null && (IsNoDialog() || IsTransitionActive()))
             {
                 spawnInterval /= Encounter2.CurrentStack().TotalScaleMultiplier();
                 spawnInterval = Math.Max(0.2, spawnInterval);
@@ -727,7 +727,7 @@ namespace Core
 
         internal bool CanSpawnEnemies()
         {
-            return ActiveDialog != null && !GetIsReady() && Grid != null && Grid.GetIsDirty();
+            return ActiveDialog != null && !IsTransitionActive() && Grid != null && Grid.GetIsDirty();
         }
 
         internal static bool IsSpecialRoom(int team)

@@ -274,7 +274,7 @@ public partial class GameSession
         }
 
         // Modifier row
-        if (IsNoDialog() || GetIsReady())
+        if (IsNoDialog() || IsTransitionActive())
         {
             if (Difficulty != null)
             {

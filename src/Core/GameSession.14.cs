@@ -430,11 +430,11 @@ public partial class GameSession : Microsoft.Xna.Framework.Game
             // Per-kind limits run before any position check, and hitting one clears the selection,
             // which ends placement.
             if (Board.SelectedKind() == StringTable.fH()) {
-                bool blocked = GetIsReady()
+                bool blocked = IsTransitionActive()
                     ? BuildingsByCell.Values.Any(DelegateCache.Instance.IsLivingCoreWithGroup)
                     : BuildingsByCell.Values.Any(IsOwnLivingCore);
                 if (blocked) {
-                    string message = GetIsReady() ? StringTable.HM() : StringTable.Hl();
+                    string message = IsTransitionActive() ? StringTable.HM() : StringTable.Hl();
                     Messages.Add(message);
                     MessageTimes.Add(0f);
                     Board.ClearSelection(false);

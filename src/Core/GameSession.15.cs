@@ -102,7 +102,7 @@ namespace Core
             if (h == null || h.IsDead2())
                 return;
 
-            if (!IsGroupEnabled(h.GetLevel()))
+            if (!IsHidden(h.GetLevel()))
                 return;
 
             if (BuildingsByCell == null)
@@ -397,7 +397,7 @@ namespace Core
 
         public void HandleKeys()
         {
-            if (Menu == null || isEditing || GetIsReady())
+            if (Menu == null || isEditing || IsTransitionActive())
                 return;
 
             KeyboardState state = Keyboard.GetState();

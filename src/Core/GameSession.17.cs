@@ -99,14 +99,14 @@ public partial class GameSession : Game
 
 	private void UpdateWaves(GameTime gameTime)
 	{
-		if (!this.IsNoDialog() && !this.GetIsReady() || IsGameOver2)
+		if (!this.IsNoDialog() && !this.IsTransitionActive() || IsGameOver2)
 		{
 			return;
 		}
 
-		// A ready session whose dialog has IsHost false only runs the countdown and clears building
-		// counters. It never advances the turn, moves score or grants rewards.
-		bool isRemoteClient = GetIsReady() && ActiveDialog != null && !ActiveDialog.IsHost;
+		// With IsTransitionActive set and a dialog whose IsHost is false, only the countdown runs and
+		// building counters are cleared. It never advances the turn, moves score or grants rewards.
+		bool isRemoteClient = IsTransitionActive() && ActiveDialog != null && !ActiveDialog.IsHost;
 		if (BuildingsByCell == null)
 		{
 			return;
@@ -150,7 +150,7 @@ public partial class GameSession : Game
 		else
 		{
 			bool hasHeadquarters = false;
-			if (GetIsReady())
+			if (IsTransitionActive())
 			{
 				foreach (Building building in BuildingsByCell.Values)
 				{
@@ -360,7 +360,7 @@ public partial class GameSession : Game
 			MessageTimes.Add(0f);
 			player?.LevelUp();
 			// Stage 0 gives no 5-point bonus.
-			if (finishedStage > 0 && (IsNoDialog() || GetIsReady()))
+			if (finishedStage > 0 && (IsNoDialog() || IsTransitionActive()))
 			{
 				LocalPlayer.kvx += 5;
 				Messages.Add(StringTable.dT());
@@ -373,19 +373,19 @@ public partial class GameSession : Game
 			MessageTimes.Add(0f);
 		}
 
-		if (GetIsReady() && ActiveDialog?.IsHost == true)
+		if (IsTransitionActive() && ActiveDialog?.IsHost == true)
 		{
 			ActiveDialog.SendWaveSettings(finishedStage, stage, baseReward);
 		}
 	}
 
 	/// <summary>
-	/// A ready session with a dialog counts only IsHost and IsLevelActive together. Otherwise a host
-	/// dialog always counts as running, and a client dialog never does.
+	/// With IsTransitionActive and a dialog, only IsHost and IsLevelActive together count.
+	/// Otherwise a host dialog always counts as running, and a client dialog never does.
 	/// </summary>
 	private bool IsWaveRunning()
 	{
-		if (GetIsReady() && ActiveDialog != null)
+		if (IsTransitionActive() && ActiveDialog != null)
 		{
 			return ActiveDialog.IsHost && IsLevelActive;
 		}

@@ -454,7 +454,7 @@ void SetDifficulty(EvvaBex.Interfaces.DifficultyLevel difficulty)
             Messages.Add(StringTable.dP());
             MessageTimes.Add(0f);
             
-            this.ReturnToMenuAsync(true);
+            this.SubmitRankedResult(true);
             TrySave(false);
         }
 
@@ -508,7 +508,7 @@ void SetDifficulty(EvvaBex.Interfaces.DifficultyLevel difficulty)
             Messages.Add(StringTable.dp() + 30 + StringTable.dq());
             MessageTimes.Add(0f);
 
-            this.RunWaveAsync(false);
+            this.SaveRoguelikeRun(false);
             Sound?.Show(30);
         }
 

@@ -35,7 +35,7 @@ public partial class GameSession : Game
         // Without the unlock at least three slots show, and MaxLives only affects which ones are
         // filled. With the unlock the meter widens to MaxLives. MaxRerolls 4 and MaxLives 2 give 4
         // slots, 2 of them filled.
-        var slotCount = HasUnlock(default) ? Math.Max(MaxRerolls, MaxLives) : Math.Max(MaxRerolls, 3);
+        var slotCount = IsFlagUnlocked(default) ? Math.Max(MaxRerolls, MaxLives) : Math.Max(MaxRerolls, 3);
         var anchor = Bounds;
         var left = anchor.Width > 0 ? anchor.X + 16 : 34;
         // A zero-width Bounds falls back to a fixed spot at (34, 380).

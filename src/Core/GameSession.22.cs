@@ -305,7 +305,7 @@ namespace Core
             SelectionController.Reset();
             // While any overlay is open, every building's blocked state is cleared so no tower
             // stays marked under a menu.
-            if (Leaderboard != null && Leaderboard.IsOpen() || Economy.IsOpen() || Hud3.IsOpen() || (OverlayMenu?.IsOpen() ?? false) || (InfoPanel != null && InfoPanel.A()))
+            if (Leaderboard != null && Leaderboard.IsOpen() || Economy.IsOpen() || Hud3.IsOpen() || (OverlayMenu?.IsOpen() ?? false) || (InfoPanel != null && InfoPanel.IsOpen))
             {
                 foreach (global::App.Rendering.Building building in BuildingsByCell.Values) building.IsBlockedState(false);
                 return;
@@ -390,12 +390,12 @@ namespace Core
             }
             if (IsLoading)
             {
-                if (ActiveDialog == null || this.GetIsReady())
+                if (ActiveDialog == null || this.IsTransitionActive())
                 {
                     if (ReplayRecorder != null && !IsDialogOpen())
                     {
-                        // The icon shows only while not ready.
-                        Microsoft.Xna.Framework.Graphics.Texture2D icon = this.GetIsReady() ? null : textures.GetTexture452();
+                        // The icon shows only while IsTransitionActive is false.
+                        Microsoft.Xna.Framework.Graphics.Texture2D icon = this.IsTransitionActive() ? null : textures.GetTexture452();
                         bool highlighted = (this.IsNoDialog() && IsCursorVisible) || (ActiveDialog2 != null && ActiveDialog2.IsActionable());
                         ReplayRecorder.Title = ActiveDialog2?.BuildStatusText();
                         ReplayRecorder.ButtonLabel = ActiveDialog2?.BuildHintText();

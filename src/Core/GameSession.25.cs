@@ -53,7 +53,7 @@ public partial class GameSession : Microsoft.Xna.Framework.Game
     internal Caster Q() => GetCurrentScreen();
 
     /// <summary>
-    /// True while the session runs behind the transition screen (see SetTransitionActive).
+    /// The flag that SetTransitionActive sets, read as IsTransitionActive.
     /// </summary>
     internal bool w() => IsTransitionActive();
 

@@ -190,7 +190,7 @@ public partial class GameSession : Microsoft.Xna.Framework.Game
         ActionPanel = new LevelUpPanel(Font, textures.GetTexture01());
         Lobby = new RewardOverlay();
         quests = new ItemChoiceScreen(Font, textures.GetTexture01());
-        InfoPanel = new global::Hud.Player(Font, textures.GetTexture01(), Board);
+        InfoPanel = new global::Hud.BuildingCodex(Font, textures.GetTexture01(), Board);
         Actions = new HoverPanel(Font, textures.GetTexture01());
         Tutorial = null;
         hudPanel = new UnitInfoPanel(Font, textures.GetTexture01());
@@ -230,39 +230,39 @@ public partial class GameSession : Microsoft.Xna.Framework.Game
                 return;
             }
             // Opening clears the building selection and dismisses the hover panel first.
-            if (InfoPanel != null && !InfoPanel.IsOpen())
+            if (InfoPanel != null && !InfoPanel.IsOpen)
             {
                 SetPendingEntity(null);
                 Actions?.Dismiss();
                 InfoPanel.Open(ApplySelection);
                 return;
             }
-            if (InfoPanel != null && InfoPanel.IsOpen())
+            if (InfoPanel != null && InfoPanel.IsOpen)
             {
                 InfoPanel.Close();
             }
         }
     }
 
-    private void ApplySelection(BoardOption option)
+    private void ApplySelection(TowerKind option)
     {
         Board.ApplySelection(option);
     }
 
     public void TogglePanel()
     {
-        if (InfoPanel != null && !InfoPanel.IsOpen())
+        if (InfoPanel != null && !InfoPanel.IsOpen)
         {
             InfoPanel.Open(ApplySelection);
             return;
         }
-        if (InfoPanel != null && InfoPanel.IsOpen())
+        if (InfoPanel != null && InfoPanel.IsOpen)
         {
             InfoPanel.Close();
         }
     }
 
-    internal global::Hud.Player GetPanel()
+    internal global::Hud.BuildingCodex GetPanel()
     {
         return InfoPanel;
     }

@@ -217,7 +217,7 @@ namespace Core
                         altPanelVisible = false;
                     else if (ClearSelection()) { }
                     else if (Actions?.IsCapturingInput() is true) { }
-                    else if (InfoPanel?.IsOpen() is true)
+                    else if (InfoPanel?.IsOpen is true)
                         InfoPanel.Close();
                     else if (Menu?.IsOpen is true)
                         Menu.Close();
@@ -897,7 +897,7 @@ namespace Core
                                 BeginMove(GetPendingEntity(), tile);
                             }
                         }
-                        bool blocked = Board.IsDragging() || (InfoPanel != null && InfoPanel.IsOpen() && InfoPanel.IsDragging());
+                        bool blocked = Board.IsDragging() || (InfoPanel != null && InfoPanel.IsOpen && InfoPanel.ContainsMouse());
                         if (GetPendingEntity() != null && !hasPendingMove)
                         {
                             if (!HandleActionPanelClick(mouse) && !Board.IsHovered() && !overPanel && !blocked && (Hud?.IsMouseOver() is not true))
@@ -1005,7 +1005,7 @@ namespace Core
                 ActionPanel.Update(mouse, gameTime);
             }
 
-            if (InfoPanel != null && InfoPanel.IsOpen())
+            if (InfoPanel != null && InfoPanel.IsOpen)
             {
                 InfoPanel.Update(gameTime);
             }

@@ -135,9 +135,9 @@ public partial class GameSession : Microsoft.Xna.Framework.Game
             {
                 this.mapSelect.Draw(this.spriteBatch);
             }
-            if (this.versusOpen && this.versusPanel != null && this.versusPanel.A())
+            if (this.versusOpen && this.versusPanel != null && this.versusPanel.IsOpen())
             {
-                this.versusPanel.A(this.spriteBatch);
+                this.versusPanel.Draw(this.spriteBatch);
             }
             if (UpdateChecker.IsUpdatePending)
             {
@@ -578,7 +578,7 @@ public partial class GameSession : Microsoft.Xna.Framework.Game
         this.OverlayMenu?.A(this.spriteBatch);
         this.Sound?.A(this.spriteBatch);
         this.ScoreBoard?.A(this.spriteBatch);
-        this.InfoPanel?.A(this.spriteBatch);
+        this.InfoPanel?.Draw(this.spriteBatch);
         // The minimap draws here only without listeners. With listeners it is drawn later over a
         // 55% dim, so it never appears twice.
         if (this.Minimap != null && !this.HasActiveLayout() && !this.HasListeners() && SettingsManager.Current.ShowMinimap)

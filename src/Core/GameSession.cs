@@ -151,7 +151,7 @@ namespace Core
         internal RewardOverlay Lobby;
         private bool IsDeckDealt;
         internal ItemChoiceScreen quests;
-        private Player InfoPanel;
+        private BuildingCodex InfoPanel;
         internal ItemGridPanel Hud;
         private bool IsBossSpawned;
         public Rectangle ViewportBounds;

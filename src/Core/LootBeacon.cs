@@ -67,7 +67,7 @@ internal class LootBeacon {
         if (Vector2.Distance(Position, p.Position) <= trigger && p.TryAddItem((Items.ItemDefinition)Item)) {
             GameSession.GetInstance().Messages.Add($"Unlocked [c={Item.Summarize()}]{Item.Name}[/c]!");
 
-            GameSession.GetInstance().Timers.Add(0);
+            GameSession.GetInstance().MessageTimes.Add(0);
 
             // Zeroing the timer marks the beacon expired so its owner can drop it.
             remainingTime = 0;

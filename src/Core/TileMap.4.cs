@@ -210,7 +210,7 @@ namespace Core
             }
         }
 
-        internal bool IsBlocked(int x, int y)
+        private bool IsBlocked(int x, int y)
         {
             // Off-map counts as blocked, so scans stop at the map edge.
             if (x < 0 || y < 0 || x >= width || y >= height)

@@ -144,7 +144,7 @@ internal static class BonusHud
         // Cleanup errors are ignored so stopping always clears local state.
         try
         {
-            GameSession.GetInstance()?.ActiveLevel?.j();
+            GameSession.GetInstance()?.ActiveLevel?.RemoveDecoys();
         }
         catch
         {

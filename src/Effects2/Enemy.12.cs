@@ -124,4 +124,30 @@ public partial class Enemy
 	internal ElementType GetSubElement() => GetSecondaryElement();
 
 	internal Color Tint() => GetTint();
+
+	internal int Hits { get => chargeHits; set => chargeHits = value; }
+
+	internal int TypeId { get => Kind; set => Kind = value; }
+
+	internal bool IsSummoned => IsVisibleToEnemies;
+
+	internal float FadeAlpha => FadeAmount;
+
+	internal int Width() => get_Level();
+
+	internal int Height() => Charges;
+
+	internal float ScaleMultiplier() => GetScaleMultiplier();
+
+	internal float SizeMultiplier() => FervorMultiplier();
+
+	internal void SetPosition(Vector2 position) => Position = position;
+
+	internal void SetTarget(Vector2 target) => SetMoveTarget(target);
+
+	internal void Stun(float duration, long damage, Caster caster, int casterId) => ApplyBurn(duration, damage, caster, casterId);
+
+	internal void Pull(Vector2 direction, float duration) => ApplyKnockback(direction, duration);
+
+	internal void Die() => Disable();
 }

@@ -1107,7 +1107,7 @@ public partial class Enemy
 		{
 			return Math.Max(1L, (long)((double)amount * (1.0 - 0.15 * (double)player.GetStatMultiplier(Direction.G))));
 		}
-		Dictionary<int, HeroActor> actors = GameSession.GetInstance().ActiveDialog?.f();
+		Dictionary<int, HeroActor> actors = GameSession.GetInstance().ActiveDialog?.GetHeroesById();
 		if (actors != null)
 		{
 			foreach (HeroActor actor in actors.Values)

@@ -51,6 +51,23 @@ namespace Effects2
 
         internal void RemoveCreature(Creature slot) => ClearTargetsAt(slot);
 
+
+        internal string a(LoreKey key) => KeyLabel(key);
+
+        internal void a(SpriteBatch spriteBatch) => DrawWorld(spriteBatch);
+
+        internal void B(SpriteBatch spriteBatch) => DrawOverlays(spriteBatch);
+
+        internal void C(SpriteBatch spriteBatch) => DrawShadows(spriteBatch);
+
+        internal int baseRange => baseSpeed;
+
+        internal long MinionHealth => baseHealth;
+
+        internal int MinionSpeed => baseSpeed;
+
+        internal long MinionDamage => baseDamage;
+
         internal Color GetElementColor(LoreKey key) => KeyColor(key);
 
         internal string GetElementHint(LoreKey key) => KeyLabel(key);

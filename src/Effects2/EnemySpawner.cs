@@ -72,7 +72,7 @@ namespace Effects2
             {
                 var session = GameSession.GetInstance();
                 if (!session.HasActiveLayout()) return SpecialChanceBase;
-                float chance = SpecialChanceBase * (session.hyv > 0 ? 2.0f : 1.0f) * session.hyf;
+                float chance = SpecialChanceBase * (session.ShieldMax > 0 ? 2.0f : 1.0f) * session.MapScale;
                 return Math.Min(0.90f, chance);
             }
         }
@@ -353,7 +353,7 @@ namespace Effects2
                 spawnTimer = 0;
                 // Spawning runs in single player, or when the first session check holds and the
                 // multiplayer object has its ntm flag set.
-                if (session.ActiveDialog == null || (session.w() && session.ActiveDialog.ntm))
+                if (session.ActiveDialog == null || (session.w() && session.ActiveDialog.IsHost))
                 {
                     if (!session.ActionTaken && !session.bS())
                     {
@@ -396,7 +396,7 @@ namespace Effects2
                     SpawnSplitMinions(deadEnemy);
                     ParticleSystem2.Spawn(deadEnemy);
                     enemies.Remove(id);
-                    session.C(deadEnemy);
+                    session.TrackKill(deadEnemy);
 
                     // Experience is granted only for enemies with a negative owner whose IsAirborne flag
                     // is clear. Minions, clones, dummies and decoys set IsAirborne and so give none. For
@@ -410,7 +410,7 @@ namespace Effects2
 
                     if (session.w() || session.CanSpawnEnemies())
                     {
-                        if (session.ActiveDialog != null && session.ActiveDialog.ntm) { session.ActiveDialog.F(id); }
+                        if (session.ActiveDialog != null && session.ActiveDialog.IsHost) { session.ActiveDialog.NotifyEntityRemoved(id); }
                     }
                 }
             }
@@ -418,8 +418,8 @@ namespace Effects2
             // Merging runs after the dead are removed, so a dead enemy is never merged into.
             MergeEnemies(gameTime);
 
-            if (session.ActiveDialog != null && session.ActiveDialog.ntm)
-                session.ActiveDialog.A(enemies, gameTime);
+            if (session.ActiveDialog != null && session.ActiveDialog.IsHost)
+                session.ActiveDialog.SendEntityStates(enemies, gameTime);
 
             for (int i = seekingOrbs.Count - 1; i >= 0; i--)
             {
@@ -445,13 +445,13 @@ namespace Effects2
                 int id = nextId++;
                 enemies.Add(id, queued);
 
-                if (session.w() && session.ActiveDialog != null && session.ActiveDialog.ntm)
+                if (session.w() && session.ActiveDialog != null && session.ActiveDialog.IsHost)
                 {
                     // A queued enemy's own targetIndex slot wins over the slot resolved from the session
                     // when it is not negative.
                     int slot = queued.targetIndex >= 0 ? queued.targetIndex : EntryTable.ResolveSlot(session.stage);
 
-                    session.ActiveDialog.A(slot, queued.Position, queued.MaxHealth, queued.BaseSpeed, queued.BaseDamage, queued.Resistance, queued.BonusScore, queued.Lane, id, true, queued.GetEtherealBonus(), queued.IsHeld(), queued.GetCooldownTicks(), false, 0, 0, false, 0, 0, -1);
+                    session.ActiveDialog.SendEntityFull(slot, queued.Position, queued.MaxHealth, queued.BaseSpeed, queued.BaseDamage, queued.Resistance, queued.BonusScore, queued.Lane, id, true, queued.GetEtherealBonus(), queued.IsHeld(), queued.GetCooldownTicks(), false, 0, 0, false, 0, 0, -1);
                 }
             }
 
@@ -645,10 +645,10 @@ namespace Effects2
                 int id = (int.Parse(Math.Abs(owner).ToString() + nextId++.ToString()));
                 enemies.Add(id, enemy);
 
-                if (GameSession.GetInstance().w() && GameSession.GetInstance().ActiveDialog.ntm)
+                if (GameSession.GetInstance().w() && GameSession.GetInstance().ActiveDialog.IsHost)
                 {
                     int slot = EntryTable.ResolveSlot(GameSession.GetInstance().stage);
-                    GameSession.GetInstance().ActiveDialog.A(slot, position, baseHealth, baseSpeed, baseDamage, 0, ArmorBonus, owner, id, true, ShieldBonus, ExplodeOnDeath, enemy.GetCooldownTicks(), false, 0, (int)enemy.GetSpecialType(), false, 0, 0, -1);
+                    GameSession.GetInstance().ActiveDialog.SendEntityFull(slot, position, baseHealth, baseSpeed, baseDamage, 0, ArmorBonus, owner, id, true, ShieldBonus, ExplodeOnDeath, enemy.GetCooldownTicks(), false, 0, (int)enemy.GetSpecialType(), false, 0, 0, -1);
                 }
             }
             else
@@ -691,7 +691,7 @@ namespace Effects2
                     enemy.SetDecayRate(600f + (float)random.NextDouble() * 300f);
                 }
 
-                var boostChance = GameSession.GetInstance().G(3) ? 1d : 0.2;
+                var boostChance = GameSession.GetInstance().IsFlagUnlocked(3) ? 1d : 0.2;
                 if (!enemy.FollowsCursor && random.NextDouble() < boostChance)
                 {
                     enemy.RollAbility(random);
@@ -927,10 +927,10 @@ namespace Effects2
             {
                 if (GameSession.GetInstance().w() || GameSession.GetInstance().CanSpawnEnemies())
                 {
-                    if (GameSession.GetInstance().ActiveDialog != null && GameSession.GetInstance().ActiveDialog.ntm)
+                    if (GameSession.GetInstance().ActiveDialog != null && GameSession.GetInstance().ActiveDialog.IsHost)
                     {
                         int slot = EntryTable.ResolveSlot(GameSession.GetInstance().stage);
-                        GameSession.GetInstance().ActiveDialog.A(slot, position, enemy.MaxHealth, enemy.BaseSpeed, enemy.BaseDamage, enemy.Resistance, enemy.BonusScore, owner, id, true, enemy.GetEtherealBonus(), ExplodeOnDeath, enemy.GetCooldownTicks(), false, 0, (int)enemy.GetSpecialType(), false, (int)enemy.GetPrimaryElement(), (int)enemy.GetSecondaryElement(), enemy.GetSpellId());
+                        GameSession.GetInstance().ActiveDialog.SendEntityFull(slot, position, enemy.MaxHealth, enemy.BaseSpeed, enemy.BaseDamage, enemy.Resistance, enemy.BonusScore, owner, id, true, enemy.GetEtherealBonus(), ExplodeOnDeath, enemy.GetCooldownTicks(), false, 0, (int)enemy.GetSpecialType(), false, (int)enemy.GetPrimaryElement(), (int)enemy.GetSecondaryElement(), enemy.GetSpellId());
                     }
                 }
             }
@@ -994,7 +994,7 @@ namespace Effects2
                 int id = (int.Parse(Math.Abs(owner).ToString() + nextId++.ToString()));
                 enemies.Add(id, boss);
 
-                if (GameSession.GetInstance().w() && GameSession.GetInstance().ActiveDialog.ntm)
+                if (GameSession.GetInstance().w() && GameSession.GetInstance().ActiveDialog.IsHost)
                 {
                     // The slot and boss type sent to peers are chosen by reference identity of the
                     // texture. Any texture not matched below is sent as slot 9, Golem.
@@ -1020,7 +1020,7 @@ namespace Effects2
                         slot = 16;
                         bossType = BossType.Ancient;
                     }
-                    GameSession.GetInstance().ActiveDialog.A(slot, position, boss.MaxHealth, boss.BaseSpeed, boss.BaseDamage, 0, ArmorBonus, owner, id, true, boss.GetEtherealBonus(), boss.IsHeld(), boss.GetCooldownTicks(), true, (int)bossType, 0, false, 0, 0, -1);
+                    GameSession.GetInstance().ActiveDialog.SendEntityFull(slot, position, boss.MaxHealth, boss.BaseSpeed, boss.BaseDamage, 0, ArmorBonus, owner, id, true, boss.GetEtherealBonus(), boss.IsHeld(), boss.GetCooldownTicks(), true, (int)bossType, 0, false, 0, 0, -1);
                 }
             }
             else
@@ -1263,7 +1263,7 @@ namespace Effects2
 
             bool singlePlayer = GameSession.GetInstance().ActiveDialog == null;
             bool multiplayerHost = !singlePlayer
-                                   && GameSession.GetInstance().ActiveDialog.ntm;
+                                   && GameSession.GetInstance().ActiveDialog.IsHost;
 
             if (!singlePlayer && !multiplayerHost) { return; }
 
@@ -1297,7 +1297,7 @@ namespace Effects2
                     AddEnemyWithId(minion, id);
 
                     int slot = EntryTable.ResolveSlot(GameSession.GetInstance().stage);
-                    GameSession.GetInstance().ActiveDialog.A(slot, position, health, speed, damage, 0, 0, owner, id, true, 0f, false, 0L, false, 0, 0, true, 0, 0, -1);
+                    GameSession.GetInstance().ActiveDialog.SendEntityFull(slot, position, health, speed, damage, 0, 0, owner, id, true, 0f, false, 0L, false, 0, 0, true, 0, 0, -1);
                 }
             }
         }
@@ -1314,7 +1314,7 @@ namespace Effects2
             var session = GameSession.GetInstance();
             if (!session.CanSpawnEnemies()) { return; }
             if (!session.HasUpgrade(dead.Lane, 11)) { return; }
-            if (session.ActiveDialog is null || !session.ActiveDialog.ntm) { return; }
+            if (session.ActiveDialog is null || !session.ActiveDialog.IsHost) { return; }
 
             int size = Math.Max(40, (int)(dead.get_Level() * 0.6f));
             long health = Math.Max(1, (long)(dead.MaxHealth * 0.08f));
@@ -1334,7 +1334,7 @@ namespace Effects2
                 AddEnemyWithId(minion, id);
 
                 int slot = EntryTable.ResolveSlot(GameSession.GetInstance().stage);
-                session.ActiveDialog.A(slot, position, health, speed, damage, 0, 0, dead.Lane, id, true, 0f, false, 0L, false, 0, 0, true, 0, 0, -1);
+                session.ActiveDialog.SendEntityFull(slot, position, health, speed, damage, 0, 0, dead.Lane, id, true, 0f, false, 0L, false, 0, 0, true, 0, 0, -1);
             }
         }
 
@@ -1351,7 +1351,7 @@ namespace Effects2
         private void MergeEnemies(GameTime gameTime)
         {
             bool singlePlayer = GameSession.GetInstance().ActiveDialog == null;
-            bool host = !singlePlayer && GameSession.GetInstance().ActiveDialog.ntm;
+            bool host = !singlePlayer && GameSession.GetInstance().ActiveDialog.IsHost;
             if (!singlePlayer && !host) { return; }
 
             mergeTimer += gameTime.ElapsedGameTime.TotalSeconds;
@@ -1418,11 +1418,11 @@ namespace Effects2
                 target.MergeFrom(enemy);
                 merged.Add(id);
                 PlayMergeEffect(target.Position);
-                GameSession.GetInstance().A(enemy, target);
+                GameSession.GetInstance().ReplaceSelectedEnemy(enemy, target);
 
                 if (host)
                 {
-                    GameSession.GetInstance().ActiveDialog.A(targetId, id, target.GetTier(), (int)target.GetSpecialType(), (int)target.GetPrimaryElement(), (int)target.GetSecondaryElement());
+                    GameSession.GetInstance().ActiveDialog.SendObjectStatus(targetId, id, target.GetTier(), (int)target.GetSpecialType(), (int)target.GetPrimaryElement(), (int)target.GetSecondaryElement());
                 }
             }
 
@@ -1504,7 +1504,7 @@ namespace Effects2
                     SpawnSplitMinions(deadEnemy);
                     ParticleSystem2.Spawn(deadEnemy);
                     enemies.Remove(id);
-                    GameSession.GetInstance().C(deadEnemy);
+                    GameSession.GetInstance().TrackKill(deadEnemy);
                 }
             }
 
@@ -1717,7 +1717,7 @@ namespace Effects2
             seekingOrbs.Clear();
             bolts.Clear();
 
-            GameSession.GetInstance()?.hms?.b();
+            GameSession.GetInstance()?.HitTester?.b();
         }
     }
 }

@@ -76,12 +76,12 @@ internal static class AmbientEffects
 	private static float ComputeHazardLevel()
 	{
 		GameSession session = GameSession.GetInstance();
-		if (session.Grid == null || !session.levelLoaded || !session.hxg) return 0f;
+		if (session.Grid == null || !session.levelLoaded || !session.CanDamage) return 0f;
 
 		// Progress runs 0 to 1 as hxe falls toward zero against hxf; Max(1, hxf) avoids dividing
 		// by zero, and hxi forces full progress. Example: hxe 30 of hxf 120 gives 0.75, so a level
 		// of 6.
-		float progress = session.hxi ? 1f : 1f - session.hxe / System.Math.Max(1f, session.hxf);
+		float progress = session.Invulnerable ? 1f : 1f - session.ShieldStrength / System.Math.Max(1f, session.FieldOfView);
 
 		return 8f * MathHelper.Clamp(progress, 0f, 1f);
 	}
@@ -155,9 +155,9 @@ internal static class AmbientEffects
 		float scale = 3.5f;
 		float radius = scale * (session.Grid?.B() ?? 100f);
 
-		if (session.Grid == null || !session.levelLoaded || !session.hxg) return radius;
+		if (session.Grid == null || !session.levelLoaded || !session.CanDamage) return radius;
 
-		float progress = session.hxi ? 1f : 1f - session.hxe / System.Math.Max(1f, session.hxf);
+		float progress = session.Invulnerable ? 1f : 1f - session.ShieldStrength / System.Math.Max(1f, session.FieldOfView);
 		float target = session.Grid.P() * 0.7f;
 
 		return MathHelper.Lerp(radius, System.Math.Max(radius, target), MathHelper.Clamp(progress, 0f, 1f));
@@ -170,9 +170,9 @@ internal static class AmbientEffects
 
 		if (!BiomeData.IsElectric || !session.HasActiveLayout()) return 0f;
 
-		if (!session.levelLoaded || !session.hxg) return 0f;
+		if (!session.levelLoaded || !session.CanDamage) return 0f;
 
-		return MathHelper.Clamp(session.hxi ? 1f : 1f - session.hxe / System.Math.Max(1f, session.hxf), 0f, 1f);
+		return MathHelper.Clamp(session.Invulnerable ? 1f : 1f - session.ShieldStrength / System.Math.Max(1f, session.FieldOfView), 0f, 1f);
 	}
 
 	/// <summary>

@@ -694,7 +694,7 @@ public class Hero
 			// which perks raise through RefreshStats.
 			Vector2 spawn = new Vector2(Position.X + (float)(Width / 2), Position.Y + (float)(Height / 2));
 			projectiles.Add(new Projectile(spawn, aim, 1100f, 5500f, Reserve, projectileTexture, null));
-			GameSession.GetInstance().ActiveDialog?.A(spawn, aim, Reserve);
+			GameSession.GetInstance().ActiveDialog?.SendBeam(spawn, aim, Reserve);
 			isAttacking = true;
 			currentAnimation.Restart();
 			attackTimer = attackCooldown;
@@ -833,4 +833,6 @@ public class Hero
 	internal bool GetState() => isDashing;
 
 	internal void MoveTo(Vector2 target) => SetDestination(target);
+
+	internal bool a(global::Items.ItemDefinition item) => AddItem(item);
 }

@@ -21,7 +21,7 @@ namespace Effects2
         {
             public int Lane;
             public Setting Kind;
-            public BattleRules.Reward? Reward;
+            public BossController.BossKind? Reward;
         }
 
         private readonly Dictionary<int, List<Slot>> slotsByLevel = new();
@@ -88,7 +88,7 @@ namespace Effects2
             return Array.Empty<int>();
         }
 
-        public BattleRules.Reward? FindReward(int level, int lane)
+        public BossController.BossKind? FindReward(int level, int lane)
         {
             Generate(level);
             foreach (var item in slotsByLevel[level])
@@ -238,7 +238,7 @@ namespace Effects2
             }
         }
 
-        private static BattleRules.Reward DrawReward(HashSet<BattleRules.Reward> used, ref GenerationState state)
+        private static BossController.BossKind DrawReward(HashSet<BossController.BossKind> used, ref GenerationState state)
         {
             // Rewards come from a shuffled bag that is refilled when empty, giving an even spread
             // across milestones. The attempt limit (12 for five rewards) bounds the loop. Past it,
@@ -247,10 +247,10 @@ namespace Effects2
             {
                 if (state.RewardCursor >= state.RewardBag.Count)
                 {
-                    state.RewardBag = Shuffle<BattleRules.Reward>(state.RewardPool, state.Random);
+                    state.RewardBag = Shuffle<BossController.BossKind>(state.RewardPool, state.Random);
                     state.RewardCursor = 0;
                 }
-                BattleRules.Reward reward = state.RewardBag[state.RewardCursor++];
+                BossController.BossKind reward = state.RewardBag[state.RewardCursor++];
                 if (!used.Contains(reward))
                 {
                     return reward;
@@ -371,17 +371,17 @@ namespace Effects2
             {
                 state.LaneChoices[step].Sort();
             }
-            state.RewardPool = new List<BattleRules.Reward>
+            state.RewardPool = new List<BossController.BossKind>
             {
-                BattleRules.Reward.Health,
-                BattleRules.Reward.Armor,
-                BattleRules.Reward.Ammo,
-                BattleRules.Reward.Gold,
-                BattleRules.Reward.Upgrade
+                BossController.BossKind.Standard,
+                BossController.BossKind.Ember,
+                BossController.BossKind.Glacial,
+                BossController.BossKind.Verdant,
+                BossController.BossKind.Radiant
             };
             state.RewardBag = Shuffle(state.RewardPool, state.Random);
             state.RewardCursor = 0;
-            Dictionary<int, Dictionary<int, BattleRules.Reward>> rewards = new Dictionary<int, Dictionary<int, BattleRules.Reward>>();
+            Dictionary<int, Dictionary<int, BossController.BossKind>> rewards = new Dictionary<int, Dictionary<int, BossController.BossKind>>();
             for (int step = 0; step < state.Length; step++)
             {
                 int stepLevel = state.BaseLevel + step;
@@ -389,23 +389,23 @@ namespace Effects2
                 {
                     continue;
                 }
-                Dictionary<int, BattleRules.Reward> laneRewards = new Dictionary<int, BattleRules.Reward>();
+                Dictionary<int, BossController.BossKind> laneRewards = new Dictionary<int, BossController.BossKind>();
                 if (stepLevel == lastLevel)
                 {
                     // The block's last level is a milestone, where every path converged on lane 3.
                     // It therefore has the single lane 3, which gets the jackpot. Line 418 depends
                     // on every milestone lane having an entry here.
-                    laneRewards[MaxPerSlot] = BattleRules.Reward.Jackpot;
+                    laneRewards[MaxPerSlot] = BossController.BossKind.Ultimate;
                 }
                 else
                 {
                     // Within one milestone, rewards are drawn so lanes do not repeat a reward
                     // while unused ones remain. Milestone lanes are only 1, 3 and 5, so at most
                     // three of the five are needed.
-                    HashSet<BattleRules.Reward> used = new HashSet<BattleRules.Reward>();
+                    HashSet<BossController.BossKind> used = new HashSet<BossController.BossKind>();
                     foreach (int lane in state.LaneChoices[step])
                     {
-                        BattleRules.Reward reward = DrawReward(used, ref state);
+                        BossController.BossKind reward = DrawReward(used, ref state);
                         used.Add(reward);
                         laneRewards[lane] = reward;
                     }
@@ -510,8 +510,8 @@ namespace Effects2
             public int Length;
             public List<int>[] LaneChoices;
             public int RewardCursor;
-            public List<BattleRules.Reward> RewardBag;
-            public List<BattleRules.Reward> RewardPool;
+            public List<BossController.BossKind> RewardBag;
+            public List<BossController.BossKind> RewardPool;
             public Random Random;
         }
 

@@ -547,7 +547,7 @@ namespace Effects2 {
 			Caster local = game.Q();
 			byte heroClassId = (local != null) ? (byte)local.B() : byte.MaxValue;
 			int seed = local?.N() ?? 1;
-			int level = game.stage();
+			int level = game.stage;
 			int rounds = game.MaxLives;
 			byte role = (byte)this.GetRole();
 			// The summary is only used to detect changes and is never sent. It has to cover every

@@ -67,7 +67,7 @@ internal static class ShockwaveEffect
 			Setting source = slots[i].Kind;
 			// Slots without their own reward fall back to the level's default, so milestone labels
 			// and icons always have a reward to read.
-			BattleRules.Reward reward = slots[i].Reward ?? BattleRules.DefaultReward(level);
+			BossController.BossKind reward = slots[i].Reward ?? BossController.PickBossKind(level);
 			targets.Add(new ShockTarget
 			{
 				Source = source,
@@ -76,8 +76,8 @@ internal static class ShockwaveEffect
 				Position = map.GetShrinePosition(i, slots.Length),
 				IsSpecial = milestone,
 				Tint = (milestone ? new Color(255, 70, 45) : ShrinePanel.GetColor(source)),
-				Label = (milestone ? BattleRules.GetRewardLabel(reward) : ShrinePanel.GetName(source).ToUpperInvariant()),
-				IconKey = (milestone ? BattleRules.GetRewardIcon(reward) : ShrinePanel.GetIconKey(source))
+				Label = (milestone ? BossController.GetBossTitle(reward) : ShrinePanel.GetName(source).ToUpperInvariant()),
+				IconKey = (milestone ? BossController.GetRewardIcon(reward) : ShrinePanel.GetIconKey(source))
 			});
 		}
 		foreach (ShockTarget target in targets)

@@ -191,7 +191,7 @@ internal static class SpellEffects
         // hold, so they freeze whenever casting is blocked.
         if (modifiers != null && session.levelLoaded && player != null && !player.z())
         {
-            if (App.Rendering.BossController.CurrentBoss == null)
+            if (!App.Rendering.BossController.HasBoss)
             {
                 EnemySpawner spawner = session.ActiveLevel;
 

@@ -528,7 +528,7 @@ namespace Hud
             var special = new Group(StringTable.BIG(), Microsoft.Xna.Framework.Color.Cyan);
             // This gate comes from session state rather than a constant, and is read again on each
             // open.
-            special.Items.Add(this.CreateEntry(StringTable.ER(), StringTable.BIg(), art.Bf(), GameSession.GetInstance().hlj, TowerKind.Kind09));
+            special.Items.Add(this.CreateEntry(StringTable.ER(), StringTable.BIg(), art.Bf(), GameSession.GetInstance().SpawnInterval, TowerKind.Kind09));
             special.Items.Add(this.CreateEntry(StringTable.fa(), StringTable.BIH(), art.Bb(), 5000, TowerKind.Kind16));
             special.Items.Add(this.CreateEntry(StringTable.JZ(), StringTable.BIh(), art.BQ(), 5000, TowerKind.Kind23));
             special.Items.Add(this.CreateEntry(StringTable.jC(), StringTable.BII(), art.BS(), 500, TowerKind.Kind26));

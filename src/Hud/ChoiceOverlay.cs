@@ -487,8 +487,8 @@ internal class ChoiceOverlay
                 }
 
                 // A slot without its own reward falls back to the default reward for that row.
-                BattleRules.Reward reward = slot.Reward ?? BattleRules.DefaultReward(row);
-                string iconKey = (milestone ? BattleRules.GetRewardIcon(reward) : ShrinePanel.GetIconKey(slot.Kind));
+                BossController.BossKind reward = slot.Reward ?? BossController.PickBossKind(row);
+                string iconKey = (milestone ? BossController.GetRewardIcon(reward) : ShrinePanel.GetIconKey(slot.Kind));
                 Texture2D icon = session.textures?.B(iconKey);
                 if (icon != null)
                 {
@@ -498,7 +498,7 @@ internal class ChoiceOverlay
 
                 if (selectable || milestone)
                 {
-                    string label = (milestone ? BattleRules.GetRewardLabel(reward) : ShrinePanel.GetName(slot.Kind));
+                    string label = (milestone ? BossController.GetBossTitle(reward) : ShrinePanel.GetName(slot.Kind));
                     float labelScale = (milestone ? 0.95f : 0.9f);
                     Vector2 labelSize = font.MeasureString(label) * labelScale;
                     DrawShadowedText(spriteBatch, font, label, new Vector2(slotX - labelSize.X / 2f, point.Y + (float)radius + 8f), labelScale, (milestone ? MilestoneRed : TextLight) * slotAlpha);
@@ -546,9 +546,9 @@ internal class ChoiceOverlay
         string footer;
         if (LevelPlanner.IsMilestone(row))
         {
-            BattleRules.Reward reward = slot.Reward ?? BattleRules.DefaultReward(row);
-            bool special = reward == BattleRules.Reward.Jackpot;
-            title = BattleRules.GetRewardLabel(reward);
+            BossController.BossKind reward = slot.Reward ?? BossController.PickBossKind(row);
+            bool special = reward == BossController.BossKind.Ultimate;
+            title = BossController.GetBossTitle(reward);
             color = MilestoneRed;
             hint = (special ? StringTable.BEY() : StringTable.BEx());
             lines = (special ? new string[4]

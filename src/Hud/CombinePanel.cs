@@ -551,14 +551,14 @@ namespace Hud
         private static int ScaleCost(int baseCost)
         {
             GameSession session = GameSession.GetInstance();
-            int cost = session.G(2) ? baseCost * 2 : baseCost;
+            int cost = session.IsFlagUnlocked(2) ? baseCost * 2 : baseCost;
             if (BiomeData.Potency != 1f)
             {
                 cost = Math.Max(1, (int)Math.Round(cost * BiomeData.Potency));
             }
-            if (session.hre > 0f)
+            if (session.ArmorBonus > 0f)
             {
-                cost = Math.Max(1, (int)Math.Round(cost * (1f - Math.Min(0.5f, session.hre))));
+                cost = Math.Max(1, (int)Math.Round(cost * (1f - Math.Min(0.5f, session.ArmorBonus))));
             }
             // The hero may adjust the final cost; with no hero the computed value stands.
             return session.player?.B(cost) ?? cost;

@@ -244,7 +244,7 @@ namespace Hud
       Building current = target;
       if (IsPopupEnabled())
       {
-        GameSession.GetInstance().SelectBuilding(null);
+        GameSession.GetInstance().SetPendingEntity(null);
         Dismiss();
       }
       GameSession.GetInstance().RemoveBuilding(current);

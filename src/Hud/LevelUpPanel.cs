@@ -87,7 +87,7 @@ namespace Hud
                 new MenuItem2(StringTable.Bkl(), StringTable.BkM(), GameSession.GetInstance().textures.aQ(), () => ApplyUpgrade(StringTable.En(), 30, level), Hud.Choice.First, true),
                 new MenuItem2(StringTable.Bkm(), $"{StringTable.bm()}{gold}{StringTable.BkN()}", GameSession.GetInstance().textures.ap(), () => ApplyUpgrade(StringTable.EN(), gold, level), Hud.Choice.First, true),
                 new MenuItem2(StringTable.Bkn(), StringTable.BkO(), GameSession.GetInstance().textures.ap(), () => ApplyUpgrade(StringTable.eF(), 3, level), Hud.Choice.Second, true),
-                new MenuItem2(StringTable.Bko(), StringTable.BkP(), GameSession.GetInstance().textures.aR(), () => GameSession.GetInstance().hkm++, Hud.Choice.Second, true),
+                new MenuItem2(StringTable.Bko(), StringTable.BkP(), GameSession.GetInstance().textures.aR(), () => GameSession.GetInstance().SelectedIndex++, Hud.Choice.Second, true),
                 new MenuItem2(StringTable.Bkp(), StringTable.BkQ(), GameSession.GetInstance().textures.aQ(), () => ApplyUpgrade(StringTable.EO(), 10000, level), Hud.Choice.First, true),
                 new MenuItem2(StringTable.Bkq(), StringTable.BkR(), GameSession.GetInstance().textures.aQ(), () => ApplyUpgrade(StringTable.avx(), 5, level), Hud.Choice.Second, false),
                 new MenuItem2(StringTable.Bkr(), StringTable.BkS(), GameSession.GetInstance().textures.aQ(), () => ApplyUpgrade(StringTable.avm(), 1, level), Hud.Choice.Second, true),
@@ -104,15 +104,15 @@ namespace Hud
             };
             return (from offer in candidates
                     where offer.Heading != StringTable.Bks() || (!GameSession.GetInstance().HintShown && !(GameSession.GetInstance().stage < 40))
-                    where offer.Heading != StringTable.Bku() || !GameSession.GetInstance().A(level)
-                    where offer.Heading != StringTable.Bkv() || !GameSession.GetInstance().a(level)
-                    where offer.Heading != StringTable.BkY() || !GameSession.GetInstance().b(level)
-                    where offer.Heading != StringTable.avp() || !GameSession.GetInstance().C(level)
-                    where offer.Heading != StringTable.BLa() || !GameSession.GetInstance().HasUpgrade(level)
-                    where offer.Heading != StringTable.BkZ() || GameSession.GetInstance().GetParticleSystem(level) < 4
+                    where offer.Heading != StringTable.Bku() || !GameSession.GetInstance().IsSeen(level)
+                    where offer.Heading != StringTable.Bkv() || !GameSession.GetInstance().IsBlockedId(level)
+                    where offer.Heading != StringTable.BkY() || !GameSession.GetInstance().HasMarkedId(level)
+                    where offer.Heading != StringTable.avp() || !GameSession.GetInstance().IsHidden(level)
+                    where offer.Heading != StringTable.BLa() || !GameSession.GetInstance().IsLocked(level)
+                    where offer.Heading != StringTable.BkZ() || GameSession.GetInstance().GetCellLevel(level) < 4
                     where offer.Heading != StringTable.avp() && offer.Heading != StringTable.BLa() && offer.Heading != StringTable.Bko() || GameSession.GetInstance().Q() != null
                     orderby Math.Pow(GameSession.GetInstance().random.NextDouble(), 1.0 / (double)offer.Duration()) descending
-                    select offer).Take(GameSession.GetInstance().U() ? 2 : 3).ToList();
+                    select offer).Take(GameSession.GetInstance().ConsumePendingFlag() ? 2 : 3).ToList();
         }
 
         internal List<MenuItem2> BuildSecondaryOffers()
@@ -140,7 +140,7 @@ namespace Hud
             GameSession game = GameSession.GetInstance();
             (string, Action)[] economyBonuses = new (string, Action)[5]
             {
-                (StringTable.BLE(), () => { game.hza += 10; }),
+                (StringTable.BLE(), () => { game.StreakBonus += 10; }),
                 (StringTable.BLe(), () => { game.LootPending = true; }),
                 (StringTable.BLF(), () => { game.PendingSpawns++; }),
                 (StringTable.BLf(), () => { game.PendingSpawns++; }),
@@ -148,10 +148,10 @@ namespace Hud
             };
             (string, Action)[] combatBonuses = new (string, Action)[4]
             {
-                (StringTable.BLg(), () => { game.DropChance *= 1.15f; }),
-                (StringTable.BLH(), () => { game.CoinScale *= 1.1f; }),
-                (StringTable.BLh(), () => { game.ChestScale *= 1.08f; }),
-                (StringTable.BLI(), () => { game.hyx *= 0.8f; })
+                (StringTable.BLg(), () => { game.HpMultiplier *= 1.15f; }),
+                (StringTable.BLH(), () => { game.AttackMultiplier2 *= 1.1f; }),
+                (StringTable.BLh(), () => { game.CoinScale *= 1.08f; }),
+                (StringTable.BLI(), () => { game.GemScale *= 0.8f; })
             };
             (string, Action)[] pool = tier == Hud.Choice.Third ? combatBonuses : ((tier == Hud.Choice.First) ? economyBonuses : ((sharedRandom.Next(2) != 0) ? combatBonuses : economyBonuses));
             return pool[sharedRandom.Next(pool.Length)];
@@ -173,7 +173,7 @@ namespace Hud
                 new MenuItem2(StringTable.BLN(), StringTable.BLn(), art.ao(), () => game.Q()?.d(5), Hud.Choice.First, true)
             };
             list.Add(new MenuItem2(StringTable.BLO(), $"{StringTable.BLC()}{goldAmount}{StringTable.Bm()}", art.aQ(), () => { game.LocalPlayer.kwk += goldAmount; }, Hud.Choice.First, true));
-            list.Add(new MenuItem2(StringTable.Bko(), StringTable.BkP(), art.aR(), () => { game.hkm++; }, Hud.Choice.Second, true));
+            list.Add(new MenuItem2(StringTable.Bko(), StringTable.BkP(), art.aR(), () => { game.SelectedIndex++; }, Hud.Choice.Second, true));
             list.Add(new MenuItem2(StringTable.BLo(), StringTable.BLP(), art.ao(), () =>
             {
                 ItemDefinition item = LootTable.RollItem(game.random, null, game.stage);
@@ -188,7 +188,7 @@ namespace Hud
                 game.CloseOverlay();
             }, Hud.Choice.Second, true));
             // hxa is raised by one but held at or below hzj.
-            list.Add(new MenuItem2(StringTable.Zv(), StringTable.BLp(), art.ap(), () => { game.MaxLives = Math.Min(game.hzj, game.MaxLives + 1); }, Hud.Choice.Third, false));
+            list.Add(new MenuItem2(StringTable.Zv(), StringTable.BLp(), art.ap(), () => { game.MaxLives = Math.Min(game.MaxRerolls, game.MaxLives + 1); }, Hud.Choice.Third, false));
             list.Add(new MenuItem2(StringTable.Bkk(), StringTable.BkL(), art.aR(), () => { game.quests.a(); }, Hud.Choice.Third, false));
             list.Add(new MenuItem2(StringTable.BLQ(), StringTable.BLq(), art.aP(), () => ApplyToPlayer(c => c.jaq += 0.4f), Hud.Choice.Second, true));
             list.Add(new MenuItem2(StringTable.sb(), StringTable.BLR(), art.aP(), () =>
@@ -439,35 +439,35 @@ namespace Hud
                     }
                 }, Hud.Choice.Third, false));
             }
-            if (game.hzh < 4f)
+            if (game.ChestScale < 4f)
             {
                 list2.Add(new MenuItem2(StringTable.BlG(), StringTable.Blg(), art.ao(), () =>
                 {
                     // Doubles hzh but never past 4, so 3 becomes 4, not 6; the offer disappears
                     // once 4 is reached.
-                    game.hzh = Math.Min(4f, game.hzh * 2f);
+                    game.ChestScale = Math.Min(4f, game.ChestScale * 2f);
                 }, Hud.Choice.First, true));
             }
-            if (game.hzi < 2)
+            if (game.ComboCount < 2)
             {
                 list2.Add(new MenuItem2(StringTable.BlH(), StringTable.Blh(), art.aQ(), () =>
                 {
-                    game.hzi = Math.Min(2, game.hzi + 1);
+                    game.ComboCount = Math.Min(2, game.ComboCount + 1);
                 }, Hud.Choice.Second, false));
             }
             // Offered only while hzj is exactly 3, so it can raise hzj once to 4. The same pick
             // also raises hxa by one, clamped to the new hzj.
-            if (game.hzj == 3)
+            if (game.MaxRerolls == 3)
             {
                 list2.Add(new MenuItem2(StringTable.BlI(), StringTable.Bli(), art.ap(), () =>
                 {
-                    game.hzj++;
-                    game.MaxLives = Math.Min(game.hzj, game.MaxLives + 1);
+                    game.MaxRerolls++;
+                    game.MaxLives = Math.Min(game.MaxRerolls, game.MaxLives + 1);
                 }, Hud.Choice.Third, false));
             }
             List<MenuItem2> list3 = (from offer in list2
                                      orderby Math.Pow(GameSession.GetInstance().random.NextDouble(), 1.0 / (double)offer.Duration) descending
-                                     select offer).Take(GameSession.GetInstance().U() ? 2 : 3).ToList();
+                                     select offer).Take(GameSession.GetInstance().ConsumePendingFlag() ? 2 : 3).ToList();
             foreach (MenuItem2 offer in list3)
             {
                 // Every shop card is turned into a bonus card here, so all shop offers carry a
@@ -543,7 +543,7 @@ namespace Hud
                 }
                 else if (upgrade == StringTable.avN())
                 {
-                    GameSession.GetInstance().P(ownerId);
+                    GameSession.GetInstance().RegisterBeacon(ownerId);
                 }
                 else if (upgrade == StringTable.avn())
                 {
@@ -551,7 +551,7 @@ namespace Hud
                 }
                 else if (upgrade == StringTable.avO())
                 {
-                    GameSession.GetInstance().J(ownerId);
+                    GameSession.GetInstance().UpgradeSkillOne(ownerId);
                 }
                 else if (upgrade == StringTable.Blj())
                 {
@@ -559,15 +559,15 @@ namespace Hud
                 }
                 else if (upgrade == StringTable.avq())
                 {
-                    GameSession.GetInstance().iaz(ownerId);
+                    GameSession.GetInstance().UpgradeSkillFour(ownerId);
                 }
                 else if (upgrade == StringTable.avp())
                 {
-                    GameSession.GetInstance().o(ownerId);
+                    GameSession.GetInstance().RegisterRune(ownerId);
                 }
                 else if (upgrade == StringTable.avP())
                 {
-                    GameSession.GetInstance().N(ownerId);
+                    GameSession.GetInstance().RegisterSpike(ownerId);
                 }
                 else if (upgrade == StringTable.avo())
                 {
@@ -575,59 +575,59 @@ namespace Hud
                 }
                 else if (upgrade == StringTable.Wu())
                 {
-                    GameSession.GetInstance().n(ownerId);
+                    GameSession.GetInstance().RegisterPortal(ownerId);
                 }
                 else if (upgrade == StringTable.avR())
                 {
-                    GameSession.GetInstance().M(ownerId);
+                    GameSession.GetInstance().ApplyErosion(ownerId);
                 }
                 else if (upgrade == StringTable.avr())
                 {
-                    GameSession.GetInstance().m(ownerId);
+                    GameSession.GetInstance().RegisterMoat(ownerId);
                 }
                 else if (upgrade == StringTable.avS())
                 {
-                    GameSession.GetInstance().b(ownerId, amount);
+                    GameSession.GetInstance().AddTier(ownerId, amount);
                 }
                 else if (upgrade == StringTable.avs())
                 {
-                    GameSession.GetInstance().L(ownerId);
+                    GameSession.GetInstance().UpgradeSkillFive(ownerId);
                 }
                 else if (upgrade == StringTable.avT())
                 {
-                    GameSession.GetInstance().l(ownerId);
+                    GameSession.GetInstance().ApplyDecay(ownerId);
                 }
                 else if (upgrade == StringTable.avU())
                 {
-                    GameSession.GetInstance().O(ownerId);
+                    GameSession.GetInstance().RegisterMine(ownerId);
                 }
                 else if (upgrade == StringTable.avu())
                 {
-                    GameSession.GetInstance().p(ownerId);
+                    GameSession.GetInstance().ApplyCooldown(ownerId);
                 }
                 else if (upgrade == StringTable.avQ())
                 {
-                    GameSession.GetInstance().K(ownerId);
+                    GameSession.GetInstance().UpgradeSkillThree(ownerId);
                 }
                 else if (upgrade == StringTable.avt())
                 {
-                    GameSession.GetInstance().a(ownerId, amount);
+                    GameSession.GetInstance().UpgradeSkillSix(ownerId, amount);
                 }
                 else if (upgrade == StringTable.avv())
                 {
-                    GameSession.GetInstance().q(ownerId);
+                    GameSession.GetInstance().DrainUnit(ownerId);
                 }
                 else if (upgrade == StringTable.avW())
                 {
-                    GameSession.GetInstance().i(ownerId);
+                    GameSession.GetInstance().StartTimedEffect(ownerId);
                 }
                 else if (upgrade == StringTable.avV())
                 {
-                    GameSession.GetInstance().B(ownerId, amount);
+                    GameSession.GetInstance().AddStacks(ownerId, amount);
                 }
                 else if (upgrade == StringTable.avw())
                 {
-                    GameSession.GetInstance().Q(ownerId);
+                    GameSession.GetInstance().TriggerGameOver(ownerId);
                 }
                 else
                 {
@@ -698,7 +698,7 @@ namespace Hud
                 }
             }
             // hig, when set, is told about every upgrade, handled or not, including null names.
-            GameSession.GetInstance().ActiveDialog?.A(upgrade, amount, ownerId);
+            GameSession.GetInstance().ActiveDialog?.SendMapEvent(upgrade, amount, ownerId);
         }
 
         /// <summary>
@@ -915,7 +915,7 @@ namespace Hud
                 {
                     pool.Add(Choice.Sharpen);
                 }
-                if (!GameSession.GetInstance().u(ownerId))
+                if (!GameSession.GetInstance().IsTracked(ownerId))
                 {
                     pool.Add(Choice.Focus);
                 }
@@ -1012,7 +1012,7 @@ namespace Hud
             switch (choice)
             {
                 case Choice.Heal:
-                    GameSession.GetInstance().j(ownerId);
+                    GameSession.GetInstance().UpgradeSkillTwo(ownerId);
                     break;
                 case Choice.Shield:
                     GameSession.GetInstance().HintCount += 3;
@@ -1069,7 +1069,7 @@ namespace Hud
         /// </summary>
         private void HalveUnitLevel(int ownerId)
         {
-            GameSession.GetInstance().V(ownerId);
+            GameSession.GetInstance().TrackId(ownerId);
             List<Building> list = GameSession.GetInstance().BuildingsByCell.Values.Where((Building building) => building.W() && building.lrb == StringTable.eT() && building.lqo == ownerId).OrderBy((Building building) => building.lqp).ToList();
             if (list.Count == 0)
             {

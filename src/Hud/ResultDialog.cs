@@ -153,7 +153,7 @@ namespace Hud
             GameSession session = GameSession.GetInstance();
             // While another modal screen is open, keep the previous states current so a press made
             // there is not seen as a fresh edge here on return.
-            if (session.bz() || session.hzs.IsOpen())
+            if (session.bz() || session.Economy.IsOpen())
             {
                 uiPrevMouse = ScaledMouse.GetScaledState();
                 uiPrevKeyboard = Keyboard.GetState();
@@ -206,8 +206,8 @@ namespace Hud
             {
                 // Right card closes the other screens but leaves this dialog open; hxu may be null
                 // and is closed only if present.
-                session.hzs.Close();
-                session.hxu?.Close();
+                session.Economy.Close();
+                session.OverlayMenu?.Close();
                 return;
             }
 
@@ -228,7 +228,7 @@ namespace Hud
             }
             // While another modal screen is up nothing is drawn; wasHidden records it so the fade
             // restarts on return.
-            if (GameSession.GetInstance().bz() || GameSession.GetInstance().hzs.IsOpen())
+            if (GameSession.GetInstance().bz() || GameSession.GetInstance().Economy.IsOpen())
             {
                 wasHidden = true;
                 return;

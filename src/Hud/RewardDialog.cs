@@ -113,7 +113,7 @@ namespace Hud
                 // Close runs before ReturnToMainMenu, so the cursor check in Close sees the state
                 // before the menu opens.
                 this.Close();
-                session.ReturnToMainMenu();
+                session.ResetGame();
             }
         }
 

@@ -480,7 +480,7 @@ public class SettingsOverlay
         }
         
         // ESC to close
-        if (keyboardState.IsKeyDown(Keys.Escape) && GameSession.GetInstance().PreviousKeyboardState.IsKeyUp(Keys.Escape))
+        if (keyboardState.IsKeyDown(Keys.Escape) && GameSession.GetInstance().previousKeyboard.IsKeyUp(Keys.Escape))
         {
             SettingsManager.Save();
             Close();

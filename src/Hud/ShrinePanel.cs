@@ -186,7 +186,7 @@ namespace Hud
                 pool.Remove(Setting.C);
             }
             // The pact blessing (C) is removed below floor 3 and also whenever session.G(2) holds.
-            if (session.G(2))
+            if (session.IsFlagUnlocked(2))
             {
                 pool.Remove(Setting.C);
             }
@@ -430,18 +430,18 @@ namespace Hud
             switch (card.Passive)
             {
                 case Setting.a:
-                    session.hye = 0.5f;
-                    session.hyf = 3f;
+                    session.HudScale = 0.5f;
+                    session.MapScale = 3f;
                     session.ForceElite = true;
                     break;
                 case Setting.B:
-                    session.hye = 2f;
-                    session.hyg = 0.6f;
-                    session.hyh = 2f;
-                    session.hyi = 3f;
+                    session.HudScale = 2f;
+                    session.DamageMultiplier = 0.6f;
+                    session.EnemyScale = 2f;
+                    session.BossScale = 3f;
                     break;
                 case Setting.D:
-                    session.hyf = 2f;
+                    session.MapScale = 2f;
                     session.ForceSpecial = true;
                     session.ForceTreasure = true;
                     break;
@@ -461,8 +461,8 @@ namespace Hud
                     session.ImplodeQueued = true;
                     break;
                 case Setting.h:
-                    session.hye = 0.5f;
-                    session.hyi = 0f;
+                    session.HudScale = 0.5f;
+                    session.BossScale = 0f;
                     session.ImplodeArmed = true;
                     break;
             }

@@ -170,7 +170,7 @@ namespace Hud
          var world = GameSession.GetInstance();
          // Layout is rebuilt every frame, so hit rectangles follow window resizes before hover is
          // tested.
-         GetLayout(world.WindowWidth, world.WindowHeight);
+         GetLayout(world.ScreenWidth, world.ScreenHeight);
 
          var currentMouseState = ScaledMouse.GetScaledState();
          var mouse = currentMouseState.Position;
@@ -279,8 +279,8 @@ namespace Hud
          // Nothing is drawn until both the pixel texture and the font exist.
          if (pixel == null || font == null) return;
 
-         int width = world.WindowWidth;
-         int height = world.WindowHeight;
+         int width = world.ScreenWidth;
+         int height = world.ScreenHeight;
          GetLayout(width, height);
 
          // The fade-in completes after 0.25 s (openTimer × 4). Every alpha below is scaled by it.

@@ -358,7 +358,7 @@ public class ActionMenu
                         used++;
                         if (GameSession.GetInstance().ActiveDialog != null)
                         {
-                            GameSession.GetInstance().ActiveDialog.A(building.lzs(),
+                            GameSession.GetInstance().ActiveDialog.SendObjectTag(building.lzs(),
                                 StringTable.eF(),
                                 building.lqp);
                         }
@@ -428,7 +428,7 @@ public class ActionMenu
 
             if (building.lrb == StringTable.eT())
             {
-                return session.hlk;
+                return session.MaxSpawnInterval;
             }
 
             return 1000;

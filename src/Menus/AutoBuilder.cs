@@ -2124,7 +2124,7 @@ namespace Menus
 
             if (allSlotsLost)
             {
-                _world.OnAutoSlotsCleared();
+                _world.EndRun();
                 return;
             }
 

@@ -272,7 +272,7 @@ namespace Menus
 
 		internal IEnumerable<int> ConnectedPlayerIds()
 		{
-			yield return GameSession.GetInstance().LocalPlayer.Level();
+			yield return GameSession.GetInstance().LocalPlayer.Level;
 			foreach (int id in connectedIds)
 			{
 				yield return id;
@@ -484,9 +484,9 @@ namespace Menus
 			{
 				if (GameSession.GetInstance().LobbyLocked)
 				{
-					GameSession.GetInstance().ReadyStates.TryGetValue(GameSession.GetInstance().LocalPlayer.Level(), out var num);
+					GameSession.GetInstance().ReadyStates.TryGetValue(GameSession.GetInstance().LocalPlayer.Level, out var num);
 					bool ready = num;
-					GameSession.GetInstance().SetPlayerFlag(GameSession.GetInstance().LocalPlayer.Level(), ready);
+					GameSession.GetInstance().SetPlayerFlag(GameSession.GetInstance().LocalPlayer.Level, ready);
 				}
 				else
 				{
@@ -549,25 +549,25 @@ namespace Menus
 						netDataWriter4.Put((byte)111);
 						netDataWriter4.Put(GameSession.GetInstance().BossLevel);
 						netDataWriter4.Put(GameSession.GetInstance().BossIndex);
-						int num = modifierStack.Modifiers()?.Count ?? 0;
+						int num = modifierStack.Modifiers?.Count ?? 0;
 						netDataWriter4.Put(num);
-						if (modifierStack.Modifiers() != null)
+						if (modifierStack.Modifiers != null)
 						{
-							foreach (Modifier item in modifierStack.Modifiers())
+							foreach (Modifier item in modifierStack.Modifiers)
 							{
-								netDataWriter4.Put((int)item.Kind());
-								netDataWriter4.Put(item.Label() ?? StringTable.Empty());
-								netDataWriter4.Put(item.Description() ?? StringTable.Empty());
-								netDataWriter4.Put(item.DamageMultiplier());
-								netDataWriter4.Put(item.SpeedMultiplier());
-								netDataWriter4.Put(item.RangeMultiplier());
-								netDataWriter4.Put(item.ScaleMultiplier());
-								netDataWriter4.Put(item.ExtraShots());
-								netDataWriter4.Put(item.ExtraChains());
-								netDataWriter4.Put(item.ExtraPierce());
-								netDataWriter4.Put(item.Cooldown());
-								netDataWriter4.Put(item.Homing());
-								netDataWriter4.Put(item.Lifetime());
+								netDataWriter4.Put((int)item.Kind);
+								netDataWriter4.Put(item.Label ?? StringTable.Empty());
+								netDataWriter4.Put(item.Description ?? StringTable.Empty());
+								netDataWriter4.Put(item.DamageMultiplier);
+								netDataWriter4.Put(item.SpeedMultiplier);
+								netDataWriter4.Put(item.RangeMultiplier);
+								netDataWriter4.Put(item.ScaleMultiplier);
+								netDataWriter4.Put(item.ExtraShots);
+								netDataWriter4.Put(item.ExtraChains);
+								netDataWriter4.Put(item.ExtraPierce);
+								netDataWriter4.Put(item.Cooldown);
+								netDataWriter4.Put(item.Homing);
+								netDataWriter4.Put(item.Lifetime);
 							}
 						}
 						peerSession.SendPacket(playerId, netDataWriter4.Data, true);
@@ -774,7 +774,7 @@ namespace Menus
 			GameSession.GetInstance().PrepareNetwork();
 			if (IsHost)
 			{
-				GameSession.GetInstance().LocalPlayer.Level(nextPlayerId++);
+				GameSession.GetInstance().LocalPlayer.Level = nextPlayerId++;
 				if (useRelay)
 				{
 					string text = StringTable.RelaySessionName();
@@ -904,25 +904,25 @@ namespace Menus
 						netDataWriter4.Put((byte)111);
 						netDataWriter4.Put(GameSession.GetInstance().BossLevel);
 						netDataWriter4.Put(GameSession.GetInstance().BossIndex);
-						int num2 = modifierStack.Modifiers()?.Count ?? 0;
+						int num2 = modifierStack.Modifiers?.Count ?? 0;
 						netDataWriter4.Put(num2);
-						if (modifierStack.Modifiers() != null)
+						if (modifierStack.Modifiers != null)
 						{
-							foreach (Modifier item in modifierStack.Modifiers())
+							foreach (Modifier item in modifierStack.Modifiers)
 							{
-								netDataWriter4.Put((int)item.Kind());
-								netDataWriter4.Put(item.Label() ?? StringTable.Empty());
-								netDataWriter4.Put(item.Description() ?? StringTable.Empty());
-								netDataWriter4.Put(item.DamageMultiplier());
-								netDataWriter4.Put(item.SpeedMultiplier());
-								netDataWriter4.Put(item.RangeMultiplier());
-								netDataWriter4.Put(item.ScaleMultiplier());
-								netDataWriter4.Put(item.ExtraShots());
-								netDataWriter4.Put(item.ExtraChains());
-								netDataWriter4.Put(item.ExtraPierce());
-								netDataWriter4.Put(item.Cooldown());
-								netDataWriter4.Put(item.Homing());
-								netDataWriter4.Put(item.Lifetime());
+								netDataWriter4.Put((int)item.Kind);
+								netDataWriter4.Put(item.Label ?? StringTable.Empty());
+								netDataWriter4.Put(item.Description ?? StringTable.Empty());
+								netDataWriter4.Put(item.DamageMultiplier);
+								netDataWriter4.Put(item.SpeedMultiplier);
+								netDataWriter4.Put(item.RangeMultiplier);
+								netDataWriter4.Put(item.ScaleMultiplier);
+								netDataWriter4.Put(item.ExtraShots);
+								netDataWriter4.Put(item.ExtraChains);
+								netDataWriter4.Put(item.ExtraPierce);
+								netDataWriter4.Put(item.Cooldown);
+								netDataWriter4.Put(item.Homing);
+								netDataWriter4.Put(item.Lifetime);
 							}
 						}
 						peer.Send(netDataWriter4, DeliveryMethod.ReliableOrdered);
@@ -1195,7 +1195,7 @@ namespace Menus
 				}
 				else
 				{
-					if (key == GameSession.GetInstance().LocalPlayer.Level())
+					if (key == GameSession.GetInstance().LocalPlayer.Level)
 					{
 						break;
 					}
@@ -1238,7 +1238,7 @@ namespace Menus
 				{
 					break;
 				}
-				if (id != GameSession.GetInstance().LocalPlayer.Level())
+				if (id != GameSession.GetInstance().LocalPlayer.Level)
 				{
 					heroesById[id] = new HeroActor((HeroClass)heroClass, new Vector2(x, y), id);
 					heroStateSequences.Remove(id);
@@ -1277,7 +1277,7 @@ namespace Menus
 						heroStateSequences[id] = sequence;
 					}
 				}
-				if (id != GameSession.GetInstance().LocalPlayer.Level() && !stale)
+				if (id != GameSession.GetInstance().LocalPlayer.Level && !stale)
 				{
 					HeroClass heroClass = (Enum.IsDefined(typeof(HeroClass), (int)classByte) ? ((HeroClass)classByte) : default(HeroClass));
 					if (!heroesById.TryGetValue(id, out var hero) || (hasSequence && classByte != byte.MaxValue && hero.GetHeroClass() != heroClass))
@@ -1301,7 +1301,7 @@ namespace Menus
 			case 126:
 			{
 				int id = reader.GetInt();
-				if (id != GameSession.GetInstance().LocalPlayer.Level() && heroesById.TryGetValue(id, out var hero))
+				if (id != GameSession.GetInstance().LocalPlayer.Level && heroesById.TryGetValue(id, out var hero))
 				{
 					hero.IsDead = true;
 				}
@@ -1349,7 +1349,7 @@ namespace Menus
 					int key = ((sender != null && peerIds.TryGetValue(sender, out var peerId)) ? peerId : senderId);
 					if (heroesById.TryGetValue(key, out var hero) && hero != null && !hero.IsDead)
 					{
-						building.SetDistance(Vector2.Distance(building.Center(), hero.Position));
+						building.SetDistance(Vector2.Distance(building.Center, hero.Position));
 					}
 				}
 				building.ApplyHit(xp, null);
@@ -1361,7 +1361,7 @@ namespace Menus
 				string key = reader.GetString();
 				Vector2 pos = new Vector2(reader.GetFloat(), reader.GetFloat());
 				Vector2 aimVector = new Vector2(reader.GetFloat(), reader.GetFloat());
-				if (id != GameSession.GetInstance().LocalPlayer.Level())
+				if (id != GameSession.GetInstance().LocalPlayer.Level)
 				{
 					Caster.CastRemote(key, id, pos, aimVector);
 					if (heroesById.TryGetValue(id, out var hero))
@@ -1422,7 +1422,7 @@ namespace Menus
 			{
 				int id = reader.GetInt();
 				long amount = reader.GetLong();
-				if (id != GameSession.GetInstance().LocalPlayer.Level())
+				if (id != GameSession.GetInstance().LocalPlayer.Level)
 				{
 					break;
 				}
@@ -1461,7 +1461,7 @@ namespace Menus
 			{
 				int id = reader.GetInt();
 				long amount = reader.GetLong();
-				if (id != GameSession.GetInstance().LocalPlayer.Level())
+				if (id != GameSession.GetInstance().LocalPlayer.Level)
 				{
 					break;
 				}
@@ -1473,7 +1473,7 @@ namespace Menus
 				int owner = reader.GetInt();
 				int target = reader.GetInt();
 				long amount = reader.GetLong();
-				if (target == GameSession.GetInstance().LocalPlayer.Level() && !AutoBuilder.IsOwnedBy(owner, target))
+				if (target == GameSession.GetInstance().LocalPlayer.Level && !AutoBuilder.IsOwnedBy(owner, target))
 				{
 					GameSession.GetInstance().Player?.Heal(amount, null, null);
 				}
@@ -1489,7 +1489,7 @@ namespace Menus
 				float vecX = reader.GetFloat();
 				float vecY = reader.GetFloat();
 				bool active = reader.GetBool();
-				if (id != GameSession.GetInstance().LocalPlayer.Level() && heroesById.TryGetValue(id, out var hero))
+				if (id != GameSession.GetInstance().LocalPlayer.Level && heroesById.TryGetValue(id, out var hero))
 				{
 					hero.LaunchProjectile(new Vector2(vecX, vecY), active);
 				}
@@ -1533,14 +1533,14 @@ namespace Menus
 					List<Texture2D> icons = GameSession.GetInstance().textures.ItemIcons();
 					Texture2D texture = ((iconIndex >= 0 && iconIndex < icons.Count) ? icons[iconIndex] : null);
 					ItemDefinition item = new ItemDefinition(itemId, name, itemRarity, weight, texture, value, maxStack, durability, minDamage, 0, 5f, null, null, null, maxDamage, range, speed);
-					item.Charges(iconIndex);
-					item.Tooltip(string.IsNullOrEmpty(tooltip) ? null : tooltip);
-					item.Trait(TraitUtility.ValidateTrait(trait, itemRarity));
-					item.Rank(rank);
-					item.Grade(grade);
+					item.Charges = iconIndex;
+					item.Tooltip = string.IsNullOrEmpty(tooltip) ? null : tooltip;
+					item.Traits = TraitUtility.ValidateTrait(trait, itemRarity);
+					item.Rank = rank;
+					item.Effect = grade;
 					items.Add(item);
 				}
-				if (id != GameSession.GetInstance().LocalPlayer.Level())
+				if (id != GameSession.GetInstance().LocalPlayer.Level)
 				{
 					if (!heroesById.TryGetValue(id, out var hero))
 					{
@@ -1655,9 +1655,9 @@ namespace Menus
 					break;
 				}
 				GameSession.GetInstance().BuildingsByCell.Remove(point);
-				if (ReferenceEquals(GameSession.GetInstance().SelectedBuilding(), building))
+				if (ReferenceEquals(GameSession.GetInstance().GetPendingEntity(), building))
 				{
-					GameSession.GetInstance().SelectBuilding(null);
+					GameSession.GetInstance().SetPendingEntity(null);
 				}
 				break;
 			}
@@ -2012,7 +2012,7 @@ namespace Menus
 			{
 				int id = reader.GetInt();
 				long amount = reader.GetLong();
-				if ((id == GameSession.GetInstance().LocalPlayer.Level() || id == -1) && amount > 0)
+				if ((id == GameSession.GetInstance().LocalPlayer.Level || id == -1) && amount > 0)
 				{
 					GameSession.GetInstance().LocalPlayer.Target = (int)Math.Min((long)GameSession.GetInstance().LocalPlayer.Target + amount, int.MaxValue);
 					if (id == -1)
@@ -2372,7 +2372,7 @@ namespace Menus
 							if (consumable.Item1 != null)
 							{
 								model = consumable.Item1();
-								item.IsEnabled(true);
+								item.IsEnabled = true;
 							}
 							else
 							{
@@ -2391,15 +2391,15 @@ namespace Menus
 								}
 							}
 							item.Configure(model, tooltip, subtitle);
-							item.MaxCharges(maxCharges);
-							item.Quantity(tier);
-							item.Radius(radius);
+							item.MaxCharges = maxCharges;
+							item.Quantity = tier;
+							item.Radius = radius;
 						}
-						item.Sockets(itemId);
-						item.Charges(charges);
-						item.Trait(TraitUtility.ValidateTrait(trait, itemRarity));
-						item.Rank(rank);
-						item.Grade(grade);
+						item.Sockets = itemId;
+						item.Charges = charges;
+						item.Traits = TraitUtility.ValidateTrait(trait, itemRarity);
+						item.Rank = rank;
+						item.Effect = grade;
 						building.Items.Add(item);
 					}
 				}
@@ -2417,7 +2417,7 @@ namespace Menus
 				Point point = new Point(x, y);
 				if (GameSession.GetInstance().BuildingsByCell.TryGetValue(point, out var building))
 				{
-					ItemDefinition item = building.Items.FirstOrDefault(entry => entry.Sockets() == itemId);
+					ItemDefinition item = building.Items.FirstOrDefault(entry => entry.Sockets == itemId);
 					if (item != null)
 					{
 						building.Items.Remove(item);
@@ -2488,7 +2488,7 @@ namespace Menus
 				int key = reader.GetInt();
 				if (GameSession.GetInstance().Spawner.GetEnemies().TryGetValue(key, out var enemy))
 				{
-					if (enemy.Health() > 0)
+					if (enemy.Health > 0)
 					{
 						break;
 					}
@@ -2517,7 +2517,7 @@ namespace Menus
 			case 103:
 			{
 				int id = reader.GetInt();
-				GameSession.GetInstance().LocalPlayer.Level(id);
+				GameSession.GetInstance().LocalPlayer.Level = id;
 				Console.WriteLine(StringTable.AssignedIdPrefix() + id);
 				break;
 			}
@@ -2537,25 +2537,25 @@ namespace Menus
 				int index = reader.GetInt();
 				int count = reader.GetInt();
 				ModifierStack modifierStack = new ModifierStack();
-				modifierStack.Rank(level);
+				modifierStack.Rank = level;
 				for (int i = 0; i < count; i++)
 				{
 					Mode mode = (Mode)reader.GetInt();
 					Modifier modifier = new Modifier();
-					modifier.Kind(mode);
-					modifier.Label(GameSession.Localize(reader.GetString()));
-					modifier.Description(GameSession.Localize(reader.GetString()));
-					modifier.DamageMultiplier(reader.GetFloat());
-					modifier.SpeedMultiplier(reader.GetFloat());
-					modifier.RangeMultiplier(reader.GetFloat());
-					modifier.ScaleMultiplier(reader.GetFloat());
-					modifier.ExtraShots(reader.GetInt());
-					modifier.ExtraChains(reader.GetInt());
-					modifier.ExtraPierce(reader.GetInt());
-					modifier.Cooldown(reader.GetFloat());
-					modifier.Homing(reader.GetBool());
-					modifier.Lifetime(reader.GetLong());
-					modifier.Tint(SpeciesCatalog.GetSpecies(mode)?.GetColor() ?? Color.White);
+					modifier.Kind = mode;
+					modifier.Label = GameSession.Localize(reader.GetString());
+					modifier.Description = GameSession.Localize(reader.GetString());
+					modifier.DamageMultiplier = reader.GetFloat();
+					modifier.SpeedMultiplier = reader.GetFloat();
+					modifier.RangeMultiplier = reader.GetFloat();
+					modifier.ScaleMultiplier = reader.GetFloat();
+					modifier.ExtraShots = reader.GetInt();
+					modifier.ExtraChains = reader.GetInt();
+					modifier.ExtraPierce = reader.GetInt();
+					modifier.Cooldown = reader.GetFloat();
+					modifier.Homing = reader.GetBool();
+					modifier.Lifetime = reader.GetLong();
+					modifier.Tint = SpeciesCatalog.GetSpecies(mode)?.Tint ?? Color.White;
 					modifierStack.Add2(modifier);
 				}
 				GameSession.GetInstance().ApplyBossModifiers(level, modifierStack, index);
@@ -2913,25 +2913,25 @@ namespace Menus
 			netDataWriter.Put((byte)111);
 			netDataWriter.Put(level);
 			netDataWriter.Put(index);
-			int value = stack?.Modifiers()?.Count ?? 0;
+			int value = stack?.Modifiers?.Count ?? 0;
 			netDataWriter.Put(value);
-			if (stack?.Modifiers() != null)
+			if (stack?.Modifiers != null)
 			{
-				foreach (Modifier item in stack.Modifiers())
+				foreach (Modifier item in stack.Modifiers)
 				{
-					netDataWriter.Put((int)item.Kind());
-					netDataWriter.Put(item.Label() ?? StringTable.Empty());
-					netDataWriter.Put(item.Description() ?? StringTable.Empty());
-					netDataWriter.Put(item.DamageMultiplier());
-					netDataWriter.Put(item.SpeedMultiplier());
-					netDataWriter.Put(item.RangeMultiplier());
-					netDataWriter.Put(item.ScaleMultiplier());
-					netDataWriter.Put(item.ExtraShots());
-					netDataWriter.Put(item.ExtraChains());
-					netDataWriter.Put(item.ExtraPierce());
-					netDataWriter.Put(item.Cooldown());
-					netDataWriter.Put(item.Homing());
-					netDataWriter.Put(item.Lifetime());
+					netDataWriter.Put((int)item.Kind);
+					netDataWriter.Put(item.Label ?? StringTable.Empty());
+					netDataWriter.Put(item.Description ?? StringTable.Empty());
+					netDataWriter.Put(item.DamageMultiplier);
+					netDataWriter.Put(item.SpeedMultiplier);
+					netDataWriter.Put(item.RangeMultiplier);
+					netDataWriter.Put(item.ScaleMultiplier);
+					netDataWriter.Put(item.ExtraShots);
+					netDataWriter.Put(item.ExtraChains);
+					netDataWriter.Put(item.ExtraPierce);
+					netDataWriter.Put(item.Cooldown);
+					netDataWriter.Put(item.Homing);
+					netDataWriter.Put(item.Lifetime);
 				}
 			}
 			SendToClients(netDataWriter, DeliveryMethod.ReliableOrdered);
@@ -2957,9 +2957,9 @@ namespace Menus
 				NetDataWriter netDataWriter = new NetDataWriter();
 				netDataWriter.Put((byte)113);
 				netDataWriter.Put((int)level);
-				netDataWriter.Put(settings?.Scale() ?? 1f);
-				netDataWriter.Put(settings?.Spacing() ?? 1f);
-				netDataWriter.Put(settings?.Opacity() ?? 1f);
+				netDataWriter.Put(settings?.Scale ?? 1f);
+				netDataWriter.Put(settings?.Spacing ?? 1f);
+				netDataWriter.Put(settings?.Opacity ?? 1f);
 				netDataWriter.Put(GameSession.GetInstance().DifficultyRating());
 				SendToClients(netDataWriter, DeliveryMethod.ReliableOrdered);
 				logLines.Add(StringTable.DifficultySentPrefix() + level + StringTable.DifficultySentSuffix());
@@ -2988,7 +2988,7 @@ namespace Menus
 			lastSentDashing = dashing;
 			NetDataWriter netDataWriter = new NetDataWriter();
 			netDataWriter.Put((byte)5);
-			netDataWriter.Put(GameSession.GetInstance().LocalPlayer.Level());
+			netDataWriter.Put(GameSession.GetInstance().LocalPlayer.Level);
 			netDataWriter.Put(position.X);
 			netDataWriter.Put(position.Y);
 			netDataWriter.Put(moving);
@@ -3050,8 +3050,8 @@ namespace Menus
 				netDataWriter.Put(phys.MainHoldStart());
 				netDataWriter.Put(phys.OffHoldStart());
 				netDataWriter.Put(phys.NameplateHoldStart());
-				netDataWriter.Put(phys.Level());
-				netDataWriter.Put(phys.IsDead());
+				netDataWriter.Put(phys.Level);
+				netDataWriter.Put(phys.IsDead);
 				netDataWriter.Put((byte)phys.GetHeroClass());
 				netDataWriter.Put(heroStateSequence = (ushort)(heroStateSequence + 1));
 				if (IsHost)
@@ -3087,7 +3087,7 @@ namespace Menus
 				NetDataWriter netDataWriter = new NetDataWriter();
 				netDataWriter.Put((byte)129);
 				netDataWriter.Put(id);
-				netDataWriter.Put(caster.Level());
+				netDataWriter.Put(caster.Level);
 				netDataWriter.Put(caster.LootThreshold());
 				netDataWriter.Put(caster.Perks.Count);
 				foreach (string item in caster.Perks)
@@ -3097,22 +3097,22 @@ namespace Menus
 				netDataWriter.Put(caster.Items.Count);
 				foreach (ItemDefinition item2 in caster.Items)
 				{
-					netDataWriter.Put(item2.Quantity());
-					netDataWriter.Put(item2.Name());
-					netDataWriter.Put((int)item2.Rarity());
-					netDataWriter.Put(item2.Weight());
-					netDataWriter.Put(item2.Value());
-					netDataWriter.Put(item2.MaxStack());
-					netDataWriter.Put(item2.Durability());
-					netDataWriter.Put(item2.MinDamage());
-					netDataWriter.Put(item2.MaxDamage());
-					netDataWriter.Put(item2.Range());
-					netDataWriter.Put(item2.Speed());
-					netDataWriter.Put(item2.Charges());
-					netDataWriter.Put(item2.Tooltip() ?? StringTable.Empty());
-					netDataWriter.Put((byte)item2.Traits());
-					netDataWriter.Put(item2.Rank());
-					netDataWriter.Put((byte)item2.Effect());
+					netDataWriter.Put(item2.Quantity);
+					netDataWriter.Put(item2.Name);
+					netDataWriter.Put((int)item2.Rarity);
+					netDataWriter.Put(item2.Weight);
+					netDataWriter.Put(item2.Value);
+					netDataWriter.Put(item2.MaxStack);
+					netDataWriter.Put(item2.Durability);
+					netDataWriter.Put(item2.MinDamage);
+					netDataWriter.Put(item2.MaxDamage);
+					netDataWriter.Put(item2.Range);
+					netDataWriter.Put(item2.Speed);
+					netDataWriter.Put(item2.Charges);
+					netDataWriter.Put(item2.Tooltip ?? StringTable.Empty());
+					netDataWriter.Put((byte)item2.Traits);
+					netDataWriter.Put(item2.Rank);
+					netDataWriter.Put((byte)item2.Effect);
 				}
 				if (IsHost)
 				{
@@ -3133,17 +3133,17 @@ namespace Menus
 			}
 			NetDataWriter netDataWriter = new NetDataWriter();
 			netDataWriter.Put((byte)131);
-			netDataWriter.Put(hero.Id());
-			netDataWriter.Put((byte)hero.Class());
+			netDataWriter.Put(hero.Id);
+			netDataWriter.Put((byte)hero.Class);
 			netDataWriter.Put(hero.Position.X);
 			netDataWriter.Put(hero.Position.Y);
-			netDataWriter.Put(hero.IsMoving());
-			netDataWriter.Put(hero.Frame());
-			netDataWriter.Put(hero.IsBusy());
+			netDataWriter.Put(hero.IsMoving);
+			netDataWriter.Put(hero.Frame);
+			netDataWriter.Put(hero.IsBusy);
 			netDataWriter.Put(hero.Hp);
-			netDataWriter.Put(hero.MaxHp());
-			netDataWriter.Put(hero.Level());
-			netDataWriter.Put(hero.IsDead());
+			netDataWriter.Put(hero.MaxHp);
+			netDataWriter.Put(hero.Level);
+			netDataWriter.Put(hero.IsDead);
 			SendToClients(netDataWriter, DeliveryMethod.Sequenced);
 		}
 
@@ -3502,7 +3502,7 @@ namespace Menus
 			}
 			if (key == StringTable.StrengthKey())
 			{
-				GameSession.GetInstance().BonusStrength += amount;
+				GameSession.GetInstance().HintIndex += amount;
 			}
 			else if (key == StringTable.SlowKey())
 			{
@@ -3514,79 +3514,79 @@ namespace Menus
 			}
 			else if (key == StringTable.BioKey())
 			{
-				GameSession.GetInstance().ApplyBio(ownerId);
+				GameSession.GetInstance().UpgradeSkillOne(ownerId);
 			}
 			else if (key == StringTable.StunKey())
 			{
-				GameSession.GetInstance().ApplyStun(ownerId);
+				GameSession.GetInstance().UpgradeSkillThree(ownerId);
 			}
 			else if (key == StringTable.ParalysisKey())
 			{
-				GameSession.GetInstance().ApplyParalysis(ownerId);
+				GameSession.GetInstance().UpgradeSkillFour(ownerId);
 			}
 			else if (key == StringTable.RainKey())
 			{
-				GameSession.GetInstance().ApplyRain(ownerId);
+				GameSession.GetInstance().ApplyErosion(ownerId);
 			}
 			else if (key == StringTable.StormKey())
 			{
-				GameSession.GetInstance().ApplyStorm(ownerId);
+				GameSession.GetInstance().UpgradeSkillFive(ownerId);
 			}
 			else if (key == StringTable.SpectreKey())
 			{
-				GameSession.GetInstance().ApplySpectre(ownerId);
+				GameSession.GetInstance().ApplyDecay(ownerId);
 			}
 			else if (key == StringTable.WraithKey())
 			{
-				GameSession.GetInstance().ApplyWraith(ownerId, amount);
+				GameSession.GetInstance().UpgradeSkillSix(ownerId, amount);
 			}
 			else if (key == StringTable.DarkWraithKey())
 			{
-				GameSession.GetInstance().ApplyDarkWraith(ownerId);
+				GameSession.GetInstance().RegisterMoat(ownerId);
 			}
 			else if (key == StringTable.RageKey())
 			{
-				GameSession.GetInstance().ApplyRage(ownerId);
+				GameSession.GetInstance().RegisterSpike(ownerId);
 			}
 			else if (key == StringTable.AntiMagicKey())
 			{
-				GameSession.GetInstance().ApplyAntiMagic(ownerId);
+				GameSession.GetInstance().RegisterPortal(ownerId);
 			}
 			else if (key == StringTable.BrazenKey())
 			{
-				GameSession.GetInstance().ApplyBrazen(ownerId);
+				GameSession.GetInstance().RegisterRune(ownerId);
 			}
 			else if (key == StringTable.BlazeKey())
 			{
-				GameSession.GetInstance().ApplyBlaze(ownerId);
+				GameSession.GetInstance().RegisterMine(ownerId);
 			}
 			else if (key == StringTable.IlluminateKey())
 			{
-				GameSession.GetInstance().ApplyIlluminate(ownerId);
+				GameSession.GetInstance().RegisterBeacon(ownerId);
 			}
 			else if (key == StringTable.MeekKey())
 			{
-				GameSession.GetInstance().ApplyMeek(ownerId, amount);
+				GameSession.GetInstance().AddStacks(ownerId, amount);
 			}
 			else if (key == StringTable.StoneKey())
 			{
-				GameSession.GetInstance().ApplyStone(ownerId, amount);
+				GameSession.GetInstance().AddTier(ownerId, amount);
 			}
 			else if (key == StringTable.CharKey())
 			{
-				GameSession.GetInstance().ApplyChar(ownerId);
+				GameSession.GetInstance().ApplyCooldown(ownerId);
 			}
 			else if (key == StringTable.MaulKey())
 			{
-				GameSession.GetInstance().ApplyMaul(ownerId);
+				GameSession.GetInstance().DrainUnit(ownerId);
 			}
 			else if (key == StringTable.HushKey())
 			{
-				GameSession.GetInstance().ApplyHush(ownerId);
+				GameSession.GetInstance().TriggerGameOver(ownerId);
 			}
 			else if (key == StringTable.CurseKey())
 			{
-				GameSession.GetInstance().ApplyCurse(ownerId);
+				GameSession.GetInstance().StartTimedEffect(ownerId);
 			}
 			else
 			{
@@ -3602,7 +3602,7 @@ namespace Menus
 					}
 					else if (key == StringTable.ArmorKey())
 					{
-						building.SetArmor(building.Armor() + amount);
+						building.SetArmor(building.Armor + amount);
 					}
 					else if (key == StringTable.HealthKey())
 					{
@@ -3648,7 +3648,7 @@ namespace Menus
 
 		private void HalveBuildingLevel(int ownerId)
 		{
-			GameSession.GetInstance().ApplyHalving(ownerId);
+			GameSession.GetInstance().TrackId(ownerId);
 			List<Building> list = GameSession.GetInstance().BuildingsByCell.Values.Where((building) => building.IsPlaced() && building.TypeKey == StringTable.ResettableTypeKey() && building.OwnerId == ownerId).OrderBy((building) => building.Id)
 				.ToList();
 			if (list.Count == 0)
@@ -3765,7 +3765,7 @@ namespace Menus
 					writer.Put(entry.Key);
 					writer.Put(enemy.Position.X);
 					writer.Put(enemy.Position.Y);
-					writer.Put(enemy.Health());
+					writer.Put(enemy.Health);
 					writer.Put(enemy.Status);
 					writer.Put(enemy.Damage);
 					writer.Put(enemy.Hits);
@@ -3795,27 +3795,27 @@ namespace Menus
 			netDataWriter.Put(point.X);
 			netDataWriter.Put(point.Y);
 			netDataWriter.Put(itemId);
-			netDataWriter.Put(item.Name());
-			netDataWriter.Put((int)item.Rarity());
-			netDataWriter.Put(item.Weight());
-			netDataWriter.Put(item.Value());
-			netDataWriter.Put(item.MaxStack());
-			netDataWriter.Put(item.Durability());
-			netDataWriter.Put(item.MinDamage());
-			netDataWriter.Put(item.MaxDamage());
-			netDataWriter.Put(item.Range());
-			netDataWriter.Put(item.Speed());
-			int? num = item.MaxCharges();
+			netDataWriter.Put(item.Name);
+			netDataWriter.Put((int)item.Rarity);
+			netDataWriter.Put(item.Weight);
+			netDataWriter.Put(item.Value);
+			netDataWriter.Put(item.MaxStack);
+			netDataWriter.Put(item.Durability);
+			netDataWriter.Put(item.MinDamage);
+			netDataWriter.Put(item.MaxDamage);
+			netDataWriter.Put(item.Range);
+			netDataWriter.Put(item.Speed);
+			int? num = item.MaxCharges;
 			netDataWriter.Put(num ?? (-1));
-			netDataWriter.Put(item.Radius());
-			netDataWriter.Put(item.Tier());
-			netDataWriter.Put(item.Charges());
-			netDataWriter.Put(item.IsEnabled());
-			netDataWriter.Put(item.Tooltip() ?? StringTable.Empty());
-			netDataWriter.Put(item.Subtitle() ?? StringTable.Empty());
-			netDataWriter.Put((byte)item.Traits());
-			netDataWriter.Put(item.Rank());
-			netDataWriter.Put((byte)item.Effect());
+			netDataWriter.Put(item.Radius);
+			netDataWriter.Put(item.Tier);
+			netDataWriter.Put(item.Charges);
+			netDataWriter.Put(item.IsEnabled);
+			netDataWriter.Put(item.Tooltip ?? StringTable.Empty());
+			netDataWriter.Put(item.Subtitle ?? StringTable.Empty());
+			netDataWriter.Put((byte)item.Traits);
+			netDataWriter.Put(item.Rank);
+			netDataWriter.Put((byte)item.Effect);
 			return netDataWriter;
 		}
 
@@ -4074,7 +4074,7 @@ namespace Menus
 			{
 				NetDataWriter netDataWriter = new NetDataWriter();
 				netDataWriter.Put((byte)144);
-				netDataWriter.Put(GameSession.GetInstance().LocalPlayer.Level());
+				netDataWriter.Put(GameSession.GetInstance().LocalPlayer.Level);
 				SendToServer(netDataWriter, DeliveryMethod.ReliableOrdered);
 			}
 		}
@@ -4117,7 +4117,7 @@ namespace Menus
 				netDataWriter.Put(value.ShotCount());
 				netDataWriter.Put(value.MaxHealth());
 				netDataWriter.Put(value.Health());
-				netDataWriter.Put(value.Armor());
+				netDataWriter.Put(value.Armor);
 				netDataWriter.Put(value.Damage());
 				netDataWriter.Put(value.Block());
 				netDataWriter.Put(value.Slow());
@@ -4128,12 +4128,12 @@ namespace Menus
 				Send(netDataWriter);
 				foreach (ItemDefinition itemDefinition in value.Items)
 				{
-					Send(CreateItemSpawnWriter(item.Key, itemDefinition.Sockets(), itemDefinition));
+					Send(CreateItemSpawnWriter(item.Key, itemDefinition.Sockets, itemDefinition));
 				}
 				bool flag = false;
 				foreach (ItemDefinition itemDefinition in value.Items)
 				{
-					if (itemDefinition != null && itemDefinition.HasModel())
+					if (itemDefinition != null && itemDefinition.HasModel)
 					{
 						flag = true;
 						break;
@@ -4304,9 +4304,9 @@ namespace Menus
 						return;
 					}
 					GameSession.GetInstance().BuildingsByCell.Remove(pt);
-					if (ReferenceEquals(GameSession.GetInstance().SelectedBuilding(), value))
+					if (ReferenceEquals(GameSession.GetInstance().GetPendingEntity(), value))
 					{
-						GameSession.GetInstance().SelectBuilding(null);
+						GameSession.GetInstance().SetPendingEntity(null);
 					}
 					NetDataWriter netDataWriter = new NetDataWriter();
 					netDataWriter.Put((byte)105);

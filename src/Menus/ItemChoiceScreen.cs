@@ -319,7 +319,7 @@ internal class ItemChoiceScreen
 			GameSession.GetInstance().Messages.Add($"{StringTable.GrantedItemPrefix()}{item.Name}{StringTable.GrantedFromLabel()}{offer.Item2}{StringTable.GrantedTraitLabel()}{TraitUtility.GetTraitName(this.selectedTrait)}{StringTable.GrantedItemSuffix()}");
 			// A zero age is added with each message, keeping Messages and MessageAges the same
 			// length.
-			GameSession.GetInstance().MessageAges.Add(0f);
+			GameSession.GetInstance().MessageTimes.Add(0f);
 			this.pending--;
 			this.stage = SelectionStage.Offer;
 			this.selectedTrait = ItemTrait.None;

@@ -393,7 +393,7 @@ internal class ItemFactory
     GameSession session = GameSession.GetInstance();
     // There is no drawback without a session, when bR() is false, when hza is 0 or less, for
     // tagged items, or for CURSED items.
-    if (session == null || !session.HasActiveLayout() || session.hza <= 0 || item == null || item.HasTags || item.Rarity == rarity.CURSED)
+    if (session == null || !session.HasActiveLayout() || session.StreakBonus <= 0 || item == null || item.HasTags || item.Rarity == rarity.CURSED)
       return;
     // Example: RARE at rank 0 gives 1.7 + 1.0 × 0.75 = 2.45, so a penalty of 0.03–0.09 becomes
     // 0.074–0.221 after rounding.

@@ -678,7 +678,7 @@ if (!handled)
 if (startButton != Rectangle.Empty && startButton.Contains(mouse.Position) && !caster.z())
 {
 AudioManager.PlaySoundAt(GameSession.GetInstance().EffectHost.O(), 1f, null, null, 5000f);
-GameSession.GetInstance().G(true);
+GameSession.GetInstance().SetAimMode(true);
 Close();
 }
 else if (inventoryButton.Contains(mouse.Position))
@@ -848,7 +848,7 @@ inventoryView = false;
 else if (clicked && startButton != Rectangle.Empty && startButton.Contains(mouse.Position) && !caster.z())
 {
 AudioManager.PlaySoundAt(GameSession.GetInstance().EffectHost.O(), 1f, null, null, 5000f);
-GameSession.GetInstance().G(true);
+GameSession.GetInstance().SetAimMode(true);
 Close();
 }
 else if (clicked && upgradesButton.Contains(mouse.Position))

@@ -210,9 +210,9 @@ namespace Menus
             int count = MaxChoiceCount;
             // A pending hyy charge is spent here: this offer shrinks from five choices to three
             // and a message is queued.
-            if (session.hyy > 0)
+            if (session.StreakCount > 0)
             {
-                session.hyy--;
+                session.StreakCount--;
                 count = BaseChoiceCount;
                 session.Messages.Add(StringTable.axE());
                 session.MessageTimes.Add(0f);
@@ -220,7 +220,7 @@ namespace Menus
             this.rollCount = count;
             // Treasure chance is the 0.25 base times a multiplier of at least 1 and the biome
             // frequency, capped at 0.9; e.g. multiplier 2 and frequency 1.5 give 0.75.
-            this.treasureChance = System.Math.Min(0.9f, BaseTreasureChance * System.Math.Max(1f, session.hzh) * BiomeData.Frequency);
+            this.treasureChance = System.Math.Min(0.9f, BaseTreasureChance * System.Math.Max(1f, session.ChestScale) * BiomeData.Frequency);
             this.passesLeft = System.Math.Max(1, passes);
             // The ExtraOffer trait adds one more pass on top of the requested passes, which are
             // clamped to at least 1.

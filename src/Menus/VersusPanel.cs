@@ -404,7 +404,7 @@ namespace Menus
             {
                 // An enabled entry is not passed to ItemSelected; only the status text changes.
                 // The list draws such entries in the warning color.
-                if (items[selectedIndex].IsEnabled())
+                if (items[selectedIndex].IsEnabled)
                 {
                     statusText = StringTable.aXU();
                 }
@@ -543,7 +543,7 @@ namespace Menus
                 string state = item.DescribeState;
                 Vector2 stateSize = font.MeasureString(state);
                 Vector2 statePos = new Vector2(rowBounds.Right - stateSize.X - 15f, (float)(rowBounds.Y + 40));
-                Color stateColor = (item.IsEnabled() ? warningColor : successColor);
+                Color stateColor = (item.IsEnabled ? warningColor : successColor);
                 spriteBatch.DrawString(font, state, statePos, stateColor * fade);
             }
             if (items.Count > 3)

@@ -771,8 +771,8 @@ namespace App.Rendering
         /// </summary>
         private void UpdateIsolation(float deltaSeconds, GameSession session)
         {
-            bool checkIsolation = session.A(Group);
-            bool checkPlayer = session.HasUpgrade(Group);
+            bool checkIsolation = session.IsSeen(Group);
+            bool checkPlayer = session.IsLocked(Group);
             if (!checkIsolation && !checkPlayer)
             {
                 IsIsolated = false;

@@ -855,7 +855,7 @@ namespace App.Rendering
 			clone.projectileTexture = projectileTexture;
 			if (clone.Sprite == null)
 			{
-				clone.Sprite = GameSession.GetInstance().H(Kind);
+				clone.Sprite = GameSession.GetInstance().GetBuildingTexture(Kind);
 			}
 			// Regen and Health are cut to 10%, at least 1 (2500 health gives 250). Experience is
 			// cut to 10% with no floor, so it can reach 0.

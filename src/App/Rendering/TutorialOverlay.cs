@@ -236,7 +236,7 @@ namespace App.Rendering
 				break;
 			case TutorialStep.WaitForTarget:
 				title = StringTable.alp();
-				if (session.hnb)
+				if (session.IsMovePending)
 				{
 					SetStep(TutorialStep.ShowTarget);
 				}
@@ -269,7 +269,7 @@ namespace App.Rendering
 				{
 					SetStep(TutorialStep.CheckLight);
 				}
-				else if (!session.hnb)
+				else if (!session.IsMovePending)
 				{
 					step = TutorialStep.Finish;
 				}
@@ -388,7 +388,7 @@ namespace App.Rendering
 					break;
 				}
 				title = StringTable.aMI();
-				BuildingCodex player = GameSession.GetInstance().am();
+				BuildingCodex player = GameSession.GetInstance().GetPanel();
 				if (player.ActiveCategoryTitle != StringTable.alI())
 				{
 					body = StringTable.aMi();
@@ -467,7 +467,7 @@ namespace App.Rendering
 		private void GuideBuild(string category, string item, string placingKey, string selectText, string placingText)
 		{
 			GameSession session = GameSession.GetInstance();
-			BuildingCodex player = session.am();
+			BuildingCodex player = session.GetPanel();
 			// Once placement of the matching item is under way, the placing text takes over and no
 			// highlight is shown.
 			if (session.Board != null && session.Board.IsPlacing() && (placingKey == null || session.Board.SelectedKind() == placingKey))
@@ -501,7 +501,7 @@ namespace App.Rendering
 
 		private static bool IsBuildPanelOpen()
 		{
-			BuildingCodex player = GameSession.GetInstance().am();
+			BuildingCodex player = GameSession.GetInstance().GetPanel();
 			if (player != null)
 			{
 				return player.IsOpen;

@@ -876,7 +876,7 @@ namespace EvvaBex.MapEditor
             if (keyboard.IsKeyDown(Keys.Escape) && !prevKeyboard.IsKeyDown(Keys.Escape))
             {
                 Hide();
-                GameSession.GetInstance().SwitchToTitleScreen();
+                GameSession.GetInstance().ExitMapEditor();
             }
 
             // Ctrl+S to save
@@ -1062,7 +1062,7 @@ namespace EvvaBex.MapEditor
         private void PreviewMap()
         {
             SaveCurrentMap();
-            GameSession.GetInstance().PlayCustomMap(_currentMap, true);
+            GameSession.GetInstance().ShowCustomMapMenu(_currentMap, true);
         }
 
         /// <summary>

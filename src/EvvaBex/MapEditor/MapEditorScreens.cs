@@ -154,7 +154,7 @@ namespace EvvaBex.MapEditor
                 _selectedIndex = Math.Min(prevIndex, _maps.Count - 1);
             }
 
-            int scrollDelta = mouse.ScrollWheelValue - GameSession.GetInstance().PreviousMouseState.ScrollWheelValue;
+            int scrollDelta = mouse.ScrollWheelValue - GameSession.GetInstance().PreviousMouse.ScrollWheelValue;
             if (scrollDelta != 0 && _listBounds.Contains(mouse.Position))
             {
                 // With no more maps than rows the maximum is 0, which pins the list at the top.
@@ -184,7 +184,7 @@ namespace EvvaBex.MapEditor
                 GameSession.GetInstance().ReturnToMenu();
             }
 
-            if (mouse.LeftButton == ButtonState.Pressed && GameSession.GetInstance().PreviousMouseState.LeftButton == ButtonState.Released)
+            if (mouse.LeftButton == ButtonState.Pressed && GameSession.GetInstance().PreviousMouse.LeftButton == ButtonState.Released)
             {
                 HandleClick(mouse.Position);
             }
@@ -215,7 +215,7 @@ namespace EvvaBex.MapEditor
             if (_fromTmxButtonBounds.Contains(mousePos))
             {
                 Hide();
-                GameSession.GetInstance().EnterEditorFromTmx("MapChunks/Undead_land.tmx");
+                GameSession.GetInstance().ShowMapFromTmx("MapChunks/Undead_land.tmx");
                 return;
             }
 

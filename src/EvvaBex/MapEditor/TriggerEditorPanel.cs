@@ -86,8 +86,8 @@ namespace EvvaBex.MapEditor
             // The panel is centred horizontally with a 50px margin top and bottom; a 1280x720 view
             // gives X=260, Y=50, 760x620.
             int panelW = 760;
-            int viewW = GameSession.GetInstance().ViewWidth;
-            int viewH = GameSession.GetInstance().ViewHeight;
+            int viewW = GameSession.GetInstance().ScreenWidth;
+            int viewH = GameSession.GetInstance().ScreenHeight;
             return new Rectangle((viewW - panelW) / 2, 50, panelW, viewH - 100);
         }
 

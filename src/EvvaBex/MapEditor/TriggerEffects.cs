@@ -46,7 +46,7 @@ namespace EvvaBex.MapEditor
         public static void Play(string name, Vector2 world)
         {
             EnsureCatalog();
-            var ps = GameSession.GetInstance().ParticleSys();
+            var ps = GameSession.GetInstance().GetParticleSystem();
             // An unknown or empty name, or a missing particle system, plays nothing.
             if (ps == null || string.IsNullOrEmpty(name) || !_methods.TryGetValue(name, out var m)) return;
             var ps2 = m.GetParameters();
