@@ -620,7 +620,7 @@ public partial class Caster
                         // The hit width grows with level: 120 + 0.5 × level, so level 40 gives
                         // 140. Enemies outside that but within 600 are pushed sideways at 500
                         // instead of taking damage.
-                        if (across <= 120f + u.get_Level() * 0.5f) { ApplyHitDamage(u, chasmDuration); targeting.Particles?.SpawnUpwardParticles(up, 8, kiloColor, 1f, 1f); }
+                        if (across <= 120f + u.Level * 0.5f) { ApplyHitDamage(u, chasmDuration); targeting.Particles?.SpawnUpwardParticles(up, 8, kiloColor, 1f, 1f); }
                         else if (across <= 600f)
                         {
                             float side = Math.Sign(Vector2.Dot(up - nearest, perpendicular));

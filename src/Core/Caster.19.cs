@@ -290,6 +290,18 @@ namespace Core
 
         public HeroClass B() => GetHeroClass();
 
+        public List<Items.ItemDefinition> izd => Abilities;
+
+        public bool Y() => IsNotSupportClass();
+
+        public int N() => GetLevel2();
+
+        public int aL() => GetInventoryCapacity();
+
+        public long D() => GetElapsedTicks();
+
+        public long c() => GetSpawnTicks();
+
         public int A(ItemTrait trait) => CountTrait(trait);
 
         public int A(Priority stat) => CountStat(stat);

@@ -40,7 +40,7 @@ namespace Core
                 Vector2 cp = GetPosition(c);
                 // Reach grows with enemy level: the aura hits within 260 + level * 0.5. For
                 // example, a level 40 enemy is hit at up to 280 units.
-                if (Vector2.Distance(Position, cp) - c.get_Level() * 0.5f > 260f) continue;
+                if (Vector2.Distance(Position, cp) - c.Level * 0.5f > 260f) continue;
                 ApplyHitDamage(c, hits);
                 // Flame jets are capped at 8 per pulse to bound particle count. Every enemy in
                 // range still takes damage.
@@ -106,7 +106,7 @@ namespace Core
                     if (!c.IsAlive() || !IsTargetable(c)) continue;
                     // A pillar triggers when any enemy is within 120 + level * 0.5. It then
                     // detonates with the wider 180 radius below.
-                    if (Vector2.Distance(p, GetPosition(c)) - c.get_Level() * 0.5f <= 120f) { hitMonster = true; break; }
+                    if (Vector2.Distance(p, GetPosition(c)) - c.Level * 0.5f <= 120f) { hitMonster = true; break; }
                 }
                 if (hitMonster)
                 {

@@ -162,8 +162,8 @@ namespace Core
                 Camera2?.MoveTo(player.Position);
                 if (CurrentRoomKind != Setting.None)
                 {
-                    Color roomColor = ShrinePanel.RoomColor(CurrentRoomKind);
-                    FloatingTextManager.Show($"{StringTable.ID()}{level}", ShrinePanel.RoomName(CurrentRoomKind).ToUpperInvariant(), player.Position + new Vector2(0f, -260f), roomColor, false, false, null, false, false, 2.4f, false, 0f);
+                    Color roomColor = ShrinePanel.GetAccent(CurrentRoomKind);
+                    FloatingTextManager.Show($"{StringTable.ID()}{level}", ShrinePanel.GetName(CurrentRoomKind).ToUpperInvariant(), player.Position + new Vector2(0f, -260f), roomColor, false, false, null, false, false, 2.4f, false, 0f);
                     GetParticleSystem()?.SpawnShockwaveRing(player.Position, 520f, roomColor, 0.7f, 14f);
                     GetParticleSystem()?.SpawnGlowingSpiralParticles(player.Position, 20, roomColor, 1.6f);
                 }

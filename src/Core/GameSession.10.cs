@@ -656,7 +656,7 @@ namespace Core
             {
                 return false;
             }
-            if (Board.IsOpen() && Board.GetMode() == PanelMode.Popup)
+            if (Board.IsOpen() && Board.GetMode() == PanelMode.Options)
             {
                 // Clicks inside the board popup belong to the popup, not the action panel.
                 if (Board.IsPointInPopup(ScaledMouse.GetScaledState().Position))

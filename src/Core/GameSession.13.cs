@@ -257,7 +257,7 @@ namespace Core
         this.inputConsumed = false;
         this.Minimap = (MinimapPanel) null;
         this.Encounter2?.Clear();
-        this.Hud2?.Reset();
+        this.Hud2?.Close();
         this.ScoreValue = 0;
         this.ActionLimit = 60;
         this.ActionTaken = false;
@@ -275,9 +275,9 @@ namespace Core
         this.OverlayMenu = null;
         this.BannerOverlay?.Close();
         this.BannerOverlay = null;
-        this.MusicPlayer?.Stop();
+        this.MusicPlayer?.Close();
         this.MusicPlayer = null;
-        this.EventBanner?.Stop();
+        this.EventBanner?.Close();
         this.EventBanner = null;
         this.CommandBar?.Close();
         this.CommandBar = null;
@@ -798,7 +798,7 @@ namespace Core
         else
         {
           this.ActiveLevel?.Reset();
-          this.Hud2?.Reset();
+          this.Hud2?.Close();
           // Per-wave flags are reset first, and the stage is set before AdvanceTurn so it receives
           // the requested wave.
           this.stage = wave;

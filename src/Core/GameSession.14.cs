@@ -365,8 +365,8 @@ public partial class GameSession : Microsoft.Xna.Framework.Game
         if (isDialogPending)
             return;
         if (NameInputDialog != null) {
-            NameInputDialog.SetSfxVolume(AudioManager.GetSfxVolume());
-            NameInputDialog.SetMusicMuted(SettingsManager.Current.IsMusicMuted);
+            NameInputDialog.SliderValue(AudioManager.GetSfxVolume());
+            NameInputDialog.IsToggled(SettingsManager.Current.IsMusicMuted);
             NameInputDialog.Open(false);
             isDialogPending = true;
             return;

@@ -928,7 +928,7 @@ namespace Core
             // The lighting seed changes every reset. The second argument is 4 when HasBossLevelOne
             // is true and 3 otherwise.
             Lighting.Regenerate(random.Next(), (HasBossLevelOne()) ? 4 : 3);
-            HintPanel?.Hide();
+            HintPanel?.Close();
             ShockwaveEffect.Clear();
             if (Grid != null && Grid.IsArenaLayout())
             {

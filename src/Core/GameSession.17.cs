@@ -115,12 +115,12 @@ public partial class GameSession : Game
 		bool levelFinished = false;
 		// The deck is dealt once per stage that is a multiple of 5, including stage 0. IsDeckDealt
 		// is cleared again when the next countdown starts.
-		if (!isRemoteClient && ActionPanel != null && !ActionPanel.A() && !IsDeckDealt && stage % 5 == 0)
+		if (!isRemoteClient && ActionPanel != null && !ActionPanel.IsOpen() && !IsDeckDealt && stage % 5 == 0)
 		{
 			IsDeckDealt = true;
 			IsSaveLoading = true;
-			List<MenuItem2> items = (HasActiveLayout() ? ActionPanel.b() : ActionPanel.a());
-			ActionPanel.A(items);
+			List<MenuItem2> items = (HasActiveLayout() ? ActionPanel.BuildShopOffers() : ActionPanel.BuildPrimaryOffers());
+			ActionPanel.Open(items);
 		}
 
 		if (IsSaveLoading && !IsNoDialog())
@@ -206,7 +206,7 @@ public partial class GameSession : Game
 			if (TimeLimit <= 4.0 && !levelLoaded)
 			{
 				levelLoaded = true;
-				AudioManager.PlaySoundAt(EffectHost.B(), 1f, null, null, 5000f);
+				AudioManager.PlaySoundAt(EffectHost.Effect03(), 1f, null, null, 5000f);
 			}
 
 			if (TimeLimit <= 0.0)
@@ -215,14 +215,14 @@ public partial class GameSession : Game
 				// CommandBar.a(stage) is true. IsLoading stays set, so this runs again every
 				// frame. A present HintPanel is asked to start the stage instead of calling
 				// StartHeroWave directly.
-				if (HasActiveLayout() && CommandBar != null && stage >= 2 && !CommandBar.a(stage))
+				if (HasActiveLayout() && CommandBar != null && stage >= 2 && !CommandBar.WasChosenAt(stage))
 				{
 					TimeLimit = 0.0;
-					if (HintPanel?.B() != true && !ShockwaveEffect.HasTargets() && !CommandBar.B())
+					if (HintPanel?.IsOpen != true && !ShockwaveEffect.HasTargets() && !CommandBar.IsOpen)
 					{
 						if (HintPanel != null)
 						{
-							HintPanel.A(stage);
+							HintPanel.Open(stage);
 							return;
 						}
 
@@ -232,7 +232,7 @@ public partial class GameSession : Game
 					return;
 				}
 
-				if (CommandBar?.B() == true)
+				if (CommandBar?.IsOpen == true)
 				{
 					TimeLimit = 0.0;
 					return;
@@ -349,7 +349,7 @@ public partial class GameSession : Game
 			}
 		}
 
-		Hud2?.B();
+		Hud2?.Close();
 		if (!repeatStage)
 		{
 			// The base reward is 1000 coins, which the hero may boost. If the boost returns 1200,
@@ -605,7 +605,7 @@ public partial class GameSession : Game
 	{
 		if (!entry.Value.HasHealth())
 		{
-			Encounter?.A(entry.Value, entry.Key);
+			Encounter?.ReleaseBuilding(entry.Value, entry.Key);
 			CacheTowerValue(entry.Value, entry.Key);
 			ApplyEffect(entry.Value, entry.Key);
 			// Items of a dead chest go back to the local inventory, up to 50 items. With 8 items
@@ -758,7 +758,7 @@ public partial class GameSession : Game
 	{
 		if (!IsBoardReady())
 		{
-			return AnimationQueue?.IsOpen == true || ClickHandler?.IsOpen == true || Collision?.IsOpen == true || Economy?.IsOpen() == true || Hud3?.IsOpen == true || OverlayMenu?.A() == true || Leaderboard?.B() == true || helmet?.a() == true || Tutorial?.IsOpen() == true || AnimationPlayer?.A() == true || BannerOverlay?.E() == true || MusicPlayer?.A() == true || EventBanner?.A() == true || CommandBar?.B() == true || HintPanel?.B() == true || Sound?.A() == true || ScoreBoard?.A() == true || quests?.IsActive == true || ActionPanel?.A() == true || (Lobby?.IsShowing).GetValueOrDefault();
+			return AnimationQueue?.IsOpen == true || ClickHandler?.IsOpen == true || Collision?.IsOpen == true || Economy?.IsOpen() == true || Hud3?.IsOpen == true || OverlayMenu?.IsOpen == true || Leaderboard?.IsOpen == true || helmet?.IsOpen == true || Tutorial?.IsOpen() == true || AnimationPlayer?.IsOpen == true || BannerOverlay?.IsOpen() == true || MusicPlayer?.IsOpen == true || EventBanner?.IsOpen == true || CommandBar?.IsOpen == true || HintPanel?.IsOpen == true || Sound?.IsOpen() == true || ScoreBoard?.IsOpen() == true || quests?.IsActive == true || ActionPanel?.IsOpen() == true || (Lobby?.IsShowing).GetValueOrDefault();
 		}
 
 		return true;
@@ -1027,13 +1027,13 @@ public partial class GameSession : Game
 			// Without a living hero, the first planned slot's lane is used, or lane 3 if there are
 			// no slots.
 			Lighting.b(level, (slots.Length != 0) ? slots[0].Lane : 3);
-			CommandBar?.A(Setting.A, level);
+			CommandBar?.Apply(Setting.A, level);
 			return;
 		}
 
-		BannerOverlay?.F();
-		MusicPlayer?.a();
-		EventBanner?.a();
+		BannerOverlay?.Close();
+		MusicPlayer?.Close();
+		EventBanner?.Close();
 		ShockwaveEffect.Begin(level);
 		player.SetLevel2(Grid.s());
 		SetAimMode(true);

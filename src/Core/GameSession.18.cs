@@ -23,7 +23,7 @@ public partial class GameSession : Game
         int tier = ShockwaveEffect.Tier() > 0 ? ShockwaveEffect.Tier() : stage;
         Lighting.b(tier, faWave);
         // When faFloating is set, Setting.A replaces fiFind whatever was passed in.
-        CommandBar?.A(faFloating ? Setting.A : fiFind, tier);
+        CommandBar?.Apply(faFloating ? Setting.A : fiFind, tier);
     }
 
     private void ClearPendingTower()
@@ -304,7 +304,7 @@ public partial class GameSession : Game
         {
             Messages.Add(StringTable.Ja());
             MessageTimes.Add(0f);
-            ScoreBoard?.A(stage);
+            ScoreBoard?.Open(stage);
             ActiveLevel?.M();
             IsLevelActive = false;
             Mode = Alignment.Ended;
@@ -503,7 +503,7 @@ public partial class GameSession : Game
                 MessageTimes.Add(0f);
             }
             ResetEffects();
-            CommandBar?.a();
+            CommandBar?.ResetChosenLevel();
             Messages.Add($"{StringTable.JH()}{stage}{StringTable.Jh()}");
             MessageTimes.Add(0f);
             SaveRoguelikeRun(false);
@@ -521,7 +521,7 @@ public partial class GameSession : Game
             }
             else
             {
-                AnimationPlayer?.a();
+                AnimationPlayer?.Open();
             }
         }
     }

@@ -305,14 +305,14 @@ namespace Core
             SelectionController.Reset();
             // While any overlay is open, every building's blocked state is cleared so no tower
             // stays marked under a menu.
-            if (Leaderboard != null && Leaderboard.IsOpen() || Economy.IsOpen() || Hud3.IsOpen() || (OverlayMenu?.IsOpen() ?? false) || (InfoPanel != null && InfoPanel.IsOpen))
+            if (Leaderboard != null && Leaderboard.IsOpen || Economy.IsOpen() || Hud3.IsOpen || (OverlayMenu?.IsOpen ?? false) || (InfoPanel != null && InfoPanel.IsOpen))
             {
                 foreach (global::App.Rendering.Building building in BuildingsByCell.Values) building.IsBlockedState(false);
                 return;
             }
             Microsoft.Xna.Framework.Input.MouseState mouse = global::App.Rendering.ScaledMouse.GetScaledState();
             if (IsMouseOverPanel()) return;
-            if (Actions != null && Actions.HasTarget() && Actions.ContainsPoint(new Microsoft.Xna.Framework.Point(mouse.X, mouse.Y))) { foreach (global::App.Rendering.Building building in BuildingsByCell.Values) building.IsBlockedState(false); return; }
+            if (Actions != null && Actions.HasTarget && Actions.ContainsPoint(new Microsoft.Xna.Framework.Point(mouse.X, mouse.Y))) { foreach (global::App.Rendering.Building building in BuildingsByCell.Values) building.IsBlockedState(false); return; }
             Microsoft.Xna.Framework.Vector2 world = Camera2.ScreenToWorld(new Microsoft.Xna.Framework.Vector2(mouse.X, mouse.Y));
             // In isometric mode the camera point is converted again before any tile maths.
             Microsoft.Xna.Framework.Vector2 worldPoint = global::Effects2.IsoGrid.IsometricEnabled ? global::Effects2.IsoGrid.ScreenToWorld(world.X, world.Y) : world;
@@ -343,7 +343,7 @@ namespace Core
 
         public void ProcessPointerRelease()
         {
-            if (AnimationQueue.IsOpen() || ClickHandler.IsOpen || Collision.IsOpen() || Economy.IsOpen() || Hud3.IsOpen() || (OverlayMenu?.IsOpen() ?? false) || (BannerOverlay?.IsOpen() ?? false) || (CommandBar?.B() ?? false) || (MusicPlayer?.IsOpen() ?? false) || (HintPanel?.IsOpen() ?? false) || (EventBanner?.A() ?? false))
+            if (AnimationQueue.IsOpen() || ClickHandler.IsOpen || Collision.IsOpen() || Economy.IsOpen() || Hud3.IsOpen || (OverlayMenu?.IsOpen ?? false) || (BannerOverlay?.IsOpen() ?? false) || (CommandBar?.IsOpen ?? false) || (MusicPlayer?.IsOpen ?? false) || (HintPanel?.IsOpen ?? false) || (EventBanner?.IsOpen ?? false))
             {
                 // hoveredUnit is cleared on both paths, so a hover draws for at most one call
                 // after it is set.

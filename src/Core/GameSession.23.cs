@@ -462,7 +462,7 @@ namespace Core
 
                 // The name comes from the dialog text, then Subtitle, then the logged-in label if
                 // still blank, and finally the default name. It is trimmed before use.
-                string playerName = NameInputDialog?.GetText() ?? Subtitle;
+                string playerName = NameInputDialog?.StatusText() ?? Subtitle;
                 if (string.IsNullOrWhiteSpace(playerName) && PlayerProfile.HasStatusText())
                 {
                     playerName = PlayerProfile.PrimaryLabel;

@@ -250,7 +250,7 @@ namespace Core
                     else if (Board.IsAutoMapOpen())
                         Board.CloseAutoMap();
                     else if (isDialogPending && settingsChanged) { }
-                    else if (isDialogPending && NameInputDialog?.IsSubmenuOpen() is true) { }
+                    else if (isDialogPending && NameInputDialog?.IsOpen() is true) { }
                     else if (isDialogPending)
                         ResetSession();
                     else if (GetPendingEntity() != null && !IsPaused())
@@ -375,7 +375,7 @@ namespace Core
             if (Camera2 != null && base.IsActive && !IsPaused() && LocalPlayer != null)
             {
                 // Space recentres the camera, unless the name field or dialog has keyboard focus.
-                if (!(NameInputDialog?.HasFocus() is true || altPanelVisible) && keyboard.IsKeyDown(Keys.Space) && previousKeyboard.IsKeyUp(Keys.Space))
+                if (!(NameInputDialog?.IsActionPressed() is true || altPanelVisible) && keyboard.IsKeyDown(Keys.Space) && previousKeyboard.IsKeyUp(Keys.Space))
                 {
                     if (GetIsFading() && player != null && !player.IsDead2())
                     {
@@ -530,8 +530,8 @@ namespace Core
                         else
                         {
                             IsSaveLoading = true;
-                            List<MenuItem2> items = ActionPanel.BuildItems();
-                            ActionPanel.Show(items);
+                            List<MenuItem2> items = ActionPanel.BuildSecondaryOffers();
+                            ActionPanel.Open(items);
                         }
                         // Only the host of a ready dialog submits the choice, so clients never
                         // send a duplicate.
@@ -672,7 +672,7 @@ namespace Core
                 if (leftClick && player != null && !player.IsDead2() && abilityBarBounds != Rectangle.Empty && abilityBarBounds.Contains(mouse.Position))
                 {
                     SetAimMode(!GetIsFading());
-                    global::Effects2.AudioManager.PlaySoundAt(EffectHost.GetClickSound(), 1f, null, null, 5000f);
+                    global::Effects2.AudioManager.PlaySoundAt(EffectHost.Effect24(), 1f, null, null, 5000f);
                     leftClick = false;
                 }
                 if (leftClick && IsLoading && ReplayRecorder != null)
@@ -688,7 +688,7 @@ namespace Core
                             if (ActiveDialog2 != null && ActiveDialog2.IsActionable())
                             {
                                 ActiveDialog2.OnActionPressed();
-                                global::Effects2.AudioManager.PlaySoundAt(EffectHost.GetClickSound(), 1f, null, null, 5000f);
+                                global::Effects2.AudioManager.PlaySoundAt(EffectHost.Effect24(), 1f, null, null, 5000f);
                                 break;
                             }
                             IsCursorVisible = false;
@@ -698,7 +698,7 @@ namespace Core
                             {
                                 TimeLimit = 5.0;
                             }
-                            global::Effects2.AudioManager.PlaySoundAt(EffectHost.GetClickSound(), 1f, null, null, 5000f);
+                            global::Effects2.AudioManager.PlaySoundAt(EffectHost.Effect24(), 1f, null, null, 5000f);
                             break;
                         case WavePanel.PanelAction.ToggleClick:
                             setter.autoStart = !SettingsManager.Current.AutoStartWaves;
@@ -708,7 +708,7 @@ namespace Core
                             {
                                 IsCursorVisible = !setter.autoStart;
                             }
-                            global::Effects2.AudioManager.PlaySoundAt(EffectHost.GetClickSound(), 1f, null, null, 5000f);
+                            global::Effects2.AudioManager.PlaySoundAt(EffectHost.Effect24(), 1f, null, null, 5000f);
                             break;
                     }
                 }
@@ -737,7 +737,7 @@ namespace Core
                                     Rewards.Add(new LootBeacon(item, player.Position, item.Icon));
                                 }
                                 CloseOverlay();
-                                global::Effects2.AudioManager.PlaySoundAt(EffectHost.GetClickSound(), 1f, null, null, 5000f);
+                                global::Effects2.AudioManager.PlaySoundAt(EffectHost.Effect24(), 1f, null, null, 5000f);
                             }
                             rightClick = false;
                             break;
@@ -805,7 +805,7 @@ namespace Core
                         if (!handled && actionButtonBounds != Rectangle.Empty && actionButtonBounds.Contains(mouse.Position))
                         {
                             player.AutoAttack = !player.AutoAttack;
-                            global::Effects2.AudioManager.PlaySoundAt(EffectHost.GetClickSound(), 1f, null, null, 5000f);
+                            global::Effects2.AudioManager.PlaySoundAt(EffectHost.Effect24(), 1f, null, null, 5000f);
                             handled = true;
                         }
                         if (!handled && ViewBounds != Rectangle.Empty && ViewBounds.Contains(mouse.Position))

@@ -37,7 +37,7 @@ public partial class GameSession : Microsoft.Xna.Framework.Game
         {
             this.LayoutItems();
             this.Minimap?.A(this.ScreenWidth, this.ScreenHeight);
-            this.Leaderboard?.A(this.ScreenWidth, this.ScreenHeight);
+            this.Leaderboard?.SetViewport(this.ScreenWidth, this.ScreenHeight);
         }
         if (this.confirmAccepted)
         {
@@ -117,7 +117,7 @@ public partial class GameSession : Microsoft.Xna.Framework.Game
             this.GetParticleSystem().Draw(this.spriteBatch);
             if (this.SettingsDialog != null && this.settingsChanged)
             {
-                this.SettingsDialog.A(this.spriteBatch, this.ScreenWidth, this.ScreenHeight);
+                this.SettingsDialog.Draw(this.spriteBatch, this.ScreenWidth, this.ScreenHeight);
             }
             if (this.credits != null && this.creditsOpen)
             {
@@ -129,7 +129,7 @@ public partial class GameSession : Microsoft.Xna.Framework.Game
             }
             if (this.characterSelect != null && this.isWaitingInput)
             {
-                this.characterSelect.A(this.spriteBatch, this.ScreenWidth, this.ScreenHeight);
+                this.characterSelect.Draw(this.spriteBatch, this.ScreenWidth, this.ScreenHeight);
             }
             if (this.isConfirmShown && this.mapSelect != null && this.mapSelect.IsActive)
             {
@@ -496,13 +496,13 @@ public partial class GameSession : Microsoft.Xna.Framework.Game
         }
         if (this.isDialogPending)
         {
-            if (this.NameInputDialog != null && this.NameInputDialog.A())
+            if (this.NameInputDialog != null && this.NameInputDialog.IsVisible())
             {
-                this.NameInputDialog.A(this.spriteBatch, this.ScreenWidth, this.ScreenHeight, false);
+                this.NameInputDialog.Draw(this.spriteBatch, this.ScreenWidth, this.ScreenHeight, false);
                 // Settings are drawn over the name input when both are open.
                 if (this.SettingsDialog != null && this.settingsChanged)
                 {
-                    this.SettingsDialog.A(this.spriteBatch, this.ScreenWidth, this.ScreenHeight);
+                    this.SettingsDialog.Draw(this.spriteBatch, this.ScreenWidth, this.ScreenHeight);
                 }
             }
             else
@@ -523,7 +523,7 @@ public partial class GameSession : Microsoft.Xna.Framework.Game
                 this.Quest.Draw(this.spriteBatch);
                 this.Quest.DrawOverlay(this.spriteBatch);
             }
-            this.Leaderboard.A(this.spriteBatch);
+            this.Leaderboard.Draw(this.spriteBatch);
             this.Economy.Draw(this.spriteBatch);
             this.Shop.DrawSlotSelection(this.spriteBatch);
             this.Hud3.Draw(this.spriteBatch);
@@ -564,20 +564,20 @@ public partial class GameSession : Microsoft.Xna.Framework.Game
                 this.spriteBatch.Draw(icon, position, Color.White);
             }
         }
-        this.ActionPanel?.A(this.spriteBatch, this.ScreenWidth, this.ScreenHeight);
+        this.ActionPanel?.Draw(this.spriteBatch, this.ScreenWidth, this.ScreenHeight);
         this.Lobby?.Draw(this.spriteBatch);
         this.quests?.Draw(this.spriteBatch, this.ScreenWidth, this.ScreenHeight);
-        this.BannerOverlay?.A(this.spriteBatch);
-        this.MusicPlayer?.A(this.spriteBatch);
-        this.EventBanner?.A(this.spriteBatch);
-        this.helmet?.A(this.spriteBatch);
-        this.AnimationPlayer?.A(this.spriteBatch);
-        this.CommandBar?.A(this.spriteBatch);
-        this.HintPanel?.A(this.spriteBatch);
+        this.BannerOverlay?.Draw(this.spriteBatch);
+        this.MusicPlayer?.Draw(this.spriteBatch);
+        this.EventBanner?.Draw(this.spriteBatch);
+        this.helmet?.Draw(this.spriteBatch);
+        this.AnimationPlayer?.DrawDialog(this.spriteBatch);
+        this.CommandBar?.Draw(this.spriteBatch);
+        this.HintPanel?.Draw(this.spriteBatch);
         this.Sidebar?.Draw(this.spriteBatch);
-        this.OverlayMenu?.A(this.spriteBatch);
-        this.Sound?.A(this.spriteBatch);
-        this.ScoreBoard?.A(this.spriteBatch);
+        this.OverlayMenu?.Draw(this.spriteBatch);
+        this.Sound?.Draw(this.spriteBatch);
+        this.ScoreBoard?.Draw(this.spriteBatch);
         this.InfoPanel?.Draw(this.spriteBatch);
         // The minimap draws here only without listeners. With listeners it is drawn later over a
         // 55% dim, so it never appears twice.
@@ -585,7 +585,7 @@ public partial class GameSession : Microsoft.Xna.Framework.Game
         {
             this.Minimap.A(this.spriteBatch, this.LocalPlayer.kwl);
         }
-        this.AudioManager?.A(this.spriteBatch, this.ScreenWidth, this.ScreenHeight);
+        this.AudioManager?.Draw(this.spriteBatch, this.ScreenWidth, this.ScreenHeight);
         if (canShowActions && this.Mode != Alignment.Ended)
         {
             this.DrawOverlayPanels();
@@ -611,7 +611,7 @@ public partial class GameSession : Microsoft.Xna.Framework.Game
         this.ClickHandler.Draw(this.spriteBatch);
         this.Collision.Draw(this.spriteBatch);
         this.ProcessPointerRelease();
-        this.Hud2?.A(this.spriteBatch, this.ScreenWidth, this.ScreenHeight);
+        this.Hud2?.Draw(this.spriteBatch, this.ScreenWidth, this.ScreenHeight);
         Toasts.Draw(this.spriteBatch);
         ToastOverlay.Draw(this.spriteBatch);
         FloatingTextManager.DrawOverlay(this.spriteBatch, this.HudFont);
@@ -640,12 +640,12 @@ public partial class GameSession : Microsoft.Xna.Framework.Game
         if (this.Shop.DrawMenu(this.spriteBatch))
         {
             this.DrawChatPanel();
-            if (this.isDialogPending && this.NameInputDialog != null && this.NameInputDialog.A())
+            if (this.isDialogPending && this.NameInputDialog != null && this.NameInputDialog.IsVisible())
             {
-                this.NameInputDialog.A(this.spriteBatch, this.ScreenWidth, this.ScreenHeight, false);
+                this.NameInputDialog.Draw(this.spriteBatch, this.ScreenWidth, this.ScreenHeight, false);
                 if (this.SettingsDialog != null && this.settingsChanged)
                 {
-                    this.SettingsDialog.A(this.spriteBatch, this.ScreenWidth, this.ScreenHeight);
+                    this.SettingsDialog.Draw(this.spriteBatch, this.ScreenWidth, this.ScreenHeight);
                 }
             }
         }

@@ -540,7 +540,7 @@ namespace Core
             // Acts only on the frame the right button goes from released to pressed.
             if (ScaledMouse.GetScaledState().RightButton == ButtonState.Pressed && this.PreviousMouse.RightButton == ButtonState.Released)
             {
-                if (this.GetPendingEntity() == null || this.GetPendingEntity().IsLocked || !this.Board.IsOpen() || this.Board.GetMode() != PanelMode.Loot)
+                if (this.GetPendingEntity() == null || this.GetPendingEntity().IsLocked || !this.Board.IsOpen() || this.Board.GetMode() != PanelMode.Inventory)
                 {
                     return;
                 }
@@ -570,7 +570,7 @@ namespace Core
                         // example, (950, 310) gives cell (3, 1).
                         Point point = new Point((int)(this.GetPendingEntity().Position.X / 300f), (int)(this.GetPendingEntity().Position.Y / 300f));
                         this.ActiveDialog?.SendItemRemove(point, value2.Sockets);
-                        if (this.Board.GetMode() != PanelMode.Loot)
+                        if (this.Board.GetMode() != PanelMode.Inventory)
                         {
                             break;
                         }
@@ -621,7 +621,7 @@ namespace Core
                         // points at the dragged item when it is removed here, provided it was a
                         // valid index before the drop.
                         this.LocalPlayer.Items.RemoveAt(this.SelectedIndex2);
-                        if (this.Board.GetMode() != PanelMode.Loot)
+                        if (this.Board.GetMode() != PanelMode.Inventory)
                         {
                             break;
                         }

@@ -231,7 +231,7 @@ namespace Core
             float bestSeekerDistance = searchRadiusSquared;
             foreach (Seeker other in seekers)
             {
-                if (other != this && other.IsAlive && !AutoBuilder.A(other.Team, this.Team))
+                if (other != this && other.IsAlive && !AutoBuilder.AreAllies(other.Team, this.Team))
                 {
                     float distance = Vector2.DistanceSquared(other.Position, this.Position);
                     if (distance < bestSeekerDistance)
@@ -262,7 +262,7 @@ namespace Core
             float bestEnemyDistance = searchRadiusSquared;
             foreach (Enemy enemy in enemies)
             {
-                if (enemy.b() && !AutoBuilder.A(enemy.kfd, this.Team))
+                if (enemy.b() && !AutoBuilder.AreAllies(enemy.kfd, this.Team))
                 {
                     int tileX = (int)(enemy.kfg.X / tileSize);
                     int tileY = (int)(enemy.kfg.Y / tileSize);
@@ -308,7 +308,7 @@ namespace Core
                 // Buildings count only if they are alive, are not flagged lvg, and are not
                 // friendly. For team 0 and above they must also pass AutoBuilder.D; a negative
                 // team only goes after buildings of team 0 and above.
-                if (building != null && building.W() && !building.lvg && !AutoBuilder.A(building.lqo, this.Team) && ((this.Team >= 0) ? AutoBuilder.D(building.lqo) : (building.lqo >= 0)))
+                if (building != null && building.W() && !building.lvg && !AutoBuilder.AreAllies(building.lqo, this.Team) && ((this.Team >= 0) ? AutoBuilder.IsAutoTeam(building.lqo) : (building.lqo >= 0)))
                 {
                     if (restrictToLane)
                     {
@@ -375,7 +375,7 @@ namespace Core
             float bestDistance = rangeSquared;
             foreach (Enemy enemy in enemies)
             {
-                if (enemy.b() && !AutoBuilder.A(enemy.kfd, this.Team))
+                if (enemy.b() && !AutoBuilder.AreAllies(enemy.kfd, this.Team))
                 {
                     float distance = Vector2.DistanceSquared(enemy.kfg, this.Position);
                     // The distance check runs before the tile lookup so that out-of-range enemies
@@ -615,7 +615,7 @@ namespace Core
             }
             // Seekers that pass AutoBuilder.D are not drawn unless they stand on a B tile.
             // Out-of-map seekers are never drawn.
-            if (AutoBuilder.D(this.Team) && map.kam[tileX, tileY] != TileKind.B)
+            if (AutoBuilder.IsAutoTeam(this.Team) && map.kam[tileX, tileY] != TileKind.B)
             {
                 return false;
             }
@@ -687,7 +687,7 @@ namespace Core
             if (texture != null)
             {
                 float scale = (IsoGrid.IsometricEnabled ? 144f : BaseSpriteSize) / System.Math.Max(texture.Width, texture.Height) * this.Scale;
-                Color tint = AutoBuilder.D(this.Team) ? new Color(255, 150, 150) : Color.White;
+                Color tint = AutoBuilder.IsAutoTeam(this.Team) ? new Color(255, 150, 150) : Color.White;
                 float height = texture.Height * scale * this.Body.al();
                 spriteBatch.Draw(texture, this.TiltedAnchor(bodyPosition, height), null, tint, this.tilt, new Vector2(texture.Width / 2f, texture.Height), new Vector2(scale, scale * Body.al()), SpriteEffects.None, 0f);
                 Texture2D barTexture = art.A();

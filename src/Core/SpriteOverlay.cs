@@ -67,7 +67,7 @@ public class SpriteOverlay {
                     if (targets.Count == 0) continue;
                     // When this check fails, the building is claimed and launches one seeker per
                     // target at once instead of a single aimed one.
-                    if (!AutoBuilder.D(first.lqo)) {
+                    if (!AutoBuilder.IsAutoTeam(first.lqo)) {
                         claimed.Add(first);
                         foreach (Building target in targets) seekers.Add(new Seeker(first, target.ah()));
                         continue;

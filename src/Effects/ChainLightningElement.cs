@@ -49,7 +49,7 @@ namespace Effects
                 {
                     return false;
                 }
-                return (!AutoBuilder.A(enemy.Lane, Tint.lqo)) ? (Vector2.Distance(origin, enemy.GetBounds().Center.ToVector2()) <= range) : false;
+                return (!AutoBuilder.AreAllies(enemy.Lane, Tint.lqo)) ? (Vector2.Distance(origin, enemy.GetBounds().Center.ToVector2()) <= range) : false;
             }), (Enemy enemy) => Vector2.Distance(origin, enemy.GetBounds().Center.ToVector2())));
             if (found != null)
             {

@@ -83,7 +83,7 @@ namespace Effects
                     {
                         return false;
                     }
-                    if (Tint != null && AutoBuilder.A(enemy.Lane, Tint.lqo))
+                    if (Tint != null && AutoBuilder.AreAllies(enemy.Lane, Tint.lqo))
                     {
                         return false;
                     }

@@ -85,7 +85,7 @@ public partial class Enemy
 
 	internal void A(float duration, long damage, Caster caster, int casterId) => ApplyBurn(duration, damage, caster, casterId);
 
-	internal int a() => get_Level();
+	internal int a() => Level;
 
 	internal int B() => Charges;
 
@@ -133,7 +133,7 @@ public partial class Enemy
 
 	internal float FadeAlpha => FadeAmount;
 
-	internal int Width() => get_Level();
+	internal int Width() => Level;
 
 	internal int Height() => Charges;
 
@@ -150,4 +150,26 @@ public partial class Enemy
 	internal void Pull(Vector2 direction, float duration) => ApplyKnockback(direction, duration);
 
 	internal void Die() => Disable();
+
+	internal bool s() => HasTier();
+
+	internal int T() => GetNextTier();
+
+	internal LoreKey p() => GetElementStatus();
+
+	internal long Q() => GetLastHitTick();
+
+	internal long BM() => NetValue();
+
+	internal float aL() => CurrentAttackInterval();
+
+	internal AnimatedSprite Definition() => Controller;
+
+	/// <summary>
+	/// Height the body is lifted above the ground, set by effects that toss the enemy (chain
+	/// lightning arcs) and read by the 3D renderer.
+	/// </summary>
+	internal float Elevation;
+
+	internal float kow { get => Elevation; set => Elevation = value; }
 }

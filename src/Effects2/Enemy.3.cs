@@ -320,7 +320,7 @@ public partial class Enemy
         // true.
         if (Lane < 0)
         {
-            if (AutoBuilder.D(creature.Vitality.Group))
+            if (AutoBuilder.IsAutoTeam(creature.Vitality.Group))
             {
                 return false;
             }
@@ -417,7 +417,7 @@ public partial class Enemy
         {
             return false;
         }
-        if (AutoBuilder.A(ownLane, otherLane))
+        if (AutoBuilder.AreAllies(ownLane, otherLane))
         {
             return false;
         }
@@ -439,8 +439,8 @@ public partial class Enemy
             }
             return false;
         }
-        bool ownFlag = AutoBuilder.D(ownLane);
-        bool otherFlag = AutoBuilder.D(otherLane);
+        bool ownFlag = AutoBuilder.IsAutoTeam(ownLane);
+        bool otherFlag = AutoBuilder.IsAutoTeam(otherLane);
         // Otherwise a unit on a non-negative lane opposes one whose lane passes AutoBuilder.D, and
         // the reverse.
         return (ownLane >= 0 && otherFlag) || (otherLane >= 0 && ownFlag);
@@ -583,7 +583,7 @@ public partial class Enemy
         }
         if (Lane < 0)
         {
-            if (AutoBuilder.D(building.Group))
+            if (AutoBuilder.IsAutoTeam(building.Group))
             {
                 return false;
             }

@@ -342,7 +342,7 @@ namespace Effects2
                     chargeStacks = 0;
                     return;
                 }
-                Vector2 center = Position + new Vector2(get_Level() / 2f, Charges / 2f);
+                Vector2 center = Position + new Vector2(Level / 2f, Charges / 2f);
                 GameSession.GetInstance().GetParticleSystem().SpawnUpwardParticles(center, 1, Color.Pink, 0.5f, 1f);
             }
         }
@@ -357,7 +357,7 @@ namespace Effects2
             // The bonus is read before the stacks are cleared, because clearing them would zero
             // it.
             float bonus = GetStackBonus();
-            Vector2 center = Position + new Vector2(get_Level() / 2f, Charges / 2f);
+            Vector2 center = Position + new Vector2(Level / 2f, Charges / 2f);
             GameSession.GetInstance().GetParticleSystem().SpawnExplosionParticles(center, 15, Color.HotPink, 1.5f);
             GameSession.GetInstance().GetParticleSystem().SpawnSpiralParticles(center, 10, Color.LightPink, 1f);
             chargeHits = 0;
@@ -400,9 +400,9 @@ namespace Effects2
                     SetFrozen(true);
                     BonusScore += 300;
                 }
-                Vector2 top = Position + new Vector2(get_Level() / 2f, 0f);
+                Vector2 top = Position + new Vector2(Level / 2f, 0f);
                 FloatingTextManager.Show($"{Coins}{StringTable.aDU()}", StringTable.aDu(), top + new Vector2(0f, -100f), Color.Red, true, false, (Texture2D)null, false, false, 1.8f, false, 0f);
-                GameSession.GetInstance().GetParticleSystem()?.SpawnExplosionParticles(Position + new Vector2(get_Level() / 2f, Charges / 2f), 24, Color.OrangeRed, 1.6f);
+                GameSession.GetInstance().GetParticleSystem()?.SpawnExplosionParticles(Position + new Vector2(Level / 2f, Charges / 2f), 24, Color.OrangeRed, 1.6f);
             }
         }
 
@@ -419,9 +419,9 @@ namespace Effects2
             {
                 SetFrozen(true);
                 BonusScore += 300;
-                Vector2 top = Position + new Vector2(get_Level() / 2f, 0f);
+                Vector2 top = Position + new Vector2(Level / 2f, 0f);
                 FloatingTextManager.Show($"{Coins}{StringTable.aDU()}", StringTable.aDu(), top + new Vector2(0f, -100f), Color.Red, true, false, (Texture2D)null, false, false, 1.8f, false, 0f);
-                GameSession.GetInstance().GetParticleSystem().SpawnExplosionParticles(Position + new Vector2(get_Level() / 2f, Charges / 2f), 20, Color.OrangeRed, 1.5f);
+                GameSession.GetInstance().GetParticleSystem().SpawnExplosionParticles(Position + new Vector2(Level / 2f, Charges / 2f), 20, Color.OrangeRed, 1.5f);
                 GameSession.GetInstance().Messages.Add(StringTable.aDV());
                 GameSession.GetInstance().MessageTimes.Add(0f);
             }
@@ -445,7 +445,7 @@ namespace Effects2
                     if (damage > 0L)
                     {
                         Charge(damage);
-                        Vector2 top = Position + new Vector2(get_Level() / 2f, 0f);
+                        Vector2 top = Position + new Vector2(Level / 2f, 0f);
                         string title = $"{Coins}{StringTable.aDv()}";
                         string text = $"{StringTable.bm()}{damage}{StringTable.aDW()}";
                         FloatingTextManager.Show(title, text, top + new Vector2(0f, -80f), Color.MediumPurple, true, false, (Texture2D)null, false, false, 1.4f, false, 0f);

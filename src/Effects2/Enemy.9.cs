@@ -89,7 +89,7 @@ namespace Effects2
             {
                 // Boss bounds are 75% of the normal Level by Charges box, centred on Position.
                 const float scale = 0.75f;
-                var width = (int)(this.get_Level() * scale);
+                var width = (int)(this.Level * scale);
                 var height = (int)(this.Charges * scale);
 
                 return new Rectangle(
@@ -100,13 +100,13 @@ namespace Effects2
                 );
             }
 
-            return new Rectangle((int)(Position.X - this.get_Level() / 2f), (int)(Position.Y - this.Charges / 2f), this.get_Level(), this.Charges);
+            return new Rectangle((int)(Position.X - this.Level / 2f), (int)(Position.Y - this.Charges / 2f), this.Level, this.Charges);
         }
 
         static bool HasElement(Building building, ElementType element) =>
             building != null && element != 0 && (building.PrimaryElement() == element || building.SecondaryElement() == element);
 
-        static bool SharesLane(Building tower, Enemy enemy) => tower != null && enemy != null && AutoBuilder.A(tower.Group, enemy.Lane);
+        static bool SharesLane(Building tower, Enemy enemy) => tower != null && enemy != null && AutoBuilder.AreAllies(tower.Group, enemy.Lane);
 
         /// <summary>
         /// Locally originated hits run the whole modifier chain below, and the host sends peers the
@@ -324,7 +324,7 @@ namespace Effects2
                     {
                         var bonusDamage = (long)(damage * (double)detonateBonus);
                         damage += bonusDamage;
-                        var labelPos = Position + new Vector2(this.get_Level() / 2f, -30);
+                        var labelPos = Position + new Vector2(this.Level / 2f, -30);
                         this.UpdateLabels();
                         FloatingTextManager.Show(category, $"{StringTable.bm()}{bonusDamage}{StringTable.adB()}", labelPos, Color.HotPink,
                             false, false, null, false, false, 1f, false, 0f);
@@ -639,7 +639,7 @@ namespace Effects2
                     {
                         continue;
                     }
-                    if (!AutoBuilder.A(other.Lane, Lane))
+                    if (!AutoBuilder.AreAllies(other.Lane, Lane))
                     {
                         continue;
                     }

@@ -594,7 +594,7 @@ public partial class Enemy
 		Health = Math.Clamp(health, 1L, MaxHealth);
 	}
 
-	public int get_Level() => width;
+	public int Level => width;
 
 	public int Charges => height;
 

@@ -68,6 +68,14 @@ namespace Effects2
 
         internal long MinionDamage => baseDamage;
 
+        internal void K() => RemoveDummies();
+
+        internal Enemy a(Vector2 position) => AddDummy(position);
+
+        internal long gold => baseHealth;
+
+        internal long score => baseDamage;
+
         internal Color GetElementColor(LoreKey key) => KeyColor(key);
 
         internal string GetElementHint(LoreKey key) => KeyLabel(key);

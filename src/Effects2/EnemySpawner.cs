@@ -569,7 +569,7 @@ namespace Effects2
             Vector2 position;
             Enemy enemy;
 
-            if (AutoBuilder.D(spawnType))
+            if (AutoBuilder.IsAutoTeam(spawnType))
             {
                 if (GameSession.GetInstance().HasPlayerAgents()) { return; }
                 var building = GameSession.GetInstance().X()?.D();
@@ -1268,7 +1268,7 @@ namespace Effects2
             if (!singlePlayer && !multiplayerHost) { return; }
 
             int count = 2 + random.Next(0, 2);
-            int size = Math.Max(40, (int)(dead.get_Level() * 0.6f));
+            int size = Math.Max(40, (int)(dead.Level * 0.6f));
             // Minions get 8 percent of the dead enemy's health, a quarter of its damage and its
             // speed. Their size is 60 percent, at least 40.
             long health = Math.Max(1, (long)(dead.MaxHealth * 0.08f));
@@ -1316,7 +1316,7 @@ namespace Effects2
             if (!session.HasUpgrade(dead.Lane, 11)) { return; }
             if (session.ActiveDialog is null || !session.ActiveDialog.IsHost) { return; }
 
-            int size = Math.Max(40, (int)(dead.get_Level() * 0.6f));
+            int size = Math.Max(40, (int)(dead.Level * 0.6f));
             long health = Math.Max(1, (long)(dead.MaxHealth * 0.08f));
             int speed = dead.BaseSpeed;
             long damage = Math.Max(1, (long)(dead.BaseDamage * 0.25f));

@@ -279,7 +279,7 @@ public class Hero
 
 	public void HandleInput(KeyboardState keyboard, GameTime gameTime)
 	{
-		if (!GameSession.GetInstance().Board.d() && !GameSession.GetInstance().Board.k() && (GameSession.GetInstance().Actions == null || !GameSession.GetInstance().Actions.h() || !GameSession.GetInstance().Actions.c(ScaledMouse.GetScaledState().Position)))
+		if (!GameSession.GetInstance().Board.IsEnabled && !GameSession.GetInstance().Board.HasActivePrompt() && (GameSession.GetInstance().Actions == null || !GameSession.GetInstance().Actions.HasTarget || !GameSession.GetInstance().Actions.ContainsPoint(ScaledMouse.GetScaledState().Position)))
 		{
 			// The cooldown starts when the dash starts, so with dashDuration 0.1 and dashCooldown
 			// 1 there are 0.9 s between the end of one dash and the next.
@@ -483,7 +483,7 @@ public class Hero
 		MouseState mouseState = ScaledMouse.GetScaledState();
 		if (mouseState.LeftButton == ButtonState.Pressed)
 		{
-			GameSession.GetInstance().Board.k();
+			GameSession.GetInstance().Board.HasActivePrompt();
 		}
 		TileMap map = GameSession.GetInstance().Grid;
 		if (GameSession.GetInstance().ActiveDialog != null || map == null)

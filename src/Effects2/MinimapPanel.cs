@@ -685,7 +685,7 @@ namespace Effects2
                         spriteBatch.Draw(pixel, highlightRect, Color.Gold * (0.45f + (highlight * 0.25f)));
                     }
 
-                    bool isAuto = AutoBuilder.D(building.lqo);
+                    bool isAuto = AutoBuilder.IsAutoTeam(building.lqo);
                     bool isSpecial = building.lrb == StringTable.fH();
                     // Special buildings are those whose lrb matches fH(). The color is chosen
                     // first by that test and then by whether AutoBuilder.D accepts the owner lqo.
@@ -742,7 +742,7 @@ namespace Effects2
                     tileY = MathHelper.Clamp(tileY, 0f, map.a());
                     Vector2 marker = ToMinimap(tileX, tileY);
                     Color color;
-                    switch (loot.Item.C())
+                    switch (loot.Item.Rarity)
                     {
                         case rarity.COMMON:
                             color = Color.White;

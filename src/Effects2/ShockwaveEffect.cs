@@ -75,7 +75,7 @@ internal static class ShockwaveEffect
 				Kind = slots[i].Lane,
 				Position = map.GetShrinePosition(i, slots.Length),
 				IsSpecial = milestone,
-				Tint = (milestone ? new Color(255, 70, 45) : ShrinePanel.GetColor(source)),
+				Tint = (milestone ? new Color(255, 70, 45) : ShrinePanel.GetAccent(source)),
 				Label = (milestone ? BossController.GetBossTitle(reward) : ShrinePanel.GetName(source).ToUpperInvariant()),
 				IconKey = (milestone ? BossController.GetRewardIcon(reward) : ShrinePanel.GetIconKey(source))
 			});

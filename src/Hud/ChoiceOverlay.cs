@@ -106,7 +106,7 @@ internal class ChoiceOverlay
         }
 
         session.Hud?.Collapse();
-        AudioManager.PlaySoundAt(session.EffectHost.k(), 0.7f, null, null, 5000f);
+        AudioManager.PlaySoundAt(session.EffectHost.Effect22(), 0.7f, null, null, 5000f);
     }
 
     public void Close() => open = false;
@@ -171,7 +171,7 @@ internal class ChoiceOverlay
                 // only selects it.
                 if (node.Lane == selectedLane)
                 {
-                    AudioManager.PlaySoundAt(GameSession.GetInstance().EffectHost.O(), 1.0f, null, null, 5000f);
+                    AudioManager.PlaySoundAt(GameSession.GetInstance().EffectHost.Effect24(), 1.0f, null, null, 5000f);
                     // Close runs before the callback, so a handler that reopens the overlay is not
                     // undone by it.
                     Close();
@@ -181,7 +181,7 @@ internal class ChoiceOverlay
 
                 selectedLane = node.Lane;
                 selectedSlot = node;
-                AudioManager.PlaySoundAt(GameSession.GetInstance().EffectHost.O(), 0.8f, null, null, 5000f);
+                AudioManager.PlaySoundAt(GameSession.GetInstance().EffectHost.Effect24(), 0.8f, null, null, 5000f);
                 return;
             }
         }
@@ -196,13 +196,13 @@ internal class ChoiceOverlay
                 {
                     return;               // no node chosen yet
                 }
-                AudioManager.PlaySoundAt(session.EffectHost.O(), 1.0f, null, null, 5000f);
+                AudioManager.PlaySoundAt(session.EffectHost.Effect24(), 1.0f, null, null, 5000f);
                 Close();
                 Confirmed(currentRow, selectedSlot);
             }
             else
             {
-                AudioManager.PlaySoundAt(session.EffectHost.O(), 1.0f, null, null, 5000f);
+                AudioManager.PlaySoundAt(session.EffectHost.Effect24(), 1.0f, null, null, 5000f);
                 Close();
                 session.StartHeroWave(currentRow);
             }

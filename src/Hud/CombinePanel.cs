@@ -258,7 +258,7 @@ namespace Hud
             this.resultFlash = 0f;
             this.previousMouse = ScaledMouse.GetScaledState();
             GameSession.GetInstance().Hud?.Collapse();
-            AudioManager.PlaySoundAt(GameSession.GetInstance().EffectHost.H(), 0.8f);
+            AudioManager.PlaySoundAt(GameSession.GetInstance().EffectHost.Effect15(), 0.8f);
         }
 
         /// <summary>Closes the panel and returns both inputs to the backpack.</summary>
@@ -348,13 +348,13 @@ namespace Hud
             }
             if (leftClick && this.closeButtonRect.Contains(mousePos))
             {
-                AudioManager.PlaySoundAt(session.EffectHost.O(), 1f);
+                AudioManager.PlaySoundAt(session.EffectHost.Effect24(), 1f);
                 this.Close();
                 return;
             }
             if (leftClick && this.modeToggleRect.Contains(mousePos))
             {
-                AudioManager.PlaySoundAt(session.EffectHost.O(), 1f);
+                AudioManager.PlaySoundAt(session.EffectHost.Effect24(), 1f);
                 if (this.combineMode)
                 {
                     // Leaving combine mode puts the inputs back first, so they are not left
@@ -385,7 +385,7 @@ namespace Hud
                         return;
                     }
                     this.combineAllConfirmTimer = 2.5f;
-                    AudioManager.PlaySoundAt(session.EffectHost.O(), 0.8f);
+                    AudioManager.PlaySoundAt(session.EffectHost.Effect24(), 0.8f);
                     return;
                 }
                 // The choice rows exist only while both inputs are filled. The checks run per
@@ -397,26 +397,26 @@ namespace Hud
                         if (this.HasModelChoice() && this.modelChoiceRects[i].Contains(mousePos))
                         {
                             this.modelChoice = i;
-                            AudioManager.PlaySoundAt(session.EffectHost.O(), 0.9f);
+                            AudioManager.PlaySoundAt(session.EffectHost.Effect24(), 0.9f);
                             return;
                         }
                         else if (this.HasTraitChoice() && this.traitChoiceRects[i].Contains(mousePos))
                         {
                             this.traitChoice = i;
-                            AudioManager.PlaySoundAt(session.EffectHost.O(), 0.9f);
+                            AudioManager.PlaySoundAt(session.EffectHost.Effect24(), 0.9f);
                             return;
                         }
                         else if (this.HasElementChoice() && this.elementChoiceRects[i].Contains(mousePos))
                         {
                             this.elementChoice = i;
-                            AudioManager.PlaySoundAt(session.EffectHost.O(), 0.9f);
+                            AudioManager.PlaySoundAt(session.EffectHost.Effect24(), 0.9f);
                             return;
                         }
                     }
                 }
                 if (leftClick && this.returnButtonRect.Contains(mousePos))
                 {
-                    AudioManager.PlaySoundAt(session.EffectHost.O(), 1f);
+                    AudioManager.PlaySoundAt(session.EffectHost.Effect24(), 1f);
                     this.ReturnAllInputs();
                     this.combineMode = false;
                     return;
@@ -477,7 +477,7 @@ namespace Hud
                             session.Rewards.Add(new LootBeacon(equipped, caster.iyf, equipped.Icon));
                         }
                         session.CloseOverlay();
-                        AudioManager.PlaySoundAt(session.EffectHost.O(), 1f);
+                        AudioManager.PlaySoundAt(session.EffectHost.Effect24(), 1f);
                     }
                     return;
                 }
@@ -522,7 +522,7 @@ namespace Hud
                         // The item leaves the backpack only after the hero has accepted it.
                         backpack.Remove(item);
                         session.CloseOverlay();
-                        AudioManager.PlaySoundAt(session.EffectHost.O(), 1f);
+                        AudioManager.PlaySoundAt(session.EffectHost.Effect24(), 1f);
                     }
                     return;
                 }
@@ -642,7 +642,7 @@ namespace Hud
                 session.Rewards.Add(new LootBeacon(item, caster.iyf, item.Icon));
             }
             session.CloseOverlay();
-            AudioManager.PlaySoundAt(session.EffectHost.O(), 1f);
+            AudioManager.PlaySoundAt(session.EffectHost.Effect24(), 1f);
         }
 
         private void PlaceInInput(IItem item)
@@ -681,7 +681,7 @@ namespace Hud
                     this.ResetChoices();
                     session.LocalPlayer.g().Remove(item);
                     session.CloseOverlay();
-                    AudioManager.PlaySoundAt(session.EffectHost.O(), 1f);
+                    AudioManager.PlaySoundAt(session.EffectHost.Effect24(), 1f);
                     return;
                 }
             }
@@ -710,7 +710,7 @@ namespace Hud
                 session.Rewards.Add(new LootBeacon(item, session.player?.iyf ?? session.LocalPlayer.kwl, item.Icon));
             }
             session.CloseOverlay();
-            AudioManager.PlaySoundAt(session.EffectHost.O(), 1f);
+            AudioManager.PlaySoundAt(session.EffectHost.Effect24(), 1f);
         }
 
         private void ReturnAllInputs()
@@ -838,7 +838,7 @@ namespace Hud
             }
             session.CloseOverlay();
             this.resultFlash = 1f;
-            AudioManager.PlaySoundAt(session.EffectHost.k(), 1f);
+            AudioManager.PlaySoundAt(session.EffectHost.Effect22(), 1f);
             FloatingTextManager.Show(StringTable.Beo(), (StringTable.BeP() + items.Count + StringTable.bS()), new Vector2(this.resultSlotRect.Center.X, this.resultSlotRect.Y - 6f), new Color(255, 215, 90), false, false, null, false, false, 1.3f);
             session.Messages.Add(StringTable.Bep() + items.Count + StringTable.BeQ() + result.Name + (modelSource != null ? StringTable.Beq() + result.Tooltip : StringTable.t()) + (traitSource != null ? StringTable.BeR() + TraitUtility.GetTraitName(result.Traits) + StringTable.BL() : StringTable.BL()));
             session.MessageTimes.Add(0f);
@@ -924,7 +924,7 @@ namespace Hud
             session.MessageTimes.Add(0f);
             session.CloseOverlay();
             this.resultFlash = 1f;
-            AudioManager.PlaySoundAt(session.EffectHost.H(), 1f);
+            AudioManager.PlaySoundAt(session.EffectHost.Effect15(), 1f);
             FloatingTextManager.Show(StringTable.BeW(), StringTable.Bew(), new Vector2(this.resultSlotRect.Center.X, this.resultSlotRect.Y - 6f), LootPicker.GetRarityColor(result.Rarity), false, false, null, false, true);
         }
 

@@ -66,7 +66,7 @@ namespace Hud {
             if (!clicked || fadeTime < ClickDelay) return;
             if (buttonRect.Contains(cMS.Position)) {
                 Core.GameSession session = Core.GameSession.GetInstance();
-                Effects2.AudioManager.PlaySoundAt(session.EffectHost.O(), 1f, null, null, 5000f);
+                Effects2.AudioManager.PlaySoundAt(session.EffectHost.Effect24(), 1f, null, null, 5000f);
                 // Closed before handing control back, so anything session.BX does sees the overlay
                 // as already shut.
                 open = false;

@@ -83,7 +83,7 @@ namespace Hud
                     GameSession.GetInstance().LocalPlayer.a((ItemDefinition)item);
                 }, Hud.Choice.First, true),
                 new MenuItem2(StringTable.Bkj(), $"{StringTable.bm()}{ammo}{StringTable.BkK()}", GameSession.GetInstance().textures.aP(), () => ApplyUpgrade(StringTable.Em(), ammo, level), Hud.Choice.First, true),
-                new MenuItem2(StringTable.Bkk(), StringTable.BkL(), GameSession.GetInstance().textures.aR(), () => GameSession.GetInstance().quests.a(), Hud.Choice.Third, true),
+                new MenuItem2(StringTable.Bkk(), StringTable.BkL(), GameSession.GetInstance().textures.aR(), () => GameSession.GetInstance().quests.Open(), Hud.Choice.Third, true),
                 new MenuItem2(StringTable.Bkl(), StringTable.BkM(), GameSession.GetInstance().textures.aQ(), () => ApplyUpgrade(StringTable.En(), 30, level), Hud.Choice.First, true),
                 new MenuItem2(StringTable.Bkm(), $"{StringTable.bm()}{gold}{StringTable.BkN()}", GameSession.GetInstance().textures.ap(), () => ApplyUpgrade(StringTable.EN(), gold, level), Hud.Choice.First, true),
                 new MenuItem2(StringTable.Bkn(), StringTable.BkO(), GameSession.GetInstance().textures.ap(), () => ApplyUpgrade(StringTable.eF(), 3, level), Hud.Choice.Second, true),
@@ -121,7 +121,7 @@ namespace Hud
             List<MenuItem2> choices = new List<MenuItem2>
             {
                 new MenuItem2(StringTable.BLb(), $"{StringTable.BLC()}{goldAmount}{StringTable.Bm()}", GameSession.GetInstance().textures.aQ(), () => { GameSession.GetInstance().LocalPlayer.kwk += goldAmount; }, Hud.Choice.Third, true),
-                new MenuItem2(StringTable.Bkk(), StringTable.BLc(), GameSession.GetInstance().textures.aR(), () => GameSession.GetInstance().quests.a(), Hud.Choice.Third, true),
+                new MenuItem2(StringTable.Bkk(), StringTable.BLc(), GameSession.GetInstance().textures.aR(), () => GameSession.GetInstance().quests.Open(), Hud.Choice.Third, true),
                 new MenuItem2(StringTable.BLD(), StringTable.BLd(), GameSession.GetInstance().textures.ap(), () =>
                 {
                     GameSession.GetInstance().TutorialShown = true;
@@ -189,7 +189,7 @@ namespace Hud
             }, Hud.Choice.Second, true));
             // hxa is raised by one but held at or below hzj.
             list.Add(new MenuItem2(StringTable.Zv(), StringTable.BLp(), art.ap(), () => { game.MaxLives = Math.Min(game.MaxRerolls, game.MaxLives + 1); }, Hud.Choice.Third, false));
-            list.Add(new MenuItem2(StringTable.Bkk(), StringTable.BkL(), art.aR(), () => { game.quests.a(); }, Hud.Choice.Third, false));
+            list.Add(new MenuItem2(StringTable.Bkk(), StringTable.BkL(), art.aR(), () => { game.quests.Open(); }, Hud.Choice.Third, false));
             list.Add(new MenuItem2(StringTable.BLQ(), StringTable.BLq(), art.aP(), () => ApplyToPlayer(c => c.jaq += 0.4f), Hud.Choice.Second, true));
             list.Add(new MenuItem2(StringTable.sb(), StringTable.BLR(), art.aP(), () =>
             {
@@ -836,7 +836,7 @@ namespace Hud
                     // The secondary choice, if any, runs after the main effect.
                     item.OnSecondary?.Invoke();
                     isOpen = false;
-                    if (GameSession.GetInstance().quests?.A() != true)
+                    if (GameSession.GetInstance().quests?.IsActive != true)
                     {
                         GameSession.GetInstance().IsSaveLoading = false;
                     }
@@ -846,7 +846,7 @@ namespace Hud
                 {
                     item.OnClick?.Invoke();
                     isOpen = false;
-                    if (GameSession.GetInstance().quests?.A() != true)
+                    if (GameSession.GetInstance().quests?.IsActive != true)
                     {
                         GameSession.GetInstance().IsSaveLoading = false;
                     }

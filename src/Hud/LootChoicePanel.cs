@@ -90,7 +90,7 @@ internal class LootChoicePanel {
     RollChoices();
 
     GameSession.GetInstance().Hud?.Collapse();
-    AudioManager.PlaySoundAt(GameSession.GetInstance().EffectHost.H(), 0.8f, null, null, 5000f);
+    AudioManager.PlaySoundAt(GameSession.GetInstance().EffectHost.Effect15(), 0.8f, null, null, 5000f);
   }
 
   /// <summary>close the panel.</summary>
@@ -218,7 +218,7 @@ internal class LootChoicePanel {
 
     dk.MessageTimes.Add(0f);
     dk.CloseOverlay();
-    AudioManager.PlaySoundAt(dk.EffectHost.k(), 1f, null, null, 5000f);
+    AudioManager.PlaySoundAt(dk.EffectHost.Effect22(), 1f, null, null, 5000f);
   }
 
   private void UpdateLayout() {

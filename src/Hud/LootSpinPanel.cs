@@ -132,7 +132,7 @@ internal class LootSpinPanel
         resultFlash = 0f;
         previousMouse = ScaledMouse.GetScaledState();
         GameSession.GetInstance().Hud?.Collapse();
-        AudioManager.PlaySoundAt(GameSession.GetInstance().EffectHost.H(), 0.8f, null, null, 5000f);
+        AudioManager.PlaySoundAt(GameSession.GetInstance().EffectHost.Effect15(), 0.8f, null, null, 5000f);
     }
 
     public void Close()
@@ -210,7 +210,7 @@ internal class LootSpinPanel
                 isSpinning = false;
                 AwardPrize();
                 resultFlash = 1f;
-                AudioManager.PlaySoundAt(session.EffectHost.k(), 1f, null, null, 5000f);
+                AudioManager.PlaySoundAt(session.EffectHost.Effect22(), 1f, null, null, 5000f);
             }
         }
         if (waitForRelease)
@@ -243,7 +243,7 @@ internal class LootSpinPanel
         if (toggleArea.Contains(position))
         {
             instantSpin = !instantSpin;
-            AudioManager.PlaySoundAt(session.EffectHost.O(), 0.8f, null, null, 5000f);
+            AudioManager.PlaySoundAt(session.EffectHost.Effect24(), 0.8f, null, null, 5000f);
         }
         else if (spinButtonRect.Contains(position) && !isSpinning)
         {
@@ -323,7 +323,7 @@ internal class LootSpinPanel
             spinProgress = 1f;
             AwardPrize();
             resultFlash = 1f;
-            AudioManager.PlaySoundAt(session.EffectHost.k(), 1f, null, null, 5000f);
+            AudioManager.PlaySoundAt(session.EffectHost.Effect22(), 1f, null, null, 5000f);
         }
         else
         {

@@ -103,13 +103,13 @@ namespace Hud
                 session.Messages.Add(StringTable.PrimaryActionNotice());
                 // A timer is added with every message, which keeps the two lists the same length.
                 session.MessageTimers.Add(0f);
-                AudioManager.PlaySoundAt(session.Sounds.Click());
+                AudioManager.PlaySoundAt(session.Sounds.Effect24());
                 this.Close();
             }
             else if (this.menuButton.Contains(mouse.Position))
             {
                 var session = GameSession.GetInstance();
-                AudioManager.PlaySoundAt(session.Sounds.Click());
+                AudioManager.PlaySoundAt(session.Sounds.Effect24());
                 // Close runs before ReturnToMainMenu, so the cursor check in Close sees the state
                 // before the menu opens.
                 this.Close();

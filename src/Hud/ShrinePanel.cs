@@ -233,7 +233,7 @@ namespace Hud
             }
             // The null-conditional makes this call a no-op when session.hnl isn't set.
             session.Hud?.Collapse();
-            AudioManager.PlaySoundAt(session.EffectHost.k(), 0.7f, null, null, 5000f);
+            AudioManager.PlaySoundAt(session.EffectHost.Effect22(), 0.7f, null, null, 5000f);
         }
 
         public void Close()
@@ -292,7 +292,7 @@ namespace Hud
                 previousMouse = current;
                 if (pressed && sinceOpened > InputDelay && buttonRect.Contains(current.Position))
                 {
-                    AudioManager.PlaySoundAt(GameSession.GetInstance().EffectHost.O(), 1f, null, null, 5000f);
+                    AudioManager.PlaySoundAt(GameSession.GetInstance().EffectHost.Effect24(), 1f, null, null, 5000f);
                     Close();
                 }
                 return;
@@ -316,7 +316,7 @@ namespace Hud
             // all cards.
             if (hovered != hoveredIndex && hovered >= 0)
             {
-                AudioManager.PlaySoundAt(GameSession.GetInstance().EffectHost.n(), 0.6f, null, null, 5000f);
+                AudioManager.PlaySoundAt(GameSession.GetInstance().EffectHost.Effect23(), 0.6f, null, null, 5000f);
             }
             hoveredIndex = hovered;
             if (waitForRelease)
@@ -391,7 +391,7 @@ namespace Hud
             // message line gets a 0f entry at the same index.
             session.Messages.Add(StringTable.HW() + reason);
             session.MessageTimes.Add(0f);
-            AudioManager.PlaySoundAt(session.EffectHost.O(), 0.8f, null, null, 5000f);
+            AudioManager.PlaySoundAt(session.EffectHost.Effect24(), 0.8f, null, null, 5000f);
             Close();
         }
 
@@ -416,7 +416,7 @@ namespace Hud
             // Overwrites the panel's floor, so later pact gold costs and treasure tiers use this
             // floor.
             level = floor;
-            AudioManager.PlaySoundAt(session.EffectHost.O(), 1f, null, null, 5000f);
+            AudioManager.PlaySoundAt(session.EffectHost.Effect24(), 1f, null, null, 5000f);
             lastPassive = card.Passive;
             ChosenLevel = level;
             // session.bs() runs before the per-blessing values are written, so those values land
@@ -549,12 +549,12 @@ namespace Hud
             {
                 session.LocalPlayer.kwk += offer.Gold;
                 session.Messages.Add(StringTable.BCn() + offer.Gold + StringTable.BCO());
-                AudioManager.PlaySoundAt(session.EffectHost.H(), 1f, null, null, 5000f);
+                AudioManager.PlaySoundAt(session.EffectHost.Effect15(), 1f, null, null, 5000f);
             }
             else if (offer.Item != null)
             {
                 GrantItem(offer.Item, StringTable.BCo());
-                AudioManager.PlaySoundAt(session.EffectHost.d(), 0.9f, null, null, 5000f);
+                AudioManager.PlaySoundAt(session.EffectHost.Effect08(), 0.9f, null, null, 5000f);
             }
             // The curse applies in addition to the item, setting the same session flag that
             // Setting.D sets in Apply.
@@ -739,7 +739,7 @@ namespace Hud
                 particles.SpawnDivinePillar(caster.iyf, 30, Color.White, Purple, 560f, 56f);
                 particles.SpawnGlowingSpiralParticles(caster.iyf, 18, Purple, 1.3f);
             }
-            AudioManager.PlaySoundAt(session.EffectHost.k(), 1f, null, null, 5000f);
+            AudioManager.PlaySoundAt(session.EffectHost.Effect22(), 1f, null, null, 5000f);
             Close();
         }
 
@@ -761,7 +761,7 @@ namespace Hud
             session.ImplodeCount = cost;
             session.Messages.Add(StringTable.BCz() + cost + StringTable.BcA() + cost * 3 + StringTable.BL());
             session.MessageTimes.Add(0f);
-            AudioManager.PlaySoundAt(session.EffectHost.H(), 1f, null, null, 5000f);
+            AudioManager.PlaySoundAt(session.EffectHost.Effect15(), 1f, null, null, 5000f);
             Close();
         }
 

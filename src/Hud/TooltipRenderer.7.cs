@@ -55,7 +55,7 @@ namespace Hud
         /// </summary>
         public void DrawStatsPanel(SpriteBatch spriteBatch, Vector2 position, string name, string description, int price, List<(Texture2D icon, string label, Color? color)> stats)
         {
-            SpriteFont font = GameSession.GetInstance().Board.C();
+            SpriteFont font = GameSession.GetInstance().Board.Font;
             float padding = 10;
             float spacing = font.LineSpacing + 6;
             float iconSize = 24;
@@ -81,7 +81,7 @@ namespace Hud
 
             // X is (position.X - width - padding) / 2, so position.X = 500 and width = 200 give
             // 145; Y sits height + 40 above the value returned by f().
-            Vector2 topLeft = new Vector2((position.X - width - padding) / 2f, GameSession.GetInstance().Board.f().Y - height - 40);
+            Vector2 topLeft = new Vector2((position.X - width - padding) / 2f, GameSession.GetInstance().Board.PopupBounds.Y - height - 40);
             // The box is 20 taller than the computed height, leaving room for the price line below
             // the last stat.
             Rectangle background = new Rectangle((int)topLeft.X, (int)topLeft.Y, width, height + 20);

@@ -115,8 +115,6 @@ public class ActionMenu
         IsOpen = false;
     }
 
-    public void Close() => Hide();
-
     public bool ContainsPoint(Point point)
     {
         return IsOpen && panel.Contains(point);
@@ -160,7 +158,7 @@ public class ActionMenu
         Point position = mouse.Position;
         if (closeButton.Contains(position))
         {
-            AudioManager.PlaySoundAt(GameSession.GetInstance().EffectHost.O(), 1f, null, null, 5000f);
+            AudioManager.PlaySoundAt(GameSession.GetInstance().EffectHost.Effect24(), 1f, null, null, 5000f);
             Hide();
             return;
         }
@@ -183,7 +181,7 @@ public class ActionMenu
                 }
 
                 entry.onClick();
-                AudioManager.PlaySoundAt(GameSession.GetInstance().EffectHost.O(), 1f, null, null, 5000f);
+                AudioManager.PlaySoundAt(GameSession.GetInstance().EffectHost.Effect24(), 1f, null, null, 5000f);
                 return;
             }
         }

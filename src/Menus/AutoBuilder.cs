@@ -1860,26 +1860,6 @@ namespace Menus
             return false;
         }
 
-        // Callers across the game ask the same two team questions under their own names.
-        public static bool AreAllied(int firstTeam, int secondTeam) => AreAllies(firstTeam, secondTeam);
-        public static bool IsSameTeam(int firstTeam, int secondTeam) => AreAllies(firstTeam, secondTeam);
-        public static bool IsSameSide(int firstTeam, int secondTeam) => AreAllies(firstTeam, secondTeam);
-        public static bool IsFriendly(int firstTeam, int secondTeam) => AreAllies(firstTeam, secondTeam);
-        public static bool IsOwnedBy(int firstTeam, int secondTeam) => AreAllies(firstTeam, secondTeam);
-        public static bool TryCraftItem(int firstTeam, int secondTeam) => AreAllies(firstTeam, secondTeam);
-        public static bool IsAiGroup(int team) => IsAutoTeam(team);
-        public static bool IsAutomated(int team) => IsAutoTeam(team);
-        public static bool IsAutoBuilt(int team) => IsAutoTeam(team);
-        public static bool IsFriendlyGroup(int team) => IsAutoTeam(team);
-        public static bool IsHostileGroup(int team) => IsAutoTeam(team);
-        public static bool IsPriorityGroup(int team) => IsAutoTeam(team);
-        public static bool IsRestrictedGroup(int team) => IsAutoTeam(team);
-        public static bool IsLaneActive(int team) => IsAutoTeam(team);
-        public static bool IsLaneBlocked(int team) => IsAutoTeam(team);
-        public int GetTeam(Point point) => GetSlotTier(point);
-        public bool IsActive(int team) => HasActiveSlot(team);
-        public bool TryFinish() => TrySpawnHero();
-
         private static bool IsCoreNamedBuilding(Building building)
         {
             if (building == null)

@@ -38,13 +38,6 @@ public class BossController
     
     public Ability? GetAttack() => this.attack;
 
-    // The HUD's boss block reads the ability and its charge bar under these names.
-    public Ability? GetAbility() => this.attack;
-
-    public float GetHealth() => this.charge;
-
-    public float GetMaxHealth() => this.maxCharge;
-    
     private void SetAttack(Ability? value) => this.attack = value;
 
     private const float ShowDuration = 2.5f; // How long notification shows

@@ -51,7 +51,7 @@ internal class DeckBuilderDialog
         _uptime = 0f;
         _toast = StringTable.t();
         _prevMouse = ScaledMouse.GetScaledState();
-        AudioManager.PlaySoundAt(GameSession.GetInstance().EffectHost.O(), 0.8f, null, null, 5000f);
+        AudioManager.PlaySoundAt(GameSession.GetInstance().EffectHost.Effect24(), 0.8f, null, null, 5000f);
     }
 
     public void Close() => _visible = false;
@@ -147,7 +147,7 @@ internal class DeckBuilderDialog
                     _showingFor.Power();
                     Toast(StringTable.aXL() + item.Name + StringTable.BL());
                 }
-                AudioManager.PlaySoundAt(GameSession.GetInstance().EffectHost.O(), 0.8f, null, null, 5000f);
+                AudioManager.PlaySoundAt(GameSession.GetInstance().EffectHost.Effect24(), 0.8f, null, null, 5000f);
                 // Only one item moves per click. Returning here also stops iteration straight
                 // after Units and the stash list have been changed.
                 return;

@@ -660,20 +660,6 @@ namespace Menus
         /// <summary>Gets a value indicating whether the menu is currently open.</summary>
         public bool GetIsOpen() { return isOpen; }
 
-        // GameSession reads the same state under these names: the chosen difficulty, whether a
-        // choice has been made since the menu opened, and whether the open menu holds the frame.
-        public DifficultyLevel GetDifficulty() { return GetSelectedDifficulty(); }
-
-        public DifficultyLevel GetSelection() { return GetSelectedDifficulty(); }
-
-        public bool IsActive() { return GetShowPreview(); }
-
-        public bool IsComplete() { return GetShowPreview(); }
-
-        public bool IsFinished() { return GetShowPreview(); }
-
-        public bool IsModal() { return GetIsOpen(); }
-
         /// <summary>
         /// Runs once per frame while open. Hover and scale animate toward targets; a left press
         /// selects only on the frame it goes from released to pressed, and only after clickCooldown

@@ -166,7 +166,6 @@ namespace Menus
         {
             this.IsOpen = false;
         }
-        public void Close() => this.Hide();
         /// <summary>Whether the popup is open and a screen point lies within its frame.</summary>
         public bool IsOverPanel(Point point)
         {
@@ -250,7 +249,7 @@ namespace Menus
             Point mousePoint = new Point(mouse.X, mouse.Y);
             if (this.closeButton.Contains(mousePoint))
             {
-                AudioManager.PlaySoundAt(GameSession.GetInstance().Sounds.Click(), 1f, null, null, 5_000f);
+                AudioManager.PlaySoundAt(GameSession.GetInstance().Sounds.Effect24(), 1f, null, null, 5_000f);
                 this.Hide();
                 return;
             }
@@ -264,7 +263,7 @@ namespace Menus
                     {
                         if (this.building.TryUpgrade(row, false))
                         {
-                            AudioManager.PlaySoundAt(GameSession.GetInstance().Sounds.Click(), 1f, null, null, 5_000f);
+                            AudioManager.PlaySoundAt(GameSession.GetInstance().Sounds.Effect24(), 1f, null, null, 5_000f);
                             this.statsDirty = true;
                         }
                         // A click on a plus button is consumed even when the upgrade fails, so it
@@ -275,7 +274,7 @@ namespace Menus
                     {
                         if (this.building.UpgradeMany(row, 10, false) > 0)
                         {
-                            AudioManager.PlaySoundAt(GameSession.GetInstance().Sounds.Click(), 1f, null, null, 5_000f);
+                            AudioManager.PlaySoundAt(GameSession.GetInstance().Sounds.Effect24(), 1f, null, null, 5_000f);
                             this.statsDirty = true;
                         }
                         return;
@@ -293,7 +292,7 @@ namespace Menus
                 if (this.resetButton.Contains(mousePoint) && this.building.SpentPoints() > 0)
                 {
                     this.building.ResetUpgrades(false);
-                    AudioManager.PlaySoundAt(GameSession.GetInstance().Sounds.Click(), 1f, null, null, 5_000f);
+                    AudioManager.PlaySoundAt(GameSession.GetInstance().Sounds.Effect24(), 1f, null, null, 5_000f);
                     this.statsDirty = true;
                     return;
                 }
@@ -786,7 +785,7 @@ namespace Menus
             // positive, e.g. (0 - 1) % 4 + 4 = 3.
             index = ((index + step) % list.Count + list.Count) % list.Count;
             this.building.SelectEffect(list[index], false);
-            AudioManager.PlaySoundAt(GameSession.GetInstance().Sounds.Click(), 1f, null, null, 5_000f);
+            AudioManager.PlaySoundAt(GameSession.GetInstance().Sounds.Effect24(), 1f, null, null, 5_000f);
         }
         /// <summary>Draws a small button, highlighted when enabled and hovered.</summary>
         private void DrawButton(Microsoft.Xna.Framework.Graphics.SpriteBatch spriteBatch, Rectangle area, string label, float scale, bool enabled, Point mousePoint)

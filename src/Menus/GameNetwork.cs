@@ -478,15 +478,15 @@ namespace Menus
 			{
 				return;
 			}
-			GameSession.GetInstance().LobbyPlayers.Remove(playerId);
-			GameSession.GetInstance().ReadyStates.Remove(playerId);
-			if (!GameSession.GetInstance().LobbyStarted && GameSession.GetInstance().IsInLobby())
+			GameSession.GetInstance().StockById.Remove(playerId);
+			GameSession.GetInstance().FlagsById.Remove(playerId);
+			if (!GameSession.GetInstance().HasStartTime && GameSession.GetInstance().CanSpawnEnemies())
 			{
-				if (GameSession.GetInstance().LobbyLocked)
+				if (GameSession.GetInstance().isAutoPlay)
 				{
-					GameSession.GetInstance().ReadyStates.TryGetValue(GameSession.GetInstance().LocalPlayer.Level, out var num);
+					GameSession.GetInstance().FlagsById.TryGetValue(GameSession.GetInstance().LocalPlayer.Level, out var num);
 					bool ready = num;
-					GameSession.GetInstance().SetPlayerFlag(GameSession.GetInstance().LocalPlayer.Level, ready);
+					GameSession.GetInstance().SetFlagAndCheck(GameSession.GetInstance().LocalPlayer.Level, ready);
 				}
 				else
 				{
@@ -506,7 +506,7 @@ namespace Menus
 			{
 				return;
 			}
-			if (GameSession.GetInstance().IsInLobby() && GameSession.GetInstance().LobbyLocked)
+			if (GameSession.GetInstance().CanSpawnEnemies() && GameSession.GetInstance().isAutoPlay)
 			{
 				logLines.Add(StringTable.LobbyLockedPrefix() + playerId + StringTable.LobbyLockedSuffix());
 				NetDataWriter netDataWriter = new NetDataWriter();
@@ -517,7 +517,7 @@ namespace Menus
 			{
 				logLines.Add(StringTable.PlayerJoinedPrefix() + playerId + StringTable.PlayerJoinedSuffix());
 				connectedIds.Add(playerId);
-				GameSession.GetInstance().RegisterPlayer(playerId);
+				GameSession.GetInstance().ClaimCell(playerId);
 				NetDataWriter netDataWriter2 = new NetDataWriter();
 				netDataWriter2.Put((byte)103);
 				netDataWriter2.Put(playerId);
@@ -861,7 +861,7 @@ namespace Menus
 			lastSentPosition = new Vector2(float.NaN, float.NaN);
 			if (IsHost)
 			{
-				if (GameSession.GetInstance().IsInLobby() && GameSession.GetInstance().LobbyLocked)
+				if (GameSession.GetInstance().CanSpawnEnemies() && GameSession.GetInstance().isAutoPlay)
 				{
 					logLines.Add(StringTable.LobbyLocked());
 					NetDataWriter netDataWriter = new NetDataWriter();
@@ -872,7 +872,7 @@ namespace Menus
 				int num = nextPlayerId++;
 				peerIds[peer] = num;
 				connectedIds.Add(num);
-				GameSession.GetInstance().RegisterPlayer(num);
+				GameSession.GetInstance().ClaimCell(num);
 				NetDataWriter netDataWriter2 = new NetDataWriter();
 				netDataWriter2.Put((byte)103);
 				netDataWriter2.Put(num);
@@ -1234,7 +1234,7 @@ namespace Menus
 				byte heroClass = reader.GetByte();
 				float x = reader.GetFloat();
 				float y = reader.GetFloat();
-				if (GameSession.GetInstance().IsInLobby())
+				if (GameSession.GetInstance().CanSpawnEnemies())
 				{
 					break;
 				}
@@ -1917,11 +1917,11 @@ namespace Menus
 				}
 				if (kind == 0)
 				{
-					GameSession.GetInstance().ApplyWorldEvent(key, value);
+					GameSession.GetInstance().StoreCellValue(key, value);
 				}
 				else if (kind == 1)
 				{
-					GameSession.GetInstance().SetPlayerFlag(key, value != 0);
+					GameSession.GetInstance().SetFlagAndCheck(key, value != 0);
 				}
 				break;
 			}
@@ -1994,14 +1994,14 @@ namespace Menus
 					bool ready = reader.GetBool();
 					players.Add((id, slot, ready));
 				}
-				GameSession.GetInstance().ApplyLobbyState(started, locked, countdown, players);
+				GameSession.GetInstance().RestoreState(started, locked, countdown, players);
 				break;
 			}
 			case 141:
 			{
 				int id = reader.GetInt();
 				int bit = reader.GetInt();
-				GameSession.GetInstance().SetUpgradeBit(id, bit);
+				GameSession.GetInstance().AddUpgrade(id, bit);
 				if (IsHost)
 				{
 					Relay(type, reader, senderId, sender, true);
@@ -3999,16 +3999,16 @@ namespace Menus
 			GameSession s = GameSession.GetInstance();
 			NetDataWriter netDataWriter = new NetDataWriter();
 			netDataWriter.Put((byte)140);
-			netDataWriter.Put(s.LobbyStarted);
-			netDataWriter.Put(s.LobbyLocked);
-			netDataWriter.Put(s.LobbyCountdown);
+			netDataWriter.Put(s.HasStartTime);
+			netDataWriter.Put(s.isAutoPlay);
+			netDataWriter.Put(s.ProgressRatio);
 			List<int> list = new List<int>(ConnectedPlayerIds());
 			netDataWriter.Put(list.Count);
 			foreach (int id in list)
 			{
 				netDataWriter.Put(id);
-				netDataWriter.Put(GameSession.GetPlayerSlot(id));
-				s.ReadyStates.TryGetValue(id, out var num);
+				netDataWriter.Put(GameSession.ToTileIndex(id));
+				s.FlagsById.TryGetValue(id, out var num);
 				netDataWriter.Put(num);
 			}
 			SendToClients(netDataWriter, DeliveryMethod.ReliableOrdered);
@@ -4044,7 +4044,7 @@ namespace Menus
 			{
 				return;
 			}
-			foreach (KeyValuePair<int, int> entry in GameSession.GetInstance().UpgradeBits)
+			foreach (KeyValuePair<int, int> entry in GameSession.GetInstance().PriceById)
 			{
 				for (int i = 0; i < 12; i++)
 				{

@@ -213,7 +213,7 @@ internal class InventoryPanel
 		}
 		else
 		{
-			GameSession.GetInstance().Leaderboard?.Show();
+			GameSession.GetInstance().Leaderboard?.Toggle();
 		}
 	}
 
@@ -1497,72 +1497,15 @@ internal class InventoryPanel
 	}
 
 	// Placement: ShowStat picks a kind and turns placing on (IsEnabled) together with Loaded, which
-	// makes the world ignore the click that picked it. GameSession reads this state under the
-	// names below.
-	public bool IsPlacing()
-	{
-		return IsEnabled;
-	}
-
-	public bool IsDragging()
-	{
-		return IsEnabled;
-	}
-
+	// makes the world ignore the click that picked it. A refused placement turns it off here.
 	public void ClearSelection(bool placing)
 	{
 		IsEnabled = placing;
 	}
 
-	public string SelectedKind()
-	{
-		return Caption;
-	}
-
-	public Texture2D SelectedOption()
-	{
-		return Icon;
-	}
-
-	internal bool ignoreNextClick
-	{
-		get { return Loaded; }
-		set { Loaded = value; }
-	}
-
-	public void ApplySelection(TowerKind kind)
-	{
-		ShowStat(kind);
-	}
-
-	public bool IsHovered()
-	{
-		return IsPointerOver();
-	}
-
-	public bool IsMapOpen()
-	{
-		return isPopupOpen;
-	}
-
-	public void CloseMap()
-	{
-		CloseWithoutSaving();
-	}
-
 	public bool IsAutoMapOpen()
 	{
 		return linkPickerOpen;
-	}
-
-	public void CloseAutoMap()
-	{
-		CancelLinkPick();
-	}
-
-	public void ClearFocus()
-	{
-		HidePreview();
 	}
 
 	public bool HasActivePrompt()

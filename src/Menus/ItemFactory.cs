@@ -89,15 +89,6 @@ internal class ItemFactory
   public static List<(Func<Callback>, string, string)> FallbackEntries => ItemFactory.FallbackPool;
 
   /// <summary>
-  /// Saved and received items find their spell by name: consumables first, then the fallback
-  /// spells, then the treasure abilities.
-  /// </summary>
-  public static List<(Func<Callback>, string, string)> SpellPool => ItemFactory.FallbackPool;
-  public static List<(Func<Callback>, string, string)> AbilityPool => ItemFactory.TreasurePool;
-  public static List<(Func<Callback>, string, string)> EquipmentPool => ItemFactory.FallbackPool;
-  public static List<(Func<Callback>, string, string)> TrinketPool => ItemFactory.TreasurePool;
-
-  /// <summary>
   /// The seed is the UTC tick count reduced modulo int.MaxValue, XORed with a random 1000–9999. It
   /// can repeat, and a repeat seed replaces the earlier entry in ItemsById.
   /// </summary>

@@ -557,11 +557,11 @@ hoveredHero = i;
 // rests on one and not when it leaves all cards.
 if (hoveredHero != lastHoveredHero && hoveredHero >= 0)
 {
-AudioManager.PlaySoundAt(GameSession.GetInstance().EffectHost.n(), 0.8f, null, null, 5000f);
+AudioManager.PlaySoundAt(GameSession.GetInstance().EffectHost.Effect23(), 0.8f, null, null, 5000f);
 }
 if (clicked && hoveredHero >= 0)
 {
-AudioManager.PlaySoundAt(GameSession.GetInstance().EffectHost.O(), 1f, null, null, 5000f);
+AudioManager.PlaySoundAt(GameSession.GetInstance().EffectHost.Effect24(), 1f, null, null, 5000f);
 // Choosing a class is handed to the session together with the building the panel was opened for.
 GameSession.GetInstance().A(HeroClasses[hoveredHero], building);
 }
@@ -620,7 +620,7 @@ if (rect.Contains(mouse.Position))
 {
 if (caster.A(offer))
 {
-AudioManager.PlaySoundAt(GameSession.GetInstance().EffectHost.O(), 1f, null, null, 5000f);
+AudioManager.PlaySoundAt(GameSession.GetInstance().EffectHost.Effect24(), 1f, null, null, 5000f);
 }
 handled = true;
 break;
@@ -634,7 +634,7 @@ if (rect.Contains(mouse.Position))
 {
 if (caster.a(offer))
 {
-AudioManager.PlaySoundAt(GameSession.GetInstance().EffectHost.d(), 0.9f, null, null, 5000f);
+AudioManager.PlaySoundAt(GameSession.GetInstance().EffectHost.Effect08(), 0.9f, null, null, 5000f);
 }
 handled = true;
 break;
@@ -649,7 +649,7 @@ if (rect.Contains(mouse.Position))
 {
 if (caster.a(stat))
 {
-AudioManager.PlaySoundAt(GameSession.GetInstance().EffectHost.O(), 1f, null, null, 5000f);
+AudioManager.PlaySoundAt(GameSession.GetInstance().EffectHost.Effect24(), 1f, null, null, 5000f);
 }
 handled = true;
 break;
@@ -666,7 +666,7 @@ Rectangle slot = slotBounds[i];
 if (slot.Contains(mouse.Position) && caster.jad[i] != null)
 {
 caster.F(i);
-AudioManager.PlaySoundAt(GameSession.GetInstance().EffectHost.O(), 1f, null, null, 5000f);
+AudioManager.PlaySoundAt(GameSession.GetInstance().EffectHost.Effect24(), 1f, null, null, 5000f);
 handled = true;
 }
 }
@@ -677,25 +677,25 @@ if (!handled)
 // repeated here against a rectangle left over from an earlier frame.
 if (startButton != Rectangle.Empty && startButton.Contains(mouse.Position) && !caster.z())
 {
-AudioManager.PlaySoundAt(GameSession.GetInstance().EffectHost.O(), 1f, null, null, 5000f);
+AudioManager.PlaySoundAt(GameSession.GetInstance().EffectHost.Effect24(), 1f, null, null, 5000f);
 GameSession.GetInstance().SetAimMode(true);
 Close();
 }
 else if (inventoryButton.Contains(mouse.Position))
 {
-AudioManager.PlaySoundAt(GameSession.GetInstance().EffectHost.O(), 1f, null, null, 5000f);
+AudioManager.PlaySoundAt(GameSession.GetInstance().EffectHost.Effect24(), 1f, null, null, 5000f);
 inventoryView = true;
 }
 else if (bonusButton != Rectangle.Empty && bonusButton.Contains(mouse.Position))
 {
 if (GameSession.GetInstance().TryBuyUpgrade())
 {
-AudioManager.PlaySoundAt(GameSession.GetInstance().EffectHost.O(), 1f, null, null, 5000f);
+AudioManager.PlaySoundAt(GameSession.GetInstance().EffectHost.Effect24(), 1f, null, null, 5000f);
 }
 }
 else if (prestigeButton != Rectangle.Empty && prestigeButton.Contains(mouse.Position) && GameSession.GetInstance().TryUpgradeHero())
 {
-AudioManager.PlaySoundAt(GameSession.GetInstance().EffectHost.O(), 1f, null, null, 5000f);
+AudioManager.PlaySoundAt(GameSession.GetInstance().EffectHost.Effect24(), 1f, null, null, 5000f);
 }
 }
 }
@@ -709,7 +709,7 @@ Rectangle slot = slotBounds[i];
 if (slot.Contains(mouse.Position))
 {
 caster.A(i, draggedUpgrade);
-AudioManager.PlaySoundAt(GameSession.GetInstance().EffectHost.O(), 1f, null, null, 5000f);
+AudioManager.PlaySoundAt(GameSession.GetInstance().EffectHost.Effect24(), 1f, null, null, 5000f);
 break;
 }
 }
@@ -751,7 +751,7 @@ if (rect.Contains(mouse.Position))
 {
 if (caster.A(offer))
 {
-AudioManager.PlaySoundAt(GameSession.GetInstance().EffectHost.O(), 1f, null, null, 5000f);
+AudioManager.PlaySoundAt(GameSession.GetInstance().EffectHost.Effect24(), 1f, null, null, 5000f);
 }
 break;
 }
@@ -764,13 +764,13 @@ Rectangle slot = slotBounds[i];
 if (slot.Contains(mouse.Position) && caster.jad[i] != null)
 {
 caster.F(i);
-AudioManager.PlaySoundAt(GameSession.GetInstance().EffectHost.O(), 1f, null, null, 5000f);
+AudioManager.PlaySoundAt(GameSession.GetInstance().EffectHost.Effect24(), 1f, null, null, 5000f);
 }
 }
 }
 if (backButton.Contains(mouse.Position))
 {
-AudioManager.PlaySoundAt(GameSession.GetInstance().EffectHost.O(), 1f, null, null, 5000f);
+AudioManager.PlaySoundAt(GameSession.GetInstance().EffectHost.Effect24(), 1f, null, null, 5000f);
 upgradesView = false;
 }
 }
@@ -782,7 +782,7 @@ Rectangle slot = slotBounds[i];
 if (slot.Contains(mouse.Position))
 {
 caster.A(i, draggedUpgrade);
-AudioManager.PlaySoundAt(GameSession.GetInstance().EffectHost.O(), 1f, null, null, 5000f);
+AudioManager.PlaySoundAt(GameSession.GetInstance().EffectHost.Effect24(), 1f, null, null, 5000f);
 break;
 }
 }
@@ -819,7 +819,7 @@ if (caster.A(item))
 {
 GameSession.GetInstance().LocalPlayer.g().Remove((IItem)item);
 GameSession.GetInstance().CloseOverlay();
-AudioManager.PlaySoundAt(GameSession.GetInstance().EffectHost.O(), 1f, null, null, 5000f);
+AudioManager.PlaySoundAt(GameSession.GetInstance().EffectHost.Effect24(), 1f, null, null, 5000f);
 }
 break;
 }
@@ -833,46 +833,46 @@ if (caster.a(item))
 {
 GameSession.GetInstance().LocalPlayer.g().Add((IItem)item);
 GameSession.GetInstance().CloseOverlay();
-AudioManager.PlaySoundAt(GameSession.GetInstance().EffectHost.O(), 1f, null, null, 5000f);
+AudioManager.PlaySoundAt(GameSession.GetInstance().EffectHost.Effect24(), 1f, null, null, 5000f);
 }
 break;
 }
 }
 if (backButton.Contains(mouse.Position))
 {
-AudioManager.PlaySoundAt(GameSession.GetInstance().EffectHost.O(), 1f, null, null, 5000f);
+AudioManager.PlaySoundAt(GameSession.GetInstance().EffectHost.Effect24(), 1f, null, null, 5000f);
 inventoryView = false;
 }
 }
 }
 else if (clicked && startButton != Rectangle.Empty && startButton.Contains(mouse.Position) && !caster.z())
 {
-AudioManager.PlaySoundAt(GameSession.GetInstance().EffectHost.O(), 1f, null, null, 5000f);
+AudioManager.PlaySoundAt(GameSession.GetInstance().EffectHost.Effect24(), 1f, null, null, 5000f);
 GameSession.GetInstance().SetAimMode(true);
 Close();
 }
 else if (clicked && upgradesButton.Contains(mouse.Position))
 {
-AudioManager.PlaySoundAt(GameSession.GetInstance().EffectHost.O(), 1f, null, null, 5000f);
+AudioManager.PlaySoundAt(GameSession.GetInstance().EffectHost.Effect24(), 1f, null, null, 5000f);
 upgradesView = true;
 }
 else if (clicked && inventoryButton.Contains(mouse.Position))
 {
-AudioManager.PlaySoundAt(GameSession.GetInstance().EffectHost.O(), 1f, null, null, 5000f);
+AudioManager.PlaySoundAt(GameSession.GetInstance().EffectHost.Effect24(), 1f, null, null, 5000f);
 inventoryView = true;
 }
 else if (clicked && bonusButton != Rectangle.Empty && bonusButton.Contains(mouse.Position))
 {
 if (GameSession.GetInstance().TryBuyUpgrade())
 {
-AudioManager.PlaySoundAt(GameSession.GetInstance().EffectHost.O(), 1f, null, null, 5000f);
+AudioManager.PlaySoundAt(GameSession.GetInstance().EffectHost.Effect24(), 1f, null, null, 5000f);
 }
 }
 else if (clicked && prestigeButton != Rectangle.Empty && prestigeButton.Contains(mouse.Position))
 {
 if (GameSession.GetInstance().TryUpgradeHero())
 {
-AudioManager.PlaySoundAt(GameSession.GetInstance().EffectHost.O(), 1f, null, null, 5000f);
+AudioManager.PlaySoundAt(GameSession.GetInstance().EffectHost.Effect24(), 1f, null, null, 5000f);
 }
 }
 else if (clicked)
@@ -883,7 +883,7 @@ if (rect.Contains(mouse.Position))
 {
 if (caster.a(stat))
 {
-AudioManager.PlaySoundAt(GameSession.GetInstance().EffectHost.O(), 1f, null, null, 5000f);
+AudioManager.PlaySoundAt(GameSession.GetInstance().EffectHost.Effect24(), 1f, null, null, 5000f);
 }
 break;
 }

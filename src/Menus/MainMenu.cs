@@ -138,13 +138,13 @@ internal class MainMenu
 			if (leftColumnBounds.Contains(mouseState.Position) && ownerSlot != 0)
 			{
 				Current().SetCellValue(0);
-				AudioManager.PlaySoundAt(Current().EffectHost.O(), 1f, null, null, 5000f);
+				AudioManager.PlaySoundAt(Current().EffectHost.Effect24(), 1f, null, null, 5000f);
 				return;
 			}
 			if (rightColumnBounds.Contains(mouseState.Position) && ownerSlot != 1)
 			{
 				Current().SetCellValue(1);
-				AudioManager.PlaySoundAt(Current().EffectHost.O(), 1f, null, null, 5000f);
+				AudioManager.PlaySoundAt(Current().EffectHost.Effect24(), 1f, null, null, 5000f);
 				return;
 			}
 			// Availability is checked again here, because the rectangle may be from a frame drawn
@@ -159,14 +159,14 @@ internal class MainMenu
 				{
 					Current().StartTimer();
 				}
-				AudioManager.PlaySoundAt(Current().EffectHost.O(), 1f, null, null, 5000f);
+				AudioManager.PlaySoundAt(Current().EffectHost.Effect24(), 1f, null, null, 5000f);
 			}
 			return;
 		}
 		if (seatConfirmBounds.Contains(mouseState.Position))
 		{
 			Current().ToggleFlag();
-			AudioManager.PlaySoundAt(Current().EffectHost.O(), 1f, null, null, 5000f);
+			AudioManager.PlaySoundAt(Current().EffectHost.Effect24(), 1f, null, null, 5000f);
 		}
 	}
 
@@ -234,7 +234,7 @@ internal class MainMenu
 			// position.
 			spriteBatch.Draw(pixel, new Vector2(particleX, particleY), null, particleColor, MathF.PI / 4f, new Vector2(0.5f), new Vector2(particleSize), SpriteEffects.None, 0f);
 		}
-		string title = StringTable.BJN();
+		string title = StringTable.SideSelectTitle();
 		float titleScale = 2.1f;
 		Vector2 titleSize = font.MeasureString(title) * titleScale;
 		Vector2 titlePosition = new Vector2((float)width / 2f - titleSize.X / 2f, (float)height * 0.07f);
@@ -243,7 +243,7 @@ internal class MainMenu
 		spriteBatch.Draw(pixel, new Rectangle(0, (int)(titlePosition.Y + titleSize.Y + 12f), width, 2), Gold * 0.5f);
 		DrawText(spriteBatch, font, title, titlePosition + new Vector2(3f, 3f), Color.Black * 0.7f, titleScale);
 		DrawText(spriteBatch, font, title, titlePosition, Gold, titleScale);
-		string subtitle = StringTable.BJn();
+		string subtitle = StringTable.SideSelectSubtitle();
 		Vector2 subtitleSize = font.MeasureString(subtitle) * 0.75f;
 		DrawText(spriteBatch, font, subtitle, new Vector2((float)width / 2f - subtitleSize.X / 2f, titlePosition.Y + titleSize.Y + 20f), Subtle, 0.75f);
 
@@ -264,10 +264,10 @@ internal class MainMenu
 		Rectangle leftColumn = new Rectangle(width / 2 - columnGap / 2 - columnWidth, columnTop, columnWidth, columnHeight);
 		Rectangle rightColumn = new Rectangle(width / 2 + columnGap / 2, columnTop, columnWidth, columnHeight);
 		int ownerSlot = GameSession.ToTileIndex(currentId);
-		leftColumnBounds = DrawColumn(spriteBatch, pixel, font, leftColumn, GameSession.GetTeamLabel(0), LeftAccent, leftIds, currentId, ownerSlot == 0, time);
-		rightColumnBounds = DrawColumn(spriteBatch, pixel, font, rightColumn, GameSession.GetTeamLabel(1), RightAccent, rightIds, currentId, ownerSlot == 1, time);
+		leftColumnBounds = DrawColumn(spriteBatch, pixel, font, leftColumn, StringTable.LeftSideName(), LeftAccent, leftIds, currentId, ownerSlot == 0, time);
+		rightColumnBounds = DrawColumn(spriteBatch, pixel, font, rightColumn, StringTable.RightSideName(), RightAccent, rightIds, currentId, ownerSlot == 1, time);
 
-		string centerText = StringTable.t();
+		string centerText = StringTable.SideVersusMark();
 		float centerScale = 2.4f + 0.12f * (float)Math.Sin(time * 2.2);
 		Vector2 centerSize = font.MeasureString(centerText) * centerScale;
 		Vector2 centerPosition = new Vector2((float)width / 2f - centerSize.X / 2f, (float)columnTop + (float)columnHeight / 2f - centerSize.Y / 2f);
@@ -281,7 +281,7 @@ internal class MainMenu
 			// Ceiling, so 2.3 shows "3". The caption replaces the number once it reaches 0. A
 			// fraction of 0.3 gives a pulse of 1.105.
 			int seconds = Math.Max(0, (int)Math.Ceiling((double)Current().ProgressRatio));
-			string countdownText = ((seconds > 0) ? seconds.ToString() : StringTable.BJP());
+			string countdownText = ((seconds > 0) ? seconds.ToString() : StringTable.CountdownGo());
 			float fraction = Current().ProgressRatio - (float)Math.Floor((double)Current().ProgressRatio);
 			float pulse = 1f + 0.35f * fraction;
 			float countdownScale = 3.2f * pulse;
@@ -289,7 +289,7 @@ internal class MainMenu
 			Vector2 countdownPosition = new Vector2((float)width / 2f - countdownSize.X / 2f, (float)(belowColumns - 10));
 			DrawText(spriteBatch, font, countdownText, countdownPosition + new Vector2(4f, 4f), Color.Black * 0.8f, countdownScale);
 			DrawText(spriteBatch, font, countdownText, countdownPosition, Gold, countdownScale);
-			string countdownCaption = StringTable.BJp();
+			string countdownCaption = StringTable.CountdownCaption();
 			Vector2 captionSize = font.MeasureString(countdownCaption) * 0.8f;
 			DrawText(spriteBatch, font, countdownCaption, new Vector2((float)width / 2f - captionSize.X / 2f, countdownPosition.Y + countdownSize.Y + 6f), Color.White * 0.85f, 0.8f);
 			if (IsCountdownAvailable())
@@ -297,7 +297,7 @@ internal class MainMenu
 				// The y here depends on the pulsing text height, so the button shifts slightly
 				// from frame to frame.
 				countdownButtonBounds = new Rectangle(width / 2 - 110, (int)(countdownPosition.Y + countdownSize.Y + 40f), 220, 46);
-				DrawButton(spriteBatch, pixel, font, countdownButtonBounds, StringTable.BJQ(), CancelColor, time);
+				DrawButton(spriteBatch, pixel, font, countdownButtonBounds, StringTable.CancelCountdownButton(), CancelColor, time);
 			}
 			else
 			{
@@ -307,12 +307,12 @@ internal class MainMenu
 		else if (IsCountdownAvailable())
 		{
 			countdownButtonBounds = new Rectangle(width / 2 - 150, belowColumns, 300, 56);
-			DrawButton(spriteBatch, pixel, font, countdownButtonBounds, StringTable.BJq(), ConfirmColor, time);
+			DrawButton(spriteBatch, pixel, font, countdownButtonBounds, StringTable.StartCountdownButton(), ConfirmColor, time);
 			// The start button is still drawn and clickable when a side is empty. Only a warning
 			// is added.
 			if (leftIds.Count == 0 || rightIds.Count == 0)
 			{
-				string warning = StringTable.BJR();
+				string warning = StringTable.EmptySideWarning();
 				Vector2 warningSize = font.MeasureString(warning) * 0.6f;
 				DrawText(spriteBatch, font, warning, new Vector2(width / 2f - warningSize.X / 2f, countdownButtonBounds.Bottom + 8), new Color(230, 180, 90), 0.6f);
 			}
@@ -321,12 +321,12 @@ internal class MainMenu
 		{
 			countdownButtonBounds = Rectangle.Empty;
 			float waitAlpha = 0.55f + 0.35f * (float)Math.Sin(time * 2.5);
-			string waitText = StringTable.BJr();
+			string waitText = StringTable.WaitingForHost();
 			Vector2 waitSize = font.MeasureString(waitText) * 0.8f;
 			DrawText(spriteBatch, font, waitText, new Vector2(width / 2f - waitSize.X / 2f, belowColumns + 14), Color.White * waitAlpha, 0.8f);
 		}
 
-		string footer = (IsEndlessMode() ? StringTable.BJs() : StringTable.BJS());
+		string footer = (IsEndlessMode() ? StringTable.EndlessSideFooter() : StringTable.SideFooter());
 		Vector2 footerSize = font.MeasureString(footer) * 0.55f;
 		DrawText(spriteBatch, font, footer, new Vector2(width / 2f - footerSize.X / 2f, height - 34), Subtle * 0.8f, 0.55f);
 		return true;
@@ -359,7 +359,7 @@ internal class MainMenu
 		float titleScale = 1.05f;
 		Vector2 titleSize = font.MeasureString(title) * titleScale;
 		DrawText(spriteBatch, font, title, new Vector2(header.X + 16, (float)header.Center.Y - titleSize.Y / 2f), Color.White, titleScale);
-		string actionText = (selected ? StringTable.t() : StringTable.BJT());
+		string actionText = (selected ? StringTable.SideJoinedTag() : StringTable.SideJoinPrompt());
 		float actionScale = 0.62f;
 		Vector2 actionSize = font.MeasureString(actionText) * actionScale;
 		float actionAlpha = ((!selected) ? (0.6f + 0.4f * (float)Math.Sin(time * 4d)) : 1f);
@@ -384,13 +384,13 @@ internal class MainMenu
 			spriteBatch.Draw(pixel, new Rectangle(row.X + 10, row.Center.Y - 8, 16, 16), accent);
 			// Id 1 gets its own suffix. Combined with isCurrent, this picks one of four suffixes.
 			bool isFirstId = item == 1;
-			string label = $"{StringTable.Gm()}{item}" + ((isCurrent & isFirstId) ? StringTable.BJU() : (isCurrent ? StringTable.t() : (isFirstId ? StringTable.BJt() : StringTable.t())));
+			string label = $"{StringTable.GM()}{item}" + ((isCurrent & isFirstId) ? StringTable.SeatYouHostSuffix() : (isCurrent ? StringTable.SeatYouSuffix() : (isFirstId ? StringTable.SeatHostSuffix() : StringTable.t())));
 			DrawText(spriteBatch, font, label, new Vector2(row.X + 38, (float)row.Center.Y - (float)font.LineSpacing * 0.8f / 2f), isCurrent ? Color.White : (Color.White * 0.85f), 0.8f);
 			rowTop += rowHeight;
 		}
 		if (ids.Count == 0)
 		{
-			DrawText(spriteBatch, font, StringTable.t(), new Vector2(bounds.X + 20, rowTop + 4), Color.White * 0.3f, 0.7f);
+			DrawText(spriteBatch, font, StringTable.SideEmptyText(), new Vector2(bounds.X + 20, rowTop + 4), Color.White * 0.3f, 0.7f);
 		}
 		// Returns only the header, which becomes the click target for choosing this side.
 		return header;
@@ -422,7 +422,7 @@ internal class MainMenu
 		}
 		float fontScale = ((font == Current().Font) ? 2f : 1f);
 		List<int> rosterIds = GetRosterIds();
-		Vector2 headingSize = font.MeasureString(StringTable.eZ()) * (0.8f * fontScale);
+		Vector2 headingSize = font.MeasureString(StringTable.eX()) * (0.8f * fontScale);
 		int subheadingHeight = (int)((float)font.LineSpacing * 0.46f * fontScale);
 		// This height is 12 top padding, the heading, a 2 px gap, the subheading and 14 px below
 		// it.
@@ -435,9 +435,9 @@ internal class MainMenu
 		spriteBatch.Draw(pixel, seatPanelBounds, Background * 0.94f);
 		DrawBorder(spriteBatch, pixel, seatPanelBounds, new Color(90, 80, 130), 2);
 		spriteBatch.Draw(pixel, new Rectangle(seatPanelBounds.X, seatPanelBounds.Y, seatPanelBounds.Width, 3), Gold * 0.85f);
-		string heading = StringTable.eZ();
+		string heading = StringTable.eX();
 		DrawText(spriteBatch, font, heading, new Vector2((float)seatPanelBounds.Center.X - headingSize.X / 2f, seatPanelBounds.Y + 12), Gold, 0.8f * fontScale);
-		string subheading = IsEndlessMode() ? StringTable.BJV() : StringTable.BJu();
+		string subheading = IsEndlessMode() ? StringTable.EndlessSeatHint() : StringTable.SeatHint();
 		float subheadingScale = 0.46f * fontScale;
 		float subheadingWidth = font.MeasureString(subheading).X * subheadingScale;
 		// 552 is the 580 panel width minus 14 px on each side. Text measuring 690 wide is scaled
@@ -461,13 +461,13 @@ internal class MainMenu
 			spriteBatch.Draw(pixel, row, ((item == currentId) ? Color.White : Color.Black) * ((item == currentId) ? 0.06f : 0.18f));
 			spriteBatch.Draw(pixel, new Rectangle(row.X, row.Y, 6, row.Height), (ownerSlot == 0) ? LeftAccent : RightAccent);
 			string label = (item != currentId)
-				? $"{StringTable.Gm()}{item}"
-				: $"{StringTable.Gm()}{item}{StringTable.t()}";
+				? $"{StringTable.GM()}{item}"
+				: $"{StringTable.GM()}{item}{StringTable.SeatYouSuffix()}";
 			DrawText(spriteBatch, font, label, new Vector2((float)(row.X + 20), (float)row.Center.Y - (float)labelHeight / 2f), Color.White, 0.56f * fontScale);
 			Rectangle checkBox = new Rectangle(seatPanelBounds.Right - 170, row.Center.Y - 13, 26, 26);
 			spriteBatch.Draw(pixel, checkBox, isChecked ? CheckedColor : new Color(40, 37, 58));
 			DrawBorder(spriteBatch, pixel, checkBox, isChecked ? (Color.White * 0.8f) : new Color(80, 75, 100), 2);
-			DrawText(spriteBatch, font, isChecked ? StringTable.KB() : StringTable.BJv(), new Vector2(checkBox.Right + 12, row.Center.Y - statusHeight / 2f), isChecked ? CheckedColor : new Color(160, 155, 182), 0.5f * fontScale);
+			DrawText(spriteBatch, font, isChecked ? StringTable.aYi() : StringTable.SeatNotReady(), new Vector2(checkBox.Right + 12, row.Center.Y - statusHeight / 2f), isChecked ? CheckedColor : new Color(160, 155, 182), 0.5f * fontScale);
 			rowTop += 46;
 		}
 		// With no local player (id -1), the button shows the not-ready state.
@@ -477,7 +477,7 @@ internal class MainMenu
 		Color confirmColor = (currentChecked ? new Color(120, 60, 50) : ConfirmColor);
 		spriteBatch.Draw(pixel, seatConfirmBounds, confirmHovered ? (confirmColor * 1.25f) : confirmColor);
 		DrawBorder(spriteBatch, pixel, seatConfirmBounds, confirmHovered ? (Color.White * 0.7f) : new Color(90, 80, 130), 2);
-		string confirmText = (currentChecked ? StringTable.BJw() : StringTable.BJW());
+		string confirmText = (currentChecked ? StringTable.SeatUnreadyButton() : StringTable.SeatReadyButton());
 		Vector2 confirmSize = font.MeasureString(confirmText) * (0.62f * fontScale);
 		DrawText(spriteBatch, font, confirmText, new Vector2((float)seatConfirmBounds.Center.X - confirmSize.X / 2f, (float)seatConfirmBounds.Center.Y - confirmSize.Y / 2f), Color.White, 0.62f * fontScale);
 	}

@@ -32,10 +32,6 @@ namespace Menus
         public static int RoguelikeSubLevel => ProgressionTable.StarsWithinLevel(RoguelikePoints);
         public static bool HasStatusText => StatusText.Length > 0;
         /// <summary>
-        /// The saved session token is the third value given to SetLabels.
-        /// </summary>
-        public static string SessionToken => StatusText;
-        /// <summary>
         /// Division 5 has a single title with no tier; other divisions append a tier name, with
         /// Tier clamped to 1..5 since index 0 of TierNames is unused.
         /// </summary>

@@ -199,7 +199,7 @@ namespace Menus
             session.MaxSlots--;
             hero.A(hovered);
             bursts.Add(new UnlockBurst { Position = nodePositions[hovered.Key].ToVector2(), Tint = ItemCatalog.GetClassColor(hero.B()) });
-            AudioManager.PlaySoundAt(session.EffectHost.O(), 1f, null, null, 5000f);
+            AudioManager.PlaySoundAt(session.EffectHost.Effect24(), 1f, null, null, 5000f);
             session.Messages.Add($"{StringTable.ayp()}{hovered.Name}{StringTable.ayr()}{hero.A(hovered.Key)}{StringTable.cp()}{hovered.Quantity}{StringTable.gF()}");
             session.MessageTimes.Add(0f);
         }

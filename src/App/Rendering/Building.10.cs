@@ -664,7 +664,7 @@ namespace App.Rendering
                     }
                     // This sits outside the isPreviewCheck guard, so Board.A(this) also runs for
                     // previews and neighbour triggers.
-                    GameSession.GetInstance().Board.A(this);
+                    GameSession.GetInstance().Board.SwapLink(this);
                 }
                 else if (Kind == StringTable.jk())
                 {

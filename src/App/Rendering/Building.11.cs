@@ -340,7 +340,7 @@ namespace App.Rendering
                         // Counts living Energy buildings that AutoBuilder.A pairs with this Group
                         // and that lie within ComputeDamage distance. This building itself is
                         // excluded.
-                        if (other != this && other.HasHealth() && other.HasElement(EvvaBex.ElementType.Energy) && AutoBuilder.A(other.Group, Group) && Vector2.Distance(other.Position, Position) <= (float)ComputeDamage())
+                        if (other != this && other.HasHealth() && other.HasElement(EvvaBex.ElementType.Energy) && AutoBuilder.AreAllies(other.Group, Group) && Vector2.Distance(other.Position, Position) <= (float)ComputeDamage())
                         {
                             count++;
                         }
@@ -792,7 +792,7 @@ namespace App.Rendering
                 bool isolated = true;
                 foreach (Building other in session.BuildingsByCell.Values)
                 {
-                    if (other != this && other.HasHealth() && AutoBuilder.A(other.Group, Group) && Vector2.DistanceSquared(other.Position, Position) <= rangeSquared)
+                    if (other != this && other.HasHealth() && AutoBuilder.AreAllies(other.Group, Group) && Vector2.DistanceSquared(other.Position, Position) <= rangeSquared)
                     {
                         isolated = false;
                         break;
@@ -1082,7 +1082,7 @@ namespace App.Rendering
                 GameSession.GetInstance().Messages.Add(StringTable.aJv());
                 GameSession.GetInstance().MessageTimes.Add(0f);
                 GameSession.GetInstance().A((Building)null);
-                GameSession.GetInstance().Actions?.l();
+                GameSession.GetInstance().Actions?.Dismiss();
                 MouseState state = ScaledMouse.GetScaledState();
                 Vector2 cursor = new Vector2(state.X, state.Y);
                 FloatingTextManager.Show(StringTable.aJW(), StringTable.aJw(), cursor, Color.Gold, false, false, null, false, true, 1f, false, 0f);

@@ -118,7 +118,7 @@ namespace App.Rendering
             if (this.Kind == StringTable.fc())
                 return 100;
             int capacity = this.BasePower + 6;
-            if (!AutoBuilder.D(Group))
+            if (!AutoBuilder.IsAutoTeam(Group))
                 capacity -= GameSession.GetInstance().GetBoostTier();
             // There is a floor of 1. For example, BasePower 2 with boost tier 10 gives 8 - 10 =
             // -2, which becomes 1.

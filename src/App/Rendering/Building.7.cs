@@ -410,7 +410,7 @@ namespace App.Rendering
                     if (i >= list.Count) continue; // 삭제로 인한 인덱스 보호
                     var target = list[i];
                     if (target == null || !target.IsAlive()) continue;
-                    if (AutoBuilder.A(target.Team(), Group)) continue;
+                    if (AutoBuilder.AreAllies(target.Team(), Group)) continue;
                     if (Vector2.DistanceSquared(target.Position, position) > radiusSquared) continue;
 
                     // Every enemy within 500 units takes the same damage, with no falloff by

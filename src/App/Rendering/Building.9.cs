@@ -72,7 +72,7 @@ namespace App.Rendering
 			{
 				if (value.Kind == StringTable.fa() && value.Link == this)
 				{
-					GameSession.GetInstance().Board.A(value);
+					GameSession.GetInstance().Board.SwapLink(value);
 				}
 			}
 		}

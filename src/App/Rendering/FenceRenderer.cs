@@ -452,7 +452,7 @@ namespace App.Rendering
 				}
 				foreach (Building tile in region.tiles)
 				{
-					if (AutoBuilder.D(tile.Group))
+					if (AutoBuilder.IsAutoTeam(tile.Group))
 					{
 						region.isHot = true;
 						break;

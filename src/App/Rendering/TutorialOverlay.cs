@@ -229,7 +229,7 @@ namespace App.Rendering
 				title = StringTable.alO();
 				body = StringTable.alo();
 				hint = StringTable.alP();
-				if (session.Actions != null && session.Actions.h())
+				if (session.Actions != null && session.Actions.HasTarget)
 				{
 					SetStep(TutorialStep.WaitForTarget);
 				}
@@ -240,7 +240,7 @@ namespace App.Rendering
 				{
 					SetStep(TutorialStep.ShowTarget);
 				}
-				else if (session.Actions == null || !session.Actions.h())
+				else if (session.Actions == null || !session.Actions.HasTarget)
 				{
 					// Falling back uses a direct assignment instead of SetStep, so no baseline or
 					// side effect from SetStep runs on the way back.
@@ -248,7 +248,7 @@ namespace App.Rendering
 				}
 				else
 				{
-					highlight = session.Actions.c(StringTable.alQ());
+					highlight = session.Actions.GetItemBounds(StringTable.alQ());
 					if (highlight == Rectangle.Empty)
 					{
 						body = StringTable.alq();
@@ -278,14 +278,14 @@ namespace App.Rendering
 				title = StringTable.alU();
 				body = StringTable.alu();
 				hint = StringTable.alV();
-				if (session.Actions != null && session.Actions.h() && session.Actions.k().Width > 0)
+				if (session.Actions != null && session.Actions.HasTarget && session.Actions.Slot5Bounds.Width > 0)
 				{
 					SetStep(TutorialStep.LightTarget);
 				}
 				break;
 			case TutorialStep.LightTarget:
 				title = StringTable.alv();
-				if (session.Actions == null || !session.Actions.h())
+				if (session.Actions == null || !session.Actions.HasTarget)
 				{
 					// The light baseline stays as it was when this step was first entered, so
 					// returning here later compares against the old total.
@@ -294,7 +294,7 @@ namespace App.Rendering
 				}
 				body = StringTable.alW();
 				hint = StringTable.alw();
-				highlight = session.Actions.k();
+				highlight = session.Actions.Slot5Bounds;
 				// lightBaseline starts at -1 and is set only by SetStep. The step therefore
 				// advances only after it was entered through SetStep and the light total has risen
 				// above the captured value.
@@ -335,11 +335,11 @@ namespace App.Rendering
 					hint = StringTable.aMB();
 					break;
 				}
-				if (session.Actions != null && session.Actions.h() && session.Actions.L() != null && session.Actions.L().lrb == StringTable.ee())
+				if (session.Actions != null && session.Actions.HasTarget && session.Actions.Target != null && session.Actions.Target.lrb == StringTable.ee())
 				{
 					body = StringTable.aMb();
 					hint = StringTable.aMC();
-					highlight = session.Actions.c(StringTable.aMc());
+					highlight = session.Actions.GetItemBounds(StringTable.aMc());
 				}
 				else
 				{
@@ -356,11 +356,11 @@ namespace App.Rendering
 					SetStep(TutorialStep.ElementCheck);
 					break;
 				}
-				if (session.Actions != null && session.Actions.h() && session.Actions.j().Width > 0)
+				if (session.Actions != null && session.Actions.HasTarget && session.Actions.Slot3Bounds.Width > 0)
 				{
 					body = StringTable.aMe();
 					hint = StringTable.aMF();
-					highlight = session.Actions.j();
+					highlight = session.Actions.Slot3Bounds;
 				}
 				else
 				{

@@ -1191,7 +1191,7 @@ public class UnitInfoPanel
             return (StringTable.aKc(), new Color(60, 180, 110));
         }
 
-        if (AutoBuilder.D(id))
+        if (AutoBuilder.IsAutoTeam(id))
         {
             return (StringTable.aKD(), new Color(205, 75, 70));
         }

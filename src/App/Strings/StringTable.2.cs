@@ -3,7 +3,7 @@ namespace App.Strings
 	internal partial class StringTable
 	{
 		// Every index has a slot; the slots start empty, so each accessor reaches rdp.
-		private static readonly string[] CachedStrings = new string[13352];
+		private static readonly string[] CachedStrings = new string[13411];
 
 		/// <summary>
 		/// Stands in for the string data, which is not in the tree: it decodes nothing and gives the
@@ -32944,6 +32944,301 @@ namespace App.Strings
 		public static string BEF()
 		{
 			return CachedStrings[13351] ?? rdp(13351, 217824, 7);
+		}
+
+		public static string SideSelectTitle()
+		{
+			return CachedStrings[13352] ?? rdp(13352, 217831, 7);
+		}
+
+		public static string SideSelectSubtitle()
+		{
+			return CachedStrings[13353] ?? rdp(13353, 217838, 7);
+		}
+
+		public static string LeftSideName()
+		{
+			return CachedStrings[13354] ?? rdp(13354, 217845, 7);
+		}
+
+		public static string RightSideName()
+		{
+			return CachedStrings[13355] ?? rdp(13355, 217852, 7);
+		}
+
+		public static string SideVersusMark()
+		{
+			return CachedStrings[13356] ?? rdp(13356, 217859, 7);
+		}
+
+		public static string CountdownGo()
+		{
+			return CachedStrings[13357] ?? rdp(13357, 217866, 7);
+		}
+
+		public static string CountdownCaption()
+		{
+			return CachedStrings[13358] ?? rdp(13358, 217873, 7);
+		}
+
+		public static string CancelCountdownButton()
+		{
+			return CachedStrings[13359] ?? rdp(13359, 217880, 7);
+		}
+
+		public static string StartCountdownButton()
+		{
+			return CachedStrings[13360] ?? rdp(13360, 217887, 7);
+		}
+
+		public static string EmptySideWarning()
+		{
+			return CachedStrings[13361] ?? rdp(13361, 217894, 7);
+		}
+
+		public static string WaitingForHost()
+		{
+			return CachedStrings[13362] ?? rdp(13362, 217901, 7);
+		}
+
+		public static string EndlessSideFooter()
+		{
+			return CachedStrings[13363] ?? rdp(13363, 217908, 7);
+		}
+
+		public static string SideFooter()
+		{
+			return CachedStrings[13364] ?? rdp(13364, 217915, 7);
+		}
+
+		public static string SideJoinedTag()
+		{
+			return CachedStrings[13365] ?? rdp(13365, 217922, 7);
+		}
+
+		public static string SideJoinPrompt()
+		{
+			return CachedStrings[13366] ?? rdp(13366, 217929, 7);
+		}
+
+		public static string SeatYouHostSuffix()
+		{
+			return CachedStrings[13367] ?? rdp(13367, 217936, 7);
+		}
+
+		public static string SeatYouSuffix()
+		{
+			return CachedStrings[13368] ?? rdp(13368, 217943, 7);
+		}
+
+		public static string SeatHostSuffix()
+		{
+			return CachedStrings[13369] ?? rdp(13369, 217950, 7);
+		}
+
+		public static string SideEmptyText()
+		{
+			return CachedStrings[13370] ?? rdp(13370, 217957, 7);
+		}
+
+		public static string EndlessSeatHint()
+		{
+			return CachedStrings[13371] ?? rdp(13371, 217964, 7);
+		}
+
+		public static string SeatHint()
+		{
+			return CachedStrings[13372] ?? rdp(13372, 217971, 7);
+		}
+
+		public static string SeatNotReady()
+		{
+			return CachedStrings[13373] ?? rdp(13373, 217978, 7);
+		}
+
+		public static string SeatUnreadyButton()
+		{
+			return CachedStrings[13374] ?? rdp(13374, 217985, 7);
+		}
+
+		public static string SeatReadyButton()
+		{
+			return CachedStrings[13375] ?? rdp(13375, 217992, 7);
+		}
+
+		public static string GoalColumnOffense()
+		{
+			return CachedStrings[13376] ?? rdp(13376, 217999, 7);
+		}
+
+		public static string GoalColumnEconomy()
+		{
+			return CachedStrings[13377] ?? rdp(13377, 218006, 7);
+		}
+
+		public static string GoalColumnSiege()
+		{
+			return CachedStrings[13378] ?? rdp(13378, 218013, 7);
+		}
+
+		public static string GoalTitle1()
+		{
+			return CachedStrings[13379] ?? rdp(13379, 218020, 7);
+		}
+
+		public static string GoalSubtitle1()
+		{
+			return CachedStrings[13380] ?? rdp(13380, 218027, 7);
+		}
+
+		public static string GoalTitle2()
+		{
+			return CachedStrings[13381] ?? rdp(13381, 218034, 7);
+		}
+
+		public static string GoalSubtitle2()
+		{
+			return CachedStrings[13382] ?? rdp(13382, 218041, 7);
+		}
+
+		public static string GoalTitle3()
+		{
+			return CachedStrings[13383] ?? rdp(13383, 218048, 7);
+		}
+
+		public static string GoalSubtitle3()
+		{
+			return CachedStrings[13384] ?? rdp(13384, 218055, 7);
+		}
+
+		public static string GoalTitle4()
+		{
+			return CachedStrings[13385] ?? rdp(13385, 218062, 7);
+		}
+
+		public static string GoalSubtitle4()
+		{
+			return CachedStrings[13386] ?? rdp(13386, 218069, 7);
+		}
+
+		public static string GoalTitle5()
+		{
+			return CachedStrings[13387] ?? rdp(13387, 218076, 7);
+		}
+
+		public static string GoalSubtitle5()
+		{
+			return CachedStrings[13388] ?? rdp(13388, 218083, 7);
+		}
+
+		public static string GoalTitle6()
+		{
+			return CachedStrings[13389] ?? rdp(13389, 218090, 7);
+		}
+
+		public static string GoalSubtitle6()
+		{
+			return CachedStrings[13390] ?? rdp(13390, 218097, 7);
+		}
+
+		public static string GoalTitle7()
+		{
+			return CachedStrings[13391] ?? rdp(13391, 218104, 7);
+		}
+
+		public static string GoalSubtitle7()
+		{
+			return CachedStrings[13392] ?? rdp(13392, 218111, 7);
+		}
+
+		public static string GoalTitle8()
+		{
+			return CachedStrings[13393] ?? rdp(13393, 218118, 7);
+		}
+
+		public static string GoalSubtitle8()
+		{
+			return CachedStrings[13394] ?? rdp(13394, 218125, 7);
+		}
+
+		public static string GoalTitle9()
+		{
+			return CachedStrings[13395] ?? rdp(13395, 218132, 7);
+		}
+
+		public static string GoalSubtitle9()
+		{
+			return CachedStrings[13396] ?? rdp(13396, 218139, 7);
+		}
+
+		public static string GoalTitle10()
+		{
+			return CachedStrings[13397] ?? rdp(13397, 218146, 7);
+		}
+
+		public static string GoalSubtitle10()
+		{
+			return CachedStrings[13398] ?? rdp(13398, 218153, 7);
+		}
+
+		public static string GoalTitle11()
+		{
+			return CachedStrings[13399] ?? rdp(13399, 218160, 7);
+		}
+
+		public static string GoalSubtitle11()
+		{
+			return CachedStrings[13400] ?? rdp(13400, 218167, 7);
+		}
+
+		public static string GoalTitle12()
+		{
+			return CachedStrings[13401] ?? rdp(13401, 218174, 7);
+		}
+
+		public static string GoalSubtitle12()
+		{
+			return CachedStrings[13402] ?? rdp(13402, 218181, 7);
+		}
+
+		public static string GoalKills()
+		{
+			return CachedStrings[13403] ?? rdp(13403, 218188, 7);
+		}
+
+		public static string GoalRivalKills()
+		{
+			return CachedStrings[13404] ?? rdp(13404, 218195, 7);
+		}
+
+		public static string GoalGold()
+		{
+			return CachedStrings[13405] ?? rdp(13405, 218202, 7);
+		}
+
+		public static string GoalHeldBuildings()
+		{
+			return CachedStrings[13406] ?? rdp(13406, 218209, 7);
+		}
+
+		public static string GoalDamage()
+		{
+			return CachedStrings[13407] ?? rdp(13407, 218216, 7);
+		}
+
+		public static string GoalFirstGate()
+		{
+			return CachedStrings[13408] ?? rdp(13408, 218223, 7);
+		}
+
+		public static string GoalSecondGate()
+		{
+			return CachedStrings[13409] ?? rdp(13409, 218230, 7);
+		}
+
+		public static string GoalMinutes()
+		{
+			return CachedStrings[13410] ?? rdp(13410, 218237, 7);
 		}
 	}
 }
