@@ -798,7 +798,7 @@ internal class ParticleSystem
         Effect fx = game != null ? game.textures?.AdditiveGlowEffect : null;
         // Without the effect or a camera the batch is never ended or restarted, so the caller's
         // state is kept.
-        if (fx == null || game.Camera == null)
+        if (fx == null || game.Camera2 == null)
         {
             // Fallback without the effect: draw the glows in the current batch.
             foreach (Particle p in activeParticles) if (p.IsSpawned) p.Draw(spriteBatch);
@@ -814,14 +814,14 @@ internal class ParticleSystem
         {
             fx.Parameters["TexSize"]?.SetValue(new Vector2(particleTexture.Width, particleTexture.Height));
             spriteBatch.Begin(SpriteSortMode.Deferred, BlendState.Additive,
-                SamplerState.PointClamp, null, null, fx, game.Camera.GetTransformationMatrix());
+                SamplerState.PointClamp, null, null, fx, game.Camera2.Transform);
             foreach (Particle p in activeParticles) if (p.IsSpawned) p.Draw(spriteBatch);
         }
         else
         {
             // Mixed glow textures: sort by texture and set TexSize per group.
             spriteBatch.Begin(SpriteSortMode.Texture, BlendState.Additive,
-                SamplerState.PointClamp, null, null, fx, game.Camera.GetTransformationMatrix());
+                SamplerState.PointClamp, null, null, fx, game.Camera2.Transform);
             Texture2D boundTex = null;
             foreach (Particle p in activeParticles)
             {
@@ -838,7 +838,7 @@ internal class ParticleSystem
 
         // Reopen the regular alpha-blended scene batch.
         spriteBatch.Begin(SpriteSortMode.Deferred, BlendState.AlphaBlend,
-            SamplerState.PointClamp, null, null, null, game.Camera.GetTransformationMatrix());
+            SamplerState.PointClamp, null, null, null, game.Camera2.Transform);
     }
 
     /// <summary>
@@ -1084,8 +1084,8 @@ internal class ParticleSystem
         }
         ringWaves.Add(new RingWave { Center = worldCenter, MaxRadius = maxRadius,
                                       Duration = Math.Max(0.15f, duration), Color = color, Thickness = thickness });
-        // The heat burst radius is capped at 1400 and its duration is at least 0.3 s.
-        GameSession.GetInstance()?.Effects()?.BurstHeat(worldCenter, Math.Min(maxRadius, 1400f), color,
+        // The light radius is capped at 1400 and the light lasts at least 0.3 s.
+        GameSession.GetInstance()?.GetCamera()?.AddTrail(worldCenter, Math.Min(maxRadius, 1400f), color,
             Math.Max(0.3f, duration * 0.8f));
         // The ripple lasts at most 0.7 s even when the ring lasts longer.
         RippleSystem.AddShockwave(worldCenter, maxRadius, Math.Min(duration, 0.7f), 0.85f);

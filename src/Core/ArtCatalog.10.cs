@@ -18,10 +18,29 @@ public partial class ArtCatalog
     public Texture2D A() => GetTexture01();
 
     /// <summary>
-    /// The soft white radial gradient built for the light map (circleTexture). Drawn tinted and
-    /// scaled it gives a glow; GetGlow and n are the names the effects ask for it by.
+    /// Other classes ask for the first textures by their short names, given in declaration order
+    /// (A, a, B, b, ...): A is texture01, a texture02, B texture03 and so on, so n is texture28, the
+    /// soft glow the effects draw with, which GetGlow also returns.
     /// </summary>
-    public Texture2D GetGlow() => circleTexture;
+    public Texture2D GetGlow() => GetTexture282();
 
-    public Texture2D n() => circleTexture;
+    public Texture2D n() => GetTexture282();
+
+    public Texture2D a() => GetTexture022();
+
+    public Texture2D B() => GetTexture03();
+
+    public Texture2D C() => GetTexture052();
+
+    public Texture2D O() => GetTexture29();
+
+    public Texture2D P() => GetTexture31();
+
+    public Texture2D p() => GetTexture322();
+
+    public Texture2D T() => GetTexture39();
+
+    public Texture2D Z() => GetTexture51();
+
+    public Texture2D z() => GetTexture522();
 }

@@ -35,7 +35,7 @@ public partial class Caster
             FloatingTextManager.Show(StringTable.Wh() + GetLevel(), targeting.Stats.Tooltip, Position + new Vector2(0f, -150f), textColor, false, false, null, false, false, 1f, false, 0f);
             GameSession.GetInstance().ActiveDialog2?.SendBanner(targeting.Stats.Tooltip, textColor);
         }
-        SoundEffect cast = GameSession.GetInstance().EffectHost?.k();
+        SoundEffect cast = GameSession.GetInstance().EffectHost?.Effect22();
         if (cast != null) AudioManager.PlaySoundAt(cast, 0.9f, Position, GameSession.GetInstance().Camera2.A(), 5000f);
         // A null target or an empty tooltip skips every named spell. Cases that later read target,
         // such as the single-target picks, depend on this guard for a non-null start value.

@@ -39,23 +39,23 @@ namespace Core
 
         private bool IsTargetable(Enemy ca)
         {
-            return ca != null && !AutoBuilder.IsSameTeam(ca.Lane, (int)GetLevel());
+            return ca != null && !AutoBuilder.AreAllies(ca.Lane, (int)GetLevel());
         }
 
         private bool IsIdTargetable(int ca)
         {
             GameSession cb = GameSession.GetInstance();
             // Id targets exist only while an ActiveDialog is present and the session is not ready.
-            return cb.ActiveDialog != null && !cb.GetIsReady() && !AutoBuilder.IsSameTeam(ca, (int)GetLevel());
+            return cb.ActiveDialog != null && !cb.GetIsReady() && !AutoBuilder.AreAllies(ca, (int)GetLevel());
         }
 
         private bool IsOwnedProjectile(Building ca)
         {
             if (ca == null || !ca.HasHealth())
                 return false;
-            if (AutoBuilder.IsSameTeam(ca.Group, (int)GetLevel()))
+            if (AutoBuilder.AreAllies(ca.Group, (int)GetLevel()))
                 return false;
-            if (AutoBuilder.IsHostileGroup(ca.Group))
+            if (AutoBuilder.IsAutoTeam(ca.Group))
                 return true;
             // Negative group ids never pass; hostile groups pass above without needing a dialog.
             return ca.Group >= 0 && IsIdTargetable(ca.Group);
@@ -114,22 +114,22 @@ namespace Core
             {
                 // Streak keys add 2^33 to the enemy's Coins; buildings use 2^32 plus CurrentIndex,
                 // which keeps the two key ranges apart while the ids fit in an int.
-                TraitUtility.UpdateStreak(Balance, CountTrait(ItemTrait.Streak), (long)ca.Coins + 8589934592L);
+                TraitUtility.UpdateStreak(Balance, CountTrait(ItemTrait.Momentum), (long)ca.Coins + 8589934592L);
                 int ch = CountTrait(ItemTrait.FirstStrike);
-                int ci = CountTrait(ItemTrait.Precision);
-                int cj = CountTrait(ItemTrait.Ramping);
+                int ci = CountTrait(ItemTrait.Execute);
+                int cj = CountTrait(ItemTrait.Bully);
                 if (ch > 0 || ci > 0 || cj > 0)
                     cb = TraitUtility.ApplyGrowth(cb, ch, ci, cj, GetSeedBase(), ref ca.ChainedIds, ca.MaxHealth > 0 ? (double)ca.Health / (double)ca.MaxHealth : 1.0);
-                int ck = CountTrait(ItemTrait.Opportunist);
+                int ck = CountTrait(ItemTrait.CullTheWeak);
                 if (ck > 0 && ca.IsImpaired)
                     cb += (long)((double)cb * (double)(0.3f * ck));
-                int cl = CountTrait(ItemTrait.Thunder);
+                int cl = CountTrait(ItemTrait.StormCaller);
                 if (cl > 0 && TraitUtility.TickFourStack(Balance, cl))
                     TraitUtility.ChainLightning(ca, (long)((double)cb * 0.5f * (double)cl), ElementType.None);
             }
             // cc holds the HuntersMark count for the whole method and is read again by the burst
             // below, so it must not be reused.
-            cc = CountTrait(ItemTrait.HuntersMark);
+            cc = CountTrait(ItemTrait.MarkOfTheHunt);
             if (cc > 0)
             {
                 // The first hit only marks; later hits add 20% per stack unless EchoActive. Past
@@ -178,7 +178,7 @@ namespace Core
             // Cascade's count is visible through ProcCounter only while ApplyEntityEffect runs;
             // the finally resets it to 0 even if that call throws, so the count never carries over
             // to later damage.
-            TraitUtility.ProcCounter = CountTrait(ItemTrait.Cascade);
+            TraitUtility.ProcCounter = CountTrait(ItemTrait.Conductor);
             bool cg;
             try
             {
@@ -310,7 +310,7 @@ namespace Core
                     DamageInArea(ds, 200f, dt, 0f, GameSession.GetInstance().Grid, 8);
                     novaDepth--;
                 }
-                if (CountTrait(ItemTrait.Overkill) > 0 && cb > cf)
+                if (CountTrait(ItemTrait.OverkillSplash) > 0 && cb > cf)
                     TraitUtility.ChainLightning(ca, cb - cf, ElementType.None);
                 if (!ca.IsAirborne)
                     GainXp(1);
@@ -362,10 +362,10 @@ namespace Core
                 return;
             if (this.Abilities.Count > 0)
             {
-                TraitUtility.UpdateStreak(Balance, CountTrait(ItemTrait.Streak), 4294967296L + ca.CurrentIndex);
+                TraitUtility.UpdateStreak(Balance, CountTrait(ItemTrait.Momentum), 4294967296L + ca.CurrentIndex);
                 int cc = CountTrait(ItemTrait.FirstStrike);
-                int cd = CountTrait(ItemTrait.Precision);
-                int ce = CountTrait(ItemTrait.Ramping);
+                int cd = CountTrait(ItemTrait.Execute);
+                int ce = CountTrait(ItemTrait.Bully);
                 if (cc > 0 || cd > 0 || ce > 0)
                     cb = TraitUtility.ApplyGrowth(cb, cc, cd, ce, GetSeedBase(), ref ca.SeenTicks, ca.ComputeSurvivability() > 0 ? (double)ca.MaxHealth() / (double)ca.ComputeSurvivability() : 1.0);
             }
@@ -443,7 +443,7 @@ namespace Core
         {
             if (IsDead2())
                 return;
-            int cb = CountTrait(ItemTrait.Vampirism);
+            int cb = CountTrait(ItemTrait.VampiricEdge);
             // Vampirism applies only while GetElapsedTicks is at most 30% of GetSpawnTicks; it
             // returns 10% of the amount per stack, e.g. 1000 at 2 stacks gives 200.
             if (cb > 0 && GetSpawnTicks() > 0 && GetElapsedTicks() <= (long)(GetSpawnTicks() * 0.3f))

@@ -144,7 +144,7 @@ public partial class Caster
         // Cascade takes 15% of each other ability's base cooldown per stack off its remaining
         // time. An 8s cooldown with 2 stacks loses 2.4s. It uses 10 when the catalog has no entry
         // and clamps at zero. It skips this ability, ones already ready, and recasts.
-        int cascade = CountTrait(ItemTrait.Cascade);
+        int cascade = CountTrait(ItemTrait.Conductor);
         if (cascade > 0 && !isEchoCast)
         {
             string[] keys = AbilityKeys;
@@ -280,7 +280,7 @@ public partial class Caster
                 {
                     FlashPulseData data = new FlashPulseData();
                     data.Flash = flash;
-                    PlaySoundAt(GameSession.GetInstance().EffectHost?.T(), Position, 0.9f);
+                    PlaySoundAt(GameSession.GetInstance().EffectHost?.Effects08(), Position, 0.9f);
                     Vector2 direction = target - Position;
                     // A zero aim vector falls back to +X so the beam fan still has a defined
                     // direction.
@@ -1146,7 +1146,7 @@ public partial class Caster
             }
             case Category.Overcharge:
             {
-                PlaySoundAt(GameSession.GetInstance().EffectHost?.T(), Position, 0.9f);
+                PlaySoundAt(GameSession.GetInstance().EffectHost?.Effects08(), Position, 0.9f);
                 tetherTimer = upgrade.Duration;
                 tetherTickTimer = 0f;
                 // These take the maximum so a stronger or longer effect already running is kept.
@@ -1273,7 +1273,7 @@ public partial class Caster
                     float boltRange = ComputeStrike(500f);
                     Appearance.StartMoving(ToScreenOffset(Position, target), 0.25f);
                     SpawnSlash(target, 0.28f);
-                    PlaySoundAt(GameSession.GetInstance().EffectHost?.Q(), Position, 0.95f);
+                    PlaySoundAt(GameSession.GetInstance().EffectHost?.Effects02(), Position, 0.95f);
                     FireBolt(aim, volley.Damage, 3f, boltRange, 999, false, 0f);
                     CastSpellEffect(upgrade, Position, target, this, 0f, boltRange);
                     GameSession.GetInstance().Camera2?.A(3f, 0.15f);
@@ -1346,7 +1346,7 @@ public partial class Caster
             {
                 NovaPulseStrike pulse = new NovaPulseStrike();
                 pulse.Context = context;
-                PlaySoundAt(GameSession.GetInstance().EffectHost?.T(), Position, 0.9f);
+                PlaySoundAt(GameSession.GetInstance().EffectHost?.Effects08(), Position, 0.9f);
                 pulse.Center = target;
                 pulse.Radius = radius;
                 pulse.Damage = (long)(damage * upgrade.Damage);

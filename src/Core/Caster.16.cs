@@ -363,7 +363,7 @@ namespace Core {
           spriteBatch.Draw(chargeTexture, screenPos, null, Color.White * (0.1f + 0.25f * charge), 0f, chargeOrigin, chargeScale * 0.7f, SpriteEffects.None, 0f);
         }
       }
-      if (GameSession.GetInstance().ac()) {
+      if (GameSession.GetInstance().HasBossLevelFive()) {
         var auraTexture = GameSession.GetInstance().textures.n();
         if (auraTexture != null) {
           var seconds = (float)GameSession.GetInstance().GetElapsedTime().TotalSeconds;

@@ -663,7 +663,7 @@ namespace Core
                     Speed = 1650f,
                     Range = Flash.Flash.Context.Owner.ComputeStrike(450f),
                     Damage = Flash.Damage,
-                    MaxHits = 1 + Flash.Flash.Context.Owner.CountTrait(ItemTrait.Piercing),
+                    MaxHits = 1 + Flash.Flash.Context.Owner.CountTrait(ItemTrait.PiercingShots),
                     Bounces = Flash.Flash.Context.Owner.ComputeMarkPower(),
                     Scale = 1.3f
                 });

@@ -280,7 +280,7 @@ namespace Core
 			if (HasSecondWindPending)
 			{
 				HasSecondWindPending = false;
-				if (CountTrait(EvvaBex.ItemTrait.AngelsResurrection) > 0)
+				if (CountTrait(EvvaBex.ItemTrait.SecondWind) > 0)
 				{
 					HasRevived = true;
 					DivineBank += GetSpawnTicks();
@@ -309,7 +309,7 @@ namespace Core
 		{
 			// When GetSpawnTicks is 0, the ratio becomes 1.0 to avoid dividing by zero. Each drain
 			// stack adds 3% per FaithRegen count: 10 stacks with 2 counts adds 0.6.
-			return TraitUtility.ComputeBonus(Balance, CountTrait(EvvaBex.ItemTrait.ShieldRegen), CountTrait(EvvaBex.ItemTrait.ShieldRegenCap), (GetSpawnTicks() > 0) ? ((double)GetElapsedTicks() / (double)GetSpawnTicks()) : 1.0) + (((DrainStacks > 0) ? ((float)DrainStacks * 0.03f * (float)CountTrait(EvvaBex.ItemTrait.FaithRegen)) : 0f));
+			return TraitUtility.ComputeBonus(Balance, CountTrait(EvvaBex.ItemTrait.Momentum), CountTrait(EvvaBex.ItemTrait.LastStand), (GetSpawnTicks() > 0) ? ((double)GetElapsedTicks() / (double)GetSpawnTicks()) : 1.0) + (((DrainStacks > 0) ? ((float)DrainStacks * 0.03f * (float)CountTrait(EvvaBex.ItemTrait.FaithRegen)) : 0f));
 		}
 
         private double ComputeBonusFraction()
@@ -774,7 +774,7 @@ namespace Core
 				Speed = 1500f,
 				Range = range,
 				Damage = Math.Max(1L, damage),
-				MaxHits = 1 + CountTrait(EvvaBex.ItemTrait.SniperRifle),
+				MaxHits = 1 + CountTrait(EvvaBex.ItemTrait.PiercingShots),
 				Bounces = ComputeMarkPower(),
 				Scale = scale
 			});

@@ -131,7 +131,7 @@ namespace Core {
 			float tankDamageMult = tank ? 1f + 0.5f * this.GetStatMultiplier(Direction.Might) : 1f;
 			float holyDefMult = holy ? 1f + 0.2f * this.GetStatMultiplier(Direction.Valor) : 1f;
 			// ThingsThatDoubleOnceInAWhile: +40% damage and -30% health per stack
-			int dblStacks = TraitUtility.CountTrait(Abilities, ItemTrait.ThingsThatDoubleOnceInAWhile);
+			int dblStacks = TraitUtility.CountTrait(Abilities, ItemTrait.GlassCannon);
 			if (dblStacks > 0) {
 				holyDefMult *= (float)(1.0 + 0.40f * dblStacks);
 				// The health multiplier never drops below 0.10, however many stacks there are.

@@ -698,7 +698,7 @@ namespace Core
         /// <summary>
         /// TandemSpellWell adds 3 slots, but only while a layout is active.
         /// </summary>
-        public int GetInventoryCapacity() => BaseInventoryCapacity() + (GameSession.GetInstance().HasActiveLayout() && CountTrait(ItemTrait.TandemSpellWell) > 0 ? 3 : 0);
+        public int GetInventoryCapacity() => BaseInventoryCapacity() + (GameSession.GetInstance().HasActiveLayout() && CountTrait(ItemTrait.KitBag) > 0 ? 3 : 0);
 
         public bool HasInventorySpace() => Abilities.Count < GetInventoryCapacity();
 

@@ -166,7 +166,7 @@ namespace Core
             // Rewind only triggers on a hit that would bring GetElapsedTicks to zero or below, and
             // only while IsDivineActive is false; TakeDamage sets it and Respawn does not clear
             // it.
-            if (taken >= GetElapsedTicks() && !IsDivineActive && CountTrait(ItemTrait.Rewind) > 0 && ShockwaveQueue.Count > 0)
+            if (taken >= GetElapsedTicks() && !IsDivineActive && CountTrait(ItemTrait.TimeLoop) > 0 && ShockwaveQueue.Count > 0)
             {
                 int snapshotIndex = -1;
                 // Searches newest to oldest for the latest snapshot whose Item1 time is at least 3
@@ -262,7 +262,7 @@ namespace Core
                 AfterglowEnd = pulsePhase + 0.35f;
             }
 
-            int retaliation = CountTrait(ItemTrait.Retaliation);
+            int retaliation = CountTrait(ItemTrait.Thornmail);
             if (retaliation > 0 && attacker != null && attacker.IsAlive())
             {
                 // Uses taken after all mitigation and the bank, scaled by BetaFactor per
@@ -290,7 +290,7 @@ namespace Core
             if (delayedDamage.Count > 128)
                 delayedDamage.RemoveRange(0, 64);
 
-            if (CountTrait(ItemTrait.Adrenaline) > 0)
+            if (CountTrait(ItemTrait.AdrenalSurge) > 0)
             {
                 EchoTimer2 = 1.5f;
                 GameSession.GetInstance().GetParticleSystem()?.SpawnGlowingSpiralParticles(Position, 8, new Color(255, 220, 120), 1f);
@@ -556,7 +556,7 @@ namespace Core
             }
 
             // BloodPact turns off regeneration completely.
-            if (GetElapsedTicks() < GetSpawnTicks() && CountTrait(ItemTrait.BloodPact) == 0)
+            if (GetElapsedTicks() < GetSpawnTicks() && CountTrait(ItemTrait.Bloodpact) == 0)
             {
                 float regen = GetStamina();
                 if (IsStatUnlocked(Direction.Regeneration))
@@ -732,7 +732,7 @@ namespace Core
                 if (ChillTimer2 > 0f)
                     speedScale *= 1.6f;
                 if (EchoTimer2 > 0f)
-                    speedScale *= 1f + Math.Min(0.6f, 0.2f * CountTrait(ItemTrait.Adrenaline));
+                    speedScale *= 1f + Math.Min(0.6f, 0.2f * CountTrait(ItemTrait.AdrenalSurge));
                 if (HasNovaFired)
                     speedScale *= 1.25f;
                 if (ReflectTimer > 0f)

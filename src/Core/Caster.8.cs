@@ -184,7 +184,7 @@ public partial class Caster
                 }
             }
         }
-        int blastCount = CountTrait(ItemTrait.BlinkBlast);
+        int blastCount = CountTrait(ItemTrait.NovaDash);
         if (blastCount > 0)
         {
             // Damage scales with the number of BlinkBlast items and is never below 1.
@@ -391,7 +391,7 @@ public partial class Caster
         float preferredDistanceSq = float.MaxValue;
         foreach (Building building in GameSession.GetInstance().BuildingsByCell.Values)
         {
-            if (building == null || !building.HasHealth() || !AutoBuilder.IsFriendlyGroup(building.Group)) { continue; }
+            if (building == null || !building.HasHealth() || !AutoBuilder.IsAutoTeam(building.Group)) { continue; }
             float distanceSq = Vector2.DistanceSquared(Position, building.Position);
             if (distanceSq < closestDistanceSq)
             {
@@ -664,7 +664,7 @@ public partial class Caster
             DivineBank = Math.Max(0L, DivineBank - drained);
         }
 
-        int maxCharges = 1 + CountTrait(ItemTrait.BlinkCharges);
+        int maxCharges = 1 + CountTrait(ItemTrait.DoubleDash);
         // Clamps down when the cap shrinks, for example after a BlinkCharges item is lost.
         if (Charges > maxCharges)
         {

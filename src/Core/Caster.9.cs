@@ -993,7 +993,7 @@ namespace Core
         // Chance to strike the same target a second time.
         private void TryChainLightning(Enemy target, long damage)
         {
-            int stacks = CountTrait(ItemTrait.DoubleStrike);
+            int stacks = CountTrait(ItemTrait.TwinStrike);
 
             if (stacks <= 0 || target == null || !target.IsAlive())
                 return;

@@ -275,7 +275,7 @@ namespace Core
         }
         private void ResetHeroState(Vector2 position, TileMap map)
         {
-            PlaySoundAt(global::Core.GameSession.GetInstance().EffectHost?.t(), position, 0.85f);
+            PlaySoundAt(global::Core.GameSession.GetInstance().EffectHost?.Effects09(), position, 0.85f);
             // Position and Anchor are both moved to the same point.
             Position = position;
             Anchor = position;

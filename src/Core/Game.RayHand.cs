@@ -308,8 +308,8 @@ namespace Core
             }
             ActionTaken = false;
             SpawnCooldown = 0f;
-            float healthScale = Difficulty?.Spacing() ?? 1f;
-            float attackScale = Difficulty?.Opacity() ?? 1f;
+            float healthScale = Difficulty?.Spacing ?? 1f;
+            float attackScale = Difficulty?.Opacity ?? 1f;
             double health = (double)baseHealth * (double)DifficultyScale * scoreBonus * healthScale * GetSpeedMultiplier();
             double attack = (double)baseAttack * (double)DifficultyScale * scoreBonus * attackScale * lateFactor;
             if (HasActiveLayout())

@@ -142,7 +142,7 @@ namespace Core
             int num = state.ScrollWheelValue - this.previousScrollValue;
             // Wheel input is ignored while CA() is true; the scroll baseline is still updated
             // below so the skipped delta is not applied later.
-            if (num != 0 && (!(GameSession.GetInstance()?.CA() ?? false)))
+            if (num != 0 && (!(GameSession.GetInstance()?.AnyPanelOpen() ?? false)))
             {
                 this.targetZoom += (num > 0 ? zoomSpeed : -zoomSpeed);
                 this.targetZoom = MathHelper.Clamp(this.targetZoom, minZoom, maxZoom);
@@ -215,7 +215,7 @@ namespace Core
                 float totalSeconds = (float) session.GetElapsedTime().TotalSeconds;
                 Vector2 vector2_2 = Vector2.Zero;
                 KeyboardState state1 = Keyboard.GetState();
-                if (session.IsActive && !session.bw() && !session.CA())
+                if (session.IsActive && !session.IsPaused() && !session.AnyPanelOpen())
                 {
                     if (state1.IsKeyDown(Keys.W))
                         --vector2_2.Y;

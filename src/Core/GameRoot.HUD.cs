@@ -278,7 +278,7 @@ public partial class GameSession
         {
             if (Difficulty != null)
             {
-                string modDesc = Difficulty.FontName();
+                string modDesc = Difficulty.FontName;
                 if (lastTitle != modDesc || titleLabel.Text is null)
                 {
                     lastTitle = modDesc;
@@ -408,7 +408,7 @@ public partial class GameSession
             spriteBatch.DrawString(Font, bossType, new Vector2(innerX, innerY), bossColor, 0f, Vector2.Zero, bossTypeScale, SpriteEffects.None, 0f);
             innerY += (int)typeSize.Y + 4;
 
-            var bossBoss = activeWave.GetStatus().GetAbility();
+            var bossBoss = activeWave.GetStatus().GetAttack();
             if (bossBoss != null)
             {
                 // Name Row with sub-bar backing
@@ -439,7 +439,7 @@ public partial class GameSession
 
                 // Example: 750 / 1000 gives a ratio of 0.75, so a 256 px bar fills 192 px. A ratio
                 // of 1 gives the purple end of the lerp and 0 gives the blue end.
-                float healthRatio = activeWave.GetStatus().GetHealth() / activeWave.GetStatus().GetMaxHealth();
+                float healthRatio = activeWave.GetStatus().GetCharge() / activeWave.GetStatus().GetMaxCharge();
                 int fillWidth = (int)(barWidth * healthRatio);
                 var bossFillRect = new Rectangle(innerX, innerY, fillWidth, barHeight);
 
@@ -450,8 +450,8 @@ public partial class GameSession
                 spriteBatch.Draw(pixelTexture, bossFillRect, fillColor);
 
                 // Health Text inside bar
-                int displayCur = (int)activeWave.GetStatus().GetHealth();
-                int displayMax = (int)activeWave.GetStatus().GetMaxHealth();
+                int displayCur = (int)activeWave.GetStatus().GetCharge();
+                int displayMax = (int)activeWave.GetStatus().GetMaxCharge();
                 if (CacheKeyH != displayCur || CacheKeyI != displayMax || barLabel.Text is null)
                 {
                     CacheKeyH = displayCur;

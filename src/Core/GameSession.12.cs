@@ -174,8 +174,8 @@ public partial class GameSession : Microsoft.Xna.Framework.Game
         IsDirty = false;
         // The character is loaded only for a positive id and only when the profile has status
         // text. With the default id 0 the load task stays null.
-        if (characterId > 0L && PlayerProfile.HasStatusText())
-            sessionTask = EvvaBex.Leaderboard.EvvabexAccountApi.LoadRoguelikeCharacterAsync(PlayerProfile.SessionToken, characterId);
+        if (characterId > 0L && PlayerProfile.HasStatusText)
+            sessionTask = EvvaBex.Leaderboard.EvvabexAccountApi.LoadRoguelikeCharacterAsync(PlayerProfile.StatusText, characterId);
         this.StartSequence(new (string, System.Action)[]
         {
             (StringTable.MenuFirstOption(), new System.Action(ResetRunLevel)),
@@ -207,7 +207,7 @@ public partial class GameSession : Microsoft.Xna.Framework.Game
     private void ShowStartMenu()
     {
         // Without a logged-in profile, the account screen is shown instead of the title menu.
-        if (!PlayerProfile.HasStatusText())
+        if (!PlayerProfile.HasStatusText)
         {
             Messages.Add(StringTable.LoginRequiredMessage());
             // Messages and MessageTimes are parallel lists and are always appended together, with
@@ -823,7 +823,7 @@ public partial class GameSession : Microsoft.Xna.Framework.Game
         isConfirmShown = false;
         // Without a logged-in profile, a message is queued and the account screen opens instead of
         // character select.
-        if (!PlayerProfile.HasStatusText())
+        if (!PlayerProfile.HasStatusText)
         {
             Messages.Add(StringTable.CharacterLoginRequiredMessage());
             MessageTimes.Add(0.0f);

@@ -387,7 +387,7 @@ namespace Core
       // Because && binds tighter than ||, the difficulty test reads as "neither Impossible nor
       // Legendary". So the box is drawn only on those two difficulties, and only with an active
       // quest, no dialog open and the session not suspended.
-      if (!this.IsNoDialog() || this.Quest == null || !this.Quest.IsActive() || this.Quest.GetDifficulty() != DifficultyLevel.Impossible && this.Quest.GetDifficulty() != DifficultyLevel.Legendary || this.IsSuspended)
+      if (!this.IsNoDialog() || this.Quest == null || !this.Quest.GetShowPreview() || this.Quest.GetSelectedDifficulty() != DifficultyLevel.Impossible && this.Quest.GetSelectedDifficulty() != DifficultyLevel.Legendary || this.IsSuspended)
         return;
       int width = 300;
       int height = 50;
@@ -476,7 +476,7 @@ namespace Core
                 string sender;
                 // A numbered name is used when the profile has no status text or a blank label. A
                 // real label has non-printable characters removed first.
-                if (!PlayerProfile.HasStatusText() || string.IsNullOrWhiteSpace(PlayerProfile.PrimaryLabel))
+                if (!PlayerProfile.HasStatusText || string.IsNullOrWhiteSpace(PlayerProfile.PrimaryLabel))
                   sender = $"{StringTable.Gk()}{this.LocalPlayer.PlayerNumber()}";
                 else
                   sender = GameSession.StripNonPrintable(PlayerProfile.PrimaryLabel);
@@ -718,7 +718,7 @@ namespace Core
         }
         else
         {
-          if (this.Encounter.TryFinish())
+          if (this.Encounter.TrySpawnHero())
             this.Messages.Add(StringTable.gi());
           else
             this.Messages.Add(StringTable.gJ());

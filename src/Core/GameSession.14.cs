@@ -408,7 +408,7 @@ public partial class GameSession : Microsoft.Xna.Framework.Game
     /// per-kind limits, reach, terrain and gold.
     /// </summary>
     public void HandleMouseClick() {
-        if (!Board.IsPlacing())
+        if (!Board.IsEnabled)
             return;
         MouseState mouse = ScaledMouse.GetScaledState();
         Vector2 world = Camera2.ScreenToWorld(new Vector2(mouse.X, mouse.Y));
@@ -418,9 +418,9 @@ public partial class GameSession : Microsoft.Xna.Framework.Game
         // The flag clears only once the button is seen released, so a press still held from
         // earlier is not taken as a placement. It sits after the bounds check, so it can only
         // clear while the pointer is over the grid.
-        if (Board.ignoreNextClick) {
+        if (Board.Loaded) {
             if (mouse.LeftButton == ButtonState.Released)
-                Board.ignoreNextClick = false;
+                Board.Loaded = false;
             return;
         }
         // Acts only on the frame the left button goes down.
@@ -429,7 +429,7 @@ public partial class GameSession : Microsoft.Xna.Framework.Game
             bool shiftHeld = keyboard.IsKeyDown(Keys.LeftShift) || keyboard.IsKeyDown(Keys.RightShift);
             // Per-kind limits run before any position check, and hitting one clears the selection,
             // which ends placement.
-            if (Board.SelectedKind() == StringTable.fH()) {
+            if (Board.Caption == StringTable.fH()) {
                 bool blocked = IsTransitionActive()
                     ? BuildingsByCell.Values.Any(DelegateCache.Instance.IsLivingCoreWithGroup)
                     : BuildingsByCell.Values.Any(IsOwnLivingCore);
@@ -441,7 +441,7 @@ public partial class GameSession : Microsoft.Xna.Framework.Game
                     return;
                 }
             }
-            if (Board.SelectedKind() == StringTable.ee() && BuildingsByCell.Values.Any(IsOwnBase)) {
+            if (Board.Caption == StringTable.ee() && BuildingsByCell.Values.Any(IsOwnBase)) {
                 Messages.Add(StringTable.Hm());
                 MessageTimes.Add(0f);
                 Board.ClearSelection(false);
@@ -451,7 +451,7 @@ public partial class GameSession : Microsoft.Xna.Framework.Game
             // The barrier cap comes from the player's threat level. A cap of 1 picks the singular
             // message.
             int barrierPieceCap = GetThreatLevel(LocalPlayer.GetPlayerIndex());
-            if (Board.SelectedKind() == StringTable.eT() && barrierPieces >= barrierPieceCap) {
+            if (Board.Caption == StringTable.eT() && barrierPieces >= barrierPieceCap) {
                 Messages.Add((barrierPieceCap == 1) ? StringTable.Hn() : StringTable.HN());
                 MessageTimes.Add(0f);
                 Board.ClearSelection(false);
@@ -459,13 +459,13 @@ public partial class GameSession : Microsoft.Xna.Framework.Game
             }
             int limitedCount = BuildingsByCell.Values.Count(IsOwnLivingSupport);
             // At most 3 of this kind may stand, and at most one of the HP kind below.
-            if (Board.SelectedKind() == StringTable.HO() && limitedCount >= 3) {
+            if (Board.Caption == StringTable.HO() && limitedCount >= 3) {
                 Messages.Add(StringTable.Ho());
                 MessageTimes.Add(0f);
                 Board.ClearSelection(false);
                 return;
             }
-            if (Board.SelectedKind() == StringTable.HP() && BuildingsByCell.Values.Any(IsOwnLivingDefense)) {
+            if (Board.Caption == StringTable.HP() && BuildingsByCell.Values.Any(IsOwnLivingDefense)) {
                 Messages.Add(StringTable.Hp());
                 MessageTimes.Add(0f);
                 Board.ClearSelection(false);
@@ -473,14 +473,14 @@ public partial class GameSession : Microsoft.Xna.Framework.Game
             }
             // Special kinds are refused outright while HasBoard() is true; otherwise at most 3 may
             // stand.
-            if (HasBoard() && IsSpecialKey(Board.SelectedKind())) {
+            if (HasBoard() && IsSpecialKey(Board.Caption)) {
                 Messages.Add(StringTable.HQ());
                 MessageTimes.Add(0f);
                 Board.ClearSelection(false);
                 return;
             }
-            if (IsSpecialKey(Board.SelectedKind()) && BuildingsByCell.Values.Count(IsOwnLivingCaptioned) >= 3) {
-                Messages.Add(StringTable.Hq() + ResolveKey(Board.SelectedKind()) + StringTable.HR());
+            if (IsSpecialKey(Board.Caption) && BuildingsByCell.Values.Count(IsOwnLivingCaptioned) >= 3) {
+                Messages.Add(StringTable.Hq() + ResolveKey(Board.Caption) + StringTable.HR());
                 MessageTimes.Add(0f);
                 Board.ClearSelection(false);
                 return;
@@ -513,7 +513,7 @@ public partial class GameSession : Microsoft.Xna.Framework.Game
                 }
                 // The HP kind cannot be placed while a board exists or enemies can spawn.
                 if (HasBoard() || CanSpawnEnemies()) {
-                    if (Board.SelectedKind() == StringTable.HP()) {
+                    if (Board.Caption == StringTable.HP()) {
                         Messages.Add(CanSpawnEnemies() ? StringTable.HU() : StringTable.Ht());
                         MessageTimes.Add(0f);
                         Board.ClearSelection(false);
@@ -524,11 +524,11 @@ public partial class GameSession : Microsoft.Xna.Framework.Game
                 Building building;
                 // For these two kinds the selected option fills the fifth constructor argument;
                 // for all others it fills the fourth.
-                if (Board.SelectedKind() == StringTable.Hu() || Board.SelectedKind() == StringTable.HV())
-                    building = new Building((int)cellPosition.X, (int)cellPosition.Y, Board.SelectedKind(), null, Board.SelectedOption());
+                if (Board.Caption == StringTable.Hu() || Board.Caption == StringTable.HV())
+                    building = new Building((int)cellPosition.X, (int)cellPosition.Y, Board.Caption, null, Board.Icon);
                 else
-                    building = new Building((int)cellPosition.X, (int)cellPosition.Y, Board.SelectedKind(), Board.SelectedOption(), null);
-                bool placingHeld = Held != null && Held.Tags == Board.SelectedKind();
+                    building = new Building((int)cellPosition.X, (int)cellPosition.Y, Board.Caption, Board.Icon, null);
+                bool placingHeld = Held != null && Held.Tags == Board.Caption;
                 // building.Level() is the gold cost. Placing the held item costs nothing.
                 if (placingHeld || LocalPlayer.Gold >= building.Level()) {
                     if (building.Kind == StringTable.eT() && previousWheel < barrierPieceCap)
@@ -601,10 +601,10 @@ public partial class GameSession : Microsoft.Xna.Framework.Game
                         Board.ClearSelection(false);
                     }
                     AudioManager.PlaySoundAt(GetInstance().EffectHost.GetPlaceSound(), 3.7f, building.Position, Camera2.Position, 5000f);
-                    ActiveDialog?.SendObjectDamage(cell, Board.SelectedKind(), LocalPlayer.GetPlayerIndex(), building.CurrentIndex, TutorialShown, ZoomFactor);
+                    ActiveDialog?.SendObjectDamage(cell, Board.Caption, LocalPlayer.GetPlayerIndex(), building.CurrentIndex, TutorialShown, ZoomFactor);
                     return;
                 }
-                Messages.Add(StringTable.ha() + Board.SelectedKind());
+                Messages.Add(StringTable.ha() + Board.Caption);
                 MessageTimes.Add(0f);
             }
         }

@@ -274,9 +274,9 @@ namespace Core
         {
             // Acts only on the frame the right button goes from released to pressed, not while it
             // is held.
-            if (Board.IsEnabled() && mouse.RightButton == ButtonState.Pressed && PreviousMouse.RightButton == ButtonState.Released)
+            if (Board.IsEnabled && mouse.RightButton == ButtonState.Pressed && PreviousMouse.RightButton == ButtonState.Released)
             {
-                Board.IsEnabled(false);
+                Board.ClearSelection(false);
                 if (Held != null)
                 {
                     Messages.Add(StringTable.HW() + Held.Name() + StringTable.hr());
@@ -288,7 +288,7 @@ namespace Core
 
         public void DrawHoverOverlay()
         {
-            if (!Board.IsEnabled())
+            if (!Board.IsEnabled)
                 return;
 
             MouseState mouseState = ScaledMouse.GetScaledState();
@@ -298,10 +298,10 @@ namespace Core
 
             // The preview building is rebuilt only when the board caption changes, not every
             // frame.
-            if (hoverBuilding == null || hoverKey != Board.Caption())
+            if (hoverBuilding == null || hoverKey != Board.Caption)
             {
-                hoverKey = Board.Caption();
-                hoverBuilding = new Building(0, 0, Board.Caption(), null, null);
+                hoverKey = Board.Caption;
+                hoverBuilding = new Building(0, 0, Board.Caption, null, null);
             }
 
             Building localPreview = hoverBuilding;
@@ -317,9 +317,9 @@ namespace Core
             else
                 spriteBatch.Draw(textures.GetTexture01(), rectangle, color);
 
-            if (Board.Icon() != null)
+            if (Board.Icon != null)
             {
-                Texture2D texture2D = Board.Icon();
+                Texture2D texture2D = Board.Icon;
                 // In isometric mode the icon is anchored at its bottom centre and pushed down 79.2
                 // so it stands on the tile.
                 Vector2 origin = (IsoGrid.IsometricEnabled ? new Vector2((int)texture2D.Width / 2f, (int)texture2D.Height) : new Vector2((int)texture2D.Width / 2f, (int)texture2D.Height / 2f));
@@ -416,10 +416,10 @@ namespace Core
                 return;
             }
 
-            if (flag && !Menu.IsOpen())
+            if (flag && !Menu.IsOpen)
                 MonsterMenuPanel.Show(Desktop, Menu);
 
-            if (Menu.IsOpen())
+            if (Menu.IsOpen)
             {
                 Menu.RefreshLabels();
                 Menu.HandleInput();

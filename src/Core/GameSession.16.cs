@@ -699,7 +699,7 @@ namespace Core
                         string abS = StringTable.iA() + level;
                         string abT = StringTable.ia() + amount;
                         FloatingTextManager.Show(abS, abT, sp.Position + new Microsoft.Xna.Framework.Vector2(0f, -220f), spBaseR, false, false, null, false, false, 2f, false, 0f);
-                        ILandscapeParticleHost spHost = GetParticleSystem();
+                        ParticleSystem spHost = GetParticleSystem();
                         spHost?.SpawnNovaPulse(sp.Position, 400f, spBaseR, 60, 460f, 30, 1.2f);
                     }
                     AudioManager.PlaySoundAt(EffectHost.CoinSound(), 1f, null, null);
@@ -782,7 +782,7 @@ namespace Core
                         Microsoft.Xna.Framework.Color gAccent = new Microsoft.Xna.Framework.Color(255, 225, 120);
                         string abT = StringTable.ig() + level;
                         FloatingTextManager.Show(abT, StringTable.iH(), sp.Position + new Microsoft.Xna.Framework.Vector2(0f, -220f), gAccent, false, false, null, false, false, 2f, false, 0f);
-                        ILandscapeParticleHost host = GetParticleSystem();
+                        ParticleSystem host = GetParticleSystem();
                         host?.SpawnGlowingUpwardParticles(sp.Position, 24, gAccent, 1.8f);
                     }
                 }
@@ -947,7 +947,7 @@ namespace Core
                 // The shop flag pauses the game only while the shop panel is actually open.
                 if (accountMenuOpen)
                 {
-                    return accountMenu?.IsOpen() ?? false;
+                    return accountMenu?.IsOpen ?? false;
                 }
                 return false;
             }
@@ -963,8 +963,8 @@ namespace Core
             }
             // For AI groups, only that group's zones are used, read at Offset. An inactive AI
             // group returns an empty list. Other groups take every zone's Origin.
-            bool isAiGroup = AutoBuilder.IsAiGroup(group);
-            if (isAiGroup && !(Encounter?.IsActive(group) ?? false))
+            bool isAiGroup = AutoBuilder.IsAutoTeam(group);
+            if (isAiGroup && !(Encounter?.HasActiveSlot(group) ?? false))
             {
                 return result;
             }
@@ -1058,7 +1058,7 @@ namespace Core
         {
             // int.MinValue marks "no team" when there is no Encounter. Callers test for it
             // explicitly.
-            return Encounter?.GetTeam(zone.Corner) ?? int.MinValue;
+            return Encounter?.GetSlotTier(zone.Corner) ?? int.MinValue;
         }
 
         private Building FindTile(Point cell, string kind, bool aiOwned)
@@ -1073,7 +1073,7 @@ namespace Core
             }
             // The building's AI ownership must match the requested side, so a player building
             // never satisfies an AI lookup.
-            if (AutoBuilder.IsAiGroup(wall.Group) != aiOwned)
+            if (AutoBuilder.IsAutoTeam(wall.Group) != aiOwned)
             {
                 return null;
             }
@@ -1131,7 +1131,7 @@ namespace Core
             foreach (LayoutMetrics zone in Grid.Zones())
             {
                 int teamNumber = GetCellIndex(zone);
-                if (teamNumber != int.MinValue && Encounter.IsActive(teamNumber))
+                if (teamNumber != int.MinValue && Encounter.HasActiveSlot(teamNumber))
                 {
                     anyClaimed = true;
                     if (FindTile(zone.Offset, StringTable.fC(), true) != null)
@@ -1165,7 +1165,7 @@ namespace Core
                 RevealTile(zone.Origin, StringTable.fC(), actorId, level);
                 RevealTile(zone.Anchor, StringTable.fb(), actorId, level);
                 int teamNumber = GetCellIndex(zone);
-                if (teamNumber != int.MinValue && Encounter.IsActive(teamNumber))
+                if (teamNumber != int.MinValue && Encounter.HasActiveSlot(teamNumber))
                 {
                     RevealTile(zone.Offset, StringTable.fC(), teamNumber, level);
                     RevealTile(zone.Pivot, StringTable.fb(), teamNumber, level);

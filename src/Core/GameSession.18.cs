@@ -247,7 +247,7 @@ public partial class GameSession : Game
             IItem bestItem = null;
             foreach (IItem item in LocalPlayer.g())
             {
-                if (item != null && (bestItem == null || (int)item.Rarity() > (int)bestItem.Rarity()))
+                if (item != null && (bestItem == null || (int)item.Rarity > (int)bestItem.Rarity))
                 {
                     bestItem = item;
                 }
@@ -261,7 +261,7 @@ public partial class GameSession : Game
                 GetParticleSystem()?.SpawnImplosion(fs.Position, 400f, 40, faColor);
                 GetParticleSystem()?.SpawnDivinePillar(fs.Position, 40, Color.White, faColor, 600f, 60f);
                 FloatingTextManager.Show(StringTable.iX(), StringTable.ix(), fs.Position + new Vector2(0f, -200f), faColor, false, false, null, false, false, 2f, false, 0f);
-                Messages.Add(StringTable.iY() + bestItem.Name() + StringTable.iy());
+                Messages.Add(StringTable.iY() + bestItem.Name + StringTable.iy());
                 MessageTimes.Add(0f);
             }
         }

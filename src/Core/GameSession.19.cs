@@ -76,14 +76,14 @@ public partial class GameSession : Game
             }
             else
             {
-                var spell = ItemFactory.SpellPool.FirstOrDefault(filter.MatchesAbilityAlt);
+                var spell = ItemFactory.FallbackPool.FirstOrDefault(filter.MatchesAbilityAlt);
                 if (spell.Item1 != null)
                 {
                     ability = spell.Item1.Invoke();
                 }
                 else
                 {
-                    var other = ItemFactory.AbilityPool.FirstOrDefault(filter.MatchesAbility);
+                    var other = ItemFactory.TreasurePool.FirstOrDefault(filter.MatchesAbility);
                     if (other.Item1 != null)
                     {
                         ability = other.Item1.Invoke();

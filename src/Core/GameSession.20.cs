@@ -353,7 +353,7 @@ public partial class GameSession : Game
 
         // Restricted groups need CanAct(). While blocked, the hit is refused and the message
         // repeats at most every 4 s.
-        if (AutoBuilder.IsRestrictedGroup(building.Group) && !CanAct())
+        if (AutoBuilder.IsAutoTeam(building.Group) && !CanAct())
         {
             if (warningCooldown <= 0f)
             {
@@ -365,12 +365,12 @@ public partial class GameSession : Game
             return false;
         }
 
-        if (AutoBuilder.IsRestrictedGroup(building.Group))
+        if (AutoBuilder.IsAutoTeam(building.Group))
         {
             ResetMenuAlpha();
         }
 
-        if (AutoBuilder.IsRestrictedGroup(building.Group) && player != null && !player.IsDead2())
+        if (AutoBuilder.IsAutoTeam(building.Group) && player != null && !player.IsDead2())
         {
             // Position is the tile's corner, so half a tile is added to reach the centre. 300 is
             // used when there is no grid.
@@ -482,7 +482,7 @@ public partial class GameSession : Game
         {
             SetPendingEntity(null);
             Actions?.Dismiss();
-            Board!.IsEnabled(false);
+            Board!.ClearSelection(false);
             Camera2.MoveTo(player.Position);
         }
         else

@@ -28,9 +28,9 @@ namespace Core
                 return;
             }
             // Stacked panels are modal: don't let hotbar tooltips crowd them.
-            if (AnimationQueue.IsOpen() || ClickHandler.IsOpen || Collision.IsOpen() || Economy.IsOpen() || Hud3.IsOpen
+            if (AnimationQueue.IsOpen || ClickHandler.IsOpen || Collision.IsOpen || Economy.IsOpen() || Hud3.IsOpen
                 || (helmet?.IsOpen ?? false) || (AnimationPlayer?.IsOpen ?? false) || (BannerOverlay?.IsOpen() ?? false) || (MusicPlayer?.IsOpen ?? false) || (EventBanner?.IsOpen ?? false) || (CommandBar?.IsOpen ?? false) || (HintPanel?.IsOpen ?? false) || (Sound?.IsOpen() ?? false) || (ScoreBoard?.IsOpen() ?? false) || (OverlayMenu?.IsOpen ?? false)
-                || (quests?.IsActive() ?? false) || (ActionPanel?.IsOpen() ?? false) || (Lobby?.IsShowing() ?? false))
+                || (quests?.IsActive ?? false) || (ActionPanel?.IsOpen() ?? false) || (Lobby?.IsShowing ?? false))
             {
                 return;
             }

@@ -150,7 +150,7 @@ namespace Core
             {
                 // Without an Encounter the cap falls back to 3. Exempt kinds never reach this
                 // check.
-                int limit = Encounter?.Capacity() ?? 3;
+                int limit = Encounter?.Capacity ?? 3;
                 if (Enumerable.Count<global::App.Rendering.Building>(BuildingsByCell.Values, filter.IsOwnedNamed) >= limit) return false;
             }
             // The pixel origin is cell times tile size. With a tile size of 32, cell (3, 5) lands
@@ -319,7 +319,7 @@ namespace Core
             // Priority runs from the hit-tested body to the building in the clicked cell to enemy
             // bounds, and the first match returns.
             Seeker hit = HitTester.HitTest(worldPoint);
-            if (hit != null) { SelectionController.SetProfile(hit.Body); return; }
+            if (hit != null) { SelectionController.SetProgress(hit.Body); return; }
             // The int cast truncates toward zero. With tile size 32, x = -10 still maps to column
             // 0.
             int cellX = (int)(worldPoint.X / GetInstance().Grid.GetTileSize());
@@ -343,7 +343,7 @@ namespace Core
 
         public void ProcessPointerRelease()
         {
-            if (AnimationQueue.IsOpen() || ClickHandler.IsOpen || Collision.IsOpen() || Economy.IsOpen() || Hud3.IsOpen || (OverlayMenu?.IsOpen ?? false) || (BannerOverlay?.IsOpen() ?? false) || (CommandBar?.IsOpen ?? false) || (MusicPlayer?.IsOpen ?? false) || (HintPanel?.IsOpen ?? false) || (EventBanner?.IsOpen ?? false))
+            if (AnimationQueue.IsOpen || ClickHandler.IsOpen || Collision.IsOpen || Economy.IsOpen() || Hud3.IsOpen || (OverlayMenu?.IsOpen ?? false) || (BannerOverlay?.IsOpen() ?? false) || (CommandBar?.IsOpen ?? false) || (MusicPlayer?.IsOpen ?? false) || (HintPanel?.IsOpen ?? false) || (EventBanner?.IsOpen ?? false))
             {
                 // hoveredUnit is cleared on both paths, so a hover draws for at most one call
                 // after it is set.
@@ -446,7 +446,7 @@ namespace Core
         {
             // Ending a turn needs a live layout in Playing, loading set with the level inactive,
             // LastAlpha below zero, and none of the three panels showing.
-            return (HasActiveLayout() && Mode == Alignment.Playing && GetCurrentScreen() != null && IsLoading && !IsLevelActive && LastAlpha < 0f && !(Lobby?.IsShowing() ?? false) && !(ActionPanel?.IsOpen() ?? false) && !(Sound?.IsOpen() ?? false));
+            return (HasActiveLayout() && Mode == Alignment.Playing && GetCurrentScreen() != null && IsLoading && !IsLevelActive && LastAlpha < 0f && !(Lobby?.IsShowing ?? false) && !(ActionPanel?.IsOpen() ?? false) && !(Sound?.IsOpen() ?? false));
         }
 
         private void ScheduleDialog(long seed, bool flag)

@@ -140,10 +140,10 @@ namespace Core
         {
             // As an async void method, any exception thrown after the await cannot be caught by
             // the caller.
-            var result = await EvvabexAccountApi.ValidateSessionAsync(PlayerProfile.SessionToken);
+            var result = await EvvabexAccountApi.ValidateSessionAsync(PlayerProfile.StatusText);
             if (result.Success)
             {
-                PlayerProfile.SetLabels(result.Username, result.Email, PlayerProfile.SessionToken);
+                PlayerProfile.SetLabels(result.Username, result.Email, PlayerProfile.StatusText);
                 PlayerProfile.ApplyRankedInfo(result.Ranked);
                 PlayerProfile.ApplyAccountInfo(result);
             }
@@ -161,12 +161,12 @@ namespace Core
                 return;
             }
 
-            if (!IsNoDialog() || !PlayerProfile.HasStatusText())
+            if (!IsNoDialog() || !PlayerProfile.HasStatusText)
             {
                 return;
             }
 
-            if (Quest == null || !Quest.IsFinished())
+            if (Quest == null || !Quest.GetShowPreview())
             {
                 return;
             }
@@ -191,9 +191,9 @@ namespace Core
             saveQueued = true;
             // Read before ApplyRankedInfo replaces it, so the promotion and demotion lines can
             // show the old rank next to the new one.
-            string previousRank = PlayerProfile.RankTitle();
+            string previousRank = PlayerProfile.RankTitle;
             AccountApiResult matchResult = await EvvabexAccountApi.SubmitRankedResultAsync(
-                PlayerProfile.SessionToken,
+                PlayerProfile.StatusText,
                 isRanked,
                 HasBoost,
                 GetActiveLevel(),
@@ -207,7 +207,7 @@ namespace Core
             if (matchResult.Success && matchResult.Ranked.HasData)
             {
                 PlayerProfile.ApplyRankedInfo(matchResult.Ranked);
-                string rankName = PlayerProfile.RankTitle();
+                string rankName = PlayerProfile.RankTitle;
                 // Only zero or positive changes get an explicit plus sign. A negative change
                 // already carries its minus from ToString.
                 string sign = matchResult.Ranked.RpChange >= 0 ? StringTable.PlusSign() : StringTable.Empty();
@@ -250,7 +250,7 @@ namespace Core
                 return;
             }
 
-            if (!PlayerProfile.HasStatusText())
+            if (!PlayerProfile.HasStatusText)
             {
                 Messages.Add(StringTable.NotLoggedInMessage());
                 MessageTimes.Add(0f);
@@ -290,7 +290,7 @@ namespace Core
             try
             {
                 var accountResult = await EvvabexAccountApi.SaveRoguelikeCharacterAsync(
-                    PlayerProfile.SessionToken,
+                    PlayerProfile.StatusText,
                     sessionStartTicks,
                     saveData.Planet,
                     saveData.Ranked,
@@ -327,7 +327,7 @@ namespace Core
                 // The points and label are read before ApplyAccountInfo overwrites them, so the
                 // messages below can compare the old values with the new ones.
                 long previousPoints = PlayerProfile.RoguelikePoints;
-                string previousLabel = PlayerProfile.RoguelikeLabel();
+                string previousLabel = PlayerProfile.RoguelikeLabel;
                 PlayerProfile.ApplyAccountInfo(accountResult);
 
                 // The headline appears only for ranked runs that beat this session's best. The
@@ -350,16 +350,16 @@ namespace Core
                         totals = StringTable.PointsPrefix()
                             + PlayerProfile.RoguelikePoints.ToString(StringTable.NumberFormat())
                             + StringTable.Separator()
-                            + PlayerProfile.RoguelikeLabel()
+                            + PlayerProfile.RoguelikeLabel
                             + StringTable.Closing();
                     }
 
                     Messages.Add(string.Concat(headline, totals, StringTable.MessageEnd()));
                     MessageTimes.Add(0f);
 
-                    if (PlayerProfile.RoguelikePoints > previousPoints && PlayerProfile.RoguelikeLabel() != previousLabel)
+                    if (PlayerProfile.RoguelikePoints > previousPoints && PlayerProfile.RoguelikeLabel != previousLabel)
                     {
-                        Messages.Add(string.Concat(StringTable.PromotedPrefix(), previousLabel, StringTable.RankArrow(), PlayerProfile.RoguelikeLabel()));
+                        Messages.Add(string.Concat(StringTable.PromotedPrefix(), previousLabel, StringTable.RankArrow(), PlayerProfile.RoguelikeLabel));
                         MessageTimes.Add(0f);
                     }
                 }
@@ -382,7 +382,7 @@ namespace Core
                 return;
             }
 
-            if (!IsNoDialog() || !PlayerProfile.HasStatusText())
+            if (!IsNoDialog() || !PlayerProfile.HasStatusText)
             {
                 return;
             }
@@ -406,7 +406,7 @@ namespace Core
             // fails.
             lastSaveTime = DateTime.UtcNow;
             AccountApiResult matchResult = await EvvabexAccountApi.StartRankedMatchAsync(
-                PlayerProfile.SessionToken,
+                PlayerProfile.StatusText,
                 HasBoost,
                 GetActiveLevel(),
                 StringTable.ClientVersion());
@@ -451,11 +451,11 @@ namespace Core
 
                 // The difficulty multipliers are applied after the game-over bonuses, so they
                 // scale those bonuses too. Impossible multiplies only when the tier is above 1.
-                if (Quest != null && Quest.GetDifficulty() == DifficultyLevel.Impossible && ImpossibleTier > 1)
+                if (Quest != null && Quest.GetSelectedDifficulty() == DifficultyLevel.Impossible && ImpossibleTier > 1)
                 {
                     score *= ImpossibleTier;
                 }
-                else if (Quest != null && Quest.GetDifficulty() == DifficultyLevel.Legendary)
+                else if (Quest != null && Quest.GetSelectedDifficulty() == DifficultyLevel.Legendary)
                 {
                     score *= 5 + BoostLevel;
                 }
@@ -463,7 +463,7 @@ namespace Core
                 // The name comes from the dialog text, then Subtitle, then the logged-in label if
                 // still blank, and finally the default name. It is trimmed before use.
                 string playerName = NameInputDialog?.StatusText() ?? Subtitle;
-                if (string.IsNullOrWhiteSpace(playerName) && PlayerProfile.HasStatusText())
+                if (string.IsNullOrWhiteSpace(playerName) && PlayerProfile.HasStatusText)
                 {
                     playerName = PlayerProfile.PrimaryLabel;
                 }
@@ -476,8 +476,8 @@ namespace Core
                     playerName,
                     stage,
                     score,
-                    PlayerProfile.HasStatusText() ? StringTable.AccountIdPrefix() + PlayerProfile.PrimaryLabel : Guid.NewGuid().ToString(),
-                    PlayerProfile.HasStatusText() ? PlayerProfile.SessionToken : null);
+                    PlayerProfile.HasStatusText ? StringTable.AccountIdPrefix() + PlayerProfile.PrimaryLabel : Guid.NewGuid().ToString(),
+                    PlayerProfile.HasStatusText ? PlayerProfile.StatusText : null);
                 string cleanResponse = StripNonPrintable(response);
                 Messages.Add(StringTable.ScoreSubmittedPrefix() + cleanResponse);
                 // The marker check uses the raw response, not the stripped text. The session is

@@ -246,7 +246,7 @@ public partial class GameSession : Microsoft.Xna.Framework.Game
 
     private void ApplySelection(TowerKind option)
     {
-        Board.ApplySelection(option);
+        Board.ShowStat(option);
     }
 
     public void TogglePanel()

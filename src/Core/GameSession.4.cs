@@ -230,9 +230,9 @@ namespace Core
                     else if (Hud3.IsOpen)
                         Hud3.Close();
                     else if (ClickHandler.IsOpen)
-                        ClickHandler.Close();
+                        ClickHandler.Hide();
                     else if (Collision.IsOpen)
-                        Collision.Close();
+                        Collision.Hide();
                     else if (AnimationQueue.IsOpen)
                         AnimationQueue.Close();
                     else if (CommandBar?.IsOpen is true) { }
@@ -245,10 +245,10 @@ namespace Core
                         EventBanner.Close();
                     else if (Hud?.IsInspecting() is true)
                         Hud.CloseInspect();
-                    else if (Board.IsMapOpen())
-                        Board.CloseMap();
+                    else if (Board.IsOpen())
+                        Board.CloseWithoutSaving();
                     else if (Board.IsAutoMapOpen())
-                        Board.CloseAutoMap();
+                        Board.CancelLinkPick();
                     else if (isDialogPending && settingsChanged) { }
                     else if (isDialogPending && NameInputDialog?.IsOpen() is true) { }
                     else if (isDialogPending)
@@ -259,7 +259,7 @@ namespace Core
                         // SetPendingEntity.
                         SetPendingEntity((Building)null);
                         Actions?.Clear();
-                        Board.ClearFocus();
+                        Board.HidePreview();
                     }
                     else if (IsTyping)
                         BuildMainMenu();
@@ -511,11 +511,11 @@ namespace Core
                     // Completion is detected as a transition from incomplete to complete within
                     // this Update call. IsBossSpawned keeps the follow-up from running more than
                     // once.
-                    bool wasIncomplete = !Quest.IsComplete();
+                    bool wasIncomplete = !Quest.GetShowPreview();
                     Quest.Update(ScaledMouse.GetScaledState());
-                    if (wasIncomplete && Quest.IsComplete() && !IsBossSpawned)
+                    if (wasIncomplete && Quest.GetShowPreview() && !IsBossSpawned)
                     {
-                        ApplySelection(Quest.GetSelection());
+                        SetDifficulty(Quest.GetSelectedDifficulty());
                         IsBossSpawned = true;
                         if (HasActiveLayout())
                         {
@@ -537,12 +537,12 @@ namespace Core
                         // send a duplicate.
                         if (GetIsReady() && ActiveDialog != null && ActiveDialog.IsHost)
                         {
-                            ActiveDialog.SendDifficulty(Quest.GetSelection(), Difficulty);
+                            ActiveDialog.SendDifficulty(Quest.GetSelectedDifficulty(), Difficulty);
                         }
                     }
                     // A modal quest ends the frame here, so nothing below runs while it is shown:
                     // world clicks, entities, effects, waves and panels.
-                    if (Quest.IsModal())
+                    if (Quest.GetIsOpen())
                     {
                         previousKeyboard = keyboard;
                         PreviousMouse = ScaledMouse.GetScaledState();
@@ -554,7 +554,7 @@ namespace Core
                 // Drag and pending-move state are captured before the click handlers run. A
                 // right-click that ends a drag or a move this frame is then not also treated as a
                 // move order.
-                bool wasDragging = Board.IsDragging();
+                bool wasDragging = Board.IsEnabled;
                 bool hadPendingMove = hasPendingMove;
                 HandleMouseClick();
                 HandleRightClick(mouse);
@@ -746,7 +746,7 @@ namespace Core
                 }
                 // A right-click inside the minimap moves player only if the point maps to a world
                 // position. Otherwise the click falls through to the world move below.
-                if (rightClick && GetIsFading() && player != null && !player.IsDead2() && !AnimationQueue.IsOpen && !ClickHandler.IsOpen && !Collision.IsOpen && !wasDragging && !Board.IsDragging() && !hadPendingMove && !hasPendingMove && !Board.IsMapOpen() && Minimap != null && SettingsManager.Current.ShowMinimap && Minimap.IsInsidePanel(mouse.Position))
+                if (rightClick && GetIsFading() && player != null && !player.IsDead2() && !AnimationQueue.IsOpen && !ClickHandler.IsOpen && !Collision.IsOpen && !wasDragging && !Board.IsEnabled && !hadPendingMove && !hasPendingMove && !Board.IsOpen() && Minimap != null && SettingsManager.Current.ShowMinimap && Minimap.IsInsidePanel(mouse.Position))
                 {
                     var minimapTarget = Minimap.ToWorldPosition(mouse.Position);
                     if (minimapTarget.HasValue)
@@ -757,7 +757,7 @@ namespace Core
                 }
                 // A world move needs the click to miss the action panel, the minimap and every
                 // slot.
-                if (rightClick && LocalPlayer != null && Grid != null && !AnimationQueue.IsOpen && !ClickHandler.IsOpen && !Collision.IsOpen && !wasDragging && !Board.IsDragging() && !hadPendingMove && !hasPendingMove && !Board.IsMapOpen() && !Board.IsHovered())
+                if (rightClick && LocalPlayer != null && Grid != null && !AnimationQueue.IsOpen && !ClickHandler.IsOpen && !Collision.IsOpen && !wasDragging && !Board.IsEnabled && !hadPendingMove && !hasPendingMove && !Board.IsOpen() && !Board.IsPointerOver())
                 {
                     if (Actions == null || !Actions.IsVisible() || !Actions.Contains(mouse.Position))
                     {
@@ -812,13 +812,13 @@ namespace Core
                         {
                             handled = true;
                         }
-                        if (!handled && HasActiveLayout() && !Board.IsDragging())
+                        if (!handled && HasActiveLayout() && !Board.IsEnabled)
                         {
                             if (GetPendingEntity() != null && HandleActionPanelClick(mouse))
                             {
                                 handled = true;
                             }
-                            else if (!Board.IsHovered() && !overPanel && (Hud == null || !Hud.IsMouseOver()))
+                            else if (!Board.IsPointerOver() && !overPanel && (Hud == null || !Hud.IsMouseOver()))
                             {
                                 // Only LocalPlayer's own buildings with health are hit-tested.
                                 // Each uses a tile-sized square with Position as its top-left
@@ -880,7 +880,7 @@ namespace Core
                                 }
                             }
                         }
-                        if (!handled && !Board.IsDragging() && !Board.IsHovered() && !overPanel && (Hud == null || !Hud.IsMouseOver()))
+                        if (!handled && !Board.IsEnabled && !Board.IsPointerOver() && !overPanel && (Hud == null || !Hud.IsMouseOver()))
                         {
                             HandleTap(worldPoint);
                         }
@@ -888,32 +888,32 @@ namespace Core
                     else
                     {
                         // Clicking the selected building's own tile starts moving it.
-                        if (GetPendingEntity() != null && !GetPendingEntity().IsMoving && !hasPendingMove && !Board.IsDragging())
+                        if (GetPendingEntity() != null && !GetPendingEntity().IsMoving && !hasPendingMove && !Board.IsEnabled)
                         {
                             Microsoft.Xna.Framework.Point tile = GetPendingEntity().TilePoint();
                             Rectangle pendingBounds = new Rectangle((int)GetPendingEntity().Position.X, (int)GetPendingEntity().Position.Y, Grid.GetTileSize(), Grid.GetTileSize());
-                            if (pendingBounds.Contains(worldPoint) && !Board.IsHovered() && !overPanel && (Hud == null || !Hud.IsMouseOver()))
+                            if (pendingBounds.Contains(worldPoint) && !Board.IsPointerOver() && !overPanel && (Hud == null || !Hud.IsMouseOver()))
                             {
                                 BeginMove(GetPendingEntity(), tile);
                             }
                         }
-                        bool blocked = Board.IsDragging() || (InfoPanel != null && InfoPanel.IsOpen && InfoPanel.ContainsMouse());
+                        bool blocked = Board.IsEnabled || (InfoPanel != null && InfoPanel.IsOpen && InfoPanel.ContainsMouse());
                         if (GetPendingEntity() != null && !hasPendingMove)
                         {
-                            if (!HandleActionPanelClick(mouse) && !Board.IsHovered() && !overPanel && !blocked && (Hud?.IsMouseOver() is not true))
+                            if (!HandleActionPanelClick(mouse) && !Board.IsPointerOver() && !overPanel && !blocked && (Hud?.IsMouseOver() is not true))
                             {
                                 SelectAt(worldPoint);
                             }
                         }
                         else if (!hasPendingMove)
                         {
-                            if (!(Actions?.HandleClick(mouse, false) is true) && !Board.IsHovered() && !overPanel && !blocked && (Hud?.IsMouseOver() is not true))
+                            if (!(Actions?.HandleMouse(mouse, false) is true) && !Board.IsPointerOver() && !overPanel && !blocked && (Hud?.IsMouseOver() is not true))
                             {
                                 SelectAt(worldPoint);
                             }
                         }
                     }
-                    if (Board.IsMapOpen() && Board.GetMode() == PanelMode.Inventory)
+                    if (Board.IsOpen() && Board.GetMode() == PanelMode.Inventory)
                     {
                         for (int i = 0; i < Board.GetSlots().Count; i++)
                         {

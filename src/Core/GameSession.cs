@@ -438,7 +438,7 @@ namespace Core
             // lanes are ignored.
             foreach (Enemy enemy in this.ActiveLevel.GetActiveEnemies())
             {
-                if (enemy.IsAlive() && AutoBuilder.IsLaneBlocked(enemy.Lane))
+                if (enemy.IsAlive() && AutoBuilder.IsAutoTeam(enemy.Lane))
                     return false;
             }
             return true;

@@ -454,7 +454,7 @@ namespace Core
             bool boss = false;
             Building building = null;
             // While walking home, the hero ignores targets unless GameSession.GetInstance().CK() is true.
-            if (!returningHome || GameSession.GetInstance().CK())
+            if (!returningHome || GameSession.GetInstance().CanAct())
             {
                 (enemy, boss, building) = FindTarget(searchOrigin, map);
             }
@@ -489,7 +489,7 @@ namespace Core
             }
             else if (IsChasing)
             {
-                if (!GameSession.GetInstance().CK())
+                if (!GameSession.GetInstance().CanAct())
                 {
                     IsChasing = false;
                     ReturnHome(map);

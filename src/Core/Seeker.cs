@@ -126,7 +126,7 @@ namespace Core
             Body.lxi = this;
             this.Position = spawnPosition != null ? spawnPosition.Value : building.bO();
             if (spawnPosition != null)
-                this.laneIndex = GameSession.GetInstance().C(spawnPosition.Value);
+                this.laneIndex = GameSession.GetInstance().GetCellAt(spawnPosition.Value);
             this.homePosition = this.Position;
             // 0.739 rad per instance, wrapped to [0, 2π), staggers each seeker's bob and idle sway
             // so a group does not move in lockstep.

@@ -53,7 +53,7 @@ public class SpriteOverlay {
             if (seekers.Count > 0 || claimed.Count > 0) Clear();
             return;
         }
-        if (!session.CK()) {
+        if (!session.CanAct()) {
             if (seekers.Count > 0 || claimed.Count > 0) Clear();
             return;
         }
@@ -61,7 +61,7 @@ public class SpriteOverlay {
             if (first != null && first.aI() && !claimed.Contains(first)) {
                 Vector2? second = null;
                 if (session.HasPlayerAgents()) {
-                    List<Building> targets = session.ae(first.lqo);
+                    List<Building> targets = session.GetCellsAt(first.lqo);
                     // A building with no targets stays unclaimed and is tried again on the next
                     // update.
                     if (targets.Count == 0) continue;

@@ -499,13 +499,13 @@ namespace Core
                                         bossTint = BossController.GetTrailColor(x, y);
                                     }
                                 }
-                                else if (BossController.IsHazardMarked(x, y))
+                                else if (BossController.IsFrostMarked(x, y))
                                 {
                                     Texture2D hazardTexture = GameSession.GetInstance().textures.GetTexture64();
                                     if (hazardTexture != null)
                                     {
                                         floorTexture = hazardTexture;
-                                        bossTint = BossController.GetHazardColor(x, y);
+                                        bossTint = BossController.GetFrostColor(x, y);
                                     }
                                 }
                                 else if (BossController.IsTileMarked(x, y))

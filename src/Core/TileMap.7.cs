@@ -48,7 +48,11 @@ public partial class TileMap
     /// What the player has seen of each cell, indexed [x, y]. Tiles, Kinds, Floors and kam all
     /// read the same array.
     /// </summary>
-    public TileKind[,] Tiles => Cells;
+    public TileKind[,] Tiles
+    {
+        get => Cells;
+        set => Cells = value;
+    }
 
     public TileKind[,] Kinds => Cells;
 

@@ -202,7 +202,7 @@ namespace Effects
                 if (!monster.IsAlive()) continue;
                 // Units on the owner's side are ignored, so a projectile never collides with a
                 // friendly unit.
-                if (base.Tint != null && AutoBuilder.IsSameSide(monster.Lane, base.Tint.Lane)) continue;
+                if (base.Tint != null && AutoBuilder.AreAllies(monster.Lane, base.Tint.Lane)) continue;
 
                 if (currentBoundingBox.Intersects(monster.GetBounds()))
                 {
@@ -273,17 +273,17 @@ namespace Effects
             {
                 // A piercing hit uses a smaller, shorter burst, since it can fire many times
                 // during one flight.
-                GameSession.GetInstance().Particles().SpawnExplosionParticles(Position, 6, explosionColor, 0.4f);
+                GameSession.GetInstance().GetParticleSystem().SpawnExplosionParticles(Position, 6, explosionColor, 0.4f);
             }
             else // Standard hit
             {
-                GameSession.GetInstance().Particles().SpawnExplosionParticles(Position, 15, explosionColor, 0.8f);
+                GameSession.GetInstance().GetParticleSystem().SpawnExplosionParticles(Position, 15, explosionColor, 0.8f);
             }
 
             if (base.Target)
             {
                 // Spawn a burning zone particle effect at the current location
-                GameSession.GetInstance().Particles().SpawnAOEBurningEffect(Position, base.TurnRate, explosionColor, 0.5f);
+                GameSession.GetInstance().GetParticleSystem().SpawnAOEBurningEffect(Position, base.TurnRate, explosionColor, 0.5f);
             }
         }
 
@@ -321,7 +321,7 @@ namespace Effects
                 trailColor = (customColor.HasValue ? customColor.Value : (base.Tint != null ? ColorForBuilding(base.Tint.Theme) : Color.Orange));
                 // Particles appear 10 pixels behind the head, along the flight direction.
                 Vector2 spawnPosition = this.Position - this.Direction * 10f;
-                GameSession.GetInstance().Particles().SpawnExplosionParticles(spawnPosition, 2, trailColor * 0.7f, 0.3f);
+                GameSession.GetInstance().GetParticleSystem().SpawnExplosionParticles(spawnPosition, 2, trailColor * 0.7f, 0.3f);
             }
         }
 
@@ -400,7 +400,7 @@ namespace Effects
         private bool isValidTarget(Enemy monster)
         {
             if (!monster.IsAlive()) return false;
-            if (base.Tint != null && AutoBuilder.IsSameSide(monster.Lane, base.Tint.Lane)) return false;
+            if (base.Tint != null && AutoBuilder.AreAllies(monster.Lane, base.Tint.Lane)) return false;
             return Vector2.Distance(this.Position, monster.Position) <= this.SeekRange;
         }
 

@@ -71,11 +71,11 @@ internal static class BonusHud
         {
             return false;
         }
-        if (session.CR())
+        if (session.IsPausedState())
         {
             return false;
         }
-        if (session.Cq())
+        if (session.IsDialogOpen())
         {
             return false;
         }

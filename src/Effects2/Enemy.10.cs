@@ -141,7 +141,7 @@ public partial class Enemy
 			Health = 0L;
 			// Overkill excess is the damage beyond the health that remained: health 30 and damage
 			// 100 chain 70. It chains with the element argument, not hitElement.
-			if ((source?.CountItemTrait(ItemTrait.Overkill) ?? 0) + (attacker?.CountTrait(ItemTrait.Overkill) ?? 0) > 0 && finalDamage > healthBefore)
+			if ((source?.CountItemTrait(ItemTrait.OverkillSplash) ?? 0) + (attacker?.CountTrait(ItemTrait.OverkillSplash) ?? 0) > 0 && finalDamage > healthBefore)
 			{
 				TraitUtility.ChainLightning(this, finalDamage - healthBefore, element);
 			}
@@ -168,7 +168,7 @@ public partial class Enemy
 		{
 			// One proc per HexSurge trait on either side. With neither side given,
 			// TraitUtility.ProcCounter supplies the count. Three procs spread 15%.
-			int procCount = (source?.CountItemTrait(ItemTrait.HexSurge) ?? 0) + (attacker?.CountTrait(ItemTrait.HexSurge) ?? 0);
+			int procCount = (source?.CountItemTrait(ItemTrait.Conductor) ?? 0) + (attacker?.CountTrait(ItemTrait.Conductor) ?? 0);
 			if (source == null && attacker == null)
 			{
 				procCount += TraitUtility.ProcCounter;

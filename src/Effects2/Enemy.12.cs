@@ -172,4 +172,10 @@ public partial class Enemy
 	internal float Elevation;
 
 	internal float kow { get => Elevation; set => Elevation = value; }
+
+	internal void ApplyStats(long health, int speed, long damage, long lastHitTick) => SetBaseStats(health, speed, damage, lastHitTick);
+
+	internal void SetLoreKey(LoreKey status) => SetElementStatus(status);
+
+	internal void Transform(int tier, SpecialType specialType, ElementType primary, ElementType secondary) => Initialize(tier, specialType, primary, secondary);
 }

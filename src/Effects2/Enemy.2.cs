@@ -344,7 +344,7 @@ namespace Effects2
             // The third-strike check runs before the crit roll and forces a crit. Short-circuiting
             // means the shared random is only drawn when there is no third strike and Weight is
             // above zero, so Weight acts as the crit probability.
-            var thirdStrike = runeData != null && TraitUtility.TickThreeStack(rune, CountTrait(ItemTrait.ThirdStrike));
+            var thirdStrike = runeData != null && TraitUtility.TickThreeStack(rune, CountTrait(ItemTrait.RhythmCrit));
             isCrit = thirdStrike || (Weight > 0 && GameSession.GetInstance().random.NextDouble() < Weight);
             var result = isCrit ? (long)(damage * critMultiplier) : damage;
             if (runeData != null)
@@ -357,7 +357,7 @@ namespace Effects2
 
                 // This multiplier applies after the crit, so both stack. For example, 100 damage
                 // that crits becomes 175 and is then scaled again.
-                result = (long)(result * TraitUtility.TickFiveMultiplier(rune, CountTrait(ItemTrait.FifthStrike)));
+                result = (long)(result * TraitUtility.TickFiveMultiplier(rune, CountTrait(ItemTrait.HeavyBlow)));
 
                 if (thirdStrike && result > 0 && IsAlive())
                 {

@@ -218,7 +218,7 @@ namespace Effects2
                         nearestDistance = distance;
                         nearest = candidate;
                     }
-                    if (preferPriority && distance < priorityDistance && candidate.Vitality != null && AutoBuilder.IsPriorityGroup(candidate.Vitality.Group) && candidate.Vitality.Kind == StringTable.fH())
+                    if (preferPriority && distance < priorityDistance && candidate.Vitality != null && AutoBuilder.IsAutoTeam(candidate.Vitality.Group) && candidate.Vitality.Kind == StringTable.fH())
                     {
                         priorityDistance = distance;
                         priority = candidate;

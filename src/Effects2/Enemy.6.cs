@@ -569,7 +569,7 @@ public partial class Enemy
                 if (seeker == null) continue;
                 if (!seeker.IsAlive) continue;
                 // Seekers for which AutoBuilder.TryCraftItem returns true are skipped.
-                if (AutoBuilder.TryCraftItem(seeker.Team, Lane)) continue;
+                if (AutoBuilder.AreAllies(seeker.Team, Lane)) continue;
                 var distance = Vector2.DistanceSquared(Position, seeker.Position);
                 if (distance < nearestDistance) { nearestDistance = distance; nearestSeeker = seeker; }
             }

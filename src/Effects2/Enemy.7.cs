@@ -810,7 +810,7 @@ public partial class Enemy
 		}
 		if (Lane < 0)
 		{
-			return global::Menus.AutoBuilder.IsLaneActive(Lane);
+			return global::Menus.AutoBuilder.IsAutoTeam(Lane);
 		}
 		return true;
 	}
@@ -836,7 +836,7 @@ public partial class Enemy
 		BindEffect(effect);
 		TimeParam?.SetValue((float)global::Core.GameSession.GetInstance().GetElapsedTime().TotalSeconds);
 		float intensity = 0.85f;
-		Color tint = ((Lane < 0) ? (global::Menus.AutoBuilder.IsLaneActive(Lane) ? AlertTint : AuraColor) : global::Core.GlowRenderer.GetStateColor(this));
+		Color tint = ((Lane < 0) ? (global::Menus.AutoBuilder.IsAutoTeam(Lane) ? AlertTint : AuraColor) : global::Core.GlowRenderer.GetStateColor(this));
 		if (IsPulsing())
 		{
 			float pulse = GetPulseValue();

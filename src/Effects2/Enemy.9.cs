@@ -209,9 +209,9 @@ namespace Effects2
                 {
                     if (tower != null || attacker != null)
                     {
-                        var slowStacks = (tower?.CountItemTrait(ItemTrait.SlowTarget) ?? 0) + (attacker?.CountTrait(ItemTrait.SlowTarget) ?? 0);
-                        var defStacks = (tower?.CountItemTrait(ItemTrait.DefReduction) ?? 0) + (attacker?.CountTrait(ItemTrait.DefReduction) ?? 0);
-                        var lootStacks = (tower?.CountItemTrait(ItemTrait.BonusLoot) ?? 0) + (attacker?.CountTrait(ItemTrait.BonusLoot) ?? 0);
+                        var slowStacks = (tower?.CountItemTrait(ItemTrait.FirstStrike) ?? 0) + (attacker?.CountTrait(ItemTrait.FirstStrike) ?? 0);
+                        var defStacks = (tower?.CountItemTrait(ItemTrait.Execute) ?? 0) + (attacker?.CountTrait(ItemTrait.Execute) ?? 0);
+                        var lootStacks = (tower?.CountItemTrait(ItemTrait.Bully) ?? 0) + (attacker?.CountTrait(ItemTrait.Bully) ?? 0);
 
                         if (slowStacks > 0 || defStacks > 0 || lootStacks > 0)
                         {
@@ -223,7 +223,7 @@ namespace Effects2
                             damage = TraitUtility.ApplyGrowth(damage, slowStacks, defStacks, lootStacks, ownerKey, ref ChainedIds, healthRatio);
                         }
 
-                        var critStacks = (tower?.CountItemTrait(ItemTrait.CritAmp) ?? 0) + (attacker?.CountTrait(ItemTrait.CritAmp) ?? 0);
+                        var critStacks = (tower?.CountItemTrait(ItemTrait.CullTheWeak) ?? 0) + (attacker?.CountTrait(ItemTrait.CullTheWeak) ?? 0);
                         if (critStacks > 0)
                         {
                             if (this.IsImpaired)
@@ -234,7 +234,7 @@ namespace Effects2
                             }
                         }
 
-                        var phantomStacks = (tower?.CountItemTrait(ItemTrait.PhantomStrike) ?? 0) + (attacker?.CountTrait(ItemTrait.PhantomStrike) ?? 0);
+                        var phantomStacks = (tower?.CountItemTrait(ItemTrait.StormCaller) ?? 0) + (attacker?.CountTrait(ItemTrait.StormCaller) ?? 0);
                         if (phantomStacks > 0)
                         {
                             // The chained strike uses the damage after crit amp: 50% per stack
@@ -255,7 +255,7 @@ namespace Effects2
                     }
                 }
 
-                if (tower != null && GameSession.GetInstance().a(tower.Group))
+                if (tower != null && GameSession.GetInstance().IsBlockedId(tower.Group))
                 {
                     trackedIds ??= new HashSet<int>();
                     // The doubling applies only to the first hit from each tower CurrentIndex in

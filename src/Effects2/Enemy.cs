@@ -707,7 +707,7 @@ public partial class Enemy
 			{
 				// The ratio falls back to 1 when MaxHealth is zero, which avoids a divide by zero.
 				double healthRatio = ((MaxHealth > 0) ? ((double)this.get_Health() / (double)MaxHealth) : 1.0);
-				return TraitUtility.ComputeBonus(rune, this.CountTrait(EvvaBex.ItemTrait.PerfectMix), this.CountTrait(EvvaBex.ItemTrait.WreckOrSalvage), healthRatio);
+				return TraitUtility.ComputeBonus(rune, this.CountTrait(EvvaBex.ItemTrait.Momentum), this.CountTrait(EvvaBex.ItemTrait.LastStand), healthRatio);
 			}
 			return 0f;
 		}

@@ -76,6 +76,25 @@ namespace Effects2
 
         internal long score => baseDamage;
 
+        // The floor modifiers set these five spawn bonuses in declaration order.
+        internal void SetChainCount(int value) => ArmorBonus = value;
+
+        internal void SetExtraChains(int value) => ArmorBonus = value;
+
+        internal void SetCooldown(float value) => ShieldBonus = value;
+
+        internal void SetHoming(bool value) => ExplodeOnDeath = value;
+
+        internal void SetLifetime(long value) => ExplosionPercent = value;
+
+        internal void SetExplosive(bool value) => ForceElite = value;
+
+        internal float GetCritChance() => ShieldBonus;
+
+        internal bool RemoveCell(Point cell) => RemoveSpawnArea(cell);
+
+        internal Vector2 GetLanePosition(int lane) => SpawnPointAt(lane);
+
         internal Color GetElementColor(LoreKey key) => KeyColor(key);
 
         internal string GetElementHint(LoreKey key) => KeyLabel(key);

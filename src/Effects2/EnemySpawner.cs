@@ -355,7 +355,7 @@ namespace Effects2
                 // multiplayer object has its ntm flag set.
                 if (session.ActiveDialog == null || (session.w() && session.ActiveDialog.IsHost))
                 {
-                    if (!session.ActionTaken && !session.bS())
+                    if (!session.ActionTaken && !session.HasPendingHeal())
                     {
                         SpawnTick();
                     }
@@ -658,7 +658,7 @@ namespace Effects2
 
             if (GameSession.GetInstance().HasActiveLayout())
             {
-                if (GameSession.GetInstance().bg())
+                if (GameSession.GetInstance().IsInventoryOpen)
                 {
                     if (random.NextDouble() < 0.6)
                     {
@@ -671,7 +671,7 @@ namespace Effects2
                     }
                 }
 
-                if (GameSession.GetInstance().bi())
+                if (GameSession.GetInstance().IsSelectionLocked)
                 {
                     // Elements are drawn from the values 1 to 11. A secondary matching the primary
                     // is dropped to None.

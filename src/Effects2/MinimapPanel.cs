@@ -677,7 +677,7 @@ namespace Effects2
                     Rectangle rectangle = new Rectangle((int)(vector.X - (size / 2)), (int)(vector.Y - (size / 2)), size, size);
                     // In the expanded view, buildings for which a(building) returns true get a
                     // pulsing gold outline.
-                    if (IsExpanded && GameSession.GetInstance() != null && GameSession.GetInstance().a(building))
+                    if (IsExpanded && GameSession.GetInstance() != null && GameSession.GetInstance().IsListener(building))
                     {
                         float highlight = (float)((Math.Sin((float)GameSession.GetInstance().GetElapsedTime().TotalSeconds * 4f) * 0.5) + 0.5);
                         Rectangle highlightRect = rectangle;

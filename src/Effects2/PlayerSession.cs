@@ -246,10 +246,10 @@ namespace Effects2 {
 		}
 		public PlayerRole GetRole() {
 			if (!this.IsInMatch()) {
-				if (PlayerSession.GetGame().CS()) {
+				if (PlayerSession.GetGame().CanEndTurn()) {
 					return PlayerRole.Primary;
 				}
-				if (PlayerSession.GetGame().CR()) {
+				if (PlayerSession.GetGame().IsPausedState()) {
 					return PlayerRole.Secondary;
 				}
 				return PlayerRole.Unassigned;
@@ -377,7 +377,7 @@ namespace Effects2 {
 			Toasts.Dismiss(StringTable.aGR());
 			// The message prefix is removed for the toast body, while the log keeps the full text.
 			Toasts.Show(StringTable.aGx(), message.Replace(StringTable.jR(), StringTable.t()), kind, 8f, null);
-			PlayerSession.GetGame().Ct();
+			PlayerSession.GetGame().MarkPendingInput();
 		}
 		public void ResetSession() {
 			this.SetLocked(true);
@@ -484,7 +484,7 @@ namespace Effects2 {
 				this.SetQueued(false);
 			}
 			// A decline is cleared once the local role is Secondary.
-			if (this.declined && PlayerSession.GetGame().CR()) {
+			if (this.declined && PlayerSession.GetGame().IsPausedState()) {
 				this.declined = false;
 			}
 			// The host starts a round only when both sides are Primary, queued and public, and
@@ -859,7 +859,7 @@ namespace Effects2 {
 				return;
 			}
 			this.declined = true;
-			PlayerSession.GetGame().CT();
+			PlayerSession.GetGame().CapElapsedTime();
 			PlayerSession.Log(StringTable.agl());
 		}
 		private void StartRound() {
@@ -874,7 +874,7 @@ namespace Effects2 {
 			this.hasSequence = false;
 			this.resultText = StringTable.t();
 			this.lastSnapshotTime = this.clock;
-			game.g(this.IsHost());
+			game.AdvanceTurn(this.IsHost());
 			Vector2 spawn = game.Grid.E(!this.IsHost());
 			EvvaBex.HeroClass heroClass = System.Enum.IsDefined(typeof(EvvaBex.HeroClass), (int)this.remote.HeroClassId) ? ((EvvaBex.HeroClass)((int)this.remote.HeroClassId)) : default(EvvaBex.HeroClass);
 			this.SetHero(new HeroActor(heroClass, spawn, NoSlot) { jqk = true });
@@ -1017,7 +1017,7 @@ namespace Effects2 {
 			this.SetHero(null);
 			PlayerSession.GetGame().ActiveLevel?.K();
 			this.opponent = null;
-			PlayerSession.GetGame().H(this.lostLast);
+			PlayerSession.GetGame().HandleTurnAction(this.lostLast);
 			this.lostLast = false;
 		}
 		private void SendSnapshot(byte flags, bool reliable) {

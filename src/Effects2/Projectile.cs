@@ -200,7 +200,7 @@ internal class Projectile
                         }
                     }
 
-                    GameSession.GetInstance().Particles.SpawnAOEBurningEffect(Position, 300f, ColorForBuilding(Tint.Name), 2.5f);
+                    GameSession.GetInstance().GetParticleSystem().SpawnAOEBurningEffect(Position, 300f, ColorForBuilding(Tint.Name), 2.5f);
                     PlayImpactSound();
                     return true;
                 }
@@ -289,7 +289,7 @@ internal class Projectile
                 return false;
             }
 
-            ParticleSystem particles = GameSession.GetInstance().Particles;
+            ParticleSystem particles = GameSession.GetInstance().GetParticleSystem();
 
             if (hitEnemy != null)
             {
@@ -584,7 +584,7 @@ internal class Projectile
         }
 
         Vector2 impact = ApplyHeightOffset(targetPosition, height);
-        ParticleSystem particles = GameSession.GetInstance().Particles;
+        ParticleSystem particles = GameSession.GetInstance().GetParticleSystem();
 
         // ImpactKind values outside 1 to 5, including the default 0, spawn no impact particles.
         switch (ImpactKind)
@@ -678,7 +678,7 @@ internal class Projectile
             ? ElementSpread.ElementColor(attacker.Element())
             : attacker != null ? ColorForBuilding(attacker.Name) : Color.White;
 
-        GameSession.GetInstance().Particles.SpawnExplosionParticles(ApplyHeightOffset(position, height), 12, color, 0.6f);
+        GameSession.GetInstance().GetParticleSystem().SpawnExplosionParticles(ApplyHeightOffset(position, height), 12, color, 0.6f);
     }
 
     public void SpawnElementParticles()
@@ -708,31 +708,31 @@ internal class Projectile
             || name == StringTable.jF() || name == StringTable.je() || name == StringTable.El()
             || name == StringTable.jb() || name == StringTable.jf() || name == StringTable.jk())
         {
-            GameSession.GetInstance().Particles.SpawnExplosionParticles(drawPosition, 2, color, 0.3f);
+            GameSession.GetInstance().GetParticleSystem().SpawnExplosionParticles(drawPosition, 2, color, 0.3f);
             return;
         }
 
         if (name == StringTable.jd())
         {
-            GameSession.GetInstance().Particles.SpawnSpiralParticles(drawPosition, 3, color, 0.3f);
+            GameSession.GetInstance().GetParticleSystem().SpawnSpiralParticles(drawPosition, 3, color, 0.3f);
             return;
         }
 
         if (name == StringTable.JZ() || name == StringTable.jB())
         {
-            GameSession.GetInstance().Particles.SpawnParticles(drawPosition, 1, color, 0.9f);
+            GameSession.GetInstance().GetParticleSystem().SpawnParticles(drawPosition, 1, color, 0.9f);
             return;
         }
 
         if (name == StringTable.jh())
         {
-            GameSession.GetInstance().Particles.SpawnParticles(drawPosition, 1, Color.Orange, 0.5f);
+            GameSession.GetInstance().GetParticleSystem().SpawnParticles(drawPosition, 1, Color.Orange, 0.5f);
             return;
         }
 
         if (name == StringTable.jK())
         {
-            GameSession.GetInstance().Particles.SpawnExplosionParticles(drawPosition, 3, Color.White, 0.5f);
+            GameSession.GetInstance().GetParticleSystem().SpawnExplosionParticles(drawPosition, 3, Color.White, 0.5f);
             return;
         }
 
@@ -745,7 +745,7 @@ internal class Projectile
                 trailColor = ElementSpread.ElementColor(Tint.Element());
             }
 
-            GameSession.GetInstance().Particles.SpawnExplosionParticles(drawPosition, 2, trailColor, 0.35f);
+            GameSession.GetInstance().GetParticleSystem().SpawnExplosionParticles(drawPosition, 2, trailColor, 0.35f);
         }
     }
 
@@ -819,7 +819,7 @@ internal class Projectile
             return;
 
         Core.SoundBank sounds = GameSession.GetInstance().Sounds;
-        GameCamera camera = GameSession.GetInstance().Camera;
+        GameCamera camera = GameSession.GetInstance().Camera2;
         string name = Tint.Name;
 
         if (name == StringTable.jB())
@@ -849,7 +849,7 @@ internal class Projectile
             return;
 
         Core.SoundBank sounds = GameSession.GetInstance().Sounds;
-        GameCamera camera = GameSession.GetInstance().Camera;
+        GameCamera camera = GameSession.GetInstance().Camera2;
         string name = Tint.Name;
 
         SoundEffect effect;
@@ -930,7 +930,7 @@ internal class Projectile
         if (Piercing)
             return;
 
-        if (Tint != null && enemy != null && AutoBuilder.IsFriendly(enemy.Lane, Tint.Team))
+        if (Tint != null && enemy != null && AutoBuilder.AreAllies(enemy.Lane, Tint.Team))
             return;
 
         if (Tint != null && Tint.Name == StringTable.jk())
@@ -987,7 +987,7 @@ internal class Projectile
         if (Tint == null)
             return true;
 
-        return !AutoBuilder.IsFriendly(enemy.Lane, Tint.Team);
+        return !AutoBuilder.AreAllies(enemy.Lane, Tint.Team);
     }
 
     /// <summary>
@@ -1477,7 +1477,7 @@ internal class Projectile
 
     private void SpawnHealerBurst()
     {
-        ParticleSystem particles = GameSession.GetInstance().Particles;
+        ParticleSystem particles = GameSession.GetInstance().GetParticleSystem();
 
         if (particles == null)
             return;

@@ -82,8 +82,8 @@ internal static class ShockwaveEffect
 		}
 		foreach (ShockTarget target in targets)
 		{
-			session.Particles()?.SpawnShockwaveRing(target.Position, 420f, target.Tint, 0.7f, 12f);
-			session.Particles()?.SpawnGlowingSpiralParticles(target.Position, 14, target.Tint, 1.4f);
+			session.GetParticleSystem()?.SpawnShockwaveRing(target.Position, 420f, target.Tint, 0.7f, 12f);
+			session.GetParticleSystem()?.SpawnGlowingSpiralParticles(target.Position, 14, target.Tint, 1.4f);
 		}
 	}
 
@@ -125,21 +125,21 @@ internal static class ShockwaveEffect
 			{
 				float angle = elapsed * 2.4f + (float)item.Index * 2.1f;
 				Vector2 position = item.Position + new Vector2(MathF.Cos(angle), MathF.Sin(angle)) * tileSize * 0.45f;
-				session.Particles()?.SpawnGlowingUpwardParticles(position, 1, item.Tint, 0.9f);
+				session.GetParticleSystem()?.SpawnGlowingUpwardParticles(position, 1, item.Tint, 0.9f);
 				// True for roughly one tenth of each 0.7 s cycle of elapsed time, giving
 				// occasional spiral bursts on top of the steady sparks.
 				if (elapsed * 10f % 7f < 1f)
 				{
-					session.Particles()?.SpawnGlowingSpiralParticles(item.Position, 2, Color.Lerp(item.Tint, Color.White, 0.5f), 0.8f);
+					session.GetParticleSystem()?.SpawnGlowingSpiralParticles(item.Position, 2, Color.Lerp(item.Tint, Color.White, 0.5f), 0.8f);
 				}
 			}
 			// Entry radius is 0.8 tiles, wider than the 0.55-tile drawn ring, so touching the ring
 			// is enough.
 			if (player != null && !player.IsDead && Vector2.Distance(player.Position, item.Position) <= tileSize * 0.8f)
 			{
-				session.Particles()?.SpawnImplosion(item.Position, 480f, 26, item.Tint);
-				session.Particles()?.SpawnShockwaveRing(item.Position, 620f, item.Tint, 0.8f, 14f);
-				session.Particles()?.SpawnGlowingSpiralParticles(item.Position, 20, Color.White, 1.6f);
+				session.GetParticleSystem()?.SpawnImplosion(item.Position, 480f, 26, item.Tint);
+				session.GetParticleSystem()?.SpawnShockwaveRing(item.Position, 620f, item.Tint, 0.8f, 14f);
+				session.GetParticleSystem()?.SpawnGlowingSpiralParticles(item.Position, 20, Color.White, 1.6f);
 				AudioManager.PlaySoundAt(session.Sounds.GetShrineSound(), 0.9f, null, null, 5000f);
 				// Copied out before Clear() so the chosen shrine's data survives; the loop breaks
 				// at once because the list it iterates has just been emptied, and only the first

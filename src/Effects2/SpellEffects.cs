@@ -260,7 +260,7 @@ internal static class SpellEffects
 
                             if (pulses.Count == pulseCount)
                             {
-                                Caster.A(session.EffectHost?.U(), enemy.Position, 0.6f);
+                                Caster.A(session.EffectHost?.Effects10(), enemy.Position, 0.6f);
                             }
 
                             // Each enemy waits a random 9 to 14 seconds before its next cast.
@@ -744,7 +744,7 @@ internal static class SpellEffects
 
     private static void DetonatePulse(Pulse pulse, GameSession session, Caster player)
     {
-        Caster.A(session.EffectHost?.U(), pulse.Center, 0.75f);
+        Caster.A(session.EffectHost?.Effects10(), pulse.Center, 0.75f);
 
         ParticleSystem particles = session.GetParticleSystem();
 

@@ -339,7 +339,7 @@ namespace Hud
             var keyboard = Microsoft.Xna.Framework.Input.Keyboard.GetState();
 
             // Direct jump to any category by its 1-9 number.
-            if (!GameSession.GetInstance().bw())
+            if (!GameSession.GetInstance().IsPaused())
             {
                 // Only the first nine categories get a shortcut, matching the nine digitLabels and
                 // keys D1..D9 / NumPad1..NumPad9. The keys are ignored while GameSession.GetInstance().bw()

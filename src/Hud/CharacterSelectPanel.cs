@@ -143,7 +143,7 @@ namespace Hud
 
             loading = true;
             errorText = StringTable.t();
-            listTask = EvvabexAccountApi.ListRoguelikeCharactersAsync(Menus.PlayerProfile.SessionToken);
+            listTask = EvvabexAccountApi.ListRoguelikeCharactersAsync(Menus.PlayerProfile.StatusText);
         }
 
         /// <summary>
@@ -154,7 +154,7 @@ namespace Hud
         {
             if (deleteTask != null && !deleteTask.IsCompleted) return;
             pendingDeleteId = 0L;
-            deleteTask = EvvabexAccountApi.DeleteRoguelikeCharacterAsync(Menus.PlayerProfile.SessionToken, characterId);
+            deleteTask = EvvabexAccountApi.DeleteRoguelikeCharacterAsync(Menus.PlayerProfile.StatusText, characterId);
         }
 
         /// <summary>Harvest finished list/delete tasks on the update thread.</summary>
@@ -648,7 +648,7 @@ namespace Hud
             if (iconAtlas != null)
             {
                 Rectangle destRect = new Rectangle(num4, num3 - 4, 54, 54);
-                GameSession.A(batch, iconAtlas, Menus.PlayerProfile.RoguelikeLevel, destRect, a);
+                GameSession.DrawFrame(batch, iconAtlas, Menus.PlayerProfile.RoguelikeLevel, destRect, a);
                 num4 += 66;
             }
 
@@ -860,7 +860,7 @@ namespace Hud
             if (itemCache.TryGetValue((characterId, slot), out var value)) return value;
             try
             {
-                value = GameSession.GetInstance().A(saved);
+                value = GameSession.GetInstance().BuildItem(saved);
             }
             catch
             {

@@ -150,12 +150,12 @@ namespace Hud
 
         private bool HasTraitChoice()
         {
-            return this.inputs[0] != null && this.inputs[1] != null && this.inputs[0].Traits != EvvaBex.ItemTrait.none && this.inputs[1].Traits != EvvaBex.ItemTrait.none && this.inputs[0].Traits != this.inputs[1].Traits;
+            return this.inputs[0] != null && this.inputs[1] != null && this.inputs[0].Traits != EvvaBex.ItemTrait.None && this.inputs[1].Traits != EvvaBex.ItemTrait.None && this.inputs[0].Traits != this.inputs[1].Traits;
         }
 
         private bool HasElementChoice()
         {
-            return this.inputs[0] != null && this.inputs[1] != null && this.inputs[0].Element != EvvaBex.ElementType.none && this.inputs[1].Element != EvvaBex.ElementType.none && this.inputs[0].Element != this.inputs[1].Element;
+            return this.inputs[0] != null && this.inputs[1] != null && this.inputs[0].Element != EvvaBex.ElementType.None && this.inputs[1].Element != EvvaBex.ElementType.None && this.inputs[0].Element != this.inputs[1].Element;
         }
 
         /// <summary>
@@ -499,7 +499,7 @@ namespace Hud
                         if (leftClick)
                         {
                             this.Close();
-                            session.a(item);
+                            session.UseItem(item);
                         }
                         return;
                     }
@@ -788,7 +788,7 @@ namespace Hud
             // merge loop, because the loop passes no sources and the result's own attributes are
             // overwritten afterwards.
             List<ItemDefinition> withModel = items.FindAll((ItemDefinition p) => p.HasModel);
-            List<ItemDefinition> withTrait = items.FindAll((ItemDefinition p) => p.Traits != EvvaBex.ItemTrait.none);
+            List<ItemDefinition> withTrait = items.FindAll((ItemDefinition p) => p.Traits != EvvaBex.ItemTrait.None);
             List<ItemDefinition> withElement = items.FindAll((ItemDefinition p) => p.HasElement);
             ItemDefinition modelSource = withModel.Count > 0 ? withModel[session.random.Next(withModel.Count)] : null;
             ItemDefinition traitSource = withTrait.Count > 0 ? withTrait[session.random.Next(withTrait.Count)] : null;
@@ -1596,7 +1596,7 @@ namespace Hud
             {
                 spriteBatch.DrawString(font, StringTable.DT(), new Vector2(rect.X + 3, rect.Y + 1), Gold * alpha, 0f, Vector2.Zero, 0.6f, SpriteEffects.None, 0f);
             }
-            if (item.Traits != EvvaBex.ItemTrait.none)
+            if (item.Traits != EvvaBex.ItemTrait.None)
             {
                 LootPicker.DrawDisc(spriteBatch, pixel, new Point(rect.Right - 7, rect.Y + 7), 3, Violet * alpha, Color.White * (0.9f * alpha));
             }

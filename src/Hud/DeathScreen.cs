@@ -27,9 +27,9 @@ namespace Hud {
             Core.GameSession session = Core.GameSession.GetInstance();
             resultValue = value;
             sessionValue = session.ScoreTarget;
-            string currentMap = App.Rendering.G.B();
+            string currentMap = App.Rendering.BossController.CurrentTitle;
             locationText = currentMap != null ? App.Strings.StringTable.BCJ() + currentMap : App.Strings.StringTable.BCi();
-            showNotice = session.CD();
+            showNotice = session.IsRankedRunActive();
             profileText = Menus.PlayerProfile.HasStatusText ? App.Strings.StringTable.BbV() + Menus.PlayerProfile.RoguelikeLabel : App.Strings.StringTable.t();
             open = true;
             pulseTime = 0f;
@@ -70,7 +70,7 @@ namespace Hud {
                 // Closed before handing control back, so anything session.BX does sees the overlay
                 // as already shut.
                 open = false;
-                session.BX();
+                session.ResetGame();
             }
         }
 

@@ -135,7 +135,7 @@ namespace Hud {
             // The first element is always included even when it is none. The second is added only
             // when it is set and differs from the first, so the list never holds a duplicate.
             filter.ElementTypes = new System.Collections.Generic.List<EvvaBex.ElementType> { building.K() };
-            if (building.k() != EvvaBex.ElementType.none && building.k() != building.K()) {
+            if (building.k() != EvvaBex.ElementType.None && building.k() != building.K()) {
                 filter.ElementTypes.Add(building.k());
             }
 
@@ -167,7 +167,7 @@ namespace Hud {
             }
             int index = Microsoft.Xna.Framework.MathHelper.Clamp(selectedTab, 0, tabs.Count - 1);
             EvvaBex.ElementType element = tabs[index].ElementKind;
-            return element == EvvaBex.ElementType.none ? accentColor : global::Core.ElementSpread.ElementColor(element);
+            return element == EvvaBex.ElementType.None ? accentColor : global::Core.ElementSpread.ElementColor(element);
         }
 
         public void Close() {
@@ -267,7 +267,7 @@ namespace Hud {
             if (!string.IsNullOrEmpty(skill.UnlockKey)) {
                 // Only skills with an UnlockKey are reported to the session. Effect runs for every
                 // purchase regardless.
-                global::Core.GameSession.GetInstance().A(skill.UnlockKey, skill.Tier, hero.Level, skill.Element, skill.IsHidden, false);
+                global::Core.GameSession.GetInstance().ApplyStatChange(skill.UnlockKey, skill.Tier, hero.Level, skill.Element, skill.IsHidden, false);
             }
         }
 
@@ -510,7 +510,7 @@ namespace Hud {
                 bool selected = i == selectedTab;
                 Microsoft.Xna.Framework.Rectangle rect = tabHitRects[i];
                 EvvaBex.ElementType element = tabs[i].ElementKind;
-                Microsoft.Xna.Framework.Color elementColor = element != EvvaBex.ElementType.none ? global::Core.ElementSpread.ElementColor(element) : accentColor;
+                Microsoft.Xna.Framework.Color elementColor = element != EvvaBex.ElementType.None ? global::Core.ElementSpread.ElementColor(element) : accentColor;
                 Microsoft.Xna.Framework.Color tabFill = Microsoft.Xna.Framework.Color.Lerp(selected ? selectedTabColor : tabColor * 0.8f, elementColor, selected ? 0.38f : 0.12f);
                 Microsoft.Xna.Framework.Color tabBorder = selected ? Microsoft.Xna.Framework.Color.Lerp(highlightColor, elementColor, 0.4f) : elementColor * 0.35f;
                 spriteBatch.Draw(Pixel, rect, tabFill * fadeAlpha);
@@ -556,7 +556,7 @@ namespace Hud {
                     ? App.Strings.StringTable.BfL()
                     : tab.IsOptional
                         ? App.Strings.StringTable.Bfk()
-                        : tab.ElementKind != EvvaBex.ElementType.none
+                        : tab.ElementKind != EvvaBex.ElementType.None
                             ? $"{tab.ElementKind}{App.Strings.StringTable.Bfj()}"
                             : App.Strings.StringTable.BfK();
                 subtitleTab = tab;
@@ -746,7 +746,7 @@ namespace Hud {
         }
 
         private void DrawCard(Microsoft.Xna.Framework.Graphics.SpriteBatch spriteBatch, Microsoft.Xna.Framework.Rectangle rect, global::App.Rendering.Skill skill, bool hovered, EvvaBex.ElementType element, int index) {
-            bool hasElement = element != EvvaBex.ElementType.none;
+            bool hasElement = element != EvvaBex.ElementType.None;
             Microsoft.Xna.Framework.Color elementColor = hasElement ? global::Core.ElementSpread.ElementColor(element) : accentColor;
             Microsoft.Xna.Framework.Color dark = Microsoft.Xna.Framework.Color.Lerp(Microsoft.Xna.Framework.Color.Black, elementColor, 0.18f);
             Microsoft.Xna.Framework.Color fill = skill.IsMaxLevel ? Microsoft.Xna.Framework.Color.Lerp(dark, elementColor, 0.3f) : skill.IsUnlocked ? Microsoft.Xna.Framework.Color.Lerp(dark, elementColor, 0.1f) : Microsoft.Xna.Framework.Color.Lerp(panelColor, elementColor, 0.1f);
@@ -835,7 +835,7 @@ namespace Hud {
 
         private void DrawTooltip(Microsoft.Xna.Framework.Graphics.SpriteBatch spriteBatch, global::App.Rendering.Skill skill, Microsoft.Xna.Framework.Rectangle anchor) {
             EvvaBex.ElementType element = tabs[selectedTab].ElementKind;
-            Microsoft.Xna.Framework.Color elementColor = element != EvvaBex.ElementType.none ? global::Core.ElementSpread.ElementColor(element) : accentColor;
+            Microsoft.Xna.Framework.Color elementColor = element != EvvaBex.ElementType.None ? global::Core.ElementSpread.ElementColor(element) : accentColor;
             string title = skill.Title;
             float titleScale = 1.05f;
             float textScale = 0.9f;
@@ -943,7 +943,7 @@ namespace Hud {
             Microsoft.Xna.Framework.Rectangle panel = GetPanelBounds();
             // The element is read with a clamp so an empty or shrunk list falls back to none,
             // which spawns nothing.
-            EvvaBex.ElementType element = tabs != null && tabs.Count > 0 ? tabs[Microsoft.Xna.Framework.MathHelper.Clamp(selectedTab, 0, tabs.Count - 1)].ElementKind : EvvaBex.ElementType.none;
+            EvvaBex.ElementType element = tabs != null && tabs.Count > 0 ? tabs[Microsoft.Xna.Framework.MathHelper.Clamp(selectedTab, 0, tabs.Count - 1)].ElementKind : EvvaBex.ElementType.None;
 
             // Advance / cull existing particles
             for (int i = particles.Count - 1; i >= 0; i--) {

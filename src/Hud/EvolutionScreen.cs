@@ -256,7 +256,7 @@ internal class EvolutionScreen
         // building untouched, as does a missing building.
         if (Selected.MaxStacks > 0)
         {
-            Building? building = session.g(StringTable.eT());
+            Building? building = session.FindTowerByType(StringTable.eT());
             if (building != null && building.luy < Selected.MaxStacks)
             {
                 building.luy = Selected.MaxStacks;

@@ -167,7 +167,7 @@ namespace Hud
             topEntries.Clear();
             
             // The list is left empty when there are no players, which makes Draw skip the panel.
-            if (Core.GameSession.GetInstance()?.Players == null)
+            if (Core.GameSession.GetInstance()?.BuildingsByCell == null)
                 return topEntries;
             
             // Level -1 stands for no instance info; in instance mode that filters out every player
@@ -176,7 +176,7 @@ namespace Hud
             bool instanceMode = Core.GameSession.GetInstance().ActiveInstance != null;  // Instance mode check
             
             // Single pass: collect top killers sorted by SCORE
-            foreach (App.Rendering.Building player in Core.GameSession.GetInstance().Players.Values)
+            foreach (App.Rendering.Building player in Core.GameSession.GetInstance().BuildingsByCell.Values)
             {
                 // Inactive players and those with zero or negative score never enter the ranking.
                 if (!player.IsActive() || player.Score <= 0)

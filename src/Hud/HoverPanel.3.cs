@@ -68,7 +68,7 @@ namespace Hud
                 }
                 else
                 {
-                    string text = (key == ElementType.Unreal) ? StringTable.et() : key.ToString();
+                    string text = (key == ElementType.None) ? StringTable.et() : key.ToString();
                     Vector2 vector = this.font.MeasureString(text) * 0.8f;
                     Vector2 position = new Vector2((float)bounds.X + ((float)bounds.Width - vector.X) / 2f, (float)bounds.Y + ((float)bounds.Height - vector.Y) / 2f);
                     spriteBatch.DrawString(this.font, text, position + new Vector2(1f, 1f), Color.Black * 0.7f, 0f, Vector2.Zero, 0.8f, SpriteEffects.None, 0f);
@@ -76,7 +76,7 @@ namespace Hud
                 }
                 // The alternate element name is used only for the selected tile. Unreal always
                 // uses its table string.
-                string text2 = (key == ElementType.Unreal) ? StringTable.et() : (this.UseAltElements && selected ? Building.ElementName(key) : key.ToString());
+                string text2 = (key == ElementType.None) ? StringTable.et() : (this.UseAltElements && selected ? Building.ElementName(key) : key.ToString());
                 float labelScale = 0.7f;
                 Vector2 labelSize = this.font.MeasureString(text2) * labelScale;
                 Vector2 position2 = new Vector2((float)bounds.X + ((float)bounds.Width - labelSize.X) / 2f, (float)(bounds.Bottom + 2));

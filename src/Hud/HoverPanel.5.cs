@@ -239,7 +239,7 @@ namespace Hud
             {
                 GameSession.GetInstance().Messages.Add(StringTable.BJY());
                 GameSession.GetInstance().MessageTimes.Add(0f);
-                GameSession.GetInstance().A((Building)null);
+                GameSession.GetInstance().SetPendingEntity((Building)null);
                 Dismiss();
                 return;
             }
@@ -255,7 +255,7 @@ namespace Hud
                 {
                     GameSession.GetInstance().BuildingsByCell.Remove(match.Key);
                 }
-                GameSession.GetInstance().A((Building)null);
+                GameSession.GetInstance().SetPendingEntity((Building)null);
                 Dismiss();
             }
             else

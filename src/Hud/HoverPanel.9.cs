@@ -148,7 +148,7 @@ namespace Hud
             // Element affinities, one line each; a placeholder when there are none.
             List<(string, Microsoft.Xna.Framework.Color)> rge = colorLines;
             rge.Clear();
-            if (run.PrimaryElement == EvvaBex.ElementType.Normal && run.SecondaryElement == EvvaBex.ElementType.Normal)
+            if (run.PrimaryElement == EvvaBex.ElementType.None && run.SecondaryElement == EvvaBex.ElementType.None)
             {
                 rge.Add((StringTable.BKi(), Microsoft.Xna.Framework.Color.Gray));
             }
@@ -161,7 +161,7 @@ namespace Hud
                 rge.Add((counterBuffer.tag, GetElementColor(run.PrimaryElement)));
                 // At most two element lines: the defensive one is skipped when it is Normal or
                 // equal to the offensive one.
-                if (run.SecondaryElement != EvvaBex.ElementType.Normal && run.SecondaryElement != run.PrimaryElement)
+                if (run.SecondaryElement != EvvaBex.ElementType.None && run.SecondaryElement != run.PrimaryElement)
                 {
                     if (legendBuffer.TryUpdate((int)run.SecondaryElement, 0L))
                     {

@@ -111,7 +111,7 @@ namespace Hud
                     where offer.Heading != StringTable.BLa() || !GameSession.GetInstance().IsLocked(level)
                     where offer.Heading != StringTable.BkZ() || GameSession.GetInstance().GetCellLevel(level) < 4
                     where offer.Heading != StringTable.avp() && offer.Heading != StringTable.BLa() && offer.Heading != StringTable.Bko() || GameSession.GetInstance().Q() != null
-                    orderby Math.Pow(GameSession.GetInstance().random.NextDouble(), 1.0 / (double)offer.Duration()) descending
+                    orderby Math.Pow(GameSession.GetInstance().random.NextDouble(), 1.0 / (double)offer.Duration) descending
                     select offer).Take(GameSession.GetInstance().ConsumePendingFlag() ? 2 : 3).ToList();
         }
 
@@ -477,7 +477,7 @@ namespace Hud
             }
             // Whether the reroll-all button shows is decided here but only takes effect on the
             // next Open, which copies the flag and then resets it.
-            pendingRerollAll = GameSession.GetInstance().ab();
+            pendingRerollAll = GameSession.GetInstance().HasBossLevelThree();
             return list3;
 
             // Applies a stat change to the current caster and keeps the current value in step with
@@ -911,7 +911,7 @@ namespace Hud
             // plus their own session checks.
             if (GameSession.GetInstance().BuildingsByCell.Values.Any((Building building) => building.W() && building.lrb == StringTable.eT() && building.lqo == ownerId))
             {
-                if (!GameSession.GetInstance().bB())
+                if (!GameSession.GetInstance().IsTimedEffectActive())
                 {
                     pool.Add(Choice.Sharpen);
                 }

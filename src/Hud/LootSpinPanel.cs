@@ -199,7 +199,7 @@ internal class LootSpinPanel
             if (slot != lastTickSlot)
             {
                 lastTickSlot = slot;
-                var soundEffect = session.EffectHost?.K();
+                var soundEffect = session.EffectHost?.Effect21();
                 if (soundEffect != null)
                 {
                     AudioManager.PlaySoundAt(soundEffect, 0.5f, null, null, 5000f);
@@ -330,7 +330,7 @@ internal class LootSpinPanel
             isSpinning = true;
             spinProgress = 0f;
             // Falls back to the opening sound when no dedicated spin sound exists.
-            var soundEffect = session.EffectHost?.j() ?? session.EffectHost?.H();
+            var soundEffect = session.EffectHost?.Effect20() ?? session.EffectHost?.Effect15();
             if (soundEffect != null)
             {
                 AudioManager.PlaySoundAt(soundEffect, 1f, null, null, 5000f);

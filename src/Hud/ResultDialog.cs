@@ -83,7 +83,7 @@ namespace Hud
             IsOpen = false;
             // The hne flag is cleared only when bU() is false, so another owner that still needs
             // it keeps it set.
-            if (!GameSession.GetInstance().bU())
+            if (!GameSession.GetInstance().HasPendingDialog())
             {
                 GameSession.GetInstance().IsSaveLoading = false;
             }
@@ -153,7 +153,7 @@ namespace Hud
             GameSession session = GameSession.GetInstance();
             // While another modal screen is open, keep the previous states current so a press made
             // there is not seen as a fresh edge here on return.
-            if (session.bz() || session.Economy.IsOpen())
+            if (session.HasPendingAction() || session.Economy.IsOpen())
             {
                 uiPrevMouse = ScaledMouse.GetScaledState();
                 uiPrevKeyboard = Keyboard.GetState();
@@ -198,7 +198,7 @@ namespace Hud
             if (leftCard.Contains(cursor))
             {
                 // Left card starts a placement with no building; the dialog stays open.
-                session.E((Building)null);
+                session.RegisterTower((Building)null);
                 return;
             }
 
@@ -228,7 +228,7 @@ namespace Hud
             }
             // While another modal screen is up nothing is drawn; wasHidden records it so the fade
             // restarts on return.
-            if (GameSession.GetInstance().bz() || GameSession.GetInstance().Economy.IsOpen())
+            if (GameSession.GetInstance().HasPendingAction() || GameSession.GetInstance().Economy.IsOpen())
             {
                 wasHidden = true;
                 return;

@@ -332,7 +332,7 @@ public class SettingsOverlay
             {
                 _currentTab = (SettingsTab)i;
                 _scrollOffset = 0f;
-                AudioManager.PlaySoundAt(GameSession.GetInstance().PlayerBase.GetHitSounds(), 1f, null, null, 5000f);
+                AudioManager.PlaySoundAt(GameSession.GetInstance().EffectHost.Effect24(), 1f, null, null, 5000f);
             }
         }
         
@@ -425,7 +425,7 @@ public class SettingsOverlay
             {
                 toggle.IsOn = !toggle.IsOn;
                 toggle.OnChanged?.Invoke(toggle.IsOn);
-                AudioManager.PlaySoundAt(GameSession.GetInstance().PlayerBase.GetHitSounds(), 0.8f, null, null, 5000f);
+                AudioManager.PlaySoundAt(GameSession.GetInstance().EffectHost.Effect24(), 0.8f, null, null, 5000f);
             }
             
             index++;
@@ -454,7 +454,7 @@ public class SettingsOverlay
             // UpdateSetting with false as its second argument, so nothing reaches the running game
             // until this point or until another caller applies the settings.
             SettingsManager.ApplySettings();
-            AudioManager.PlaySoundAt(GameSession.GetInstance().PlayerBase.GetHitSounds(), 1f, null, null, 5000f);
+            AudioManager.PlaySoundAt(GameSession.GetInstance().EffectHost.Effect24(), 1f, null, null, 5000f);
         }
         
         // Reset button
@@ -465,7 +465,7 @@ public class SettingsOverlay
             // ResetToDefaults changes the stored settings but not the cached items here. The lists
             // have to be rebuilt so that sliders and toggles show the default values.
             RefreshControls();
-            AudioManager.PlaySoundAt(GameSession.GetInstance().PlayerBase.GetHitSounds(), 1f, null, null, 5000f);
+            AudioManager.PlaySoundAt(GameSession.GetInstance().EffectHost.Effect24(), 1f, null, null, 5000f);
         }
         
         // Back button
@@ -476,7 +476,7 @@ public class SettingsOverlay
             SettingsManager.Save();
             Close();
             CloseCallback?.Invoke();
-            AudioManager.PlaySoundAt(GameSession.GetInstance().PlayerBase.GetHitSounds(), 1f, null, null, 5000f);
+            AudioManager.PlaySoundAt(GameSession.GetInstance().EffectHost.Effect24(), 1f, null, null, 5000f);
         }
         
         // ESC to close

@@ -172,9 +172,9 @@ namespace Hud
             // gives the same cards and the same fixed slot.
             Random random = new Random(floor * 7919 + 1013);
             // session.aa() decides whether the panel offers four cards instead of three.
-            passiveCount = session.aa() ? MaxCardCount : NormalCardCount;
+            passiveCount = session.HasBossLevelOne() ? MaxCardCount : NormalCardCount;
             List<Setting> pool = new List<Setting> { Setting.a, Setting.B, Setting.b, Setting.C, Setting.c };
-            if (session.ac())
+            if (session.HasBossLevelFive())
             {
                 pool.Add(Setting.D);
             }
@@ -421,7 +421,7 @@ namespace Hud
             ChosenLevel = level;
             // session.bs() runs before the per-blessing values are written, so those values land
             // after whatever it does.
-            session.bs();
+            session.ResetEffects();
             session.CurrentRoomKind = card.Passive;
             // Setting.A gets no backdrop tint; every other blessing sets the card's backdrop
             // colour.

@@ -299,7 +299,7 @@ namespace Hud
             {
                 if (SpellCatalog.TryResolveSpell(item, out var name, out var element))
                 {
-                    if (element == ElementType.Base || element == Actor.K() || element == Actor.k())
+                    if (element == ElementType.None || element == Actor.K() || element == Actor.k())
                     {
                         source.Add((name, element, FormatStat(item)));
                     }

@@ -110,7 +110,7 @@ internal partial class TooltipRenderer
     public void Draw(SpriteBatch u, Rectangle v, ElementType w, int x = 0, float z = 1f)
     {
         // Nothing is drawn for Default, for an empty area, or for a near-zero strength.
-        if (w == ElementType.Default || v.Width <= 0 || v.Height <= 0 || z <= 0.01f)
+        if (w == ElementType.None || v.Width <= 0 || v.Height <= 0 || z <= 0.01f)
         {
             return;
         }
@@ -128,10 +128,10 @@ internal partial class TooltipRenderer
             return;
         }
 
-        bool w = Actor.GetPrimaryElement() != ElementType.Default;
+        bool w = Actor.GetPrimaryElement() != ElementType.None;
         // A secondary element equal to the primary is skipped so the same effect is not drawn
         // twice.
-        bool x = Actor.GetSecondaryElement() != ElementType.Default && Actor.GetSecondaryElement() != Actor.GetPrimaryElement();
+        bool x = Actor.GetSecondaryElement() != ElementType.None && Actor.GetSecondaryElement() != Actor.GetPrimaryElement();
         if (!w && !x)
         {
             return;

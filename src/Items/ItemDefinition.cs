@@ -356,7 +356,7 @@ namespace Items
             {
                 return;
             }
-            SoundEffect sound = GameSession.GetInstance().EffectHost?.k();
+            SoundEffect sound = GameSession.GetInstance().EffectHost?.Effect22();
             if (sound != null)
             {
                 AudioManager.PlaySoundAt(sound, 0.9f, building.ah(), GameSession.GetInstance().Camera2.A(), 5000f);

@@ -13,7 +13,7 @@ namespace Menus
         /// <summary>
         /// Returns whether the ability took effect; each subclass decides what counts as success.
         /// </summary>
-        public abstract bool Trigger(Enemy p, List<Player> e);
+        public abstract bool Trigger(Enemy p, List<Creature> e);
 
         public string Name { get; protected set; }
 

@@ -305,7 +305,7 @@ public class ActionMenu
             (Building building) => 750,
             (Building building, bool flag) => building.B(false, flag),
             StringTable.aFC());
-        if (!session.j() && !selected[0].lvg)
+        if (!session.HasHeavyShield() && !selected[0].lvg)
         {
             AddTypeAction(StringTable.azX(), art?.ao(),
                 Color.Cyan,

@@ -1786,7 +1786,7 @@ namespace Menus
                 HeroClass heroClass = (HeroClass)_random.Next(5);
                 Vector2 spawnPosition = new Vector2((tower.Origin.X * tileSize) + (tileSize / 2f), (tower.Origin.Y * tileSize) + (tileSize / 2f));
                 _world.Agents.Add(new Hero(heroClass, tower.Cutoff, spawnPosition));
-                _world.Messages.Add(StringTable.HeroArrivalPrefix() + Caster.GetClassName(heroClass) + StringTable.HeroArrivalSuffix());
+                _world.Messages.Add(StringTable.HeroArrivalPrefix() + Caster.GetHeroNameKey(heroClass) + StringTable.HeroArrivalSuffix());
                 _world.MessageTimes.Add(0f);
             }
         }

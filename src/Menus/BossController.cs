@@ -87,7 +87,7 @@ public class BossController
         this.SetAttack(ability);
     }
 
-    public void Update(Microsoft.Xna.Framework.GameTime gameTime, System.Collections.Generic.List<Effects2.Player> players)
+    public void Update(Microsoft.Xna.Framework.GameTime gameTime, System.Collections.Generic.List<Effects2.Creature> players)
     {
         float deltaTime = (float)gameTime.ElapsedGameTime.TotalSeconds;
 

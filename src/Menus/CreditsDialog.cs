@@ -141,7 +141,7 @@ namespace Menus
             Hide();
             OnClose?.Invoke();
             // The sound is skipped when the session or its sound source is absent.
-            if (GameSession.GetInstance()?.EffectHost?.O() != null) AudioManager.PlaySoundAt(GameSession.GetInstance().EffectHost.Effect24(), 1f, null, null, 5000f);
+            if (GameSession.GetInstance()?.EffectHost?.Effect24() != null) AudioManager.PlaySoundAt(GameSession.GetInstance().EffectHost.Effect24(), 1f, null, null, 5000f);
         }
 
         private Rectangle GetPanelBounds(int sw, int sh)

@@ -255,7 +255,7 @@ namespace Menus
             }
             // Upgrade, effect and reset buttons react only for the local owner; for anyone else
             // those clicks fall through to the outside-click check.
-            if (this.building.OwnerId == GameSession.GetInstance().Players.LocalId())
+            if (this.building.OwnerId == GameSession.GetInstance().LocalPlayer.GetId())
             {
                 for (int row = 0; row < this.plusButtons.Length; row++)
                 {
@@ -520,7 +520,7 @@ namespace Menus
                 // gold.
                 string optionText = this.building.SelectedEffect() ?? StringTable.NoneLabel();
                 int optionY = portrait.Bottom - 58;
-                bool canEdit = this.building.OwnerId == GameSession.GetInstance().Players.LocalId();
+                bool canEdit = this.building.OwnerId == GameSession.GetInstance().LocalPlayer.GetId();
                 this.previousButton = new Rectangle((int)textX, optionY, 28, 28);
                 Rectangle optionBox = new Rectangle(this.previousButton.Right + 6, optionY, 190, 28);
                 this.nextButton = new Rectangle(optionBox.Right + 6, optionY, 28, 28);

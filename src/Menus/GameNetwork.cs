@@ -596,8 +596,8 @@ namespace Menus
 					netDataWriter.Put(value.TypeKey);
 					netDataWriter.Put(value.OwnerId);
 					netDataWriter.Put(value.Id);
-					netDataWriter.Put(value.IsOpen());
-					netDataWriter.Put(value.ResetTimer());
+					netDataWriter.Put(value.IsRunning());
+					netDataWriter.Put(value.Cooldown());
 					peerSession.SendPacket(playerId, netDataWriter.Data, true);
 					if (!string.IsNullOrEmpty(value.DisplayName))
 					{
@@ -953,8 +953,8 @@ namespace Menus
 					netDataWriter.Put(value.TypeKey);
 					netDataWriter.Put(value.OwnerId);
 					netDataWriter.Put(value.Id);
-					netDataWriter.Put(value.IsOpen());
-					netDataWriter.Put(value.ResetTimer());
+					netDataWriter.Put(value.IsRunning());
+					netDataWriter.Put(value.Cooldown());
 					peer.Send(netDataWriter, DeliveryMethod.ReliableOrdered);
 					if (!string.IsNullOrEmpty(value.DisplayName))
 					{
@@ -1213,7 +1213,7 @@ namespace Menus
 					int y = reader.GetInt();
 					list.Add(new Point(x, y));
 				}
-				GameSession.GetInstance().SetSpawnPoints(list);
+				SetSpawnPoints(list);
 				break;
 			}
 			case 13:
@@ -1221,7 +1221,7 @@ namespace Menus
 				Vector2 pos = new Vector2(reader.GetFloat(), reader.GetFloat());
 				Vector2 aim = new Vector2(reader.GetFloat(), reader.GetFloat());
 				long damage = reader.GetLong();
-				GameSession.GetInstance().SpawnBeam(pos, aim, damage);
+				GameSession.GetInstance().AddLane(pos, aim, damage);
 				if (IsHost)
 				{
 					Relay(type, reader, senderId, sender);
@@ -1339,20 +1339,20 @@ namespace Menus
 				{
 					break;
 				}
-				if (AutoBuilder.IsAutoBuilt(building.OwnerId))
+				if (AutoBuilder.IsAutoTeam(building.OwnerId))
 				{
-					if (!GameSession.GetInstance().CanAutoBuild())
+					if (!GameSession.GetInstance().CanAct())
 					{
 						break;
 					}
-					GameSession.GetInstance().ConsumeAutoBuild();
+					GameSession.GetInstance().ResetMenuAlpha();
 					int key = ((sender != null && peerIds.TryGetValue(sender, out var peerId)) ? peerId : senderId);
 					if (heroesById.TryGetValue(key, out var hero) && hero != null && !hero.IsDead)
 					{
-						building.SetDistance(Vector2.Distance(building.Center, hero.Position));
+						building.ScheduleBurst(Vector2.Distance(building.Center, hero.Position));
 					}
 				}
-				building.ApplyHit(xp, null);
+				building.TakeDamage(xp, null);
 				break;
 			}
 			case 132:
@@ -1473,7 +1473,7 @@ namespace Menus
 				int owner = reader.GetInt();
 				int target = reader.GetInt();
 				long amount = reader.GetLong();
-				if (target == GameSession.GetInstance().LocalPlayer.Level && !AutoBuilder.IsOwnedBy(owner, target))
+				if (target == GameSession.GetInstance().LocalPlayer.Level && !AutoBuilder.AreAllies(owner, target))
 				{
 					GameSession.GetInstance().Player?.Heal(amount, null, null);
 				}
@@ -1563,7 +1563,7 @@ namespace Menus
 				int id = reader.GetInt();
 				bool open = reader.GetBool();
 				float resetTimer = reader.GetFloat();
-				GameSession.GetInstance().PlaceBuilding(point, typeKey, owner, id, open, resetTimer);
+				GameSession.GetInstance().AddTower(point, typeKey, owner, id, open, resetTimer);
 				if (IsHost)
 				{
 					Relay(type, reader, senderId, sender, true);
@@ -1674,7 +1674,7 @@ namespace Menus
 				int seed = reader.GetInt();
 				Point from = new Point(fromX, fromY);
 				Point to = new Point(toX, toY);
-				if (!GameSession.GetInstance().MoveBuilding(from, to, seed))
+				if (!GameSession.GetInstance().TryMoveUnit(from, to, seed))
 				{
 					break;
 				}
@@ -1697,7 +1697,7 @@ namespace Menus
 				int seed = reader.GetInt();
 				Point from = new Point(fromX, fromY);
 				Point to = new Point(toX, toY);
-				GameSession.GetInstance().MoveBuilding(from, to, seed);
+				GameSession.GetInstance().TryMoveUnit(from, to, seed);
 				break;
 			}
 			case 7:
@@ -1847,7 +1847,7 @@ namespace Menus
 				long change = reader.GetLong();
 				if (GameSession.GetInstance().BuildingsByCell.TryGetValue(point, out var building))
 				{
-					building.ApplySpeedChange(change);
+					building.TakeDamage(change);
 				}
 				reader.GetInt();
 				break;
@@ -1900,7 +1900,7 @@ namespace Menus
 					Building building = item.Value;
 					if (building.Id == id)
 					{
-						building.SetTimer(timer);
+						building.Heal(timer);
 						break;
 					}
 				}
@@ -1961,9 +1961,9 @@ namespace Menus
 				{
 					break;
 				}
-				building.Level = level;
+				building.Level(level);
 				building.SetElement((ElementType)element);
-				building.SetAuraElement((ElementType)aura);
+				building.SetSubElement((ElementType)aura);
 				building.SetShotCount(shots);
 				building.SetMaxHealth(maxHealth);
 				building.SetArmor(armor);
@@ -1975,9 +1975,9 @@ namespace Menus
 				building.SetStasisTimer(stasisTimer);
 				if (!string.IsNullOrEmpty(portalId))
 				{
-					building.PortalId = portalId;
+					building.MergedFromType = portalId;
 				}
-				building.InstanceCount = Math.Max(1, instanceCount);
+				building.Level2 = Math.Max(1, instanceCount);
 				break;
 			}
 			case 140:
@@ -2031,7 +2031,7 @@ namespace Menus
 				{
 					break;
 				}
-				building.AddGold(Math.Min(amount, Math.Max(1L, building.PendingGoldCap())));
+				building.ApplyIncomingDamage(Math.Min(amount, Math.Max(1L, building.GetMaxHealth())));
 				if (IsHost)
 				{
 					Relay(type, reader, senderId, sender, true);
@@ -2276,7 +2276,7 @@ namespace Menus
 						{
 							if (building.IsPlaced() && building.TypeKey == StringTable.PortalTypeKey())
 							{
-								building.Activate();
+								building.AddUpgrade();
 							}
 							break;
 						}
@@ -2295,7 +2295,7 @@ namespace Menus
 			{
 				Point key = new Point(reader.GetInt(), reader.GetInt());
 				float scale = reader.GetFloat();
-				GameSession.GetInstance().SetBuildingScale(key, scale);
+				GameSession.GetInstance().SetTimedMarker(key, scale);
 				break;
 			}
 			case 109:
@@ -2363,7 +2363,7 @@ namespace Menus
 					{
 						item = new ItemDefinition(itemId, name, itemRarity, weight, texture, value, maxStack, durability, minDamage, tier, radius, null, null, null, maxDamage, range, speed);
 					}
-					if (item != null && building.Items.Count < building.ItemCapacity())
+					if (item != null && building.Items.Count < building.GetCapacity())
 					{
 						if (maxCharges >= 0 && !string.IsNullOrEmpty(tooltip))
 						{
@@ -2376,14 +2376,14 @@ namespace Menus
 							}
 							else
 							{
-								var equipment = ItemFactory.EquipmentPool.FirstOrDefault(entry => entry.Item2 == tooltip);
+								var equipment = ItemFactory.FallbackPool.FirstOrDefault(entry => entry.Item2 == tooltip);
 								if (equipment.Item1 != null)
 								{
 									model = equipment.Item1();
 								}
 								else
 								{
-									var trinket = ItemFactory.TrinketPool.FirstOrDefault(entry => entry.Item2 == tooltip);
+									var trinket = ItemFactory.TreasurePool.FirstOrDefault(entry => entry.Item2 == tooltip);
 									if (trinket.Item1 != null)
 									{
 										model = trinket.Item1();
@@ -2437,7 +2437,7 @@ namespace Menus
 				int toY = reader.GetInt();
 				Point from = new Point(fromX, fromY);
 				Point to = new Point(toX, toY);
-				GameSession.GetInstance().SwapTiles(from, to);
+				GameSession.GetInstance().MergeBuildingsAt(from, to);
 				if (IsHost)
 				{
 					Relay(type, reader, senderId, sender, true);
@@ -2630,12 +2630,12 @@ namespace Menus
 					{
 						if (building.Id == id)
 						{
-							building.StartWave(duration, echoed);
-							building.TotalTime += duration;
+							building.ShowDamagePopup(duration, echoed);
+							building.TotalDamage += duration;
 							break;
 						}
 					}
-					GameSession.GetInstance().ApplyWaveSpawn(id, new Vector2(x, y), new Vector2(dirX, dirY), duration, firstFlag, secondFlag, angle, (ElementType)element, extra);
+					GameSession.GetInstance().SpawnVisualEffect(id, new Vector2(x, y), new Vector2(dirX, dirY), duration, firstFlag, secondFlag, angle, (ElementType)element, extra);
 				}
 				break;
 			}
@@ -3635,9 +3635,9 @@ namespace Menus
 							building.LevelUp(true, true);
 						}
 					}
-					else if (key == StringTable.MaxLevelKey() && building.Level < 5)
+					else if (key == StringTable.MaxLevelKey() && building.Level() < 5)
 					{
-						for (int j = building.Level; j < 5; j++)
+						for (int j = building.Level(); j < 5; j++)
 						{
 							building.LevelUp(true, true);
 						}
@@ -3656,11 +3656,11 @@ namespace Menus
 				return;
 			}
 			Building obj = list[0];
-			int level = obj.Level;
+			int level = obj.Level();
 			int num = Math.Max(1, level / 2);
 			if (num < level)
 			{
-				obj.Level = num;
+				obj.Level(num);
 				obj.UpgradeCost = ((GameSession.GetInstance().Campaign != null && !GameSession.GetInstance().IsVersusMode()) ? (100 + 25 * (num - 1)) : (7 + 9 * (num - 1)));
 				obj.Texture = ((num > 1) ? GameSession.GetInstance().textures.UpgradedTexture() : GameSession.GetInstance().textures.BaseTexture());
 			}
@@ -4100,7 +4100,7 @@ namespace Menus
 				return;
 			}
 			GameSession session = GameSession.GetInstance();
-			foreach (KeyValuePair<Point, Building> item in session.Buildings)
+			foreach (KeyValuePair<Point, Building> item in session.BuildingsByCell)
 			{
 				Building value = item.Value;
 				if (value == null)
@@ -4111,7 +4111,7 @@ namespace Menus
 				netDataWriter.Put((byte)145);
 				netDataWriter.Put(item.Key.X);
 				netDataWriter.Put(item.Key.Y);
-				netDataWriter.Put(value.Level);
+				netDataWriter.Put(value.Level());
 				netDataWriter.Put((int)value.Element());
 				netDataWriter.Put((int)value.AuraElement());
 				netDataWriter.Put(value.ShotCount());
@@ -4123,8 +4123,8 @@ namespace Menus
 				netDataWriter.Put(value.Slow());
 				netDataWriter.Put(value.SpeedScale);
 				netDataWriter.Put(value.StasisTimer());
-				netDataWriter.Put(value.PortalId ?? StringTable.Empty());
-				netDataWriter.Put(value.InstanceCount);
+				netDataWriter.Put(value.MergedFromType ?? StringTable.Empty());
+				netDataWriter.Put(value.Level2);
 				Send(netDataWriter);
 				foreach (ItemDefinition itemDefinition in value.Items)
 				{
@@ -4329,7 +4329,7 @@ namespace Menus
 		{
 			if (IsHost)
 			{
-				if (GameSession.GetInstance().MoveBuilding(from, to, seed))
+				if (GameSession.GetInstance().TryMoveUnit(from, to, seed))
 				{
 					NetDataWriter netDataWriter = new NetDataWriter();
 					netDataWriter.Put((byte)107);

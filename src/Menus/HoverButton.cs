@@ -209,7 +209,7 @@ namespace Menus
                 {
                     lastClickTime = now;
 
-                    if (GameSession.GetInstance()?.Sounds?.GetClickSound() is { } clickSound)
+                    if (GameSession.GetInstance()?.Sounds?.Effect24() is { } clickSound)
                     {
                         AudioManager.PlaySoundAt(clickSound, 1.1f, null, null, 5000f);
                     }
@@ -285,9 +285,9 @@ namespace Menus
 
                     // This assumes GameSession.GetInstance() is non-null whenever a travel button
                     // is drawn; only Pixel is null-checked.
-                    if (GameSession.GetInstance().Pixel != null)
+                    if (GameSession.GetInstance().textures != null)
                     {
-                        spriteBatch.Draw(GameSession.GetInstance().Pixel.GetTexture(), blackBg, Color.Black * 0.85f);
+                        spriteBatch.Draw(GameSession.GetInstance().textures.GetPixel(), blackBg, Color.Black * 0.85f);
                     }
                 }
 

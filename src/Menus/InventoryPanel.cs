@@ -1510,8 +1510,8 @@ internal class InventoryPanel
 
 	public bool HasActivePrompt()
 	{
-		Player panel = GameSession.GetInstance().GetPanel();
-		return panel != null && panel.IsActive();
+		BuildingCodex panel = GameSession.GetInstance().GetPanel();
+		return panel != null && panel.IsOpen;
 	}
 
 	public bool IsOpen()

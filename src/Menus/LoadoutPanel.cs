@@ -563,7 +563,7 @@ if (clicked && hoveredHero >= 0)
 {
 AudioManager.PlaySoundAt(GameSession.GetInstance().EffectHost.Effect24(), 1f, null, null, 5000f);
 // Choosing a class is handed to the session together with the building the panel was opened for.
-GameSession.GetInstance().A(HeroClasses[hoveredHero], building);
+GameSession.GetInstance().SpawnHero(HeroClasses[hoveredHero], building);
 }
 lastHoveredHero = hoveredHero;
 }
@@ -618,7 +618,7 @@ foreach (var (rect, offer) in unlockButtons)
 {
 if (rect.Contains(mouse.Position))
 {
-if (caster.A(offer))
+if (caster.TryUnlockAbility(offer))
 {
 AudioManager.PlaySoundAt(GameSession.GetInstance().EffectHost.Effect24(), 1f, null, null, 5000f);
 }
@@ -632,7 +632,7 @@ foreach (var (rect, offer) in rankUpButtons)
 {
 if (rect.Contains(mouse.Position))
 {
-if (caster.a(offer))
+if (caster.TryRankUpAbility(offer))
 {
 AudioManager.PlaySoundAt(GameSession.GetInstance().EffectHost.Effect08(), 0.9f, null, null, 5000f);
 }
@@ -647,7 +647,7 @@ foreach (var (rect, stat) in statUpgradeButtons)
 {
 if (rect.Contains(mouse.Position))
 {
-if (caster.a(stat))
+if (caster.TryUseAbility(stat))
 {
 AudioManager.PlaySoundAt(GameSession.GetInstance().EffectHost.Effect24(), 1f, null, null, 5000f);
 }
@@ -708,7 +708,7 @@ for (int i = 0; i < slotBounds.Count; i++)
 Rectangle slot = slotBounds[i];
 if (slot.Contains(mouse.Position))
 {
-caster.A(i, draggedUpgrade);
+caster.SetHotbarSlot(i, draggedUpgrade);
 AudioManager.PlaySoundAt(GameSession.GetInstance().EffectHost.Effect24(), 1f, null, null, 5000f);
 break;
 }
@@ -749,7 +749,7 @@ foreach (var (rect, offer) in unlockButtons)
 {
 if (rect.Contains(mouse.Position))
 {
-if (caster.A(offer))
+if (caster.TryUnlockAbility(offer))
 {
 AudioManager.PlaySoundAt(GameSession.GetInstance().EffectHost.Effect24(), 1f, null, null, 5000f);
 }
@@ -781,7 +781,7 @@ for (int i = 0; i < slotBounds.Count; i++)
 Rectangle slot = slotBounds[i];
 if (slot.Contains(mouse.Position))
 {
-caster.A(i, draggedUpgrade);
+caster.SetHotbarSlot(i, draggedUpgrade);
 AudioManager.PlaySoundAt(GameSession.GetInstance().EffectHost.Effect24(), 1f, null, null, 5000f);
 break;
 }
@@ -815,7 +815,7 @@ break;
 }
 // Only a successful equip moves the item out of the stash list, so a failed equip leaves the stash
 // unchanged.
-if (caster.A(item))
+if (caster.TryAddItem(item))
 {
 GameSession.GetInstance().LocalPlayer.g().Remove((IItem)item);
 GameSession.GetInstance().CloseOverlay();
@@ -829,7 +829,7 @@ foreach (var (rect, item) in equippedCells)
 if (rect.Contains(mouse.Position))
 {
 // Unequipping hands the item back to the stash only if the caster accepts the removal.
-if (caster.a(item))
+if (caster.TryRemoveItem(item))
 {
 GameSession.GetInstance().LocalPlayer.g().Add((IItem)item);
 GameSession.GetInstance().CloseOverlay();
@@ -881,7 +881,7 @@ foreach (var (rect, stat) in statUpgradeButtons)
 {
 if (rect.Contains(mouse.Position))
 {
-if (caster.a(stat))
+if (caster.TryUseAbility(stat))
 {
 AudioManager.PlaySoundAt(GameSession.GetInstance().EffectHost.Effect24(), 1f, null, null, 5000f);
 }
@@ -1406,7 +1406,7 @@ int cost = upgrade.Tier;
 // expensive. Any other unowned ability shows the locked label.
 bool affordable = !owned & levelReached && !(caster.o() < cost);
 bool tooExpensive = !owned & levelReached && caster.o() < cost;
-bool equippedInSlot = isCore & owned && caster.b(upgrade.Name);
+bool equippedInSlot = isCore & owned && caster.IsInHotbar(upgrade.Name);
 bool hovered = row.Contains(mouse.Position);
 Color fill = owned ? Color.Lerp(panelColor, classColor, 0.18f) : affordable ? Color.Lerp(panelColor, new Color(60, 160, 80), 0.15f) : panelColor * 0.7f;
 spriteBatch.Draw(pixel, row, fill * fade);
@@ -1769,7 +1769,7 @@ private void DrawCompactUpgradeRow(SpriteBatch spriteBatch, Rectangle row, Upgra
 {
 MouseState mouse = ScaledMouse.GetScaledState();
 bool owned = caster.C(upgrade.Name);
-bool equippedInSlot = isCore & owned && caster.b(upgrade.Name);
+bool equippedInSlot = isCore & owned && caster.IsInHotbar(upgrade.Name);
 bool hovered = row.Contains(mouse.Position);
 bool nextUnlock = !owned && upgrade.Level == NextUnlockLevel(caster);
 // Every visible row is recorded for the hover tooltip, owned or not. Only owned core rows become
@@ -1804,7 +1804,7 @@ dragSources.Add((row, upgrade));
 // Rank 10 is the cap. The cost of the next rank comes from the step table for rank + 1, and the
 // plus button appears only when the skill points cover that cost. Otherwise the cost is shown
 // greyed out.
-int rank = caster.B(upgrade.Name);
+int rank = caster.GetAbilityRank(upgrade.Name);
 bool maxed = rank >= 10;
 int rankCost = maxed ? 0 : Upgrade.StepsForLevel(rank + 1);
 bool canRankUp = !maxed && !(caster.o() < rankCost);
@@ -1972,7 +1972,7 @@ string scalingLine = null;
 string nextRankLine = null;
 if (owned)
 {
-int rank = caster.B(upgrade.Name);
+int rank = caster.GetAbilityRank(upgrade.Name);
 rankLine = RankLabel(rank);
 summary = upgrade.Summary;
 if (rank > 0)

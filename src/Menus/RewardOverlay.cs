@@ -178,7 +178,7 @@ namespace Menus
 
         private static readonly System.Collections.Generic.List<string> WrapBuffer = new System.Collections.Generic.List<string>(6);
 
-        private bool CanReroll => this.isLevelOffer && !this.rerollUsed && GameSession.GetInstance().aB();
+        private bool CanReroll => this.isLevelOffer && !this.rerollUsed && GameSession.GetInstance().HasBossLevelTwo();
 
         public bool IsShowing => this.isOpen;
 
@@ -438,7 +438,7 @@ namespace Menus
             this.passesLeft = 1;
             // The hne flag is only lowered when bU() is false, so another screen that still needs
             // it keeps it raised.
-            if (!GameSession.GetInstance().bU())
+            if (!GameSession.GetInstance().HasPendingDialog())
             {
                 GameSession.GetInstance().IsSaveLoading = false;
             }
@@ -490,7 +490,7 @@ namespace Menus
             if (hovered != this.hoveredIndex && hovered >= 0)
             {
                 // A new card came under the cursor - play a tick so the player knows it's pickable.
-                AudioManager.PlaySoundAt(GameSession.GetInstance().EffectHost?.n(), 0.5f, default(Microsoft.Xna.Framework.Vector2?), default(Microsoft.Xna.Framework.Vector2?), 5000f);
+                AudioManager.PlaySoundAt(GameSession.GetInstance().EffectHost?.Effect23(), 0.5f, default(Microsoft.Xna.Framework.Vector2?), default(Microsoft.Xna.Framework.Vector2?), 5000f);
             }
             this.hoveredIndex = hovered;
             if (this.waitForRelease)
@@ -551,7 +551,7 @@ namespace Menus
             }
             else
             {
-                if (!session.LocalPlayer.A(item))
+                if (!session.LocalPlayer.AddItem(item))
                 {
                     session.Rewards.Add(new LootBeacon(item, session.LocalPlayer.kwl, item.Icon));
                 }
@@ -559,8 +559,8 @@ namespace Menus
                 session.MessageTimes.Add(0f);
                 session.CloseOverlay();
             }
-            AudioManager.PlaySoundAt(session.EffectHost?.I(), 1f, default(Microsoft.Xna.Framework.Vector2?), default(Microsoft.Xna.Framework.Vector2?), 5000f);
-            AudioManager.PlaySoundAt(session.EffectHost?.k(), 0.8f, default(Microsoft.Xna.Framework.Vector2?), default(Microsoft.Xna.Framework.Vector2?), 5000f);
+            AudioManager.PlaySoundAt(session.EffectHost?.Effect17(), 1f, default(Microsoft.Xna.Framework.Vector2?), default(Microsoft.Xna.Framework.Vector2?), 5000f);
+            AudioManager.PlaySoundAt(session.EffectHost?.Effect22(), 0.8f, default(Microsoft.Xna.Framework.Vector2?), default(Microsoft.Xna.Framework.Vector2?), 5000f);
             System.Random random = session.random;
             Microsoft.Xna.Framework.Rectangle rectangle = cardBounds[index];
             // A burst off all four edges of the card, with the odd white, gold or violet spark.

@@ -110,9 +110,9 @@ namespace Menus
         /// <summary>True when a node's chain is already satisfied, so the next point may be spent on it.</summary>
         private static bool CanUnlock(Caster hero, ItemDefinition node)
         {
-            if (hero.A(node.Key) >= node.Quantity) return false;                              // Already maxed.
+            if (hero.GetCount(node.Key) >= node.Quantity) return false;                              // Already maxed.
             if (node.Tags.Length == 0) return true;                             // Root nodes are always open.
-            foreach (string need in node.Tags) if (hero.A(need) > 0) return true;      // Any invested node unlocks the next.
+            foreach (string need in node.Tags) if (hero.GetCount(need) > 0) return true;      // Any invested node unlocks the next.
             return false;
         }
 
@@ -186,7 +186,7 @@ namespace Menus
             {
                 // Maxed is checked first so a capped node reports as maxed and not as locked,
                 // since CanUnlock returns false for both.
-                session.Messages.Add(hero.A(hovered.Key) >= hovered.Quantity ? StringTable.ayp() + hovered.Name + StringTable.ayq() : StringTable.ayp() + hovered.Name + StringTable.ayQ());
+                session.Messages.Add(hero.GetCount(hovered.Key) >= hovered.Quantity ? StringTable.ayp() + hovered.Name + StringTable.ayq() : StringTable.ayp() + hovered.Name + StringTable.ayQ());
                 session.MessageTimes.Add(0f);
                 return;
             }
@@ -197,10 +197,10 @@ namespace Menus
             // The point is taken from the pool before it is applied to the hero. The confirmation
             // message then reads back the new level.
             session.MaxSlots--;
-            hero.A(hovered);
+            hero.ApplyItemGrants(hovered);
             bursts.Add(new UnlockBurst { Position = nodePositions[hovered.Key].ToVector2(), Tint = ItemCatalog.GetClassColor(hero.B()) });
             AudioManager.PlaySoundAt(session.EffectHost.Effect24(), 1f, null, null, 5000f);
-            session.Messages.Add($"{StringTable.ayp()}{hovered.Name}{StringTable.ayr()}{hero.A(hovered.Key)}{StringTable.cp()}{hovered.Quantity}{StringTable.gF()}");
+            session.Messages.Add($"{StringTable.ayp()}{hovered.Name}{StringTable.ayr()}{hero.GetCount(hovered.Key)}{StringTable.cp()}{hovered.Quantity}{StringTable.gF()}");
             session.MessageTimes.Add(0f);
         }
 
@@ -301,8 +301,8 @@ namespace Menus
                     // Prerequisites whose key has no position in this class's tree are skipped
                     // rather than drawing to the origin.
                     if (!nodePositions.TryGetValue(gate, out Point gatePoint)) continue;
-                    bool gLit = hero.A(gate) > 0;
-                    bool hLit = hero.A(node.Key) > 0;
+                    bool gLit = hero.GetCount(gate) > 0;
+                    bool hLit = hero.GetCount(node.Key) > 0;
                     Color baseTint = new Color(60, 58, 80) * appear;            // Inert dusk for a locked fiber.
                     DrawLine(spriteBatch, pixel, gatePoint.ToVector2(), point.ToVector2(), 5f, baseTint);            // Soft halo.
                     if (gLit)
@@ -354,7 +354,7 @@ namespace Menus
         {
             Point point = nodePositions[node.Key];
             Vector2 center = point.ToVector2();
-            int level = hero.A(node.Key);
+            int level = hero.GetCount(node.Key);
             bool lit = level > 0;
             bool maxed = level >= node.Quantity;
             bool open = CanUnlock(hero, node);
@@ -421,7 +421,7 @@ namespace Menus
 
         private void DrawTooltip(SpriteBatch spriteBatch, Texture2D pixel, SpriteFont font, Caster hero, ItemDefinition node, Color accent, float alpha, Point cursor)
         {
-            int level = hero.A(node.Key);
+            int level = hero.GetCount(node.Key);
             bool open = CanUnlock(hero, node);
             List<(string, Color, float)> lines = new List<(string, Color, float)>
             {

@@ -62,7 +62,7 @@ namespace Menus
                 // toast is taken.
                 current = pending.Dequeue();
                 elapsed = 0f;
-                SoundEffect sound = GameSession.GetInstance()?.EffectHost?.i();
+                SoundEffect sound = GameSession.GetInstance()?.EffectHost?.Effect18();
                 if (sound != null) { AudioManager.PlaySoundAt(sound, 0.8f, null, null, 5000f); }
                 // Returning here means elapsed starts counting on the next frame, not with this
                 // frame's delta.

@@ -69,7 +69,7 @@ namespace Menus
 
             SoundEffect sound;
             if (kind == ToastKind.Success)
-                sound = GameSession.GetInstance()?.EffectHost?.i() ?? null;
+                sound = GameSession.GetInstance()?.EffectHost?.Effect18() ?? null;
             else
                 sound = null;
 

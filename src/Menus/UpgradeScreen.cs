@@ -198,7 +198,7 @@ namespace Menus
             }
 
             GameSession session = GameSession.GetInstance();
-            Texture2D texture = session.Pixels.GetTexture();
+            Texture2D texture = session.textures.GetPixel();
             SpriteFont font = session.Font;
             // Nothing is drawn until both the texture and the font are available.
             if (texture == null || font == null)

@@ -1261,7 +1261,7 @@ namespace App.Rendering
                 // LocalPlayer.A(). Previews and upgrade checks never get a refund.
                 if (!isUpgradeCheck && !isPreviewCheck && Group == GameSession.GetInstance().LocalPlayer.A())
                 {
-                    float discount = GameSession.GetInstance().E(Group);
+                    float discount = GameSession.GetInstance().GetLevelBonus(Group);
                     if (discount > 0.0f)
                     {
                         // This runs after the chaining step, so the spend here includes any amount

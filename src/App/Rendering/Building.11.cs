@@ -1081,7 +1081,7 @@ namespace App.Rendering
                 GameSession.GetInstance().PendingTarget = this;
                 GameSession.GetInstance().Messages.Add(StringTable.aJv());
                 GameSession.GetInstance().MessageTimes.Add(0f);
-                GameSession.GetInstance().A((Building)null);
+                GameSession.GetInstance().SetPendingEntity((Building)null);
                 GameSession.GetInstance().Actions?.Dismiss();
                 MouseState state = ScaledMouse.GetScaledState();
                 Vector2 cursor = new Vector2(state.X, state.Y);

@@ -40,9 +40,9 @@ namespace App.Rendering {
             if (FenceRenderer.TryApplyDamage(this, ref damage, attacker))
                 return;
             if (attacker != null && damage > 0) {
-                int siegeStacks = attacker.CountTrait(ItemTrait.Siegebreaker);
-                int demolishStacks = attacker.CountTrait(ItemTrait.Demolisher);
-                int executeStacks = attacker.CountTrait(ItemTrait.Executioner);
+                int siegeStacks = attacker.CountTrait(ItemTrait.FirstStrike);
+                int demolishStacks = attacker.CountTrait(ItemTrait.Execute);
+                int executeStacks = attacker.CountTrait(ItemTrait.Bully);
                 if (siegeStacks > 0 || demolishStacks > 0 || executeStacks > 0) {
                     // The ratio is MaxHealth() over ComputeSurvivability(), e.g. 400 / 1000 = 0.4.
                     // A zero divisor gives 1.0 instead of dividing.
@@ -52,7 +52,7 @@ namespace App.Rendering {
             }
             // Companions are alerted before the absorb and cancel steps, so even a hit that deals
             // nothing still alerts them.
-            if (AutoBuilder.IsAiGroup(Group)) {
+            if (AutoBuilder.IsAutoTeam(Group)) {
                 GameSession.GetInstance().NotifyCompanions(this);
             }
             // A successful trigger cancels the rest of the hit, after trait growth has already
@@ -289,7 +289,7 @@ namespace App.Rendering {
 
             // Building and player targeting runs only for AI groups or special rooms with spawning
             // enabled.
-            if (attackCooldown <= 0f && (AutoBuilder.IsAiGroup(Group) || specialRoom) && CanAttack() && Kind != StringTable.fB()) {
+            if (attackCooldown <= 0f && (AutoBuilder.IsAutoTeam(Group) || specialRoom) && CanAttack() && Kind != StringTable.fB()) {
                 TileMap grid = GameSession.GetInstance().Grid;
 
                 if (grid != null) {
@@ -308,7 +308,7 @@ namespace App.Rendering {
                         // groups that are special rooms. Otherwise negative groups and this group
                         // are skipped.
                         if (specialRoom) {
-                            if (AutoBuilder.AreAllied(other.Group, Group)) continue;
+                            if (AutoBuilder.AreAllies(other.Group, Group)) continue;
                             if (other.Group < 0 && !GameSession.IsSpecialRoom(other.Group)) continue;
                         }
                         else if (other.Group < 0 || other.Group == Group) continue;
@@ -351,7 +351,7 @@ namespace App.Rendering {
                 bool enemyInRange = false;
 
                 foreach (Enemy enemy in enemies) {
-                    if (enemy.IsAlive() && !AutoBuilder.AreAllied(enemy.Lane, Group) && Vector2.DistanceSquared(anchor, enemy.Position) <= rangeSquared) {
+                    if (enemy.IsAlive() && !AutoBuilder.AreAllies(enemy.Lane, Group) && Vector2.DistanceSquared(anchor, enemy.Position) <= rangeSquared) {
                         enemyInRange = true;
                         break;
                     }
@@ -404,7 +404,7 @@ namespace App.Rendering {
             }
 
             if (attackCooldown <= 0f && Kind != StringTable.fa() && Kind != StringTable.ER() && Kind != StringTable.EL() && Kind != StringTable.ji() && Kind != StringTable.fB()) {
-                if (!AutoBuilder.IsAiGroup(Group) || CanAttack()) {
+                if (!AutoBuilder.IsAutoTeam(Group) || CanAttack()) {
                     TileMap grid = GameSession.GetInstance().Grid;
                     int tileSize = grid.GetTileSize();
                     Vector2 center = Position + new Vector2(tileSize / 2f, tileSize / 2f);
@@ -417,7 +417,7 @@ namespace App.Rendering {
                     float targetDistance = float.MaxValue;
 
                     foreach (Enemy enemy in enemies) {
-                        if (!enemy.IsAlive() || AutoBuilder.AreAllied(enemy.Lane, Group)) continue;
+                        if (!enemy.IsAlive() || AutoBuilder.AreAllies(enemy.Lane, Group)) continue;
                         float distance = Vector2.DistanceSquared(center, enemy.Position);
                         if (distance > rangeSquared || distance >= targetDistance) continue;
                         // Only enemies standing on a Path cell inside the grid can be targeted.
@@ -511,7 +511,7 @@ namespace App.Rendering {
                     float seekerDistance = rangeSquared;
 
                     foreach (Seeker seeker in seekers) {
-                        if (seeker == null || !seeker.IsAlive || AutoBuilder.AreAllied(seeker.Team, Group))
+                        if (seeker == null || !seeker.IsAlive || AutoBuilder.AreAllies(seeker.Team, Group))
                             continue;
 
                         float distance = Vector2.DistanceSquared(seeker.Position, center);
@@ -614,7 +614,7 @@ namespace App.Rendering {
             foreach (Building other in GameSession.GetInstance().BuildingsByCell.Values) {
                 if (other == this || !other.HasHealth() || other.IsDefaultType()) continue;
                 if (other.PrimaryElement() != PrimaryElement()) continue;
-                if (!AutoBuilder.AreAllied(other.Group, Group) || Vector2.Distance(Position, other.Position) > ComputeDamage()) continue;
+                if (!AutoBuilder.AreAllies(other.Group, Group) || Vector2.Distance(Position, other.Position) > ComputeDamage()) continue;
                 other.NatureBonus = Math.Max(other.NatureBonus, ScaleBonus());
                 other.Height = 1.1f;
             }
@@ -631,7 +631,7 @@ namespace App.Rendering {
             long healAmount = Math.Max(1, (long)(Damage() * NatureBonus));
             foreach (Building other in GameSession.GetInstance().BuildingsByCell.Values) {
                 if (other == this || !other.HasHealth()) continue;
-                if (!AutoBuilder.AreAllied(other.Group, Group) || Vector2.Distance(Position, other.Position) > 450f) continue;
+                if (!AutoBuilder.AreAllies(other.Group, Group) || Vector2.Distance(Position, other.Position) > 450f) continue;
                 long healed = other.ApplyIncomingDamage(healAmount);
                 if (healed > 0)
                     TotalHealing += healed;

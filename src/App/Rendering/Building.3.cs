@@ -732,8 +732,8 @@ namespace App.Rendering
 			bool flag2 = false;
 			if (flag)
 			{
-				flag2 = TraitUtility.TickThreeStack(StateMachine, this.CountItemTrait(ItemTrait.mage_ambush_locksight_b2));
-				TraitUtility.UpdateStreak(StateMachine, this.CountItemTrait(ItemTrait.stonepetrifier_critical_focus_b3), 8589934592L + enemy.get_Coins());
+				flag2 = TraitUtility.TickThreeStack(StateMachine, this.CountItemTrait(ItemTrait.RhythmCrit));
+				TraitUtility.UpdateStreak(StateMachine, this.CountItemTrait(ItemTrait.Momentum), 8589934592L + enemy.get_Coins());
 			}
 			long num;
 			// NextDouble is in [0, 1), so AuraPower of 1 or more always crits and 0 or less never
@@ -750,7 +750,7 @@ namespace App.Rendering
 			}
 			if (flag)
 			{
-				num = (long)((float)num * TraitUtility.TickFiveMultiplier(StateMachine, this.CountItemTrait(ItemTrait.mage_ambush_surefire_b4)));
+				num = (long)((float)num * TraitUtility.TickFiveMultiplier(StateMachine, this.CountItemTrait(ItemTrait.HeavyBlow)));
 				if (flag2 && num > 0)
 				{
 					// A forced crit calls ApplyIncomingDamage with 20% of the final hit, at least

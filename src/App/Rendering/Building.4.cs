@@ -502,7 +502,7 @@ public partial class Building
       if (Effects2 == null || Effects2.Count == 0)
         return 0f;
       double healthFraction = this.ComputeSurvivability() > 0L ? (double) this.MaxHealth() / (double) this.ComputeSurvivability() : 1.0;
-      return TraitUtility.ComputeBonus(StateMachine, this.CountItemTrait(ItemTrait.Fury), this.CountItemTrait(ItemTrait.Bloodlust), healthFraction) + (float) (.2f * this.CountItemTrait(ItemTrait.Overdrive));
+      return TraitUtility.ComputeBonus(StateMachine, this.CountItemTrait(ItemTrait.Momentum), this.CountItemTrait(ItemTrait.LastStand), healthFraction) + (float) (.2f * this.CountItemTrait(ItemTrait.Overdrive));
   }
   private void SplashDamage(long damage, Enemy source, float factor) {
     EnemySpawner level = GameSession.GetInstance()?.ActiveLevel;
@@ -527,8 +527,8 @@ public partial class Building
       {
         // A non-negative group only hits hostile groups, and a negative group only hits
         // non-negative groups. Allies and the source building are always skipped.
-        if (building != null && building != sourceBuilding && building.HasHealth() && !building.IsDisabled && !AutoBuilder.AreAllied(building.Group, this.Group)
-            && (this.Group >= 0 ? AutoBuilder.IsHostileGroup(building.Group) : building.Group >= 0))
+        if (building != null && building != sourceBuilding && building.HasHealth() && !building.IsDisabled && !AutoBuilder.AreAllies(building.Group, this.Group)
+            && (this.Group >= 0 ? AutoBuilder.IsAutoTeam(building.Group) : building.Group >= 0))
         {
           Vector2 center = building.GetCenter2();
           if (!(Vector2.DistanceSquared(origin, center) > radiusSquared))
@@ -543,7 +543,7 @@ public partial class Building
     {
       foreach (Seeker seeker in seekers)
       {
-        if (seeker != null && seeker != sourceSeeker && seeker.IsAlive && !AutoBuilder.AreAllied(seeker.Team, this.Group) && !(Vector2.DistanceSquared(origin, seeker.Position) > radiusSquared))
+        if (seeker != null && seeker != sourceSeeker && seeker.IsAlive && !AutoBuilder.AreAllies(seeker.Team, this.Group) && !(Vector2.DistanceSquared(origin, seeker.Position) > radiusSquared))
         {
           Projectile.StrikeInstant(this, null, seeker, blastDamage, false, seeker.Position, seeker.VisualTop, null, null);
         }
@@ -551,7 +551,7 @@ public partial class Building
     }
     // A hostile group can hit the player caster; other non-negative groups can hit heroes instead.
     // A negative, non-hostile group hits neither.
-    if (AutoBuilder.IsHostileGroup(this.Group))
+    if (AutoBuilder.IsAutoTeam(this.Group))
     {
       Caster caster = GameSession.GetInstance().player;
       if (caster != null && !caster.IsDead2() && caster != sourceCaster && Vector2.DistanceSquared(origin, caster.Position) <= radiusSquared)
@@ -736,7 +736,7 @@ public partial class Building
   }
   private double GetBaseRate() {
       // Non-hostile groups use a rate ten times higher than hostile ones.
-      if (!AutoBuilder.IsHostileGroup(this.Group))
+      if (!AutoBuilder.IsAutoTeam(this.Group))
       {
         return 0.01;
       }

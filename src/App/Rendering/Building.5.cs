@@ -597,7 +597,7 @@ public partial class Building
             // The player is topped up only while elapsed ticks trail spawn ticks and the group is
             // not automated. Range here is measured from the anchor point, not from Position as in
             // the loop above.
-            if (gate != null && !gate.IsDead2() && gate.GetElapsedTicks() < gate.GetSpawnTicks() && !AutoBuilder.IsAutomated(this.Group)
+            if (gate != null && !gate.IsDead2() && gate.GetElapsedTicks() < gate.GetSpawnTicks() && !AutoBuilder.IsAutoTeam(this.Group)
                 && Vector2.Distance(this.GetAnchorPoint(), gate.Position) <= AttackRange())
             {
                 // The amount is capped at what remains. Spawn 100, elapsed 95 and an amount of 10

@@ -268,7 +268,7 @@ namespace App.Rendering
 			Building.Candidates.Clear();
 			foreach (Enemy enemy in enemies)
 			{
-				if (enemy.IsAlive() && !AutoBuilder.TryCraftItem(enemy.Lane, this.Group) && Vector2.DistanceSquared(comparer.Origin, enemy.Position) <= rangeSquared)
+				if (enemy.IsAlive() && !AutoBuilder.AreAllies(enemy.Lane, this.Group) && Vector2.DistanceSquared(comparer.Origin, enemy.Position) <= rangeSquared)
 				{
 					int cellX = (int)(enemy.Position.X / tilePixelSize);
 					int cellY = (int)(enemy.Position.Y / tilePixelSize);

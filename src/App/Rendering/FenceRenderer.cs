@@ -114,7 +114,7 @@ namespace App.Rendering
 						DebugRenderer.AddBeam(start, end, baseHeight, region.isHot, time);
 						// A spark spawns only when the roll falls below the frame-rate-independent
 						// chance above.
-						if (!session.I() && session.GetParticleSystem() != null && !(session.random.NextDouble() >= 1f - MathF.Exp(-7.5f * delta)))
+						if (!session.IsInteractive() && session.GetParticleSystem() != null && !(session.random.NextDouble() >= 1f - MathF.Exp(-7.5f * delta)))
 						{
 							Vector2 position = Vector2.Lerp(start, end, (float)session.random.NextDouble());
 							double roll = session.random.NextDouble();
@@ -178,7 +178,7 @@ namespace App.Rendering
 				spriteBatch.Draw(pixel, top, null, glow, angle, lineOrigin, new Vector2(length, 12f), SpriteEffects.None, 0f);
 				spriteBatch.Draw(pixel, top, null, core, angle, lineOrigin, new Vector2(length, 4f), SpriteEffects.None, 0f);
 				// Sparks are skipped whenever session.I() holds. With no session they still spawn.
-				if (session == null || !session.I())
+				if (session == null || !session.IsInteractive())
 				{
 					if (particles != null && random != null && random.NextDouble() < 0.12)
 					{

@@ -145,7 +145,7 @@ namespace App.Rendering
             {
                 return 0f;
             }
-            int count = caster.A(EvvaBex.ItemTrait.Companion);
+            int count = caster.A(EvvaBex.ItemTrait.FamiliarBond);
             if (count <= 0)
             {
                 return 0f;

@@ -67,11 +67,11 @@ namespace App.Rendering
             // a local player exists.
             if (gm == null || gm.Grid == null || !gm.Grid.IsTrialOfDestiny)
                 return;
-            if (gm.YourPlayer == null)
+            if (gm.Camera2 == null)
                 return;
 
             float dt = (float)gameTime.ElapsedGameTime.TotalSeconds;
-            Rectangle viewBounds = gm.YourPlayer.GetViewBounds();
+            Rectangle viewBounds = gm.Camera2.GetVisibleBounds();
             // A zero or negative view would make the spawn area and particle target meaningless,
             // so the tick is skipped.
             if (viewBounds.Width <= 0 || viewBounds.Height <= 0)
@@ -201,7 +201,7 @@ namespace App.Rendering
         public static void Draw(SpriteBatch sb)
         {
             if (!Enabled || _particles.Count == 0) return;
-            Texture2D tex = GameSession.GetInstance()?.WhitePixel?.GetCrispTexture();
+            Texture2D tex = GameSession.GetInstance()?.textures?.GetPixel();
             if (tex == null) return;
 
             for (int i = 0; i < _particles.Count; i++)
@@ -259,7 +259,7 @@ namespace App.Rendering
 
         private static void DrawEmbers(SpriteBatch sb, Rectangle area)
         {
-            Texture2D tex = GameSession.GetInstance()?.WhitePixel?.GetCrispTexture();
+            Texture2D tex = GameSession.GetInstance()?.textures?.GetPixel();
             if (tex == null || area.Width <= 0 || area.Height <= 0) return;
             float time = (float)GameSession.GetInstance().GetElapsedTime().TotalSeconds;
             // Twelve embers loop upward through the area, each on its own phase, fading as they rise.

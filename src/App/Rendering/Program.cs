@@ -73,7 +73,7 @@ internal static class CreatureRenderer
 
     public static bool IsVisibleEntity(Enemy enemy)
     {
-        ModelLibrary? models = GameSession.GetInstance()?.Renderer?.GetModels();
+        ModelLibrary? models = GameSession.GetInstance()?.Renderer3D?.Atlas;
         if (models == null || enemy?.Definition() == null)
         {
             return false;
@@ -84,7 +84,7 @@ internal static class CreatureRenderer
 
     public static bool IsNameVisible(string name)
     {
-        ModelLibrary? models = GameSession.GetInstance()?.Renderer?.GetModels();
+        ModelLibrary? models = GameSession.GetInstance()?.Renderer3D?.Atlas;
         return models != null && name != null && models.HasModel(name);
     }
 
@@ -319,7 +319,7 @@ internal static class CreatureRenderer
                 float light = context.CellLight(tileX, tileY);
                 // In the dark, enemies are skipped in single player but drawn at full light in
                 // multiplayer.
-                if (!(light <= 0.001f) || session.Multiplayer != null)
+                if (!(light <= 0.001f) || session.ActiveDialog != null)
                 {
                     if (light <= 0.001f)
                     {
@@ -406,13 +406,13 @@ internal static class CreatureRenderer
             // Facing values are multiplied by 22.5, so each step is one of 16 directions.
             DrawHero(caster, caster.GetHeroClass(), caster.Position, caster.Direction() * 22.5f, caster.ActionProgress(), caster.IsDying(), 497f * caster.SizeScale(), Color.White, caster.IsDying() ? caster.DeathFade() : 1f, caster.Elevation(), default, ref context);
         }
-        if (session.Multiplayer != null)
+        if (session.ActiveDialog != null)
         {
-            foreach (HeroActor actor in session.Multiplayer.Players().Values)
+            foreach (HeroActor actor in session.ActiveDialog.GetHeroesById().Values)
             {
                 DrawHero(actor, actor.GetHeroClass(), actor.Position, actor.GetFacing() * 22.5f, actor.GetSpriteScale(), actor.IsDead, 497f, actor.IsHighlighted() ? Color.Lerp(Color.White, new Color(255, 90, 90), 0.35f) : Color.Lerp(Color.White, Color.Gold, 0.3f), 1f, 0f, actor.GetSpritePosition(), ref context);
             }
-            foreach (HeroActor rival in session.Multiplayer.Rivals().Values)
+            foreach (HeroActor rival in session.ActiveDialog.GetPendingHeroes().Values)
             {
                 DrawHero(rival, rival.GetHeroClass(), rival.Position, rival.GetFacing() * 22.5f, rival.GetSpriteScale(), rival.IsDead, 497f, Color.Lerp(Color.White, new Color(255, 90, 90), 0.35f), 1f, 0f, rival.GetSpritePosition(), ref context);
             }

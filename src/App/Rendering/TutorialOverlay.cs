@@ -111,7 +111,7 @@ namespace App.Rendering
 			KeyboardState keyboard = Keyboard.GetState();
 			// Space and Enter count only on the frame the key goes down, so holding a key advances
 			// at most one step. While bw() is true, neither key confirms.
-			if (!session.bw())
+			if (!session.IsPaused())
 			{
 				if (keyboard.IsKeyDown(Keys.Space) && !previousKeyboard.IsKeyDown(Keys.Space))
 				{
@@ -470,7 +470,7 @@ namespace App.Rendering
 			BuildingCodex player = session.GetPanel();
 			// Once placement of the matching item is under way, the placing text takes over and no
 			// highlight is shown.
-			if (session.Board != null && session.Board.IsPlacing() && (placingKey == null || session.Board.SelectedKind() == placingKey))
+			if (session.Board != null && session.Board.IsEnabled && (placingKey == null || session.Board.Caption == placingKey))
 			{
 				body = placingText;
 				hint = StringTable.aMN();

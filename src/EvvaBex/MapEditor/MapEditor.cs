@@ -40,7 +40,7 @@ namespace EvvaBex.MapEditor
         public static void SpawnAll(CustomMapData mapData)
         {
             GameSession session = GameSession.GetInstance();
-            session.PlacedTowers.Clear();   // wipe any prior placed towers
+            session.BuildingsByCell.Clear();   // wipe any prior placed towers
             // The placed-tower table is cleared before the null check, so even a null map leaves
             // no towers from an earlier load.
             if (mapData == null) return;
@@ -186,7 +186,7 @@ namespace EvvaBex.MapEditor
             }
 
             // Only the first player-side hero in the map is used. Later ones are ignored.
-            if (session.PlayerHero != null) return; // player hero already exists — one per map
+            if (session.player != null) return; // player hero already exists — one per map
             Caster hero = new Caster(hc, pos, null);
             hero.SetSpawnPoint(session.Route.GetSpawnPoint());   // spawn position on the path
             hero.IsEditorPlaced = true;
@@ -221,7 +221,7 @@ namespace EvvaBex.MapEditor
             // The lock is set after SetLevel, so reaching the saved level is never blocked by it.
             hero.LevelingLocked = !ph.AllowLeveling;
 
-            session.PlayerHero = hero;
+            session.player = hero;
             TriggerRunner.RegisterUnit(ph.Id, hero);
         }
 
@@ -234,7 +234,7 @@ namespace EvvaBex.MapEditor
                 return;
             // When two towers share a tile, the first one in the list wins and later ones are
             // skipped.
-            if (session.PlacedTowers.ContainsKey(tile)) return;   // one placed loadout tower per tile
+            if (session.BuildingsByCell.ContainsKey(tile)) return;   // one placed loadout tower per tile
 
             // The tile is forced to 0 before the tower is placed on it.
             if (worldMap.Tiles[tile.X, tile.Y] != 0) worldMap.Tiles[tile.X, tile.Y] = 0;   // stamp a void tile walkable
@@ -289,7 +289,7 @@ namespace EvvaBex.MapEditor
                     if (item != null) tower.Items.Add(item);
                 }
 
-            session.PlacedTowers[tile] = tower;
+            session.BuildingsByCell[tile] = tower;
             TriggerRunner.RegisterUnit(pt.Id, tower);
         }
 

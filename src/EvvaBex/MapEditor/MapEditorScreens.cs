@@ -80,7 +80,7 @@ namespace EvvaBex.MapEditor
         public MapListScreen()
         {
             var game = GameSession.GetInstance();
-            _pixel = game.Pixel.GetTexture();
+            _pixel = game.textures.GetPixel();
             _font = game.Font;
         }
 

@@ -75,7 +75,7 @@ namespace EvvaBex.MapEditor
             return o switch
             {
                 Enemy m => m.IsAlive(),
-                Building t => t.IsPlaced() && GameSession.GetInstance().TowerSpots.ContainsValue(t),
+                Building t => t.IsPlaced() && GameSession.GetInstance().BuildingsByCell.ContainsValue(t),
                 Caster p => !p.IsDead2(),
                 Core.Hero np => !np.IsDead,
                 _ => false
@@ -89,11 +89,11 @@ namespace EvvaBex.MapEditor
             if (_live.Count == 0) return;
             var gs = GameSession.GetInstance();
             if (gs?.Map == null) return;
-            if (gs.net != null && !gs.net.IsHost) return; // host only
+            if (gs.ActiveDialog != null && !gs.ActiveDialog.IsHost) return; // host only
 
             _elapsed += dt;
-            int wave = gs.waveNumber;
-            bool inProg = gs.WaveInProgress;
+            int wave = gs.stage;
+            bool inProg = gs.IsLevelActive;
             // Wave edges are derived once per frame from the previous frame's flag, so WaveStart
             // and WaveComplete triggers fire at most once per transition, not every frame the wave
             // runs.
@@ -199,9 +199,9 @@ namespace EvvaBex.MapEditor
                 // skipped.
                 bool ok = c.Type switch
                 {
-                    "WaveAtLeast" => gs.waveNumber >= c.A,
-                    "WaveAtMost" => gs.waveNumber <= c.A,
-                    "GoldAtLeast" => gs.wallet != null && gs.wallet.gold >= c.A,
+                    "WaveAtLeast" => gs.stage >= c.A,
+                    "WaveAtMost" => gs.stage <= c.A,
+                    "GoldAtLeast" => gs.LocalPlayer != null && gs.LocalPlayer.kwk >= c.A,
                     "TimeAtLeast" => _elapsed >= c.A,
                     "UnitAlive" => IsUnitAlive(c.UnitId),
                     "UnitDead" => !IsUnitAlive(c.UnitId),
@@ -230,7 +230,7 @@ namespace EvvaBex.MapEditor
         private static void Execute(TriggerActionData a)
         {
             var gs = GameSession.GetInstance();
-            var host = gs.net;
+            var host = gs.ActiveDialog;
             int ts = gs.Map.TileSize();
             // Actions target the centre of their tile. For example, with a tile size of 32, tile
             // (2,3) maps to (80,112).
@@ -283,7 +283,7 @@ namespace EvvaBex.MapEditor
                     long amt = Math.Max(0, a.A);
                     // Adding as long avoids int overflow. The sum is capped at int.MaxValue before
                     // narrowing.
-                    gs.wallet.gold = (int)Math.Min(gs.wallet.gold + amt, int.MaxValue);
+                    gs.LocalPlayer.kwk = (int)Math.Min(gs.LocalPlayer.kwk + amt, int.MaxValue);
                     gs.Messages.Add($"[Map] +{amt} gold");
                     gs.MessageTimes.Add(0);
                     // -1 is passed as the first argument to SendHeroGoldChange.
@@ -299,7 +299,7 @@ namespace EvvaBex.MapEditor
                 }
                 case "TeleportMonsters":
                 {
-                    var mm = gs.MonsterManager;
+                    var mm = gs.ActiveLevel;
                     if (mm == null) break;
                     foreach (var kv in mm.GetEnemies())
                     {
@@ -368,7 +368,7 @@ namespace EvvaBex.MapEditor
 
         private static void FxBuffMonsters(long dmgPct, long hpPct)
         {
-            var mm = GameSession.GetInstance().MonsterManager;
+            var mm = GameSession.GetInstance().ActiveLevel;
             if (mm == null) return;
             // Percentages are floored at -90, so multipliers stay at 0.1 or above. For example,
             // +50 gives 1.5 and -200 gives 0.1.
