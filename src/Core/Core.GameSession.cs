@@ -893,7 +893,7 @@ public partial class GameSession : Game
 		EventBanner = new global::Hud.LootChoicePanel();
 		CommandBar = new global::Hud.ShrinePanel();
 		HintPanel = new global::Hud.ChoiceOverlay();
-		Sidebar = new SidePanel();
+		Sidebar = new global::Menus.SidePanel();
 		// Wired before ResetRound2, so a path chosen from then on reaches OnPathChosen.
 		HintPanel.Confirmed = OnPathChosen;
 		// Runs last, after every run panel has been created.

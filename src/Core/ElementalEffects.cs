@@ -264,7 +264,7 @@ internal static class ElementalEffects
 		{
 			return 1f;
 		}
-		int num = caster.CountTrait(ItemTrait.ElementalMastery);
+		int num = caster.CountTrait(ItemTrait.ElementalAttunement);
 		if (num <= 0)
 		{
 			return 1f;

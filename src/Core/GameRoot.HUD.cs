@@ -413,8 +413,8 @@ public partial class GameSession
             {
                 // Name Row with sub-bar backing
                 var nameBarRect = new Rectangle(innerX - 4, innerY - 2, innerWidth + 8, 24);
-                spriteBatch.Draw(pixelTexture, nameBarRect, bossBoss.Tint() * 0.15f);
-                spriteBatch.Draw(pixelTexture, new Rectangle(nameBarRect.X, nameBarRect.Y, 3, nameBarRect.Height), bossBoss.Tint() * 0.6f);
+                spriteBatch.Draw(pixelTexture, nameBarRect, bossBoss.Tint * 0.15f);
+                spriteBatch.Draw(pixelTexture, new Rectangle(nameBarRect.X, nameBarRect.Y, 3, nameBarRect.Height), bossBoss.Tint * 0.6f);
 
                 // The ability is compared by reference. Its description is wrapped only when it
                 // changes, at innerWidth - 8 and scale 0.6, the same scale used to draw the lines
@@ -422,12 +422,12 @@ public partial class GameSession
                 if (lastBoss != bossBoss)
                 {
                     lastBoss = bossBoss;
-                    bossSubtitle = $"{StringTable.FR()}{bossBoss.Name()}";
-                    WrapText(bossBoss.Description(), innerWidth - 8, 0.6f);
+                    bossSubtitle = $"{StringTable.FR()}{bossBoss.Name}";
+                    WrapText(bossBoss.Description, innerWidth - 8, 0.6f);
                 }
                 var nameStr = bossSubtitle;
                 float nameScale = 0.75f;
-                spriteBatch.DrawString(Font, nameStr, new Vector2(innerX + 6, innerY + 2), bossBoss.Tint(), 0f, Vector2.Zero, nameScale, SpriteEffects.None, 0f);
+                spriteBatch.DrawString(Font, nameStr, new Vector2(innerX + 6, innerY + 2), bossBoss.Tint, 0f, Vector2.Zero, nameScale, SpriteEffects.None, 0f);
                 innerY += 28;
 
                 // Health Bar
@@ -468,7 +468,7 @@ public partial class GameSession
                 innerY += barHeight + 8;
 
                 // Boss description
-                if (!string.IsNullOrEmpty(bossBoss.Description()))
+                if (!string.IsNullOrEmpty(bossBoss.Description))
                 {
                     float descScale = 0.6f;
                     var wrappedLines = Labels;

@@ -801,7 +801,7 @@ namespace Effects2
 
                 if (!isDuplicate)
                 {
-                    int skinchangers = source.A(ItemTrait.Skinchanger);
+                    int skinchangers = source.A(ItemTrait.CloningVat);
                     if (skinchangers > 0)
                     {
                         // The counter lives on the building. Every fifth non-duplicate spawn is

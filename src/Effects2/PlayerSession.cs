@@ -115,7 +115,7 @@ namespace Effects2 {
 		private Color resultColor = Color.White;
 		private double lastShakeTime = -10.0;
 		private double lastSlowTime = -10.0;
-		private readonly List<Caster.HitInfo> projectiles = new List<Caster.HitInfo>();
+		private readonly List<Caster.PolygonVertex> projectiles = new List<Caster.PolygonVertex>();
 		public PlayerSession(PeerSession peer, bool isHost, string joinCode = null) {
 			this.peer = peer;
 			this.isHost = isHost;
@@ -748,7 +748,7 @@ namespace Effects2 {
 				int count = Math.Min((int)reader.GetByte(), MaxProjectiles);
 				this.projectiles.Clear();
 				for (int i = 0; i < count; i++) {
-					var projectile = new Caster.HitInfo {
+					var projectile = new Caster.PolygonVertex {
 						A = reader.GetUShort(),
 						jkl = new Vector2(reader.GetFloat(), reader.GetFloat()),
 						a = new Vector2(reader.GetFloat(), reader.GetFloat()),
@@ -1059,7 +1059,7 @@ namespace Effects2 {
 				// MaxProjectiles (24).
 				writer.Put((byte)this.projectiles.Count);
 				for (int i = 0; i < this.projectiles.Count; i++) {
-					Caster.HitInfo projectile = this.projectiles[i];
+					Caster.PolygonVertex projectile = this.projectiles[i];
 					writer.Put(projectile.A);
 					writer.Put(projectile.jkl.X);
 					writer.Put(projectile.jkl.Y);

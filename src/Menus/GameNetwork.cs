@@ -526,7 +526,7 @@ namespace Menus
 				SendTileIdsTo(playerId);
 				SendTileFlagsTo(playerId);
 				SendChunksTo(playerId);
-				SendSpawnPointsTo(playerId, GameSession.GetInstance().Map.SpawnPoints);
+				SendSpawnPointsTo(playerId, GameSession.GetInstance().Map.GetSpawnPoints());
 				SendDecorationsTo(playerId);
 				SendLavaTilesTo(playerId);
 				if (GameSession.GetInstance().IsVersusMode() && GameSession.GetInstance().DifficultySettings != null)
@@ -630,21 +630,21 @@ namespace Menus
 				logLines.Add(StringTable.NoMapToSend());
 				return;
 			}
-			if (map.Tiles == null)
+			if (map.Walls == null)
 			{
 				logLines.Add(StringTable.MapHasNoTiles());
 				return;
 			}
-			int num = map.Rows() * map.Columns();
+			int num = map.Width() * map.Height();
 			int num2 = (num + 100 - 1) / 100;
-			logLines.Add(StringTable.SendingTileChunksPrefix() + num2 + StringTable.SendingTileChunksMiddle() + map.Rows() + StringTable.Times() + map.Columns() + StringTable.SendingTileChunksSuffix());
+			logLines.Add(StringTable.SendingTileChunksPrefix() + num2 + StringTable.SendingTileChunksMiddle() + map.Width() + StringTable.Times() + map.Height() + StringTable.SendingTileChunksSuffix());
 			int num3 = 0;
 			for (int i = 0; i < num2; i++)
 			{
 				NetDataWriter netDataWriter = new NetDataWriter();
 				netDataWriter.Put((byte)116);
-				netDataWriter.Put(map.Rows());
-				netDataWriter.Put(map.Columns());
+				netDataWriter.Put(map.Width());
+				netDataWriter.Put(map.Height());
 				netDataWriter.Put(i);
 				netDataWriter.Put(num2);
 				int num4 = Math.Min(100, num - num3);
@@ -653,9 +653,9 @@ namespace Menus
 				for (int j = 0; j < num4; j++)
 				{
 					int num5 = num3 + j;
-					int num6 = num5 / map.Columns();
-					int num7 = num5 % map.Columns();
-					netDataWriter.Put(map.Tiles[num6, num7]);
+					int num6 = num5 / map.Height();
+					int num7 = num5 % map.Height();
+					netDataWriter.Put(map.Walls[num6, num7]);
 				}
 				peerSession.TrySendPacket(playerId, netDataWriter.Data, true);
 				num3 += num4;
@@ -673,8 +673,8 @@ namespace Menus
 			}
 			NetDataWriter netDataWriter = new NetDataWriter();
 			netDataWriter.Put((byte)4);
-			netDataWriter.Put(map.Chunks.Count);
-			foreach (KeyValuePair<Point, Rectangle> item in map.Chunks)
+			netDataWriter.Put(map.DecorBounds.Count);
+			foreach (KeyValuePair<Point, Rectangle> item in map.DecorBounds)
 			{
 				netDataWriter.Put(item.Key.X);
 				netDataWriter.Put(item.Key.Y);
@@ -682,7 +682,7 @@ namespace Menus
 			peerSession.SendPacket(playerId, netDataWriter.Data, true);
 		}
 
-		private void SendSpawnPointsTo(int clientId, IList<Point> npcSpawns)
+		private void SendSpawnPointsTo(int clientId, IReadOnlyList<Point> npcSpawns)
 		{
 			NetDataWriter netDataWriter = new NetDataWriter();
 			netDataWriter.Put((byte)17);
@@ -698,11 +698,11 @@ namespace Menus
 		private void SendDecorationsTo(int playerId)
 		{
 			TileMap map;
-			if ((map = hostMap ?? GameSession.GetInstance()?.Map) == null || map.Decorations() == null)
+			if ((map = hostMap ?? GameSession.GetInstance()?.Map) == null || map.GetDecorations() == null)
 			{
 				return;
 			}
-			List<MapDecoration> decorationData = map.Decorations();
+			List<MapDecoration> decorationData = map.GetDecorations();
 			NetDataWriter netDataWriter = new NetDataWriter();
 			netDataWriter.Put((byte)108);
 			netDataWriter.Put(decorationData.Count);
@@ -881,7 +881,7 @@ namespace Menus
 				SendTileIdsTo(peer);
 				SendTileFlagsTo(peer);
 				SendChunksTo(peer);
-				SendSpawnPointsTo(peer, GameSession.GetInstance().Map.SpawnPoints);
+				SendSpawnPointsTo(peer, GameSession.GetInstance().Map.GetSpawnPoints());
 				SendDecorationsTo(peer);
 				SendLavaTilesTo(peer);
 				if (GameSession.GetInstance().IsVersusMode() && GameSession.GetInstance().DifficultyMenu != null && GameSession.GetInstance().DifficultyMenu.GetShowPreview() && GameSession.GetInstance().DifficultySettings != null)
@@ -1032,7 +1032,7 @@ namespace Menus
 			Console.WriteLine(StringTable.NetworkErrorPrefix() + socketError);
 		}
 
-		public void SendSpawnPointsTo(NetPeer peer, IList<Point> points)
+		public void SendSpawnPointsTo(NetPeer peer, IReadOnlyList<Point> points)
 		{
 			NetDataWriter netDataWriter = new NetDataWriter();
 			netDataWriter.Put((byte)17);
@@ -2772,13 +2772,13 @@ namespace Menus
 			{
 				NetDataWriter netDataWriter = new NetDataWriter();
 				netDataWriter.Put((byte)3);
-				netDataWriter.Put(hostMap.Tiles.GetLength(0));
-				netDataWriter.Put(hostMap.Tiles.GetLength(1));
-				for (int i = 0; i < hostMap.Tiles.GetLength(0); i++)
+				netDataWriter.Put(hostMap.Walls.GetLength(0));
+				netDataWriter.Put(hostMap.Walls.GetLength(1));
+				for (int i = 0; i < hostMap.Walls.GetLength(0); i++)
 				{
-					for (int j = 0; j < hostMap.Tiles.GetLength(1); j++)
+					for (int j = 0; j < hostMap.Walls.GetLength(1); j++)
 					{
-						netDataWriter.Put(hostMap.Tiles[i, j]);
+						netDataWriter.Put(hostMap.Walls[i, j]);
 					}
 				}
 				peer.Send(netDataWriter, DeliveryMethod.ReliableOrdered);
@@ -2787,12 +2787,12 @@ namespace Menus
 
 		public void SendTileFlagsTo(NetPeer peer)
 		{
-			if (hostMap == null || hostMap.Flags == null)
+			if (hostMap == null || hostMap.Obstacles == null)
 			{
 				return;
 			}
-			int length = hostMap.Flags.GetLength(0);
-			int length2 = hostMap.Flags.GetLength(1);
+			int length = hostMap.Obstacles.GetLength(0);
+			int length2 = hostMap.Obstacles.GetLength(1);
 			NetDataWriter netDataWriter = new NetDataWriter();
 			netDataWriter.Put((byte)119);
 			netDataWriter.Put(length);
@@ -2806,7 +2806,7 @@ namespace Menus
 			{
 				for (int j = 0; j < length2; j++)
 				{
-					netDataWriter.Put(hostMap.Flags[i, j]);
+					netDataWriter.Put(hostMap.Obstacles[i, j]);
 				}
 			}
 			peer.Send(netDataWriter, DeliveryMethod.ReliableOrdered);
@@ -2815,12 +2815,12 @@ namespace Menus
 		private void SendTileFlagsTo(int playerId)
 		{
 			TileMap map;
-			if ((map = hostMap ?? GameSession.GetInstance()?.Map) == null || map.Flags == null)
+			if ((map = hostMap ?? GameSession.GetInstance()?.Map) == null || map.Obstacles == null)
 			{
 				return;
 			}
-			int length = map.Flags.GetLength(0);
-			int length2 = map.Flags.GetLength(1);
+			int length = map.Obstacles.GetLength(0);
+			int length2 = map.Obstacles.GetLength(1);
 			int num = length * length2;
 			int num2 = Math.Max(1, (num + 800 - 1) / 800);
 			int num3 = 0;
@@ -2840,7 +2840,7 @@ namespace Menus
 					int num5 = num3 + j;
 					int num6 = num5 / length2;
 					int num7 = num5 % length2;
-					netDataWriter.Put(map.Flags[num6, num7]);
+					netDataWriter.Put(map.Obstacles[num6, num7]);
 				}
 				peerSession.SendPacket(playerId, netDataWriter.Data, true);
 				num3 += num4;
@@ -2856,8 +2856,8 @@ namespace Menus
 			}
 			NetDataWriter netDataWriter = new NetDataWriter();
 			netDataWriter.Put((byte)4);
-			netDataWriter.Put(hostMap.Chunks.Count);
-			foreach (KeyValuePair<Point, Rectangle> item in hostMap.Chunks)
+			netDataWriter.Put(hostMap.DecorBounds.Count);
+			foreach (KeyValuePair<Point, Rectangle> item in hostMap.DecorBounds)
 			{
 				netDataWriter.Put(item.Key.X);
 				netDataWriter.Put(item.Key.Y);
@@ -2871,7 +2871,7 @@ namespace Menus
 			{
 				return;
 			}
-			List<MapDecoration> decorationData = hostMap.Decorations();
+			List<MapDecoration> decorationData = hostMap.GetDecorations();
 			if (decorationData != null && decorationData.Count != 0)
 			{
 				NetDataWriter netDataWriter = new NetDataWriter();
