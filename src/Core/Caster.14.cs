@@ -151,7 +151,7 @@ namespace Core
                 cb = (long)((double)cb * 2.0);
                 cd = true;
             }
-            int ce = CountTrait(ItemTrait.Sunder);
+            int ce = CountTrait(ItemTrait.ArmorShred);
             if (ce > 0)
             {
                 // The bonus uses the stack count from before this hit, so the first hit gets none.
@@ -231,7 +231,7 @@ namespace Core
             // above needs it false.
             if (cg)
             {
-                if (CountTrait(ItemTrait.Plunder) > 0 && (ca.IsEmittingEmbers() || ca.GetIsBoss()))
+                if (CountTrait(ItemTrait.BountyHunter) > 0 && (ca.IsEmittingEmbers() || ca.GetIsBoss()))
                 {
                     IItem dd = ItemFactory.CreateItemForLevel(System.Math.Max(1, GameSession.GetInstance().stage));
                     if (dd != null)
@@ -293,7 +293,7 @@ namespace Core
                     }
                     GameSession.GetInstance().GetParticleSystem()?.SpawnGlowingExplosionParticles(@do, 12, GetHeroColor(), 1f);
                 }
-                int cz = CountTrait(ItemTrait.Detonation);
+                int cz = CountTrait(ItemTrait.ChainReaction);
                 // novaDepth is raised around DamageInArea and checked here, so if that damage
                 // leads back into this method, Detonation nests at most 4 deep. Damage is 40% of
                 // the hit per stack.

@@ -322,7 +322,7 @@ namespace Core
 			double num = 0.0;
 			if (HasLifeLeechFlag)
 			{
-				num += 0.2f * CountTrait(EvvaBex.ItemTrait.VortexStacks);
+				num += 0.2f * CountTrait(EvvaBex.ItemTrait.BulwarkStance);
 			}
 			int num2 = CountTrait(EvvaBex.ItemTrait.Kamikaze);
 			if (num2 > 0)
@@ -407,7 +407,7 @@ namespace Core
 			// an overflow of 100 banks only 50.
 			if (num > num2)
 			{
-				int num3 = CountTrait(EvvaBex.ItemTrait.OverflowRestoration) + (BiomeData.IsRadiant ? 1 : 0);
+				int num3 = CountTrait(EvvaBex.ItemTrait.Overheal) + (BiomeData.IsRadiant ? 1 : 0);
 				if (num3 > 0)
 				{
 					long num4 = (long)(0.2f * (float)GetSpawnTicks() * (float)num3);
@@ -804,7 +804,7 @@ namespace Core
 		{
 			// Each burst adds 1% of the start value times the Burst multiplier, at least 1. For
 			// example, a start of 1000 with a multiplier of 2 adds 20 per burst.
-			return GetStartTicks() + (long)BurstCount * Math.Max(1L, (long)((double)GetStartTicks() * 0.01 * (double)GetStatMultiplier(Direction.Burst))) + ComputeMissingHealthBonus() + ((HasEchoFlag ? GetStartTicks() / 2 : 0L)) + ((EmpowerTimer > 0f) ? ComboCounter : 0L) + (HasLifeLeechFlag ? (long)(GetStartTicks() * 0.4f * CountTrait(EvvaBex.ItemTrait.VortexStacks)) : 0L);
+			return GetStartTicks() + (long)BurstCount * Math.Max(1L, (long)((double)GetStartTicks() * 0.01 * (double)GetStatMultiplier(Direction.Burst))) + ComputeMissingHealthBonus() + ((HasEchoFlag ? GetStartTicks() / 2 : 0L)) + ((EmpowerTimer > 0f) ? ComboCounter : 0L) + (HasLifeLeechFlag ? (long)(GetStartTicks() * 0.4f * CountTrait(EvvaBex.ItemTrait.BulwarkStance)) : 0L);
 		}
 
         internal void TriggerNova()

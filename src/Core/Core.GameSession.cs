@@ -1324,7 +1324,7 @@ public partial class GameSession : Game
 
 	private bool IsOwnLivingCaptioned(global::App.Rendering.Building building)
 	{
-		// Compares against Board.Caption(), so Board must exist before this predicate is used.
+		// Compares against Board.Caption, so Board must exist before this predicate is used.
 		if (building.Kind == Board.Caption && building.Group == LocalPlayer.Level())
 		{
 			return building.HasHealth();

@@ -365,7 +365,7 @@ public partial class GameSession : Microsoft.Xna.Framework.Game
         if (isDialogPending)
             return;
         if (NameInputDialog != null) {
-            NameInputDialog.SliderValue(AudioManager.GetSfxVolume());
+            NameInputDialog.SliderValue(global::Effects2.AudioManager.GetSfxVolume());
             NameInputDialog.IsToggled(SettingsManager.Current.IsMusicMuted);
             NameInputDialog.Open(false);
             isDialogPending = true;
@@ -600,7 +600,7 @@ public partial class GameSession : Microsoft.Xna.Framework.Game
                         // keeps it for repeated placement. Held-item placements always end it.
                         Board.ClearSelection(false);
                     }
-                    AudioManager.PlaySoundAt(GetInstance().EffectHost.GetPlaceSound(), 3.7f, building.Position, Camera2.Position, 5000f);
+                    global::Effects2.AudioManager.PlaySoundAt(GetInstance().EffectHost.GetPlaceSound(), 3.7f, building.Position, Camera2.Position, 5000f);
                     ActiveDialog?.SendObjectDamage(cell, Board.Caption, LocalPlayer.GetPlayerIndex(), building.CurrentIndex, TutorialShown, ZoomFactor);
                     return;
                 }

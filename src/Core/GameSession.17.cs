@@ -206,7 +206,7 @@ public partial class GameSession : Game
 			if (TimeLimit <= 4.0 && !levelLoaded)
 			{
 				levelLoaded = true;
-				AudioManager.PlaySoundAt(EffectHost.Effect03(), 1f, null, null, 5000f);
+				global::Effects2.AudioManager.PlaySoundAt(EffectHost.Effect03(), 1f, null, null, 5000f);
 			}
 
 			if (TimeLimit <= 0.0)

@@ -281,8 +281,8 @@ namespace Core
         public bool IsMouseOverPanel()
         {
             Microsoft.Xna.Framework.Input.MouseState mouse = global::App.Rendering.ScaledMouse.GetScaledState();
-            // The panel blocks input only while the board is open in mode D.
-            if (Board.GetMode() == global::Menus.f.D && Board.IsOpen())
+            // The panel blocks input only while the board is open in Inventory mode.
+            if (Board.GetMode() == global::Menus.PanelMode.Inventory && Board.IsOpen())
             {
                 Microsoft.Xna.Framework.Vector2 point = new Microsoft.Xna.Framework.Vector2(mouse.X, mouse.Y);
                 int slotSize = 56;

@@ -518,7 +518,7 @@ public class HeroActor
         }
         GameSession session = GameSession.GetInstance();
         // Highlight needs a valid slot, a non-null hig and a false w(), and applies when
-        // AutoBuilder.A rejects this slot.
+        // AutoBuilder.AreAllies rejects this slot.
         return SlotIndex >= 0 && session.ActiveDialog != null && !session.w() && !Menus.AutoBuilder.AreAllies(SlotIndex, session.LocalPlayer.A());
     }
 

@@ -306,7 +306,7 @@ namespace Core
             foreach (Building building in GameSession.GetInstance().BuildingsByCell.Values)
             {
                 // Buildings count only if they are alive, are not flagged lvg, and are not
-                // friendly. For team 0 and above they must also pass AutoBuilder.D; a negative
+                // friendly. For team 0 and above they must also pass AutoBuilder.IsAutoTeam; a negative
                 // team only goes after buildings of team 0 and above.
                 if (building != null && building.W() && !building.lvg && !AutoBuilder.AreAllies(building.lqo, this.Team) && ((this.Team >= 0) ? AutoBuilder.IsAutoTeam(building.lqo) : (building.lqo >= 0)))
                 {
@@ -613,7 +613,7 @@ namespace Core
             {
                 return false;
             }
-            // Seekers that pass AutoBuilder.D are not drawn unless they stand on a B tile.
+            // Seekers that pass AutoBuilder.IsAutoTeam are not drawn unless they stand on a B tile.
             // Out-of-map seekers are never drawn.
             if (AutoBuilder.IsAutoTeam(this.Team) && map.kam[tileX, tileY] != TileKind.B)
             {

@@ -85,7 +85,7 @@ internal static class BiomeData
 			// A lifted "!" on a null bool? stays null, and "?? true" turns it into true. So both a
 			// missing session and a non-roguelike session return null here, and every property
 			// below falls back to its neutral default.
-			if (!GameSession.GetInstance()?.IsRoguelikeRun() ?? true)
+			if (!GameSession.GetInstance()?.HasActiveLayout() ?? true)
 			{
 				return null;
 			}

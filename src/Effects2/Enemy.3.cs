@@ -316,7 +316,7 @@ public partial class Enemy
         {
             return creature.Vitality.Kind == StringTable.fH() && creature.Vitality.Group != Lane;
         }
-        // With a negative lane everything is an enemy except groups for which AutoBuilder.D is
+        // With a negative lane everything is an enemy except groups for which AutoBuilder.IsAutoTeam is
         // true.
         if (Lane < 0)
         {
@@ -441,7 +441,7 @@ public partial class Enemy
         }
         bool ownFlag = AutoBuilder.IsAutoTeam(ownLane);
         bool otherFlag = AutoBuilder.IsAutoTeam(otherLane);
-        // Otherwise a unit on a non-negative lane opposes one whose lane passes AutoBuilder.D, and
+        // Otherwise a unit on a non-negative lane opposes one whose lane passes AutoBuilder.IsAutoTeam, and
         // the reverse.
         return (ownLane >= 0 && otherFlag) || (otherLane >= 0 && ownFlag);
     }

@@ -1,5 +1,7 @@
 using System.Collections.Generic;
+using App.Rendering;
 using Core;
+using EvvaBex;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 
@@ -94,6 +96,22 @@ namespace Effects2
         internal bool RemoveCell(Point cell) => RemoveSpawnArea(cell);
 
         internal Vector2 GetLanePosition(int lane) => SpawnPointAt(lane);
+
+        internal bool RemoveSpawnPoint(Point cell) => RemoveSpawnArea(cell);
+
+        internal Enemy SpawnGuardian(Vector2 position, long health, long damage, int size = 300) => QueuePoisonCloud(position, health, damage, size);
+
+        internal long MinDamage => baseHealth;
+
+        internal int MinDuration => baseSpeed;
+
+        internal long MinElementalDamage => baseDamage;
+
+        internal void SpawnMinion(Vector2 position, int owner, long health, int speed, long damage, bool broadcast = true, int tier = 0, long bonusExtra = 0, float resistance = 0f, ElementType primary = ElementType.None, ElementType secondary = ElementType.None, float critChance = 0f, float critMultiplier = 1.75f, string effectName = null, float effectDuration = 5f, bool elite = false, float eliteValue = 750f, string ownerName = null, Building source = null, int extraArmor = 0, int extraValue = 0, bool isDuplicate = false)
+            => SpawnEnemy(position, owner, health, speed, damage, broadcast, tier, bonusExtra, resistance, primary, secondary, critChance, critMultiplier, effectName, effectDuration, elite, eliteValue, ownerName, source, extraArmor, extraValue, isDuplicate);
+
+        internal void LaunchVolley(Vector2 position, int owner, long health, int speed, long damage, bool broadcast = true, int tier = 0, long bonusExtra = 0, float resistance = 0f, ElementType primary = ElementType.None, ElementType secondary = ElementType.None, float critChance = 0f, float critMultiplier = 1.75f, string effectName = null, float effectDuration = 5f, bool elite = false, float eliteValue = 750f, string ownerName = null, Building source = null, int extraArmor = 0, int extraValue = 0, bool isDuplicate = false)
+            => SpawnEnemy(position, owner, health, speed, damage, broadcast, tier, bonusExtra, resistance, primary, secondary, critChance, critMultiplier, effectName, effectDuration, elite, eliteValue, ownerName, source, extraArmor, extraValue, isDuplicate);
 
         internal Color GetElementColor(LoreKey key) => KeyColor(key);
 

@@ -688,7 +688,7 @@ namespace Effects2
                     bool isAuto = AutoBuilder.IsAutoTeam(building.lqo);
                     bool isSpecial = building.lrb == StringTable.fH();
                     // Special buildings are those whose lrb matches fH(). The color is chosen
-                    // first by that test and then by whether AutoBuilder.D accepts the owner lqo.
+                    // first by that test and then by whether AutoBuilder.IsAutoTeam accepts the owner lqo.
                     Color color = isSpecial ? isAuto ? autoSpecialBuildingColor : specialBuildingColor : isAuto ? autoBuildingColor : buildingColor;
                     if (isSpecial)
                     {

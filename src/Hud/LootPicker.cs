@@ -125,7 +125,7 @@ internal class LootPicker
 		this.ResetCardAnimation();
 		// The mouse stays captured until ConsumePick closes the picker and no other modal or
 		// resume screen needs it.
-		GameSession.GetInstance().MouseCaptured = true;
+		GameSession.GetInstance().IsSaveLoading = true;
 	}
 
 	// Roll the cards (with distinct tags where the loot table supplies them), add any
@@ -252,9 +252,9 @@ internal class LootPicker
 		{
 			this.resumeAfter = false;
 			// The resume screen opens only when no overlay is showing, so the two never stack.
-			if (!(GameSession.GetInstance().Overlay?.IsOpen() ?? false))
+			if (!(GameSession.GetInstance().Hud?.IsOpen() ?? false))
 			{
-				GameSession.GetInstance().ResumeScreen?.Open();
+				GameSession.GetInstance().Hud?.Open();
 			}
 		}
 
@@ -262,9 +262,9 @@ internal class LootPicker
 		// it stays captured.
 		if (!GameSession.GetInstance().HasModalOpen())
 		{
-			if (!(GameSession.GetInstance().ResumeScreen?.IsOpen() ?? false))
+			if (!(GameSession.GetInstance().Hud?.IsOpen() ?? false))
 			{
-				GameSession.GetInstance().MouseCaptured = false;   // give the mouse back to the player
+				GameSession.GetInstance().IsSaveLoading = false;   // give the mouse back to the player
 			}
 		}
 	}
@@ -377,24 +377,24 @@ internal class LootPicker
 		{
 			session.Messages.Add($"{StringTable.ItemLabelPrefix()}{item.Name}{StringTable.EquippedMiddle()}{player.Equipped.Count}{StringTable.SlotSeparator()}{player.SlotCount()}{StringTable.SlotSuffix()}");
 			session.MessageTimers.Add(0f);
-			session.MarkDirty();
+			session.CloseOverlay();
 			return;
 		}
 
-		if (session.Stash.TryAdd(item))
+		if (session.LocalPlayer.TryAddItem(item))
 		{
 			session.Messages.Add(StringTable.ItemLabelPrefix() + item.Name + StringTable.StoredSuffix());
 		}
 		else
 		{
 			// With no player, the drop falls back to the stash's drop position.
-			Vector2 dropAt = session.Player?.Position ?? session.Stash.DropPosition;
+			Vector2 dropAt = session.Player?.Position ?? session.LocalPlayer.Position;
 			session.Rewards.Add(new LootBeacon(item, dropAt, item.Icon));
 			session.Messages.Add(StringTable.DroppedNotice());
 		}
 
 		session.MessageTimers.Add(0f);
-		session.MarkDirty();
+		session.CloseOverlay();
 	}
 
 	// Card layout: up to 8 cards side by side, shrinking so the whole row fits on
@@ -525,7 +525,7 @@ internal class LootPicker
 
 		if (focused >= 0)
 		{
-			GameSession.GetInstance().Tooltips?.Draw(spriteBatch, cardRects[focused], items[focused], fade);
+			GameSession.GetInstance().SelectionController?.DrawInBounds(spriteBatch, cardRects[focused], items[focused], fade);
 		}
 	}
 

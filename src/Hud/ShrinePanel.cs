@@ -691,7 +691,7 @@ namespace Hud
                 case PactCost.Frailty: session.SpawnWave = Math.Max(session.SpawnWave, 1); break;
             }
             // With the DoubleBargain trait the boon is applied twice while the cost is paid once.
-            int repeats = (caster.A(EvvaBex.ItemTrait.DoubleBargain) > 0) ? 2 : 1;
+            int repeats = (caster.A(EvvaBex.ItemTrait.Haggler) > 0) ? 2 : 1;
             for (int i = 0; i < repeats; i++)
             {
                 switch (pact.Boon)

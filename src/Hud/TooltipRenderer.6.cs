@@ -587,7 +587,7 @@ private void DrawEarth(SpriteBatch u, Rectangle v, float w, int x, float z)
              float aj = Enumerable.Max((IEnumerable<float>)new float[] { ag.X, ah.X, ai.X });
              float ak = ag.Y + ah.Y + ai.Y + af;
              // The panel is centred horizontally in v and placed 40 pixels above the point given
-             // by hjv.f(), so a tall body pushes it upward.
+             // by Board.PopupBounds, so a tall body pushes it upward.
              Vector2 al = new Vector2((v.X - (aj + ae)) / 2f, GameSession.GetInstance().Board.PopupBounds.Y - ak - 40f);
              Rectangle am = new Rectangle((int)al.X, (int)al.Y, (int)(aj + ae), (int)(ak + ae));
              u.Draw(PixelTexture, am, Color.Black * 0.85f);

@@ -80,7 +80,7 @@ namespace Hud
             int height = (int)(nameSize.Y + descSize.Y + stats.Count * spacing + padding * 3);
 
             // X is (position.X - width - padding) / 2, so position.X = 500 and width = 200 give
-            // 145; Y sits height + 40 above the value returned by f().
+            // 145; Y sits height + 40 above the top of Board.PopupBounds.
             Vector2 topLeft = new Vector2((position.X - width - padding) / 2f, GameSession.GetInstance().Board.PopupBounds.Y - height - 40);
             // The box is 20 taller than the computed height, leaving room for the price line below
             // the last stat.

@@ -237,7 +237,7 @@ namespace Hud
          // The prerequisite counts as met when at least one copy of it has been bought.
          if (requiredOption != null && world.Count(requiredOption.Name) <= 0)
          {
-            world.PrintMessages.Add($"{card.Notes}: spawn {requiredOption.Notes} first!");
+            world.Messages.Add($"{card.Notes}: spawn {requiredOption.Notes} first!");
             // Each message gets a matching timer entry. The two lists are expected to stay the
             // same length.
             world.MessageTimers.Add(0);
@@ -246,7 +246,7 @@ namespace Hud
 
          if (world.Gold < card.Priority)
          {
-            world.PrintMessages.Add($"Not enough gold: have {world.Gold} / need {card.Priority}");
+            world.Messages.Add($"Not enough gold: have {world.Gold} / need {card.Priority}");
             world.MessageTimers.Add(0);
             return;
          }
@@ -261,7 +261,7 @@ namespace Hud
          AudioManager.PlaySoundAt(world.textures.GetRandomCashSound(), 0.9f, null, null, 5000f);
 
          // The count is read again after Add, so the message shows the new total.
-         world.PrintMessages.Add($"{card.Notes} Cloned! {world.Count(card.Name)}/{card.Rank}");
+         world.Messages.Add($"{card.Notes} Cloned! {world.Count(card.Name)}/{card.Rank}");
          world.MessageTimers.Add(0);
       }
 

@@ -474,7 +474,7 @@ namespace Menus
 		private void OnPlayerLeft(int playerId)
 		{
 			connectedIds.Remove(playerId);
-			if (!IsHost || GameSession.GetInstance().IsVersusMode())
+			if (!IsHost || GameSession.GetInstance().IsTransitionActive())
 			{
 				return;
 			}
@@ -522,33 +522,33 @@ namespace Menus
 				netDataWriter2.Put((byte)103);
 				netDataWriter2.Put(playerId);
 				peerSession.SendPacket(playerId, netDataWriter2.Data, true);
-				SendHubModeTo(playerId, GameSession.GetInstance().IsVersusMode());
+				SendHubModeTo(playerId, GameSession.GetInstance().IsTransitionActive());
 				SendTileIdsTo(playerId);
 				SendTileFlagsTo(playerId);
 				SendChunksTo(playerId);
 				SendSpawnPointsTo(playerId, GameSession.GetInstance().Map.GetSpawnPoints());
 				SendDecorationsTo(playerId);
 				SendLavaTilesTo(playerId);
-				if (GameSession.GetInstance().IsVersusMode() && GameSession.GetInstance().DifficultySettings != null)
+				if (GameSession.GetInstance().IsTransitionActive() && GameSession.GetInstance().Difficulty != null)
 				{
 					NetDataWriter netDataWriter3 = new NetDataWriter();
 					netDataWriter3.Put((byte)113);
-					netDataWriter3.Put((int)GameSession.GetInstance().DifficultyMenu.GetSelectedDifficulty());
-					netDataWriter3.Put(GameSession.GetInstance().DifficultySettings.Scale());
-					netDataWriter3.Put(GameSession.GetInstance().DifficultySettings.Spacing());
-					netDataWriter3.Put(GameSession.GetInstance().DifficultySettings.Opacity());
-					netDataWriter3.Put(GameSession.GetInstance().DifficultyRating());
+					netDataWriter3.Put((int)GameSession.GetInstance().Quest.GetSelectedDifficulty());
+					netDataWriter3.Put(GameSession.GetInstance().Difficulty.Scale());
+					netDataWriter3.Put(GameSession.GetInstance().Difficulty.Spacing());
+					netDataWriter3.Put(GameSession.GetInstance().Difficulty.Opacity());
+					netDataWriter3.Put(GameSession.GetInstance().GetActiveLevel());
 					peerSession.SendPacket(playerId, netDataWriter3.Data, true);
 				}
-				if (GameSession.GetInstance().IsVersusMode() && GameSession.GetInstance().BossActive)
+				if (GameSession.GetInstance().IsTransitionActive() && GameSession.GetInstance().IsLevelActive)
 				{
-					ModifierStack modifierStack = GameSession.GetInstance().BossDirector?.CurrentModifiers();
+					ModifierStack modifierStack = GameSession.GetInstance().Encounter2?.CurrentModifiers();
 					if (modifierStack != null)
 					{
 						NetDataWriter netDataWriter4 = new NetDataWriter();
 						netDataWriter4.Put((byte)111);
-						netDataWriter4.Put(GameSession.GetInstance().BossLevel);
-						netDataWriter4.Put(GameSession.GetInstance().BossIndex);
+						netDataWriter4.Put(GameSession.GetInstance().stage);
+						netDataWriter4.Put(GameSession.GetInstance().ActionLimit);
 						int num = modifierStack.Modifiers?.Count ?? 0;
 						netDataWriter4.Put(num);
 						if (modifierStack.Modifiers != null)
@@ -573,7 +573,7 @@ namespace Menus
 						peerSession.SendPacket(playerId, netDataWriter4.Data, true);
 						NetDataWriter netDataWriter5 = new NetDataWriter();
 						netDataWriter5.Put((byte)114);
-						netDataWriter5.Put(GameSession.GetInstance().KillCount);
+						netDataWriter5.Put(GameSession.GetInstance().ScoreValue);
 						peerSession.SendPacket(playerId, netDataWriter5.Data, true);
 					}
 				}
@@ -720,7 +720,7 @@ namespace Menus
 
 		private void SendLavaTilesTo(int playerId)
 		{
-			CustomMapData customMapData = GameSession.GetInstance()?.CustomMap;
+			CustomMapData customMapData = GameSession.GetInstance()?.CurrentMap;
 			if (customMapData?.LavaTiles == null || customMapData.LavaTiles.Count == 0)
 			{
 				return;
@@ -750,7 +750,7 @@ namespace Menus
 
 		private void SendLavaTilesTo(NetPeer peer)
 		{
-			CustomMapData customMapData = GameSession.GetInstance()?.CustomMap;
+			CustomMapData customMapData = GameSession.GetInstance()?.CurrentMap;
 			if (customMapData?.LavaTiles == null || customMapData.LavaTiles.Count == 0)
 			{
 				return;
@@ -778,7 +778,7 @@ namespace Menus
 				if (useRelay)
 				{
 					string text = StringTable.RelaySessionName();
-					string text2 = (GameSession.GetInstance().IsVersusMode() ? StringTable.VersusLabel() : StringTable.GetString6764());
+					string text2 = (GameSession.GetInstance().IsTransitionActive() ? StringTable.VersusLabel() : StringTable.GetString6764());
 					logLines.Add(StringTable.GetString6765() + text + StringTable.Separator() + text2);
 					peerSession.StartSession(true, text, text2);
 				}
@@ -877,33 +877,33 @@ namespace Menus
 				netDataWriter2.Put((byte)103);
 				netDataWriter2.Put(num);
 				peer.Send(netDataWriter2, DeliveryMethod.ReliableOrdered);
-				SendHubModeTo(peer, GameSession.GetInstance().IsVersusMode());
+				SendHubModeTo(peer, GameSession.GetInstance().IsTransitionActive());
 				SendTileIdsTo(peer);
 				SendTileFlagsTo(peer);
 				SendChunksTo(peer);
 				SendSpawnPointsTo(peer, GameSession.GetInstance().Map.GetSpawnPoints());
 				SendDecorationsTo(peer);
 				SendLavaTilesTo(peer);
-				if (GameSession.GetInstance().IsVersusMode() && GameSession.GetInstance().DifficultyMenu != null && GameSession.GetInstance().DifficultyMenu.GetShowPreview() && GameSession.GetInstance().DifficultySettings != null)
+				if (GameSession.GetInstance().IsTransitionActive() && GameSession.GetInstance().Quest != null && GameSession.GetInstance().Quest.GetShowPreview() && GameSession.GetInstance().Difficulty != null)
 				{
 					NetDataWriter netDataWriter3 = new NetDataWriter();
 					netDataWriter3.Put((byte)113);
-					netDataWriter3.Put((int)GameSession.GetInstance().DifficultyMenu.GetSelectedDifficulty());
-					netDataWriter3.Put(GameSession.GetInstance().DifficultySettings.Scale());
-					netDataWriter3.Put(GameSession.GetInstance().DifficultySettings.Spacing());
-					netDataWriter3.Put(GameSession.GetInstance().DifficultySettings.Opacity());
-					netDataWriter3.Put(GameSession.GetInstance().DifficultyRating());
+					netDataWriter3.Put((int)GameSession.GetInstance().Quest.GetSelectedDifficulty());
+					netDataWriter3.Put(GameSession.GetInstance().Difficulty.Scale());
+					netDataWriter3.Put(GameSession.GetInstance().Difficulty.Spacing());
+					netDataWriter3.Put(GameSession.GetInstance().Difficulty.Opacity());
+					netDataWriter3.Put(GameSession.GetInstance().GetActiveLevel());
 					peer.Send(netDataWriter3, DeliveryMethod.ReliableOrdered);
 				}
-				if (GameSession.GetInstance().IsVersusMode() && GameSession.GetInstance().BossActive)
+				if (GameSession.GetInstance().IsTransitionActive() && GameSession.GetInstance().IsLevelActive)
 				{
-					ModifierStack modifierStack = GameSession.GetInstance().BossDirector?.CurrentModifiers();
+					ModifierStack modifierStack = GameSession.GetInstance().Encounter2?.CurrentModifiers();
 					if (modifierStack != null)
 					{
 						NetDataWriter netDataWriter4 = new NetDataWriter();
 						netDataWriter4.Put((byte)111);
-						netDataWriter4.Put(GameSession.GetInstance().BossLevel);
-						netDataWriter4.Put(GameSession.GetInstance().BossIndex);
+						netDataWriter4.Put(GameSession.GetInstance().stage);
+						netDataWriter4.Put(GameSession.GetInstance().ActionLimit);
 						int num2 = modifierStack.Modifiers?.Count ?? 0;
 						netDataWriter4.Put(num2);
 						if (modifierStack.Modifiers != null)
@@ -928,7 +928,7 @@ namespace Menus
 						peer.Send(netDataWriter4, DeliveryMethod.ReliableOrdered);
 						NetDataWriter netDataWriter5 = new NetDataWriter();
 						netDataWriter5.Put((byte)114);
-						netDataWriter5.Put(GameSession.GetInstance().KillCount);
+						netDataWriter5.Put(GameSession.GetInstance().ScoreValue);
 						peer.Send(netDataWriter5, DeliveryMethod.ReliableOrdered);
 					}
 				}
@@ -1322,7 +1322,7 @@ namespace Menus
 				TraitUtility.ProcCounter = (heroesById.TryGetValue(senderId, out var hero) ? TraitUtility.CountTrait(hero.Items, (ItemTrait)108) : 0);
 				try
 				{
-					enemy.TakeDamage(amount, ElementType.None, null, false, null, 1f, false, null, false);
+					enemy.TakeHit(amount, ElementType.None, null, false, null, 1f, false, null, false);
 				}
 				finally
 				{
@@ -1389,31 +1389,31 @@ namespace Menus
 				switch (action)
 				{
 				case 0:
-					enemy.Push(x, y);
+					enemy.ApplyChill(x, y);
 					break;
 				case 1:
-					enemy.Stun(x, l, (Caster)null, senderId);
+					enemy.ApplyBurn(x, l, (Caster)null, senderId);
 					break;
 				case 2:
-					enemy.Slow(x, l);
+					enemy.ApplyPoison(x, l);
 					break;
 				case 3:
-					enemy.IsFrozen = true;
+					enemy.isAmplified = true;
 					break;
 				case 4:
-					enemy.Knock(x);
+					enemy.ExtendEvade(x);
 					break;
 				case 5:
-					enemy.IsMarked = true;
+					enemy.isDoubled = true;
 					break;
 				case 6:
-					enemy.Pull(new Vector2(x, y), (float)l / 1000f);
+					enemy.ApplyKnockback(new Vector2(x, y), (float)l / 1000f);
 					break;
 				case 7:
-					enemy.SetTarget(new Vector2(x, y));
+					enemy.Nudge(new Vector2(x, y));
 					break;
 				case 8:
-					enemy.SetPhase((int)l);
+					enemy.AddStacks((int)l);
 					break;
 				}
 				break;
@@ -1515,7 +1515,7 @@ namespace Menus
 				for (int j = 0; j < itemCount; j++)
 				{
 					int itemId = reader.GetInt();
-					string name = GameSession.Localize(reader.GetString());
+					string name = GameSession.StripNonPrintable(reader.GetString());
 					rarity itemRarity = (rarity)reader.GetInt();
 					double weight = reader.GetDouble();
 					float value = reader.GetFloat();
@@ -1962,7 +1962,7 @@ namespace Menus
 					break;
 				}
 				building.Level(level);
-				building.SetElement((ElementType)element);
+				building.PrimaryElement((ElementType)element);
 				building.SetSubElement((ElementType)aura);
 				building.SetShotCount(shots);
 				building.SetMaxHealth(maxHealth);
@@ -2049,7 +2049,7 @@ namespace Menus
 				}
 				if (GameSession.GetInstance().Spawner.GetEnemies().TryGetValue(key, out var enemy))
 				{
-					enemy.TakeDamage(damage, element, null, false, null, 1f, false, null, true);
+					enemy.TakeHit(damage, element, null, false, null, 1f, false, null, true);
 				}
 				break;
 			}
@@ -2333,7 +2333,7 @@ namespace Menus
 				int x = reader.GetInt();
 				int y = reader.GetInt();
 				int itemId = reader.GetInt();
-				string name = GameSession.Localize(reader.GetString());
+				string name = GameSession.StripNonPrintable(reader.GetString());
 				rarity itemRarity = (rarity)reader.GetInt();
 				double weight = reader.GetDouble();
 				float value = reader.GetFloat();
@@ -2496,20 +2496,20 @@ namespace Menus
 					enemy.Die();
 					GameSession.GetInstance().Spawner.DespawnEnemy(key);
 					GameSession.GetInstance().OnEnemyRemoved(enemy);
-					if (GameSession.GetInstance().IsVersusMode() && enemy.OwnerId < 0 && !enemy.IsSummoned)
+					if (GameSession.GetInstance().IsTransitionActive() && enemy.OwnerId < 0 && !enemy.IsSummoned)
 					{
-						GameSession.GetInstance().KillCount += 1 + enemy.BonusKills();
+						GameSession.GetInstance().ScoreValue += 1 + enemy.BonusKills();
 					}
 				}
 				NetDataWriter netDataWriter = new NetDataWriter();
 				netDataWriter.Put((byte)14);
 				netDataWriter.Put(key);
 				SendToClients(netDataWriter, DeliveryMethod.ReliableOrdered);
-				if (GameSession.GetInstance().IsVersusMode())
+				if (GameSession.GetInstance().IsTransitionActive())
 				{
 					NetDataWriter netDataWriter2 = new NetDataWriter();
 					netDataWriter2.Put((byte)114);
-					netDataWriter2.Put(GameSession.GetInstance().KillCount);
+					netDataWriter2.Put(GameSession.GetInstance().ScoreValue);
 					SendToClients(netDataWriter2, DeliveryMethod.ReliableOrdered);
 				}
 				break;
@@ -2543,8 +2543,8 @@ namespace Menus
 					Mode mode = (Mode)reader.GetInt();
 					Modifier modifier = new Modifier();
 					modifier.Kind = mode;
-					modifier.Label = GameSession.Localize(reader.GetString());
-					modifier.Description = GameSession.Localize(reader.GetString());
+					modifier.Label = GameSession.StripNonPrintable(reader.GetString());
+					modifier.Description = GameSession.StripNonPrintable(reader.GetString());
 					modifier.DamageMultiplier = reader.GetFloat();
 					modifier.SpeedMultiplier = reader.GetFloat();
 					modifier.RangeMultiplier = reader.GetFloat();
@@ -2558,7 +2558,7 @@ namespace Menus
 					modifier.Tint = SpeciesCatalog.GetSpecies(mode)?.Tint ?? Color.White;
 					modifierStack.Add2(modifier);
 				}
-				GameSession.GetInstance().ApplyBossModifiers(level, modifierStack, index);
+				GameSession.GetInstance().StartLevel(level, modifierStack, index);
 				break;
 			}
 			case 112:
@@ -2566,7 +2566,7 @@ namespace Menus
 				int count = reader.GetInt();
 				int seed = reader.GetInt();
 				int radius = reader.GetInt();
-				GameSession.GetInstance().ApplyWaveSettings(count, seed, radius);
+				GameSession.GetInstance().CompleteLevel(count, seed, radius);
 				break;
 			}
 			case 113:
@@ -2582,7 +2582,7 @@ namespace Menus
 			case 114:
 			{
 				int value = reader.GetInt();
-				GameSession.GetInstance().KillCount = value;
+				GameSession.GetInstance().ScoreValue = value;
 				break;
 			}
 			case 20:
@@ -2709,7 +2709,7 @@ namespace Menus
 					Building building = item.Value;
 					if (building.Id == id)
 					{
-						building.SetElement(element);
+						building.PrimaryElement(element);
 						break;
 					}
 				}
@@ -2960,7 +2960,7 @@ namespace Menus
 				netDataWriter.Put(settings?.Scale ?? 1f);
 				netDataWriter.Put(settings?.Spacing ?? 1f);
 				netDataWriter.Put(settings?.Opacity ?? 1f);
-				netDataWriter.Put(GameSession.GetInstance().DifficultyRating());
+				netDataWriter.Put(GameSession.GetInstance().GetActiveLevel());
 				SendToClients(netDataWriter, DeliveryMethod.ReliableOrdered);
 				logLines.Add(StringTable.DifficultySentPrefix() + level + StringTable.DifficultySentSuffix());
 			}
@@ -3050,8 +3050,8 @@ namespace Menus
 				netDataWriter.Put(phys.MainHoldStart());
 				netDataWriter.Put(phys.OffHoldStart());
 				netDataWriter.Put(phys.NameplateHoldStart());
-				netDataWriter.Put(phys.Level);
-				netDataWriter.Put(phys.IsDead);
+				netDataWriter.Put(phys.GetLevel());
+				netDataWriter.Put(phys.IsDead2());
 				netDataWriter.Put((byte)phys.GetHeroClass());
 				netDataWriter.Put(heroStateSequence = (ushort)(heroStateSequence + 1));
 				if (IsHost)
@@ -3087,15 +3087,15 @@ namespace Menus
 				NetDataWriter netDataWriter = new NetDataWriter();
 				netDataWriter.Put((byte)129);
 				netDataWriter.Put(id);
-				netDataWriter.Put(caster.Level);
+				netDataWriter.Put(caster.GetLevel());
 				netDataWriter.Put(caster.LootThreshold());
 				netDataWriter.Put(caster.Perks.Count);
 				foreach (string item in caster.Perks)
 				{
 					netDataWriter.Put(item);
 				}
-				netDataWriter.Put(caster.Items.Count);
-				foreach (ItemDefinition item2 in caster.Items)
+				netDataWriter.Put(caster.Abilities.Count);
+				foreach (ItemDefinition item2 in caster.Abilities)
 				{
 					netDataWriter.Put(item2.Quantity);
 					netDataWriter.Put(item2.Name);
@@ -3251,9 +3251,9 @@ namespace Menus
 					value.Die();
 					GameSession.GetInstance().Spawner.DespawnEnemy(id);
 					GameSession.GetInstance().OnEnemyRemoved(value);
-					if (GameSession.GetInstance().IsVersusMode() && value.OwnerId < 0 && !value.IsSummoned)
+					if (GameSession.GetInstance().IsTransitionActive() && value.OwnerId < 0 && !value.IsSummoned)
 					{
-						GameSession.GetInstance().KillCount += 1 + value.BonusKills();
+						GameSession.GetInstance().ScoreValue += 1 + value.BonusKills();
 					}
 				}
 				NetDataWriter netDataWriter = new NetDataWriter();
@@ -3294,11 +3294,11 @@ namespace Menus
 			netDataWriter.Put((byte)14);
 			netDataWriter.Put(id);
 			SendToClients(netDataWriter, DeliveryMethod.ReliableOrdered);
-			if (GameSession.GetInstance().IsVersusMode())
+			if (GameSession.GetInstance().IsTransitionActive())
 			{
 				NetDataWriter netDataWriter2 = new NetDataWriter();
 				netDataWriter2.Put((byte)114);
-				netDataWriter2.Put(GameSession.GetInstance().KillCount);
+				netDataWriter2.Put(GameSession.GetInstance().ScoreValue);
 				SendToClients(netDataWriter2, DeliveryMethod.ReliableOrdered);
 			}
 		}
@@ -3661,7 +3661,7 @@ namespace Menus
 			if (num < level)
 			{
 				obj.Level(num);
-				obj.UpgradeCost = ((GameSession.GetInstance().Campaign != null && !GameSession.GetInstance().IsVersusMode()) ? (100 + 25 * (num - 1)) : (7 + 9 * (num - 1)));
+				obj.UpgradeCost = ((GameSession.GetInstance().ActiveDialog != null && !GameSession.GetInstance().IsTransitionActive()) ? (100 + 25 * (num - 1)) : (7 + 9 * (num - 1)));
 				obj.Texture = ((num > 1) ? GameSession.GetInstance().textures.UpgradedTexture() : GameSession.GetInstance().textures.BaseTexture());
 			}
 		}
@@ -3679,7 +3679,7 @@ namespace Menus
 					EnemySpawner spawner = GameSession.GetInstance().Spawner;
 					if (spawner != null && spawner.GetEnemies().TryGetValue(entityId, out var enemy) && enemy != null)
 					{
-						enemy.SpawnerId = spawnerId;
+						enemy.targetIndex = spawnerId;
 					}
 				}
 				NetDataWriter netDataWriter = new NetDataWriter();
@@ -4040,7 +4040,7 @@ namespace Menus
 
 		private void SendUpgradeBits(NetPeer peer, int playerId = -1)
 		{
-			if (GameSession.GetInstance().IsVersusMode())
+			if (GameSession.GetInstance().IsTransitionActive())
 			{
 				return;
 			}
@@ -4185,32 +4185,32 @@ namespace Menus
 			foreach (KeyValuePair<int, Enemy> item in spawner.GetEnemies())
 			{
 				Enemy enemy = item.Value;
-				if (enemy == null || !enemy.IsAlive() || enemy.SpawnerId < 0)
+				if (enemy == null || !enemy.IsAlive() || enemy.targetIndex < 0)
 				{
 					continue;
 				}
 				NetDataWriter netDataWriter5 = new NetDataWriter();
 				netDataWriter5.Put((byte)7);
-				netDataWriter5.Put(enemy.SpawnerId);
+				netDataWriter5.Put(enemy.targetIndex);
 				netDataWriter5.Put(enemy.Position.X);
 				netDataWriter5.Put(enemy.Position.Y);
-				netDataWriter5.Put(enemy.Damage);
-				netDataWriter5.Put(enemy.Hits);
-				netDataWriter5.Put(enemy.Status);
-				netDataWriter5.Put(enemy.Width);
-				netDataWriter5.Put(enemy.Height);
+				netDataWriter5.Put(enemy.MaxHealth);
+				netDataWriter5.Put(enemy.BaseSpeed);
+				netDataWriter5.Put(enemy.BaseDamage);
+				netDataWriter5.Put(enemy.Resistance);
+				netDataWriter5.Put(enemy.BonusScore);
 				netDataWriter5.Put(enemy.OwnerId);
 				netDataWriter5.Put(item.Key);
-				netDataWriter5.Put(enemy.Rotation());
-				netDataWriter5.Put(enemy.Pierces());
-				netDataWriter5.Put(enemy.ExtraDot());
-				netDataWriter5.Put(enemy.HasSound());
-				netDataWriter5.Put((int)enemy.Size());
-				netDataWriter5.Put((int)enemy.SnareTiles());
-				netDataWriter5.Put(enemy.IsSummoned);
-				netDataWriter5.Put((int)enemy.Level());
-				netDataWriter5.Put((int)enemy.Modifier());
-				netDataWriter5.Put(enemy.XpGain());
+				netDataWriter5.Put(enemy.GetEtherealBonus());
+				netDataWriter5.Put(enemy.IsHeld());
+				netDataWriter5.Put(enemy.GetCooldownTicks());
+				netDataWriter5.Put(enemy.IsBoss());
+				netDataWriter5.Put((int)enemy.GetBossType());
+				netDataWriter5.Put((int)enemy.GetSpecialType());
+				netDataWriter5.Put(enemy.IsAirborne);
+				netDataWriter5.Put((int)enemy.GetPrimaryElement());
+				netDataWriter5.Put((int)enemy.GetSecondaryElement());
+				netDataWriter5.Put(enemy.GetSpellId());
 				Send(netDataWriter5);
 			}
 

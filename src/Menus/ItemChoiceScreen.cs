@@ -155,7 +155,7 @@ internal class ItemChoiceScreen
 		}
 		// This runs on every call, not just the first, so the overlay flag stays set for as long
 		// as picks are queued.
-		GameSession.GetInstance().OverlayOpen = true;
+		GameSession.GetInstance().IsSaveLoading = true;
 	}
 
 	private void BuildCards()
@@ -250,7 +250,7 @@ internal class ItemChoiceScreen
 		while (this.particleTimer >= 0.035f)
 		{
 			this.particleTimer -= 0.035f;
-			Vector2 position = new Vector2(this.random.Next(0, GameSession.ScreenBounds().Width), GameSession.ScreenBounds().Height + 10);
+			Vector2 position = new Vector2(this.random.Next(0, GameSession.GetScreenViewport().Width), GameSession.GetScreenViewport().Height + 10);
 			Vector2 velocity = new Vector2(RandomExtensions.NextFloat(this.random, -20f, 20f), 0f - RandomExtensions.NextFloat(this.random, 50f, 140f));
 			Color color = ((!(this.random.NextDouble() > 0.75)) ? this.gold : this.cream);
 			this.particles.Add(new Particle(position, this.random.Next(3, 10), RandomExtensions.NextFloat(this.random, 2.5f, 4.5f), velocity, color));
@@ -332,7 +332,7 @@ internal class ItemChoiceScreen
 			}
 			this.isActive = false;
 			this.total = 0;
-			GameSession.GetInstance().OverlayOpen = false;
+			GameSession.GetInstance().IsSaveLoading = false;
 			break;
 		}
 		}

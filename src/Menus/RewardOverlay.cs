@@ -544,7 +544,7 @@ namespace Menus
             GameSession session = GameSession.GetInstance();
             ItemDefinition item = offers[index];
             // Level offers hand the item to LootPicker; starter picks place it directly, and when
-            // hjb.A rejects it a LootBeacon is dropped instead so the item is not lost.
+            // AddItem rejects it a LootBeacon is dropped instead so the item is not lost.
             if (isLevelOffer)
             {
                 LootPicker.TakeItem(item);

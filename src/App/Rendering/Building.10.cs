@@ -662,7 +662,7 @@ namespace App.Rendering
                         m = new Vector2(ms.X, ms.Y);
                         FloatingTextManager.Show("Heat Upgrade ", "Heat Help ? >", m, Color.Gold, false, false, null, false, true, 1f, false, 0.0f);
                     }
-                    // This sits outside the isPreviewCheck guard, so Board.A(this) also runs for
+                    // This sits outside the isPreviewCheck guard, so Board.SwapLink(this) also runs for
                     // previews and neighbour triggers.
                     GameSession.GetInstance().Board.SwapLink(this);
                 }

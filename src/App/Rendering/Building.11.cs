@@ -337,7 +337,7 @@ namespace App.Rendering
                     int count = 0;
                     foreach (Building other in session.BuildingsByCell.Values)
                     {
-                        // Counts living Energy buildings that AutoBuilder.A pairs with this Group
+                        // Counts living Energy buildings that AutoBuilder.AreAllies pairs with this Group
                         // and that lie within ComputeDamage distance. This building itself is
                         // excluded.
                         if (other != this && other.HasHealth() && other.HasElement(EvvaBex.ElementType.Energy) && AutoBuilder.AreAllies(other.Group, Group) && Vector2.Distance(other.Position, Position) <= (float)ComputeDamage())

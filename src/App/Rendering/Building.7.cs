@@ -414,7 +414,7 @@ namespace App.Rendering
                     if (Vector2.DistanceSquared(target.Position, position) > radiusSquared) continue;
 
                     // Every enemy within 500 units takes the same damage, with no falloff by
-                    // distance. Targets for which AutoBuilder.A returns true for this building's
+                    // distance. Targets for which AutoBuilder.AreAllies returns true for this building's
                     // Group are skipped.
                     target.TakeHit(damage, this, false);
                 }

@@ -400,7 +400,7 @@ internal static class CreatureRenderer
                 }
             }
         }
-        Caster? caster = session.ActiveCaster();
+        Caster? caster = session.GetCurrentScreen();
         if (caster != null && !caster.IsHidden())
         {
             // Facing values are multiplied by 22.5, so each step is one of 16 directions.
@@ -421,13 +421,13 @@ internal static class CreatureRenderer
         {
             DrawHero(hero, hero.Class, hero.Position, hero.Frame * 22.5f, hero.ClipDuration, hero.IsDead, 497f, Color.Lerp(Color.White, new Color(255, 90, 90), 0.35f), 1f, 0f, hero.VisualOffset, ref context);
         }
-        HeroActor? opponent = session.Duel?.GetRival();
+        HeroActor? opponent = session.ActiveDialog2?.GetRival();
         if (opponent != null)
         {
             DrawHero(opponent, opponent.GetHeroClass(), opponent.Position, opponent.GetFacing() * 22.5f, opponent.GetSpriteScale(), opponent.IsDead, 497f, opponent.IsHostile ? Color.Lerp(Color.White, new Color(255, 90, 90), 0.35f) : Color.Lerp(Color.White, Color.Gold, 0.3f), 1f, 0f, opponent.GetSpritePosition(), ref context);
         }
-        Effects2.Hero? builder = session.Builder;
-        if (builder != null && !session.IsInterfaceOpen() && context.Atlas.HasModel(StringTable.BuilderModel()))
+        Effects2.Hero? builder = session.LocalPlayer;
+        if (builder != null && !session.HasActiveLayout() && context.Atlas.HasModel(StringTable.BuilderModel()))
         {
             CreatureState state = GetState(builder);
             Vector2 position = builder.Position;

@@ -210,7 +210,7 @@ namespace App.Rendering
             // Without a current session, time is 0. Breath is then 0.85 and the offset 0, so the
             // toast stays still at 0.85× size.
             var session = GameSession.GetInstance();
-            var worldTime = (float)(session?.GetWorldElapsedTime().TotalSeconds ?? 0.0);
+            var worldTime = (float)(session?.GetElapsedTime().TotalSeconds ?? 0.0);
             // Scale pulse at 6 rad/s, 0.7–1.0 range.
             float breath = 0.85f + 0.15f * (float)Math.Sin(worldTime * 6.0);
             // Breath runs from 0.7 to 1.0, so a baseScale of 6 pulses between 4.2 and 6.
