@@ -163,7 +163,7 @@ internal abstract class DifficultyProfileBase : DifficultyProfiles.LevelProvider
 		List<SpawnEntry> list = new List<SpawnEntry>();
 		List<SpawnEntry> list2 = list;
 		SpawnEntry entry = new SpawnEntry();
-		entry.Kind = SpawnKind.Single;
+		entry.Kind = SpawnKind.None2;
 		entry.Count = 1;
 		entry.Limit = int.MaxValue;
 		entry.Weight = 1f;

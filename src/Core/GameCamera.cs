@@ -209,7 +209,7 @@ namespace Core
             if (IsoGrid.ExternalProjectorEnabled)
             {
                 GameSession session = GameSession.GetInstance();
-                Caster caster = session.q() && session.player != null && !session.player.IsDead2() ? session.player : null;
+                Caster caster = session.GetIsFading() && session.player != null && !session.player.IsDead2() ? session.player : null;
                 object obj = caster == null ? (!this.FollowEnabled ? null : (object) hero) : (object) caster;
                 Vector2 vector2_1 = caster != null ? caster.Position : hero.Position;
                 float totalSeconds = (float) session.GetElapsedTime().TotalSeconds;

@@ -779,7 +779,7 @@ namespace Core
       return false;
     }
 
-    private void StartRound(int wave)
+    internal void StartRound(int wave)
     {
       if (wave < 1)
       {

@@ -58,21 +58,21 @@ internal sealed class EasyLevelProfile : Abilities.DifficultyProfileBase
 		List<SpawnEntry> list = new List<SpawnEntry>();
 		List<SpawnEntry> list2 = list;
 		SpawnEntry entry = new SpawnEntry();
-		entry.Kind = SpawnKind.Elite;
+		entry.Kind = SpawnKind.Reinforce;
 		entry.Count = 1;
 		entry.Limit = 10;
 		entry.Weight = 0.55f;
 		list2.Add(entry);
 		List<SpawnEntry> list3 = list;
 		SpawnEntry entry2 = new SpawnEntry();
-		entry2.Kind = SpawnKind.Single;
+		entry2.Kind = SpawnKind.None2;
 		entry2.Count = 1;
 		entry2.Limit = int.MaxValue;
 		entry2.Weight = 1f;
 		list3.Add(entry2);
 		List<SpawnEntry> list4 = list;
 		SpawnEntry entry3 = new SpawnEntry();
-		entry3.Kind = SpawnKind.Swarm;
+		entry3.Kind = SpawnKind.Merge;
 		// Count is 8 here; the Elite and Single entries use 1.
 		entry3.Count = 8;
 		entry3.Limit = int.MaxValue;

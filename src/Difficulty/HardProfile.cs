@@ -55,28 +55,28 @@ namespace Difficulty
                 {
                     // Kinds a and C carry counts of 1 and 8 here; every Limit is int.MaxValue, so
                     // no entry has a cap.
-                    Kind = SpawnKind.a,
+                    Kind = SpawnKind.Defend,
                     Count = 1,
                     Limit = int.MaxValue,
                     Weight = 1f
                 },
                 new SpawnEntry
                 {
-                    Kind = SpawnKind.b,
+                    Kind = SpawnKind.Repair,
                     Count = 8,
                     Limit = int.MaxValue,
                     Weight = 0.8f
                 },
                 new SpawnEntry
                 {
-                    Kind = SpawnKind.B,
+                    Kind = SpawnKind.Reinforce,
                     Count = 1,
                     Limit = int.MaxValue,
                     Weight = 0.55f
                 },
                 new SpawnEntry
                 {
-                    Kind = SpawnKind.C,
+                    Kind = SpawnKind.Merge,
                     Count = 8,
                     Limit = int.MaxValue,
                     Weight = 0.7f

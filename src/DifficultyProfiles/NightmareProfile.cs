@@ -60,28 +60,28 @@ namespace DifficultyProfiles
             {
                 new SpawnEntry
                 {
-                    Kind = SpawnKind.a,
+                    Kind = SpawnKind.Defend,
                     Count = 1,
                     Limit = int.MaxValue,
                     Weight = 1f
                 },
                 new SpawnEntry
                 {
-                    Kind = SpawnKind.b,
+                    Kind = SpawnKind.Repair,
                     Count = 8,
                     Limit = int.MaxValue,
                     Weight = 0.95f
                 },
                 new SpawnEntry
                 {
-                    Kind = SpawnKind.B,
+                    Kind = SpawnKind.Reinforce,
                     Count = 1,
                     Limit = int.MaxValue,
                     Weight = 0.6f
                 },
                 new SpawnEntry
                 {
-                    Kind = SpawnKind.C,
+                    Kind = SpawnKind.Merge,
                     Count = 8,
                     Limit = int.MaxValue,
                     Weight = 0.8f

@@ -52,28 +52,28 @@ namespace DifficultyProfiles
             {
                 new SpawnEntry
                 {
-                    Kind = SpawnKind.A,
+                    Kind = SpawnKind.None2,
                     Count = 1,
                     Limit = int.MaxValue,
                     Weight = 1f
                 },
                 new SpawnEntry
                 {
-                    Kind = SpawnKind.a,
+                    Kind = SpawnKind.Defend,
                     Count = 6,
                     Limit = int.MaxValue,
                     Weight = 0.7f
                 },
                 new SpawnEntry
                 {
-                    Kind = SpawnKind.B,
+                    Kind = SpawnKind.Reinforce,
                     Count = 1,
                     Limit = int.MaxValue,
                     Weight = 0.5f
                 },
                 new SpawnEntry
                 {
-                    Kind = SpawnKind.C,
+                    Kind = SpawnKind.Merge,
                     Count = 16,
                     Limit = int.MaxValue,
                     Weight = 0.45f

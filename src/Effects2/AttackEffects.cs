@@ -64,7 +64,7 @@ namespace Effects2
 			}
 
 			float Dt = (float)GameTime.ElapsedGameTime.TotalSeconds;
-			ParticleSystem Particles = GameSession.GetInstance()?.ParticleSystem();
+			ParticleSystem Particles = GameSession.GetInstance()?.GetParticleSystem();
 			Random Rng = GameSession.GetInstance().Rng;
 
 			// The loop runs backwards so that RemoveAt(i) does not skip the next flight. Any

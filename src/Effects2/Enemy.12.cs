@@ -178,4 +178,8 @@ public partial class Enemy
 	internal void SetLoreKey(LoreKey status) => SetElementStatus(status);
 
 	internal void Transform(int tier, SpecialType specialType, ElementType primary, ElementType secondary) => Initialize(tier, specialType, primary, secondary);
+
+	internal long GetHealth() => get_Health();
+
+	internal long Status { get => Shield; set => Shield = value; }
 }

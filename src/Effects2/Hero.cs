@@ -362,7 +362,7 @@ public class Hero
 		KeyboardState keyboard = Keyboard.GetState();
 		// Blanks the keyboard state so HandleInput and movement see no keys. Only the first branch
 		// also drops the click destination.
-		if (GameSession.GetInstance().q() || GameSession.GetInstance().HasActiveLayout())
+		if (GameSession.GetInstance().GetIsFading() || GameSession.GetInstance().HasActiveLayout())
 		{
 			keyboard = default(KeyboardState);
 			destination = null;

@@ -455,7 +455,7 @@ namespace Effects2
                 {
                     kinds.Remove(Setting.Chaos);
                 }
-                if (session.HasModifier(2))
+                if (session.IsFlagUnlocked(2))
                 {
                     kinds.Remove(Setting.Elite);
                 }

@@ -272,7 +272,7 @@ namespace Effects2
                 string title = StringTable.abw();
                 if (IsExpanded)
                 {
-                    int count = GameSession.GetInstance()?.r() ?? 0;
+                    int count = GameSession.GetInstance()?.GetListenerCount() ?? 0;
                     // The expanded title shows the r() count, with a separate string when the
                     // count is 0 or 1.
                     title = count <= 1 ? StringTable.abX()

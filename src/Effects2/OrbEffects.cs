@@ -128,7 +128,7 @@ namespace Effects2
                     direction.Normalize();
                     // Speed is twice the session value with a floor of 300, so at least 600 units
                     // per second; 430 is used when none is set.
-                    float speed = 2f * Math.Max(300f, (float)(game.ActiveLevel?.ksq ?? 430));
+                    float speed = 2f * Math.Max(300f, (float)(game.ActiveLevel?.baseSpeed ?? 430));
                     OrbKind kind = (OrbKind)rng.Next(3);
                     SupersonicProjectiles.Add(new Orb
                     {
@@ -194,13 +194,13 @@ namespace Effects2
                     {
                         if (BiomeData.CurrentKind == BiomeKind.Standard)
                         {
-                            battle.A(Math.Max(1L, game.ActiveLevel?.ksr ?? 1L), 3f);
+                            battle.A(Math.Max(1L, game.ActiveLevel?.baseDamage ?? 1L), 3f);
                         }
                         switch (orb.Kind)
                         {
                             case OrbKind.Flame:
-                                battle.A(Math.Max(1L, (game.ActiveLevel?.ksr ?? 1L) * 3L), null, (Building)null);
-                                battle.A(Math.Max(1L, game.ActiveLevel?.ksr ?? 1L), 2f);
+                                battle.A(Math.Max(1L, (game.ActiveLevel?.baseDamage ?? 1L) * 3L), null, (Building)null);
+                                battle.A(Math.Max(1L, game.ActiveLevel?.baseDamage ?? 1L), 2f);
                                 break;
                             case OrbKind.Ice:
                                 battle.E(3f);

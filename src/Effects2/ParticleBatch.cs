@@ -168,7 +168,7 @@ namespace Effects2
 			// here.
 			if (IsoGrid.ExternalProjectorEnabled)
 			{
-				GameSession.GetInstance()?.Projector?.SpawnGpuRedirect(position, velocity, size, lifetime, tint);
+				GameSession.GetInstance()?.GetParticleSystem()?.SpawnGpuRedirect(position, velocity, size, lifetime, tint);
 				return;
 			}
 			Vector2 screen = IsoGrid.IsometricEnabled ? IsoGrid.WorldToScreen(position.X, position.Y) : position;

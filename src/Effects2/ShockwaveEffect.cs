@@ -59,7 +59,7 @@ internal static class ShockwaveEffect
 		tier = level;
 		elapsed = 0f;
 		sparkTimer = 0f;
-		LevelPlanner.Slot[] slots = session.Planner.GetVisibleSlots(level);
+		LevelPlanner.Slot[] slots = session.Lighting.GetVisibleSlots(level);
 		bool milestone = LevelPlanner.IsMilestone(level);
 		map.PrepareShrines(slots.Length);
 		for (int i = 0; i < slots.Length; i++)
@@ -101,7 +101,7 @@ internal static class ShockwaveEffect
 		GameSession session = GameSession.GetInstance();
 		// Targets are dropped once the session stops running, so stale shrines never carry into
 		// the next run.
-		if (!session.IsRunning())
+		if (!session.IsRunActive())
 		{
 			Clear();
 			return;
@@ -146,7 +146,7 @@ internal static class ShockwaveEffect
 				// shrine in range is taken.
 				ShockTarget chosen = item;
 				Clear();
-				session.ActivateShrine(chosen.Source, chosen.Kind, chosen.IsSpecial);
+				session.SetPhase(chosen.Source, chosen.Kind, chosen.IsSpecial);
 				break;
 			}
 		}

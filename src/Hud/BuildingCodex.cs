@@ -896,7 +896,7 @@ namespace Hud
             // are capped at 3.
             return name == StringTable.aDx() ? 1
                 : (name == StringTable.HP() ? 1
-                : (name == StringTable.eT() ? (session?.LocalPlayer != null ? session.v(session.LocalPlayer.A()) : 1)
+                : (name == StringTable.eT() ? (session?.LocalPlayer != null ? session.GetThreatLevel(session.LocalPlayer.A()) : 1)
                 : (name == StringTable.HO() ? 3
                 : (GameSession.IsSpecialKey(name) ? 3 : 0))));
         }

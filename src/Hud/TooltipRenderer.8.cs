@@ -179,7 +179,7 @@ internal partial class TooltipRenderer
         // The lock note appears only when the session building exists and its check passes. Items
         // with a positive value always take the first note; otherwise the first positive stat in
         // this order picks a slot.
-        Building building = GameSession.GetInstance()?.O();
+        Building building = GameSession.GetInstance()?.GetPendingEntity();
         if (building != null && building.aO())
         {
             if (item.Value > 0f)

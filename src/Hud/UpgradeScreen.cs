@@ -244,7 +244,7 @@ namespace Hud
             return;
          }
 
-         if (world.Gold < card.Priority)
+         if (world.PendingAmount < card.Priority)
          {
             world.Messages.Add($"Not enough gold: have {world.Gold} / need {card.Priority}");
             world.MessageTimers.Add(0);
@@ -253,8 +253,8 @@ namespace Hud
 
          // Gold is deducted only after the cap, prerequisite and funds checks have all passed. The
          // gold check above ensures this cannot go negative.
-         world.Gold -= card.Priority;
-         world.Add(card.Name);
+         world.PendingAmount -= card.Priority;
+         world.RecordEvent(card.Name);
 
          cloneBursts.Add(new Burst { Origin = burstCenter, Tint = ItemCatalog.GroupColors[card.Wins], Age = 0f });
 
@@ -274,7 +274,7 @@ namespace Hud
 
          var world = GameSession.GetInstance();
          var pixel = world.Textures.GetPixel();
-         var font = world.infoFont;
+         var font = world.Font;
 
          // Nothing is drawn until both the pixel texture and the font exist.
          if (pixel == null || font == null) return;
@@ -344,7 +344,7 @@ namespace Hud
 
          spriteBatch.DrawString(font, balance, new Vector2((width - balanceSize.X) / 2f, headingPos.Y + headingSize.Y + 6f), chamberText * (0.9f * openness), 0f, Vector2.Zero, 0.9f, SpriteEffects.None, 0f);
 
-         string wallet = $"Current Gold  {world.Gold}";
+         string wallet = $"Current Gold  {world.PendingAmount}";
          float walletScale = 1.4f;
          Vector2 walletSize = font.MeasureString(wallet) * walletScale;
          var walletChip = new Rectangle(28, 24, (int)walletSize.X + 36, (int)walletSize.Y + 18);
@@ -381,7 +381,7 @@ namespace Hud
          if (orbIcon != null)
          {
             int iconSize = 104;
-            GameSession.DrawPlayerSprite(spriteBatch, orbIcon, Math.Clamp(Menus.PlayerProfile.RoguelikeLevel, 0, 5), new Rectangle(player.X - iconSize / 2, player.Y - iconSize / 2, iconSize, iconSize),
+            GameSession.DrawFrame(spriteBatch, orbIcon, Math.Clamp(Menus.PlayerProfile.RoguelikeLevel, 0, 5), new Rectangle(player.X - iconSize / 2, player.Y - iconSize / 2, iconSize, iconSize),
                openness);
          }
          else
@@ -573,7 +573,7 @@ namespace Hud
          bool prereqMet = requiredPrevious == null || world.Count(requiredPrevious.Name) > 0;
          bool atCap = have >= card.Rank;
          // A card is highlighted as buyable only when all three TrySpawn checks would pass.
-         bool affordable = prereqMet && !atCap && world.Gold >= card.Priority;
+         bool affordable = prereqMet && !atCap && world.PendingAmount >= card.Priority;
 
          float hover = cardHoverAmount[index];
          // Hovering grows the card's half-size by up to 6 px.

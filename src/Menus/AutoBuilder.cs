@@ -281,7 +281,7 @@ namespace Menus
             }
 
             _activated = true;
-            _world.StartWave(Math.Max(1, _world.Wave));
+            _world.StartRound(Math.Max(1, _world.Wave));
             _world.Messages.Add(StringTable.AutoSlotsActivatedPrefix() + _tileRoster.Count + StringTable.AutoSlotsActivatedSuffix());
             _world.MessageTimes.Add(0f);
         }
@@ -1848,10 +1848,10 @@ namespace Menus
             }
 
             GameSession session = GameSession.GetInstance();
-            if (session != null && session.IsTeamMode())
+            if (session != null && session.CanSpawnEnemies())
             {
-                int alliance = GameSession.GetAllianceOf(firstTeam);
-                if (alliance >= 0 && alliance == GameSession.GetAllianceOf(secondTeam))
+                int alliance = GameSession.ToTileIndex(firstTeam);
+                if (alliance >= 0 && alliance == GameSession.ToTileIndex(secondTeam))
                 {
                     return true;
                 }

@@ -62,8 +62,6 @@ internal class BattleScreen
         _prevMouse = ScaledMouse.GetScaledState();
     }
 
-    public static Color GetRarityTint(rarity value) => LootPicker.GetRarityColor(value);
-
     /// <summary>
     /// A lost battle stays lost; otherwise the fight freezes or resumes.
     /// </summary>

@@ -311,7 +311,7 @@ internal class DeckBuilderDialog
     {
         bool hovered = item is not null && bounds.Contains(mouse);
         spriteBatch.Draw(px, bounds, (hovered ? new Color(44, 38, 66) : new Color(20, 17, 34)) * 0.95f);
-        Color border = item is not null ? BattleScreen.GetRarityTint(item.Rarity) : new Color(60, 54, 88);
+        Color border = item is not null ? LootPicker.GetRarityColor(item.Rarity) : new Color(60, 54, 88);
         spriteBatch.Draw(px, new Rectangle(bounds.X, bounds.Y, bounds.Width, 2), border * 0.9f);
         spriteBatch.Draw(px, new Rectangle(bounds.X, bounds.Bottom - 2, bounds.Width, 2), border * 0.5f);
         spriteBatch.Draw(px, new Rectangle(bounds.X, bounds.Y, 2, bounds.Height), border * 0.4f);

@@ -605,7 +605,7 @@ namespace Menus
             // The current adjLoot is multiplied, not replaced, so each Apply scales it again.
             // Truncating to int with Easy's 1.5 turns 7 into 10.
             GameSession.GetInstance().lootModifiers.adjLoot = (int)(GameSession.GetInstance().lootModifiers.adjLoot * finalInfo.Scale);
-            GameSession.GetInstance().selectedDifficultyInfo = finalInfo;
+            GameSession.GetInstance().Difficulty = finalInfo;
 
             // In legendary-only mode the impossible and legendary flags are always cleared. The
             // mode instead sets SacrificePlus when Legendary is picked.
@@ -616,8 +616,8 @@ namespace Menus
                 GameSession.GetInstance().HasBoost = false;
                 GameSession.GetInstance().BoostLevel = 1;
 
-                GameSession.GetInstance().SacrificePlus = this.GetSelectedDifficulty() == DifficultyLevel.Legendary;
-                GameSession.GetInstance().RefreshSacrifices();
+                GameSession.GetInstance().IsRanked = this.GetSelectedDifficulty() == DifficultyLevel.Legendary;
+                GameSession.GetInstance().LogDefeatMessage();
             } else {
                 GameSession.GetInstance().HasShield = this.GetSelectedDifficulty() == DifficultyLevel.Impossible;
                 GameSession.GetInstance().ImpossibleTier = this.GetSelectedDifficulty() == DifficultyLevel.Impossible ? this.GetImpossibleLevel() : 1;

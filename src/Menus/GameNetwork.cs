@@ -534,9 +534,9 @@ namespace Menus
 					NetDataWriter netDataWriter3 = new NetDataWriter();
 					netDataWriter3.Put((byte)113);
 					netDataWriter3.Put((int)GameSession.GetInstance().Quest.GetSelectedDifficulty());
-					netDataWriter3.Put(GameSession.GetInstance().Difficulty.Scale());
-					netDataWriter3.Put(GameSession.GetInstance().Difficulty.Spacing());
-					netDataWriter3.Put(GameSession.GetInstance().Difficulty.Opacity());
+					netDataWriter3.Put(GameSession.GetInstance().Difficulty.Scale);
+					netDataWriter3.Put(GameSession.GetInstance().Difficulty.Spacing);
+					netDataWriter3.Put(GameSession.GetInstance().Difficulty.Opacity);
 					netDataWriter3.Put(GameSession.GetInstance().GetActiveLevel());
 					peerSession.SendPacket(playerId, netDataWriter3.Data, true);
 				}
@@ -889,9 +889,9 @@ namespace Menus
 					NetDataWriter netDataWriter3 = new NetDataWriter();
 					netDataWriter3.Put((byte)113);
 					netDataWriter3.Put((int)GameSession.GetInstance().Quest.GetSelectedDifficulty());
-					netDataWriter3.Put(GameSession.GetInstance().Difficulty.Scale());
-					netDataWriter3.Put(GameSession.GetInstance().Difficulty.Spacing());
-					netDataWriter3.Put(GameSession.GetInstance().Difficulty.Opacity());
+					netDataWriter3.Put(GameSession.GetInstance().Difficulty.Scale);
+					netDataWriter3.Put(GameSession.GetInstance().Difficulty.Spacing);
+					netDataWriter3.Put(GameSession.GetInstance().Difficulty.Opacity);
 					netDataWriter3.Put(GameSession.GetInstance().GetActiveLevel());
 					peer.Send(netDataWriter3, DeliveryMethod.ReliableOrdered);
 				}
@@ -1426,7 +1426,7 @@ namespace Menus
 				{
 					break;
 				}
-				GameSession.GetInstance().Player?.AddGold(amount);
+				GameSession.GetInstance().Player?.AbsorbDamage(amount);
 				break;
 			}
 			case 131:
@@ -1465,7 +1465,7 @@ namespace Menus
 				{
 					break;
 				}
-				GameSession.GetInstance().Player?.Heal(amount, null, null);
+				GameSession.GetInstance().Player?.TakeDamage(amount, null, null);
 				break;
 			}
 			case 142:
@@ -1475,7 +1475,7 @@ namespace Menus
 				long amount = reader.GetLong();
 				if (target == GameSession.GetInstance().LocalPlayer.Level && !AutoBuilder.AreAllies(owner, target))
 				{
-					GameSession.GetInstance().Player?.Heal(amount, null, null);
+					GameSession.GetInstance().Player?.TakeDamage(amount, null, null);
 				}
 				if (IsHost)
 				{

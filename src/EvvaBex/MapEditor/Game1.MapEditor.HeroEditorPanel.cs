@@ -19,7 +19,7 @@ namespace EvvaBex.MapEditor
         /// Class icon for the given hero class.
         internal static Texture2D ClassIconFor(string heroClass)
         {
-            var t = GameSession.GetInstance().Theme;
+            var t = GameSession.GetInstance().textures;
             // Class names are matched exactly and case-sensitively; any unknown or differently
             // cased name falls back to the Titan icon.
             return heroClass switch

@@ -132,7 +132,7 @@ namespace EvvaBex.Settings
                 graphics.ApplyChanges();
 
             if (game.Window.IsBorderless != Current.IsFullscreen)
-                game.ToggleBorderless();
+                game.ApplyWindowMode();
         }
 
         public static void UpdateSetting(Action<GameSettings> updateAction, bool saveImmediately = false)
