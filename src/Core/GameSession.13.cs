@@ -256,7 +256,7 @@ namespace Core
         this.CurrentMap = (CustomMapData) null;
         this.inputConsumed = false;
         this.Minimap = (MinimapPanel) null;
-        this.Encounter2?.Clear();
+        this.Encounter2?.Reset();
         this.Hud2?.Close();
         this.ScoreValue = 0;
         this.ActionLimit = 60;

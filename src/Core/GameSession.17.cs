@@ -758,7 +758,7 @@ public partial class GameSession : Game
 	{
 		if (!IsBoardReady())
 		{
-			return AnimationQueue?.IsOpen == true || ClickHandler?.IsOpen == true || Collision?.IsOpen == true || Economy?.IsOpen() == true || Hud3?.IsOpen == true || OverlayMenu?.IsOpen == true || Leaderboard?.IsOpen == true || helmet?.IsOpen == true || Tutorial?.IsOpen() == true || AnimationPlayer?.IsOpen == true || BannerOverlay?.IsOpen() == true || MusicPlayer?.IsOpen == true || EventBanner?.IsOpen == true || CommandBar?.IsOpen == true || HintPanel?.IsOpen == true || Sound?.IsOpen() == true || ScoreBoard?.IsOpen() == true || quests?.IsActive == true || ActionPanel?.IsOpen() == true || (Lobby?.IsShowing).GetValueOrDefault();
+			return AnimationQueue?.IsOpen == true || ClickHandler?.IsOpen == true || Collision?.IsOpen == true || Economy?.IsOpen() == true || Hud3?.IsOpen == true || OverlayMenu?.IsOpen == true || Leaderboard?.IsOpen == true || helmet?.IsOpen == true || Tutorial?.IsEnabled == true || AnimationPlayer?.IsOpen == true || BannerOverlay?.IsOpen() == true || MusicPlayer?.IsOpen == true || EventBanner?.IsOpen == true || CommandBar?.IsOpen == true || HintPanel?.IsOpen == true || Sound?.IsOpen() == true || ScoreBoard?.IsOpen() == true || quests?.IsActive == true || ActionPanel?.IsOpen() == true || (Lobby?.IsShowing).GetValueOrDefault();
 		}
 
 		return true;

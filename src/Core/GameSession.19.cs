@@ -371,7 +371,7 @@ public partial class GameSession : Game
 
         BoltEffects.ContributeLights(lights);
         OrbEffects.AddLights(lights);
-        BossController.AddLights(lights);
+        BossController.ContributeLights(lights);
         ShockwaveEffect.DrawGlow(lights);
         OrbitalEffects.DrawGlows(lights);
 

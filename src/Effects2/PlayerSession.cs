@@ -778,7 +778,7 @@ namespace Effects2 {
 					string effect = reader.GetString(64);
 					Vector2 start = new Vector2(reader.GetFloat(), reader.GetFloat());
 					Vector2 target = new Vector2(reader.GetFloat(), reader.GetFloat());
-					Caster.A(effect, NoSlot, start, target);
+					Caster.PlaySpellEffect(effect, NoSlot, start, target);
 					this.Hero().SetAimTarget(target);
 				}
 				break;

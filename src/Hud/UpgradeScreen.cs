@@ -227,7 +227,7 @@ namespace Hud
 
          // Nothing happens at or above the cap (Rank). No message is printed, and the card shows a
          // check mark instead.
-         if (world.Count(card.Name) >= card.Rank)
+         if (world.GetCounter(card.Name) >= card.Rank)
          {
             return;
          }
@@ -235,7 +235,7 @@ namespace Hud
          var requiredOption = ItemCatalog.FindPrerequisite(card);
 
          // The prerequisite counts as met when at least one copy of it has been bought.
-         if (requiredOption != null && world.Count(requiredOption.Name) <= 0)
+         if (requiredOption != null && world.GetCounter(requiredOption.Name) <= 0)
          {
             world.Messages.Add($"{card.Notes}: spawn {requiredOption.Notes} first!");
             // Each message gets a matching timer entry. The two lists are expected to stay the
@@ -246,7 +246,7 @@ namespace Hud
 
          if (world.PendingAmount < card.Priority)
          {
-            world.Messages.Add($"Not enough gold: have {world.Gold} / need {card.Priority}");
+            world.Messages.Add($"Not enough gold: have {world.PendingAmount} / need {card.Priority}");
             world.MessageTimers.Add(0);
             return;
          }
@@ -261,7 +261,7 @@ namespace Hud
          AudioManager.PlaySoundAt(world.textures.GetRandomCashSound(), 0.9f, null, null, 5000f);
 
          // The count is read again after Add, so the message shows the new total.
-         world.Messages.Add($"{card.Notes} Cloned! {world.Count(card.Name)}/{card.Rank}");
+         world.Messages.Add($"{card.Notes} Cloned! {world.GetCounter(card.Name)}/{card.Rank}");
          world.MessageTimers.Add(0);
       }
 
@@ -405,8 +405,8 @@ namespace Hud
                // that, a link lights up when the previous card is owned. This matches a
                // prerequisite rule where each card needs the one above it.
                bool prereqMet = earlierLaneCard == null
-                  ? world.Count(card.Name) > 0
-                  : world.Count(earlierLaneCard.Name) > 0;
+                  ? world.GetCounter(card.Name) > 0
+                  : world.GetCounter(earlierLaneCard.Name) > 0;
 
                DrawSynapse(spriteBatch, pixel, from, pos, laneTint, openness, prereqMet);
 
@@ -568,9 +568,9 @@ namespace Hud
          Point center = rect.Center;
          Color tint = ItemCatalog.GroupColors[card.Wins];
 
-         int have = world.Count(card.Name);
+         int have = world.GetCounter(card.Name);
          ItemCatalog.PlayerProfile requiredPrevious = ItemCatalog.FindPrerequisite(card);
-         bool prereqMet = requiredPrevious == null || world.Count(requiredPrevious.Name) > 0;
+         bool prereqMet = requiredPrevious == null || world.GetCounter(requiredPrevious.Name) > 0;
          bool atCap = have >= card.Rank;
          // A card is highlighted as buyable only when all three TrySpawn checks would pass.
          bool affordable = prereqMet && !atCap && world.PendingAmount >= card.Priority;
@@ -665,9 +665,9 @@ namespace Hud
       private void DrawTooltip(SpriteBatch spriteBatch, Texture2D pixel, SpriteFont font, ItemCatalog.PlayerProfile card, Rectangle rect, int width, int height, float openness)
       {
          var world = GameSession.GetInstance();
-         int have = world.Count(card.Name);
+         int have = world.GetCounter(card.Name);
          ItemCatalog.PlayerProfile requiredPrevious = ItemCatalog.FindPrerequisite(card);
-         bool prereqMet = requiredPrevious == null || world.Count(requiredPrevious.Name) > 0;
+         bool prereqMet = requiredPrevious == null || world.GetCounter(requiredPrevious.Name) > 0;
          bool atCap = have >= card.Rank;
 
          Color tint = ItemCatalog.GroupColors[card.Wins];

@@ -1363,7 +1363,7 @@ namespace Menus
 				Vector2 aimVector = new Vector2(reader.GetFloat(), reader.GetFloat());
 				if (id != GameSession.GetInstance().LocalPlayer.Level)
 				{
-					Caster.CastRemote(key, id, pos, aimVector);
+					Caster.PlaySpellEffect(key, id, pos, aimVector);
 					if (heroesById.TryGetValue(id, out var hero))
 					{
 						hero.SetAimTarget(aimVector);

@@ -273,7 +273,7 @@ namespace Menus
 
             spriteBatch.Draw(pixel, new Rectangle(panelLeft, (int)at, panelWidth, 1), accent * (0.35f * appear));
             at += 12f;
-            string total = $"{StringTable.ayT()}{hero.j()}";
+            string total = $"{StringTable.ayT()}{hero.GetTotalCount()}";
             DrawOutlinedText(spriteBatch, font, total, new Vector2(panelLeft, at), 0.7f, new Color(200, 190, 230) * appear, Color.Black * (0.7f * appear));
             at += font.MeasureString(total).Y * 0.7f + 6f;
             string cap = $"{StringTable.ayt()}{5}{StringTable.ayU()}";
