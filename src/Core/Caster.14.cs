@@ -45,8 +45,8 @@ namespace Core
         private bool IsIdTargetable(int ca)
         {
             GameSession cb = GameSession.GetInstance();
-            // Id targets exist only while an ActiveDialog is present and the session is not ready.
-            return cb.ActiveDialog != null && !cb.GetIsReady() && !AutoBuilder.AreAllies(ca, (int)GetLevel());
+            // Id targets exist only while an ActiveDialog is present and no transition is active.
+            return cb.ActiveDialog != null && !cb.IsTransitionActive() && !AutoBuilder.AreAllies(ca, (int)GetLevel());
         }
 
         private bool IsOwnedProjectile(Building ca)
@@ -64,7 +64,7 @@ namespace Core
         private KeyValuePair<int, HeroActor>? FindClosestTarget(Vector2 ca, float cb)
         {
             GameNetwork cc = GameSession.GetInstance().ActiveDialog;
-            if (cc == null || GameSession.GetInstance().GetIsReady())
+            if (cc == null || GameSession.GetInstance().IsTransitionActive())
                 return null;
             int cd = -1;
             HeroActor ce = default(HeroActor);

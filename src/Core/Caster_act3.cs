@@ -57,9 +57,9 @@ namespace Core
                 }
             }
             global::Menus.GameNetwork network = global::Core.GameSession.GetInstance().ActiveDialog;
-            // Heroes by id are damaged only while a network dialog exists and the session is not
-            // ready.
-            if (network != null && !global::Core.GameSession.GetInstance().GetIsReady())
+            // Heroes by id are damaged only while a network dialog exists and IsTransitionActive
+            // is off.
+            if (network != null && !global::Core.GameSession.GetInstance().IsTransitionActive())
             {
                 foreach (KeyValuePair<int, HeroActor> item3 in network.GetHeroesById())
                 {

@@ -643,7 +643,7 @@ namespace Hud
             batch.Draw(pixel, new Rectangle(panelRect.Right - 30 - num2, num, num2, 2), AccentColor * (0.5f * a));
 
             int num3 = (int)(value.Y + vector.Y + 14f);
-            Texture2D iconAtlas = GameSession.GetInstance().v();
+            Texture2D iconAtlas = GameSession.GetInstance().GetParticleTexture();
             int num4 = panelRect.X + 36;
             if (iconAtlas != null)
             {

@@ -62,7 +62,7 @@ internal class LootPicker
 	private int level = 1;
 
 	// A reroll is offered once per opening.
-	private bool CanReroll => !rerolled && GameSession.GetInstance().CanReroll();
+	private bool CanReroll => !rerolled && GameSession.GetInstance().HasBossLevelTwo();
 
 	public bool IsOpen => isOpen;
 
@@ -88,9 +88,9 @@ internal class LootPicker
 		int count = Math.Min(MaxPicks, BasePicks + Math.Max(0, session.BonusPicks) + BiomeData.SpawnCount);
 		// A contract charge overrides the computed count and forces exactly three cards, even when
 		// the bonus picks would give more.
-		if (session.ContractCharges > 0)
+		if (session.StreakCount > 0)
 		{
-			session.ContractCharges--;
+			session.StreakCount--;
 			count = 3;
 			session.Messages.Add(StringTable.ContractNotice());
 			session.MessageTimers.Add(0f);
@@ -98,7 +98,7 @@ internal class LootPicker
 
 		// The chance of a loot-table roll per card. Luck below 1 counts as 1, and the result is
 		// capped at 0.9. With luck 2 and frequency 1.5, that is min(0.9, 0.25·2·1.5) = 0.75.
-		float chance = Math.Min(0.9f, 0.25f * Math.Max(1f, session.LootLuck) * BiomeData.Frequency);
+		float chance = Math.Min(0.9f, 0.25f * Math.Max(1f, session.ChestScale) * BiomeData.Frequency);
 		this.level = level;
 		this.dealCount = count;
 		this.rollChance = chance;

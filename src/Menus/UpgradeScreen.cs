@@ -148,7 +148,7 @@ namespace Menus
                 {
                     // Any hovered card is passed on, including owned or locked ones. This screen
                     // does no state filtering before buying.
-                    session.BuyUpgrade(hovered);
+                    session.TryUnlockUpgrade(hovered);
                 }
                 else if (!window.Contains(mouse.Position))
                 {
@@ -297,7 +297,7 @@ namespace Menus
                 bool available = previous < 0 || session.IsUpgradeUnlocked(unlocked, previous);
                 bool is_hovered = hovered == i;
                 long have, need;
-                bool affordable = session.CanAffordUpgrade(i, out have, out need);
+                bool affordable = session.TryEvaluateGoal(i, out have, out need);
                 // A card is "ready" only when it is not owned, its predecessor is met and it is
                 // affordable. This drives the halo, shine, gold border and flashing status.
                 bool ready = !owned & available & affordable;
