@@ -268,7 +268,7 @@ public partial class GameSession : Game
 		/// </summary>
 		internal int CompareTowermancerFirst(global::Items.ItemDefinition first, global::Items.ItemDefinition second)
 		{
-			return ((second.Traits() == ItemTrait.Towermancer) ? 1 : 0) - ((first.Traits() == ItemTrait.Towermancer) ? 1 : 0);
+			return ((second.Traits == ItemTrait.Towermancer) ? 1 : 0) - ((first.Traits == ItemTrait.Towermancer) ? 1 : 0);
 		}
 
 		/// <summary>
@@ -808,7 +808,7 @@ public partial class GameSession : Game
 		AudioManager.SetAssets(textures.GetTexture01(), Font);
 		// Places a building of the kind IsOwnLivingCore checks for, on the grid's anchor, owned by
 		// the local player's Level() group.
-		TryPlaceEntity(Grid.GetAnchor(), StringTable.fH(), LocalPlayer.Level(), false, out var _, false);
+		TryPlaceEntity(Grid.GetAnchor(), StringTable.fH(), LocalPlayer.Level, false, out var _, false);
 	}
 
 	private void CreateSkirmishMenu()
@@ -866,14 +866,14 @@ public partial class GameSession : Game
 		AudioManager.SetAssets(textures.GetTexture01(), Font);
 		// All six placements are owned by the local player's Level() group, and their results
 		// other than the last are discarded.
-		TryPlaceEntity(Grid.GetBaseTile(), StringTable.ee(), LocalPlayer.Level(), false, out var _, false);
-		TryPlaceEntity(Grid.GetLastTile(), StringTable.eT(), LocalPlayer.Level(), false, out var _, false);
-		TryPlaceEntity(Grid.GetMinTile(), StringTable.fc(), LocalPlayer.Level(), false, out var _, false);
-		TryPlaceEntity(Grid.GetMaxTile(), StringTable.ed(), LocalPlayer.Level(), false, out var _, false);
-		TryPlaceEntity(Grid.GetFocusTile(), StringTable.eE(), LocalPlayer.Level(), false, out var _, false);
+		TryPlaceEntity(Grid.GetBaseTile(), StringTable.ee(), LocalPlayer.Level, false, out var _, false);
+		TryPlaceEntity(Grid.GetLastTile(), StringTable.eT(), LocalPlayer.Level, false, out var _, false);
+		TryPlaceEntity(Grid.GetMinTile(), StringTable.fc(), LocalPlayer.Level, false, out var _, false);
+		TryPlaceEntity(Grid.GetMaxTile(), StringTable.ed(), LocalPlayer.Level, false, out var _, false);
+		TryPlaceEntity(Grid.GetFocusTile(), StringTable.eE(), LocalPlayer.Level, false, out var _, false);
 		// Only the last placement keeps its building. It can come back null, hence the guard
 		// below. markerBuilding is assigned even when it is null.
-		TryPlaceEntity(Grid.GetAnchorTile(), StringTable.ER(), LocalPlayer.Level(), false, out var marker, false);
+		TryPlaceEntity(Grid.GetAnchorTile(), StringTable.ER(), LocalPlayer.Level, false, out var marker, false);
 		if (marker != null)
 		{
 			marker.IsVisible = true;
@@ -1085,7 +1085,7 @@ public partial class GameSession : Game
 		{
 			if (trace != null)
 			{
-				OpenDialog(pendingDialogTrigger.Value.Item1, pendingDialogTrigger.Value.Item2, false, trace.Source());
+				OpenDialog(pendingDialogTrigger.Value.Item1, pendingDialogTrigger.Value.Item2, false, trace.Source);
 			}
 		}
 		else
@@ -1281,7 +1281,7 @@ public partial class GameSession : Game
 	{
 		if (building.Kind == StringTable.fH() && building.HasHealth())
 		{
-			return building.Group == LocalPlayer.Level();
+			return building.Group == LocalPlayer.Level;
 		}
 		return false;
 	}
@@ -1290,14 +1290,14 @@ public partial class GameSession : Game
 	{
 		if (building.Kind == StringTable.ee())
 		{
-			return building.Group == LocalPlayer.Level();
+			return building.Group == LocalPlayer.Level;
 		}
 		return false;
 	}
 
 	private bool IsOwnLivingTower(global::App.Rendering.Building building)
 	{
-		if (building.Kind == StringTable.eT() && building.Group == LocalPlayer.Level())
+		if (building.Kind == StringTable.eT() && building.Group == LocalPlayer.Level)
 		{
 			return building.HasHealth();
 		}
@@ -1306,7 +1306,7 @@ public partial class GameSession : Game
 
 	private bool IsOwnLivingSupport(global::App.Rendering.Building building)
 	{
-		if (building.Kind == StringTable.HO() && building.Group == LocalPlayer.Level())
+		if (building.Kind == StringTable.HO() && building.Group == LocalPlayer.Level)
 		{
 			return building.HasHealth();
 		}
@@ -1315,7 +1315,7 @@ public partial class GameSession : Game
 
 	private bool IsOwnLivingDefense(global::App.Rendering.Building building)
 	{
-		if (building.Kind == StringTable.HP() && building.Group == LocalPlayer.Level())
+		if (building.Kind == StringTable.HP() && building.Group == LocalPlayer.Level)
 		{
 			return building.HasHealth();
 		}
@@ -1325,7 +1325,7 @@ public partial class GameSession : Game
 	private bool IsOwnLivingCaptioned(global::App.Rendering.Building building)
 	{
 		// Compares against Board.Caption, so Board must exist before this predicate is used.
-		if (building.Kind == Board.Caption && building.Group == LocalPlayer.Level())
+		if (building.Kind == Board.Caption && building.Group == LocalPlayer.Level)
 		{
 			return building.HasHealth();
 		}
@@ -1362,7 +1362,7 @@ public partial class GameSession : Game
 	{
 		if (building.Kind == StringTable.HP() && building.HasHealth())
 		{
-			return building.Group == LocalPlayer.Level();
+			return building.Group == LocalPlayer.Level;
 		}
 		return false;
 	}

@@ -136,7 +136,7 @@ namespace Core
                 {
                     // The local group's buildings of this kind gain one level per floor, up to
                     // 100.
-                    if (building != null && building.HasHealth() && building.Kind == StringTable.ee() && building.Group == LocalPlayer.Level() && building.Level2 < 100)
+                    if (building != null && building.HasHealth() && building.Kind == StringTable.ee() && building.Group == LocalPlayer.Level && building.Level2 < 100)
                     {
                         building.Level2++;
                     }
@@ -324,9 +324,9 @@ namespace Core
                 // Clamped before the cast, because converting a double above int.MaxValue to int
                 // does not give a usable value.
                 speed = (int)Math.Min((double)speed * (double)DropChance, int.MaxValue);
-                health *= BiomeData.MoveSpeed();
-                attack *= BiomeData.Density();
-                speed = (int)Math.Min((double)speed * (double)BiomeData.Resistance(), int.MaxValue);
+                health *= BiomeData.MoveSpeed;
+                attack *= BiomeData.Density;
+                speed = (int)Math.Min((double)speed * (double)BiomeData.Resistance, int.MaxValue);
                 health *= GetRageMultiplier();
                 attack *= GetRageMultiplier();
             }
@@ -340,21 +340,21 @@ namespace Core
             if (Encounter2 != null && (IsNoDialog() || IsTransitionActive()) && !bossFloor)
             {
                 ModifierStack stack = Encounter2.RollForLevel(level);
-                extraShots = stack.TotalExtraShots() > 0;
-                double scaledHealth = (double)enemyHealth * (double)stack.TotalDamageMultiplier();
-                double scaledAttack = (double)enemyAttack * (double)stack.TotalRangeMultiplier();
-                double scaledSpeed = (double)speed * (double)stack.TotalSpeedMultiplier();
+                extraShots = stack.TotalExtraShots > 0;
+                double scaledHealth = (double)enemyHealth * (double)stack.TotalDamageMultiplier;
+                double scaledAttack = (double)enemyAttack * (double)stack.TotalRangeMultiplier;
+                double scaledSpeed = (double)speed * (double)stack.TotalSpeedMultiplier;
                 enemyHealth = ToTicks(scaledHealth);
                 enemyAttack = ToTicks(scaledAttack);
                 speed = (int)Math.Min((long)Math.Min(scaledSpeed, int.MaxValue), int.MaxValue);
-                extraDefense = Math.Max(0, extraDefense + stack.TotalExtraPierce());
-                ActiveLevel.SetChainCount(stack.TotalExtraChains());
-                ActiveLevel.SetCooldown(stack.TotalCooldown());
-                ActiveLevel.SetHoming(stack.HasHoming());
-                ActiveLevel.SetLifetime(stack.TotalLifetime());
-                ActiveLevel.SetExplosive(stack.HasExplosive());
+                extraDefense = Math.Max(0, extraDefense + stack.TotalExtraPierce);
+                ActiveLevel.SetChainCount(stack.TotalExtraChains);
+                ActiveLevel.SetCooldown(stack.TotalCooldown);
+                ActiveLevel.SetHoming(stack.HasHoming);
+                ActiveLevel.SetLifetime(stack.TotalLifetime);
+                ActiveLevel.SetExplosive(stack.HasExplosive);
                 Hud2?.Open(stack, false);
-                ActionLimit += stack.TotalExtraShots();
+                ActionLimit += stack.TotalExtraShots;
                 if (IsTransitionActive() && ActiveDialog != null && ActiveDialog.IsHost)
                 {
                     ActiveDialog.SendHeroRoster(level, stack, ActionLimit);
@@ -384,7 +384,7 @@ namespace Core
                 if (GuardEnemy == null || !GuardEnemy.HasHealth())
                 {
                     ClearPendingTower();
-                    TryPlaceEntity(Grid.GetCell(), StringTable.eT(), LocalPlayer.Level(), false, out Building guard, true);
+                    TryPlaceEntity(Grid.GetCell(), StringTable.eT(), LocalPlayer.Level, false, out Building guard, true);
                     if (guard != null)
                     {
                         guard.IsCollidable = true;
@@ -398,7 +398,7 @@ namespace Core
                     IsInventoryOpen = false;
                 }
             }
-            Modifiers biome = BiomeData.CurrentBiome();
+            Modifiers biome = BiomeData.CurrentBiome;
             bool hazardousBiome = biome != null && (biome.BurnsTiles || biome.Radius > 1f);
             // Shielded runs or burning/wide biomes give bosses a bonus pool equal to enemy attack,
             // at least 1.
@@ -469,7 +469,7 @@ namespace Core
             double spawnInterval = 0.8;
             if (Encounter2?.CurrentStack() != null && (IsNoDialog() || IsTransitionActive()))
             {
-                spawnInterval /= Encounter2.CurrentStack().TotalScaleMultiplier();
+                spawnInterval /= Encounter2.CurrentStack.TotalScaleMultiplier();
                 spawnInterval = Math.Max(0.2, spawnInterval);
             }
             if (HasActiveLayout() && EnemyScale > 1f)
@@ -645,7 +645,7 @@ namespace Core
                 // below 1 gives 60. Boss shields are 300, or 150 with the BossBreaker trait.
                 // FieldOfView is kept at least 1.
                 ShieldStrength = bossEncounter ? bossShield : CanDamage ? Math.Max(45f, 90f + shieldBonus) : 0f;
-                ShieldStrength *= BiomeData.Damage();
+                ShieldStrength *= BiomeData.Damage;
                 FieldOfView = Math.Max(1f, ShieldStrength);
                 if (bossFloor && Hud2 != null)
                 {
@@ -675,7 +675,7 @@ namespace Core
             {
                 // A timed biome on a boss floor queues one loot pulse. The pulse is used right
                 // away, and it is skipped during the shop, which spawns its own pulses.
-                if (BiomeData.CurrentBiome()?.IsTimed ?? false)
+                if (BiomeData.CurrentBiome?.IsTimed ?? false)
                 {
                     LootPending = true;
                 }

@@ -663,7 +663,7 @@ public partial class GameSession : Microsoft.Xna.Framework.Game
         // A null record is ignored.
         if (record == null)
             return;
-        this.LoadMapByName(record.Source());
+        this.LoadMapByName(record.Source);
     }
 
     private void OpenTemplateMap(string mapName)

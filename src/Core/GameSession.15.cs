@@ -58,7 +58,7 @@ namespace Core
 
         internal void TriggerGameOver(int id)
         {
-            if (!IsSentinel(id) && LocalPlayer != null && id == LocalPlayer.Level())
+            if (!IsSentinel(id) && LocalPlayer != null && id == LocalPlayer.Level)
             {
                 IsGameOver = true;
                 Messages.Add(StringTable.hl());
@@ -72,7 +72,7 @@ namespace Core
                 return;
 
             // Only the local player's own group is drained; other ids fall through silently.
-            if (LocalPlayer == null || id != LocalPlayer.Level())
+            if (LocalPlayer == null || id != LocalPlayer.Level)
                 return;
 
             Caster h = player;
@@ -125,7 +125,7 @@ namespace Core
             if (LocalPlayer == null)
                 return;
 
-            int num = GetCellCount(LocalPlayer.Level());
+            int num = GetCellCount(LocalPlayer.Level);
             if (num <= 0 || LocalPlayer.Target <= 0)
                 return;
 
@@ -164,7 +164,7 @@ namespace Core
             ActiveIds.Add(enemyId);
             // Recomputed on every add, so it turns true as soon as the local player's id is
             // tracked.
-            PlayerTargeted = LocalPlayer != null && ActiveIds.Contains(LocalPlayer.Level());
+            PlayerTargeted = LocalPlayer != null && ActiveIds.Contains(LocalPlayer.Level);
         }
 
         internal int GetThreatLevel(int id) => IsTracked(id) ? 2 : 1;
@@ -279,7 +279,7 @@ namespace Core
                 Board.ClearSelection(false);
                 if (Held != null)
                 {
-                    Messages.Add(StringTable.HW() + Held.Name() + StringTable.hr());
+                    Messages.Add(StringTable.HW() + Held.Name + StringTable.hr());
                     MessageTimes.Add(0f);
                     Held = null;
                 }
@@ -311,7 +311,7 @@ namespace Core
 
             // Red for cells outside the board, walkable for the local player, or already a board
             // cell; green otherwise.
-            Color color = (this.IsOutsideBoard(point) || this.IsWalkable(point, LocalPlayer.Level()) || this.IsBoardCell(point)) ? (Color.Red * 0.35f) : (Color.Green * 0.35f);
+            Color color = (this.IsOutsideBoard(point) || this.IsWalkable(point, LocalPlayer.Level) || this.IsBoardCell(point)) ? (Color.Red * 0.35f) : (Color.Green * 0.35f);
             if (IsoGrid.IsometricEnabled)
                 IsoGrid.DrawTileFitted(spriteBatch, textures.GetTexture022(), point.X, point.Y, color);
             else
@@ -338,7 +338,7 @@ namespace Core
                 }
 
                 Viewport viewport = GraphicsDevice.Viewport;
-                alphaEffect.World = Camera2.Transform();
+                alphaEffect.World = Camera2.Transform;
                 alphaEffect.View = Matrix.Identity;
                 // Pixel projection with y pointing down, matching SpriteBatch screen coordinates;
                 // the camera goes into World.
@@ -366,7 +366,7 @@ namespace Core
                     null,
                     null,
                     null,
-                    Camera2.Transform());
+                    Camera2.Transform);
             }
 
             if ((object)Font != null)
@@ -660,7 +660,7 @@ namespace Core
         {
             // Placement needs an active layout and level, plus either a drag in progress or
             // BiomeData.IsBurning.
-            get { return HasActiveLayout() && IsLevelActive && (IsDragging || BiomeData.IsBurning()); }
+            get { return HasActiveLayout() && IsLevelActive && (IsDragging || BiomeData.IsBurning); }
         }
 
         public bool IsSelectionLocked

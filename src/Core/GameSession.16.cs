@@ -607,7 +607,7 @@ namespace Core
             player?.TriggerNova();
             if (IsBossTurn)
             {
-                Enemy boss = BossController.CurrentBoss();
+                Enemy boss = BossController.CurrentBoss;
                 if (boss != null && boss.IsAlive())
                 {
                     boss.ApplyScaling(2.0, 1.0, true);
@@ -718,12 +718,12 @@ namespace Core
                     // that, at the player.
                     if (LocalPlayer.TryAddItem(shareItem))
                     {
-                        Messages.Add(StringTable.iC() + shareItem.Name() + StringTable.ic());
+                        Messages.Add(StringTable.iC() + shareItem.Name + StringTable.ic());
                     }
                     else
                     {
-                        Rewards.Add(new LootBeacon(shareItem, (sp != null) ? sp.Position : LocalPlayer.Position, shareItem.Icon()));
-                        Messages.Add(StringTable.iD() + shareItem.Name() + StringTable.id());
+                        Rewards.Add(new LootBeacon(shareItem, (sp != null) ? sp.Position : LocalPlayer.Position, shareItem.Icon));
+                        Messages.Add(StringTable.iD() + shareItem.Name + StringTable.id());
                     }
                     MessageTimes.Add(0f);
                     CloseOverlay();
@@ -738,12 +738,12 @@ namespace Core
                 {
                     if (LocalPlayer.TryAddItem(gambItem))
                     {
-                        Messages.Add(StringTable.iE() + gambItem.Name() + StringTable.FJ() + gambItem.Summarize() + StringTable.gF());
+                        Messages.Add(StringTable.iE() + gambItem.Name + StringTable.FJ() + gambItem.Summarize() + StringTable.gF());
                     }
                     else
                     {
-                        Rewards.Add(new LootBeacon(gambItem, (sp != null) ? sp.Position : LocalPlayer.Position, gambItem.Icon()));
-                        Messages.Add(StringTable.ie() + gambItem.Name() + StringTable.id());
+                        Rewards.Add(new LootBeacon(gambItem, (sp != null) ? sp.Position : LocalPlayer.Position, gambItem.Icon));
+                        Messages.Add(StringTable.ie() + gambItem.Name + StringTable.id());
                     }
                     MessageTimes.Add(0f);
                     CloseOverlay();
@@ -758,12 +758,12 @@ namespace Core
                 {
                     if (LocalPlayer.TryAddItem(jewelItem))
                     {
-                        Messages.Add(StringTable.iF() + jewelItem.Name() + StringTable.FJ() + jewelItem.Summarize() + StringTable.gF());
+                        Messages.Add(StringTable.iF() + jewelItem.Name + StringTable.FJ() + jewelItem.Summarize() + StringTable.gF());
                     }
                     else
                     {
-                        Rewards.Add(new LootBeacon(jewelItem, (sp != null) ? sp.Position : LocalPlayer.Position, jewelItem.Icon()));
-                        Messages.Add(StringTable.@if() + jewelItem.Name() + StringTable.id());
+                        Rewards.Add(new LootBeacon(jewelItem, (sp != null) ? sp.Position : LocalPlayer.Position, jewelItem.Icon));
+                        Messages.Add(StringTable.@if() + jewelItem.Name + StringTable.id());
                     }
                     MessageTimes.Add(0f);
                     CloseOverlay();
@@ -1198,7 +1198,7 @@ namespace Core
                     {
                         foreach (global::Items.ItemDefinition r in rList.Targets)
                         {
-                            ActiveDialog.SendItemSpawn(cell, r.Sockets(), r);
+                            ActiveDialog.SendItemSpawn(cell, r.Sockets, r);
                         }
                     }
                 }

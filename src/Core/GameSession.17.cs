@@ -218,7 +218,7 @@ public partial class GameSession : Game
 				if (HasActiveLayout() && CommandBar != null && stage >= 2 && !CommandBar.WasChosenAt(stage))
 				{
 					TimeLimit = 0.0;
-					if (HintPanel?.IsOpen != true && !ShockwaveEffect.HasTargets() && !CommandBar.IsOpen)
+					if (HintPanel?.IsOpen != true && !ShockwaveEffect.HasTargets && !CommandBar.IsOpen)
 					{
 						if (HintPanel != null)
 						{
@@ -927,7 +927,7 @@ public partial class GameSession : Game
 		}
 
 		Caster hero = player;
-		bool isCorrupted = BiomeData.CurrentBiome()?.liw ?? false;
+		bool isCorrupted = BiomeData.CurrentBiome?.liw ?? false;
 		// Without corruption the aura stops once elapsed ticks reach spawn ticks. With corruption
 		// it keeps working.
 		if (hero == null || hero.IsDead2() || (!isCorrupted && hero.GetElapsedTicks() >= hero.GetSpawnTicks()))

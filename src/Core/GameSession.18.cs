@@ -20,7 +20,7 @@ public partial class GameSession : Game
     {
         // Uses ShockwaveEffect.Tier() when it is positive and falls back to the current stage
         // otherwise, so a zero or negative tier never reaches Lighting or the command bar.
-        int tier = ShockwaveEffect.Tier() > 0 ? ShockwaveEffect.Tier() : stage;
+        int tier = ShockwaveEffect.Tier > 0 ? ShockwaveEffect.Tier : stage;
         Lighting.b(tier, faWave);
         // When faFloating is set, Setting.A replaces fiFind whatever was passed in.
         CommandBar?.Apply(faFloating ? Setting.A : fiFind, tier);
@@ -349,7 +349,7 @@ public partial class GameSession : Game
         }
         if (!fxIntermission)
         {
-            Modifiers modifiers = BiomeData.CurrentBiome();
+            Modifiers modifiers = BiomeData.CurrentBiome;
             if (modifiers != null && modifiers.Threshold > 0f && LocalPlayer != null && LocalPlayer.kwk > 0)
             {
                 // Rounds up with a minimum of 1, and gold never drops below 0. Example: 250 gold
@@ -628,9 +628,9 @@ public partial class GameSession : Game
         IsBossSpawned = true;
         isClosing = true;
         BiomeData.CurrentKind = BiomeData.BiomeKindAt(faData.Planet);
-        if (BiomeData.CurrentBiome() != null && Grid != null)
+        if (BiomeData.CurrentBiome != null && Grid != null)
         {
-            Grid.jzj = BiomeData.CurrentBiome().Biome;
+            Grid.jzj = BiomeData.CurrentBiome.Biome;
         }
         sessionChecked = faData.Ranked;
         // A ranked run that has fallen is refused. Biome, isRanked and the roguelike flags set
@@ -698,12 +698,12 @@ public partial class GameSession : Game
             }
             // Items are added in Icon order. Any item that neither the hero nor the bag accepts is
             // dropped on the field as a LootBeacon, so it is not lost.
-            list.Sort((global::Items.ItemDefinition faA, global::Items.ItemDefinition faB) => faA.Icon().CompareTo(faB.Icon()));
+            list.Sort((global::Items.ItemDefinition faA, global::Items.ItemDefinition faB) => faA.Icon.CompareTo(faB.Icon));
             foreach (global::Items.ItemDefinition item2 in list)
             {
                 if (!player.TryAddItem(item2) && !LocalPlayer.A(item2))
                 {
-                    Rewards.Add(new LootBeacon(item2, player.Position, item2.Icon()));
+                    Rewards.Add(new LootBeacon(item2, player.Position, item2.Icon));
                 }
             }
         }
@@ -986,30 +986,30 @@ public partial class GameSession : Game
         // only the low 8 bits, and a null MaxCharges is stored as -1.
         return new SaveLoad.RoguelikeSavedItem
         {
-            ItemId = faItem.Quantity(),
-            IconIndex = faItem.Charges(),
-            Name = (faItem.Name() ?? StringTable.t()),
-            Rarity = (int)faItem.Rarity(),
-            Damage = faItem.Weight(),
-            Crit = faItem.Value(),
-            Armor = faItem.MaxStack(),
-            Health = faItem.Durability(),
-            AttackSpeed = faItem.MinDamage(),
-            DamagePct = faItem.MaxDamage(),
-            HealthPct = faItem.Range(),
-            DoTPct = faItem.Speed(),
-            AbilityPct = faItem.Sharpness(),
-            Trait = (byte)faItem.Traits(),
-            Curse = (byte)faItem.Effect(),
-            Element = (byte)faItem.Element(),
-            WaveLevel = faItem.Rank(),
-            TowerType = faItem.Tags(),
-            AbilityId = (faItem.MaxCharges() ?? (-1)),
-            IsUniqueAbility = faItem.IsEnabled(),
-            ManaCost = faItem.Tier(),
-            Cooldown = faItem.Radius(),
-            AbilityName = faItem.Tooltip(),
-            Description = faItem.Subtitle()
+            ItemId = faItem.Quantity,
+            IconIndex = faItem.Charges,
+            Name = (faItem.Name ?? StringTable.t()),
+            Rarity = (int)faItem.Rarity,
+            Damage = faItem.Weight,
+            Crit = faItem.Value,
+            Armor = faItem.MaxStack,
+            Health = faItem.Durability,
+            AttackSpeed = faItem.MinDamage,
+            DamagePct = faItem.MaxDamage,
+            HealthPct = faItem.Range,
+            DoTPct = faItem.Speed,
+            AbilityPct = faItem.Sharpness,
+            Trait = (byte)faItem.Traits,
+            Curse = (byte)faItem.Effect,
+            Element = (byte)faItem.Element,
+            WaveLevel = faItem.Rank,
+            TowerType = faItem.Tags,
+            AbilityId = (faItem.MaxCharges ?? (-1)),
+            IsUniqueAbility = faItem.IsEnabled,
+            ManaCost = faItem.Tier,
+            Cooldown = faItem.Radius,
+            AbilityName = faItem.Tooltip,
+            Description = faItem.Subtitle
         };
     }
 }

@@ -145,7 +145,7 @@ public partial class GameSession : Game
 
         if (HasActiveLayout())
         {
-            if (BiomeData.IsSpecial() && Grid.IsEditing())
+            if (BiomeData.IsSpecial && Grid.IsEditing())
             {
                 float pulse = 1f + 0.15f * MathF.Sin(time * 1.3f);
                 float auraRadius = AmbientEffects.ComputeAuraRadius();
@@ -157,7 +157,7 @@ public partial class GameSession : Game
             IReadOnlyList<(Point, int, float)> emitters = Grid.LightEmitters;
             if (emitters.Count > 0)
             {
-                Modifiers modifiers = BiomeData.CurrentBiome();
+                Modifiers modifiers = BiomeData.CurrentBiome;
                 (Color Color, float Threshold, float Speed, float Amplitude, float Intensity) style;
                 if (modifiers == null)
                 {
@@ -231,7 +231,7 @@ public partial class GameSession : Game
                 lights.AddLight(caster.Position, 240f * pulse * dim, Color.Lerp(floorColor, Color.White, 0.5f), 0.95f * dim);
             }
 
-            Color overlayColor = Color.Lerp(new Color(255, 220, 140), BiomeData.AccentColor(), 0.75f);
+            Color overlayColor = Color.Lerp(new Color(255, 220, 140), BiomeData.AccentColor, 0.75f);
             // Bounds are fetched once, and motes spawn only when particles run, outside
             // interactive mode, with a camera.
             bool spawnOverlayMotes = ParticleBatch.IsActive() && !IsInteractive() && Camera2 != null;
@@ -248,7 +248,7 @@ public partial class GameSession : Game
                     if (entry.Value.Item4.A != 0)
                     {
                         float pulse = 1f + 0.12f * MathF.Sin(time * 2.3f + phase * 1.7f);
-                        Color tint = Color.Lerp(entry.Value.Item4, BiomeData.AccentColor(), 0.5f);
+                        Color tint = Color.Lerp(entry.Value.Item4, BiomeData.AccentColor, 0.5f);
                         lights.AddLight(center, 800f * pulse * dim, tint, 0.85f * dim);
                         lights.AddLight(center, 320f * pulse * dim, Color.Lerp(tint, Color.White, 0.35f), 0.95f * dim);
                     }
@@ -291,7 +291,7 @@ public partial class GameSession : Game
                 RoguelikeBiome.Water => new Color(60, 165, 175),
                 _ => hazardColor
             };
-            Modifiers current = BiomeData.CurrentBiome();
+            Modifiers current = BiomeData.CurrentBiome;
             // A region rim colour overrides the per-region hazard colour.
             if (current != null && current.RimColor.HasValue)
             {
@@ -522,7 +522,7 @@ public partial class GameSession : Game
     {
         // Active region modifiers take precedence, so the grid's region is left alone while they
         // exist.
-        if (BiomeData.CurrentBiome() != null)
+        if (BiomeData.CurrentBiome != null)
         {
             return;
         }
@@ -566,7 +566,7 @@ public partial class GameSession : Game
         // LastAlpha 1.5 to 2.1. textAlpha maps 0.6..1 onto 0..1, so alpha 0.8 gives 0.5.
         if (bannerShown && alpha > 0.6f && Font != null)
         {
-            var modifiers = BiomeData.CurrentBiome();
+            var modifiers = BiomeData.CurrentBiome;
             string text;
             Color glow;
             if (modifiers != null)

@@ -120,15 +120,15 @@ public partial class GameSession : Game
 
     internal void UseItem(global::Items.ItemDefinition item)
     {
-        if (item == null || !item.HasTags() || Board == null)
+        if (item == null || !item.HasTags || Board == null)
         {
             return;
         }
         // Unknown tags only post a message and leave Held unchanged.
-        var entry = LootTable.FindEntry(item.Tags());
+        var entry = LootTable.FindEntry(item.Tags);
         if (entry == null)
         {
-            Messages.Add(StringTable.UnknownItemPrefix() + item.Tags());
+            Messages.Add(StringTable.UnknownItemPrefix() + item.Tags);
             MessageTimes.Add(0f);
             return;
         }
@@ -304,7 +304,7 @@ public partial class GameSession : Game
 
         // Scaled before the branch, so both the local nudge and the sent offset carry the
         // BiomeData.Range() factor.
-        offset *= BiomeData.Range();
+        offset *= BiomeData.Range;
         if (ActiveDialog == null || ActiveDialog.IsHost)
         {
             enemy.Nudge(offset);
@@ -433,7 +433,7 @@ public partial class GameSession : Game
     {
         foreach (var agent in Agents)
         {
-            if (agent.Id() == building.Group)
+            if (agent.Id == building.Group)
             {
                 agent.Knockback(building.GetAnchorPoint());
             }
@@ -608,7 +608,7 @@ public partial class GameSession : Game
             {
                 SetAimMode(false);
             }
-            ActiveDialog?.NotifyHeroDied(LocalPlayer!.Level());
+            ActiveDialog?.NotifyHeroDied(LocalPlayer!.Level);
             return;
         }
 
@@ -652,7 +652,7 @@ public partial class GameSession : Game
                 // Same reset rule as the roster timer: hero state goes out at most 20 times a
                 // second.
                 syncTimer = 0d;
-                ActiveDialog.SendHeroState(LocalPlayer!.Level(), player);
+                ActiveDialog.SendHeroState(LocalPlayer!.Level, player);
             }
 
             // GetIsActive works as a one-shot flag: it is cleared, then the inventory is sent
@@ -660,7 +660,7 @@ public partial class GameSession : Game
             if (player.GetIsActive())
             {
                 player.SetIsActive(false);
-                ActiveDialog.SendInventory(LocalPlayer!.Level(), player);
+                ActiveDialog.SendInventory(LocalPlayer!.Level, player);
             }
         }
     }

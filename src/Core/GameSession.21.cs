@@ -200,7 +200,7 @@ namespace Core
                 // empty.
                 global::Items.ItemDefinition item2 = i < player.Abilities.Count ? player.Abilities[i] : null;
                 bool flag = rectangle.Contains(mouseState.Position);
-                var itemColor = item2 != null ? RarityColor(item2.Rarity()) : (new Color(70, 80, 105));
+                var itemColor = item2 != null ? RarityColor(item2.Rarity) : (new Color(70, 80, 105));
                 spriteBatch.Draw(asTexture, rectangle, new Color(18, 24, 44) * 0.95f);
                 int thickness = flag ? 2 : 1;
                 spriteBatch.Draw(asTexture, new Rectangle(rectangle.X, rectangle.Y, rectangle.Width, thickness), itemColor);
@@ -209,11 +209,11 @@ namespace Core
                 spriteBatch.Draw(asTexture, new Rectangle(rectangle.Right - thickness, rectangle.Y, thickness, rectangle.Height), itemColor);
                 if (item2 != null)
                 {
-                    if (item2.Icon() != null)
+                    if (item2.Icon != null)
                     {
-                        spriteBatch.Draw(item2.Icon(), new Rectangle(rectangle.X + 4, rectangle.Y + 4, rectangle.Width - 8, rectangle.Height - 8), Color.White);
+                        spriteBatch.Draw(item2.Icon, new Rectangle(rectangle.X + 4, rectangle.Y + 4, rectangle.Width - 8, rectangle.Height - 8), Color.White);
                     }
-                    if (!string.IsNullOrEmpty(item2.Tooltip()))
+                    if (!string.IsNullOrEmpty(item2.Tooltip))
                     {
                         spriteBatch.DrawString(Font, StringTable.DT(), new Vector2(rectangle.X + 3, rectangle.Y + 1), Color.Gold, 0f, Vector2.Zero, 0.6f, SpriteEffects.None, 0f);
                     }
@@ -303,7 +303,7 @@ namespace Core
 
             if (hovered != null)
             {
-                string[] array = hovered.DetailLines();
+                string[] array = hovered.DetailLines;
                 float num6 = 0.85f;
                 // The tooltip width is the widest of the title at scale 1.05 and each detail line
                 // at 0.85. Each line is measured at the scale it is drawn with.

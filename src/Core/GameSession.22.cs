@@ -213,7 +213,7 @@ namespace Core
                     if (now - LastScale > 0.1f) // 100 ms cooldown
                     {
                         LastScale = now;
-                        global::Effects2.AudioManager.PlaySoundAt(EffectHost.Effect12(), 0.7f, start, Camera2.Position(), 5000f);
+                        global::Effects2.AudioManager.PlaySoundAt(EffectHost.Effect12(), 0.7f, start, Camera2.Position, 5000f);
                     }
                 }
                 global::Effects2.Projectile projectile = new global::Effects2.Projectile(start, end, 800f, source.AttackRange(), 0L, texture, source);
@@ -371,7 +371,7 @@ namespace Core
         private void UpdateTurnState()
         {
             bool hasHeadquarters = false;
-            int localLevel = LocalPlayer.Level();
+            int localLevel = LocalPlayer.Level;
             foreach (global::App.Rendering.Building building in BuildingsByCell.Values)
             {
                 if (((building.Kind == StringTable.fH() && building.HasHealth()) && building.Group == localLevel))
@@ -631,7 +631,7 @@ namespace Core
 
         private bool IsHqEntity(global::App.Rendering.Building building)
         {
-            return building != null && building.Kind == StringTable.HP() && building.HasHealth() && building.Group == LocalPlayer.Level();
+            return building != null && building.Kind == StringTable.HP() && building.HasHealth() && building.Group == LocalPlayer.Level;
         }
 
         private void DrawLabelWithValue(string label, string value, Microsoft.Xna.Framework.Color valueColor, ref TextDrawInfo info)

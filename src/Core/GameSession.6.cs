@@ -160,26 +160,26 @@ public partial class GameSession : Microsoft.Xna.Framework.Game
         // rule.
         if (useBloom && !this.Scoring.EffectsLoaded)
         {
-            if (this.textures?.irq != null && this.textures.irr != null)
+            if (this.textures?.postEffect03 != null && this.textures.postEffect04 != null)
             {
-                this.Scoring.SetEffects(this.textures.irq, this.textures.irr);
+                this.Scoring.SetEffects(this.textures.postEffect03, this.textures.postEffect04);
             }
         }
         useBloom = (useBloom && this.Scoring.EffectsLoaded);
         bool useGrading = hasWorld && SettingsManager.Current.ColorGradingEnabled;
-        if (useGrading && !this.Achievements.HasEffect && this.textures?.irs != null)
+        if (useGrading && !this.Achievements.HasEffect && this.textures?.postEffect05 != null)
         {
-            this.Achievements.SetEffect(this.textures.irs);
+            this.Achievements.SetEffect(this.textures.postEffect05);
         }
         useGrading = (useGrading && this.Achievements.HasEffect);
         // Set whenever the texture exists, regardless of settings.
-        if (!ParticleBatch.HasEffect() && this.textures?.irt != null)
+        if (!ParticleBatch.HasEffect() && this.textures?.postEffect06 != null)
         {
-            ParticleBatch.SetEffect(this.textures.irt);
+            ParticleBatch.SetEffect(this.textures.postEffect06);
         }
         // Relief needs lighting, the setting, isometric mode, no external projector and the relief
         // texture. Camera blur follows the same flag.
-        bool useRelief = useLighting && SettingsManager.Current.TerrainReliefEnabled && IsoGrid.IsometricEnabled && !IsoGrid.ExternalProjectorEnabled && this.textures?.iru != null;
+        bool useRelief = useLighting && SettingsManager.Current.TerrainReliefEnabled && IsoGrid.IsometricEnabled && !IsoGrid.ExternalProjectorEnabled && this.textures?.postEffect07 != null;
         this.GetCamera().UseBlur = useRelief;
         float deltaSeconds = (float)gameTime.ElapsedGameTime.TotalSeconds;
         if (useGrading)
@@ -449,7 +449,7 @@ public partial class GameSession : Microsoft.Xna.Framework.Game
         if (this.GetCamera().A())
         {
             Profiler.BeginSample(StringTable.eo());
-            this.GetCamera().Composite(this.spriteBatch, base.GraphicsDevice.Viewport.Width, base.GraphicsDevice.Viewport.Height, this.Options.IsRendering ? this.textures?.iru : null, this.Options.IsRendering ? this.Options.OutputTexture : null, null);
+            this.GetCamera().Composite(this.spriteBatch, base.GraphicsDevice.Viewport.Width, base.GraphicsDevice.Viewport.Height, this.Options.IsRendering ? this.textures?.postEffect07 : null, this.Options.IsRendering ? this.Options.OutputTexture : null, null);
             Profiler.EndSample();
         }
         Profiler.BeginSample(StringTable.eP());

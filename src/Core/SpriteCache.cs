@@ -726,11 +726,11 @@ namespace Core
         {
             if (texture is null || catalog is null || !CacheFolderExists()) return -1;
             int index = -1;
-            if (texture == catalog.P() || texture == catalog.aB() || texture == catalog.ad() || texture == catalog.Z() || texture == catalog.z() || texture == catalog.aa() || texture == catalog.aA() || texture == catalog.ab() || texture == catalog.aC() || texture == catalog.ac() || texture == catalog.p()) index = b(GameSession.GetInstance().stage);
-            else if (texture == catalog.aD()) index = 6;
-            else if (texture == catalog.av()) index = 7;
-            else if (texture == catalog.au()) index = 8;
-            else if (texture == catalog.aV()) index = 9;
+            if (texture == catalog.P() || texture == catalog.GetTexture55() || texture == catalog.GetTexture60() || texture == catalog.Z() || texture == catalog.z() || texture == catalog.GetTexture54() || texture == catalog.GetTexture53() || texture == catalog.GetTexture56() || texture == catalog.GetTexture57() || texture == catalog.GetTexture58() || texture == catalog.p()) index = b(GameSession.GetInstance().stage);
+            else if (texture == catalog.GetTexture59()) index = 6;
+            else if (texture == catalog.GetSprite23()) index = 7;
+            else if (texture == catalog.GetSprite21()) index = 8;
+            else if (texture == catalog.GetSprite22()) index = 9;
             // Any texture that matches no branch leaves index at -1, and HasSprite turns that into
             // -1.
             if (!HasSprite(index)) return -1;

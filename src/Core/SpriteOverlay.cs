@@ -124,7 +124,7 @@ public class SpriteOverlay {
 
     private void DrawBodies(SpriteBatch spriteBatch) {
         if (seekers.Count == 0) return;
-        Effect effect = GameSession.GetInstance().textures?.iro;
+        Effect effect = GameSession.GetInstance().textures?.postEffect01;
         if (effect == null) return;
         // The batch must be restarted to bind the effect; Immediate mode applies it to each draw
         // as it is issued.

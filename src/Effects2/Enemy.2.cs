@@ -714,7 +714,7 @@ namespace Effects2
             if (texture != null)
             {
                 // These textures always use 6 frames, whatever frameCount is passed.
-                if (texture == GameSession.GetInstance().textures.ab() || texture == GameSession.GetInstance().textures.aC() || texture == GameSession.GetInstance().textures.ac())
+                if (texture == GameSession.GetInstance().textures.GetTexture56() || texture == GameSession.GetInstance().textures.GetTexture57() || texture == GameSession.GetInstance().textures.GetTexture58())
                 {
                     frames = 6;
                 }

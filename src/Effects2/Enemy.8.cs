@@ -95,7 +95,7 @@ public partial class Enemy
         }
         bool elementOutline = GetPrimaryElement() != default && GetIsBoss();
         bool outlineActive = false;
-        if ((IsDirty || IsFrozen() || elementOutline) && !IsoGrid.ExternalProjectorEnabled && GameSession.GetInstance().textures.iro != null)
+        if ((IsDirty || IsFrozen() || elementOutline) && !IsoGrid.ExternalProjectorEnabled && GameSession.GetInstance().textures.postEffect01 != null)
         {
             // Ends the caller's batch so the sprite can be drawn alone under the outline effect.
             // The batch is restarted in Deferred mode after the sprite, so shadows drawn before
@@ -124,7 +124,7 @@ public partial class Enemy
             // Thickness is ordered by priority: frozen 4, then dirty 3, then the thin 0.85 element
             // outline.
             float outlineThickness = IsFrozen() ? 4f : IsDirty ? 3f : 0.85f;
-            Effect outlineEffect = GameSession.GetInstance().textures.iro;
+            Effect outlineEffect = GameSession.GetInstance().textures.postEffect01;
             BindEffect(outlineEffect);
             TimeParam?.SetValue(lifetime);
             ScaleParam?.SetValue(outlineThickness);
@@ -305,7 +305,7 @@ public partial class Enemy
     private void DrawHealthBar(SpriteBatch spriteBatch)
     {
         Texture2D pixel = GameSession.GetInstance().textures.A();
-        GameSession.GetInstance().textures.ao();
+        GameSession.GetInstance().textures.GetSprite09();
         SpriteFont font = GameSession.GetInstance().Font;
         // The clamp keeps the fill inside the bar when health is above the maximum or below zero.
         float healthRatio = MathHelper.Clamp((float) Health / MaxHealth, 0f, 1f);
@@ -452,7 +452,7 @@ public partial class Enemy
     private void DrawInfoPlate(SpriteBatch spriteBatch, Vector2 anchor, int plateWidth, int offsetY, bool large)
     {
         Texture2D pixel = GameSession.GetInstance().textures.A();
-        Texture2D icon = GameSession.GetInstance().textures.ao();
+        Texture2D icon = GameSession.GetInstance().textures.GetSprite09();
         SpriteFont font = GameSession.GetInstance().Font;
         UpdateValueText(font);
         if (large)

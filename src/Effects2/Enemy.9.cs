@@ -432,7 +432,7 @@ namespace Effects2
                     if (GameSession.GetInstance().random.NextDouble() < 0.0033 * (GameSession.GetInstance().HasActiveLayout() ? GameSession.GetInstance().BossScale * (1 + GameSession.GetInstance().SpeedBonus) : 1))
                     {
                         var item = ItemFactory.CreateItemForLevel(GameSession.GetInstance().stage);
-                        var icon = GameSession.GetInstance().textures.bX()[item.Quantity];
+                        var icon = GameSession.GetInstance().textures.GetTextureList()[item.Quantity];
 
                         var beacon = new LootBeacon(item, Position, icon);
                         GameSession.GetInstance().Rewards.Add(beacon);

@@ -501,7 +501,7 @@ namespace Effects2
         private void DrawGlowingEnemies(SpriteBatch spriteBatch)
         {
             var session = GameSession.GetInstance();
-            var shader = session.textures?.iro;
+            var shader = session.textures?.postEffect01;
             if (shader is null) { return; }
 
             bool anyGlowing = false;
@@ -1000,22 +1000,22 @@ namespace Effects2
                     // texture. Any texture not matched below is sent as slot 9, Golem.
                     var slot = 9;
                     var bossType = BossType.Golem;
-                    if (ReferenceEquals(bossTexture, GameSession.GetInstance().textures.av()))
+                    if (ReferenceEquals(bossTexture, GameSession.GetInstance().textures.GetSprite23()))
                     {
                         slot = 10;
                         bossType = BossType.Tree;
                     }
-                    else if (ReferenceEquals(bossTexture, GameSession.GetInstance().textures.aV()))
+                    else if (ReferenceEquals(bossTexture, GameSession.GetInstance().textures.GetSprite22()))
                     {
                         slot = 11;
                         bossType = BossType.Stone;
                     }
-                    else if (ReferenceEquals(bossTexture, GameSession.GetInstance().textures.au()))
+                    else if (ReferenceEquals(bossTexture, GameSession.GetInstance().textures.GetSprite21()))
                     {
                         slot = 12;
                         bossType = BossType.Crystal;
                     }
-                    else if (ReferenceEquals(bossTexture, GameSession.GetInstance().textures.aW()))
+                    else if (ReferenceEquals(bossTexture, GameSession.GetInstance().textures.GetSprite24()))
                     {
                         slot = 16;
                         bossType = BossType.Ancient;
@@ -1255,7 +1255,7 @@ namespace Effects2
         {
             if (dead is null) { return; }
 
-            if (!GameSession.GetInstance().m()) { return; }
+            if (!GameSession.GetInstance().HasUltimateBoost()) { return; }
 
             if (dead.IsAirborne) { return; }
             if (dead.GetIsBoss()) { return; }

@@ -225,22 +225,22 @@ public class Hero
 		this.texture = texture;
 		Position = position;
 		this.artCatalog = artCatalog;
-		idleDown = new FrameAnimation(this.artCatalog.cC(), 96, 80, 8, 0.1f);
-		idleLeft = new FrameAnimation(this.artCatalog.cc(), 96, 80, 8, 0.1f);
-		idleRight = new FrameAnimation(this.artCatalog.cD(), 96, 80, 8, 0.1f);
-		idleUp = new FrameAnimation(this.artCatalog.cd(), 96, 80, 8, 0.1f);
-		walkDown = new FrameAnimation(this.artCatalog.cE(), 96, 80, 8, 0.1f);
-		walkLeft = new FrameAnimation(this.artCatalog.ce(), 96, 80, 8, 0.1f);
-		walkRight = new FrameAnimation(this.artCatalog.cF(), 96, 80, 8, 0.1f);
-		walkUp = new FrameAnimation(this.artCatalog.cf(), 96, 80, 8, 0.1f);
-		attackDown = new FrameAnimation(this.artCatalog.CQ(), 96, 80, 8, 0.1f);
-		attackLeft = new FrameAnimation(this.artCatalog.Cq(), 96, 80, 8, 0.1f);
-		attackRight = new FrameAnimation(this.artCatalog.CR(), 96, 80, 8, 0.1f);
-		attackUp = new FrameAnimation(this.artCatalog.Cr(), 96, 80, 8, 0.1f);
-		dashDown = new FrameAnimation(this.artCatalog.CU(), 96, 80, 7, 0.1f);
-		dashLeft = new FrameAnimation(this.artCatalog.Cu(), 96, 80, 7, 0.1f);
-		dashRight = new FrameAnimation(this.artCatalog.CV(), 96, 80, 7, 0.1f);
-		dashUp = new FrameAnimation(this.artCatalog.Cv(), 96, 80, 7, 0.1f);
+		idleDown = new FrameAnimation(this.artCatalog.GetTile50(), 96, 80, 8, 0.1f);
+		idleLeft = new FrameAnimation(this.artCatalog.GetTile51(), 96, 80, 8, 0.1f);
+		idleRight = new FrameAnimation(this.artCatalog.GetTile52(), 96, 80, 8, 0.1f);
+		idleUp = new FrameAnimation(this.artCatalog.GetTile53(), 96, 80, 8, 0.1f);
+		walkDown = new FrameAnimation(this.artCatalog.GetTile54(), 96, 80, 8, 0.1f);
+		walkLeft = new FrameAnimation(this.artCatalog.GetTile55(), 96, 80, 8, 0.1f);
+		walkRight = new FrameAnimation(this.artCatalog.GetTile56(), 96, 80, 8, 0.1f);
+		walkUp = new FrameAnimation(this.artCatalog.GetTile57(), 96, 80, 8, 0.1f);
+		attackDown = new FrameAnimation(this.artCatalog.GetTile26(), 96, 80, 8, 0.1f);
+		attackLeft = new FrameAnimation(this.artCatalog.GetTile27(), 96, 80, 8, 0.1f);
+		attackRight = new FrameAnimation(this.artCatalog.GetTile28(), 96, 80, 8, 0.1f);
+		attackUp = new FrameAnimation(this.artCatalog.GetTile29(), 96, 80, 8, 0.1f);
+		dashDown = new FrameAnimation(this.artCatalog.GetTile34(), 96, 80, 7, 0.1f);
+		dashLeft = new FrameAnimation(this.artCatalog.GetTile35(), 96, 80, 7, 0.1f);
+		dashRight = new FrameAnimation(this.artCatalog.GetTile36(), 96, 80, 7, 0.1f);
+		dashUp = new FrameAnimation(this.artCatalog.GetTile37(), 96, 80, 7, 0.1f);
 		currentAnimation = idleDown;
 		Energy = 100L;
 		Wealth = 50;
@@ -248,12 +248,12 @@ public class Hero
 		Vigor = 0.1f;
 		Labels = new Dictionary<Texture2D, string>
 		{
-			{ GameSession.GetInstance().textures.ap(), $"{StringTable.aEl()}{Energy}{StringTable.cp()}{MaxEnergy}" },
-			{ GameSession.GetInstance().textures.aP(), $"{StringTable.aEM()}{Reserve}" },
-			{ GameSession.GetInstance().textures.aq(), $"{StringTable.aEm()}{attackCooldown}" },
-			{ GameSession.GetInstance().textures.aR(), $"{StringTable.aEN()}{Vigor * 100f}" },
-			{ GameSession.GetInstance().textures.ao(), $"{StringTable.aEn()}{Strength}" },
-			{ GameSession.GetInstance().textures.aQ(), $"{StringTable.aEO()}{Wealth}" }
+			{ GameSession.GetInstance().textures.GetSprite11(), $"{StringTable.aEl()}{Energy}{StringTable.cp()}{MaxEnergy}" },
+			{ GameSession.GetInstance().textures.GetSprite10(), $"{StringTable.aEM()}{Reserve}" },
+			{ GameSession.GetInstance().textures.GetSprite13(), $"{StringTable.aEm()}{attackCooldown}" },
+			{ GameSession.GetInstance().textures.GetSprite14(), $"{StringTable.aEN()}{Vigor * 100f}" },
+			{ GameSession.GetInstance().textures.GetSprite09(), $"{StringTable.aEn()}{Strength}" },
+			{ GameSession.GetInstance().textures.GetSprite12(), $"{StringTable.aEO()}{Wealth}" }
 		};
 	}
 
@@ -783,12 +783,12 @@ public class Hero
 		// call or the constructor.
 		Labels = new Dictionary<Texture2D, string>
 		{
-			{ GameSession.GetInstance().textures.ap(), $"{StringTable.aEl()}{Energy}{StringTable.cp()}{MaxEnergy}" },
-			{ GameSession.GetInstance().textures.aP(), $"{StringTable.aEM()}{Reserve}" },
-			{ GameSession.GetInstance().textures.aq(), $"{StringTable.aEm()}{attackCooldown}" },
-			{ GameSession.GetInstance().textures.aR(), $"{StringTable.aEN()}{Vigor * 100f}" },
-			{ GameSession.GetInstance().textures.ao(), $"{StringTable.aEn()}{Strength}" },
-			{ GameSession.GetInstance().textures.aQ(), $"{StringTable.aEO()}{Wealth}" }
+			{ GameSession.GetInstance().textures.GetSprite11(), $"{StringTable.aEl()}{Energy}{StringTable.cp()}{MaxEnergy}" },
+			{ GameSession.GetInstance().textures.GetSprite10(), $"{StringTable.aEM()}{Reserve}" },
+			{ GameSession.GetInstance().textures.GetSprite13(), $"{StringTable.aEm()}{attackCooldown}" },
+			{ GameSession.GetInstance().textures.GetSprite14(), $"{StringTable.aEN()}{Vigor * 100f}" },
+			{ GameSession.GetInstance().textures.GetSprite09(), $"{StringTable.aEn()}{Strength}" },
+			{ GameSession.GetInstance().textures.GetSprite12(), $"{StringTable.aEO()}{Wealth}" }
 		};
 	}
 

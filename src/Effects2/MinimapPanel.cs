@@ -524,7 +524,7 @@ namespace Effects2
             // -999 serves as the team when no hjb exists. Targets are only considered for
             // buildings whose lqo matches the team.
             int team = session.LocalPlayer != null ? session.LocalPlayer.A() : -999;
-            Texture2D icon = session.textures?.am();
+            Texture2D icon = session.textures?.GetSprite06();
             foreach (Building building in session.BuildingsByCell.Values)
             {
                 if (building.W() && building.lqo == team && building.lro.HasValue)
@@ -606,7 +606,7 @@ namespace Effects2
             int glowSize = Math.Max(3, (int)(tileWidth * (0.8f + (pulse * 0.4f)) * scale));
             Rectangle glowRect = new Rectangle((int)(marker.X - (glowSize / 2)), (int)(marker.Y - (glowSize / 2)), glowSize, glowSize);
             spriteBatch.Draw(pixel, glowRect, Color.Gold * ((0.5f + (0.3f * pulse)) * alpha));
-            Texture2D icon = GameSession.GetInstance()?.textures?.am();
+            Texture2D icon = GameSession.GetInstance()?.textures?.GetSprite06();
             if (icon != null)
             {
                 float iconHeight = Math.Max(16f, tileWidth * 5f) * scale;

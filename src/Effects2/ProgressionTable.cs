@@ -45,20 +45,20 @@ internal static class ProgressionTable
 		};
 	}
 
-	public static float GetTypeMultiplier(EncounterType type)
+	public static float GetTypeMultiplier(Core.BiomeKind type)
 	{
 		return type switch
 		{
-			EncounterType.Standard => 1f, 
-			EncounterType.Patrol => 1.1f, 
-			EncounterType.Ambush => 1.1f, 
-			EncounterType.Elite => 1.2f, 
-			EncounterType.Siege => 1.4f, 
-			EncounterType.Escort => 1.1f, 
-			EncounterType.Horde => 1.3f, 
-			EncounterType.Hunt => 1.1f, 
-			EncounterType.Gauntlet => 1.2f, 
-			EncounterType.Boss => 1.6f, 
+			Core.BiomeKind.Toxic => 1f, 
+			Core.BiomeKind.Inferno => 1.1f, 
+			Core.BiomeKind.Bloom => 1.1f, 
+			Core.BiomeKind.Frost => 1.2f, 
+			Core.BiomeKind.Cursed => 1.4f, 
+			Core.BiomeKind.Tidal => 1.1f, 
+			Core.BiomeKind.Volcanic => 1.3f, 
+			Core.BiomeKind.Radiant => 1.1f, 
+			Core.BiomeKind.Dune => 1.2f, 
+			Core.BiomeKind.Void => 1.6f, 
 			_ => 1f, 
 		};
 	}
@@ -70,9 +70,9 @@ internal static class ProgressionTable
 		return 100 * value + 5 * value * (value + 1);
 	}
 
-	public static long ComputeReward(int level, int difficulty, EncounterType type, int bonusSteps)
+	public static long ComputeReward(int level, int difficulty, Core.BiomeKind type, int bonusSteps)
 	{
-		// Example: difficulty 2, Boss, 2 bonus steps gives 1.4 · 1.6 · 1.3 = 2.912 times the
+		// Example: difficulty 2, Void, 2 bonus steps gives 1.4 · 1.6 · 1.3 = 2.912 times the
 		// level's experience, floored.
 		double factor = GetMultiplier(difficulty) * GetTypeMultiplier(type) * (1.0 + LevelBonusPerStep * Math.Max(0, bonusSteps));
 		return (long)Math.Floor((double)ExperienceFor(level) * factor);

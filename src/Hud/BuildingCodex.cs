@@ -476,13 +476,13 @@ namespace Hud
             var art = GameSession.GetInstance().textures;
 
             var basics = new Group(StringTable.aLy(), Microsoft.Xna.Framework.Color.LimeGreen);
-            basics.Items.Add(this.CreateEntry(StringTable.aDx(), StringTable.Bhr(), art.BI(), 0, TowerKind.Kind04));
-            basics.Items.Add(this.CreateEntry(StringTable.eT(), StringTable.BhS(), art.BE(), 0, TowerKind.Kind08));
-            basics.Items.Add(this.CreateEntry(StringTable.aly(), StringTable.Bhs(), art.Be(), 800, TowerKind.Kind12));
+            basics.Items.Add(this.CreateEntry(StringTable.aDx(), StringTable.Bhr(), art.GetSprite48(), 0, TowerKind.Kind04));
+            basics.Items.Add(this.CreateEntry(StringTable.eT(), StringTable.BhS(), art.GetSprite40(), 0, TowerKind.Kind08));
+            basics.Items.Add(this.CreateEntry(StringTable.aly(), StringTable.Bhs(), art.GetSprite41(), 800, TowerKind.Kind12));
             // This basic building is listed only when neither bQ() nor bK() holds.
             if (!GameSession.GetInstance().HasBoard() && !GameSession.GetInstance().CanSpawnEnemies())
             {
-                basics.Items.Add(this.CreateEntry(StringTable.HP(), StringTable.BhT(), art.bD(), 0, TowerKind.Kind36));
+                basics.Items.Add(this.CreateEntry(StringTable.HP(), StringTable.BhT(), art.GetTexture212(), 0, TowerKind.Kind36));
             }
             this.categories.Add(basics);
 
@@ -491,54 +491,54 @@ namespace Hud
             if (!GameSession.GetInstance().HasBoard())
             {
                 var resources = new Group(StringTable.alF(), Microsoft.Xna.Framework.Color.SandyBrown);
-                resources.Items.Add(this.CreateEntry(StringTable.hp(), StringTable.Bht(), art.Bh(), 150, TowerKind.Kind00));
-                resources.Items.Add(this.CreateEntry(StringTable.hQ(), StringTable.BhU(), art.bO(), 600, TowerKind.Kind01));
-                resources.Items.Add(this.CreateEntry(StringTable.hq(), StringTable.Bhu(), art.bP(), 800, TowerKind.Kind02));
-                resources.Items.Add(this.CreateEntry(StringTable.hR(), StringTable.BhV(), art.BR(), 800, TowerKind.Kind24));
+                resources.Items.Add(this.CreateEntry(StringTable.hp(), StringTable.Bht(), art.GetSprite47(), 150, TowerKind.Kind00));
+                resources.Items.Add(this.CreateEntry(StringTable.hQ(), StringTable.BhU(), art.GetTexture42(), 600, TowerKind.Kind01));
+                resources.Items.Add(this.CreateEntry(StringTable.hq(), StringTable.Bhu(), art.GetTexture44(), 800, TowerKind.Kind02));
+                resources.Items.Add(this.CreateEntry(StringTable.hR(), StringTable.BhV(), art.GetSprite66(), 800, TowerKind.Kind24));
                 this.categories.Add(resources);
             }
 
             var attack = new Group(StringTable.alI(), Microsoft.Xna.Framework.Color.OrangeRed);
-            attack.Items.Add(this.CreateEntry(StringTable.je(), StringTable.Bhv(), art.Ba(), 500, TowerKind.Kind03));
-            attack.Items.Add(this.CreateEntry(StringTable.jj(), StringTable.BhW(), art.BC(), 500, TowerKind.Kind05));
-            attack.Items.Add(this.CreateEntry(StringTable.jD(), StringTable.Bhw(), art.Bc(), 500, TowerKind.Kind07));
-            attack.Items.Add(this.CreateEntry(StringTable.jF(), StringTable.BhX(), art.BK(), 500, TowerKind.Kind18));
-            attack.Items.Add(this.CreateEntry(StringTable.jf(), StringTable.Bhx(), art.BB(), 500, TowerKind.Kind25));
-            attack.Items.Add(this.CreateEntry(StringTable.jJ(), StringTable.BhY(), art.Bg(), 500, TowerKind.Kind06));
-            attack.Items.Add(this.CreateEntry(StringTable.jg(), StringTable.Bhy(), art.BT(), 500, TowerKind.Kind28));
-            attack.Items.Add(this.CreateEntry(StringTable.jA(), StringTable.BhZ(), art.bB(), 500, TowerKind.Kind34));
-            attack.Items.Add(this.CreateEntry(StringTable.ja(), StringTable.Bhz(), art.BH(), 5000, TowerKind.Kind13));
-            attack.Items.Add(this.CreateEntry(StringTable.jG(), StringTable.BIA(), art.BF(), 5000, TowerKind.Kind14));
-            attack.Items.Add(this.CreateEntry(StringTable.fB(), StringTable.BIa(), art.BW(), 150, TowerKind.Kind31));
+            attack.Items.Add(this.CreateEntry(StringTable.je(), StringTable.Bhv(), art.GetSprite33(), 500, TowerKind.Kind03));
+            attack.Items.Add(this.CreateEntry(StringTable.jj(), StringTable.BhW(), art.GetSprite36(), 500, TowerKind.Kind05));
+            attack.Items.Add(this.CreateEntry(StringTable.jD(), StringTable.Bhw(), art.GetSprite37(), 500, TowerKind.Kind07));
+            attack.Items.Add(this.CreateEntry(StringTable.jF(), StringTable.BhX(), art.GetSprite52(), 500, TowerKind.Kind18));
+            attack.Items.Add(this.CreateEntry(StringTable.jf(), StringTable.Bhx(), art.GetSprite34(), 500, TowerKind.Kind25));
+            attack.Items.Add(this.CreateEntry(StringTable.jJ(), StringTable.BhY(), art.GetSprite45(), 500, TowerKind.Kind06));
+            attack.Items.Add(this.CreateEntry(StringTable.jg(), StringTable.Bhy(), art.GetTexture012(), 500, TowerKind.Kind28));
+            attack.Items.Add(this.CreateEntry(StringTable.jA(), StringTable.BhZ(), art.GetTexture172(), 500, TowerKind.Kind34));
+            attack.Items.Add(this.CreateEntry(StringTable.ja(), StringTable.Bhz(), art.GetSprite46(), 5000, TowerKind.Kind13));
+            attack.Items.Add(this.CreateEntry(StringTable.jG(), StringTable.BIA(), art.GetSprite42(), 5000, TowerKind.Kind14));
+            attack.Items.Add(this.CreateEntry(StringTable.fB(), StringTable.BIa(), art.GetTexture07(), 150, TowerKind.Kind31));
             this.categories.Add(attack);
 
             var elite = new Group(StringTable.aHX(), Microsoft.Xna.Framework.Color.DeepPink);
-            elite.Items.Add(this.CreateEntry(StringTable.jd(), StringTable.BIB(), art.BG(), 5000, TowerKind.Kind15));
-            elite.Items.Add(this.CreateEntry(StringTable.jk(), StringTable.BIb(), art.BJ(), 5000, TowerKind.Kind17));
-            elite.Items.Add(this.CreateEntry(StringTable.jB(), StringTable.BIC(), art.BL(), 5000, TowerKind.Kind19));
-            elite.Items.Add(this.CreateEntry(StringTable.jb(), StringTable.BIc(), art.BM(), 5000, TowerKind.Kind20));
-            elite.Items.Add(this.CreateEntry(StringTable.jE(), StringTable.BID(), art.BO(), 5000, TowerKind.Kind22));
-            elite.Items.Add(this.CreateEntry(StringTable.jH(), StringTable.BId(), art.BU(), 5000, TowerKind.Kind29));
-            elite.Items.Add(this.CreateEntry(StringTable.jK(), StringTable.BIE(), art.BP(), 7500, TowerKind.Kind27));
-            elite.Items.Add(this.CreateEntry(StringTable.jh(), StringTable.BIe(), art.BV(), 5000, TowerKind.Kind30));
-            elite.Items.Add(this.CreateEntry(StringTable.jI(), StringTable.BIF(), art.bA(), 5000, TowerKind.Kind33));
-            elite.Items.Add(this.CreateEntry(StringTable.jc(), StringTable.BIf(), art.BZ(), 5000, TowerKind.Kind32));
+            elite.Items.Add(this.CreateEntry(StringTable.jd(), StringTable.BIB(), art.GetSprite44(), 5000, TowerKind.Kind15));
+            elite.Items.Add(this.CreateEntry(StringTable.jk(), StringTable.BIb(), art.GetSprite50(), 5000, TowerKind.Kind17));
+            elite.Items.Add(this.CreateEntry(StringTable.jB(), StringTable.BIC(), art.GetSprite54(), 5000, TowerKind.Kind19));
+            elite.Items.Add(this.CreateEntry(StringTable.jb(), StringTable.BIc(), art.GetSprite56(), 5000, TowerKind.Kind20));
+            elite.Items.Add(this.CreateEntry(StringTable.jE(), StringTable.BID(), art.GetSprite60(), 5000, TowerKind.Kind22));
+            elite.Items.Add(this.CreateEntry(StringTable.jH(), StringTable.BId(), art.GetTexture032(), 5000, TowerKind.Kind29));
+            elite.Items.Add(this.CreateEntry(StringTable.jK(), StringTable.BIE(), art.GetSprite62(), 7500, TowerKind.Kind27));
+            elite.Items.Add(this.CreateEntry(StringTable.jh(), StringTable.BIe(), art.GetTexture05(), 5000, TowerKind.Kind30));
+            elite.Items.Add(this.CreateEntry(StringTable.jI(), StringTable.BIF(), art.GetTexture152(), 5000, TowerKind.Kind33));
+            elite.Items.Add(this.CreateEntry(StringTable.jc(), StringTable.BIf(), art.GetTexture13(), 5000, TowerKind.Kind32));
             this.categories.Add(elite);
 
             var special = new Group(StringTable.BIG(), Microsoft.Xna.Framework.Color.Cyan);
             // This gate comes from session state rather than a constant, and is read again on each
             // open.
-            special.Items.Add(this.CreateEntry(StringTable.ER(), StringTable.BIg(), art.Bf(), GameSession.GetInstance().SpawnInterval, TowerKind.Kind09));
-            special.Items.Add(this.CreateEntry(StringTable.fa(), StringTable.BIH(), art.Bb(), 5000, TowerKind.Kind16));
-            special.Items.Add(this.CreateEntry(StringTable.JZ(), StringTable.BIh(), art.BQ(), 5000, TowerKind.Kind23));
-            special.Items.Add(this.CreateEntry(StringTable.jC(), StringTable.BII(), art.BS(), 500, TowerKind.Kind26));
-            special.Items.Add(this.CreateEntry(StringTable.ji(), StringTable.BIi(), art.bC(), 1000, TowerKind.Kind35));
-            special.Items.Add(this.CreateEntry(StringTable.fc(), StringTable.BIJ(), art.BY(), 1000, TowerKind.Kind37));
+            special.Items.Add(this.CreateEntry(StringTable.ER(), StringTable.BIg(), art.GetSprite43(), GameSession.GetInstance().SpawnInterval, TowerKind.Kind09));
+            special.Items.Add(this.CreateEntry(StringTable.fa(), StringTable.BIH(), art.GetSprite35(), 5000, TowerKind.Kind16));
+            special.Items.Add(this.CreateEntry(StringTable.JZ(), StringTable.BIh(), art.GetSprite64(), 5000, TowerKind.Kind23));
+            special.Items.Add(this.CreateEntry(StringTable.jC(), StringTable.BII(), art.GetSprite68(), 500, TowerKind.Kind26));
+            special.Items.Add(this.CreateEntry(StringTable.ji(), StringTable.BIi(), art.GetTexture192(), 1000, TowerKind.Kind35));
+            special.Items.Add(this.CreateEntry(StringTable.fc(), StringTable.BIJ(), art.GetTexture11(), 1000, TowerKind.Kind37));
             this.categories.Add(special);
 
             var support = new Group(StringTable.BIj(), Microsoft.Xna.Framework.Color.LightBlue);
-            support.Items.Add(this.CreateEntry(StringTable.Hu(), StringTable.BIK(), art.Bd(), 800, TowerKind.Kind10));
-            support.Items.Add(this.CreateEntry(StringTable.HV(), StringTable.BIk(), art.BD(), 800, TowerKind.Kind11));
+            support.Items.Add(this.CreateEntry(StringTable.Hu(), StringTable.BIK(), art.GetSprite39(), 800, TowerKind.Kind10));
+            support.Items.Add(this.CreateEntry(StringTable.HV(), StringTable.BIk(), art.GetSprite38(), 800, TowerKind.Kind11));
             this.categories.Add(support);
         }
 
@@ -577,7 +577,7 @@ namespace Hud
                 var blurb = this.ElementBlurb(building.K());
                 // A building with an element but no icon for it falls back to the damage icon
                 // aP().
-                var elementIcon = this.ElementIcon(building.K()) ?? art.aP();
+                var elementIcon = this.ElementIcon(building.K()) ?? art.GetSprite10();
                 segments.Add((elementIcon, elementName + StringTable.auS(), tint));
                 if (!string.IsNullOrEmpty(blurb))
                 {
@@ -594,38 +594,38 @@ namespace Hud
             }
 
             var cost = building.c();
-            segments.Add((art.ap(), $"{cost}{StringTable.aur()}", Microsoft.Xna.Framework.Color.GreenYellow));
+            segments.Add((art.GetSprite11(), $"{cost}{StringTable.aur()}", Microsoft.Xna.Framework.Color.GreenYellow));
 
             // Buildings with direct damage show the number. Those without may instead show the
             // first notes line, but only when the notes contain StringTable.aus().
             if (building.h() > 0L)
             {
                 var damage = building.h();
-                segments.Add((art.aP(), $"{damage}{StringTable.auS()}", Microsoft.Xna.Framework.Color.OrangeRed));
+                segments.Add((art.GetSprite10(), $"{damage}{StringTable.auS()}", Microsoft.Xna.Framework.Color.OrangeRed));
             }
             else if (!string.IsNullOrEmpty(notes) && notes.Contains(StringTable.aus()))
             {
                 // Only the first line of the notes is taken. The loop below skips every line
                 // containing aus(), so this line is not listed twice.
-                segments.Add((art.aP(), notes.Split('\n')[0], Microsoft.Xna.Framework.Color.Gold));
+                segments.Add((art.GetSprite10(), notes.Split('\n')[0], Microsoft.Xna.Framework.Color.Gold));
             }
 
             // A rate line is shown for buildings where v() is true as well as for any with damage.
             if (building.v() || building.h() > 0L)
             {
-                segments.Add((art.aq(), TimeFormatter.FormatRate(building.lrx) + StringTable.aVN(), Microsoft.Xna.Framework.Color.HotPink));
+                segments.Add((art.GetSprite13(), TimeFormatter.FormatRate(building.lrx) + StringTable.aVN(), Microsoft.Xna.Framework.Color.HotPink));
             }
 
             if (building.I() > 0L)
             {
                 // This narrows to int for display; a value above int.MaxValue would wrap.
                 var amount = (int)building.I();
-                segments.Add((art.ao(), $"{amount}{StringTable.aLG()}", Microsoft.Xna.Framework.Color.BurlyWood));
+                segments.Add((art.GetSprite09(), $"{amount}{StringTable.aLG()}", Microsoft.Xna.Framework.Color.BurlyWood));
             }
 
             if (building.f() > 0)
             {
-                segments.Add((art.ap(), $"{building.f()}{StringTable.BIl()}", Microsoft.Xna.Framework.Color.Cyan));
+                segments.Add((art.GetSprite11(), $"{building.f()}{StringTable.BIl()}", Microsoft.Xna.Framework.Color.Cyan));
             }
 
             if (buildingName == StringTable.jC())
@@ -633,19 +633,19 @@ namespace Hud
                 // The refund is half the cost, truncated toward zero. For example, a cost of 250
                 // gives 125 and 251 gives 125.
                 var refund = (long)(building.c() * 0.5f);
-                segments.Add((art.ao(), $"{refund}{StringTable.BIM()}", Microsoft.Xna.Framework.Color.DeepSkyBlue));
+                segments.Add((art.GetSprite09(), $"{refund}{StringTable.BIM()}", Microsoft.Xna.Framework.Color.DeepSkyBlue));
             }
 
             if (building.i() > 0f)
             {
                 // i() is a fraction shown as a percentage, so 0.15 is shown as 15 in the DO()
                 // format.
-                segments.Add((art.aR(), (building.i() * 100f).ToString(StringTable.DO()) + StringTable.aut(), Microsoft.Xna.Framework.Color.Crimson));
+                segments.Add((art.GetSprite14(), (building.i() * 100f).ToString(StringTable.DO()) + StringTable.aut(), Microsoft.Xna.Framework.Color.Crimson));
             }
 
             if (building.lxa)
             {
-                segments.Add((art.aR(), StringTable.BIm(), Microsoft.Xna.Framework.Color.LightSkyBlue));
+                segments.Add((art.GetSprite14(), StringTable.BIm(), Microsoft.Xna.Framework.Color.LightSkyBlue));
             }
 
             if (!string.IsNullOrEmpty(notes))
@@ -656,7 +656,7 @@ namespace Hud
                     // line above.
                     if (!line.Contains(StringTable.aus()) && !string.IsNullOrWhiteSpace(line))
                     {
-                        segments.Add((art.ao(), line, Microsoft.Xna.Framework.Color.LightGray));
+                        segments.Add((art.GetSprite09(), line, Microsoft.Xna.Framework.Color.LightGray));
                     }
                 }
             }
@@ -666,7 +666,7 @@ namespace Hud
                 // hnt is a multiplier shown as a whole percentage. For example, 1.25 gives 25 and
                 // 1.004 rounds to 0.
                 var bonus = (int)System.Math.Round((GameSession.GetInstance().ZoomFactor - 1f) * 100f);
-                segments.Add((art.ap(), StringTable.bm() + bonus + StringTable.auu(), Microsoft.Xna.Framework.Color.LimeGreen));
+                segments.Add((art.GetSprite11(), StringTable.bm() + bonus + StringTable.auu(), Microsoft.Xna.Framework.Color.LimeGreen));
             }
 
             return segments;
@@ -772,7 +772,7 @@ namespace Hud
 
             // A per-element icon from the art set takes priority. The switch below is used only
             // when A(element) yields null.
-            var icon = art.A(element);
+            var icon = art.GetTextureByElement(element);
             if (icon != null)
             {
                 return icon;
@@ -781,29 +781,29 @@ namespace Hud
             switch (element)
             {
                 case ElementType.Fire:
-                    return art.bT();
+                    return art.GetTexture52();
                 case ElementType.Ice:
-                    return art.bt();
+                    return art.GetTexture532();
                 case ElementType.Poison:
-                    return art.bu();
+                    return art.GetTexture552();
                 case ElementType.Lightning:
-                    return art.bs();
+                    return art.GetTexture512();
                 case ElementType.Radiation:
-                    return art.bW();
+                    return art.GetTexture582();
                 case ElementType.Energy:
-                    return art.bV();
+                    return art.GetTexture562();
                 case ElementType.Ethereal:
-                    return art.bw();
+                    return art.GetTexture592();
                 case ElementType.Spirit:
-                    return art.bU();
+                    return art.GetTexture542();
                 case ElementType.Earth:
-                    return art.bR();
+                    return art.GetTexture48();
                 case ElementType.Blood:
-                    return art.br();
+                    return art.GetTexture492();
                 case ElementType.Holy:
-                    return art.bv();
+                    return art.GetTexture572();
                 case ElementType.Nature:
-                    return art.ap();
+                    return art.GetSprite11();
                 default:
                     return null;
             }
@@ -995,7 +995,7 @@ namespace Hud
 
             // Outer glow + accent border.
             var glow = Microsoft.Xna.Framework.Color.Lerp(this.accent, tint, 0.25f);
-            var frameTexture = GameSession.GetInstance().textures?.aM();
+            var frameTexture = GameSession.GetInstance().textures?.GetSprite05();
             // When the textured drop shadow is drawn, the flat glow, border, header rule and
             // corner brackets below are all skipped.
             var framed = PanelRenderer.DrawDropShadow(spriteBatch, frameTexture, this.pixel, bounds, tint, 0.4f, this.fade);

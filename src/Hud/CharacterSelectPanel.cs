@@ -688,12 +688,12 @@ namespace Hud
             }
 
             Rectangle rectangle = new Rectangle(rect.X + 16, rect.Y + 14, 90, 90);
-            Texture2D[] array = GameSession.GetInstance().textures?.cT();
+            Texture2D[] array = GameSession.GetInstance().textures?.IconFrames;
             Texture2D texture2D = ((array != null && c.Planet >= 0 && c.Planet < array.Length) ? array[c.Planet] : null);
             batch.Draw(pixel, new Rectangle(rectangle.X - 2, rectangle.Y - 2, rectangle.Width + 4, rectangle.Height + 4), color2 * (0.25f * a));
             if (texture2D != null)
             {
-                (int size, int frames) tuple = ArtCatalog.cH(texture2D);
+                (int size, int frames) tuple = ArtCatalog.GetStripLayout(texture2D);
                 int item = tuple.size;
                 int item2 = tuple.frames;
                 // The animation runs at 14 frames per second, and each card is offset by 17 frames

@@ -249,7 +249,7 @@ internal class ChoiceOverlay
         LootPicker.DrawVerticalGradient(spriteBatch, pixel, panel, new Color(20, 16, 36), PanelShade, 0.96f * layout.Alpha);
 
         // backdrop spans the whole panel
-        Texture2D backdrop = session.textures?.B(StringTable.BEs());
+        Texture2D backdrop = session.textures?.LoadTexture(StringTable.BEs());
         if (backdrop != null)
         {
             // aspect-fill crop inside the panel
@@ -489,7 +489,7 @@ internal class ChoiceOverlay
                 // A slot without its own reward falls back to the default reward for that row.
                 BossController.BossKind reward = slot.Reward ?? BossController.PickBossKind(row);
                 string iconKey = (milestone ? BossController.GetRewardIcon(reward) : ShrinePanel.GetIconKey(slot.Kind));
-                Texture2D icon = session.textures?.B(iconKey);
+                Texture2D icon = session.textures?.LoadTexture(iconKey);
                 if (icon != null)
                 {
                     int iconHalf = radius - 10;

@@ -1163,7 +1163,7 @@ namespace Hud
             int iconSize = 26;
             Rectangle box = new Rectangle((int)position.X, (int)position.Y, iconSize + 14 + (int)textSize.X + 16, Math.Max(iconSize, (int)textSize.Y) + 10);
             LootPicker.DrawRoundedFill(spriteBatch, pixel, box, Color.Lerp(DeepColor, Gold, 0.3f) * (0.95f * alpha), GoldLight * (0.6f * alpha));
-            Texture2D coin = session.textures.cI();
+            Texture2D coin = session.textures.GetTile62();
             Rectangle iconRect = new Rectangle(box.X + 10, box.Y + (box.Height - iconSize) / 2, iconSize, iconSize);
             if (coin != null)
             {
@@ -1190,7 +1190,7 @@ namespace Hud
             spriteBatch.Draw(pixel, portrait, new Color(25, 20, 40) * alpha);
             Point center = portrait.Center;
             LootPicker.DrawRadialRays(spriteBatch, pixel, center.ToVector2(), portrait, Gold, alpha, this.time, 3, 0.35f + 0.65f * this.portraitPulse);
-            Texture2D art = session.textures.@as();
+            Texture2D art = session.textures.@GetSprite17();
             if (art != null)
             {
                 Rectangle area = portrait;
@@ -1284,7 +1284,7 @@ namespace Hud
             {
                 Color costColor = enabled ? GoldLight : new Color(230, 110, 110);
                 Vector2 costPos = new Vector2(rect.X + (rect.Width - costSize.X) / 2f, titleY + titleSize.Y + 2f);
-                Texture2D coin = GameSession.GetInstance().textures.cI();
+                Texture2D coin = GameSession.GetInstance().textures.GetTile62();
                 if (coin != null)
                 {
                     int coinSize = (int)costSize.Y;

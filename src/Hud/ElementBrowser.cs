@@ -435,7 +435,7 @@ namespace Hud {
                 spriteBatch.Begin(Microsoft.Xna.Framework.Graphics.SpriteSortMode.Deferred, null, null, null, null, null, Microsoft.Xna.Framework.Matrix.CreateTranslation(-panel.Center.X, -panel.Center.Y, 0f) * Microsoft.Xna.Framework.Matrix.CreateScale(scale) * Microsoft.Xna.Framework.Matrix.CreateTranslation(panel.Center.X, panel.Center.Y, 0f) * global::Core.GameSession.GetUiScaleMatrix());
             }
 
-            Microsoft.Xna.Framework.Graphics.Texture2D shadowTexture = global::Core.GameSession.GetInstance().textures?.aM();
+            Microsoft.Xna.Framework.Graphics.Texture2D shadowTexture = global::Core.GameSession.GetInstance().textures?.GetSprite05();
             // When the drop shadow draws a frame, the hand-drawn halo, border, fill, divider and
             // corner marks are skipped to avoid doubling the frame.
             bool framed = global::Hud.PanelRenderer.DrawDropShadow(spriteBatch, shadowTexture, Pixel, panel, currentTint, 0.45f, fadeAlpha);

@@ -82,21 +82,21 @@ internal class EvolutionScreen
 
     private Modifiers Selected => BiomeData.Biomes[WrappedIndex];
 
-    private static ParticleStyle StyleFor(Effects2.U behavior)
+    private static ParticleStyle StyleFor(BiomeKind behavior)
     {
         switch (behavior)
         {
-            case Effects2.U.a:
-            case Effects2.U.D:
+            case BiomeKind.Toxic:
+            case BiomeKind.Tidal:
                 return ParticleStyle.Drift;
-            case Effects2.U.B:
-            case Effects2.U.c:
-            case Effects2.U.d:
+            case BiomeKind.Inferno:
+            case BiomeKind.Cursed:
+            case BiomeKind.Volcanic:
                 return ParticleStyle.Ember;
-            case Effects2.U.b:
-            case Effects2.U.E:
+            case BiomeKind.Bloom:
+            case BiomeKind.Radiant:
                 return ParticleStyle.Orbit;
-            case Effects2.U.F:
+            case BiomeKind.Void:
                 return ParticleStyle.Vortex;
             default:
                 return ParticleStyle.Fall;
@@ -459,7 +459,7 @@ internal class EvolutionScreen
 
         var viewport = GameSession.GetScreenViewport();
         var t        = (float)GameSession.GetInstance().GetElapsedTime().TotalSeconds;
-        var textures = GameSession.GetInstance().textures.cT();
+        var textures = GameSession.GetInstance().textures.IconFrames;
         var paths    = BiomeData.Biomes;
         var count    = paths.Length;
         var coreSize = CoreSize();
@@ -615,7 +615,7 @@ internal class EvolutionScreen
             var texture = textures != null && i < textures.Length ? textures[i] : null;
             if (texture != null)
             {
-                var (cell, frames) = ArtCatalog.cH(texture);
+                var (cell, frames) = ArtCatalog.GetStripLayout(texture);
                 // Sprite sheets have 10 cells per row, so frame 23 sits in column 3, row 2.
                 var frame  = (int)(IsExiting && i == WrappedIndex ? m_spinFrame : t * 20f + i * 25) % frames;
                 var source = new Rectangle(frame % 10 * cell, frame / 10 * cell, cell, cell);

@@ -489,7 +489,7 @@ namespace Hud
             if (building.ArmorRating() > 0f)
             {
                 // ArmorRating is a fraction shown as a rounded percentage: 0.254 becomes 25.
-                list.Add(new TextRun($"{StringTable.bm()}{(int)Math.Round((double)(building.ArmorRating() * 100f))}{StringTable.axo()}", armorColor, catalog?.bu()));
+                list.Add(new TextRun($"{StringTable.bm()}{(int)Math.Round((double)(building.ArmorRating() * 100f))}{StringTable.axo()}", armorColor, catalog?.GetTexture552()));
             }
             return list;
         }

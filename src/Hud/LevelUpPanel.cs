@@ -77,30 +77,30 @@ namespace Hud
             int level = GameSession.GetInstance().LocalPlayer.A();
             List<MenuItem2> candidates = new List<MenuItem2>
             {
-                new MenuItem2(StringTable.BkI(), $"{StringTable.Bki()}{count}{StringTable.BkJ()}", GameSession.GetInstance().textures.ao(), () =>
+                new MenuItem2(StringTable.BkI(), $"{StringTable.Bki()}{count}{StringTable.BkJ()}", GameSession.GetInstance().textures.GetSprite09(), () =>
                 {
                     IItem item = ItemFactory.CreateItem(count, true, true, -1, EvvaBex.ItemTrait.None, null, null);
                     GameSession.GetInstance().LocalPlayer.a((ItemDefinition)item);
                 }, Hud.Choice.First, true),
-                new MenuItem2(StringTable.Bkj(), $"{StringTable.bm()}{ammo}{StringTable.BkK()}", GameSession.GetInstance().textures.aP(), () => ApplyUpgrade(StringTable.Em(), ammo, level), Hud.Choice.First, true),
-                new MenuItem2(StringTable.Bkk(), StringTable.BkL(), GameSession.GetInstance().textures.aR(), () => GameSession.GetInstance().quests.Open(), Hud.Choice.Third, true),
-                new MenuItem2(StringTable.Bkl(), StringTable.BkM(), GameSession.GetInstance().textures.aQ(), () => ApplyUpgrade(StringTable.En(), 30, level), Hud.Choice.First, true),
-                new MenuItem2(StringTable.Bkm(), $"{StringTable.bm()}{gold}{StringTable.BkN()}", GameSession.GetInstance().textures.ap(), () => ApplyUpgrade(StringTable.EN(), gold, level), Hud.Choice.First, true),
-                new MenuItem2(StringTable.Bkn(), StringTable.BkO(), GameSession.GetInstance().textures.ap(), () => ApplyUpgrade(StringTable.eF(), 3, level), Hud.Choice.Second, true),
-                new MenuItem2(StringTable.Bko(), StringTable.BkP(), GameSession.GetInstance().textures.aR(), () => GameSession.GetInstance().SelectedIndex++, Hud.Choice.Second, true),
-                new MenuItem2(StringTable.Bkp(), StringTable.BkQ(), GameSession.GetInstance().textures.aQ(), () => ApplyUpgrade(StringTable.EO(), 10000, level), Hud.Choice.First, true),
-                new MenuItem2(StringTable.Bkq(), StringTable.BkR(), GameSession.GetInstance().textures.aQ(), () => ApplyUpgrade(StringTable.avx(), 5, level), Hud.Choice.Second, false),
-                new MenuItem2(StringTable.Bkr(), StringTable.BkS(), GameSession.GetInstance().textures.aQ(), () => ApplyUpgrade(StringTable.avm(), 1, level), Hud.Choice.Second, true),
-                new MenuItem2(StringTable.Bks(), StringTable.BkT(), GameSession.GetInstance().textures.aR(), () => ApplyUpgrade(StringTable.avn(), 1, level), Hud.Choice.Third, false),
-                new MenuItem2(StringTable.Bkt(), StringTable.BkU(), GameSession.GetInstance().textures.bs(), () => ApplyUpgrade(StringTable.Blj(), 1, level), Hud.Choice.Second, true),
-                new MenuItem2(StringTable.Bku(), StringTable.BkV(), GameSession.GetInstance().textures.aP(), () => ApplyUpgrade(StringTable.avr(), 1, level), Hud.Choice.First, false),
-                new MenuItem2(StringTable.Bkv(), StringTable.BkW(), GameSession.GetInstance().textures.aR(), () => ApplyUpgrade(StringTable.avP(), 1, level), Hud.Choice.Second, false),
-                new MenuItem2(StringTable.Wu(), StringTable.Bkw(), GameSession.GetInstance().textures.aQ(), () => ApplyUpgrade(StringTable.Wu(), 1, level), Hud.Choice.Second, false),
-                new MenuItem2(StringTable.BkX(), StringTable.Bkx(), GameSession.GetInstance().textures.aQ(), () => ApplyUpgrade(StringTable.avV(), 1, level), Hud.Choice.Second, true),
-                new MenuItem2(StringTable.BkY(), StringTable.Bky(), GameSession.GetInstance().textures.ao(), () => ApplyUpgrade(StringTable.avU(), 1, level), Hud.Choice.First, false),
-                new MenuItem2(StringTable.BkZ(), StringTable.Bkz(), GameSession.GetInstance().textures.ap(), () => ApplyUpgrade(StringTable.avS(), 1, level), Hud.Choice.First, true),
-                new MenuItem2(StringTable.avp(), StringTable.BLA(), GameSession.GetInstance().textures.aq(), () => ApplyUpgrade(StringTable.avp(), 1, level), Hud.Choice.Second, false),
-                new MenuItem2(StringTable.BLa(), StringTable.BLB(), GameSession.GetInstance().textures.aR(), () => ApplyUpgrade(StringTable.avN(), 1, level), Hud.Choice.Third, false)
+                new MenuItem2(StringTable.Bkj(), $"{StringTable.bm()}{ammo}{StringTable.BkK()}", GameSession.GetInstance().textures.GetSprite10(), () => ApplyUpgrade(StringTable.Em(), ammo, level), Hud.Choice.First, true),
+                new MenuItem2(StringTable.Bkk(), StringTable.BkL(), GameSession.GetInstance().textures.GetSprite14(), () => GameSession.GetInstance().quests.Open(), Hud.Choice.Third, true),
+                new MenuItem2(StringTable.Bkl(), StringTable.BkM(), GameSession.GetInstance().textures.GetSprite12(), () => ApplyUpgrade(StringTable.En(), 30, level), Hud.Choice.First, true),
+                new MenuItem2(StringTable.Bkm(), $"{StringTable.bm()}{gold}{StringTable.BkN()}", GameSession.GetInstance().textures.GetSprite11(), () => ApplyUpgrade(StringTable.EN(), gold, level), Hud.Choice.First, true),
+                new MenuItem2(StringTable.Bkn(), StringTable.BkO(), GameSession.GetInstance().textures.GetSprite11(), () => ApplyUpgrade(StringTable.eF(), 3, level), Hud.Choice.Second, true),
+                new MenuItem2(StringTable.Bko(), StringTable.BkP(), GameSession.GetInstance().textures.GetSprite14(), () => GameSession.GetInstance().SelectedIndex++, Hud.Choice.Second, true),
+                new MenuItem2(StringTable.Bkp(), StringTable.BkQ(), GameSession.GetInstance().textures.GetSprite12(), () => ApplyUpgrade(StringTable.EO(), 10000, level), Hud.Choice.First, true),
+                new MenuItem2(StringTable.Bkq(), StringTable.BkR(), GameSession.GetInstance().textures.GetSprite12(), () => ApplyUpgrade(StringTable.avx(), 5, level), Hud.Choice.Second, false),
+                new MenuItem2(StringTable.Bkr(), StringTable.BkS(), GameSession.GetInstance().textures.GetSprite12(), () => ApplyUpgrade(StringTable.avm(), 1, level), Hud.Choice.Second, true),
+                new MenuItem2(StringTable.Bks(), StringTable.BkT(), GameSession.GetInstance().textures.GetSprite14(), () => ApplyUpgrade(StringTable.avn(), 1, level), Hud.Choice.Third, false),
+                new MenuItem2(StringTable.Bkt(), StringTable.BkU(), GameSession.GetInstance().textures.GetTexture512(), () => ApplyUpgrade(StringTable.Blj(), 1, level), Hud.Choice.Second, true),
+                new MenuItem2(StringTable.Bku(), StringTable.BkV(), GameSession.GetInstance().textures.GetSprite10(), () => ApplyUpgrade(StringTable.avr(), 1, level), Hud.Choice.First, false),
+                new MenuItem2(StringTable.Bkv(), StringTable.BkW(), GameSession.GetInstance().textures.GetSprite14(), () => ApplyUpgrade(StringTable.avP(), 1, level), Hud.Choice.Second, false),
+                new MenuItem2(StringTable.Wu(), StringTable.Bkw(), GameSession.GetInstance().textures.GetSprite12(), () => ApplyUpgrade(StringTable.Wu(), 1, level), Hud.Choice.Second, false),
+                new MenuItem2(StringTable.BkX(), StringTable.Bkx(), GameSession.GetInstance().textures.GetSprite12(), () => ApplyUpgrade(StringTable.avV(), 1, level), Hud.Choice.Second, true),
+                new MenuItem2(StringTable.BkY(), StringTable.Bky(), GameSession.GetInstance().textures.GetSprite09(), () => ApplyUpgrade(StringTable.avU(), 1, level), Hud.Choice.First, false),
+                new MenuItem2(StringTable.BkZ(), StringTable.Bkz(), GameSession.GetInstance().textures.GetSprite11(), () => ApplyUpgrade(StringTable.avS(), 1, level), Hud.Choice.First, true),
+                new MenuItem2(StringTable.avp(), StringTable.BLA(), GameSession.GetInstance().textures.GetSprite13(), () => ApplyUpgrade(StringTable.avp(), 1, level), Hud.Choice.Second, false),
+                new MenuItem2(StringTable.BLa(), StringTable.BLB(), GameSession.GetInstance().textures.GetSprite14(), () => ApplyUpgrade(StringTable.avN(), 1, level), Hud.Choice.Third, false)
             };
             return (from offer in candidates
                     where offer.Heading != StringTable.Bks() || (!GameSession.GetInstance().HintShown && !(GameSession.GetInstance().stage < 40))
@@ -120,9 +120,9 @@ namespace Hud
             int goldAmount = GameSession.GetInstance().stage * 1500;
             List<MenuItem2> choices = new List<MenuItem2>
             {
-                new MenuItem2(StringTable.BLb(), $"{StringTable.BLC()}{goldAmount}{StringTable.Bm()}", GameSession.GetInstance().textures.aQ(), () => { GameSession.GetInstance().LocalPlayer.kwk += goldAmount; }, Hud.Choice.Third, true),
-                new MenuItem2(StringTable.Bkk(), StringTable.BLc(), GameSession.GetInstance().textures.aR(), () => GameSession.GetInstance().quests.Open(), Hud.Choice.Third, true),
-                new MenuItem2(StringTable.BLD(), StringTable.BLd(), GameSession.GetInstance().textures.ap(), () =>
+                new MenuItem2(StringTable.BLb(), $"{StringTable.BLC()}{goldAmount}{StringTable.Bm()}", GameSession.GetInstance().textures.GetSprite12(), () => { GameSession.GetInstance().LocalPlayer.kwk += goldAmount; }, Hud.Choice.Third, true),
+                new MenuItem2(StringTable.Bkk(), StringTable.BLc(), GameSession.GetInstance().textures.GetSprite14(), () => GameSession.GetInstance().quests.Open(), Hud.Choice.Third, true),
+                new MenuItem2(StringTable.BLD(), StringTable.BLd(), GameSession.GetInstance().textures.GetSprite11(), () =>
                 {
                     GameSession.GetInstance().TutorialShown = true;
                     GameSession.GetInstance().ZoomFactor = 1.45f;
@@ -164,17 +164,17 @@ namespace Hud
             int goldAmount = 1000 + game.stage * 300;
             List<MenuItem2> list = new List<MenuItem2>
             {
-                new MenuItem2(StringTable.BLi(), StringTable.BLJ(), art.aP(), () => ApplyToPlayer(c => c.jaq += 0.15f), Hud.Choice.First, true),
-                new MenuItem2(StringTable.BLj(), StringTable.BLK(), art.ap(), () => ApplyToPlayer(c => c.jar += 0.2f), Hud.Choice.First, true),
-                new MenuItem2(StringTable.UJ(), StringTable.BLk(), art.aR(), () => ApplyToPlayer(c => c.jas += 0.1f), Hud.Choice.First, true),
-                new MenuItem2(StringTable.BLL(), StringTable.BLl(), art.aP(), () => ApplyToPlayer(c => c.jat += 0.12f), Hud.Choice.First, true),
-                new MenuItem2(StringTable.Bao(), StringTable.BLM(), art.ap(), () => ApplyToPlayer(c => c.jav += 0.005f), Hud.Choice.First, true),
-                new MenuItem2(StringTable.tw(), StringTable.BLm(), art.aR(), () => ApplyToPlayer(c => c.jau += 0.08f), Hud.Choice.Second, true),
-                new MenuItem2(StringTable.BLN(), StringTable.BLn(), art.ao(), () => game.Q()?.d(5), Hud.Choice.First, true)
+                new MenuItem2(StringTable.BLi(), StringTable.BLJ(), art.GetSprite10(), () => ApplyToPlayer(c => c.jaq += 0.15f), Hud.Choice.First, true),
+                new MenuItem2(StringTable.BLj(), StringTable.BLK(), art.GetSprite11(), () => ApplyToPlayer(c => c.jar += 0.2f), Hud.Choice.First, true),
+                new MenuItem2(StringTable.UJ(), StringTable.BLk(), art.GetSprite14(), () => ApplyToPlayer(c => c.jas += 0.1f), Hud.Choice.First, true),
+                new MenuItem2(StringTable.BLL(), StringTable.BLl(), art.GetSprite10(), () => ApplyToPlayer(c => c.jat += 0.12f), Hud.Choice.First, true),
+                new MenuItem2(StringTable.Bao(), StringTable.BLM(), art.GetSprite11(), () => ApplyToPlayer(c => c.jav += 0.005f), Hud.Choice.First, true),
+                new MenuItem2(StringTable.tw(), StringTable.BLm(), art.GetSprite14(), () => ApplyToPlayer(c => c.jau += 0.08f), Hud.Choice.Second, true),
+                new MenuItem2(StringTable.BLN(), StringTable.BLn(), art.GetSprite09(), () => game.Q()?.d(5), Hud.Choice.First, true)
             };
-            list.Add(new MenuItem2(StringTable.BLO(), $"{StringTable.BLC()}{goldAmount}{StringTable.Bm()}", art.aQ(), () => { game.LocalPlayer.kwk += goldAmount; }, Hud.Choice.First, true));
-            list.Add(new MenuItem2(StringTable.Bko(), StringTable.BkP(), art.aR(), () => { game.SelectedIndex++; }, Hud.Choice.Second, true));
-            list.Add(new MenuItem2(StringTable.BLo(), StringTable.BLP(), art.ao(), () =>
+            list.Add(new MenuItem2(StringTable.BLO(), $"{StringTable.BLC()}{goldAmount}{StringTable.Bm()}", art.GetSprite12(), () => { game.LocalPlayer.kwk += goldAmount; }, Hud.Choice.First, true));
+            list.Add(new MenuItem2(StringTable.Bko(), StringTable.BkP(), art.GetSprite14(), () => { game.SelectedIndex++; }, Hud.Choice.Second, true));
+            list.Add(new MenuItem2(StringTable.BLo(), StringTable.BLP(), art.GetSprite09(), () =>
             {
                 ItemDefinition item = LootTable.RollItem(game.random, null, game.stage);
                 // An item is dropped as a beacon only when one was rolled and hjb.A does not
@@ -188,10 +188,10 @@ namespace Hud
                 game.CloseOverlay();
             }, Hud.Choice.Second, true));
             // hxa is raised by one but held at or below hzj.
-            list.Add(new MenuItem2(StringTable.Zv(), StringTable.BLp(), art.ap(), () => { game.MaxLives = Math.Min(game.MaxRerolls, game.MaxLives + 1); }, Hud.Choice.Third, false));
-            list.Add(new MenuItem2(StringTable.Bkk(), StringTable.BkL(), art.aR(), () => { game.quests.Open(); }, Hud.Choice.Third, false));
-            list.Add(new MenuItem2(StringTable.BLQ(), StringTable.BLq(), art.aP(), () => ApplyToPlayer(c => c.jaq += 0.4f), Hud.Choice.Second, true));
-            list.Add(new MenuItem2(StringTable.sb(), StringTable.BLR(), art.aP(), () =>
+            list.Add(new MenuItem2(StringTable.Zv(), StringTable.BLp(), art.GetSprite11(), () => { game.MaxLives = Math.Min(game.MaxRerolls, game.MaxLives + 1); }, Hud.Choice.Third, false));
+            list.Add(new MenuItem2(StringTable.Bkk(), StringTable.BkL(), art.GetSprite14(), () => { game.quests.Open(); }, Hud.Choice.Third, false));
+            list.Add(new MenuItem2(StringTable.BLQ(), StringTable.BLq(), art.GetSprite10(), () => ApplyToPlayer(c => c.jaq += 0.4f), Hud.Choice.Second, true));
+            list.Add(new MenuItem2(StringTable.sb(), StringTable.BLR(), art.GetSprite10(), () =>
             {
                 Caster current = game.Q();
                 if (current != null)
@@ -200,7 +200,7 @@ namespace Hud
                     current.A(true);
                 }
             }, Hud.Choice.Second, true));
-            list.Add(new MenuItem2(StringTable.US(), StringTable.BLr(), art.aP(), () =>
+            list.Add(new MenuItem2(StringTable.US(), StringTable.BLr(), art.GetSprite10(), () =>
             {
                 Caster current = game.Q();
                 if (current != null)
@@ -208,7 +208,7 @@ namespace Hud
                     current.jax++;
                 }
             }, Hud.Choice.Second, true));
-            list.Add(new MenuItem2(StringTable.UM(), StringTable.BLS(), art.aR(), () =>
+            list.Add(new MenuItem2(StringTable.UM(), StringTable.BLS(), art.GetSprite14(), () =>
             {
                 Caster current = game.Q();
                 if (current == null)
@@ -228,7 +228,7 @@ namespace Hud
                     game.MessageTimes.Add(0f);
                 }
             }, Hud.Choice.Third, true));
-            list.Add(new MenuItem2(StringTable.BLs(), StringTable.BLT(), art.aP(), () =>
+            list.Add(new MenuItem2(StringTable.BLs(), StringTable.BLT(), art.GetSprite10(), () =>
             {
                 Caster current = game.Q();
                 if (current != null)
@@ -236,7 +236,7 @@ namespace Hud
                     current.jaz++;
                 }
             }, Hud.Choice.First, true));
-            list.Add(new MenuItem2(StringTable.sw(), StringTable.BLt(), art.ap(), () =>
+            list.Add(new MenuItem2(StringTable.sw(), StringTable.BLt(), art.GetSprite11(), () =>
             {
                 Caster current = game.Q();
                 if (current != null)
@@ -244,7 +244,7 @@ namespace Hud
                     current.jba++;
                 }
             }, Hud.Choice.Second, true));
-            list.Add(new MenuItem2(StringTable.sp(), StringTable.BLU(), art.ao(), () =>
+            list.Add(new MenuItem2(StringTable.sp(), StringTable.BLU(), art.GetSprite09(), () =>
             {
                 Caster current = game.Q();
                 if (current != null)
@@ -253,7 +253,7 @@ namespace Hud
                     ApplyToPlayer(c => c.jbc += 5);
                 }
             }, Hud.Choice.First, true));
-            list.Add(new MenuItem2(StringTable.tg(), StringTable.BLu(), art.aQ(), () =>
+            list.Add(new MenuItem2(StringTable.tg(), StringTable.BLu(), art.GetSprite12(), () =>
             {
                 Caster current = game.Q();
                 if (current != null)
@@ -267,7 +267,7 @@ namespace Hud
             {
                 if (!player.jbl)
                 {
-                    list2.Add(new MenuItem2(StringTable.yP(), StringTable.BLV(), art.aR(), () =>
+                    list2.Add(new MenuItem2(StringTable.yP(), StringTable.BLV(), art.GetSprite14(), () =>
                     {
                         Caster current = game.Q();
                         if (current != null)
@@ -278,7 +278,7 @@ namespace Hud
                 }
                 if (!player.jbm)
                 {
-                    list2.Add(new MenuItem2(StringTable.SX(), StringTable.BLv(), art.aP(), () =>
+                    list2.Add(new MenuItem2(StringTable.SX(), StringTable.BLv(), art.GetSprite10(), () =>
                     {
                         Caster current = game.Q();
                         if (current != null)
@@ -289,7 +289,7 @@ namespace Hud
                 }
                 if (!player.jbn)
                 {
-                    list2.Add(new MenuItem2(StringTable.Un(), StringTable.BLW(), art.aR(), () =>
+                    list2.Add(new MenuItem2(StringTable.Un(), StringTable.BLW(), art.GetSprite14(), () =>
                     {
                         Caster current = game.Q();
                         if (current != null)
@@ -300,7 +300,7 @@ namespace Hud
                 }
                 if (!player.jbo)
                 {
-                    list2.Add(new MenuItem2(StringTable.sq(), StringTable.BLw(), art.ao(), () =>
+                    list2.Add(new MenuItem2(StringTable.sq(), StringTable.BLw(), art.GetSprite09(), () =>
                     {
                         Caster current = game.Q();
                         if (current != null)
@@ -311,7 +311,7 @@ namespace Hud
                 }
                 if (!player.jbp)
                 {
-                    list2.Add(new MenuItem2(StringTable.UF(), StringTable.BLX(), art.aR(), () =>
+                    list2.Add(new MenuItem2(StringTable.UF(), StringTable.BLX(), art.GetSprite14(), () =>
                     {
                         Caster current = game.Q();
                         if (current != null)
@@ -322,7 +322,7 @@ namespace Hud
                 }
                 if (!player.jbq)
                 {
-                    list2.Add(new MenuItem2(StringTable.tV(), StringTable.BLx(), art.ap(), () =>
+                    list2.Add(new MenuItem2(StringTable.tV(), StringTable.BLx(), art.GetSprite11(), () =>
                     {
                         Caster current = game.Q();
                         if (current != null)
@@ -333,7 +333,7 @@ namespace Hud
                 }
                 if (!player.jbr)
                 {
-                    list2.Add(new MenuItem2(StringTable.BLY(), StringTable.BLy(), art.aP(), () =>
+                    list2.Add(new MenuItem2(StringTable.BLY(), StringTable.BLy(), art.GetSprite10(), () =>
                     {
                         Caster current = game.Q();
                         if (current != null)
@@ -344,7 +344,7 @@ namespace Hud
                 }
                 if (player.jbs < 5)
                 {
-                    list2.Add(new MenuItem2(StringTable.BLZ(), StringTable.BLz(), art.aP(), () =>
+                    list2.Add(new MenuItem2(StringTable.BLZ(), StringTable.BLz(), art.GetSprite10(), () =>
                     {
                         Caster current = game.Q();
                         if (current != null)
@@ -355,7 +355,7 @@ namespace Hud
                 }
                 if (player.jbt < 3)
                 {
-                    list2.Add(new MenuItem2(StringTable.ts(), StringTable.BlA(), art.aQ(), () =>
+                    list2.Add(new MenuItem2(StringTable.ts(), StringTable.BlA(), art.GetSprite12(), () =>
                     {
                         Caster current = game.Q();
                         if (current != null)
@@ -366,7 +366,7 @@ namespace Hud
                 }
                 if (!player.jbu)
                 {
-                    list2.Add(new MenuItem2(StringTable.Bla(), StringTable.BlB(), art.aQ(), () =>
+                    list2.Add(new MenuItem2(StringTable.Bla(), StringTable.BlB(), art.GetSprite12(), () =>
                     {
                         Caster current = game.Q();
                         if (current != null)
@@ -377,7 +377,7 @@ namespace Hud
                 }
                 if (!player.jbv)
                 {
-                    list2.Add(new MenuItem2(StringTable.sY(), StringTable.Blb(), art.ao(), () =>
+                    list2.Add(new MenuItem2(StringTable.sY(), StringTable.Blb(), art.GetSprite09(), () =>
                     {
                         Caster current = game.Q();
                         if (current != null)
@@ -388,7 +388,7 @@ namespace Hud
                 }
                 if (!player.jbw)
                 {
-                    list2.Add(new MenuItem2(StringTable.sH(), StringTable.BlC(), art.aq(), () =>
+                    list2.Add(new MenuItem2(StringTable.sH(), StringTable.BlC(), art.GetSprite13(), () =>
                     {
                         Caster current = game.Q();
                         if (current != null)
@@ -397,7 +397,7 @@ namespace Hud
                         }
                     }, Hud.Choice.Second, false));
                 }
-                list2.Add(new MenuItem2(StringTable.Blc(), StringTable.BlD(), art.ao(), () =>
+                list2.Add(new MenuItem2(StringTable.Blc(), StringTable.BlD(), art.GetSprite09(), () =>
                 {
                     Caster current = game.Q();
                     if (current != null)
@@ -407,7 +407,7 @@ namespace Hud
                 }, Hud.Choice.Second, false));
                 if (!player.jby)
                 {
-                    list2.Add(new MenuItem2(StringTable.Bld(), StringTable.BlE(), art.ap(), () =>
+                    list2.Add(new MenuItem2(StringTable.Bld(), StringTable.BlE(), art.GetSprite11(), () =>
                     {
                         Caster current = game.Q();
                         if (current != null)
@@ -418,7 +418,7 @@ namespace Hud
                 }
                 if (!player.jbz)
                 {
-                    list2.Add(new MenuItem2(StringTable.Ble(), StringTable.BlF(), art.aQ(), () =>
+                    list2.Add(new MenuItem2(StringTable.Ble(), StringTable.BlF(), art.GetSprite12(), () =>
                     {
                         Caster current = game.Q();
                         if (current != null)
@@ -430,7 +430,7 @@ namespace Hud
             }
             if (player != null && !player.jbd)
             {
-                list2.Add(new MenuItem2(StringTable.st(), StringTable.Blf(), art.ap(), () =>
+                list2.Add(new MenuItem2(StringTable.st(), StringTable.Blf(), art.GetSprite11(), () =>
                 {
                     Caster current = game.Q();
                     if (current != null)
@@ -441,7 +441,7 @@ namespace Hud
             }
             if (game.ChestScale < 4f)
             {
-                list2.Add(new MenuItem2(StringTable.BlG(), StringTable.Blg(), art.ao(), () =>
+                list2.Add(new MenuItem2(StringTable.BlG(), StringTable.Blg(), art.GetSprite09(), () =>
                 {
                     // Doubles hzh but never past 4, so 3 becomes 4, not 6; the offer disappears
                     // once 4 is reached.
@@ -450,7 +450,7 @@ namespace Hud
             }
             if (game.ComboCount < 2)
             {
-                list2.Add(new MenuItem2(StringTable.BlH(), StringTable.Blh(), art.aQ(), () =>
+                list2.Add(new MenuItem2(StringTable.BlH(), StringTable.Blh(), art.GetSprite12(), () =>
                 {
                     game.ComboCount = Math.Min(2, game.ComboCount + 1);
                 }, Hud.Choice.Second, false));
@@ -459,7 +459,7 @@ namespace Hud
             // also raises hxa by one, clamped to the new hzj.
             if (game.MaxRerolls == 3)
             {
-                list2.Add(new MenuItem2(StringTable.BlI(), StringTable.Bli(), art.ap(), () =>
+                list2.Add(new MenuItem2(StringTable.BlI(), StringTable.Bli(), art.GetSprite11(), () =>
                 {
                     game.MaxRerolls++;
                     game.MaxLives = Math.Min(game.MaxRerolls, game.MaxLives + 1);
@@ -1086,7 +1086,7 @@ namespace Hud
             // The cost is reset to match the new level, so it does not keep the higher level's
             // price.
             unit.lum = GetUpgradeCost(newLevel);
-            unit.lrd = ((newLevel > 1) ? GameSession.GetInstance().textures.T() : GameSession.GetInstance().textures.s());
+            unit.lrd = ((newLevel > 1) ? GameSession.GetInstance().textures.T() : GameSession.GetInstance().textures.GetTexture382());
             GameSession.GetInstance().Messages.Add($"{StringTable.Blv()}{oldLevel}{StringTable.aZA()}{newLevel}{StringTable.BlW()}");
             GameSession.GetInstance().MessageTimes.Add(0f);
         }
@@ -1146,7 +1146,7 @@ namespace Hud
             int areaTop = (int)(titlePosition.Y + titleSize.Y + 24f * uiScale);
             int areaHeight = screenHeight - areaTop - (int)(70f * uiScale);
             int footerHeight;
-            Texture2D frame = GameSession.GetInstance().textures?.a(0);
+            Texture2D frame = GameSession.GetInstance().textures?.GetFallbackFrame(0);
             if (frame != null && frame.Height > 0)
             {
                 float aspect = (float)frame.Width / (float)frame.Height;
@@ -1242,7 +1242,7 @@ namespace Hud
         /// </summary>
         private int PanelHeight()
         {
-            if (GameSession.GetInstance().textures?.aL() != null)
+            if (GameSession.GetInstance().textures?.GetSprite03() != null)
             {
                 return Math.Max((int)(56f * uiScale), (int)((float)cardWidth / BannerAspect * (BannerBottomRatio - BannerTopRatio)));
             }
@@ -1251,7 +1251,7 @@ namespace Hud
 
         private int BannerTopHeight()
         {
-            if (GameSession.GetInstance().textures?.aL() != null)
+            if (GameSession.GetInstance().textures?.GetSprite03() != null)
             {
                 return (int)((float)cardWidth / BannerAspect * 0.186f);
             }
@@ -1270,7 +1270,7 @@ namespace Hud
         private void DrawCard(SpriteBatch spriteBatch, Rectangle bounds, MenuItem2 offer, bool hovered, float hover, float alpha, float time, int index)
         {
             var (baseColor, glowColor, highlightColor, label) = GetTierStyle(offer.Style);
-            Texture2D frame = GameSession.GetInstance().textures?.a((int)offer.Style);
+            Texture2D frame = GameSession.GetInstance().textures?.GetFallbackFrame((int)offer.Style);
             if (frame != null)
             {
                 float brightness = 0.86f + 0.14f * hover;
@@ -1366,7 +1366,7 @@ namespace Hud
             }
             if (!string.IsNullOrWhiteSpace(offer.Subtitle))
             {
-                Texture2D banner = GameSession.GetInstance().textures?.aL();
+                Texture2D banner = GameSession.GetInstance().textures?.GetSprite03();
                 int textTop;
                 int textWidth;
                 Rectangle panel;

@@ -23,175 +23,175 @@ internal static class LootTable
 			ItemName = je(),
 			ItemType = TowerKind.Kind03,
 			Value = 500,
-			IconFactory = () => GameSession.GetInstance().textures.Ba()
+			IconFactory = () => GameSession.GetInstance().textures.GetSprite33()
 		});
 		list.Add(new LootEntry
 		{
 			ItemName = jj(),
 			ItemType = TowerKind.Kind05,
 			Value = 500,
-			IconFactory = () => GameSession.GetInstance().textures.BC()
+			IconFactory = () => GameSession.GetInstance().textures.GetSprite36()
 		});
 		list.Add(new LootEntry
 		{
 			ItemName = jD(),
 			ItemType = TowerKind.Kind07,
 			Value = 500,
-			IconFactory = () => GameSession.GetInstance().textures.Bc()
+			IconFactory = () => GameSession.GetInstance().textures.GetSprite37()
 		});
 		list.Add(new LootEntry
 		{
 			ItemName = jF(),
 			ItemType = TowerKind.Kind18,
 			Value = 500,
-			IconFactory = () => GameSession.GetInstance().textures.BK()
+			IconFactory = () => GameSession.GetInstance().textures.GetSprite52()
 		});
 		list.Add(new LootEntry
 		{
 			ItemName = jf(),
 			ItemType = TowerKind.Kind25,
 			Value = 500,
-			IconFactory = () => GameSession.GetInstance().textures.BB()
+			IconFactory = () => GameSession.GetInstance().textures.GetSprite34()
 		});
 		list.Add(new LootEntry
 		{
 			ItemName = jJ(),
 			ItemType = TowerKind.Kind06,
 			Value = 500,
-			IconFactory = () => GameSession.GetInstance().textures.Bg()
+			IconFactory = () => GameSession.GetInstance().textures.GetSprite45()
 		});
 		list.Add(new LootEntry
 		{
 			ItemName = jg(),
 			ItemType = TowerKind.Kind28,
 			Value = 500,
-			IconFactory = () => GameSession.GetInstance().textures.BT()
+			IconFactory = () => GameSession.GetInstance().textures.GetTexture012()
 		});
 		list.Add(new LootEntry
 		{
 			ItemName = jA(),
 			ItemType = TowerKind.Kind34,
 			Value = 500,
-			IconFactory = () => GameSession.GetInstance().textures.bB()
+			IconFactory = () => GameSession.GetInstance().textures.GetTexture172()
 		});
 		list.Add(new LootEntry
 		{
 			ItemName = fB(),
 			ItemType = TowerKind.Kind31,
 			Value = 150,
-			IconFactory = () => GameSession.GetInstance().textures.BW()
+			IconFactory = () => GameSession.GetInstance().textures.GetTexture07()
 		});
 		list.Add(new LootEntry
 		{
 			ItemName = ja(),
 			ItemType = TowerKind.Kind13,
 			Value = 5000,
-			IconFactory = () => GameSession.GetInstance().textures.BH()
+			IconFactory = () => GameSession.GetInstance().textures.GetSprite46()
 		});
 		list.Add(new LootEntry
 		{
 			ItemName = jG(),
 			ItemType = TowerKind.Kind14,
 			Value = 5000,
-			IconFactory = () => GameSession.GetInstance().textures.BF()
+			IconFactory = () => GameSession.GetInstance().textures.GetSprite42()
 		});
 		list.Add(new LootEntry
 		{
 			ItemName = jd(),
 			ItemType = TowerKind.Kind15,
 			Value = 5000,
-			IconFactory = () => GameSession.GetInstance().textures.BG()
+			IconFactory = () => GameSession.GetInstance().textures.GetSprite44()
 		});
 		list.Add(new LootEntry
 		{
 			ItemName = jk(),
 			ItemType = TowerKind.Kind17,
 			Value = 5000,
-			IconFactory = () => GameSession.GetInstance().textures.BJ()
+			IconFactory = () => GameSession.GetInstance().textures.GetSprite50()
 		});
 		list.Add(new LootEntry
 		{
 			ItemName = jB(),
 			ItemType = TowerKind.Kind19,
 			Value = 5000,
-			IconFactory = () => GameSession.GetInstance().textures.BL()
+			IconFactory = () => GameSession.GetInstance().textures.GetSprite54()
 		});
 		list.Add(new LootEntry
 		{
 			ItemName = jb(),
 			ItemType = TowerKind.Kind20,
 			Value = 5000,
-			IconFactory = () => GameSession.GetInstance().textures.BM()
+			IconFactory = () => GameSession.GetInstance().textures.GetSprite56()
 		});
 		list.Add(new LootEntry
 		{
 			ItemName = jE(),
 			ItemType = TowerKind.Kind22,
 			Value = 5000,
-			IconFactory = () => GameSession.GetInstance().textures.BO()
+			IconFactory = () => GameSession.GetInstance().textures.GetSprite60()
 		});
 		list.Add(new LootEntry
 		{
 			ItemName = jH(),
 			ItemType = TowerKind.Kind29,
 			Value = 5000,
-			IconFactory = () => GameSession.GetInstance().textures.BU()
+			IconFactory = () => GameSession.GetInstance().textures.GetTexture032()
 		});
 		list.Add(new LootEntry
 		{
 			ItemName = jK(),
 			ItemType = TowerKind.Kind27,
 			Value = 7500,
-			IconFactory = () => GameSession.GetInstance().textures.BP()
+			IconFactory = () => GameSession.GetInstance().textures.GetSprite62()
 		});
 		list.Add(new LootEntry
 		{
 			ItemName = jh(),
 			ItemType = TowerKind.Kind30,
 			Value = 5000,
-			IconFactory = () => GameSession.GetInstance().textures.BV()
+			IconFactory = () => GameSession.GetInstance().textures.GetTexture05()
 		});
 		list.Add(new LootEntry
 		{
 			ItemName = jI(),
 			ItemType = TowerKind.Kind33,
 			Value = 5000,
-			IconFactory = () => GameSession.GetInstance().textures.bA()
+			IconFactory = () => GameSession.GetInstance().textures.GetTexture152()
 		});
 		list.Add(new LootEntry
 		{
 			ItemName = jc(),
 			ItemType = TowerKind.Kind32,
 			Value = 5000,
-			IconFactory = () => GameSession.GetInstance().textures.BZ()
+			IconFactory = () => GameSession.GetInstance().textures.GetTexture13()
 		});
 		list.Add(new LootEntry
 		{
 			ItemName = ER(),
 			ItemType = TowerKind.Kind09,
 			Value = 1000,
-			IconFactory = () => GameSession.GetInstance().textures.Bf()
+			IconFactory = () => GameSession.GetInstance().textures.GetSprite43()
 		});
 		list.Add(new LootEntry
 		{
 			ItemName = JZ(),
 			ItemType = TowerKind.Kind23,
 			Value = 5000,
-			IconFactory = () => GameSession.GetInstance().textures.BQ()
+			IconFactory = () => GameSession.GetInstance().textures.GetSprite64()
 		});
 		list.Add(new LootEntry
 		{
 			ItemName = jC(),
 			ItemType = TowerKind.Kind26,
 			Value = 500,
-			IconFactory = () => GameSession.GetInstance().textures.BS()
+			IconFactory = () => GameSession.GetInstance().textures.GetSprite68()
 		});
 		list.Add(new LootEntry
 		{
 			ItemName = Hu(),
 			ItemType = TowerKind.Kind10,
 			Value = 800,
-			IconFactory = () => GameSession.GetInstance().textures.Bd(),
+			IconFactory = () => GameSession.GetInstance().textures.GetSprite39(),
 			Weight = 3,
 			RarityOverride = rarity.LEGENDARY
 		});
@@ -200,7 +200,7 @@ internal static class LootTable
 			ItemName = HV(),
 			ItemType = TowerKind.Kind11,
 			Value = 800,
-			IconFactory = () => GameSession.GetInstance().textures.BD(),
+			IconFactory = () => GameSession.GetInstance().textures.GetSprite38(),
 			Weight = 3,
 			RarityOverride = rarity.LEGENDARY
 		});

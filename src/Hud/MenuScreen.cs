@@ -287,7 +287,7 @@ namespace Hud {
             foreach (string f in p.Cues) lines.Add((StringTable.aUk() + f, 0.58f, green));
             foreach (string f in p.Hints) lines.Add((StringTable.BAO() + f, 0.58f, red));
 
-            Texture2D[] sheetTextures = GameSession.GetInstance()?.textures?.cT();
+            Texture2D[] sheetTextures = GameSession.GetInstance()?.textures?.IconFrames;
             // The Behavior value picks a texture from the sheet array. Values outside the array,
             // or a missing array, leave the portrait null, and the sheet is then text only.
             Texture2D portrait = sheetTextures != null && (int)p.Behavior >= 0 && (int)p.Behavior < sheetTextures.Length
@@ -343,7 +343,7 @@ namespace Hud {
             float cy = (float)bg.Y + 14f;
 
             if (portrait != null) {
-                var (frameW, frameCount) = ArtCatalog.cH(portrait);
+                var (frameW, frameCount) = ArtCatalog.GetStripLayout(portrait);
                 // The portrait plays at 20 frames per second and loops. frameCount must be at
                 // least 1, or the modulo throws.
                 int pFrame = (int)(time * 20f) % frameCount;
@@ -452,12 +452,12 @@ namespace Hud {
             // when they overlap the viewport, since this batch has no clipping, so a line partly
             // out of view can spill over the header or footer.
             float textY = statsViewport.Y - statsScroll;
-            Texture2D idleSheetTex = GameSession.GetInstance()?.textures?.Bh();
+            Texture2D idleSheetTex = GameSession.GetInstance()?.textures?.GetSprite47();
             if (idleSheetTex == null) {
-                idleSheetTex = GameSession.GetInstance()?.textures?.bO() ?? GameSession.GetInstance()?.textures?.bP();
+                idleSheetTex = GameSession.GetInstance()?.textures?.GetTexture42() ?? GameSession.GetInstance()?.textures?.GetTexture44();
             }
             Texture2D thoughtsSheetTex = idleSheetTex;
-            Texture2D miniDoomSheetTex = GameSession.GetInstance()?.textures?.Bf();
+            Texture2D miniDoomSheetTex = GameSession.GetInstance()?.textures?.GetSprite43();
             statsContentHeight = 0f;
 
             for (int i = 0; i < statsLines.Length; i++) {
@@ -523,12 +523,12 @@ namespace Hud {
 
             var lore = GameSession.GetInstance()?.textures;
             var loreEntries = new[] {
-                (StringTable.bg(), Color.OrangeRed, lore?.bT(), StringTable.BAr()),
-                (StringTable.bf(), Color.LightBlue, lore?.bt(), StringTable.BAS()),
-                (StringTable.bI(), Color.GreenYellow, lore?.bu(), StringTable.BAs()),
-                (StringTable.eU(), Color.Yellow, lore?.bs(), StringTable.BAT()),
-                (StringTable.eV(), Color.MediumPurple, lore?.bw(), StringTable.BAt()),
-                (StringTable.ajV(), Color.DarkRed, lore?.br(), StringTable.BAU())
+                (StringTable.bg(), Color.OrangeRed, lore?.GetTexture52(), StringTable.BAr()),
+                (StringTable.bf(), Color.LightBlue, lore?.GetTexture532(), StringTable.BAS()),
+                (StringTable.bI(), Color.GreenYellow, lore?.GetTexture552(), StringTable.BAs()),
+                (StringTable.eU(), Color.Yellow, lore?.GetTexture512(), StringTable.BAT()),
+                (StringTable.eV(), Color.MediumPurple, lore?.GetTexture592(), StringTable.BAt()),
+                (StringTable.ajV(), Color.DarkRed, lore?.GetTexture492(), StringTable.BAU())
             };
 
             foreach (var entry in loreEntries) {
@@ -569,11 +569,11 @@ namespace Hud {
             statsContentHeight += weaponsHeadingSize.Y + 10f;
 
             var weaponLore = new (Texture2D, string, string)[] {
-                (lore?.BI(), StringTable.BAV(), StringTable.BAv()),
+                (lore?.GetSprite48(), StringTable.BAV(), StringTable.BAv()),
                 (idleSheetTex, StringTable.BAW(), StringTable.BAw()),
-                (lore?.Bc() ?? lore?.BK() ?? lore?.Bg(), StringTable.BAX(), StringTable.BAx()),
+                (lore?.GetSprite37() ?? lore?.GetSprite52() ?? lore?.GetSprite45(), StringTable.BAX(), StringTable.BAx()),
                 (miniDoomSheetTex, StringTable.BAY(), StringTable.BAy()),
-                (lore?.BE(), StringTable.BAZ(), StringTable.BAz())
+                (lore?.GetSprite40(), StringTable.BAZ(), StringTable.BAz())
             };
 
             foreach (var entry in weaponLore) {

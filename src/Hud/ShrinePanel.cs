@@ -990,7 +990,7 @@ namespace Hud
 
         private void DrawPassiveIcon(SpriteBatch spriteBatch, Texture2D pixel, PassiveCard card, Vector2 center, int size, Color accent, Color light, float reveal, float hover, float alpha)
         {
-            Texture2D icon = GameSession.GetInstance().textures.B(card.IconKey);
+            Texture2D icon = GameSession.GetInstance().textures.LoadTexture(card.IconKey);
             if (icon == null)
             {
                 DrawFallbackIcon(spriteBatch, pixel, card.Passive, center, size, Color.Lerp(accent, Color.Black, 0.8f), light, alpha);
@@ -1473,7 +1473,7 @@ namespace Hud
                 DrawGlow(spriteBatch, prizePosition, 40f, glow, 0.5f * fade);
                 if (offer.Gold > 0)
                 {
-                    Texture2D coins = GameSession.GetInstance().textures.cI();
+                    Texture2D coins = GameSession.GetInstance().textures.GetTile62();
                     if (coins != null)
                     {
                         spriteBatch.Draw(coins, new Rectangle((int)prizePosition.X - 24, (int)prizePosition.Y - 24, 48, 48), Color.White * fade);

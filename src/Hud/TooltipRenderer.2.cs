@@ -271,7 +271,7 @@ internal partial class TooltipRenderer
         this.DrawPanelBackground(spriteBatch, origin + cursor, innerWidth, (rowCount - 1) * rowHeight + iconHeight + 8f);
 
         float textOffsetY = (iconHeight - font.LineSpacing) / 2f;
-        Texture2D elementIcon = Actor.K() == EvvaBex.ElementType.None ? iconFirst : (global::Core.GameSession.GetInstance()?.textures?.A(Actor.K()) ?? iconFirst);
+        Texture2D elementIcon = Actor.K() == EvvaBex.ElementType.None ? iconFirst : (global::Core.GameSession.GetInstance()?.textures?.GetTextureByElement(Actor.K()) ?? iconFirst);
         this.DrawIconLabel(spriteBatch, elementIcon, App.Strings.StringTable.BfX(), Color.OrangeRed, origin + cursor, iconHeight, labelOffset, 0f, null, null);
 
         {
@@ -389,7 +389,7 @@ internal partial class TooltipRenderer
             {
                 this.DrawDivider(spriteBatch, origin + cursor, bounds.Width, App.Strings.StringTable.aYw());
                 cursor.Y += font.LineSpacing * 0.8f + spacing;
-                Texture2D buffTexture = global::Core.GameSession.GetInstance().textures.bQ();
+                Texture2D buffTexture = global::Core.GameSession.GetInstance().textures.GetTexture46();
                 int buffSize = 22;
                 foreach (var buff in buffs)
                 {

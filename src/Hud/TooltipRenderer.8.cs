@@ -413,7 +413,7 @@ internal partial class TooltipRenderer
             this.DrawSeparator(batch, new Vector2((float)(bounds.X + 14), (float)state.Top), bounds.Width - 28, Color.Cyan * alpha, StringTable.axN());
             state.Top += separatorHeight + 8;
             Color tooltipColor = item.ColorFor(item.Tooltip);
-            Texture2D tooltipIcon = GameSession.GetInstance().textures.bQ();
+            Texture2D tooltipIcon = GameSession.GetInstance().textures.GetTexture46();
             float tooltipX = bounds.X + 14;
             if (tooltipIcon != null)
             {

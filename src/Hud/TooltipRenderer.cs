@@ -233,14 +233,14 @@ internal partial class TooltipRenderer
 
 	public void RefreshTextures()
 	{
-		iconFirst = GameSession.GetInstance().textures.ao();
-		iconSecond = GameSession.GetInstance().textures.aP();
-		iconThird = GameSession.GetInstance().textures.ap();
-		iconFourth = GameSession.GetInstance().textures.aQ();
-		iconFifth = GameSession.GetInstance().textures.aq();
-		iconSixth = GameSession.GetInstance().textures.aR();
-		iconSeventh = GameSession.GetInstance().textures.bS();
-		iconEighth = GameSession.GetInstance().textures.aP();
+		iconFirst = GameSession.GetInstance().textures.GetSprite09();
+		iconSecond = GameSession.GetInstance().textures.GetSprite10();
+		iconThird = GameSession.GetInstance().textures.GetSprite11();
+		iconFourth = GameSession.GetInstance().textures.GetSprite12();
+		iconFifth = GameSession.GetInstance().textures.GetSprite13();
+		iconSixth = GameSession.GetInstance().textures.GetSprite14();
+		iconSeventh = GameSession.GetInstance().textures.GetTexture50();
+		iconEighth = GameSession.GetInstance().textures.GetSprite10();
 	}
 
 	public void SetProgress(Building actor)

@@ -284,7 +284,7 @@ public class ActionMenu
         // disabled.
         bool restricted = typeName == StringTable.Ek() ||
                           typeName == StringTable.EL();
-        AddTypeAction(StringTable.azv(), art?.ap(),
+        AddTypeAction(StringTable.azv(), art?.GetSprite11(),
             Color.LimeGreen,
             (Building building) => true,
             (Building building) => 2000,
@@ -292,7 +292,7 @@ public class ActionMenu
             StringTable.ayx());
         if (!restricted)
         {
-            AddTypeAction(StringTable.azW(), art?.aP(),
+            AddTypeAction(StringTable.azW(), art?.GetSprite10(),
                 Color.OrangeRed,
                 (Building building) => true,
                 (Building building) => 2000 + building.lux * 200,
@@ -300,14 +300,14 @@ public class ActionMenu
                 StringTable.Do());
         }
 
-        AddTypeAction(StringTable.azw(), art?.aR(), Color.Crimson,
+        AddTypeAction(StringTable.azw(), art?.GetSprite14(), Color.Crimson,
             (Building building) => true,
             (Building building) => 750,
             (Building building, bool flag) => building.B(false, flag),
             StringTable.aFC());
         if (!session.HasHeavyShield() && !selected[0].lvg)
         {
-            AddTypeAction(StringTable.azX(), art?.ao(),
+            AddTypeAction(StringTable.azX(), art?.GetSprite09(),
                 Color.Cyan,
                 (Building building) => building.lvh < 10,
                 (Building building) => 500,
@@ -333,7 +333,7 @@ public class ActionMenu
             entries.Add(new MenuEntry
             {
                 Label = StringTable.azx(),
-                icon = art?.bq(),
+                icon = art?.GetTexture472(),
                 accent = Color.Gold,
                 cost = totalCost,
                 count = count,

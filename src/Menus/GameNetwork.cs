@@ -1285,7 +1285,7 @@ namespace Menus
 						HeroActor replacement = new HeroActor(heroClass, new Vector2(x, y), id);
 						if (hero != null)
 						{
-							replacement.SetLoadout(hero.LoadoutLevel, hero.LoadoutThreshold, new List<string>(hero.Perks), new List<ItemDefinition>(hero.Items));
+							replacement.SetLoadout(hero.Level, hero.UpgradePoints, new List<string>(hero.UpgradeNames), new List<ItemDefinition>(hero.Equipment));
 						}
 						hero = replacement;
 						heroesById[id] = hero;
@@ -1319,7 +1319,7 @@ namespace Menus
 				{
 					break;
 				}
-				TraitUtility.ProcCounter = (heroesById.TryGetValue(senderId, out var hero) ? TraitUtility.CountTrait(hero.Items, (ItemTrait)108) : 0);
+				TraitUtility.ProcCounter = (heroesById.TryGetValue(senderId, out var hero) ? TraitUtility.CountTrait(hero.Equipment, (ItemTrait)108) : 0);
 				try
 				{
 					enemy.TakeHit(amount, ElementType.None, null, false, null, 1f, false, null, false);
@@ -1450,7 +1450,7 @@ namespace Menus
 				{
 					hero = new HeroActor((HeroClass)heroClass, new Vector2(x, y), -1)
 					{
-						IsRemote = true
+						ForceHighlight = true
 					};
 					pendingHeroes[id] = hero;
 				}

@@ -118,7 +118,7 @@ internal class ItemFactory
     // The icon index is 0–99 and indexes the texture list directly, so that list needs at least
     // 100 entries.
     int iconIndex = ItemFactory.Rng.Next(0, 100);
-    Texture2D icon = GameSession.GetInstance().textures.bX()[iconIndex];
+    Texture2D icon = GameSession.GetInstance().textures.GetTextureList()[iconIndex];
     int level = GameSession.GetInstance().stage;
     string name = ItemFactory.BuildItemName(itemRarity, level);
     int stock = 0;
@@ -185,7 +185,7 @@ internal class ItemFactory
     double levelMultiplier = 1.0 + (double) itemLevel * 0.1;
     double baseValue = 0.0;
     int iconIndex = ItemFactory.Rng.Next(0, 100);
-    Texture2D icon = GameSession.GetInstance().textures.bX()[iconIndex];
+    Texture2D icon = GameSession.GetInstance().textures.GetTextureList()[iconIndex];
     int level = GameSession.GetInstance().stage;
     string name = ItemFactory.BuildItemName(itemRarity, level);
     int stock = 0;
@@ -219,7 +219,7 @@ internal class ItemFactory
     double levelMultiplier = 1.0 + (double) itemLevel * 0.1;
     double baseValue = 0.0;
     int iconIndex = ItemFactory.Rng.Next(0, 100);
-    Texture2D icon = GameSession.GetInstance().textures.bX()[iconIndex];
+    Texture2D icon = GameSession.GetInstance().textures.GetTextureList()[iconIndex];
     int level = GameSession.GetInstance().stage;
     string name = ItemFactory.BuildItemName(itemRarity, level);
     int stock = 0;
@@ -289,7 +289,7 @@ internal class ItemFactory
     float sharpness = (!(first is ItemDefinition firstDefinition) ? 0.0f : firstDefinition.Sharpness) + (!(second is ItemDefinition secondDefinition) ? 0.0f : secondDefinition.Sharpness);
     int iconIndex = primary.Charges;
     // If the primary has no icon, it is looked up from its stored icon index.
-    Texture2D icon = primary.Icon ?? GameSession.GetInstance().textures.bX()[iconIndex];
+    Texture2D icon = primary.Icon ?? GameSession.GetInstance().textures.GetTextureList()[iconIndex];
     int level = Math.Max(first.Rank, second.Rank);
     string name = ItemFactory.BuildItemName(itemRarity, level);
     ItemDefinition item = new ItemDefinition(iconIndex, name, itemRarity, 0.0, icon, value, maxStack, durability, minDamage, 0, 5f, null, null, null, maxDamage, range, speed);

@@ -391,15 +391,15 @@ ArtCatalog art = GameSession.GetInstance().textures;
 switch (heroClass)
 {
 case HeroClass.Tank:
-return art.bE();
+return art.GetTexture232();
 case HeroClass.Holy:
-return art.bF();
+return art.GetTexture25();
 case HeroClass.Shadow:
-return art.be();
+return art.GetTexture24();
 case HeroClass.Warrior:
-return art.B(StringTable.axw());
+return art.LoadTexture(StringTable.axw());
 default:
-return art.bd();
+return art.GetTexture22();
 }
 }
 
@@ -975,7 +975,7 @@ else
 DrawOverview(spriteBatch, panel, caster);
 }
 // The dragged icon is drawn last so it appears above every view, centred on the pointer.
-if (draggedUpgrade != null && GameSession.GetInstance().textures.bf().TryGetValue(draggedUpgrade, out Texture2D dragIcon) && dragIcon != null)
+if (draggedUpgrade != null && GameSession.GetInstance().textures.GetTextureLookup().TryGetValue(draggedUpgrade, out Texture2D dragIcon) && dragIcon != null)
 {
 Point mousePosition = ScaledMouse.GetScaledState().Position;
 spriteBatch.Draw(dragIcon, new Rectangle(mousePosition.X - 28, mousePosition.Y - 28, 56, 56), Color.White * 0.9f);
@@ -1269,7 +1269,7 @@ Rectangle iconRect = new Rectangle(contentX + i * (iconSize + 14), iconTop, icon
 bool owned = caster.C(upgrade.Name);
 spriteBatch.Draw(pixel, iconRect, panelColor * (0.85f * fade));
 DrawFrame(spriteBatch, iconRect, 1, (owned ? classColor : accentColor * 0.4f) * fade);
-if (GameSession.GetInstance().textures.bf().TryGetValue(upgrade.Name, out Texture2D icon) && icon != null)
+if (GameSession.GetInstance().textures.GetTextureLookup().TryGetValue(upgrade.Name, out Texture2D icon) && icon != null)
 {
 Rectangle inner = new Rectangle(iconRect.X + 4, iconRect.Y + 4, iconRect.Width - 8, iconRect.Height - 8);
 spriteBatch.Draw(icon, inner, Color.White * ((owned ? 1f : 0.28f) * fade));
@@ -1381,7 +1381,7 @@ bool dropTarget = draggedUpgrade != null && slot.Contains(mouse.Position);
 spriteBatch.Draw(pixel, slot, new Color(11, 16, 30) * (0.9f * fade));
 DrawFrame(spriteBatch, slot, dropTarget ? 2 : 1, (dropTarget ? Color.Gold : classColor) * ((dropTarget ? 1f : 0.55f) * fade));
 string slotted = caster.jad[i];
-if (slotted != null && GameSession.GetInstance().textures.bf().TryGetValue(slotted, out Texture2D icon) && icon != null)
+if (slotted != null && GameSession.GetInstance().textures.GetTextureLookup().TryGetValue(slotted, out Texture2D icon) && icon != null)
 {
 Rectangle inner = new Rectangle(slot.X + 4, slot.Y + 4, slot.Width - 8, slot.Height - 8);
 spriteBatch.Draw(icon, inner, Color.White * fade);
@@ -1416,7 +1416,7 @@ int iconSize = row.Height - 12;
 Rectangle iconRect = new Rectangle(row.X + 6, row.Y + 6, iconSize, iconSize);
 spriteBatch.Draw(pixel, iconRect, deepColor * (0.6f * fade));
 DrawFrame(spriteBatch, iconRect, 1, border * (0.7f * fade));
-if (GameSession.GetInstance().textures.bf().TryGetValue(upgrade.Name, out Texture2D icon) && icon != null)
+if (GameSession.GetInstance().textures.GetTextureLookup().TryGetValue(upgrade.Name, out Texture2D icon) && icon != null)
 {
 spriteBatch.Draw(icon, iconRect, Color.White * ((owned | affordable ? 1f : 0.4f) * fade));
 }
@@ -1756,7 +1756,7 @@ spriteBatch.Draw(pixel, glow, goldTint * ((0.18f + 0.12f * pulse) * fade));
 spriteBatch.Draw(pixel, slot, new Color(11, 16, 30) * (0.9f * fade));
 DrawFrame(spriteBatch, slot, dropTarget ? 2 : 1, (dropTarget ? Color.Gold : lastSlot ? goldTint : classColor) * ((dropTarget ? 1f : 0.55f + (draggedUpgrade != null ? 0.35f * pulse : 0f)) * fade));
 string slotted = caster.jad[i];
-if (slotted != null && GameSession.GetInstance().textures.bf().TryGetValue(slotted, out Texture2D icon) && icon != null)
+if (slotted != null && GameSession.GetInstance().textures.GetTextureLookup().TryGetValue(slotted, out Texture2D icon) && icon != null)
 {
 spriteBatch.Draw(icon, new Rectangle(slot.X + 4, slot.Y + 4, slot.Width - 8, slot.Height - 8), Color.White * fade);
 }
@@ -1783,7 +1783,7 @@ int iconSize = row.Height - 10;
 Rectangle iconRect = new Rectangle(row.X + 5, row.Y + 5, iconSize, iconSize);
 spriteBatch.Draw(pixel, iconRect, deepColor * (0.6f * fade));
 DrawFrame(spriteBatch, iconRect, 1, border * (0.7f * fade));
-if (GameSession.GetInstance().textures.bf().TryGetValue(upgrade.Name, out Texture2D icon) && icon != null)
+if (GameSession.GetInstance().textures.GetTextureLookup().TryGetValue(upgrade.Name, out Texture2D icon) && icon != null)
 {
 spriteBatch.Draw(icon, iconRect, Color.White * ((owned ? 1f : 0.4f) * fade));
 }
@@ -1923,7 +1923,7 @@ int starSize = (hash & 768u) == 0u ? 2 : 1;
 Color starColor = (hash & 12288u) == 0u ? Color.Lerp(biome.PrimaryColor, Color.White, 0.5f) : Color.White;
 spriteBatch.Draw(pixel, new Rectangle(area.X + (int)(starX * area.Width), area.Y + (int)(starY * area.Height), starSize, starSize), starColor * (0.35f * twinkle * fade));
 }
-Texture2D[] sheets = GameSession.GetInstance().textures.cT();
+Texture2D[] sheets = GameSession.GetInstance().textures.IconFrames;
 // The biome's behaviour value indexes the sheet array. A negative or out-of-range value, or a
 // missing array, skips the animated sheet but keeps the gradient and stars.
 Texture2D sheet = sheets != null && (int)biome.Behavior >= 0 && (int)biome.Behavior < sheets.Length ? sheets[(int)biome.Behavior] : null;
@@ -1939,7 +1939,7 @@ for (int ring = 4; ring >= 1; ring--)
 int radius = (int)(drawSize * (0.52f + 0.07f * ring + 0.02f * breath));
 spriteBatch.Draw(pixel, new Rectangle((int)center.X - radius, (int)center.Y - radius, radius * 2, radius * 2), biome.PrimaryColor * (0.025f * fade));
 }
-(int frameSize, int frameCount) = ArtCatalog.cH(sheet);
+(int frameSize, int frameCount) = ArtCatalog.GetStripLayout(sheet);
 // Frames advance at 18 per second and loop over the sheet's frame count. The source rectangle
 // assumes 10 square frames per row, so frame 23 maps to column 3, row 2.
 int frame = (int)(elapsed * 18f) % frameCount;

@@ -189,7 +189,7 @@ internal class MainMenu
 		float time = (float)Current().GetElapsedTime().TotalSeconds;
 		int width = Current().ScreenWidth;
 		int height = Current().ScreenHeight;
-		Texture2D backdrop = Current().textures.aN();
+		Texture2D backdrop = Current().textures.GetSprite07();
 		if (backdrop != null)
 		{
 			// This is cover scaling: the larger ratio fills the screen and crops the overflow

@@ -486,11 +486,11 @@ internal class MapSelectMenu {
             this.DrawRenderToggle(spriteBatch, mouseState, alpha);
         }
         if (this.showingEditorMenu) {
-            this.DrawButton(spriteBatch, this.newMapButton, StringTable.aWv(), mouseState, GameSession.GetInstance().textures.G(), false, alpha);
-            this.DrawButton(spriteBatch, this.playMapButton, StringTable.aWW(), mouseState, GameSession.GetInstance().textures.ar(), false, alpha);
-            this.DrawButton(spriteBatch, this.editMapButton, StringTable.aWw(), mouseState, GameSession.GetInstance().textures.BI(), false, alpha);
-            this.DrawButton(spriteBatch, this.duplicateMapButton, StringTable.jn(), mouseState, GameSession.GetInstance().textures.co(), false, alpha);
-            this.DrawButton(spriteBatch, this.deleteMapButton, StringTable.aWX(), mouseState, GameSession.GetInstance().textures.ar(), false, alpha);
+            this.DrawButton(spriteBatch, this.newMapButton, StringTable.aWv(), mouseState, GameSession.GetInstance().textures.GetTexture132(), false, alpha);
+            this.DrawButton(spriteBatch, this.playMapButton, StringTable.aWW(), mouseState, GameSession.GetInstance().textures.GetSprite15(), false, alpha);
+            this.DrawButton(spriteBatch, this.editMapButton, StringTable.aWw(), mouseState, GameSession.GetInstance().textures.GetSprite48(), false, alpha);
+            this.DrawButton(spriteBatch, this.duplicateMapButton, StringTable.jn(), mouseState, GameSession.GetInstance().textures.HeaderTexture, false, alpha);
+            this.DrawButton(spriteBatch, this.deleteMapButton, StringTable.aWX(), mouseState, GameSession.GetInstance().textures.GetSprite15(), false, alpha);
             float totalSeconds = (float)GameSession.GetInstance().GetElapsedTime().TotalSeconds;
             string tagText = StringTable.aWx();
             float tagScale = 0.72f + 0.06f * (float)Math.Sin(totalSeconds * 3.2f);
@@ -507,19 +507,19 @@ internal class MapSelectMenu {
             return;
         }
         if (!this.showingMapList) {
-            this.DrawButton(spriteBatch, this.playButton, StringTable.aQN(), mouseState, GameSession.GetInstance().textures.ar(), false, alpha);
+            this.DrawButton(spriteBatch, this.playButton, StringTable.aQN(), mouseState, GameSession.GetInstance().textures.GetSprite15(), false, alpha);
             // Load looks disabled when there are no maps, but it can still be clicked so the
             // no-maps message is shown.
-            this.DrawButton(spriteBatch, this.loadButton, StringTable.aWy(), mouseState, GameSession.GetInstance().textures.G(), this.maps.Count == 0, alpha);
+            this.DrawButton(spriteBatch, this.loadButton, StringTable.aWy(), mouseState, GameSession.GetInstance().textures.GetTexture132(), this.maps.Count == 0, alpha);
             if (this.CanBrowse) {
-                this.DrawButton(spriteBatch, this.browseButton, StringTable.aWZ(), mouseState, GameSession.GetInstance().textures.BI(), false, alpha);
+                this.DrawButton(spriteBatch, this.browseButton, StringTable.aWZ(), mouseState, GameSession.GetInstance().textures.GetSprite48(), false, alpha);
             }
             this.DrawButton(spriteBatch, this.backButton, StringTable.aWY(), mouseState, null, false, alpha);
             return;
         }
         this.DrawMapList(spriteBatch, mouseState, alpha);
         bool hasSelection = this.selectedIndex >= 0;
-        this.DrawButton(spriteBatch, this.confirmButton, StringTable.EA(), mouseState, GameSession.GetInstance().textures.ar(), !hasSelection, alpha);
+        this.DrawButton(spriteBatch, this.confirmButton, StringTable.EA(), mouseState, GameSession.GetInstance().textures.GetSprite15(), !hasSelection, alpha);
         this.DrawButton(spriteBatch, this.backButton, StringTable.aWY(), mouseState, null, false, alpha);
     }
 
@@ -587,7 +587,7 @@ internal class MapSelectMenu {
             }
             Rectangle iconBounds = new Rectangle(rowBounds.X + 12, rowBounds.Y + 10, 48, 48);
             spriteBatch.Draw(this.pixel, iconBounds, this.accentColor * (0.3f * alpha));
-            spriteBatch.Draw(GameSession.GetInstance().textures.G(), iconBounds, Color.White * alpha);
+            spriteBatch.Draw(GameSession.GetInstance().textures.GetTexture132(), iconBounds, Color.White * alpha);
             string name = this.SanitizeText(entry.Name);
             spriteBatch.DrawString(this.font, name, new Vector2(rowBounds.X + 75, rowBounds.Y + 10) + Vector2.One, Color.Black * (0.4f * alpha), 0f, Vector2.Zero, 1.1f, SpriteEffects.None, 0f);
             spriteBatch.DrawString(this.font, name, new Vector2(rowBounds.X + 75, rowBounds.Y + 10), (selected ? this.highlightColor : Color.White) * alpha, 0f, Vector2.Zero, 1.1f, SpriteEffects.None, 0f);

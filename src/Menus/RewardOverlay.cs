@@ -678,7 +678,7 @@ namespace Menus
             int gap = count > 3 ? 24 : 34;
             int margin = count > 3 ? 60 : 80;
             // Work out how tall a card is allowed to be before scaling.
-            Microsoft.Xna.Framework.Graphics.Texture2D art = GameSession.GetInstance().textures.A(0);
+            Microsoft.Xna.Framework.Graphics.Texture2D art = GameSession.GetInstance().textures.GetTile(0);
             // Card shape follows the first art texture, falling back to 0.72 width to height when
             // none is loaded.
             float aspect = ((art != null) ? ((float)art.Width / (float)art.Height) : 0.72f);
@@ -903,7 +903,7 @@ namespace Menus
             spriteBatch.Draw(pixel, new Microsoft.Xna.Framework.Rectangle(frame.Right - 1, frame.Y, 1, frame.Height), dark * (0.9f * alpha));
             // Level offers reuse the three art textures in turn; starter cards have exactly three,
             // one per card.
-            Microsoft.Xna.Framework.Graphics.Texture2D art = GameSession.GetInstance().textures.A(isLevelOffer ? index % 3 : index);
+            Microsoft.Xna.Framework.Graphics.Texture2D art = GameSession.GetInstance().textures.GetTile(isLevelOffer ? index % 3 : index);
             if (art is not null)
             {
                 // Crop the art to the card's shape.

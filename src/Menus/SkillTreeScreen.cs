@@ -380,7 +380,7 @@ namespace Menus
             FillCircle(spriteBatch, pixel, center, radius - 3f, Color.Lerp(VoidColor, ring, lit ? 0.35f : open ? 0.18f : 0.06f) * alpha);   // Inner fill.
 
             // The route's glyph, centered on the orb.
-            Texture2D glyph = GameSession.GetInstance().textures.B(node.Category);
+            Texture2D glyph = GameSession.GetInstance().textures.LoadTexture(node.Category);
             if (glyph != null)
             {
                 int glyphSize = (int)((radius - 6f) * 2f);

@@ -139,7 +139,7 @@ namespace Menus
             spriteBatch.Draw(pixel, iconFrame, new Color(10, 14, 26) * (0.95f * alpha));
             DrawBorder(spriteBatch, pixel, iconFrame, 2, Color.Lerp(accent, Color.White, 0.3f + (0.3f * pulse)) * alpha);
             // A missing icon leaves the framed square empty rather than failing.
-            if (session.textures.bf().TryGetValue(upgrade.Name, out Texture2D icon) && icon != null) { spriteBatch.Draw(icon, iconRect, Color.White * alpha); }
+            if (session.textures.GetTextureLookup().TryGetValue(upgrade.Name, out Texture2D icon) && icon != null) { spriteBatch.Draw(icon, iconRect, Color.White * alpha); }
             float textX = iconRect.Right + 12 + 2;
             float textY = panel.Y + 12 - 2;
             spriteBatch.DrawString(font, StringTable.awG(), new Vector2(textX, textY), highlight * (0.9f * alpha), 0f, Vector2.Zero, 0.52f, SpriteEffects.None, 0f);

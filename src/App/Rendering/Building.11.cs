@@ -665,7 +665,7 @@ namespace App.Rendering
                 {
                     NextActionTick(newValue);
                     Vector2 center = GetCenter();
-                    FloatingTextManager.Show($"{CurrentIndex}{StringTable.aJQ()}", $"{StringTable.bm()}{gained}", center + new Vector2(0f, -30f), Color.DeepSkyBlue, false, true, GameSession.GetInstance().textures.bG(), false, false, 1f, false, 0f);
+                    FloatingTextManager.Show($"{CurrentIndex}{StringTable.aJQ()}", $"{StringTable.bm()}{gained}", center + new Vector2(0f, -30f), Color.DeepSkyBlue, false, true, GameSession.GetInstance().textures.GetTexture26(), false, false, 1f, false, 0f);
                 }
             }
             // Requires more than 1 so that overflow / 2 is at least 1.

@@ -283,19 +283,19 @@ namespace App.Rendering
             // changing one entry's texture changes what both elements show.
             this.Sprite = this.PrimaryElement() switch
             {
-                ElementType.Fire => GameSession.GetInstance().textures.bJ(),
-                ElementType.Ice => GameSession.GetInstance().textures.bj(),
-                ElementType.Earth => GameSession.GetInstance().textures.bJ(),
-                ElementType.Poison => GameSession.GetInstance().textures.bl(),
-                ElementType.Lightning => GameSession.GetInstance().textures.bL(),
-                ElementType.Radiation => GameSession.GetInstance().textures.bM(),
-                ElementType.Blood => GameSession.GetInstance().textures.bN(),
-                ElementType.Ethereal => GameSession.GetInstance().textures.bk(),
-                ElementType.Spirit => GameSession.GetInstance().textures.bm(),
-                ElementType.Energy => GameSession.GetInstance().textures.bK(),
-                ElementType.Holy => GameSession.GetInstance().textures.bK(),
-                ElementType.Nature => GameSession.GetInstance().textures.bl(),
-                _ => GameSession.GetInstance().textures.bi()
+                ElementType.Fire => GameSession.GetInstance().textures.GetTexture32(),
+                ElementType.Ice => GameSession.GetInstance().textures.GetTexture332(),
+                ElementType.Earth => GameSession.GetInstance().textures.GetTexture32(),
+                ElementType.Poison => GameSession.GetInstance().textures.GetTexture372(),
+                ElementType.Lightning => GameSession.GetInstance().textures.GetTexture36(),
+                ElementType.Radiation => GameSession.GetInstance().textures.GetTexture38(),
+                ElementType.Blood => GameSession.GetInstance().textures.GetTexture40(),
+                ElementType.Ethereal => GameSession.GetInstance().textures.GetTexture352(),
+                ElementType.Spirit => GameSession.GetInstance().textures.GetTexture392(),
+                ElementType.Energy => GameSession.GetInstance().textures.GetTexture34(),
+                ElementType.Holy => GameSession.GetInstance().textures.GetTexture34(),
+                ElementType.Nature => GameSession.GetInstance().textures.GetTexture372(),
+                _ => GameSession.GetInstance().textures.GetTexture312()
             };
         }
 

@@ -457,7 +457,7 @@ namespace App.Rendering
 				// counters apply per shard. Damage()/2 truncates (7 becomes 3), and
 				// ComputeDamageFull raises anything below 1 back to 1.
 				long damage = this.ComputeDamageFull(this.Damage() / 2, out var isCritical, enemy);
-				Projectile projectile = new Projectile(enemy.Position, vector, 800f, this.GetScaledRange(), damage, GameSession.GetInstance().textures.aU(), this);
+				Projectile projectile = new Projectile(enemy.Position, vector, 800f, this.GetScaledRange(), damage, GameSession.GetInstance().textures.GetSprite20(), this);
 				projectile.A(false);
 				projectile.Duration(150f);
 				projectile.A(this.PrimaryElement());
@@ -648,7 +648,7 @@ namespace App.Rendering
 					{
 						// For ja, a second projectile with the aU texture replaces item5, and only
 						// the replacement is added.
-						Projectile item6 = new Projectile(vector, value, 800f, this.GetScaledRange(), num4, GameSession.GetInstance().textures.aU(), this);
+						Projectile item6 = new Projectile(vector, value, 800f, this.GetScaledRange(), num4, GameSession.GetInstance().textures.GetSprite20(), this);
 						item6.A(false);
 						item6.A(this.PrimaryElement());
 						item6.D(isCritical6);
@@ -787,7 +787,7 @@ namespace App.Rendering
 				this.RefreshLabels();
 				// Crits use the crit label, an extra texture and OrangeRed. Normal hits use the
 				// name text in Khaki. Both are drawn 20 pixels below the center.
-				FloatingTextManager.Show(popupCritText, '\0', damage, mageCenter + new Vector2(0f, 20f), Color.OrangeRed, true, true, GameSession.GetInstance().textures.bg(), false, false, 1f, false);
+				FloatingTextManager.Show(popupCritText, '\0', damage, mageCenter + new Vector2(0f, 20f), Color.OrangeRed, true, true, GameSession.GetInstance().textures.GetTexture272(), false, false, 1f, false);
 			}
 			else
 			{

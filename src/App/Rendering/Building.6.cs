@@ -66,21 +66,21 @@ namespace App.Rendering
             // Only the first matching effect applies, in the order charge, recoil, wobble, then
             // selection outline. Each branch ends the caller's batch, so shaded must be set for
             // the batch to be restarted below.
-            if (!this.IsFullyCharged() && session.textures.irv != null && !this.IsDisabled)
+            if (!this.IsFullyCharged() && session.textures.postEffect08 != null && !this.IsDisabled)
             {
                 spriteBatch.End();
                 shaded = true;
-                Effect chargeEffect = session.textures.irv;
+                Effect chargeEffect = session.textures.postEffect08;
                 chargeEffect.Parameters[StringTable.ahj()]?.SetValue(this.GetChargeRatio());
                 chargeEffect.Parameters[StringTable.ahK()]?.SetValue(new Vector2(8f, 4f));
                 chargeEffect.Parameters[StringTable.ahk()]?.SetValue(0.5f);
                 this.BeginShaded(spriteBatch, chargeEffect);
             }
-            else if (this.RecoilTimer > 0f && session.textures.irp != null && !this.IsDisabled)
+            else if (this.RecoilTimer > 0f && session.textures.postEffect02 != null && !this.IsDisabled)
             {
                 spriteBatch.End();
                 shaded = true;
-                Effect recoilEffect = session.textures.irp;
+                Effect recoilEffect = session.textures.postEffect02;
                 recoilEffect.Parameters[StringTable.a()]?.SetValue((float)session.GetElapsedTime().TotalSeconds);
                 float recoilStrength = this.RecoilTimer / 0.4f;
                 recoilEffect.Parameters[StringTable.ahL()]?.SetValue(0.8f * recoilStrength);
@@ -89,11 +89,11 @@ namespace App.Rendering
                 recoilEffect.Parameters[StringTable.aBE()]?.SetValue(this.tint.ToVector4());
                 this.BeginShaded(spriteBatch, recoilEffect);
             }
-            else if (this.Kind == StringTable.ER() && session.textures.irp != null)
+            else if (this.Kind == StringTable.ER() && session.textures.postEffect02 != null)
             {
                 spriteBatch.End();
                 shaded = true;
-                Effect wobbleEffect = session.textures.irp;
+                Effect wobbleEffect = session.textures.postEffect02;
                 wobbleEffect.Parameters[StringTable.a()]?.SetValue((float)session.GetElapsedTime().TotalSeconds);
                 wobbleEffect.Parameters[StringTable.ahL()]?.SetValue(0.6f);
                 wobbleEffect.Parameters[StringTable.ahl()]?.SetValue(4f);
@@ -101,11 +101,11 @@ namespace App.Rendering
                 wobbleEffect.Parameters[StringTable.aBE()]?.SetValue(new Vector4(0.2f, 0.7f, 0.3f, 1f));
                 this.BeginShaded(spriteBatch, wobbleEffect);
             }
-            else if (isPending && session.textures.iro != null && !this.IsDisabled && !IsoGrid.IsometricEnabled)
+            else if (isPending && session.textures.postEffect01 != null && !this.IsDisabled && !IsoGrid.IsometricEnabled)
             {
                 spriteBatch.End();
                 shaded = true;
-                Effect outlineEffect = session.textures.iro;
+                Effect outlineEffect = session.textures.postEffect01;
                 outlineEffect.Parameters[StringTable.a()]?.SetValue((float)session.GetElapsedTime().TotalSeconds);
                 outlineEffect.Parameters[StringTable.B()]?.SetValue(8f);
                 outlineEffect.Parameters[StringTable.b()]?.SetValue(0.25f);

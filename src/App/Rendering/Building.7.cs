@@ -270,7 +270,7 @@ namespace App.Rendering
             Regen(165L);
             Scale = 3f;
             IsHiddenState(false);
-            projectileTexture = GameSession.GetInstance().textures.aU();
+            projectileTexture = GameSession.GetInstance().textures.GetSprite20();
             IsSelected(true);
             PrimaryElement(ElementType.Fire);
             Speed(0f);
@@ -336,7 +336,7 @@ namespace App.Rendering
             Regen(2L);
             Scale = 1f;
             IsHiddenState(true);
-            projectileTexture = GameSession.GetInstance().textures.aU();
+            projectileTexture = GameSession.GetInstance().textures.GetSprite20();
             IsSelected(false);
             PrimaryElement(ElementType.Blood);
             Level(500);

@@ -467,7 +467,7 @@ namespace App.Rendering
 			this.Regen(5L);
 			this.Scale = 1.2f;
 			this.IsHiddenState(true);
-			this.projectileTexture = GameSession.GetInstance().textures.aU();
+			this.projectileTexture = GameSession.GetInstance().textures.GetSprite20();
 			this.IsSelected(false);
 			this.PrimaryElement(EvvaBex.ElementType.Earth);
 			this.Level(800);
@@ -519,7 +519,7 @@ namespace App.Rendering
 			this.Regen(118L);
 			this.Scale = 1.5f;
 			this.IsHiddenState(true);
-			this.projectileTexture = GameSession.GetInstance().textures.aU();
+			this.projectileTexture = GameSession.GetInstance().textures.GetSprite20();
 			this.IsSelected(true);
 			this.PrimaryElement(EvvaBex.ElementType.None);
 			this.HasSpecialAttack = true;
@@ -610,7 +610,7 @@ namespace App.Rendering
 			this.Regen(8L);
 			this.Scale = 0.9f;
 			this.IsHiddenState(true);
-			this.projectileTexture = GameSession.GetInstance().textures.aU();
+			this.projectileTexture = GameSession.GetInstance().textures.GetSprite20();
 			this.IsSelected(true);
 			this.PrimaryElement(EvvaBex.ElementType.Fire);
 			this.Speed(0f);
@@ -646,7 +646,7 @@ namespace App.Rendering
 			this.Regen(9L);
 			this.Scale = 0.9f;
 			this.IsHiddenState(true);
-			this.projectileTexture = GameSession.GetInstance().textures.aU();
+			this.projectileTexture = GameSession.GetInstance().textures.GetSprite20();
 			this.IsSelected(true);
 			this.PrimaryElement(EvvaBex.ElementType.Earth);
 			this.Speed(0f);
@@ -714,7 +714,7 @@ namespace App.Rendering
 			this.Regen(175L);
 			this.Scale = 10f;
 			this.IsHiddenState(true);
-			this.projectileTexture = GameSession.GetInstance().textures.aU();
+			this.projectileTexture = GameSession.GetInstance().textures.GetSprite20();
 			this.IsSelected(true);
 			this.PrimaryElement(EvvaBex.ElementType.Radiation);
 			this.HasSpecialAttack = true;
@@ -888,7 +888,7 @@ namespace App.Rendering
 				}
 				// Indexes the texture array by the item's Quantity(), so each possible quantity
 				// needs an entry.
-				Texture2D tex = GameSession.GetInstance().textures.bX()[element.Quantity];
+				Texture2D tex = GameSession.GetInstance().textures.GetTextureList()[element.Quantity];
 				LootBeacon item = new LootBeacon(element, this.Position, tex);
 				GameSession.GetInstance().Rewards.Add(item);
 				return;

@@ -69,12 +69,12 @@ namespace App.Rendering
             if (building == null) return false;
             if (building.Tags != null && building.Tags.Contains(upgradeKey)) return true;
             var session = GameSession.GetInstance();
-            return session != null && session.HasWaveElement(building.Group, upgradeKey);
+            return session != null && session.HasTagInCategory(building.Group, upgradeKey);
         }
         public static bool HasSkillById(int playerHandle, string upgradeKey)
         {
             var session = GameSession.GetInstance();
-            return session != null && session.HasWaveElement(playerHandle, upgradeKey);
+            return session != null && session.HasTagInCategory(playerHandle, upgradeKey);
         }
     }
 }

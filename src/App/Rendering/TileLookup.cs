@@ -38,38 +38,38 @@ public static class TileLookup {
             // Texture checks use reference identity, not content, so a building only matches when
             // it holds the very instance the catalog returns; an equal copy loaded separately
             // falls through to the name checks.
-            if (ReferenceEquals(texture, catalog.bJ())) {
+            if (ReferenceEquals(texture, catalog.GetTexture32())) {
                 // This branch writes the literal 262 instead of DefaultSize; the values agree
                 // today, but a change to DefaultSize would not reach this entry.
                 return (StringTable.aok(), 262f);
             }
-            if (ReferenceEquals(texture, catalog.bj())) {
+            if (ReferenceEquals(texture, catalog.GetTexture332())) {
                 return (StringTable.aoL(), TileLookup.DefaultSize);
             }
-            if (ReferenceEquals(texture, catalog.bK())) {
+            if (ReferenceEquals(texture, catalog.GetTexture34())) {
                 return (StringTable.aoO(), TileLookup.DefaultSize);
             }
-            if (ReferenceEquals(texture, catalog.bk())) {
+            if (ReferenceEquals(texture, catalog.GetTexture352())) {
                 return (StringTable.aon(), TileLookup.DefaultSize);
             }
-            if (ReferenceEquals(texture, catalog.bL())) {
+            if (ReferenceEquals(texture, catalog.GetTexture36())) {
                 return (StringTable.aol(), TileLookup.DefaultSize);
             }
-            if (ReferenceEquals(texture, catalog.bl())) {
+            if (ReferenceEquals(texture, catalog.GetTexture372())) {
                 return (StringTable.aoM(), TileLookup.DefaultSize);
             }
-            if (ReferenceEquals(texture, catalog.bM())) {
+            if (ReferenceEquals(texture, catalog.GetTexture38())) {
                 return (StringTable.aoo(), TileLookup.DefaultSize);
             }
-            if (ReferenceEquals(texture, catalog.bm())) {
+            if (ReferenceEquals(texture, catalog.GetTexture392())) {
                 return (StringTable.aom(), TileLookup.DefaultSize);
             }
-            if (ReferenceEquals(texture, catalog.bN())) {
+            if (ReferenceEquals(texture, catalog.GetTexture40())) {
                 return (StringTable.aoN(), TileLookup.DefaultSize);
             }
             // This texture maps to the same sprite as the final fallback, so a match here and a
             // miss everywhere give the same result.
-            if (ReferenceEquals(texture, catalog.bi())) {
+            if (ReferenceEquals(texture, catalog.GetTexture312())) {
                 return (StringTable.aoK(), TileLookup.DefaultSize);
             }
             if (ReferenceEquals(texture, catalog.T())) {

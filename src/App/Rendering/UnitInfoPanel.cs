@@ -323,14 +323,14 @@ public class UnitInfoPanel
         var chips = _chips;
 
         chips.Clear();
-        chips.Add((assets?.aP(), StringTable.Do(), GetPowerText(), new Color(231, 96, 80)));
-        chips.Add((assets?.aq(), StringTable.ajQ(), GetRateText(), new Color(120, 190, 255)));
+        chips.Add((assets?.GetSprite10(), StringTable.Do(), GetPowerText(), new Color(231, 96, 80)));
+        chips.Add((assets?.GetSprite13(), StringTable.ajQ(), GetRateText(), new Color(120, 190, 255)));
         chips.Add((null, StringTable.ajq(), GetArmorText(), new Color(150, 220, 255)));
-        chips.Add((assets?.ao(), StringTable.DR(), GetRewardText(), new Color(200, 205, 215)));
+        chips.Add((assets?.GetSprite09(), StringTable.DR(), GetRewardText(), new Color(200, 205, 215)));
 
         if (_unit.kmf > 0)
         {
-            chips.Add((assets?.aR(), StringTable.Dp(), GetChanceText(), new Color(234, 143, 0)));
+            chips.Add((assets?.GetSprite14(), StringTable.Dp(), GetChanceText(), new Color(234, 143, 0)));
         }
 
         if (_unit.kfr > 0)

@@ -781,7 +781,7 @@ public sealed class WorldRenderer
         {
             return State.C;
         }
-        Texture2D[] catalog = GameSession.GetInstance().textures.ah();
+        Texture2D[] catalog = GameSession.GetInstance().textures.GetTextureArray2();
         // When the texture is null or not in the catalog, the tile hash chooses one of the five
         // instead, which keeps the choice stable per tile.
         int index = ((catalog != null) ? Array.IndexOf(catalog, texture) : (-1));
@@ -820,7 +820,7 @@ public sealed class WorldRenderer
                 }
             }
         }
-        Texture2D[] catalog = GameSession.GetInstance().textures.aH();
+        Texture2D[] catalog = GameSession.GetInstance().textures.GetTextureArray1();
         int index = ((catalog != null) ? Array.IndexOf(catalog, texture) : (-1));
         if (index >= 0)
         {
@@ -999,7 +999,7 @@ public sealed class WorldRenderer
         }
         foreach (var (tile, texture) in this.map.F())
         {
-            if (texture == art.aI() || texture == art.ai() || texture == art.aJ() || texture.Name?.Contains(StringTable.aoy(), StringComparison.OrdinalIgnoreCase) == true)
+            if (texture == art.GetTexture69() || texture == art.GetTexture70() || texture == art.GetTexture71() || texture.Name?.Contains(StringTable.aoy(), StringComparison.OrdinalIgnoreCase) == true)
             {
                 this.AddDecoration((State)8, tile, 60f, Vector3.One, Vector3.Zero, (Hash(tile.X, tile.Y, 7) - 0.5f) * 90f, (Hash(tile.X, tile.Y, 8) - 0.5f) * 90f, 0.25f, 4);
             }
@@ -1506,7 +1506,7 @@ public sealed class WorldRenderer
     {
         var (texture, tint) = this.map.K();
         ArtCatalog art = GameSession.GetInstance().textures;
-        return ((texture != null && texture == art.cU()) ? new Vector3(0.45f, 0.65f, 1f) : new Vector3(1f, 0.55f, 0.15f)) * tint.ToVector3();
+        return ((texture != null && texture == art.ShadowTexture) ? new Vector3(0.45f, 0.65f, 1f) : new Vector3(1f, 0.55f, 0.15f)) * tint.ToVector3();
     }
 
     private void AddDecorationGlow(in Decoration decoration, float light)

@@ -180,7 +180,7 @@ namespace EvvaBex.MapEditor
                 // The level is applied last, after the bonuses and items are in place. Levels
                 // below 1 are raised to 1.
                 enemyHero.LevelUpTo(Math.Max(1, ph.Level));
-                session.EnemyHeroes.Add(enemyHero);
+                session.Agents.Add(enemyHero);
                 TriggerRunner.RegisterUnit(ph.Id, enemyHero);
                 return;
             }

@@ -341,7 +341,7 @@ namespace EvvaBex.MapEditor
         private static void FxShockwave(Vector2 world, long radius)
         {
             RippleSystem.AddShockwave(world, radius, 0.6f, 1f);
-            GameSession.GetInstance().GetMap()?.SpawnShockwaveRing(world, radius,
+            GameSession.GetInstance().GetParticleSystem()?.SpawnShockwaveRing(world, radius,
                 new Color(255, 170, 60), 0.85f, 16f);
         }
 
