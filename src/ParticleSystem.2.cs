@@ -1115,7 +1115,7 @@ internal class ParticleSystem
     private void DrawRingWaves(SpriteBatch sb)
     {
         if (ringWaves.Count == 0) return;
-        Texture2D pixel = GameSession.GetInstance().textures.PixelTexture();
+        Texture2D pixel = GameSession.GetInstance().textures.GetTexture01();
         if (pixel == null) return;
 
         foreach (RingWave w in ringWaves)

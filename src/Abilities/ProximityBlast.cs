@@ -37,7 +37,7 @@ namespace Abilities
                 // Range, inclusive of the edge.
                 if (enemyBullet.Vitality != null && enemyBullet.RemainingLife() > 0 && Vector2.Distance(p.Position, enemyBullet.Position) <= Range)
                 {
-                    enemyBullet.Vitality.A(Damage, 3f);
+                    enemyBullet.Vitality.ApplyEffect(Damage, 3f);
                     num++;
 
                     // The particles are offset from each target's position by 150 on each axis.

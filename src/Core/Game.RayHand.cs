@@ -467,7 +467,7 @@ namespace Core
             // The base spawn gap of 0.8 s is divided by each speed-up, down to a floor. A scale
             // multiplier of 2 gives 0.4 s, and modifier 1 then gives about 0.27 s.
             double spawnInterval = 0.8;
-            if (Encounter2?.CurrentStack() != null && (IsNoDialog() || IsTransitionActive()))
+            if (Encounter2?.CurrentStack != null && (IsNoDialog() || IsTransitionActive()))
             {
                 spawnInterval /= Encounter2.CurrentStack.TotalScaleMultiplier();
                 spawnInterval = Math.Max(0.2, spawnInterval);

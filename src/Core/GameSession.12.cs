@@ -85,7 +85,7 @@ public partial class GameSession : Microsoft.Xna.Framework.Game
         // The highlight is drawn last so it sits over the preview sprite. It uses alpha 0.4 of the
         // tint on the isometric tile and 0.3 on the flat rectangle.
         if (IsoGrid.IsometricEnabled)
-            IsoGrid.DrawTileFitted(spriteBatch, textures.GetHighlightTexture(), cell.X, cell.Y, tint * 0.4f);
+            IsoGrid.DrawTileFitted(spriteBatch, textures.GetTexture022(), cell.X, cell.Y, tint * 0.4f);
         else
             spriteBatch.Draw(pixelTexture, new Microsoft.Xna.Framework.Rectangle((int) targetPosition.X, (int) targetPosition.Y, Grid.GetTileSize(), Grid.GetTileSize()), tint * 0.3f);
     }
@@ -377,10 +377,10 @@ public partial class GameSession : Microsoft.Xna.Framework.Game
         IsBossSpawned = false;
         if (ActiveDialog != null)
             LocalPlayer.ViewRange = 2000f;
-        Minimap = new MinimapPanel(Grid, textures.GetPanelTexture());
+        Minimap = new MinimapPanel(Grid, textures.GetTexture01());
         Minimap.UpdateLayout(ScreenWidth, ScreenHeight);
         AudioManager = new LeaderboardOverlay();
-        AudioManager.SetAssets(textures.GetPanelTexture(), Font);
+        AudioManager.SetAssets(textures.GetTexture01(), Font);
         IsSuspended = false;
         Messages.Add(StringTable.LevelStartedMessage());
         MessageTimes.Add(0.0f);
@@ -504,10 +504,10 @@ public partial class GameSession : Microsoft.Xna.Framework.Game
             IsBossSpawned = false;
             if (ActiveDialog != null)
                 LocalPlayer.ViewRange = 2000f;
-            Minimap = new MinimapPanel(Grid, textures.GetPanelTexture());
+            Minimap = new MinimapPanel(Grid, textures.GetTexture01());
             Minimap.UpdateLayout(ScreenWidth, ScreenHeight);
             AudioManager = new LeaderboardOverlay();
-            AudioManager.SetAssets(textures.GetPanelTexture(), Font);
+            AudioManager.SetAssets(textures.GetTexture01(), Font);
             IsSuspended = false;
             Messages.Add($"{StringTable.CustomMapLoadedPrefix()}{map.Name}");
             MessageTimes.Add(0.0f);
@@ -540,7 +540,7 @@ public partial class GameSession : Microsoft.Xna.Framework.Game
         if (ActiveDialog != null)
             LocalPlayer.ViewRange = 2000f;
         AudioManager = new LeaderboardOverlay();
-        AudioManager.SetAssets(textures.GetPanelTexture(), Font);
+        AudioManager.SetAssets(textures.GetTexture01(), Font);
         Messages.Add(StringTable.BlankMapMessage());
         MessageTimes.Add(0.0f);
     }
@@ -573,7 +573,7 @@ public partial class GameSession : Microsoft.Xna.Framework.Game
             LocalPlayer.ViewRange = 2000f;
         Minimap = null;
         AudioManager = new LeaderboardOverlay();
-        AudioManager.SetAssets(textures.GetPanelTexture(), Font);
+        AudioManager.SetAssets(textures.GetTexture01(), Font);
         Messages.Add(StringTable.BlankMapMessage());
         MessageTimes.Add(0.0f);
     }
@@ -606,7 +606,7 @@ public partial class GameSession : Microsoft.Xna.Framework.Game
             LocalPlayer.ViewRange = 2000f;
         Minimap = null;
         AudioManager = new LeaderboardOverlay();
-        AudioManager.SetAssets(textures.GetPanelTexture(), Font);
+        AudioManager.SetAssets(textures.GetTexture01(), Font);
     }
 
     private void QueueLoadingStep()
@@ -732,7 +732,7 @@ public partial class GameSession : Microsoft.Xna.Framework.Game
             LocalPlayer.ViewRange = 2000f;
         Minimap = null;
         AudioManager = new LeaderboardOverlay();
-        AudioManager.SetAssets(textures.GetPanelTexture(), Font);
+        AudioManager.SetAssets(textures.GetTexture01(), Font);
         Messages.Add(StringTable.JoinedLocalMessage());
         MessageTimes.Add(0.0f);
     }
@@ -768,7 +768,7 @@ public partial class GameSession : Microsoft.Xna.Framework.Game
             LocalPlayer.ViewRange = 2000f;
         Minimap = null;
         AudioManager = new LeaderboardOverlay();
-        AudioManager.SetAssets(textures.GetPanelTexture(), Font);
+        AudioManager.SetAssets(textures.GetTexture01(), Font);
         Messages.Add(StringTable.JoinedHostedMessage());
         MessageTimes.Add(0.0f);
     }

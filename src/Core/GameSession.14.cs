@@ -44,12 +44,12 @@ public partial class GameSession : Microsoft.Xna.Framework.Game
                 _ => BossType.Golem,
             };
         Texture2D texture = bossType switch {
-            BossType.Golem => textures.GetGolemBossTexture(),
-            BossType.Crystal => textures.GetCrystalBossTexture(),
-            BossType.Stone => textures.GetStoneBossTexture(),
-            BossType.Tree => textures.GetTreeBossTexture(),
-            BossType.Ancient => textures.GetAncientBossTexture(),
-            _ => textures.GetGolemBossTexture(),
+            BossType.Golem => textures.GetTexture59(),
+            BossType.Crystal => textures.GetSprite21(),
+            BossType.Stone => textures.GetSprite22(),
+            BossType.Tree => textures.GetSprite23(),
+            BossType.Ancient => textures.GetSprite24(),
+            _ => textures.GetTexture59(),
         };
         // Spawns 200 px to the right of the local player.
         Vector2 position = LocalPlayer.Position + new Vector2(200f, 0f);

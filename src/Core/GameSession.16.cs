@@ -43,7 +43,7 @@ namespace Core
                 // countdown text still is.
                 if (IsoGrid.IsometricEnabled && !IsoGrid.ExternalProjectorEnabled)
                 {
-                    IsoGrid.DrawTileFitted(spriteBatch, textures.IsoTile(), cell.X, cell.Y, tint);
+                    IsoGrid.DrawTileFitted(spriteBatch, textures.GetTexture022(), cell.X, cell.Y, tint);
                 }
                 else if (!IsoGrid.IsometricEnabled)
                 {

@@ -572,7 +572,7 @@ public partial class GameSession : Game
 		if (depthSorted)
 		{
 			// Draws the grid layers that lie deeper than the last building drawn.
-			Grid.A(spriteBatch, drawnDepth, float.PositiveInfinity);
+			Grid.DrawBoundaryRange(spriteBatch, drawnDepth, float.PositiveInfinity);
 			drawnDepth = float.PositiveInfinity;
 		}
 
@@ -660,7 +660,7 @@ public partial class GameSession : Game
 				float depth = (entry.Value.Position.X + entry.Value.Position.Y) / (float)Grid.B();
 				if (depth > drawnDepth)
 				{
-					Grid.A(spriteBatch, drawnDepth, depth);
+					Grid.DrawBoundaryRange(spriteBatch, drawnDepth, depth);
 					drawnDepth = depth;
 				}
 
@@ -1037,7 +1037,7 @@ public partial class GameSession : Game
 		ShockwaveEffect.Begin(level);
 		player.SetLevel2(Grid.s());
 		SetAimMode(true);
-		Camera2?.a(player.Position);
+		Camera2?.MoveTo(player.Position);
 		Messages.Add(LevelPlanner.IsMilestone(level) ? StringTable.iW() : StringTable.iv());
 		MessageTimes.Add(0f);
 	}

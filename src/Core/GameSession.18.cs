@@ -701,7 +701,7 @@ public partial class GameSession : Game
             list.Sort((global::Items.ItemDefinition faA, global::Items.ItemDefinition faB) => faA.Icon.CompareTo(faB.Icon));
             foreach (global::Items.ItemDefinition item2 in list)
             {
-                if (!player.TryAddItem(item2) && !LocalPlayer.A(item2))
+                if (!player.TryAddItem(item2) && !LocalPlayer.TryAddItem(item2))
                 {
                     Rewards.Add(new LootBeacon(item2, player.Position, item2.Icon));
                 }
@@ -714,7 +714,7 @@ public partial class GameSession : Game
                 global::Items.ItemDefinition bagItem = BuildItem(item3);
                 if (bagItem != null)
                 {
-                    LocalPlayer.A(bagItem);
+                    LocalPlayer.TryAddItem(bagItem);
                 }
             }
         }
@@ -921,7 +921,7 @@ public partial class GameSession : Game
         // it would throw.
         foreach (KeyValuePair<Point, Building> item in BuildingsByCell)
         {
-            if (rectangle.Contains(item.Key) && (Grid.jxp[item.Key.X, item.Key.Y] != 0 || Grid.A(item.Key)))
+            if (rectangle.Contains(item.Key) && (Grid.jxp[item.Key.X, item.Key.Y] != 0 || Grid.IsOccupied(item.Key)))
             {
                 (list ?? (list = new List<(Point, Building)>())).Add((item.Key, item.Value));
             }
@@ -945,7 +945,7 @@ public partial class GameSession : Game
                     for (int k = -i; k <= i && !found; k++)
                     {
                         Point candidate = new Point(start.X + j, start.Y + k);
-                        if (candidate.X >= 0 && candidate.Y >= 0 && candidate.X < Grid.A() && candidate.Y < Grid.a() && Grid.jxp[candidate.X, candidate.Y] == 0 && !Grid.A(candidate) && !BuildingsByCell.ContainsKey(candidate))
+                        if (candidate.X >= 0 && candidate.Y >= 0 && candidate.X < Grid.A() && candidate.Y < Grid.a() && Grid.jxp[candidate.X, candidate.Y] == 0 && !Grid.IsOccupied(candidate) && !BuildingsByCell.ContainsKey(candidate))
                         {
                             target = candidate;
                             found = true;

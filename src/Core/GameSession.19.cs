@@ -51,15 +51,15 @@ public partial class GameSession : Game
         var item = new global::Items.ItemDefinition(savedItem.ItemId, StripNonPrintable(savedItem.Name ?? StringTable.DefaultItemName()), itemRarity,
             savedItem.Damage, icon, savedItem.Crit, savedItem.Armor, savedItem.Health, savedItem.AttackSpeed, savedItem.ManaCost,
             savedItem.Cooldown, null, null, null, savedItem.DamagePct, savedItem.HealthPct, savedItem.DoTPct);
-        item.Sockets(ItemFactory.CreateSeed());
-        item.Charges(savedItem.IconIndex);
-        item.Sharpness(savedItem.AbilityPct);
+        item.Sockets = ItemFactory.CreateSeed();
+        item.Charges = savedItem.IconIndex;
+        item.Sharpness = savedItem.AbilityPct;
         // The saved trait is checked against the rarity rather than applied as stored.
-        item.Trait(TraitUtility.ValidateTrait((ItemTrait)savedItem.Trait, itemRarity));
-        item.Grade(global::Items.ItemDefinition.GradeFromByte(savedItem.Curse));
-        item.Element(ElementalEffects.ToElementType(savedItem.Element));
-        item.Rank(savedItem.WaveLevel);
-        item.Tags(string.IsNullOrEmpty(savedItem.TowerType) ? null : savedItem.TowerType);
+        item.Traits = TraitUtility.ValidateTrait((ItemTrait)savedItem.Trait, itemRarity);
+        item.Effect = global::Items.ItemDefinition.GradeFromByte(savedItem.Curse);
+        item.Element = ElementalEffects.ToElementType(savedItem.Element);
+        item.Rank = savedItem.WaveLevel;
+        item.Tags = string.IsNullOrEmpty(savedItem.TowerType) ? null : savedItem.TowerType;
 
         // Both a non-negative id and a name are needed to restore an ability. Otherwise the
         // description is treated as an equip slot.
@@ -72,7 +72,7 @@ public partial class GameSession : Game
             if (consumable.Item1 != null)
             {
                 ability = consumable.Item1.Invoke();
-                item.IsEnabled(true);
+                item.IsEnabled = true;
             }
             else
             {
@@ -94,13 +94,13 @@ public partial class GameSession : Game
             // Runs even when no pool matched, leaving the ability null but keeping the saved name
             // and description.
             item.Configure(ability, savedItem.AbilityName, savedItem.Description);
-            item.MaxCharges(new int?(savedItem.AbilityId));
-            item.Quantity(savedItem.ManaCost);
-            item.Radius(savedItem.Cooldown);
+            item.MaxCharges = new int?(savedItem.AbilityId);
+            item.Tier = savedItem.ManaCost;
+            item.Radius = savedItem.Cooldown;
         }
         else if (!string.IsNullOrEmpty(savedItem.Description))
         {
-            item.EquipSlot(savedItem.Description);
+            item.Subtitle = savedItem.Description;
         }
 
         return item;
@@ -163,11 +163,11 @@ public partial class GameSession : Game
                 {
                     style = (new Color(255, 190, 110), -0.25f, 5.3f, 0.1f, 0.8f);
                 }
-                else if (modifiers.Behavior == BiomeBehavior.Golden)
+                else if (modifiers.Behavior == BiomeKind.Radiant)
                 {
                     style = (new Color(255, 225, 140), -0.7f, 2f, 0.05f, 0.85f);
                 }
-                else if (modifiers.Behavior == BiomeBehavior.Arcane)
+                else if (modifiers.Behavior == BiomeKind.Void)
                 {
                     style = (new Color(185, 110, 255), 0.45f, 1.1f, 0.3f, 0.9f);
                 }
@@ -448,7 +448,7 @@ public partial class GameSession : Game
                     lights.AddLight(enemy.Position, 1700f, new Color(255, 90, 60), visibility);
                 }
 
-                if (enemy.Ability != EnemyAbility.None)
+                if (enemy.Ability != Enemy.SlotIndex.Slot0)
                 {
                     Color abilityColor = Enemy.GetAbilityColor(enemy.Ability);
                     if (visibility > 0f)

@@ -465,7 +465,7 @@ namespace Core
                     Grid.IsBuilt = true;
                     Grid.DecorBounds = ActiveDialog?.GetCollisionRects();
                     Grid.BuildRoomRects();
-                    Minimap = new MinimapPanel(Grid, textures.GetAtlas());
+                    Minimap = new MinimapPanel(Grid, textures.GetTexture01());
                     Minimap.UpdateLayout(ScreenWidth, ScreenHeight);
                 }
                 // Decorations are applied only while the grid is not yet visible.
@@ -785,7 +785,7 @@ namespace Core
                 {
                     Vector2 screenPoint = Camera2.ScreenToWorld(new Vector2((float)mouse.X, (float)mouse.Y));
                     Vector2 worldPoint = IsoGrid.IsometricEnabled ? IsoGrid.ScreenToWorld(screenPoint.X, screenPoint.Y) : screenPoint;
-                    bool overPanel = (Actions?.Contains(mouse.Position) ?? false) || (hudPanel?.Contains(mouse.Position) ?? false);
+                    bool overPanel = (Actions?.Contains(mouse.Position) ?? false) || (hudPanel?.ContainsPoint(mouse.Position) ?? false);
                     if (GetIsFading() && player != null && !player.IsDead2())
                     {
                         bool handled = false;
@@ -1010,7 +1010,7 @@ namespace Core
                 InfoPanel.Update(gameTime);
             }
 
-            if (Tutorial != null && Tutorial.IsOpen() && !isDialogPending)
+            if (Tutorial != null && Tutorial.IsEnabled && !isDialogPending)
             {
                 Tutorial.Update(gameTime);
             }

@@ -623,9 +623,9 @@ public partial class GameSession : Microsoft.Xna.Framework.Game
             this.spriteBatch.Draw(this.textures.A(), new Rectangle(0, 0, this.ScreenWidth, this.ScreenHeight), Color.Black * 0.55f);
             this.Minimap.A(this.spriteBatch, this.LocalPlayer.kwl);
         }
-        if (this.Tutorial != null && this.Tutorial.A() && !this.isDialogPending)
+        if (this.Tutorial != null && this.Tutorial.IsEnabled && !this.isDialogPending)
         {
-            this.Tutorial.A(this.spriteBatch);
+            this.Tutorial.Draw(this.spriteBatch);
         }
         this.DrawBanner2();
         if (SettingsManager.Current.ShowFps)

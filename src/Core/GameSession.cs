@@ -43,7 +43,7 @@ namespace Core
         [System.Runtime.InteropServices.DllImport("user32.dll", EntryPoint = "SystemParametersInfo")]
         private static extern bool SystemParametersInfo(int action, int param, ref GridBounds value, int flags);
         private ParticleSystem ParticleEffect;
-        private bool IsPaused2;
+        internal bool IsPaused2;
         private bool hasLights;
         private TimeSpan ElapsedTime;
         internal ElementBrowser Leaderboard;

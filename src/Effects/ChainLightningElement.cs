@@ -181,7 +181,7 @@ namespace Effects
                 Vector2 forward = new Vector2((float)Math.Cos(angle), (float)Math.Sin(angle));
                 // Fragments deal half the orb's damage, rounded down through integer division,
                 // e.g. 25 becomes 12.
-                HomingProjectile bolt = new HomingProjectile(center, forward, victim, 500f, 800f, Damage / 2, Tint.X(), caster);
+                HomingProjectile bolt = new HomingProjectile(center, forward, victim, 500f, 800f, Damage / 2, Tint.ProjectileTexture(), caster);
                 bolt.TurnRate = 12f;
                 bolt.TrackingStart = 0.05f;
                 bolt.Acceleration = 100f;

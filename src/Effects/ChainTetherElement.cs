@@ -114,7 +114,7 @@ namespace Effects
                     {
                         Core.SoundBank sounds = GameSession.GetInstance().EffectHost;
                         SoundEffect sound;
-                        string kind = Tint?.B();
+                        string kind = Tint?.ResolveDisplayName();
                         if (kind == StringTable.jj())
                         {
                             sound = sounds.Effect12();

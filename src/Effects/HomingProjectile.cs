@@ -266,7 +266,7 @@ namespace Effects
             {
                 // Without a custom tint, the colour comes from the owner's theme, or from the
                 // default theme when there is no owner.
-                explosionColor = ColorForBuilding(base.Tint?.Theme ?? StringTable.DefaultTheme());
+                explosionColor = ColorForBuilding(base.Tint?.Kind ?? StringTable.DefaultTheme());
             }
 
             if (this.Piercing) // If piercing
@@ -318,7 +318,7 @@ namespace Effects
                 Color? customColor = this.Tint;
                 // Colour priority is the custom tint, then the owner theme, then orange; BuildInfo
                 // uses the same order.
-                trailColor = (customColor.HasValue ? customColor.Value : (base.Tint != null ? ColorForBuilding(base.Tint.Theme) : Color.Orange));
+                trailColor = (customColor.HasValue ? customColor.Value : (base.Tint != null ? ColorForBuilding(base.Tint.Kind) : Color.Orange));
                 // Particles appear 10 pixels behind the head, along the flight direction.
                 Vector2 spawnPosition = this.Position - this.Direction * 10f;
                 GameSession.GetInstance().GetParticleSystem().SpawnExplosionParticles(spawnPosition, 2, trailColor * 0.7f, 0.3f);
@@ -345,7 +345,7 @@ namespace Effects
             Body info = base.BuildInfo();
             info.Owner = Shape.Bolt;
             Color? customColor = this.Tint;
-            info.Tint = (customColor.HasValue ? customColor.Value : (base.Tint != null ? ColorForBuilding(base.Tint.Theme) : Color.Orange));
+            info.Tint = (customColor.HasValue ? customColor.Value : (base.Tint != null ? ColorForBuilding(base.Tint.Kind) : Color.Orange));
             info.Size = 9f;
             return info;
         }
@@ -384,7 +384,7 @@ namespace Effects
 
                 // Calculate rotation based on direction
                 float rotation = (float)Math.Atan2(this.Direction.Y, this.Direction.X);
-                Texture2D texture = GameSession.GetInstance().textures.ProjectileTexture();
+                Texture2D texture = GameSession.GetInstance().textures.GetTexture282();
                 Color color;
                 Color? customColor = this.Tint;
                 color = (customColor.HasValue ? customColor.Value : Color.White);

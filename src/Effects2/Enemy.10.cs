@@ -151,7 +151,7 @@ public partial class Enemy
 			if (!GameSession.GetInstance().HasBonusSlots() && GameSession.GetInstance().random.NextDouble() < 0.0033 * (double)(GameSession.GetInstance().HasActiveLayout() ? (GameSession.GetInstance().BossScale * (1f + GameSession.GetInstance().SpeedBonus)) : 1f))
 			{
 				IItem item = ItemFactory.CreateItemForLevel(GameSession.GetInstance().stage);
-				Texture2D icon = GameSession.GetInstance().textures.GetItemTextures()[item.Quantity];
+				Texture2D icon = GameSession.GetInstance().textures.GetTextureList()[item.Quantity];
 				LootBeacon beacon = new LootBeacon(item, Position, icon);
 				GameSession.GetInstance().Rewards.Add(beacon);
 				GameSession.GetInstance().Messages.Add(string.Concat(StringTable.add(), item.Summarize(), StringTable.adE()));

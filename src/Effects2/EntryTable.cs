@@ -10,22 +10,22 @@ namespace Effects2 {
     /// overwrites the same slots rather than adding duplicates.
     /// </summary>
     internal static void Populate(global::Core.ArtCatalog art) {
-      Entries[1] = new MonsterSprite {Texture = art.MonsterSheet1(), FrameCount = 8, FrameWidth = 64, FrameHeight = 64, DrawWidth = 200, DrawHeight = 200};
-      Entries[2] = new MonsterSprite {Texture = art.MonsterSheet2(), FrameCount = 6, FrameWidth = 64, FrameHeight = 64, DrawWidth = 200, DrawHeight = 200};
-      Entries[3] = new MonsterSprite {Texture = art.MonsterSheet3(), FrameCount = 6, FrameWidth = 64, FrameHeight = 64, DrawWidth = 200, DrawHeight = 200};
-      Entries[4] = new MonsterSprite {Texture = art.MonsterSheet4(), FrameCount = 6, FrameWidth = 64, FrameHeight = 64, DrawWidth = 200, DrawHeight = 200};
-      Entries[5] = new MonsterSprite {Texture = art.MonsterSheet5(), FrameCount = 6, FrameWidth = 64, FrameHeight = 64, DrawWidth = 200, DrawHeight = 200};
-      Entries[6] = new MonsterSprite {Texture = art.MonsterSheet6(), FrameCount = 6, FrameWidth = 64, FrameHeight = 64, DrawWidth = 200, DrawHeight = 200};
-      Entries[7] = new MonsterSprite {Texture = art.MonsterSheet7(), FrameCount = 6, FrameWidth = 64, FrameHeight = 64, DrawWidth = 200, DrawHeight = 200};
-      Entries[8] = new MonsterSprite {Texture = art.MonsterSheet8(), FrameCount = 6, FrameWidth = 64, FrameHeight = 64, DrawWidth = 200, DrawHeight = 200};
-      Entries[13] = new MonsterSprite {Texture = art.MonsterSheet13(), FrameCount = 6, FrameWidth = 64, FrameHeight = 64, DrawWidth = 200, DrawHeight = 200};
-      Entries[14] = new MonsterSprite {Texture = art.MonsterSheet14(), FrameCount = 6, FrameWidth = 64, FrameHeight = 64, DrawWidth = 200, DrawHeight = 200};
-      Entries[15] = new MonsterSprite {Texture = art.MonsterSheet15(), FrameCount = 6, FrameWidth = 64, FrameHeight = 64, DrawWidth = 200, DrawHeight = 200};
-      Entries[9] = new MonsterSprite {Texture = art.MonsterSheet9(), FrameCount = 6, FrameWidth = 128, FrameHeight = 128, DrawWidth = 400, DrawHeight = 400};
-      Entries[10] = new MonsterSprite {Texture = art.MonsterSheet10(), FrameCount = 6, FrameWidth = 128, FrameHeight = 128, DrawWidth = 400, DrawHeight = 400};
-      Entries[11] = new MonsterSprite {Texture = art.MonsterSheet11(), FrameCount = 6, FrameWidth = 128, FrameHeight = 128, DrawWidth = 400, DrawHeight = 400};
-      Entries[12] = new MonsterSprite {Texture = art.MonsterSheet12(), FrameCount = 6, FrameWidth = 128, FrameHeight = 128, DrawWidth = 400, DrawHeight = 400};
-      Entries[16] = new MonsterSprite {Texture = art.MonsterSheet16(), FrameCount = 8, FrameWidth = 100, FrameHeight = 100, DrawWidth = 400, DrawHeight = 400};
+      Entries[1] = new MonsterSprite {Texture = art.GetTexture31(), FrameCount = 8, FrameWidth = 64, FrameHeight = 64, DrawWidth = 200, DrawHeight = 200};
+      Entries[2] = new MonsterSprite {Texture = art.GetTexture322(), FrameCount = 6, FrameWidth = 64, FrameHeight = 64, DrawWidth = 200, DrawHeight = 200};
+      Entries[3] = new MonsterSprite {Texture = art.GetTexture51(), FrameCount = 6, FrameWidth = 64, FrameHeight = 64, DrawWidth = 200, DrawHeight = 200};
+      Entries[4] = new MonsterSprite {Texture = art.GetTexture522(), FrameCount = 6, FrameWidth = 64, FrameHeight = 64, DrawWidth = 200, DrawHeight = 200};
+      Entries[5] = new MonsterSprite {Texture = art.GetTexture60(), FrameCount = 6, FrameWidth = 64, FrameHeight = 64, DrawWidth = 200, DrawHeight = 200};
+      Entries[6] = new MonsterSprite {Texture = art.GetTexture53(), FrameCount = 6, FrameWidth = 64, FrameHeight = 64, DrawWidth = 200, DrawHeight = 200};
+      Entries[7] = new MonsterSprite {Texture = art.GetTexture54(), FrameCount = 6, FrameWidth = 64, FrameHeight = 64, DrawWidth = 200, DrawHeight = 200};
+      Entries[8] = new MonsterSprite {Texture = art.GetTexture55(), FrameCount = 6, FrameWidth = 64, FrameHeight = 64, DrawWidth = 200, DrawHeight = 200};
+      Entries[13] = new MonsterSprite {Texture = art.GetTexture56(), FrameCount = 6, FrameWidth = 64, FrameHeight = 64, DrawWidth = 200, DrawHeight = 200};
+      Entries[14] = new MonsterSprite {Texture = art.GetTexture57(), FrameCount = 6, FrameWidth = 64, FrameHeight = 64, DrawWidth = 200, DrawHeight = 200};
+      Entries[15] = new MonsterSprite {Texture = art.GetTexture58(), FrameCount = 6, FrameWidth = 64, FrameHeight = 64, DrawWidth = 200, DrawHeight = 200};
+      Entries[9] = new MonsterSprite {Texture = art.GetTexture59(), FrameCount = 6, FrameWidth = 128, FrameHeight = 128, DrawWidth = 400, DrawHeight = 400};
+      Entries[10] = new MonsterSprite {Texture = art.GetSprite23(), FrameCount = 6, FrameWidth = 128, FrameHeight = 128, DrawWidth = 400, DrawHeight = 400};
+      Entries[11] = new MonsterSprite {Texture = art.GetSprite22(), FrameCount = 6, FrameWidth = 128, FrameHeight = 128, DrawWidth = 400, DrawHeight = 400};
+      Entries[12] = new MonsterSprite {Texture = art.GetSprite21(), FrameCount = 6, FrameWidth = 128, FrameHeight = 128, DrawWidth = 400, DrawHeight = 400};
+      Entries[16] = new MonsterSprite {Texture = art.GetSprite24(), FrameCount = 8, FrameWidth = 100, FrameHeight = 100, DrawWidth = 400, DrawHeight = 400};
     }
     /// <summary>
     /// An unknown slot gives default(MonsterSprite) instead of throwing, so callers must handle an

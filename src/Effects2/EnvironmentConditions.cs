@@ -76,7 +76,7 @@ internal static class AmbientEffects
 	private static float ComputeHazardLevel()
 	{
 		GameSession session = GameSession.GetInstance();
-		if (session.Grid == null || !session.levelLoaded || !session.CanDamage) return 0f;
+		if (session.Grid == null || !session.IsLevelActive || !session.CanDamage) return 0f;
 
 		// Progress runs 0 to 1 as hxe falls toward zero against hxf; Max(1, hxf) avoids dividing
 		// by zero, and hxi forces full progress. Example: hxe 30 of hxf 120 gives 0.75, so a level
@@ -155,7 +155,7 @@ internal static class AmbientEffects
 		float scale = 3.5f;
 		float radius = scale * (session.Grid?.B() ?? 100f);
 
-		if (session.Grid == null || !session.levelLoaded || !session.CanDamage) return radius;
+		if (session.Grid == null || !session.IsLevelActive || !session.CanDamage) return radius;
 
 		float progress = session.Invulnerable ? 1f : 1f - session.ShieldStrength / System.Math.Max(1f, session.FieldOfView);
 		float target = session.Grid.P() * 0.7f;
@@ -170,7 +170,7 @@ internal static class AmbientEffects
 
 		if (!BiomeData.IsElectric || !session.HasActiveLayout()) return 0f;
 
-		if (!session.levelLoaded || !session.CanDamage) return 0f;
+		if (!session.IsLevelActive || !session.CanDamage) return 0f;
 
 		return MathHelper.Clamp(session.Invulnerable ? 1f : 1f - session.ShieldStrength / System.Math.Max(1f, session.FieldOfView), 0f, 1f);
 	}
@@ -348,7 +348,7 @@ internal static class AmbientEffects
 		GameSession session = GameSession.GetInstance();
 		Modifiers? modifiers = BiomeData.CurrentBiome;
 
-		if (modifiers == null || !session.levelLoaded) return;
+		if (modifiers == null || !session.IsLevelActive) return;
 
 		Caster player = session.player;
 		TileMap tileMap = session.Grid;
@@ -806,7 +806,7 @@ internal static class AmbientEffects
 		if (modifiers.RegenRatio > 0f && player != null && !player.z())
 			player.D(System.Math.Max(1L, (long)(player.c() * modifiers.RegenRatio)));
 
-		if (modifiers.ExplodesOnDeath && !enemy.IsFrozen() && session.levelLoaded && player != null && !player.z())
+		if (modifiers.ExplodesOnDeath && !enemy.IsFrozen() && session.IsLevelActive && player != null && !player.z())
 		{
 			session.GetParticleSystem()?.SpawnExplosionParticles(enemy.Position, 14, new Color(255, 110, 45), 1.3f);
 			session.GetParticleSystem()?.SpawnShockwaveRing(enemy.Position, 200f, new Color(255, 90, 40), 0.35f, 5f);
@@ -817,7 +817,7 @@ internal static class AmbientEffects
 				player.A(System.Math.Max(1L, enemy.BaseDamage / 2L), null, null);
 		}
 
-		if (modifiers.HitsPerSpawn > 0 && session.levelLoaded && !enemy.IsFrozen() && !enemy.GetIsBoss() && !enemy.IsAirborne && !enemy.IsVisibleToEnemies && !enemy.IsVisible)
+		if (modifiers.HitsPerSpawn > 0 && session.IsLevelActive && !enemy.IsFrozen() && !enemy.GetIsBoss() && !enemy.IsAirborne && !enemy.IsVisibleToEnemies && !enemy.IsVisible)
 		{
 			// The counter is shared across all enemies, so every HitsPerSpawn qualifying hits in
 			// total spawn one enemy.

@@ -97,6 +97,10 @@ public class Hero
 
 	private bool facingLeft;
 
+	public float ViewRange;
+
+	public int HealingDone;
+
 	internal List<Projectile> projectiles = new List<Projectile>();
 
 	private ArtCatalog artCatalog;

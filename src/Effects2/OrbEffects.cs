@@ -109,7 +109,7 @@ namespace Effects2
             float arenaRadius = arena.P();
             Random rng = game.random;
             bool biomeAllows = BiomeData.CurrentBiome == null || BiomeData.CurrentKind == BiomeKind.Standard;
-            if (game.levelLoaded && !BossController.HasBoss && biomeAllows)
+            if (game.IsLevelActive && !BossController.HasBoss && biomeAllows)
             {
                 SupersonicSpawnTimer -= elapsedTimeInSeconds;
                 if (SupersonicSpawnTimer <= 0f)

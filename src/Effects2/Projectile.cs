@@ -962,11 +962,11 @@ internal class Projectile
         // count only what was removed.
         long dealt = source != null ? Math.Max(0L, healthBefore - enemy.Health) : 0L;
 
-        if (source != null && source.LifeSteal > 0f)
+        if (source != null && source.GetStatSpeed() > 0f)
         {
             // Truncated toward zero, so small hits with low life steal heal nothing. For example,
             // 9 dealt at 0.1 gives 0.
-            long healed = (long)(dealt * source.LifeSteal);
+            long healed = (long)(dealt * source.GetStatSpeed());
             if (healed > 0L)
             {
                 source.Heal(healed);

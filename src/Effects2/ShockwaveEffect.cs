@@ -219,7 +219,7 @@ internal static class ShockwaveEffect
 				Vector2 dot = center + new Vector2(MathF.Cos(angle) * radiusX * 0.62f, MathF.Sin(angle) * radiusY * 0.62f);
 				spriteBatch.Draw(pixel, new Rectangle((int)dot.X - 3, (int)dot.Y - 3, 5, 5), Color.Lerp(item.Tint, Color.White, 0.6f) * (0.7f * pulse));
 			}
-			Texture2D icon = ((item.IconKey != null) ? session.Textures?.GetIcon(item.IconKey) : null);
+			Texture2D icon = ((item.IconKey != null) ? session.Textures?.LoadTexture(item.IconKey) : null);
 			if (icon != null)
 			{
 				int half = 34;

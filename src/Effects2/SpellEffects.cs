@@ -189,7 +189,7 @@ internal static class SpellEffects
 
         // Cast timers, the regeneration buff and cooldowns only count down while these conditions
         // hold, so they freeze whenever casting is blocked.
-        if (modifiers != null && session.levelLoaded && player != null && !player.z())
+        if (modifiers != null && session.IsLevelActive && player != null && !player.z())
         {
             if (!App.Rendering.BossController.HasBoss)
             {

@@ -378,7 +378,7 @@ internal class LootChoicePanel {
 
     bool taken = data?.Taken ?? true;
     var item = data?.Item;
-    var icons = dk.textures.ija;
+    var icons = dk.textures.GetFallbackFrames();
     // Kind selects the card's background icon. A missing array or an out-of-range Kind just leaves
     // the card without one.
     var texture = icons is not null && slot.Kind < icons.Length ? icons[slot.Kind] : null;

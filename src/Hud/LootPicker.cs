@@ -260,7 +260,7 @@ internal class LootPicker
 
 		// The mouse is released only when no modal and no resume screen still needs it; otherwise
 		// it stays captured.
-		if (!GameSession.GetInstance().HasModalOpen())
+		if (!GameSession.GetInstance().HasPendingDialog())
 		{
 			if (!(GameSession.GetInstance().Hud?.IsOpen() ?? false))
 			{
@@ -1067,7 +1067,7 @@ internal class LootPicker
 		// Period in seconds: 1.4 at strength 1, 0.5 floored to 0.55 at strength 4, and 0.55 at
 		// strength 5.
 		float period = MathHelper.Clamp(1.7f - 0.3f * strength, 0.55f, 1.7f);   // stronger cards flash more often
-		Texture2D[] figures = GameSession.GetInstance().Textures?.FigureSprites();
+		Texture2D[] figures = GameSession.GetInstance().Textures?.GetOverlays();
 		bool hasFigures = false;
 		if (figures != null)
 		{

@@ -50,7 +50,7 @@ namespace Hud
          for (int lane = 0; lane < cardHoverAmount.Length; lane++) cardHoverAmount[lane] = 0f;
          // Open pauses unconditionally. Close is the side that decides whether unpausing is
          // allowed.
-         GameSession.GetInstance().IsPaused = true;
+         GameSession.GetInstance().IsPaused2 = true;
       }
 
       public void Close()
@@ -62,7 +62,7 @@ namespace Hud
          var game = GameSession.GetInstance();
          // Play resumes only when there is neither a connected client nor a hosted session. In
          // multiplayer the pause flag is left as it was, because other players keep running.
-         if (!(game.Client?.IsConnected() ?? false) && !game.IsHosting()) game.IsPaused = false;
+         if (!(game.Client?.IsConnected() ?? false) && !game.IsHosting()) game.IsPaused2 = false;
       }
 
       public void Toggle()
@@ -376,7 +376,7 @@ namespace Hud
             spriteBatch.Draw(pixel, new Rectangle((int)starPos.X - twinkle / 2, (int)starPos.Y - twinkle / 2, twinkle, twinkle), chamberGold * ((0.45f + 0.45f * (float)Math.Sin(phaseTimer * 4f + star)) * openness));
          }
 
-         var orbIcon = world.GetSelectedPlayerTexture();
+         var orbIcon = world.GetParticleTexture();
 
          if (orbIcon != null)
          {
@@ -602,7 +602,7 @@ namespace Hud
 
          LootPicker.DrawDisc(spriteBatch, pixel, center, halfSize - (have > 0 ? 6 : 4), Color.Lerp(chamberBg, tint, have > 0 ? 0.26f : 0.08f) * (0.98f * openness), Color.Transparent);
 
-         Texture2D icon = world.Textures.GetIcon(card.Summary);
+         Texture2D icon = world.Textures.LoadTexture(card.Summary);
 
          if (icon != null)
          {

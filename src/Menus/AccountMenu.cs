@@ -561,7 +561,7 @@ namespace Menus
             else if (mode == MenuState.Profile)
             {
                 int cardY = panelBounds.Y + 96;
-                Texture2D avatar = GameSession.GetInstance()?.GetAvatarTexture();
+                Texture2D avatar = GameSession.GetInstance()?.GetParticleTexture();
                 if (avatar != null)
                 {
                     int size = 84;

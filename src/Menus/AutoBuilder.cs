@@ -1325,7 +1325,7 @@ namespace Menus
                 return false;
             }
 
-            if (!building.TryEnhance(invasionSettings.Tolerance))
+            if (!building.Shrink(invasionSettings.Tolerance))
             {
                 return false;
             }
@@ -2145,7 +2145,7 @@ namespace Menus
             {
                 if (building != null
                     && building.IsAlive()
-                    && building.IsDefender()
+                    && building.CanAct()
                     && _userTiles.TryGetValue(building.Id, out Point coordinate)
                     && coordinate == lastSlot.Origin)
                 {

@@ -542,7 +542,7 @@ namespace Menus
 				}
 				if (GameSession.GetInstance().IsTransitionActive() && GameSession.GetInstance().IsLevelActive)
 				{
-					ModifierStack modifierStack = GameSession.GetInstance().Encounter2?.CurrentModifiers();
+					ModifierStack modifierStack = GameSession.GetInstance().Encounter2?.CurrentStack;
 					if (modifierStack != null)
 					{
 						NetDataWriter netDataWriter4 = new NetDataWriter();
@@ -771,7 +771,7 @@ namespace Menus
 
 		public async void ConnectAsync(string address = "0.0.0.0")
 		{
-			GameSession.GetInstance().PrepareNetwork();
+			GameSession.GetInstance().ResetRound();
 			if (IsHost)
 			{
 				GameSession.GetInstance().LocalPlayer.Level = nextPlayerId++;
@@ -897,7 +897,7 @@ namespace Menus
 				}
 				if (GameSession.GetInstance().IsTransitionActive() && GameSession.GetInstance().IsLevelActive)
 				{
-					ModifierStack modifierStack = GameSession.GetInstance().Encounter2?.CurrentModifiers();
+					ModifierStack modifierStack = GameSession.GetInstance().Encounter2?.CurrentStack;
 					if (modifierStack != null)
 					{
 						NetDataWriter netDataWriter4 = new NetDataWriter();
@@ -1530,7 +1530,7 @@ namespace Menus
 					ItemTrait trait = (ItemTrait)reader.GetByte();
 					int rank = reader.GetInt();
 					ItemGrade grade = ItemDefinition.GradeFromByte(reader.GetByte());
-					List<Texture2D> icons = GameSession.GetInstance().textures.ItemIcons();
+					List<Texture2D> icons = GameSession.GetInstance().textures.GetTextureList();
 					Texture2D texture = ((iconIndex >= 0 && iconIndex < icons.Count) ? icons[iconIndex] : null);
 					ItemDefinition item = new ItemDefinition(itemId, name, itemRarity, weight, texture, value, maxStack, durability, minDamage, 0, 5f, null, null, null, maxDamage, range, speed);
 					item.Charges = iconIndex;
@@ -1869,7 +1869,7 @@ namespace Menus
 			{
 				Point key = new Point(reader.GetInt(), reader.GetInt());
 				bool open = reader.GetBool();
-				GameSession.GetInstance().SetChunkOpen(key, open);
+				GameSession.GetInstance().ClearCell(key, open);
 				break;
 			}
 			case 122:
@@ -2356,7 +2356,7 @@ namespace Menus
 				Point point = new Point(x, y);
 				if (GameSession.GetInstance().BuildingsByCell.TryGetValue(point, out var building))
 				{
-					List<Texture2D> icons = GameSession.GetInstance().textures.ItemIcons();
+					List<Texture2D> icons = GameSession.GetInstance().textures.GetTextureList();
 					Texture2D texture = ((charges >= 0 && charges < icons.Count) ? icons[charges] : null);
 					ItemDefinition item = new ItemDefinition(itemId, name, itemRarity, weight, texture, value, maxStack, durability, minDamage, 0, 5f, null, null, null, maxDamage, range, speed);
 					if (maxCharges >= 0 && tier > 0 && radius > 0f)
@@ -2473,7 +2473,7 @@ namespace Menus
 					GameSession.GetInstance().Spawner.ReleaseCell(enemy.Position);
 					if (source != null)
 					{
-						GameSession.GetInstance().MergeEnemies(source, enemy);
+						GameSession.GetInstance().ReplaceSelectedEnemy(source, enemy);
 					}
 				}
 				GameSession.GetInstance().Spawner.RemoveEnemy(sourceId);
@@ -2524,7 +2524,7 @@ namespace Menus
 			case 110:
 			{
 				bool hub = reader.GetBool();
-				GameSession.GetInstance().SetHubMode(hub);
+				GameSession.GetInstance().SetDialogActive(hub);
 				if (hub)
 				{
 					logLines.Add(StringTable.HubModeMessage());
@@ -2597,7 +2597,7 @@ namespace Menus
 				LinkType roomLink = (LinkType)property;
 				if (GameSession.GetInstance().BuildingsByCell.TryGetValue(fromKey, out var fromBuilding) && GameSession.GetInstance().BuildingsByCell.TryGetValue(toKey, out var toBuilding))
 				{
-					GameSession.GetInstance().LinkManager.Link(fromBuilding, toBuilding, roomLink);
+					GameSession.GetInstance().Board.Link(fromBuilding, toBuilding, roomLink);
 				}
 				if (IsHost)
 				{
@@ -3045,12 +3045,12 @@ namespace Menus
 				netDataWriter.Put(phys.Position.X);
 				netDataWriter.Put(phys.Position.Y);
 				netDataWriter.Put(phys.IsMoving());
-				netDataWriter.Put(phys.Stance());
-				netDataWriter.Put(phys.IsAttacking());
-				netDataWriter.Put(phys.MainHoldStart());
-				netDataWriter.Put(phys.OffHoldStart());
+				netDataWriter.Put(phys.GetResourceCount());
+				netDataWriter.Put(phys.IsAtMaxLevel());
+				netDataWriter.Put(phys.GetElapsedTicks());
+				netDataWriter.Put(phys.GetSpawnTicks());
 				netDataWriter.Put(phys.NameplateHoldStart());
-				netDataWriter.Put(phys.GetLevel());
+				netDataWriter.Put(phys.GetLevel2());
 				netDataWriter.Put(phys.IsDead2());
 				netDataWriter.Put((byte)phys.GetHeroClass());
 				netDataWriter.Put(heroStateSequence = (ushort)(heroStateSequence + 1));
@@ -3087,10 +3087,10 @@ namespace Menus
 				NetDataWriter netDataWriter = new NetDataWriter();
 				netDataWriter.Put((byte)129);
 				netDataWriter.Put(id);
-				netDataWriter.Put(caster.GetLevel());
-				netDataWriter.Put(caster.LootThreshold());
-				netDataWriter.Put(caster.Perks.Count);
-				foreach (string item in caster.Perks)
+				netDataWriter.Put(caster.GetLevel2());
+				netDataWriter.Put(caster.GetRank());
+				netDataWriter.Put(caster.UnlockedAbilities.Count);
+				foreach (string item in caster.UnlockedAbilities)
 				{
 					netDataWriter.Put(item);
 				}
@@ -3496,7 +3496,7 @@ namespace Menus
 				string[] array = key.Split('|');
 				if (array.Length >= 4 && int.TryParse(array[2], out var result) && int.TryParse(array[3], out var result2))
 				{
-					GameSession.GetInstance().TriggerMapEffect(array[1], amount, ownerId, (ElementType)result, result2 != 0, true);
+					GameSession.GetInstance().ApplyStatChange(array[1], amount, ownerId, (ElementType)result, result2 != 0, true);
 				}
 				return;
 			}
@@ -3506,7 +3506,7 @@ namespace Menus
 			}
 			else if (key == StringTable.SlowKey())
 			{
-				GameSession.GetInstance().SlowActive = true;
+				GameSession.GetInstance().HintShown = true;
 			}
 			else if (key == StringTable.HalveKey())
 			{

@@ -421,7 +421,7 @@ internal class InventoryPanel
 					}
 				}
 			}
-			if (GameSession.GetInstance().IsZoomActive)
+			if (GameSession.GetInstance().TutorialShown)
 			{
 				// Example: a ZoomFactor of 1.25 is shown as 25.
 				int zoomPercent = (int)Math.Round((double)((GameSession.GetInstance().ZoomFactor - 1f) * 100f));

@@ -460,7 +460,7 @@ internal class ItemChoiceScreen
 		// current stage's pool being non-empty.
 		int cardWidth = (width - sidePad * 2 - gap * (count - 1)) / count;
 		int cardHeight = (int)((float)height / 2.1f);
-		Texture2D frame = GameSession.GetInstance().textures?.Get(0);
+		Texture2D frame = GameSession.GetInstance().textures?.GetFallbackFrame(0);
 		if (frame != null && frame.Height > 0)
 		{
 			// The framed height follows the frame aspect ratio (1.2) and is capped at height /

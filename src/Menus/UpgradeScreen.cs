@@ -284,17 +284,17 @@ namespace Menus
                 sprite_batch.DrawString(font, label, new Vector2(first.Center.X - label_size.X / 2f, header.Y + 5), color, 0f, Vector2.Zero, label_scale, SpriteEffects.None, 0f);
             }
 
-            int unlocked = session.Upgrades.GetUnlockedMask();
+            int unlocked = session.LocalPlayer.GetId();
             for (int i = 0; i < 12; i++)
             {
                 GameConfig.Item entry = GameConfig.Entries[i];
                 Rectangle cell = GetCellRect(window, i);
                 Color color = GameConfig.Palette[GameConfig.RowOf(i)];
-                bool owned = session.IsUpgradeUnlocked(unlocked, i);
+                bool owned = session.HasUpgrade(unlocked, i);
                 int previous = GameConfig.PreviousIndex(i);
                 // An upgrade with no predecessor (negative index) is always available. Otherwise
                 // its predecessor must be unlocked.
-                bool available = previous < 0 || session.IsUpgradeUnlocked(unlocked, previous);
+                bool available = previous < 0 || session.HasUpgrade(unlocked, previous);
                 bool is_hovered = hovered == i;
                 long have, need;
                 bool affordable = session.TryEvaluateGoal(i, out have, out need);

@@ -120,7 +120,7 @@ public partial class Building
         damage = Math.Max(1L, (long) (damage * powderFactor));
       }
       string kind = this.ResolveDisplayName();
-      Texture2D texture = projectileTexture ?? GameSession.GetInstance().textures.DefaultProjectile();
+      Texture2D texture = projectileTexture ?? GameSession.GetInstance().textures.GetTexture282();
       float distance = Vector2.Distance(origin, destination);
       Color burstColor = this.PrimaryElement() != ElementType.None ? ElementSpread.ElementColor(this.PrimaryElement()) : this.tint;
       // Beam kinds deal their damage instantly through StrikeInstant. The projectile made here

@@ -421,7 +421,7 @@ internal static class CreatureRenderer
         {
             DrawHero(hero, hero.Class, hero.Position, hero.Frame * 22.5f, hero.ClipDuration, hero.IsDead, 497f, Color.Lerp(Color.White, new Color(255, 90, 90), 0.35f), 1f, 0f, hero.VisualOffset, ref context);
         }
-        HeroActor? opponent = session.ActiveDialog2?.GetRival();
+        HeroActor? opponent = session.ActiveDialog2?.Hero();
         if (opponent != null)
         {
             DrawHero(opponent, opponent.GetHeroClass(), opponent.Position, opponent.GetFacing() * 22.5f, opponent.GetSpriteScale(), opponent.IsDead, 497f, opponent.IsHostile ? Color.Lerp(Color.White, new Color(255, 90, 90), 0.35f) : Color.Lerp(Color.White, Color.Gold, 0.3f), 1f, 0f, opponent.GetSpritePosition(), ref context);

@@ -24,11 +24,11 @@ namespace EvvaBex.MapEditor
             // cased name falls back to the Titan icon.
             return heroClass switch
             {
-                "Tank"    => t.HeroClassIconTank(),
-                "Holy"    => t.HeroClassIconHoly(),
-                "Shadow"  => t.HeroClassIconShadow(),
-                "Warrior" => t.Hero("warrior_hero_icon"),
-                _         => t.HeroClassIconTitan(),
+                "Tank"    => t.GetTexture232(),
+                "Holy"    => t.GetTexture25(),
+                "Shadow"  => t.GetTexture24(),
+                "Warrior" => t.LoadTexture("warrior_hero_icon"),
+                _         => t.GetTexture22(),
             };
         }
 

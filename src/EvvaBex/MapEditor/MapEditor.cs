@@ -262,7 +262,7 @@ namespace EvvaBex.MapEditor
             if (Enum.TryParse(pt.SubElement, true, out sub) && sub != ElementType.None)
                 tower.SetSubElement(sub);
             if (!string.IsNullOrEmpty(pt.AttackType) && pt.AttackType != "Default")
-                tower.AttackType = pt.AttackType;
+                tower.DisplayName = pt.AttackType;
 
             // Abilities — seed the owned set.
             if (pt.Abilities != null && pt.Abilities.Count > 0)
@@ -326,7 +326,7 @@ namespace EvvaBex.MapEditor
             // different seed, icon and charges on each run or machine. The seed is always in
             // 0..99.
             int iconSeed = Math.Abs((spec.Name ?? "item").GetHashCode()) % 100;
-            var texList = session.Textures.GetItemIcons();
+            var texList = session.Textures.GetTextureList();
             // With no item icons loaded, the item is built without an icon.
             Texture2D icon = texList != null && texList.Count > 0
                 ? texList[iconSeed % texList.Count]
