@@ -222,7 +222,7 @@ internal class Projectile
             {
                 beamColor = BeamColor;
             }
-            else if (Tint.AlternatesColor)
+            else if (Tint.IsInvulnerable)
             {
                 alternateColor = !alternateColor;
                 beamColor = alternateColor ? altColor : baseColor;
@@ -694,7 +694,7 @@ internal class Projectile
         Color altColor = Tint.AltColor;
         Color color = baseColor;
 
-        if (Tint.AlternatesColor)
+        if (Tint.IsInvulnerable)
         {
             // This toggles the same flag the beam colour uses, so the two alternate together.
             alternateColor = !alternateColor;

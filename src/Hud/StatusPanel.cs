@@ -92,7 +92,7 @@ namespace Hud
             get
             {
                 GameSession session = GameSession.GetInstance();
-                return session != null && session.IsTimedMode() && session.TimerEnabled && session.IsStarted && !session.IsGameOver;
+                return session != null && session.HasActiveLayout() && session.CanDamage && session.IsLevelActive && !session.IsGameOver;
             }
         }
 
@@ -483,23 +483,23 @@ namespace Hud
         private int DrawTimer(SpriteBatch spriteBatch, Rectangle bounds, int padding, int y, float alpha)
         {
             GameSession session = GameSession.GetInstance();
-            bool isFinalRound = session.IsFinalRound;
+            bool isFinalRound = session.IsBossTurn;
             // Clamped so an overrun or negative remaining time still gives a bar between 0 and
             // full.
-            float fraction = MathHelper.Clamp(session.TimeRemaining / session.TimeLimit, 0f, 1f);
+            float fraction = MathHelper.Clamp(session.ShieldStrength / session.FieldOfView, 0f, 1f);
             Color warningColor = new Color(255, 60, 40);
 
             int barWidth = bounds.Width - (padding * 2);
 
-            if (!session.TimeExpired)
+            if (!session.Invulnerable)
             {
                 // In the last 15 s the pulse speeds up from 2.2 to 8 rad/s and the colour shifts
                 // toward red.
-                bool isLow = session.TimeRemaining <= 15f;
+                bool isLow = session.ShieldStrength <= 15f;
                 float pulse = 0.5f + 0.5f * (float)Math.Sin(this._time * (isLow ? 8f : 2.2f));
                 // Rounding up means the display reads 0 only at the true end. For example, 61.2 s
                 // gives 62, shown as 1 minute and 2 seconds.
-                int seconds = (int)Math.Ceiling(session.TimeRemaining);
+                int seconds = (int)Math.Ceiling(session.ShieldStrength);
                 string timeText = $"{seconds / 60}{StringTable.TimeSeparator()}{(seconds % 60).ToString(StringTable.SecondsFormat())}";
                 string labelText = isFinalRound ? StringTable.FinalTimerLabel() : StringTable.TimerLabel();
 
@@ -580,7 +580,7 @@ namespace Hud
             if (alpha <= 0.05f) return;
             
             GameSession session = GameSession.GetInstance();
-            float fraction = MathHelper.Clamp(session.TimeRemaining / session.TimeLimit, 0f, 1f);
+            float fraction = MathHelper.Clamp(session.ShieldStrength / session.FieldOfView, 0f, 1f);
             Color warningColor = new Color(255, 60, 40);
 
             string text;
@@ -591,11 +591,11 @@ namespace Hud
             
             Rectangle bar, barBorder;
             
-            if (!session.TimeExpired)
+            if (!session.Invulnerable)
             {
-                bool isLow = session.TimeRemaining <= 15f;
+                bool isLow = session.ShieldStrength <= 15f;
                 pulse = 0.5f + 0.5f * (float)Math.Sin(this._time * (isLow ? 8f : 2.2f));
-                int seconds = (int)Math.Ceiling(session.TimeRemaining);
+                int seconds = (int)Math.Ceiling(session.ShieldStrength);
                 text = $"{seconds / 60}{StringTable.TimeSeparator()}{(seconds % 60).ToString(StringTable.SecondsFormat())}";
                 textColor = isLow ? Color.Lerp(new Color(255, 150, 110), warningColor, pulse) : Color.Lerp(_accentColor, Color.White, 0.35f);
             }
@@ -623,12 +623,12 @@ namespace Hud
             spriteBatch.Draw(_pixel, barBorder, _borderColor * (0.55f * alpha));
             spriteBatch.Draw(_pixel, bar, new Color(8, 12, 24) * alpha);
 
-            if (!session.TimeExpired)
+            if (!session.Invulnerable)
             {
                 int fillWidth = (int)((float)barWidth * fraction);
                 if (fillWidth > 0)
                 {
-                    bool isLow = session.TimeRemaining <= 15f;
+                    bool isLow = session.ShieldStrength <= 15f;
                     Color fillColor = Color.Lerp(warningColor, _accentColor, fraction);
                     if (isLow)
                     {

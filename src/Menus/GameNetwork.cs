@@ -1961,7 +1961,7 @@ namespace Menus
 				{
 					break;
 				}
-				building.Level(level);
+				building.Level2 = level;
 				building.PrimaryElement((ElementType)element);
 				building.SetSubElement((ElementType)aura);
 				building.SetShotCount(shots);
@@ -1977,7 +1977,7 @@ namespace Menus
 				{
 					building.MergedFromType = portalId;
 				}
-				building.Level2 = Math.Max(1, instanceCount);
+				building.Stacks(Math.Max(1, instanceCount));
 				break;
 			}
 			case 140:
@@ -3635,9 +3635,9 @@ namespace Menus
 							building.LevelUp(true, true);
 						}
 					}
-					else if (key == StringTable.MaxLevelKey() && building.Level() < 5)
+					else if (key == StringTable.MaxLevelKey() && building.Level2 < 5)
 					{
-						for (int j = building.Level(); j < 5; j++)
+						for (int j = building.Level2; j < 5; j++)
 						{
 							building.LevelUp(true, true);
 						}
@@ -3656,13 +3656,13 @@ namespace Menus
 				return;
 			}
 			Building obj = list[0];
-			int level = obj.Level();
+			int level = obj.Level2;
 			int num = Math.Max(1, level / 2);
 			if (num < level)
 			{
-				obj.Level(num);
+				obj.Level2 = num;
 				obj.UpgradeCost = ((GameSession.GetInstance().ActiveDialog != null && !GameSession.GetInstance().IsTransitionActive()) ? (100 + 25 * (num - 1)) : (7 + 9 * (num - 1)));
-				obj.Texture = ((num > 1) ? GameSession.GetInstance().textures.UpgradedTexture() : GameSession.GetInstance().textures.BaseTexture());
+				obj.Texture = ((num > 1) ? GameSession.GetInstance().textures.T() : GameSession.GetInstance().GetBuildingTexture(obj.TypeKey));
 			}
 		}
 
@@ -4111,7 +4111,7 @@ namespace Menus
 				netDataWriter.Put((byte)145);
 				netDataWriter.Put(item.Key.X);
 				netDataWriter.Put(item.Key.Y);
-				netDataWriter.Put(value.Level());
+				netDataWriter.Put(value.Level2);
 				netDataWriter.Put((int)value.Element());
 				netDataWriter.Put((int)value.AuraElement());
 				netDataWriter.Put(value.ShotCount());
@@ -4124,7 +4124,7 @@ namespace Menus
 				netDataWriter.Put(value.SpeedScale);
 				netDataWriter.Put(value.StasisTimer());
 				netDataWriter.Put(value.MergedFromType ?? StringTable.Empty());
-				netDataWriter.Put(value.Level2);
+				netDataWriter.Put(value.Stacks());
 				Send(netDataWriter);
 				foreach (ItemDefinition itemDefinition in value.Items)
 				{
