@@ -200,7 +200,7 @@ namespace Core
                         else
                         {
                             float cellSize = (float)session.Grid.B();
-                            foreach (Point cell in session.Grid.d().Keys)
+                            foreach (Point cell in session.Grid.OverlayEntries.Keys)
                             {
                                 Vector2 cellCenter = new Vector2((float)cell.X * cellSize + cellSize / 2f, (float)cell.Y * cellSize + cellSize / 2f);
                                 // The bound is squared because DistanceSquared is used, so it is a

@@ -469,7 +469,7 @@ namespace Core
             double spawnInterval = 0.8;
             if (Encounter2?.CurrentStack != null && (IsNoDialog() || IsTransitionActive()))
             {
-                spawnInterval /= Encounter2.CurrentStack.TotalScaleMultiplier();
+                spawnInterval /= Encounter2.CurrentStack.TotalScaleMultiplier;
                 spawnInterval = Math.Max(0.2, spawnInterval);
             }
             if (HasActiveLayout() && EnemyScale > 1f)
@@ -650,7 +650,7 @@ namespace Core
                 if (bossFloor && Hud2 != null)
                 {
                     ModifierStack bossStack = new ModifierStack();
-                    bossStack.Rank(level);
+                    bossStack.Rank = level;
                     Hud2.Open(bossStack, true);
                 }
             }
@@ -785,7 +785,7 @@ namespace Core
 
         internal int GetPlayerTeam()
         {
-            return ToTileIndex(LocalPlayer?.Level() ?? -1);
+            return ToTileIndex(LocalPlayer?.Level ?? -1);
         }
 
         internal bool IsWalkable(Point cell, int team)

@@ -622,7 +622,7 @@ namespace Core
       }
       if (lower == StringTable.Gr())
       {
-        if (!this.HasActiveLayout() || this.player == null || this.player.IsDead)
+        if (!this.HasActiveLayout() || this.player == null || this.player.IsDead2())
         {
           this.Messages.Add(StringTable.Gy());
         }

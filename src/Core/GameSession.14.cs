@@ -339,7 +339,7 @@ public partial class GameSession : Microsoft.Xna.Framework.Game
             // The element marker appears only on a networked client, not on the host or with no
             // network.
             if (ActiveDialog != null && !ActiveDialog.IsHost)
-                ActiveLevel.SpawnElementMarker(position, (ElementType)primaryElement);
+                ActiveLevel.PlayImplosion(position, (ElementType)primaryElement);
         }
     }
     /// <summary>

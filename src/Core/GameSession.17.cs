@@ -786,7 +786,7 @@ public partial class GameSession : Game
 			return;
 		}
 
-		Vector2 vector = ((home != null) ? HeroPosition(home) : Grid.@as());
+		Vector2 vector = ((home != null) ? HeroPosition(home) : Grid.GetCenterPosition());
 		player = new Caster(heroClass, vector, home);
 		player.SetLevel(LocalPlayer.A());
 		FallbackScreen = null;
@@ -883,7 +883,7 @@ public partial class GameSession : Game
 		{
 			if (HasActiveLayout())
 			{
-				Vector2 start = Grid.y();
+				Vector2 start = Grid.GetOffset2();
 				FallbackScreen.Respawn(start);
 				player = FallbackScreen;
 				FallbackScreen = null;
@@ -1016,7 +1016,7 @@ public partial class GameSession : Game
 
 	internal void StartHeroWave(int level)
 	{
-		if (!HasActiveLayout() || Grid == null || !Grid.n())
+		if (!HasActiveLayout() || Grid == null || !Grid.IsEditing())
 		{
 			return;
 		}
@@ -1035,7 +1035,7 @@ public partial class GameSession : Game
 		MusicPlayer?.Close();
 		EventBanner?.Close();
 		ShockwaveEffect.Begin(level);
-		player.SetLevel2(Grid.s());
+		player.SetLevel2(Grid.GetOffset());
 		SetAimMode(true);
 		Camera2?.MoveTo(player.Position);
 		Messages.Add(LevelPlanner.IsMilestone(level) ? StringTable.iW() : StringTable.iv());

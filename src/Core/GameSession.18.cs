@@ -147,7 +147,7 @@ public partial class GameSession : Game
         {
             return;
         }
-        if (Grid == null || !Grid.n())
+        if (Grid == null || !Grid.IsEditing())
         {
             return;
         }
@@ -181,8 +181,8 @@ public partial class GameSession : Game
             float angle2 = (float)(random.NextDouble() * 6.2831854820251465);
             // The square root spreads points evenly over the disc area rather than bunching them
             // at the centre.
-            float distance2 = Grid.P() * 0.85f * MathF.Sqrt((float)random.NextDouble());
-            faSpark = Grid.o() + new Vector2(MathF.Cos(angle2), MathF.Sin(angle2)) * distance2;
+            float distance2 = Grid.GetParallax() * 0.85f * MathF.Sqrt((float)random.NextDouble());
+            faSpark = Grid.GetOrigin() + new Vector2(MathF.Cos(angle2), MathF.Sin(angle2)) * distance2;
         }
         faCount = 1 + random.Next(2);
         faRadius = 5f + (float)random.NextDouble() * 3f;
@@ -463,7 +463,7 @@ public partial class GameSession : Game
         }
         if (player != null)
         {
-            Vector2 vector = Grid.y();
+            Vector2 vector = Grid.GetOffset2();
             player.ClearTracking();
             if (player.IsDead2())
             {
@@ -630,7 +630,7 @@ public partial class GameSession : Game
         BiomeData.CurrentKind = BiomeData.BiomeKindAt(faData.Planet);
         if (BiomeData.CurrentBiome != null && Grid != null)
         {
-            Grid.jzj = BiomeData.CurrentBiome.Biome;
+            Grid.Biome = BiomeData.CurrentBiome.Biome;
         }
         sessionChecked = faData.Ranked;
         // A ranked run that has fallen is refused. Biome, isRanked and the roguelike flags set
@@ -696,9 +696,9 @@ public partial class GameSession : Game
                     list.Add(built);
                 }
             }
-            // Items are added in Icon order. Any item that neither the hero nor the bag accepts is
-            // dropped on the field as a LootBeacon, so it is not lost.
-            list.Sort((global::Items.ItemDefinition faA, global::Items.ItemDefinition faB) => faA.Icon.CompareTo(faB.Icon));
+            // Towermancer items are added first. Any item that neither the hero nor the bag accepts
+            // is dropped on the field as a LootBeacon, so it is not lost.
+            list.Sort(DelegateCache.compareItems ?? (DelegateCache.compareItems = DelegateCache.Instance.CompareTowermancerFirst));
             foreach (global::Items.ItemDefinition item2 in list)
             {
                 if (!player.TryAddItem(item2) && !LocalPlayer.TryAddItem(item2))
@@ -787,7 +787,7 @@ public partial class GameSession : Game
         {
             LocalPlayer.kwk = Math.Max(0, faData.Gold);
         }
-        player.Relocate(Grid.y());
+        player.Relocate(Grid.GetOffset2());
         SetAimMode(true);
         Messages.Add($"{StringTable.Jj()}{stage}{StringTable.FJ()}{difficultyLevel}{StringTable.gF()}");
         MessageTimes.Add(0f);
@@ -875,7 +875,7 @@ public partial class GameSession : Game
             roguelikeSaveData.MineTier = mine.Level2;
         }
         // Towers on these six fixed cells, and buildings without health, are left out of the save.
-        HashSet<Point> hashSet = new HashSet<Point> { Grid.Z(), Grid.kca(), Grid.aA(), Grid.aa(), Grid.aB(), Grid.ab() };
+        HashSet<Point> hashSet = new HashSet<Point> { Grid.GetBaseTile(), Grid.GetLastTile(), Grid.GetMinTile(), Grid.GetMaxTile(), Grid.GetAnchorTile(), Grid.GetFocusTile() };
         foreach (KeyValuePair<Point, Building> entry in BuildingsByCell)
         {
             Building value = entry.Value;
@@ -915,7 +915,7 @@ public partial class GameSession : Game
         {
             return;
         }
-        Rectangle rectangle = Grid.aR();
+        Rectangle rectangle = Grid.MapBounds();
         List<(Point oldKey, Building tower)> list = null;
         // Blocked towers are collected first, because changing BuildingsByCell while enumerating
         // it would throw.

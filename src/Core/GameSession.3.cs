@@ -798,7 +798,7 @@ public partial class GameSession : Microsoft.Xna.Framework.Game
                 }
             }
         }
-        foreach (Seeker seeker in HitTester.Seekers())
+        foreach (Seeker seeker in HitTester.Entries)
         {
             if (seeker != null && seeker.IsAlive)
             {

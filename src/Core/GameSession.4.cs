@@ -608,7 +608,7 @@ namespace Core
                 for (int i = Spawners.Count - 1; i >= 0; i--)
                 {
                     Spawners[i].Update(stepTime);
-                    if (Spawners[i].IsFinished())
+                    if (Spawners[i].IsExpired)
                     {
                         Spawners.RemoveAt(i);
                     }
@@ -938,7 +938,7 @@ namespace Core
                 // point.
                 if (Mode == Alignment.Main)
                 {
-                    LocalPlayer.TicksSinceAction = 0;
+                    LocalPlayer.Target = 0;
                 }
             }
             // The cooldown keeps decreasing below zero; nothing here clamps it.
@@ -1093,7 +1093,7 @@ namespace Core
                             Microsoft.Xna.Framework.Point cell = BuildingsByCell.FirstOrDefault(match.Matches).Key;
                             // Activation commands are throttled: nothing is sent or run until
                             // LocalPlayer.TicksSinceAction reaches MaxSpawnInterval.
-                            if (LocalPlayer.TicksSinceAction < GetInstance().MaxSpawnInterval)
+                            if (LocalPlayer.Target < GetInstance().MaxSpawnInterval)
                             {
                                 return;
                             }

@@ -317,11 +317,11 @@ public partial class GameSession : Microsoft.Xna.Framework.Game
         }
         for (int k = 0; k < this.Spawners.Count; k++)
         {
-            this.Spawners[k].A(this.spriteBatch);
+            this.Spawners[k].DrawArea(this.spriteBatch);
         }
         AmbientEffects.DrawAuraRings(this.spriteBatch);
         this.ActiveLevel?.a(this.spriteBatch);
-        this.HitTester.A(this.spriteBatch);
+        this.HitTester.DrawItems(this.spriteBatch);
         OrbitalEffects.DrawShadows(this.spriteBatch);
         Profiler.EndSample();
         Profiler.BeginSample(StringTable.eM());
@@ -367,7 +367,7 @@ public partial class GameSession : Microsoft.Xna.Framework.Game
             {
                 hero.Draw(this.spriteBatch);
             }
-            this.ActiveDialog2?.Hero()?.A(this.spriteBatch);
+            this.ActiveDialog2?.Hero()?.Draw(this.spriteBatch);
             if (this.ActiveDialog != null)
             {
                 foreach (HeroActor actor in this.ActiveDialog.GetPendingHeroes().Values)
@@ -383,7 +383,7 @@ public partial class GameSession : Microsoft.Xna.Framework.Game
         OrbEffects.Draw(this.spriteBatch);
         App.Rendering.BossController.DrawBossEffects(this.spriteBatch);
         ShockwaveEffect.Draw(this.spriteBatch);
-        this.HitTester.a(this.spriteBatch);
+        this.HitTester.Draw(this.spriteBatch);
         OrbitalEffects.DrawOrbitals(this.spriteBatch);
         // Active projectiles are drawn once and then cleared, so they must be re-added every frame
         // before Draw.

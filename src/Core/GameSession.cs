@@ -341,7 +341,7 @@ namespace Core
         private bool isTurnLocked;
         private float turnTimer;
         private bool turnEnded;
-        internal ItemDefinition Held;
+        internal global::Items.ItemDefinition Held;
         internal LootPicker helmet;
         internal ResultDialog AnimationPlayer;
         private Building focusedBuilding;

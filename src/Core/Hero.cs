@@ -296,7 +296,7 @@ namespace Core
                 deathFinished = false;
                 GameSession.GetInstance().Messages.Add(StringTable.cX() + DisplayName + StringTable.cZ());
                 GameSession.GetInstance().MessageTimes.Add(0f);
-                GameSession.GetInstance().player?.E(10);
+                GameSession.GetInstance().player?.GainXp(10);
             }
         }
 

@@ -296,10 +296,10 @@ namespace Core
             if (restrictToLane)
             {
                 laneTileSize = map.B();
-                laneArea = map.aC()[this.laneIndex].jxc;
+                laneArea = map.GetZones()[this.laneIndex].jxc;
                 // Team 0 and above use one base area and negative teams use the other, so each
                 // side walks only toward its own side's base.
-                baseArea = ((this.Team >= 0) ? map.aD() : map.ac());
+                baseArea = ((this.Team >= 0) ? map.GetCullArea() : map.GetVisibleArea());
             }
             Building nearestBuilding = null;
             float bestBuildingDistance = float.MaxValue;

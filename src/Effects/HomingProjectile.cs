@@ -59,6 +59,8 @@ namespace Effects
 
         internal void SetRange(float range) => Range = range;
 
+        internal void SetSpeed(float speed) => MaxSpeed = speed;
+
         public HomingProjectile(Vector2 position, Enemy initialTarget, float initialSpeed, float damage, long ownerPuid, Texture2D texture, Building owner) : base(position, Vector2.Zero, initialSpeed, damage, ownerPuid, texture, owner)
         {
             Target = initialTarget;

@@ -156,8 +156,8 @@ namespace Effects2
             var battle = game.player;
             var particles = game.GetParticleSystem();
             var playerShip = game.Grid;
-            var playerPos = playerShip.o();
-            float playerRadius = playerShip.P();
+            var playerPos = playerShip.GetOrigin();
+            float playerRadius = playerShip.GetParallax();
             bool defensiveBoon = battle != null && !battle.z() && battle.A(EvvaBex.ItemTrait.CurseProof) > 0;
 
             // Iterates backwards because many branches remove the current bolt and continue.
@@ -201,7 +201,7 @@ namespace Effects2
                 proj.Position += proj.Velocity * (elapsedTimeInSeconds * terrainMul);
 
                 Vector2 world = proj.Position - playerPos;
-                Rectangle locked = playerShip.p();
+                Rectangle locked = playerShip.GetViewBounds2();
                 // The locked rectangle is a zone outside the arena circle where bolts may still
                 // fly; its vertical bounds are widened by the bolt radius so a bolt grazing the
                 // edge still counts as inside.
@@ -310,7 +310,7 @@ namespace Effects2
                     }
                     // Gives at most one warning per bolt, when it comes within 40 units outside
                     // the hit range.
-                    if (!proj.Warned && hitDist <= hitGate + 40f && battle.m())
+                    if (!proj.Warned && hitDist <= hitGate + 40f && battle.HasPickupBonus())
                     {
                         proj.Warned = true;
                         battle.b(proj.Position);
@@ -403,7 +403,7 @@ namespace Effects2
                     battle.a(0.45f, 3.0f);
                     break;
                 case BoltKind.Arcane:
-                    battle.F(3f);
+                    battle.ApplyCurse(3f);
                     break;
                 case BoltKind.Verdant:
                     battle.A(Math.Max(1L, bolt.Damage / 2L), 4.0f);

@@ -129,7 +129,7 @@ public partial class Enemy
 
 	internal int TypeId { get => Kind; set => Kind = value; }
 
-	internal bool IsSummoned => IsVisibleToEnemies;
+	internal bool IsSummoned => IsAirborne;
 
 	internal float FadeAlpha => FadeAmount;
 

@@ -559,7 +559,7 @@ public partial class Enemy
             return;
         }
 
-        List<Seeker> seekers = GameSession.GetInstance()?.HitTester?.a();
+        List<Seeker> seekers = GameSession.GetInstance()?.HitTester?.Entries;
         if (seekers != null && seekers.Count > 0)
         {
             Seeker nearestSeeker = null; var nearestDistance = (float)GetDecayRate() * (float)GetDecayRate();

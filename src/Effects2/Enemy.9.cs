@@ -832,7 +832,7 @@ namespace Effects2
                             // is known.
                             if (network != null && network.IsHost && network.GetHeroesById().TryGetValue(sortKey, out var hero))
                             {
-                                var remoteStacks = TraitUtility.CountTrait(hero.jqd, ItemTrait.BurningDamage);
+                                var remoteStacks = TraitUtility.CountTrait(hero.Equipment, ItemTrait.BurningDamage);
                                 if (remoteStacks > 0)
                                 {
                                     network.SendGoldGain(sortKey, Math.Max(1, (long)(burnDamage * 0.25f * remoteStacks)));

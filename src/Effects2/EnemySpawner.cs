@@ -1717,7 +1717,7 @@ namespace Effects2
             seekingOrbs.Clear();
             bolts.Clear();
 
-            GameSession.GetInstance()?.HitTester?.b();
+            GameSession.GetInstance()?.HitTester?.Clear();
         }
     }
 }

@@ -94,7 +94,7 @@ internal static class AmbientEffects
 	{
 		TileMap? tileMap = GameSession.GetInstance().Grid;
 
-		if (!BiomeData.IsCold || tileMap == null || !tileMap.n())
+		if (!BiomeData.IsCold || tileMap == null || !tileMap.IsEditing())
 		{
 			if (hazardTiles.Count > 0) hazardTiles.Clear();
 
@@ -114,11 +114,11 @@ internal static class AmbientEffects
 
 		if (level <= 0) return;
 
-		Rectangle bounds = tileMap.aR();
+		Rectangle bounds = tileMap.MapBounds();
 		Dictionary<Point, int> depth = new Dictionary<Point, int>();
 		Queue<Point> queue = new Queue<Point>();
 
-		foreach (Point tile in tileMap.c())
+		foreach (Point tile in tileMap.GetPaintedCells())
 		{
 			if (!bounds.Contains(tile)) continue;
 
@@ -158,7 +158,7 @@ internal static class AmbientEffects
 		if (session.Grid == null || !session.IsLevelActive || !session.CanDamage) return radius;
 
 		float progress = session.Invulnerable ? 1f : 1f - session.ShieldStrength / System.Math.Max(1f, session.FieldOfView);
-		float target = session.Grid.P() * 0.7f;
+		float target = session.Grid.GetParallax() * 0.7f;
 
 		return MathHelper.Lerp(radius, System.Math.Max(radius, target), MathHelper.Clamp(progress, 0f, 1f));
 	}
@@ -286,14 +286,14 @@ internal static class AmbientEffects
 		GameSession session = GameSession.GetInstance();
 		TileMap? tileMap = session.Grid;
 
-		if (!BiomeData.IsSpecial || tileMap == null || !tileMap.n())
+		if (!BiomeData.IsSpecial || tileMap == null || !tileMap.IsEditing())
 		{
 			if (orbitParticles.Count > 0) orbitParticles.Clear();
 
 			return;
 		}
 
-		Vector2 center = tileMap.o();
+		Vector2 center = tileMap.GetOrigin();
 		float tileSize = tileMap.B();
 		float radius = ComputeAuraRadius();
 
@@ -446,7 +446,7 @@ internal static class AmbientEffects
 				{
 					Point tile = new Point((int)(player.iyf.X / tileMap.B()), (int)(player.iyf.Y / tileMap.B()));
 
-					if (hazardTiles.Contains(tile) || modifiers.AffectsAllTiles && tileMap.c().Contains(tile))
+					if (hazardTiles.Contains(tile) || modifiers.AffectsAllTiles && tileMap.GetPaintedCells().Contains(tile))
 					{
 						hazardPushTimer -= dt;
 
@@ -509,7 +509,7 @@ internal static class AmbientEffects
 					session.GetParticleSystem()?.SpawnExplosionParticles(target, 14, new Color(255, 240, 180), 1.2f);
 					session.GetParticleSystem()?.SpawnShockwaveRing(target, 180f, new Color(255, 225, 130), 0.3f, 5f);
 
-					long damage = System.Math.Max(1L, player.E() * 2L);
+					long damage = System.Math.Max(1L, player.GetEndTicks() * 2L);
 
 					if (enemies != null)
 					{
@@ -560,7 +560,7 @@ internal static class AmbientEffects
 		//
 		// Bloom: every 20 seconds growth spreads onto open tiles around the source tiles, capped per cycle.
 		//
-		if (modifiers.BurnsTiles && tileMap != null && tileMap.n())
+		if (modifiers.BurnsTiles && tileMap != null && tileMap.IsEditing())
 		{
 			bloomTimer -= dt;
 
@@ -568,11 +568,11 @@ internal static class AmbientEffects
 			{
 				bloomTimer = 20f;
 
-				Rectangle bounds = tileMap.aR();
+				Rectangle bounds = tileMap.MapBounds();
 				float tileSize = tileMap.B();
 				int spawned = 0;
 
-				foreach (Point tile in tileMap.c())
+				foreach (Point tile in tileMap.GetPaintedCells())
 				{
 					if (!bounds.Contains(tile)) continue;
 
@@ -610,11 +610,11 @@ internal static class AmbientEffects
 		// Aura: standing within the aura around the spawn point drains health and pushes an effect on the player
 		// every 0.4 seconds.
 		//
-		if (modifiers.ImplodesEnemies && tileMap != null && tileMap.n() && player != null && !player.z())
+		if (modifiers.ImplodesEnemies && tileMap != null && tileMap.IsEditing() && player != null && !player.z())
 		{
 			float radius = ComputeAuraRadius();
 
-			if (Vector2.DistanceSquared(player.iyf, tileMap.o()) <= radius * radius)
+			if (Vector2.DistanceSquared(player.iyf, tileMap.GetOrigin()) <= radius * radius)
 			{
 				if (player.D() > 1L)
 				{
@@ -750,14 +750,14 @@ internal static class AmbientEffects
 
 		if (!session.HasActiveLayout() || !BiomeData.IsSpecial) return;
 
-		if (tileMap == null || !tileMap.n() || !IsoGrid.IsometricEnabled) return;
+		if (tileMap == null || !tileMap.IsEditing() || !IsoGrid.IsometricEnabled) return;
 
 		Texture2D? pixel = session.textures?.A();
 		Texture2D ring = GetAuraTexture(session.GraphicsDevice);
 
 		if (ring == null) return;
 
-		Vector2 center = tileMap.o();
+		Vector2 center = tileMap.GetOrigin();
 		Vector2 screenCenter = IsoGrid.WorldToScreen(center.X, center.Y);
 		float radius = ComputeAuraRadius();
 		// Converts the world radius in tiles to screen pixels on the isometric grid; scaleY

@@ -371,7 +371,7 @@ public class Hero
 			keyboard = default(KeyboardState);
 			destination = null;
 		}
-		else if (GameSession.GetInstance().Camera2 != null && !GameSession.GetInstance().Camera2.b())
+		else if (GameSession.GetInstance().Camera2 != null && !GameSession.GetInstance().Camera2.FollowEnabled)
 		{
 			keyboard = default(KeyboardState);
 		}
@@ -671,7 +671,7 @@ public class Hero
 		{
 			// If the cursor maps exactly onto Position, the aim falls back to facing right so
 			// Normalize gets a nonzero vector.
-			Vector2 aim = GameSession.GetInstance().Camera2.b(ScaledMouse.GetScaledState().Position.ToVector2()) - Position;
+			Vector2 aim = GameSession.GetInstance().Camera2.ScreenToWorld(ScaledMouse.GetScaledState().Position.ToVector2()) - Position;
 			if (aim == Vector2.Zero)
 			{
 				aim = new Vector2(1f, 0f);

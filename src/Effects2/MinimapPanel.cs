@@ -705,13 +705,13 @@ namespace Effects2
 
         private void DrawHazards(SpriteBatch spriteBatch, float tileSize, float tileDepth)
         {
-            if (map?.jxj == null)
+            if (map?.DecorBounds == null)
             {
                 return;
             }
 
             float pulse = (float)((Math.Sin((GameSession.GetInstance() != null ? (float)GameSession.GetInstance().GetElapsedTime().TotalSeconds : 0f) * 2.5) * 0.5) + 0.5);
-            foreach (KeyValuePair<Point, Rectangle> keyValuePair in map.jxj)
+            foreach (KeyValuePair<Point, Rectangle> keyValuePair in map.DecorBounds)
             {
                 Vector2 marker = ToMinimap(keyValuePair.Key.X + 0.5f, keyValuePair.Key.Y + 0.5f);
                 int size = Math.Max(4, (int)(tileSize * 1.1f));

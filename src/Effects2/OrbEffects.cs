@@ -105,8 +105,8 @@ namespace Effects2
             var arena = game.Grid;
             var battle = game.player;
             var particles = game.GetParticleSystem();
-            Vector2 arenaCenter = arena.o();
-            float arenaRadius = arena.P();
+            Vector2 arenaCenter = arena.GetOrigin();
+            float arenaRadius = arena.GetParallax();
             Random rng = game.random;
             bool biomeAllows = BiomeData.CurrentBiome == null || BiomeData.CurrentKind == BiomeKind.Standard;
             if (game.IsLevelActive && !BossController.HasBoss && biomeAllows)
@@ -203,10 +203,10 @@ namespace Effects2
                                 battle.A(Math.Max(1L, game.ActiveLevel?.baseDamage ?? 1L), 2f);
                                 break;
                             case OrbKind.Ice:
-                                battle.E(3f);
+                                battle.ApplyIceCage(3f);
                                 break;
                             default:
-                                battle.F(10f);
+                                battle.ApplyCurse(10f);
                                 break;
                         }
                     }

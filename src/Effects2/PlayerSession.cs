@@ -724,7 +724,7 @@ namespace Effects2 {
 					// An unknown hero class id falls back to the enum default rather than
 					// throwing.
 					EvvaBex.HeroClass heroClass = System.Enum.IsDefined(typeof(EvvaBex.HeroClass), (int)this.remote.HeroClassId) ? ((EvvaBex.HeroClass)((int)this.remote.HeroClassId)) : default(EvvaBex.HeroClass);
-					if (this.Hero() == null || this.Hero().A() != heroClass) {
+					if (this.Hero() == null || this.Hero().GetHeroClass() != heroClass) {
 						// The hero is rebuilt only when the class changes. It is created
 						// off-screen until ApplyState gives it a real position.
 						this.SetHero(new HeroActor(heroClass, new Vector2(-99999f, -99999f), NoSlot));
@@ -749,24 +749,24 @@ namespace Effects2 {
 				this.projectiles.Clear();
 				for (int i = 0; i < count; i++) {
 					var projectile = new Caster.PolygonVertex {
-						A = reader.GetUShort(),
-						jkl = new Vector2(reader.GetFloat(), reader.GetFloat()),
-						a = new Vector2(reader.GetFloat(), reader.GetFloat()),
-						jkm = reader.GetFloat()
+						Index = reader.GetUShort(),
+						Start = new Vector2(reader.GetFloat(), reader.GetFloat()),
+						End = new Vector2(reader.GetFloat(), reader.GetFloat()),
+						Width = reader.GetFloat()
 					};
 					byte projectileFlags = reader.GetByte();
-					projectile.jko = ((projectileFlags & 1) != 0);
-					projectile.jkp = ((projectileFlags & 4) != 0);
+					projectile.IsFilled = ((projectileFlags & 1) != 0);
+					projectile.IsOutlined = ((projectileFlags & 4) != 0);
 					// Projectile fields come in as fixed-point numbers and must match the scaling
-					// in SendSnapshot: jkn is divided by 20, B by 100, and b is a whole ushort.
-					projectile.jkn = (float)reader.GetByte() / 20f;
-					projectile.B = (float)reader.GetSByte() / 100f;
-					projectile.b = (float)reader.GetUShort();
+					// in SendSnapshot: Thickness is divided by 20, Fade by 100, and Brightness is a whole ushort.
+					projectile.Thickness = (float)reader.GetByte() / 20f;
+					projectile.Fade = (float)reader.GetSByte() / 100f;
+					projectile.Brightness = (float)reader.GetUShort();
 					byte red = reader.GetByte();
 					byte green = reader.GetByte();
 					byte blue = reader.GetByte();
 					if ((projectileFlags & 2) != 0) {
-						projectile.jkq = new Color?(new Color((int)red, (int)green, (int)blue));
+						projectile.OutlineTint = new Color?(new Color((int)red, (int)green, (int)blue));
 					}
 					this.projectiles.Add(projectile);
 				}
@@ -830,7 +830,7 @@ namespace Effects2 {
 						if (kind == 0) {
 							local.a(MathHelper.Clamp(amount, 0.05f, 0.6f), MathHelper.Clamp(duration, 0.2f, 3f));
 						} else if (kind == 1) {
-							local.e(MathHelper.Clamp(amount, 0.2f, 1.25f));
+							local.ApplyHealingAura(MathHelper.Clamp(amount, 0.2f, 1.25f));
 						}
 					}
 				}
@@ -875,9 +875,9 @@ namespace Effects2 {
 			this.resultText = StringTable.t();
 			this.lastSnapshotTime = this.clock;
 			game.AdvanceTurn(this.IsHost());
-			Vector2 spawn = game.Grid.E(!this.IsHost());
+			Vector2 spawn = game.Grid.GetSidePosition(!this.IsHost());
 			EvvaBex.HeroClass heroClass = System.Enum.IsDefined(typeof(EvvaBex.HeroClass), (int)this.remote.HeroClassId) ? ((EvvaBex.HeroClass)((int)this.remote.HeroClassId)) : default(EvvaBex.HeroClass);
-			this.SetHero(new HeroActor(heroClass, spawn, NoSlot) { jqk = true });
+			this.SetHero(new HeroActor(heroClass, spawn, NoSlot) { ForceHighlight = true });
 			// Health 1/1 is a placeholder until the first snapshot arrives.
 			this.Hero().ApplyState(spawn, false, 0, false, 1L, 1L, 0L, this.remote.Seed, false);
 			game.ActiveLevel?.K();
@@ -892,7 +892,7 @@ namespace Effects2 {
 			this.spectating = false;
 			if (this.opponent != null && this.Hero() != null) {
 				this.opponent.kfg = this.Hero().jpu;
-				this.opponent.A(Math.Max(1L, this.Hero().jpw), Math.Max(1L, this.Hero().jpx));
+				this.opponent.SetMaxHealth(Math.Max(1L, this.Hero().Charge), Math.Max(1L, this.Hero().MaxCharge));
 			}
 			this.snapshotTimer += (double)elapsed;
 			if (this.snapshotTimer >= MatchSnapshotInterval) {
@@ -954,7 +954,7 @@ namespace Effects2 {
 				if (this.IsHost() && this.State() == MatchState.Running && this.phaseTimer <= 0f) {
 					Caster local = game.player;
 					double ownRatio = (local != null && local.c() > 0L) ? ((double)local.D() / (double)local.c()) : 0.0;
-					double otherRatio = (this.Hero() != null && this.Hero().jpx > 0L) ? ((double)this.Hero().jpw / (double)this.Hero().jpx) : 0.0;
+					double otherRatio = (this.Hero() != null && this.Hero().MaxCharge > 0L) ? ((double)this.Hero().Charge / (double)this.Hero().MaxCharge) : 0.0;
 					this.ReportResult((Math.Abs(ownRatio - otherRatio) < 0.01) ? ResultDraw : ((ownRatio >= otherRatio) ? ResultHost : ResultGuest));
 				}
 				break;
@@ -1045,34 +1045,34 @@ namespace Effects2 {
 			} else {
 				writer.Put(local.iyf.X);
 				writer.Put(local.iyf.Y);
-				writer.Put(local.aa());
-				writer.Put(local.aB());
-				writer.Put(local.aC());
+				writer.Put(local.IsStealthed());
+				writer.Put(local.GetResourceCount());
+				writer.Put(local.IsAtMaxLevel());
 				writer.Put(local.D());
 				writer.Put(local.c());
-				writer.Put(local.ai());
+				writer.Put(local.GetLifetimeXp());
 				writer.Put(local.N());
 				writer.Put(local.z());
 				this.projectiles.Clear();
-				local.A(this.projectiles, MaxProjectiles);
+				local.FillDamageEvents(this.projectiles, MaxProjectiles);
 				// The count fits in a byte only because the collect call above is capped at
 				// MaxProjectiles (24).
 				writer.Put((byte)this.projectiles.Count);
 				for (int i = 0; i < this.projectiles.Count; i++) {
 					Caster.PolygonVertex projectile = this.projectiles[i];
-					writer.Put(projectile.A);
-					writer.Put(projectile.jkl.X);
-					writer.Put(projectile.jkl.Y);
-					writer.Put(projectile.a.X);
-					writer.Put(projectile.a.Y);
-					writer.Put(projectile.jkm);
-					writer.Put((byte)((projectile.jko ? 1 : 0) | ((projectile.jkq != null) ? 2 : 0) | (projectile.jkp ? 4 : 0)));
-					// jkn is clamped to 1..255 after scaling by 20, so it always arrives as at
-					// least 0.05. B is clamped to -1.27..1.27.
-					writer.Put((byte)Math.Clamp((int)MathF.Round(projectile.jkn * 20f), 1, 255));
-					writer.Put((sbyte)Math.Clamp((int)MathF.Round(projectile.B * 100f), -127, 127));
-					writer.Put((ushort)Math.Clamp(projectile.b, 0f, 65535f));
-					Color value = projectile.jkq ?? Color.White;
+					writer.Put(projectile.Index);
+					writer.Put(projectile.Start.X);
+					writer.Put(projectile.Start.Y);
+					writer.Put(projectile.End.X);
+					writer.Put(projectile.End.Y);
+					writer.Put(projectile.Width);
+					writer.Put((byte)((projectile.IsFilled ? 1 : 0) | ((projectile.OutlineTint != null) ? 2 : 0) | (projectile.IsOutlined ? 4 : 0)));
+					// Thickness is clamped to 1..255 after scaling by 20, so it always arrives as at
+					// least 0.05. Fade is clamped to -1.27..1.27.
+					writer.Put((byte)Math.Clamp((int)MathF.Round(projectile.Thickness * 20f), 1, 255));
+					writer.Put((sbyte)Math.Clamp((int)MathF.Round(projectile.Fade * 100f), -127, 127));
+					writer.Put((ushort)Math.Clamp(projectile.Brightness, 0f, 65535f));
+					Color value = projectile.OutlineTint ?? Color.White;
 					writer.Put(value.R);
 					writer.Put(value.G);
 					writer.Put(value.B);
@@ -1269,8 +1269,8 @@ namespace Effects2 {
 				spriteBatch.Draw(pixel, box, new Color(10, 16, 34) * 0.75f);
 				spriteBatch.Draw(pixel, new Rectangle(box.X, box.Y, box.Width, 2), new Color(222, 90, 64) * 0.85f);
 				PlayerSession.DrawCentered(spriteBatch, font, timer, new Vector2(width / 2f, (float)box.Center.Y), (remaining <= 15) ? new Color(255, 90, 70) : Color.White, 1f);
-				if (this.Hero() != null && this.Hero().jpx > 0L) {
-					float fill = MathHelper.Clamp((float)this.Hero().jpw / (float)this.Hero().jpx, 0f, 1f);
+				if (this.Hero() != null && this.Hero().MaxCharge > 0L) {
+					float fill = MathHelper.Clamp((float)this.Hero().Charge / (float)this.Hero().MaxCharge, 0f, 1f);
 					var bar = new Rectangle(width / 2 - 170, box.Bottom + 8, 340, 14);
 					spriteBatch.Draw(pixel, new Rectangle(bar.X - 2, bar.Y - 2, bar.Width + 4, bar.Height + 4), Color.Black * 0.7f);
 					spriteBatch.Draw(pixel, bar, new Color(60, 20, 22));

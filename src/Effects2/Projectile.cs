@@ -120,6 +120,12 @@ internal class Projectile
 
     internal void d(bool beam) => IsBeam = beam;
 
+    internal void SetPrecise(bool pierce) => TrackingStart = pierce;
+
+    internal void SetActive(bool passWalls) => MaxSpeed = passWalls;
+
+    internal void SetVisible(bool shard) => MinSpeed = shard;
+
     internal void SetTarget(Building building) => TargetBuilding = building;
 
     internal void SetTint(Color color) => SeekRange = color;

@@ -162,9 +162,9 @@ internal static class SpellEffects
 
         // jbj is a curse timer on the player, set to 4 seconds by a cast below; it only counts
         // down here, with a purple particle on roughly one frame in four.
-        if (player != null && player.jbj > 0f)
+        if (player != null && player.chargeProgress > 0f)
         {
-            player.jbj -= elapsed;
+            player.chargeProgress -= elapsed;
 
             if (session.random.Next(4) == 0)
             {
@@ -453,7 +453,7 @@ internal static class SpellEffects
             case BiomeKind.Cursed:
                 if (roll == 0)
                 {
-                    player.jbj = 4f;
+                    player.chargeProgress = 4f;
 
                     particles?.SpawnDivinePillar(playerPos, 20, new Color(220, 120, 255), new Color(130, 40, 180), 420f, 40f);
 
@@ -1026,7 +1026,7 @@ internal static class SpellEffects
 
                             break;
                         case RingKind.Dusk:
-                            player.F(1.2f);
+                            player.ApplyCurse(1.2f);
 
                             break;
                     }

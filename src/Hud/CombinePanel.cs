@@ -511,7 +511,7 @@ namespace Hud
                         session.MessageTimes.Add(0f);
                         return;
                     }
-                    if (!caster.al())
+                    if (!caster.HasInventorySpace())
                     {
                         session.Messages.Add(StringTable.Bej() + caster.aL() + StringTable.BeK());
                         session.MessageTimes.Add(0f);
@@ -1334,7 +1334,7 @@ namespace Hud
             Caster caster = GameSession.GetInstance().player;
             int capacity = caster?.aL() ?? 4;
             int count = caster != null ? caster.izd.Count : 0;
-            string casterName = caster != null ? caster.aE() : StringTable.aua();
+            string casterName = caster != null ? caster.GetClassName() : StringTable.aua();
             this.DrawSectionHeader(spriteBatch, pixel, font, this.casterSectionRect, StringTable.BFB(), casterName + StringTable.Ct() + count + StringTable.cp() + capacity + StringTable.BFb(), alpha);
             for (int i = 0; i < this.casterSlotRects.Count; i++)
             {

@@ -247,10 +247,10 @@ internal class EvolutionScreen
         var session = GameSession.GetInstance();
         if (session.Grid != null)
         {
-            session.Grid.jzj = Selected.Biome;
+            session.Grid.Biome = Selected.Biome;
         }
         session.Grid?.Regenerate(session.random.Next());
-        session.Grid?.aq();
+        session.Grid?.Decorate();
 
         // The cap is only ever raised, never lowered. Paths with MaxStacks of 0 or less leave the
         // building untouched, as does a missing building.

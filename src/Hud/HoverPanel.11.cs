@@ -247,7 +247,7 @@ namespace Hud
         GameSession.GetInstance().SetPendingEntity(null);
         Dismiss();
       }
-      GameSession.GetInstance().RemoveBuilding(current);
+      GameSession.GetInstance().ShowInBrowser(current);
     }
 
     private void RebuildOverlay() => OpenOptions();

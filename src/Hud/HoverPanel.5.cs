@@ -117,7 +117,7 @@ namespace Hud
             // follow jhm.
             if (context.playerState != null)
             {
-                items.Add(new MenuItem(context.playerState.jhm ? StringTable.BJt() : StringTable.BJT(), 0, context.playerState.jhm ? Color.OrangeRed : Color.LightGreen, context.ToggleEnabled, false));
+                items.Add(new MenuItem(context.playerState.AutoCastEnabled ? StringTable.BJt() : StringTable.BJT(), 0, context.playerState.AutoCastEnabled ? Color.OrangeRed : Color.LightGreen, context.ToggleEnabled, false));
             }
             items.Add(new MenuItem(StringTable.BJI(), 0, Color.Red, context.RefreshPanel, true));
         }

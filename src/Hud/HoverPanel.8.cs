@@ -131,8 +131,8 @@ public partial class HoverPanel
 		};
 		if (statusFactor > 0f)
 		{
-			// Fire with armorRating 0.2 and b() 0.1 gives 0.15 × 1.3 × 100 = 19.5.
-			float statusPercent = statusFactor * (1f + armorRating + target.Stats().b()) * 100f;
+			// Fire with armorRating 0.2 and PoisonLevel 0.1 gives 0.15 × 1.3 × 100 = 19.5.
+			float statusPercent = statusFactor * (1f + armorRating + target.Stats().PoisonLevel) * 100f;
 			if (bonusLabel.TryUpdate(FloatBits(statusPercent), 0L))
 			{
 				bonusLabel.tag = $"{statusPercent.ToString(StringTable.DQ())}{StringTable.Dq()}";

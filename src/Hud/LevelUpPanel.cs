@@ -164,13 +164,13 @@ namespace Hud
             int goldAmount = 1000 + game.stage * 300;
             List<MenuItem2> list = new List<MenuItem2>
             {
-                new MenuItem2(StringTable.BLi(), StringTable.BLJ(), art.GetSprite10(), () => ApplyToPlayer(c => c.jaq += 0.15f), Hud.Choice.First, true),
-                new MenuItem2(StringTable.BLj(), StringTable.BLK(), art.GetSprite11(), () => ApplyToPlayer(c => c.jar += 0.2f), Hud.Choice.First, true),
-                new MenuItem2(StringTable.UJ(), StringTable.BLk(), art.GetSprite14(), () => ApplyToPlayer(c => c.jas += 0.1f), Hud.Choice.First, true),
-                new MenuItem2(StringTable.BLL(), StringTable.BLl(), art.GetSprite10(), () => ApplyToPlayer(c => c.jat += 0.12f), Hud.Choice.First, true),
-                new MenuItem2(StringTable.Bao(), StringTable.BLM(), art.GetSprite11(), () => ApplyToPlayer(c => c.jav += 0.005f), Hud.Choice.First, true),
-                new MenuItem2(StringTable.tw(), StringTable.BLm(), art.GetSprite14(), () => ApplyToPlayer(c => c.jau += 0.08f), Hud.Choice.Second, true),
-                new MenuItem2(StringTable.BLN(), StringTable.BLn(), art.GetSprite09(), () => game.Q()?.d(5), Hud.Choice.First, true)
+                new MenuItem2(StringTable.BLi(), StringTable.BLJ(), art.GetSprite10(), () => ApplyToPlayer(c => c.BonusHealing += 0.15f), Hud.Choice.First, true),
+                new MenuItem2(StringTable.BLj(), StringTable.BLK(), art.GetSprite11(), () => ApplyToPlayer(c => c.MaxHealthMultiplier += 0.2f), Hud.Choice.First, true),
+                new MenuItem2(StringTable.UJ(), StringTable.BLk(), art.GetSprite14(), () => ApplyToPlayer(c => c.SpeedMultiplier += 0.1f), Hud.Choice.First, true),
+                new MenuItem2(StringTable.BLL(), StringTable.BLl(), art.GetSprite10(), () => ApplyToPlayer(c => c.AttackSpeedMultiplier += 0.12f), Hud.Choice.First, true),
+                new MenuItem2(StringTable.Bao(), StringTable.BLM(), art.GetSprite11(), () => ApplyToPlayer(c => c.HealthScale += 0.005f), Hud.Choice.First, true),
+                new MenuItem2(StringTable.tw(), StringTable.BLm(), art.GetSprite14(), () => ApplyToPlayer(c => c.BonusFlatArmor += 0.08f), Hud.Choice.Second, true),
+                new MenuItem2(StringTable.BLN(), StringTable.BLn(), art.GetSprite09(), () => game.Q()?.AddSkillPoints(5), Hud.Choice.First, true)
             };
             list.Add(new MenuItem2(StringTable.BLO(), $"{StringTable.BLC()}{goldAmount}{StringTable.Bm()}", art.GetSprite12(), () => { game.LocalPlayer.kwk += goldAmount; }, Hud.Choice.First, true));
             list.Add(new MenuItem2(StringTable.Bko(), StringTable.BkP(), art.GetSprite14(), () => { game.SelectedIndex++; }, Hud.Choice.Second, true));
@@ -190,13 +190,13 @@ namespace Hud
             // hxa is raised by one but held at or below hzj.
             list.Add(new MenuItem2(StringTable.Zv(), StringTable.BLp(), art.GetSprite11(), () => { game.MaxLives = Math.Min(game.MaxRerolls, game.MaxLives + 1); }, Hud.Choice.Third, false));
             list.Add(new MenuItem2(StringTable.Bkk(), StringTable.BkL(), art.GetSprite14(), () => { game.quests.Open(); }, Hud.Choice.Third, false));
-            list.Add(new MenuItem2(StringTable.BLQ(), StringTable.BLq(), art.GetSprite10(), () => ApplyToPlayer(c => c.jaq += 0.4f), Hud.Choice.Second, true));
+            list.Add(new MenuItem2(StringTable.BLQ(), StringTable.BLq(), art.GetSprite10(), () => ApplyToPlayer(c => c.BonusHealing += 0.4f), Hud.Choice.Second, true));
             list.Add(new MenuItem2(StringTable.sb(), StringTable.BLR(), art.GetSprite10(), () =>
             {
                 Caster current = game.Q();
                 if (current != null)
                 {
-                    current.jaw++;
+                    current.BerserkerStacks++;
                     current.A(true);
                 }
             }, Hud.Choice.Second, true));
@@ -205,7 +205,7 @@ namespace Hud
                 Caster current = game.Q();
                 if (current != null)
                 {
-                    current.jax++;
+                    current.ChainLevel++;
                 }
             }, Hud.Choice.Second, true));
             list.Add(new MenuItem2(StringTable.UM(), StringTable.BLS(), art.GetSprite14(), () =>
@@ -217,11 +217,11 @@ namespace Hud
                 }
                 // Only the first stack taken while Y() is true raises the one-time jgp flag and
                 // its message. Later stacks, or stacks gained while Y() was false, just count up.
-                bool firstStack = current.Y() && current.jay == 0;
-                current.jay++;
-                if (firstStack && !current.jgp)
+                bool firstStack = current.Y() && current.ExtraStrikes == 0;
+                current.ExtraStrikes++;
+                if (firstStack && !current.HasRecallFlag)
                 {
-                    current.jgp = true;
+                    current.HasRecallFlag = true;
                     // Messages go to hij with a matching 0 in hik; both lists are added to
                     // together so they stay the same length.
                     game.Messages.Add(StringTable.GetString6805());
@@ -233,7 +233,7 @@ namespace Hud
                 Caster current = game.Q();
                 if (current != null)
                 {
-                    current.jaz++;
+                    current.BrandStacks++;
                 }
             }, Hud.Choice.First, true));
             list.Add(new MenuItem2(StringTable.sw(), StringTable.BLt(), art.GetSprite11(), () =>
@@ -241,7 +241,7 @@ namespace Hud
                 Caster current = game.Q();
                 if (current != null)
                 {
-                    current.jba++;
+                    current.PulseCount++;
                 }
             }, Hud.Choice.Second, true));
             list.Add(new MenuItem2(StringTable.sp(), StringTable.BLU(), art.GetSprite09(), () =>
@@ -249,8 +249,8 @@ namespace Hud
                 Caster current = game.Q();
                 if (current != null)
                 {
-                    current.jbb++;
-                    ApplyToPlayer(c => c.jbc += 5);
+                    current.MarkCount++;
+                    ApplyToPlayer(c => c.BonusArmor += 5);
                 }
             }, Hud.Choice.First, true));
             list.Add(new MenuItem2(StringTable.tg(), StringTable.BLu(), art.GetSprite12(), () =>
@@ -258,142 +258,142 @@ namespace Hud
                 Caster current = game.Q();
                 if (current != null)
                 {
-                    current.jbe++;
+                    current.ChainCount++;
                 }
             }, Hud.Choice.Second, true));
             List<MenuItem2> list2 = list;
             Caster player = game.Q();
             if (player != null)
             {
-                if (!player.jbl)
+                if (!player.HasPaladinFlag)
                 {
                     list2.Add(new MenuItem2(StringTable.yP(), StringTable.BLV(), art.GetSprite14(), () =>
                     {
                         Caster current = game.Q();
                         if (current != null)
                         {
-                            current.jbl = true;
+                            current.HasPaladinFlag = true;
                         }
                     }, Hud.Choice.Second, false));
                 }
-                if (!player.jbm)
+                if (!player.HasBleedFlag)
                 {
                     list2.Add(new MenuItem2(StringTable.SX(), StringTable.BLv(), art.GetSprite10(), () =>
                     {
                         Caster current = game.Q();
                         if (current != null)
                         {
-                            current.jbm = true;
+                            current.HasBleedFlag = true;
                         }
                     }, Hud.Choice.Second, false));
                 }
-                if (!player.jbn)
+                if (!player.HasGlassDancer)
                 {
                     list2.Add(new MenuItem2(StringTable.Un(), StringTable.BLW(), art.GetSprite14(), () =>
                     {
                         Caster current = game.Q();
                         if (current != null)
                         {
-                            current.jbn = true;
+                            current.HasGlassDancer = true;
                         }
                     }, Hud.Choice.Second, false));
                 }
-                if (!player.jbo)
+                if (!player.HasBulwark)
                 {
                     list2.Add(new MenuItem2(StringTable.sq(), StringTable.BLw(), art.GetSprite09(), () =>
                     {
                         Caster current = game.Q();
                         if (current != null)
                         {
-                            current.jbo = true;
+                            current.HasBulwark = true;
                         }
                     }, Hud.Choice.Second, false));
                 }
-                if (!player.jbp)
+                if (!player.HasCurseFlag)
                 {
                     list2.Add(new MenuItem2(StringTable.UF(), StringTable.BLX(), art.GetSprite14(), () =>
                     {
                         Caster current = game.Q();
                         if (current != null)
                         {
-                            current.jbp = true;
+                            current.HasCurseFlag = true;
                         }
                     }, Hud.Choice.Third, false));
                 }
-                if (!player.jbq)
+                if (!player.HasBloodRitual)
                 {
                     list2.Add(new MenuItem2(StringTable.tV(), StringTable.BLx(), art.GetSprite11(), () =>
                     {
                         Caster current = game.Q();
                         if (current != null)
                         {
-                            current.jbq = true;
+                            current.HasBloodRitual = true;
                         }
                     }, Hud.Choice.Third, false));
                 }
-                if (!player.jbr)
+                if (!player.HasRampage)
                 {
                     list2.Add(new MenuItem2(StringTable.BLY(), StringTable.BLy(), art.GetSprite10(), () =>
                     {
                         Caster current = game.Q();
                         if (current != null)
                         {
-                            current.jbr = true;
+                            current.HasRampage = true;
                         }
                     }, Hud.Choice.Second, false));
                 }
-                if (player.jbs < 5)
+                if (player.ExplosionTally < 5)
                 {
                     list2.Add(new MenuItem2(StringTable.BLZ(), StringTable.BLz(), art.GetSprite10(), () =>
                     {
                         Caster current = game.Q();
                         if (current != null)
                         {
-                            current.jbs++;
+                            current.ExplosionTally++;
                         }
                     }, Hud.Choice.Third, false));
                 }
-                if (player.jbt < 3)
+                if (player.ArrowTally < 3)
                 {
                     list2.Add(new MenuItem2(StringTable.ts(), StringTable.BlA(), art.GetSprite12(), () =>
                     {
                         Caster current = game.Q();
                         if (current != null)
                         {
-                            current.jbt++;
+                            current.ArrowTally++;
                         }
                     }, Hud.Choice.Second, false));
                 }
-                if (!player.jbu)
+                if (!player.HasGravityWell)
                 {
                     list2.Add(new MenuItem2(StringTable.Bla(), StringTable.BlB(), art.GetSprite12(), () =>
                     {
                         Caster current = game.Q();
                         if (current != null)
                         {
-                            current.jbu = true;
+                            current.HasGravityWell = true;
                         }
                     }, Hud.Choice.Third, false));
                 }
-                if (!player.jbv)
+                if (!player.HasFreezeFlag)
                 {
                     list2.Add(new MenuItem2(StringTable.sY(), StringTable.Blb(), art.GetSprite09(), () =>
                     {
                         Caster current = game.Q();
                         if (current != null)
                         {
-                            current.jbv = true;
+                            current.HasFreezeFlag = true;
                         }
                     }, Hud.Choice.First, false));
                 }
-                if (!player.jbw)
+                if (!player.HasShieldFlag)
                 {
                     list2.Add(new MenuItem2(StringTable.sH(), StringTable.BlC(), art.GetSprite13(), () =>
                     {
                         Caster current = game.Q();
                         if (current != null)
                         {
-                            current.jbw = true;
+                            current.HasShieldFlag = true;
                         }
                     }, Hud.Choice.Second, false));
                 }
@@ -402,40 +402,40 @@ namespace Hud
                     Caster current = game.Q();
                     if (current != null)
                     {
-                        current.jbx++;
+                        current.EngineerStacks++;
                     }
                 }, Hud.Choice.Second, false));
-                if (!player.jby)
+                if (!player.HasLastLaugh)
                 {
                     list2.Add(new MenuItem2(StringTable.Bld(), StringTable.BlE(), art.GetSprite11(), () =>
                     {
                         Caster current = game.Q();
                         if (current != null)
                         {
-                            current.jby = true;
+                            current.HasLastLaugh = true;
                         }
                     }, Hud.Choice.Third, false));
                 }
-                if (!player.jbz)
+                if (!player.HasEchoCast)
                 {
                     list2.Add(new MenuItem2(StringTable.Ble(), StringTable.BlF(), art.GetSprite12(), () =>
                     {
                         Caster current = game.Q();
                         if (current != null)
                         {
-                            current.jbz = true;
+                            current.HasEchoCast = true;
                         }
                     }, Hud.Choice.Third, false));
                 }
             }
-            if (player != null && !player.jbd)
+            if (player != null && !player.HasGuardianAngel)
             {
                 list2.Add(new MenuItem2(StringTable.st(), StringTable.Blf(), art.GetSprite11(), () =>
                 {
                     Caster current = game.Q();
                     if (current != null)
                     {
-                        current.jbd = true;
+                        current.HasGuardianAngel = true;
                     }
                 }, Hud.Choice.Third, false));
             }
@@ -493,7 +493,7 @@ namespace Hud
                 apply(target);
                 // Recalculation must run before c() is read again, or the gain would be measured
                 // against stale stats.
-                target.ad();
+                target.RecalculateStats();
                 // If the change raised the maximum c(), the current value D() is raised by the
                 // same gain, capped at the new maximum. Example: max 100 -> 120 with current 90
                 // gives 110. A lowered maximum leaves the current value untouched.

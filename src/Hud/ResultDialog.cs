@@ -262,7 +262,7 @@ namespace Hud
             float pulseSeconds = (float)(GameSession.GetInstance().GetElapsedTime().TotalSeconds);
             Caster caster = GameSession.GetInstance().player;
             // Left badge counts P() plus o() from the caster; with no caster it shows none.
-            int leftCount = caster != null ? caster.P() + caster.o() : 0;
+            int leftCount = caster != null ? caster.GetRank() + caster.GetExperience() : 0;
             int rightCount = GameSession.GetInstance().MaxSlots;
 
             // Background fills before any transform lands.

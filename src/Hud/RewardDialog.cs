@@ -29,7 +29,7 @@ namespace Hud
             var session = GameSession.GetInstance();
             this.rewardAmount = amount;
             // The bonus count is read once here and not refreshed while the screen is open.
-            this.bonusCount = session.PendingBonusCount();
+            this.bonusCount = session.CountUnlockedFlags();
             this.profileLine = RewardDialog.BuildProfileLine();
             this.isOpen = true;
             this.pulseTime = 0f;

@@ -697,7 +697,7 @@ namespace Hud
                 switch (pact.Boon)
                 {
                     case PactBoon.Might:
-                        caster.jaq += 0.2f;
+                        caster.BonusHealing += 0.2f;
                         break;
                     case PactBoon.ExtraLife:
                         session.MaxSlots++;
@@ -709,14 +709,14 @@ namespace Hud
                             break;
                         }
                     case PactBoon.Swiftness:
-                        caster.jau += 0.1f;
-                        caster.jat += 0.1f;
+                        caster.BonusFlatArmor += 0.1f;
+                        caster.AttackSpeedMultiplier += 0.1f;
                         break;
                     case PactBoon.Vitality:
-                        caster.jar += 0.15f;
+                        caster.MaxHealthMultiplier += 0.15f;
                         break;
                     case PactBoon.Fortune:
-                        caster.jas += 0.1f;
+                        caster.SpeedMultiplier += 0.1f;
                         break;
                 }
             }
@@ -727,7 +727,7 @@ namespace Hud
             }
             // caster.ad() runs after all boon changes, so it sees the final values of every field
             // changed above.
-            caster.ad();
+            caster.RecalculateStats();
             // Runs only for Vitality, after caster.ad(), passing the result of caster.c().
             if (pact.Boon == PactBoon.Vitality) caster.a(caster.c());
             session.Messages.Add(StringTable.BCY() + DescribeCost(pact.Cost, level) + StringTable.BCy() + DescribeBoon(pact.Boon) + StringTable.BL());

@@ -262,6 +262,16 @@ namespace Items
             Name = name;
         }
 
+        public void Trait(ItemTrait trait)
+        {
+            Traits = trait;
+        }
+
+        public void Grade(int tier)
+        {
+            Tier = tier;
+        }
+
         public bool HasModel
         {
             get { return Model != null; }

@@ -274,7 +274,7 @@ namespace Menus
             }
 
             // Only the base team id is registered here, even though four ids are handed out above.
-            _world.Spawner.RegisterTeam(SpecialIdBase);
+            _world.Spawner.SetSpawnType(SpecialIdBase);
             foreach (ActorState deployedTower in _tileRoster.Values)
             {
                 PlaceStarterBuildings(deployedTower);

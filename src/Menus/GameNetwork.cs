@@ -178,6 +178,10 @@ namespace Menus
 
 		private const byte PacketObjectLabel = 152;
 
+		private const byte PacketEnhancement = 153;
+
+		private const byte PacketSlotReleased = 154;
+
 		private double entityStateTimer;
 
 		private const double EntityStateInterval = 0.033;
@@ -1837,7 +1841,7 @@ namespace Menus
 					enemy.Status = status;
 					enemy.Damage = damage;
 					enemy.Hits = hits;
-					enemy.IsStale = false;
+					enemy.HitWall = false;
 				}
 				break;
 			}
@@ -1968,11 +1972,11 @@ namespace Menus
 				building.SetMaxHealth(maxHealth);
 				building.SetArmor(armor);
 				building.SetDamage(damage);
-				building.SetBlock(block);
-				building.SetSlow(slow);
+				building.Speed(block);
+				building.AttackRange(slow);
 				building.SpeedScale = speedScale;
 				building.SetHealth(health);
-				building.SetStasisTimer(stasisTimer);
+				building.NextActionTick(stasisTimer);
 				if (!string.IsNullOrEmpty(portalId))
 				{
 					building.MergedFromType = portalId;
@@ -2266,7 +2270,7 @@ namespace Menus
 				int buildingId = reader.GetInt();
 				if (GameSession.GetInstance().Spawner != null && GameSession.GetInstance().Spawner.GetEnemies().TryGetValue(key, out var enemy))
 				{
-					enemy.ShowStatus(status);
+					enemy.CastSpell(status);
 				}
 				if (buildingId >= 0)
 				{
@@ -2470,7 +2474,7 @@ namespace Menus
 				if (enemies.TryGetValue(id, out var enemy))
 				{
 					enemy.Transform(phase, (Enemy.SpecialType)special, (ElementType)element, (ElementType)secondElement);
-					GameSession.GetInstance().Spawner.ReleaseCell(enemy.Position);
+					GameSession.GetInstance().Spawner.PlayMergeEffect(enemy.Position);
 					if (source != null)
 					{
 						GameSession.GetInstance().ReplaceSelectedEnemy(source, enemy);
@@ -2498,7 +2502,7 @@ namespace Menus
 					GameSession.GetInstance().OnEnemyRemoved(enemy);
 					if (GameSession.GetInstance().IsTransitionActive() && enemy.OwnerId < 0 && !enemy.IsSummoned)
 					{
-						GameSession.GetInstance().ScoreValue += 1 + enemy.BonusKills();
+						GameSession.GetInstance().ScoreValue += 1 + enemy.GetTier();
 					}
 				}
 				NetDataWriter netDataWriter = new NetDataWriter();
@@ -2597,7 +2601,7 @@ namespace Menus
 				LinkType roomLink = (LinkType)property;
 				if (GameSession.GetInstance().BuildingsByCell.TryGetValue(fromKey, out var fromBuilding) && GameSession.GetInstance().BuildingsByCell.TryGetValue(toKey, out var toBuilding))
 				{
-					GameSession.GetInstance().Board.Link(fromBuilding, toBuilding, roomLink);
+					GameSession.GetInstance().Board.ApplyLink(fromBuilding, toBuilding, roomLink);
 				}
 				if (IsHost)
 				{
@@ -2745,6 +2749,43 @@ namespace Menus
 				if (IsHost)
 				{
 					Relay(type, reader, senderId, sender, true);
+				}
+				break;
+			}
+			case 153:
+			{
+				int id = reader.GetInt();
+				int level = reader.GetInt();
+				if (IsHost)
+				{
+					break;
+				}
+				foreach (Building building in GameSession.GetInstance().BuildingsByCell.Values)
+				{
+					if (building != null && building.Id == id)
+					{
+						building.EnhanceCount = level;
+						break;
+					}
+				}
+				break;
+			}
+			case 154:
+			{
+				Point position = new Point(reader.GetInt(), reader.GetInt());
+				bool allSlotsLost = reader.GetBool();
+				if (IsHost)
+				{
+					break;
+				}
+				GameSession session = GameSession.GetInstance();
+				session.Map?.SlotTiles.Remove(position);
+				session.Spawner?.RemoveSpawnPoint(position);
+				session.Messages.Add(StringTable.SlotLostPrefix() + position.X + StringTable.SlotLostSeparator() + position.Y + StringTable.SlotLostSuffix());
+				session.MessageTimes.Add(0f);
+				if (allSlotsLost)
+				{
+					session.EndRun();
 				}
 				break;
 			}
@@ -3044,12 +3085,12 @@ namespace Menus
 				netDataWriter.Put(id);
 				netDataWriter.Put(phys.Position.X);
 				netDataWriter.Put(phys.Position.Y);
-				netDataWriter.Put(phys.IsMoving());
+				netDataWriter.Put(phys.IsStealthed());
 				netDataWriter.Put(phys.GetResourceCount());
 				netDataWriter.Put(phys.IsAtMaxLevel());
 				netDataWriter.Put(phys.GetElapsedTicks());
 				netDataWriter.Put(phys.GetSpawnTicks());
-				netDataWriter.Put(phys.NameplateHoldStart());
+				netDataWriter.Put(phys.GetLifetimeXp());
 				netDataWriter.Put(phys.GetLevel2());
 				netDataWriter.Put(phys.IsDead2());
 				netDataWriter.Put((byte)phys.GetHeroClass());
@@ -3253,7 +3294,7 @@ namespace Menus
 					GameSession.GetInstance().OnEnemyRemoved(value);
 					if (GameSession.GetInstance().IsTransitionActive() && value.OwnerId < 0 && !value.IsSummoned)
 					{
-						GameSession.GetInstance().ScoreValue += 1 + value.BonusKills();
+						GameSession.GetInstance().ScoreValue += 1 + value.GetTier();
 					}
 				}
 				NetDataWriter netDataWriter = new NetDataWriter();
@@ -4038,6 +4079,33 @@ namespace Menus
 			}
 		}
 
+		public void SendEnhancement(int id, int level)
+		{
+			if (!IsHost)
+			{
+				return;
+			}
+			NetDataWriter netDataWriter = new NetDataWriter();
+			netDataWriter.Put((byte)153);
+			netDataWriter.Put(id);
+			netDataWriter.Put(level);
+			SendToClients(netDataWriter, DeliveryMethod.ReliableOrdered);
+		}
+
+		public void SendSlotReleased(Point position, bool allSlotsLost)
+		{
+			if (!IsHost)
+			{
+				return;
+			}
+			NetDataWriter netDataWriter = new NetDataWriter();
+			netDataWriter.Put((byte)154);
+			netDataWriter.Put(position.X);
+			netDataWriter.Put(position.Y);
+			netDataWriter.Put(allSlotsLost);
+			SendToClients(netDataWriter, DeliveryMethod.ReliableOrdered);
+		}
+
 		private void SendUpgradeBits(NetPeer peer, int playerId = -1)
 		{
 			if (GameSession.GetInstance().IsTransitionActive())
@@ -4119,10 +4187,10 @@ namespace Menus
 				netDataWriter.Put(value.Health());
 				netDataWriter.Put(value.Armor);
 				netDataWriter.Put(value.Damage());
-				netDataWriter.Put(value.Block());
-				netDataWriter.Put(value.Slow());
+				netDataWriter.Put(value.Speed());
+				netDataWriter.Put(value.AttackRange());
 				netDataWriter.Put(value.SpeedScale);
-				netDataWriter.Put(value.StasisTimer());
+				netDataWriter.Put(value.NextActionTick());
 				netDataWriter.Put(value.MergedFromType ?? StringTable.Empty());
 				netDataWriter.Put(value.Stacks());
 				Send(netDataWriter);

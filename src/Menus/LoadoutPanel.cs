@@ -250,7 +250,7 @@ return text;
 /// </summary>
 private string GetDamageText(Caster caster)
 {
-long value = caster.E();
+long value = caster.GetEndTicks();
 if (damageText == null || damageValue != value)
 {
 damageText = value.ToString();
@@ -285,7 +285,7 @@ return maxHealthText;
 
 private string GetRateText(Caster caster)
 {
-float value = caster.e();
+float value = caster.GetTimer();
 // float.Equals treats NaN as equal to NaN, unlike the == operator, so a NaN stat does not rebuild
 // the text every frame.
 if (rateText == null || !rateValue.Equals(value))
@@ -298,7 +298,7 @@ return rateText;
 
 private string GetBonusText(Caster caster)
 {
-long value = caster.h();
+long value = caster.GetTimeOffset();
 if (bonusText == null || bonusValue != value)
 {
 // Zero or negative values show a fixed label instead of a number.
@@ -310,7 +310,7 @@ return bonusText;
 
 private string GetArmorText(Caster caster)
 {
-long value = caster.d();
+long value = caster.GetStartTicks();
 if (armorText == null || armorValue != value)
 {
 armorText = value.ToString();
@@ -321,7 +321,7 @@ return armorText;
 
 private string GetRegenText(Caster caster)
 {
-float value = caster.p();
+float value = caster.GetStamina();
 if (regenText == null || !regenValue.Equals(value))
 {
 regenText = value.ToString(StringTable.DQ()) + StringTable.aHf();
@@ -333,7 +333,7 @@ return regenText;
 private string GetRangeText(Caster caster)
 {
 bool flag = caster.Y();
-float value = caster.I();
+float value = caster.GetTotalPower();
 if (rangeText == null || rangeFlag != flag || !rangeValue.Equals(value))
 {
 // When the flag is set, a fixed label replaces the number. Otherwise the range is truncated toward
@@ -347,7 +347,7 @@ return rangeText;
 
 private string GetCritText(Caster caster)
 {
-float value = caster.f();
+float value = caster.GetCooldown();
 if (critText == null || !critValue.Equals(value))
 {
 // The value is a fraction and is shown as a percentage, so 0.25 becomes 25.
@@ -359,7 +359,7 @@ return critText;
 
 private string GetExtraStatText(Caster caster)
 {
-float value = caster.i();
+float value = caster.GetAlpha();
 if (extraText == null || !extraValue.Equals(value))
 {
 extraText = ((int)value).ToString();
@@ -663,9 +663,9 @@ if (!handled && draggedUpgrade == null)
 for (int i = 0; i < slotBounds.Count; i++)
 {
 Rectangle slot = slotBounds[i];
-if (slot.Contains(mouse.Position) && caster.jad[i] != null)
+if (slot.Contains(mouse.Position) && caster.AbilityKeys[i] != null)
 {
-caster.F(i);
+caster.ClearHotbarSlot(i);
 AudioManager.PlaySoundAt(GameSession.GetInstance().EffectHost.Effect24(), 1f, null, null, 5000f);
 handled = true;
 }
@@ -761,9 +761,9 @@ if (draggedUpgrade == null)
 for (int i = 0; i < slotBounds.Count; i++)
 {
 Rectangle slot = slotBounds[i];
-if (slot.Contains(mouse.Position) && caster.jad[i] != null)
+if (slot.Contains(mouse.Position) && caster.AbilityKeys[i] != null)
 {
-caster.F(i);
+caster.ClearHotbarSlot(i);
 AudioManager.PlaySoundAt(GameSession.GetInstance().EffectHost.Effect24(), 1f, null, null, 5000f);
 }
 }
@@ -1079,7 +1079,7 @@ if (portrait != null)
 {
 spriteBatch.Draw(portrait, portraitRect, Color.White * fade);
 }
-string name = caster.aE();
+string name = caster.GetClassName();
 float nameScale = 1.25f;
 Vector2 nameSize = font.MeasureString(name) * nameScale;
 Vector2 namePosition = new Vector2(side.X + (side.Width - nameSize.X) / 2f, portraitRect.Bottom + 16);
@@ -1110,7 +1110,7 @@ Rectangle xpBar = new Rectangle(side.X + 24, levelY + 26, side.Width - 48, 16);
 spriteBatch.Draw(pixel, xpBar, deepColor * (0.8f * fade));
 // At the level cap the bar is shown full and O() is never called, avoiding a divide by a
 // required-experience value that may not apply.
-float progress = caster.N() >= int.MaxValue ? 1f : (float)caster.n() / (float)caster.O();
+float progress = caster.N() >= int.MaxValue ? 1f : (float)caster.GetTier() / (float)caster.GetLevelAlias();
 spriteBatch.Draw(pixel, new Rectangle(xpBar.X, xpBar.Y, (int)(xpBar.Width * progress), xpBar.Height), new Color(255, 205, 90) * fade);
 DrawFrame(spriteBatch, xpBar, 1, new Color(255, 225, 140) * (0.5f * fade));
 string xpLabel;
@@ -1120,11 +1120,11 @@ xpLabel = StringTable.aYI();
 }
 else
 {
-int required = caster.O();
-if (xpText == null || xpCurrent != caster.n() || xpRequired != required)
+int required = caster.GetLevelAlias();
+if (xpText == null || xpCurrent != caster.GetTier() || xpRequired != required)
 {
-xpText = caster.n() + StringTable.DA() + required + StringTable.Jp();
-xpCurrent = caster.n();
+xpText = caster.GetTier() + StringTable.DA() + required + StringTable.Jp();
+xpCurrent = caster.GetTier();
 xpRequired = required;
 }
 xpLabel = xpText;
@@ -1161,20 +1161,20 @@ spriteBatch.DrawString(font, lockedLabel, new Vector2(startRect.X + (startRect.W
 }
 int contentX = side.Right + 30;
 int contentWidth = panel.Right - 30 - contentX;
-if (pointsText == null || pointsValue != caster.P())
+if (pointsText == null || pointsValue != caster.GetRank())
 {
-pointsText = StringTable.aYK() + caster.P();
-pointsValue = caster.P();
+pointsText = StringTable.aYK() + caster.GetRank();
+pointsValue = caster.GetRank();
 }
 string points = pointsText;
 Vector2 pointsSize = font.MeasureString(points) * 0.9f;
-Color pointsColor = caster.P() > 0 ? new Color(60, 160, 80) : new Color(70, 80, 105);
+Color pointsColor = caster.GetRank() > 0 ? new Color(60, 160, 80) : new Color(70, 80, 105);
 Rectangle pointsRect = new Rectangle(contentX + contentWidth - (int)pointsSize.X - 28, top - 6, (int)pointsSize.X + 24, (int)pointsSize.Y + 10);
 Rectangle pointsOutline = pointsRect;
 pointsOutline.Inflate(1, 1);
 spriteBatch.Draw(pixel, pointsOutline, pointsColor * (0.7f * fade));
 spriteBatch.Draw(pixel, pointsRect, pointsColor * (0.25f * fade));
-spriteBatch.DrawString(font, points, new Vector2(pointsRect.X + 12, pointsRect.Y + 5), (caster.P() > 0 ? Color.LightGreen : Color.LightGray) * fade, 0f, Vector2.Zero, 0.9f, SpriteEffects.None, 0f);
+spriteBatch.DrawString(font, points, new Vector2(pointsRect.X + 12, pointsRect.Y + 5), (caster.GetRank() > 0 ? Color.LightGreen : Color.LightGray) * fade, 0f, Vector2.Zero, 0.9f, SpriteEffects.None, 0f);
 DrawSectionHeader(spriteBatch, StringTable.aYk(), contentX, top, contentWidth - pointsRect.Width - 40);
 statUpgradeButtons.Clear();
 int statsTop = top + 36;
@@ -1197,7 +1197,7 @@ for (int i = 0; i < rows.Length; i++)
 int column = i % 2;
 int row = i / 2;
 Rectangle rowRect = new Rectangle(contentX + column * (statWidth + 20), statsTop + row * 52, statWidth, 44);
-bool canUpgrade = rows[i].upgrade.HasValue && caster.P() > 0;
+bool canUpgrade = rows[i].upgrade.HasValue && caster.GetRank() > 0;
 // The value padding widens from 14 to 44 pixels when a plus button is shown, so the value text
 // clears the 24-pixel button placed 30 pixels from the right edge.
 DrawStatRow(spriteBatch, rowRect, rows[i].label, rows[i].value, rows[i].color, canUpgrade ? 44 : 14);
@@ -1255,7 +1255,7 @@ List<Upgrade> upgrades = UpgradeCatalog.UpgradesFor(caster.B());
 int unlocked = 0;
 foreach (Upgrade upgrade in upgrades)
 {
-if (caster.C(upgrade.Name))
+if (caster.HasTalent(upgrade.Name))
 {
 unlocked++;
 }
@@ -1266,7 +1266,7 @@ for (int i = 0; i < upgrades.Count; i++)
 {
 Upgrade upgrade = upgrades[i];
 Rectangle iconRect = new Rectangle(contentX + i * (iconSize + 14), iconTop, iconSize, iconSize);
-bool owned = caster.C(upgrade.Name);
+bool owned = caster.HasTalent(upgrade.Name);
 spriteBatch.Draw(pixel, iconRect, panelColor * (0.85f * fade));
 DrawFrame(spriteBatch, iconRect, 1, (owned ? classColor : accentColor * 0.4f) * fade);
 if (GameSession.GetInstance().textures.GetTextureLookup().TryGetValue(upgrade.Name, out Texture2D icon) && icon != null)
@@ -1322,29 +1322,29 @@ List<Upgrade> upgrades = UpgradeCatalog.UpgradesFor(caster.B());
 // in a separate column.
 upgrades.Sort((x, y) => x.Level.CompareTo(y.Level));
 List<Upgrade> specials = UpgradeCatalog.SpecialUpgradesFor(caster.B());
-if (subtitleText == null || subtitleLevel != caster.N() || !string.Equals(subtitleName, caster.aE(), StringComparison.Ordinal))
+if (subtitleText == null || subtitleLevel != caster.N() || !string.Equals(subtitleName, caster.GetClassName(), StringComparison.Ordinal))
 {
-subtitleText = caster.aE() + StringTable.aYo() + caster.N() + StringTable.aYP();
+subtitleText = caster.GetClassName() + StringTable.aYo() + caster.N() + StringTable.aYP();
 subtitleLevel = caster.N();
-subtitleName = caster.aE();
+subtitleName = caster.GetClassName();
 }
 string subtitle = subtitleText;
 Vector2 subtitleSize = font.MeasureString(subtitle) * 0.85f;
 spriteBatch.DrawString(font, subtitle, new Vector2(panel.X + (panel.Width - subtitleSize.X) / 2f, panel.Y + 92), Color.LightGray * (0.85f * fade), 0f, Vector2.Zero, 0.85f, SpriteEffects.None, 0f);
-if (skillPointsText == null || skillPointsValue != caster.o())
+if (skillPointsText == null || skillPointsValue != caster.GetExperience())
 {
-skillPointsText = StringTable.aYp() + caster.o();
-skillPointsValue = caster.o();
+skillPointsText = StringTable.aYp() + caster.GetExperience();
+skillPointsValue = caster.GetExperience();
 }
 string points = skillPointsText;
 Vector2 pointsSize = font.MeasureString(points);
-Color pointsColor = caster.o() > 0 ? new Color(60, 160, 80) : new Color(70, 80, 105);
+Color pointsColor = caster.GetExperience() > 0 ? new Color(60, 160, 80) : new Color(70, 80, 105);
 Rectangle pointsRect = new Rectangle((int)(panel.Right - pointsSize.X - 76f), panel.Y + 24, (int)pointsSize.X + 24, (int)pointsSize.Y + 10);
 Rectangle pointsOutline = pointsRect;
 pointsOutline.Inflate(1, 1);
 spriteBatch.Draw(pixel, pointsOutline, pointsColor * (0.7f * fade));
 spriteBatch.Draw(pixel, pointsRect, pointsColor * (0.25f * fade));
-spriteBatch.DrawString(font, points, new Vector2(pointsRect.X + 12, pointsRect.Y + 5), (caster.o() > 0 ? Color.LightGreen : Color.LightGray) * fade, 0f, Vector2.Zero, 1f, SpriteEffects.None, 0f);
+spriteBatch.DrawString(font, points, new Vector2(pointsRect.X + 12, pointsRect.Y + 5), (caster.GetExperience() > 0 ? Color.LightGreen : Color.LightGray) * fade, 0f, Vector2.Zero, 1f, SpriteEffects.None, 0f);
 int columnWidth = (panel.Width - 60 - 24) / 2;
 int leftX = panel.X + 30;
 int rightX = leftX + columnWidth + 24;
@@ -1380,7 +1380,7 @@ slotBounds.Add(slot);
 bool dropTarget = draggedUpgrade != null && slot.Contains(mouse.Position);
 spriteBatch.Draw(pixel, slot, new Color(11, 16, 30) * (0.9f * fade));
 DrawFrame(spriteBatch, slot, dropTarget ? 2 : 1, (dropTarget ? Color.Gold : classColor) * ((dropTarget ? 1f : 0.55f) * fade));
-string slotted = caster.jad[i];
+string slotted = caster.AbilityKeys[i];
 if (slotted != null && GameSession.GetInstance().textures.GetTextureLookup().TryGetValue(slotted, out Texture2D icon) && icon != null)
 {
 Rectangle inner = new Rectangle(slot.X + 4, slot.Y + 4, slot.Width - 8, slot.Height - 8);
@@ -1398,14 +1398,14 @@ DrawCenteredText(spriteBatch, StringTable.aWY(), backButton, Color.White, 0.85f)
 private void DrawUpgradeRow(SpriteBatch spriteBatch, Rectangle row, Upgrade upgrade, Caster caster, Color classColor, bool isCore)
 {
 MouseState mouse = ScaledMouse.GetScaledState();
-bool owned = caster.C(upgrade.Name);
+bool owned = caster.HasTalent(upgrade.Name);
 bool levelReached = caster.N() >= upgrade.Level;
 int cost = upgrade.Tier;
 // An ability is unlockable when it is not owned, its level is reached and the skill points cover
 // its cost. When it is not owned and the level is reached but points are short, it is shown as too
 // expensive. Any other unowned ability shows the locked label.
-bool affordable = !owned & levelReached && !(caster.o() < cost);
-bool tooExpensive = !owned & levelReached && caster.o() < cost;
+bool affordable = !owned & levelReached && !(caster.GetExperience() < cost);
+bool tooExpensive = !owned & levelReached && caster.GetExperience() < cost;
 bool equippedInSlot = isCore & owned && caster.IsInHotbar(upgrade.Name);
 bool hovered = row.Contains(mouse.Position);
 Color fill = owned ? Color.Lerp(panelColor, classColor, 0.18f) : affordable ? Color.Lerp(panelColor, new Color(60, 160, 80), 0.15f) : panelColor * 0.7f;
@@ -1501,8 +1501,8 @@ if (portrait != null)
 spriteBatch.Draw(portrait, portraitRect, Color.White * fade);
 }
 int nameX = portraitRect.Right + 14;
-spriteBatch.DrawString(font, caster.aE(), new Vector2(nameX, header.Y + 6) + Vector2.One, Color.Black * (0.6f * fade), 0f, Vector2.Zero, 1f, SpriteEffects.None, 0f);
-spriteBatch.DrawString(font, caster.aE(), new Vector2(nameX, header.Y + 6), classColor * fade, 0f, Vector2.Zero, 1f, SpriteEffects.None, 0f);
+spriteBatch.DrawString(font, caster.GetClassName(), new Vector2(nameX, header.Y + 6) + Vector2.One, Color.Black * (0.6f * fade), 0f, Vector2.Zero, 1f, SpriteEffects.None, 0f);
+spriteBatch.DrawString(font, caster.GetClassName(), new Vector2(nameX, header.Y + 6), classColor * fade, 0f, Vector2.Zero, 1f, SpriteEffects.None, 0f);
 spriteBatch.DrawString(font, GetClassTitle(caster.B()), new Vector2(nameX, header.Y + 32), Color.LightGray * (0.75f * fade), 0f, Vector2.Zero, 0.7f, SpriteEffects.None, 0f);
 if (levelText == null || levelTextValue != caster.N())
 {
@@ -1516,7 +1516,7 @@ int levelX = header.X + 330;
 spriteBatch.DrawString(font, levelLabel, new Vector2(levelX, header.Y + (header.Height - levelSize.Y) / 2f), new Color(255, 225, 140) * fade, 0f, Vector2.Zero, 1.05f, SpriteEffects.None, 0f);
 Rectangle xpBar = new Rectangle(levelX + (int)levelSize.X + 18, header.Y + (header.Height - 16) / 2, 330, 16);
 spriteBatch.Draw(pixel, xpBar, deepColor * (0.8f * fade));
-float progress = caster.N() >= int.MaxValue ? 1f : (float)caster.n() / (float)caster.O();
+float progress = caster.N() >= int.MaxValue ? 1f : (float)caster.GetTier() / (float)caster.GetLevelAlias();
 spriteBatch.Draw(pixel, new Rectangle(xpBar.X, xpBar.Y, (int)(xpBar.Width * progress), xpBar.Height), new Color(255, 205, 90) * fade);
 int glintWidth = 26;
 // The glint sweeps back and forth across the bar and is drawn only when it lies wholly inside the
@@ -1529,11 +1529,11 @@ spriteBatch.Draw(pixel, new Rectangle(glintX, xpBar.Y, glintWidth, xpBar.Height)
 DrawFrame(spriteBatch, xpBar, 1, new Color(255, 225, 140) * (0.5f * fade));
 if (caster.N() < int.MaxValue)
 {
-int required = caster.O();
-if (xpText == null || xpCurrent != caster.n() || xpRequired != required)
+int required = caster.GetLevelAlias();
+if (xpText == null || xpCurrent != caster.GetTier() || xpRequired != required)
 {
-xpText = caster.n() + StringTable.DA() + required + StringTable.Jp();
-xpCurrent = caster.n();
+xpText = caster.GetTier() + StringTable.DA() + required + StringTable.Jp();
+xpCurrent = caster.GetTier();
 xpRequired = required;
 }
 Vector2 xpSize = font.MeasureString(xpText) * 0.62f;
@@ -1605,12 +1605,12 @@ Rectangle right = new Rectangle(left.Right + gap, columnsTop, panel.Right - marg
 LootPicker.DrawVerticalGradient(spriteBatch, pixel, left, Color.Lerp(panelColor, classColor, 0.08f), panelColor, 0.78f * fade);
 DrawFrame(spriteBatch, left, 1, classColor * (0.35f * fade));
 DrawSectionHeader(spriteBatch, StringTable.aYv(), left.X + 16, left.Y + 12, left.Width - 32);
-if (pointsText == null || pointsValue != caster.P())
+if (pointsText == null || pointsValue != caster.GetRank())
 {
-pointsText = StringTable.aYK() + caster.P();
-pointsValue = caster.P();
+pointsText = StringTable.aYK() + caster.GetRank();
+pointsValue = caster.GetRank();
 }
-bool hasPoints = caster.P() > 0;
+bool hasPoints = caster.GetRank() > 0;
 Color pointsColor = hasPoints ? new Color(60, 160, 80) : new Color(70, 80, 105);
 Vector2 pointsSize = font.MeasureString(pointsText) * 0.85f;
 Rectangle pointsRect = new Rectangle(left.X + 16, left.Y + 42, (int)pointsSize.X + 24, (int)pointsSize.Y + 10);
@@ -1636,7 +1636,7 @@ for (int i = 0; i < rows.Length; i++)
 int column = i % 2;
 int row = i / 2;
 Rectangle rowRect = new Rectangle(left.X + 16 + column * (statWidth + 16), statsTop + row * 56, statWidth, 46);
-bool canUpgrade = rows[i].upgrade.HasValue && caster.P() > 0;
+bool canUpgrade = rows[i].upgrade.HasValue && caster.GetRank() > 0;
 DrawStatRow(spriteBatch, rowRect, rows[i].label, rows[i].value, rows[i].color, canUpgrade ? 44 : 14);
 if (canUpgrade)
 {
@@ -1655,17 +1655,17 @@ statUpgradeButtons.Add((plus, rows[i].upgrade.Value));
 // stat rows.
 int extraIndex = rows.Length;
 Rectangle extraRect = new Rectangle(left.X + 16 + extraIndex % 2 * (statWidth + 16), statsTop + extraIndex / 2 * 56, statWidth, 46);
-DrawStatRow(spriteBatch, extraRect, StringTable.aYW(), StringTable.bm() + (caster.q() * 100f).ToString(StringTable.DQ()) + StringTable.Dq(), Color.MediumOrchid, 14);
+DrawStatRow(spriteBatch, extraRect, StringTable.aYW(), StringTable.bm() + (caster.GetCooldownTimer() * 100f).ToString(StringTable.DQ()) + StringTable.Dq(), Color.MediumOrchid, 14);
 LootPicker.DrawVerticalGradient(spriteBatch, pixel, right, Color.Lerp(panelColor, classColor, 0.08f), panelColor, 0.78f * fade);
 DrawFrame(spriteBatch, right, 1, classColor * (0.35f * fade));
 DrawSectionHeader(spriteBatch, StringTable.aYw(), right.X + 16, right.Y + 12, right.Width - 32);
 Modifiers biome = BiomeData.CurrentBiome;
-if (skillPointsText == null || skillPointsValue != caster.o())
+if (skillPointsText == null || skillPointsValue != caster.GetExperience())
 {
-skillPointsText = StringTable.aYp() + caster.o();
-skillPointsValue = caster.o();
+skillPointsText = StringTable.aYp() + caster.GetExperience();
+skillPointsValue = caster.GetExperience();
 }
-bool hasSkillPoints = caster.o() > 0;
+bool hasSkillPoints = caster.GetExperience() > 0;
 Color skillColor = hasSkillPoints ? new Color(60, 160, 80) : new Color(70, 80, 105);
 Vector2 skillSize = font.MeasureString(skillPointsText) * 0.8f;
 Rectangle skillRect = new Rectangle(right.X + 16, right.Y + 40, (int)skillSize.X + 20, (int)skillSize.Y + 8);
@@ -1755,7 +1755,7 @@ spriteBatch.Draw(pixel, glow, goldTint * ((0.18f + 0.12f * pulse) * fade));
 }
 spriteBatch.Draw(pixel, slot, new Color(11, 16, 30) * (0.9f * fade));
 DrawFrame(spriteBatch, slot, dropTarget ? 2 : 1, (dropTarget ? Color.Gold : lastSlot ? goldTint : classColor) * ((dropTarget ? 1f : 0.55f + (draggedUpgrade != null ? 0.35f * pulse : 0f)) * fade));
-string slotted = caster.jad[i];
+string slotted = caster.AbilityKeys[i];
 if (slotted != null && GameSession.GetInstance().textures.GetTextureLookup().TryGetValue(slotted, out Texture2D icon) && icon != null)
 {
 spriteBatch.Draw(icon, new Rectangle(slot.X + 4, slot.Y + 4, slot.Width - 8, slot.Height - 8), Color.White * fade);
@@ -1768,7 +1768,7 @@ DrawUpgradeTooltip(spriteBatch, mouse, caster);
 private void DrawCompactUpgradeRow(SpriteBatch spriteBatch, Rectangle row, Upgrade upgrade, Caster caster, Color classColor, float pulse, bool isCore)
 {
 MouseState mouse = ScaledMouse.GetScaledState();
-bool owned = caster.C(upgrade.Name);
+bool owned = caster.HasTalent(upgrade.Name);
 bool equippedInSlot = isCore & owned && caster.IsInHotbar(upgrade.Name);
 bool hovered = row.Contains(mouse.Position);
 bool nextUnlock = !owned && upgrade.Level == NextUnlockLevel(caster);
@@ -1807,7 +1807,7 @@ dragSources.Add((row, upgrade));
 int rank = caster.GetAbilityRank(upgrade.Name);
 bool maxed = rank >= 10;
 int rankCost = maxed ? 0 : Upgrade.StepsForLevel(rank + 1);
-bool canRankUp = !maxed && !(caster.o() < rankCost);
+bool canRankUp = !maxed && !(caster.GetExperience() < rankCost);
 Rectangle rankButton = new Rectangle(badge.X - 34, row.Y + (row.Height - 24) / 2, 24, 24);
 string rankLabel = RankLabel(rank);
 Vector2 rankSize = font.MeasureString(rankLabel) * 0.62f;
@@ -1888,7 +1888,7 @@ private int NextUnlockLevel(Caster caster)
 int next = int.MaxValue;
 foreach (Upgrade upgrade in GetSortedUpgrades(caster.B()))
 {
-if (!caster.C(upgrade.Name) && upgrade.Level > caster.N() && upgrade.Level < next)
+if (!caster.HasTalent(upgrade.Name) && upgrade.Level > caster.N() && upgrade.Level < next)
 {
 next = upgrade.Level;
 }
@@ -1964,7 +1964,7 @@ if (!rect.Contains(mouse.Position))
 continue;
 }
 ItemTooltip tooltip = GetTooltip(upgrade);
-bool owned = caster.C(upgrade.Name);
+bool owned = caster.HasTalent(upgrade.Name);
 string requirement = owned ? null : StringTable.ayC() + upgrade.Level;
 string rankLine = null;
 string summary = null;

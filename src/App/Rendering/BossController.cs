@@ -709,6 +709,22 @@ internal static class BossController
 		};
 	}
 
+	/// <summary>
+	/// The texture key of the icon that a boss floor shows on its reward card.
+	/// </summary>
+	public static string GetRewardIcon(BossKind kind)
+	{
+		return kind switch
+		{
+			BossKind.Ember => StringTable.EmberBossRewardIcon(),
+			BossKind.Glacial => StringTable.GlacialBossRewardIcon(),
+			BossKind.Verdant => StringTable.VerdantBossRewardIcon(),
+			BossKind.Radiant => StringTable.RadiantBossRewardIcon(),
+			BossKind.Ultimate => StringTable.UltimateBossRewardIcon(),
+			_ => StringTable.StandardBossRewardIcon(),
+		};
+	}
+
 	public static string CurrentTitle
 	{
 		get

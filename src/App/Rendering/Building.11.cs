@@ -168,7 +168,7 @@ namespace App.Rendering
             double itemMultiplier = 1.0 + TotalDuration() + sensitivity;
             double kindMultiplier = 1.0;
             double bonusMultiplier = 1.0 + Bonus2;
-            double statsMultiplier = 1.0 + Stats().A();
+            double statsMultiplier = 1.0 + Stats().FireLevel;
             double armorMultiplier = 1.0;
             // Applies only once ArmorValue has reached Damage2. Each point of hnu adds 10%, so hnu
             // 3 gives 1.3.
@@ -250,7 +250,7 @@ namespace App.Rendering
 
         public long TotalHealth() => Regen() + (long)TotalWeight();
 
-        public float AuraPower() => (Speed() + TotalStrength() + Stats().B() + AuraBonus) * (float)GetSpeedScale();
+        public float AuraPower() => (Speed() + TotalStrength() + Stats().PoisonResist + AuraBonus) * (float)GetSpeedScale();
 
         /// <summary>
         /// (Experience + stacks) is multiplied and truncated first. Energy regen and bonus gold are
@@ -293,7 +293,7 @@ namespace App.Rendering
             // Example: Scale 1.0, TotalRate 0.2, no recovery or stat reduction, and a tally bonus
             // of 25 give 0.8 * 100 / 125 = 0.64. The other factors then apply, and the result is
             // clamped to the floor.
-            return Math.Max(minimum, (Scale - (float)TotalRate() - BuffRecovery) * (1f - Stats().a()) * (100f / (100f + SumBonusFor(StringTable.aFb()))) * chargeFactor * aggroFactor * efficiencyFactor);
+            return Math.Max(minimum, (Scale - (float)TotalRate() - BuffRecovery) * (1f - Stats().IceLevel) * (100f / (100f + SumBonusFor(StringTable.aFb()))) * chargeFactor * aggroFactor * efficiencyFactor);
         }
 
         /// <summary>
@@ -712,7 +712,7 @@ namespace App.Rendering
                 return;
             }
             bool isNature = HasElement(EvvaBex.ElementType.Nature);
-            float regenRate = Stats().f();
+            float regenRate = Stats().NatureLevel;
             if (isNature && SpellKeys.HasSkill(this, StringTable.aJr()))
             {
                 regenRate += 0.005f;

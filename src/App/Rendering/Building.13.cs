@@ -79,7 +79,7 @@ namespace App.Rendering
 
         internal EvvaBex.ElementType k() => SecondaryElement();
 
-        internal Vector2 ah() => GetCenter();
+        internal Vector2 ah() => GetAnchorPoint();
 
         internal Vector2 bO() => GetCenter2();
 
@@ -117,11 +117,11 @@ namespace App.Rendering
 
         internal void C(long value) => Experience(value);
 
-        internal void C(int value) => Level(value);
+        internal void C(int value) => Stacks(value);
 
         internal bool C(bool isPreviewCheck, bool isUpgradeCheck) => TryRunAction(isPreviewCheck, isUpgradeCheck);
 
-        internal void C(SpriteBatch spriteBatch) => Draw(spriteBatch);
+        internal void C(SpriteBatch spriteBatch) => FlushBlasts(spriteBatch);
 
         internal long c() => Health();
 
@@ -145,23 +145,23 @@ namespace App.Rendering
 
         internal float J() => AttackRange();
 
-        internal int l() => Level();
+        internal int l() => Stacks();
 
-        internal bool m() => !string.IsNullOrEmpty(DisplayName);
+        internal bool m() => IsDefaultType();
 
-        internal string N() => ResolveDisplayName();
+        internal string N() => DescribeElement();
 
-        internal bool M() => IsFlagged();
+        internal bool M() => IsSelected();
 
         internal ElementSpread.ElementProfile o() => Stats();
 
-        internal bool p() => CanAct();
+        internal bool p() => IsFlagged();
 
-        internal float Q() => GetScaledRange();
+        internal float Q() => ComputeDamage();
 
-        internal float R() => DetectRange();
+        internal float R() => GetScaledRange();
 
-        internal bool v() => IsBombardType();
+        internal bool v() => IsHiddenState();
 
         internal long z() => NextActionTick();
 
@@ -179,15 +179,15 @@ namespace App.Rendering
 
         internal Color ad() => ComputeTint();
 
-        internal Color aD() => GetElementColor();
+        internal Color aD() => Tint();
 
         internal string ae() => GetRarityName();
 
         internal Color aE() => GetRarityColor();
 
-        internal float aF() => Scale;
+        internal float aF() => GetProgress();
 
-        internal bool aI() => IsPlayable();
+        internal bool aI() => CanBeTargeted();
 
         internal bool aJ() => IsReloaded();
 
@@ -195,9 +195,9 @@ namespace App.Rendering
 
         internal int am() => GetProjectileCount();
 
-        internal bool aK() => IsCharged;
+        internal bool aK() => IsRecoiling();
 
-        internal float ak() => ChargeProgress;
+        internal float ak() => RecoilProgress();
 
         internal Color aL() => GetElementColor();
 
@@ -205,9 +205,9 @@ namespace App.Rendering
 
         internal Building ai() => Clone();
 
-        internal bool aO() => CanUpgrade();
+        internal bool aO() => CanAct();
 
-        internal int au() => GetUsedSlots();
+        internal int au() => GetFreeSlots();
 
         internal double aw() => GetElementRate();
 
@@ -215,15 +215,15 @@ namespace App.Rendering
 
         internal long bg() => Attack();
 
-        internal float bG() => GetTotalSpeed();
+        internal float bG() => AuraPower();
 
-        internal long bH() => TotalHealth();
+        internal long bH() => EnergyRegen();
 
         internal float bi() => AttackInterval();
 
-        internal int bk() => Tier();
+        internal int bk() => GetNearbyAllyCount();
 
-        internal bool bK() => IsBlockedState();
+        internal bool bK() => CanUseSpirit();
 
         internal string bp() => GetDescription();
 

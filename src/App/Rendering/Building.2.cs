@@ -272,7 +272,7 @@ namespace App.Rendering {
             // group is shocked.
             if (glide >= 1f) {
                 if (!GameSession.GetInstance().IsShocked(Group)) {
-                    int regen = Cost + (int)Stats().ArmorRegen();
+                    int regen = Cost + (int)Stats().EtherealLevel;
                     ArmorValue(Math.Min(ArmorValue() + regen, Damage2()));
                 }
                 glide = 0f;
@@ -435,7 +435,7 @@ namespace App.Rendering {
 
                         // When ammo is needed, a shot costs 2 armor. The building still fires
                         // without ammo and only HasFired records it.
-                        if (GameSession.GetInstance().RequiresAmmo(Group)) {
+                        if (GameSession.GetInstance().IsTagged(Group)) {
                             HasFired = ArmorValue() >= 2;
 
                             if (HasFired)
@@ -499,7 +499,7 @@ namespace App.Rendering {
 
             if (attackCooldown <= 0f && !IsMoving && !IsDisabled && CanAttack() &&
                 Kind != StringTable.fa() && Kind != StringTable.ER() && Kind != StringTable.EL() && Kind != StringTable.ji()) {
-                List<Seeker> seekers = GameSession.GetInstance().HitTester.ActiveSeekers();
+                List<Seeker> seekers = GameSession.GetInstance().HitTester.Entries;
                 if (seekers.Count > 0) {
                     // Without a grid, a tile size of 300 is used to find the center.
                     float tileSize = GameSession.GetInstance().Grid != null

@@ -575,7 +575,7 @@ namespace App.Rendering
 				long damage4 = this.ComputeDamageFull(this.Damage(), out isCritical4, target);
 				ChainLightningElement item3 = new ChainLightningElement(vector, value, 600f, this.GetScaledRange(), damage4, this.projectileTexture, this);
 				item3.MaxChainTargets = 5;
-				item3.max = 400f;
+				item3.ChainRange = 400f;
 				((Projectile)item3).A(false);
 				((Projectile)item3).A(this.PrimaryElement());
 				item3.D(isCritical4);

@@ -154,9 +154,9 @@ public partial class Building
         fireball.SetElement(this.PrimaryElement());
         fireball.SetCritical(isCrit);
         fireball.SetTarget(targetBuilding);
-        fireball.SetTarget(seeker);
-        fireball.SetTarget(caster);
-        fireball.SetTarget(hero);
+        fireball.TargetSeeker = seeker;
+        fireball.TargetCaster = caster;
+        fireball.TargetHero = hero;
         fireball.HeightOffset = startHeight;
         fireball.Scale(2.4f);
         this.Projectiles.Add(fireball);
@@ -166,9 +166,9 @@ public partial class Building
         shell.SetElement(this.PrimaryElement());
         shell.SetCritical(isCrit);
         shell.SetTarget(targetBuilding);
-        shell.SetTarget(seeker);
-        shell.SetTarget(caster);
-        shell.SetTarget(hero);
+        shell.TargetSeeker = seeker;
+        shell.TargetCaster = caster;
+        shell.TargetHero = hero;
         shell.HeightOffset = startHeight;
         shell.IsArc = true;
         shell.ArcStart = origin;
@@ -191,9 +191,9 @@ public partial class Building
           shot.SetElement(this.PrimaryElement());
           shot.SetCritical(isCrit);
           shot.SetTarget(targetBuilding);
-          shot.SetTarget(seeker);
-          shot.SetTarget(caster);
-          shot.SetTarget(hero);
+          shot.TargetSeeker = seeker;
+          shot.TargetCaster = caster;
+          shot.TargetHero = hero;
           shot.HeightOffset = startHeight;
           if (kind == StringTable.RainbowKind())
             shot.SetTint(ChainColors[i % ChainColors.Length]);
@@ -210,9 +210,9 @@ public partial class Building
           shot.SetElement(this.PrimaryElement());
           shot.SetCritical(isCrit);
           shot.SetTarget(targetBuilding);
-          shot.SetTarget(seeker);
-          shot.SetTarget(caster);
-          shot.SetTarget(hero);
+          shot.TargetSeeker = seeker;
+          shot.TargetCaster = caster;
+          shot.TargetHero = hero;
           shot.HeightOffset = startHeight;
           shot.SetTint(Color.LimeGreen);
           shot.GrowthRate(1.2f);
@@ -224,9 +224,9 @@ public partial class Building
         shot.SetElement(this.PrimaryElement());
         shot.SetCritical(isCrit);
         shot.SetTarget(targetBuilding);
-        shot.SetTarget(seeker);
-        shot.SetTarget(caster);
-        shot.SetTarget(hero);
+        shot.TargetSeeker = seeker;
+        shot.TargetCaster = caster;
+        shot.TargetHero = hero;
         shot.HeightOffset = startHeight;
         shot.ImpactKind = 4;
         this.Projectiles.Add(shot);
@@ -236,9 +236,9 @@ public partial class Building
         ember.SetElement(this.PrimaryElement());
         ember.SetCritical(isCrit);
         ember.SetTarget(targetBuilding);
-        ember.SetTarget(seeker);
-        ember.SetTarget(caster);
-        ember.SetTarget(hero);
+        ember.TargetSeeker = seeker;
+        ember.TargetCaster = caster;
+        ember.TargetHero = hero;
         ember.HeightOffset = startHeight;
         ember.Scale(1.4f);
         this.Projectiles.Add(ember);
@@ -248,9 +248,9 @@ public partial class Building
         orb.SetElement(this.PrimaryElement());
         orb.SetCritical(isCrit);
         orb.SetTarget(targetBuilding);
-        orb.SetTarget(seeker);
-        orb.SetTarget(caster);
-        orb.SetTarget(hero);
+        orb.TargetSeeker = seeker;
+        orb.TargetCaster = caster;
+        orb.TargetHero = hero;
         orb.HeightOffset = startHeight;
         orb.ImpactKind = 2;
         this.Projectiles.Add(orb);
@@ -260,9 +260,9 @@ public partial class Building
         shot.SetElement(this.PrimaryElement());
         shot.SetCritical(isCrit);
         shot.SetTarget(targetBuilding);
-        shot.SetTarget(seeker);
-        shot.SetTarget(caster);
-        shot.SetTarget(hero);
+        shot.TargetSeeker = seeker;
+        shot.TargetCaster = caster;
+        shot.TargetHero = hero;
         shot.HeightOffset = startHeight;
         shot.SetTint(kind == StringTable.VoidKind() ? Color.Violet : Color.LightPink);
         shot.GrowthRate(1.15f);
@@ -274,9 +274,9 @@ public partial class Building
         shot.SetElement(this.PrimaryElement());
         shot.SetCritical(isCrit);
         shot.SetTarget(targetBuilding);
-        shot.SetTarget(seeker);
-        shot.SetTarget(caster);
-        shot.SetTarget(hero);
+        shot.TargetSeeker = seeker;
+        shot.TargetCaster = caster;
+        shot.TargetHero = hero;
         shot.HeightOffset = startHeight;
         this.Projectiles.Add(shot);
         GameSession.GetInstance().GetParticleSystem().SpawnExplosionParticles(Projectile.LiftPoint(origin, startHeight), 8, burstColor, .45f);
@@ -538,7 +538,7 @@ public partial class Building
         }
       }
     }
-    List<Seeker> seekers = GameSession.GetInstance().HitTester?.Seekers();
+    List<Seeker> seekers = GameSession.GetInstance().HitTester?.Entries;
     if (seekers != null)
     {
       foreach (Seeker seeker in seekers)

@@ -26,8 +26,8 @@ public partial class Building
             _ => 0
         };
         // Elements with no listed rate return 0 and skip the multiplier. Fire at 0.15 with
-        // ArmorRating 0.2 and ElementBonus 0.1 gives 0.15 × 1.3 = 0.195.
-        return value <= 0 ? 0 : value * (1 + ArmorRating() + this.Stats().ElementBonus());
+        // ArmorRating 0.2 and PoisonLevel 0.1 gives 0.15 × 1.3 = 0.195.
+        return value <= 0 ? 0 : value * (1 + ArmorRating() + this.Stats().PoisonLevel);
     }
 
     internal long GetBaseDamage() => ToSafeLong(this.ComputeSurvivability() * this.GetWeightedCount(StatKind.Base));
@@ -397,7 +397,7 @@ public partial class Building
             // Beam waves reach 1.5 times the building's scaled range.
             var tsunami = new HomingProjectile(center, dir, enemy, maxD, this.GetScaledRange() * 1.5f, waveDamage, this.projectileTexture, this);
             tsunami.Duration(spawnOff);
-            tsunami.SetSpeed(speed);
+            tsunami.MaxSpeed = speed;
             tsunami.SetSeekRadius(radius);
             tsunami.SetPiercing(this.IsSelected());
             ((Projectile)tsunami).Duration(this.DetectRange());
@@ -441,7 +441,7 @@ public partial class Building
                 baseColor = randomColors ? colors[GameSession.GetInstance().random.Next(colors.Length)] : colors[0];
             var tsunami = new HomingProjectile(origin, dir, enemy, 400f, this.GetScaledRange() * 2f, depthDamage, this.projectileTexture, this);
             tsunami.Duration(6f);
-            tsunami.SetSpeed(1000f);
+            tsunami.MaxSpeed = 1000f;
             tsunami.SetSeekRadius(150f);
             tsunami.SetPiercing(this.IsSelected());
             ((Projectile)tsunami).Duration(this.DetectRange());
@@ -452,7 +452,7 @@ public partial class Building
             // waves.
             tsunami.SetTrackingDelay(0.2f + i * 0.08f);
             tsunami.SetBlocking(this.IsBlocking);
-            tsunami.SetTint(baseColor);
+            tsunami.Tint = baseColor;
             tsunami.SetCritical(crit);
             this.Projectiles.Add(tsunami);
             GameSession.GetInstance().ActiveDialog?.SendWaveSpawn(this.CurrentIndex, origin, dir, depthDamage, false, this.IsSelected(), this.DetectRange(), (int)this.PrimaryElement(), 4, crit);

@@ -394,7 +394,7 @@ namespace App.Rendering
         internal void Detonate(Vector2 position, float height)
         {
             if (Kind != StringTable.fB() || IsGrounded) return;
-            var list = GameSession.GetInstance()?.HitTester?.a();
+            var list = GameSession.GetInstance()?.HitTester?.Entries;
             if (list == null) return;
 
             long damage = ComputeBlastDamage(this);
@@ -409,8 +409,8 @@ namespace App.Rendering
                 {
                     if (i >= list.Count) continue; // 삭제로 인한 인덱스 보호
                     var target = list[i];
-                    if (target == null || !target.IsAlive()) continue;
-                    if (AutoBuilder.AreAllies(target.Team(), Group)) continue;
+                    if (target == null || !target.IsAlive) continue;
+                    if (AutoBuilder.AreAllies(target.Team, Group)) continue;
                     if (Vector2.DistanceSquared(target.Position, position) > radiusSquared) continue;
 
                     // Every enemy within 500 units takes the same damage, with no falloff by

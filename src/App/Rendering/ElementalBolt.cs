@@ -168,7 +168,7 @@ namespace App.Rendering
             // show the burst.
             if (network == null || network.IsHost)
             {
-                try { this.seekerTarget.TakeHit(this.ownerPuid, (Building)null, this.isSpecial); this.attacker?.RegisterHit(this.ownerPuid); } catch { }
+                try { this.seekerTarget.TakeHit(this.ownerPuid, (Building)null, this.isSpecial); this.attacker?.ApplyHealing(this.ownerPuid); } catch { }
             }
 
             try
@@ -193,8 +193,8 @@ namespace App.Rendering
                 // The element is passed so the target can resolve the elemental damage itself; the
                 // bare seeker hit above carries no element.
                 this.target.TakeHit(this.ownerPuid, this.element, (Building)null, false, null, 1f, this.isSpecial, this.attacker, false);
-                    this.attacker?.RegisterHit(this.ownerPuid);
-                    this.target.MarkAttackedBy(this.attacker, this.ownerPuid);
+                    this.attacker?.ApplyHealing(this.ownerPuid);
+                    this.target.Retaliate(this.attacker, this.ownerPuid);
                 } catch { }
             }
 

@@ -116,7 +116,7 @@ namespace App.Rendering
             }
             // With a caster, value 500 gives a factor of 0.29 of E(). The result is never below 1.
             float factor = 0.25f + (entry != null ? entry.Value : 500) * 0.00008f;
-            return Math.Max(1L, (long)(caster.E() * factor * scale));
+            return Math.Max(1L, (long)(caster.GetEndTicks() * factor * scale));
         }
 
         public static long ComputeCriticalDamage(global::Items.ItemDefinition item)
@@ -152,7 +152,7 @@ namespace App.Rendering
             }
             // Each Companion item contributes 0.15 times H(), capped at 1 per item. Three items
             // with an H() of 4 give min(3, 1.8) = 1.8.
-            return Math.Min(1f * count, 0.15f * count * caster.H());
+            return Math.Min(1f * count, 0.15f * count * caster.GetRadius());
         }
 
         public static float GetCoverage(global::Items.ItemDefinition item)
@@ -483,7 +483,7 @@ namespace App.Rendering
                         {
                             // For example, with E() at 1000 and a bonus of 1.7, this gives max(5,
                             // 68) = 68 before the item multiplier.
-                            double heal = Math.Max(5d, caster.E() * 0.04 * bonus);
+                            double heal = Math.Max(5d, caster.GetEndTicks() * 0.04 * bonus);
                             long amount = Math.Max(1L, (long)(heal * multiplier));
                             caster.D(amount);
                             session.GetParticleSystem()?.SpawnHealingBoltParticles(spirit.Position, caster.iyf, 5, Color.LimeGreen);
@@ -494,11 +494,11 @@ namespace App.Rendering
                     else if (spirit.Monster.Kind == global::App.Strings.StringTable.jC())
                     {
                         // Support cast: restore the owner's other pool.
-                        double restore = Math.Max(5d, caster.E() * 0.04 * bonus);
+                        double restore = Math.Max(5d, caster.GetEndTicks() * 0.04 * bonus);
                         long amount = Math.Max(1L, (long)(restore * multiplier));
                         // The cap scales with the same bonus: E() of 1000 and a bonus of 1.7 give
                         // 5100. The flash and cooldown are set only when A reports success.
-                        long cap = Math.Max(1L, (long)(caster.E() * 3d * bonus));
+                        long cap = Math.Max(1L, (long)(caster.GetEndTicks() * 3d * bonus));
                         if (caster.A(amount, cap))
                         {
                             session.GetParticleSystem()?.SpawnHealingBoltParticles(spirit.Position, caster.iyf, 4, new Color(150, 210, 255));

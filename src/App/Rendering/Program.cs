@@ -301,7 +301,7 @@ internal static class CreatureRenderer
         {
             foreach (Enemy enemy in spawner.EnumerateEnemies())
             {
-                if (enemy == null || !enemy.IsAlive() || enemy.Definition() == null || enemy.IsRemoved)
+                if (enemy == null || !enemy.IsAlive() || enemy.Definition() == null || enemy.IsFrozen2)
                 {
                     continue;
                 }
@@ -325,10 +325,10 @@ internal static class CreatureRenderer
                     {
                         light = 1f;
                     }
-                    float rawSize = System.Math.Max(enemy.Width(), enemy.Height()) * enemy.Definition().Scale() * 1.1f * enemy.ScaleMultiplier() * enemy.SizeMultiplier();
+                    float rawSize = System.Math.Max(enemy.Width(), enemy.Height()) * enemy.Definition().Scale * 1.1f * enemy.ScaleMultiplier() * enemy.SizeMultiplier();
                     float size = System.Math.Max(30f, rawSize * SizeFactor);
                     // Shrunk or fading enemies are drawn at half scale and all others at 0.6.
-                    size *= enemy.IsShrunk() || enemy.IsFading() ? 0.5f : 0.6f;
+                    size *= enemy.IsSlowed() || enemy.IsBoosted() ? 0.5f : 0.6f;
                     CreatureState state = GetState(enemy);
                     Vector2 movement = state.HasLastPosition ? enemy.Position - state.LastPosition : Vector2.Zero;
                     // The heading is updated before turning, because the movement branch below
@@ -382,7 +382,7 @@ internal static class CreatureRenderer
                         Lift = IsHovering(enemy.Definition().SpriteId()) ? 0.7f : 0.35f + 0.5f * MathHelper.Clamp(lift / 300f, 0f, 1f)
                     };
                     Matrix world = context.Atlas.GetWorldMatrix(name, enemy.Position.X, enemy.Position.Y, elevation, size, state.Angle);
-                    float alpha = enemy.IsFading() ? MathHelper.Clamp(enemy.FadeAlpha, 0f, 1f) : 1f;
+                    float alpha = enemy.IsBoosted() ? MathHelper.Clamp(enemy.FadeAlpha, 0f, 1f) : 1f;
                     if (alpha < 1f)
                     {
                         context.Device.BlendState = BlendState.AlphaBlend;

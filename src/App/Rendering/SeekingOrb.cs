@@ -162,7 +162,7 @@ namespace App.Rendering
                     try
                     {
                         this.owner.TakeDamage(this.ownerPuid, this.attacker);
-                        this.attacker?.RegisterHit(this.ownerPuid);
+                        this.attacker?.ApplyHealing(this.ownerPuid);
                     }
                     catch { }
                 }

@@ -312,15 +312,15 @@ public sealed class WorldRenderer
         long hash = 17L;
         hash = (hash * 31L) + level.A();
         hash = (hash * 31L) + level.a();
-        hash = (hash * 31L) + (int)level.jzj;
-        hash = (hash * 31L) + level.d().Count;
-        hash = (hash * 31L) + level.e().Count;
-        hash = (hash * 31L) + level.c().Count;
-        hash = (hash * 31L) + level.C().Count;
-        hash = (hash * 31L) + level.F().Count;
-        hash = (hash * 31L) + level.jxj.Count;
-        hash = (hash * 31L) + (level.t() ? 1 : 0);
-        hash = (hash * 31L) + (level.T() ? 1 : 0);
+        hash = (hash * 31L) + (int)level.Biome;
+        hash = (hash * 31L) + level.OverlayEntries.Count;
+        hash = (hash * 31L) + level.GetDecorTextures().Count;
+        hash = (hash * 31L) + level.GetPaintedCells().Count;
+        hash = (hash * 31L) + level.GetSolidCells().Count;
+        hash = (hash * 31L) + level.GetOverlayTextures().Count;
+        hash = (hash * 31L) + level.DecorBounds.Count;
+        hash = (hash * 31L) + (level.IsAmbient() ? 1 : 0);
+        hash = (hash * 31L) + (level.IsSealed() ? 1 : 0);
         int width = level.A();
         int height = level.a();
         // The flat index i is split into a column (i % width) and a row (i / width). This loop
@@ -341,11 +341,11 @@ public sealed class WorldRenderer
         {
             return;
         }
-        foreach (Point tile in this.map.G())
+        foreach (Point tile in this.map.GetPendingCells())
         {
             this.voidTiles.Add(tile);
         }
-        int margin = TileMap.H();
+        int margin = TileMap.GetMaxRoomSize();
         // The chunk grid starts margin tiles before 0 on both axes, so chunk (0,0) covers tiles
         // from -margin upward.
         this.chunkOrigin = -margin;
@@ -410,7 +410,7 @@ public sealed class WorldRenderer
         {
             // Outside the map, the flag decides between wall and pit, and also chooses which
             // dimension the edge ring shows.
-            if (!this.map.I())
+            if (!this.map.CheckLocked())
             {
                 return TileKind.Wall;
             }
@@ -454,8 +454,8 @@ public sealed class WorldRenderer
 
     private Texture2D GetPitTexture()
     {
-        bool water = this.map.t() && this.map.jzj == RoguelikeBiome.Water;
-        return this.models.GetTexture(water ? StringTable.abF() : StringTable.aou()) ?? this.map.J();
+        bool water = this.map.IsAmbient() && this.map.Biome == RoguelikeBiome.Water;
+        return this.models.GetTexture(water ? StringTable.abF() : StringTable.aou()) ?? this.map.GetFloorTexture();
     }
 
     private Texture2D GetTopTexture(int x, int y, TileKind kind)
@@ -463,9 +463,9 @@ public sealed class WorldRenderer
         return kind switch
         {
             TileKind.Pit => this.GetPitTexture(),
-            TileKind.Wall => this.map.i(),
-            TileKind.Raised => this.map.D(x, y),
-            _ => this.map.F(x, y),
+            TileKind.Wall => this.map.GetAtlas(),
+            TileKind.Raised => this.map.GetTileTexture(x, y),
+            _ => this.map.GetCellTexture(x, y),
         };
     }
 
@@ -473,17 +473,17 @@ public sealed class WorldRenderer
     {
         if (kind == TileKind.Wall)
         {
-            return this.map.i();
+            return this.map.GetAtlas();
         }
         if (this.InBounds(x, y))
         {
-            return this.map.D(x, y)!;
+            return this.map.GetTileTexture(x, y)!;
         }
         // Outside the map, the side texture comes from the nearest edge tile, clamped. This
         // assumes the map is at least 1x1.
         int clampedX = Math.Clamp(x, 0, this.map.A() - 1);
         int clampedY = Math.Clamp(y, 0, this.map.a() - 1);
-        return this.map.D(clampedX, clampedY)!;
+        return this.map.GetTileTexture(clampedX, clampedY)!;
     }
 
     private Color GetTileColor(int x, int y, TileKind kind)
@@ -491,7 +491,7 @@ public sealed class WorldRenderer
         switch (kind)
         {
             case TileKind.Raised:
-                if (!this.map.L() && !this.map.T())
+                if (!this.map.IsMarked() && !this.map.IsSealed())
                 {
                     return new Color(118, 118, 118);
                 }
@@ -529,7 +529,7 @@ public sealed class WorldRenderer
                 int tileY = originY + row;
                 // margin, height, sideTexture, cornerIndex and sideColor are captured by the local
                 // AddWallFace. They must be set before its calls for the current tile.
-                margin = TileMap.H();
+                margin = TileMap.GetMaxRoomSize();
                 // The chunk grid can overhang the margin ring by up to 7 tiles. Tiles past the
                 // ring are skipped, which leaves their slots in TileDensities without geometry.
                 if (tileX < -margin || tileY < -margin || tileX >= this.map.A() + margin || tileY >= this.map.a() + margin)
@@ -848,11 +848,11 @@ public sealed class WorldRenderer
     /// <summary>Tint for biome-coloured models in the Ice, Water and Desert biomes.</summary>
     private Vector3 GetBiomeTint()
     {
-        if (!this.map.t())
+        if (!this.map.IsAmbient())
         {
             return Vector3.Zero;
         }
-        switch (this.map.jzj)
+        switch (this.map.Biome)
         {
             case RoguelikeBiome.Ice:
                 return new Vector3(0.5f, 0.85f, 1f);
@@ -895,7 +895,7 @@ public sealed class WorldRenderer
             {
                 // Returns false as soon as any in-map tile in the square is open (value 0) or
                 // listed in jxj.
-                if (this.InBounds(x, y) && (this.map.jxp[x, y] == 0 || this.map.jxj.ContainsKey(new Point(x, y))))
+                if (this.InBounds(x, y) && (this.map.jxp[x, y] == 0 || this.map.DecorBounds.ContainsKey(new Point(x, y))))
                 {
                     return false;
                 }
@@ -935,17 +935,17 @@ public sealed class WorldRenderer
     private void PlaceDecorations()
     {
         ArtCatalog art = GameSession.GetInstance().textures;
-        foreach (var (tile, _) in this.map.d())
+        foreach (var (tile, _) in this.map.OverlayEntries)
         {
             this.AddDebris(tile, 0f, 0f, 1f, 101);
         }
-        if (!this.map.k())
+        if (!this.map.IsVisible())
         {
-            HashSet<Point> occupied = new HashSet<Point>(this.map.d().Keys);
-            occupied.UnionWith(this.map.e().Keys);
-            occupied.UnionWith(this.map.C());
-            occupied.UnionWith(this.map.f());
-            occupied.UnionWith(this.map.jxj.Keys);
+            HashSet<Point> occupied = new HashSet<Point>(this.map.OverlayEntries.Keys);
+            occupied.UnionWith(this.map.GetDecorTextures().Keys);
+            occupied.UnionWith(this.map.GetSolidCells());
+            occupied.UnionWith(this.map.GetDecorCells());
+            occupied.UnionWith(this.map.DecorBounds.Keys);
             for (int y = 0; y < this.map.a(); y++)
             {
                 for (int x = 0; x < this.map.A(); x++)
@@ -976,13 +976,13 @@ public sealed class WorldRenderer
                 }
             }
         }
-        foreach (var (tile, texture) in this.map.e())
+        foreach (var (tile, texture) in this.map.GetDecorTextures())
         {
             Color trim = PickTrimColor(texture, tile);
             Vector3 trimColor = trim.ToVector3();
             this.AddDecoration((State)5, tile, 150f, trimColor, trimColor * 0.35f);
         }
-        foreach (Point tile in this.map.C())
+        foreach (Point tile in this.map.GetSolidCells())
         {
             if (this.models.HasModel(State.D))
             {
@@ -997,7 +997,7 @@ public sealed class WorldRenderer
                 this.decorations[this.decorations.Count - 1] = lamp;
             }
         }
-        foreach (var (tile, texture) in this.map.F())
+        foreach (var (tile, texture) in this.map.GetOverlayTextures())
         {
             if (texture == art.GetTexture69() || texture == art.GetTexture70() || texture == art.GetTexture71() || texture.Name?.Contains(StringTable.aoy(), StringComparison.OrdinalIgnoreCase) == true)
             {
@@ -1008,15 +1008,15 @@ public sealed class WorldRenderer
                 this.AddDecoration((State)9, tile, 62f, Vector3.One, Vector3.Zero, (Hash(tile.X, tile.Y, 7) - 0.5f) * 90f, (Hash(tile.X, tile.Y, 8) - 0.5f) * 90f, 0.2f, 5);
             }
         }
-        foreach (Point tile in this.map.f())
+        foreach (Point tile in this.map.GetDecorCells())
         {
             this.AddPile(tile, 520f * (0.9f + Hash(tile.X, tile.Y, 6) * 0.5f), Vector3.One, Vector3.Zero, 120, 0f, 0f, ((Hash(tile.X, tile.Y, 121) < 0.7f) ? 3 : 0), (State)7);
         }
-        if (!this.map.k())
+        if (!this.map.IsVisible())
         {
-            HashSet<Point> pileTiles = new HashSet<Point>(this.map.f());
-            HashSet<Point> lampTiles = new HashSet<Point>(this.map.C());
-            int margin = TileMap.H();
+            HashSet<Point> pileTiles = new HashSet<Point>(this.map.GetDecorCells());
+            HashSet<Point> lampTiles = new HashSet<Point>(this.map.GetSolidCells());
+            int margin = TileMap.GetMaxRoomSize();
             // Piles are scattered on every second tile from two tiles inside the margin ring, so
             // the outer two rows stay empty.
             for (int y = (-margin) + 2; y < this.map.a() + margin - 2; y += 2)
@@ -1025,12 +1025,12 @@ public sealed class WorldRenderer
                 {
                     Point tile = new Point(x, y);
                     bool outside = !this.InBounds(x, y);
-                    if (!outside && (this.map.B(x, y) || pileTiles.Contains(tile) || this.map.d().ContainsKey(tile) || this.map.e().ContainsKey(tile) || lampTiles.Contains(tile)))
+                    if (!outside && (this.map.B(x, y) || pileTiles.Contains(tile) || this.map.OverlayEntries.ContainsKey(tile) || this.map.GetDecorTextures().ContainsKey(tile) || lampTiles.Contains(tile)))
                     {
                         continue;
                     }
                     bool overPit = this.GetTileKind(x, y) == TileKind.Pit;
-                    bool frozen = this.map.t() && (this.map.jzj == RoguelikeBiome.Water || this.map.jzj == RoguelikeBiome.Ice);
+                    bool frozen = this.map.IsAmbient() && (this.map.Biome == RoguelikeBiome.Water || this.map.Biome == RoguelikeBiome.Ice);
                     Vector3 diffuse = (overPit ? (frozen ? new Vector3(0.8f, 0.86f, 0.95f) : new Vector3(0.5f, 0.42f, 0.4f)) : Vector3.One);
                     Vector3 emissive = ((overPit && !frozen) ? new Vector3(0.25f, 0.08f, 0.02f) : Vector3.Zero);
                     // Inside the map, plants need a non-zero tile value. Outside the map, they are
@@ -1058,13 +1058,13 @@ public sealed class WorldRenderer
                 }
             }
         }
-        if (this.map.h())
+        if (this.map.HasActiveState())
         {
-            bool frozen = this.map.t() && (this.map.jzj == RoguelikeBiome.Water || this.map.jzj == RoguelikeBiome.Ice);
+            bool frozen = this.map.IsAmbient() && (this.map.Biome == RoguelikeBiome.Water || this.map.Biome == RoguelikeBiome.Ice);
             Vector3 diffuse = (frozen ? new Vector3(0.8f, 0.86f, 0.95f) : new Vector3(0.5f, 0.42f, 0.4f));
             Vector3 emissive = (frozen ? Vector3.Zero : new Vector3(0.25f, 0.08f, 0.02f));
             HashSet<Point> largePiles = new HashSet<Point>();
-            foreach (Point tile in this.map.c())
+            foreach (Point tile in this.map.GetPaintedCells())
             {
                 bool dense = Hash((int)MathF.Floor(tile.X / 5f), (int)MathF.Floor(tile.Y / 5f), 85) < 0.62f;
                 float roll = Hash(tile.X, tile.Y, 77);
@@ -1163,13 +1163,13 @@ public sealed class WorldRenderer
                 }
             }
         }
-        foreach (var (tile, _) in this.map.jxj)
+        foreach (var (tile, _) in this.map.DecorBounds)
         {
             this.AddDecoration((State)10, tile, 46f, Vector3.One, Vector3.Zero, 0f, 0f, 0f, 9);
         }
-        if (this.map.k())
+        if (this.map.IsVisible())
         {
-            foreach (EvvaBex.MapEditor.MapDecoration placed in this.map.g())
+            foreach (EvvaBex.MapEditor.MapDecoration placed in this.map.GetDecorations2())
             {
                 string textureKey = placed.TextureKey ?? StringTable.t();
                 Point tile = new Point(placed.TileX, placed.TileY);
@@ -1207,7 +1207,7 @@ public sealed class WorldRenderer
         {
             return 0f;
         }
-        float light = this.map.c(x, y);
+        float light = this.map.GetLightLevel(x, y);
         Dictionary<Point, Building>? buildings = GameSession.GetInstance().BuildingsByCell;
         if (buildings != null && this.map.jxp[x, y] == 0 && buildings.ContainsKey(new Point(x, y)))
         {
@@ -1322,7 +1322,7 @@ public sealed class WorldRenderer
         this.terrainEffect.View = OrbitCamera.View;
         this.terrainEffect.Projection = OrbitCamera.ShadowProjection;
         this.terrainEffect.World = Matrix.Identity;
-        (Color, Color) tuple = level.j();
+        (Color, Color) tuple = level.GetBiomeColors();
         Color glowLow = tuple.Item1;
         Color glowHigh = tuple.Item2;
         float sway = 0.5f + 0.5f * MathF.Sin(time * 0.9f);
@@ -1504,7 +1504,7 @@ public sealed class WorldRenderer
 
     private Vector3 GetLampGlowColor()
     {
-        var (texture, tint) = this.map.K();
+        var (texture, tint) = this.map.GetBackdrop();
         ArtCatalog art = GameSession.GetInstance().textures;
         return ((texture != null && texture == art.ShadowTexture) ? new Vector3(0.45f, 0.65f, 1f) : new Vector3(1f, 0.55f, 0.15f)) * tint.ToVector3();
     }

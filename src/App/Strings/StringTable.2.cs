@@ -3,7 +3,7 @@ namespace App.Strings
 	internal partial class StringTable
 	{
 		// Every index has a slot; the slots start empty, so each accessor reaches rdp.
-		private static readonly string[] CachedStrings = new string[13411];
+		private static readonly string[] CachedStrings = new string[13417];
 
 		/// <summary>
 		/// Stands in for the string data, which is not in the tree: it decodes nothing and gives the
@@ -33239,6 +33239,37 @@ namespace App.Strings
 		public static string GoalMinutes()
 		{
 			return CachedStrings[13410] ?? rdp(13410, 218237, 7);
+		}
+	
+
+		public static string StandardBossRewardIcon()
+		{
+			return CachedStrings[13411] ?? rdp(13411, 218244, 7);
+		}
+
+		public static string EmberBossRewardIcon()
+		{
+			return CachedStrings[13412] ?? rdp(13412, 218251, 7);
+		}
+
+		public static string GlacialBossRewardIcon()
+		{
+			return CachedStrings[13413] ?? rdp(13413, 218258, 7);
+		}
+
+		public static string VerdantBossRewardIcon()
+		{
+			return CachedStrings[13414] ?? rdp(13414, 218265, 7);
+		}
+
+		public static string RadiantBossRewardIcon()
+		{
+			return CachedStrings[13415] ?? rdp(13415, 218272, 7);
+		}
+
+		public static string UltimateBossRewardIcon()
+		{
+			return CachedStrings[13416] ?? rdp(13416, 218279, 7);
 		}
 	}
 }

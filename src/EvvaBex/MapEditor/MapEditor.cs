@@ -188,7 +188,7 @@ namespace EvvaBex.MapEditor
             // Only the first player-side hero in the map is used. Later ones are ignored.
             if (session.player != null) return; // player hero already exists — one per map
             Caster hero = new Caster(hc, pos, null);
-            hero.SetSpawnPoint(session.Route.GetSpawnPoint());   // spawn position on the path
+            hero.SetSpawnPoint(session.Grid.GetCenterPosition());   // spawn position on the path
             hero.IsEditorPlaced = true;
             hero.BonusHealth = ph.BonusHealth;
             hero.BonusDamage = ph.BonusDamage;

@@ -380,8 +380,8 @@ namespace EvvaBex.MapEditor
                 if (m == null || !m.IsAlive()) continue;
                 // Buffs compound. Every fire multiplies current stats again, and only monsters
                 // alive at that moment are changed.
-                m.damage = Math.Max(0, (long)(m.damage * dm));
-                m.maxHealth = Math.Max(1, (long)(m.maxHealth * hm));
+                m.BaseDamage = Math.Max(0, (long)(m.BaseDamage * dm));
+                m.MaxHealth = Math.Max(1, (long)(m.MaxHealth * hm));
                 // Current health is scaled by the same factor as maxHealth, so the health fraction
                 // is kept, with a floor of 1 so the buff cannot kill.
                 m.SetHealth(Math.Max(1, (long)(m.GetHealth() * hm)));
