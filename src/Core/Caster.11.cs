@@ -79,7 +79,7 @@ namespace Core
                                 long healed = building.ApplyIncomingDamage(Math.Max(1L, building.ComputeSurvivability() / 40L));
                                 if (healed > 0L)
                                 {
-                                    session.ActiveDialog?.SendObjectHit(building.TilePoint(), healed);
+                                    session.ActiveDialog?.AddPendingGold(building.TilePoint(), healed);
                                 }
                             }
                         }

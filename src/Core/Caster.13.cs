@@ -110,7 +110,7 @@ public partial class Caster
                         if (healed <= 0) continue;
                         areaFlash.Targeting.Particles?.SpawnHealingBoltParticles(Position, tp, 14, areaFlash.Tint);
                         areaFlash.Targeting.Particles?.SpawnUpwardParticles(tp, 6, Color.LightGreen, 0.7f, 1f);
-                        GameSession.GetInstance().ActiveDialog?.SendObjectHit(heroAlly.TilePoint(), healed);
+                        GameSession.GetInstance().ActiveDialog?.AddPendingGold(heroAlly.TilePoint(), healed);
                     }
                     areaFlash.Targeting.Particles?.SpawnDivinePillar(areaFlash.Targeting.Origin, 60, Color.White, Color.Gold, 550f, 44f);
                     areaFlash.Targeting.Particles?.SpawnExplosionParticles(areaFlash.Targeting.Origin, 12, Color.White, 1f);

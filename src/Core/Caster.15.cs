@@ -1324,7 +1324,7 @@ public partial class Caster
                             if (restored > 0)
                             {
                                 context.Particles?.SpawnUpwardParticles(buildingCenter, 10, holyColor, 1.4f, 1f);
-                                GameSession.GetInstance().ActiveDialog?.SendObjectHit(building.TilePoint(), restored);
+                                GameSession.GetInstance().ActiveDialog?.AddPendingGold(building.TilePoint(), restored);
                             }
                         }
                     }

@@ -623,7 +623,7 @@ namespace Core
                         {
                             particles?.SpawnUpwardParticles(center, 4, new Color(160, 230, 255), 0.8f, 1f);
 
-                            GameSession.GetInstance().ActiveDialog?.SendObjectHit(building.TilePoint(), restored);
+                            GameSession.GetInstance().ActiveDialog?.AddPendingGold(building.TilePoint(), restored);
                         }
                     }
                 }

@@ -122,7 +122,7 @@ public partial class Enemy
 				// below.
 				float bestDistance = (frozen ? float.MaxValue : (hadGoal ? 650f : 500f));
 				global::Core.GameSession session = global::Core.GameSession.GetInstance();
-				if (session.player != null && !session.player.IsDead)
+				if (session.player != null && !session.player.IsDead2())
 				{
 					float playerDistance = Vector2.Distance(Position, session.player.Position);
 					if (!(playerDistance >= bestDistance))

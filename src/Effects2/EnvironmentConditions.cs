@@ -806,7 +806,7 @@ internal static class AmbientEffects
 		if (modifiers.RegenRatio > 0f && player != null && !player.z())
 			player.D(System.Math.Max(1L, (long)(player.c() * modifiers.RegenRatio)));
 
-		if (modifiers.ExplodesOnDeath && !enemy.IsFrozen() && session.IsLevelActive && player != null && !player.z())
+		if (modifiers.ExplodesOnDeath && !enemy.IsBoosted() && session.IsLevelActive && player != null && !player.z())
 		{
 			session.GetParticleSystem()?.SpawnExplosionParticles(enemy.Position, 14, new Color(255, 110, 45), 1.3f);
 			session.GetParticleSystem()?.SpawnShockwaveRing(enemy.Position, 200f, new Color(255, 90, 40), 0.35f, 5f);
@@ -817,7 +817,7 @@ internal static class AmbientEffects
 				player.A(System.Math.Max(1L, enemy.BaseDamage / 2L), null, null);
 		}
 
-		if (modifiers.HitsPerSpawn > 0 && session.IsLevelActive && !enemy.IsFrozen() && !enemy.GetIsBoss() && !enemy.IsAirborne && !enemy.IsVisibleToEnemies && !enemy.IsVisible)
+		if (modifiers.HitsPerSpawn > 0 && session.IsLevelActive && !enemy.IsBoosted() && !enemy.GetIsBoss() && !enemy.IsAirborne && !enemy.IsVisibleToEnemies && !enemy.IsVisible)
 		{
 			// The counter is shared across all enemies, so every HitsPerSpawn qualifying hits in
 			// total spawn one enemy.

@@ -482,7 +482,7 @@ internal class Projectile
             targetPosition = TargetBuilding.Position;
             targetHeight = 0f;
         }
-        else if (TargetCaster != null && !TargetCaster.IsDead)
+        else if (TargetCaster != null && !TargetCaster.IsDead2())
         {
             targetPosition = TargetCaster.Position;
             targetHeight = 0f;

@@ -135,7 +135,7 @@ internal static class ShockwaveEffect
 			}
 			// Entry radius is 0.8 tiles, wider than the 0.55-tile drawn ring, so touching the ring
 			// is enough.
-			if (player != null && !player.IsDead && Vector2.Distance(player.Position, item.Position) <= tileSize * 0.8f)
+			if (player != null && !player.IsDead2() && Vector2.Distance(player.Position, item.Position) <= tileSize * 0.8f)
 			{
 				session.GetParticleSystem()?.SpawnImplosion(item.Position, 480f, 26, item.Tint);
 				session.GetParticleSystem()?.SpawnShockwaveRing(item.Position, 620f, item.Tint, 0.8f, 14f);

@@ -123,12 +123,12 @@ internal static class SpellEffects
     }
 
     /// <summary>
-    /// Gate for enemies where ac() is false: a fixed hash of the enemy id lets about 30 of every
-    /// 100 ids cast, and the same enemy always gets the same answer.
+    /// Gate for enemies where IsEmittingEmbers() is false: a fixed hash of the enemy id lets
+    /// about 30 of every 100 ids cast, and the same enemy always gets the same answer.
     /// </summary>
     private static bool CanCast(Enemy enemy)
     {
-        if (!enemy.HasSpecialType())
+        if (!enemy.IsEmittingEmbers())
         {
             // Multiplying by 2654435761 and truncating to uint spreads consecutive ids across the
             // range before the modulo, so neighbouring ids do not all pass or all fail together.
@@ -240,7 +240,7 @@ internal static class SpellEffects
 
                         // Enemies failing these checks skip casting, but their status timers above
                         // still run down.
-                        if (enemy.Lane >= 0 || enemy.IsFrozen() || enemy.GetIsBoss() || enemy.IsAirborne || enemy.IsVisible)
+                        if (enemy.Lane >= 0 || enemy.IsBoosted() || enemy.GetIsBoss() || enemy.IsAirborne || enemy.IsVisible)
                         {
                             continue;
                         }
@@ -249,7 +249,7 @@ internal static class SpellEffects
                         {
                             enemy.SpellCooldown -= elapsed;
                         }
-                        else if (!(castCooldown > 0f) && CanCast(enemy) && !enemy.IsDashing() && !(Vector2.DistanceSquared(enemy.Position, player.iyf) > 2560000f))
+                        else if (!(castCooldown > 0f) && CanCast(enemy) && !enemy.IsBlinded && !(Vector2.DistanceSquared(enemy.Position, player.iyf) > 2560000f))
                         {
                             // The pulse count is recorded so the sound at line 221 plays only for
                             // casts that did not queue a pulse. Pulses play their own sound when

@@ -754,7 +754,7 @@ namespace App.Rendering {
             if (healed > 0) {
                 FloatingTextManager.Show($"{CurrentIndex}{StringTable.ahF()}", $"{StringTable.bm()}{healed}", GetAnchorPoint() + new Vector2(0, -40), Color.CornflowerBlue, false, false, null, false, false, 1f, false, 0f);
                 // The healed amount is also sent to peers when a dialog is open.
-                GameSession.GetInstance().ActiveDialog?.SendObjectHit(TilePoint(), healed);
+                GameSession.GetInstance().ActiveDialog?.AddPendingGold(TilePoint(), healed);
             }
         }
     }

@@ -454,7 +454,7 @@ namespace App.Rendering
         long applied = this.ApplyIncomingDamage(whole);
         if (applied <= 0L)
           return;
-        GameSession.GetInstance().ActiveDialog?.SendObjectHit(this.TilePoint(), applied);
+        GameSession.GetInstance().ActiveDialog?.AddPendingGold(this.TilePoint(), applied);
       }
     }
 

@@ -3,7 +3,7 @@ namespace App.Strings
 	internal partial class StringTable
 	{
 		// Every index has a slot; the slots start empty, so each accessor reaches rdp.
-		private static readonly string[] CachedStrings = new string[13417];
+		private static readonly string[] CachedStrings = new string[13426];
 
 		/// <summary>
 		/// Stands in for the string data, which is not in the tree: it decodes nothing and gives the
@@ -33270,6 +33270,52 @@ namespace App.Strings
 		public static string UltimateBossRewardIcon()
 		{
 			return CachedStrings[13416] ?? rdp(13416, 218279, 7);
+		}
+	
+
+		public static string TileLayerName1()
+		{
+			return CachedStrings[13417] ?? rdp(13417, 218286, 7);
+		}
+
+		public static string TileLayerName2()
+		{
+			return CachedStrings[13418] ?? rdp(13418, 218293, 7);
+		}
+
+		public static string TileLayerName3()
+		{
+			return CachedStrings[13419] ?? rdp(13419, 218300, 7);
+		}
+
+		public static string TileLayerName4()
+		{
+			return CachedStrings[13420] ?? rdp(13420, 218307, 7);
+		}
+
+		public static string TileLayerName5()
+		{
+			return CachedStrings[13421] ?? rdp(13421, 218314, 7);
+		}
+
+		public static string TileLayerName6()
+		{
+			return CachedStrings[13422] ?? rdp(13422, 218321, 7);
+		}
+
+		public static string TileLayerName7()
+		{
+			return CachedStrings[13423] ?? rdp(13423, 218328, 7);
+		}
+
+		public static string TileLayerName8()
+		{
+			return CachedStrings[13424] ?? rdp(13424, 218335, 7);
+		}
+
+		public static string TileLayerName9()
+		{
+			return CachedStrings[13425] ?? rdp(13425, 218342, 7);
 		}
 	}
 }

@@ -1,0 +1,162 @@
+using System;
+using App.Rendering;
+using EvvaBex;
+using Effects2;
+using Microsoft.Xna.Framework;
+
+namespace Core
+{
+    public partial class Caster
+    {
+        /// <summary>
+        /// Runs the element of every equipped item against the struck enemy, then the on-hit item
+        /// effects. Does nothing for a null or dead target. ChainStepCount rises once per hit, not
+        /// once per item, so Holy and Earth items both fire on every third hit.
+        /// </summary>
+        private void ApplyElements(Enemy target)
+        {
+            if (target == null || !target.IsAlive())
+            {
+                return;
+            }
+            if (GameSession.GetInstance().HasActiveLayout())
+            {
+                ChainStepCount++;
+                foreach (Items.ItemDefinition item in Abilities)
+                {
+                    if (item != null && !item.HasTags && item.Element != ElementType.None)
+                    {
+                        ApplyElement(item, target, 1f);
+                        // Once the target dies, the remaining elements and the item effects are
+                        // skipped.
+                        if (!target.IsAlive())
+                        {
+                            return;
+                        }
+                    }
+                }
+            }
+            ApplyItemEffects(target);
+        }
+
+        /// <summary>
+        /// One item's element on one enemy. A scale below 1 shortens every damage amount (never
+        /// below 1); 1 or more leaves them as they are.
+        /// </summary>
+        private void ApplyElement(Items.ItemDefinition item, Enemy target, float scale = 1f)
+        {
+            ThresholdValue factor;
+            factor.Threshold = scale;
+            GameSession game = GameSession.GetInstance();
+            ParticleSystem particles = game.GetParticleSystem();
+            Random rng = game.random;
+            Vector2 position = GetPosition(target);
+            Color element = ElementalEffects.GetElementColor(item.Element);
+            switch (item.Element)
+            {
+                case ElementType.Fire:
+                {
+                    game.ApplyDamage(target, 3f, ScaleByFill(ElementalEffects.CalculateFireDamage(this, item), ref factor));
+                    if (rng.NextDouble() < 0.3)
+                    {
+                        particles?.SpawnGlowingParticles(position, 3, element, 0.6f);
+                    }
+                    break;
+                }
+                case ElementType.Ice:
+                {
+                    // The speed multiplier never drops below 0.35, however strong the slow.
+                    game.ApplyKnockback(target, Math.Max(0.35f, 1f - ElementalEffects.GetCappedScaling(item)), 2.5f);
+                    ApplyHitDamage(target, ScaleByFill(ElementalEffects.CalculateLightningDamage(this, item), ref factor));
+                    if (rng.NextDouble() < 0.3)
+                    {
+                        particles?.SpawnFrostShards(position, 3, Color.LightCyan);
+                    }
+                    break;
+                }
+                case ElementType.Poison:
+                {
+                    game.ApplyStatus(target, 6f, ScaleByFill(ElementalEffects.CalculateIceDamage(this, item), ref factor));
+                    if (rng.NextDouble() < 0.3)
+                    {
+                        particles?.SpawnUpwardParticles(position, 3, element, 0.6f, 1f);
+                    }
+                    break;
+                }
+                case ElementType.Lightning:
+                {
+                    target.ApplyShock(3f, ElementalEffects.GetCappedBonus(item));
+                    // The chain uses the larger of the last hit and the current output, so it
+                    // still deals damage while LastDamage is 0.
+                    long chainDamage = ScaleByFill(Math.Max(1L, (long)((double)Math.Max(LastDamage, GetCriticalDamage()) * (double)ElementalEffects.GetCappedBonus(item) * ElementalEffects.GetElementalBonusMultiplier(this, item.Element))), ref factor);
+                    int arcs = 0;
+                    foreach (Enemy other in game.ActiveLevel.h().Values)
+                    {
+                        if (other != target && other.IsAlive() && IsTargetable(other) && !(Vector2.Distance(position, GetPosition(other)) > 450f))
+                        {
+                            // Only the first five arcs are drawn, but every valid enemy within
+                            // 450 units takes chain damage.
+                            if (arcs++ < 5)
+                            {
+                                particles?.SpawnLightningArc(position, GetPosition(other), element, 1.2f);
+                            }
+                            game.ApplyEntityEffect(other, chainDamage);
+                        }
+                    }
+                    break;
+                }
+                case ElementType.Blood:
+                {
+                    target.ApplySlow(4f, ScaleByFill(ElementalEffects.CalculatePoisonDamage(this, item), ref factor), ElementalEffects.RarityTier(item.Rarity));
+                    // Life steal counts at least 1 damage and is scaled by the threshold as
+                    // ScaleByFill leaves it.
+                    long heal = (long)((double)Math.Max(LastDamage, 1L) * (double)ElementalEffects.GetMinorScaling(item) * factor.Threshold);
+                    if (heal > 0)
+                    {
+                        AbsorbDamage(heal);
+                    }
+                    if (rng.NextDouble() < 0.3)
+                    {
+                        particles?.SpawnParticles(position, 3, new Color(200, 30, 50), 0.6f);
+                    }
+                    break;
+                }
+                case ElementType.Holy:
+                {
+                    if (ChainStepCount % 3 == 0)
+                    {
+                        long holyDamage = ScaleByFill(ElementalEffects.CalculateBloodDamage(this, item), ref factor);
+                        ApplyHitDamage(target, holyDamage);
+                        // Heals 20% of the holy damage, at least 1.
+                        AbsorbDamage(Math.Max(1L, (long)(holyDamage * 0.20000000298023224)));
+                        particles?.SpawnDivinePillar(position, 8, Color.White, element, 200f, 22f);
+                    }
+                    break;
+                }
+                case ElementType.Earth:
+                {
+                    if (ChainStepCount % 3 == 0)
+                    {
+                        // Quake damage is a percentage of the target's current health, at least 1,
+                        // plus a flat amount.
+                        long quakeDamage = ScaleByFill(Math.Max(1L, (long)((double)target.Health * (double)ElementalEffects.GetCappedMinor(item))) + ElementalEffects.CalculateHolyDamage(this, item), ref factor);
+                        game.ApplyKnockback(target, 0f, 0.5f * Math.Min(1f, factor.Threshold));
+                        ApplyHitDamage(target, quakeDamage);
+                        particles?.SpawnExplosionParticles(position, 10, element, 1.2f);
+                        particles?.SpawnShockwaveRing(position, 120f, element, 0.3f, 4f);
+                    }
+                    break;
+                }
+                case ElementType.Radiation:
+                {
+                    target.Effects.Add((ElementalEffects.GetCappedTotal(item) * Math.Min(1f, factor.Threshold), 4f));
+                    if (rng.NextDouble() < 0.3)
+                    {
+                        particles?.SpawnUpwardParticles(position, 3, element, 0.6f, 1f);
+                    }
+                    break;
+                }
+            }
+        }
+    }
+}
