@@ -795,7 +795,7 @@ internal class ParticleSystem
         if (!hasGlow) return;
 
         GameSession game = GameSession.GetInstance();
-        Effect fx = game != null ? game.textures?.AdditiveGlowEffect : null;
+        Effect fx = game != null ? game.textures?.postEffect01 : null;
         // Without the effect or a camera the batch is never ended or restarted, so the caller's
         // state is kept.
         if (fx == null || game.Camera2 == null)

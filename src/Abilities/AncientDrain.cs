@@ -111,7 +111,7 @@ public class AncientDrain : Menus.Ability
         }
 
         // Play sound from boss position
-        Effects2.AudioManager.PlaySoundAt(Core.GameSession.GetInstance().Sounds.GetDrainSound(), 1.5f, bossObstacleData.Position, Core.GameSession.GetInstance().Camera2.GetCenter(), 5000f);
+        Effects2.AudioManager.PlaySoundAt(Core.GameSession.GetInstance().Sounds.Effect14(), 1.5f, bossObstacleData.Position, Core.GameSession.GetInstance().Camera2.GetCenter(), 5000f);
 
         return true;
     }

@@ -45,7 +45,7 @@ public class StoneQuake : Menus.Ability
         Core.GameSession.GetInstance().NotificationTimers.Add(0f);
 
         // Play stone sound effect
-        Effects2.AudioManager.PlaySoundAt(Core.GameSession.GetInstance().Sounds.GetRumbleSound(), 2f, obstacleData.Position, Core.GameSession.GetInstance().Camera2.GetCenter(), 5000f);
+        Effects2.AudioManager.PlaySoundAt(Core.GameSession.GetInstance().Sounds.Effect25(), 2f, obstacleData.Position, Core.GameSession.GetInstance().Camera2.GetCenter(), 5000f);
 
         // Always reports success, so the controller spends the charge every time the ability is
         // ready.

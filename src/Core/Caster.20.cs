@@ -158,5 +158,44 @@ namespace Core
                 }
             }
         }
+    
+
+        /// <summary>
+        /// The state of one blast that SpawnBlastWave fires at once and then in four delayed parts.
+        /// </summary>
+        private sealed class BlastWave
+        {
+            public ParticleSystem emitter;
+
+            public Vector2 center;
+
+            public float radius;
+
+            public Color outerColor;
+
+            public Color innerColor;
+
+            internal void FireRing()
+            {
+                emitter.SpawnShockwaveRing(center, radius, outerColor, 1f, 10f);
+            }
+
+            internal void FireSpiral()
+            {
+                Caster.SpawnRingParticles(center, radius * 0.75f, innerColor);
+                emitter.SpawnGlowingSpiralParticles(center, 10, outerColor, 1.2f);
+            }
+
+            internal void FlashBurst()
+            {
+                Caster.SpawnRingParticles(center, radius, Color.Lerp(innerColor, Color.White, 0.7f));
+                Caster.SpawnRingParticles(center, radius, innerColor);
+            }
+
+            internal void FireNova()
+            {
+                emitter.SpawnNovaPulse(center, radius, innerColor, 50, 560f, 24, 0.9f);
+            }
+        }
     }
 }

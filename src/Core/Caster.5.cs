@@ -257,7 +257,7 @@ namespace Core
                 SpawnSlash(target, tme);
 
             if (IsNotSupportClass())
-                PlaySoundAt(GameSession.GetInstance().EffectHost?.AttackSounds(), Position, 0.9f);
+                PlaySoundAt(GameSession.GetInstance().EffectHost?.Effects03(), Position, 0.9f);
 
             GameSession.GetInstance().ActiveDialog?.SendHeroToggle(GetLevel(), target, ShouldStopTimers());
             GameSession.GetInstance().ActiveDialog2?.SendForce(target);

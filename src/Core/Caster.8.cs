@@ -229,7 +229,7 @@ public partial class Caster
             parts.SpawnGlowingExplosionParticles(Position, 14, col, 1.1f);
         }
         SpawnTrail(posStart, Position);
-        SoundEffect sound = GameSession.GetInstance().EffectHost?.GetTeleportSound();
+        SoundEffect sound = GameSession.GetInstance().EffectHost?.Effect19();
         if (sound != null) { AudioManager.PlaySoundAt(sound, 1f, Position, GameSession.GetInstance().Camera2.GetCenter(), 5000f); }
     }
 

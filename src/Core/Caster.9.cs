@@ -710,7 +710,7 @@ namespace Core
             {
                 if (GetHeroClass() == HeroClass.Holy)
                 {
-                    PlaySoundAt(GameSession.GetInstance().EffectHost?.HolyCastSounds(), Position, 0.75f);
+                    PlaySoundAt(GameSession.GetInstance().EffectHost?.Effects04(), Position, 0.75f);
 
                     FireBolt(direction, damage, 1.25f, ComputeStrike(250f), 3 + CountTrait(ItemTrait.Multishot), true, MirrorSlash ? -0.5f : 0.5f);
 
@@ -727,7 +727,7 @@ namespace Core
                 if (IsNotSupportClass())
                     range = Math.Max(range, 1050f * (GameSession.GetInstance().HasActiveLayout() ? 2f : 1f));
                 else
-                    PlaySoundAt(GameSession.GetInstance().EffectHost?.CastSounds(), Position, 0.9f);
+                    PlaySoundAt(GameSession.GetInstance().EffectHost?.Effects02(), Position, 0.9f);
 
                 // Pierce is 99 while tethered. Otherwise it is 1, or 2 + Pierce steps / 5 when
                 // unlocked, plus Multishot. For example, 10 steps and 1 Multishot give 5.

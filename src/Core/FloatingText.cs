@@ -77,7 +77,7 @@ internal class FloatingText {
         Initialize(text, position, color, spriteFont, random, showIcon, icon, stationary, screenFixed, scale, major, offsetY);
         this.useNumericCache = false;
         // Major text gets the damage suffix unless it already ends with '!'.
-        this.DisplayText = major && !EndsWithBang(displayText) ? displayText + Lang.Generic.damage : displayText;
+        this.DisplayText = major && !EndsWithBang(displayText) ? displayText + App.Strings.StringTable.DamageSuffix() : displayText;
         this.textSize = spriteFont.MeasureString(this.DisplayText);
         // Text made only of digits, signs and '!' takes its height from the shared digit measure
         // so numbers line up; empty text counts as numeric.

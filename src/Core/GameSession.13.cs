@@ -658,7 +658,7 @@ namespace Core
         else if (args.Length > 1 && int.TryParse(args[1], out int level))
         {
           this.player.SetLevel(level);
-          this.Messages.Add($"{StringTable.ga()}{this.player.GetLevel()}{StringTable.DL()}{StringTable.gB()}{this.player.GetAttack()}{StringTable.gb()}{this.player.GetDefense()}{StringTable.gC()}");
+          this.Messages.Add($"{StringTable.ga()}{this.player.GetLevel()}{StringTable.DL()}{StringTable.gB()}{this.player.GetCriticalDamage()}{StringTable.gb()}{this.player.GetDefense()}{StringTable.gC()}");
           this.MessageTimes.Add(0.0f);
         }
         else

@@ -566,7 +566,7 @@ public partial class GameSession : Microsoft.Xna.Framework.Game
                             LootTable.LootEntry entry = LootTable.FindEntry(Held.Tags);
                             if (entry != null) {
                                 global::Items.ItemDefinition item = LootTable.CreateItem(entry, Math.Max(1, Held.Rank));
-                                Vector2 dropPosition = player?.Center ?? LocalPlayer.Position;
+                                Vector2 dropPosition = player?.Position ?? LocalPlayer.Position;
                                 if (!LocalPlayer.TryAddItem(item))
                                     Rewards.Add(new LootBeacon(item, dropPosition, item.Icon));
                                 CloseOverlay();
@@ -600,7 +600,7 @@ public partial class GameSession : Microsoft.Xna.Framework.Game
                         // keeps it for repeated placement. Held-item placements always end it.
                         Board.ClearSelection(false);
                     }
-                    global::Effects2.AudioManager.PlaySoundAt(GetInstance().EffectHost.GetPlaceSound(), 3.7f, building.Position, Camera2.Position, 5000f);
+                    global::Effects2.AudioManager.PlaySoundAt(GetInstance().EffectHost.Effect25(), 3.7f, building.Position, Camera2.Position, 5000f);
                     ActiveDialog?.SendObjectDamage(cell, Board.Caption, LocalPlayer.GetPlayerIndex(), building.CurrentIndex, TutorialShown, ZoomFactor);
                     return;
                 }

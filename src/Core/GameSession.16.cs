@@ -520,7 +520,7 @@ namespace Core
             ActiveDialog?.SendEntityUpdate(id, index);
             Messages.Add(StringTable.Iw() + GameConfig.Entries[index].Title + StringTable.IX());
             MessageTimes.Add(0f);
-            global::Effects2.AudioManager.PlaySoundAt(EffectHost.UnlockSound(), 2.5f, LocalPlayer.Position, Camera2.GetPosition());
+            global::Effects2.AudioManager.PlaySoundAt(EffectHost.Effect17(), 2.5f, LocalPlayer.Position, Camera2.GetPosition());
             return true;
         }
 
@@ -702,7 +702,7 @@ namespace Core
                         ParticleSystem spHost = GetParticleSystem();
                         spHost?.SpawnNovaPulse(sp.Position, 400f, spBaseR, 60, 460f, 30, 1.2f);
                     }
-                    global::Effects2.AudioManager.PlaySoundAt(EffectHost.CoinSound(), 1f, null, null);
+                    global::Effects2.AudioManager.PlaySoundAt(EffectHost.Effect15(), 1f, null, null);
                 }
                 else
                 {
@@ -1049,7 +1049,7 @@ namespace Core
                 if (now - BestScore > 0.3f)
                 {
                     BestScore = now;
-                    global::Effects2.AudioManager.PlaySoundAt(EffectHost.BuildSound(), 0.6f, hop.Second.GetAnchorPoint(), Camera2.GetPosition());
+                    global::Effects2.AudioManager.PlaySoundAt(EffectHost.Effect12(), 0.6f, hop.Second.GetAnchorPoint(), Camera2.GetPosition());
                 }
             }
         }

@@ -927,7 +927,7 @@ public partial class GameSession : Game
 		}
 
 		Caster hero = player;
-		bool isCorrupted = BiomeData.CurrentBiome?.liw ?? false;
+		bool isCorrupted = BiomeData.CurrentBiome?.IsCorrupted ?? false;
 		// Without corruption the aura stops once elapsed ticks reach spawn ticks. With corruption
 		// it keeps working.
 		if (hero == null || hero.IsDead2() || (!isCorrupted && hero.GetElapsedTicks() >= hero.GetSpawnTicks()))

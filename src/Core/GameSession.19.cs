@@ -364,7 +364,7 @@ public partial class GameSession : Game
         HeroActor hero = ActiveDialog2?.Hero();
         if (hero != null && !hero.IsDead)
         {
-            bool hostile = hero.IsHostile;
+            bool hostile = hero.ForceHighlight;
             lights.AddLight(hero.Position, 1100f, hostile ? new Color(255, 190, 170) : new Color(255, 235, 190), 0.9f);
             lights.AddLight(hero.Position, 420f, hostile ? new Color(255, 110, 90) : new Color(255, 215, 120), 0.8f);
         }

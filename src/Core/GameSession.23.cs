@@ -334,7 +334,7 @@ namespace Core
                 // best is raised below for every successful save, ranked or not.
                 if (saveData.Ranked && accountResult.CharacterPoints > lastSessionCheck)
                 {
-                    string biomeName = BiomeData.CurrentBiome?.Name ?? StringTable.UnknownBiome();
+                    string biomeName = BiomeData.CurrentBiome?.DisplayName ?? StringTable.UnknownBiome();
                     string headline = StringTable.ResultPrefix()
                         + accountResult.CharacterPoints.ToString(StringTable.NumberFormat())
                         + StringTable.BiomeSeparator()

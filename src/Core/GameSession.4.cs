@@ -730,7 +730,7 @@ namespace Core
                         global::Items.ItemDefinition item = entry.Item2;
                         if (slotBounds.Contains(mouse.Position))
                         {
-                            if (player.TryDropItem(item))
+                            if (player.TryRemoveItem(item))
                             {
                                 if (!LocalPlayer.TryAddItem(item))
                                 {
@@ -751,7 +751,7 @@ namespace Core
                     var minimapTarget = Minimap.ToWorldPosition(mouse.Position);
                     if (minimapTarget.HasValue)
                     {
-                        player.MoveTo(minimapTarget.Value);
+                        player.SetMoveTarget(minimapTarget.Value);
                         rightClick = false;
                     }
                 }
@@ -771,7 +771,7 @@ namespace Core
                                 Vector2 worldTarget = IsoGrid.IsometricEnabled ? IsoGrid.ScreenToWorld(screenTarget.X, screenTarget.Y) : screenTarget;
                                 if (GetIsFading() && player != null && !player.IsDead2())
                                 {
-                                    player.MoveTo(worldTarget);
+                                    player.SetMoveTarget(worldTarget);
                                 }
                                 else
                                 {
@@ -934,8 +934,8 @@ namespace Core
                         }
                     }
                 }
-                // In main mode, the action counter is reset to 0 on every frame that reaches this
-                // point.
+                // In main mode, the local player's gold (Target) is reset to 0 on every frame that
+                // reaches this point.
                 if (Mode == Alignment.Main)
                 {
                     LocalPlayer.Target = 0;
@@ -1092,7 +1092,7 @@ namespace Core
                             // cell sent is (0,0).
                             Microsoft.Xna.Framework.Point cell = BuildingsByCell.FirstOrDefault(match.Matches).Key;
                             // Activation commands are throttled: nothing is sent or run until
-                            // LocalPlayer.TicksSinceAction reaches MaxSpawnInterval.
+                            // LocalPlayer.Target (gold) reaches MaxSpawnInterval.
                             if (LocalPlayer.Target < GetInstance().MaxSpawnInterval)
                             {
                                 return;

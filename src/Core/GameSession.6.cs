@@ -416,7 +416,7 @@ public partial class GameSession : Microsoft.Xna.Framework.Game
         Profiler.EndSample();
         Profiler.BeginSample(StringTable.eN());
         this.player?.b(this.spriteBatch);
-        this.ActiveDialog2?.Hero()?.B(this.spriteBatch);
+        this.ActiveDialog2?.Hero()?.DrawCharge(this.spriteBatch);
         if (this.ActiveDialog != null)
         {
             foreach (HeroActor actor in this.ActiveDialog.GetHeroesById().Values)

@@ -296,7 +296,7 @@ namespace Core
             if (restrictToLane)
             {
                 laneTileSize = map.B();
-                laneArea = map.GetZones()[this.laneIndex].jxc;
+                laneArea = map.GetZones()[this.laneIndex].Bounds;
                 // Team 0 and above use one base area and negative teams use the other, so each
                 // side walks only toward its own side's base.
                 baseArea = ((this.Team >= 0) ? map.GetCullArea() : map.GetVisibleArea());
@@ -510,7 +510,7 @@ namespace Core
                 // and the timers are not reset, so the request is retried next frame.
                 if (Enemy.PathFinder.A() || SpriteOverlay.TryBeginPass())
                 {
-                    this.path = Enemy.PathFinder.A(this.Position, target, map, null, this.Team, this.path);
+                    this.path = Enemy.PathFinder.FindPath(this.Position, target, map, null, this.Team, this.path);
                     this.pathIndex = 0;
                     this.pathGoal = target;
                     this.repathTimer = RepathInterval;
@@ -643,7 +643,7 @@ namespace Core
             Vector2 screenPosition;
             if (!this.TryGetScreenPosition(out screenPosition))
                 return;
-            N.A(spriteBatch, screenPosition, ShadowSize, this.HoverHeight / 160f);
+            GlowEffects.DrawGlow(spriteBatch, screenPosition, ShadowSize, this.HoverHeight / 160f);
             if (this.IsTargeted || this.IsHighlighted)
                 this.DrawHeightGuide(spriteBatch, screenPosition);
         }

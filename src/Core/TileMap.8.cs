@@ -1,7 +1,8 @@
 using System;
 using System.Collections.Generic;
 using App.Strings;
-using EvvaBex.MapEditor;
+using Effects2;
+using Menus;
 using Microsoft.Xna.Framework.Graphics;
 
 namespace Core

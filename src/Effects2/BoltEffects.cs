@@ -281,18 +281,18 @@ namespace Effects2
                     if (hitDist <= hitGate)
                     {
                         // The target may block, absorb or deflect the bolt before it lands.
-                        if (battle.B(proj.Position))
+                        if (battle.TryFrostNova(proj.Position))
                         {
                             SpiralProjectiles.RemoveAt(i);
                             continue;
                         }
-                        if (battle.a(proj.Position, ColorFor(proj.Kind)))
+                        if (battle.TryStrikeNearestWithColor(proj.Position, ColorFor(proj.Kind)))
                         {
                             SpiralProjectiles.RemoveAt(i);
                             continue;
                         }
 
-                        if (battle.A(proj.Position, ColorFor(proj.Kind)))
+                        if (battle.TryStrikeNearest(proj.Position, ColorFor(proj.Kind)))
                         {
                             SpiralProjectiles.RemoveAt(i);
                             continue;
@@ -313,7 +313,7 @@ namespace Effects2
                     if (!proj.Warned && hitDist <= hitGate + 40f && battle.HasPickupBonus())
                     {
                         proj.Warned = true;
-                        battle.b(proj.Position);
+                        battle.ApplyMarkAtPoint(proj.Position);
                     }
                 }
 
@@ -397,7 +397,7 @@ namespace Effects2
                 case BoltKind.Ember:
                     // Ember adds a follow-up worth a third of the hit for 3 s; Verdant below uses
                     // half for 4 s. Both are floored at 1.
-                    battle.A(Math.Max(1L, bolt.Damage / 3L), 3.0f);
+                    battle.ApplyFireDamage(Math.Max(1L, bolt.Damage / 3L), 3.0f);
                     break;
                 case BoltKind.Frost:
                     battle.a(0.45f, 3.0f);
@@ -406,7 +406,7 @@ namespace Effects2
                     battle.ApplyCurse(3f);
                     break;
                 case BoltKind.Verdant:
-                    battle.A(Math.Max(1L, bolt.Damage / 2L), 4.0f);
+                    battle.ApplyFireDamage(Math.Max(1L, bolt.Damage / 2L), 4.0f);
                     break;
                 case BoltKind.Rose:
                     battle.B(0.4f, 4.0f);

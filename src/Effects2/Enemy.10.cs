@@ -123,7 +123,7 @@ public partial class Enemy
 		if (!isDebugMode && finalDamage > 0 && Lane < 0)
 		{
 			Caster player = GameSession.GetInstance().player;
-			if (player != null && player.IsPursuing() && player.IsTracking(this))
+			if (player != null && player.IsPursuing() && player.IsChainedTarget(this))
 			{
 				isDebugMode = true;
 				try

@@ -736,7 +736,7 @@ namespace Effects2
                 AnimatedSprite = new AnimatedSprite(spriteIndex);
             }
 
-            BindEffect(GameSession.GetInstance().textures.O());
+            BindEffect(GameSession.GetInstance().textures.postEffect01);
         }
 
         // Helper to set effect and cache parameters

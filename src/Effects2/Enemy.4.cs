@@ -896,7 +896,7 @@ public partial class Enemy
 			}
 		}
 		GameSession.GetInstance().GetParticleSystem().SpawnUpwardParticles(Position, 10, Color.LimeGreen, 1.5f, 1f);
-		AudioManager.PlaySoundAt(GameSession.GetInstance().EffectHost.GetHealSound(), 0.6f, Position, GameSession.GetInstance().Camera2.GetCenter(), 5000f);
+		AudioManager.PlaySoundAt(GameSession.GetInstance().EffectHost.Effect14(), 0.6f, Position, GameSession.GetInstance().Camera2.GetCenter(), 5000f);
 		// Time and range of the last pulse are recorded for use elsewhere.
 		LastPulseTime = GameSession.GetInstance().GetElapsedTime().TotalSeconds;
 		LastPulseRange = range;

@@ -382,7 +382,7 @@ public partial class Enemy
             if (FollowsCursor && IsTethered && ImmobileTime <= 0f && !isArmorBroken && GameSession.GetInstance().IsInventoryOpen)
             {
                 GameSession.GetInstance().ShowBlastEffect(this);
-                Caster.PlayAttackSound(GoalPosition, 0.5f);
+                Caster.PlayHitSound(GoalPosition, 0.5f);
                 if (CanUseController) { AnimatedSprite.StartMoving(IsoGrid.IsometricEnabled ? IsoGrid.WorldToScreen(GoalPosition.X, GoalPosition.Y) - IsoGrid.WorldToScreen(Position.X, Position.Y) : GoalPosition - Position, 1.1f); }
                 UpdateAura();
                 attackCooldown = AttackInterval();
@@ -439,7 +439,7 @@ public partial class Enemy
 
                 if (isCritical) { UpdateLabels(); FloatingTextManager.Show(popupText, '\0', rawDamage, GoalPosition + new Vector2(0, -70f), new Color(234, 143, 0), true, false, null, false, false, 1.5f, true); }
 
-                Caster.PlayAttackSound(GoalPosition, 0.7f);
+                Caster.PlayHitSound(GoalPosition, 0.7f);
                 if (CanUseController) { AnimatedSprite.StartMoving(IsoGrid.IsometricEnabled ? IsoGrid.WorldToScreen(GoalPosition.X, GoalPosition.Y) - IsoGrid.WorldToScreen(Position.X, Position.Y) : GoalPosition - Position, 1.1f); }
 
                 UpdateAura();
@@ -476,7 +476,7 @@ public partial class Enemy
                 // A Rank of 25 adds a 0.25 shield.
                 if (Rank > 0) structure.Vitality?.AddShield(Rank / 100f);
                 if (Lane >= 0) GameSession.GetInstance().ResetMenuAlpha();
-                Caster.PlayAttackSound(structureCenter, 0.6f);
+                Caster.PlayHitSound(structureCenter, 0.6f);
                 if (CanUseController)
                 {
                     Vector2 facing = IsoGrid.IsometricEnabled ? IsoGrid.WorldToScreen(structureCenter.X, structureCenter.Y) - IsoGrid.WorldToScreen(Position.X, Position.Y) : structureCenter - Position;
@@ -496,7 +496,7 @@ public partial class Enemy
                 opponent.Retaliate(this, damage);
                 if (GetSpecialType() == SpecialType.FlameDasher) SpreadBurn(opponent, damage);
                 ApplyHealing(damage);
-                Caster.PlayAttackSound(opponent.Position, 0.5f);
+                Caster.PlayHitSound(opponent.Position, 0.5f);
                 if (CanUseController)
                 {
                     Vector2 facing = IsoGrid.IsometricEnabled ? IsoGrid.WorldToScreen(opponent.Position.X, opponent.Position.Y) - IsoGrid.WorldToScreen(Position.X, Position.Y) : opponent.Position - Position;

@@ -379,7 +379,7 @@ internal static class AmbientEffects
 					burnAccumulator -= drain;
 					// Health is never drained below 1 here; this drain alone cannot kill the
 					// player.
-					player.a(System.Math.Max(1L, player.D() - drain));
+					player.SetElapsedTicks(System.Math.Max(1L, player.D() - drain));
 				}
 
 				if (showPopup)
@@ -425,7 +425,7 @@ internal static class AmbientEffects
 					if (drain > 0L)
 					{
 						stillDrainAccumulator -= drain;
-						player.a(System.Math.Max(1L, player.D() - drain));
+						player.SetElapsedTicks(System.Math.Max(1L, player.D() - drain));
 					}
 
 					if (showPopup)
@@ -528,7 +528,7 @@ internal static class AmbientEffects
 						// below 1.
 						long loss = System.Math.Max(1L, (long)(player.D() * 0.08));
 
-						player.a(System.Math.Max(1L, player.D() - loss));
+						player.SetElapsedTicks(System.Math.Max(1L, player.D() - loss));
 						FloatingTextManager.Show(StringTable.aeI(), StringTable.aei(), player.iyf, new Color(255, 225, 130));
 					}
 				}
@@ -627,7 +627,7 @@ internal static class AmbientEffects
 					if (drain > 0L)
 					{
 						auraDrainAccumulator -= drain;
-						player.a(System.Math.Max(1L, player.D() - drain));
+						player.SetElapsedTicks(System.Math.Max(1L, player.D() - drain));
 					}
 				}
 
@@ -924,6 +924,8 @@ internal sealed class Modifiers
 	public string[] Lines = System.Array.Empty<string>();
 	public string[] Cues = System.Array.Empty<string>();
 	public string[] Hints = System.Array.Empty<string>();
+	// Lets the hero aura outlast the spawn ticks in this biome.
+	public bool IsCorrupted;
 
 	// Names other classes read these fields by.
 	internal EvvaBex.ElementType[] lib => Elements;

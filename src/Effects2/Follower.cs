@@ -13,8 +13,8 @@ namespace Effects2 {
     private bool isMoving;
     private bool facingLeft;
     public Follower(global::Core.ArtCatalog art) {
-      this.idleAnimation = new global::Core.FrameAnimation(art.FollowerIdle(), 128, 128, 8, 0.1f);
-      walkAnimation = new global::Core.FrameAnimation(art.FollowerWalk(), 128, 128, 8, 0.1f);
+      this.idleAnimation = new global::Core.FrameAnimation(art.GetTexture19(), 128, 128, 8, 0.1f);
+      walkAnimation = new global::Core.FrameAnimation(art.GetTexture242(), 128, 128, 8, 0.1f);
       this.currentAnimation = this.idleAnimation;
     }
     public void Update(GameTime gameTime, Vector2 target) {

@@ -194,13 +194,13 @@ namespace Effects2
                     {
                         if (BiomeData.CurrentKind == BiomeKind.Standard)
                         {
-                            battle.A(Math.Max(1L, game.ActiveLevel?.baseDamage ?? 1L), 3f);
+                            battle.ApplyFireDamage(Math.Max(1L, game.ActiveLevel?.baseDamage ?? 1L), 3f);
                         }
                         switch (orb.Kind)
                         {
                             case OrbKind.Flame:
                                 battle.A(Math.Max(1L, (game.ActiveLevel?.baseDamage ?? 1L) * 3L), null, (Building)null);
-                                battle.A(Math.Max(1L, game.ActiveLevel?.baseDamage ?? 1L), 2f);
+                                battle.ApplyFireDamage(Math.Max(1L, game.ActiveLevel?.baseDamage ?? 1L), 2f);
                                 break;
                             case OrbKind.Ice:
                                 battle.ApplyIceCage(3f);

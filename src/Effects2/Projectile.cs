@@ -631,7 +631,7 @@ internal class Projectile
 
         if (caster != null)
         {
-            caster.TakeHit(damage, null, attacker);
+            caster.TakeDamage(damage, null, attacker);
             if (attacker != null)
             {
                 attacker.TotalDamage += damage;

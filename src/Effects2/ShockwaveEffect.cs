@@ -140,7 +140,7 @@ internal static class ShockwaveEffect
 				session.GetParticleSystem()?.SpawnImplosion(item.Position, 480f, 26, item.Tint);
 				session.GetParticleSystem()?.SpawnShockwaveRing(item.Position, 620f, item.Tint, 0.8f, 14f);
 				session.GetParticleSystem()?.SpawnGlowingSpiralParticles(item.Position, 20, Color.White, 1.6f);
-				AudioManager.PlaySoundAt(session.Sounds.GetShrineSound(), 0.9f, null, null, 5000f);
+				AudioManager.PlaySoundAt(session.Sounds.Effect22(), 0.9f, null, null, 5000f);
 				// Copied out before Clear() so the chosen shrine's data survives; the loop breaks
 				// at once because the list it iterates has just been emptied, and only the first
 				// shrine in range is taken.

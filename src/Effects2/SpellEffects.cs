@@ -260,7 +260,7 @@ internal static class SpellEffects
 
                             if (pulses.Count == pulseCount)
                             {
-                                Caster.A(session.EffectHost?.Effects10(), enemy.Position, 0.6f);
+                                Caster.PlaySoundAt(session.EffectHost?.Effects10(), enemy.Position, 0.6f);
                             }
 
                             // Each enemy waits a random 9 to 14 seconds before its next cast.
@@ -358,7 +358,7 @@ internal static class SpellEffects
                         // lasting 3 seconds.
                         player.A(Math.Max(1L, power / 2L), enemy);
 
-                        player.A(power, 3f);
+                        player.ApplyFireDamage(power, 3f);
                     }
                 }
                 else
@@ -744,7 +744,7 @@ internal static class SpellEffects
 
     private static void DetonatePulse(Pulse pulse, GameSession session, Caster player)
     {
-        Caster.A(session.EffectHost?.Effects10(), pulse.Center, 0.75f);
+        Caster.PlaySoundAt(session.EffectHost?.Effects10(), pulse.Center, 0.75f);
 
         ParticleSystem particles = session.GetParticleSystem();
 
@@ -779,7 +779,7 @@ internal static class SpellEffects
                     {
                         // The burn uses the caster's current BaseDamage when the caster is alive, not the
                         // power stored in the pulse.
-                        player.A(Math.Max(1L, source?.BaseDamage ?? (pulse.Power / 2)), 3f);
+                        player.ApplyFireDamage(Math.Max(1L, source?.BaseDamage ?? (pulse.Power / 2)), 3f);
                     }
                 }
 
@@ -1022,7 +1022,7 @@ internal static class SpellEffects
 
                             break;
                         case RingKind.Ember:
-                            player.A(Math.Max(1L, ring.Power), 1.1f);
+                            player.ApplyFireDamage(Math.Max(1L, ring.Power), 1.1f);
 
                             break;
                         case RingKind.Dusk:
@@ -1158,7 +1158,7 @@ internal static class SpellEffects
 
                         if (isFireBiome)
                         {
-                            player.A(beam.Power, 3f);
+                            player.ApplyFireDamage(beam.Power, 3f);
                         }
                     }
 

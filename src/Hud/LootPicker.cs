@@ -105,7 +105,7 @@ internal class LootPicker
 		// A caller passing zero or a negative value still gets one pick. The ExtraPick trait adds
 		// one more pick, however many copies the player has.
 		this.picksRemaining = Math.Max(1, picks);
-		if ((GameSession.GetInstance().Player?.TraitCount(ItemTrait.ExtraPick) ?? 0) > 0)
+		if ((GameSession.GetInstance().Player?.CountTrait(ItemTrait.ExtraPick) ?? 0) > 0)
 		{
 			picksRemaining++;
 		}
@@ -167,7 +167,7 @@ internal class LootPicker
 		}
 
 		// Bonus rolls: extra Legendary or Godly cards, over the cap replacing the last card.
-		int bonusRolls = session.Player?.TraitCount(ItemTrait.BonusRoll) ?? 0;
+		int bonusRolls = session.Player?.CountTrait(ItemTrait.BonusRoll) ?? 0;
 		// Every bonus roll is a separate card. Each has a 25% chance of Godly and is otherwise
 		// Legendary.
 		for (int i = 0; i < bonusRolls; i++)
@@ -373,9 +373,9 @@ internal class LootPicker
 		Caster player = session.Player;
 		// Equipping needs a living player with a free slot, and the item must have no tag. Any
 		// other case falls through to the stash, and then to a world drop.
-		if (!item.HasTag && player != null && !player.IsDead2() && player.HasFreeSlot() && player.TryEquip(item))
+		if (!item.HasTag && player != null && !player.IsDead2() && player.HasInventorySpace() && player.TryAddItem(item))
 		{
-			session.Messages.Add($"{StringTable.ItemLabelPrefix()}{item.Name}{StringTable.EquippedMiddle()}{player.Equipped.Count}{StringTable.SlotSeparator()}{player.SlotCount()}{StringTable.SlotSuffix()}");
+			session.Messages.Add($"{StringTable.ItemLabelPrefix()}{item.Name}{StringTable.EquippedMiddle()}{player.Abilities.Count}{StringTable.SlotSeparator()}{player.GetInventoryCapacity()}{StringTable.SlotSuffix()}");
 			session.MessageTimers.Add(0f);
 			session.CloseOverlay();
 			return;

@@ -258,7 +258,7 @@ namespace Hud
 
          cloneBursts.Add(new Burst { Origin = burstCenter, Tint = ItemCatalog.GroupColors[card.Wins], Age = 0f });
 
-         AudioManager.PlaySoundAt(world.textures.GetRandomCashSound(), 0.9f, null, null, 5000f);
+         AudioManager.PlaySoundAt(world.EffectHost.Effect15(), 0.9f, null, null, 5000f);
 
          // The count is read again after Add, so the message shows the new total.
          world.Messages.Add($"{card.Notes} Cloned! {world.GetCounter(card.Name)}/{card.Rank}");

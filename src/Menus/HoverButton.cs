@@ -181,7 +181,7 @@ namespace Menus
             // over the button.
             if (isHovered && !wasHovered)
             {
-                if (GameSession.GetInstance()?.Sounds?.GetHoverSound() is { } hoverSound)
+                if (GameSession.GetInstance()?.Sounds?.Effect23() is { } hoverSound)
                 {
                     AudioManager.PlaySoundAt(hoverSound, 1.1f, null, null, 5000f);
                 }

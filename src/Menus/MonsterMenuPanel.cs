@@ -842,7 +842,7 @@ namespace Menus
                 {
                     Name = StringTable.Monster1Name(),
                     Description = StringTable.Monster1Description(),
-                    Portrait = art.MonsterPortrait1(),
+                    Portrait = art.GetTexture31(),
                     Icon = art.GetTexture31(),
                     Tier = 8,
                     IconWidth = 64,
@@ -857,7 +857,7 @@ namespace Menus
                 {
                     Name = StringTable.Monster2Name(),
                     Description = StringTable.Monster2Description(),
-                    Portrait = art.MonsterPortrait2(),
+                    Portrait = art.GetTexture322(),
                     Icon = art.GetTexture322(),
                     Tier = 6,
                     IconWidth = 64,
@@ -872,7 +872,7 @@ namespace Menus
                 {
                     Name = StringTable.Monster3Name(),
                     Description = StringTable.Monster3Description(),
-                    Portrait = art.MonsterPortrait3(),
+                    Portrait = art.GetTexture51(),
                     Icon = art.GetTexture51(),
                     Tier = 6,
                     IconWidth = 64,
@@ -887,7 +887,7 @@ namespace Menus
                 {
                     Name = StringTable.UnknownMonsterName(),
                     Description = StringTable.Monster4Description(),
-                    Portrait = art.MonsterPortrait4(),
+                    Portrait = art.GetTexture522(),
                     Icon = art.GetTexture522(),
                     Tier = 6,
                     IconWidth = 64,
@@ -902,7 +902,7 @@ namespace Menus
                 {
                     Name = StringTable.UnknownMonsterName(),
                     Description = StringTable.Monster5Description(),
-                    Portrait = art.MonsterPortrait5(),
+                    Portrait = art.GetTexture60(),
                     Icon = art.GetTexture60(),
                     Tier = 6,
                     IconWidth = 64,
@@ -917,7 +917,7 @@ namespace Menus
                 {
                     Name = StringTable.UnknownMonsterName(),
                     Description = StringTable.Monster6Description(),
-                    Portrait = art.MonsterPortrait6(),
+                    Portrait = art.GetTexture53(),
                     Icon = art.GetTexture53(),
                     Tier = 6,
                     IconWidth = 64,
@@ -932,7 +932,7 @@ namespace Menus
                 {
                     Name = StringTable.UnknownMonsterName(),
                     Description = StringTable.Monster7Description(),
-                    Portrait = art.MonsterPortrait7(),
+                    Portrait = art.GetTexture54(),
                     Icon = art.GetTexture54(),
                     Tier = 6,
                     IconWidth = 64,
@@ -947,7 +947,7 @@ namespace Menus
                 {
                     Name = StringTable.UnknownMonsterName(),
                     Description = StringTable.Monster8Description(),
-                    Portrait = art.MonsterPortrait8(),
+                    Portrait = art.GetTexture55(),
                     Icon = art.GetTexture55(),
                     Tier = 6,
                     IconWidth = 64,
@@ -962,7 +962,7 @@ namespace Menus
                 {
                     Name = StringTable.UnknownMonsterName(),
                     Description = StringTable.Monster9Description(),
-                    Portrait = art.MonsterPortrait9(),
+                    Portrait = art.GetTexture59(),
                     Icon = art.GetTexture59(),
                     Tier = 6,
                     IconWidth = 128,
@@ -977,7 +977,7 @@ namespace Menus
                 {
                     Name = StringTable.UnknownMonsterName(),
                     Description = StringTable.Monster10Description(),
-                    Portrait = art.MonsterPortrait10(),
+                    Portrait = art.GetSprite23(),
                     Icon = art.GetSprite23(),
                     Tier = 6,
                     IconWidth = 128,
@@ -992,7 +992,7 @@ namespace Menus
                 {
                     Name = StringTable.UnknownMonsterName(),
                     Description = StringTable.Monster11Description(),
-                    Portrait = art.MonsterPortrait11(),
+                    Portrait = art.GetSprite22(),
                     Icon = art.GetSprite22(),
                     Tier = 6,
                     IconWidth = 128,
@@ -1007,7 +1007,7 @@ namespace Menus
                 {
                     Name = StringTable.UnknownMonsterName(),
                     Description = StringTable.Monster12Description(),
-                    Portrait = art.MonsterPortrait12(),
+                    Portrait = art.GetSprite21(),
                     Icon = art.GetSprite21(),
                     Tier = 6,
                     IconWidth = 128,

@@ -146,11 +146,11 @@ public partial class Building
         particles.SpawnExplosionParticles(muzzle, 34, Color.White, 1.4f);
         particles.SpawnExplosionParticles(muzzle, 16, Color.LightYellow, 1f);
         particles.SpawnExplosionParticles(Projectile.LiftPoint(destination, endHeight), 20, burstColor, 1f);
-        AudioManager.PlaySoundAt(GameSession.GetInstance().EffectHost.ExplosionSound(), .9f, origin, GameSession.GetInstance().Camera2.GetCenter(), 5000f);
+        AudioManager.PlaySoundAt(GameSession.GetInstance().EffectHost.Effect02(), .9f, origin, GameSession.GetInstance().Camera2.GetCenter(), 5000f);
       } else if (kind == StringTable.FireballKind()) {
         // The range is set 600 past the target so the bolt can still reach it if it moves
         // slightly.
-        FireBoltElement fireball = new FireBoltElement(origin, direction, 900f, distance + 600f, damage, GameSession.GetInstance().textures.FlameProjectile(), this);
+        FireBoltElement fireball = new FireBoltElement(origin, direction, 900f, distance + 600f, damage, GameSession.GetInstance().textures.GetSprite20(), this);
         fireball.SetElement(this.PrimaryElement());
         fireball.SetCritical(isCrit);
         fireball.SetTarget(targetBuilding);
@@ -232,7 +232,7 @@ public partial class Building
         this.Projectiles.Add(shot);
         GameSession.GetInstance().GetParticleSystem().SpawnExplosionParticles(Projectile.LiftPoint(origin, startHeight), 10, burstColor, .5f);
       } else if (kind == StringTable.EmberKind()) {
-        FireBoltElement ember = new FireBoltElement(origin, direction, 700f, distance + 600f, damage, GameSession.GetInstance().textures.FlameProjectile(), this);
+        FireBoltElement ember = new FireBoltElement(origin, direction, 700f, distance + 600f, damage, GameSession.GetInstance().textures.GetSprite20(), this);
         ember.SetElement(this.PrimaryElement());
         ember.SetCritical(isCrit);
         ember.SetTarget(targetBuilding);
@@ -244,7 +244,7 @@ public partial class Building
         this.Projectiles.Add(ember);
         GameSession.GetInstance().GetParticleSystem().SpawnExplosionParticles(Projectile.LiftPoint(origin, startHeight), 8, burstColor, .45f);
       } else if (kind == StringTable.OrbKind()) {
-        NovaOrbProjectile orb = new NovaOrbProjectile(origin, direction, 450f, distance + 600f, damage, GameSession.GetInstance().textures.FlameProjectile(), this);
+        NovaOrbProjectile orb = new NovaOrbProjectile(origin, direction, 450f, distance + 600f, damage, GameSession.GetInstance().textures.GetSprite20(), this);
         orb.SetElement(this.PrimaryElement());
         orb.SetCritical(isCrit);
         orb.SetTarget(targetBuilding);

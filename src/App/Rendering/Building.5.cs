@@ -178,7 +178,7 @@ public partial class Building
         // The label shows the raw Regen value, not the damage the arrow carries.
         FloatingTextManager.Show(this.captionText, $"{StringTable.VolleyLabelPrefix()}{this.Regen()}", screenCenter + new Vector2(0f, 30f), Color.Orange,
             false, false, null, false, false, 1f, false, 0f);
-        var volley = new Projectile(screenCenter, v, 2000f, this.GetScaledRange(), volleyDamage, GameSession.GetInstance().textures.VolleyArrow(), this);
+        var volley = new Projectile(screenCenter, v, 2000f, this.GetScaledRange(), volleyDamage, GameSession.GetInstance().textures.GetTexture282(), this);
         volley.SetPrecise(true);
         volley.SetBlocking(true);
         volley.SetElement(this.PrimaryElement());
@@ -210,7 +210,7 @@ public partial class Building
             bool boltCrit;
             boltDamage = this.ComputeDamageFull(Damage(), out boltCrit, enemy);
             var bolt = new Projectile(center, dir, 700f, this.GetScaledRange(), boltDamage,
-                GameSession.GetInstance().textures.RadiationShard(), this);
+                GameSession.GetInstance().textures.GetTexture282(), this);
             bolt.SetPiercing(false);
             bolt.SetElement(ElementType.Radiation);
             bolt.SetCritical(boltCrit);
@@ -250,7 +250,7 @@ public partial class Building
             bool crl;
             cDamage = this.ComputeDamageFull(Damage(), out crl, enemy);
             var shard = new Projectile(center, dir, 600f, this.GetScaledRange(), cDamage,
-                GameSession.GetInstance().textures.BasicProjectile(), this);
+                GameSession.GetInstance().textures.GetTexture282(), this);
             shard.SetPiercing(false);
             shard.SetElement(ElementType.Radiation);
             shard.SetCritical(crl);
@@ -284,7 +284,7 @@ public partial class Building
         long depthDamage;
         bool depthCrit;
         depthDamage = this.ComputeDamageFull(scaledDamage, out depthCrit, enemy);
-        var wave = new NovaOrbProjectile(center, v, 350f, this.GetScaledRange(), depthDamage, GameSession.GetInstance().textures.BasicProjectile(), this);
+        var wave = new NovaOrbProjectile(center, v, 350f, this.GetScaledRange(), depthDamage, GameSession.GetInstance().textures.GetTexture282(), this);
         wave.SetPiercing(true);
         wave.Duration(this.DetectRange());
         wave.SetElement(this.PrimaryElement());
@@ -306,7 +306,7 @@ public partial class Building
         long damage;
         bool crit;
         damage = this.ComputeDamageFull(Damage(), out crit, enemy);
-        var tidal = new ArcSlashProjectile(center, v, 620f, this.GetScaledRange(), damage, GameSession.GetInstance().textures.BasicProjectile(), this);
+        var tidal = new ArcSlashProjectile(center, v, 620f, this.GetScaledRange(), damage, GameSession.GetInstance().textures.GetTexture282(), this);
         tidal.SetElement(PrimaryElement());
         tidal.SetPiercing(true);
         tidal.Duration(DetectRange());
@@ -332,7 +332,7 @@ public partial class Building
         long damage;
         bool crit;
         damage = this.ComputeDamageFull(Damage(), out crit, enemy);
-        var current = new FireBoltElement(center, v, 280f, this.GetScaledRange(), damage, GameSession.GetInstance().textures.BasicProjectile(), this);
+        var current = new FireBoltElement(center, v, 280f, this.GetScaledRange(), damage, GameSession.GetInstance().textures.GetTexture282(), this);
         current.SetPiercing(this.IsSelected());
         ((Projectile)current).Duration(this.DetectRange());
         current.SetElement(this.PrimaryElement());
@@ -360,7 +360,7 @@ public partial class Building
         long damage;
         bool crit;
         damage = this.ComputeDamageFull(Damage(), out crit, enemy);
-        var slam = new Projectile(origin, v, 600f, this.GetScaledRange(), damage, GameSession.GetInstance().textures.BasicProjectile(), this);
+        var slam = new Projectile(origin, v, 600f, this.GetScaledRange(), damage, GameSession.GetInstance().textures.GetTexture282(), this);
         slam.IsArc = true;
         slam.ArcStart = arcStart;
         slam.ArcEnd = target;
@@ -539,7 +539,7 @@ public partial class Building
             var recipientTop = p.GetAnchorPoint();
             // The key includes the recipient's index, so each building gets its own label.
             FloatingTextManager.Show($"{p.CurrentIndex}{StringTable.ShieldTextKey()}", $"{taken}", recipientTop + new Vector2(0f, -30f),
-                Color.DeepSkyBlue, false, true, GameSession.GetInstance().textures.ShieldIcon(), false, false, 1f, false, 0f);
+                Color.DeepSkyBlue, false, true, GameSession.GetInstance().textures.GetTexture26(), false, false, 1f, false, 0f);
         }
     }
 

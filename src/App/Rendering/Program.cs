@@ -186,7 +186,7 @@ internal static class CreatureRenderer
     private static void DrawHero(object entity, EvvaBex.HeroClass heroClass, Vector2 position, float angleDegrees, float action, bool dead, float size, Color tint, float alpha, float elevationOffset, Vector2 facing, ref RenderContext context)
     {
         bool acting = action > 0f;
-        string? name = GetSpriteName(Caster.SpriteIdOf(heroClass));
+        string? name = GetSpriteName(Caster.GetPortraitId(heroClass));
         if (name == null || !context.Atlas.HasModel(name))
         {
             return;
@@ -210,9 +210,9 @@ internal static class CreatureRenderer
             // Priority order for facing: aim direction, then movement, then the given facing. The
             // fallback only applies before any angle is set or while acting, so an idle hero keeps
             // its last heading.
-            if (!dead && entity is Caster caster && caster.AimDirection().LengthSquared() > 0.0001f)
+            if (!dead && entity is Caster caster && caster.GetLastMoveDirection().LengthSquared() > 0.0001f)
             {
-                TurnTowards(state, MathF.Atan2(caster.AimDirection().X, caster.AimDirection().Y), context.Time);
+                TurnTowards(state, MathF.Atan2(caster.GetLastMoveDirection().X, caster.GetLastMoveDirection().Y), context.Time);
             }
             else if (!dead && movement.LengthSquared() > 0.0001f)
             {
@@ -401,10 +401,10 @@ internal static class CreatureRenderer
             }
         }
         Caster? caster = session.GetCurrentScreen();
-        if (caster != null && !caster.IsHidden())
+        if (caster != null && !caster.IsStealthed())
         {
             // Facing values are multiplied by 22.5, so each step is one of 16 directions.
-            DrawHero(caster, caster.GetHeroClass(), caster.Position, caster.Direction() * 22.5f, caster.ActionProgress(), caster.IsDying(), 497f * caster.SizeScale(), Color.White, caster.IsDying() ? caster.DeathFade() : 1f, caster.Elevation(), default, ref context);
+            DrawHero(caster, caster.GetHeroClass(), caster.Position, caster.GetResourceCount() * 22.5f, caster.GetDefense(), caster.IsDead2(), 497f * caster.GetClassScale(), Color.White, caster.IsDead2() ? caster.DeathFade() : 1f, caster.Elevation(), default, ref context);
         }
         if (session.ActiveDialog != null)
         {
@@ -424,7 +424,7 @@ internal static class CreatureRenderer
         HeroActor? opponent = session.ActiveDialog2?.Hero();
         if (opponent != null)
         {
-            DrawHero(opponent, opponent.GetHeroClass(), opponent.Position, opponent.GetFacing() * 22.5f, opponent.GetSpriteScale(), opponent.IsDead, 497f, opponent.IsHostile ? Color.Lerp(Color.White, new Color(255, 90, 90), 0.35f) : Color.Lerp(Color.White, Color.Gold, 0.3f), 1f, 0f, opponent.GetSpritePosition(), ref context);
+            DrawHero(opponent, opponent.GetHeroClass(), opponent.Position, opponent.GetFacing() * 22.5f, opponent.GetSpriteScale(), opponent.IsDead, 497f, opponent.ForceHighlight ? Color.Lerp(Color.White, new Color(255, 90, 90), 0.35f) : Color.Lerp(Color.White, Color.Gold, 0.3f), 1f, 0f, opponent.GetSpritePosition(), ref context);
         }
         Effects2.Hero? builder = session.LocalPlayer;
         if (builder != null && !session.HasActiveLayout() && context.Atlas.HasModel(StringTable.BuilderModel()))

@@ -188,7 +188,7 @@ namespace App.Rendering
                 return;
             }
 
-            Texture2D texture = cache.OrbTexture() ?? cache.Pixel();
+            Texture2D texture = cache.GetTexture282() ?? cache.Pixel();
             if (texture == null)
             {
                 return;

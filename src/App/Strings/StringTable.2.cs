@@ -3,7 +3,7 @@ namespace App.Strings
 	internal partial class StringTable
 	{
 		// Every index has a slot; the slots start empty, so each accessor reaches rdp.
-		private static readonly string[] CachedStrings = new string[13426];
+		private static readonly string[] CachedStrings = new string[13427];
 
 		/// <summary>
 		/// Stands in for the string data, which is not in the tree: it decodes nothing and gives the
@@ -33316,6 +33316,12 @@ namespace App.Strings
 		public static string TileLayerName9()
 		{
 			return CachedStrings[13425] ?? rdp(13425, 218342, 7);
+		}
+	
+
+		public static string DamageSuffix()
+		{
+			return CachedStrings[13426] ?? rdp(13426, 218349, 7);
 		}
 	}
 }

@@ -196,7 +196,7 @@ namespace EvvaBex.MapEditor
             hero.BonusMoveSpeed = ph.BonusMoveSpeed;
             if (ph.Abilities != null)
                 foreach (string hab in ph.Abilities)
-                    hero.OwnedAbilities.Add(hab);
+                    hero.UnlockedAbilities.Add(hab);
             // Fill the unlocked-ability slots in the class pool's order.
             {
                 int slot = 0;
@@ -204,18 +204,18 @@ namespace EvvaBex.MapEditor
                 // ability name missing from the catalog never gets a slot.
                 foreach (Upgrade op in UpgradeCatalog.UpgradesFor(hc))
                 {
-                    if (slot >= hero.AbilitySlots.Length) break;
-                    if (hero.OwnedAbilities.Contains(op.Name))
-                        hero.AbilitySlots[slot++] = op.Name;
+                    if (slot >= hero.AbilityKeys.Length) break;
+                    if (hero.UnlockedAbilities.Contains(op.Name))
+                        hero.AbilityKeys[slot++] = op.Name;
                 }
             }
             // Pre-equip declared custom items, filling the same 2 slots.
             if (ph.Items != null)
                 foreach (CustomItemData spec in ph.Items)
                 {
-                    if (hero.Items.Count >= 2) break;
+                    if (hero.Abilities.Count >= 2) break;
                     var citem = BuildItem(spec);
-                    if (citem != null) hero.Items.Add(citem);
+                    if (citem != null) hero.Abilities.Add(citem);
                 }
             hero.SetLevel(Math.Max(1, ph.Level));   // apply the saved level
             // The lock is set after SetLevel, so reaching the saved level is never blocked by it.

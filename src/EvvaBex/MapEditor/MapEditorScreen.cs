@@ -267,26 +267,26 @@ namespace EvvaBex.MapEditor
             _availableTowers.Clear();
             _towerTexByKey.Clear();
             ArtCatalog a = GameSession.GetInstance().textures;
-            AddTowerEntry("Tree of Life", a.GetTreeOfLifeTexture());
-            AddTowerEntry("Gold Mine", a.GetGoldMineTexture());
-            AddTowerEntry("Healing Tower", a.GetHealingTowerTexture());
-            AddTowerEntry("Chi Tower", a.GetChiTowerTexture());
-            AddTowerEntry("Electric Tower", a.GetElectricTowerTexture());
-            AddTowerEntry("Fire Tower", a.GetFireTowerTexture());
-            AddTowerEntry("Ice Tower", a.GetIceTowerTexture());
-            AddTowerEntry("Earth Tower", a.GetEarthTowerTexture());
-            AddTowerEntry("Poison Tower", a.GetPoisonTowerTexture());
-            AddTowerEntry("Sun Tower", a.GetSunTowerTexture());
-            AddTowerEntry("Havoc Tower", a.GetHavocTowerTexture());
-            AddTowerEntry("Junk Tower", a.GetJunkTowerTexture());
-            AddTowerEntry("Divine Tower", a.GetDivineTowerTexture());
-            AddTowerEntry("Radiation Tower", a.GetRadiationTowerTexture());
-            AddTowerEntry("Blossom Tower", a.GetBlossomTowerTexture());
-            AddTowerEntry("Missile Tower", a.GetMissileTowerTexture());
-            AddTowerEntry("Nova Tower", a.GetNovaTowerTexture());
-            AddTowerEntry("Mystic Tower", a.GetMysticTowerTexture());
-            AddTowerEntry("Ghostly Generator", a.GetGhostlyGeneratorTexture());
-            AddTowerEntry("Ethereal Tower", a.GetEtherealTowerTexture());
+            AddTowerEntry("Tree of Life", a.GetTexture132());
+            AddTowerEntry("Gold Mine", a.GetTexture132());
+            AddTowerEntry("Healing Tower", a.GetTexture132());
+            AddTowerEntry("Chi Tower", a.GetTexture132());
+            AddTowerEntry("Electric Tower", a.GetTexture132());
+            AddTowerEntry("Fire Tower", a.GetTexture132());
+            AddTowerEntry("Ice Tower", a.GetTexture132());
+            AddTowerEntry("Earth Tower", a.GetTexture132());
+            AddTowerEntry("Poison Tower", a.GetTexture132());
+            AddTowerEntry("Sun Tower", a.GetTexture132());
+            AddTowerEntry("Havoc Tower", a.GetTexture132());
+            AddTowerEntry("Junk Tower", a.GetTexture132());
+            AddTowerEntry("Divine Tower", a.GetTexture132());
+            AddTowerEntry("Radiation Tower", a.GetTexture132());
+            AddTowerEntry("Blossom Tower", a.GetTexture132());
+            AddTowerEntry("Missile Tower", a.GetTexture132());
+            AddTowerEntry("Nova Tower", a.GetTexture132());
+            AddTowerEntry("Mystic Tower", a.GetTexture132());
+            AddTowerEntry("Ghostly Generator", a.GetTexture132());
+            AddTowerEntry("Ethereal Tower", a.GetTexture132());
         }
 
         /// <summary>
@@ -318,16 +318,16 @@ namespace EvvaBex.MapEditor
 
             ArtCatalog a = GameSession.GetInstance().textures;
             _toolButtons.Add(new ToolButton { Tool = EditorTool.SelectTower, Label = "Cursor", Bounds = new Rectangle(startX, startY, buttonSize, buttonSize), Hotkey = "C", Icon = null });
-            _toolButtons.Add(new ToolButton { Tool = EditorTool.PlaceWall, Label = "Wall", Bounds = new Rectangle(startX, startY + (buttonSize + padding), buttonSize, buttonSize), Hotkey = "1", Icon = a.GetWallTexture() });
-            _toolButtons.Add(new ToolButton { Tool = EditorTool.PlaceWalkable, Label = "Path", Bounds = new Rectangle(startX, startY + (buttonSize + padding) * 2, buttonSize, buttonSize), Hotkey = "2", Icon = a.GetGrassTexture() }); // path uses grass
-            _toolButtons.Add(new ToolButton { Tool = EditorTool.PlacePlayerSpawn, Label = "Spawn", Bounds = new Rectangle(startX, startY + (buttonSize + padding) * 3, buttonSize, buttonSize), Hotkey = "3", Icon = a.GetHeroHeadUpTexture() }); // hero head image
-            _toolButtons.Add(new ToolButton { Tool = EditorTool.PlaceMobSpawner, Label = "Mob", Bounds = new Rectangle(startX, startY + (buttonSize + padding) * 4, buttonSize, buttonSize), Hotkey = "4", Icon = a.GetMobSpawnerTexture() }); // mob spawner
-            _toolButtons.Add(new ToolButton { Tool = EditorTool.PlaceDecoration, Label = "Deco", Bounds = new Rectangle(startX, startY + (buttonSize + padding) * 5, buttonSize, buttonSize), Hotkey = "5", Icon = a.GetCrystal1Texture() }); // example decoration icon
-            _toolButtons.Add(new ToolButton { Tool = EditorTool.PlaceQuarterWall, Label = "1/4", Bounds = new Rectangle(startX, startY + (buttonSize + padding) * 6, buttonSize, buttonSize), Hotkey = "Q", Icon = a.GetWallTexture() });
-            _toolButtons.Add(new ToolButton { Tool = EditorTool.PlaceTower, Label = "Tower", Bounds = new Rectangle(startX, startY + (buttonSize + padding) * 7, buttonSize, buttonSize), Hotkey = "6", Icon = a.GetFireTowerTexture() });
-            _toolButtons.Add(new ToolButton { Tool = EditorTool.PlaceMonster, Label = "Mnstr", Bounds = new Rectangle(startX, startY + (buttonSize + padding) * 8, buttonSize, buttonSize), Hotkey = "8", Icon = a.GetDevilTexture() });
-            _toolButtons.Add(new ToolButton { Tool = EditorTool.PlaceHero, Label = "Hero", Bounds = new Rectangle(startX, startY + (buttonSize + padding) * 9, buttonSize, buttonSize), Hotkey = "9", Icon = a.GetHeroHeadUpTexture() });
-            _toolButtons.Add(new ToolButton { Tool = EditorTool.PlaceLava, Label = "Lava", Bounds = new Rectangle(startX, startY + (buttonSize + padding) * 10, buttonSize, buttonSize), Hotkey = "0", Icon = a.GetLavaTexture() });
+            _toolButtons.Add(new ToolButton { Tool = EditorTool.PlaceWall, Label = "Wall", Bounds = new Rectangle(startX, startY + (buttonSize + padding), buttonSize, buttonSize), Hotkey = "1", Icon = a.GetTexture03() });
+            _toolButtons.Add(new ToolButton { Tool = EditorTool.PlaceWalkable, Label = "Path", Bounds = new Rectangle(startX, startY + (buttonSize + padding) * 2, buttonSize, buttonSize), Hotkey = "2", Icon = a.GetTile09() }); // path uses grass
+            _toolButtons.Add(new ToolButton { Tool = EditorTool.PlacePlayerSpawn, Label = "Spawn", Bounds = new Rectangle(startX, startY + (buttonSize + padding) * 3, buttonSize, buttonSize), Hotkey = "3", Icon = a.GetTexture22() }); // hero head image
+            _toolButtons.Add(new ToolButton { Tool = EditorTool.PlaceMobSpawner, Label = "Mob", Bounds = new Rectangle(startX, startY + (buttonSize + padding) * 4, buttonSize, buttonSize), Hotkey = "4", Icon = a.GetTexture052() }); // mob spawner
+            _toolButtons.Add(new ToolButton { Tool = EditorTool.PlaceDecoration, Label = "Deco", Bounds = new Rectangle(startX, startY + (buttonSize + padding) * 5, buttonSize, buttonSize), Hotkey = "5", Icon = a.GetTexture69() }); // example decoration icon
+            _toolButtons.Add(new ToolButton { Tool = EditorTool.PlaceQuarterWall, Label = "1/4", Bounds = new Rectangle(startX, startY + (buttonSize + padding) * 6, buttonSize, buttonSize), Hotkey = "Q", Icon = a.GetTexture03() });
+            _toolButtons.Add(new ToolButton { Tool = EditorTool.PlaceTower, Label = "Tower", Bounds = new Rectangle(startX, startY + (buttonSize + padding) * 7, buttonSize, buttonSize), Hotkey = "6", Icon = a.GetTexture132() });
+            _toolButtons.Add(new ToolButton { Tool = EditorTool.PlaceMonster, Label = "Mnstr", Bounds = new Rectangle(startX, startY + (buttonSize + padding) * 8, buttonSize, buttonSize), Hotkey = "8", Icon = a.GetTexture56() });
+            _toolButtons.Add(new ToolButton { Tool = EditorTool.PlaceHero, Label = "Hero", Bounds = new Rectangle(startX, startY + (buttonSize + padding) * 9, buttonSize, buttonSize), Hotkey = "9", Icon = a.GetTexture22() });
+            _toolButtons.Add(new ToolButton { Tool = EditorTool.PlaceLava, Label = "Lava", Bounds = new Rectangle(startX, startY + (buttonSize + padding) * 10, buttonSize, buttonSize), Hotkey = "0", Icon = a.GetTile18() });
             _toolButtons.Add(new ToolButton { Tool = EditorTool.Eraser, Label = "Erase", Bounds = new Rectangle(startX, startY + (buttonSize + padding) * 11, buttonSize, buttonSize), Hotkey = "E", Icon = null }); // eraser uses X
 
             // Tool panel bounds
@@ -360,46 +360,46 @@ namespace EvvaBex.MapEditor
             _availableDecorations.Clear();
             _decoTexByKey.Clear();
             ArtCatalog a = GameSession.GetInstance().textures;
-            AddDecoration("treeoflife", "Tree of Life", a.GetTreeOfLifeTexture());
-            AddDecoration("healingtower", "Healing Tower", a.GetHealingTowerTexture());
-            AddDecoration("goldmine", "Gold Mine", a.GetGoldMineTexture());
-            AddDecoration("goldenwall", "Golden Shop", a.GetGoldenShopTexture());
-            AddDecoration("wagwanwall", "Corvin's Wall", a.GetWagwanWallTexture());
-            AddDecoration("oppiewall", "Lysa's Wall", a.GetOppieWallTexture());
-            AddDecoration("chitower", "Chi Tower", a.GetChiTowerTexture());
-            AddDecoration("electrictower", "Electric Tower", a.GetElectricTowerTexture());
-            AddDecoration("firetower", "Fire Tower", a.GetFireTowerTexture());
-            AddDecoration("icetower", "Ice Tower", a.GetIceTowerTexture());
-            AddDecoration("earthtower", "Earth Tower", a.GetEarthTowerTexture());
-            AddDecoration("poisontower", "Poison Tower", a.GetPoisonTowerTexture());
-            AddDecoration("suntower", "Sun Tower", a.GetSunTowerTexture());
-            AddDecoration("havoctower", "Havoc Tower", a.GetHavocTowerTexture());
-            AddDecoration("junktower", "Junk Tower", a.GetJunkTowerTexture());
-            AddDecoration("divinetower", "Divine Tower", a.GetDivineTowerTexture());
-            AddDecoration("radiationtower", "Radiation Tower", a.GetRadiationTowerTexture());
-            AddDecoration("blossomtower", "Blossom Tower", a.GetBlossomTowerTexture());
-            AddDecoration("missiletower", "Missile Tower", a.GetMissileTowerTexture());
-            AddDecoration("novatower", "Nova Tower", a.GetNovaTowerTexture());
-            AddDecoration("mystictower", "Mystic Tower", a.GetMysticTowerTexture());
-            AddDecoration("spirittower", "Ghostly Generator", a.GetGhostlyGeneratorTexture());
-            AddDecoration("etherealtower", "Ethereal Tower", a.GetEtherealTowerTexture());
-            AddDecoration("frosttrap", "Frost Trap", a.GetFrostTrapTexture());
-            AddDecoration("firetrap", "Fire Trap", a.GetFireTrapTexture());
-            AddDecoration("crystal1", "Crystal 1", a.GetCrystal1Texture());
-            AddDecoration("crystal2", "Crystal 2", a.GetCrystal2Texture());
-            AddDecoration("crystal3", "Crystal 3", a.GetCrystal3Texture());
-            AddDecoration("crystal4", "Crystal 4", a.GetCrystal4Texture());
-            AddDecoration("grass1", "Grass 1", a.GetGrass1Texture());
-            AddDecoration("grass2", "Grass 2", a.GetGrass2Texture());
-            AddDecoration("grass3", "Grass 3", a.GetGrass3Texture());
-            AddDecoration("flower1", "Flower 1", a.GetFlower1Texture());
-            AddDecoration("flower2", "Flower 2", a.GetFlower2Texture());
-            AddDecoration("flower3", "Flower 3", a.GetFlower3Texture());
-            AddDecoration("walltexture", "Wall Texture", a.GetWallTexture());
-            AddDecoration("borderwallTexture", "Border Wall", a.GetBorderWallTexture());
-            AddDecoration("mobspawner", "Mob Spawner", a.GetMobSpawnerTexture());
-            AddDecoration("menubutton", "Menu Button", a.GetMenuButtonTexture());
-            AddDecoration("menubg", "Menu BG", a.GetMenuBgTexture());
+            AddDecoration("treeoflife", "Tree of Life", a.GetTexture132());
+            AddDecoration("healingtower", "Healing Tower", a.GetTexture132());
+            AddDecoration("goldmine", "Gold Mine", a.GetTexture132());
+            AddDecoration("goldenwall", "Golden Shop", a.GetTexture132());
+            AddDecoration("wagwanwall", "Corvin's Wall", a.GetTexture03());
+            AddDecoration("oppiewall", "Lysa's Wall", a.GetTexture03());
+            AddDecoration("chitower", "Chi Tower", a.GetTexture132());
+            AddDecoration("electrictower", "Electric Tower", a.GetTexture132());
+            AddDecoration("firetower", "Fire Tower", a.GetTexture132());
+            AddDecoration("icetower", "Ice Tower", a.GetTexture132());
+            AddDecoration("earthtower", "Earth Tower", a.GetTexture132());
+            AddDecoration("poisontower", "Poison Tower", a.GetTexture132());
+            AddDecoration("suntower", "Sun Tower", a.GetTexture132());
+            AddDecoration("havoctower", "Havoc Tower", a.GetTexture132());
+            AddDecoration("junktower", "Junk Tower", a.GetTexture132());
+            AddDecoration("divinetower", "Divine Tower", a.GetTexture132());
+            AddDecoration("radiationtower", "Radiation Tower", a.GetTexture132());
+            AddDecoration("blossomtower", "Blossom Tower", a.GetTexture132());
+            AddDecoration("missiletower", "Missile Tower", a.GetTexture132());
+            AddDecoration("novatower", "Nova Tower", a.GetTexture132());
+            AddDecoration("mystictower", "Mystic Tower", a.GetTexture132());
+            AddDecoration("spirittower", "Ghostly Generator", a.GetTexture132());
+            AddDecoration("etherealtower", "Ethereal Tower", a.GetTexture132());
+            AddDecoration("frosttrap", "Frost Trap", a.GetTexture132());
+            AddDecoration("firetrap", "Fire Trap", a.GetTexture132());
+            AddDecoration("crystal1", "Crystal 1", a.GetTexture69());
+            AddDecoration("crystal2", "Crystal 2", a.GetTexture70());
+            AddDecoration("crystal3", "Crystal 3", a.GetTexture71());
+            AddDecoration("crystal4", "Crystal 4", a.GetTexture72());
+            AddDecoration("grass1", "Grass 1", a.GetTile09());
+            AddDecoration("grass2", "Grass 2", a.GetTile10());
+            AddDecoration("grass3", "Grass 3", a.GetTile13());
+            AddDecoration("flower1", "Flower 1", a.GetSprite01());
+            AddDecoration("flower2", "Flower 2", a.GetSprite02());
+            AddDecoration("flower3", "Flower 3", a.GetTexture63());
+            AddDecoration("walltexture", "Wall Texture", a.GetTexture03());
+            AddDecoration("borderwallTexture", "Border Wall", a.GetTexture27());
+            AddDecoration("mobspawner", "Mob Spawner", a.GetTexture052());
+            AddDecoration("menubutton", "Menu Button", a.GetTexture01());
+            AddDecoration("menubg", "Menu BG", a.GetTexture01());
         }
 
         private void AddDecoration(string key, string name, Texture2D texture)
@@ -1419,10 +1419,10 @@ namespace EvvaBex.MapEditor
         {
             switch (_lavaStyle)
             {
-                case "Ice": return gt.GetIceFragmentTexture() ?? gt.GetLavaTexture();
-                case "Desert": return gt.GetAngelLavaTexture() ?? gt.GetLavaTexture();
-                case "Water": return gt.GetWaterTexture() ?? gt.GetIceFragmentTexture() ?? gt.GetLavaTexture();
-                default: return gt.GetLavaTexture() ?? gt.GetFloorTexture();
+                case "Ice": return gt.GetTexture602() ?? gt.GetTile18();
+                case "Desert": return gt.GetTexture67() ?? gt.GetTile18();
+                case "Water": return gt.GetTile21() ?? gt.GetTexture602() ?? gt.GetTile18();
+                default: return gt.GetTile18() ?? gt.GetTile06();
             }
         }
         /// <summary>
@@ -1676,7 +1676,7 @@ namespace EvvaBex.MapEditor
                     }
                     else
                     {
-                        IsoGrid.DrawTile(spriteBatch, gt.GetWallTexture(), x, y, wallColor);
+                        IsoGrid.DrawTile(spriteBatch, gt.GetTexture03(), x, y, wallColor);
                     }
                 }
             }
@@ -1687,7 +1687,7 @@ namespace EvvaBex.MapEditor
                 for (int y = startY; y <= endY; y++)
                 {
                     if (_grid[x, y] != 0) continue;
-                    IsoGrid.DrawTileDefault(spriteBatch, gt.GetGrassTexture(0, x, y), x, y, Color.White);
+                    IsoGrid.DrawTileDefault(spriteBatch, gt.PickTileInGroupByHash(0, x, y), x, y, Color.White);
                 }
             }
 
@@ -1715,7 +1715,7 @@ namespace EvvaBex.MapEditor
             // The hover highlight reuses the grass diamond tinted yellow, so it matches the tile
             // shape exactly.
             if (ShowTileHover() && _hoverTile.X >= 0) // world-space hover highlight matches the tile under the cursor
-                IsoGrid.DrawTileDefault(spriteBatch, gt.GetGrassTexture(0, _hoverTile.X, _hoverTile.Y), _hoverTile.X, _hoverTile.Y, Color.Yellow * 0.45f);
+                IsoGrid.DrawTileDefault(spriteBatch, gt.PickTileInGroupByHash(0, _hoverTile.X, _hoverTile.Y), _hoverTile.X, _hoverTile.Y, Color.Yellow * 0.45f);
 
             // Coordinate labels appear from zoom 0.45. Alpha is 0.15 + (zoom - 0.45) * 0.5, capped
             // at 0.4. Example: zoom 0.45 gives 0.15, and zoom 0.95 or more gives 0.4.
@@ -1754,7 +1754,7 @@ namespace EvvaBex.MapEditor
             foreach (Point spawner in _mobSpawners)
             {
                 Vector2 pos = IsoGrid.TileCenterToWorld(spawner.X, spawner.Y);
-                Texture2D mspTex = gt.GetMobSpawnerTexture();
+                Texture2D mspTex = gt.GetTexture052();
                 if (mspTex != null)
                 {
                     float w = 190.8f;
