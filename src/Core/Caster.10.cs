@@ -27,7 +27,7 @@ namespace Core {
 				particleSystem?.SpawnDivinePillar(position, 14, Color.White, color, 260f, 30f);
 				particleSystem?.SpawnShockwaveRing(position, 140f, color, 0.3f, 4f);
 			}
-			int num = CountTrait(ItemTrait.chainCast);
+			int num = CountTrait(ItemTrait.Shatterpoint);
 			if (num > 0 && LastHitWasCritical && GetExcessCooldown() > 0f && LastDamage > 0L) {
 				Vector2 vector = GetPosition(ca);
 				// The bonus is LastDamage times excess cooldown times stack count, capped at 3x.
@@ -40,7 +40,7 @@ namespace Core {
 				particleSystem2?.SpawnGlowingExplosionParticles(vector, 8, color2, 0.9f);
 				DamageInArea(vector, 240f, b, 0f, GameSession.GetInstance().Grid, 8);
 			}
-			if (ChainTimer2 > 0f && CountTrait(ItemTrait.meteorCore) > 0) {
+			if (ChainTimer2 > 0f && CountTrait(ItemTrait.MonsterEdge) > 0) {
 				float value;
 				// The pulse visual shows only when this enemy has no entry or its entry has
 				// expired. Each showing pushes the expiry 4 pulsePhase units ahead.
@@ -58,7 +58,7 @@ namespace Core {
 					FloatingTextManager.Show(StringTable.vx() + ca.Coins, StringTable.Vt(), vector2 + new Vector2(0f, -80f), color3, false, false, null, false, false, 1f, false, 0f);
 				}
 			}
-			int num2 = CountTrait(ItemTrait.titanCore);
+			int num2 = CountTrait(ItemTrait.StormcallersVerdict);
 			if (num2 > 0) {
 				// The counter advances on every hit while the trait is held, so the strike lands
 				// on every 5th hit across all enemies, not per enemy.
@@ -79,7 +79,7 @@ namespace Core {
 					}
 				}
 			}
-			int num3 = CountTrait(ItemTrait.shatterSurge);
+			int num3 = CountTrait(ItemTrait.FrostbiteEdge);
 			if (num3 > 0) {
 				// Knockback weakens by 0.15 per stack but never drops below 0.4. One stack gives
 				// 0.85, and four or more give 0.4.
@@ -103,7 +103,7 @@ namespace Core {
 					frostHitCounts.Clear();
 				}
 			}
-			int num5 = CountTrait(ItemTrait.thunderCross);
+			int num5 = CountTrait(ItemTrait.LimitBreak);
 			if (num5 > 0) {
 				novaCounter++;
 				if (novaCounter % 5 == 0) {
@@ -136,7 +136,7 @@ namespace Core {
 					}
 				}
 			}
-			int num8 = CountTrait(ItemTrait.vitalityLink);
+			int num8 = CountTrait(ItemTrait.SoulSiphon);
 			if (num8 > 0) {
 				if (GetTimeOffset() > 0L || BrandStacks > 0 || IsStatUnlocked(Direction.a)) {
 					GameSession.GetInstance().RestoreActorHealth(ca, num8);
@@ -159,7 +159,7 @@ namespace Core {
 					}
 				}
 			}
-			int num11 = CountTrait(ItemTrait.ashEngine);
+			int num11 = CountTrait(ItemTrait.DoubleTime);
 			if (num11 > 0 && buffTimers.Count > 0) {
 				// The keys are copied first so the dictionary is not written while its key
 				// collection is being enumerated.
@@ -179,11 +179,11 @@ namespace Core {
 			} else if (GetTimeOffset() > 0L) {
 				GameSession.GetInstance().ApplyDamage(ca, 3f, GetTimeOffset());
 			}
-			int num12 = CountTrait(ItemTrait.primeBlessing);
+			int num12 = CountTrait(ItemTrait.TwinnedFate);
 			if (num12 > 0 && LastHitWasCritical && GetTimeOffset() > 0L) {
 				GameSession.GetInstance().ApplyDamage(ca, 3f, GetTimeOffset() * num12);
 			}
-			if (CountTrait(ItemTrait.thunderStorm) > 0) {
+			if (CountTrait(ItemTrait.CriticalMass) > 0) {
 				stormCounter++;
 				if (stormCounter >= 3) {
 					stormCounter = 0;

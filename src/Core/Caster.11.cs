@@ -191,9 +191,9 @@ namespace Core
                 this.IsBlessed = false;
                 if (session.HasActiveLayout() && session.Grid != null)
                 {
-                    if (this.CountTrait(ItemTrait.BlessedAura) > 0 || this.CountTrait(ItemTrait.BlessedSwiftness) > 0 || this.CountTrait(ItemTrait.DivineWrath) > 0)
+                    if (this.CountTrait(ItemTrait.BulletWard) > 0 || this.CountTrait(ItemTrait.CleansingFire) > 0 || this.CountTrait(ItemTrait.CenterStage) > 0)
                     {
-                        if (this.CountTrait(ItemTrait.DivineWrath) > 0)
+                        if (this.CountTrait(ItemTrait.CenterStage) > 0)
                         {
                             this.IsBlessed = true;
                         }
@@ -217,7 +217,7 @@ namespace Core
             }
             if (this.IsBlessed)
             {
-                if (this.CountTrait(ItemTrait.BlessedSwiftness) > 0)
+                if (this.CountTrait(ItemTrait.CleansingFire) > 0)
                 {
                     // While blessed this runs every frame, holding both timers at zero; the burst
                     // shows only when something was cleared.
@@ -228,12 +228,12 @@ namespace Core
                         particles?.SpawnGlowingExplosionParticles(this.Position, 5, new Color(215, 225, 255), 0.7f);
                     }
                 }
-                if (this.CountTrait(ItemTrait.BlessedAura) > 0 && GameSession.GetInstance().random.NextDouble() < 0.08)
+                if (this.CountTrait(ItemTrait.BulletWard) > 0 && GameSession.GetInstance().random.NextDouble() < 0.08)
                 {
                     particles?.SpawnGlowingUpwardParticles(this.Position + new Vector2(0f, -40f), 1, new Color(215, 225, 255), 0.8f);
                 }
             }
-            if (session.HasActiveLayout() && !this.IsDead2() && this.CountTrait(ItemTrait.DivineWrath) > 0)
+            if (session.HasActiveLayout() && !this.IsDead2() && this.CountTrait(ItemTrait.CenterStage) > 0)
             {
                 this.PillarTimer -= deltaTime;
                 if (this.PillarTimer <= 0f)

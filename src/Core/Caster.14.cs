@@ -105,7 +105,7 @@ namespace Core
             if (ca == null || !ca.IsAlive() || !IsTargetable(ca))
                 return false;
             // Integer 1.5x, rounding down: 101 becomes 151.
-            if (ca.GetIsBoss() && CountTrait(ItemTrait.BossSlayer) > 0)
+            if (ca.GetIsBoss() && CountTrait(ItemTrait.GodslayersReach) > 0)
                 cb = System.Math.Min(4611686018427387903L, cb) * 3 / 2;
             if (IsStatUnlocked(Direction.Exploit) && ca.IsImpaired)
                 cb = (long)((float)cb * (1f + 0.3f * GetStatMultiplier(Direction.Exploit)));
@@ -244,7 +244,7 @@ namespace Core
                         GameSession.GetInstance().MessageTimes.Add(0f);
                     }
                 }
-                if (CountTrait(ItemTrait.Inferno) > 0 && ca.IsDisabled)
+                if (CountTrait(ItemTrait.Combustion) > 0 && ca.IsDisabled)
                 {
                     Vector2 dh = GetPosition(ca);
                     // Uses GetTimeOffset when positive, else 20% of critical damage, never below
@@ -314,7 +314,7 @@ namespace Core
                     TraitUtility.ChainLightning(ca, cb - cf, ElementType.None);
                 if (!ca.IsAirborne)
                     GainXp(1);
-                int da = CountTrait(ItemTrait.Devour);
+                int da = CountTrait(ItemTrait.RedHarvest);
                 // The BonusDamageFlat bound (2^61-1) plus the per-kill cap (2^60) keeps the sum
                 // below 2^62, so the add cannot overflow.
                 if (da > 0 && GameSession.GetInstance().HasActiveLayout() && !ca.GetIsBoss() && !ca.IsBoosted() && BonusDamageFlat < 2305843009213693951L)
@@ -324,7 +324,7 @@ namespace Core
                     SetSpawnTicks(GetSpawnTicks() + dv);
                     SetElapsedTicks(System.Math.Min(GetSpawnTicks(), GetElapsedTicks() + dv));
                 }
-                int db = CountTrait(ItemTrait.Ironhide);
+                int db = CountTrait(ItemTrait.IronWill);
                 if (db > 0)
                 {
                     // Each kill adds 0.02 per stack up to 0.6 per stack, so one stack caps after
@@ -336,7 +336,7 @@ namespace Core
                         RecalculateStats();
                     }
                 }
-                int dc = CountTrait(ItemTrait.Frenzy);
+                int dc = CountTrait(ItemTrait.BloodFrenzy);
                 if (dc > 0)
                 {
                     float dx = 0.6f * dc;
@@ -403,7 +403,7 @@ namespace Core
                 return;
             }
             // A target is queued once per flush; Contains blocks duplicates.
-            if (ca != null && CountTrait(ItemTrait.Resonance) > 0 && !enemies.Contains(ca))
+            if (ca != null && CountTrait(ItemTrait.MonsterEdge) > 0 && !enemies.Contains(ca))
                 enemies.Add(ca);
         }
 
@@ -530,12 +530,12 @@ namespace Core
                     buffTimers[cg] = System.Math.Max(0f, buffTimers[cg] - 1f * (float)ChainCount);
                 GameSession.GetInstance().GetParticleSystem()?.SpawnGlowingSpiralParticles(Position, 6, new Color(180, 120, 255), 0.8f);
             }
-            if (!SpiralAuraShown && CountTrait(ItemTrait.Halo) > 0)
+            if (!SpiralAuraShown && CountTrait(ItemTrait.MoonlitWard) > 0)
             {
                 SpiralAuraShown = true;
                 GameSession.GetInstance().GetParticleSystem()?.SpawnGlowingSpiralParticles(Position, 5, AuraColor, 0.8f);
             }
-            int ca = CountTrait(ItemTrait.Sanctuary);
+            int ca = CountTrait(ItemTrait.HeartOfTheSpire);
             // The && means the counter advances only while Sanctuary is held; every 10th tick adds
             // 3% of GetSpawnTicks per stack with no upper bound here.
             if (ca > 0 && ++pulseCounter >= 10)
@@ -547,7 +547,7 @@ namespace Core
                 GameSession.GetInstance().GetParticleSystem()?.SpawnGlowingSpiralParticles(Position, 12, new Color(255, 200, 90), 1.2f);
                 FloatingTextManager.Show($"{StringTable.Xo()}{GetLevel()}", StringTable.XP(), Position + new Vector2(0f, -170f), new Color(255, 200, 90), false, false, null, false, false, 1f);
             }
-            int cb = CountTrait(ItemTrait.Stasis);
+            int cb = CountTrait(ItemTrait.BulletTime);
             // Every 25th tick with Stasis: stun of at least 1 second per stack.
             if (cb > 0 && ++implosionCounter >= 25)
             {

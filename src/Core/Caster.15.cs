@@ -60,7 +60,7 @@ public partial class Caster
             FloatingTextManager.Show($"{StringTable.Xq()}{GetLevel()}", frozen ? StringTable.bY() : StringTable.Vp(), Position, color);
             return false;
         }
-        bool overdrive = CountTrait(ItemTrait.Overdrive) > 0;
+        bool overdrive = CountTrait(ItemTrait.TimeDilation) > 0;
         // The cooldown is written only after every rejection check has passed, so a refused cast
         // costs nothing. It is written before the effect runs, so a cast whose effect finds no
         // target still starts the full cooldown. Overdrive shortens it to 60%: a 10s cooldown
@@ -75,7 +75,7 @@ public partial class Caster
         }
         context.Particles = GameSession.GetInstance().GetParticleSystem();
         context.Tint = GetHeroColor(upgrade);
-        int patience = CountTrait(ItemTrait.Patience);
+        int patience = CountTrait(ItemTrait.TyrantsFocus);
         // Patience bonus = min(0.5, 0.1 × stacks × waited). With 2 stacks and 1.5 waited, that is
         // 0.3, or ×1.3. Nothing applies when no entry exists or the stored value is zero.
         if (patience > 0 && timedModifiers.TryGetValue(upgrade.Name, out var waited) && waited > 0f)
@@ -93,7 +93,7 @@ public partial class Caster
         // This reset has to follow the Patience read above. Moving it earlier would make the bonus
         // always zero.
         timedModifiers[upgrade.Name] = 0f;
-        int vigor = CountTrait(ItemTrait.Vigor);
+        int vigor = CountTrait(ItemTrait.Unyielding);
         // Vigor applies only once elapsed ticks reach 80% of spawn ticks. With 1000 spawn ticks,
         // that is 800 or more. The positive-spawn-ticks check keeps a zero spawn value from always
         // passing.
@@ -107,7 +107,7 @@ public partial class Caster
         if (SpiralAuraShown)
         {
             SpiralAuraShown = false;
-            int sigil = CountTrait(ItemTrait.SpiralSigil);
+            int sigil = CountTrait(ItemTrait.ArchmagesPact);
             if (sigil > 0)
             {
                 damage = Math.Max(1L, (long)(damage * (1.0 + 0.5f * sigil)));
@@ -186,7 +186,7 @@ public partial class Caster
         float rangeScale = (isArcher ? (ScaledDamage() / 600f) : 1f);
         float radius = upgrade.Range * rangeScale;
         context.IsCritical = GameSession.GetInstance().HasActiveLayout();
-        context.Multiplier = 1f + 0.15f * CountTrait(ItemTrait.FarReach);
+        context.Multiplier = 1f + 0.15f * CountTrait(ItemTrait.WideCast);
         radius = context.ScaleDamage(radius);
         // These per-category floors keep movement and strike abilities usable when ScaledDamage()
         // is small. For example, Dash always reaches at least 700. Categories not listed use
@@ -231,7 +231,7 @@ public partial class Caster
         EchoActive = true;
         // Gravity Pull applies only to the categories listed below and only with a positive
         // radius. It sets velocities before the ability's own effect runs.
-        bool pullFirst = CountTrait(ItemTrait.GravityPull) > 0 && radius > 0f;
+        bool pullFirst = CountTrait(ItemTrait.Singularity) > 0 && radius > 0f;
         if (pullFirst)
         {
             pullFirst = upgrade.Profile is Category.Blast or Category.Blizzard or Category.Inferno or Category.Thunderbolt or Category.Blink or Category.Taunt or Category.Earthquake or Category.BloodPact;
@@ -1479,7 +1479,7 @@ public partial class Caster
         // HasEchoCast takes precedence over the Echo trait: 30% rather than 25%, and the two never
         // add up. The roll is skipped while isEchoCast is set. The recast fires 0.4s later at the
         // clamped target.
-        double echoChance = (HasEchoCast ? 0.3 : ((CountTrait(ItemTrait.Echo) > 0) ? 0.25 : 0.0));
+        double echoChance = (HasEchoCast ? 0.3 : ((CountTrait(ItemTrait.EchoCrown) > 0) ? 0.25 : 0.0));
         if (echoChance > 0.0 && !isEchoCast && GameSession.GetInstance().random.NextDouble() < echoChance)
         {
             DamageTextPopup recast = new DamageTextPopup();

@@ -161,6 +161,17 @@ namespace Core
     
 
         /// <summary>
+        /// True when no move target is queued: SetMoveTarget queues one and reaching it, or a stop,
+        /// clears it.
+        /// </summary>
+        public bool HasArrived() => queuedTarget == null;
+
+        /// <summary>
+        /// The queued move target, or null when there is none.
+        /// </summary>
+        public Vector2? Destination => queuedTarget;
+
+        /// <summary>
         /// The state of one blast that SpawnBlastWave fires at once and then in four delayed parts.
         /// </summary>
         private sealed class BlastWave

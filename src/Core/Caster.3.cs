@@ -309,7 +309,7 @@ namespace Core
 		{
 			// When GetSpawnTicks is 0, the ratio becomes 1.0 to avoid dividing by zero. Each drain
 			// stack adds 3% per FaithRegen count: 10 stacks with 2 counts adds 0.6.
-			return TraitUtility.ComputeBonus(Balance, CountTrait(EvvaBex.ItemTrait.Momentum), CountTrait(EvvaBex.ItemTrait.LastStand), (GetSpawnTicks() > 0) ? ((double)GetElapsedTicks() / (double)GetSpawnTicks()) : 1.0) + (((DrainStacks > 0) ? ((float)DrainStacks * 0.03f * (float)CountTrait(EvvaBex.ItemTrait.FaithRegen)) : 0f));
+			return TraitUtility.ComputeBonus(Balance, CountTrait(EvvaBex.ItemTrait.Momentum), CountTrait(EvvaBex.ItemTrait.LastStand), (GetSpawnTicks() > 0) ? ((double)GetElapsedTicks() / (double)GetSpawnTicks()) : 1.0) + (((DrainStacks > 0) ? ((float)DrainStacks * 0.03f * (float)CountTrait(EvvaBex.ItemTrait.ZealotsTongue)) : 0f));
 		}
 
         private double ComputeBonusFraction()
@@ -324,7 +324,7 @@ namespace Core
 			{
 				num += 0.2f * CountTrait(EvvaBex.ItemTrait.BulwarkStance);
 			}
-			int num2 = CountTrait(EvvaBex.ItemTrait.Kamikaze);
+			int num2 = CountTrait(EvvaBex.ItemTrait.AvatarOfWrath);
 			if (num2 > 0)
 			{
 				TileMap grid = GameSession.GetInstance().Grid;
@@ -340,7 +340,7 @@ namespace Core
 					}
 				}
 			}
-			int num4 = CountTrait(EvvaBex.ItemTrait.Sulfur);
+			int num4 = CountTrait(EvvaBex.ItemTrait.ElementalAttunement);
 			if (num4 > 0)
 			{
 				num += 0.08f * num4 * GameSession.GetInstance().CountActiveEffects();
@@ -354,7 +354,7 @@ namespace Core
 
         private long ComputeMissingHealthBonus()
 		{
-			int num = CountTrait(EvvaBex.ItemTrait.Cannibal);
+			int num = CountTrait(EvvaBex.ItemTrait.LastRites);
 			if (num == 0 || GetSpawnTicks() <= 0L)
 			{
 				return 0L;
@@ -395,7 +395,7 @@ namespace Core
 			}
 			// Doubled before ScaleCostWithBuffs, so the buff multipliers apply to the doubled
 			// amount.
-			if (CountTrait(EvvaBex.ItemTrait.BloodFury) > 0)
+			if (CountTrait(EvvaBex.ItemTrait.Bloodpact) > 0)
 			{
 				amount *= 2L;
 			}
@@ -443,7 +443,7 @@ namespace Core
 
         internal int BoostAttack(int value)
 		{
-			int num = CountTrait(EvvaBex.ItemTrait.StrengthInNumbers);
+			int num = CountTrait(EvvaBex.ItemTrait.PackLeader);
 			if (num > 0)
 			{
 				// Each stack adds 25%, truncated. Two stacks turn 100 into 150.
@@ -454,7 +454,7 @@ namespace Core
 
         internal int ReduceByDefence(int value)
 		{
-			int num = CountTrait(EvvaBex.ItemTrait.ColdSnap);
+			int num = CountTrait(EvvaBex.ItemTrait.Graze);
 			if (num <= 0)
 			{
 				return value;
@@ -466,7 +466,7 @@ namespace Core
 
         internal bool TryFrostNova(Vector2 point)
 		{
-			int num = CountTrait(EvvaBex.ItemTrait.IcyAura);
+			int num = CountTrait(EvvaBex.ItemTrait.FrostbiteEdge);
 			if (num <= 0 || IsDead2())
 			{
 				return false;
@@ -489,7 +489,7 @@ namespace Core
 
         public bool HasPickupBonus()
 		{
-			return CountTrait(EvvaBex.ItemTrait.FaithRegen) > 0;
+			return CountTrait(EvvaBex.ItemTrait.ZealotsTongue) > 0;
 		}
 
         internal void ApplyMarkAtPoint(Vector2 point)
@@ -592,7 +592,7 @@ namespace Core
 
         private float ComputeReviveDelay()
 		{
-			if (CountTrait(EvvaBex.ItemTrait.Rejuvenation) <= 0)
+			if (CountTrait(EvvaBex.ItemTrait.SecondWind) <= 0)
 			{
 				return 3f;
 			}
@@ -601,21 +601,21 @@ namespace Core
 
         private int ComputeMarkPower()
 		{
-			return 3 * CountTrait(EvvaBex.ItemTrait.Recoup);
+			return 3 * CountTrait(EvvaBex.ItemTrait.BouncingBolts);
 		}
 
         private bool CanEchoStrike()
 		{
 			if (!IsDead2())
 			{
-				return CountTrait(EvvaBex.ItemTrait.Reprisal) > 0;
+				return CountTrait(EvvaBex.ItemTrait.HexReflection) > 0;
 			}
 			return false;
 		}
 
         public bool HasAnyTrait()
 		{
-			return CountTrait(EvvaBex.ItemTrait.DeathWish) + CountTrait(EvvaBex.ItemTrait.Singularity) + CountTrait(EvvaBex.ItemTrait.Contagion) + CountTrait(EvvaBex.ItemTrait.SoulCatcher) > 0;
+			return CountTrait(EvvaBex.ItemTrait.TimeLoop) + CountTrait(EvvaBex.ItemTrait.Singularity) + CountTrait(EvvaBex.ItemTrait.MirrorForge) + CountTrait(EvvaBex.ItemTrait.Phylactery) > 0;
 		}
 
         public bool ShouldStopTimers()
@@ -810,7 +810,7 @@ namespace Core
         internal void TriggerNova()
 		{
 			// The nova fires at most once, until ClearTracking clears HasNovaFired.
-			if (!HasNovaFired && !IsDead2() && CountTrait(EvvaBex.ItemTrait.SerpentsFang) != 0)
+			if (!HasNovaFired && !IsDead2() && CountTrait(EvvaBex.ItemTrait.Corrosion) != 0)
 			{
 				HasNovaFired = true;
 				ParticleSystem particleSystem = GameSession.GetInstance().GetParticleSystem();

@@ -140,7 +140,7 @@ namespace Core {
 			float torsoPower = this.GetStatMultiplier(Direction.Swiftness);
 			float holyRes = tankTorso ? 1f + 0.15f * torsoPower : 1f;
 			float amethystMult = 1f;
-			int amethystStacks = this.CountTrait(ItemTrait.AmethystCrown);
+			int amethystStacks = this.CountTrait(ItemTrait.Hexbound);
 			if (amethystStacks > 0) {
 				int amethystOrbs = 0;
 				foreach (var it in Abilities) { if (it != null && it.IsCursed) { amethystOrbs++; } }
@@ -202,7 +202,7 @@ namespace Core {
 			// speed factor, with a floor of 0.02. Base 1.2, Dexterity 4 and total speed 2 give
 			// 0.5.
 			float celoSpiRaw = System.Math.Max(0.02f, (baseAttackTime - vip_spi_amount - MPLvl2stat) / (holyRes * (1f + AttackSpeedBonus) * AttackSpeedMultiplier * celoS.SpeedMultiplier));
-			float _celoDrDen = this.CountTrait(ItemTrait.Quickdraw) > 0 ? 0.1f : 0.15f;
+			float _celoDrDen = this.CountTrait(ItemTrait.Overclock) > 0 ? 0.1f : 0.15f;
 			// Attack time cannot go below 0.15, or 0.1 with Quickdraw.
 			SetTimer(System.Math.Max(_celoDrDen, celoSpiRaw));
 			// Speed beyond that floor becomes a surplus ratio, capped at 4. A raw time of 0.05
@@ -211,7 +211,7 @@ namespace Core {
 			// This is the speed gain over the class base. Base 1.2 at a raw time of 0.6 gives 1.
 			SetRadius(System.Math.Max(0f, baseAttackTime / celoSpiRaw - 1f));
 			SetAlpha(attackRange * holyPower2 * SpeedMultiplier * BiomeData.Reach);
-			var ruleX = this.CountTrait(ItemTrait.LongReach);
+			var ruleX = this.CountTrait(ItemTrait.LongShot);
 			// LongReach turns the surplus into range, at most doubling it.
 			if (ruleX > 0 && GetDamage() > 0f) { SetAlpha(this.GetAlpha() * (1f + System.Math.Min(1f, GetDamage() * ruleX))); }
 			// Each Heavy item cuts range by 15%. Four or more items reach the 0.4 floor.
@@ -295,7 +295,7 @@ namespace Core {
 			if (ChannelTimer > 0f) { return; }
 			if (CloakTimer > 0f) { return; }
 			// PurifyingCharm halves the duration once, whatever the stack count.
-			if (this.CountTrait(ItemTrait.PurifyingCharm) > 0) { f = f * 0.5f; }
+			if (this.CountTrait(ItemTrait.CurseEater) > 0) { f = f * 0.5f; }
 			healingTimer = System.Math.Max(healingTimer, f);
 			queuedTarget = null;
 			pendingEffects?.Clear();
@@ -304,7 +304,7 @@ namespace Core {
 			FloatingTextManager.Show($"{StringTable.HealingAuraPrefix()}{this.GetLevel()}", StringTable.HealingAuraLabel(), Position, c);
 		}
 		public void ApplyCurse(float f) {
-			if (this.CountTrait(ItemTrait.PurifyingCharm) > 0) { f = f * 0.5f; }
+			if (this.CountTrait(ItemTrait.CurseEater) > 0) { f = f * 0.5f; }
 			curseTimer = System.Math.Max(curseTimer, f);
 			FloatingTextManager.Show($"{StringTable.CursePrefix()}{this.GetLevel()}", StringTable.CurseLabel(), Position, new Color(170, 90, 255));
 		}
@@ -369,7 +369,7 @@ namespace Core {
 			// therefore fires once, on the frame the curse ends, and shrinks every running
 			// buffTimers entry to 80%.
 			var frostFrozen = curseTimer > 0f;
-			if (hadSpiritBuff && !frostFrozen && !this.IsDead2() && this.CountTrait(ItemTrait.PurifyingCharm) > 0 && buffTimers.Count > 0) {
+			if (hadSpiritBuff && !frostFrozen && !this.IsDead2() && this.CountTrait(ItemTrait.CurseEater) > 0 && buffTimers.Count > 0) {
 				expiredStatuses.Clear();
 				// Keys are copied first so that the dictionary is not written while its key
 				// collection is being enumerated.
@@ -384,7 +384,7 @@ namespace Core {
 			// This counts unbroken time with any listed effect active. It resets to zero the
 			// moment none is active.
 			idleTimer = needleBuffsActive ? (idleTimer + dt) : 0f;
-			var needleTier = this.CountTrait(ItemTrait.CleansingNeedle);
+			var needleTier = this.CountTrait(ItemTrait.CleansingFire);
 			// The cleanse needs 0.5s of continuous effects and BlindTimer at or below zero.
 			// Setting BlindTimer to 6 blocks it from repeating until that timer drops again.
 			if (needleTier > 0 && !this.IsDead2() && needleBuffsActive && idleTimer >= 0.5f && BlindTimer <= 0f) {

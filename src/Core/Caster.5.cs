@@ -15,7 +15,7 @@ namespace Core
     {
         private void TickEmberAura(float delta)
         {
-            int conduit = CountTrait(ItemTrait.EnergyConduit);
+            int conduit = CountTrait(ItemTrait.StaticField);
             if (conduit <= 0 || IsDead2())
             {
                 // Zeroing the timer makes the first pulse fire on the first tick after the trait
@@ -65,7 +65,7 @@ namespace Core
 
         private void TickSeekingBlasts(float delta)
         {
-            if (CountTrait(ItemTrait.PoisonCloud) > 0)
+            if (CountTrait(ItemTrait.Corrosion) > 0)
             {
                 trailTimer -= delta;
                 if (trailTimer <= 0f)
@@ -239,11 +239,11 @@ namespace Core
         {
             if (IsDead2() || LockoutTimer > 0f || Appearance.IsPlaying) return false;
             if (ChillTimer > 0f) return false;
-            if (CountTrait(ItemTrait.WindStride) > 0) return false;
+            if (CountTrait(ItemTrait.Windborne) > 0) return false;
 
             aimTarget = target;
             SetLastMoveDirection(target - Position);
-            float cd = (CountTrait(ItemTrait.WindfuryCore) > 0 ? 0.09f : 0.2f);
+            float cd = (CountTrait(ItemTrait.Windborne) > 0 ? 0.09f : 0.2f);
             // The dash time is clamped to [cd, 0.55]. For example, an AttackSpeed of 0.4 gives
             // 0.36, and then an attackCooldown of 0.144. The lockout itself uses the unclamped
             // AttackSpeed.

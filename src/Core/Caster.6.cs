@@ -35,7 +35,7 @@ namespace Core
 
             if (IsBlessed && damage > 1L)
             {
-                int sanctified = CountTrait(ItemTrait.Sanctified);
+                int sanctified = CountTrait(ItemTrait.Lavawalker);
                 if (sanctified > 0)
                     damage = Math.Max(1L, (long)(damage * (1d - Math.Min(0.6, 0.15 * sanctified))));
             }
@@ -54,7 +54,7 @@ namespace Core
                 return;
             }
 
-            int evasion = CountTrait(ItemTrait.Evasion);
+            int evasion = CountTrait(ItemTrait.DodgeRoll);
             if (evasion > 0)
             {
                 // Each Evasion stack adds 10%, RecoilTimer adds 30%, capped at 80%. Example: 3
@@ -318,7 +318,7 @@ namespace Core
 
             // Triggers only below 40% of GetSpawnTicks and at most once per 8 seconds, via
             // SlowTimer.
-            if (CountTrait(ItemTrait.FrostGuard) > 0 && SlowTimer <= 0f && GetSpawnTicks() > 0L && GetElapsedTicks() < (long)(GetSpawnTicks() * 0.4f))
+            if (CountTrait(ItemTrait.CrystalShielding) > 0 && SlowTimer <= 0f && GetSpawnTicks() > 0L && GetElapsedTicks() < (long)(GetSpawnTicks() * 0.4f))
             {
                 SlowTimer = 8f;
                 Color frostColor = new Color(120, 220, 255);
@@ -563,7 +563,7 @@ namespace Core
                     regen += GetSpawnTicks() * 0.01f * GetStatMultiplier(Direction.Regeneration);
                 if (IsBlessed)
                 {
-                    int sanctified = CountTrait(ItemTrait.Sanctified);
+                    int sanctified = CountTrait(ItemTrait.Lavawalker);
                     if (sanctified > 0)
                         regen += GetSpawnTicks() * 0.01f * sanctified;
                 }

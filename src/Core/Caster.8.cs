@@ -143,7 +143,7 @@ public partial class Caster
         // normalizing a zero vector into NaN.
         if (direction == Vector2.Zero) { direction = new Vector2(0f, 1f); }
         direction.Normalize();
-        EchoTimer = 0.35f + BetaFactor * CountTrait(ItemTrait.PhaseStep);
+        EchoTimer = 0.35f + BetaFactor * CountTrait(ItemTrait.PhaseCloak);
         MarkTimer = 0.55f;
         FadeOutTimer = 0.35f;
         Vector2 posStart = Position;
@@ -160,7 +160,7 @@ public partial class Caster
         pendingEffects?.Clear();
         ParticleSystem parts = GameSession.GetInstance().GetParticleSystem();
         Color col = new Color(190, 120, 255);
-        if (CountTrait(ItemTrait.PhaseStep) > 0)
+        if (CountTrait(ItemTrait.PhaseCloak) > 0)
         {
             Vector2 seg = Position - posStart;
             float segLen = seg.Length();
@@ -193,7 +193,7 @@ public partial class Caster
             string costText = StringTable.TeleportCostLabel() + GetLevel().ToString();
             FloatingTextManager.Show(costText, StringTable.TeleportCostTag(), Position + new Vector2(0f, -190f), col, false, false, null, false, false, 1.5f, false, 0f);
         }
-        if (CountTrait(ItemTrait.BlinkQuake) > 0)
+        if (CountTrait(ItemTrait.Afterimage) > 0)
         {
             CurseTimer = 2f;
             // BlinkQuake pulls enemies within 900 units of the start point, not the destination.

@@ -639,7 +639,7 @@ namespace Core
             // The flag is cleared before the echo roll so that the roll can set it again.
             isCastQueued = false;
 
-            int echoCount = CountTrait(ItemTrait.EchoCast);
+            int echoCount = CountTrait(ItemTrait.TwinStrike);
 
             // An echo re-queues the cast with a 0.07 s cooldown and sets isChainCooldown. The next
             // cast then takes the else branch and clears it, so two echoes never come back to
@@ -670,7 +670,7 @@ namespace Core
 
             ShockwaveNova();
 
-            if (CountTrait(ItemTrait.ThunderClap) > 0)
+            if (CountTrait(ItemTrait.Aftershock) > 0)
             {
                 float radius = Math.Max(ScaledDamage(), GetTotalPower() * 1.3f + 140f);
 
@@ -712,7 +712,7 @@ namespace Core
                 {
                     PlaySoundAt(GameSession.GetInstance().EffectHost?.Effects04(), Position, 0.75f);
 
-                    FireBolt(direction, damage, 1.25f, ComputeStrike(250f), 3 + CountTrait(ItemTrait.Multishot), true, MirrorSlash ? -0.5f : 0.5f);
+                    FireBolt(direction, damage, 1.25f, ComputeStrike(250f), 3 + CountTrait(ItemTrait.PiercingShots), true, MirrorSlash ? -0.5f : 0.5f);
 
                     LaunchHomingOrbs(direction, damage);
 
@@ -738,7 +738,7 @@ namespace Core
                     Speed = 1500f,
                     Range = range,
                     Damage = damage,
-                    MaxHits = tetherTimer > 0f ? 99 : (IsStatUnlocked(Direction.Pierce) ? 2 + GetStatBonusSteps(Direction.Pierce) / 5 : 1) + CountTrait(ItemTrait.Multishot),
+                    MaxHits = tetherTimer > 0f ? 99 : (IsStatUnlocked(Direction.Pierce) ? 2 + GetStatBonusSteps(Direction.Pierce) / 5 : 1) + CountTrait(ItemTrait.PiercingShots),
                     Bounces = ComputeMarkPower(),
                     IsPrimary = true
                 });

@@ -486,7 +486,7 @@ public partial class GameSession : Game
 		internal void PrepareGrid()
 		{
 			Owner.Mode = Alignment.Default;
-			Owner.loadingPanel?.Hide();
+			Owner.mapEditor?.Hide();
 			Owner.ResetLevel();
 			Owner.Effects.Clear();
 			Owner.Camera2 = new GameCamera(Owner.GraphicsDevice.Viewport);

@@ -640,7 +640,7 @@ namespace Core
                         shieldBonus += 30f;
                     }
                 }
-                float bossShield = (player?.CountTrait(ItemTrait.BossBreaker) ?? 0) > 0 ? 150f : 300f;
+                float bossShield = (player?.CountTrait(ItemTrait.Crownbane) ?? 0) > 0 ? 150f : 300f;
                 // Non-boss shields start at 90 with ±30 steps and never drop below 45; a HudScale
                 // below 1 gives 60. Boss shields are 300, or 150 with the BossBreaker trait.
                 // FieldOfView is kept at least 1.

@@ -125,10 +125,10 @@ public partial class GameSession : Microsoft.Xna.Framework.Game
                 ActiveDialog.SetHostMap(Grid);
                 // The prompt closes below without waiting on the outcome of ConnectAsync.
                 ActiveDialog.ConnectAsync(Caption);
-                if (Grid.SpawnPoints != null && Grid.SpawnPoints.Count > 0) {
+                if (Grid.GetSpawnPoints() != null && Grid.GetSpawnPoints().Count > 0) {
                     // The player index is used directly as an index into SpawnPoints, so it must
                     // be below Count.
-                    Point spawnPoint = Grid.SpawnPoints[LocalPlayer.GetPlayerIndex()];
+                    Point spawnPoint = Grid.GetSpawnPoints()[LocalPlayer.GetPlayerIndex()];
                     Point openCell = Grid.FindNearestOpen(spawnPoint, 12);
                     LocalPlayer.Position = this.CellCenter(openCell);
                 }
@@ -490,7 +490,7 @@ public partial class GameSession : Microsoft.Xna.Framework.Game
             Point playerCell = new Point((int)(LocalPlayer.Position.X / Grid.GetTileSize()), (int)(LocalPlayer.Position.Y / Grid.GetTileSize()));
             // Reach is a Manhattan distance of 10 cells. With the player at (5,5), cell (12,8)
             // gives 7+3=10 and passes; (13,8) gives 11 and is refused.
-            if (Math.Abs(cell.X - playerCell.X) + Math.Abs(cell.Y - playerCell.Y) <= 10 && Grid.IsBuildable(cell.X, cell.Y) && !BuildingsByCell.ContainsKey(cell)) {
+            if (Math.Abs(cell.X - playerCell.X) + Math.Abs(cell.Y - playerCell.Y) <= 10 && Grid.IsFree(cell.X, cell.Y) && !BuildingsByCell.ContainsKey(cell)) {
                 if (IsBoardCell(cell)) {
                     Messages.Add(StringTable.Hr());
                     MessageTimes.Add(0f);
@@ -559,7 +559,7 @@ public partial class GameSession : Microsoft.Xna.Framework.Game
                     if (placingHeld) {
                         LocalPlayer.GetInventory().Remove(Held);
                         Messages.Add($"{StringTable.HW()}{Held.Name}{StringTable.Hw()}{building.Kind}{StringTable.HX()}");
-                        int salvageLevel = player?.CountTrait(ItemTrait.Salvage) ?? 0;
+                        int salvageLevel = player?.CountTrait(ItemTrait.GreedyHands) ?? 0;
                         // Salvage chance is 0.3 per trait level, capped at 0.9: level 1 gives 30%,
                         // level 2 gives 60%, and level 3 or more gives 90%.
                         if (salvageLevel > 0 && random.NextDouble() < Math.Min(0.9, 0.3f * salvageLevel)) {

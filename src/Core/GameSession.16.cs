@@ -353,7 +353,7 @@ namespace Core
                 if (seeker != null)
                 {
                     int teamNumber = ToTileIndex(seeker.GetId());
-                    Point spawn = ((teamNumber == 0) ? hunt.SpawnA() : hunt.SpawnB());
+                    Point spawn = ((teamNumber == 0) ? hunt.GetSampleOrigin() : hunt.GetSampleEnd());
                     // The player appears 2 cells from their own spawn, toward the inside of the
                     // map for each team, and is then moved to an open cell near there.
                     spawn.X += ((teamNumber == 0) ? 2 : (-2));
@@ -412,8 +412,8 @@ namespace Core
             // SpawnB.
             int teamNumber = 1 - GetPlayerTeam();
             int seekPlayerId = FlipSide(teamNumber);
-            Point seekerW = ((teamNumber == 0) ? hunt.GateA() : hunt.GateB());
-            Point seekerS = ((teamNumber == 0) ? hunt.SpawnA() : hunt.SpawnB());
+            Point seekerW = ((teamNumber == 0) ? hunt.GetStepSize() : hunt.GetGridOffset());
+            Point seekerS = ((teamNumber == 0) ? hunt.GetSampleOrigin() : hunt.GetSampleEnd());
             // A gate counts as destroyed if it is missing, has no health, or is now owned by
             // another group. Once set, the flag stays true until ResetRound.
             if (!scoreSynced && (!BuildingsByCell.TryGetValue(seekerW, out Building wall) || wall == null || !wall.HasHealth() || wall.Group != seekPlayerId))
@@ -544,7 +544,7 @@ namespace Core
 
         internal bool HasBoard()
         {
-            return Grid != null && Grid.IsBoardLayout();
+            return Grid != null && Grid.IsHovered();
         }
 
         internal float GetSpeedMultiplier()
@@ -572,7 +572,7 @@ namespace Core
 
         internal bool HasActiveLayout()
         {
-            return Grid != null && Grid.IsArenaLayout();
+            return Grid != null && Grid.IsEditing();
         }
 
         internal bool HasExit()
@@ -930,7 +930,7 @@ namespace Core
             Lighting.Regenerate(random.Next(), (HasBossLevelOne()) ? 4 : 3);
             HintPanel?.Close();
             ShockwaveEffect.Clear();
-            if (Grid != null && Grid.IsArenaLayout())
+            if (Grid != null && Grid.IsEditing())
             {
                 Grid.ResetLayout();
             }
@@ -1116,7 +1116,7 @@ namespace Core
             }
             if (CanSpawnEnemies())
             {
-                return cell == Grid.SpawnA() || cell == Grid.SpawnB() || cell == Grid.GateA() || cell == Grid.GateB();
+                return cell == Grid.GetSampleOrigin() || cell == Grid.GetSampleEnd() || cell == Grid.GetStepSize() || cell == Grid.GetGridOffset();
             }
             return false;
         }

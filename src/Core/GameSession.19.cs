@@ -224,7 +224,7 @@ public partial class GameSession : Game
 
             // Falls back to FallbackScreen when there is no player.
             Caster caster = player ?? FallbackScreen;
-            if (caster != null && caster.CountTrait(ItemTrait.Radiance) > 0)
+            if (caster != null && caster.CountTrait(ItemTrait.MoonlitWard) > 0)
             {
                 float pulse = 1f + 0.08f * MathF.Sin(time * 2.3f);
                 lights.AddLight(caster.Position, 560f * pulse * dim, floorColor, 0.9f * dim);

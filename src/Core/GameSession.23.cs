@@ -23,9 +23,9 @@ namespace Core
             {
                 // The first spawn point takes priority. The cell scan below runs only when the map
                 // defines no spawn points.
-                if (Owner.Grid.SpawnPoints.Count > 0)
+                if (Owner.Grid.GetSpawnPoints().Count > 0)
                 {
-                    Point spawnCell = Owner.Grid.ToCell(Owner.Grid.SpawnPoints[0], 12);
+                    Point spawnCell = Owner.Grid.FindNearestOpenCell(Owner.Grid.GetSpawnPoints()[0], 12);
                     Owner.LocalPlayer.Position = new Vector2(
                         spawnCell.X * Owner.Grid.TileSize() + Owner.Grid.TileSize() / 2f,
                         spawnCell.Y * Owner.Grid.TileSize() + Owner.Grid.TileSize() / 2f);

@@ -808,7 +808,7 @@ public partial class GameSession : Microsoft.Xna.Framework.Game
                 }
             }
         }
-        Grid?.Refresh(LocalPlayer.Position, Selection, destination, Positions);
+        Grid?.UpdateLighting(LocalPlayer.Position, Selection, destination, Positions);
     }
 
     private void StartSequence(IEnumerable<(string, Action)> steps, Action onComplete)

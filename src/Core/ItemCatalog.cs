@@ -100,7 +100,7 @@ internal static class ItemCatalog
 		List<ItemDefinition> list = new List<ItemDefinition>();
 		list.Add(new ItemDefinition(StringTable.SV(), StringTable.Sv(), StringTable.SW(), StringTable.SV(), 0, 0, 0, null, new Grant[1]
 		{
-			Grant.FromTrait(ItemTrait.Bulwark, 1)
+			Grant.FromTrait(ItemTrait.PhaseCloak, 1)
 		}));
 		list.Add(new ItemDefinition(StringTable.Sw(), StringTable.SX(), StringTable.Sx(), StringTable.Sw(), 0, 1, 0, Requires(StringTable.SV()), new Grant[1]
 		{
@@ -108,11 +108,11 @@ internal static class ItemCatalog
 		}));
 		list.Add(new ItemDefinition(StringTable.SY(), StringTable.Sy(), StringTable.SZ(), StringTable.SY(), 0, 2, 0, Requires(StringTable.Sw()), new Grant[1]
 		{
-			Grant.FromTrait(ItemTrait.Scale, 1)
+			Grant.FromTrait(ItemTrait.DodgeRoll, 1)
 		}).WithQuantity(2));
 		list.Add(new ItemDefinition(StringTable.Sz(), StringTable.sA(), StringTable.sa(), StringTable.Sz(), 0, 3, 0, Requires(StringTable.SY()), new Grant[2]
 		{
-			Grant.FromTrait(ItemTrait.Ironskin, 1),
+			Grant.FromTrait(ItemTrait.SeismicSteps, 1),
 			Grant.FromLabel(StringTable.Sz())
 		}).WithQuantity(2));
 		list.Add(new ItemDefinition(StringTable.sB(), StringTable.sb(), StringTable.sC(), StringTable.sB(), 0, 4, 0, Requires(StringTable.Sz()), new Grant[1]
@@ -126,11 +126,11 @@ internal static class ItemCatalog
 		}));
 		list.Add(new ItemDefinition(StringTable.sE(), StringTable.@as(), StringTable.se(), StringTable.sE(), 2, 0, 1, null, new Grant[1]
 		{
-			Grant.FromTrait(ItemTrait.Reinforce, 1)
+			Grant.FromTrait(ItemTrait.Cleave, 1)
 		}));
 		list.Add(new ItemDefinition(StringTable.sF(), StringTable.sf(), StringTable.sG(), StringTable.sF(), 2, 1, 1, Requires(StringTable.sE()), new Grant[1]
 		{
-			Grant.FromTrait(ItemTrait.Fortress, 1)
+			Grant.FromTrait(ItemTrait.TwinStrike, 1)
 		}).WithQuantity(2));
 		list.Add(new ItemDefinition(StringTable.sg(), StringTable.sH(), StringTable.sh(), StringTable.sg(), 2, 2, 1, Requires(StringTable.sF()), new Grant[1]
 		{
@@ -142,7 +142,7 @@ internal static class ItemCatalog
 		}).WithQuantity(3));
 		list.Add(new ItemDefinition(StringTable.sk(), StringTable.sL(), StringTable.sl(), StringTable.sk(), 2, 4, 1, Requires(StringTable.si()), new Grant[1]
 		{
-			Grant.FromTrait(ItemTrait.ArmoredGlove, 1)
+			Grant.FromTrait(ItemTrait.ExecutionersMark, 1)
 		}));
 		list.Add(new ItemDefinition(StringTable.sM(), StringTable.sm(), StringTable.sN(), StringTable.sM(), 2, 6, 1, Requires(StringTable.sk()), new Grant[1]
 		{
@@ -150,7 +150,7 @@ internal static class ItemCatalog
 		}));
 		list.Add(new ItemDefinition(StringTable.sn(), StringTable.sO(), StringTable.so(), StringTable.sn(), 4, 0, 2, null, new Grant[1]
 		{
-			Grant.FromTrait(ItemTrait.TitansVitality, 1)
+			Grant.FromTrait(ItemTrait.SecondSkin, 1)
 		}).WithQuantity(2));
 		list.Add(new ItemDefinition(StringTable.sP(), StringTable.sp(), StringTable.sQ(), StringTable.sP(), 4, 1, 2, Requires(StringTable.sn()), new Grant[1]
 		{
@@ -162,7 +162,7 @@ internal static class ItemCatalog
 		}));
 		list.Add(new ItemDefinition(StringTable.sr(), StringTable.sS(), StringTable.ss(), StringTable.sr(), 4, 3, 2, Requires(StringTable.cB()), new Grant[1]
 		{
-			Grant.FromTrait(ItemTrait.IronColossus, 1)
+			Grant.FromTrait(ItemTrait.Unyielding, 1)
 		}).WithQuantity(2));
 		list.Add(new ItemDefinition(StringTable.sT(), StringTable.st(), StringTable.sU(), StringTable.sT(), 4, 4, 2, Requires(StringTable.sr()), new Grant[1]
 		{
@@ -186,7 +186,7 @@ internal static class ItemCatalog
 		}));
 		list.Add(new ItemDefinition(StringTable.TB(), StringTable.Tb(), StringTable.TC(), StringTable.TB(), 3, 5, 2, Requires(StringTable.sk(), StringTable.sT()), new Grant[1]
 		{
-			Grant.FromTrait(ItemTrait.Overdrive, 1)
+			Grant.FromTrait(ItemTrait.TimeDilation, 1)
 		}));
 		return list;
 	}
@@ -208,7 +208,7 @@ internal static class ItemCatalog
 		}));
 		list.Add(new ItemDefinition(StringTable.Tg(), StringTable.sf(), StringTable.sG(), StringTable.sF(), 0, 3, 0, Requires(StringTable.Tf()), new Grant[1]
 		{
-			Grant.FromTrait(ItemTrait.Fortress, 1)
+			Grant.FromTrait(ItemTrait.TwinStrike, 1)
 		}).WithQuantity(2));
 		list.Add(new ItemDefinition(StringTable.TH(), StringTable.TA(), StringTable.Ta(), StringTable.sz(), 0, 4, 0, Requires(StringTable.Tg()), new Grant[1]
 		{
@@ -221,15 +221,15 @@ internal static class ItemCatalog
 		}));
 		list.Add(new ItemDefinition(StringTable.Ti(), StringTable.@as(), StringTable.se(), StringTable.sE(), 2, 0, 1, null, new Grant[1]
 		{
-			Grant.FromTrait(ItemTrait.Reinforce, 1)
+			Grant.FromTrait(ItemTrait.Cleave, 1)
 		}));
 		list.Add(new ItemDefinition(StringTable.TJ(), StringTable.Sy(), StringTable.SZ(), StringTable.SY(), 2, 1, 1, Requires(StringTable.Ti()), new Grant[1]
 		{
-			Grant.FromTrait(ItemTrait.Scale, 1)
+			Grant.FromTrait(ItemTrait.DodgeRoll, 1)
 		}).WithQuantity(2));
 		list.Add(new ItemDefinition(StringTable.Tj(), StringTable.sA(), StringTable.sa(), StringTable.Sz(), 2, 2, 1, Requires(StringTable.TJ()), new Grant[2]
 		{
-			Grant.FromTrait(ItemTrait.Ironskin, 1),
+			Grant.FromTrait(ItemTrait.SeismicSteps, 1),
 			Grant.FromLabel(StringTable.Sz())
 		}).WithQuantity(2));
 		list.Add(new ItemDefinition(StringTable.TK(), StringTable.sJ(), StringTable.sj(), StringTable.si(), 2, 3, 1, Requires(StringTable.Tj()), new Grant[1]
@@ -238,7 +238,7 @@ internal static class ItemCatalog
 		}).WithQuantity(3));
 		list.Add(new ItemDefinition(StringTable.Tk(), StringTable.sL(), StringTable.sl(), StringTable.sk(), 2, 4, 1, Requires(StringTable.TK()), new Grant[1]
 		{
-			Grant.FromTrait(ItemTrait.ArmoredGlove, 1)
+			Grant.FromTrait(ItemTrait.ExecutionersMark, 1)
 		}));
 		list.Add(new ItemDefinition(StringTable.TL(), StringTable.sm(), StringTable.sN(), StringTable.sM(), 2, 6, 1, Requires(StringTable.Tk()), new Grant[1]
 		{
@@ -250,7 +250,7 @@ internal static class ItemCatalog
 		}).WithQuantity(2));
 		list.Add(new ItemDefinition(StringTable.Tn(), StringTable.TO(), StringTable.so(), StringTable.sn(), 4, 1, 2, Requires(StringTable.Tl()), new Grant[1]
 		{
-			Grant.FromTrait(ItemTrait.TitansVitality, 1)
+			Grant.FromTrait(ItemTrait.SecondSkin, 1)
 		}).WithQuantity(2));
 		list.Add(new ItemDefinition(StringTable.To(), StringTable.sp(), StringTable.sQ(), StringTable.sP(), 4, 2, 2, Requires(StringTable.Tn()), new Grant[1]
 		{
@@ -262,7 +262,7 @@ internal static class ItemCatalog
 		}).WithQuantity(2));
 		list.Add(new ItemDefinition(StringTable.Tq(), StringTable.sS(), StringTable.ss(), StringTable.sr(), 4, 4, 2, Requires(StringTable.TP()), new Grant[1]
 		{
-			Grant.FromTrait(ItemTrait.IronColossus, 1)
+			Grant.FromTrait(ItemTrait.Unyielding, 1)
 		}).WithQuantity(2));
 		list.Add(new ItemDefinition(StringTable.TR(), StringTable.Tr(), StringTable.TS(), StringTable.sT(), 4, 6, 2, Requires(StringTable.Tq()), new Grant[1]
 		{
@@ -274,7 +274,7 @@ internal static class ItemCatalog
 		}));
 		list.Add(new ItemDefinition(StringTable.Tt(), StringTable.TU(), StringTable.Tu(), StringTable.TV(), 3, 2, 2, Requires(StringTable.Tj(), StringTable.To()), new Grant[1]
 		{
-			Grant.FromTrait(ItemTrait.Focus, 1)
+			Grant.FromTrait(ItemTrait.Overflow, 1)
 		}));
 		list.Add(new ItemDefinition(StringTable.Tv(), StringTable.TW(), StringTable.Tw(), StringTable.TX(), 1, 5, 0, Requires(StringTable.TH(), StringTable.Tk()), new Grant[1]
 		{
@@ -282,7 +282,7 @@ internal static class ItemCatalog
 		}).WithQuantity(2));
 		list.Add(new ItemDefinition(StringTable.TY(), StringTable.Tb(), StringTable.TC(), StringTable.TB(), 3, 5, 2, Requires(StringTable.Tk(), StringTable.Tq()), new Grant[1]
 		{
-			Grant.FromTrait(ItemTrait.Overdrive, 1)
+			Grant.FromTrait(ItemTrait.TimeDilation, 1)
 		}));
 		return list;
 	}
@@ -300,19 +300,19 @@ internal static class ItemCatalog
 		}));
 		list.Add(new ItemDefinition(StringTable.tB(), StringTable.tb(), StringTable.tC(), StringTable.tB(), 0, 2, 0, Requires(StringTable.Tz()), new Grant[1]
 		{
-			Grant.FromTrait(ItemTrait.Blessing, 1)
+			Grant.FromTrait(ItemTrait.Spellblade, 1)
 		}).WithQuantity(2));
 		list.Add(new ItemDefinition(StringTable.tc(), StringTable.tD(), StringTable.td(), StringTable.tc(), 0, 3, 0, Requires(StringTable.tB()), new Grant[1]
 		{
-			Grant.FromTrait(ItemTrait.Ritual, 1)
+			Grant.FromTrait(ItemTrait.Combustion, 1)
 		}));
 		list.Add(new ItemDefinition(StringTable.tE(), StringTable.te(), StringTable.tF(), StringTable.sk(), 0, 4, 0, Requires(StringTable.tc()), new Grant[1]
 		{
-			Grant.FromTrait(ItemTrait.ArmoredGlove, 1)
+			Grant.FromTrait(ItemTrait.ExecutionersMark, 1)
 		}));
 		list.Add(new ItemDefinition(StringTable.Cy(), StringTable.tf(), StringTable.tG(), StringTable.Cy(), 0, 6, 0, Requires(StringTable.tE()), new Grant[1]
 		{
-			Grant.FromTrait(ItemTrait.DivineShield, 1)
+			Grant.FromTrait(ItemTrait.Aftershock, 1)
 		}));
 		list.Add(new ItemDefinition(StringTable.TX(), StringTable.tg(), StringTable.Tw(), StringTable.TX(), 2, 0, 1, null, new Grant[1]
 		{
@@ -320,19 +320,19 @@ internal static class ItemCatalog
 		}).WithQuantity(2));
 		list.Add(new ItemDefinition(StringTable.tH(), StringTable.th(), StringTable.tI(), StringTable.tH(), 2, 1, 1, Requires(StringTable.TX()), new Grant[1]
 		{
-			Grant.FromTrait(ItemTrait.Devotion, 1)
+			Grant.FromTrait(ItemTrait.WideCast, 1)
 		}).WithQuantity(2));
 		list.Add(new ItemDefinition(StringTable.TV(), StringTable.ti(), StringTable.Tu(), StringTable.TV(), 2, 2, 1, Requires(StringTable.tH()), new Grant[1]
 		{
-			Grant.FromTrait(ItemTrait.Focus, 1)
+			Grant.FromTrait(ItemTrait.Overflow, 1)
 		}));
 		list.Add(new ItemDefinition(StringTable.tJ(), StringTable.tj(), StringTable.tK(), StringTable.tJ(), 2, 3, 1, Requires(StringTable.TV()), new Grant[1]
 		{
-			Grant.FromTrait(ItemTrait.Grace, 1)
+			Grant.FromTrait(ItemTrait.CooldownCascade, 1)
 		}).WithQuantity(2));
 		list.Add(new ItemDefinition(StringTable.tk(), StringTable.tL(), StringTable.tl(), StringTable.tk(), 2, 4, 1, Requires(StringTable.tJ()), new Grant[1]
 		{
-			Grant.FromTrait(ItemTrait.Hallowed, 1)
+			Grant.FromTrait(ItemTrait.EmpoweredCasting, 1)
 		}));
 		list.Add(new ItemDefinition(StringTable.tM(), StringTable.tm(), StringTable.tN(), StringTable.tM(), 2, 6, 1, Requires(StringTable.tk()), new Grant[1]
 		{
@@ -344,7 +344,7 @@ internal static class ItemCatalog
 		}).WithQuantity(2));
 		list.Add(new ItemDefinition(StringTable.cc(), StringTable.tp(), StringTable.tQ(), StringTable.cc(), 4, 1, 2, Requires(StringTable.TN()), new Grant[1]
 		{
-			Grant.FromTrait(ItemTrait.TitansVitality, 1)
+			Grant.FromTrait(ItemTrait.SecondSkin, 1)
 		}).WithQuantity(2));
 		list.Add(new ItemDefinition(StringTable.tq(), StringTable.tR(), StringTable.tr(), StringTable.tq(), 4, 2, 2, Requires(StringTable.cc()), new Grant[1]
 		{
@@ -356,7 +356,7 @@ internal static class ItemCatalog
 		}).WithQuantity(3));
 		list.Add(new ItemDefinition(StringTable.tt(), StringTable.tU(), StringTable.TC(), StringTable.TB(), 4, 4, 2, Requires(StringTable.tS()), new Grant[1]
 		{
-			Grant.FromTrait(ItemTrait.Overdrive, 1)
+			Grant.FromTrait(ItemTrait.TimeDilation, 1)
 		}));
 		list.Add(new ItemDefinition(StringTable.CX(), StringTable.tu(), StringTable.TS(), StringTable.CX(), 4, 6, 2, Requires(StringTable.tt()), new Grant[1]
 		{
@@ -376,7 +376,7 @@ internal static class ItemCatalog
 		}).WithQuantity(2));
 		list.Add(new ItemDefinition(StringTable.ty(), StringTable.tZ(), StringTable.tz(), StringTable.sr(), 3, 5, 2, Requires(StringTable.tk(), StringTable.tt()), new Grant[1]
 		{
-			Grant.FromTrait(ItemTrait.IronColossus, 1)
+			Grant.FromTrait(ItemTrait.Unyielding, 1)
 		}));
 		return list;
 	}
@@ -390,7 +390,7 @@ internal static class ItemCatalog
 		}).WithQuantity(2));
 		list.Add(new ItemDefinition(StringTable.UB(), StringTable.Ub(), StringTable.UC(), StringTable.UB(), 0, 1, 0, Requires(StringTable.UA()), new Grant[1]
 		{
-			Grant.FromTrait(ItemTrait.Barrier, 1)
+			Grant.FromTrait(ItemTrait.PiercingShots, 1)
 		}).WithQuantity(2));
 		list.Add(new ItemDefinition(StringTable.Uc(), StringTable.UD(), StringTable.Ud(), StringTable.Uc(), 0, 2, 0, Requires(StringTable.UB()), new Grant[1]
 		{
@@ -402,7 +402,7 @@ internal static class ItemCatalog
 		}));
 		list.Add(new ItemDefinition(StringTable.Cz(), StringTable.UG(), StringTable.Ug(), StringTable.Cz(), 0, 4, 0, Requires(StringTable.Ue()), new Grant[1]
 		{
-			Grant.FromTrait(ItemTrait.GlassStance, 1)
+			Grant.FromTrait(ItemTrait.MarkOfTheHunt, 1)
 		}));
 		list.Add(new ItemDefinition(StringTable.UH(), StringTable.Uh(), StringTable.UI(), StringTable.UH(), 0, 6, 0, Requires(StringTable.Cz()), new Grant[1]
 		{
@@ -414,7 +414,7 @@ internal static class ItemCatalog
 		}).WithQuantity(2));
 		list.Add(new ItemDefinition(StringTable.dN(), StringTable.Uk(), StringTable.UL(), StringTable.dN(), 2, 1, 1, Requires(StringTable.Ui()), new Grant[1]
 		{
-			Grant.FromTrait(ItemTrait.ArcaneBolt, 1)
+			Grant.FromTrait(ItemTrait.Volley, 1)
 		}));
 		list.Add(new ItemDefinition(StringTable.Ul(), StringTable.UM(), StringTable.Um(), StringTable.Ul(), 2, 2, 1, Requires(StringTable.dN()), new Grant[1]
 		{
@@ -426,11 +426,11 @@ internal static class ItemCatalog
 		}));
 		list.Add(new ItemDefinition(StringTable.Uo(), StringTable.UP(), StringTable.Up(), StringTable.Uo(), 2, 4, 1, Requires(StringTable.UN()), new Grant[1]
 		{
-			Grant.FromTrait(ItemTrait.ArcaneEcho, 1)
+			Grant.FromTrait(ItemTrait.DoubleDash, 1)
 		}));
 		list.Add(new ItemDefinition(StringTable.UQ(), StringTable.Uq(), StringTable.UR(), StringTable.UQ(), 2, 6, 1, Requires(StringTable.Uo()), new Grant[1]
 		{
-			Grant.FromTrait(ItemTrait.ArcaneLifesteal, 1)
+			Grant.FromTrait(ItemTrait.NovaDash, 1)
 		}));
 		list.Add(new ItemDefinition(StringTable.Ur(), StringTable.US(), StringTable.Us(), StringTable.Ur(), 4, 0, 2, null, new Grant[1]
 		{
@@ -438,32 +438,32 @@ internal static class ItemCatalog
 		}).WithQuantity(2));
 		list.Add(new ItemDefinition(StringTable.UT(), StringTable.Ut(), StringTable.UU(), StringTable.UT(), 4, 1, 2, Requires(StringTable.Ur()), new Grant[2]
 		{
-			Grant.FromTrait(ItemTrait.ArcaneBurst, 1),
+			Grant.FromTrait(ItemTrait.Corrosion, 1),
 			Grant.FromText(StringTable.Uu())
 		}));
 		list.Add(new ItemDefinition(StringTable.UV(), StringTable.Uv(), StringTable.UW(), StringTable.UV(), 4, 2, 2, Requires(StringTable.UT()), new Grant[1]
 		{
-			Grant.FromTrait(ItemTrait.Concentration, 1)
+			Grant.FromTrait(ItemTrait.FrostbiteEdge, 1)
 		}));
 		list.Add(new ItemDefinition(StringTable.Uw(), StringTable.UX(), StringTable.Ux(), StringTable.Uw(), 4, 3, 2, Requires(StringTable.UV()), new Grant[1]
 		{
-			Grant.FromTrait(ItemTrait.ArcaneOverflow, 1)
+			Grant.FromTrait(ItemTrait.Shatter, 1)
 		}));
 		list.Add(new ItemDefinition(StringTable.UY(), StringTable.Uy(), StringTable.UZ(), StringTable.UY(), 4, 4, 2, Requires(StringTable.Uw()), new Grant[1]
 		{
-			Grant.FromTrait(ItemTrait.Critical, 1)
+			Grant.FromTrait(ItemTrait.ChainReaction, 1)
 		}).WithQuantity(2));
 		list.Add(new ItemDefinition(StringTable.Uz(), StringTable.uA(), StringTable.ua(), StringTable.Uz(), 4, 6, 2, Requires(StringTable.UY()), new Grant[1]
 		{
-			Grant.FromTrait(ItemTrait.ArcaneResonance, 1)
+			Grant.FromTrait(ItemTrait.StaticField, 1)
 		}));
 		list.Add(new ItemDefinition(StringTable.uB(), StringTable.ub(), StringTable.uC(), StringTable.uB(), 1, 2, 0, Requires(StringTable.Uc(), StringTable.Ul()), new Grant[1]
 		{
-			Grant.FromTrait(ItemTrait.ArcaneDestruction, 1)
+			Grant.FromTrait(ItemTrait.BouncingBolts, 1)
 		}).WithQuantity(2));
 		list.Add(new ItemDefinition(StringTable.cb(), StringTable.uc(), StringTable.uD(), StringTable.cb(), 3, 2, 2, Requires(StringTable.Ul(), StringTable.UV()), new Grant[1]
 		{
-			Grant.FromTrait(ItemTrait.ArcaneConvergence, 1)
+			Grant.FromTrait(ItemTrait.AdrenalSurge, 1)
 		}));
 		list.Add(new ItemDefinition(StringTable.ud(), StringTable.TA(), StringTable.Ta(), StringTable.sz(), 1, 5, 0, Requires(StringTable.Cz(), StringTable.Uo()), new Grant[1]
 		{
@@ -471,7 +471,7 @@ internal static class ItemCatalog
 		}));
 		list.Add(new ItemDefinition(StringTable.uE(), StringTable.ue(), StringTable.uF(), StringTable.uE(), 3, 5, 2, Requires(StringTable.Uo(), StringTable.UY()), new Grant[1]
 		{
-			Grant.FromTrait(ItemTrait.ArcaneEfficiency, 1)
+			Grant.FromTrait(ItemTrait.Afterimage, 1)
 		}).WithQuantity(2));
 		return list;
 	}
@@ -485,15 +485,15 @@ internal static class ItemCatalog
 		}).WithQuantity(2));
 		list.Add(new ItemDefinition(StringTable.uH(), StringTable.uh(), StringTable.sG(), StringTable.sF(), 0, 1, 0, Requires(StringTable.uf()), new Grant[1]
 		{
-			Grant.FromTrait(ItemTrait.Fortress, 1)
+			Grant.FromTrait(ItemTrait.TwinStrike, 1)
 		}).WithQuantity(2));
 		list.Add(new ItemDefinition(StringTable.uI(), StringTable.ui(), StringTable.uJ(), StringTable.SY(), 0, 2, 0, Requires(StringTable.uH()), new Grant[1]
 		{
-			Grant.FromTrait(ItemTrait.Scale, 1)
+			Grant.FromTrait(ItemTrait.DodgeRoll, 1)
 		}).WithQuantity(2));
 		list.Add(new ItemDefinition(StringTable.uj(), StringTable.uK(), StringTable.sl(), StringTable.sk(), 0, 3, 0, Requires(StringTable.uI()), new Grant[1]
 		{
-			Grant.FromTrait(ItemTrait.ArmoredGlove, 1)
+			Grant.FromTrait(ItemTrait.ExecutionersMark, 1)
 		}));
 		list.Add(new ItemDefinition(StringTable.uk(), StringTable.uL(), StringTable.Ta(), StringTable.sz(), 0, 4, 0, Requires(StringTable.uj()), new Grant[1]
 		{
@@ -509,11 +509,11 @@ internal static class ItemCatalog
 		}).WithQuantity(2));
 		list.Add(new ItemDefinition(StringTable.un(), StringTable.uO(), StringTable.uo(), StringTable.SV(), 2, 1, 1, Requires(StringTable.uN()), new Grant[1]
 		{
-			Grant.FromTrait(ItemTrait.Bulwark, 1)
+			Grant.FromTrait(ItemTrait.PhaseCloak, 1)
 		}));
 		list.Add(new ItemDefinition(StringTable.uP(), StringTable.up(), StringTable.uQ(), StringTable.Uo(), 2, 2, 1, Requires(StringTable.un()), new Grant[1]
 		{
-			Grant.FromTrait(ItemTrait.ArcaneEcho, 1)
+			Grant.FromTrait(ItemTrait.DoubleDash, 1)
 		}));
 		list.Add(new ItemDefinition(StringTable.uq(), StringTable.Un(), StringTable.UO(), StringTable.UN(), 2, 3, 1, Requires(StringTable.uP()), new Grant[1]
 		{
@@ -521,11 +521,11 @@ internal static class ItemCatalog
 		}));
 		list.Add(new ItemDefinition(StringTable.uR(), StringTable.ur(), StringTable.uD(), StringTable.cb(), 2, 4, 1, Requires(StringTable.uq()), new Grant[1]
 		{
-			Grant.FromTrait(ItemTrait.ArcaneConvergence, 1)
+			Grant.FromTrait(ItemTrait.AdrenalSurge, 1)
 		}));
 		list.Add(new ItemDefinition(StringTable.uS(), StringTable.us(), StringTable.uT(), StringTable.UQ(), 2, 6, 1, Requires(StringTable.uR()), new Grant[1]
 		{
-			Grant.FromTrait(ItemTrait.ArcaneLifesteal, 1)
+			Grant.FromTrait(ItemTrait.NovaDash, 1)
 		}));
 		list.Add(new ItemDefinition(StringTable.ut(), StringTable.uU(), StringTable.Tw(), StringTable.TX(), 4, 0, 2, null, new Grant[1]
 		{
@@ -533,15 +533,15 @@ internal static class ItemCatalog
 		}).WithQuantity(2));
 		list.Add(new ItemDefinition(StringTable.uu(), StringTable.uV(), StringTable.tI(), StringTable.tH(), 4, 1, 2, Requires(StringTable.ut()), new Grant[1]
 		{
-			Grant.FromTrait(ItemTrait.Devotion, 1)
+			Grant.FromTrait(ItemTrait.WideCast, 1)
 		}).WithQuantity(2));
 		list.Add(new ItemDefinition(StringTable.uv(), StringTable.uW(), StringTable.tK(), StringTable.tJ(), 4, 2, 2, Requires(StringTable.uu()), new Grant[1]
 		{
-			Grant.FromTrait(ItemTrait.Grace, 1)
+			Grant.FromTrait(ItemTrait.CooldownCascade, 1)
 		}).WithQuantity(2));
 		list.Add(new ItemDefinition(StringTable.uw(), StringTable.uX(), StringTable.Tu(), StringTable.TV(), 4, 3, 2, Requires(StringTable.uv()), new Grant[1]
 		{
-			Grant.FromTrait(ItemTrait.Focus, 1)
+			Grant.FromTrait(ItemTrait.Overflow, 1)
 		}));
 		list.Add(new ItemDefinition(StringTable.ux(), StringTable.uY(), StringTable.tv(), StringTable.CY(), 4, 4, 2, Requires(StringTable.uw()), new Grant[1]
 		{
@@ -557,15 +557,15 @@ internal static class ItemCatalog
 		}).WithQuantity(2));
 		list.Add(new ItemDefinition(StringTable.VA(), StringTable.Va(), StringTable.VB(), StringTable.uE(), 3, 2, 2, Requires(StringTable.uP(), StringTable.uv()), new Grant[1]
 		{
-			Grant.FromTrait(ItemTrait.ArcaneEfficiency, 1)
+			Grant.FromTrait(ItemTrait.Afterimage, 1)
 		}).WithQuantity(2));
 		list.Add(new ItemDefinition(StringTable.Vb(), StringTable.VC(), StringTable.se(), StringTable.sE(), 1, 5, 0, Requires(StringTable.uk(), StringTable.uR()), new Grant[1]
 		{
-			Grant.FromTrait(ItemTrait.Reinforce, 1)
+			Grant.FromTrait(ItemTrait.Cleave, 1)
 		}));
 		list.Add(new ItemDefinition(StringTable.Vc(), StringTable.VD(), StringTable.TC(), StringTable.TB(), 3, 5, 2, Requires(StringTable.uR(), StringTable.ux()), new Grant[1]
 		{
-			Grant.FromTrait(ItemTrait.Overdrive, 1)
+			Grant.FromTrait(ItemTrait.TimeDilation, 1)
 		}));
 		return list;
 	}

@@ -158,7 +158,7 @@ namespace Effects2
             var playerShip = game.Grid;
             var playerPos = playerShip.GetOrigin();
             float playerRadius = playerShip.GetParallax();
-            bool defensiveBoon = battle != null && !battle.z() && battle.A(EvvaBex.ItemTrait.CurseProof) > 0;
+            bool defensiveBoon = battle != null && !battle.z() && battle.A(EvvaBex.ItemTrait.BulletWard) > 0;
 
             // Iterates backwards because many branches remove the current bolt and continue.
             for (int i = SpiralProjectiles.Count - 1; i >= 0; i--)

@@ -105,7 +105,7 @@ internal static class BonusHud
             // The spawn point is three cells below the anchor point; the cell found from it is
             // then passed with 6.
             Vector2 anchor = session.Grid.GetOffset2() + new Vector2(0f, 3 * cellSize);
-            Point cell = session.Grid.A(new Point((int)(anchor.X / cellSize), (int)(anchor.Y / cellSize)), 6);
+            Point cell = session.Grid.FindNearestOpenCell(new Point((int)(anchor.X / cellSize), (int)(anchor.Y / cellSize)), 6);
             Vector2 cellCenter = new Vector2((cell.X + 0.5f) * cellSize, (cell.Y + 0.5f) * cellSize);
             // The value read is clamped before multiplying by 10 so the product cannot overflow
             // long; the capacity is at least 10000.

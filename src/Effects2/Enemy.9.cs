@@ -806,7 +806,7 @@ namespace Effects2
 
                     if (burnDamage > 0)
                     {
-                        var burnTraitStacks = Source?.CountItemTrait(ItemTrait.BurningDamage) ?? 0;
+                        var burnTraitStacks = Source?.CountItemTrait(ItemTrait.PyromancersBand) ?? 0;
                         if (burnTraitStacks > 0)
                         {
                             // The burn trait returns 25% of the tick per stack, at least 1, to the
@@ -819,7 +819,7 @@ namespace Effects2
                         }
                         if (hostTarget != null)
                         {
-                            var heroStacks = TraitUtility.CountTrait(hostTarget.Abilities, ItemTrait.BurningDamage);
+                            var heroStacks = TraitUtility.CountTrait(hostTarget.Abilities, ItemTrait.PyromancersBand);
                             if (heroStacks > 0)
                             {
                                 hostTarget.AbsorbDamage(Math.Max(1, (long)(burnDamage * 0.25f * heroStacks)));
@@ -832,7 +832,7 @@ namespace Effects2
                             // is known.
                             if (network != null && network.IsHost && network.GetHeroesById().TryGetValue(sortKey, out var hero))
                             {
-                                var remoteStacks = TraitUtility.CountTrait(hero.Equipment, ItemTrait.BurningDamage);
+                                var remoteStacks = TraitUtility.CountTrait(hero.Equipment, ItemTrait.PyromancersBand);
                                 if (remoteStacks > 0)
                                 {
                                     network.SendGoldGain(sortKey, Math.Max(1, (long)(burnDamage * 0.25f * remoteStacks)));
@@ -1027,7 +1027,7 @@ namespace Effects2
                 armor = Math.Max(0, armor - ArmorPiercing);
             }
 
-            var reactive = this.CountTrait(ItemTrait.ReactiveArmor);
+            var reactive = this.CountTrait(ItemTrait.LastStand);
             if (reactive > 0 && MaxHealth > 0)
             {
                 // Reactive armor adds up to 100 per stack as health falls: 2 stacks at 25% health

@@ -788,7 +788,7 @@ namespace Effects2
                 // The accumulated resistance bonus is multiplied by 100 before it is added.
                 resistance += resistBonus * 100f;
 
-                int spymasters = source.A(ItemTrait.Spymaster);
+                int spymasters = source.A(ItemTrait.WarlordsStandard);
                 if (spymasters > 0)
                 {
                     // Each Spymaster adds half of the base again. For example, 2 Spymasters give a
@@ -863,7 +863,7 @@ namespace Effects2
             if (source != null && source.lvp != null && source.lvp.Count > 0)
             {
                 enemy.ApplyItems(source.lvp);
-                int bottlenecks = source.A(ItemTrait.Bottleneck);
+                int bottlenecks = source.A(ItemTrait.Drillmaster);
                 if (bottlenecks > 0)
                 {
                     // Each Bottleneck lowers the value from 3, down to a floor of 1. For example,

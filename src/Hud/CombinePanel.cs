@@ -887,7 +887,7 @@ namespace Hud
             // items in their slots and the gold untouched.
             this.inputs[0] = this.inputs[1] = null;
             this.ResetChoices();
-            int baneCount = session.player?.A(EvvaBex.ItemTrait.banes) ?? 0;
+            int baneCount = session.player?.A(EvvaBex.ItemTrait.MirrorForge) ?? 0;
             // Each bane adds a 50% chance, capped at 90%: one bane gives 0.5, two or more give
             // 0.9.
             if (baneCount > 0 && session.random.NextDouble() < Math.Min(0.9f, 0.5f * baneCount))

@@ -85,7 +85,7 @@ internal class LootPicker
 		this.resumeAfter = resumeAfter;
 		// Card count: 6 base plus non-negative bonus picks plus the biome spawn count, capped at
 		// 8. With 1 bonus pick and a biome count of 3, that is min(8, 10) = 8.
-		int count = Math.Min(MaxPicks, BasePicks + Math.Max(0, session.BonusPicks) + BiomeData.SpawnCount);
+		int count = Math.Min(MaxPicks, BasePicks + Math.Max(0, session.ComboCount) + BiomeData.SpawnCount);
 		// A contract charge overrides the computed count and forces exactly three cards, even when
 		// the bonus picks would give more.
 		if (session.StreakCount > 0)
@@ -105,7 +105,7 @@ internal class LootPicker
 		// A caller passing zero or a negative value still gets one pick. The ExtraPick trait adds
 		// one more pick, however many copies the player has.
 		this.picksRemaining = Math.Max(1, picks);
-		if ((GameSession.GetInstance().Player?.CountTrait(ItemTrait.ExtraPick) ?? 0) > 0)
+		if ((GameSession.GetInstance().Player?.CountTrait(ItemTrait.KitBag) ?? 0) > 0)
 		{
 			picksRemaining++;
 		}
@@ -167,7 +167,7 @@ internal class LootPicker
 		}
 
 		// Bonus rolls: extra Legendary or Godly cards, over the cap replacing the last card.
-		int bonusRolls = session.Player?.CountTrait(ItemTrait.BonusRoll) ?? 0;
+		int bonusRolls = session.Player?.CountTrait(ItemTrait.MerchantsLuck) ?? 0;
 		// Every bonus roll is a separate card. Each has a 25% chance of Godly and is otherwise
 		// Legendary.
 		for (int i = 0; i < bonusRolls; i++)

@@ -307,7 +307,7 @@ internal class LootSpinPanel
             var fillerRoll = session.random.NextDouble();
             // Filler slots only decorate the reel. They never roll GODLY and use their own odds
             // (10% MYTHIC, 30% EPIC, 50% RARE, 10% COMMON), which do not match the prize odds.
-            var fillerTier = ((fillerRoll < 0.1) ? rarity.MYTHIC : ((fillerRoll < 0.4) ? rarity.EPIC : ((fillerRoll < 0.9) ? rarity.RARE : rarity.COMMON)));
+            var fillerTier = ((fillerRoll < 0.1) ? rarity.MYTHIC : ((fillerRoll < 0.4) ? rarity.RARE : ((fillerRoll < 0.9) ? rarity.RARE : rarity.COMMON)));
             reelItems.Add(ItemFactory.CreateItemOfRarity(level, fillerTier, false));
         }
         landingJitter = ((float)session.random.NextDouble() * 2f - 1f) * 0.35f;

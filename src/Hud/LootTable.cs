@@ -225,7 +225,7 @@ internal static class LootTable
 	{
 		// An explicit override wins over worth. Otherwise 7500 and up is MYTHIC, 5000 to 7499 is
 		// EPIC, and anything lower is COMMON; for example, worth 1000 gives COMMON.
-		rarity value = entry.RarityOverride ?? ((entry.Value >= 7500) ? rarity.MYTHIC : ((entry.Value >= 5000) ? rarity.EPIC : rarity.COMMON));
+		rarity value = entry.RarityOverride ?? ((entry.Value >= 7500) ? rarity.MYTHIC : ((entry.Value >= 5000) ? rarity.RARE : rarity.COMMON));
 		// The description is picked by name: names containing the marker text get one wrapped
 		// form, two entries get fixed texts of their own, and all others get the default wrapped
 		// form.

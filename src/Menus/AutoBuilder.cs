@@ -2037,7 +2037,7 @@ namespace Menus
                 return false;
             }
 
-            if (!_world.Map.IsBuildable(cell.X, cell.Y))
+            if (!_world.Map.IsFree(cell.X, cell.Y))
             {
                 return false;
             }

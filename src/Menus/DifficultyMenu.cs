@@ -627,7 +627,7 @@ namespace Menus
             }
 
             // Called last, after every session field has been written.
-            GameSession.GetInstance().FlagNetUpdate();
+            GameSession.GetInstance().StartRankedMatch();
         }
 
         /// <summary>Opens the menu on the difficulty cards and resets the animation state.</summary>

@@ -278,7 +278,7 @@ namespace App.Rendering
         public float AttackInterval()
         {
             // float.MaxValue keeps a building with this trait from ever reaching its next attack.
-            if (HasTrait(ItemTrait.LandZone))
+            if (HasTrait(ItemTrait.FoundationStone))
             {
                 return float.MaxValue;
             }

@@ -103,7 +103,7 @@ namespace App.Rendering {
             if (Kind == StringTable.ee() && attacker != null && Duration < GoldPerTick * 14) {
                 // damage / 2 is integer division done before the multiplier, so 7 damage gives 3
                 // before scaling.
-                long gold = (long)((damage / 2) * (double)GameSession.GetInstance().GetGoldMultiplier(Group));
+                long gold = (long)((damage / 2) * (double)GameSession.GetInstance().GetMarkedFactor(Group));
                 // The local player's gold is capped at int.MaxValue before the cast. Other groups
                 // get their gold sent through the dialog.
                 if (Group == GameSession.GetInstance().LocalPlayer.GroupId())

@@ -759,13 +759,13 @@ namespace App.Rendering
 				}
 				if (isCritical)
 				{
-					int num2 = this.CountItemTrait(ItemTrait.mage_crit_mana_refund_c2);
+					int num2 = this.CountItemTrait(ItemTrait.TitansResolve);
 					if (num2 > 0 && this.ArmorRating() > 0f)
 					{
 						enemy.ApplyBurn(3f, System.Math.Max(1L, (long)((double)num * (double)this.ArmorRating() * (double)num2)), null, int.MinValue);
 					}
 				}
-				int num3 = this.CountItemTrait(ItemTrait.mage_crit_surge_a19);
+				int num3 = this.CountItemTrait(ItemTrait.Ricochet);
 				if (num3 > 0)
 				{
 					// The share is 0.4 per stack, capped at 1: one stack 0.4, two stacks 0.8,

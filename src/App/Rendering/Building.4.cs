@@ -108,7 +108,7 @@ public partial class Building
       RecoilTimer = .4f;
       if (this.Kind == StringTable.BurstKind()) this.SpawnBurstEffect();
       long damage = this.ComputeDamageFull(this.Damage(), out bool isCrit, null);
-      int powderCount = this.CountItemTrait(ItemTrait.Powder);
+      int powderCount = this.CountItemTrait(ItemTrait.Ricochet);
       if (powderCount > 0) {
         // Each Powder item adds 0.4 to the share, capped at 1: one gives 0.4, two give 0.8, three
         // or more give 1.
@@ -389,7 +389,7 @@ public partial class Building
         // most one payout happens per call.
         if (GoldTimer >= 1f) {
           int gold = (int) (GoldPerTick * IncomeMultiplier * GameSession.GetInstance().GetSlowFactor(Group) *
-                           GameSession.GetInstance().GetIncomeFactor(Group));
+                           GameSession.GetInstance().GetDamageFactor(Group));
           // Negative timed modifiers can cancel the income but never take gold away.
           int goldGained = System.Math.Max(0, gold + GameSession.GetInstance().GetTimedModifier(Group));
           if (Group == GameSession.GetInstance().LocalPlayer.GetId()) {
@@ -476,15 +476,15 @@ public partial class Building
       return 4294967296L + CurrentIndex;
   }
   internal double GetDamageScale() {
-      return 1.0 + .4f * this.CountItemTrait(ItemTrait.HeavyCaliber) + .2f * this.CountItemTrait(ItemTrait.Overdrive);
+      return 1.0 + .4f * this.CountItemTrait(ItemTrait.DynamicPower) + .2f * this.CountItemTrait(ItemTrait.TimeDilation);
   }
   internal double GetRateScale() {
       // Each HeavyCaliber lowers the rate by 0.3 and each Overdrive raises it by 0.2, floored at
       // 0.1. Three HeavyCaliber and no Overdrive already reach 0.1.
-      return System.Math.Max(0.1, 1.0 + .2f * this.CountItemTrait(ItemTrait.Overdrive) - .3f * this.CountItemTrait(ItemTrait.HeavyCaliber));
+      return System.Math.Max(0.1, 1.0 + .2f * this.CountItemTrait(ItemTrait.TimeDilation) - .3f * this.CountItemTrait(ItemTrait.DynamicPower));
   }
   internal double GetSpeedScale() {
-      return 1.0 + .2f * this.CountItemTrait(ItemTrait.Overdrive);
+      return 1.0 + .2f * this.CountItemTrait(ItemTrait.TimeDilation);
   }
   internal long GetBonusGold() {
     long bonus = BuffBonus;
@@ -502,7 +502,7 @@ public partial class Building
       if (Effects2 == null || Effects2.Count == 0)
         return 0f;
       double healthFraction = this.ComputeSurvivability() > 0L ? (double) this.MaxHealth() / (double) this.ComputeSurvivability() : 1.0;
-      return TraitUtility.ComputeBonus(StateMachine, this.CountItemTrait(ItemTrait.Momentum), this.CountItemTrait(ItemTrait.LastStand), healthFraction) + (float) (.2f * this.CountItemTrait(ItemTrait.Overdrive));
+      return TraitUtility.ComputeBonus(StateMachine, this.CountItemTrait(ItemTrait.Momentum), this.CountItemTrait(ItemTrait.LastStand), healthFraction) + (float) (.2f * this.CountItemTrait(ItemTrait.TimeDilation));
   }
   private void SplashDamage(long damage, Enemy source, float factor) {
     EnemySpawner level = GameSession.GetInstance()?.ActiveLevel;
@@ -611,7 +611,7 @@ public partial class Building
                 this.BuffRecovery += item.MinDamage * 0.1f;
               }
             }
-            int pierCount = neighbor.CountItemTrait(ItemTrait.Pier);
+            int pierCount = neighbor.CountItemTrait(ItemTrait.Beacon);
             if (pierCount <= 0)
             {
               continue;

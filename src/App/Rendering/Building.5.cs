@@ -142,7 +142,7 @@ public partial class Building
     {
         // The armour check matches the 10 spent by AbsorbArmor below. That cost is only paid once
         // a target in range is found.
-        if (this.Kind != StringTable.VolleyTowerName() || !this.HasHealth() || this.HasTrait(ItemTrait.Disarmed) || this.ArmorValue() < 10f)
+        if (this.Kind != StringTable.VolleyTowerName() || !this.HasHealth() || this.HasTrait(ItemTrait.FoundationStone) || this.ArmorValue() < 10f)
             return;
         Enemy nearest = null;
         float num = 0f;

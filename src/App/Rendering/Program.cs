@@ -78,7 +78,7 @@ internal static class CreatureRenderer
         {
             return false;
         }
-        string? name = GetSpriteName(enemy.Definition().SpriteId());
+        string? name = GetSpriteName(enemy.Definition().Index);
         return name != null && models.HasModel(name);
     }
 
@@ -305,7 +305,7 @@ internal static class CreatureRenderer
                 {
                     continue;
                 }
-                string? name = GetSpriteName(enemy.Definition().SpriteId());
+                string? name = GetSpriteName(enemy.Definition().Index);
                 if (name == null || !context.Atlas.HasModel(name))
                 {
                     continue;
@@ -334,15 +334,15 @@ internal static class CreatureRenderer
                     // The heading is updated before turning, because the movement branch below
                     // reads the smoothed heading.
                     UpdateHeading(state, movement, context.Time);
-                    Vector2 facing = enemy.Definition().FacingDirection();
+                    Vector2 facing = enemy.Definition().Position;
                     // An enemy with locked facing only turns toward its definition facing.
                     // Otherwise it follows its heading only when moving noticeably (intensity
                     // above 0.2, heading length above about 0.63).
-                    if (enemy.Definition().LocksFacing() && facing != Vector2.Zero)
+                    if (enemy.Definition().IsPlaying && facing != Vector2.Zero)
                     {
                         TurnTowards(state, AngleFromDirection(facing), context.Time);
                     }
-                    else if (!enemy.Definition().LocksFacing() && state.Intensity > 0.2f && state.Heading.LengthSquared() > 0.4f)
+                    else if (!enemy.Definition().IsPlaying && state.Intensity > 0.2f && state.Heading.LengthSquared() > 0.4f)
                     {
                         TurnTowards(state, MathF.Atan2(state.Heading.X, state.Heading.Y), context.Time);
                     }
@@ -352,11 +352,11 @@ internal static class CreatureRenderer
                     }
                     else
                     {
-                        TurnTowards(state, AngleFromDegrees(enemy.Definition().DefaultAngle()), context.Time);
+                        TurnTowards(state, AngleFromDegrees(enemy.Definition().DirectionAngle), context.Time);
                     }
                     UpdateMotion(state, enemy.Position, size, context.Time);
                     float lift = enemy.Elevation * ElevationFactor;
-                    if (IsHovering(enemy.Definition().SpriteId()))
+                    if (IsHovering(enemy.Definition().Index))
                     {
                         // A hovering sprite floats about 0.45 of its size up and bobs by ±6% of
                         // its size.
@@ -376,10 +376,10 @@ internal static class CreatureRenderer
                         Animated = true,
                         Phase = state.Phase,
                         Intensity = state.Intensity,
-                        Action = enemy.Definition().ActionProgress(),
+                        Action = enemy.Definition().Progress,
                         Time = context.Pulse,
-                        Glow = GetGlowStrength(enemy.Definition().SpriteId()),
-                        Lift = IsHovering(enemy.Definition().SpriteId()) ? 0.7f : 0.35f + 0.5f * MathHelper.Clamp(lift / 300f, 0f, 1f)
+                        Glow = GetGlowStrength(enemy.Definition().Index),
+                        Lift = IsHovering(enemy.Definition().Index) ? 0.7f : 0.35f + 0.5f * MathHelper.Clamp(lift / 300f, 0f, 1f)
                     };
                     Matrix world = context.Atlas.GetWorldMatrix(name, enemy.Position.X, enemy.Position.Y, elevation, size, state.Angle);
                     float alpha = enemy.IsBoosted() ? MathHelper.Clamp(enemy.FadeAlpha, 0f, 1f) : 1f;
