@@ -34,7 +34,7 @@ namespace Core
         /// <summary>
         /// Per-class vertical scale of the aura anchor.
         /// </summary>
-        float GetClassScale()
+        internal float GetClassScale()
         {
             switch (GetHeroClass())
             {

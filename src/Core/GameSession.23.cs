@@ -374,7 +374,7 @@ namespace Core
             }
         }
 
-        private async void StartRankedMatch()
+        internal async void StartRankedMatch()
         {
             // No new match starts while one is open or after its result has already been sent.
             if (saveAttempts != 0 || saveQueued)

@@ -174,7 +174,7 @@ namespace Core
                 // A time entry is added alongside each message so the two lists stay
                 // index-aligned.
                 MessageTimes.Add(0f);
-                ReturnToMenuAsync(false);
+                SubmitRankedResult(false);
             }
             UpdateSettingsPanel();
 

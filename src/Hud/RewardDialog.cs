@@ -53,7 +53,7 @@ namespace Hud
             var session = GameSession.GetInstance();
             // A null loot picker counts as closed. The cursor is hidden only when neither the loot
             // picker nor a menu still needs it.
-            if (!(session.helmet?.IsOpen() ?? false) && !session.GetIsMenuOpen())
+            if (!(session.helmet?.IsOpen ?? false) && !session.GetIsMenuOpen())
             {
                 session.IsMouseVisible = false; // hide unless the loot picker or a menu is open
             }
