@@ -161,6 +161,161 @@ namespace Core
     
 
         /// <summary>
+        /// The current biome's on-hit effect, by its behaviour. Only Volcanic and Void change the
+        /// returned damage; the others act through side effects. Without a current biome or a
+        /// living target, damage passes through unchanged.
+        /// </summary>
+        private long ApplyStatusEffect(Enemy target, long damage)
+        {
+            Modifiers modifiers = BiomeData.CurrentBiome;
+            if (modifiers == null || target == null || !target.IsAlive())
+            {
+                return damage;
+            }
+            GameSession game = GameSession.GetInstance();
+            ParticleSystem particles = game.GetParticleSystem();
+            Random rng = game.random;
+            Vector2 position = GetPosition(target);
+            Color color = modifiers.PrimaryColor;
+            // One 25% roll decides particles for whichever behaviour applies.
+            bool showParticles = rng.NextDouble() < 0.25;
+            switch (modifiers.Behavior)
+            {
+                case BiomeKind.Toxic:
+                {
+                    long heal = (long)((double)damage * 0.05000000074505806);
+                    if (heal > 0)
+                    {
+                        AbsorbDamage(heal);
+                    }
+                    if (showParticles)
+                    {
+                        // Particles rise from the hero, not the target.
+                        particles?.SpawnUpwardParticles(Position, 3, color, 0.7f, 1f);
+                    }
+                    break;
+                }
+                case BiomeKind.Inferno:
+                {
+                    // For example, 1000 damage burns 100 with 3f.
+                    long burn = Math.Max(1L, (long)((double)damage * 0.30000001192092896 / 3d));
+                    game.ApplyDamage(target, 3f, burn);
+                    if (showParticles)
+                    {
+                        particles?.SpawnGlowingParticles(position, 3, color, 0.6f);
+                    }
+                    break;
+                }
+                case BiomeKind.Bloom:
+                {
+                    long chainDamage = Math.Max(1L, (long)((double)damage * 0.4000000059604645));
+                    Enemy nearest = null;
+                    float nearestDistance = 320f;
+                    foreach (Enemy other in game.ActiveLevel.h().Values)
+                    {
+                        if (other != target && other.IsAlive() && IsTargetable(other))
+                        {
+                            float distance = Vector2.Distance(position, GetPosition(other));
+                            if (distance < nearestDistance)
+                            {
+                                nearestDistance = distance;
+                                nearest = other;
+                            }
+                        }
+                    }
+                    if (nearest != null)
+                    {
+                        particles?.SpawnLightningArc(position, GetPosition(nearest), color, 1f);
+                        game.ApplyEntityEffect(nearest, chainDamage);
+                    }
+                    break;
+                }
+                case BiomeKind.Frost:
+                {
+                    game.ApplyKnockback(target, 0.65f, 2.5f);
+                    if (showParticles)
+                    {
+                        particles?.SpawnFrostShards(position, 3, Color.LightCyan);
+                    }
+                    break;
+                }
+                case BiomeKind.Cursed:
+                {
+                    target.Effects.Add((0.08f, 4f));
+                    if (showParticles)
+                    {
+                        particles?.SpawnGlowingSpiralParticles(position, 4, color, 0.8f);
+                    }
+                    break;
+                }
+                case BiomeKind.Tidal:
+                {
+                    long poison = Math.Max(1L, (long)((double)damage * 0.4000000059604645 / 4d));
+                    game.ApplyStatus(target, 4f, poison);
+                    if (showParticles)
+                    {
+                        particles?.SpawnUpwardParticles(position, 3, color, 0.6f, 1f);
+                    }
+                    break;
+                }
+                case BiomeKind.Volcanic:
+                {
+                    // Targets at or below 35% of max health take 30% more. A MaxHealth of 0 is
+                    // skipped.
+                    if (target.MaxHealth > 0 && target.Health <= (long)(target.MaxHealth * 0.3499999940395355))
+                    {
+                        damage = Math.Max(1L, (long)((double)damage * 1.300000011920929));
+                        if (showParticles)
+                        {
+                            particles?.SpawnExplosionParticles(position, 6, color, 1f);
+                        }
+                    }
+                    break;
+                }
+                case BiomeKind.Radiant:
+                {
+                    long cap = (long)((double)GetSpawnTicks() * 0.20000000298023224);
+                    long step = Math.Max(1L, (long)((double)GetSpawnTicks() * 0.009999999776482582));
+                    // For example, max health 1000 adds 10 per hit, up to 200.
+                    if (DivineBank < cap)
+                    {
+                        DivineBank = Math.Min(cap, DivineBank + step);
+                    }
+                    if (showParticles)
+                    {
+                        particles?.SpawnGlowingUpwardParticles(Position, 3, color, 0.8f);
+                    }
+                    break;
+                }
+                case BiomeKind.Dune:
+                {
+                    if (rng.NextDouble() < 0.20000000298023224)
+                    {
+                        game.ApplyKnockback(target, 0f, 0.6f);
+                        particles?.SpawnExplosionParticles(position, 6, color, 0.9f);
+                    }
+                    break;
+                }
+                case BiomeKind.Void:
+                {
+                    long bonus = (long)((double)target.Health * 0.019999999552965164);
+                    if (bonus > 0)
+                    {
+                        // Adds 2% of the target's current health, saturating at long.MaxValue
+                        // instead of wrapping.
+                        damage = (damage > long.MaxValue - bonus) ? long.MaxValue : (damage + bonus);
+                    }
+                    if (showParticles)
+                    {
+                        particles?.SpawnImplosion(position, 90f, 4, color);
+                    }
+                    break;
+                }
+            }
+            return damage;
+        }
+
+        /// <summary>
         /// True when no move target is queued: SetMoveTarget queues one and reaching it, or a stop,
         /// clears it.
         /// </summary>

@@ -258,7 +258,7 @@ public partial class GameSession : Game
 
 		internal bool IsNotDefault(global::Effects2.LoreKey key)
 		{
-			return key != global::Effects2.LoreKey.None;
+			return key != global::Effects2.LoreKey.A;
 		}
 
 		/// <summary>

@@ -457,12 +457,12 @@ namespace Core
                 }
                 else
                 {
-                    ActiveLevel.element = LoreKey.Default;
+                    ActiveLevel.element = LoreKey.A;
                 }
             }
             else if (level <= 5)
             {
-                ActiveLevel.element = LoreKey.Default;
+                ActiveLevel.element = LoreKey.A;
             }
             // The base spawn gap of 0.8 s is divided by each speed-up, down to a floor. A scale
             // multiplier of 2 gives 0.4 s, and modifier 1 then gives about 0.27 s.

@@ -555,7 +555,7 @@ public partial class GameSession : Microsoft.Xna.Framework.Game
                     // range check keeps this Add from throwing on a taken cell.
                     BuildingsByCell.Add(cell, building);
                     if (HasActiveLayout())
-                        building.Emitter = player;
+                        building.ApplyScaledReset(player);
                     if (placingHeld) {
                         LocalPlayer.GetInventory().Remove(Held);
                         Messages.Add($"{StringTable.HW()}{Held.Name}{StringTable.Hw()}{building.Kind}{StringTable.HX()}");
@@ -582,7 +582,7 @@ public partial class GameSession : Microsoft.Xna.Framework.Game
                         Held = null;
                         CloseOverlay();
                         Board.ClearSelection(false);
-                        int relicLevel = player?.RelicLevel ?? 0;
+                        int relicLevel = player?.EngineerStacks ?? 0;
                         if (relicLevel > 0) {
                             // Each relic level runs the building's action 3 times, so level 2
                             // gives 6 runs.

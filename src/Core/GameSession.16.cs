@@ -565,7 +565,7 @@ namespace Core
             }
             if (!HasBoard() && !HasActiveLayout())
             {
-                return IsoGrid.FindNearestSolidTile(Grid.Tiles, position.X, position.Y);
+                return IsoGrid.FindNearestSolidTile(Grid.Walls, position.X, position.Y);
             }
             return IsoGrid.WorldToTile(position.X, position.Y);
         }

@@ -67,7 +67,7 @@ public partial class GameSession : Game
 
 	private void ScaleNeighbors()
 	{
-		List<Building> sources = BuildingsByCell.Values.Where(IsNeighborBooster).ToList();
+		List<Building> sources = BuildingsByCell.Values.Where(DelegateCache.matchActorThird ?? (DelegateCache.matchActorThird = DelegateCache.Instance.IsLivingCoreOrGate)).ToList();
 		if (sources.Count == 0)
 		{
 			return;
@@ -91,7 +91,7 @@ public partial class GameSession : Game
 	{
 		Array values = Enum.GetValues(typeof(LoreKey));
 		Particles = (from key in values.Cast<LoreKey>()
-			where key != LoreKey.bpj && key != LoreKey.bpk && key != LoreKey.bpx && key != LoreKey.bqk
+			where key != LoreKey.A && key != LoreKey.A && key != LoreKey.A && key != LoreKey.A
 			orderby RollLoreIndex(key)
 			select key).ToList();
 		RoomIndex = 0;
@@ -1035,7 +1035,7 @@ public partial class GameSession : Game
 		MusicPlayer?.Close();
 		EventBanner?.Close();
 		ShockwaveEffect.Begin(level);
-		player.SetLevel2(Grid.GetOffset());
+		player.Relocate(Grid.GetOffset());
 		SetAimMode(true);
 		Camera2?.MoveTo(player.Position);
 		Messages.Add(LevelPlanner.IsMilestone(level) ? StringTable.iW() : StringTable.iv());

@@ -612,7 +612,7 @@ public partial class GameSession : Game
             return;
         }
 
-        if (!HasActiveLayout() && !player.IsDead2() && !player.IsAutonomous)
+        if (!HasActiveLayout() && !player.IsDead2() && !player.IsLeaping)
         {
             // The caster counts as lost when it is missing, has no health, or is no longer in
             // BuildingsByCell.

@@ -60,6 +60,18 @@ public partial class GameSession : Microsoft.Xna.Framework.Game
     internal bool TryPlaceBuilding(Microsoft.Xna.Framework.Point cell, string kind, int owner, bool broadcast, out Building placed, bool ignoreLimit = false)
         => TryPlaceEntity(cell, kind, owner, broadcast, out placed, ignoreLimit);
 
+    /// <summary>
+    /// The id (CurrentIndex) of the selected building, or -1 when none is selected. The monster
+    /// panel looks the id up again, so a building removed since it was selected is not found.
+    /// </summary>
+    internal int SelectedBuildingIndex() => GetPendingEntity()?.CurrentIndex ?? -1;
+
+    /// <summary>
+    /// The level whose sprite set draws the level art of the buildings (see
+    /// SpriteCache.IndexOfTexture): the current stage.
+    /// </summary>
+    internal int SpriteTheme => stage;
+
     // The map list, the map editor and the network layer leave to the main menu and open the
     // editor under these names.
     public void ReturnToMenu() => ResetGame();

@@ -477,7 +477,7 @@ public partial class GameSession : Microsoft.Xna.Framework.Game
                 continue;
             }
             // ElementType.None matches buildings of any element.
-            if (element != ElementType.None && building.PrimaryElement != element)
+            if (element != ElementType.None && building.PrimaryElement() != element)
             {
                 continue;
             }
@@ -491,24 +491,24 @@ public partial class GameSession : Microsoft.Xna.Framework.Game
             }
             if (stat == StringTable.StatName1())
             {
-                building.Experience += amount;
+                building.Experience(building.Experience() + amount);
             }
             else if (stat == StringTable.StatName2())
             {
-                building.Regen += amount;
+                building.Regen(building.Regen() + amount);
             }
             else if (stat == StringTable.StatName3())
             {
                 // Health rises with MaxHealth, so the gap between current and maximum health stays
                 // the same.
-                building.MaxHealth += amount;
-                building.Health += amount;
+                building.MaxHealth(building.MaxHealth() + amount);
+                building.Health(building.Health() + amount);
             }
             else if (stat == StringTable.StatName4())
             {
                 // BaseDamage is recomputed from Damage2 rather than added to, so applying the same
                 // amount twice gives the same result as applying it once.
-                building.BaseDamage = building.Damage2 + amount;
+                building.BaseDamage(building.Damage2() + amount);
             }
             else if (stat == StringTable.StatName5())
             {
@@ -520,23 +520,23 @@ public partial class GameSession : Microsoft.Xna.Framework.Game
             }
             else if (stat == StringTable.StatName6())
             {
-                building.Stacks += amount;
+                building.Stacks(building.Stacks() + amount);
             }
             else if (stat == StringTable.StatName7())
             {
                 // These stats scale with the number of effects on the building. A building with no
                 // effects is unchanged.
-                building.Regen += amount * building.Effects2.Count;
+                building.Regen(building.Regen() + amount * building.Effects2.Count);
             }
             else if (stat == StringTable.StatName8())
             {
-                building.Experience += amount * building.Effects2.Count;
+                building.Experience(building.Experience() + amount * building.Effects2.Count);
             }
             else if (stat == StringTable.StatName9())
             {
                 int bonus = amount * building.Effects2.Count;
-                building.MaxHealth += bonus;
-                building.Health += bonus;
+                building.MaxHealth(building.MaxHealth() + bonus);
+                building.Health(building.Health() + bonus);
             }
             else if (stat == StringTable.StatName10())
             {

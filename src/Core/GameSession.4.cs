@@ -866,7 +866,7 @@ namespace Core
                                                 break;
                                             }
                                             SetPendingEntity(building);
-                                            Actions?.Select(building);
+                                            Actions?.SetTarget(building);
                                             handled = true;
                                             break;
                                         }

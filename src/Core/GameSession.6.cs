@@ -344,7 +344,7 @@ public partial class GameSession : Microsoft.Xna.Framework.Game
         {
             if (this.LocalPlayer != null && !this.HasActiveLayout())
             {
-                this.LocalPlayer.A(this.spriteBatch);
+                this.LocalPlayer.Render(this.spriteBatch);
                 this.UpdateParticles(gameTime);
             }
             if (this.ActiveLevel != null)
@@ -354,8 +354,8 @@ public partial class GameSession : Microsoft.Xna.Framework.Game
                     enemy.Draw(this.spriteBatch);
                 }
             }
-            this.player?.B(this.spriteBatch);
-            this.FallbackScreen?.B(this.spriteBatch);
+            this.player?.DrawHero(this.spriteBatch);
+            this.FallbackScreen?.DrawHero(this.spriteBatch);
             if (this.ActiveDialog != null)
             {
                 foreach (HeroActor actor in this.ActiveDialog.GetHeroesById().Values)
@@ -415,7 +415,7 @@ public partial class GameSession : Microsoft.Xna.Framework.Game
         }
         Profiler.EndSample();
         Profiler.BeginSample(StringTable.eN());
-        this.player?.b(this.spriteBatch);
+        this.player?.DrawOverlay(this.spriteBatch);
         this.ActiveDialog2?.Hero()?.DrawCharge(this.spriteBatch);
         if (this.ActiveDialog != null)
         {

@@ -159,7 +159,7 @@ namespace Core
             // attacker callback fire only on the hit that kills.
             long dealt = this.Body.lzs(amount, null);
             this.Body.lzs(this.Body.C() - dealt);
-            Vector2 hitPosition = Projectile.A(this.Position, this.VisualTop + 25f);
+            Vector2 hitPosition = Projectile.ApplyHeightOffset(this.Position, this.VisualTop + 25f);
             FloatingTextManager.Show($"{StringTable.Dl()}{GetHashCode()}", '\0', dealt, hitPosition, critical ? Color.OrangeRed : Color.Khaki, true, false, null, false, false, 1f, critical);
             if (!this.IsAlive)
             {
@@ -212,7 +212,7 @@ namespace Core
             if (wasCharging && !this.Body.aK())
             {
                 float spriteSize = IsoGrid.IsometricEnabled ? 144f : BaseSpriteSize;
-                GameSession.GetInstance().GetParticleSystem().SpawnEnergyDissipation(Projectile.A(this.Position, this.HoverHeight), spriteSize * 0.32f, this.Body.aL(), 11);
+                GameSession.GetInstance().GetParticleSystem().SpawnEnergyDissipation(Projectile.ApplyHeightOffset(this.Position, this.HoverHeight), spriteSize * 0.32f, this.Body.aL(), 11);
             }
         }
 

@@ -632,7 +632,7 @@ public partial class Enemy
 	{
 		switch (GetElementStatus())
 		{
-		case LoreKey.FireResistant:
+		case LoreKey.a:
 			if (element == ElementType.Fire)
 			{
 				return 0.7f;
@@ -642,7 +642,7 @@ public partial class Enemy
 				return 1.3f;
 			}
 			break;
-		case LoreKey.IceResistant:
+		case LoreKey.B:
 			if (element == ElementType.Ice)
 			{
 				return 0.7f;
@@ -652,7 +652,7 @@ public partial class Enemy
 				return 1.3f;
 			}
 			break;
-		case LoreKey.PoisonResistant:
+		case LoreKey.b:
 			if (element == ElementType.Poison)
 			{
 				return 0.7f;
@@ -662,7 +662,7 @@ public partial class Enemy
 				return 1.3f;
 			}
 			break;
-		case LoreKey.LightningResistant:
+		case LoreKey.C:
 			if (element == ElementType.Lightning)
 			{
 				return 0.7f;
@@ -672,7 +672,7 @@ public partial class Enemy
 				return 1.3f;
 			}
 			break;
-		case LoreKey.RadiationResistant:
+		case LoreKey.c:
 			if (element == ElementType.Radiation)
 			{
 				return 0.7f;
@@ -682,7 +682,7 @@ public partial class Enemy
 				return 1.3f;
 			}
 			break;
-		case LoreKey.EnergyResistant:
+		case LoreKey.D:
 			if (element == ElementType.Energy)
 			{
 				return 0.7f;
@@ -692,7 +692,7 @@ public partial class Enemy
 				return 1.3f;
 			}
 			break;
-		case LoreKey.EtherealResistant:
+		case LoreKey.d:
 			if (element == ElementType.Ethereal)
 			{
 				return 0.7f;
@@ -702,7 +702,7 @@ public partial class Enemy
 				return 1.3f;
 			}
 			break;
-		case LoreKey.SpiritResistant:
+		case LoreKey.E:
 			if (element == ElementType.Spirit)
 			{
 				return 0.7f;
@@ -712,7 +712,7 @@ public partial class Enemy
 				return 1.3f;
 			}
 			break;
-		case LoreKey.EarthResistant:
+		case LoreKey.e:
 			if (element == ElementType.Earth)
 			{
 				return 0.7f;

@@ -286,15 +286,15 @@ namespace Effects2
             // Blood, Holy, Nature and any other element keep the current status unchanged.
             var status = GetPrimaryElement() switch
             {
-                EvvaBex.ElementType.Fire => LoreKey.Burning,
-                EvvaBex.ElementType.Ice => LoreKey.Frozen,
-                EvvaBex.ElementType.Poison => LoreKey.Poisoned,
-                EvvaBex.ElementType.Lightning => LoreKey.Shocked,
-                EvvaBex.ElementType.Radiation => LoreKey.Irradiated,
-                EvvaBex.ElementType.Energy => LoreKey.Energized,
-                EvvaBex.ElementType.Ethereal => LoreKey.Phased,
-                EvvaBex.ElementType.Spirit => LoreKey.Possessed,
-                EvvaBex.ElementType.Earth => LoreKey.Grounded,
+                EvvaBex.ElementType.Fire => LoreKey.a,
+                EvvaBex.ElementType.Ice => LoreKey.B,
+                EvvaBex.ElementType.Poison => LoreKey.b,
+                EvvaBex.ElementType.Lightning => LoreKey.C,
+                EvvaBex.ElementType.Radiation => LoreKey.c,
+                EvvaBex.ElementType.Energy => LoreKey.D,
+                EvvaBex.ElementType.Ethereal => LoreKey.d,
+                EvvaBex.ElementType.Spirit => LoreKey.E,
+                EvvaBex.ElementType.Earth => LoreKey.e,
                 _ => GetElementStatus()
             };
 

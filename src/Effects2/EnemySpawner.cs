@@ -572,7 +572,7 @@ namespace Effects2
             if (AutoBuilder.IsAutoTeam(spawnType))
             {
                 if (GameSession.GetInstance().HasPlayerAgents()) { return; }
-                var building = GameSession.GetInstance().GetGameSession()?.D();
+                var building = GameSession.GetInstance().GetGameSession()?.PickUnassignedBuilding();
                 if (building is not null)
                 {
                     building.av();

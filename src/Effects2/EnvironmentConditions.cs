@@ -804,7 +804,7 @@ internal static class AmbientEffects
 		Caster player = session.player;
 
 		if (modifiers.RegenRatio > 0f && player != null && !player.z())
-			player.D(System.Math.Max(1L, (long)(player.c() * modifiers.RegenRatio)));
+			player.AbsorbDamage(System.Math.Max(1L, (long)(player.c() * modifiers.RegenRatio)));
 
 		if (modifiers.ExplodesOnDeath && !enemy.IsBoosted() && session.IsLevelActive && player != null && !player.z())
 		{

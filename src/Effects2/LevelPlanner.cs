@@ -435,7 +435,7 @@ namespace Effects2
                     Setting.Narrow,
                     Setting.Chaos
                 };
-                if (session.HasBonusUnlocked())
+                if (session.HasBossLevelFour())
                 {
                     kinds.Add(Setting.Bonus);
                 }

@@ -1115,7 +1115,7 @@ internal static class SpellEffects
             // not steer, only travels straight.
             if (beam.Kind == BeamKind.Homing && player != null && !player.z() && !player.W() && Vector2.DistanceSquared(player.iyf, beam.Position) <= 22500f)
             {
-                player.A(beam.Power);
+                player.TakeDamage(beam.Power);
 
                 Vector2 push = beam.Velocity;
 
@@ -1154,7 +1154,7 @@ internal static class SpellEffects
                     // 40000 is 200 squared, slightly larger than the 190-unit visual.
                     if (player != null && !player.z() && !player.W() && Vector2.DistanceSquared(player.iyf, beam.Position) <= 40000f)
                     {
-                        player.A(beam.Power);
+                        player.TakeDamage(beam.Power);
 
                         if (isFireBiome)
                         {

@@ -470,7 +470,7 @@ namespace Hud
                 if (this.casterSlotRects[i].Contains(mousePos))
                 {
                     ItemDefinition equipped = caster.izd[i];
-                    if (caster.a(equipped))
+                    if (caster.TryRemoveItem(equipped))
                     {
                         if (!session.LocalPlayer.AddItem(equipped))
                         {
@@ -517,7 +517,7 @@ namespace Hud
                         session.MessageTimes.Add(0f);
                         return;
                     }
-                    if (caster.A(item))
+                    if (caster.TryAddItem(item))
                     {
                         // The item leaves the backpack only after the hero has accepted it.
                         backpack.Remove(item);
@@ -561,7 +561,7 @@ namespace Hud
                 cost = Math.Max(1, (int)Math.Round(cost * (1f - Math.Min(0.5f, session.ArmorBonus))));
             }
             // The hero may adjust the final cost; with no hero the computed value stands.
-            return session.player?.B(cost) ?? cost;
+            return session.player?.ReduceByDefence(cost) ?? cost;
         }
 
         #endregion Costs
@@ -621,7 +621,7 @@ namespace Hud
             }
             // Nothing happens unless the hero releases the item, so an item is never in both
             // places.
-            if (!caster.a(item))
+            if (!caster.TryRemoveItem(item))
             {
                 return;
             }

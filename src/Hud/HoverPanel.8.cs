@@ -405,8 +405,8 @@ public partial class HoverPanel
 		// Range is floored at 120 before the block bonus applies, so 430 with 20% block gives 516.
 		int range = (int)((float)Math.Max(120, baseRange) * (1f + building.GetBlockPercent() / 100f));
 		long extra = ((level != null) ? level.extraDamage : 0L) + Math.Max(0L, building.GetHealingPower());
-		float statBonus = ((level != null) ? ((float)level.A()) : 0f) + building.GetRoundedStatPercent();
-		float chance = ((level != null) ? level.a() : 0f);
+		float statBonus = ((level != null) ? ((float)level.ArmorBonus) : 0f) + building.GetRoundedStatPercent();
+		float chance = ((level != null) ? level.ShieldBonus : 0f);
 		int defense = building.GetRoundedDefensePercent();
 		float interval = 1.5f;
 		ApplyElementBonus(building.PrimaryElement(), ref health, ref damage, ref range, ref defense, ref chance, ref statBonus, ref interval);
@@ -433,8 +433,8 @@ public partial class HoverPanel
 			Slow = statBonus,
 			Splash = chance,
 			Chain = building.AuraPower(),
-			HasPrimary = level?.B() ?? false,
-			HasSecondary = level?.C() ?? false,
+			HasPrimary = level?.ExplodeOnDeath ?? false,
+			HasSecondary = level?.ForceElite ?? false,
 			PrimaryElement = building.PrimaryElement(),
 			SecondaryElement = building.SecondaryElement()
 		};

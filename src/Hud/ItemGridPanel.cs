@@ -366,10 +366,20 @@ namespace Hud
         }
 
         /// <summary>
-        /// The inspected item's name and stats in a card beside the detail anchor, or above the
-        /// grid when there is none.
+        /// Compares a hovered item with an equipped one: the hovered item's card at the pointer
+        /// and the equipped item's card to its right, so the stats line up row by row.
         /// </summary>
-        private void DrawDetail(SpriteBatch spriteBatch, IItem item)
+        public void DrawComparison(SpriteBatch spriteBatch, IItem item, IItem compared, Point position)
+        {
+            Rectangle card = DrawDetail(spriteBatch, item, new Point(position.X + 16, position.Y + 16));
+            DrawDetail(spriteBatch, compared, new Point(card.Right + 6, card.Y));
+        }
+
+        /// <summary>
+        /// The item's name and stats in a card: at the given corner, else beside the detail anchor,
+        /// or above the grid when there is none. Returns the card's bounds.
+        /// </summary>
+        private Rectangle DrawDetail(SpriteBatch spriteBatch, IItem item, Point? corner = null)
         {
             List<(string, Color)> lines = new List<(string, Color)> { (item.Name ?? StringTable.t(), LootPicker.GetRarityColor(item.Rarity)) };
             if (item.MaxDamage != 0f)
@@ -396,7 +406,9 @@ namespace Hud
             }
             int cardWidth = (int)width + 20;
             int cardHeight = (int)(lines.Count * lineHeight) + 14;
-            Rectangle card = detailAnchor != Rectangle.Empty
+            Rectangle card = corner.HasValue
+                ? new Rectangle(corner.Value.X, corner.Value.Y, cardWidth, cardHeight)
+                : detailAnchor != Rectangle.Empty
                 ? new Rectangle(detailAnchor.X, detailAnchor.Bottom + 6, cardWidth, cardHeight)
                 : new Rectangle(panel.X, panel.Y - cardHeight - 6, cardWidth, cardHeight);
             spriteBatch.Draw(pixel, card, new Color(10, 16, 30) * 0.96f);
@@ -407,6 +419,7 @@ namespace Hud
                 spriteBatch.DrawString(font, text, position, color, 0f, Vector2.Zero, 0.8f, SpriteEffects.None, 0f);
                 position.Y += lineHeight;
             }
+            return card;
         }
 
         private void DrawOutline(SpriteBatch spriteBatch, Rectangle bounds, Color color)

@@ -197,7 +197,7 @@ namespace Hud
                 if (current != null)
                 {
                     current.BerserkerStacks++;
-                    current.A(true);
+                    current.SetIsActive(true);
                 }
             }, Hud.Choice.Second, true));
             list.Add(new MenuItem2(StringTable.US(), StringTable.BLr(), art.GetSprite10(), () =>
@@ -499,9 +499,9 @@ namespace Hud
                 // gives 110. A lowered maximum leaves the current value untouched.
                 if (target.c() > before)
                 {
-                    target.a(Math.Min(target.c(), target.D() + (target.c() - before)));
+                    target.SetElapsedTicks(Math.Min(target.c(), target.D() + (target.c() - before)));
                 }
-                target.A(true);
+                target.SetIsActive(true);
             }
         }
 

@@ -729,7 +729,7 @@ namespace Hud
             // changed above.
             caster.RecalculateStats();
             // Runs only for Vitality, after caster.ad(), passing the result of caster.c().
-            if (pact.Boon == PactBoon.Vitality) caster.a(caster.c());
+            if (pact.Boon == PactBoon.Vitality) caster.SetElapsedTicks(caster.c());
             session.Messages.Add(StringTable.BCY() + DescribeCost(pact.Cost, level) + StringTable.BCy() + DescribeBoon(pact.Boon) + StringTable.BL());
             session.MessageTimes.Add(0f);
             ParticleSystem particles = session.GetParticleSystem();

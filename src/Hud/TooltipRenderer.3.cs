@@ -262,7 +262,7 @@ namespace Hud
                 CacheValid = false;
                 return source;
             }
-            if (!session.IsTracked().TryGetValue(Actor.lqo, out HashSet<string> hashSet) || hashSet == null || hashSet.Count == 0)
+            if (!session.GetTagsByCategory().TryGetValue(Actor.lqo, out HashSet<string> hashSet) || hashSet == null || hashSet.Count == 0)
             {
                 source.Clear();
                 CacheValid = false;

@@ -1646,12 +1646,12 @@ namespace Menus
                 return;
             }
 
-            if (!_world.HeroesEnabled())
+            if (!_world.CanAct())
             {
                 return;
             }
 
-            if (_world.CountdownRemaining() > 0f)
+            if (_world.GetMenuAlpha() > 0f)
             {
                 return;
             }

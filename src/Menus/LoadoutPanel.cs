@@ -2403,7 +2403,7 @@ Rectangle highlight = equippedCells[compareIndex].rect;
 highlight.Inflate(4, 4);
 DrawFrame(spriteBatch, highlight, 2, Color.Gold * fade);
 }
-GameSession.GetInstance().Hud?.A(spriteBatch, (IItem)item, (IItem)compared, mouse.Position);
+GameSession.GetInstance().Hud?.DrawComparison(spriteBatch, (IItem)item, (IItem)compared, mouse.Position);
 if (equipped.Count > 1)
 {
 if (cycleText == null || cycleIndex != compareIndex || cycleCount != equipped.Count)

@@ -1038,7 +1038,7 @@ namespace Menus
             Enemy enemy = new Enemy(position, sprite.Texture, sprite.Width, sprite.Height, sprite.FrameCount, sprite.FrameWidth, sprite.FrameHeight);
             enemy.ApplyStats(attack, health, defense, 0L);
             enemy.OwnerId = ownerId;
-            enemy.SetLoreKey(LoreKey.None);
+            enemy.SetLoreKey(LoreKey.A);
             GameSession.GetInstance().Spawner.AddEnemyDirect(enemy);
         }
 

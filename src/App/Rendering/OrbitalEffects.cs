@@ -485,7 +485,7 @@ namespace App.Rendering
                             // 68) = 68 before the item multiplier.
                             double heal = Math.Max(5d, caster.GetEndTicks() * 0.04 * bonus);
                             long amount = Math.Max(1L, (long)(heal * multiplier));
-                            caster.D(amount);
+                            caster.AbsorbDamage(amount);
                             session.GetParticleSystem()?.SpawnHealingBoltParticles(spirit.Position, caster.iyf, 5, Color.LimeGreen);
                             spirit.Cooldown = 0.15f;
                         }
@@ -499,7 +499,7 @@ namespace App.Rendering
                         // The cap scales with the same bonus: E() of 1000 and a bonus of 1.7 give
                         // 5100. The flash and cooldown are set only when A reports success.
                         long cap = Math.Max(1L, (long)(caster.GetEndTicks() * 3d * bonus));
-                        if (caster.A(amount, cap))
+                        if (caster.TryConsumeBarrier(amount, cap))
                         {
                             session.GetParticleSystem()?.SpawnHealingBoltParticles(spirit.Position, caster.iyf, 4, new Color(150, 210, 255));
                             spirit.Cooldown = 0.15f;

@@ -243,7 +243,7 @@ public class UnitInfoPanel
 
         var center = new Vector2(_spriteRect.Center.X, _spriteRect.Center.Y);
 
-        _unit.A(spriteBatch, center, _spriteRect.Width * 0.84f, Color.White);
+        _unit.DrawSprite(spriteBatch, center, _spriteRect.Width * 0.84f, Color.White);
         DrawCenteredText(spriteBatch, GetNameLabel(), new Vector2(_spriteRect.Center.X, _spriteRect.Bottom + 4), accent, 0.8f);
     }
 
@@ -881,7 +881,7 @@ public class UnitInfoPanel
     {
         const float scale = 0.82f;
 
-        var name = Enemy.b(element);
+        var name = Enemy.GetElementLabel(element);
 
         if (name == null)
         {

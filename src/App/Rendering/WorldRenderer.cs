@@ -422,7 +422,7 @@ public sealed class WorldRenderer
         {
             return TileKind.Raised;
         }
-        if (this.map.B(x, y))
+        if (this.map.IsPainted(x, y))
         {
             return TileKind.Pit;
         }
@@ -951,7 +951,7 @@ public sealed class WorldRenderer
                 for (int x = 0; x < this.map.A(); x++)
                 {
                     Point tile = new Point(x, y);
-                    if (this.map.jxp[x, y] == 0 || this.map.B(x, y) || occupied.Contains(tile))
+                    if (this.map.jxp[x, y] == 0 || this.map.IsPainted(x, y) || occupied.Contains(tile))
                     {
                         continue;
                     }
@@ -1025,7 +1025,7 @@ public sealed class WorldRenderer
                 {
                     Point tile = new Point(x, y);
                     bool outside = !this.InBounds(x, y);
-                    if (!outside && (this.map.B(x, y) || pileTiles.Contains(tile) || this.map.OverlayEntries.ContainsKey(tile) || this.map.GetDecorTextures().ContainsKey(tile) || lampTiles.Contains(tile)))
+                    if (!outside && (this.map.IsPainted(x, y) || pileTiles.Contains(tile) || this.map.OverlayEntries.ContainsKey(tile) || this.map.GetDecorTextures().ContainsKey(tile) || lampTiles.Contains(tile)))
                     {
                         continue;
                     }
@@ -1119,7 +1119,7 @@ public sealed class WorldRenderer
             {
                 for (int x = 0; x < this.map.A(); x++)
                 {
-                    if (this.map.jxp[x, y] != 0 || this.map.B(x, y))
+                    if (this.map.jxp[x, y] != 0 || this.map.IsPainted(x, y))
                     {
                         continue;
                     }
@@ -1142,7 +1142,7 @@ public sealed class WorldRenderer
                         // Trim is placed only between two open, non-pit tiles inside the map, one
                         // piece per side. The pair is seen from both tiles, so each shared edge
                         // gets two pieces.
-                        if (this.InBounds(neighbourX, neighbourZ) && this.map.jxp[neighbourX, neighbourZ] == 0 && !this.map.B(neighbourX, neighbourZ))
+                        if (this.InBounds(neighbourX, neighbourZ) && this.map.jxp[neighbourX, neighbourZ] == 0 && !this.map.IsPainted(neighbourX, neighbourZ))
                         {
                             bool besidePit = this.GetTileKind(neighbourX, neighbourZ) == TileKind.Pit;
                             float reach = (besidePit ? (tileSize * 0.58f) : (tileSize * 0.42f));

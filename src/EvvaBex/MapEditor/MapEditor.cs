@@ -60,8 +60,8 @@ namespace EvvaBex.MapEditor
                 foreach (PointData lp in mapData.LavaTiles) pts.Add(lp.ToPoint());
                 // Lava is set only for maps without a TMX file. RebuildLava then runs over the new
                 // tile set.
-                session.Map.SetLavaTiles(pts, lavaBiome);
-                session.Map.RebuildLava();
+                session.Map.PaintCells(pts, lavaBiome);
+                session.Map.BuildRoomRects();
             }
 
             // Each entry is spawned inside its own try, so an entry that throws is skipped and the

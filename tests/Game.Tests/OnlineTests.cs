@@ -1,0 +1,195 @@
+using App.Rendering;
+using App.Strings;
+using Core;
+using LiteNetLib;
+using Menus;
+using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Input;
+using Xunit;
+
+namespace Game.Tests;
+
+/// <summary>Jobs 11–15: the multiplayer menus, the online session browser, direct play and chat commands.</summary>
+[Collection(ServerCollection.Name)]
+public class OnlineTests
+{
+    private static void WithSignedInGame(Action<GameSession> body)
+    {
+        GameThread.Run(() =>
+        {
+            using GameSession game = new GameSession();
+            game.RunOneFrame();
+            Drive.SignIn();
+            try
+            {
+                body(game);
+            }
+            finally
+            {
+                if (Drive.Get<GameNetwork>(game, "ActiveDialog") is GameNetwork network)
+                {
+                    Drive.Get<NetManager>(network, "netManager").Stop();
+                }
+                Drive.SignOut();
+            }
+        });
+    }
+
+    private static string[] Labels(GameSession game) => Drive.Buttons(game).Select(b => b.label).ToArray();
+
+    [Fact]
+    public void MultiplayerMenuAOffersBrowseHostJoinAndBack()
+    {
+        WithSignedInGame(game =>
+        {
+            Drive.Click(Drive.Buttons(game)[1]);
+            Assert.Equal(new[] { StringTable.TitlePrimaryLabel(), StringTable.SharedButtonLabel1(), StringTable.SharedButtonLabel2(), StringTable.SharedButtonLabel3() }, Labels(game));
+
+            Drive.Click(Drive.Buttons(game)[0]);
+            Assert.True(Drive.Get<VersusPanel>(game, "versusPanel").IsOpen());
+            Drive.Get<VersusPanel>(game, "versusPanel").CloseRequested();
+            Assert.Equal(4, Drive.Buttons(game).Count);
+
+            Drive.Click(Drive.Buttons(game)[1]);
+            Assert.True(Drive.Get<bool>(game, "isConfirmShown") || Drive.Get<MapSelectMenu>(game, "mapSelect") != null);
+
+            Drive.Call(game, "ShowTitleMenu");
+            Drive.Click(Drive.Buttons(game)[2]);
+            GameNetwork joining = Drive.Get<GameNetwork>(game, "ActiveDialog");
+            Assert.False(joining.IsHost);
+            Assert.True(Drive.Get<bool>(game, "showMessage"));
+
+            game.ResetGame();
+            Drive.Click(Drive.Buttons(game)[1]);
+            Drive.Click(Drive.Buttons(game)[3]);
+            Assert.Equal(7, Drive.Buttons(game).Count);
+            Assert.Equal(Alignment.MainMenu, game.Mode);
+        });
+    }
+
+    [Fact]
+    public void MultiplayerMenuBOffersOnlineAndDirectPlayAndBack()
+    {
+        WithSignedInGame(game =>
+        {
+            Drive.Click(Drive.Buttons(game)[2]);
+            Assert.Equal(new[] { StringTable.ExtendedPrimaryLabel(), StringTable.ExtendedSecondLabel(), StringTable.ExtendedThirdLabel(), StringTable.SharedButtonLabel1(), StringTable.SharedButtonLabel2(), StringTable.SharedButtonLabel3() }, Labels(game));
+            Assert.True(game.IsTransitionActive());
+
+            Drive.Click(Drive.Buttons(game)[0]);
+            VersusPanel panel = Drive.Get<VersusPanel>(game, "versusPanel");
+            Assert.True(panel.IsOpen());
+            // Closing the browser in menu B comes back to menu B.
+            panel.CloseRequested();
+            Assert.Equal(6, Drive.Buttons(game).Count);
+
+            Drive.Click(Drive.Buttons(game)[5]);
+            Assert.Equal(7, Drive.Buttons(game).Count);
+            Assert.False(game.IsTransitionActive());
+        });
+    }
+
+    [Fact]
+    public void SessionBrowserReportsTheServiceUnavailableAndRefreshesAfterItsCooldown()
+    {
+        WithSignedInGame(game =>
+        {
+            Drive.Click(Drive.Buttons(game)[1]);
+            Drive.Click(Drive.Buttons(game)[0]);
+            VersusPanel panel = Drive.Get<VersusPanel>(game, "versusPanel");
+            PeerSession session = Drive.Get<PeerSession>(game, "SaveSlotSource");
+            Assert.False(session.IsConnected());
+            Assert.Equal(StringTable.NotConnectedStatus(), Drive.Get<string>(panel, "statusText"));
+
+            Point refresh = Drive.Get<Rectangle>(panel, "startButton").Center;
+            void ClickRefresh(double seconds)
+            {
+                panel.Update(Drive.Elapsed(seconds), Drive.Mouse(refresh, false), Drive.Mouse(refresh, false), default, default);
+                panel.Update(Drive.Elapsed(0), Drive.Mouse(refresh, true), Drive.Mouse(refresh, false), default, default);
+            }
+
+            ClickRefresh(1);
+            Assert.False(Drive.Get<bool>(panel, "busy"));
+            ClickRefresh(3);
+            Assert.True(Drive.Get<bool>(panel, "busy"));
+            Assert.False(session.IsConnected());
+            game.RunOneFrame();
+            Assert.True(panel.IsOpen());
+        });
+    }
+
+    [Fact]
+    public void HostListensOnItsPortAndAClientOnLoopbackTalksToIt()
+    {
+        WithSignedInGame(game =>
+        {
+            // Multiplayer A → host → new map.
+            Drive.Click(Drive.Buttons(game)[1]);
+            Drive.Click(Drive.Buttons(game)[1]);
+            Drive.Get<MapSelectMenu>(game, "mapSelect").OnPlay();
+            GameNetwork host = Drive.Get<GameNetwork>(game, "ActiveDialog");
+            Assert.True(host.IsHost);
+            Drive.Until(game, () => game.Messages.Contains(StringTable.GetString6769()));
+            Assert.Equal(25565, Drive.Get<NetManager>(host, "netManager").LocalPort);
+
+            GameNetwork client = new GameNetwork(false);
+            try
+            {
+                client.ConnectAsync("127.0.0.1:25565");
+                Drive.Until(game, () =>
+                {
+                    client.Tick();
+                    return host.ConnectedPlayerIds().Any() && Drive.Get<NetPeer>(client, "serverPeer")?.ConnectionState == ConnectionState.Connected;
+                });
+
+                string toHost = StringTable.GL() + "2" + StringTable.Fx() + "hello host";
+                client.BroadcastLog(toHost);
+                Drive.Until(game, () => { client.Tick(); return host.GetLogLines().Contains(toHost); });
+
+                string toClient = StringTable.GL() + "1" + StringTable.Fx() + "hello client";
+                host.BroadcastLog(toClient);
+                Drive.Until(game, () => { client.Tick(); return client.GetLogLines().Contains(toClient); });
+            }
+            finally
+            {
+                Drive.Get<NetManager>(client, "netManager").Stop();
+            }
+        });
+    }
+
+    [Fact]
+    public void ChatCommandsGiveGoldStartAWaveAndListHelp()
+    {
+        WithSignedInGame(game =>
+        {
+            Drive.Click(Drive.Buttons(game)[1]);
+            Drive.Click(Drive.Buttons(game)[1]);
+            Drive.Get<MapSelectMenu>(game, "mapSelect").OnPlay();
+            game.RunOneFrame();
+            bool Run(string line) => (bool)Drive.Call(game, "RunChatCommand", line);
+            string command = StringTable.bS();
+
+            long gold = game.LocalPlayer.Gold;
+            Assert.True(Run(command + StringTable.GR() + " 250"));
+            Assert.Equal(gold + 250, game.LocalPlayer.Gold);
+            Assert.True(Run(command + StringTable.GR() + " lots"));
+            Assert.Equal(gold + 250, game.LocalPlayer.Gold);
+
+            Assert.True(Run(command + StringTable.GS() + " 7"));
+            Assert.Equal(7, game.stage);
+            Assert.Equal(StringTable.gS() + 7 + StringTable.BL(), game.Messages.Last());
+            Assert.True(Run(command + StringTable.GS() + " 0"));
+            Assert.Equal(StringTable.gR(), game.Messages.Last());
+            Assert.Equal(7, game.stage);
+
+            int before = game.Messages.Count;
+            Assert.True(Run(command + StringTable.Gt()));
+            Assert.Equal(before + 7, game.Messages.Count);
+            Assert.Equal(game.Messages.Count, game.MessageTimes.Count);
+
+            // A line without the prefix, or with an unknown command, is chat for the peers.
+            Assert.False(Run(StringTable.GR() + " 250"));
+            Assert.False(Run(command + "nosuchcommand"));
+        });
+    }
+}
