@@ -130,7 +130,7 @@ namespace Core
             this.lastTransitionTime = (float) GameSession.GetInstance().GetElapsedTime().TotalSeconds;
         }
 
-        public void Update(Hero hero)
+        public void Update(global::Effects2.Hero hero)
         {
             this.viewportWidth = GameSession.GetInstance().GraphicsDevice.Viewport.Width;
             this.viewportHeight = GameSession.GetInstance().GraphicsDevice.Viewport.Height;
@@ -324,7 +324,7 @@ namespace Core
                 this.panTarget = new Vector2(MathHelper.Clamp(this.panTarget.X, 0.0f, num1), MathHelper.Clamp(this.panTarget.Y, 0.0f, num2));
         }
 
-        public void Follow(Hero hero)
+        public void Follow(global::Effects2.Hero hero)
         {
             this.FollowEnabled = true;
             if (hero == null)

@@ -181,7 +181,7 @@ namespace Core
                 return;
             }
 
-            if (Grid != null && (Grid.IsCustom() || Grid.IsSandbox() || Grid.IsPractice() || Grid.IsModified()))
+            if (Grid != null && (Grid.IsVisible() || Grid.IsLocked() || Grid.IsEditing() || Grid.IsHovered()))
             {
                 return;
             }
@@ -397,7 +397,7 @@ namespace Core
                 return;
             }
 
-            if (Grid != null && (Grid.IsCustom() || Grid.IsSandbox() || Grid.IsPractice() || Grid.IsModified()))
+            if (Grid != null && (Grid.IsVisible() || Grid.IsLocked() || Grid.IsEditing() || Grid.IsHovered()))
             {
                 return;
             }

@@ -383,7 +383,7 @@ namespace Core
                     }
                     else
                     {
-                        Camera2.FocusOn(LocalPlayer);
+                        Camera2.Follow(LocalPlayer);
                     }
                 }
                 // While fading with a live player, the camera is pinned to player every frame, and

@@ -575,11 +575,11 @@ namespace Effects2
                 var building = GameSession.GetInstance().GetGameSession()?.PickUnassignedBuilding();
                 if (building is not null)
                 {
-                    building.av();
+                    building.FillSlots();
                     // Building stats are added with SaturatingAdd, so large bonuses stop at
                     // long.MaxValue instead of wrapping negative. Building speed percent 50 with
                     // base speed 400 gives 600.
-                    SpawnEnemy(building.ah(), building.lqo, SaturatingAdd(baseHealth, building.aX()), (int)(baseSpeed * (1f + building.aZ() / 100f)), SaturatingAdd(baseDamage, building.ax()), true, 0, building.aY(), building.ay(), building.K(), building.k(), building.bG(), building.S(), building.G(), building.H(), !building.aN(), 750f, building.lrb, null, building.az(), building.BA());
+                    SpawnEnemy(building.ah(), building.lqo, SaturatingAdd(baseHealth, building.GetBaseDamage()), (int)(baseSpeed * (1f + building.GetBlockPercent() / 100f)), SaturatingAdd(baseDamage, building.GetElementalDamage()), true, 0, building.GetHealingPower(), building.GetRangePercent(), building.K(), building.k(), building.bG(), building.ComputeOutgoingDamage(), building.TargetName(), building.FindTargetRange(), !building.IsBombardType(), 750f, building.lrb, null, building.GetRoundedStatPercent(), building.GetRoundedDefensePercent());
                 }
                 return;
             }

@@ -244,8 +244,8 @@ namespace Hud
                 return;
             }
             // The reward is added before the two branches below, so it is paid in both. Level 5
-            // with multiplier 1.5 adds (int)7.5 = 7.
-            float multiplier = GameSession.GetInstance().QueueTower(GameSession.GetInstance().LocalPlayer.A());
+            // with multiplier 0.75 adds (int)3.75 = 3.
+            float multiplier = GameSession.GetInstance().GetMarkedFactor(GameSession.GetInstance().LocalPlayer.A());
             GameSession.GetInstance().LocalPlayer.kwk += (int)(match.Value.Level() * multiplier);
             // The building is removed locally only when there is no active dialog. Otherwise the
             // cell is handed to ActiveDialog.B.

@@ -165,11 +165,11 @@ namespace Hud
                 // the panel. Otherwise a click on it would also collapse the panel.
                 if (_toggleButtonVisible && _toggleButtonBounds.Contains(mouse.Position))
                 {
-                    GameSession.GetInstance()?.Toggle();
+                    GameSession.GetInstance()?.TogglePause();
                 }
                 else if (_readyPromptVisible && _readyButtonBounds.Contains(mouse.Position))
                 {
-                    GameSession.GetInstance()?.ConfirmReady();
+                    GameSession.GetInstance()?.TryStartBoss();
                 }
                 else if (_panelBounds.Contains(mouse.Position) && _modifiers.HasModifiers)
                 {
@@ -247,7 +247,7 @@ namespace Hud
         private void DrawReadyPrompt(SpriteBatch spriteBatch, Rectangle bounds, float alpha)
         {
             GameSession session = GameSession.GetInstance();
-            _readyPromptVisible = session != null && session.IsReadyPromptVisible();
+            _readyPromptVisible = session != null && session.CanOpenMenu();
             if (!_readyPromptVisible) return;
 
             string promptText = StringTable.ReadyPrompt();
@@ -306,10 +306,10 @@ namespace Hud
         private void DrawToggleButton(SpriteBatch spriteBatch, Rectangle bounds, float alpha)
         {
             GameSession session = GameSession.GetInstance();
-            _toggleButtonVisible = session != null && session.IsToggleAvailable();
+            _toggleButtonVisible = session != null && session.IsNotDialogActive();
             if (!_toggleButtonVisible) return;
 
-            bool isOn = session.IsToggleOn();
+            bool isOn = session.IsPausedAndHidden();
             int buttonWidth = 74;
             int buttonHeight = 28;
             

@@ -190,7 +190,7 @@ namespace Menus
         {
             // Sprite 27 is used only when it is loaded and low detail is off; otherwise 3.
             int fallback = ((SpriteCache.HasSprite(27) && !GameSession.GetInstance().IsLowDetail()) ? 27 : 3);
-            int index = ((building != null && building.UsesDefaultSprite()) ? fallback : SpriteCache.IndexOfTheme(GameSession.GetInstance().SpriteTheme));
+            int index = ((building != null && building.UsesDefaultSprite()) ? fallback : SpriteCache.SpriteSetForLevel(GameSession.GetInstance().stage));
             // With no sprite for the theme the portrait is cleared and the cached index reset, so
             // a later valid index always makes a new sprite.
             if (index < 0)

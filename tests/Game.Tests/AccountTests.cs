@@ -1,6 +1,7 @@
 using System.Reflection;
 using App.Strings;
 using Core;
+using EvvaBex.Interfaces;
 using EvvaBex.Leaderboard;
 using EvvaBex.SaveLoad;
 using Hud;
@@ -156,7 +157,7 @@ public class AccountTests
     }
 
     [Fact]
-    public void ScoreIsSubmittedToTheLeaderboard()
+    public void RankedRunReportsItsResultAndSubmitsItsScore()
     {
         GameThread.Run(() =>
         {
@@ -165,16 +166,26 @@ public class AccountTests
             try
             {
                 Drive.SignIn();
-                game.stage = 4;
-                game.Messages.Clear();
-                Drive.Call(game, "SubmitScore");
+                // Play → standard level → Legendary, option level 2: a boosted ranked match opens.
+                Drive.Click(Drive.Buttons(game)[0]);
+                Drive.Get<MapSelectMenu>(game, "mapSelect").OnPlay();
+                Drive.Until(game, () => game.Quest != null);
+                Drive.Call(game.Quest, "OpenOptions", DifficultyLevel.Legendary);
+                Drive.Call(game.Quest, "ChooseOptionLevel", 2);
+                Drive.Until(game, () => Drive.Get<int>(game, "saveAttempts") > 0);
+                Assert.Contains(game.Messages, m => m.StartsWith(StringTable.RankedMatchStartedPrefix()));
+
+                // The run ends: the win is reported (boosted level 2: +60 RP) and the score sent.
+                game.EndRun();
+                Drive.Until(game, () => game.Messages.Any(m => m.StartsWith(StringTable.ResultPrefix() + StringTable.RankedTag())));
+                Assert.Equal(60, PlayerProfile.Rp);
+                Assert.Equal(1, PlayerProfile.Wins);
+                Assert.Equal(0, Drive.Get<int>(game, "saveAttempts"));
                 Drive.Until(game, () => game.Messages.Any(m => m.StartsWith(StringTable.ScoreSubmittedPrefix())));
                 string submitting = game.Messages.First(m => m.StartsWith(StringTable.ScoreSubmittingPrefix()));
                 string score = submitting.Substring(StringTable.ScoreSubmittingPrefix().Length, submitting.Length - StringTable.ScoreSubmittingPrefix().Length - StringTable.ScoreSubmittingSuffix().Length);
-                Assert.True(int.Parse(score) > 1000);
                 // The stand-in answers with the points it kept for this account.
                 Assert.Contains(score, game.Messages.First(m => m.StartsWith(StringTable.ScoreSubmittedPrefix())));
-                Assert.True(Drive.Get<bool>(game, "IsSuspended"));
             }
             finally
             {
@@ -182,6 +193,7 @@ public class AccountTests
             }
         });
     }
+
     [Fact]
     public void RoguelikeCharactersAreListedDeletedOnSecondClickAndPlayed()
     {

@@ -51,9 +51,9 @@ public class OnlineTests
             Assert.Equal(4, Drive.Buttons(game).Count);
 
             Drive.Click(Drive.Buttons(game)[1]);
-            Assert.True(Drive.Get<bool>(game, "isConfirmShown") || Drive.Get<MapSelectMenu>(game, "mapSelect") != null);
-
-            Drive.Call(game, "ShowTitleMenu");
+            Assert.True(Drive.Get<bool>(game, "isConfirmShown"));
+            Drive.Get<MapSelectMenu>(game, "mapSelect").OnClose();
+            Assert.Equal(4, Drive.Buttons(game).Count);
             Drive.Click(Drive.Buttons(game)[2]);
             GameNetwork joining = Drive.Get<GameNetwork>(game, "ActiveDialog");
             Assert.False(joining.IsHost);
@@ -165,7 +165,7 @@ public class OnlineTests
             Drive.Click(Drive.Buttons(game)[1]);
             Drive.Click(Drive.Buttons(game)[1]);
             Drive.Get<MapSelectMenu>(game, "mapSelect").OnPlay();
-            game.RunOneFrame();
+            Drive.Until(game, () => game.Messages.Contains(StringTable.GetString6769()));
             bool Run(string line) => (bool)Drive.Call(game, "RunChatCommand", line);
             string command = StringTable.bS();
 
@@ -182,10 +182,10 @@ public class OnlineTests
             Assert.Equal(StringTable.gR(), game.Messages.Last());
             Assert.Equal(7, game.stage);
 
-            int before = game.Messages.Count;
+            int before = game.Messages.Count, times = game.MessageTimes.Count;
             Assert.True(Run(command + StringTable.Gt()));
             Assert.Equal(before + 7, game.Messages.Count);
-            Assert.Equal(game.Messages.Count, game.MessageTimes.Count);
+            Assert.Equal(times + 7, game.MessageTimes.Count);
 
             // A line without the prefix, or with an unknown command, is chat for the peers.
             Assert.False(Run(StringTable.GR() + " 250"));
