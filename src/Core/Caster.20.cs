@@ -327,6 +327,12 @@ namespace Core
         public Vector2? Destination => queuedTarget;
 
         /// <summary>
+        /// Sets the home point (Anchor) that the hero walks back to when it has no target or has
+        /// strayed too far. The map editor puts it on the path for a placed hero.
+        /// </summary>
+        public void SetSpawnPoint(Vector2 point) => Anchor = point;
+
+        /// <summary>
         /// The state of one blast that SpawnBlastWave fires at once and then in four delayed parts.
         /// </summary>
         private sealed class BlastWave

@@ -282,22 +282,22 @@ namespace Core
             if (isLocked) return;
             if (IsDead2() || GetLevel2() >= int.MaxValue || increment <= 0) return;
             if (GlowTimer > 0f) increment *= 2;
-            SetTimeOffset(GetTier() + increment);
+            SetTier(GetTier() + increment);
 
             // A single large gain can cross several levels. Each pass subtracts the current budget
             // and keeps the remainder as XP.
             while (GetTier() >= GetEffectBudget() && GetLevel2() < int.MaxValue)
             {
-                SetTimeOffset(GetTier() - GetEffectBudget());
+                SetTier(GetTier() - GetEffectBudget());
                 int lvl = GetLevel2();
-                SetEndTicks(lvl + 1);
+                SetCurrentLevel(lvl + 1);
                 // lvl is reused here to hold ability points. Each level adds one ability point.
                 lvl = GetExperience();
-                ScaleCostWithBuffs(lvl + 1);
+                SetExperience(lvl + 1);
                 ProcessLevelUp();
             }
             // At the level cap, leftover XP is discarded so the bar doesn't sit full.
-            if (GetLevel2() >= int.MaxValue) SetTimeOffset(0);
+            if (GetLevel2() >= int.MaxValue) SetTier(0);
         }
 
         public void LevelUp()
@@ -305,9 +305,9 @@ namespace Core
             if (isLocked) return;
             if (GetLevel2() >= int.MaxValue) return;
             int lvl = GetLevel2();
-            SetEndTicks(lvl + 1);
+            SetCurrentLevel(lvl + 1);
             lvl = GetExperience();
-            ScaleCostWithBuffs(lvl + 1);
+            SetExperience(lvl + 1);
             // A dead hero still gets the level, the ability point and the stat point. The refill,
             // the boost and the burst effects are skipped.
             if (IsDead2())
@@ -345,11 +345,11 @@ namespace Core
             int gained = newLevel - GetLevel2();
             if (gained > 0)
             {
-                ScaleCostWithBuffs(GetExperience() + gained);
+                SetExperience(GetExperience() + gained);
                 SetRank(GetRank() + gained);
             }
-            SetEndTicks(newLevel);
-            SetTimeOffset(0);
+            SetCurrentLevel(newLevel);
+            SetTier(0);
             RecalculateStats();
             // Refills GetElapsedTicks to the freshly recalculated GetSpawnTicks, so this must stay
             // after RecalculateStats.
@@ -369,7 +369,7 @@ namespace Core
             UnlockedAbilities.Add(row.Name);
             // Spends row.Tier() ability points. Only special rows change stats and need a
             // recalculation.
-            ScaleCostWithBuffs(GetExperience() - row.Tier);
+            SetExperience(GetExperience() - row.Tier);
             if (row.IsSpecial)
                 RecalculateStats();
             SetIsActive(true);
@@ -398,7 +398,7 @@ namespace Core
             if (rank >= 10) return false;
             int cost = Upgrade.StepsForLevel(rank + 1);
             if (GetExperience() < cost) return false;
-            ScaleCostWithBuffs(GetExperience() - cost);
+            SetExperience(GetExperience() - cost);
             AbilityRanks[row.Name] = rank + 1;
             // autoCast marks the damageByType cache stale. GetStatMultiplier rebuilds it on the
             // next call.
@@ -546,9 +546,9 @@ namespace Core
 
         internal void LoadFrom(RoguelikeSaveData data)
         {
-            SetEndTicks(Math.Clamp(data.Level, 1, int.MaxValue));
-            SetTimeOffset(Math.Max(0, data.Xp));
-            ScaleCostWithBuffs(Math.Max(0, data.AbilityPoints));
+            SetCurrentLevel(Math.Clamp(data.Level, 1, int.MaxValue));
+            SetTier(Math.Max(0, data.Xp));
+            SetExperience(Math.Max(0, data.AbilityPoints));
             SetRank(Math.Max(0, data.StatPoints));
 
             Array.Clear(StatValues, 0, StatValues.Length);

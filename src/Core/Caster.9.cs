@@ -1043,5 +1043,93 @@ namespace Core
             if (chained > 0)
                 GameSession.GetInstance().GetParticleSystem()?.SpawnGlowingExplosionParticles(origin, 6, GetHeroColor(), 0.7f);
         }
+
+        // The damage of one basic attack, after crits and the crit traits. It advances the cast,
+        // rhythm and heavy-blow counters, so call it once per attack.
+        private long ComputeDamage()
+        {
+            long damage = GetCriticalDamage();
+
+            CastCount++;
+
+            // CastCount advances before the test, so casts 4, 8, 12 and so on are quad strikes.
+            bool quadStrike = IsStatUnlocked(Direction.g) && CastCount % 4 == 0;
+
+            bool rhythmCrit = TraitUtility.TickThreeStack(Balance, CountTrait(ItemTrait.RhythmCrit));
+
+            bool cursedCrit = HasCurseFlag && IsChargeReady;
+
+            // A quad strike blocks only the random roll. The rhythm crit, and the curse flag while
+            // the charge is ready, still count as critical. Either kind doubles damage once.
+            bool critical = rhythmCrit || cursedCrit || (!quadStrike && GetCharge() > 0f && GameSession.GetInstance().random.NextDouble() < GetCharge());
+
+            if (quadStrike || critical)
+                damage *= 2;
+
+            if (critical && IsStatUnlocked(Direction.H))
+                damage = (long)(damage * (1.0 + 0.25 * GetStatMultiplier(Direction.H)));
+
+            if (critical && HasFlag(StringTable.UH()))
+                damage *= 2;
+
+            // The crit chance above 100% feeds the three crit traits below.
+            float excess = GetExcessCooldown();
+
+            if (critical && excess > 0f)
+            {
+                if (CountTrait(ItemTrait.ExecutionersMark) > 0)
+                    damage = (long)(damage * (1.0 + excess * 2.0));
+
+                if (CountTrait(ItemTrait.Overflow) > 0 && GameSession.GetInstance().random.NextDouble() < excess)
+                {
+                    // Clamping to 2^62-1 before doubling keeps the product inside long range.
+                    damage = Math.Min(4611686018427387903L, damage) * 2;
+
+                    Color color = new Color(255, 120, 200);
+
+                    GameSession.GetInstance().GetParticleSystem()?.SpawnGlowingSpiralParticles(Position, 8, color, 1.1f);
+
+                    FloatingTextManager.Show($"{StringTable.vv()}{GetLevel()}", StringTable.vW(), Position + new Vector2(0f, -170f), color, false, false, null, false, false, 1.5f, false, 0f);
+                }
+
+                int stacks = CountTrait(ItemTrait.SecondSkin);
+
+                // The healed share is capped at 2.0: excess 0.5 with 3 stacks heals 1.5 times the
+                // damage.
+                if (stacks > 0)
+                    AbsorbDamage(Math.Max(1L, (long)(damage * Math.Min(2.0, excess * (double)stacks))));
+            }
+
+            if (GetDamage() > 0f && CountTrait(ItemTrait.Spellblade) > 0)
+                damage = (long)(damage * (1.0 + GetDamage() * 1.5));
+
+            damage = (long)(damage * TraitUtility.TickFiveMultiplier(Balance, CountTrait(ItemTrait.HeavyBlow)));
+
+            if (PendingBonus > 0f)
+            {
+                damage = (long)(damage * (1.0 + PendingBonus));
+
+                if (PendingBonus >= 0.3f)
+                {
+                    GameSession.GetInstance().GetParticleSystem()?.SpawnGlowingSpiralParticles(Position, 6, Color.White, 0.9f);
+
+                    FloatingTextManager.Show($"{StringTable.vw()}{GetLevel()}", StringTable.vX() + (int)(PendingBonus * 100f) + StringTable.PercentSuffix(), Position + new Vector2(0f, -150f), new Color(200, 240, 255), false, false, null, false, false, 1f, false, 0f);
+                }
+
+                // The pending bonus is used up by this hit whatever its size.
+                PendingBonus = 0f;
+            }
+
+            // The chain lightning and the crit effects read these after the hit.
+            LastHitWasCritical = critical;
+
+            LastDamage = damage;
+
+            // A rhythm crit heals 20% of the final damage, at least 1.
+            if (rhythmCrit && damage > 0)
+                AbsorbDamage(Math.Max(1L, (long)(damage * 0.2f)));
+
+            return damage;
+        }
     }
 }

@@ -577,7 +577,7 @@ namespace Core
 
         internal bool HasExit()
         {
-            return Grid != null && Grid.HasExitTile();
+            return Grid != null && Grid.IsLocked();
         }
 
         internal bool HasPendingHeal()
@@ -803,7 +803,7 @@ namespace Core
 
         internal bool CanStartRound()
         {
-            if (Grid != null && (Grid.IsStandard() || Grid.IsCampaign()) && !Grid.IsTutorial() && !Grid.IsEndless() && !HasActiveLayout() && !HasBoard() && !HasExit())
+            if (Grid != null && (Grid.IsStandard() || Grid.IsMarked()) && !Grid.IsTutorial() && !Grid.IsCollapsed() && !HasActiveLayout() && !HasBoard() && !HasExit())
             {
                 // Rounds start only on standard or campaign maps that are not tutorial, endless,
                 // arena, board or exit layouts, and with no overlay pending.

@@ -13,5 +13,14 @@ namespace Core
                 return text;
             return text.Replace("\\n", "\n");
         }
+
+        /// <summary>
+        /// The instance the kill board (Hud/Hm.M.cs) is limited to, and its level. A session here
+        /// is one shared map that is never split into instances, so there is none: the board reads
+        /// level -1 and ranks every building.
+        /// </summary>
+        internal App.Rendering.Building InstanceInfo => null;
+
+        internal App.Rendering.Building ActiveInstance => null;
     }
 }

@@ -180,6 +180,14 @@ public partial class TileMap
         }
 
         /// <summary>
+        /// The same X + Y order for bare cells.
+        /// </summary>
+        internal int CompareCellSums(Point a, Point b)
+        {
+            return (a.X + a.Y).CompareTo(b.X + b.Y);
+        }
+
+        /// <summary>
         /// The same half-open box as MapBounds and the carving loops: x 8..81, y 44..117.
         /// </summary>
         internal bool IsInPlayableArea(Point cell)

@@ -487,8 +487,8 @@ namespace Core
         }
 
         /// <summary>
-        /// Leaves a 12x12 grid of 0 with every collection empty. Unlike the other layouts it
-        /// rebuilds no Openings, room rects, edge flags or biomes.
+        /// Leaves a 12x12 grid of 0, every cell in BoardCells and every other collection empty.
+        /// Unlike the other layouts it rebuilds no Openings, room rects, edge flags or biomes.
         /// </summary>
         public void ResetTiles2()
         {
@@ -504,6 +504,7 @@ namespace Core
             Cells = new TileKind[width, height];
             intensities = new float[width, height];
 
+            boardCells.Clear();
             for (int i = 0; i < width; i++)
             {
                 for (int j = 0; j < height; j++)
@@ -511,6 +512,7 @@ namespace Core
                     grid[i, j] = 0;
                     Cells[i, j] = TileKind.B;
                     intensities[i, j] = 1f;
+                    boardCells.Add(new Point(i, j));
                 }
             }
 

@@ -92,7 +92,7 @@ internal class Projectile
     public bool IsBeam { get; set; }
     public bool BeamIgnoresWalls { get; set; }
 
-    internal static bool IsPlayfieldLocked => GameSession.GetInstance().IsPlayfieldLocked;
+    internal static bool IsPlayfieldLocked => GameSession.GetInstance().IsSelectionLocked;
 
     internal bool IsHealer => Tint != null && Tint.Name == StringTable.fb();
 

@@ -49,7 +49,7 @@ internal static class ShockwaveEffect
 	{
 		GameSession session = GameSession.GetInstance();
 		TileMap map = session.Map;
-		if (map == null || !map.HasShrineSpots())
+		if (map == null || !map.IsEditing())
 		{
 			return;
 		}
@@ -61,7 +61,7 @@ internal static class ShockwaveEffect
 		sparkTimer = 0f;
 		LevelPlanner.Slot[] slots = session.Lighting.GetVisibleSlots(level);
 		bool milestone = LevelPlanner.IsMilestone(level);
-		map.PrepareShrines(slots.Length);
+		map.SpreadFill(slots.Length);
 		for (int i = 0; i < slots.Length; i++)
 		{
 			Setting source = slots[i].Kind;
@@ -73,7 +73,7 @@ internal static class ShockwaveEffect
 				Source = source,
 				Index = i,
 				Kind = slots[i].Lane,
-				Position = map.GetShrinePosition(i, slots.Length),
+				Position = map.GetLanePosition(i, slots.Length),
 				IsSpecial = milestone,
 				Tint = (milestone ? new Color(255, 70, 45) : ShrinePanel.GetAccent(source)),
 				Label = (milestone ? BossController.GetBossTitle(reward) : ShrinePanel.GetName(source).ToUpperInvariant()),
@@ -258,7 +258,7 @@ internal static class ShockwaveEffect
 		if (map != null)
 		{
 			float tileSize = map.GetTileSize();
-			IReadOnlyList<Point> tiles = map.GetGlowTiles();
+			IReadOnlyList<Point> tiles = map.GetSpawnPoints();
 			Color lightColor = new Color(150, 140, 220);
 			// Only every third glow tile gets a light, to limit the light count.
 			for (int i = 0; i < tiles.Count; i += 3)

@@ -62,7 +62,7 @@ namespace Hud
          var game = GameSession.GetInstance();
          // Play resumes only when there is neither a connected client nor a hosted session. In
          // multiplayer the pause flag is left as it was, because other players keep running.
-         if (!(game.Client?.IsConnected() ?? false) && !game.IsHosting()) game.IsPaused2 = false;
+         if (game.ActiveDialog == null) game.IsPaused2 = false;
       }
 
       public void Toggle()

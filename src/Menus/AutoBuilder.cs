@@ -255,12 +255,12 @@ namespace Menus
                 return;
             }
 
-            int startingGold = _world.Player?.Gold ?? 0;
+            int startingGold = _world.LocalPlayer?.Gold ?? 0;
 
             int invasionTierValue = 0;
             // Tiles are sorted by X and then Y, so the team given to each tile does not depend on
             // the dictionary's order.
-            foreach (Point coordinate in _world.Map.SlotTiles.Keys.OrderBy(point => point.X).ThenBy(point => point.Y))
+            foreach (Point coordinate in _world.Map.DecorBounds.Keys.OrderBy(point => point.X).ThenBy(point => point.Y))
             {
                 // Teams cycle through -500, -501, -502, -503 and then back to -500. When there are
                 // more than four tiles, several tiles share a team.
@@ -2070,7 +2070,7 @@ namespace Menus
             {
                 for (int dy = -radius; dy <= radius; dy++)
                 {
-                    if (_world.Map.PathTiles.ContainsKey(new Point(cell.X + dx, cell.Y + dy)))
+                    if (_world.Map.PathTiles.Contains(new Point(cell.X + dx, cell.Y + dy)))
                     {
                         return true;
                     }
@@ -2092,7 +2092,7 @@ namespace Menus
             }
 
             tower.IsEnabled = false;
-            _world.Map?.SlotTiles.Remove(position);
+            _world.Map?.DecorBounds.Remove(position);
             _world.Spawner?.RemoveSpawnPoint(position);
             _world.Messages.Add(StringTable.SlotLostPrefix() + position.X + StringTable.SlotLostSeparator() + position.Y + StringTable.SlotLostSuffix());
             _world.MessageTimes.Add(0f);

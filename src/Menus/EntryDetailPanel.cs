@@ -188,8 +188,8 @@ namespace Menus
         /// <summary>Picks the portrait sprite for the building and recreates it when it changes.</summary>
         private void RefreshSprite()
         {
-            // Sprite 27 is used only when it is loaded and low detail is off; otherwise 3.
-            int fallback = ((SpriteCache.HasSprite(27) && !GameSession.GetInstance().IsLowDetail()) ? 27 : 3);
+            // Sprite 27 is used only when it is loaded and the 3D projector is off; otherwise 3.
+            int fallback = ((SpriteCache.HasSprite(27) && !IsoGrid.ExternalProjectorEnabled) ? 27 : 3);
             int index = ((building != null && building.UsesDefaultSprite()) ? fallback : SpriteCache.SpriteSetForLevel(GameSession.GetInstance().stage));
             // With no sprite for the theme the portrait is cleared and the cached index reset, so
             // a later valid index always makes a new sprite.

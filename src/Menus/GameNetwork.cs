@@ -2779,7 +2779,7 @@ namespace Menus
 					break;
 				}
 				GameSession session = GameSession.GetInstance();
-				session.Map?.SlotTiles.Remove(position);
+				session.Map?.DecorBounds.Remove(position);
 				session.Spawner?.RemoveSpawnPoint(position);
 				session.Messages.Add(StringTable.SlotLostPrefix() + position.X + StringTable.SlotLostSeparator() + position.Y + StringTable.SlotLostSuffix());
 				session.MessageTimes.Add(0f);

@@ -315,7 +315,7 @@ internal class ItemChoiceScreen
 			// The base type is looked up as BaseNames[index]. The Confirm cards come from
 			// ConfirmOptions, so the two sequences are expected to line up by position.
 			ItemDefinition item = (ItemDefinition)ItemFactory.CreateItem(0, false, false, this.selectedOffer, this.selectedTrait, ItemFactory.BaseNames[index], null);
-			GameSession.GetInstance().Inventory.Add(item);
+			GameSession.GetInstance().LocalPlayer.AddItem(item);
 			GameSession.GetInstance().Messages.Add($"{StringTable.GrantedItemPrefix()}{item.Name}{StringTable.GrantedFromLabel()}{offer.Item2}{StringTable.GrantedTraitLabel()}{TraitUtility.GetTraitName(this.selectedTrait)}{StringTable.GrantedItemSuffix()}");
 			// A zero age is added with each message, keeping Messages and MessageAges the same
 			// length.

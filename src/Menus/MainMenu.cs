@@ -71,7 +71,7 @@ internal class MainMenu
 	/// </summary>
 	private static bool IsEndlessMode()
 	{
-		return Current().CanSpawnEnemies() && Current().Grid.IsEndless();
+		return Current().CanSpawnEnemies() && Current().Grid.IsCollapsed();
 	}
 
 	private static bool IsCountdownAvailable()

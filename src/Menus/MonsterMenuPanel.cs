@@ -102,9 +102,9 @@ namespace Menus
                 // When a building is selected it must still resolve to one; a stale selection
                 // stops the summon before any gold is taken, so nothing is charged for a failed
                 // spawn.
-                if (GameSession.GetInstance().HasSelectedBuilding())
+                if (GameSession.GetInstance().GetPendingEntity() != null)
                 {
-                    building = GameSession.GetInstance().GetBuilding(GameSession.GetInstance().SelectedBuildingIndex());
+                    building = GameSession.GetInstance().BuildingsByCell.ContainsValue(GameSession.GetInstance().GetPendingEntity()) ? GameSession.GetInstance().GetPendingEntity() : null;
                     if (building == null)
                     {
                         GameSession.GetInstance().Messages.Add(StringTable.GetString6802());

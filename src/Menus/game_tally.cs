@@ -153,7 +153,7 @@ namespace Menus
         public void Draw(SpriteBatch spriteBatch, Rectangle anchor, int screenWidth, int screenHeight)
         {
             if (pixel == null || font == null) return;
-            if (!GameSession.GetInstance().IsCombatMeterEnabled()) return;
+            if (!GameSession.GetInstance().IsTransitionActive()) return;
 
             // Refreshing inside Draw means the figures always match the buildings in this frame.
             RefreshFromEncounter();

@@ -404,7 +404,7 @@ internal static class CreatureRenderer
         if (caster != null && !caster.IsStealthed())
         {
             // Facing values are multiplied by 22.5, so each step is one of 16 directions.
-            DrawHero(caster, caster.GetHeroClass(), caster.Position, caster.GetResourceCount() * 22.5f, caster.GetDefense(), caster.IsDead2(), 497f * caster.GetClassScale(), Color.White, caster.IsDead2() ? caster.DeathFade() : 1f, caster.Elevation(), default, ref context);
+            DrawHero(caster, caster.GetHeroClass(), caster.Position, caster.GetResourceCount() * 22.5f, caster.GetDefense(), caster.IsDead2(), 497f * caster.GetClassScale(), Color.White, caster.IsDead2() ? caster.ComputeHealthFraction() : 1f, caster.ComputeShieldArc(), default, ref context);
         }
         if (session.ActiveDialog != null)
         {

@@ -45,9 +45,9 @@ namespace App.Rendering
 
         public static List<TutorialTarget> BuildElements()
         {
-            var atlasStore = GameSession.GetInstance()?.elementUnlockIconAtlas;
+            var atlasStore = GameSession.GetInstance()?.textures;
             var list = new List<TutorialTarget>();
-            AddTree(list, StringTable.ElementTree_Tree_Fire, ElementType.Fire, atlasStore?.FireAtlas, new[]
+            AddTree(list, StringTable.ElementTree_Tree_Fire, ElementType.Fire, atlasStore?.GetTextureByElement(ElementType.Fire), new[]
             {
                 (StringTable.ElementTree_Fire_Inferno, StringTable.ElementTree_Fire_Inferno_Title, StringTable.ElementTree_Fire_Inferno_Desc),
                 (StringTable.ElementTree_Fire_FlameVolley, StringTable.ElementTree_Fire_FlameVolley_Title, StringTable.ElementTree_Fire_FlameVolley_Desc),
@@ -55,7 +55,7 @@ namespace App.Rendering
                 (StringTable.ElementTree_Fire_Pyroclasm, StringTable.ElementTree_Fire_Pyroclasm_Title, StringTable.ElementTree_Fire_Pyroclasm_Desc),
                 (StringTable.ElementTree_Fire_HeatHaze, StringTable.ElementTree_Fire_HeatHaze_Title, StringTable.ElementTree_Fire_HeatHaze_Desc)
             });
-            AddTree(list, StringTable.ElementTree_Tree_Ice, ElementType.Ice, atlasStore?.IceAtlas, new[]
+            AddTree(list, StringTable.ElementTree_Tree_Ice, ElementType.Ice, atlasStore?.GetTextureByElement(ElementType.Ice), new[]
             {
                 (StringTable.ElementTree_Ice_Frostbite, StringTable.ElementTree_Ice_Frostbite_Title, StringTable.ElementTree_Ice_Frostbite_Desc),
                 (StringTable.ElementTree_Ice_GlacialShards, StringTable.ElementTree_Ice_GlacialShards_Title, StringTable.ElementTree_Ice_GlacialShards_Desc),
@@ -63,7 +63,7 @@ namespace App.Rendering
                 (StringTable.ElementTree_Ice_Permafrost, StringTable.ElementTree_Ice_Permafrost_Title, StringTable.ElementTree_Ice_Permafrost_Desc),
                 (StringTable.ElementTree_Ice_Crystallize, StringTable.ElementTree_Ice_Crystallize_Title, StringTable.ElementTree_Ice_Crystallize_Desc)
             });
-            AddTree(list, StringTable.ElementTree_Tree_Poison, ElementType.Poison, atlasStore?.PoisonAtlas, new[]
+            AddTree(list, StringTable.ElementTree_Tree_Poison, ElementType.Poison, atlasStore?.GetTextureByElement(ElementType.Poison), new[]
             {
                 (StringTable.ElementTree_Poison_VirulentStrain, StringTable.ElementTree_Poison_VirulentStrain_Title, StringTable.ElementTree_Poison_VirulentStrain_Desc),
                 (StringTable.ElementTree_Poison_ToxicCloud, StringTable.ElementTree_Poison_ToxicCloud_Title, StringTable.ElementTree_Poison_ToxicCloud_Desc),
@@ -71,7 +71,7 @@ namespace App.Rendering
                 (StringTable.ElementTree_Poison_NecroticVenom, StringTable.ElementTree_Poison_NecroticVenom_Title, StringTable.ElementTree_Poison_NecroticVenom_Desc),
                 (StringTable.ElementTree_Poison_AcidicBite, StringTable.ElementTree_Poison_AcidicBite_Title, StringTable.ElementTree_Poison_AcidicBite_Desc)
             });
-            AddTree(list, StringTable.ElementTree_Tree_Lightning, ElementType.Lightning, atlasStore?.LightningAtlas, new[]
+            AddTree(list, StringTable.ElementTree_Tree_Lightning, ElementType.Lightning, atlasStore?.GetTextureByElement(ElementType.Lightning), new[]
             {
                 (StringTable.ElementTree_Lightning_ChainLightning, StringTable.ElementTree_Lightning_ChainLightning_Title, StringTable.ElementTree_Lightning_ChainLightning_Desc),
                 (StringTable.ElementTree_Lightning_StaticCharge, StringTable.ElementTree_Lightning_StaticCharge_Title, StringTable.ElementTree_Lightning_StaticCharge_Desc),
@@ -79,7 +79,7 @@ namespace App.Rendering
                 (StringTable.ElementTree_Lightning_VoltaicSurge, StringTable.ElementTree_Lightning_VoltaicSurge_Title, StringTable.ElementTree_Lightning_VoltaicSurge_Desc),
                 (StringTable.ElementTree_Lightning_StormCaller, StringTable.ElementTree_Lightning_StormCaller_Title, StringTable.ElementTree_Lightning_StormCaller_Desc)
             });
-            AddTree(list, StringTable.ElementTree_Tree_Radiation, ElementType.Radiation, atlasStore?.RadiationAtlas, new[]
+            AddTree(list, StringTable.ElementTree_Tree_Radiation, ElementType.Radiation, atlasStore?.GetTextureByElement(ElementType.Radiation), new[]
             {
                 (StringTable.ElementTree_Radiation_Fallout, StringTable.ElementTree_Radiation_Fallout_Title, StringTable.ElementTree_Radiation_Fallout_Desc),
                 (StringTable.ElementTree_Radiation_Mutation, StringTable.ElementTree_Radiation_Mutation_Title, StringTable.ElementTree_Radiation_Mutation_Desc),
@@ -87,7 +87,7 @@ namespace App.Rendering
                 (StringTable.ElementTree_Radiation_GeigerBurst, StringTable.ElementTree_Radiation_GeigerBurst_Title, StringTable.ElementTree_Radiation_GeigerBurst_Desc),
                 (StringTable.ElementTree_Radiation_CriticalMass, StringTable.ElementTree_Radiation_CriticalMass_Title, StringTable.ElementTree_Radiation_CriticalMass_Desc)
             });
-            AddTree(list, StringTable.ElementTree_Tree_Energy, ElementType.Energy, atlasStore?.EnergyAtlas, new[]
+            AddTree(list, StringTable.ElementTree_Tree_Energy, ElementType.Energy, atlasStore?.GetTextureByElement(ElementType.Energy), new[]
             {
                 (StringTable.ElementTree_Energy_PiercingBeam, StringTable.ElementTree_Energy_PiercingBeam_Title, StringTable.ElementTree_Energy_PiercingBeam_Desc),
                 (StringTable.ElementTree_Energy_Overcharge, StringTable.ElementTree_Energy_Overcharge_Title, StringTable.ElementTree_Energy_Overcharge_Desc),
@@ -95,7 +95,7 @@ namespace App.Rendering
                 (StringTable.ElementTree_Energy_PhaseShift, StringTable.ElementTree_Energy_PhaseShift_Title, StringTable.ElementTree_Energy_PhaseShift_Desc),
                 (StringTable.ElementTree_Energy_EnergyBarrier, StringTable.ElementTree_Energy_EnergyBarrier_Title, StringTable.ElementTree_Energy_EnergyBarrier_Desc)
             });
-            AddTree(list, StringTable.ElementTree_Tree_Ethereal, ElementType.Ethereal, atlasStore?.EtherealAtlas, new[]
+            AddTree(list, StringTable.ElementTree_Tree_Ethereal, ElementType.Ethereal, atlasStore?.GetTextureByElement(ElementType.Ethereal), new[]
             {
                 (StringTable.ElementTree_Ethereal_PhantomShot, StringTable.ElementTree_Ethereal_PhantomShot_Title, StringTable.ElementTree_Ethereal_PhantomShot_Desc),
                 (StringTable.ElementTree_Ethereal_SoulDrain, StringTable.ElementTree_Ethereal_SoulDrain_Title, StringTable.ElementTree_Ethereal_SoulDrain_Desc),
@@ -103,7 +103,7 @@ namespace App.Rendering
                 (StringTable.ElementTree_Ethereal_SpectralEcho, StringTable.ElementTree_Ethereal_SpectralEcho_Title, StringTable.ElementTree_Ethereal_SpectralEcho_Desc),
                 (StringTable.ElementTree_Ethereal_WraithTouch, StringTable.ElementTree_Ethereal_WraithTouch_Title, StringTable.ElementTree_Ethereal_WraithTouch_Desc)
             });
-            AddTree(list, StringTable.ElementTree_Tree_Spirit, ElementType.Spirit, atlasStore?.SpiritAtlas, new[]
+            AddTree(list, StringTable.ElementTree_Tree_Spirit, ElementType.Spirit, atlasStore?.GetTextureByElement(ElementType.Spirit), new[]
             {
                 (StringTable.ElementTree_Spirit_BlessedShots, StringTable.ElementTree_Spirit_BlessedShots_Title, StringTable.ElementTree_Spirit_BlessedShots_Desc),
                 (StringTable.ElementTree_Spirit_SpiritLink, StringTable.ElementTree_Spirit_SpiritLink_Title, StringTable.ElementTree_Spirit_SpiritLink_Desc),
@@ -111,7 +111,7 @@ namespace App.Rendering
                 (StringTable.ElementTree_Spirit_SpiritBarrier, StringTable.ElementTree_Spirit_SpiritBarrier_Title, StringTable.ElementTree_Spirit_SpiritBarrier_Desc),
                 (StringTable.ElementTree_Spirit_GuardianSpirit, StringTable.ElementTree_Spirit_GuardianSpirit_Title, StringTable.ElementTree_Spirit_GuardianSpirit_Desc)
             });
-            AddTree(list, StringTable.ElementTree_Tree_Earth, ElementType.Earth, atlasStore?.EarthAtlas, new[]
+            AddTree(list, StringTable.ElementTree_Tree_Earth, ElementType.Earth, atlasStore?.GetTextureByElement(ElementType.Earth), new[]
             {
                 (StringTable.ElementTree_Earth_BoulderToss, StringTable.ElementTree_Earth_BoulderToss_Title, StringTable.ElementTree_Earth_BoulderToss_Desc),
                 (StringTable.ElementTree_Earth_Tremor, StringTable.ElementTree_Earth_Tremor_Title, StringTable.ElementTree_Earth_Tremor_Desc),
@@ -119,7 +119,7 @@ namespace App.Rendering
                 (StringTable.ElementTree_Earth_Petrify, StringTable.ElementTree_Earth_Petrify_Title, StringTable.ElementTree_Earth_Petrify_Desc),
                 (StringTable.ElementTree_Earth_TectonicPlates, StringTable.ElementTree_Earth_TectonicPlates_Title, StringTable.ElementTree_Earth_TectonicPlates_Desc)
             });
-            AddTree(list, StringTable.ElementTree_Tree_Blood, ElementType.Blood, atlasStore?.BloodAtlas, new[]
+            AddTree(list, StringTable.ElementTree_Tree_Blood, ElementType.Blood, atlasStore?.GetTextureByElement(ElementType.Blood), new[]
             {
                 (StringTable.ElementTree_Blood_Hemorrhage, StringTable.ElementTree_Blood_Hemorrhage_Title, StringTable.ElementTree_Blood_Hemorrhage_Desc),
                 (StringTable.ElementTree_Blood_VampiricStrike, StringTable.ElementTree_Blood_VampiricStrike_Title, StringTable.ElementTree_Blood_VampiricStrike_Desc),
@@ -127,7 +127,7 @@ namespace App.Rendering
                 (StringTable.ElementTree_Blood_BloodPact, StringTable.ElementTree_Blood_BloodPact_Title, StringTable.ElementTree_Blood_BloodPact_Desc),
                 (StringTable.ElementTree_Blood_Coagulate, StringTable.ElementTree_Blood_Coagulate_Title, StringTable.ElementTree_Blood_Coagulate_Desc)
             });
-            AddTree(list, StringTable.ElementTree_Tree_Holy, ElementType.Holy, atlasStore?.HolyAtlas, new[]
+            AddTree(list, StringTable.ElementTree_Tree_Holy, ElementType.Holy, atlasStore?.GetTextureByElement(ElementType.Holy), new[]
             {
                 (StringTable.ElementTree_Holy_ConsecratedBolt, StringTable.ElementTree_Holy_ConsecratedBolt_Title, StringTable.ElementTree_Holy_ConsecratedBolt_Desc),
                 (StringTable.ElementTree_Holy_PurifyingFlare, StringTable.ElementTree_Holy_PurifyingFlare_Title, StringTable.ElementTree_Holy_PurifyingFlare_Desc),
@@ -135,7 +135,7 @@ namespace App.Rendering
                 (StringTable.ElementTree_Holy_AegisOfLight, StringTable.ElementTree_Holy_AegisOfLight_Title, StringTable.ElementTree_Holy_AegisOfLight_Desc),
                 (StringTable.ElementTree_Holy_DivineJudgment, StringTable.ElementTree_Holy_DivineJudgment_Title, StringTable.ElementTree_Holy_DivineJudgment_Desc)
             });
-            AddTree(list, StringTable.ElementTree_Tree_Nature, ElementType.Nature, atlasStore?.NatureAtlas, new[]
+            AddTree(list, StringTable.ElementTree_Tree_Nature, ElementType.Nature, atlasStore?.GetTextureByElement(ElementType.Nature), new[]
             {
                 (StringTable.ElementTree_Nature_Overgrowth, StringTable.ElementTree_Nature_Overgrowth_Title, StringTable.ElementTree_Nature_Overgrowth_Desc),
                 (StringTable.ElementTree_Nature_Photosynthesis, StringTable.ElementTree_Nature_Photosynthesis_Title, StringTable.ElementTree_Nature_Photosynthesis_Desc),
@@ -154,12 +154,12 @@ namespace App.Rendering
             Texture2D atlas,
             (string KeySuffix, string Title, string Description)[] unlocks)
         {
-            var store = GameSession.GetInstance()?.elementUnlockIconAtlas;
+            var store = GameSession.GetInstance()?.textures;
             var nodes = new List<Skill>(unlocks.Length);
             foreach (var (keySuffix, title, description) in unlocks)
             {
                 var unlockKey = StringTable.ElementTree_Key_ + keySuffix;
-                nodes.Add(new Skill(title, description, unlockKey, 1, element, isHidden: false, maxLevel: 1, cost: UnlockCost, icon: atlas ?? store?.DefaultIcon, isPassive: false));
+                nodes.Add(new Skill(title, description, unlockKey, 1, element, isHidden: false, maxLevel: 1, cost: UnlockCost, icon: atlas ?? store?.GetTextureByElement(ElementType.None), isPassive: false));
             }
 
             list.Add(new TutorialTarget(treeName, element, false, nodes));

@@ -3,7 +3,7 @@ namespace App.Strings
 	internal partial class StringTable
 	{
 		// Every index has a slot; the slots start empty, so each accessor reaches rdp.
-		private static readonly string[] CachedStrings = new string[13427];
+		private static readonly string[] CachedStrings = new string[13431];
 
 		/// <summary>
 		/// Stands in for the string data, which is not in the tree: it decodes nothing and gives the
@@ -33322,6 +33322,26 @@ namespace App.Strings
 		public static string DamageSuffix()
 		{
 			return CachedStrings[13426] ?? rdp(13426, 218349, 7);
+		}
+
+		public static string vv()
+		{
+			return CachedStrings[13427] ?? rdp(13427, 218356, 7);
+		}
+
+		public static string vW()
+		{
+			return CachedStrings[13428] ?? rdp(13428, 218363, 7);
+		}
+
+		public static string vw()
+		{
+			return CachedStrings[13429] ?? rdp(13429, 218370, 7);
+		}
+
+		public static string vX()
+		{
+			return CachedStrings[13430] ?? rdp(13430, 218377, 7);
 		}
 	}
 }

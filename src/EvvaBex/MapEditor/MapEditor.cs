@@ -189,11 +189,11 @@ namespace EvvaBex.MapEditor
             if (session.player != null) return; // player hero already exists — one per map
             Caster hero = new Caster(hc, pos, null);
             hero.SetSpawnPoint(session.Grid.GetCenterPosition());   // spawn position on the path
-            hero.IsEditorPlaced = true;
-            hero.BonusHealth = ph.BonusHealth;
-            hero.BonusDamage = ph.BonusDamage;
+            hero.reflectActive = true;
+            hero.HealthBonus = ph.BonusHealth;
+            hero.ShieldBonus = ph.BonusDamage;
             hero.BonusArmor = (int)ph.BonusArmor;
-            hero.BonusMoveSpeed = ph.BonusMoveSpeed;
+            hero.ManaRegenBonus = ph.BonusMoveSpeed;
             if (ph.Abilities != null)
                 foreach (string hab in ph.Abilities)
                     hero.UnlockedAbilities.Add(hab);
@@ -219,7 +219,7 @@ namespace EvvaBex.MapEditor
                 }
             hero.SetLevel(Math.Max(1, ph.Level));   // apply the saved level
             // The lock is set after SetLevel, so reaching the saved level is never blocked by it.
-            hero.LevelingLocked = !ph.AllowLeveling;
+            hero.isLocked = !ph.AllowLeveling;
 
             session.player = hero;
             TriggerRunner.RegisterUnit(ph.Id, hero);
