@@ -119,12 +119,12 @@ internal static class Drive
 {
     private const BindingFlags Any = BindingFlags.Instance | BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic;
 
-    public static T Get<T>(object target, string name) => (T)Member(target, name, out object owner) switch
+    public static T Get<T>(object target, string name) => (T)(Member(target, name, out object owner) switch
     {
         FieldInfo f => f.GetValue(owner),
         PropertyInfo p => p.GetValue(owner),
         _ => throw new MissingMemberException(name),
-    };
+    });
 
     public static void Set(object target, string name, object value)
     {
