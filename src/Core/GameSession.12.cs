@@ -528,6 +528,7 @@ public partial class GameSession : Microsoft.Xna.Framework.Game
         Grid.grid = new int[20, 20];
         Grid.IsBuilt = false;
         tileKinds = null;
+        ActiveLevel = new EnemySpawner(new System.Collections.Generic.Dictionary<Microsoft.Xna.Framework.Point, Microsoft.Xna.Framework.Rectangle>());
         ActiveDialog = new GameNetwork(false, pendingResize);
         showMessage = true;
         Caption = StringTable.DefaultCaption();
@@ -789,10 +790,11 @@ public partial class GameSession : Microsoft.Xna.Framework.Game
     private bool IsStartSelected()
     {
         // Returns false while transitioning, outside the main menu, or when there are no buttons.
-        // Otherwise it compares the first button's label by string equality.
+        // Otherwise it compares the first button's label by string equality with the first label
+        // of either main-menu builder (Initialize and ResetGame).
         if (IsTyping || Mode != Alignment.MainMenu || Embers == null || Embers.Count <= 0)
             return false;
-        return Embers[0].label == StringTable.StartLabel();
+        return Embers[0].label == StringTable.MenuButton1() || Embers[0].label == StringTable.EA();
     }
 
     private void ShowGameOverScreen()

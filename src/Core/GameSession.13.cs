@@ -173,7 +173,7 @@ namespace Core
       this.Camera2 = new GameCamera(this.GraphicsDevice.Viewport);
       this.Embers.Clear();
       this.Grid = new TileMap(this.Content, this.GraphicsDevice);
-      this.tileKinds = new TileKind[this.Grid.GetWidth(), this.Grid.GetHeight()];
+      this.tileKinds = (TileKind[,]) null;
       this.ActiveLevel = new EnemySpawner(new Dictionary<Point, Rectangle>());
       // The blank level has no connect call, no spawn points and no minimap, so code using it must
       // cope with a null Minimap and an empty spawner.

@@ -307,7 +307,7 @@ namespace Core
                 // then cannot fire on a later release.
                 saveInProgress = false;
             }
-            if (isDialogPending && NameInputDialog != null && NameInputDialog.IsOpen())
+            if (isDialogPending && NameInputDialog != null && NameInputDialog.IsVisible())
             {
                 // When settings were changed, the settings dialog takes input instead of the name
                 // dialog.

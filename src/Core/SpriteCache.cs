@@ -763,6 +763,14 @@ namespace Core
         internal static VertexData LoadFrameData(int index, string name, int frame)
         {
             SpriteSetData set = Sprites[index];
+            // Without the set's art folder the frame is a blank 1×1 cell, as missing art is blank
+            // elsewhere.
+            if (!HasSprite(index))
+            {
+                var blank = ArrayPool<Color>.Shared.Rent(1);
+                blank[0] = Color.Transparent;
+                return new VertexData { Colors = blank, Stride = 1, Height = 1, Columns = 1, CellWidth = 1, CellHeight = 1, FrameCount = 1 };
+            }
             // Looping sets are assembled from a folder of separate images per frame. Other sets
             // read one sheet file whose name comes from formatting Tag with the name as {0} and
             // the frame value as {1}.

@@ -39,14 +39,14 @@ public class SpriteSetData
     private float[] values;
 
     /// <summary>
-    /// Indices out of range clamp to the ends; an empty list gives 0. A parse failure throws on
-    /// first use.
+    /// Indices out of range clamp to the ends; an empty list gives 0. A value that does not parse
+    /// (a hidden-text placeholder) counts as 0.
     /// </summary>
     public float ValueAt(int index)
     {
         if (values == null)
         {
-            values = Array.ConvertAll(RawValues, (string text) => float.Parse(text, CultureInfo.InvariantCulture));
+            values = Array.ConvertAll(RawValues, (string text) => float.TryParse(text, NumberStyles.Float, CultureInfo.InvariantCulture, out float angle) ? angle : 0f);
         }
         if (values.Length == 0)
         {
@@ -62,7 +62,7 @@ public class SpriteSetData
     {
         if (values == null)
         {
-            values = Array.ConvertAll(RawValues, (string text) => float.Parse(text, CultureInfo.InvariantCulture));
+            values = Array.ConvertAll(RawValues, (string text) => float.TryParse(text, NumberStyles.Float, CultureInfo.InvariantCulture, out float angle) ? angle : 0f);
         }
         int result = 0;
         float best = float.MaxValue;

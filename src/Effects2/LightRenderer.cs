@@ -68,7 +68,7 @@ namespace Effects2
 		/// Per channel, keeps the brighter of the overlay light and what is already in the map, so
 		/// overlapping overlays don't add up.
 		/// </summary>
-		private static readonly BlendState MaxBlend = new BlendState
+		private readonly BlendState MaxBlend = new BlendState
 		{
 			ColorSourceBlend = Blend.One,
 			ColorDestinationBlend = Blend.One,
@@ -82,7 +82,7 @@ namespace Effects2
 		/// of 128 (about 0.5) leaves the scene unchanged and brighter values brighten it. This is
 		/// why lights and the clear colour are drawn at half strength.
 		/// </summary>
-		private static readonly BlendState ModulateBlend = new BlendState
+		private readonly BlendState ModulateBlend = new BlendState
 		{
 			ColorSourceBlend = Blend.DestinationColor,
 			ColorDestinationBlend = Blend.SourceColor,

@@ -67,10 +67,11 @@ public class EditorTests
             ClickTile(editor, centre + new Point(0, 120));
             Press(editor, Keys.D4);
             ClickTile(editor, centre + new Point(120, 0));
-            // A trigger as the trigger panel adds one: gold at the start of play.
+            // A trigger as the trigger panel adds one: gold one second into play.
             Drive.Get<List<MapTriggerData>>(editor, "_triggers").Add(new MapTriggerData
             {
-                Event = "GameStart",
+                Event = "AfterSeconds",
+                EventSeconds = 1,
                 Actions = { new TriggerActionData { Type = "GiveGold", A = 321 } },
             });
             Press(editor, Keys.LeftControl, Keys.S);
@@ -95,9 +96,10 @@ public class EditorTests
 
             // Played, the map's trigger runs.
             Press(editor, Keys.Escape);
-            long gold = game.LocalPlayer.Gold;
             Drive.Call(game, "StartCustomMap", loaded);
-            Drive.Until(game, () => game.LocalPlayer.Gold >= gold + 321, 20);
+            Drive.Until(game, () => game.LocalPlayer != null && game.CurrentMap == loaded, 20);
+            int gold = game.LocalPlayer.Gold;
+            Drive.Until(game, () => game.LocalPlayer.Gold == gold + 321, 20);
         });
     }
 

@@ -3,6 +3,9 @@ using App.Rendering;
 using App.Strings;
 using Core;
 using Effects2;
+using Hud;
+using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Input;
 using Xunit;
 
 namespace Game.Tests;
@@ -12,52 +15,42 @@ public class ProgramTests
     private static readonly string CrashFolder = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.Desktop), StringTable.GetCrashFolderName());
 
     /// <summary>
-    /// Runs the program's Main on the game thread; once the game's first frame is up, the watcher
-    /// hands it to <paramref name="once"/> (which ends it) from its own thread.
+    /// The program's Main, run once for the process (MonoGame's Run loop does not start twice in
+    /// one process): path options on its command line, and the game's button list taken away
+    /// once the menu is up, so that the next Update throws out of Run as a fatal error would.
+    /// Gives the report Main wrote.
     /// </summary>
-    private static void RunMain(Action<GameSession> once, params string[] args)
+    private static readonly Lazy<string> FatalRun = new Lazy<string>(() =>
     {
+        if (Directory.Exists(CrashFolder))
+        {
+            Directory.Delete(CrashFolder, true);
+        }
         GameSession before = GameSession.GetInstance();
         Thread watcher = new Thread(() =>
         {
             GameSession game;
             while ((game = GameSession.GetInstance()) == before || Hidden.Get<object>(game, "Embers") == null)
             {
-                Thread.Sleep(20);
+                Thread.Sleep(10);
             }
-            once(game);
+            typeof(GameSession).GetField("Embers", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(game, null);
         }) { IsBackground = true };
         watcher.Start();
+        string[] args = { StringTable.GetPathOptionLong(), "first", StringTable.GetPathOptionShort(), "second", StringTable.GetPathOptionLong() };
         GameThread.Run(() => typeof(Program).GetMethod("Main", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, new object[] { args }));
         watcher.Join();
-    }
+        return SingleReport();
+    });
 
-    private static string SingleReport()
-    {
-        return File.ReadAllText(Assert.Single(Directory.GetFiles(CrashFolder)));
-    }
+    private static string SingleReport() => File.ReadAllText(Assert.Single(Directory.GetFiles(CrashFolder)));
 
     /// <summary>Job 1: the path option takes the next argument, the last one wins, a trailing one is ignored.</summary>
     [Fact]
     public void LastPathOptionWinsAndATrailingOptionIsIgnored()
     {
-        RunMain(game => game.Exit(), StringTable.GetPathOptionLong(), "first", StringTable.GetPathOptionShort(), "second", StringTable.GetPathOptionLong());
+        _ = FatalRun.Value;
         Assert.Equal("second", Program.TargetPath);
-    }
-
-    /// <summary>Job 2: not installed here, so the check started by LoadContent ends Unavailable and shows no panel.</summary>
-    [Fact]
-    public void UpdateCheckFindsNoInstallAndShowsNoPanel()
-    {
-        GameThread.Run(() =>
-        {
-            using var game = new GameSession();
-            game.RunOneFrame();
-            SpinWait.SpinUntil(() => UpdateChecker.Status != UpdateChecker.UpdateStatus.Checking, 10000);
-            game.RunOneFrame();
-            Assert.Equal(UpdateChecker.UpdateStatus.Unavailable, UpdateChecker.Status);
-            Assert.Null(Hidden.Get<object>(game, "gameOverDialog"));
-        });
     }
 
     /// <summary>
@@ -67,13 +60,7 @@ public class ProgramTests
     [Fact]
     public void CrashesWriteAReportUnderTheDesktop()
     {
-        if (Directory.Exists(CrashFolder))
-        {
-            Directory.Delete(CrashFolder, true);
-        }
-        // The menu's button list gone makes the next Update throw out of Run.
-        RunMain(game => typeof(GameSession).GetField("Embers", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(game, null));
-        string report = SingleReport();
+        string report = FatalRun.Value;
         Assert.Contains(StringTable.GetFatalErrorContext(), report);
         Assert.Contains("GameSession.Update", report);
 
@@ -89,5 +76,44 @@ public class ProgramTests
     private static void FaultAndForget()
     {
         Task.Run(() => throw new InvalidOperationException("unobserved")).ContinueWith(_ => { }).Wait();
+    }
+
+    private static void SetStatus(UpdateChecker.UpdateStatus status) => typeof(UpdateChecker).GetProperty(nameof(UpdateChecker.Status)).SetValue(null, status);
+
+    /// <summary>
+    /// Job 2: after Main's update hooks, the check that LoadContent starts finds no installed copy:
+    /// Unavailable, no panel. A failed download shows the panel, and its button dismisses it.
+    /// </summary>
+    [Fact]
+    public void UpdateCheckFindsNoInstallAndAFailedDownloadShowsThePanel()
+    {
+        _ = FatalRun.Value;
+        SetStatus(UpdateChecker.UpdateStatus.Idle);
+        UpdateChecker.HasError = false;
+        GameThread.Run(() =>
+        {
+            using var game = new GameSession();
+            game.RunOneFrame();
+            Assert.True(SpinWait.SpinUntil(() => UpdateChecker.Status != UpdateChecker.UpdateStatus.Checking, 10000));
+            game.RunOneFrame();
+            Assert.Equal(UpdateChecker.UpdateStatus.Unavailable, UpdateChecker.Status);
+            Assert.Null(Hidden.Get<GameOverDialog>(game, "gameOverDialog"));
+
+            try
+            {
+                SetStatus(UpdateChecker.UpdateStatus.Failed);
+                game.RunOneFrame();
+                GameOverDialog panel = Hidden.Get<GameOverDialog>(game, "gameOverDialog");
+                Assert.NotNull(panel);
+                Point button = Hidden.Get<Rectangle>(panel, "_cancelRect").Center;
+                panel.Update(new GameTime(), Hidden.Mouse(button, true), Hidden.Mouse(button, false));
+                Assert.False(UpdateChecker.IsUpdatePending);
+            }
+            finally
+            {
+                SetStatus(UpdateChecker.UpdateStatus.Unavailable);
+                UpdateChecker.HasError = false;
+            }
+        });
     }
 }

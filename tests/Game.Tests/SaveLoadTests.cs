@@ -1,5 +1,9 @@
+using App.Rendering;
+using App.Strings;
+using Core;
 using EvvaBex.SaveLoad;
 using EvvaBex.Settings;
+using Microsoft.Xna.Framework;
 using Xunit;
 
 namespace Game.Tests;
@@ -77,10 +81,31 @@ public class SaveLoadTests
     [Fact]
     public void MissingOrCorruptAutosaveLoadsAsNothing()
     {
+        Directory.CreateDirectory(Path.GetDirectoryName(SaveGame.getSavePath()));
         File.Delete(SaveGame.getSavePath());
         Assert.Null(SaveGame.LoadData());
-        Directory.CreateDirectory(Path.GetDirectoryName(SaveGame.getSavePath()));
         File.WriteAllBytes(SaveGame.getSavePath(), new byte[] { 1, 2, 3 });
         Assert.Null(SaveGame.LoadData());
+    }
+
+    /// <summary>Job 23: losing the HQ ends the run, which is saved to autosave.dat and loads back.</summary>
+    [Fact]
+    public void GameOverSavesTheRunAndItLoadsBack()
+    {
+        GameThread.Run(() =>
+        {
+            Directory.CreateDirectory(Path.GetDirectoryName(SaveGame.getSavePath()));
+            File.Delete(SaveGame.getSavePath());
+            using var game = new GameSession();
+            Level.StartMaze(game);
+            // What a killing blow does to a building.
+            Hidden.Get<Dictionary<Point, Building>>(game, "BuildingsByCell").Values.Single(b => b.Kind == StringTable.fH()).MaxHealth(0);
+            game.RunOneFrame();
+            game.RunOneFrame();
+            Assert.Equal(Alignment.Ended, game.Mode);
+            SaveData saved = SaveGame.LoadData();
+            Assert.Equal((game.stage, game.LocalPlayer.Target, game.LocalPlayer.Score, game.LocalPlayer.Capacity), (saved.WaveReached, saved.Gold, saved.playerLevel, saved.skillTreePoints));
+            Assert.InRange(DateTime.UtcNow - saved.Timestamp, TimeSpan.Zero, TimeSpan.FromMinutes(1));
+        });
     }
 }

@@ -50,6 +50,12 @@ internal static class Hidden
         return type.GetMethod(name, Any, args.Select(a => a.GetType()).ToArray()).Invoke(target is Type ? null : target, args);
     }
 
+    /// <summary>The mouse at <paramref name="at"/>, its left button up or down.</summary>
+    public static MouseState Mouse(Microsoft.Xna.Framework.Point at, bool down)
+    {
+        return new MouseState(at.X, at.Y, 0, down ? ButtonState.Pressed : ButtonState.Released, ButtonState.Released, ButtonState.Released, ButtonState.Released, ButtonState.Released);
+    }
+
     /// <summary>What a click on the button runs (its handlers, without the hover and cooldown test).</summary>
     public static void Click(Menus.HoverButton button) => Get<Action>(button, "clicked").Invoke();
 
@@ -71,5 +77,23 @@ internal static class Hidden
         game.RunOneFrame();
         Hold(key, false);
         game.RunOneFrame();
+    }
+}
+
+/// <summary>Levels started the way the Play menu starts them.</summary>
+internal static class Level
+{
+    /// <summary>Play, then the maze level with its HQ (the menu's Edit entry); frames until it has loaded.</summary>
+    public static void StartMaze(Core.GameSession game)
+    {
+        game.RunOneFrame();
+        Hidden.Click(Hidden.Get<List<Menus.HoverButton>>(game, "Embers")[0]);
+        Hidden.Get<Menus.MapSelectMenu>(game, "mapSelect").OnEdit();
+        for (int frame = 0; frame < 300 && Hidden.Get<bool>(game, "confirmAccepted"); frame++)
+        {
+            game.RunOneFrame();
+        }
+        game.RunOneFrame();
+        Xunit.Assert.Equal(Core.Alignment.Playing, game.Mode);
     }
 }

@@ -30,9 +30,11 @@ namespace EvvaBex.SaveLoad
                 skillTreePoints = player.Capacity
             };
 
+            // SaveData keeps its values in fields, which System.Text.Json writes only when asked.
             string json = JsonSerializer.Serialize(data, new JsonSerializerOptions
             {
-                WriteIndented = true
+                WriteIndented = true,
+                IncludeFields = true
             });
 
             byte[] encryptedData = EncryptionHelper.EncryptString(json);
@@ -60,7 +62,7 @@ namespace EvvaBex.SaveLoad
                 byte[] encryptedData = File.ReadAllBytes(path);
                 string json = EncryptionHelper.DecryptBytesToString(encryptedData);
 
-                SaveData data = JsonSerializer.Deserialize<SaveData>(json);
+                SaveData data = JsonSerializer.Deserialize<SaveData>(json, new JsonSerializerOptions { IncludeFields = true });
                 return data;
             }
             catch (Exception ex)
