@@ -566,7 +566,7 @@ namespace Core
         return false;
       // Only the first character is removed before splitting on single spaces, so two spaces in a
       // row give an empty argument. Split always returns at least one element, so args[0] exists.
-      string[] args = input.Substring(1).Split(' ');
+      string[] args = input.Substring(StringTable.bS().Length).Split(' ');
       string lower = args[0].ToLower();
       if (lower == StringTable.Gn())
       {

@@ -59,7 +59,7 @@ internal class LootBeacon {
 
         var trigger = 115f;
 
-        var p = GameSession.GetInstance().Player;
+        var p = GameSession.GetInstance().LocalPlayer;
 
 
         // Pickup is tested against the bobbing position within 115 units; a full inventory makes

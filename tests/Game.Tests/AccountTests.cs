@@ -53,8 +53,7 @@ public class AccountTests
         GameThread.Run(() =>
         {
             Drive.SignOut();
-            using GameSession game = new GameSession();
-            game.RunOneFrame();
+            using GameSession game = Drive.NewGame();
             try
             {
                 AccountMenu menu = OpenAccountMenu(game);
@@ -93,8 +92,7 @@ public class AccountTests
         GameThread.Run(() =>
         {
             Drive.SignOut();
-            using GameSession game = new GameSession();
-            game.RunOneFrame();
+            using GameSession game = Drive.NewGame();
             try
             {
                 AccountMenu menu = OpenAccountMenu(game);
@@ -131,9 +129,8 @@ public class AccountTests
                 string name = Drive.SignIn();
                 AccountData saved = AccountStore.Load();
                 PlayerProfile.Reset();
-                using (GameSession game = new GameSession())
+                using (GameSession game = Drive.NewGame())
                 {
-                    game.RunOneFrame();
                     Drive.Until(game, () => PlayerProfile.HasRankData);
                     Assert.Equal(name, PlayerProfile.PrimaryLabel);
                     Assert.Equal(saved.Token, PlayerProfile.StatusText);
@@ -142,9 +139,8 @@ public class AccountTests
                 // A token the server no longer knows signs the player out and forgets it.
                 PlayerProfile.Reset();
                 AccountStore.Save(new AccountData { Username = name, Email = saved.Email, Token = "0BAD" });
-                using (GameSession game = new GameSession())
+                using (GameSession game = Drive.NewGame())
                 {
-                    game.RunOneFrame();
                     Drive.Until(game, () => AccountStore.Load() == null);
                     Assert.False(PlayerProfile.HasStatusText);
                 }
@@ -161,8 +157,7 @@ public class AccountTests
     {
         GameThread.Run(() =>
         {
-            using GameSession game = new GameSession();
-            game.RunOneFrame();
+            using GameSession game = Drive.NewGame();
             try
             {
                 Drive.SignIn();
@@ -199,8 +194,7 @@ public class AccountTests
     {
         GameThread.Run(() =>
         {
-            using GameSession game = new GameSession();
-            game.RunOneFrame();
+            using GameSession game = Drive.NewGame();
             try
             {
                 Drive.SignIn();
@@ -250,8 +244,7 @@ public class AccountTests
     {
         GameThread.Run(() =>
         {
-            using GameSession game = new GameSession();
-            game.RunOneFrame();
+            using GameSession game = Drive.NewGame();
             try
             {
                 Drive.SignIn();

@@ -1,5 +1,6 @@
 using System.Text.Json;
 using Core;
+using EvvaBex.Interfaces;
 using EvvaBex.MapEditor;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Input;
@@ -49,8 +50,7 @@ public class EditorTests
     {
         GameThread.Run(() =>
         {
-            using GameSession game = new GameSession();
-            game.RunOneFrame();
+            using GameSession game = Drive.NewGame();
             MapListScreen list = OpenMapList(game);
             ClickAt(list, "_createButtonBounds");
             MapEditorScreen editor = Drive.Get<MapEditorScreen>(game, "mapEditor");
@@ -67,11 +67,10 @@ public class EditorTests
             ClickTile(editor, centre + new Point(0, 120));
             Press(editor, Keys.D4);
             ClickTile(editor, centre + new Point(120, 0));
-            // A trigger as the trigger panel adds one: gold one second into play.
+            // A trigger as the trigger panel adds one: gold when play starts.
             Drive.Get<List<MapTriggerData>>(editor, "_triggers").Add(new MapTriggerData
             {
-                Event = "AfterSeconds",
-                EventSeconds = 1,
+                Event = "GameStart",
                 Actions = { new TriggerActionData { Type = "GiveGold", A = 321 } },
             });
             Press(editor, Keys.LeftControl, Keys.S);
@@ -97,7 +96,8 @@ public class EditorTests
             // Played, the map's trigger runs.
             Press(editor, Keys.Escape);
             Drive.Call(game, "StartCustomMap", loaded);
-            Drive.Until(game, () => game.LocalPlayer != null && game.CurrentMap == loaded, 20);
+            Drive.Until(game, () => game.Quest != null && game.CurrentMap == loaded, 20);
+            Drive.Call(game.Quest, "OnCardClicked", DifficultyLevel.Normal);
             int gold = game.LocalPlayer.Gold;
             Drive.Until(game, () => game.LocalPlayer.Gold == gold + 321, 20);
         });
@@ -108,17 +108,18 @@ public class EditorTests
     {
         GameThread.Run(() =>
         {
-            using GameSession game = new GameSession();
-            game.RunOneFrame();
+            using GameSession game = Drive.NewGame();
             string kept = "keep" + Guid.NewGuid().ToString("N").Substring(0, 8);
             string gone = "gone" + Guid.NewGuid().ToString("N").Substring(0, 8);
             Assert.True(MapEditorSaveLoad.SaveMap(new CustomMapData { Name = kept }));
             Assert.True(MapEditorSaveLoad.SaveMap(new CustomMapData { Name = gone }));
             MapListScreen list = OpenMapList(game);
+            string desktop = Environment.GetFolderPath(Environment.SpecialFolder.Desktop, Environment.SpecialFolderOption.DoNotVerify);
+            Directory.CreateDirectory(desktop);
 
             Select(list, kept);
             ClickAt(list, "_shareButtonBounds");
-            string shared = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.Desktop), "EvvaBex Maps", kept + ".evvabexmap");
+            string shared = Path.Combine(desktop, "EvvaBex Maps", kept + ".evvabexmap");
             Assert.Equal(kept, JsonSerializer.Deserialize<CustomMapData>(File.ReadAllText(shared)).Name);
 
             Select(list, gone);

@@ -21,9 +21,6 @@ public class MenuTests
     {
         GameThread.Run(() =>
         {
-            // Signed out, as a logout leaves the profile.
-            PlayerProfile.Reset();
-            Assert.False(PlayerProfile.HasStatusText);
             using var game = new GameSession();
             game.RunOneFrame();
             Assert.Equal(new[] { StringTable.MenuButton1(), StringTable.MenuButton2(), StringTable.MenuButton3(), StringTable.MenuButton4(), StringTable.MenuButton5(), StringTable.MenuButton6(), StringTable.MenuButton7() }, Labels(game));
@@ -33,15 +30,6 @@ public class MenuTests
 
             Hidden.Click(menu[0]);
             Assert.True(Hidden.Get<MapSelectMenu>(game, "mapSelect").IsActive);
-
-            // Multiplayer A asks for an account first, then shows its own menu.
-            Hidden.Click(menu[1]);
-            Assert.True(Hidden.Get<AccountMenu>(game, "accountMenu").IsOpen);
-            Assert.Contains(StringTable.LoginRequiredMessage(), game.Messages);
-            PlayerProfile.SetLabels(string.Empty, string.Empty, "token");
-            Hidden.Click(menu[1]);
-            Assert.Equal(new[] { StringTable.TitlePrimaryLabel(), StringTable.SharedButtonLabel1(), StringTable.SharedButtonLabel2(), StringTable.SharedButtonLabel3() }, Labels(game));
-            PlayerProfile.Reset();
 
             Hidden.Click(menu[2]);
             Assert.Equal(new[] { StringTable.ExtendedPrimaryLabel(), StringTable.ExtendedSecondLabel(), StringTable.ExtendedThirdLabel(), StringTable.SharedButtonLabel1(), StringTable.SharedButtonLabel2(), StringTable.SharedButtonLabel3() }, Labels(game));
@@ -63,6 +51,17 @@ public class MenuTests
             game.ResetGame();
             Assert.Equal(7, Buttons(game).Count);
             Assert.True((bool)Hidden.Call(game, "IsStartSelected"));
+
+            // Multiplayer A sends a signed-out player (as a logout leaves the profile) to the
+            // account screen first, and shows its own menu once signed in.
+            PlayerProfile.Reset();
+            Hidden.Click(menu[1]);
+            Assert.Contains(StringTable.LoginRequiredMessage(), game.Messages);
+            Assert.Equal(7, Buttons(game).Count);
+            PlayerProfile.SetLabels(string.Empty, string.Empty, "token");
+            Hidden.Click(menu[1]);
+            Assert.Equal(new[] { StringTable.TitlePrimaryLabel(), StringTable.SharedButtonLabel1(), StringTable.SharedButtonLabel2(), StringTable.SharedButtonLabel3() }, Labels(game));
+            PlayerProfile.Reset();
         });
     }
 

@@ -17,8 +17,7 @@ public class OnlineTests
     {
         GameThread.Run(() =>
         {
-            using GameSession game = new GameSession();
-            game.RunOneFrame();
+            using GameSession game = Drive.NewGame();
             Drive.SignIn();
             try
             {

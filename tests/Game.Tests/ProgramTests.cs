@@ -64,6 +64,9 @@ public class ProgramTests
         Assert.Contains(StringTable.GetFatalErrorContext(), report);
         Assert.Contains("GameSession.Update", report);
 
+        // Faulted tasks left by earlier tests report first; then only this one is left to report.
+        GC.Collect();
+        GC.WaitForPendingFinalizers();
         Directory.Delete(CrashFolder, true);
         FaultAndForget();
         GC.Collect();

@@ -174,6 +174,18 @@ internal static class Drive
         throw new MissingMemberException(type.Name, name);
     }
 
+    /// <summary>
+    /// A started game. Myra keeps its scissor rasterizer state in a static bound to the first
+    /// graphics device; a later game (new device) needs it rebuilt.
+    /// </summary>
+    public static Core.GameSession NewGame()
+    {
+        typeof(Myra.Graphics2D.RenderContext).GetField("_uiRasterizerState", BindingFlags.Static | BindingFlags.NonPublic)?.SetValue(null, null);
+        Core.GameSession game = new Core.GameSession();
+        game.RunOneFrame();
+        return game;
+    }
+
     /// <summary>The main menu's (or the current menu's) buttons.</summary>
     public static List<Menus.HoverButton> Buttons(Core.GameSession game) => Get<List<Menus.HoverButton>>(game, "Embers");
 
