@@ -933,7 +933,7 @@ public partial class GameSession : Game
 
 	private void ResetBattleLevel()
 	{
-		Mode = Alignment.Default;
+		Mode = Alignment.Main;
 		ResetLevel();
 		Effects.Clear();
 		Camera2 = new GameCamera(base.GraphicsDevice.Viewport);

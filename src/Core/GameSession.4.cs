@@ -180,7 +180,7 @@ namespace Core
 
             // In main-mode sessions with an exit, input goes to the input controller and the frame
             // ends here. Escape only pauses from here; it never unpauses.
-            if (IsTyping && Mode == Alignment.Main && HasExit() && InputController != null)
+            if (IsTyping && Mode == Alignment.Main && HasBoard() && InputController != null)
             {
                 if (keyboard.IsKeyDown(Keys.Escape) && !previousKeyboard.IsKeyDown(Keys.Escape) && !IsPaused())
                 {

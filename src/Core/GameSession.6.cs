@@ -67,7 +67,7 @@ public partial class GameSession : Microsoft.Xna.Framework.Game
             base.Draw(gameTime);
             return;
         }
-        if (this.IsTyping && this.Mode == Alignment.Ended && this.HasExit() && this.InputController != null)
+        if (this.IsTyping && this.Mode == Alignment.Ended && this.HasBoard() && this.InputController != null)
         {
             base.GraphicsDevice.Clear(Color.Black);
             this.GetCamera().ResetRedraw();

@@ -425,7 +425,7 @@ namespace Hud
             }
             // New runs are allowed only when the list is loaded without error and below the cap.
             // Footer uses the same rule to grey out the buttons, so the two must stay in step.
-            bool flag = !loading && errorText.Length == 0 && characters.Count < maxCharacters;
+            bool flag = !loading && errorText == StringTable.t() && characters.Count < maxCharacters;
             if (rankedButton.Contains(position2) || casualButton.Contains(position2))
             {
                 if (!flag)
@@ -532,7 +532,7 @@ namespace Hud
             {
                 DrawCentered(batch, StringTable.Bbl() + new string('.', 1 + (int)(time * 2f) % 3), listRect.Center.ToVector2(), MutedColor * num, 0.95f);
             }
-            else if (errorText.Length > 0)
+            else if (errorText != StringTable.t())
             {
                 DrawCentered(batch, errorText, listRect.Center.ToVector2() + new Vector2(0f, -14f), DangerColor * num, 0.9f);
                 DrawCentered(batch, StringTable.BbM(), listRect.Center.ToVector2() + new Vector2(0f, 16f), MutedColor * num, 0.75f);
@@ -827,7 +827,7 @@ namespace Hud
 
         private void Footer(SpriteBatch batch, MouseState mouse, float alpha)
         {
-            bool flag = !loading && errorText.Length == 0 && characters.Count < maxCharacters;
+            bool flag = !loading && errorText == StringTable.t() && characters.Count < maxCharacters;
             DrawButton(batch, rankedButton, StringTable.BCG(), mouse, flag, RankedColor, alpha);
             DrawButton(batch, casualButton, StringTable.BCg(), mouse, flag, CasualColor, alpha);
             DrawButton(batch, refreshButton, loading ? StringTable.BCh() : StringTable.BCH(), mouse, !loading, TextColor, alpha);

@@ -366,7 +366,9 @@ namespace Menus
             // exactly as typed.
             username.ErrorText = username.Text.Trim().Length == 0 ? StringTable.GetString6795() : StringTable.GetString39();
             password.ErrorText = password.Text.Length == 0 ? StringTable.GetString6796() : StringTable.GetString39();
-            if (username.ErrorText.Length > 0 || password.ErrorText.Length > 0) return;
+            // GetString39 is the empty text; its hidden-text placeholder is not empty, so an error is
+            // any text other than it.
+            if (username.ErrorText != StringTable.GetString39() || password.ErrorText != StringTable.GetString39()) return;
             busy = true;
             busyDots = StringTable.GetString6797();
             notice = StringTable.GetString39();
@@ -384,7 +386,7 @@ namespace Menus
             confirm.ErrorText = confirm.Text == password.Text ? StringTable.GetString39() : StringTable.GetString6790();
             // The request is sent only if every register field passes. All four errors are set
             // first so they can be shown together.
-            foreach (InputField field in registerFields) if (field.ErrorText.Length > 0) return;
+            foreach (InputField field in registerFields) if (field.ErrorText != StringTable.GetString39()) return;
             busy = true;
             busyDots = StringTable.GetString6791();
             notice = StringTable.GetString39();
@@ -401,7 +403,7 @@ namespace Menus
         {
             InputField email = resetFields[0];
             email.ErrorText = ValidateEmail(email.Text.Trim()) ? StringTable.GetString39() : StringTable.GetString6786();
-            if (email.ErrorText.Length > 0) return;
+            if (email.ErrorText != StringTable.GetString39()) return;
             busy = true;
             busyDots = StringTable.GetString6787();
             notice = StringTable.GetString39();
@@ -473,7 +475,7 @@ namespace Menus
             // Each field takes 46 height + 22 label + 10 spacing, plus 20 more when it shows an
             // error. These must stay equal to the increments in the loop below, or the last
             // controls fall outside the panel.
-            foreach (InputField field in fields) contentHeight += fieldHeight + fieldGap + fieldSpacing + (field.ErrorText.Length > 0 ? errorHeight : 0);
+            foreach (InputField field in fields) contentHeight += fieldHeight + fieldGap + fieldSpacing + (field.ErrorText != StringTable.GetString39() ? errorHeight : 0);
             if (mode == MenuState.ResetPassword) contentHeight += 44;
             if (mode == MenuState.Profile) contentHeight += 276;
             contentHeight += 56;
@@ -508,7 +510,7 @@ namespace Menus
                 // Only the first masked field gets the show/hide toggle, placed on its label row.
                 // Draw finds that field by matching this Y position.
                 if (field.IsMasked && showBounds == Rectangle.Empty) showBounds = new Rectangle(field.Bounds.Right - 78, field.Bounds.Y - 22 + 1, 78, 18);
-                if (field.ErrorText.Length > 0) y += 20;
+                if (field.ErrorText != StringTable.GetString39()) y += 20;
                 y += 10;
             }
             y += 52;
@@ -599,7 +601,7 @@ namespace Menus
                 }
                 Rectangle border = field.Bounds;
                 border.Inflate(1, 1);
-                Color borderColor = field.ErrorText.Length > 0 ? alert : focused ? Color.Lerp(ember, gold, 0.4f + 0.4f * (float)Math.Sin(pulse * 3f) * 0.5f) : new Color(58, 42, 32);
+                Color borderColor = field.ErrorText != StringTable.GetString39() ? alert : focused ? Color.Lerp(ember, gold, 0.4f + 0.4f * (float)Math.Sin(pulse * 3f) * 0.5f) : new Color(58, 42, 32);
                 batch.Draw(pixel, border, borderColor * (0.9f * textAlpha));
                 batch.Draw(pixel, field.Bounds, (focused ? panelDark : panelEdge) * textAlpha);
                 // A masked field shows one '*' per character unless show is on.
@@ -614,7 +616,7 @@ namespace Menus
                     float cursorX = textPos.X + font.MeasureString(shown).X + 2f;
                     batch.Draw(pixel, new Rectangle((int)cursorX, field.Bounds.Y + 10, 2, field.Bounds.Height - 20), gold * textAlpha);
                 }
-                if (field.ErrorText.Length > 0) batch.DrawString(font, field.ErrorText, new Vector2(field.Bounds.X, field.Bounds.Bottom + 3), alert * textAlpha, 0f, Vector2.Zero, 0.72f, SpriteEffects.None, 0f);
+                if (field.ErrorText != StringTable.GetString39()) batch.DrawString(font, field.ErrorText, new Vector2(field.Bounds.X, field.Bounds.Bottom + 3), alert * textAlpha, 0f, Vector2.Zero, 0.72f, SpriteEffects.None, 0f);
             }
             // The notice sits 48 px above the submit button and is drawn in red for failures,
             // green otherwise.

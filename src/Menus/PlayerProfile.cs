@@ -30,7 +30,9 @@ namespace Menus
         /// </summary>
         public static int RoguelikeLevel => ProgressionTable.LevelOf(RoguelikePoints);
         public static int RoguelikeSubLevel => ProgressionTable.StarsWithinLevel(RoguelikePoints);
-        public static bool HasStatusText => StatusText.Length > 0;
+        // StatusText starts as t(), the empty text, which the hidden-text placeholder does not keep
+        // empty, so it is compared as well.
+        public static bool HasStatusText => StatusText.Length > 0 && StatusText != StringTable.t();
         /// <summary>
         /// Division 5 has a single title with no tier; other divisions append a tier name, with
         /// Tier clamped to 1..5 since index 0 of TierNames is unused.

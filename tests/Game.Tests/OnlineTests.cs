@@ -34,6 +34,9 @@ public class OnlineTests
         });
     }
 
+    private static bool UdpPortIsFree(int port) =>
+        !System.Net.NetworkInformation.IPGlobalProperties.GetIPGlobalProperties().GetActiveUdpListeners().Any(e => e.Port == port);
+
     private static string[] Labels(GameSession game) => Drive.Buttons(game).Select(b => b.label).ToArray();
 
     [Fact]
@@ -122,14 +125,16 @@ public class OnlineTests
     {
         WithSignedInGame(game =>
         {
+            Assert.True(UdpPortIsFree(25565), "UDP 25565 is taken by another process (a running game?); the host listens only there");
             // Multiplayer A → host → new map.
             Drive.Click(Drive.Buttons(game)[1]);
             Drive.Click(Drive.Buttons(game)[1]);
             Drive.Get<MapSelectMenu>(game, "mapSelect").OnPlay();
             GameNetwork host = Drive.Get<GameNetwork>(game, "ActiveDialog");
             Assert.True(host.IsHost);
-            Drive.Until(game, () => game.Messages.Contains(StringTable.GetString6769()));
-            Assert.Equal(25565, Drive.Get<NetManager>(host, "netManager").LocalPort);
+            NetManager listener = Drive.Get<NetManager>(host, "netManager");
+            Drive.Until(game, () => listener.IsRunning);
+            Assert.Equal(25565, listener.LocalPort);
 
             GameNetwork client = new GameNetwork(false);
             try
@@ -161,10 +166,10 @@ public class OnlineTests
     {
         WithSignedInGame(game =>
         {
-            Drive.Click(Drive.Buttons(game)[1]);
-            Drive.Click(Drive.Buttons(game)[1]);
+            // Play → standard level: commands run locally, with or without peers.
+            Drive.Click(Drive.Buttons(game)[0]);
             Drive.Get<MapSelectMenu>(game, "mapSelect").OnPlay();
-            Drive.Until(game, () => game.Messages.Contains(StringTable.GetString6769()));
+            Drive.Until(game, () => game.Quest != null && game.LocalPlayer != null);
             bool Run(string line) => (bool)Drive.Call(game, "RunChatCommand", line);
             string command = StringTable.bS();
 

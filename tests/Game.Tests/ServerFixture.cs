@@ -20,6 +20,7 @@ public sealed class ServerFixture : IDisposable
 {
     private static readonly int Port = FreePort();
     private readonly Process server;
+    private readonly string output = Path.Combine(Path.GetTempPath(), "game-tests-server-" + Environment.ProcessId);
 
     [ModuleInitializer]
     internal static void PointClientAtStandIn()
@@ -30,7 +31,6 @@ public sealed class ServerFixture : IDisposable
     public ServerFixture()
     {
         string project = Path.Combine(RepositoryRoot(), "stubs", "Server");
-        string output = Path.Combine(Path.GetTempPath(), "game-tests-server-" + Environment.ProcessId);
         Run("dotnet", "build \"" + project + "\" -nologo -v q -o \"" + output + "\"");
         server = Process.Start(new ProcessStartInfo("dotnet", "\"" + Path.Combine(output, "EvvabexServerStandIn.dll") + "\" " + Port)
         {
@@ -61,6 +61,13 @@ public sealed class ServerFixture : IDisposable
             server.WaitForExit(5000);
         }
         server.Dispose();
+        try
+        {
+            Directory.Delete(output, true);
+        }
+        catch (IOException)
+        {
+        }
     }
 
     private static bool Answers()
@@ -198,7 +205,7 @@ internal static class Drive
         Stopwatch waited = Stopwatch.StartNew();
         while (!condition())
         {
-            Assert.True(waited.Elapsed.TotalSeconds < seconds, "timed out waiting");
+            Assert.True(waited.Elapsed.TotalSeconds < seconds, "timed out waiting; last messages: " + string.Join(" | ", game?.Messages.TakeLast(6) ?? []));
             game?.RunOneFrame();
             Thread.Sleep(10);
         }

@@ -1,0 +1,487 @@
+using System.Diagnostics;
+using System.Reflection;
+using App.Strings;
+using Core;
+using EvvaBex.Interfaces;
+using EvvaBex.MapEditor;
+using EvvaBex.Settings;
+using Menus;
+using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Input;
+using Xunit;
+
+namespace Game.Tests;
+
+/// <summary>
+/// Drives a started GameSession the way a player does: real mouse clicks go through the X server
+/// (xdotool under xvfb-run) and SDL's event pump, keys through MonoGame's key list, so the game's
+/// own Update reads them. Private members are reached by name.
+/// </summary>
+internal static class T2
+{
+    private const BindingFlags AnyMember = BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.Static;
+
+    public static object Call(object target, string name, params object[] args)
+    {
+        Type type = target as Type ?? target.GetType();
+        MethodInfo method = null;
+        for (Type t = type; t != null && method == null; t = t.BaseType)
+        {
+            method = t.GetMethods(AnyMember | BindingFlags.DeclaredOnly).FirstOrDefault(m => m.Name == name && m.GetParameters().Length == args.Length);
+        }
+        Assert.True(method != null, name);
+        return method.Invoke(target is Type ? null : target, args);
+    }
+
+    public static T Get<T>(object target, string name)
+    {
+        Type type = target as Type ?? target.GetType();
+        object instance = target is Type ? null : target;
+        for (Type t = type; t != null; t = t.BaseType)
+        {
+            FieldInfo field = t.GetField(name, AnyMember | BindingFlags.DeclaredOnly);
+            if (field != null)
+            {
+                return (T)field.GetValue(instance);
+            }
+            PropertyInfo property = t.GetProperty(name, AnyMember | BindingFlags.DeclaredOnly);
+            if (property != null)
+            {
+                return (T)property.GetValue(instance);
+            }
+        }
+        throw new MissingMemberException(type.Name, name);
+    }
+
+    public static void Set(object target, string name, object value)
+    {
+        for (Type t = target.GetType(); t != null; t = t.BaseType)
+        {
+            FieldInfo field = t.GetField(name, AnyMember | BindingFlags.DeclaredOnly);
+            if (field != null)
+            {
+                field.SetValue(target, value);
+                return;
+            }
+            PropertyInfo property = t.GetProperty(name, AnyMember | BindingFlags.DeclaredOnly);
+            if (property != null)
+            {
+                property.SetValue(target, value);
+                return;
+            }
+        }
+        throw new MissingMemberException(target.GetType().Name, name);
+    }
+
+    /// <summary>
+    /// The game keeps some graphics objects in static fields (Myra's UI rasterizer state, cached
+    /// textures); a session started after another one was disposed would meet them bound to the
+    /// old, disposed device. They are dropped (the rasterizer state replaced) so that this session
+    /// makes its own.
+    /// </summary>
+    private static void ForgetOldDevice()
+    {
+        foreach (Assembly assembly in new[] { typeof(GameSession).Assembly, typeof(Myra.Graphics2D.UI.Desktop).Assembly })
+        {
+            Type[] types;
+            try
+            {
+                types = assembly.GetTypes();
+            }
+            catch (ReflectionTypeLoadException e)
+            {
+                types = e.Types.Where(t => t != null).ToArray();
+            }
+            foreach (Type type in types.Where(t => !t.ContainsGenericParameters))
+            {
+                foreach (FieldInfo field in type.GetFields(AnyMember | BindingFlags.DeclaredOnly))
+                {
+                    if (!field.IsStatic || field.IsInitOnly || field.IsLiteral || !typeof(Microsoft.Xna.Framework.Graphics.GraphicsResource).IsAssignableFrom(field.FieldType))
+                    {
+                        continue;
+                    }
+                    if (field.GetValue(null) is not Microsoft.Xna.Framework.Graphics.GraphicsResource resource || (!resource.IsDisposed && resource.GraphicsDevice == null))
+                    {
+                        continue;
+                    }
+                    if (resource is Microsoft.Xna.Framework.Graphics.RasterizerState old)
+                    {
+                        field.SetValue(null, new Microsoft.Xna.Framework.Graphics.RasterizerState { CullMode = old.CullMode, FillMode = old.FillMode, ScissorTestEnable = old.ScissorTestEnable, MultiSampleAntiAlias = old.MultiSampleAntiAlias, DepthBias = old.DepthBias, SlopeScaleDepthBias = old.SlopeScaleDepthBias, DepthClipEnable = old.DepthClipEnable });
+                    }
+                    else
+                    {
+                        field.SetValue(null, null);
+                    }
+                }
+            }
+        }
+    }
+
+    private static GameSession Start()
+    {
+        ForgetOldDevice();
+        // One update per frame: a fixed step would catch up with several updates after a slow
+        // frame and read one key press as several.
+        GameSession game = new GameSession { IsFixedTimeStep = false };
+        game.RunOneFrame();
+        Release(game);
+        return game;
+    }
+
+    /// <summary>Runs body on the game thread with a started session, stopped cleanly after.</summary>
+    public static void Play(Action<GameSession> body)
+    {
+        GameThread.Run(() =>
+        {
+            GameSession game = Start();
+            try
+            {
+                body(game);
+            }
+            finally
+            {
+                Microsoft.Xna.Framework.Media.MediaPlayer.IsRepeating = false;
+                Microsoft.Xna.Framework.Media.MediaPlayer.Stop();
+                game.Dispose();
+            }
+        });
+    }
+
+    public static void Frames(GameSession game, int count)
+    {
+        for (int i = 0; i < count; i++)
+        {
+            game.RunOneFrame();
+        }
+    }
+
+    /// <summary>Runs the loading dialog of StartSequence to its end; returns the steps it ran.</summary>
+    public static int FinishSequence(GameSession game)
+    {
+        // A frame can run several updates, so the dialog may already be under way.
+        int steps = Get<int>(game, "ProgressMax");
+        Assert.True(steps > 0, "no loading dialog started");
+        for (int i = 0; i < 200 && Get<bool>(game, "confirmAccepted"); i++)
+        {
+            game.RunOneFrame();
+        }
+        Assert.False(Get<bool>(game, "confirmAccepted"), "loading dialog never finished");
+        Assert.Equal(StringTable.SequenceDoneStatus(), Get<string>(game, "Footer"));
+        Assert.Equal(steps, Get<int>(game, "ProgressValue"));
+        return steps;
+    }
+
+    private static void Pump(GameSession game)
+    {
+        object platform = typeof(Microsoft.Xna.Framework.Game).GetField("Platform", AnyMember).GetValue(game);
+        platform.GetType().GetMethod("SdlRunLoop", AnyMember).Invoke(platform, null);
+    }
+
+    private static void Xdotool(string arguments)
+    {
+        using Process process = Process.Start(new ProcessStartInfo("xdotool", arguments) { UseShellExecute = false });
+        process.WaitForExit();
+        Assert.Equal(0, process.ExitCode);
+    }
+
+    /// <summary>Moves the pointer to a point in UI units and releases the button (one frame).</summary>
+    public static void Release(GameSession game, Point? at = null)
+    {
+        if (at.HasValue)
+        {
+            float scale = GameSession.GetUiScale();
+            Xdotool($"mousemove {(int)(at.Value.X * scale)} {(int)(at.Value.Y * scale)}");
+        }
+        Xdotool("mouseup 1");
+        Pump(game);
+        game.RunOneFrame();
+    }
+
+    /// <summary>A left click at a point in UI units: one frame pressed, one frame released.</summary>
+    public static void Click(GameSession game, Point at)
+    {
+        Release(game, at);
+        Xdotool("mousedown 1");
+        Pump(game);
+        game.RunOneFrame();
+        Release(game);
+    }
+
+    public static void RightClick(GameSession game, Point at)
+    {
+        Release(game, at);
+        Xdotool("mousedown 3");
+        Pump(game);
+        game.RunOneFrame();
+        Xdotool("mouseup 3");
+        Pump(game);
+        game.RunOneFrame();
+    }
+
+    /// <summary>One frame with the key down, one with it up.</summary>
+    public static void Key(GameSession game, Keys key)
+    {
+        List<Keys> keys = (List<Keys>)typeof(Keyboard).GetField("_keys", AnyMember).GetValue(null);
+        keys.Add(key);
+        game.RunOneFrame();
+        keys.Remove(key);
+        game.RunOneFrame();
+    }
+}
+
+public class PlayTests
+{
+    private static void OpenPlayMenu(GameSession game)
+    {
+        // The main menu's Play button runs ShowInventory.
+        T2.Call(game, "ShowInventory");
+        Assert.True(T2.Get<MapSelectMenu>(game, "mapSelect").IsActive);
+        T2.Release(game);
+    }
+
+    private static void ClickMenu(GameSession game, string button)
+    {
+        MapSelectMenu menu = T2.Get<MapSelectMenu>(game, "mapSelect");
+        T2.Click(game, T2.Get<Rectangle>(menu, button).Center);
+    }
+
+    [Fact]
+    public void PlayMenuTogglesRenderingAndStartsAStandardLevelThroughItsLoadingDialog()
+    {
+        T2.Play(game =>
+        {
+            OpenPlayMenu(game);
+            ClickMenu(game, "toggle3DBounds");
+            Assert.True(SettingsManager.Current.Render3D);
+            ClickMenu(game, "toggle2DBounds");
+            Assert.False(SettingsManager.Current.Render3D);
+
+            // Play opens the level submenu; its first entry is the standard generated level.
+            ClickMenu(game, "playButton");
+            Assert.True(T2.Get<bool>(T2.Get<MapSelectMenu>(game, "mapSelect"), "showingEditorMenu"));
+            ClickMenu(game, "playMapButton");
+            Assert.Equal(5, T2.FinishSequence(game));
+
+            Assert.True(game.IsTyping);
+            Assert.NotNull(game.ActiveLevel);
+            Assert.True(game.Grid.IsBuilt);
+            Assert.True(game.Quest.GetIsOpen());
+            Assert.False(T2.Get<MapSelectMenu>(game, "mapSelect").IsActive);
+        });
+    }
+
+    [Theory]
+    [InlineData("newMapButton")]
+    [InlineData("editMapButton")]
+    [InlineData("deleteMapButton")]
+    [InlineData("browseButton")]
+    [InlineData("duplicateMapButton")]
+    public void EveryPlayMenuModeStartsItsOwnLevel(string button)
+    {
+        T2.Play(game =>
+        {
+            OpenPlayMenu(game);
+            if (button != "browseButton")
+            {
+                ClickMenu(game, "playButton");
+            }
+            ClickMenu(game, button);
+            switch (button)
+            {
+                case "newMapButton":
+                    // Four-corridor room level: four zones, difficulty choice next.
+                    Assert.Equal(5, T2.FinishSequence(game));
+                    Assert.Equal(4, game.Grid.Zones().Count);
+                    Assert.True(game.Quest.GetIsOpen());
+                    break;
+                case "editMapButton":
+                    // Maze level: 30x30, an HQ on the anchor, ends at stage 300.
+                    Assert.Equal(5, T2.FinishSequence(game));
+                    Assert.Equal(30, game.Grid.GetWidth());
+                    Assert.True(game.BuildingsByCell.TryGetValue(game.Grid.GetAnchor(), out var hq));
+                    Assert.Equal(StringTable.fH(), hq.Kind);
+                    Assert.Contains(StringTable.jw() + 300 + StringTable.jX(), game.Messages);
+                    break;
+                case "deleteMapButton":
+                    // Battle mode: a 12x12 grid and the battle screen takes the input.
+                    Assert.Equal(3, T2.FinishSequence(game));
+                    Assert.Equal(12, game.Grid.GetWidth());
+                    Assert.NotNull(game.InputController);
+                    Assert.Contains(StringTable.KA(), game.Messages);
+                    break;
+                case "browseButton":
+                    // Tutorial: Easy without asking, the overlay on.
+                    Assert.Equal(5, T2.FinishSequence(game));
+                    Assert.NotNull(game.Tutorial);
+                    Assert.False(game.Quest.GetIsOpen());
+                    Assert.Equal(DifficultyLevel.Easy, game.Quest.GetSelectedDifficulty());
+                    break;
+                case "duplicateMapButton":
+                    // Roguelike needs an account: signed out, the account screen opens instead.
+                    Assert.False(T2.Get<bool>(game, "confirmAccepted"));
+                    Assert.False(Menus.PlayerProfile.HasStatusText, Menus.PlayerProfile.StatusText);
+                    Assert.True(T2.Get<bool>(game, "accountMenuOpen"));
+                    Assert.Contains(StringTable.CharacterLoginRequiredMessage(), game.Messages);
+                    break;
+            }
+            T2.Frames(game, 30);
+        });
+    }
+
+    [Fact]
+    public void PlayMenuLoadsASavedCustomMap()
+    {
+        string name = "t2-load-" + Environment.ProcessId;
+        CustomMapData map = new CustomMapData { Name = name, Author = "t2" };
+        int[,] grid = new int[20, 16];
+        for (int x = 0; x < 20; x++)
+        {
+            grid[x, 0] = grid[x, 15] = 1;
+        }
+        map.SetGridFromArray(grid);
+        map.MobSpawners.Add(new PointData { X = 2, Y = 3 });
+        map.PlayerSpawns.Add(new PointData { X = 10, Y = 8 });
+        Assert.True(MapEditorSaveLoad.SaveMap(map));
+        try
+        {
+            T2.Play(game =>
+            {
+                OpenPlayMenu(game);
+                ClickMenu(game, "loadButton");
+                MapSelectMenu menu = T2.Get<MapSelectMenu>(game, "mapSelect");
+                Assert.True(T2.Get<bool>(menu, "showingMapList"));
+                int index = T2.Get<List<MapListEntry>>(menu, "maps").FindIndex(entry => entry.Name == name);
+                Assert.True(index >= 0);
+                for (int i = 0; i < index; i++)
+                {
+                    T2.Key(game, Keys.Down);
+                }
+                ClickMenu(game, "confirmButton");
+                Assert.Equal(10, T2.FinishSequence(game));
+
+                Assert.Equal(name, game.CurrentMap.Name);
+                Assert.Equal(20, game.Grid.GetWidth());
+                Assert.Equal(16, game.Grid.GetHeight());
+                Assert.Contains(new Point(2, 3), game.Grid.DecorBounds.Keys);
+                Assert.Contains(StringTable.CustomMapStartedPrefix() + name, game.Messages);
+                T2.Frames(game, 30);
+            });
+        }
+        finally
+        {
+            MapEditorSaveLoad.DeleteMap(name);
+        }
+    }
+
+    /// <summary>Waits out the menu's opening guard, then clicks the card of that tier.</summary>
+    internal static void PickDifficulty(GameSession game, DifficultyLevel level)
+    {
+        T2.Frames(game, 40);
+        List<LevelSelection> cards = T2.Get<List<LevelSelection>>(game.Quest, "cards");
+        T2.Click(game, cards.Single(card => card.Difficulty == level).Bounds.Center);
+    }
+
+    [Fact]
+    public void DifficultyPickAppliesTheTierThenOffersTheStartingChoice()
+    {
+        T2.Play(game =>
+        {
+            T2.Call(game, "ShowObjectives");
+            T2.FinishSequence(game);
+            Assert.True(game.Quest.GetIsOpen());
+            long target = game.LocalPlayer.Target;
+            PickDifficulty(game, DifficultyLevel.Hard);
+
+            Assert.False(game.Quest.GetIsOpen());
+            Assert.Equal(DifficultyLevel.Hard, game.Quest.GetSelectedDifficulty());
+            Assert.Equal(StringTable.HardName(), game.Difficulty.FontName);
+            Assert.Equal((int)(target * 0.75f), game.LocalPlayer.Target);
+            Assert.True(T2.Get<bool>(game, "IsBossSpawned"));
+            // A standard level offers the starting item; other levels the level-up panel.
+            Assert.True(game.Lobby.IsShowing || T2.Get<Hud.LevelUpPanel>(game, "ActionPanel").IsOpen());
+            T2.Frames(game, 20);
+        });
+    }
+
+    [Fact]
+    public void RoguelikeRunOpensHeroPickerRouteShrineAndTheJKHScreens()
+    {
+        T2.Play(game =>
+        {
+            // The character panel's new-run button calls StartRoguelikeRun with no stored character.
+            T2.Call(game, "StartRoguelikeRun", 0L, false);
+            Assert.Equal(5, T2.FinishSequence(game));
+            Assert.True(game.HasActiveLayout());
+            T2.Frames(game, 5);
+            Assert.True(game.Quest.GetIsOpen());
+            PickDifficulty(game, DifficultyLevel.Normal);
+            LoadoutPanel loadout = T2.Get<LoadoutPanel>(game, "AnimationQueue");
+            Assert.True(loadout.IsOpen);
+            T2.Key(game, Keys.H);
+            Assert.False(loadout.IsOpen);
+
+            T2.Key(game, Keys.J);
+            Assert.True(game.OverlayMenu.IsOpen);
+            T2.Key(game, Keys.J);
+            Assert.False(game.OverlayMenu.IsOpen);
+            // No hero picked yet: the skill tree refuses and says why.
+            T2.Key(game, Keys.K);
+            Assert.False(game.Economy.IsOpen());
+            Assert.Contains(StringTable.ayP(), game.Messages);
+            T2.Key(game, Keys.H);
+            Assert.True(loadout.IsOpen);
+            T2.Key(game, Keys.H);
+
+            // Between stages the route map opens; confirming a room applies it through the shrine panel.
+            game.HintPanel.Open(2);
+            T2.Frames(game, 40);
+            Assert.True(game.HintPanel.IsOpen);
+            var areas = T2.Get<System.Collections.IList>(game.HintPanel, "slotHitAreas");
+            Assert.NotEmpty(areas);
+            Rectangle node = T2.Get<Rectangle>(areas[0], "Item1");
+            T2.Click(game, node.Center);
+            T2.Frames(game, 5);
+            T2.Click(game, node.Center);
+            Assert.False(game.HintPanel.IsOpen);
+            // The chosen room's blessing is applied for that floor (the shrine's own kinds keep
+            // the panel open on a sub-choice).
+            Assert.True(game.CommandBar.WasChosenAt(2));
+            Assert.Equal(T2.Get<Effects2.LevelPlanner.Slot>(areas[0], "Item2").Kind, game.CurrentRoomKind);
+            T2.Frames(game, 20);
+        });
+    }
+
+    [Fact]
+    public void StandardLevelPlaysForManyFramesWithBuildingHeroAndEnemies()
+    {
+        T2.Play(game =>
+        {
+            T2.Call(game, "ShowObjectives");
+            T2.FinishSequence(game);
+            PickDifficulty(game, DifficultyLevel.Normal);
+            game.Lobby.Close();
+
+            // The HQ goes on a free cell next to the hero; a left click on it selects it.
+            Point heroCell = new Point((int)(game.LocalPlayer.Position.X / game.Grid.GetTileSize()), (int)(game.LocalPlayer.Position.Y / game.Grid.GetTileSize()));
+            Point cell = Enumerable.Range(1, 6).SelectMany(d => new[] { new Point(heroCell.X + d, heroCell.Y), new Point(heroCell.X, heroCell.Y + d), new Point(heroCell.X - d, heroCell.Y) })
+                .First(p => game.Grid.IsFree(p.X, p.Y) && !game.BuildingsByCell.ContainsKey(p));
+            Assert.True(game.TryPlaceBuilding(cell, StringTable.fH(), game.LocalPlayer.A(), false, out var hq));
+            T2.Frames(game, 2);
+            Vector2 onHq = game.Camera2.WorldToScreen(hq.Position + new Vector2(game.Grid.GetTileSize() / 2f));
+            T2.Click(game, new Point((int)onHq.X, (int)onHq.Y));
+            Assert.Same(hq, game.GetPendingEntity());
+
+            // A right click on open ground sends the hero there; enemies from the level's spawn
+            // areas walk.
+            Vector2 start = game.LocalPlayer.Position;
+            Vector2 ground = game.Camera2.WorldToScreen(start + new Vector2(0f, -2 * game.Grid.GetTileSize()));
+            T2.RightClick(game, new Point((int)ground.X, (int)ground.Y));
+            Vector2 spawn = game.ActiveLevel.RandomSpawnPoint();
+            game.ActiveLevel.SpawnEnemy(spawn, -1, 100, 300, 1);
+            var enemy = game.ActiveLevel.GetLastEnemy();
+            T2.Frames(game, 200);
+            Assert.NotEqual(start, game.LocalPlayer.Position);
+            Assert.True(enemy.Position != spawn || !enemy.IsAlive());
+        });
+    }
+}
