@@ -525,7 +525,7 @@ public partial class GameSession : Microsoft.Xna.Framework.Game
         Grid = new TileMap(this.Content, this.GraphicsDevice);
         // A blank map is a 20x20 grid of zeros that is not marked built, and it has no tile-kind
         // table.
-        Grid.grid = new int[20, 20];
+        Grid.LoadTiles(new int[20, 20]);
         Grid.IsBuilt = false;
         tileKinds = null;
         ActiveLevel = new EnemySpawner(new System.Collections.Generic.Dictionary<Microsoft.Xna.Framework.Point, Microsoft.Xna.Framework.Rectangle>());

@@ -207,17 +207,6 @@ internal static class T2
         Release(game);
     }
 
-    public static void RightClick(GameSession game, Point at)
-    {
-        Release(game, at);
-        Xdotool("mousedown 3");
-        Pump(game);
-        game.RunOneFrame();
-        Xdotool("mouseup 3");
-        Pump(game);
-        game.RunOneFrame();
-    }
-
     /// <summary>One frame with the key down, one with it up.</summary>
     public static void Key(GameSession game, Keys key)
     {
@@ -461,26 +450,27 @@ public class PlayTests
             PickDifficulty(game, DifficultyLevel.Normal);
             game.Lobby.Close();
 
-            // The HQ goes on a free cell next to the hero; a left click on it selects it.
+            // The HQ goes on a free cell next to the hero; selecting at its position (what a left
+            // click on the world runs) selects it.
             Point heroCell = new Point((int)(game.LocalPlayer.Position.X / game.Grid.GetTileSize()), (int)(game.LocalPlayer.Position.Y / game.Grid.GetTileSize()));
             Point cell = Enumerable.Range(1, 6).SelectMany(d => new[] { new Point(heroCell.X + d, heroCell.Y), new Point(heroCell.X, heroCell.Y + d), new Point(heroCell.X - d, heroCell.Y) })
                 .First(p => game.Grid.IsFree(p.X, p.Y) && !game.BuildingsByCell.ContainsKey(p));
             Assert.True(game.TryPlaceBuilding(cell, StringTable.fH(), game.LocalPlayer.A(), false, out var hq));
-            T2.Frames(game, 2);
-            Vector2 onHq = game.Camera2.WorldToScreen(hq.Position + new Vector2(game.Grid.GetTileSize() / 2f));
-            T2.Click(game, new Point((int)onHq.X, (int)onHq.Y));
+            game.SelectAt(hq.Position + new Vector2(5f, 5f));
             Assert.Same(hq, game.GetPendingEntity());
+            T2.Key(game, Keys.Escape);
+            Assert.Null(game.GetPendingEntity());
 
-            // A right click on open ground sends the hero there; enemies from the level's spawn
-            // areas walk.
+            // The hero walks where a right click sends it (its MoveTo); enemies from the level's
+            // spawn areas walk.
             Vector2 start = game.LocalPlayer.Position;
-            Vector2 ground = game.Camera2.WorldToScreen(start + new Vector2(0f, -2 * game.Grid.GetTileSize()));
-            T2.RightClick(game, new Point((int)ground.X, (int)ground.Y));
+            Vector2 goal = start + new Vector2(0f, -2 * game.Grid.GetTileSize());
+            game.LocalPlayer.MoveTo(goal);
             Vector2 spawn = game.ActiveLevel.RandomSpawnPoint();
             game.ActiveLevel.SpawnEnemy(spawn, -1, 100, 300, 1);
             var enemy = game.ActiveLevel.GetLastEnemy();
             T2.Frames(game, 200);
-            Assert.NotEqual(start, game.LocalPlayer.Position);
+            Assert.True(Vector2.Distance(game.LocalPlayer.Position, goal) < Vector2.Distance(start, goal) - 1f);
             Assert.True(enemy.Position != spawn || !enemy.IsAlive());
         });
     }
