@@ -119,7 +119,6 @@ public class EditorTests
 
             Select(list, kept);
             ClickAt(list, "_shareButtonBounds");
-            Console.Error.WriteLine("DBG sel=" + Drive.Get<int>(list, "_selectedIndex") + " maps=" + string.Join(",", Shown(list).Select(m => m.Name)) + " kept=" + kept + " msgs=" + string.Join(" | ", game.Messages.TakeLast(3)) + " desk=" + desktop + " share=" + Drive.Get<Rectangle>(list, "_shareButtonBounds") + " list=" + Drive.Get<Rectangle>(list, "_listBounds"));
             string shared = Path.Combine(desktop, "EvvaBex Maps", kept + ".evvabexmap");
             Assert.Equal(kept, JsonSerializer.Deserialize<CustomMapData>(File.ReadAllText(shared)).Name);
 

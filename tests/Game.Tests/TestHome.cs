@@ -19,6 +19,10 @@ internal static class TestHome
         Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", Path.Combine(home, ".config"));
         Environment.SetEnvironmentVariable("XDG_DATA_HOME", Path.Combine(home, ".local", "share"));
         Environment.SetEnvironmentVariable("XDG_DESKTOP_DIR", Path.Combine(home, "Desktop"));
+        // .NET gives no folder path for a known folder that doesn't exist yet.
+        Directory.CreateDirectory(Path.Combine(home, ".config"));
+        Directory.CreateDirectory(Path.Combine(home, ".local", "share"));
+        Directory.CreateDirectory(Path.Combine(home, "Desktop"));
     }
 }
 

@@ -192,9 +192,10 @@ namespace EvvaBex.MapEditor
 
         private void HandleClick(Point mousePos)
         {
-            // A list click only selects and does not return, so the button checks below still run;
-            // the list and button rows do not overlap, so at most one acts.
-            if (_listBounds.Contains(mousePos))
+            // A list click only selects and does not return, so the button checks below still run.
+            // The list's last rows lie under the two button rows, which are drawn over it; a click
+            // from the Share row down is a button click and selects nothing.
+            if (_listBounds.Contains(mousePos) && mousePos.Y < _shareButtonBounds.Y)
             {
                 int relativeY = mousePos.Y - _listBounds.Y;
                 // Row height matches the drawn rows, so integer division picks the row under the
