@@ -216,15 +216,15 @@ internal class ParticleSystem
         for (int i = 0; i < count; i++)
         {
             // Random direction
-            float angle = (float)(GameSession.GetInstance().Random.NextDouble() * MathHelper.TwoPi);
+            float angle = (float)(GameSession.GetInstance().random.NextDouble() * MathHelper.TwoPi);
             // speed is 0 to 50 times spread. It sets both the start offset and, times 4, the
             // velocity, so particles that start farther out also move faster.
-            float speed = (float)(GameSession.GetInstance().Random.NextDouble() * 50 * spread); // slightly faster
+            float speed = (float)(GameSession.GetInstance().random.NextDouble() * 50 * spread); // slightly faster
             Vector2 offset = new Vector2((float)Math.Cos(angle), (float)Math.Sin(angle)) * speed;
             Vector2 velocity = offset * 4f;  // very fast, burst!
 
-            float life = 0.7f + (float)GameSession.GetInstance().Random.NextDouble() * 0.7f;           // 0.7–1.4s
-            float scale = 8.5f + (float)GameSession.GetInstance().Random.NextDouble() * 8.5f;          // 8.5 – 17 px
+            float life = 0.7f + (float)GameSession.GetInstance().random.NextDouble() * 0.7f;           // 0.7–1.4s
+            float scale = 8.5f + (float)GameSession.GetInstance().random.NextDouble() * 8.5f;          // 8.5 – 17 px
 
             Add(AcquireParticle(position + offset, velocity, life, color, scale, particleTexture));
         }
@@ -238,13 +238,13 @@ internal class ParticleSystem
         for (int i = 0; i < count; i++)
         {
             // This value is a horizontal start offset in pixels, not a speed: ±65 times spread.
-            float hSpeed = ((float)GameSession.GetInstance().Random.NextDouble() - 0.5f) * 130f * spread;
+            float hSpeed = ((float)GameSession.GetInstance().random.NextDouble() - 0.5f) * 130f * spread;
             Vector2 offset = new Vector2(hSpeed, 0f);
-            float upward = 60f + (float)GameSession.GetInstance().Random.NextDouble() * 100f;
+            float upward = 60f + (float)GameSession.GetInstance().random.NextDouble() * 100f;
             Vector2 velocity = new Vector2(0f, -upward);
 
-            float life = 0.7f + (float)GameSession.GetInstance().Random.NextDouble() * 0.7f;
-            float scale = 7f + (float)GameSession.GetInstance().Random.NextDouble() * 6f;
+            float life = 0.7f + (float)GameSession.GetInstance().random.NextDouble() * 0.7f;
+            float scale = 7f + (float)GameSession.GetInstance().random.NextDouble() * 6f;
 
             Particle p = AcquireParticle(position + offset, velocity, life, color, scale, particleTexture);
             p.Alpha = lightBoost;
@@ -291,7 +291,7 @@ internal class ParticleSystem
         if (IsoGrid.IsometricEnabled) position = IsoGrid.WorldToScreen(position.X, position.Y);
         // This offset is applied after projection, so it is always in screen pixels.
         position.Y += screenYOffset;
-        var rng = GameSession.GetInstance().Random;
+        var rng = GameSession.GetInstance().random;
         // hSpeed is used as a ±4 px spawn offset. deltaX (±12.5) is the sideways velocity.
         float hSpeed = ((float)rng.NextDouble() - 0.5f) * 8f;     // mostly straight up
         float deltaX = ((float)rng.NextDouble() - 0.5f) * 25f;
@@ -325,7 +325,7 @@ internal class ParticleSystem
     {
         // Unlike the other spawners, this one never projects through IsoGrid, so the position must
         // already be in screen space.
-        var rng = GameSession.GetInstance().Random;
+        var rng = GameSession.GetInstance().random;
         for (int i = 0; i < count; i++)
         {
             float hSpeed = ((float)rng.NextDouble() - 0.5f) * 40f * spread;
@@ -348,16 +348,16 @@ internal class ParticleSystem
         {
             // Position in a little ring; velocity carries the angle and the outward speed.
             float angle = MathHelper.TwoPi * ((float)i / count);
-            float radius = 5f + (float)GameSession.GetInstance().Random.NextDouble() * 10f;
+            float radius = 5f + (float)GameSession.GetInstance().random.NextDouble() * 10f;
             Vector2 offset = new Vector2((float)Math.Cos(angle), (float)Math.Sin(angle)) * radius;
 
-            float outward = 60f + (float)GameSession.GetInstance().Random.NextDouble() * 60f;   // radial push
-            float angularSpeed = 2f + (float)GameSession.GetInstance().Random.NextDouble() * 2f;            // rad/s circling
+            float outward = 60f + (float)GameSession.GetInstance().random.NextDouble() * 60f;   // radial push
+            float angularSpeed = 2f + (float)GameSession.GetInstance().random.NextDouble() * 2f;            // rad/s circling
             // OrbitingSprite reads this "velocity" as (angle, outward speed), not as x/y motion.
             Vector2 velocity = new Vector2(angle, outward);
 
-            float life = 1.5f + (float)GameSession.GetInstance().Random.NextDouble() * 0.5f;
-            float scale = 5f + (float)GameSession.GetInstance().Random.NextDouble() * 5f;
+            float life = 1.5f + (float)GameSession.GetInstance().random.NextDouble() * 0.5f;
+            float scale = 5f + (float)GameSession.GetInstance().random.NextDouble() * 5f;
 
             Add(AcquireSpiral(position + offset, velocity, life, color, scale, particleTexture, angularSpeed));
         }
@@ -373,7 +373,7 @@ internal class ParticleSystem
         dir.Normalize();
 
         int n = (int)(len * density);
-        var rng = GameSession.GetInstance().Random;
+        var rng = GameSession.GetInstance().random;
 
         // The cap keeps the 0.2-per-pixel default to 50 sparks. For example, a 1000 px tether
         // spawns 50, not 200.
@@ -413,18 +413,18 @@ internal class ParticleSystem
 
             float jitterAmt = 10f;
             Vector2 jitter = new(
-                ((float)GameSession.GetInstance().Random.NextDouble() - 0.5f) * jitterAmt,
-                ((float)GameSession.GetInstance().Random.NextDouble() - 0.5f) * jitterAmt
+                ((float)GameSession.GetInstance().random.NextDouble() - 0.5f) * jitterAmt,
+                ((float)GameSession.GetInstance().random.NextDouble() - 0.5f) * jitterAmt
             );
 
             Vector2 pos2 = pos + jitter;
-            Vector2 velocity = dir * (30f + (float)GameSession.GetInstance().Random.NextDouble() * 20f) + new Vector2(
-                ((float)GameSession.GetInstance().Random.NextDouble() - 0.5f) * 20f,
-                ((float)GameSession.GetInstance().Random.NextDouble() - 0.5f) * 20f
+            Vector2 velocity = dir * (30f + (float)GameSession.GetInstance().random.NextDouble() * 20f) + new Vector2(
+                ((float)GameSession.GetInstance().random.NextDouble() - 0.5f) * 20f,
+                ((float)GameSession.GetInstance().random.NextDouble() - 0.5f) * 20f
             );
 
-            float life = 0.5f + (float)GameSession.GetInstance().Random.NextDouble() * 0.5f;
-            float scale = 4f + (float)GameSession.GetInstance().Random.NextDouble() * 4f;
+            float life = 0.5f + (float)GameSession.GetInstance().random.NextDouble() * 0.5f;
+            float scale = 4f + (float)GameSession.GetInstance().random.NextDouble() * 4f;
 
             Add(AcquireParticle(pos2, velocity, life, color, scale, particleTexture));
         }
@@ -437,14 +437,14 @@ internal class ParticleSystem
         for (int i = 0; i < count; i++)
         {
             // random direction
-            float angle = (float)(GameSession.GetInstance().Random.NextDouble() * MathHelper.TwoPi);
-            float speed = (float)(GameSession.GetInstance().Random.NextDouble() * 40 * spread);
+            float angle = (float)(GameSession.GetInstance().random.NextDouble() * MathHelper.TwoPi);
+            float speed = (float)(GameSession.GetInstance().random.NextDouble() * 40 * spread);
             Vector2 offset = new Vector2((float)Math.Cos(angle), (float)Math.Sin(angle)) * speed;
 
             // stronger velocity and short lifetime for drama
-            Vector2 velocity = offset * (4f + (float)GameSession.GetInstance().Random.NextDouble() * 3f);
-            float life = 0.3f + (float)GameSession.GetInstance().Random.NextDouble() * 0.6f;
-            float scale = 10f + (float)GameSession.GetInstance().Random.NextDouble() * 12f;
+            Vector2 velocity = offset * (4f + (float)GameSession.GetInstance().random.NextDouble() * 3f);
+            float life = 0.3f + (float)GameSession.GetInstance().random.NextDouble() * 0.6f;
+            float scale = 10f + (float)GameSession.GetInstance().random.NextDouble() * 12f;
 
             Add(AcquireParticle(position + offset, velocity, life, color, scale, particleTexture));
         }
@@ -455,7 +455,7 @@ internal class ParticleSystem
     public void SpawnEnergyDissipation(Vector2 position, float bodyRadius, Color color, int count)
     {
         if (IsoGrid.IsometricEnabled) position = IsoGrid.WorldToScreen(position.X, position.Y);
-        var rng = GameSession.GetInstance().Random;
+        var rng = GameSession.GetInstance().random;
         for (int i = 0; i < count; i++)
         {
             float angle = (float)(rng.NextDouble() * MathHelper.TwoPi);
@@ -482,7 +482,7 @@ internal class ParticleSystem
     {
         Vector2 unscaledCenter = center;
         if (IsoGrid.IsometricEnabled) center = IsoGrid.WorldToScreen(center.X, center.Y);
-        var rng = GameSession.GetInstance().Random;
+        var rng = GameSession.GetInstance().random;
         // intensity 1 gives 80 embers, and intensity 0 gives none.
         int total = (int)(80f * intensity);
         for (int i = 0; i < total; i++)
@@ -511,7 +511,7 @@ internal class ParticleSystem
         ParticleBatch.AddBurst(center, 80, Color.Lerp(coreColor, Color.White, 0.55f), coreColor,
             180f, 620f, 0.35f, 1f, 2f, 4.5f, 240f);
         if (IsoGrid.IsometricEnabled) center = IsoGrid.WorldToScreen(center.X, center.Y);
-        var rng = GameSession.GetInstance().Random;
+        var rng = GameSession.GetInstance().random;
 
         // Core flash.
         int coreCount = Math.Max(10, (int)(12f * intensity));
@@ -586,7 +586,7 @@ internal class ParticleSystem
         if (length < 1f) return;
         Vector2 direction = line / length;
         Vector2 normal = new Vector2(-direction.Y, direction.X);
-        var rng = GameSession.GetInstance().Random;
+        var rng = GameSession.GetInstance().random;
         // One segment per 55 px, clamped to 3–10. For example, a 330 px arc has 6 kinks.
         int segments = Math.Clamp((int)(length / 55f), 3, 10);
         // Total particles are capped at 60 × intensity (intensity below 1 counts as 1). The last
@@ -625,7 +625,7 @@ internal class ParticleSystem
     public void SpawnShockedStatic(Vector2 worldPos)
     {
         Vector2 center = IsoGrid.IsometricEnabled ? IsoGrid.WorldToScreen(worldPos.X, worldPos.Y) : worldPos;
-        var rng = GameSession.GetInstance().Random;
+        var rng = GameSession.GetInstance().random;
         int bolts = 2 + rng.Next(2);
         for (int b = 0; b < bolts; b++)
         {
@@ -664,7 +664,7 @@ internal class ParticleSystem
     public void SpawnTowerChargeStatic(Vector2 worldCenter, float charge01)
     {
         Vector2 center = IsoGrid.IsometricEnabled ? IsoGrid.WorldToScreen(worldCenter.X, worldCenter.Y) : worldCenter;
-        var rng = GameSession.GetInstance().Random;
+        var rng = GameSession.GetInstance().random;
         // charge01 is clamped, so out-of-range input cannot add bolts. Bolts run from 2 at 0 up to
         // 5 at 1.
         float charge = MathHelper.Clamp(charge01, 0f, 1f);
@@ -705,7 +705,7 @@ internal class ParticleSystem
         if (length < 1f) return;
         Vector2 direction = line / length;
         Vector2 normal = new Vector2(-direction.Y, direction.X);
-        var rng = GameSession.GetInstance().Random;
+        var rng = GameSession.GetInstance().random;
         // There are 2–5 segments and a hard 16-particle budget, so the arc stays light however
         // long it is.
         int segments = Math.Clamp((int)(length / 60f), 2, 5);
@@ -914,7 +914,7 @@ internal class ParticleSystem
             skyStart = IsoGrid.WorldToScreen(skyStart.X, skyStart.Y);
             targetEnd = IsoGrid.WorldToScreen(targetEnd.X, targetEnd.Y);
         }
-        var rng = GameSession.GetInstance().Random;
+        var rng = GameSession.GetInstance().random;
         // Identical start and target points give a NaN direction for every particle.
         Vector2 dir = Vector2.Normalize(targetEnd - skyStart);
         float totalDist = Vector2.Distance(skyStart, targetEnd);
@@ -971,7 +971,7 @@ internal class ParticleSystem
         add3DBakedOffset = true;
         if (IsoGrid.IsometricEnabled) center = IsoGrid.WorldToScreen(center.X, center.Y);
 
-        var rng = GameSession.GetInstance().Random;
+        var rng = GameSession.GetInstance().random;
 
         { // shockwaveHaze
             int shockwaveHaze = (int)(15 * intensity);
@@ -1158,7 +1158,7 @@ internal class ParticleSystem
                                   float height = 550f, float width = 44f)
     {
         if (IsoGrid.IsometricEnabled) target = IsoGrid.WorldToScreen(target.X, target.Y);
-        var rng = GameSession.GetInstance().Random;
+        var rng = GameSession.GetInstance().random;
         // Inner column.
         for (int i = 0; i < count; i++)
         {
@@ -1216,7 +1216,7 @@ internal class ParticleSystem
     public void SpawnFrostShards(Vector2 position, int count, Color shardColor)
     {
         if (IsoGrid.IsometricEnabled) position = IsoGrid.WorldToScreen(position.X, position.Y);
-        var rng = GameSession.GetInstance().Random;
+        var rng = GameSession.GetInstance().random;
         for (int i = 0; i < count; i++)
         {
             float angle = (float)(rng.NextDouble() * MathHelper.TwoPi);
@@ -1249,7 +1249,7 @@ internal class ParticleSystem
                                int bars = 8, float radius = 26f, float height = 46f)
     {
         if (IsoGrid.IsometricEnabled) target = IsoGrid.WorldToScreen(target.X, target.Y);
-        var rng = GameSession.GetInstance().Random;
+        var rng = GameSession.GetInstance().random;
         for (int b = 0; b < bars; b++)
         {
             float angle = MathHelper.TwoPi * b / bars;
@@ -1276,7 +1276,7 @@ internal class ParticleSystem
         Vector2 unscaledCenter = center;
         add3DBakedOffset = true;
         if (IsoGrid.IsometricEnabled) center = IsoGrid.WorldToScreen(center.X, center.Y);
-        var rng = GameSession.GetInstance().Random;
+        var rng = GameSession.GetInstance().random;
         for (int i = 0; i < count; i++)
         {
             float angle = MathHelper.TwoPi * i / count + ((float)rng.NextDouble() - 0.5f) * 0.3f;
@@ -1298,7 +1298,7 @@ internal class ParticleSystem
     {
         add3DBakedOffset = true;
         Vector2 center = IsoGrid.IsometricEnabled ? IsoGrid.WorldToScreen(worldCenter.X, worldCenter.Y) : worldCenter;
-        var rng = GameSession.GetInstance().Random;
+        var rng = GameSession.GetInstance().random;
         for (int i = 0; i < ringParticles; i++)
         {
             float angle = MathHelper.TwoPi * i / ringParticles + ((float)rng.NextDouble() - 0.5f) * 0.1f;
@@ -1327,7 +1327,7 @@ internal class ParticleSystem
     public void SpawnFlameJet(Vector2 position, int count)
     {
         if (IsoGrid.IsometricEnabled) position = IsoGrid.WorldToScreen(position.X, position.Y);
-        var rng = GameSession.GetInstance().Random;
+        var rng = GameSession.GetInstance().random;
         for (int i = 0; i < count; i++)
         {
             Vector2 velocity = new Vector2(((float)rng.NextDouble() - 0.5f) * 35f,
@@ -1361,7 +1361,7 @@ internal class ParticleSystem
     {
         add3DBakedOffset = true;
         Vector2 center = IsoGrid.IsometricEnabled ? IsoGrid.WorldToScreen(worldCenter.X, worldCenter.Y) : worldCenter;
-        var rng = GameSession.GetInstance().Random;
+        var rng = GameSession.GetInstance().random;
         for (int arm = 0; arm < arms; arm++)
         {
             float angle = MathHelper.TwoPi * arm / arms;
@@ -1405,7 +1405,7 @@ internal class ParticleSystem
     /// <summary>Snowfall: flakes drifting down over a circular area.</summary>
     public void SpawnSnowfall(Vector2 worldCenter, float worldRadius, int count)
     {
-        var rng = GameSession.GetInstance().Random;
+        var rng = GameSession.GetInstance().random;
         for (int i = 0; i < count; i++)
         {
             float ang = (float)(rng.NextDouble() * MathHelper.TwoPi);
@@ -1441,7 +1441,7 @@ internal class ParticleSystem
             return;
         }
         Vector2 direction = line / length;
-        var rng = GameSession.GetInstance().Random;
+        var rng = GameSession.GetInstance().random;
         for (int i = 0; i < count; i++)
         {
             float progress = (float)i / count;

@@ -99,8 +99,8 @@ public class AncientDrain : Menus.Ability
                 );
             }
 
-            Core.GameSession.GetInstance().Notifications.Add($"{App.Strings.StringTable.GetString6783()}{totalSiphoned}{App.Strings.StringTable.GetString6784()}{playersAffected}{App.Strings.StringTable.GetString6785()}{healAmount}{App.Strings.StringTable.GetMessageSuffix()}");
-            Core.GameSession.GetInstance().NotificationTimers.Add(0f);
+            Core.GameSession.GetInstance().Messages.Add($"{App.Strings.StringTable.GetString6783()}{totalSiphoned}{App.Strings.StringTable.GetString6784()}{playersAffected}{App.Strings.StringTable.GetString6785()}{healAmount}{App.Strings.StringTable.GetMessageSuffix()}");
+            Core.GameSession.GetInstance().MessageTimes.Add(0f);
         }
 
         // Nothing drained means failure, so the controller applies its short penalty and retries,
@@ -111,7 +111,7 @@ public class AncientDrain : Menus.Ability
         }
 
         // Play sound from boss position
-        Effects2.AudioManager.PlaySoundAt(Core.GameSession.GetInstance().Sounds.Effect14(), 1.5f, bossObstacleData.Position, Core.GameSession.GetInstance().Camera2.GetCenter(), 5000f);
+        Effects2.AudioManager.PlaySoundAt(Core.GameSession.GetInstance().EffectHost.Effect14(), 1.5f, bossObstacleData.Position, Core.GameSession.GetInstance().Camera2.GetCenter(), 5000f);
 
         return true;
     }

@@ -41,11 +41,11 @@ public class StoneQuake : Menus.Ability
         Core.GameSession.GetInstance().GetParticleSystem().SpawnExplosionParticles(obstacleData.Position + new Microsoft.Xna.Framework.Vector2(125f, 125f), 8, new Microsoft.Xna.Framework.Color(100, 80, 60), 0.6f);
 
         // Add notification
-        Core.GameSession.GetInstance().Notifications.Add($"{App.Strings.StringTable.GetString6778()}{healAmount.ToString(App.Strings.StringTable.GetNumberFormat())}{App.Strings.StringTable.GetMessageSuffix()}");
-        Core.GameSession.GetInstance().NotificationTimers.Add(0f);
+        Core.GameSession.GetInstance().Messages.Add($"{App.Strings.StringTable.GetString6778()}{healAmount.ToString(App.Strings.StringTable.GetNumberFormat())}{App.Strings.StringTable.GetMessageSuffix()}");
+        Core.GameSession.GetInstance().MessageTimes.Add(0f);
 
         // Play stone sound effect
-        Effects2.AudioManager.PlaySoundAt(Core.GameSession.GetInstance().Sounds.Effect25(), 2f, obstacleData.Position, Core.GameSession.GetInstance().Camera2.GetCenter(), 5000f);
+        Effects2.AudioManager.PlaySoundAt(Core.GameSession.GetInstance().EffectHost.Effect25(), 2f, obstacleData.Position, Core.GameSession.GetInstance().Camera2.GetCenter(), 5000f);
 
         // Always reports success, so the controller spends the charge every time the ability is
         // ready.

@@ -28,7 +28,7 @@ public class ThornVolley : Menus.Ability
 
     public override bool Trigger(Effects2.Enemy bossObstacleData, System.Collections.Generic.List<Effects2.Creature> players)
     {
-        Effects2.EnemySpawner totemManager = Core.GameSession.GetInstance().Spawner;
+        Effects2.EnemySpawner totemManager = Core.GameSession.GetInstance().ActiveLevel;
         // Returning false with no spawner makes the controller apply its failure penalty instead
         // of spending the charge.
         if (totemManager == null) return false;
@@ -54,7 +54,7 @@ public class ThornVolley : Menus.Ability
             Microsoft.Xna.Framework.Vector2 spawnPosition = bossObstacleData.Position + spawnOffset;
             Effects2.Enemy totem = new Effects2.Enemy(
                 spawnPosition,
-                Core.GameSession.GetInstance().Textures.GetSprite23(),
+                Core.GameSession.GetInstance().textures.GetSprite23(),
                 200, 200,
                 8,
                 128, 128
@@ -79,7 +79,7 @@ public class ThornVolley : Menus.Ability
         Core.GameSession.GetInstance().GetParticleSystem().SpawnSpiralParticles(bossObstacleData.Position + new Microsoft.Xna.Framework.Vector2(125f, 125f), 20, this.Tint, 1.0f);
 
         // Play forest heal sound
-        Effects2.AudioManager.PlaySoundAt(Core.GameSession.GetInstance().Sounds.Effect25(), 1.8f, bossObstacleData.Position, Core.GameSession.GetInstance().Camera2.GetCenter(), 5000f);
+        Effects2.AudioManager.PlaySoundAt(Core.GameSession.GetInstance().EffectHost.Effect25(), 1.8f, bossObstacleData.Position, Core.GameSession.GetInstance().Camera2.GetCenter(), 5000f);
         return true;
     }
 }

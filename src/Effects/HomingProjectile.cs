@@ -362,7 +362,7 @@ namespace Effects
                 ParticleRenderer.Emit(in info);
                 return;
             }
-            TileMap map = GameSession.GetInstance().Map;
+            TileMap map = GameSession.GetInstance().Grid;
             if (map == null) return;
             int tileSize = map.TileSize();
             Point point = new Point((int)(this.Position.X / tileSize), (int)(this.Position.Y / tileSize));

@@ -35,7 +35,7 @@ namespace Effects2
 				return;
 			}
 
-			Random Rng = GameSession.GetInstance().Rng;
+			Random Rng = GameSession.GetInstance().random;
 			float Distance = Vector2.Distance(FromWorld, FallbackPos);
 			_active.Add(new Flight
 			{
@@ -65,7 +65,7 @@ namespace Effects2
 
 			float Dt = (float)GameTime.ElapsedGameTime.TotalSeconds;
 			ParticleSystem Particles = GameSession.GetInstance()?.GetParticleSystem();
-			Random Rng = GameSession.GetInstance().Rng;
+			Random Rng = GameSession.GetInstance().random;
 
 			// The loop runs backwards so that RemoveAt(i) does not skip the next flight. Any
 			// flight a callback adds is appended beyond i, so it is not visited this frame.

@@ -670,9 +670,9 @@ internal class Projectile
             // ruin.
             if (!building.IsStanding)
             {
-                if (GameSession.GetInstance()?.Spawner != null)
+                if (GameSession.GetInstance()?.ActiveLevel != null)
                 {
-                    foreach (Enemy enemy in GameSession.GetInstance().Spawner.ActiveEnemies)
+                    foreach (Enemy enemy in GameSession.GetInstance().ActiveLevel.ActiveEnemies)
                     {
                         enemy.ClearPath();
                     }
@@ -757,7 +757,7 @@ internal class Projectile
 
     private void DrawSegment(SpriteBatch spriteBatch)
     {
-        TileMap map = GameSession.GetInstance().Map;
+        TileMap map = GameSession.GetInstance().Grid;
         int tileSize = map.TileSize();
         Point tile = new Point((int)(SegmentStart.X / tileSize), (int)(SegmentStart.Y / tileSize));
 
@@ -782,7 +782,7 @@ internal class Projectile
             return;
         }
 
-        Texture2D pixel = GameSession.GetInstance().Textures.Pixel();
+        Texture2D pixel = GameSession.GetInstance().textures.Pixel();
         if (pixel == null)
             return;
 
@@ -824,7 +824,7 @@ internal class Projectile
         if (Tint == null)
             return;
 
-        Core.SoundBank sounds = GameSession.GetInstance().Sounds;
+        Core.SoundBank sounds = GameSession.GetInstance().EffectHost;
         GameCamera camera = GameSession.GetInstance().Camera2;
         string name = Tint.Name;
 
@@ -854,7 +854,7 @@ internal class Projectile
         if (Tint == null)
             return;
 
-        Core.SoundBank sounds = GameSession.GetInstance().Sounds;
+        Core.SoundBank sounds = GameSession.GetInstance().EffectHost;
         GameCamera camera = GameSession.GetInstance().Camera2;
         string name = Tint.Name;
 
@@ -1095,7 +1095,7 @@ internal class Projectile
 
         chainTriggered = true;
 
-        EnemySpawner spawner = GameSession.GetInstance()?.Spawner;
+        EnemySpawner spawner = GameSession.GetInstance()?.ActiveLevel;
         if (spawner == null)
             return;
 
@@ -1179,7 +1179,7 @@ internal class Projectile
         // avoid dividing by zero.
         Body body = new Body { Count = GetHashCode(), Age = DistanceTravelled / Math.Max(1f, Speed), Alpha = 1f };
 
-        float tileSize = GameSession.GetInstance()?.Map?.TileSize() ?? 300;
+        float tileSize = GameSession.GetInstance()?.Grid?.TileSize() ?? 300;
         body.Offset = new Vector2(tileSize * 0.4f, tileSize * 0.4f);
 
         if (IsSegment)
@@ -1311,7 +1311,7 @@ internal class Projectile
             return;
         }
 
-        TileMap map = GameSession.GetInstance().Map;
+        TileMap map = GameSession.GetInstance().Grid;
         int tileSize = map.TileSize();
         Point tile = new Point((int)(Position.X / tileSize), (int)(Position.Y / tileSize));
 
@@ -1413,7 +1413,7 @@ internal class Projectile
 
     private void DrawHealerOrb(SpriteBatch spriteBatch)
     {
-        Texture2D pixel = GameSession.GetInstance().Textures.Pixel();
+        Texture2D pixel = GameSession.GetInstance().textures.Pixel();
         float time = (float)GameSession.GetInstance().TotalTime().TotalSeconds;
         float spin = DistanceTravelled * 0.05f + time * 6f;
         Vector2 center = Position;
@@ -1556,7 +1556,7 @@ internal class Projectile
 
     internal static void DrawLightning(SpriteBatch spriteBatch, Vector2 start, Vector2 end, Color color, float alpha)
     {
-        Texture2D pixel = GameSession.GetInstance().Textures.Pixel();
+        Texture2D pixel = GameSession.GetInstance().textures.Pixel();
         if (pixel == null)
             return;
 

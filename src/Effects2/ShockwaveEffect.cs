@@ -48,7 +48,7 @@ internal static class ShockwaveEffect
 	public static void Begin(int level)
 	{
 		GameSession session = GameSession.GetInstance();
-		TileMap map = session.Map;
+		TileMap map = session.Grid;
 		if (map == null || !map.IsEditing())
 		{
 			return;
@@ -115,10 +115,10 @@ internal static class ShockwaveEffect
 		{
 			sparkTimer = 0.09f;
 		}
-		Caster player = session.Player;
+		Caster player = session.player;
 		// 300 is the fallback tile size when no map exists; Draw uses the same fallback so rings
 		// and entry radius stay consistent.
-		float tileSize = session.Map?.GetTileSize() ?? 300f;
+		float tileSize = session.Grid?.GetTileSize() ?? 300f;
 		foreach (ShockTarget item in targets)
 		{
 			if (spark)
@@ -140,7 +140,7 @@ internal static class ShockwaveEffect
 				session.GetParticleSystem()?.SpawnImplosion(item.Position, 480f, 26, item.Tint);
 				session.GetParticleSystem()?.SpawnShockwaveRing(item.Position, 620f, item.Tint, 0.8f, 14f);
 				session.GetParticleSystem()?.SpawnGlowingSpiralParticles(item.Position, 20, Color.White, 1.6f);
-				AudioManager.PlaySoundAt(session.Sounds.Effect22(), 0.9f, null, null, 5000f);
+				AudioManager.PlaySoundAt(session.EffectHost.Effect22(), 0.9f, null, null, 5000f);
 				// Copied out before Clear() so the chosen shrine's data survives; the loop breaks
 				// at once because the list it iterates has just been emptied, and only the first
 				// shrine in range is taken.
@@ -171,13 +171,13 @@ internal static class ShockwaveEffect
 			return;
 		}
 		GameSession session = GameSession.GetInstance();
-		Texture2D pixel = session.Textures?.GetPixel();
+		Texture2D pixel = session.textures?.GetPixel();
 		SpriteFont font = session.Font;
 		if (pixel == null)
 		{
 			return;
 		}
-		float tileSize = session.Map?.GetTileSize() ?? 300f;
+		float tileSize = session.Grid?.GetTileSize() ?? 300f;
 		float pulse = 0.75f + 0.25f * MathF.Sin(elapsed * 3.1f);
 		foreach (ShockTarget item in targets)
 		{
@@ -219,7 +219,7 @@ internal static class ShockwaveEffect
 				Vector2 dot = center + new Vector2(MathF.Cos(angle) * radiusX * 0.62f, MathF.Sin(angle) * radiusY * 0.62f);
 				spriteBatch.Draw(pixel, new Rectangle((int)dot.X - 3, (int)dot.Y - 3, 5, 5), Color.Lerp(item.Tint, Color.White, 0.6f) * (0.7f * pulse));
 			}
-			Texture2D icon = ((item.IconKey != null) ? session.Textures?.LoadTexture(item.IconKey) : null);
+			Texture2D icon = ((item.IconKey != null) ? session.textures?.LoadTexture(item.IconKey) : null);
 			if (icon != null)
 			{
 				int half = 34;
@@ -254,7 +254,7 @@ internal static class ShockwaveEffect
 			light.AddLight(item.Position, 1600f * pulse, Color.Lerp(item.Tint, Color.White, 0.25f), 0.95f);
 			light.AddLight(item.Position, 520f, Color.Lerp(item.Tint, Color.White, 0.6f), pulse);
 		}
-		TileMap map = session.Map;
+		TileMap map = session.Grid;
 		if (map != null)
 		{
 			float tileSize = map.GetTileSize();

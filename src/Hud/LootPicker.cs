@@ -93,7 +93,7 @@ internal class LootPicker
 			session.StreakCount--;
 			count = 3;
 			session.Messages.Add(StringTable.ContractNotice());
-			session.MessageTimers.Add(0f);
+			session.MessageTimes.Add(0f);
 		}
 
 		// The chance of a loot-table roll per card. Luck below 1 counts as 1, and the result is
@@ -105,7 +105,7 @@ internal class LootPicker
 		// A caller passing zero or a negative value still gets one pick. The ExtraPick trait adds
 		// one more pick, however many copies the player has.
 		this.picksRemaining = Math.Max(1, picks);
-		if ((GameSession.GetInstance().Player?.CountTrait(ItemTrait.KitBag) ?? 0) > 0)
+		if ((GameSession.GetInstance().player?.CountTrait(ItemTrait.KitBag) ?? 0) > 0)
 		{
 			picksRemaining++;
 		}
@@ -133,7 +133,7 @@ internal class LootPicker
 	private void RollItems()
 	{
 		GameSession session = GameSession.GetInstance();
-		Random random = session.Rng;
+		Random random = session.random;
 		items.Clear();
 		// Tags seen so far in this deal are passed to the loot table, which receives them when it
 		// rolls the next card. The set is rebuilt on every deal, so it carries nothing between
@@ -167,7 +167,7 @@ internal class LootPicker
 		}
 
 		// Bonus rolls: extra Legendary or Godly cards, over the cap replacing the last card.
-		int bonusRolls = session.Player?.CountTrait(ItemTrait.MerchantsLuck) ?? 0;
+		int bonusRolls = session.player?.CountTrait(ItemTrait.MerchantsLuck) ?? 0;
 		// Every bonus roll is a separate card. Each has a 25% chance of Godly and is otherwise
 		// Legendary.
 		for (int i = 0; i < bonusRolls; i++)
@@ -193,7 +193,7 @@ internal class LootPicker
 		if (bonusRolls > 0)
 		{
 			session.Messages.Add($"{StringTable.BonusRollPrefix()}{bonusRolls}{StringTable.BonusRollMiddle()}{((bonusRolls > 1) ? StringTable.PluralSuffix() : StringTable.SingularSuffix())}{StringTable.BonusRollSuffix()}");
-			session.MessageTimers.Add(0f);
+			session.MessageTimes.Add(0f);
 		}
 
 		// Insertion sort on the rarity enum value, descending. The strict < keeps equal rarities
@@ -327,7 +327,7 @@ internal class LootPicker
 		if (skipButton.Contains(point))
 		{
 			GameSession.GetInstance().Messages.Add(StringTable.SkipNotice());
-			GameSession.GetInstance().MessageTimers.Add(0f);
+			GameSession.GetInstance().MessageTimes.Add(0f);
 			this.ConsumePick();
 			return;
 		}
@@ -348,7 +348,7 @@ internal class LootPicker
 
 			this.ResetCardAnimation();
 			GameSession.GetInstance().Messages.Add(StringTable.RerollNotice());
-			GameSession.GetInstance().MessageTimers.Add(0f);
+			GameSession.GetInstance().MessageTimes.Add(0f);
 			return;
 		}
 
@@ -370,13 +370,13 @@ internal class LootPicker
 	internal static void TakeItem(ItemDefinition item)
 	{
 		GameSession session = GameSession.GetInstance();
-		Caster player = session.Player;
+		Caster player = session.player;
 		// Equipping needs a living player with a free slot, and the item must have no tag. Any
 		// other case falls through to the stash, and then to a world drop.
 		if (!item.HasTag && player != null && !player.IsDead2() && player.HasInventorySpace() && player.TryAddItem(item))
 		{
 			session.Messages.Add($"{StringTable.ItemLabelPrefix()}{item.Name}{StringTable.EquippedMiddle()}{player.Abilities.Count}{StringTable.SlotSeparator()}{player.GetInventoryCapacity()}{StringTable.SlotSuffix()}");
-			session.MessageTimers.Add(0f);
+			session.MessageTimes.Add(0f);
 			session.CloseOverlay();
 			return;
 		}
@@ -388,12 +388,12 @@ internal class LootPicker
 		else
 		{
 			// With no player, the drop falls back to the stash's drop position.
-			Vector2 dropAt = session.Player?.Position ?? session.LocalPlayer.Position;
+			Vector2 dropAt = session.player?.Position ?? session.LocalPlayer.Position;
 			session.Rewards.Add(new LootBeacon(item, dropAt, item.Icon));
 			session.Messages.Add(StringTable.DroppedNotice());
 		}
 
-		session.MessageTimers.Add(0f);
+		session.MessageTimes.Add(0f);
 		session.CloseOverlay();
 	}
 
@@ -459,7 +459,7 @@ internal class LootPicker
 		{
 			return;
 		}
-		Texture2D pixel = GameSession.GetInstance().Textures.Pixel();
+		Texture2D pixel = GameSession.GetInstance().textures.Pixel();
 		SpriteFont font = GameSession.GetInstance().Font;
 		// A frame without the pixel texture or the font draws nothing. Update keeps running
 		// regardless.
@@ -533,7 +533,7 @@ internal class LootPicker
 	// item art over a ray burst, a name badge, the item summary, the stats block.
 	private void DrawCard(SpriteBatch spriteBatch, int index, float alpha, float pulse)
 	{
-		Texture2D pixel = GameSession.GetInstance().Textures.Pixel();
+		Texture2D pixel = GameSession.GetInstance().textures.Pixel();
 		SpriteFont font = GameSession.GetInstance().Font;
 		ItemDefinition item = items[index];
 		Rectangle card = cardRects[index];
@@ -1067,7 +1067,7 @@ internal class LootPicker
 		// Period in seconds: 1.4 at strength 1, 0.5 floored to 0.55 at strength 4, and 0.55 at
 		// strength 5.
 		float period = MathHelper.Clamp(1.7f - 0.3f * strength, 0.55f, 1.7f);   // stronger cards flash more often
-		Texture2D[] figures = GameSession.GetInstance().Textures?.GetOverlays();
+		Texture2D[] figures = GameSession.GetInstance().textures?.GetOverlays();
 		bool hasFigures = false;
 		if (figures != null)
 		{

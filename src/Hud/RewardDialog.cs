@@ -102,14 +102,14 @@ namespace Hud
                 var session = GameSession.GetInstance();
                 session.Messages.Add(StringTable.PrimaryActionNotice());
                 // A timer is added with every message, which keeps the two lists the same length.
-                session.MessageTimers.Add(0f);
-                AudioManager.PlaySoundAt(session.Sounds.Effect24());
+                session.MessageTimes.Add(0f);
+                AudioManager.PlaySoundAt(session.EffectHost.Effect24());
                 this.Close();
             }
             else if (this.menuButton.Contains(mouse.Position))
             {
                 var session = GameSession.GetInstance();
-                AudioManager.PlaySoundAt(session.Sounds.Effect24());
+                AudioManager.PlaySoundAt(session.EffectHost.Effect24());
                 // Close runs before ReturnToMainMenu, so the cursor check in Close sees the state
                 // before the menu opens.
                 this.Close();
@@ -150,7 +150,7 @@ namespace Hud
         {
             if (!this.isOpen) return;
             var session = GameSession.GetInstance();
-            var pixel = session.Textures.Pixel();
+            var pixel = session.textures.Pixel();
             var font = session.Font;
             // Nothing is drawn until the pixel texture and font exist. Update lays out the buttons
             // itself so clicks still work.

@@ -332,7 +332,7 @@ namespace Hud {
             zoom = 1f;
             Building building = target;
             GameCamera camera = GameSession.GetInstance()?.Camera2;
-            TileMap map = GameSession.GetInstance()?.Map;
+            TileMap map = GameSession.GetInstance()?.Grid;
             if (building == null || camera == null || map == null) {
                 return false;
             }

@@ -240,14 +240,14 @@ namespace Hud
             world.Messages.Add($"{card.Notes}: spawn {requiredOption.Notes} first!");
             // Each message gets a matching timer entry. The two lists are expected to stay the
             // same length.
-            world.MessageTimers.Add(0);
+            world.MessageTimes.Add(0);
             return;
          }
 
          if (world.PendingAmount < card.Priority)
          {
             world.Messages.Add($"Not enough gold: have {world.PendingAmount} / need {card.Priority}");
-            world.MessageTimers.Add(0);
+            world.MessageTimes.Add(0);
             return;
          }
 
@@ -262,7 +262,7 @@ namespace Hud
 
          // The count is read again after Add, so the message shows the new total.
          world.Messages.Add($"{card.Notes} Cloned! {world.GetCounter(card.Name)}/{card.Rank}");
-         world.MessageTimers.Add(0);
+         world.MessageTimes.Add(0);
       }
 
       public void Draw(SpriteBatch spriteBatch)
@@ -273,7 +273,7 @@ namespace Hud
          }
 
          var world = GameSession.GetInstance();
-         var pixel = world.Textures.GetPixel();
+         var pixel = world.textures.GetPixel();
          var font = world.Font;
 
          // Nothing is drawn until both the pixel texture and the font exist.
@@ -602,7 +602,7 @@ namespace Hud
 
          LootPicker.DrawDisc(spriteBatch, pixel, center, halfSize - (have > 0 ? 6 : 4), Color.Lerp(chamberBg, tint, have > 0 ? 0.26f : 0.08f) * (0.98f * openness), Color.Transparent);
 
-         Texture2D icon = world.Textures.LoadTexture(card.Summary);
+         Texture2D icon = world.textures.LoadTexture(card.Summary);
 
          if (icon != null)
          {

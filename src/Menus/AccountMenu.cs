@@ -301,7 +301,7 @@ namespace Menus
         private static void ClickSound ()
         {
             // The sound is played only when the session, its sounds and the click clip all exist.
-            if (GameSession.GetInstance()?.Sounds?.Effect24() != null) AudioManager.PlaySoundAt(GameSession.GetInstance().Sounds.Effect24(), 1.1f, null, null, 5000f);
+            if (GameSession.GetInstance()?.EffectHost?.Effect24() != null) AudioManager.PlaySoundAt(GameSession.GetInstance().EffectHost.Effect24(), 1.1f, null, null, 5000f);
         }
         private static bool ValidateUsername (string value)
         {

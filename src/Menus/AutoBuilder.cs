@@ -101,7 +101,7 @@ namespace Menus
         public AutoBuilder(GameSession world)
         {
             _world = world;
-            _random = world.Rng;
+            _random = world.random;
             _activeDifficulty = new NormalProfile();
         }
 
@@ -250,7 +250,7 @@ namespace Menus
         /// </summary>
         public void SpawnInitialSlots()
         {
-            if (_activated || _world.Map == null || _world.Spawner == null)
+            if (_activated || _world.Grid == null || _world.ActiveLevel == null)
             {
                 return;
             }
@@ -260,7 +260,7 @@ namespace Menus
             int invasionTierValue = 0;
             // Tiles are sorted by X and then Y, so the team given to each tile does not depend on
             // the dictionary's order.
-            foreach (Point coordinate in _world.Map.DecorBounds.Keys.OrderBy(point => point.X).ThenBy(point => point.Y))
+            foreach (Point coordinate in _world.Grid.DecorBounds.Keys.OrderBy(point => point.X).ThenBy(point => point.Y))
             {
                 // Teams cycle through -500, -501, -502, -503 and then back to -500. When there are
                 // more than four tiles, several tiles share a team.
@@ -274,14 +274,14 @@ namespace Menus
             }
 
             // Only the base team id is registered here, even though four ids are handed out above.
-            _world.Spawner.SetSpawnType(SpecialIdBase);
+            _world.ActiveLevel.SetSpawnType(SpecialIdBase);
             foreach (ActorState deployedTower in _tileRoster.Values)
             {
                 PlaceStarterBuildings(deployedTower);
             }
 
             _activated = true;
-            _world.StartRound(Math.Max(1, _world.Wave));
+            _world.StartRound(Math.Max(1, _world.stage));
             _world.Messages.Add(StringTable.AutoSlotsActivatedPrefix() + _tileRoster.Count + StringTable.AutoSlotsActivatedSuffix());
             _world.MessageTimes.Add(0f);
         }
@@ -328,12 +328,12 @@ namespace Menus
                 return;
             }
 
-            if (_world.Map == null || _world.Spawner == null)
+            if (_world.Grid == null || _world.ActiveLevel == null)
             {
                 return;
             }
 
-            int activeTier = Math.Max(1, _world.Wave);
+            int activeTier = Math.Max(1, _world.stage);
             PromoteSlots(activeTier);
             GrowBuildings(activeTier);
             DispatchHeroes(gameTime);
@@ -652,7 +652,7 @@ namespace Menus
         /// </summary>
         private void PlaceStarterBuildings(ActorState tower)
         {
-            WaveSettings invasionSettings = ResolveTierSettings(Math.Max(1, _world.Wave));
+            WaveSettings invasionSettings = ResolveTierSettings(Math.Max(1, _world.stage));
             string coreBuilding = string.IsNullOrWhiteSpace(invasionSettings.Name) ? StringTable.CoreBuildingA() : invasionSettings.Name;
             string[] starterOptions = new[] { StringTable.StarterBuildingA(), StringTable.StarterBuildingB(), StringTable.StarterBuildingC() };
             string starter = starterOptions[_random.Next(starterOptions.Length)];
@@ -801,7 +801,7 @@ namespace Menus
         private bool TryFindPlacement(ActorState tower, int range, out Point cell)
         {
             cell = default;
-            if (_world.Map == null)
+            if (_world.Grid == null)
             {
                 return false;
             }
@@ -1293,9 +1293,9 @@ namespace Menus
             }
 
             _world.MergeBuildingsAt(keeper.TilePoint(), consumed.TilePoint());
-            if (_world.Network != null && _world.Network.IsHost)
+            if (_world.ActiveDialog != null && _world.ActiveDialog.IsHost)
             {
-                _world.Network.SendTileSwap(keeper.TilePoint(), consumed.TilePoint());
+                _world.ActiveDialog.SendTileSwap(keeper.TilePoint(), consumed.TilePoint());
             }
 
             tower.Delay -= invasionSettings.DurationMs;
@@ -1456,9 +1456,9 @@ namespace Menus
                 return;
             }
 
-            if (_world.Network != null && _world.Network.IsHost)
+            if (_world.ActiveDialog != null && _world.ActiveDialog.IsHost)
             {
-                _world.Network.SendObjectTag(building.TilePoint(), effect, building.Id);
+                _world.ActiveDialog.SendObjectTag(building.TilePoint(), effect, building.Id);
             }
         }
 
@@ -1469,9 +1469,9 @@ namespace Menus
                 return;
             }
 
-            if (_world.Network != null && _world.Network.IsHost)
+            if (_world.ActiveDialog != null && _world.ActiveDialog.IsHost)
             {
-                _world.Network.SendEnhancement(building.Id, building.EnhanceLevel);
+                _world.ActiveDialog.SendEnhancement(building.Id, building.EnhanceLevel);
             }
         }
 
@@ -1608,9 +1608,9 @@ namespace Menus
                 return false;
             }
 
-            if (_world.Network != null && _world.Network.IsHost)
+            if (_world.ActiveDialog != null && _world.ActiveDialog.IsHost)
             {
-                _world.Network.SendItemSpawn(target.TilePoint(), item.Sockets, item);
+                _world.ActiveDialog.SendItemSpawn(target.TilePoint(), item.Sockets, item);
             }
 
             return true;
@@ -1641,7 +1641,7 @@ namespace Menus
         /// </summary>
         private void DispatchHeroes(GameTime gameTime)
         {
-            if (_world.Wave < HeroDispatchMinWave)
+            if (_world.stage < HeroDispatchMinWave)
             {
                 return;
             }
@@ -1691,16 +1691,16 @@ namespace Menus
             {
                 destination = target.WorldPosition();
             }
-            else if (_world.Player != null)
+            else if (_world.player != null)
             {
-                destination = _world.Player.Position;
+                destination = _world.player.Position;
             }
             else
             {
                 return;
             }
 
-            readyHeroes[_random.Next(readyHeroes.Count)].ChaseTarget(destination, _world.Map);
+            readyHeroes[_random.Next(readyHeroes.Count)].ChaseTarget(destination, _world.Grid);
             // The next dispatch comes after 16–28 seconds, scaled down by the progression level.
             _heroDispatchTimer = (16f + ((float)_random.NextDouble() * 12f)) * ProgressionCooldownScale;
         }
@@ -1719,9 +1719,9 @@ namespace Menus
             {
                 destination = target.WorldPosition();
             }
-            else if (_world.Player != null)
+            else if (_world.player != null)
             {
-                destination = _world.Player.Position;
+                destination = _world.player.Position;
             }
             else
             {
@@ -1729,7 +1729,7 @@ namespace Menus
             }
 
             Hero selected = readyHeroes[_random.Next(readyHeroes.Count)];
-            selected.ChaseTarget(destination, _world.Map);
+            selected.ChaseTarget(destination, _world.Grid);
             _heroDispatchTimer = 16f;
             return selected.IsChasing;
         }
@@ -1754,7 +1754,7 @@ namespace Menus
         /// </summary>
         private void EnsureOutpostAndHero(ActorState tower)
         {
-            int tileSize = _world.Map.TileSize();
+            int tileSize = _world.Grid.TileSize();
             if (!tower.IsHidden)
             {
                 for (int ring = 1; ring <= 4 && !tower.IsHidden; ring++)
@@ -2022,12 +2022,12 @@ namespace Menus
 
         private bool IsValidPlacement(Point cell, Point origin, int range)
         {
-            if (_world.Map == null)
+            if (_world.Grid == null)
             {
                 return false;
             }
 
-            if (cell.X < 0 || cell.Y < 0 || cell.X >= _world.Map.Width() || cell.Y >= _world.Map.Height())
+            if (cell.X < 0 || cell.Y < 0 || cell.X >= _world.Grid.Width() || cell.Y >= _world.Grid.Height())
             {
                 return false;
             }
@@ -2037,7 +2037,7 @@ namespace Menus
                 return false;
             }
 
-            if (!_world.Map.IsFree(cell.X, cell.Y))
+            if (!_world.Grid.IsFree(cell.X, cell.Y))
             {
                 return false;
             }
@@ -2059,7 +2059,7 @@ namespace Menus
 
         private bool IsNearPath(Point cell, int radius)
         {
-            if (_world.Map == null || _world.Map.PathTiles == null || _world.Map.PathTiles.Count == 0)
+            if (_world.Grid == null || _world.Grid.PathTiles == null || _world.Grid.PathTiles.Count == 0)
             {
                 return false;
             }
@@ -2070,7 +2070,7 @@ namespace Menus
             {
                 for (int dy = -radius; dy <= radius; dy++)
                 {
-                    if (_world.Map.PathTiles.Contains(new Point(cell.X + dx, cell.Y + dy)))
+                    if (_world.Grid.PathTiles.Contains(new Point(cell.X + dx, cell.Y + dy)))
                     {
                         return true;
                     }
@@ -2092,14 +2092,14 @@ namespace Menus
             }
 
             tower.IsEnabled = false;
-            _world.Map?.DecorBounds.Remove(position);
-            _world.Spawner?.RemoveSpawnPoint(position);
+            _world.Grid?.DecorBounds.Remove(position);
+            _world.ActiveLevel?.RemoveSpawnPoint(position);
             _world.Messages.Add(StringTable.SlotLostPrefix() + position.X + StringTable.SlotLostSeparator() + position.Y + StringTable.SlotLostSuffix());
             _world.MessageTimes.Add(0f);
             bool allSlotsLost = _tileRoster.Values.All(slot => !slot.IsEnabled);
-            if (_world.Network != null && _world.Network.IsHost)
+            if (_world.ActiveDialog != null && _world.ActiveDialog.IsHost)
             {
-                _world.Network.SendSlotReleased(position, allSlotsLost);
+                _world.ActiveDialog.SendSlotReleased(position, allSlotsLost);
             }
 
             if (allSlotsLost)

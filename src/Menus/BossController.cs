@@ -127,8 +127,8 @@ public class BossController
                 this.abilityDelay = StandardDelay; // Standard cooldown
                 this.ShowAbilityName(this.GetAttack()!.Name);
 
-                Core.GameSession.GetInstance().Notifications.Add($"{App.Strings.StringTable.GetBossPrefix()}{this.GetBossName()}{App.Strings.StringTable.GetAbilityInfix()}{this.GetAttack()!.Name}{App.Strings.StringTable.GetMessageSuffix()}");
-                Core.GameSession.GetInstance().NotificationTimers.Add(0f);
+                Core.GameSession.GetInstance().Messages.Add($"{App.Strings.StringTable.GetBossPrefix()}{this.GetBossName()}{App.Strings.StringTable.GetAbilityInfix()}{this.GetAttack()!.Name}{App.Strings.StringTable.GetMessageSuffix()}");
+                Core.GameSession.GetInstance().MessageTimes.Add(0f);
             }
             else
             {
@@ -209,7 +209,7 @@ public class BossController
 
         // Draw cooldown bar
         Microsoft.Xna.Framework.Graphics.SpriteFont font = Core.GameSession.GetInstance().Font;
-        Microsoft.Xna.Framework.Graphics.Texture2D? pixel = Core.GameSession.GetInstance().Textures.GetPixel();
+        Microsoft.Xna.Framework.Graphics.Texture2D? pixel = Core.GameSession.GetInstance().textures.GetPixel();
 
         Microsoft.Xna.Framework.Vector2 position = screenPosition;
 

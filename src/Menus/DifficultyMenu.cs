@@ -422,11 +422,11 @@ namespace Menus
         private void OnCardClicked(DifficultyLevel difficulty)
         {
             if (IsLocked(difficulty)) {
-                GameSession.GetInstance().notifications.Add(StringTable.TierLockedNotice());
+                GameSession.GetInstance().Messages.Add(StringTable.TierLockedNotice());
                 // notifications and notificationsAge are parallel lists, so every notice adds an
                 // age of 0 at the same time. The final notice at the end of this method adds no
                 // age.
-                GameSession.GetInstance().notificationsAge.Add(0f);
+                GameSession.GetInstance().MessageTimes.Add(0f);
                 return;
             }
 
@@ -441,7 +441,7 @@ namespace Menus
             }
 
             SelectDifficulty(difficulty);
-            GameSession.GetInstance().notifications.Add(StringTable.DifficultySetStart() + infoByDifficulty[difficulty].FontName + StringTable.DifficultySetEnd());
+            GameSession.GetInstance().Messages.Add(StringTable.DifficultySetStart() + infoByDifficulty[difficulty].FontName + StringTable.DifficultySetEnd());
         }
 
         /// <summary>
@@ -484,11 +484,11 @@ namespace Menus
 
             int maxSacrifices = GameSession.GetInstance().GetNextLevelCap();
             if (selectedSacrifices.Count >= maxSacrifices) {
-                GameSession.GetInstance().notifications.Add(
+                GameSession.GetInstance().Messages.Add(
                     StringTable.SacrificeLimitStart() + maxSacrifices + StringTable.SacrificeLimitMiddle()
                     + (maxSacrifices > 1 ? StringTable.Plural() : StringTable.Singular())
                     + StringTable.SacrificeLimitEnd());
-                GameSession.GetInstance().notificationsAge.Add(0f);
+                GameSession.GetInstance().MessageTimes.Add(0f);
                 return;
             }
 
@@ -516,8 +516,8 @@ namespace Menus
                 : StringTable.SacrificesChosenStart() + sacrificeCount + StringTable.SacrificesChosenMiddle()
                   + (sacrificeCount > 1 ? StringTable.Plural() : StringTable.Singular())
                   + StringTable.SacrificesChosenEnd();
-            GameSession.GetInstance().notifications.Add(message);
-            GameSession.GetInstance().notificationsAge.Add(0f);
+            GameSession.GetInstance().Messages.Add(message);
+            GameSession.GetInstance().MessageTimes.Add(0f);
         }
 
         private void OpenOptions(DifficultyLevel source)
@@ -559,7 +559,7 @@ namespace Menus
             // shown as tier 7; Impossible level 3 as tier 3.
             int tierNumber = optionsSource == DifficultyLevel.Legendary ? 5 + count : count;
             string baseName = optionsSource == DifficultyLevel.Legendary ? StringTable.LegendaryName() : StringTable.ImpossibleName();
-            GameSession.GetInstance().notifications.Add(
+            GameSession.GetInstance().Messages.Add(
                 StringTable.DifficultySetStart() + baseName + StringTable.OptionLevelJoin() + GetRomanNumeral(count)
                 + StringTable.TierNumberLabel() + tierNumber + StringTable.ClosingMark());
         }
@@ -722,7 +722,7 @@ namespace Menus
             {
                 // Edge-detected against the session's previous mouse state, so holding the button
                 // cancels only once. The return skips click handling on that frame.
-                if (mouse.RightButton == ButtonState.Pressed && GameSession.GetInstance().previousMouseState.RightButton == ButtonState.Released)
+                if (mouse.RightButton == ButtonState.Pressed && GameSession.GetInstance().PreviousMouse.RightButton == ButtonState.Released)
                 {
                     showingOptions = false;
                     choosingSacrifices = false;
@@ -734,7 +734,7 @@ namespace Menus
                 }
             }
 
-            if (clickCooldown <= 0f && mouse.LeftButton == ButtonState.Pressed && GameSession.GetInstance().previousMouseState.LeftButton == ButtonState.Released)
+            if (clickCooldown <= 0f && mouse.LeftButton == ButtonState.Pressed && GameSession.GetInstance().PreviousMouse.LeftButton == ButtonState.Released)
             {
                 // While sacrifices are being chosen the confirm button is tested before the cards.
                 // The button rect is set by Draw below the grid, so the two do not overlap.

@@ -249,7 +249,7 @@ namespace Menus
             Point mousePoint = new Point(mouse.X, mouse.Y);
             if (this.closeButton.Contains(mousePoint))
             {
-                AudioManager.PlaySoundAt(GameSession.GetInstance().Sounds.Effect24(), 1f, null, null, 5_000f);
+                AudioManager.PlaySoundAt(GameSession.GetInstance().EffectHost.Effect24(), 1f, null, null, 5_000f);
                 this.Hide();
                 return;
             }
@@ -263,7 +263,7 @@ namespace Menus
                     {
                         if (this.building.TryUpgrade(row, false))
                         {
-                            AudioManager.PlaySoundAt(GameSession.GetInstance().Sounds.Effect24(), 1f, null, null, 5_000f);
+                            AudioManager.PlaySoundAt(GameSession.GetInstance().EffectHost.Effect24(), 1f, null, null, 5_000f);
                             this.statsDirty = true;
                         }
                         // A click on a plus button is consumed even when the upgrade fails, so it
@@ -274,7 +274,7 @@ namespace Menus
                     {
                         if (this.building.UpgradeMany(row, 10, false) > 0)
                         {
-                            AudioManager.PlaySoundAt(GameSession.GetInstance().Sounds.Effect24(), 1f, null, null, 5_000f);
+                            AudioManager.PlaySoundAt(GameSession.GetInstance().EffectHost.Effect24(), 1f, null, null, 5_000f);
                             this.statsDirty = true;
                         }
                         return;
@@ -292,7 +292,7 @@ namespace Menus
                 if (this.resetButton.Contains(mousePoint) && this.building.SpentPoints() > 0)
                 {
                     this.building.ResetUpgrades(false);
-                    AudioManager.PlaySoundAt(GameSession.GetInstance().Sounds.Effect24(), 1f, null, null, 5_000f);
+                    AudioManager.PlaySoundAt(GameSession.GetInstance().EffectHost.Effect24(), 1f, null, null, 5_000f);
                     this.statsDirty = true;
                     return;
                 }
@@ -330,7 +330,7 @@ namespace Menus
             // The flag is cleared first; Update sets it again after each upgrade or reset and Show
             // sets it on open, so Draw recomputes at most once per change.
             this.statsDirty = false;
-            EnemySpawner spawner = GameSession.GetInstance()?.Spawner;
+            EnemySpawner spawner = GameSession.GetInstance()?.ActiveLevel;
             // Base values come from the spawner when one exists, floored so a zero or negative
             // base never shows; without a spawner the defaults are 10 health, 1 damage and 430
             // range.
@@ -785,7 +785,7 @@ namespace Menus
             // positive, e.g. (0 - 1) % 4 + 4 = 3.
             index = ((index + step) % list.Count + list.Count) % list.Count;
             this.building.SelectEffect(list[index], false);
-            AudioManager.PlaySoundAt(GameSession.GetInstance().Sounds.Effect24(), 1f, null, null, 5_000f);
+            AudioManager.PlaySoundAt(GameSession.GetInstance().EffectHost.Effect24(), 1f, null, null, 5_000f);
         }
         /// <summary>Draws a small button, highlighted when enabled and hovered.</summary>
         private void DrawButton(Microsoft.Xna.Framework.Graphics.SpriteBatch spriteBatch, Rectangle area, string label, float scale, bool enabled, Point mousePoint)

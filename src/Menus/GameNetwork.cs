@@ -530,7 +530,7 @@ namespace Menus
 				SendTileIdsTo(playerId);
 				SendTileFlagsTo(playerId);
 				SendChunksTo(playerId);
-				SendSpawnPointsTo(playerId, GameSession.GetInstance().Map.GetSpawnPoints());
+				SendSpawnPointsTo(playerId, GameSession.GetInstance().Grid.GetSpawnPoints());
 				SendDecorationsTo(playerId);
 				SendLavaTilesTo(playerId);
 				if (GameSession.GetInstance().IsTransitionActive() && GameSession.GetInstance().Difficulty != null)
@@ -629,7 +629,7 @@ namespace Menus
 		private void SendTileIdsTo(int playerId)
 		{
 			TileMap map;
-			if ((map = hostMap ?? GameSession.GetInstance()?.Map) == null)
+			if ((map = hostMap ?? GameSession.GetInstance()?.Grid) == null)
 			{
 				logLines.Add(StringTable.NoMapToSend());
 				return;
@@ -671,7 +671,7 @@ namespace Menus
 		private void SendChunksTo(int playerId)
 		{
 			TileMap map;
-			if ((map = hostMap ?? GameSession.GetInstance()?.Map) == null)
+			if ((map = hostMap ?? GameSession.GetInstance()?.Grid) == null)
 			{
 				return;
 			}
@@ -702,7 +702,7 @@ namespace Menus
 		private void SendDecorationsTo(int playerId)
 		{
 			TileMap map;
-			if ((map = hostMap ?? GameSession.GetInstance()?.Map) == null || map.GetDecorations() == null)
+			if ((map = hostMap ?? GameSession.GetInstance()?.Grid) == null || map.GetDecorations() == null)
 			{
 				return;
 			}
@@ -885,7 +885,7 @@ namespace Menus
 				SendTileIdsTo(peer);
 				SendTileFlagsTo(peer);
 				SendChunksTo(peer);
-				SendSpawnPointsTo(peer, GameSession.GetInstance().Map.GetSpawnPoints());
+				SendSpawnPointsTo(peer, GameSession.GetInstance().Grid.GetSpawnPoints());
 				SendDecorationsTo(peer);
 				SendLavaTilesTo(peer);
 				if (GameSession.GetInstance().IsTransitionActive() && GameSession.GetInstance().Quest != null && GameSession.GetInstance().Quest.GetShowPreview() && GameSession.GetInstance().Difficulty != null)
@@ -1319,7 +1319,7 @@ namespace Menus
 			{
 				int key = reader.GetInt();
 				long amount = reader.GetLong();
-				if (!IsHost || !GameSession.GetInstance().Spawner.GetEnemies().TryGetValue(key, out var enemy))
+				if (!IsHost || !GameSession.GetInstance().ActiveLevel.GetEnemies().TryGetValue(key, out var enemy))
 				{
 					break;
 				}
@@ -1386,7 +1386,7 @@ namespace Menus
 				float x = reader.GetFloat();
 				float y = reader.GetFloat();
 				long l = reader.GetLong();
-				if (!IsHost || !GameSession.GetInstance().Spawner.GetEnemies().TryGetValue(id, out var enemy))
+				if (!IsHost || !GameSession.GetInstance().ActiveLevel.GetEnemies().TryGetValue(id, out var enemy))
 				{
 					break;
 				}
@@ -1430,7 +1430,7 @@ namespace Menus
 				{
 					break;
 				}
-				GameSession.GetInstance().Player?.AbsorbDamage(amount);
+				GameSession.GetInstance().player?.AbsorbDamage(amount);
 				break;
 			}
 			case 131:
@@ -1469,7 +1469,7 @@ namespace Menus
 				{
 					break;
 				}
-				GameSession.GetInstance().Player?.TakeDamage(amount, null, null);
+				GameSession.GetInstance().player?.TakeDamage(amount, null, null);
 				break;
 			}
 			case 142:
@@ -1479,7 +1479,7 @@ namespace Menus
 				long amount = reader.GetLong();
 				if (target == GameSession.GetInstance().LocalPlayer.Level && !AutoBuilder.AreAllies(owner, target))
 				{
-					GameSession.GetInstance().Player?.TakeDamage(amount, null, null);
+					GameSession.GetInstance().player?.TakeDamage(amount, null, null);
 				}
 				if (IsHost)
 				{
@@ -1820,7 +1820,7 @@ namespace Menus
 					int hits = reader.GetInt();
 					if (!reader.GetBool())
 					{
-						if (GameSession.GetInstance().Spawner.GetEnemies().TryGetValue(key, out var removed))
+						if (GameSession.GetInstance().ActiveLevel.GetEnemies().TryGetValue(key, out var removed))
 						{
 							if (removed.IsAlive())
 							{
@@ -1829,10 +1829,10 @@ namespace Menus
 							}
 							GameSession.GetInstance().OnEnemyRemoved(removed);
 						}
-						GameSession.GetInstance().Spawner.DespawnEnemy(key);
+						GameSession.GetInstance().ActiveLevel.DespawnEnemy(key);
 						continue;
 					}
-					if (!GameSession.GetInstance().Spawner.GetEnemies().TryGetValue(key, out var enemy))
+					if (!GameSession.GetInstance().ActiveLevel.GetEnemies().TryGetValue(key, out var enemy))
 					{
 						continue;
 					}
@@ -1931,7 +1931,7 @@ namespace Menus
 			}
 			case 151:
 				GameSession.GetInstance().Messages.Add(StringTable.LobbyFullMessage());
-				GameSession.GetInstance().MessageTimers.Add(0f);
+				GameSession.GetInstance().MessageTimes.Add(0f);
 				GameSession.GetInstance().ReturnToMenu();
 				break;
 			case 144:
@@ -2051,7 +2051,7 @@ namespace Menus
 				{
 					Relay(type, reader, senderId, sender, true);
 				}
-				if (GameSession.GetInstance().Spawner.GetEnemies().TryGetValue(key, out var enemy))
+				if (GameSession.GetInstance().ActiveLevel.GetEnemies().TryGetValue(key, out var enemy))
 				{
 					enemy.TakeHit(damage, element, null, false, null, 1f, false, null, true);
 				}
@@ -2075,7 +2075,7 @@ namespace Menus
 				}
 				SetIsLoaded(true);
 				GameSession.GetInstance()?.Messages.Add(StringTable.TileIdsReceivedPrefix() + rows + StringTable.Times() + columns);
-				GameSession.GetInstance()?.MessageTimers.Add(0f);
+				GameSession.GetInstance()?.MessageTimes.Add(0f);
 				break;
 			}
 			case 116:
@@ -2097,7 +2097,7 @@ namespace Menus
 					tileRows = rows;
 					tileColumns = columns;
 					GameSession.GetInstance()?.Messages.Add(StringTable.TileChunksExpectedPrefix() + chunkCount + StringTable.TileChunksExpectedSuffix());
-					GameSession.GetInstance()?.MessageTimers.Add(0f);
+					GameSession.GetInstance()?.MessageTimes.Add(0f);
 				}
 				NetDataWriter chunk = new NetDataWriter();
 				chunk.Put(offset);
@@ -2133,7 +2133,7 @@ namespace Menus
 						TileIds = tileIds;
 						SetIsLoaded(true);
 						GameSession.GetInstance()?.Messages.Add(StringTable.TileChunksCompletePrefix() + rows + StringTable.Times() + columns + StringTable.ChunkCountSeparator() + chunkCount + StringTable.TileChunksCompleteSuffix());
-						GameSession.GetInstance()?.MessageTimers.Add(0f);
+						GameSession.GetInstance()?.MessageTimes.Add(0f);
 					}
 					receivedTileChunks.Clear();
 					expectedTileChunks = 0;
@@ -2268,7 +2268,7 @@ namespace Menus
 				int key = reader.GetInt();
 				string status = reader.GetString();
 				int buildingId = reader.GetInt();
-				if (GameSession.GetInstance().Spawner != null && GameSession.GetInstance().Spawner.GetEnemies().TryGetValue(key, out var enemy))
+				if (GameSession.GetInstance().ActiveLevel != null && GameSession.GetInstance().ActiveLevel.GetEnemies().TryGetValue(key, out var enemy))
 				{
 					enemy.CastSpell(status);
 				}
@@ -2451,13 +2451,13 @@ namespace Menus
 			case 14:
 			{
 				int key = reader.GetInt();
-				if (!GameSession.GetInstance().Spawner.GetEnemies().TryGetValue(key, out var enemy))
+				if (!GameSession.GetInstance().ActiveLevel.GetEnemies().TryGetValue(key, out var enemy))
 				{
 					break;
 				}
 				enemy.SetHealth(0L);
 				enemy.Die();
-				GameSession.GetInstance().Spawner.DespawnEnemy(key);
+				GameSession.GetInstance().ActiveLevel.DespawnEnemy(key);
 				GameSession.GetInstance().OnEnemyRemoved(enemy);
 				break;
 			}
@@ -2469,18 +2469,18 @@ namespace Menus
 				int special = reader.GetInt();
 				int element = reader.GetInt();
 				int secondElement = reader.GetInt();
-				Dictionary<int, Enemy> enemies = GameSession.GetInstance().Spawner.GetEnemies();
+				Dictionary<int, Enemy> enemies = GameSession.GetInstance().ActiveLevel.GetEnemies();
 				enemies.TryGetValue(sourceId, out var source);
 				if (enemies.TryGetValue(id, out var enemy))
 				{
 					enemy.Transform(phase, (Enemy.SpecialType)special, (ElementType)element, (ElementType)secondElement);
-					GameSession.GetInstance().Spawner.PlayMergeEffect(enemy.Position);
+					GameSession.GetInstance().ActiveLevel.PlayMergeEffect(enemy.Position);
 					if (source != null)
 					{
 						GameSession.GetInstance().ReplaceSelectedEnemy(source, enemy);
 					}
 				}
-				GameSession.GetInstance().Spawner.RemoveEnemy(sourceId);
+				GameSession.GetInstance().ActiveLevel.RemoveEnemy(sourceId);
 				break;
 			}
 			case 16:
@@ -2490,7 +2490,7 @@ namespace Menus
 					break;
 				}
 				int key = reader.GetInt();
-				if (GameSession.GetInstance().Spawner.GetEnemies().TryGetValue(key, out var enemy))
+				if (GameSession.GetInstance().ActiveLevel.GetEnemies().TryGetValue(key, out var enemy))
 				{
 					if (enemy.Health > 0)
 					{
@@ -2498,7 +2498,7 @@ namespace Menus
 					}
 					enemy.SetHealth(0L);
 					enemy.Die();
-					GameSession.GetInstance().Spawner.DespawnEnemy(key);
+					GameSession.GetInstance().ActiveLevel.DespawnEnemy(key);
 					GameSession.GetInstance().OnEnemyRemoved(enemy);
 					if (GameSession.GetInstance().IsTransitionActive() && enemy.OwnerId < 0 && !enemy.IsSummoned)
 					{
@@ -2659,7 +2659,7 @@ namespace Menus
 				if (GameSession.GetInstance().BuildingsByCell.TryGetValue(key, out var building) && building != null)
 				{
 					SeekingOrb orb = new SeekingOrb(new Vector2(x, y), building, null, holdMs, rangeMul, true);
-					GameSession.GetInstance().Spawner?.AddHazard(orb);
+					GameSession.GetInstance().ActiveLevel?.AddHazard(orb);
 				}
 				break;
 			}
@@ -2779,8 +2779,8 @@ namespace Menus
 					break;
 				}
 				GameSession session = GameSession.GetInstance();
-				session.Map?.DecorBounds.Remove(position);
-				session.Spawner?.RemoveSpawnPoint(position);
+				session.Grid?.DecorBounds.Remove(position);
+				session.ActiveLevel?.RemoveSpawnPoint(position);
 				session.Messages.Add(StringTable.SlotLostPrefix() + position.X + StringTable.SlotLostSeparator() + position.Y + StringTable.SlotLostSuffix());
 				session.MessageTimes.Add(0f);
 				if (allSlotsLost)
@@ -2856,7 +2856,7 @@ namespace Menus
 		private void SendTileFlagsTo(int playerId)
 		{
 			TileMap map;
-			if ((map = hostMap ?? GameSession.GetInstance()?.Map) == null || map.Obstacles == null)
+			if ((map = hostMap ?? GameSession.GetInstance()?.Grid) == null || map.Obstacles == null)
 			{
 				return;
 			}
@@ -3286,11 +3286,11 @@ namespace Menus
 		{
 			if (IsHost)
 			{
-				if (GameSession.GetInstance().Spawner.GetEnemies().TryGetValue(id, out var value))
+				if (GameSession.GetInstance().ActiveLevel.GetEnemies().TryGetValue(id, out var value))
 				{
 					value.SetHealth(0L);
 					value.Die();
-					GameSession.GetInstance().Spawner.DespawnEnemy(id);
+					GameSession.GetInstance().ActiveLevel.DespawnEnemy(id);
 					GameSession.GetInstance().OnEnemyRemoved(value);
 					if (GameSession.GetInstance().IsTransitionActive() && value.OwnerId < 0 && !value.IsSummoned)
 					{
@@ -3717,7 +3717,7 @@ namespace Menus
 				}
 				else
 				{
-					EnemySpawner spawner = GameSession.GetInstance().Spawner;
+					EnemySpawner spawner = GameSession.GetInstance().ActiveLevel;
 					if (spawner != null && spawner.GetEnemies().TryGetValue(entityId, out var enemy) && enemy != null)
 					{
 						enemy.targetIndex = spawnerId;
@@ -4245,7 +4245,7 @@ namespace Menus
 					}
 				}
 			}
-			EnemySpawner spawner = session.Spawner;
+			EnemySpawner spawner = session.ActiveLevel;
 			if (spawner == null)
 			{
 				return;

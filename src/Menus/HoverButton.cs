@@ -181,7 +181,7 @@ namespace Menus
             // over the button.
             if (isHovered && !wasHovered)
             {
-                if (GameSession.GetInstance()?.Sounds?.Effect23() is { } hoverSound)
+                if (GameSession.GetInstance()?.EffectHost?.Effect23() is { } hoverSound)
                 {
                     AudioManager.PlaySoundAt(hoverSound, 1.1f, null, null, 5000f);
                 }
@@ -209,7 +209,7 @@ namespace Menus
                 {
                     lastClickTime = now;
 
-                    if (GameSession.GetInstance()?.Sounds?.Effect24() is { } clickSound)
+                    if (GameSession.GetInstance()?.EffectHost?.Effect24() is { } clickSound)
                     {
                         AudioManager.PlaySoundAt(clickSound, 1.1f, null, null, 5000f);
                     }

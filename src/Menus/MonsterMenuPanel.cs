@@ -119,7 +119,7 @@ namespace Menus
                 // rank, and a 1-gold monster would give none.
                 hero.Rank += Monster.Cost / 2;
                 GameSession.GetInstance().Messages.Add($"{StringTable.GetString6803()}{Monster.Cost / 2}{StringTable.GetString6804()}");
-                EnemySpawner spawner = GameSession.GetInstance().Spawner;
+                EnemySpawner spawner = GameSession.GetInstance().ActiveLevel;
                 if (spawner != null && Monster.Icon != null)
                 {
                     Facing bonuses = hero.Mode;
@@ -1039,7 +1039,7 @@ namespace Menus
             enemy.ApplyStats(attack, health, defense, 0L);
             enemy.OwnerId = ownerId;
             enemy.SetLoreKey(LoreKey.A);
-            GameSession.GetInstance().Spawner.AddEnemyDirect(enemy);
+            GameSession.GetInstance().ActiveLevel.AddEnemyDirect(enemy);
         }
 
         /// <summary>

@@ -163,7 +163,7 @@ namespace App.Rendering
             if (this.seekerTarget == null || !this.seekerTarget.IsAlive)
             return;
 
-            var network = GameSession.GetInstance()?.Network;
+            var network = GameSession.GetInstance()?.ActiveDialog;
             // Damage is applied only on the host or when there is no network; other clients only
             // show the burst.
             if (network == null || network.IsHost)
@@ -185,7 +185,7 @@ namespace App.Rendering
             if (this.target == null || !this.target.IsAlive())
         return;
 
-            var network = GameSession.GetInstance()?.Network;
+            var network = GameSession.GetInstance()?.ActiveDialog;
             if (network == null || network.IsHost)
             {
                 try

@@ -296,7 +296,7 @@ internal static class CreatureRenderer
         context.Device.SamplerStates[0] = SamplerState.PointWrap;
         context.Device.BlendState = BlendState.Opaque;
         context.Device.DepthStencilState = DepthStencilState.Default;
-        EnemySpawner? spawner = session.Spawner;
+        EnemySpawner? spawner = session.ActiveLevel;
         if (spawner != null)
         {
             foreach (Enemy enemy in spawner.EnumerateEnemies())

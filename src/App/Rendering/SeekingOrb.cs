@@ -151,7 +151,7 @@ namespace App.Rendering
                 return;
             }
 
-            var network = GameSession.GetInstance()?.Network;
+            var network = GameSession.GetInstance()?.ActiveDialog;
             // Spell-caster orbs only show the burst; the damage is left out for them.
             if (!SpellCaster)
             {

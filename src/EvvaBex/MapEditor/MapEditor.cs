@@ -50,7 +50,7 @@ namespace EvvaBex.MapEditor
 
             // Re-materialise the biome's custom lava tiles.
             if (mapData.LavaTiles != null && mapData.LavaTiles.Count > 0
-                && string.IsNullOrWhiteSpace(mapData.TmxPath) && session.Map != null)
+                && string.IsNullOrWhiteSpace(mapData.TmxPath) && session.Grid != null)
             {
                 RoguelikeBiome lavaBiome;
                 // A missing or unknown style name falls back to the Lava biome.
@@ -60,8 +60,8 @@ namespace EvvaBex.MapEditor
                 foreach (PointData lp in mapData.LavaTiles) pts.Add(lp.ToPoint());
                 // Lava is set only for maps without a TMX file. RebuildLava then runs over the new
                 // tile set.
-                session.Map.PaintCells(pts, lavaBiome);
-                session.Map.BuildRoomRects();
+                session.Grid.PaintCells(pts, lavaBiome);
+                session.Grid.BuildRoomRects();
             }
 
             // Each entry is spawned inside its own try, so an entry that throws is skipped and the
@@ -88,8 +88,8 @@ namespace EvvaBex.MapEditor
         internal static void SpawnMonster(PlacedMonsterData pm)
         {
             GameSession session = GameSession.GetInstance();
-            EnemySpawner monsters = session.Spawner;
-            TileMap worldMap = session.Map;
+            EnemySpawner monsters = session.ActiveLevel;
+            TileMap worldMap = session.Grid;
             if (monsters == null || worldMap == null) return;
             // Tiles outside the map are rejected before any lookup or allocation.
             if (pm.TileX < 0 || pm.TileY < 0 || pm.TileX >= worldMap.GetWidth() || pm.TileY >= worldMap.GetHeight()) return;
@@ -139,7 +139,7 @@ namespace EvvaBex.MapEditor
 
             // The host mirrors the spawn to clients, carrying the editor
             // overrides (boss, special, element, stats).
-            var network = session.Network;
+            var network = session.ActiveDialog;
             // Only the host broadcasts. Clients and offline games spawn the monster locally only.
             if (network != null && network.IsHost)
                 network.SendEntityFull(pm.TypeId, pos, placed.MaxHealth, placed.Speed, placed.Damage, 0, 0, placed.PathIndex, idx, true, 0f,
@@ -151,7 +151,7 @@ namespace EvvaBex.MapEditor
         private static void SpawnHero(PlacedHeroData ph)
         {
             GameSession session = GameSession.GetInstance();
-            TileMap worldMap = session.Map;
+            TileMap worldMap = session.Grid;
             if (worldMap == null) return;
             int ts = worldMap.GetTileSize();
             Vector2 pos = new Vector2(ph.TileX * ts + ts / 2f, ph.TileY * ts + ts / 2f);
@@ -228,7 +228,7 @@ namespace EvvaBex.MapEditor
         private static void Spawn(PlacedTowerData pt)
         {
             GameSession session = GameSession.GetInstance();
-            TileMap worldMap = session.Map;
+            TileMap worldMap = session.Grid;
             Point tile = new Point(pt.TileX, pt.TileY);
             if (worldMap == null || tile.X < 0 || tile.Y < 0 || tile.X >= worldMap.GetWidth() || tile.Y >= worldMap.GetHeight())
                 return;
@@ -326,7 +326,7 @@ namespace EvvaBex.MapEditor
             // different seed, icon and charges on each run or machine. The seed is always in
             // 0..99.
             int iconSeed = Math.Abs((spec.Name ?? "item").GetHashCode()) % 100;
-            var texList = session.Textures.GetTextureList();
+            var texList = session.textures.GetTextureList();
             // With no item icons loaded, the item is built without an icon.
             Texture2D icon = texList != null && texList.Count > 0
                 ? texList[iconSeed % texList.Count]

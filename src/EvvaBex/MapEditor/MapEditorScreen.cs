@@ -336,7 +336,7 @@ namespace EvvaBex.MapEditor
             _toolPanelBounds = new Rectangle(10, 10, panelWidth, panelHeight);
 
             // Save panel bounds (right side)
-            _savePanelBounds = new Rectangle(GameSession.GetInstance().screenWidth - 200 - 20, 10, 200, 220);
+            _savePanelBounds = new Rectangle(GameSession.GetInstance().ScreenWidth - 200 - 20, 10, 200, 220);
             _previewButtonBounds = new Rectangle(_savePanelBounds.X + 10, _savePanelBounds.Y + 120, _savePanelBounds.Width - 20, 40);
             _triggersButtonBounds = new Rectangle(_savePanelBounds.X + 10, _savePanelBounds.Y + 170, _savePanelBounds.Width - 20, 40);
 
@@ -344,8 +344,8 @@ namespace EvvaBex.MapEditor
             int popupWidth = DecoColumns * (DecoItemSize + 10) + 40;
             int popupHeight = DecoVisibleRows * (DecoItemSize + 10) + 80;
             _decorationPopupBounds = new Rectangle(
-                (GameSession.GetInstance().screenWidth - popupWidth) / 2,
-                (GameSession.GetInstance().screenHeight - popupHeight) / 2,
+                (GameSession.GetInstance().ScreenWidth - popupWidth) / 2,
+                (GameSession.GetInstance().ScreenHeight - popupHeight) / 2,
                 popupWidth,
                 popupHeight);
         }
@@ -588,14 +588,14 @@ namespace EvvaBex.MapEditor
 
             // Panel and popup rectangles are rebuilt every frame from the current screen size, so
             // hit tests stay aligned with what Draw uses after a resolution change.
-            _savePanelBounds = new Rectangle(GameSession.GetInstance().screenWidth - 200 - 20, 10, 200, 220);
+            _savePanelBounds = new Rectangle(GameSession.GetInstance().ScreenWidth - 200 - 20, 10, 200, 220);
             _previewButtonBounds = new Rectangle(_savePanelBounds.X + 10, _savePanelBounds.Y + 120, _savePanelBounds.Width - 20, 40);
             _triggersButtonBounds = new Rectangle(_savePanelBounds.X + 10, _savePanelBounds.Y + 170, _savePanelBounds.Width - 20, 40);
             int popupWidth = DecoColumns * (DecoItemSize + 10) + 40;
             int popupHeight = DecoVisibleRows * (DecoItemSize + 10) + 80;
             _decorationPopupBounds = new Rectangle(
-                (GameSession.GetInstance().screenWidth - popupWidth) / 2,
-                (GameSession.GetInstance().screenHeight - popupHeight) / 2,
+                (GameSession.GetInstance().ScreenWidth - popupWidth) / 2,
+                (GameSession.GetInstance().ScreenHeight - popupHeight) / 2,
                 popupWidth,
                 popupHeight);
 
@@ -605,7 +605,7 @@ namespace EvvaBex.MapEditor
                 // Escape first closes any overlay inside the trigger panel; only when nothing was
                 // cancelled does it close the panel itself.
                 if (keyboard.IsKeyDown(Keys.Escape) && !prevKeyboard.IsKeyDown(Keys.Escape)) { if (!_triggerPanel.CancelOverlay()) _triggerPanel.Close(); return; }
-                _triggerPanel.HandleInput(mouse, GameSession.GetInstance().previousMouseState, keyboard, prevKeyboard, _customItems);
+                _triggerPanel.HandleInput(mouse, GameSession.GetInstance().PreviousMouse, keyboard, prevKeyboard, _customItems);
                 return;
             }
             if (_pickUnitTrigger != null || _pickTileTrigger != null)
@@ -645,9 +645,9 @@ namespace EvvaBex.MapEditor
             }
 
             // An open tower settings panel owns mouse clicks on the page
-            if (_towerPanel.HandleInput(mouse, GameSession.GetInstance().previousMouseState, keyboard, prevKeyboard, _customItems)) return;
-            if (_monsterPanel.HandleInput(mouse, GameSession.GetInstance().previousMouseState, keyboard, prevKeyboard, _customItems)) return;
-            if (_heroPanel.HandleInput(mouse, GameSession.GetInstance().previousMouseState, keyboard, prevKeyboard, _customItems)) return;
+            if (_towerPanel.HandleInput(mouse, GameSession.GetInstance().PreviousMouse, keyboard, prevKeyboard, _customItems)) return;
+            if (_monsterPanel.HandleInput(mouse, GameSession.GetInstance().PreviousMouse, keyboard, prevKeyboard, _customItems)) return;
+            if (_heroPanel.HandleInput(mouse, GameSession.GetInstance().PreviousMouse, keyboard, prevKeyboard, _customItems)) return;
 
             // Handle keyboard shortcuts
             HandleKeyboardInput(keyboard, prevKeyboard);
@@ -686,7 +686,7 @@ namespace EvvaBex.MapEditor
             // One wheel notch is 120 units, so integer division turns each notch into one row;
             // smaller deltas in a frame scroll nothing. Scrolling down (a negative delta) raises
             // the offset.
-            int scroll = mouse.ScrollWheelValue - GameSession.GetInstance().previousMouseState.ScrollWheelValue;
+            int scroll = mouse.ScrollWheelValue - GameSession.GetInstance().PreviousMouse.ScrollWheelValue;
             if (scroll != 0 && _decorationPopupBounds.Contains(mouse.Position))
             {
                 // The offset is clamped so the last row stays in view. Example: 40 entries over 6
@@ -698,7 +698,7 @@ namespace EvvaBex.MapEditor
 
             // Acts only on the press edge (pressed now, released last frame), so holding the
             // button does not pick again every frame.
-            if (mouse.LeftButton == ButtonState.Pressed && GameSession.GetInstance().previousMouseState.LeftButton == ButtonState.Released)
+            if (mouse.LeftButton == ButtonState.Pressed && GameSession.GetInstance().PreviousMouse.LeftButton == ButtonState.Released)
             {
                 Rectangle closeBtn = new Rectangle(_decorationPopupBounds.Right - 40, _decorationPopupBounds.Y + 10, 30, 30);
                 if (closeBtn.Contains(mouse.Position))
@@ -733,7 +733,7 @@ namespace EvvaBex.MapEditor
         {
             if (keyboard.IsKeyDown(Keys.Escape) && !prevKeyboard.IsKeyDown(Keys.Escape)) { _showMonsterPopup = false; return; }
 
-            int scroll = mouse.ScrollWheelValue - GameSession.GetInstance().previousMouseState.ScrollWheelValue;
+            int scroll = mouse.ScrollWheelValue - GameSession.GetInstance().PreviousMouse.ScrollWheelValue;
             // The monster picker shares the decoration popup rectangle, so its hit area and item
             // grid match DrawMonsterPopup.
             if (scroll != 0 && _decorationPopupBounds.Contains(mouse.Position))
@@ -743,7 +743,7 @@ namespace EvvaBex.MapEditor
                 _monsterScrollOffset = MathHelper.Clamp(_monsterScrollOffset - scroll / 120, 0, maxOffset);
             }
 
-            if (mouse.LeftButton == ButtonState.Pressed && GameSession.GetInstance().previousMouseState.LeftButton == ButtonState.Released)
+            if (mouse.LeftButton == ButtonState.Pressed && GameSession.GetInstance().PreviousMouse.LeftButton == ButtonState.Released)
             {
                 Rectangle closeBtn = new Rectangle(_decorationPopupBounds.Right - 40, _decorationPopupBounds.Y + 10, 30, 30);
                 if (closeBtn.Contains(mouse.Position)) { _showMonsterPopup = false; return; }
@@ -775,7 +775,7 @@ namespace EvvaBex.MapEditor
                 return;
             }
 
-            int scroll = mouse.ScrollWheelValue - GameSession.GetInstance().previousMouseState.ScrollWheelValue;
+            int scroll = mouse.ScrollWheelValue - GameSession.GetInstance().PreviousMouse.ScrollWheelValue;
             // Same scroll rule as the decoration popup, applied to the tower list with its own
             // offset.
             if (scroll != 0 && _decorationPopupBounds.Contains(mouse.Position))
@@ -785,7 +785,7 @@ namespace EvvaBex.MapEditor
                 _towerScrollOffset = MathHelper.Clamp(_towerScrollOffset - scroll / 120, 0, maxOffset);
             }
 
-            if (mouse.LeftButton == ButtonState.Pressed && GameSession.GetInstance().previousMouseState.LeftButton == ButtonState.Released)
+            if (mouse.LeftButton == ButtonState.Pressed && GameSession.GetInstance().PreviousMouse.LeftButton == ButtonState.Released)
             {
                 Rectangle closeBtn = new Rectangle(_decorationPopupBounds.Right - 40, _decorationPopupBounds.Y + 10, 30, 30);
                 if (closeBtn.Contains(mouse.Position))
@@ -963,7 +963,7 @@ namespace EvvaBex.MapEditor
         private void HandleCameraControls(MouseState mouse, KeyboardState keyboard, float deltaTime)
         {
             // Zoom with scroll wheel
-            int scrollDelta = mouse.ScrollWheelValue - GameSession.GetInstance().previousMouseState.ScrollWheelValue;
+            int scrollDelta = mouse.ScrollWheelValue - GameSession.GetInstance().PreviousMouse.ScrollWheelValue;
             if (scrollDelta != 0)
             {
                 // Each wheel event changes zoom by a fixed 0.05 whatever the delta size, and zoom
@@ -1014,7 +1014,7 @@ namespace EvvaBex.MapEditor
         /// </summary>
         private void HandleToolSelection(MouseState mouse)
         {
-            if (mouse.LeftButton == ButtonState.Pressed && GameSession.GetInstance().previousMouseState.LeftButton == ButtonState.Released)
+            if (mouse.LeftButton == ButtonState.Pressed && GameSession.GetInstance().PreviousMouse.LeftButton == ButtonState.Released)
             {
                 foreach (var btn in _toolButtons)
                 {
@@ -1098,7 +1098,7 @@ namespace EvvaBex.MapEditor
         /// <summary>Pick-unit mode: clicking a tower/monster/hero tile assigns its id to the pending condition.</summary>
         private void HandleUnitPickClick(MouseState mouse)
         {
-            if (mouse.LeftButton != ButtonState.Pressed || GameSession.GetInstance().previousMouseState.LeftButton != ButtonState.Released) return;
+            if (mouse.LeftButton != ButtonState.Pressed || GameSession.GetInstance().PreviousMouse.LeftButton != ButtonState.Released) return;
             // Clicks on the tool or save panel are ignored so picking cannot land on a tile hidden
             // behind the UI.
             if (_toolPanelBounds.Contains(mouse.Position) || _savePanelBounds.Contains(mouse.Position)) return;
@@ -1116,7 +1116,7 @@ namespace EvvaBex.MapEditor
         /// <summary>Pick-tile mode: clicking a grid tile assigns its coordinates to the pending action.</summary>
         private void HandleTilePickClick(MouseState mouse)
         {
-            if (mouse.LeftButton != ButtonState.Pressed || GameSession.GetInstance().previousMouseState.LeftButton != ButtonState.Released) return;
+            if (mouse.LeftButton != ButtonState.Pressed || GameSession.GetInstance().PreviousMouse.LeftButton != ButtonState.Released) return;
             if (_toolPanelBounds.Contains(mouse.Position) || _savePanelBounds.Contains(mouse.Position)) return;
             if (!TryGetMouseTile(mouse, out int tileX, out int tileY, out _)) return;
             MapTriggerData trig = _pickTileTrigger;
@@ -1154,7 +1154,7 @@ namespace EvvaBex.MapEditor
 
                 case EditorTool.PlacePlayerSpawn:
                     // Single left click only - no drag
-                    if (GameSession.GetInstance().previousMouseState.LeftButton == ButtonState.Released)
+                    if (GameSession.GetInstance().PreviousMouse.LeftButton == ButtonState.Released)
                     {
                         _grid[tileX, tileY] = 0;
                         // The list is padded with (-1, -1) placeholders up to the chosen slot so
@@ -1168,7 +1168,7 @@ namespace EvvaBex.MapEditor
 
                 case EditorTool.PlaceMobSpawner:
                     // Single left click only - no drag
-                    if (GameSession.GetInstance().previousMouseState.LeftButton == ButtonState.Released)
+                    if (GameSession.GetInstance().PreviousMouse.LeftButton == ButtonState.Released)
                     {
                         _grid[tileX, tileY] = 0;
                         // A tile holds at most one mob spawner.
@@ -1179,7 +1179,7 @@ namespace EvvaBex.MapEditor
 
                 case EditorTool.PlaceDecoration:
                     // Check if already has decoration here
-                    if (GameSession.GetInstance().previousMouseState.LeftButton == ButtonState.Released && _selectedDecoration != null)
+                    if (GameSession.GetInstance().PreviousMouse.LeftButton == ButtonState.Released && _selectedDecoration != null)
                     {
                         // Remove existing decoration
                         _decorations.RemoveAll(d => d.TileX == tileX && d.TileY == tileY);
@@ -1199,7 +1199,7 @@ namespace EvvaBex.MapEditor
 
                 case EditorTool.PlaceTower:
                     // Click (not drag) places a tower of the selected type on the tile
-                    if (GameSession.GetInstance().previousMouseState.LeftButton == ButtonState.Released && _selectedTowerType != null)
+                    if (GameSession.GetInstance().PreviousMouse.LeftButton == ButtonState.Released && _selectedTowerType != null)
                     {
                         // Placing a unit makes the tile walkable and replaces a unit of the same
                         // kind already on it. The new unit gets a fresh id straight away, so
@@ -1215,7 +1215,7 @@ namespace EvvaBex.MapEditor
                 case EditorTool.PlaceMonster:
                     // Type ids of zero or less are treated as "nothing chosen yet", so no monster
                     // is placed until one is picked in the popup.
-                    if (GameSession.GetInstance().previousMouseState.LeftButton == ButtonState.Released && _selectedMonsterType > 0)
+                    if (GameSession.GetInstance().PreviousMouse.LeftButton == ButtonState.Released && _selectedMonsterType > 0)
                     {
                         _grid[tileX, tileY] = 0;
                         _placedMonsters.RemoveAll(m => m.TileX == tileX && m.TileY == tileY);
@@ -1227,7 +1227,7 @@ namespace EvvaBex.MapEditor
                     break;
 
                 case EditorTool.PlaceHero:
-                    if (GameSession.GetInstance().previousMouseState.LeftButton == ButtonState.Released)
+                    if (GameSession.GetInstance().PreviousMouse.LeftButton == ButtonState.Released)
                     {
                         _grid[tileX, tileY] = 0;
                         _placedHeroes.RemoveAll(h => h.TileX == tileX && h.TileY == tileY);
@@ -1251,7 +1251,7 @@ namespace EvvaBex.MapEditor
 
                 case EditorTool.SelectTower:
                     // Click (not drag) on a placed unit opens its settings panel (mutually exclusive)
-                    if (GameSession.GetInstance().previousMouseState.LeftButton == ButtonState.Released)
+                    if (GameSession.GetInstance().PreviousMouse.LeftButton == ButtonState.Released)
                     {
                         PlacedTowerData t = _placedTowers.FirstOrDefault(pt => pt.TileX == tileX && pt.TileY == tileY);
                         PlacedMonsterData m = _placedMonsters.FirstOrDefault(pm => pm.TileX == tileX && pm.TileY == tileY);
@@ -1282,7 +1282,7 @@ namespace EvvaBex.MapEditor
 
                 case EditorTool.PlaceQuarterWall:
                     // Toggle a quarter wall in the clicked quadrant of the tile
-                    if (GameSession.GetInstance().previousMouseState.LeftButton == ButtonState.Released)
+                    if (GameSession.GetInstance().PreviousMouse.LeftButton == ButtonState.Released)
                     {
                         // A tile with quarter walls is walkable as a whole; the blocked quadrants
                         // live only in _subGrid.
@@ -1390,7 +1390,7 @@ namespace EvvaBex.MapEditor
             {
                 string banner = _pickUnitTrigger != null ? "Click a unit to attach the trigger  -  Esc cancels" : "Click a tile to set the coordinates  -  Esc cancels";
                 Vector2 bs = _font.MeasureString(banner) * 1.2f;
-                int screenW = GameSession.GetInstance().screenWidth;
+                int screenW = GameSession.GetInstance().ScreenWidth;
                 Rectangle banr = new Rectangle((int)((screenW - bs.X) / 2) - 16, 14, (int)bs.X + 32, (int)bs.Y + 14);
                 spriteBatch.Draw(_pixel, banr, Color.Black * 0.8f);
                 DrawBorder(spriteBatch, banr, Color.Gold, 2);
@@ -1569,7 +1569,7 @@ namespace EvvaBex.MapEditor
         /// </summary>
         private void DrawMonsterPopup(SpriteBatch spriteBatch)
         {
-            spriteBatch.Draw(_pixel, new Rectangle(0, 0, GameSession.GetInstance().screenWidth, GameSession.GetInstance().screenHeight), Color.Black * 0.7f);
+            spriteBatch.Draw(_pixel, new Rectangle(0, 0, GameSession.GetInstance().ScreenWidth, GameSession.GetInstance().ScreenHeight), Color.Black * 0.7f);
             spriteBatch.Draw(_pixel, _decorationPopupBounds, _toolPanelBg);
             DrawBorder(spriteBatch, _decorationPopupBounds, _buttonColor, 3);
             string title = "Select Monster Type";
@@ -1611,7 +1611,7 @@ namespace EvvaBex.MapEditor
         /// </summary>
         private void DrawTowerPopup(SpriteBatch spriteBatch)
         {
-            spriteBatch.Draw(_pixel, new Rectangle(0, 0, GameSession.GetInstance().screenWidth, GameSession.GetInstance().screenHeight), Color.Black * 0.7f);
+            spriteBatch.Draw(_pixel, new Rectangle(0, 0, GameSession.GetInstance().ScreenWidth, GameSession.GetInstance().ScreenHeight), Color.Black * 0.7f);
             spriteBatch.Draw(_pixel, _decorationPopupBounds, _toolPanelBg);
             DrawBorder(spriteBatch, _decorationPopupBounds, _buttonColor, 3);
             string title = "Select Tower Type";
@@ -1921,7 +1921,7 @@ namespace EvvaBex.MapEditor
         private void DrawDecorationPopup(SpriteBatch spriteBatch)
         {
             // Overlay
-            spriteBatch.Draw(_pixel, new Rectangle(0, 0, GameSession.GetInstance().screenWidth, GameSession.GetInstance().screenHeight), Color.Black * 0.7f);
+            spriteBatch.Draw(_pixel, new Rectangle(0, 0, GameSession.GetInstance().ScreenWidth, GameSession.GetInstance().ScreenHeight), Color.Black * 0.7f);
 
             // Popup background
             spriteBatch.Draw(_pixel, _decorationPopupBounds, _toolPanelBg);
@@ -2147,7 +2147,7 @@ namespace EvvaBex.MapEditor
         {
             // The help block is anchored to the bottom of the screen: 20 px per line plus a 20 px
             // margin. Adding lines moves the block up.
-            int y = GameSession.GetInstance().screenHeight - HelpLines.Length * 20 - 20;
+            int y = GameSession.GetInstance().ScreenHeight - HelpLines.Length * 20 - 20;
             for (int i = 0; i < HelpLines.Length; i++)
             {
                 Color c = Color.Gray * 0.8f;

@@ -242,7 +242,7 @@ namespace EvvaBex.MapEditor
                     exported != null ? $"[Map Editor] Exported to {exported} - send that file to a friend!" : "[Map Editor] Export failed.");
                 // Each message needs a matching timer entry started at zero, so the two lists stay
                 // the same length.
-                game.MessageTimers.Add(0f);
+                game.MessageTimes.Add(0f);
                 if (exported != null) TryOpenInExplorer(Path.GetDirectoryName(exported));
                 return;
             }
@@ -307,7 +307,7 @@ namespace EvvaBex.MapEditor
                 _selectedIndex = Math.Min(_selectedIndex, _maps.Count - 1);
                 var game = GameSession.GetInstance();
                 game.Messages.Add($"[Map Editor] Map '{entry.Name}' deleted.");
-                game.MessageTimers.Add(0f);
+                game.MessageTimes.Add(0f);
             }
         }
 

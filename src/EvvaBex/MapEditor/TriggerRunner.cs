@@ -88,7 +88,7 @@ namespace EvvaBex.MapEditor
         {
             if (_live.Count == 0) return;
             var gs = GameSession.GetInstance();
-            if (gs?.Map == null) return;
+            if (gs?.Grid == null) return;
             if (gs.ActiveDialog != null && !gs.ActiveDialog.IsHost) return; // host only
 
             _elapsed += dt;
@@ -151,8 +151,8 @@ namespace EvvaBex.MapEditor
                     {
                         var hp = gs.player;
                         bool inside = hp != null && !hp.IsDead2()
-                            && (int)(hp.Position.X / gs.Map.TileSize()) == d.EventTileX
-                            && (int)(hp.Position.Y / gs.Map.TileSize()) == d.EventTileY;
+                            && (int)(hp.Position.X / gs.Grid.TileSize()) == d.EventTileX
+                            && (int)(hp.Position.Y / gs.Grid.TileSize()) == d.EventTileY;
                         // Fires on entry only. The hero must leave the tile, or die, before the
                         // trigger can fire again.
                         if (inside && !live.HeroInside) TryFire(d);
@@ -231,7 +231,7 @@ namespace EvvaBex.MapEditor
         {
             var gs = GameSession.GetInstance();
             var host = gs.ActiveDialog;
-            int ts = gs.Map.TileSize();
+            int ts = gs.Grid.TileSize();
             // Actions target the centre of their tile. For example, with a tile size of 32, tile
             // (2,3) maps to (80,112).
             Vector2 world = new Vector2(a.TileX * ts + ts / 2f, a.TileY * ts + ts / 2f);
