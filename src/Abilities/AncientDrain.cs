@@ -46,12 +46,12 @@ public class AncientDrain : Menus.Ability
             {
                 App.Rendering.Building playerData = player.Vitality;
                 // Capped by current energy so energy never goes below zero.
-                int healthToSiphon = System.Math.Min(BonusHealth, playerData.GetEnergy());
+                int healthToSiphon = System.Math.Min(BonusHealth, playerData.ArmorValue());
 
                 // A player in range with no energy is not counted and gets no effect.
                 if (healthToSiphon > 0)
                 {
-                    playerData.SetEnergy(playerData.GetEnergy() - healthToSiphon);
+                    playerData.SetEnergy(playerData.ArmorValue() - healthToSiphon);
                     totalSiphoned += healthToSiphon;
                     playersAffected++;
 

@@ -66,11 +66,11 @@ namespace Core
             {
                 return new List<Building>();
             }
-            List<Point> cells = GetNeighbors(building.GridPosition());
+            List<Point> cells = GetNeighbors(building.TilePoint());
             List<Building> adjacent = new List<Building>();
             foreach (Point cell in cells)
             {
-                if (GameSession.GetInstance().BuildingsByCell.TryGetValue(cell, out var neighbor) && neighbor.IsPlaced() && neighbor != building)
+                if (GameSession.GetInstance().BuildingsByCell.TryGetValue(cell, out var neighbor) && neighbor.HasHealth() && neighbor != building)
                 {
                     adjacent.Add(neighbor);
                 }
@@ -105,31 +105,31 @@ namespace Core
             {
                 return;
             }
-            Point origin = building.GridPosition();
+            Point origin = building.TilePoint();
             Point[] offsets = NeighborOffsets;
             int repeats = default(int);
             foreach (Point offset in offsets)
             {
                 Point cell = new Point(origin.X + offset.X, origin.Y + offset.Y);
-                if (buildings.TryGetValue(cell, out var neighbor) && neighbor.IsPlaced() && neighbor != building)
+                if (buildings.TryGetValue(cell, out var neighbor) && neighbor.HasHealth() && neighbor != building)
                 {
                     // A Prismatic neighbour counts even with no element of its own, and each copy
                     // of the trait adds one full pass over every element.
                     int traitCount = neighbor.TraitCount(ItemTrait.PrismHousing);
                     bool hasTrait = traitCount > 0;
-                    if (neighbor.Element() != 0 || hasTrait)
+                    if (neighbor.PrimaryElement() != 0 || hasTrait)
                     {
                         // Elements keeps each element once in first-seen order, while ElementIds
                         // records every contributing neighbour; Prismatic neighbours add no entry
                         // to Elements.
-                        if (neighbor.Element() != 0 && !profile.Elements.Contains(neighbor.Element()))
+                        if (neighbor.PrimaryElement() != 0 && !profile.Elements.Contains(neighbor.PrimaryElement()))
                         {
-                            profile.Elements.Add(neighbor.Element());
+                            profile.Elements.Add(neighbor.PrimaryElement());
                         }
-                        profile.ElementIds.Add(neighbor.Id);
+                        profile.ElementIds.Add(neighbor.CurrentIndex);
                         // Upgrade level is clamped to 0..3, so a neighbour contributes one to four
                         // times; for example level 5 gives 4 repeats and level -1 gives 1.
-                        repeats = 1 + Math.Clamp(neighbor.UpgradeLevel, 0, 3);
+                        repeats = 1 + Math.Clamp(neighbor.Level3, 0, 3);
                         for (int j = 0; j < repeats; j++)
                         {
                             if (hasTrait)
@@ -141,10 +141,10 @@ namespace Core
                             }
                             else
                             {
-                                AddElement(profile, neighbor.Element());
+                                AddElement(profile, neighbor.PrimaryElement());
                                 // A Nature neighbour with the nature skill adds Nature twice per
                                 // repeat; the Nature cap still limits the total.
-                                if (neighbor.Element() == ElementType.Nature && SpellKeys.HasSkill(neighbor, StringTable.NatureSkillName()))
+                                if (neighbor.PrimaryElement() == ElementType.Nature && SpellKeys.HasSkill(neighbor, StringTable.NatureSkillName()))
                                 {
                                     AddElement(profile, ElementType.Nature);
                                 }

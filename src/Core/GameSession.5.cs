@@ -70,10 +70,10 @@ namespace Core
                         Rectangle slotBounds = new Rectangle((int)slot.GetPosition().X, (int)slot.GetPosition().Y, slot.width, slot.height);
                         // Slot index i addresses the player's item list directly. An item is
                         // deposited only if it exists and the container has room.
-                        if (slotBounds.Contains(mouseState.Position) && i < LocalPlayer.Items.Count && GetPendingEntity() != null && GetPendingEntity().StoredItems.Count < GetPendingEntity().GetCapacity())
+                        if (slotBounds.Contains(mouseState.Position) && i < LocalPlayer.Items.Count && GetPendingEntity() != null && GetPendingEntity().Effects2.Count < GetPendingEntity().GetCapacity())
                         {
                             global::Items.ItemDefinition item = (global::Items.ItemDefinition)LocalPlayer.Items[i];
-                            GetPendingEntity().StoredItems.Add(item);
+                            GetPendingEntity().Effects2.Add(item);
                             // Chunk key is the container position divided by 300, so (650, 920)
                             // gives (2, 3).
                             Point chunkKey = new Point((int)(GetPendingEntity().Position.X / 300f), (int)(GetPendingEntity().Position.Y / 300f));
@@ -94,10 +94,10 @@ namespace Core
 
             }
             // Taking items is refused while the container is locked.
-            if (ScaledMouse.GetScaledState().RightButton == ButtonState.Pressed && PreviousMouse.RightButton == ButtonState.Released && GetPendingEntity() != null && !GetPendingEntity().IsLocked)
+            if (ScaledMouse.GetScaledState().RightButton == ButtonState.Pressed && PreviousMouse.RightButton == ButtonState.Released && GetPendingEntity() != null && !GetPendingEntity().IsDisabled)
             {
                 MouseState mouseState2 = ScaledMouse.GetScaledState();
-                for (int j = 0; j < GetPendingEntity().StoredItems.Count; j++)
+                for (int j = 0; j < GetPendingEntity().Effects2.Count; j++)
                 {
                     if (GetSlotBounds(j).Contains(mouseState2.Position))
                     {
@@ -112,15 +112,15 @@ namespace Core
                             break;
                         }
 
-                        global::Items.ItemDefinition item = GetPendingEntity().StoredItems[j];
+                        global::Items.ItemDefinition item = GetPendingEntity().Effects2[j];
                         // Taken out of the container before it is given to the player, so it is
                         // never in both lists. Only one item moves per click.
-                        GetPendingEntity().StoredItems.RemoveAt(j);
+                        GetPendingEntity().Effects2.RemoveAt(j);
                         LocalPlayer.Items.Add(item);
                         Point chunkKey2 = new Point((int)(GetPendingEntity().Position.X / Grid.GetTileSize()), (int)(GetPendingEntity().Position.Y / Grid.GetTileSize()));
                         ActiveDialog?.SendItemRemove(chunkKey2, item.Sockets);
                         Hud?.RebuildSlots();
-                        Messages.Add($"{StringTable.ItemTakenPrefix()}" + item.Name + $"{StringTable.ItemTakenFrom()}" + GetPendingEntity().Name);
+                        Messages.Add($"{StringTable.ItemTakenPrefix()}" + item.Name + $"{StringTable.ItemTakenFrom()}" + GetPendingEntity().Kind);
                         MessageTimes.Add(0f);
                         break;
                     }

@@ -525,7 +525,7 @@ namespace Core
             {
                 return false;
             }
-            for (int i = 0; i < this.GetPendingEntity().Loot.Count; i++)
+            for (int i = 0; i < this.GetPendingEntity().Effects2.Count; i++)
             {
                 if (this.GetSlotBounds(i).Contains(point))
                 {
@@ -540,7 +540,7 @@ namespace Core
             // Acts only on the frame the right button goes from released to pressed.
             if (ScaledMouse.GetScaledState().RightButton == ButtonState.Pressed && this.PreviousMouse.RightButton == ButtonState.Released)
             {
-                if (this.GetPendingEntity() == null || this.GetPendingEntity().IsLocked || !this.Board.IsOpen() || this.Board.GetMode() != PanelMode.Inventory)
+                if (this.GetPendingEntity() == null || this.GetPendingEntity().IsDisabled || !this.Board.IsOpen() || this.Board.GetMode() != PanelMode.Inventory)
                 {
                     return;
                 }
@@ -548,9 +548,9 @@ namespace Core
                 Vector2 value = new Vector2((float)ms.X, (float)ms.Y);
                 // SlotCount can be larger than Loot.Count, so a slot is taken only when it also
                 // indexes an existing item.
-                for (int i = 0; i < this.GetPendingEntity().SlotCount(); i++)
+                for (int i = 0; i < this.GetPendingEntity().GetCapacity(); i++)
                 {
-                    if (this.GetSlotBounds(i).Contains(value) && i < this.GetPendingEntity().Loot.Count)
+                    if (this.GetSlotBounds(i).Contains(value) && i < this.GetPendingEntity().Effects2.Count)
                     {
                         // The bag holds at most 50 items. A full bag adds a message with its timer
                         // at zero, keeping Messages and MessageTimes the same length.
@@ -563,9 +563,9 @@ namespace Core
                         // The item is added to the bag before it is removed from the loot, and the
                         // loop ends right after, so only one item moves per click and the shifted
                         // indices after RemoveAt are never read.
-                        global::Items.ItemDefinition value2 = this.GetPendingEntity().Loot[i];
+                        global::Items.ItemDefinition value2 = this.GetPendingEntity().Effects2[i];
                         this.LocalPlayer.Items.Add(value2);
-                        this.GetPendingEntity().Loot.RemoveAt(i);
+                        this.GetPendingEntity().Effects2.RemoveAt(i);
                         // The cell is the entity position divided by 300 on each axis. For
                         // example, (950, 310) gives cell (3, 1).
                         Point point = new Point((int)(this.GetPendingEntity().Position.X / 300f), (int)(this.GetPendingEntity().Position.Y / 300f));
@@ -590,13 +590,13 @@ namespace Core
             // Acts only on the frame the left button goes from pressed to released.
             if (ScaledMouse.GetScaledState().LeftButton == ButtonState.Released && this.PreviousMouse.LeftButton == ButtonState.Pressed)
             {
-                if (this.GetPendingEntity() == null || this.GetPendingEntity().IsLocked)
+                if (this.GetPendingEntity() == null || this.GetPendingEntity().IsDisabled)
                 {
                     this.DraggedItem = null;
                     this.SelectedIndex2 = -1;
                     return;
                 }
-                for (int i = 0; i < this.GetPendingEntity().SlotCount(); i++)
+                for (int i = 0; i < this.GetPendingEntity().GetCapacity(); i++)
                 {
                     Rectangle rectangle = this.GetSlotBounds(i);
                     if (rectangle.Contains(ScaledMouse.GetScaledState().Position))
@@ -604,18 +604,18 @@ namespace Core
                         // A filled slot swaps: its item goes to the bag and the dragged item takes
                         // its place, so the peer gets a removal and then a spawn for the same
                         // cell. An empty slot past the end of Loot just appends.
-                        if (i < this.GetPendingEntity().Loot.Count)
+                        if (i < this.GetPendingEntity().Effects2.Count)
                         {
-                            global::Items.ItemDefinition cs = this.GetPendingEntity().Loot[i];
+                            global::Items.ItemDefinition cs = this.GetPendingEntity().Effects2[i];
                             this.LocalPlayer.Items.Add(cs);
-                            this.GetPendingEntity().Loot[i] = (global::Items.ItemDefinition)this.DraggedItem;
-                            this.ActiveDialog?.SendItemRemove(this.GetPendingEntity().GridCell(), cs.Sockets);
-                            this.ActiveDialog?.SendItemSpawn(this.GetPendingEntity().GridCell(), this.DraggedItem.Sockets, (global::Items.ItemDefinition)this.DraggedItem);
+                            this.GetPendingEntity().Effects2[i] = (global::Items.ItemDefinition)this.DraggedItem;
+                            this.ActiveDialog?.SendItemRemove(this.GetPendingEntity().TilePoint(), cs.Sockets);
+                            this.ActiveDialog?.SendItemSpawn(this.GetPendingEntity().TilePoint(), this.DraggedItem.Sockets, (global::Items.ItemDefinition)this.DraggedItem);
                         }
                         else
                         {
-                            this.GetPendingEntity().Loot.Add((global::Items.ItemDefinition)this.DraggedItem);
-                            this.ActiveDialog?.SendItemSpawn(this.GetPendingEntity().GridCell(), this.DraggedItem.Sockets, (global::Items.ItemDefinition)this.DraggedItem);
+                            this.GetPendingEntity().Effects2.Add((global::Items.ItemDefinition)this.DraggedItem);
+                            this.ActiveDialog?.SendItemSpawn(this.GetPendingEntity().TilePoint(), this.DraggedItem.Sockets, (global::Items.ItemDefinition)this.DraggedItem);
                         }
                         // Items.Add above appends at the end of the bag, so SelectedIndex2 still
                         // points at the dragged item when it is removed here, provided it was a

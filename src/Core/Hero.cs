@@ -421,7 +421,7 @@ namespace Core
                 if (map.jxp[point.X, point.Y] != 0) return false;
                 // A tile is blocked by terrain (any non-zero grid value) or by a structure entry
                 // whose W() is true. A null entry or one with W() false counts as open.
-                return !structures.TryGetValue(point, out Building building) || building == null || !building.W();
+                return !structures.TryGetValue(point, out Building building) || building == null || !building.HasHealth();
             }
         }
 
@@ -463,7 +463,7 @@ namespace Core
             if (enemy != null || boss || building != null)
             {
                 Vector2 targetPosition = enemy != null ? enemy.kfg : boss ? GameSession.GetInstance().player.Position
-                    : building.lqz + new Vector2((map?.B() ?? 300) / 2f, (map?.B() ?? 300) / 2f);
+                    : building.Position + new Vector2((map?.B() ?? 300) / 2f, (map?.B() ?? 300) / 2f);
                 float targetRadius = enemy != null ? enemy.a() * 0.5f
                     : (boss ? 60f : (map?.B() ?? 300) * 0.5f);
 
@@ -643,9 +643,9 @@ namespace Core
 
             foreach (Building building in GameSession.GetInstance().BuildingsByCell.Values)
             {
-                if (building != null && building.W() && building.lqo >= 0)
+                if (building != null && building.HasHealth() && building.Group >= 0)
                 {
-                    float distance = Vector2.Distance(origin, building.lqz + new Vector2(tileSize / 2f, tileSize / 2f));
+                    float distance = Vector2.Distance(origin, building.Position + new Vector2(tileSize / 2f, tileSize / 2f));
                     if (distance < nearestBuildingDistance)
                     {
                         nearestBuildingDistance = distance;
@@ -685,7 +685,7 @@ namespace Core
                     ? pendingEnemy.kfg
                     : (pendingBoss && GameSession.GetInstance().player != null
                         ? GameSession.GetInstance().player.Position
-                        : (pendingBuilding != null ? pendingBuilding.ah() : Position));
+                        : (pendingBuilding != null ? pendingBuilding.GetAnchorPoint() : Position));
                 Caster.SpawnTetherBeam(Position, target, Class == HeroClass.Holy ? Caster.ArcColor : new Color(255, 120, 100));
             }
 
@@ -702,10 +702,10 @@ namespace Core
                     Caster.PlayHitSound(GameSession.GetInstance().player.Position, 0.7f);
                 }
             }
-            else if (pendingBuilding != null && pendingBuilding.W())
+            else if (pendingBuilding != null && pendingBuilding.HasHealth())
             {
                 pendingBuilding.A(Attack, null);
-                Caster.PlayHitSound(pendingBuilding.ah(), 0.6f);
+                Caster.PlayHitSound(pendingBuilding.GetAnchorPoint(), 0.6f);
             }
 
             // Clearing the pending targets here means a resolved hit cannot be applied twice.

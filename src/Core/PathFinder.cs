@@ -120,7 +120,7 @@ namespace Core
             if (context.Map.jxp[tile.X, tile.Y] != 0) return false;
             // A tile is blocked by a building only when one is present, non-null and its W() is
             // true.
-            return !context.Occupants.TryGetValue(tile, out Building building) || building == null || !building.W();
+            return !context.Occupants.TryGetValue(tile, out Building building) || building == null || !building.HasHealth();
         }
 
         private class SearchState

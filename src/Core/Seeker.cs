@@ -98,12 +98,12 @@ namespace Core
 
         public bool IsAlive
         {
-            get { return Body != null && Body.W(); }
+            get { return Body != null && Body.HasHealth(); }
         }
 
         public int Team
         {
-            get { return Body.lqo; }
+            get { return Body.Group; }
         }
 
         private static float MoveSpeed
@@ -122,9 +122,9 @@ namespace Core
 
         internal Seeker(Building building, Vector2? spawnPosition = default)
         {
-            Body = building.ai();
-            Body.lxi = this;
-            this.Position = spawnPosition != null ? spawnPosition.Value : building.bO();
+            Body = building.Clone();
+            Body.Profile = this;
+            this.Position = spawnPosition != null ? spawnPosition.Value : building.GetCenter2();
             if (spawnPosition != null)
                 this.laneIndex = GameSession.GetInstance().GetCellAt(spawnPosition.Value);
             this.homePosition = this.Position;
@@ -145,9 +145,9 @@ namespace Core
             float tileSize = map != null ? map.B() : 300;
             // The body's stored position is offset up-left by a tenth of a tile from the seeker's
             // centre.
-            this.Body.lqz = this.Position - new Vector2(tileSize * 0.1f, tileSize * 0.1f);
+            this.Body.Position = this.Position - new Vector2(tileSize * 0.1f, tileSize * 0.1f);
             this.Body.A(new Point((int)(this.Position.X / tileSize), (int)(this.Position.Y / tileSize)));
-            this.Body.lxh = this.HoverHeight + 55f;
+            this.Body.OrbitRadius = this.HoverHeight + 55f;
         }
 
         internal void TakeHit(long amount, Building attacker, bool critical)
@@ -185,9 +185,9 @@ namespace Core
             }
             // The seeker stops chasing at 85% of its attack range, so it engages from slightly
             // inside the limit. When v() holds, the range is further capped at 80% of R().
-            float engageRange = this.Body.Q() * 0.85f;
-            if (this.Body.v())
-                engageRange = System.Math.Min(engageRange, this.Body.R() * 0.8f);
+            float engageRange = this.Body.ComputeDamage() * 0.85f;
+            if (this.Body.IsHiddenState())
+                engageRange = System.Math.Min(engageRange, this.Body.GetScaledRange() * 0.8f);
             Vector2? chaseTarget = this.GetChaseTarget();
             if (chaseTarget != null)
             {
@@ -198,7 +198,7 @@ namespace Core
                 this.FollowPath(this.homePosition, dt, map);
             // Attacks are allowed only once the seeker has risen to 120, which is three quarters
             // of MaxHoverHeight, so it does not fire during its takeoff.
-            if (this.Body.aJ() && this.hoverHeight >= 120f)
+            if (this.Body.IsReloaded() && this.hoverHeight >= 120f)
                 this.TryEngage(enemies, engageRange);
             this.Separate(seekers, dt);
             this.UpdateMotion(dt);
@@ -207,12 +207,12 @@ namespace Core
             this.SyncBody();
             // Charge state is sampled before the body update so that a charge ending during this
             // frame can be detected and shown as an energy dissipation burst.
-            bool wasCharging = this.Body.aK();
+            bool wasCharging = this.Body.IsRecoiling();
             this.Body.lzs(gameTime, enemies, blockedTiles);
-            if (wasCharging && !this.Body.aK())
+            if (wasCharging && !this.Body.IsRecoiling())
             {
                 float spriteSize = IsoGrid.IsometricEnabled ? 144f : BaseSpriteSize;
-                GameSession.GetInstance().GetParticleSystem().SpawnEnergyDissipation(Projectile.ApplyHeightOffset(this.Position, this.HoverHeight), spriteSize * 0.32f, this.Body.aL(), 11);
+                GameSession.GetInstance().GetParticleSystem().SpawnEnergyDissipation(Projectile.ApplyHeightOffset(this.Position, this.HoverHeight), spriteSize * 0.32f, this.Body.GetElementColor(), 11);
             }
         }
 
@@ -222,7 +222,7 @@ namespace Core
                 this.targetSeeker = null;
             if (this.targetEnemy != null && !this.targetEnemy.b())
                 this.targetEnemy = null;
-            if (this.targetBuilding != null && !this.targetBuilding.W())
+            if (this.targetBuilding != null && !this.targetBuilding.HasHealth())
                 this.targetBuilding = null;
             // 1440000 is SearchRadius squared (1200 × 1200). Seekers and enemies farther than this
             // are never picked, but buildings have no limit (float.MaxValue).
@@ -308,12 +308,12 @@ namespace Core
                 // Buildings count only if they are alive, are not flagged lvg, and are not
                 // friendly. For team 0 and above they must also pass AutoBuilder.IsAutoTeam; a negative
                 // team only goes after buildings of team 0 and above.
-                if (building != null && building.W() && !building.lvg && !AutoBuilder.AreAllies(building.lqo, this.Team) && ((this.Team >= 0) ? AutoBuilder.IsAutoTeam(building.lqo) : (building.lqo >= 0)))
+                if (building != null && building.HasHealth() && !building.IsDisabled && !AutoBuilder.AreAllies(building.Group, this.Team) && ((this.Team >= 0) ? AutoBuilder.IsAutoTeam(building.Group) : (building.Group >= 0)))
                 {
                     if (restrictToLane)
                     {
-                        int tileX = (int)(building.bO().X / laneTileSize);
-                        int tileY = (int)(building.bO().Y / laneTileSize);
+                        int tileX = (int)(building.GetCenter2().X / laneTileSize);
+                        int tileY = (int)(building.GetCenter2().Y / laneTileSize);
                         // A building is kept only if its tile lies in this seeker's lane or in the
                         // base area chosen for its team. Tile coordinates come from dividing the
                         // building's world position by the tile size.
@@ -322,8 +322,8 @@ namespace Core
                             continue;
                         }
                     }
-                    float distance = Vector2.DistanceSquared(building.bO(), this.Position);
-                    if (restrictToLane && laneArea.Contains((int)(building.bO().X / laneTileSize), (int)(building.bO().Y / laneTileSize)))
+                    float distance = Vector2.DistanceSquared(building.GetCenter2(), this.Position);
+                    if (restrictToLane && laneArea.Contains((int)(building.GetCenter2().X / laneTileSize), (int)(building.GetCenter2().Y / laneTileSize)))
                     {
                         // Subtracting 1e12 from the squared distance ranks every building inside
                         // the seeker's own lane ahead of any building outside it, such as one in
@@ -348,8 +348,8 @@ namespace Core
                 return new Vector2(this.targetSeeker.Position.X, this.targetSeeker.Position.Y);
             if (this.targetEnemy != null && this.targetEnemy.b())
                 return new Vector2(this.targetEnemy.kfg.X, this.targetEnemy.kfg.Y);
-            if (this.targetBuilding != null && this.targetBuilding.W())
-                return new Vector2(this.targetBuilding.bO().X, this.targetBuilding.bO().Y);
+            if (this.targetBuilding != null && this.targetBuilding.HasHealth())
+                return new Vector2(this.targetBuilding.GetCenter2().X, this.targetBuilding.GetCenter2().Y);
             return default(Vector2?);
         }
 
@@ -364,7 +364,7 @@ namespace Core
             if (this.targetSeeker != null && this.targetSeeker.IsAlive && Vector2.DistanceSquared(new Vector2(this.targetSeeker.Position.X, this.targetSeeker.Position.Y), this.Position) <= rangeSquared)
             {
                 this.Body.A(null, this.targetSeeker, 0f, null, null);
-                this.Body.aM();
+                this.Body.ResetReload();
                 return true;
             }
             TileMap map = GameSession.GetInstance().Grid;
@@ -398,10 +398,10 @@ namespace Core
                 this.Body.lzs(nearestEnemy, enemies);
                 return true;
             }
-            if (this.targetBuilding != null && this.targetBuilding.W() && Vector2.DistanceSquared(new Vector2(this.targetBuilding.bO().X, this.targetBuilding.bO().Y), this.Position) <= rangeSquared)
+            if (this.targetBuilding != null && this.targetBuilding.HasHealth() && Vector2.DistanceSquared(new Vector2(this.targetBuilding.GetCenter2().X, this.targetBuilding.GetCenter2().Y), this.Position) <= rangeSquared)
             {
                 this.Body.A(this.targetBuilding, null, 0f, null, null);
-                this.Body.aM();
+                this.Body.ResetReload();
                 return true;
             }
             return false;
@@ -572,16 +572,16 @@ namespace Core
         {
             if (!this.IsAlive)
                 return;
-            Texture2D texture = this.Body.lrd;
+            Texture2D texture = this.Body.Sprite;
             if (texture == null)
                 return;
             Vector2 screenPosition;
             if (!this.TryGetScreenPosition(out screenPosition))
                 return;
-            float charge = this.Body.ak();
+            float charge = this.Body.RecoilProgress();
             Color outline = this.TeamColor;
             if (charge > 0f)
-                outline = Color.Lerp(outline, Color.Lerp(this.Body.aL(), Color.White, 0.35f), charge);
+                outline = Color.Lerp(outline, Color.Lerp(this.Body.GetElementColor(), Color.White, 0.35f), charge);
             float scale = (IsoGrid.IsometricEnabled ? 144f : BaseSpriteSize) / System.Math.Max(texture.Width, texture.Height) * this.Scale;
             // The outline width is divided by the sprite scale so it stays the same thickness on
             // screen. The scale is floored at 0.05 to keep the width finite.
@@ -594,8 +594,8 @@ namespace Core
             effect.Parameters[StringTable.C()]?.SetValue(new Vector2(texture.Width, texture.Height));
             effect.CurrentTechnique.Passes[0].Apply();
             Vector2 bodyPosition = screenPosition - new Vector2(0f, this.HoverHeight);
-            float height = texture.Height * scale * this.Body.al();
-            spriteBatch.Draw(texture, this.TiltedAnchor(bodyPosition, height), null, Color.White, this.tilt, new Vector2(texture.Width / 2f, texture.Height), new Vector2(scale, scale * this.Body.al()), SpriteEffects.None, 0f);
+            float height = texture.Height * scale * this.Body.GetRecoilScale();
+            spriteBatch.Draw(texture, this.TiltedAnchor(bodyPosition, height), null, Color.White, this.tilt, new Vector2(texture.Width / 2f, texture.Height), new Vector2(scale, scale * this.Body.GetRecoilScale()), SpriteEffects.None, 0f);
         }
 
         private bool TryGetScreenPosition(out Vector2 screenPosition)
@@ -683,18 +683,18 @@ namespace Core
             {
                 this.DrawThrusters(spriteBatch, pixel, bodyPosition);
             }
-            Texture2D texture = this.Body.lrd;
+            Texture2D texture = this.Body.Sprite;
             if (texture != null)
             {
                 float scale = (IsoGrid.IsometricEnabled ? 144f : BaseSpriteSize) / System.Math.Max(texture.Width, texture.Height) * this.Scale;
                 Color tint = AutoBuilder.IsAutoTeam(this.Team) ? new Color(255, 150, 150) : Color.White;
-                float height = texture.Height * scale * this.Body.al();
-                spriteBatch.Draw(texture, this.TiltedAnchor(bodyPosition, height), null, tint, this.tilt, new Vector2(texture.Width / 2f, texture.Height), new Vector2(scale, scale * Body.al()), SpriteEffects.None, 0f);
+                float height = texture.Height * scale * this.Body.GetRecoilScale();
+                spriteBatch.Draw(texture, this.TiltedAnchor(bodyPosition, height), null, tint, this.tilt, new Vector2(texture.Width / 2f, texture.Height), new Vector2(scale, scale * Body.GetRecoilScale()), SpriteEffects.None, 0f);
                 Texture2D barTexture = art.A();
                 // The bar is skipped when max health is 0, so the fraction never divides by zero.
-                if (barTexture != null && this.Body.e() > 0L)
+                if (barTexture != null && this.Body.ComputeSurvivability() > 0L)
                 {
-                    float healthFraction = MathHelper.Clamp(this.Body.C() / (float)this.Body.e(), 0f, 1f);
+                    float healthFraction = MathHelper.Clamp(this.Body.C() / (float)this.Body.ComputeSurvivability(), 0f, 1f);
                     float barWidth = 64f;
                     float barHeight = 5f;
                     Vector2 barPosition = bodyPosition - new Vector2(barWidth / 2f, height + 12f);
@@ -801,22 +801,22 @@ namespace Core
                 return;
             }
             var cardFormat = System.Globalization.CultureInfo.InvariantCulture;
-            Color accent = this.Body.K() != default ? ElementSpread.ElementColor(this.Body.K()) : CardHighlight;
-            string name = this.Body.lrb;
+            Color accent = this.Body.PrimaryElement() != default ? ElementSpread.ElementColor(this.Body.PrimaryElement()) : CardHighlight;
+            string name = this.Body.Kind;
             string subtitle = StringTable.DN();
-            string levelText = $"{StringTable.Dn()}{this.Body.luy}{StringTable.DL()}";
-            string healthText = this.Body.C().ToString(StringTable.DO(), cardFormat) + StringTable.DA() + this.Body.e().ToString(StringTable.DO(), cardFormat);
+            string levelText = $"{StringTable.Dn()}{this.Body.Level2}{StringTable.DL()}";
+            string healthText = this.Body.C().ToString(StringTable.DO(), cardFormat) + StringTable.DA() + this.Body.ComputeSurvivability().ToString(StringTable.DO(), cardFormat);
             (string, string)[] leftStats = new (string, string)[]
             {
-                new (StringTable.Do(), this.Body.bF().ToString(StringTable.DO(), cardFormat)),
-                new (StringTable.DP(), TimeFormatter.FormatRate(this.Body.bi())),
-                new (StringTable.Dp(), (this.Body.bG() * 100f).ToString(StringTable.DQ(), cardFormat) + StringTable.Dq())
+                new (StringTable.Do(), this.Body.Damage().ToString(StringTable.DO(), cardFormat)),
+                new (StringTable.DP(), TimeFormatter.FormatRate(this.Body.AttackInterval())),
+                new (StringTable.Dp(), (this.Body.AuraPower() * 100f).ToString(StringTable.DQ(), cardFormat) + StringTable.Dq())
             };
             (string, string)[] rightStats = new (string, string)[]
             {
-                new (StringTable.DR(), this.Body.bg().ToString(StringTable.DO(), cardFormat)),
-                new (StringTable.Dr(), (this.Body.Q()).ToString(StringTable.DS(), cardFormat)),
-                new (StringTable.Ds(), this.Body.luz.ToString(StringTable.DO(), cardFormat))
+                new (StringTable.DR(), this.Body.Attack().ToString(StringTable.DO(), cardFormat)),
+                new (StringTable.Dr(), (this.Body.ComputeDamage()).ToString(StringTable.DS(), cardFormat)),
+                new (StringTable.Ds(), this.Body.startTick.ToString(StringTable.DO(), cardFormat))
             };
             float lineHeight = font.MeasureString(StringTable.DT()).Y;
             float labelWidth = 0f;
@@ -853,7 +853,7 @@ namespace Core
             spriteBatch.Draw(pixel, cardOrigin, null, CardAccent * 0.8f, 0f, Vector2.Zero, new Vector2(1f, cardHeight), SpriteEffects.None, 0f);
             spriteBatch.Draw(pixel, cardOrigin + new Vector2(cardWidth - 1f, 0f), null, CardAccent * 0.8f, 0f, Vector2.Zero, new Vector2(1f, cardHeight), SpriteEffects.None, 0f);
             Vector2 cursor = cardOrigin + new Vector2(12f, 9.6f);
-            Texture2D portrait = this.Body.lrd;
+            Texture2D portrait = this.Body.Sprite;
             spriteBatch.Draw(pixel, cursor, null, CardAccent * 0.6f, 0f, Vector2.Zero, new Vector2(36f, 36f), SpriteEffects.None, 0f);
             spriteBatch.Draw(pixel, cursor + Vector2.One, null, CardBackground, 0f, Vector2.Zero, new Vector2(ShadowSize, ShadowSize), SpriteEffects.None, 0f);
             if (portrait != null)
@@ -871,7 +871,7 @@ namespace Core
             spriteBatch.Draw(pixel, levelBadge, null, CardAccent, 0f, Vector2.Zero, new Vector2(2f, lineHeight + 3f), SpriteEffects.None, 0f);
             spriteBatch.DrawString(font, levelText, levelBadge + new Vector2(3f, 1f), CardHighlight);
             cursor.Y += System.Math.Max(36f, lineHeight * 2f + 4f) + 9f;
-            float healthFraction = this.Body.e() > 0L ? MathHelper.Clamp((float)this.Body.C() / (float)this.Body.e(), 0f, 1f) : 0f;
+            float healthFraction = this.Body.ComputeSurvivability() > 0L ? MathHelper.Clamp((float)this.Body.C() / (float)this.Body.ComputeSurvivability(), 0f, 1f) : 0f;
             float barWidth = cardWidth - 24f;
             Color barColor = (healthFraction > 0.5f) ? Color.LimeGreen : ((healthFraction > 0.25f) ? Color.Orange : Color.Red);
             spriteBatch.Draw(pixel, cursor, null, Color.Black * 0.7f, 0f, Vector2.Zero, new Vector2(barWidth, 9f), SpriteEffects.None, 0f);
@@ -897,7 +897,7 @@ namespace Core
             for (int slot = 0; slot < 6; slot++)
             {
                 Vector2 slotPosition = cursor + new Vector2(slot * 31f, 0f);
-                Items.ItemDefinition item = (this.Body.lvp != null && slot < this.Body.lvp.Count) ? this.Body.lvp[slot] : null;
+                Items.ItemDefinition item = (this.Body.Effects2 != null && slot < this.Body.Effects2.Count) ? this.Body.Effects2[slot] : null;
                 Color slotColor = (item != null) ? RarityColor(item.Rarity) : (CardAccent * 0.3f);
                 spriteBatch.Draw(pixel, slotPosition + new Vector2(2f, 2f), null, Color.Black * 0.4f, 0f, Vector2.Zero, new Vector2(26f, 26f), SpriteEffects.None, 0f);
                 spriteBatch.Draw(pixel, slotPosition, null, slotColor, 0f, Vector2.Zero, new Vector2(26f, 26f), SpriteEffects.None, 0f);

@@ -58,24 +58,24 @@ public class SpriteOverlay {
             return;
         }
         foreach (Building first in session.BuildingsByCell.Values) {
-            if (first != null && first.aI() && !claimed.Contains(first)) {
+            if (first != null && first.CanBeTargeted() && !claimed.Contains(first)) {
                 Vector2? second = null;
                 if (session.HasPlayerAgents()) {
-                    List<Building> targets = session.GetCellsAt(first.lqo);
+                    List<Building> targets = session.GetCellsAt(first.Group);
                     // A building with no targets stays unclaimed and is tried again on the next
                     // update.
                     if (targets.Count == 0) continue;
                     // When this check fails, the building is claimed and launches one seeker per
                     // target at once instead of a single aimed one.
-                    if (!AutoBuilder.IsAutoTeam(first.lqo)) {
+                    if (!AutoBuilder.IsAutoTeam(first.Group)) {
                         claimed.Add(first);
-                        foreach (Building target in targets) seekers.Add(new Seeker(first, target.ah()));
+                        foreach (Building target in targets) seekers.Add(new Seeker(first, target.GetAnchorPoint()));
                         continue;
                     }
                     // The modulo keeps the cursor in range when target counts differ between
                     // buildings; overflow after int.MaxValue launches would make the index
                     // negative.
-                    second = targets[nextTarget++ % targets.Count].ah();
+                    second = targets[nextTarget++ % targets.Count].GetAnchorPoint();
                 }
                 claimed.Add(first);
                 seekers.Add(new Seeker(first, second));

@@ -85,7 +85,7 @@ namespace Effects
                 Enemy enemy = enemies[i];
                 if (!enemy.IsAlive()) continue;
                 // Enemies whose kfd equals Tint().lqo are never hit.
-                if (Tint != null && enemy.Lane == Tint.lqo) continue;
+                if (Tint != null && enemy.Lane == Tint.Group) continue;
 
                 Vector2 enemyCenter = enemy.GetBounds().Center.ToVector2();
                 if (!IsNearSegment(enemyCenter, tail, head, SWEEP_RADIUS)) continue;

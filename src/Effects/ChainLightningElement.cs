@@ -38,7 +38,7 @@ namespace Effects
             Direction = initial_position;
             Speed = projectile_radius;
             // The first target is searched for around the caster, within the caster's own range.
-            AcquireTarget(cast.ah(), cast.J());
+            AcquireTarget(cast.GetAnchorPoint(), cast.AttackRange());
         }
 
         private bool AcquireTarget(Vector2 origin, float range)
@@ -49,7 +49,7 @@ namespace Effects
                 {
                     return false;
                 }
-                return (!AutoBuilder.AreAllies(enemy.Lane, Tint.lqo)) ? (Vector2.Distance(origin, enemy.GetBounds().Center.ToVector2()) <= range) : false;
+                return (!AutoBuilder.AreAllies(enemy.Lane, Tint.Group)) ? (Vector2.Distance(origin, enemy.GetBounds().Center.ToVector2()) <= range) : false;
             }), (Enemy enemy) => Vector2.Distance(origin, enemy.GetBounds().Center.ToVector2())));
             if (found != null)
             {
@@ -132,16 +132,16 @@ namespace Effects
                 return;
             }
             // Enemies that match the tint's lqo value take no damage and spawn no fragments.
-            if (target.Lane != Tint.lqo)
+            if (target.Lane != Tint.Group)
             {
                 Vector2 hitPosition = Position;
-                target.TakeHit(Damage, Tint.K(), Tint, false, null, 1f, HitInterval);
+                target.TakeHit(Damage, Tint.PrimaryElement(), Tint, false, null, 1f, HitInterval);
                 if (target.IsAlive())
                 {
                     // This only happens if the target survived the hit.
-                    target.AddStack(Tint.luy);
+                    target.AddStack(Tint.Level2);
                 }
-                Tint.luz += Damage;
+                Tint.startTick += Damage;
                 AudioManager.PlaySoundAt(GameSession.GetInstance().EffectHost.Effect10(), 0.4f, hitPosition, GameSession.GetInstance().Camera2.Position, 5000f);
                 GameSession.GetInstance().GetParticleSystem().SpawnExplosionParticles(hitPosition, 15, Color.Pink, 1f);
                 GameSession.GetInstance().GetParticleSystem().SpawnSpiralParticles(hitPosition, 8, Color.LightPink, 0.8f);
@@ -159,7 +159,7 @@ namespace Effects
                 {
                     return false;
                 }
-                return enemy != target && enemy.Lane != Tint.lqo;
+                return enemy != target && enemy.Lane != Tint.Group;
             }), (Enemy enemy) => Vector2.Distance(center, enemy.GetBounds().Center.ToVector2()) <= ChainRange), (Enemy enemy) => Vector2.Distance(center, enemy.GetBounds().Center.ToVector2())), MaxChainTargets));
             if (targets.Count == 0)
             {
@@ -167,7 +167,7 @@ namespace Effects
             }
             // Fragments are attached to the building whose lqp matches the tint's; if none is
             // found, no fragments spawn.
-            Building caster = Enumerable.FirstOrDefault(GameSession.GetInstance().BuildingsByCell.Values, (Building building) => building.lqp == Tint.lqp);
+            Building caster = Enumerable.FirstOrDefault(GameSession.GetInstance().BuildingsByCell.Values, (Building building) => building.CurrentIndex == Tint.CurrentIndex);
             if (caster == null)
             {
                 return;
@@ -186,7 +186,7 @@ namespace Effects
                 bolt.TrackingStart = 0.05f;
                 bolt.Acceleration = 100f;
                 bolt.MaxSpeed = 900f;
-                ((Projectile)bolt).TrackingEnd = Tint.K();
+                ((Projectile)bolt).TrackingEnd = Tint.PrimaryElement();
                 bolt.Tint = (Color?)Color.HotPink;
                 bolt.Piercing = true;
                 caster.lzs(bolt);

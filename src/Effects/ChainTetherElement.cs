@@ -34,7 +34,7 @@ namespace Effects
         {
             // Starts at the caster rather than at initial_position, so the first hop always leaves
             // from the building.
-            Position = cast.ah();
+            Position = cast.GetAnchorPoint();
             if (IsoGrid.IsometricEnabled)
             {
                 float offset = 60f;
@@ -48,7 +48,7 @@ namespace Effects
             {
                 return true;
             }
-            if (Tint != null && (Tint.K() == EvvaBex.ElementType.Lightning || Tint.lrb == StringTable.jj()))
+            if (Tint != null && (Tint.PrimaryElement() == EvvaBex.ElementType.Lightning || Tint.Kind == StringTable.jj()))
             {
                 return true;
             }
@@ -76,14 +76,14 @@ namespace Effects
             for (int m = 0; m <= ChainLength; m++)
             {
                 // Range is read again on each hop; without a Tint the fallback reach is 900.
-                float range = (Tint != null) ? Tint.Q() : 900f;
+                float range = (Tint != null) ? Tint.ComputeDamage() : 900f;
                 Enemy next = Enumerable.Where(hit_tiles, delegate (Enemy enemy)
                 {
                     if (!enemy.IsAlive())
                     {
                         return false;
                     }
-                    if (Tint != null && AutoBuilder.AreAllies(enemy.Lane, Tint.lqo))
+                    if (Tint != null && AutoBuilder.AreAllies(enemy.Lane, Tint.Group))
                     {
                         return false;
                     }
@@ -105,9 +105,9 @@ namespace Effects
                     Vector2 to = next.GetBounds().Center.ToVector2();
                     // Tint() is dereferenced here without a null check, unlike the range lookup
                     // above.
-                    next.TakeHit(Damage, Tint.K(), Tint, false, null, 1f, HitInterval);
+                    next.TakeHit(Damage, Tint.PrimaryElement(), Tint, false, null, 1f, HitInterval);
                     // Adds the damage dealt to the caster's running damage total.
-                    Tint.luz += Damage;
+                    Tint.startTick += Damage;
                     hitEnemies.Add(next);
                     // The sound plays once per tether, on the first hop only, not on every jump.
                     if (m == 0)

@@ -48,7 +48,7 @@ namespace Effects
             // baseDamage is kept apart so the charge multiplier is always applied to the original
             // damage and never compounds frame after frame.
             this.baseDamage = projectile_damage;
-            this.casterLevel = (cast != null) ? cast.luy : 1;
+            this.casterLevel = (cast != null) ? cast.Level2 : 1;
         }
 
         public override bool Update(GameTime game_tyme, List<Enemy> hit_tiles, Dictionary<Point, Rectangle> foe_hitboxes)

@@ -89,7 +89,7 @@ namespace Effects2
 				{
 					P.Destination = P.Source.Position;
 				}
-				else if (P.Target != null && P.Target.IsRipEnemy())
+				else if (P.Target != null && P.Target.HasHealth())
 				{
 					P.Destination = P.Target.GetCenter();
 				}

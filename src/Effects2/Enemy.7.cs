@@ -171,7 +171,7 @@ public partial class Enemy
 					{
 						foreach (Creature creature in creatures)
 						{
-							if (!(creature.RemainingLife() <= 0) && IsValidEnemy(creature) && !creature.Vitality.IsDormant && !(Vector2.Distance(Position, creature.Position + new Vector2(150f)) >= blockRange))
+							if (!(creature.RemainingLife() <= 0) && IsValidEnemy(creature) && !creature.Vitality.IsDisabled && !(Vector2.Distance(Position, creature.Position + new Vector2(150f)) >= blockRange))
 							{
 								blocked = true;
 								break;

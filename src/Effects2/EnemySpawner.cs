@@ -169,15 +169,15 @@ namespace Effects2
                     slotsByBuilding[building] = slot;
                 }
 
-                slot.Position = building.lqz;
+                slot.Position = building.Position;
                 slot.SpawnGroup = buildingSlots.Count;
                 buildingSlots.Add(slot);
 
                 if (tileSize > 0)
                 {
                     var cell = new Point(
-                        (int)(building.lqz.X / tileSize),
-                        (int)(building.lqz.Y / tileSize));
+                        (int)(building.Position.X / tileSize),
+                        (int)(building.Position.Y / tileSize));
 
                     // When two buildings map to the same tile cell, the first one enumerated keeps
                     // the cell.
@@ -579,7 +579,7 @@ namespace Effects2
                     // Building stats are added with SaturatingAdd, so large bonuses stop at
                     // long.MaxValue instead of wrapping negative. Building speed percent 50 with
                     // base speed 400 gives 600.
-                    SpawnEnemy(building.ah(), building.lqo, SaturatingAdd(baseHealth, building.GetBaseDamage()), (int)(baseSpeed * (1f + building.GetBlockPercent() / 100f)), SaturatingAdd(baseDamage, building.GetElementalDamage()), true, 0, building.GetHealingPower(), building.GetRangePercent(), building.K(), building.k(), building.bG(), building.ComputeOutgoingDamage(), building.TargetName(), building.FindTargetRange(), !building.IsBombardType(), 750f, building.lrb, null, building.GetRoundedStatPercent(), building.GetRoundedDefensePercent());
+                    SpawnEnemy(building.GetAnchorPoint(), building.Group, SaturatingAdd(baseHealth, building.GetBaseDamage()), (int)(baseSpeed * (1f + building.GetBlockPercent() / 100f)), SaturatingAdd(baseDamage, building.GetElementalDamage()), true, 0, building.GetHealingPower(), building.GetRangePercent(), building.PrimaryElement(), building.SecondaryElement(), building.AuraPower(), building.ComputeOutgoingDamage(), building.TargetName(), building.FindTargetRange(), !building.IsBombardType(), 750f, building.Kind, null, building.GetRoundedStatPercent(), building.GetRoundedDefensePercent());
                 }
                 return;
             }
@@ -756,18 +756,18 @@ namespace Effects2
             // Item bonuses apply only when the spawn has a source building with at least one item.
             if (source != null
                 &&
-                source.lvp != null
+                source.Effects2 != null
                 &&
-                source.lvp.Count > 0)
+                source.Effects2.Count > 0)
             {
                 double damageBonus = 0;
                 double healthBonus = 0;
                 long extraBonus = 0;
                 float critBonus = 0f;
                 float resistBonus = 0f;
-                for (int i = 0; i < source.lvp.Count; i++)
+                for (int i = 0; i < source.Effects2.Count; i++)
                 {
-                    var item = source.lvp[i];
+                    var item = source.Effects2[i];
                     if (item is null || item.Traits != ItemTrait.Quartermaster) { continue; }
 
                     // Each Quartermaster item adds a tenth of its stats. For example, MaxDamage 5
@@ -806,10 +806,10 @@ namespace Effects2
                     {
                         // The counter lives on the building. Every fifth non-duplicate spawn is
                         // weakened to 60 percent and followed by one copy per Skinchanger item.
-                        source.lxo++;
-                        if (source.lxo >= 5)
+                        source.cycle++;
+                        if (source.cycle >= 5)
                         {
-                            source.lxo = 0;
+                            source.cycle = 0;
                             health = Math.Max(1, (long)(health * 0.6f));
                             damage = Math.Max(1, (long)(damage * 0.6f));
                             duplicates = skinchangers;
@@ -860,9 +860,9 @@ namespace Effects2
             enemy.BonusScore = ArmorBonus + Math.Max(0, extraArmor);
             enemy.Resistance += Math.Max(0, extraValue);
 
-            if (source != null && source.lvp != null && source.lvp.Count > 0)
+            if (source != null && source.Effects2 != null && source.Effects2.Count > 0)
             {
-                enemy.ApplyItems(source.lvp);
+                enemy.ApplyItems(source.Effects2);
                 int bottlenecks = source.A(ItemTrait.Drillmaster);
                 if (bottlenecks > 0)
                 {
@@ -885,8 +885,8 @@ namespace Effects2
 
             enemy.Label = ownerName;
             enemy.MarkedTarget = source;
-            if (source != null && source.lro.HasValue)
-                enemy.ManualMoveTarget = source.lro;
+            if (source != null && source.Destination.HasValue)
+                enemy.ManualMoveTarget = source.Destination;
 
             PlayImplosion(position, primary);
 
@@ -1567,15 +1567,15 @@ namespace Effects2
 
             foreach (var building in GameSession.GetInstance().BuildingsByCell.Values)
             {
-                if (!building.W() || building.lvg) continue;
-                if (GameSession.GetInstance().HasBoard() && building.lrb != StringTable.fH()) { continue; }
+                if (!building.HasHealth() || building.IsDisabled) continue;
+                if (GameSession.GetInstance().HasBoard() && building.Kind != StringTable.fH()) { continue; }
 
-                Vector2 center = building.lqz + new Vector2(GameSession.GetInstance().Grid.B() / 2f, GameSession.GetInstance().Grid.B() / 2f);
+                Vector2 center = building.Position + new Vector2(GameSession.GetInstance().Grid.B() / 2f, GameSession.GetInstance().Grid.B() / 2f);
                 if (Vector2.Distance(pos, center) <= radius)
                 {
                     long hit = blastDamage;
                     building.A(hit, null);
-                    FloatingTextManager.Show($"{StringTable.aED()}{building.lqp}", $"{StringTable.bZ()}{hit}", building.lqz + new Vector2(GameSession.GetInstance().Grid.B() / 2f, 0), Color.OrangeRed, false, false, null, false, false, 1f, false, 0f);
+                    FloatingTextManager.Show($"{StringTable.aED()}{building.CurrentIndex}", $"{StringTable.bZ()}{hit}", building.Position + new Vector2(GameSession.GetInstance().Grid.B() / 2f, 0), Color.OrangeRed, false, false, null, false, false, 1f, false, 0f);
                 }
             }
         }

@@ -527,9 +527,9 @@ namespace Effects2
             Texture2D icon = session.textures?.GetSprite06();
             foreach (Building building in session.BuildingsByCell.Values)
             {
-                if (building.W() && building.lqo == team && building.lro.HasValue)
+                if (building.HasHealth() && building.Group == team && building.Destination.HasValue)
                 {
-                    Vector2 target = building.lro.Value;
+                    Vector2 target = building.Destination.Value;
                     Vector2 marker = ToMinimap(MathHelper.Clamp(target.X / map.B(), 0f, map.A()), MathHelper.Clamp(target.Y / map.B(), 0f, map.a()));
                     Rectangle markerBounds;
                     if (icon != null)
@@ -573,9 +573,9 @@ namespace Effects2
             drawnTargets.Clear();
             foreach (Building building in session.BuildingsByCell.Values)
             {
-                if (building.W() && building.lqo == team && building.lro.HasValue)
+                if (building.HasHealth() && building.Group == team && building.Destination.HasValue)
                 {
-                    Vector2 target = building.lro.Value;
+                    Vector2 target = building.Destination.Value;
                     Point cell = new Point((int)(target.X / map.B()), (int)(target.Y / map.B()));
                     // Only one marker is drawn per target cell, so buildings that share a target
                     // do not stack their markers.
@@ -666,12 +666,12 @@ namespace Effects2
 
             foreach (Building building in GameSession.GetInstance().BuildingsByCell.Values)
             {
-                if (building.W())
+                if (building.HasHealth())
                 {
                     // Buildings are placed at the center of the tile given by lqz, offset by half
                     // a tile.
-                    float tileX = (building.lqz.X / map.B()) + 0.5f;
-                    float tileY = (building.lqz.Y / map.B()) + 0.5f;
+                    float tileX = (building.Position.X / map.B()) + 0.5f;
+                    float tileY = (building.Position.Y / map.B()) + 0.5f;
                     Vector2 vector = ToMinimap(tileX, tileY);
                     int size = Math.Max(3, (int)(tileSize * 0.9f));
                     Rectangle rectangle = new Rectangle((int)(vector.X - (size / 2)), (int)(vector.Y - (size / 2)), size, size);
@@ -685,8 +685,8 @@ namespace Effects2
                         spriteBatch.Draw(pixel, highlightRect, Color.Gold * (0.45f + (highlight * 0.25f)));
                     }
 
-                    bool isAuto = AutoBuilder.IsAutoTeam(building.lqo);
-                    bool isSpecial = building.lrb == StringTable.fH();
+                    bool isAuto = AutoBuilder.IsAutoTeam(building.Group);
+                    bool isSpecial = building.Kind == StringTable.fH();
                     // Special buildings are those whose lrb matches fH(). The color is chosen
                     // first by that test and then by whether AutoBuilder.IsAutoTeam accepts the owner lqo.
                     Color color = isSpecial ? isAuto ? autoSpecialBuildingColor : specialBuildingColor : isAuto ? autoBuildingColor : buildingColor;

@@ -94,7 +94,7 @@ internal class Projectile
 
     internal static bool IsPlayfieldLocked => GameSession.GetInstance().IsSelectionLocked;
 
-    internal bool IsHealer => Tint != null && Tint.Name == StringTable.fb();
+    internal bool IsHealer => Tint != null && Tint.Kind == StringTable.fb();
 
     // Setters and helpers by the names other classes call them. SetPiercing is the flag kept
     // in Target, SetCritical the one in HitInterval, SetBlocking the one in BeamIgnoresWalls.
@@ -206,7 +206,7 @@ internal class Projectile
                         }
                     }
 
-                    GameSession.GetInstance().GetParticleSystem().SpawnAOEBurningEffect(Position, 300f, ColorForBuilding(Tint.Name), 2.5f);
+                    GameSession.GetInstance().GetParticleSystem().SpawnAOEBurningEffect(Position, 300f, ColorForBuilding(Tint.Kind), 2.5f);
                     PlayImpactSound();
                     return true;
                 }
@@ -220,8 +220,8 @@ internal class Projectile
         {
             // The element colour wins over the per-building colour; the colour is still chosen
             // once the beam has fired, so alternating beams keep flickering while they fade.
-            Color baseColor = Tint.Element() != ElementType.None ? ElementSpread.ElementColor(Tint.Element()) : ColorForBuilding(Tint.Name);
-            Color altColor = Tint.AltColor;
+            Color baseColor = Tint.PrimaryElement() != ElementType.None ? ElementSpread.ElementColor(Tint.PrimaryElement()) : ColorForBuilding(Tint.Kind);
+            Color altColor = Tint.AccentColor;
             Color beamColor;
 
             if (UseCustomColor)
@@ -250,7 +250,7 @@ internal class Projectile
 
             // The beam always starts at the tower centre, not at Position, so moving the
             // projectile has no effect on where it starts.
-            beamStart = Tint.Center;
+            beamStart = Tint.GetCenter();
             beamEnd = beamStart + Direction * Range;
 
             float wallDistance = float.MaxValue;
@@ -322,7 +322,7 @@ internal class Projectile
                     ApplyHit(hitEnemy, Tint);
                 }
 
-                if (Tint.Element() == ElementType.None)
+                if (Tint.PrimaryElement() == ElementType.None)
                 {
                     Vector2 textPosition = hitEnemy.Position + new Vector2(0f, -30f);
                     FloatingTextManager.Show(StringTable.aEv(), '\0', Damage, textPosition, Color.MonoGameOrange, true, false, null, false, false, 1f, false);
@@ -330,7 +330,7 @@ internal class Projectile
 
                 PlayImpactSound();
 
-                if (Tint.Element() == ElementType.Lightning || Tint.Name == StringTable.jj())
+                if (Tint.PrimaryElement() == ElementType.Lightning || Tint.Kind == StringTable.jj())
                 {
                     particles.SpawnExplosionParticles(beamEnd, 12, Color.White, 0.8f);
                     if (IsLightning)
@@ -341,7 +341,7 @@ internal class Projectile
                 else
                 {
                     particles.SpawnAOEBurningEffect(beamEnd, 120f, beamColor, 1.5f);
-                    if (Tint.Name == StringTable.hP())
+                    if (Tint.Kind == StringTable.hP())
                     {
                         particles.SpawnHealingBoltParticles(beamStart, beamEnd, 100, Color.AliceBlue);
                     }
@@ -361,7 +361,7 @@ internal class Projectile
             {
                 beamFired = true;
                 beamEnd = beamStart + Direction * Range;
-                if (Tint.Element() != ElementType.Lightning && Tint.Name != StringTable.jj())
+                if (Tint.PrimaryElement() != ElementType.Lightning && Tint.Kind != StringTable.jj())
                 {
                     particles.SpawnAOEBurningEffect(beamEnd, 120f, beamColor, 1.5f);
                     particles.SpawnTetherParticles(beamStart, beamEnd, beamColor, 1.2f, 4f);
@@ -477,7 +477,7 @@ internal class Projectile
             targetPosition = TargetSeeker.Position;
             targetHeight = TargetSeeker.VisualTop;
         }
-        else if (TargetBuilding != null && TargetBuilding.IsStanding)
+        else if (TargetBuilding != null && TargetBuilding.HasHealth())
         {
             targetPosition = TargetBuilding.Position;
             targetHeight = 0f;
@@ -661,14 +661,14 @@ internal class Projectile
                 attacker.TotalDamage += damage;
             }
 
-            if (attacker?.Companion != null)
+            if (attacker?.Link != null)
             {
-                building.RespondTo(attacker.Companion.Position);
+                building.RespondTo(attacker.Link.Position);
             }
 
             // Once a building falls, every live enemy is retargeted so none keeps attacking the
             // ruin.
-            if (!building.IsStanding)
+            if (!building.HasHealth())
             {
                 if (GameSession.GetInstance()?.ActiveLevel != null)
                 {
@@ -680,9 +680,9 @@ internal class Projectile
             }
         }
 
-        color = attacker != null && attacker.Element() != ElementType.None
-            ? ElementSpread.ElementColor(attacker.Element())
-            : attacker != null ? ColorForBuilding(attacker.Name) : Color.White;
+        color = attacker != null && attacker.PrimaryElement() != ElementType.None
+            ? ElementSpread.ElementColor(attacker.PrimaryElement())
+            : attacker != null ? ColorForBuilding(attacker.Kind) : Color.White;
 
         GameSession.GetInstance().GetParticleSystem().SpawnExplosionParticles(ApplyHeightOffset(position, height), 12, color, 0.6f);
     }
@@ -696,8 +696,8 @@ internal class Projectile
         if (Tint == null)
             return;
 
-        Color baseColor = ColorForBuilding(Tint.Name);
-        Color altColor = Tint.AltColor;
+        Color baseColor = ColorForBuilding(Tint.Kind);
+        Color altColor = Tint.AccentColor;
         Color color = baseColor;
 
         if (Tint.IsInvulnerable)
@@ -708,7 +708,7 @@ internal class Projectile
         }
 
         Vector2 drawPosition = ApplyHeightOffset(Position, HeightOffset);
-        string name = Tint.Name;
+        string name = Tint.Kind;
 
         if (name == StringTable.jJ() || name == StringTable.jD() || name == StringTable.ja()
             || name == StringTable.jF() || name == StringTable.je() || name == StringTable.El()
@@ -746,9 +746,9 @@ internal class Projectile
         if (TargetBuilding != null || TargetSeeker != null)
         {
             Color trailColor = color;
-            if (trailColor == Color.White && Tint.Element() != ElementType.None)
+            if (trailColor == Color.White && Tint.PrimaryElement() != ElementType.None)
             {
-                trailColor = ElementSpread.ElementColor(Tint.Element());
+                trailColor = ElementSpread.ElementColor(Tint.PrimaryElement());
             }
 
             GameSession.GetInstance().GetParticleSystem().SpawnExplosionParticles(drawPosition, 2, trailColor, 0.35f);
@@ -826,7 +826,7 @@ internal class Projectile
 
         Core.SoundBank sounds = GameSession.GetInstance().EffectHost;
         GameCamera camera = GameSession.GetInstance().Camera2;
-        string name = Tint.Name;
+        string name = Tint.Kind;
 
         if (name == StringTable.jB())
         {
@@ -856,7 +856,7 @@ internal class Projectile
 
         Core.SoundBank sounds = GameSession.GetInstance().EffectHost;
         GameCamera camera = GameSession.GetInstance().Camera2;
-        string name = Tint.Name;
+        string name = Tint.Kind;
 
         SoundEffect effect;
         float volume;
@@ -936,10 +936,10 @@ internal class Projectile
         if (Piercing)
             return;
 
-        if (Tint != null && enemy != null && AutoBuilder.AreAllies(enemy.Lane, Tint.Team))
+        if (Tint != null && enemy != null && AutoBuilder.AreAllies(enemy.Lane, Tint.Group))
             return;
 
-        if (Tint != null && Tint.Name == StringTable.jk())
+        if (Tint != null && Tint.Kind == StringTable.jk())
         {
             // The bonus taken-damage multiplier grows 0.005 per tower level, for example 0.05 at
             // level 10. Level 0 falls back to 1.005.
@@ -976,8 +976,8 @@ internal class Projectile
             if (healed > 0L)
             {
                 source.Heal(healed);
-                string title = $"{source.Id}{StringTable.aEW()}";
-                FloatingTextManager.Show(title, $"{StringTable.bm()}{healed}", source.Center + new Vector2(0f, -40f), Color.Cyan,
+                string title = $"{source.CurrentIndex}{StringTable.aEW()}";
+                FloatingTextManager.Show(title, $"{StringTable.bm()}{healed}", source.GetCenter() + new Vector2(0f, -40f), Color.Cyan,
                     false, false, null, false, false, 1f, false, 0f);
             }
         }
@@ -993,7 +993,7 @@ internal class Projectile
         if (Tint == null)
             return true;
 
-        return !AutoBuilder.AreAllies(enemy.Lane, Tint.Team);
+        return !AutoBuilder.AreAllies(enemy.Lane, Tint.Group);
     }
 
     /// <summary>
@@ -1087,7 +1087,7 @@ internal class Projectile
         if (Tint == null || enemy == null)
             return;
 
-        if (Tint.Element() != ElementType.Ice && Tint.SecondaryElement() != ElementType.Ice)
+        if (Tint.PrimaryElement() != ElementType.Ice && Tint.SecondaryElement() != ElementType.Ice)
             return;
 
         if (!SpellKeys.HasSkill(Tint, StringTable.aEw()))
@@ -1102,7 +1102,7 @@ internal class Projectile
         // Up to two nearest other enemies within 260 of the victim are chosen, closest first.
         List<Enemy> nearest = spawner.ActiveEnemies
             .Where(other => !ReferenceEquals(other, enemy) && other.IsAlive())
-            .Where(other => Tint == null || !(other.Lane == Tint.Team))
+            .Where(other => Tint == null || !(other.Lane == Tint.Group))
             .Where(other => Vector2.Distance(other.Position, enemy.Position) <= 260f)
             .OrderBy(other => Vector2.Distance(other.Position, enemy.Position))
             .Take(2)
@@ -1205,7 +1205,7 @@ internal class Projectile
             body.EndHeight = 45f;
             body.Alpha = beamFired ? Math.Clamp(beamFadeTimer / 0.5f, 0f, 1f) : 1f;
             body.Tint = BeamColor;
-            body.Size = Tint != null && Tint.Name == StringTable.ja() ? 14f : 10f;
+            body.Size = Tint != null && Tint.Kind == StringTable.ja() ? 14f : 10f;
             return body;
         }
 
@@ -1240,7 +1240,7 @@ internal class Projectile
             return body;
         }
 
-        string name = Tint?.Name ?? StringTable.t();
+        string name = Tint?.Kind ?? StringTable.t();
         Shape shape;
 
         if (name == StringTable.jD() || name == StringTable.jG() || name == StringTable.El() || name == StringTable.ja())

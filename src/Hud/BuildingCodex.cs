@@ -547,7 +547,7 @@ namespace Hud
             var entry = new Item(name, description, icon, rank, option) { Segments = this.BuildSegments(name) };
             // Kind falls back to ElementType.None when no building is found under the resolved
             // name. That leaves the card with the category's tint and no element strip.
-            entry.Kind = Building.lzs(ResolveBuildingName(name))?.K() ?? ElementType.None;
+            entry.Kind = Building.lzs(ResolveBuildingName(name))?.PrimaryElement() ?? ElementType.None;
             // The name is resolved first because resource card names differ from the building
             // names they place.
             entry.Anchor = MinionRegistry.Find(ResolveBuildingName(name));
@@ -569,22 +569,22 @@ namespace Hud
 
             var notes = GetBuildingNotes(buildingName);
 
-            if (building.K() != ElementType.None)
+            if (building.PrimaryElement() != ElementType.None)
             {
-                var element = building.K();
+                var element = building.PrimaryElement();
                 var elementName = element.ToString();
-                var tint = this.ElementTint(building.K());
-                var blurb = this.ElementBlurb(building.K());
+                var tint = this.ElementTint(building.PrimaryElement());
+                var blurb = this.ElementBlurb(building.PrimaryElement());
                 // A building with an element but no icon for it falls back to the damage icon
                 // aP().
-                var elementIcon = this.ElementIcon(building.K()) ?? art.GetSprite10();
+                var elementIcon = this.ElementIcon(building.PrimaryElement()) ?? art.GetSprite10();
                 segments.Add((elementIcon, elementName + StringTable.auS(), tint));
                 if (!string.IsNullOrEmpty(blurb))
                 {
                     segments.Add((null, blurb, tint * 0.8f));
                 }
 
-                var spread = ElementSpread.ElementName(building.K());
+                var spread = ElementSpread.ElementName(building.PrimaryElement());
                 // A spread line is added only when the text is non-empty and differs from
                 // StringTable.Q().
                 if (!string.IsNullOrEmpty(spread) && spread != StringTable.Q())
@@ -598,9 +598,9 @@ namespace Hud
 
             // Buildings with direct damage show the number. Those without may instead show the
             // first notes line, but only when the notes contain StringTable.aus().
-            if (building.h() > 0L)
+            if (building.Regen() > 0L)
             {
-                var damage = building.h();
+                var damage = building.Regen();
                 segments.Add((art.GetSprite10(), $"{damage}{StringTable.auS()}", Microsoft.Xna.Framework.Color.OrangeRed));
             }
             else if (!string.IsNullOrEmpty(notes) && notes.Contains(StringTable.aus()))
@@ -611,15 +611,15 @@ namespace Hud
             }
 
             // A rate line is shown for buildings where v() is true as well as for any with damage.
-            if (building.v() || building.h() > 0L)
+            if (building.IsHiddenState() || building.Regen() > 0L)
             {
-                segments.Add((art.GetSprite13(), TimeFormatter.FormatRate(building.lrx) + StringTable.aVN(), Microsoft.Xna.Framework.Color.HotPink));
+                segments.Add((art.GetSprite13(), TimeFormatter.FormatRate(building.Scale) + StringTable.aVN(), Microsoft.Xna.Framework.Color.HotPink));
             }
 
-            if (building.I() > 0L)
+            if (building.Experience() > 0L)
             {
                 // This narrows to int for display; a value above int.MaxValue would wrap.
-                var amount = (int)building.I();
+                var amount = (int)building.Experience();
                 segments.Add((art.GetSprite09(), $"{amount}{StringTable.aLG()}", Microsoft.Xna.Framework.Color.BurlyWood));
             }
 
@@ -636,14 +636,14 @@ namespace Hud
                 segments.Add((art.GetSprite09(), $"{refund}{StringTable.BIM()}", Microsoft.Xna.Framework.Color.DeepSkyBlue));
             }
 
-            if (building.i() > 0f)
+            if (building.Speed() > 0f)
             {
                 // i() is a fraction shown as a percentage, so 0.15 is shown as 15 in the DO()
                 // format.
-                segments.Add((art.GetSprite14(), (building.i() * 100f).ToString(StringTable.DO()) + StringTable.aut(), Microsoft.Xna.Framework.Color.Crimson));
+                segments.Add((art.GetSprite14(), (building.Speed() * 100f).ToString(StringTable.DO()) + StringTable.aut(), Microsoft.Xna.Framework.Color.Crimson));
             }
 
-            if (building.lxa)
+            if (building.IsBlocking)
             {
                 segments.Add((art.GetSprite14(), StringTable.BIm(), Microsoft.Xna.Framework.Color.LightSkyBlue));
             }
@@ -864,14 +864,14 @@ namespace Hud
             {
                 // Only buildings for which W() holds and whose lqo matches the current profile's
                 // A() are counted.
-                if (building == null || !building.W() || building.lqo != session.LocalPlayer.A())
+                if (building == null || !building.HasHealth() || building.Group != session.LocalPlayer.A())
                 {
                     continue;
                 }
 
                 // Buildings whose lrb equals ahH() are tallied under fH(). That is the same key
                 // GetTallyKey gives the aDx() card, so they count against that card.
-                var key = string.Equals(building.lrb, StringTable.ahH()) ? StringTable.fH() : building.lrb;
+                var key = string.Equals(building.Kind, StringTable.ahH()) ? StringTable.fH() : building.Kind;
                 this.placedCounts.TryGetValue(key, out var count);
                 // TryGetValue leaves count at 0 for a new key, so the first building stores 1.
                 this.placedCounts[key] = count + 1;

@@ -310,7 +310,7 @@ namespace Hud
             }
             // Closes itself if the building goes away or the hero is gone; Close returns the
             // inputs first.
-            if (this.building == null || !this.building.W() || session.player == null)
+            if (this.building == null || !this.building.HasHealth() || session.player == null)
             {
                 this.Close();
                 return;
@@ -577,7 +577,7 @@ namespace Hud
                 this.previewLevel = -1;
                 return null;
             }
-            int level = this.building.luy;
+            int level = this.building.Level2;
             // The preview is rebuilt only when an input, the building level or a choice changes,
             // so Draw does not create a new merged item every frame.
             if (this.previewResult == null || this.previewFirst != this.inputs[0] || this.previewSecond != this.inputs[1] || this.previewLevel != level || this.previewModelChoice != this.modelChoice || this.previewTraitChoice != this.traitChoice || this.previewElementChoice != this.elementChoice)
@@ -798,7 +798,7 @@ namespace Hud
             IItem combined = items[0];
             for (int i = 1; i < items.Count; i++)
             {
-                combined = ItemFactory.CombineAndUpgrade(combined, items[i], this.building.luy, null, null, null);
+                combined = ItemFactory.CombineAndUpgrade(combined, items[i], this.building.Level2, null, null, null);
             }
             ItemDefinition result = combined as ItemDefinition;
             if (result == null)
@@ -871,7 +871,7 @@ namespace Hud
                 this.shakeTimer = 1f;
                 return;
             }
-            ItemDefinition result = ItemFactory.CombineAndUpgrade(this.inputs[0], this.inputs[1], this.building.luy, this.ModelSource(), this.TraitSource(), this.ElementSource()) as ItemDefinition;
+            ItemDefinition result = ItemFactory.CombineAndUpgrade(this.inputs[0], this.inputs[1], this.building.Level2, this.ModelSource(), this.TraitSource(), this.ElementSource()) as ItemDefinition;
             if (result == null)
             {
                 session.Messages.Add(StringTable.Bes());
@@ -1103,7 +1103,7 @@ namespace Hud
             spriteBatch.DrawString(font, title, titlePos + new Vector2(3f, 3f), Color.Black * (0.7f * alpha), 0f, Vector2.Zero, titleScale, SpriteEffects.None, 0f);
             spriteBatch.DrawString(font, title, titlePos + Vector2.One, Violet * (0.45f * alpha), 0f, Vector2.Zero, titleScale, SpriteEffects.None, 0f);
             spriteBatch.DrawString(font, title, titlePos, Gold * alpha, 0f, Vector2.Zero, titleScale, SpriteEffects.None, 0f);
-            string subtitle = StringTable.BeX() + this.building.luy + StringTable.Bex();
+            string subtitle = StringTable.BeX() + this.building.Level2 + StringTable.Bex();
             float subtitleScale = 0.8f;
             Vector2 subtitleSize = font.MeasureString(subtitle) * subtitleScale;
             spriteBatch.DrawString(font, subtitle, new Vector2(panel.X + (panel.Width - subtitleSize.X) / 2f, titlePos.Y + titleSize.Y + 2f), TextLight * (0.85f * alpha), 0f, Vector2.Zero, subtitleScale, SpriteEffects.None, 0f);
@@ -1225,7 +1225,7 @@ namespace Hud
             Rectangle nameplate = new Rectangle(portrait.X - 4, portrait.Bottom + 12, portrait.Width + 8, (int)nameSize.Y + 8);
             LootPicker.DrawRoundedFill(spriteBatch, pixel, nameplate, Color.Lerp(DeepColor, Gold, 0.4f) * (0.95f * alpha), GoldLight * (0.7f * alpha));
             LootPicker.DrawOutlinedText(spriteBatch, font, name, new Vector2(nameplate.X + (nameplate.Width - nameSize.X) / 2f, nameplate.Y + 4), nameScale, Color.White * alpha, Color.Black * (0.85f * alpha));
-            string levelText = StringTable.atP() + this.building.luy;
+            string levelText = StringTable.atP() + this.building.Level2;
             float levelScale = 0.72f;
             Vector2 levelSize = font.MeasureString(levelText) * levelScale;
             Vector2 levelPos = new Vector2(portrait.X + (portrait.Width - levelSize.X) / 2f, nameplate.Bottom + 4);
@@ -1355,7 +1355,7 @@ namespace Hud
             hoveredItem = null;
             hoveredRect = Rectangle.Empty;
             GameSession session = GameSession.GetInstance();
-            int level = this.building?.luy ?? 1;
+            int level = this.building?.Level2 ?? 1;
             // The shown level is capped at 100, which is DisplayCountCap.
             this.DrawSectionHeader(spriteBatch, pixel, font, this.combineSectionRect, StringTable.BFC(), Math.Min(100, level) + StringTable.BFc(), alpha);
             Caster caster = session.player;

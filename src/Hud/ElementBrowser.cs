@@ -134,9 +134,9 @@ namespace Hud {
             }
             // The first element is always included even when it is none. The second is added only
             // when it is set and differs from the first, so the list never holds a duplicate.
-            filter.ElementTypes = new System.Collections.Generic.List<EvvaBex.ElementType> { building.K() };
-            if (building.k() != EvvaBex.ElementType.None && building.k() != building.K()) {
-                filter.ElementTypes.Add(building.k());
+            filter.ElementTypes = new System.Collections.Generic.List<EvvaBex.ElementType> { building.PrimaryElement() };
+            if (building.SecondaryElement() != EvvaBex.ElementType.None && building.SecondaryElement() != building.PrimaryElement()) {
+                filter.ElementTypes.Add(building.SecondaryElement());
             }
 
             // FindAll keeps the order of allTabs, so filtered tabs appear in the same order as in

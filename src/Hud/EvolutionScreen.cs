@@ -257,9 +257,9 @@ internal class EvolutionScreen
         if (Selected.MaxStacks > 0)
         {
             Building? building = session.FindTowerByType(StringTable.eT());
-            if (building != null && building.luy < Selected.MaxStacks)
+            if (building != null && building.Level2 < Selected.MaxStacks)
             {
-                building.luy = Selected.MaxStacks;
+                building.Level2 = Selected.MaxStacks;
             }
         }
 

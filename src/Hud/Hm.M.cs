@@ -136,7 +136,7 @@ namespace Hud
             // expires, so departed players vanish at once.
             for (int i = 0; i < topEntries.Count; i++)
             {
-                if (!topEntries[i].IsActive())
+                if (!topEntries[i].HasHealth())
                 {
                     return true;
                 }
@@ -179,14 +179,14 @@ namespace Hud
             foreach (App.Rendering.Building player in Core.GameSession.GetInstance().BuildingsByCell.Values)
             {
                 // Inactive players and those with zero or negative score never enter the ranking.
-                if (!player.IsActive() || player.Score <= 0)
+                if (!player.HasHealth() || player.Experience() <= 0)
                     continue;
                     
                 // In instance mode: only show killers from current instance level
-                if (instanceMode && player.InstanceLevel != currentLevel)
+                if (instanceMode && player.Level2 != currentLevel)
                     continue;
                     
-                long score = player.Score;
+                long score = player.Experience();
                 int insertIndex = -1;
                 
                 // Find insertion position (sorted by SCORE descending)
@@ -194,7 +194,7 @@ namespace Hud
                 {
                     // Strict comparison places a tied player after the existing entries with the
                     // same score, so earlier players keep their place on ties.
-                    if (score > topEntries[i].Score)
+                    if (score > topEntries[i].Experience())
                     {
                         insertIndex = i;
                         break;
@@ -335,7 +335,7 @@ namespace Hud
                     new Vector2(rectangle.X + padding, rowY);
                 spriteBatch.DrawString(font, rankText, rankPosition + new Vector2(1f, 1f), Color.Black * 0.5f, 0f, Vector2.Zero, scale, SpriteEffects.None, 0f);
                 spriteBatch.DrawString(font, rankText, rankPosition, rankColor, 0f, Vector2.Zero, scale, SpriteEffects.None, 0f);
-                string nameText = StripNameSuffix(player.Name);
+                string nameText = StripNameSuffix(player.Kind);
                 float maxNameWidth = 115f * uiScale;
                 if (font.MeasureString(nameText).X * scale > maxNameWidth)
                 {
@@ -350,7 +350,7 @@ namespace Hud
                 Vector2 namePosition = new Vector2(rectangle.X + padding + (int)(38f * uiScale), rowY);
                 spriteBatch.DrawString(font, nameText, namePosition + new Vector2(1f, 1f), Color.Black * 0.5f, 0f, Vector2.Zero, scale, SpriteEffects.None, 0f);
                 spriteBatch.DrawString(font, nameText, namePosition, Color.White * 0.9f, 0f, Vector2.Zero, scale, SpriteEffects.None, 0f);
-                string scoreText = FormatScore(player.Score);
+                string scoreText = FormatScore(player.Experience());
                 Vector2 scoreSize = font.MeasureString(scoreText) * scoreScale;
                 // Scores are right-aligned against the panel's inner edge using the measured
                 // scaled width.

@@ -640,17 +640,17 @@ namespace Hud
                 {
                     // Only buildings of this owner are changed; a null upgrade name touches
                     // nothing here but is still passed on to hig below.
-                    if (building.lqo != ownerId || upgrade == null)
+                    if (building.Group != ownerId || upgrade == null)
                     {
                         continue;
                     }
                     if (upgrade == StringTable.EM())
                     {
-                        building.C(building.I() + amount);
+                        building.C(building.Experience() + amount);
                     }
                     else if (upgrade == StringTable.Em())
                     {
-                        building.b(building.h() + amount);
+                        building.b(building.Regen() + amount);
                     }
                     else if (upgrade == StringTable.EN())
                     {
@@ -664,15 +664,15 @@ namespace Hud
                     }
                     else if (upgrade == StringTable.Eo())
                     {
-                        building.C(building.l() + amount);
+                        building.C(building.Stacks() + amount);
                     }
                     else if (upgrade == StringTable.EO())
                     {
                         // Only buildings whose lrb matches this type gain lve; others owned by the
                         // same player ignore it.
-                        if (building.lrb == StringTable.ER())
+                        if (building.Kind == StringTable.ER())
                         {
-                            building.lve += amount;
+                            building.Growth += amount;
                         }
                     }
                     else if (upgrade == StringTable.eF())
@@ -687,9 +687,9 @@ namespace Hud
                         // Calls C(false, true) until luy would reach 5. A building at level 2 gets
                         // 3 calls; one at 5 or more gets none. luy is read once, so the count is
                         // fixed before the calls run.
-                        if (building.luy < 5)
+                        if (building.Level2 < 5)
                         {
-                            for (int i = building.luy; i < 5; i++)
+                            for (int i = building.Level2; i < 5; i++)
                             {
                                 building.C(false, true);
                             }
@@ -909,7 +909,7 @@ namespace Hud
             }
             // Sharpen and Focus need at least one W() building of type eT owned by this player,
             // plus their own session checks.
-            if (GameSession.GetInstance().BuildingsByCell.Values.Any((Building building) => building.W() && building.lrb == StringTable.eT() && building.lqo == ownerId))
+            if (GameSession.GetInstance().BuildingsByCell.Values.Any((Building building) => building.HasHealth() && building.Kind == StringTable.eT() && building.Group == ownerId))
             {
                 if (!GameSession.GetInstance().IsTimedEffectActive())
                 {
@@ -1070,23 +1070,23 @@ namespace Hud
         private void HalveUnitLevel(int ownerId)
         {
             GameSession.GetInstance().TrackId(ownerId);
-            List<Building> list = GameSession.GetInstance().BuildingsByCell.Values.Where((Building building) => building.W() && building.lrb == StringTable.eT() && building.lqo == ownerId).OrderBy((Building building) => building.lqp).ToList();
+            List<Building> list = GameSession.GetInstance().BuildingsByCell.Values.Where((Building building) => building.HasHealth() && building.Kind == StringTable.eT() && building.Group == ownerId).OrderBy((Building building) => building.CurrentIndex).ToList();
             if (list.Count == 0)
             {
                 return;
             }
             Building unit = list[0];
-            int oldLevel = unit.luy;
+            int oldLevel = unit.Level2;
             int newLevel = Math.Max(1, oldLevel / 2);
             if (newLevel >= oldLevel)
             {
                 return;
             }
-            unit.luy = newLevel;
+            unit.Level2 = newLevel;
             // The cost is reset to match the new level, so it does not keep the higher level's
             // price.
-            unit.lum = GetUpgradeCost(newLevel);
-            unit.lrd = ((newLevel > 1) ? GameSession.GetInstance().textures.T() : GameSession.GetInstance().textures.GetTexture382());
+            unit.GoldPerTick = GetUpgradeCost(newLevel);
+            unit.Sprite = ((newLevel > 1) ? GameSession.GetInstance().textures.T() : GameSession.GetInstance().textures.GetTexture382());
             GameSession.GetInstance().Messages.Add($"{StringTable.Blv()}{oldLevel}{StringTable.aZA()}{newLevel}{StringTable.BlW()}");
             GameSession.GetInstance().MessageTimes.Add(0f);
         }

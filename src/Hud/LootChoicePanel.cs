@@ -150,7 +150,7 @@ internal class LootChoicePanel {
 
     // The panel closes itself when the owner is gone or not valid, or when hkj is null. hkj also
     // supplies the drop position in TryUnlock.
-    if (owner == null || !owner.W() || dk.player == null) { Close(); return; }
+    if (owner == null || !owner.HasHealth() || dk.player == null) { Close(); return; }
 
     RollChoices();
     UpdateLayout();

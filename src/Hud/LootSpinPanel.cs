@@ -180,7 +180,7 @@ internal class LootSpinPanel
         }
         // The panel closes itself, paying any pending prize, once the building is no longer valid
         // or hkj is missing.
-        if (building == null || !building.W() || session.player == null)
+        if (building == null || !building.HasHealth() || session.player == null)
         {
             Close();
             return;

@@ -46,7 +46,7 @@ internal partial class TooltipRenderer
     internal static bool TryDescribe(Building building, out string text, out Color color)
     {
         text = building == null ? null : BuildingCodex.GetBuildingNotes(BuildingCodex.ResolveBuildingName(building.Kind));
-        color = building == null ? Color.White : GetElementColor(building.K());
+        color = building == null ? Color.White : GetElementColor(building.PrimaryElement());
         return !string.IsNullOrWhiteSpace(text);
     }
 
@@ -55,11 +55,11 @@ internal partial class TooltipRenderer
     /// </summary>
     private void RefreshLines()
     {
-        if (lastLabel != null && (object)lastLabel == (object)Actor.lrb)
+        if (lastLabel != null && (object)lastLabel == (object)Actor.Kind)
         {
             return;
         }
-        lastLabel = Actor.lrb;
+        lastLabel = Actor.Kind;
         hasText = TryDescribe(Actor, out string text, out textColor);
         localizedTitle = hasText ? text : StringTable.t();
         lines = hasText ? localizedTitle.Split('\n') : Array.Empty<string>();

@@ -20,56 +20,56 @@ internal partial class TooltipRenderer
         // Rebuilds the heading only when the actor reference, its name key, element, level, the
         // two flags or rank, or whether rank is shown has changed; otherwise the cached string is
         // reused so no string is allocated per frame.
-        if (lastValue == null || (object)secondaryProgress != (object)Actor || (object)pendingText != (object)Actor.lrb || primaryElement != Actor.K()
-            || frameCounter != Actor.luy || isVisible != Actor.lwk || lastTotal != Actor.lws || lastRank != Actor.lqo || isDirty != showRank)
+        if (lastValue == null || (object)secondaryProgress != (object)Actor || (object)pendingText != (object)Actor.Kind || primaryElement != Actor.PrimaryElement()
+            || frameCounter != Actor.Level2 || isVisible != Actor.IsInvulnerable || lastTotal != Actor.Level3 || lastRank != Actor.Group || isDirty != showRank)
         {
             secondaryProgress = Actor;
-            pendingText = Actor.lrb;
-            primaryElement = Actor.K();
-            frameCounter = Actor.luy;
-            isVisible = Actor.lwk;
-            lastTotal = Actor.lws;
-            lastRank = Actor.lqo;
+            pendingText = Actor.Kind;
+            primaryElement = Actor.PrimaryElement();
+            frameCounter = Actor.Level2;
+            isVisible = Actor.IsInvulnerable;
+            lastTotal = Actor.Level3;
+            lastRank = Actor.Group;
             isDirty = showRank;
 
             // Players with m() set use N() as their name; others map the raw key through
             // ResolveAlias.
-            string name = Actor.m() ? Actor.N() : ResolveAlias(Actor.lrb);
-            string heading = $"{name}{App.Strings.StringTable.aUA()}{Actor.luy}";
-            if (Actor.lwk)
-                heading = $"{Actor.ae()}{App.Strings.StringTable.DL()}{name}{App.Strings.StringTable.aUA()}{Actor.luy}";
+            string name = Actor.IsDefaultType() ? Actor.DescribeElement() : ResolveAlias(Actor.Kind);
+            string heading = $"{name}{App.Strings.StringTable.aUA()}{Actor.Level2}";
+            if (Actor.IsInvulnerable)
+                heading = $"{Actor.GetRarityName()}{App.Strings.StringTable.DL()}{name}{App.Strings.StringTable.aUA()}{Actor.Level2}";
             if (showRank)
-                heading += $"{App.Strings.StringTable.Bfp()}{Actor.lqo}{App.Strings.StringTable.cd()}";
+                heading += $"{App.Strings.StringTable.Bfp()}{Actor.Group}{App.Strings.StringTable.cd()}";
             lastValue = heading;
         }
         string title = lastValue;
 
         // The status line depends only on l(), K() and k(), so it is rebuilt only when one of
         // those three changes.
-        if (cachedStatus == null || lastHealth != Actor.l() || secondaryElement != Actor.K() || tertiaryElement != Actor.k())
+        if (cachedStatus == null || lastHealth != Actor.Stacks() || secondaryElement != Actor.PrimaryElement() || tertiaryElement != Actor.SecondaryElement())
         {
-            lastHealth = Actor.l();
-            secondaryElement = Actor.K();
-            tertiaryElement = Actor.k();
+            lastHealth = Actor.Stacks();
+            secondaryElement = Actor.PrimaryElement();
+            tertiaryElement = Actor.SecondaryElement();
             // When k() is None the line shows a single element; otherwise it shows both K() and
             // k() joined by separator strings.
-            cachedStatus = Actor.k() == EvvaBex.ElementType.None
-                ? $"{App.Strings.StringTable.BeX()}{Actor.l()}{App.Strings.StringTable.DL()}{Actor.K()}"
-                : $"{App.Strings.StringTable.BeX()}{Actor.l()}{App.Strings.StringTable.Bfo()}{Actor.K()}{App.Strings.StringTable.BfP()}{Actor.k()}";
+            cachedStatus = Actor.SecondaryElement() == EvvaBex.ElementType.None
+                ? $"{App.Strings.StringTable.BeX()}{Actor.Stacks()}{App.Strings.StringTable.DL()}{Actor.PrimaryElement()}"
+                : $"{App.Strings.StringTable.BeX()}{Actor.Stacks()}{App.Strings.StringTable.Bfo()}{Actor.PrimaryElement()}{App.Strings.StringTable.BfP()}{Actor.SecondaryElement()}";
         }
         string status = cachedStatus;
-        string description = Actor.bp();
+        string description = Actor.GetDescription();
 
         // Ice actors replace their description with a generated footer. The first value is l() *
         // 0.5 capped at 55, so l() = 80 gives 40 and l() = 200 gives 55. The second is 5 * luy
         // capped at 80, so luy = 10 gives 50 and luy = 20 gives 80.
-        if (Actor.K() == EvvaBex.ElementType.Ice)
+        if (Actor.PrimaryElement() == EvvaBex.ElementType.Ice)
         {
-            if (cachedFooter == null || lastScore != Actor.l() || lastGold != Actor.luy)
+            if (cachedFooter == null || lastScore != Actor.Stacks() || lastGold != Actor.Level2)
             {
-                lastScore = Actor.l();
-                lastGold = Actor.luy;
-                cachedFooter = $"{App.Strings.StringTable.BfQ()}{System.Math.Min(55f, Actor.l() * 0.5f).ToString(App.Strings.StringTable.DQ())}{App.Strings.StringTable.Bfq()}{System.Math.Min(5f * Actor.luy, 80f).ToString(App.Strings.StringTable.DS())}{App.Strings.StringTable.ajb()}";
+                lastScore = Actor.Stacks();
+                lastGold = Actor.Level2;
+                cachedFooter = $"{App.Strings.StringTable.BfQ()}{System.Math.Min(55f, Actor.Stacks() * 0.5f).ToString(App.Strings.StringTable.DQ())}{App.Strings.StringTable.Bfq()}{System.Math.Min(5f * Actor.Level2, 80f).ToString(App.Strings.StringTable.DS())}{App.Strings.StringTable.ajb()}";
             }
             description = cachedFooter;
         }
@@ -80,7 +80,7 @@ internal partial class TooltipRenderer
         double speedTotal = 0.0;
         System.Collections.Generic.List<global::Items.ItemDefinition> buffs = messages;
         buffs.Clear();
-        System.Collections.Generic.List<global::Items.ItemDefinition> items = Actor.lvp;
+        System.Collections.Generic.List<global::Items.ItemDefinition> items = Actor.Effects2;
         for (int i = 0; i < items.Count; i++)
         {
             global::Items.ItemDefinition item = items[i];
@@ -96,7 +96,7 @@ internal partial class TooltipRenderer
 
         // Bonus lines are rebuilt only when o() returns a different profile instance. Changes made
         // inside the same instance do not rebuild them.
-        global::Core.ElementSpread.ElementProfile profile = Actor.o();
+        global::Core.ElementSpread.ElementProfile profile = Actor.Stats();
         System.Collections.Generic.List<(string, Color)> bonusLines = coloredLines;
         if (pendingStateA != (object)profile)
         {
@@ -119,7 +119,7 @@ internal partial class TooltipRenderer
 
         // When the name key matches fc(), bonus lines and buffs are cleared. This runs after the
         // cache check, so the cached bonus list stays empty until the profile instance changes.
-        bool hideExtras = Actor.lrb == App.Strings.StringTable.fc();
+        bool hideExtras = Actor.Kind == App.Strings.StringTable.fc();
         if (hideExtras) { bonusLines.Clear(); buffs.Clear(); }
 
         System.Collections.Generic.List<(string, EvvaBex.ElementType, string)> entries = this.CollectEntries();
@@ -158,11 +158,11 @@ internal partial class TooltipRenderer
         // rebuilt.
         long traitHash = 0;
         int traitCount = 0;
-        if (Actor.lvp != null)
+        if (Actor.Effects2 != null)
         {
-            for (int i = 0; i < Actor.lvp.Count; i++)
+            for (int i = 0; i < Actor.Effects2.Count; i++)
             {
-                var trait = Actor.lvp[i]?.Traits ?? EvvaBex.ItemTrait.None;
+                var trait = Actor.Effects2[i]?.Traits ?? EvvaBex.ItemTrait.None;
                 if (trait != EvvaBex.ItemTrait.None) { traitCount++; traitHash += ((byte)trait + 7) * ((byte)trait + 13); }
             }
         }
@@ -175,7 +175,7 @@ internal partial class TooltipRenderer
             // order. A trait that appears more than once gets a count suffix.
             for (int i = 1; i < 114; i++)
             {
-                int count = global::Core.TraitUtility.CountTrait(Actor.lvp, (EvvaBex.ItemTrait)(byte)i);
+                int count = global::Core.TraitUtility.CountTrait(Actor.Effects2, (EvvaBex.ItemTrait)(byte)i);
                 if (count != 0)
                 {
                     if (!first) traitText.Append(App.Strings.StringTable.r());
@@ -216,7 +216,7 @@ internal partial class TooltipRenderer
         Vector2 cursor = new Vector2(15f, 12f);
         int innerWidth = bounds.Width - 30;
 
-        Color titleColor = Actor.lwk ? Actor.aE() : Color.YellowGreen;
+        Color titleColor = Actor.IsInvulnerable ? Actor.GetRarityColor() : Color.YellowGreen;
         Vector2 titlePosition = origin + cursor;
         this.DrawIconText(spriteBatch, iconEighth, title, titlePosition, titleColor, true);
         cursor.Y += font.LineSpacing + sectionGap;
@@ -228,18 +228,18 @@ internal partial class TooltipRenderer
         // The ratio is clamped to 0..1. When e() is zero the division gives infinity or NaN, and
         // the clamp decides what is drawn. The bar turns green above 50 %, yellow above 25 %, and
         // orange-red otherwise.
-        float healthRatio = MathHelper.Clamp((float)Actor.C() / (float)Actor.e(), 0.0f, 1.0f);
+        float healthRatio = MathHelper.Clamp((float)Actor.C() / (float)Actor.ComputeSurvivability(), 0.0f, 1.0f);
         Vector2 healthPosition = origin + cursor;
         // Each tracker rebuilds its label only when its keys change, which avoids building the
         // string every frame.
-        if (trackerHealth.Update(Actor.C(), Actor.e(), 0L)) trackerHealth.label = $"{App.Strings.StringTable.aEl()}{Actor.C().ToString(App.Strings.StringTable.DO())}{App.Strings.StringTable.DA()}{Actor.e().ToString(App.Strings.StringTable.DO())}";
+        if (trackerHealth.Update(Actor.C(), Actor.ComputeSurvivability(), 0L)) trackerHealth.label = $"{App.Strings.StringTable.aEl()}{Actor.C().ToString(App.Strings.StringTable.DO())}{App.Strings.StringTable.DA()}{Actor.ComputeSurvivability().ToString(App.Strings.StringTable.DO())}";
         string healthLabel = trackerHealth.label;
-        this.DrawBar(spriteBatch, healthPosition, barWidth, barHeight, barBorder, healthRatio, healthRatio > 0.5f ? Color.LimeGreen : healthRatio > 0.25f ? Color.Yellow : Color.OrangeRed, healthLabel, false, Actor.z(), Actor.aA());
+        this.DrawBar(spriteBatch, healthPosition, barWidth, barHeight, barBorder, healthRatio, healthRatio > 0.5f ? Color.LimeGreen : healthRatio > 0.25f ? Color.Yellow : Color.OrangeRed, healthLabel, false, Actor.NextActionTick(), Actor.GetHalfSurvivability());
         cursor.Y += barHeight + 6;
 
-        float manaRatio = MathHelper.Clamp((float)Actor.F() / (float)Actor.f(), 0.0f, 1.0f);
+        float manaRatio = MathHelper.Clamp((float)Actor.ArmorValue() / (float)Actor.f(), 0.0f, 1.0f);
         Vector2 manaPosition = origin + cursor;
-        if (trackerScore.Update(Actor.F(), Actor.f(), 0L)) trackerScore.label = $"{App.Strings.StringTable.aEO()}{Actor.F().ToString(App.Strings.StringTable.DO())}{App.Strings.StringTable.DA()}{Actor.f().ToString(App.Strings.StringTable.DO())}";
+        if (trackerScore.Update(Actor.ArmorValue(), Actor.f(), 0L)) trackerScore.label = $"{App.Strings.StringTable.aEO()}{Actor.ArmorValue().ToString(App.Strings.StringTable.DO())}{App.Strings.StringTable.DA()}{Actor.f().ToString(App.Strings.StringTable.DO())}";
         this.DrawBar(spriteBatch, manaPosition, barWidth, barHeight, barBorder, manaRatio, new Color(70, 130, 220), trackerScore.label, false, 0L, 0L);
         cursor.Y += barHeight + sectionGap;
 
@@ -271,17 +271,17 @@ internal partial class TooltipRenderer
         this.DrawPanelBackground(spriteBatch, origin + cursor, innerWidth, (rowCount - 1) * rowHeight + iconHeight + 8f);
 
         float textOffsetY = (iconHeight - font.LineSpacing) / 2f;
-        Texture2D elementIcon = Actor.K() == EvvaBex.ElementType.None ? iconFirst : (global::Core.GameSession.GetInstance()?.textures?.GetTextureByElement(Actor.K()) ?? iconFirst);
+        Texture2D elementIcon = Actor.PrimaryElement() == EvvaBex.ElementType.None ? iconFirst : (global::Core.GameSession.GetInstance()?.textures?.GetTextureByElement(Actor.PrimaryElement()) ?? iconFirst);
         this.DrawIconLabel(spriteBatch, elementIcon, App.Strings.StringTable.BfX(), Color.OrangeRed, origin + cursor, iconHeight, labelOffset, 0f, null, null);
 
         {
-            var element = Actor.K();
+            var element = Actor.PrimaryElement();
             string elementName = element.ToString();
             Vector2 elementPosition = origin + cursor + new Vector2(valueOffset, textOffsetY);
-            this.DrawOutlinedText(spriteBatch, elementName, elementPosition, GetElementColor(Actor.K()), 1.0f);
+            this.DrawOutlinedText(spriteBatch, elementName, elementPosition, GetElementColor(Actor.PrimaryElement()), 1.0f);
 
             Vector2 pointsPosition = elementPosition + new Vector2(font.MeasureString(elementName).X + 6f, 0f);
-            if (trackerGold.Update(Actor.bF(), 0L, 0L)) trackerGold.label = $"{Actor.bF().ToString(App.Strings.StringTable.DO())}";
+            if (trackerGold.Update(Actor.Damage(), 0L, 0L)) trackerGold.label = $"{Actor.Damage().ToString(App.Strings.StringTable.DO())}";
             this.DrawOutlinedText(spriteBatch, trackerGold.label, pointsPosition, Color.White, 1.0f);
 
             cursor.Y += rowHeight;
@@ -292,9 +292,9 @@ internal partial class TooltipRenderer
                 // never shows the full-mana state. The bonus is bonusLevel * 10 % of h(): level 3
                 // with h() = 500 gives 30 % and 150. The row is dimmed to 55 % while mana is not
                 // full.
-                bool manaFull = Actor.f() > 0 && Actor.F() >= Actor.f();
+                bool manaFull = Actor.f() > 0 && Actor.ArmorValue() >= Actor.f();
                 float bonusPercent = bonusLevel * 10f;
-                long bonusAmount = (long)(Actor.h() * (bonusPercent / 100f));
+                long bonusAmount = (long)(Actor.Regen() * (bonusPercent / 100f));
                 Color bonusColor = manaFull ? new Color(80, 170, 255) : new Color(80, 170, 255) * 0.55f;
                 // The float percent is passed as its bit pattern so it can serve as an exact
                 // integer key.
@@ -303,19 +303,19 @@ internal partial class TooltipRenderer
                 cursor.Y += rowHeight;
             }
 
-            if (trackerDepth.Update(Actor.bg(), 0L, 0L)) trackerDepth.label = $"{Actor.bg()}";
+            if (trackerDepth.Update(Actor.Attack(), 0L, 0L)) trackerDepth.label = $"{Actor.Attack()}";
             this.DrawIconLabel(spriteBatch, iconSecond, App.Strings.StringTable.Bfx(), Color.SandyBrown, origin + cursor, iconHeight, labelOffset, valueOffset, trackerDepth.label, Color.White);
 
             Vector2 rankPosition = origin + cursor + new Vector2(halfWidth, 0f);
-            if (trackerRank.Update(FloatToBits(Actor.bG()), 0L, 0L)) trackerRank.label = $"{(Actor.bG() * 100f).ToString(App.Strings.StringTable.DO())}{App.Strings.StringTable.Dq()}";
+            if (trackerRank.Update(FloatToBits(Actor.AuraPower()), 0L, 0L)) trackerRank.label = $"{(Actor.AuraPower() * 100f).ToString(App.Strings.StringTable.DO())}{App.Strings.StringTable.Dq()}";
             this.DrawIconLabel(spriteBatch, iconSixth, App.Strings.StringTable.Bfy(), Color.Crimson, rankPosition, iconHeight, labelOffset, valueOffset, trackerRank.label, Color.White);
             cursor.Y += rowHeight;
 
-            if (trackerLives.Update(FloatToBits(Actor.bi()), 0L, 0L)) trackerLives.label = global::Effects2.TimeFormatter.FormatRate(Actor.bi());
+            if (trackerLives.Update(FloatToBits(Actor.AttackInterval()), 0L, 0L)) trackerLives.label = global::Effects2.TimeFormatter.FormatRate(Actor.AttackInterval());
             this.DrawIconLabel(spriteBatch, iconFifth, App.Strings.StringTable.BfY(), Color.Wheat, origin + cursor, iconHeight, labelOffset, valueOffset, trackerLives.label, Color.White);
 
             Vector2 chancePosition = origin + cursor + new Vector2(halfWidth, 0f);
-            element = Actor.K();
+            element = Actor.PrimaryElement();
             // Only Fire, Poison and Blood have a spread chance. It is scaled by the item speed
             // percent plus the poison level as a percent. For example, Fire with 20 % speed and a
             // poison level of 0.1 gives 0.15 * 1.3 * 100 = 19.5 %.
@@ -356,7 +356,7 @@ internal partial class TooltipRenderer
                 // 12 pixels so there is 6 of padding above and below.
                 float lineHeight = font.LineSpacing * 0.85f + 2f;
                 Rectangle descriptionBounds = new Rectangle((int)(origin.X + cursor.X), (int)(origin.Y + cursor.Y), innerWidth, (int)(descriptionLines.Count * lineHeight) + 12);
-                Color descriptionColor = GetElementColor(Actor.K());
+                Color descriptionColor = GetElementColor(Actor.PrimaryElement());
                 this.DrawFrame(spriteBatch, descriptionBounds, descriptionColor);
                 Vector2 linePosition = origin + cursor + new Vector2(10f, 6f);
                 foreach (string line in descriptionLines)
@@ -445,22 +445,22 @@ internal partial class TooltipRenderer
 
             // Shows luz - lva as a remaining count, then lva beside it, offset by the first
             // label's width at 0.9 scale.
-            if (trackerTimer.Update(Actor.luz - Actor.lva, 0L, 0L)) trackerTimer.label = $"{App.Strings.StringTable.BGE()}{(Actor.luz - Actor.lva).ToString(App.Strings.StringTable.DO())}{App.Strings.StringTable.cf()}";
+            if (trackerTimer.Update(Actor.startTick - Actor.endTick, 0L, 0L)) trackerTimer.label = $"{App.Strings.StringTable.BGE()}{(Actor.startTick - Actor.endTick).ToString(App.Strings.StringTable.DO())}{App.Strings.StringTable.cf()}";
             string remainingText = trackerTimer.label;
             this.DrawOutlinedText(spriteBatch, remainingText, origin + cursor, Color.OrangeRed, 0.9f);
 
-            if (trackerBonus.Update(Actor.lva, 0L, 0L)) trackerBonus.label = $"{App.Strings.StringTable.S()}{Actor.lva.ToString(App.Strings.StringTable.DO())}{App.Strings.StringTable.BGe()}";
+            if (trackerBonus.Update(Actor.endTick, 0L, 0L)) trackerBonus.label = $"{App.Strings.StringTable.S()}{Actor.endTick.ToString(App.Strings.StringTable.DO())}{App.Strings.StringTable.BGe()}";
             string bonusText = trackerBonus.label;
             Vector2 bonusPosition = origin + cursor + new Vector2(font.MeasureString(remainingText).X * 0.9f, 0f);
             this.DrawOutlinedText(spriteBatch, bonusText, bonusPosition, Color.MediumPurple, 0.9f);
 
             cursor.Y += font.LineSpacing * 0.9f + spacing;
 
-            if (Actor.lwk && !string.IsNullOrEmpty(Actor.lwl))
+            if (Actor.IsInvulnerable && !string.IsNullOrEmpty(Actor.MergedFromType))
             {
                 // Rebuilds the prefixed text only when a different string instance arrives, so the
                 // Concat does not run every frame.
-                if ((object)textRight != (object)Actor.lwl) { textRight = Actor.lwl; textLeft = string.Concat(App.Strings.StringTable.BGF(), Actor.lwl); }
+                if ((object)textRight != (object)Actor.MergedFromType) { textRight = Actor.MergedFromType; textLeft = string.Concat(App.Strings.StringTable.BGF(), Actor.MergedFromType); }
                 spriteBatch.DrawString(font, textLeft, origin + cursor, Color.LightSlateGray * 0.8f, 0f, Vector2.Zero, 0.85f, SpriteEffects.None, 0f);
                 cursor.Y += font.LineSpacing * 0.85f + spacing;
             }

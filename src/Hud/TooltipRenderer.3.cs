@@ -28,7 +28,7 @@ namespace Hud
             {
                 // The overlay is sized against Actor.e() rather than against the bar's own range;
                 // the ratio is clamped to 0..1 so a large overlay never exceeds the bar width.
-                float overlayRatio = MathHelper.Clamp((float)overlay / (float)Actor.e(), 0f, 1f);
+                float overlayRatio = MathHelper.Clamp((float)overlay / (float)Actor.ComputeSurvivability(), 0f, 1f);
                 int overlayWidth = (int)(width * overlayRatio);
                 // The overlay is anchored to the right end of the visible fill and grows
                 // leftwards, so it covers the last part of the fill. Example: width 200, fill 150,
@@ -125,7 +125,7 @@ namespace Hud
             int padding = 3;
             Rectangle outer = new Rectangle(bounds.X - padding, bounds.Y - padding, bounds.Width + padding * 2, bounds.Height + padding * 2);
             Color rankColor;
-            switch (Actor.lws)
+            switch (Actor.Level3)
             {
                 case 0:
                     rankColor = Color.LightSlateGray;
@@ -147,7 +147,7 @@ namespace Hud
                     break;
                 default:
                     // Tiers above 5 keep the top colour; only negative tiers reach GreenYellow.
-                    rankColor = Actor.lws > 5 ? Color.OrangeRed : Color.GreenYellow;
+                    rankColor = Actor.Level3 > 5 ? Color.OrangeRed : Color.GreenYellow;
                     break;
             }
             Color accent = GetElementAccentColor(out bool hasAccent);
@@ -232,7 +232,7 @@ namespace Hud
                 height += lineGap;
             }
             height += lineGap * 2f + font.LineSpacing * 0.9f;
-            if (Actor.lwk && !string.IsNullOrEmpty(Actor.lwl))
+            if (Actor.IsInvulnerable && !string.IsNullOrEmpty(Actor.MergedFromType))
             {
                 height += font.LineSpacing * 0.85f + lineGap;
             }
@@ -262,7 +262,7 @@ namespace Hud
                 CacheValid = false;
                 return source;
             }
-            if (!session.GetTagsByCategory().TryGetValue(Actor.lqo, out HashSet<string> hashSet) || hashSet == null || hashSet.Count == 0)
+            if (!session.GetTagsByCategory().TryGetValue(Actor.Group, out HashSet<string> hashSet) || hashSet == null || hashSet.Count == 0)
             {
                 source.Clear();
                 CacheValid = false;
@@ -271,7 +271,7 @@ namespace Hud
             // The rebuild is skipped only when the same actor, the same set instance with the same
             // count, and every listed actor value are unchanged. A value that FormatStat or the
             // filter reads but that is not compared here will not trigger a refresh.
-            if (CacheValid && CachedActor == Actor && CachedKeys == hashSet && CachedSetCount == hashSet.Count && CachedStrength == Actor.K() && CachedWeakness == Actor.k() && CachedTimeStamp == Actor.bF() && CachedHealth == Actor.z() && CachedArmor == Actor.aA() && CachedMaxHealth == Actor.e() && CachedAmmo == Actor.bg() && CachedMaxAmmo == Actor.bH() && CachedSize == Actor.lsz && CachedTrait == Actor.ltr && CachedBonus == Actor.bk() && CachedLevel == Actor.f() && CachedFlag == Actor.bK())
+            if (CacheValid && CachedActor == Actor && CachedKeys == hashSet && CachedSetCount == hashSet.Count && CachedStrength == Actor.PrimaryElement() && CachedWeakness == Actor.SecondaryElement() && CachedTimeStamp == Actor.Damage() && CachedHealth == Actor.NextActionTick() && CachedArmor == Actor.GetHalfSurvivability() && CachedMaxHealth == Actor.ComputeSurvivability() && CachedAmmo == Actor.Attack() && CachedMaxAmmo == Actor.EnergyRegen() && CachedSize == Actor.ChargeStacks && CachedTrait == Actor.Streak && CachedBonus == Actor.GetNearbyAllyCount() && CachedLevel == Actor.f() && CachedFlag == Actor.CanUseSpirit())
             {
                 return source;
             }
@@ -281,25 +281,25 @@ namespace Hud
             CachedActor = Actor;
             CachedKeys = hashSet;
             CachedSetCount = hashSet.Count;
-            CachedStrength = Actor.K();
-            CachedWeakness = Actor.k();
-            CachedTimeStamp = Actor.bF();
-            CachedHealth = Actor.z();
-            CachedArmor = Actor.aA();
-            CachedMaxHealth = Actor.e();
-            CachedAmmo = Actor.bg();
-            CachedMaxAmmo = Actor.bH();
-            CachedSize = Actor.lsz;
-            CachedTrait = Actor.ltr;
-            CachedBonus = Actor.bk();
+            CachedStrength = Actor.PrimaryElement();
+            CachedWeakness = Actor.SecondaryElement();
+            CachedTimeStamp = Actor.Damage();
+            CachedHealth = Actor.NextActionTick();
+            CachedArmor = Actor.GetHalfSurvivability();
+            CachedMaxHealth = Actor.ComputeSurvivability();
+            CachedAmmo = Actor.Attack();
+            CachedMaxAmmo = Actor.EnergyRegen();
+            CachedSize = Actor.ChargeStacks;
+            CachedTrait = Actor.Streak;
+            CachedBonus = Actor.GetNearbyAllyCount();
             CachedLevel = Actor.f();
-            CachedFlag = Actor.bK();
+            CachedFlag = Actor.CanUseSpirit();
             source.Clear();
             foreach (string item in hashSet)
             {
                 if (SpellCatalog.TryResolveSpell(item, out var name, out var element))
                 {
-                    if (element == ElementType.None || element == Actor.K() || element == Actor.k())
+                    if (element == ElementType.None || element == Actor.PrimaryElement() || element == Actor.SecondaryElement())
                     {
                         source.Add((name, element, FormatStat(item)));
                     }

@@ -19,7 +19,7 @@ internal partial class TooltipRenderer
             return StringTable.t();
         }
         // w is read before the null-key check, so bF() is still called when the key is null.
-        long w = v.bF();
+        long w = v.Damage();
         if (u == null)
         {
             return StringTable.t();
@@ -108,7 +108,7 @@ internal partial class TooltipRenderer
         }
         if (u == StringTable.adP())
         {
-            return StringTable.BGr() + v.lsz.ToString() + StringTable.BGS();
+            return StringTable.BGr() + v.ChargeStacks.ToString() + StringTable.BGS();
         }
         if (u == StringTable.aJJ())
         {
@@ -136,18 +136,18 @@ internal partial class TooltipRenderer
         }
         if (u == StringTable.aJi())
         {
-            return StringTable.bm() + Number(v.bH()) + StringTable.BGv();
+            return StringTable.bm() + Number(v.EnergyRegen()) + StringTable.BGv();
         }
         if (u == StringTable.aJh())
         {
             // There is no minimum, so z() below 10 shows 0.
-            return StringTable.bm() + Number((long)(v.z() * 0.1f)) + StringTable.BGW();
+            return StringTable.bm() + Number((long)(v.NextActionTick() * 0.1f)) + StringTable.BGW();
         }
         if (u == StringTable.aJI())
         {
             // Both numbers come from bk() and use default formatting, not DO(): bk() = 3 shows 30
             // and 3.
-            return StringTable.bm() + (v.bk() * 10).ToString() + StringTable.BGw() + v.bk().ToString() + StringTable.BGX();
+            return StringTable.bm() + (v.GetNearbyAllyCount() * 10).ToString() + StringTable.BGw() + v.GetNearbyAllyCount().ToString() + StringTable.BGX();
         }
         if (u == StringTable.adI())
         {
@@ -156,13 +156,13 @@ internal partial class TooltipRenderer
         if (u == StringTable.aJs())
         {
             // w / 100 with a minimum of 1: w = 250 gives 2, and w = 99 gives 1.
-            return StringTable.bm() + Number(Math.Max(1L, w / 100L)) + StringTable.BGY() + Number(v.aA()) + StringTable.cd();
+            return StringTable.bm() + Number(Math.Max(1L, w / 100L)) + StringTable.BGY() + Number(v.GetHalfSurvivability()) + StringTable.cd();
         }
         if (u == StringTable.aHV())
         {
             // The first number is ltr / 10 with default formatting; the second is ltr itself
             // formatted with DO().
-            return StringTable.bm() + (v.ltr / 10).ToString() + StringTable.BGy() + v.ltr.ToString(StringTable.DO()) + StringTable.BGZ();
+            return StringTable.bm() + (v.Streak / 10).ToString() + StringTable.BGy() + v.Streak.ToString(StringTable.DO()) + StringTable.BGZ();
         }
         if (u == StringTable.adr())
         {
@@ -191,16 +191,16 @@ internal partial class TooltipRenderer
         }
         if (u == StringTable.ahG())
         {
-            return StringTable.bm() + Number(v.bg()) + StringTable.BgD();
+            return StringTable.bm() + Number(v.Attack()) + StringTable.BgD();
         }
         if (u == StringTable.aJp())
         {
-            return StringTable.Bgd() + Number(v.aA()) + StringTable.cd();
+            return StringTable.Bgd() + Number(v.GetHalfSurvivability()) + StringTable.cd();
         }
         if (u == StringTable.aJn())
         {
             // e() / 5 has no minimum, so e() below 5 shows 0. The trailing text is picked by bK().
-            return StringTable.BgE() + Number(v.e() / 5L) + StringTable.Bge() + (v.bK() ? StringTable.Bgf() : StringTable.BgF());
+            return StringTable.BgE() + Number(v.ComputeSurvivability() / 5L) + StringTable.Bge() + (v.CanUseSpirit() ? StringTable.Bgf() : StringTable.BgF());
         }
         if (u == StringTable.aJM())
         {
@@ -234,7 +234,7 @@ internal partial class TooltipRenderer
         {
             // These amounts scale with e(), not w: e() / 20 here and e() / 200 below, each at
             // least 1.
-            return StringTable.Bgj() + Number(Math.Max(1L, v.e() / 20L)) + StringTable.BgK();
+            return StringTable.Bgj() + Number(Math.Max(1L, v.ComputeSurvivability() / 20L)) + StringTable.BgK();
         }
         if (u == StringTable.adf())
         {
@@ -266,13 +266,13 @@ internal partial class TooltipRenderer
         }
         if (u == StringTable.aJr())
         {
-            return StringTable.bm() + Number(Math.Max(1L, v.e() / 200L)) + StringTable.BgO();
+            return StringTable.bm() + Number(Math.Max(1L, v.ComputeSurvivability() / 200L)) + StringTable.BgO();
         }
         if (u == StringTable.aJS())
         {
             // luy * 0.2 is computed in double and formatted with Jv() instead of DO(), so it can
             // show a fractional part.
-            return StringTable.Bgo() + (v.luy * 0.2).ToString(StringTable.Jv()) + StringTable.BgP();
+            return StringTable.Bgo() + (v.Level2 * 0.2).ToString(StringTable.Jv()) + StringTable.BgP();
         }
         if (u == StringTable.aJq())
         {

@@ -128,10 +128,10 @@ internal partial class TooltipRenderer
             return;
         }
 
-        bool w = Actor.GetPrimaryElement() != ElementType.None;
+        bool w = Actor.PrimaryElement() != ElementType.None;
         // A secondary element equal to the primary is skipped so the same effect is not drawn
         // twice.
-        bool x = Actor.GetSecondaryElement() != ElementType.None && Actor.GetSecondaryElement() != Actor.GetPrimaryElement();
+        bool x = Actor.SecondaryElement() != ElementType.None && Actor.SecondaryElement() != Actor.PrimaryElement();
         if (!w && !x)
         {
             return;
@@ -144,14 +144,14 @@ internal partial class TooltipRenderer
         float aa = w && x ? 0.6f : 1f;
         if (w)
         {
-            this.DrawElement(u, v, z, Actor.GetPrimaryElement(), 0, aa);
+            this.DrawElement(u, v, z, Actor.PrimaryElement(), 0, aa);
         }
 
         if (x)
         {
             // Seed offset 1013 gives the secondary element different particle positions from the
             // primary, even when both effects use the same pattern.
-            this.DrawElement(u, v, z, Actor.GetSecondaryElement(), 1013, aa);
+            this.DrawElement(u, v, z, Actor.SecondaryElement(), 1013, aa);
         }
     }
 

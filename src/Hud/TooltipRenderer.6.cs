@@ -441,8 +441,8 @@ private void DrawEarth(SpriteBatch u, Rectangle v, float w, int x, float z)
        {
              // Either of the actor's two element slots counts. When both are set, the colour is
              // their midpoint; when neither is set, accentColor is used and u is false.
-             bool v = !(Actor is null) && Actor.K() != ElementType.None;
-             bool w = !(Actor is null) && Actor.k() != ElementType.None;
+             bool v = !(Actor is null) && Actor.PrimaryElement() != ElementType.None;
+             bool w = !(Actor is null) && Actor.SecondaryElement() != ElementType.None;
              u = (v || w);
              if (!u)
             {
@@ -450,9 +450,9 @@ private void DrawEarth(SpriteBatch u, Rectangle v, float w, int x, float z)
             }
              if (v & w)
             {
-                   return Color.Lerp(GetElementColor(Actor.K()), GetElementColor(Actor.k()), 0.5f);
+                   return Color.Lerp(GetElementColor(Actor.PrimaryElement()), GetElementColor(Actor.SecondaryElement()), 0.5f);
             }
-             return GetElementColor(v ? Actor.K() : Actor.k());
+             return GetElementColor(v ? Actor.PrimaryElement() : Actor.SecondaryElement());
         }
         private static Color DarkenColor(Color u)
        {

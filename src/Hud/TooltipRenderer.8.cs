@@ -105,9 +105,9 @@ internal partial class TooltipRenderer
             {
                 long hits = OrbitalEffects.ComputeOrbitalDamage(definition);
                 long bonusHits = OrbitalEffects.ComputeCriticalDamage(definition);
-                float interval = target.aF();
+                float interval = target.GetProgress();
                 float reducedInterval = OrbitalEffects.GetItemDamageMultiplier(definition);
-                float ratio = target.i();
+                float ratio = target.Speed();
                 float boostedRatio = OrbitalEffects.GetCoverage(definition);
                 // The fifth tuple field is an optional green extra drawn right of the value. Here
                 // it appears only when the bonus count is above the base count, and shows the
@@ -119,8 +119,8 @@ internal partial class TooltipRenderer
                 // The 0.0005 tolerance is in ratio units, so a gain shows only when it rounds to
                 // at least about 0.05 percentage points.
                 rows.Add((iconSixth, StringTable.Bhh(), (ratio * 100f).ToString(StringTable.DS()) + StringTable.Dq(), Color.Crimson, boostedRatio > ratio + 0.0005f ? StringTable.bm() + ((boostedRatio - ratio) * 100f).ToString(StringTable.DS()) + StringTable.Dq() : null));
-                rows.Add((iconSecond, StringTable.BhI(), $"{(int)target.J()}", Color.LightSkyBlue, null));
-                if (target.M())
+                rows.Add((iconSecond, StringTable.BhI(), $"{(int)target.AttackRange()}", Color.LightSkyBlue, null));
+                if (target.IsSelected())
                     rows.Add((iconSeventh, StringTable.Bhi(), StringTable.BhJ(), Color.MediumPurple, null));
             }
         }
@@ -180,7 +180,7 @@ internal partial class TooltipRenderer
         // with a positive value always take the first note; otherwise the first positive stat in
         // this order picks a slot.
         Building building = GameSession.GetInstance()?.GetPendingEntity();
-        if (building != null && building.aO())
+        if (building != null && building.CanAct())
         {
             if (item.Value > 0f)
             {
@@ -193,12 +193,12 @@ internal partial class TooltipRenderer
                 else if (item.Range > 0f) slot = 1;
                 else if (item.MaxStack > 0) slot = 2;
                 else if (item.MinDamage > 0f) slot = 3;
-                else if (item.Speed > 0f && building.aw() > 0.0) slot = 0;
+                else if (item.Speed > 0f && building.GetElementRate() > 0.0) slot = 0;
                 if (slot >= 0)
                 {
                     // A positive count in the slot selects the green note. Otherwise the note is
                     // drawn in the grey label color.
-                    if (building.lxx[slot] > 0)
+                    if (building.Counts[slot] > 0)
                     {
                         lockNote = StringTable.BhL();
                     }

@@ -349,39 +349,39 @@ internal partial class TooltipRenderer
 		Vector2 vector2 = new Vector2(position.X + textOffset, position.Y + (rowHeight - font.LineSpacing) / 2f);
 		// Rarity 0 takes a single-colour line "level + element", coloured by element; any other
 		// rarity draws four segments so element and rarity each get their own colour.
-		if ((int)Actor.k() == 0)
+		if ((int)Actor.SecondaryElement() == 0)
 		{
 			// The header is rebuilt only when level or element changes, so steady frames reuse the
 			// cached string instead of formatting a new one.
-			if (cachedLevelHeader == null || cachedLevel != Actor.l() || cachedElement != Actor.K())
+			if (cachedLevelHeader == null || cachedLevel != Actor.Stacks() || cachedElement != Actor.PrimaryElement())
 			{
-				cachedLevel = Actor.l();
-				cachedElement = Actor.K();
-				cachedLevelHeader = string.Format("{0}{1}{2}{3}", StringTable.BeX(), Actor.l(), StringTable.DL(), Actor.K());
+				cachedLevel = Actor.Stacks();
+				cachedElement = Actor.PrimaryElement();
+				cachedLevelHeader = string.Format("{0}{1}{2}{3}", StringTable.BeX(), Actor.Stacks(), StringTable.DL(), Actor.PrimaryElement());
 			}
-			DrawOutlinedText(batch, cachedLevelHeader, vector2, GetElementColor(Actor.K()));
+			DrawOutlinedText(batch, cachedLevelHeader, vector2, GetElementColor(Actor.PrimaryElement()));
 			return;
 		}
 		// The depth cache keys on level alone; element and rarity text are built fresh each frame
 		// because they are drawn as separate coloured segments.
-		if (cachedDepthHeader == null || cachedDepth != Actor.l())
+		if (cachedDepthHeader == null || cachedDepth != Actor.Stacks())
 		{
-			cachedDepth = Actor.l();
-			cachedDepthHeader = string.Format("{0}{1}{2}", StringTable.BeX(), Actor.l(), StringTable.Bfo());
+			cachedDepth = Actor.Stacks();
+			cachedDepthHeader = string.Format("{0}{1}{2}", StringTable.BeX(), Actor.Stacks(), StringTable.Bfo());
 		}
 		string text = cachedDepthHeader;
-		string text2 = Actor.K().ToString();
+		string text2 = Actor.PrimaryElement().ToString();
 		string text3 = StringTable.BfP();
-		string text4 = Actor.k().ToString();
+		string text4 = Actor.SecondaryElement().ToString();
 		DrawOutlinedText(batch, text, vector2, Color.White);
 		// Each segment starts where the previous one ended, measured at scale 1; drawing any
 		// segment at another scale would misplace the ones after it.
 		vector2.X += font.MeasureString(text).X;
-		DrawOutlinedText(batch, text2, vector2, GetElementColor(Actor.K()));
+		DrawOutlinedText(batch, text2, vector2, GetElementColor(Actor.PrimaryElement()));
 		vector2.X += font.MeasureString(text2).X;
 		DrawOutlinedText(batch, text3, vector2, Color.White);
 		vector2.X += font.MeasureString(text3).X;
-		DrawOutlinedText(batch, text4, vector2, GetElementColor(Actor.k()));
+		DrawOutlinedText(batch, text4, vector2, GetElementColor(Actor.SecondaryElement()));
 	}
 
 	/// <summary>

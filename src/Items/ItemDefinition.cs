@@ -362,25 +362,25 @@ namespace Items
             // A use is refused while there is no callback, while the cooldown is still running, or
             // when the building's F() is below the count the callback would get. In any of these
             // cases no sound plays and the cooldown is left as it is.
-            if (!HasModel || CooldownTimer > 0f || building.F() < count)
+            if (!HasModel || CooldownTimer > 0f || building.ArmorValue() < count)
             {
                 return;
             }
             SoundEffect sound = GameSession.GetInstance().EffectHost?.Effect22();
             if (sound != null)
             {
-                AudioManager.PlaySoundAt(sound, 0.9f, building.ah(), GameSession.GetInstance().Camera2.A(), 5000f);
+                AudioManager.PlaySoundAt(sound, 0.9f, building.GetAnchorPoint(), GameSession.GetInstance().Camera2.A(), 5000f);
             }
             Model?.Invoke(building, count, this);
             // Cooldown starts only after the callback has run. For the special building kind it
             // shrinks with aa() but never below half of Radius. For example, with Radius 5 and
             // aa() 4 the factor would be 0.25, so it is raised to 0.5 and the cooldown is 2.5.
             // With aa() 1.25 the factor is 0.8 and the cooldown is 4.
-            if (building.lrb == StringTable.jH())
+            if (building.Kind == StringTable.jH())
             {
                 // If aa() is zero, 1f / aa() is positive infinity and the cooldown becomes
                 // infinite. A negative aa() gives a negative factor, which Math.Max lifts to 0.5.
-                float factor = Math.Max(0.5f, 1f / building.aa());
+                float factor = Math.Max(0.5f, 1f / building.GetStageMultiplier());
                 CooldownTimer = Radius * factor;
                 return;
             }
@@ -394,9 +394,9 @@ namespace Items
         /// </summary>
         public float GetScaleFor(Building building)
         {
-            if (building.lrb == StringTable.jH())
+            if (building.Kind == StringTable.jH())
             {
-                return building.aa();
+                return building.GetStageMultiplier();
             }
             return 1f;
         }
@@ -427,9 +427,9 @@ namespace Items
         /// </summary>
         public int GetCountFor(Building building)
         {
-            if (building.lrb == StringTable.jH())
+            if (building.Kind == StringTable.jH())
             {
-                int count = (int)(Tier / building.aa());
+                int count = (int)(Tier / building.GetStageMultiplier());
                 return Math.Max(1, count);
             }
             return Tier;

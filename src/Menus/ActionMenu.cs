@@ -85,7 +85,7 @@ public class ActionMenu
         {
             foreach (Building building in buildings)
             {
-                if (building != null && building.W() && !building.lxg)
+                if (building != null && building.HasHealth() && !building.IsMoving)
                 {
                     selected.Add(building);
                 }
@@ -101,7 +101,7 @@ public class ActionMenu
 
         // The first building's lrb names the whole group, so the title, the restricted check and
         // the result messages all assume the selection is one kind.
-        typeName = selected[0].lrb;
+        typeName = selected[0].Kind;
         IsOpen = true;
         openProgress = 0f;
         animationTime = 0f;
@@ -129,7 +129,7 @@ public class ActionMenu
 
         // Buildings can stop qualifying while the menu is open; they are pruned every frame before
         // layout, and the menu hides itself once the list is empty.
-        selected.RemoveAll((Building building) => building == null || !building.W());
+        selected.RemoveAll((Building building) => building == null || !building.HasHealth());
         if (selected.Count == 0)
         {
             Hide();
@@ -295,7 +295,7 @@ public class ActionMenu
             AddTypeAction(StringTable.azW(), art?.GetSprite10(),
                 Color.OrangeRed,
                 (Building building) => true,
-                (Building building) => 2000 + building.lux * 200,
+                (Building building) => 2000 + building.DamageLevel * 200,
                 (Building building, bool flag) => building.lzs(false, flag),
                 StringTable.Do());
         }
@@ -305,11 +305,11 @@ public class ActionMenu
             (Building building) => 750,
             (Building building, bool flag) => building.B(false, flag),
             StringTable.aFC());
-        if (!session.HasHeavyShield() && !selected[0].lvg)
+        if (!session.HasHeavyShield() && !selected[0].IsDisabled)
         {
             AddTypeAction(StringTable.azX(), art?.GetSprite09(),
                 Color.Cyan,
-                (Building building) => building.lvh < 10,
+                (Building building) => building.EnhanceCount < 10,
                 (Building building) => 500,
                 (Building building, bool flag) => building.b(false, flag),
                 StringTable.aIg());
@@ -317,7 +317,7 @@ public class ActionMenu
 
         // This row has its own cost rule (CostFor) and limit check instead of going through
         // AddTypeAction, because success also depends on C returning true.
-        if (selected[0].luv)
+        if (selected[0].HasSpecialAttack)
         {
             totalCost = 0;
             count = 0;
@@ -358,7 +358,7 @@ public class ActionMenu
                         {
                             GameSession.GetInstance().ActiveDialog.SendObjectTag(building.lzs(),
                                 StringTable.eF(),
-                                building.lqp);
+                                building.CurrentIndex);
                         }
                     }
 
@@ -367,14 +367,14 @@ public class ActionMenu
             });
         }
 
-        if (selected[0].aO() && !session.HasBoard() && !session.HasActiveLayout())
+        if (selected[0].CanAct() && !session.HasBoard() && !session.HasActiveLayout())
         {
             // The level total sums au over all selected buildings and is shown in the section
             // header.
             levelTotal = 0;
             foreach (Building building in selected)
             {
-                levelTotal += building.au();
+                levelTotal += building.GetFreeSlots();
             }
 
             // The level section marker is the index of the first preset row. Layout and Draw
@@ -390,7 +390,7 @@ public class ActionMenu
                 int leveledCount = 0;
                 foreach (Building building in selected)
                 {
-                    if (building.au() > 0)
+                    if (building.GetFreeSlots() > 0)
                     {
                         leveledCount++;
                     }
@@ -419,12 +419,12 @@ public class ActionMenu
         // building's lrb.
         int CostFor(Building building)
         {
-            if (building.lrb == StringTable.ee())
+            if (building.Kind == StringTable.ee())
             {
                 return 5000;
             }
 
-            if (building.lrb == StringTable.eT())
+            if (building.Kind == StringTable.eT())
             {
                 return session.MaxSpawnInterval;
             }
@@ -485,8 +485,8 @@ public class ActionMenu
     internal static bool IsBelowLimit(Building building)
     {
         return
-            building.luy < (building.lrb == StringTable.fH() ||
-                            building.lrb == StringTable.ahH()
+            building.Level2 < (building.Kind == StringTable.fH() ||
+                            building.Kind == StringTable.ahH()
                 ? 5
                 : 100);
     }
@@ -715,27 +715,27 @@ public class ActionMenu
             }
 
             // A building without a texture still gets its slot and level text.
-            if (building.lrd != null)
+            if (building.Sprite != null)
             {
                 // The sprite is fitted inside the slot minus a 3 px inset on each side, and the
                 // aspect ratio is kept.
                 float scale =
                     Math.Min(
                         (slot.Width - 6) /
-                        (float)building.lrd.Width,
+                        (float)building.Sprite.Width,
                         (slot.Height - 6) /
-                        (float)building.lrd.Height);
+                        (float)building.Sprite.Height);
                 int width =
-                    (int)(building.lrd.Width * scale);
-                int height = (int)(building.lrd.Height *
+                    (int)(building.Sprite.Width * scale);
+                int height = (int)(building.Sprite.Height *
                                    scale);
-                spriteBatch.Draw(building.lrd,
+                spriteBatch.Draw(building.Sprite,
                     new Rectangle(slot.Center.X - width / 2,
                         slot.Center.Y - height / 2,
                         width, height), Color.White * openProgress);
             }
 
-            string levelText = building.luy.ToString();
+            string levelText = building.Level2.ToString();
             Vector2 textSize = font.MeasureString(levelText) * 0.55f;
             Vector2 textPosition = new Vector2(
                 slot.Right - textSize.X - 3f,

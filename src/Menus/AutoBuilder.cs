@@ -456,7 +456,7 @@ namespace Menus
             int count = 0;
             foreach (Building building in _world.BuildingsByCell.Values)
             {
-                if (building != null && building.IsAlive() && building.Team == tower.Cutoff)
+                if (building != null && building.HasHealth() && building.Group == tower.Cutoff)
                 {
                     count++;
                 }
@@ -592,17 +592,17 @@ namespace Menus
         /// </summary>
         public void ReleaseBuilding(Building building, Point position)
         {
-            if (building == null || !IsAutoTeam(building.Team))
+            if (building == null || !IsAutoTeam(building.Group))
             {
                 return;
             }
 
             // The ownership record is needed to find the slot. Buildings without it are ignored.
-            if (_userTiles.TryGetValue(building.Id, out Point slotPoint) && _tileRoster.TryGetValue(slotPoint, out ActorState tower))
+            if (_userTiles.TryGetValue(building.CurrentIndex, out Point slotPoint) && _tileRoster.TryGetValue(slotPoint, out ActorState tower))
             {
                 tower.Visited.Remove(position);
-                _userTiles.Remove(building.Id);
-                if (building.Name == StringTable.HeadquartersBuilding())
+                _userTiles.Remove(building.CurrentIndex);
+                if (building.Kind == StringTable.HeadquartersBuilding())
                 {
                     ReleaseSlot(tower, slotPoint);
                 }
@@ -688,10 +688,10 @@ namespace Menus
             int count = 0;
             foreach (Building building in _world.BuildingsByCell.Values)
             {
-                if (building.IsAlive()
-                    && building.Team == tower.Cutoff
-                    && building.Name == StringTable.WorkerBuilding()
-                    && _userTiles.TryGetValue(building.Id, out Point coordinate)
+                if (building.HasHealth()
+                    && building.Group == tower.Cutoff
+                    && building.Kind == StringTable.WorkerBuilding()
+                    && _userTiles.TryGetValue(building.CurrentIndex, out Point coordinate)
                     && coordinate == point)
                 {
                     count++;
@@ -713,26 +713,26 @@ namespace Menus
             }
 
             tower.Visited.Add(building.TilePoint());
-            _userTiles[building.Id] = tower.Origin;
-            if (building.Name == StringTable.HeadquartersBuilding())
+            _userTiles[building.CurrentIndex] = tower.Origin;
+            if (building.Kind == StringTable.HeadquartersBuilding())
             {
                 tower.IsReady = true;
-                tower.Slot = building.Id;
+                tower.Slot = building.CurrentIndex;
                 return;
             }
 
-            if (building.Name == StringTable.WorkerBuilding())
+            if (building.Kind == StringTable.WorkerBuilding())
             {
                 tower.IsLocked = true;
                 return;
             }
 
-            if (IsCoreName(building.Name))
+            if (IsCoreName(building.Kind))
             {
                 tower.Rank++;
                 // A core building added to the last remaining slot after the last stand began gets
                 // the same bonus the existing ones received.
-                if (_endgamePhaseTransitionDone && tower.Origin == _endgameHomeTile && building.IsAlive())
+                if (_endgamePhaseTransitionDone && tower.Origin == _endgameHomeTile && building.HasHealth())
                 {
                     ApplyLastStandBonus(building);
                 }
@@ -756,21 +756,21 @@ namespace Menus
             positions.Clear();
             foreach (Building building in _world.BuildingsByCell.Values)
             {
-                if (building.IsAlive()
-                    && building.Team == tower.Cutoff
-                    && _userTiles.TryGetValue(building.Id, out Point coordinate)
+                if (building.HasHealth()
+                    && building.Group == tower.Cutoff
+                    && _userTiles.TryGetValue(building.CurrentIndex, out Point coordinate)
                     && coordinate == tower.Origin)
                 {
                     positions.Add(building.TilePoint());
-                    if (building.Name == StringTable.HeadquartersBuilding())
+                    if (building.Kind == StringTable.HeadquartersBuilding())
                     {
                         tower.IsReady = true;
                     }
-                    else if (building.Name == StringTable.WorkerBuilding())
+                    else if (building.Kind == StringTable.WorkerBuilding())
                     {
                         tower.IsLocked = true;
                     }
-                    else if (IsCoreName(building.Name))
+                    else if (IsCoreName(building.Kind))
                     {
                         tower.Rank++;
                     }
@@ -897,10 +897,10 @@ namespace Menus
             int count = 0;
             foreach (Building building in _world.BuildingsByCell.Values)
             {
-                if (building.IsAlive()
-                    && IsAutoTeam(building.Team)
-                    && string.Equals(building.Name, invocation, StringComparison.OrdinalIgnoreCase)
-                    && _userTiles.TryGetValue(building.Id, out Point coordinate)
+                if (building.HasHealth()
+                    && IsAutoTeam(building.Group)
+                    && string.Equals(building.Kind, invocation, StringComparison.OrdinalIgnoreCase)
+                    && _userTiles.TryGetValue(building.CurrentIndex, out Point coordinate)
                     && coordinate == point)
                 {
                     count++;
@@ -1108,11 +1108,11 @@ namespace Menus
 
             foreach (Building building in _world.BuildingsByCell.Values)
             {
-                if (building.IsAlive()
-                    && building.Team == tower.Cutoff
-                    && _userTiles.TryGetValue(building.Id, out Point coordinate)
+                if (building.HasHealth()
+                    && building.Group == tower.Cutoff
+                    && _userTiles.TryGetValue(building.CurrentIndex, out Point coordinate)
                     && coordinate == position
-                    && building.IsActive())
+                    && building.HasHealth())
                 {
                     yield return building;
                 }
@@ -1126,7 +1126,7 @@ namespace Menus
                 return false;
             }
 
-            return building.Name == StringTable.BasicTowerBuilding() || IsCoreName(building.Name);
+            return building.Kind == StringTable.BasicTowerBuilding() || IsCoreName(building.Kind);
         }
 
         private static bool IsSupportBuilding(Building building)
@@ -1138,9 +1138,9 @@ namespace Menus
 
             // Support means anything that is not a core building, headquarters, worker or vault.
             return !IsCoreBuilding(building)
-                && building.Name != StringTable.HeadquartersBuilding()
-                && building.Name != StringTable.WorkerBuilding()
-                && building.Name != StringTable.VaultBuilding();
+                && building.Kind != StringTable.HeadquartersBuilding()
+                && building.Kind != StringTable.WorkerBuilding()
+                && building.Kind != StringTable.VaultBuilding();
         }
 
         private static bool IsCoreName(string name)
@@ -1259,7 +1259,7 @@ namespace Menus
 
             Pair<string, List<Building>> group = ActiveBuildingsInSlot(tower.Origin)
                 .Where(IsSupportBuilding)
-                .GroupBy(building => building.Name)
+                .GroupBy(building => building.Kind)
                 .Select(grouping => new Pair<string, List<Building>>(grouping.Key, grouping
                     .OrderByDescending(building => building.Level())
                     .ThenByDescending(building => building.Experience())
@@ -1320,7 +1320,7 @@ namespace Menus
             }
 
             // A readiness of 0.2 or lower is not enough to attempt an enhancement.
-            if (building.EnhanceReadiness() <= 0.2f)
+            if (building.GetChargeRatio() <= 0.2f)
             {
                 return false;
             }
@@ -1338,7 +1338,7 @@ namespace Menus
         private bool TryLevelUp(Building building, ActorState tower, WaveSettings invasionSettings)
         {
             // Levels are capped at 100, and a headquarters is never levelled.
-            if (building == null || building.Level() >= 100 || building.Name == StringTable.HeadquartersBuilding())
+            if (building == null || building.Level() >= 100 || building.Kind == StringTable.HeadquartersBuilding())
             {
                 return false;
             }
@@ -1363,8 +1363,8 @@ namespace Menus
         {
             List<Building> candidates = ActiveBuildingsInSlot(tower.Origin)
                 .Where(building => building.Level() < 100)
-                .Where(building => building.Name != StringTable.HeadquartersBuilding())
-                .OrderByDescending(building => CountNamedInSlot(tower.Origin, building.Name))
+                .Where(building => building.Kind != StringTable.HeadquartersBuilding())
+                .OrderByDescending(building => CountNamedInSlot(tower.Origin, building.Kind))
                 .ThenBy(building => building.Level())
                 .ToList();
             foreach (Building building in candidates)
@@ -1381,8 +1381,8 @@ namespace Menus
         private bool ApplyActionsToBuildings(ActorState tower, WaveSettings invasionSettings, SpawnKind strategy)
         {
             List<Building> candidates = ActiveBuildingsInSlot(tower.Origin)
-                .Where(building => building.Name != StringTable.HeadquartersBuilding())
-                .OrderByDescending(building => CountNamedInSlot(tower.Origin, building.Name))
+                .Where(building => building.Kind != StringTable.HeadquartersBuilding())
+                .OrderByDescending(building => CountNamedInSlot(tower.Origin, building.Kind))
                 .ThenBy(building => building.Level())
                 .ToList();
             foreach (Building building in candidates)
@@ -1422,7 +1422,7 @@ namespace Menus
             }
 
             int baseCost;
-            string name = building.Name;
+            string name = building.Kind;
             if (name == StringTable.VaultBuilding())
             {
                 baseCost = 5000;
@@ -1458,7 +1458,7 @@ namespace Menus
 
             if (_world.ActiveDialog != null && _world.ActiveDialog.IsHost)
             {
-                _world.ActiveDialog.SendObjectTag(building.TilePoint(), effect, building.Id);
+                _world.ActiveDialog.SendObjectTag(building.TilePoint(), effect, building.CurrentIndex);
             }
         }
 
@@ -1471,7 +1471,7 @@ namespace Menus
 
             if (_world.ActiveDialog != null && _world.ActiveDialog.IsHost)
             {
-                _world.ActiveDialog.SendEnhancement(building.Id, building.EnhanceLevel);
+                _world.ActiveDialog.SendEnhancement(building.CurrentIndex, building.EnhanceCount);
             }
         }
 
@@ -1523,14 +1523,14 @@ namespace Menus
 
             foreach (Building building in _world.BuildingsByCell.Values)
             {
-                if (building == null || !building.IsAlive() || !IsAutoTeam(building.Team))
+                if (building == null || !building.HasHealth() || !IsAutoTeam(building.Group))
                 {
                     continue;
                 }
 
                 if (IsCoreNamedBuilding(building))
                 {
-                    long baseHealth = building.BaseHealth();
+                    long baseHealth = building.Health();
                     // Example: a base health of 1000 adds 150. A base of 3 rounds 0.45 up to 1.
                     int healthBoost = Math.Max(1, (int)MathF.Round(baseHealth * (CoreHealthGrowth - 1f), MidpointRounding.AwayFromZero));
                     long grownHealth = ClampNonNegative(baseHealth + healthBoost);
@@ -1580,7 +1580,7 @@ namespace Menus
         private bool TryEquipSlotBuilding(ActorState tower, int activeTierValue)
         {
             List<Building> withFreeSockets = BuildingsInSlot(tower.Origin)
-                .Where(building => building.Sockets.Count < building.SocketCapacity())
+                .Where(building => building.Effects2.Count < building.GetCapacity())
                 .ToList();
             if (withFreeSockets.Count == 0)
             {
@@ -1594,7 +1594,7 @@ namespace Menus
             }
 
             Building target = supportBuildings
-                .OrderBy(building => building.Sockets.Count)
+                .OrderBy(building => building.Effects2.Count)
                 .ThenByDescending(building => building.Experience())
                 .FirstOrDefault();
             if (target == null)
@@ -1625,9 +1625,9 @@ namespace Menus
 
             foreach (Building building in _world.BuildingsByCell.Values)
             {
-                if (building.IsAlive()
-                    && building.Team == tower.Cutoff
-                    && _userTiles.TryGetValue(building.Id, out Point coordinate)
+                if (building.HasHealth()
+                    && building.Group == tower.Cutoff
+                    && _userTiles.TryGetValue(building.CurrentIndex, out Point coordinate)
                     && coordinate == position)
                 {
                     yield return building;
@@ -1689,7 +1689,7 @@ namespace Menus
             Vector2 destination;
             if (target != null)
             {
-                destination = target.WorldPosition();
+                destination = target.GetCenter();
             }
             else if (_world.player != null)
             {
@@ -1717,7 +1717,7 @@ namespace Menus
             Vector2 destination;
             if (target != null)
             {
-                destination = target.WorldPosition();
+                destination = target.GetCenter();
             }
             else if (_world.player != null)
             {
@@ -1741,11 +1741,11 @@ namespace Menus
         private static bool IsHeroTarget(Building building)
         {
             return building != null
-                && building.IsAlive()
-                && building.Team >= 0
-                && (building.Name == StringTable.HeroTargetBuildingA()
-                    || building.Name == StringTable.HeadquartersBuilding()
-                    || building.Name == StringTable.HeroTargetBuildingB());
+                && building.HasHealth()
+                && building.Group >= 0
+                && (building.Kind == StringTable.HeroTargetBuildingA()
+                    || building.Kind == StringTable.HeadquartersBuilding()
+                    || building.Kind == StringTable.HeroTargetBuildingB());
         }
 
         /// <summary>
@@ -1801,11 +1801,11 @@ namespace Menus
             List<Building> candidates = null;
             foreach (Building building in _world.BuildingsByCell.Values)
             {
-                if (building != null && building.IsIdle() && IsAutoTeam(building.Team))
+                if (building != null && building.IsReloaded() && IsAutoTeam(building.Group))
                 {
                     // Buildings whose slot is missing or disabled are excluded only when the
                     // building is tracked to a known slot.
-                    if (!_userTiles.TryGetValue(building.Id, out Point coordinate)
+                    if (!_userTiles.TryGetValue(building.CurrentIndex, out Point coordinate)
                         || !_tileRoster.TryGetValue(coordinate, out ActorState tower)
                         || tower.IsEnabled)
                     {
@@ -1867,7 +1867,7 @@ namespace Menus
                 return false;
             }
 
-            return IsCoreName(building.Name);
+            return IsCoreName(building.Kind);
         }
 
         private IEnumerable<ActionStep> GetActionSteps(Building building, SpawnKind strategy)
@@ -1879,9 +1879,9 @@ namespace Menus
 
             // Basic towers upgrade range while it is below 2, then attack speed. They ignore the
             // strategy.
-            if (building.Name == StringTable.BasicTowerBuilding())
+            if (building.Kind == StringTable.BasicTowerBuilding())
             {
-                if (building.RangeLevel < 2)
+                if (building.EnhanceCount < 2)
                 {
                     yield return new ActionStep { Delay = 500, Label = StringTable.RangeUpgradeEffect(), Callback = () => TryRaiseRange(building) };
                 }
@@ -1890,14 +1890,14 @@ namespace Menus
                 yield break;
             }
 
-            if (IsCoreName(building.Name))
+            if (IsCoreName(building.Kind))
             {
                 yield return new ActionStep { Delay = 2000, Label = StringTable.HealthUpgradeEffect(), Callback = () => TryRaiseHealth(building) };
                 yield return new ActionStep { Delay = 2000, Label = StringTable.AttackUpgradeEffect(), Callback = () => TryRaiseAttack(building) };
                 yield break;
             }
 
-            if (building.Name == StringTable.WorkerBuilding() || building.Name == StringTable.VaultBuilding())
+            if (building.Kind == StringTable.WorkerBuilding() || building.Kind == StringTable.VaultBuilding())
             {
                 yield break;
             }
@@ -1905,7 +1905,7 @@ namespace Menus
             if (strategy == SpawnKind.Reinforce)
             {
                 yield return new ActionStep { Delay = 2000, Label = StringTable.HealthUpgradeEffect(), Callback = () => TryRaiseHealth(building) };
-                if (building.RangeLevel < 2)
+                if (building.EnhanceCount < 2)
                 {
                     yield return new ActionStep { Delay = 500, Label = StringTable.RangeUpgradeEffect(), Callback = () => TryRaiseRange(building) };
                 }
@@ -1918,7 +1918,7 @@ namespace Menus
                 // The tier step costs 200 more for each current tier. At tier 5 it costs 3000
                 // before Damping scaling.
                 yield return new ActionStep { Delay = 2000 + (building.Tier() * 200), Label = StringTable.TierUpgradeEffect(), Callback = () => TryRaiseTier(building) };
-                if (building.RangeLevel < 2)
+                if (building.EnhanceCount < 2)
                 {
                     yield return new ActionStep { Delay = 500, Label = StringTable.RangeUpgradeEffect(), Callback = () => TryRaiseRange(building) };
                 }
@@ -1932,7 +1932,7 @@ namespace Menus
                 yield break;
             }
 
-            if (building.RangeLevel < 2)
+            if (building.EnhanceCount < 2)
             {
                 yield return new ActionStep { Delay = 500, Label = StringTable.RangeUpgradeEffect(), Callback = () => TryRaiseRange(building) };
             }
@@ -1951,16 +1951,16 @@ namespace Menus
         /// </summary>
         private static bool TryRaiseRange(Building building)
         {
-            int before = building.RangeLevel;
+            int before = building.EnhanceCount;
             building.UpgradeRange(true, false);
-            return building.RangeLevel > before;
+            return building.EnhanceCount > before;
         }
 
         private static bool TryRaiseAttackSpeed(Building building)
         {
-            float before = building.AttackSpeed;
+            float before = building.Speed();
             building.UpgradeAttackSpeed(true);
-            return building.AttackSpeed > before;
+            return building.Speed() > before;
         }
 
         private static bool TryRaiseHealth(Building building)
@@ -1986,9 +1986,9 @@ namespace Menus
 
         private static bool TryRaiseCritChance(Building building)
         {
-            float before = building.CritChance();
+            float before = building.Speed();
             building.UpgradeCritChance(true, false);
-            return building.CritChance() > before;
+            return building.Speed() > before;
         }
 
         private bool ShouldTryCrit(Building building, SpawnKind strategy)
@@ -1998,7 +1998,7 @@ namespace Menus
                 return false;
             }
 
-            if (building.CritChance() >= CritChanceCap)
+            if (building.Speed() >= CritChanceCap)
             {
                 return false;
             }
@@ -2144,9 +2144,9 @@ namespace Menus
             foreach (Building building in _world.BuildingsByCell.Values)
             {
                 if (building != null
-                    && building.IsAlive()
+                    && building.HasHealth()
                     && building.CanAct()
-                    && _userTiles.TryGetValue(building.Id, out Point coordinate)
+                    && _userTiles.TryGetValue(building.CurrentIndex, out Point coordinate)
                     && coordinate == lastSlot.Origin)
                 {
                     ApplyLastStandBonus(building);
@@ -2165,10 +2165,10 @@ namespace Menus
         private void ApplyLastStandBonus(Building building)
         {
             building.SetAttack(building.Attack() + LastStandAttackBonus);
-            building.SetBaseHealth(building.BaseHealth() + LastStandHealthBonus);
+            building.SetBaseHealth(building.Health() + LastStandHealthBonus);
             building.SetHealth(building.Health() + LastStandHealthBonus);
-            Vector2 position = building.WorldPosition();
-            FloatingTextManager.Show(building.Id + StringTable.LastStandTextSuffix(), StringTable.LastStandTextKey(), position + new Vector2(0f, -40f), Color.OrangeRed, false, false, null, false, false, 1f, false, 0f);
+            Vector2 position = building.GetCenter();
+            FloatingTextManager.Show(building.CurrentIndex + StringTable.LastStandTextSuffix(), StringTable.LastStandTextKey(), position + new Vector2(0f, -40f), Color.OrangeRed, false, false, null, false, false, 1f, false, 0f);
             GameSession.GetInstance().GetParticleSystem().SpawnSpiralParticles(position, 15, Color.OrangeRed, 1f);
         }
 

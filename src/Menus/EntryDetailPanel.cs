@@ -190,7 +190,7 @@ namespace Menus
         {
             // Sprite 27 is used only when it is loaded and the 3D projector is off; otherwise 3.
             int fallback = ((SpriteCache.HasSprite(27) && !IsoGrid.ExternalProjectorEnabled) ? 27 : 3);
-            int index = ((building != null && building.UsesDefaultSprite()) ? fallback : SpriteCache.SpriteSetForLevel(GameSession.GetInstance().stage));
+            int index = ((building != null && building.IsDefaultType()) ? fallback : SpriteCache.SpriteSetForLevel(GameSession.GetInstance().stage));
             // With no sprite for the theme the portrait is cleared and the cached index reset, so
             // a later valid index always makes a new sprite.
             if (index < 0)
@@ -215,7 +215,7 @@ namespace Menus
                 return;
             }
             // A building that is gone or dead closes the popup before any input is read.
-            if (this.building == null || !this.building.IsAlive())
+            if (this.building == null || !this.building.HasHealth())
             {
                 this.Hide();
                 return;
@@ -255,7 +255,7 @@ namespace Menus
             }
             // Upgrade, effect and reset buttons react only for the local owner; for anyone else
             // those clicks fall through to the outside-click check.
-            if (this.building.OwnerId == GameSession.GetInstance().LocalPlayer.GetId())
+            if (this.building.Group == GameSession.GetInstance().LocalPlayer.GetId())
             {
                 for (int row = 0; row < this.plusButtons.Length; row++)
                 {
@@ -289,7 +289,7 @@ namespace Menus
                 }
                 // Reset acts only when points have been spent; otherwise the click falls through
                 // and, being inside the panel, does nothing.
-                if (this.resetButton.Contains(mousePoint) && this.building.SpentPoints() > 0)
+                if (this.resetButton.Contains(mousePoint) && this.building.GetUsedSlots() > 0)
                 {
                     this.building.ResetUpgrades(false);
                     AudioManager.PlaySoundAt(GameSession.GetInstance().EffectHost.Effect24(), 1f, null, null, 5_000f);
@@ -340,16 +340,16 @@ namespace Menus
             int baseRange = Math.Max(120, (spawner == null) ? 430 : spawner.baseRange);
             // Bonuses are added with saturation so a large health or damage bonus clamps instead
             // of wrapping negative.
-            long health = EnemySpawner.SaturatingAdd(baseHealth, this.building.HealthBonus());
-            long damage = EnemySpawner.SaturatingAdd(baseDamage, this.building.DamageBonus());
+            long health = EnemySpawner.SaturatingAdd(baseHealth, this.building.GetBaseDamage());
+            long damage = EnemySpawner.SaturatingAdd(baseDamage, this.building.GetElementalDamage());
             // Only the building's extra damage bonus is floored at zero; the spawner's share is
             // added as it stands.
-            long extraDamage = ((spawner != null) ? spawner.extraDamage : 0) + Math.Max(0L, this.building.ExtraDamageBonus());
+            long extraDamage = ((spawner != null) ? spawner.extraDamage : 0) + Math.Max(0L, this.building.GetHealingPower());
             // Percent bonus scales the base range, e.g. base 430 with a 20 percent bonus gives 430
             // * 1.2 = 516, truncated toward zero.
-            int range = (int)((float)baseRange * (1f + (float)this.building.RangeBonusPercent() / 100f));
-            float crit = ((spawner != null) ? spawner.GetCritChance() : 0f) + this.building.CritBonus();
-            int targets = this.building.TargetCount();
+            int range = (int)((float)baseRange * (1f + (float)this.building.GetRangePercent() / 100f));
+            float crit = ((spawner != null) ? spawner.GetCritChance() : 0f) + this.building.GetBlockPercent();
+            int targets = this.building.GetRoundedStatPercent();
             float interval = 1.5f;
             // Element bonuses run after the flat bonuses, so a multiplier applies to base plus
             // bonus: damage 100 with Fire becomes 110.
@@ -361,7 +361,7 @@ namespace Menus
             }
             // The speed bonus runs last, after Ice, and shares its 0.4 second floor: 1.5 / 1.1 =
             // about 1.36, then with 50 percent speed 1.36 / 1.5 = about 0.91.
-            float speedBonus = this.building.SpeedBonusPercent();
+            float speedBonus = this.building.GetRoundedDefensePercent();
             if (speedBonus > 0f)
             {
                 interval = Math.Max(0.4f, interval / (1f + speedBonus / 100f));
@@ -496,7 +496,7 @@ namespace Menus
                 this.sprite.Draw(spriteBatch, spritePosition, (float)portraitSize * 0.95f * 1.5f, Microsoft.Xna.Framework.Color.White * this.fade, 1f);
             }
             float textX = portrait.Right + 18;
-            this.DrawText(spriteBatch, this.building.Name, new Vector2(textX, portrait.Y + 14), Microsoft.Xna.Framework.Color.White * this.fade, 1.05f);
+            this.DrawText(spriteBatch, this.building.Kind, new Vector2(textX, portrait.Y + 14), Microsoft.Xna.Framework.Color.White * this.fade, 1.05f);
             this.DrawText(spriteBatch, StringTable.EntrySubtitle(), new Vector2(textX, portrait.Y + 46), (new Microsoft.Xna.Framework.Color(150, 165, 195) * this.fade), 0.68f);
             if (this.building.PrimaryElement() != EvvaBex.ElementType.None)
             {
@@ -507,7 +507,7 @@ namespace Menus
                 this.DrawFrame(spriteBatch, badge, 1, (elementColor * (0.7f * this.fade)));
                 this.DrawText(spriteBatch, elementText, new Vector2(badge.X + 8, badge.Y + 4), (Microsoft.Xna.Framework.Color.Lerp(elementColor, Microsoft.Xna.Framework.Color.White, 0.35f) * this.fade), 0.68f);
             }
-            List<string> options = this.building.EffectOptions();
+            List<string> options = this.building.CollectTargetNames();
             this.DrawText(spriteBatch, StringTable.EffectHeader(), new Vector2(textX, portrait.Bottom - 82), (this.highlightColor * (0.85f * this.fade)), 0.68f);
             if (options.Count == 0)
             {
@@ -518,9 +518,9 @@ namespace Menus
             {
                 // A null selection is shown as the none label in gray; a chosen effect is shown in
                 // gold.
-                string optionText = this.building.SelectedEffect() ?? StringTable.NoneLabel();
+                string optionText = this.building.TargetName() ?? StringTable.NoneLabel();
                 int optionY = portrait.Bottom - 58;
-                bool canEdit = this.building.OwnerId == GameSession.GetInstance().LocalPlayer.GetId();
+                bool canEdit = this.building.Group == GameSession.GetInstance().LocalPlayer.GetId();
                 this.previousButton = new Rectangle((int)textX, optionY, 28, 28);
                 Rectangle optionBox = new Rectangle(this.previousButton.Right + 6, optionY, 190, 28);
                 this.nextButton = new Rectangle(optionBox.Right + 6, optionY, 28, 28);
@@ -536,11 +536,11 @@ namespace Menus
                     optionScale *= (float)(optionBox.Width - 10) / optionSize.X;
                     optionSize = this.font.MeasureString(optionText) * optionScale;
                 }
-                this.DrawText(spriteBatch, optionText, new Vector2((float)optionBox.Center.X - optionSize.X / 2f, (float)optionBox.Center.Y - optionSize.Y / 2f), ((this.building.SelectedEffect() == null) ? Microsoft.Xna.Framework.Color.LightGray : GoldColor) * this.fade, optionScale);
+                this.DrawText(spriteBatch, optionText, new Vector2((float)optionBox.Center.X - optionSize.X / 2f, (float)optionBox.Center.Y - optionSize.Y / 2f), ((this.building.TargetName() == null) ? Microsoft.Xna.Framework.Color.LightGray : GoldColor) * this.fade, optionScale);
                 this.DrawButton(spriteBatch, this.nextButton, StringTable.NextLabel(), 0.8f, canEdit, mousePoint);
             }
             int cursorY = portrait.Bottom + 16;
-            string effectName = this.building.SelectedEffect();
+            string effectName = this.building.TargetName();
             ItemDefinition selected = null;
             // The description card is shown only for an effect definition that has a model and
             // whose tooltip equals the selected name; otherwise the stats box moves up to the
@@ -626,8 +626,8 @@ namespace Menus
             }
             int rightX = bounds.X + bounds.Width / 2 + 30;
             int rightWidth = bounds.Right - 30 - rightX;
-            int available = this.building.AvailablePoints();
-            string levelText = $"{StringTable.LevelPrefix()}{this.building.SpentPoints()}{StringTable.LevelSeparator()}{this.building.MaxPoints()}{StringTable.LevelSuffix()}";
+            int available = this.building.GetFreeSlots();
+            string levelText = $"{StringTable.LevelPrefix()}{this.building.GetUsedSlots()}{StringTable.LevelSeparator()}{this.building.GetMaxAmmo()}{StringTable.LevelSuffix()}";
             this.DrawText(spriteBatch, levelText, new Vector2(rightX, (float)bounds.Y + 104f), (Microsoft.Xna.Framework.Color.White * (0.9f * this.fade)), 0.85f);
             if (available > 0)
             {
@@ -642,7 +642,7 @@ namespace Menus
             for (int row = 0; row < 7; row++)
             {
                 int rowY = rowsTop + row * rowHeight;
-                int level = this.building.UpgradeLevels[row];
+                int level = this.building.Counts[row];
                 Rectangle rowRect = new Rectangle(rightX, rowY, rightWidth, rowHeight - 8);
                 bool hovered = rowRect.Contains(mousePoint);
                 spriteBatch.Draw(this.pixel, rowRect, (this.insetColor * (hovered ? 1.6f : 1f) * this.fade));
@@ -770,12 +770,12 @@ namespace Menus
             }
             // The null at the front stands for no effect, so cycling always passes through none.
             List<string> list = new List<string> { null };
-            list.AddRange(this.building.EffectOptions());
+            list.AddRange(this.building.CollectTargetNames());
             if (list.Count <= 1)
             {
                 return;
             }
-            int index = list.IndexOf(this.building.SelectedEffect());
+            int index = list.IndexOf(this.building.TargetName());
             // A selection missing from the list is treated as none before stepping.
             if (index < 0)
             {

@@ -591,15 +591,15 @@ namespace Menus
 			foreach (KeyValuePair<Point, Building> item in GameSession.GetInstance().BuildingsByCell)
 			{
 				Building value = item.Value;
-				if (value.IsPlaced())
+				if (value.HasHealth())
 				{
 					NetDataWriter netDataWriter = new NetDataWriter();
 					netDataWriter.Put((byte)6);
 					netDataWriter.Put(item.Key.X);
 					netDataWriter.Put(item.Key.Y);
-					netDataWriter.Put(value.TypeKey);
-					netDataWriter.Put(value.OwnerId);
-					netDataWriter.Put(value.Id);
+					netDataWriter.Put(value.Kind);
+					netDataWriter.Put(value.Group);
+					netDataWriter.Put(value.CurrentIndex);
 					netDataWriter.Put(value.IsRunning());
 					netDataWriter.Put(value.Cooldown());
 					peerSession.SendPacket(playerId, netDataWriter.Data, true);
@@ -609,7 +609,7 @@ namespace Menus
 						netDataWriter2.Put((byte)123);
 						netDataWriter2.Put(item.Key.X);
 						netDataWriter2.Put(item.Key.Y);
-						netDataWriter2.Put(value.Id);
+						netDataWriter2.Put(value.CurrentIndex);
 						netDataWriter2.Put(value.DisplayName);
 						peerSession.SendPacket(playerId, netDataWriter2.Data, true);
 					}
@@ -948,15 +948,15 @@ namespace Menus
 			foreach (KeyValuePair<Point, Building> item in GameSession.GetInstance().BuildingsByCell)
 			{
 				Building value = item.Value;
-				if (value.IsPlaced())
+				if (value.HasHealth())
 				{
 					NetDataWriter netDataWriter = new NetDataWriter();
 					netDataWriter.Put((byte)6);
 					netDataWriter.Put(item.Key.X);
 					netDataWriter.Put(item.Key.Y);
-					netDataWriter.Put(value.TypeKey);
-					netDataWriter.Put(value.OwnerId);
-					netDataWriter.Put(value.Id);
+					netDataWriter.Put(value.Kind);
+					netDataWriter.Put(value.Group);
+					netDataWriter.Put(value.CurrentIndex);
 					netDataWriter.Put(value.IsRunning());
 					netDataWriter.Put(value.Cooldown());
 					peer.Send(netDataWriter, DeliveryMethod.ReliableOrdered);
@@ -966,7 +966,7 @@ namespace Menus
 						netDataWriter2.Put((byte)123);
 						netDataWriter2.Put(item.Key.X);
 						netDataWriter2.Put(item.Key.Y);
-						netDataWriter2.Put(value.Id);
+						netDataWriter2.Put(value.CurrentIndex);
 						netDataWriter2.Put(value.DisplayName);
 						peer.Send(netDataWriter2, DeliveryMethod.ReliableOrdered);
 					}
@@ -1343,7 +1343,7 @@ namespace Menus
 				{
 					break;
 				}
-				if (AutoBuilder.IsAutoTeam(building.OwnerId))
+				if (AutoBuilder.IsAutoTeam(building.Group))
 				{
 					if (!GameSession.GetInstance().CanAct())
 					{
@@ -1353,7 +1353,7 @@ namespace Menus
 					int key = ((sender != null && peerIds.TryGetValue(sender, out var peerId)) ? peerId : senderId);
 					if (heroesById.TryGetValue(key, out var hero) && hero != null && !hero.IsDead)
 					{
-						building.ScheduleBurst(Vector2.Distance(building.Center, hero.Position));
+						building.ScheduleBurst(Vector2.Distance(building.GetCenter(), hero.Position));
 					}
 				}
 				building.TakeDamage(xp, null);
@@ -1582,7 +1582,7 @@ namespace Menus
 				foreach (KeyValuePair<Point, Building> item in GameSession.GetInstance().BuildingsByCell)
 				{
 					Building building = item.Value;
-					if (building.Id != id)
+					if (building.CurrentIndex != id)
 					{
 						continue;
 					}
@@ -1636,7 +1636,7 @@ namespace Menus
 				int y = reader.GetInt();
 				int oldType = reader.GetInt();
 				Point point = new Point(x, y);
-				if (GameSession.GetInstance().BuildingsByCell.TryGetValue(point, out var building) && !string.Equals(building.TypeKey, StringTable.CoreTypeKey(), StringComparison.OrdinalIgnoreCase) && !(building.TypeKey == StringTable.SpawnTypeKey()) && !(building.TypeKey == StringTable.GateTypeKey()))
+				if (GameSession.GetInstance().BuildingsByCell.TryGetValue(point, out var building) && !string.Equals(building.Kind, StringTable.CoreTypeKey(), StringComparison.OrdinalIgnoreCase) && !(building.Kind == StringTable.SpawnTypeKey()) && !(building.Kind == StringTable.GateTypeKey()))
 				{
 					GameSession.GetInstance().BuildingsByCell.Remove(point);
 					NetDataWriter netDataWriter = new NetDataWriter();
@@ -1883,9 +1883,9 @@ namespace Menus
 				foreach (KeyValuePair<Point, Building> item in GameSession.GetInstance().BuildingsByCell)
 				{
 					Building building = item.Value;
-					if (building != null && building.Id == id)
+					if (building != null && building.CurrentIndex == id)
 					{
-						building.SpeedScale = Math.Max(0.05f, scale);
+						building.Scale2 = Math.Max(0.05f, scale);
 						break;
 					}
 				}
@@ -1902,7 +1902,7 @@ namespace Menus
 				foreach (KeyValuePair<Point, Building> item in GameSession.GetInstance().BuildingsByCell)
 				{
 					Building building = item.Value;
-					if (building.Id == id)
+					if (building.CurrentIndex == id)
 					{
 						building.Heal(timer);
 						break;
@@ -1974,7 +1974,7 @@ namespace Menus
 				building.SetDamage(damage);
 				building.Speed(block);
 				building.AttackRange(slow);
-				building.SpeedScale = speedScale;
+				building.Scale2 = speedScale;
 				building.SetHealth(health);
 				building.NextActionTick(stasisTimer);
 				if (!string.IsNullOrEmpty(portalId))
@@ -2035,7 +2035,7 @@ namespace Menus
 				{
 					break;
 				}
-				building.ApplyIncomingDamage(Math.Min(amount, Math.Max(1L, building.GetMaxHealth())));
+				building.ApplyIncomingDamage(Math.Min(amount, Math.Max(1L, building.ComputeSurvivability())));
 				if (IsHost)
 				{
 					Relay(type, reader, senderId, sender, true);
@@ -2276,9 +2276,9 @@ namespace Menus
 				{
 					foreach (Building building in GameSession.GetInstance().BuildingsByCell.Values)
 					{
-						if (building != null && building.Id == buildingId)
+						if (building != null && building.CurrentIndex == buildingId)
 						{
-							if (building.IsPlaced() && building.TypeKey == StringTable.PortalTypeKey())
+							if (building.HasHealth() && building.Kind == StringTable.PortalTypeKey())
 							{
 								building.AddUpgrade();
 							}
@@ -2367,7 +2367,7 @@ namespace Menus
 					{
 						item = new ItemDefinition(itemId, name, itemRarity, weight, texture, value, maxStack, durability, minDamage, tier, radius, null, null, null, maxDamage, range, speed);
 					}
-					if (item != null && building.Items.Count < building.GetCapacity())
+					if (item != null && building.Effects2.Count < building.GetCapacity())
 					{
 						if (maxCharges >= 0 && !string.IsNullOrEmpty(tooltip))
 						{
@@ -2404,7 +2404,7 @@ namespace Menus
 						item.Traits = TraitUtility.ValidateTrait(trait, itemRarity);
 						item.Rank = rank;
 						item.Effect = grade;
-						building.Items.Add(item);
+						building.Effects2.Add(item);
 					}
 				}
 				if (IsHost)
@@ -2421,10 +2421,10 @@ namespace Menus
 				Point point = new Point(x, y);
 				if (GameSession.GetInstance().BuildingsByCell.TryGetValue(point, out var building))
 				{
-					ItemDefinition item = building.Items.FirstOrDefault(entry => entry.Sockets == itemId);
+					ItemDefinition item = building.Effects2.FirstOrDefault(entry => entry.Sockets == itemId);
 					if (item != null)
 					{
-						building.Items.Remove(item);
+						building.Effects2.Remove(item);
 					}
 				}
 				if (IsHost)
@@ -2632,7 +2632,7 @@ namespace Menus
 					bool echoed = reader.GetBool();
 					foreach (Building building in GameSession.GetInstance().BuildingsByCell.Values)
 					{
-						if (building.Id == id)
+						if (building.CurrentIndex == id)
 						{
 							building.ShowDamagePopup(duration, echoed);
 							building.TotalDamage += duration;
@@ -2671,7 +2671,7 @@ namespace Menus
 				string label = reader.GetString();
 				foreach (KeyValuePair<Point, Building> item in GameSession.GetInstance().BuildingsByCell)
 				{
-					if (item.Value.Id == id)
+					if (item.Value.CurrentIndex == id)
 					{
 						item.Value.SetTargetName(label, true);
 						break;
@@ -2691,7 +2691,7 @@ namespace Menus
 				foreach (KeyValuePair<Point, Building> item in GameSession.GetInstance().BuildingsByCell)
 				{
 					Building building = item.Value;
-					if (building.Id == id)
+					if (building.CurrentIndex == id)
 					{
 						building.DisplayName = (string.IsNullOrEmpty(gateKey) ? null : gateKey);
 						break;
@@ -2711,7 +2711,7 @@ namespace Menus
 				foreach (KeyValuePair<Point, Building> item in GameSession.GetInstance().BuildingsByCell)
 				{
 					Building building = item.Value;
-					if (building.Id == id)
+					if (building.CurrentIndex == id)
 					{
 						building.PrimaryElement(element);
 						break;
@@ -2740,7 +2740,7 @@ namespace Menus
 				foreach (KeyValuePair<Point, Building> item in GameSession.GetInstance().BuildingsByCell)
 				{
 					Building building = item.Value;
-					if (building.Id == id)
+					if (building.CurrentIndex == id)
 					{
 						building.SetExits(array);
 						break;
@@ -2762,7 +2762,7 @@ namespace Menus
 				}
 				foreach (Building building in GameSession.GetInstance().BuildingsByCell.Values)
 				{
-					if (building != null && building.Id == id)
+					if (building != null && building.CurrentIndex == id)
 					{
 						building.EnhanceCount = level;
 						break;
@@ -3633,7 +3633,7 @@ namespace Menus
 			{
 				foreach (Building building in GameSession.GetInstance().BuildingsByCell.Values)
 				{
-					if (building.OwnerId != ownerId || key == null)
+					if (building.Group != ownerId || key == null)
 					{
 						continue;
 					}
@@ -3648,7 +3648,7 @@ namespace Menus
 					else if (key == StringTable.HealthKey())
 					{
 						building.SetHealth(building.Health() + amount);
-						building.SetMaxHealth(building.BaseMaxHealth() + amount);
+						building.SetMaxHealth(building.Health() + amount);
 					}
 					else if (key == StringTable.BaseArmorKey())
 					{
@@ -3656,13 +3656,13 @@ namespace Menus
 					}
 					else if (key == StringTable.CounterKey())
 					{
-						building.BonusCounter += amount;
+						building.Bonus += amount;
 					}
 					else if (key == StringTable.BonusKey())
 					{
-						if (building.TypeKey == StringTable.BonusBuildingType())
+						if (building.Kind == StringTable.BonusBuildingType())
 						{
-							building.BonusStacks += amount;
+							building.BonusValue += amount;
 						}
 					}
 					else if (key == StringTable.ShotsKey())
@@ -3690,7 +3690,7 @@ namespace Menus
 		private void HalveBuildingLevel(int ownerId)
 		{
 			GameSession.GetInstance().TrackId(ownerId);
-			List<Building> list = GameSession.GetInstance().BuildingsByCell.Values.Where((building) => building.IsPlaced() && building.TypeKey == StringTable.ResettableTypeKey() && building.OwnerId == ownerId).OrderBy((building) => building.Id)
+			List<Building> list = GameSession.GetInstance().BuildingsByCell.Values.Where((building) => building.HasHealth() && building.Kind == StringTable.ResettableTypeKey() && building.Group == ownerId).OrderBy((building) => building.CurrentIndex)
 				.ToList();
 			if (list.Count == 0)
 			{
@@ -3702,8 +3702,8 @@ namespace Menus
 			if (num < level)
 			{
 				obj.Level2 = num;
-				obj.UpgradeCost = ((GameSession.GetInstance().ActiveDialog != null && !GameSession.GetInstance().IsTransitionActive()) ? (100 + 25 * (num - 1)) : (7 + 9 * (num - 1)));
-				obj.Texture = ((num > 1) ? GameSession.GetInstance().textures.T() : GameSession.GetInstance().GetBuildingTexture(obj.TypeKey));
+				obj.GoldPerTick = ((GameSession.GetInstance().ActiveDialog != null && !GameSession.GetInstance().IsTransitionActive()) ? (100 + 25 * (num - 1)) : (7 + 9 * (num - 1)));
+				obj.Sprite = ((num > 1) ? GameSession.GetInstance().textures.T() : GameSession.GetInstance().GetBuildingTexture(obj.Kind));
 			}
 		}
 
@@ -4180,8 +4180,8 @@ namespace Menus
 				netDataWriter.Put(item.Key.X);
 				netDataWriter.Put(item.Key.Y);
 				netDataWriter.Put(value.Level2);
-				netDataWriter.Put((int)value.Element());
-				netDataWriter.Put((int)value.AuraElement());
+				netDataWriter.Put((int)value.PrimaryElement());
+				netDataWriter.Put((int)value.SecondaryElement());
 				netDataWriter.Put(value.ShotCount());
 				netDataWriter.Put(value.MaxHealth());
 				netDataWriter.Put(value.Health());
@@ -4189,17 +4189,17 @@ namespace Menus
 				netDataWriter.Put(value.Damage());
 				netDataWriter.Put(value.Speed());
 				netDataWriter.Put(value.AttackRange());
-				netDataWriter.Put(value.SpeedScale);
+				netDataWriter.Put(value.Scale2);
 				netDataWriter.Put(value.NextActionTick());
 				netDataWriter.Put(value.MergedFromType ?? StringTable.Empty());
 				netDataWriter.Put(value.Stacks());
 				Send(netDataWriter);
-				foreach (ItemDefinition itemDefinition in value.Items)
+				foreach (ItemDefinition itemDefinition in value.Effects2)
 				{
 					Send(CreateItemSpawnWriter(item.Key, itemDefinition.Sockets, itemDefinition));
 				}
 				bool flag = false;
-				foreach (ItemDefinition itemDefinition in value.Items)
+				foreach (ItemDefinition itemDefinition in value.Effects2)
 				{
 					if (itemDefinition != null && itemDefinition.HasModel)
 					{
@@ -4213,11 +4213,11 @@ namespace Menus
 					netDataWriter3.Put((byte)152);
 					netDataWriter3.Put(item.Key.X);
 					netDataWriter3.Put(item.Key.Y);
-					netDataWriter3.Put(value.Id);
-					netDataWriter3.Put(value.LabelText() ?? StringTable.Empty());
+					netDataWriter3.Put(value.CurrentIndex);
+					netDataWriter3.Put(value.TargetName() ?? StringTable.Empty());
 					Send(netDataWriter3);
 				}
-				int[] array = value.Exits;
+				int[] array = value.Counts;
 				if (array != null)
 				{
 					bool flag2 = false;
@@ -4235,7 +4235,7 @@ namespace Menus
 						netDataWriter4.Put((byte)135);
 						netDataWriter4.Put(item.Key.X);
 						netDataWriter4.Put(item.Key.Y);
-						netDataWriter4.Put(value.Id);
+						netDataWriter4.Put(value.CurrentIndex);
 						netDataWriter4.Put(array.Length);
 						for (int j = 0; j < array.Length; j++)
 						{
@@ -4367,7 +4367,7 @@ namespace Menus
 			{
 				if (GameSession.GetInstance().BuildingsByCell.TryGetValue(pt, out var value))
 				{
-					if (string.Equals(value.TypeKey, StringTable.CoreTypeKey(), StringComparison.OrdinalIgnoreCase) || value.TypeKey == StringTable.SpawnTypeKey() || value.TypeKey == StringTable.GateTypeKey())
+					if (string.Equals(value.Kind, StringTable.CoreTypeKey(), StringComparison.OrdinalIgnoreCase) || value.Kind == StringTable.SpawnTypeKey() || value.Kind == StringTable.GateTypeKey())
 					{
 						return;
 					}

@@ -651,7 +651,7 @@ internal class ItemFactory
   /// A target must be non-null and pass b(). When there is a caster, the target's kfd must also
   /// differ from the caster's lqo.
   /// </summary>
-  private static bool IsValidTarget(Building? caster, Enemy? enemy) => enemy != null && enemy.b() && (caster == null || enemy.kfd != caster.lqo);
+  private static bool IsValidTarget(Building? caster, Enemy? enemy) => enemy != null && enemy.b() && (caster == null || enemy.kfd != caster.Group);
 
   /// <summary>
   /// Range uses a strict less-than on distance from origin to kfg.
@@ -678,23 +678,23 @@ internal class ItemFactory
 
   private static Callback MeteorRainSpell() => new Callback(ItemFactory.CastMeteorRain);
 
-  private static Vector2 GetCasterPosition(Building caster) => caster.ah();
+  private static Vector2 GetCasterPosition(Building caster) => caster.GetAnchorPoint();
 
   private static void CastIgnite(Building caster, int cost, ItemDefinition item)
   {
     if (caster != null)
-      FloatingTextManager.Show($"{caster.lqp}{StringTable.GetString6731()}", StringTable.GetString6732(), caster.ah() + new Vector2(0f, 55f), Color.Gray, false, false, null, false, false, 1f, false, 0f);
+      FloatingTextManager.Show($"{caster.CurrentIndex}{StringTable.GetString6731()}", StringTable.GetString6732(), caster.GetAnchorPoint() + new Vector2(0f, 55f), Color.Gray, false, false, null, false, false, 1f, false, 0f);
     item.CooldownTimer = item.Radius;
   }
 
   private static void CastInferno(Building caster, int cost, ItemDefinition item)
   {
-    Vector2 center = caster.lqz;
-    List<Enemy> targets = ItemFactory.FindTargetsInRange(caster, center, caster.J());
+    Vector2 center = caster.Position;
+    List<Enemy> targets = ItemFactory.FindTargetsInRange(caster, center, caster.AttackRange());
     // With no targets the spell returns early: no cost is charged and no cooldown starts.
     if (targets.Count <= 0)
       return;
-    long baseDamage = (long) (caster.bF() * 3f);
+    long baseDamage = (long) (caster.Damage() * 3f);
     long damage = item.ScaleLong(caster, baseDamage);
     Vector2 origin = ItemFactory.GetCasterPosition(caster);
     // Particles per target shrink as the count grows. 10 targets give 48 / 10 = 4, and 1 target is
@@ -705,25 +705,25 @@ internal class ItemFactory
       long dealt = caster.B(damage, target);
       target.A(dealt, ElementType.Fire, caster, false, default (Color?), 1f, false, (Enemy?) null, false);
       GameSession.GetInstance().GetParticleSystem().SpawnUpwardParticles(target.kfg, particles, Color.OrangeRed, 0.4f, 1f);
-      FloatingTextManager.Show($"{caster.lqp}{StringTable.GetString6733()}", StringTable.GetString6734(), target.kfg, Color.MonoGameOrange, false, false, null, false, false, 1f, false, 0f);
+      FloatingTextManager.Show($"{caster.CurrentIndex}{StringTable.GetString6733()}", StringTable.GetString6734(), target.kfg, Color.MonoGameOrange, false, false, null, false, false, 1f, false, 0f);
     }
     // Here the cost and cooldown come after the damage, whereas most spells charge first. Either
     // way, both are applied only when a target exists.
     caster.c(cost);
     item.CooldownTimer = item.Radius;
-    GameSession.GetInstance().GetParticleSystem().SpawnFireNova(center, caster.J(), 70);
+    GameSession.GetInstance().GetParticleSystem().SpawnFireNova(center, caster.AttackRange(), 70);
     GameSession.GetInstance().GetParticleSystem().SpawnFlameJet(origin, 28);
-    Vector2 labelPosition = caster.ah() + new Vector2(0f, 55f);
-    FloatingTextManager.Show($"{caster.lqp}{StringTable.GetString6735()}", StringTable.e(), labelPosition, Color.Orange, false, false, null, false, false, 1f, false, 0f);
+    Vector2 labelPosition = caster.GetAnchorPoint() + new Vector2(0f, 55f);
+    FloatingTextManager.Show($"{caster.CurrentIndex}{StringTable.GetString6735()}", StringTable.e(), labelPosition, Color.Orange, false, false, null, false, false, 1f, false, 0f);
   }
 
   private static void CastFrostStorm(Building caster, int cost, ItemDefinition item)
   {
-    Vector2 center = caster.lqz;
-    List<Enemy> targets = ItemFactory.FindTargetsInRange(caster, center, caster.J());
+    Vector2 center = caster.Position;
+    List<Enemy> targets = ItemFactory.FindTargetsInRange(caster, center, caster.AttackRange());
     if (targets.Count <= 0)
       return;
-    long baseDamage = (long) (caster.bF() * 2f);
+    long baseDamage = (long) (caster.Damage() * 2f);
     long damage = item.ScaleLong(caster, baseDamage);
     float freezeDuration = item.ScaleFloat(caster, 4f);
     int particles = Math.Clamp(40 / targets.Count, 2, 6);
@@ -733,27 +733,27 @@ internal class ItemFactory
       target.A(dealt, ElementType.Ice, caster, false, default (Color?), 1f, critical, (Enemy?) null, false);
       target.kqx(0.4f, freezeDuration);
       GameSession.GetInstance().GetParticleSystem().SpawnFrostShards(target.kfg, particles, Color.AliceBlue);
-      FloatingTextManager.Show($"{caster.lqp}{StringTable.GetString6736()}", StringTable.GetString6737(), target.kfg, Color.LightBlue, false, false, null, false, false, 1f, false, 0f);
+      FloatingTextManager.Show($"{caster.CurrentIndex}{StringTable.GetString6736()}", StringTable.GetString6737(), target.kfg, Color.LightBlue, false, false, null, false, false, 1f, false, 0f);
     }
     caster.c(cost);
     item.CooldownTimer = item.Radius;
-    GameSession.GetInstance().GetParticleSystem().SpawnSnowflakeBurst(center, caster.J(), Color.LightBlue, 6);
-    GameSession.GetInstance().GetParticleSystem().SpawnSnowfall(center, caster.J(), 35);
-    Vector2 labelPosition = caster.ah() + new Vector2(0f, 55f);
-    FloatingTextManager.Show($"{caster.lqp}{StringTable.GetString6738()}", StringTable.F(), labelPosition, Color.LightBlue, false, false, null, false, false, 1f, false, 0f);
+    GameSession.GetInstance().GetParticleSystem().SpawnSnowflakeBurst(center, caster.AttackRange(), Color.LightBlue, 6);
+    GameSession.GetInstance().GetParticleSystem().SpawnSnowfall(center, caster.AttackRange(), 35);
+    Vector2 labelPosition = caster.GetAnchorPoint() + new Vector2(0f, 55f);
+    FloatingTextManager.Show($"{caster.CurrentIndex}{StringTable.GetString6738()}", StringTable.F(), labelPosition, Color.LightBlue, false, false, null, false, false, 1f, false, 0f);
   }
 
   private static void CastArcaneLance(Building caster, int cost, ItemDefinition item)
   {
-    Vector2 center = caster.lqz;
-    List<Enemy> targets = ItemFactory.FindTargetsInRange(caster, center, caster.J());
+    Vector2 center = caster.Position;
+    List<Enemy> targets = ItemFactory.FindTargetsInRange(caster, center, caster.AttackRange());
     if (targets.Count <= 0)
       return;
     caster.c(cost);
     item.CooldownTimer = item.Radius;
     Random random = GameSession.GetInstance().random;
     Enemy target = targets[random.Next(targets.Count)];
-    long baseDamage = (long) (caster.bF() * 2f);
+    long baseDamage = (long) (caster.Damage() * 2f);
     long damage = item.ScaleLong(caster, baseDamage);
     long dealt = caster.A(damage, out bool critical, target);
     float freezeDuration = item.ScaleFloat(caster, 1.5f);
@@ -763,26 +763,26 @@ internal class ItemFactory
     GameSession.GetInstance().GetParticleSystem().SpawnTracerLine(origin, target.kfg, Color.Cyan, 24);
     GameSession.GetInstance().GetParticleSystem().SpawnCrystalCage(target.kfg, freezeDuration, Color.Cyan, 8, 26f, 46f);
     GameSession.GetInstance().GetParticleSystem().SpawnImplosion(target.kfg, 90f, 16, Color.AliceBlue);
-    Vector2 labelPosition = caster.ah() + new Vector2(0f, 45f);
-    FloatingTextManager.Show($"{caster.lqp}{StringTable.GetString6739()}", StringTable.g(), labelPosition, Color.Cyan, false, false, null, false, false, 1f, false, 0f);
-    FloatingTextManager.Show($"{caster.lqp}{StringTable.GetString6740()}", StringTable.GetString6741(), target.kfg, Color.Cyan, false, false, null, false, false, 1f, false, 0f);
+    Vector2 labelPosition = caster.GetAnchorPoint() + new Vector2(0f, 45f);
+    FloatingTextManager.Show($"{caster.CurrentIndex}{StringTable.GetString6739()}", StringTable.g(), labelPosition, Color.Cyan, false, false, null, false, false, 1f, false, 0f);
+    FloatingTextManager.Show($"{caster.CurrentIndex}{StringTable.GetString6740()}", StringTable.GetString6741(), target.kfg, Color.Cyan, false, false, null, false, false, 1f, false, 0f);
     GameSession.GetInstance().GetParticleSystem().SpawnUpwardParticles(origin, 10, Color.Cyan, 2f, 1f);
   }
 
   private static void CastDivinePillar(Building caster, int cost, ItemDefinition item)
   {
-    Vector2 center = caster.lqz;
-    List<Enemy> targets = ItemFactory.FindTargetsInRange(caster, center, caster.J());
+    Vector2 center = caster.Position;
+    List<Enemy> targets = ItemFactory.FindTargetsInRange(caster, center, caster.AttackRange());
     // Wounded allies are those within range whose C() is below e(). They are healed only if an
     // enemy target exists.
-    List<Building> woundedAllies = GameSession.GetInstance().BuildingsByCell.Values.Where<Building>((Func<Building, bool>) (ally => Vector2.Distance(ally.lqz, center) < caster.J() && ally.C() < ally.e())).ToList<Building>();
+    List<Building> woundedAllies = GameSession.GetInstance().BuildingsByCell.Values.Where<Building>((Func<Building, bool>) (ally => Vector2.Distance(ally.Position, center) < caster.AttackRange() && ally.C() < ally.ComputeSurvivability())).ToList<Building>();
     if (targets.Count <= 0)
       return;
     caster.c(cost);
     item.CooldownTimer = item.Radius;
     Random random = GameSession.GetInstance().random;
     Enemy target = targets[random.Next(targets.Count)];
-    long baseAmount = (long) (caster.bF() * 2f);
+    long baseAmount = (long) (caster.Damage() * 2f);
     long amount = item.ScaleLong(caster, baseAmount);
     woundedAllies.ForEach((Action<Building>) (ally => ally.f(amount)));
     // The same scaled amount heals the allies and hits the enemy, and it does not go through
@@ -794,24 +794,24 @@ internal class ItemFactory
     // Max(1) keeps the division safe when no ally is wounded.
     int particles = Math.Clamp(30 / Math.Max(1, woundedAllies.Count), 3, 8);
     foreach (Building ally in woundedAllies)
-      GameSession.GetInstance().GetParticleSystem().SpawnUpwardParticles(ally.ah(), particles, Color.LightGreen, 0.4f, 1f);
-    Vector2 labelPosition = caster.ah() + new Vector2(0f, 55f);
-    FloatingTextManager.Show($"{caster.lqp}{StringTable.GetString6742()}", StringTable.f(), labelPosition, Color.White, false, false, null, false, false, 1f, false, 0f);
+      GameSession.GetInstance().GetParticleSystem().SpawnUpwardParticles(ally.GetAnchorPoint(), particles, Color.LightGreen, 0.4f, 1f);
+    Vector2 labelPosition = caster.GetAnchorPoint() + new Vector2(0f, 55f);
+    FloatingTextManager.Show($"{caster.CurrentIndex}{StringTable.GetString6742()}", StringTable.f(), labelPosition, Color.White, false, false, null, false, false, 1f, false, 0f);
     GameSession.GetInstance().GetParticleSystem().SpawnUpwardParticles(origin, 15, Color.White, 2f, 1f);
-    FloatingTextManager.Show($"{caster.lqp}{StringTable.GetString6743()}", StringTable.WY(), target.kfg, Color.White, false, false, null, false, false, 1f, false, 0f);
+    FloatingTextManager.Show($"{caster.CurrentIndex}{StringTable.GetString6743()}", StringTable.WY(), target.kfg, Color.White, false, false, null, false, false, 1f, false, 0f);
   }
 
   private static void CastBlastBarrage(Building caster, int cost, ItemDefinition item)
   {
-    Vector2 center = caster.lqz;
-    List<Enemy> targets = ItemFactory.FindTargetsInRange(caster, center, caster.J());
+    Vector2 center = caster.Position;
+    List<Enemy> targets = ItemFactory.FindTargetsInRange(caster, center, caster.AttackRange());
     if (targets.Count <= 0)
       return;
     caster.c(cost);
     item.CooldownTimer = item.Radius;
     // The target is the enemy with the largest A() value; on ties, the first in list order.
     Enemy target = targets.OrderByDescending<Enemy, long>((Func<Enemy, long>) (enemy => enemy.A())).First<Enemy>();
-    long baseDamage = (long) (caster.bF() * 4f);
+    long baseDamage = (long) (caster.Damage() * 4f);
     long damage = item.ScaleLong(caster, baseDamage);
     long dealt = caster.A(damage, out bool critical, target);
     target.A(dealt, ElementType.None, caster, false, default (Color?), 1f, critical, (Enemy?) null, false);
@@ -820,16 +820,16 @@ internal class ItemFactory
     GameSession.GetInstance().GetParticleSystem().SpawnTracerLine(origin, target.kfg, Color.YellowGreen, 24);
     GameSession.GetInstance().GetParticleSystem().SpawnExplosionParticles(target.kfg, 14, Color.YellowGreen, 1.1f);
     GameSession.GetInstance().GetParticleSystem().SpawnExplosionParticles(target.kfg, 6, Color.White, 0.5f);
-    Vector2 labelPosition = caster.ah() + new Vector2(0f, 55f);
-    FloatingTextManager.Show($"{caster.lqp}{StringTable.GetString6744()}", StringTable.GetString6745(), labelPosition, Color.YellowGreen, false, false, null, false, false, 1f, false, 0f);
-    FloatingTextManager.Show($"{caster.lqp}{StringTable.GetString6746()}", StringTable.WZ(), target.kfg, Color.YellowGreen, false, false, null, false, false, 1f, false, 0f);
+    Vector2 labelPosition = caster.GetAnchorPoint() + new Vector2(0f, 55f);
+    FloatingTextManager.Show($"{caster.CurrentIndex}{StringTable.GetString6744()}", StringTable.GetString6745(), labelPosition, Color.YellowGreen, false, false, null, false, false, 1f, false, 0f);
+    FloatingTextManager.Show($"{caster.CurrentIndex}{StringTable.GetString6746()}", StringTable.WZ(), target.kfg, Color.YellowGreen, false, false, null, false, false, 1f, false, 0f);
     GameSession.GetInstance().GetParticleSystem().SpawnUpwardParticles(origin, 10, Color.YellowGreen, 3f, 1f);
   }
 
   private static void CastSolarNova(Building caster, int cost, ItemDefinition item)
   {
-    Vector2 center = caster.lqz;
-    float radius = caster.J() + 600f;
+    Vector2 center = caster.Position;
+    float radius = caster.AttackRange() + 600f;
     List<Enemy> targets = ItemFactory.FindTargetsInRange(caster, center, radius);
     if (targets.Count <= 0)
       return;
@@ -839,10 +839,10 @@ internal class ItemFactory
     int baseRestore = 20 + GameSession.GetInstance().stage * 2;
     int restore = (int) item.ScaleFloat(caster, (float) baseRestore);
     // The restore is clamped to aA(), so restored is the actual gain and may be 0.
-    long newValue = Math.Min(caster.z() + restore, caster.aA());
-    long restored = newValue - caster.z();
+    long newValue = Math.Min(caster.NextActionTick() + restore, caster.GetHalfSurvivability());
+    long restored = newValue - caster.NextActionTick();
     caster.c(newValue);
-    long baseDamage = (long) (caster.bF() * 2.5f);
+    long baseDamage = (long) (caster.Damage() * 2.5f);
     long damage = item.ScaleLong(caster, baseDamage);
     Vector2 origin = ItemFactory.GetCasterPosition(caster);
     int particles = Math.Clamp(45 / targets.Count, 2, 6);
@@ -853,24 +853,24 @@ internal class ItemFactory
       GameSession.GetInstance().GetParticleSystem().SpawnExplosionParticles(target.kfg, particles, Color.Gold, 0.8f);
     }
     GameSession.GetInstance().GetParticleSystem().SpawnNovaPulse(origin, Math.Min(radius, 500f), Color.Gold, 60, 380f, 20, 0.9f);
-    GameSession.GetInstance().GetParticleSystem().SpawnImplosion(caster.ah(), 150f, 24, Color.DeepSkyBlue);
-    Vector2 labelPosition = caster.ah() + new Vector2(0f, 55f);
-    FloatingTextManager.Show($"{caster.lqp}{StringTable.GetString6747()}", StringTable.H(), labelPosition, Color.Gold, false, false, null, false, false, 1f, false, 0f);
-    string restoreKey = $"{caster.lqp}{StringTable.GetString6748()}";
-    FloatingTextManager.Show(restoreKey, $"{StringTable.bm()}{restored}{StringTable.ahD()}", caster.ah(), Color.DeepSkyBlue, false, false, null, false, false, 1f, false, 0f);
-    GameSession.GetInstance().GetParticleSystem().SpawnSpiralParticles(caster.ah(), 15, Color.DeepSkyBlue, 1f);
+    GameSession.GetInstance().GetParticleSystem().SpawnImplosion(caster.GetAnchorPoint(), 150f, 24, Color.DeepSkyBlue);
+    Vector2 labelPosition = caster.GetAnchorPoint() + new Vector2(0f, 55f);
+    FloatingTextManager.Show($"{caster.CurrentIndex}{StringTable.GetString6747()}", StringTable.H(), labelPosition, Color.Gold, false, false, null, false, false, 1f, false, 0f);
+    string restoreKey = $"{caster.CurrentIndex}{StringTable.GetString6748()}";
+    FloatingTextManager.Show(restoreKey, $"{StringTable.bm()}{restored}{StringTable.ahD()}", caster.GetAnchorPoint(), Color.DeepSkyBlue, false, false, null, false, false, 1f, false, 0f);
+    GameSession.GetInstance().GetParticleSystem().SpawnSpiralParticles(caster.GetAnchorPoint(), 15, Color.DeepSkyBlue, 1f);
   }
 
   private static void CastHealingBurst(Building caster, int cost, ItemDefinition item)
   {
-    Vector2 center = caster.lqz;
-    float radius = caster.J() + 400f;
+    Vector2 center = caster.Position;
+    float radius = caster.AttackRange() + 400f;
     List<Enemy> targets = ItemFactory.FindTargetsInRange(caster, center, radius);
     if (targets.Count <= 0)
       return;
     caster.c(cost);
     item.CooldownTimer = item.Radius;
-    long baseDamage = (long) (caster.bF() * 2f);
+    long baseDamage = (long) (caster.Damage() * 2f);
     long damage = item.ScaleLong(caster, baseDamage);
     long totalDealt = 0L;
     Vector2 origin = ItemFactory.GetCasterPosition(caster);
@@ -887,24 +887,24 @@ internal class ItemFactory
     // Example: 1000 total damage with a leech of 0.1 heals 100. The cast truncates any fraction.
     long healed = (long) (totalDealt * leech);
     caster.f(healed);
-    Vector2 labelPosition = caster.ah() + new Vector2(0f, 55f);
-    FloatingTextManager.Show($"{caster.lqp}{StringTable.GetString6749()}", StringTable.h(), labelPosition, Color.Purple, false, false, null, false, false, 1f, false, 0f);
-    string healKey = $"{caster.lqp}{StringTable.aEW()}";
-    FloatingTextManager.Show(healKey, $"{StringTable.bm()}{healed}{StringTable.hn()}", caster.ah(), Color.Crimson, false, false, null, false, false, 1f, false, 0f);
+    Vector2 labelPosition = caster.GetAnchorPoint() + new Vector2(0f, 55f);
+    FloatingTextManager.Show($"{caster.CurrentIndex}{StringTable.GetString6749()}", StringTable.h(), labelPosition, Color.Purple, false, false, null, false, false, 1f, false, 0f);
+    string healKey = $"{caster.CurrentIndex}{StringTable.aEW()}";
+    FloatingTextManager.Show(healKey, $"{StringTable.bm()}{healed}{StringTable.hn()}", caster.GetAnchorPoint(), Color.Crimson, false, false, null, false, false, 1f, false, 0f);
     GameSession.GetInstance().GetParticleSystem().SpawnUpwardParticles(ItemFactory.GetCasterPosition(caster), 20, Color.DarkViolet, 2f, 1f);
-    GameSession.GetInstance().GetParticleSystem().SpawnSpiralParticles(caster.ah(), 15, Color.Crimson, 1f);
+    GameSession.GetInstance().GetParticleSystem().SpawnSpiralParticles(caster.GetAnchorPoint(), 15, Color.Crimson, 1f);
   }
 
   private static void CastVoidImplosion(Building caster, int cost, ItemDefinition item)
   {
-    Vector2 center = caster.lqz;
-    float radius = caster.J() + 500f;
+    Vector2 center = caster.Position;
+    float radius = caster.AttackRange() + 500f;
     List<Enemy> targets = ItemFactory.FindTargetsInRange(caster, center, radius);
     if (targets.Count <= 0)
       return;
     caster.c(cost);
     item.CooldownTimer = item.Radius;
-    long baseDamage = (long) (caster.bF() * 3f);
+    long baseDamage = (long) (caster.Damage() * 3f);
     long damage = item.ScaleLong(caster, baseDamage);
     float slowDuration = item.ScaleFloat(caster, 3f);
     Vector2 origin = ItemFactory.GetCasterPosition(caster);
@@ -918,11 +918,11 @@ internal class ItemFactory
     }
     GameSession.GetInstance().GetParticleSystem().SpawnImplosion(origin, Math.Min(radius, 420f), 45, Color.MediumPurple);
     // The caster is excluded, so it never resets its own cooldowns.
-    List<Building> allies = GameSession.GetInstance().BuildingsByCell.Values.Where<Building>((Func<Building, bool>) (ally => Vector2.Distance(ally.lqz, center) < radius && !ReferenceEquals(ally, caster))).ToList<Building>();
+    List<Building> allies = GameSession.GetInstance().BuildingsByCell.Values.Where<Building>((Func<Building, bool>) (ally => Vector2.Distance(ally.Position, center) < radius && !ReferenceEquals(ally, caster))).ToList<Building>();
     int resets = 0;
     foreach (Building ally in allies)
     {
-      foreach (ItemDefinition equipped in ally.lvp)
+      foreach (ItemDefinition equipped in ally.Effects2)
       {
         // Only cooldowns still running are counted, so resets reflects real changes.
         if (equipped.CooldownTimer > 0f)
@@ -932,21 +932,21 @@ internal class ItemFactory
         }
       }
     }
-    Vector2 labelPosition = caster.ah() + new Vector2(0f, 55f);
-    FloatingTextManager.Show($"{caster.lqp}{StringTable.GetString6750()}", StringTable.I(), labelPosition, Color.MediumPurple, false, false, null, false, false, 1f, false, 0f);
+    Vector2 labelPosition = caster.GetAnchorPoint() + new Vector2(0f, 55f);
+    FloatingTextManager.Show($"{caster.CurrentIndex}{StringTable.GetString6750()}", StringTable.I(), labelPosition, Color.MediumPurple, false, false, null, false, false, 1f, false, 0f);
     if (resets > 0)
     {
-      string resetKey = $"{caster.lqp}{StringTable.GetString6751()}";
-      FloatingTextManager.Show(resetKey, $"{resets}{StringTable.GetString6752()}", caster.ah(), Color.Cyan, false, false, null, false, false, 1f, false, 0f);
+      string resetKey = $"{caster.CurrentIndex}{StringTable.GetString6751()}";
+      FloatingTextManager.Show(resetKey, $"{resets}{StringTable.GetString6752()}", caster.GetAnchorPoint(), Color.Cyan, false, false, null, false, false, 1f, false, 0f);
     }
     GameSession.GetInstance().GetParticleSystem().SpawnUpwardParticles(ItemFactory.GetCasterPosition(caster), 25, Color.MediumPurple, 2f, 1f);
-    GameSession.GetInstance().GetParticleSystem().SpawnSpiralParticles(caster.ah(), 20, Color.DarkViolet, 1f);
+    GameSession.GetInstance().GetParticleSystem().SpawnSpiralParticles(caster.GetAnchorPoint(), 20, Color.DarkViolet, 1f);
   }
 
   private static void CastChainLightning(Building caster, int cost, ItemDefinition item)
   {
-    Vector2 center = caster.lqz;
-    float radius = caster.J() + 300f;
+    Vector2 center = caster.Position;
+    float radius = caster.AttackRange() + 300f;
     List<Enemy> targets = ItemFactory.FindTargetsInRange(caster, center, radius);
     if (targets.Count <= 0)
       return;
@@ -962,12 +962,12 @@ internal class ItemFactory
     HashSet<Enemy> hit = new HashSet<Enemy>();
     // The chain starts at the enemy nearest the centre.
     Enemy? current = targets.OrderBy<Enemy, float>((Func<Enemy, float>) (enemy => Vector2.Distance(enemy.kfg, center))).First<Enemy>();
-    Vector2 lastPosition = caster.ah();
+    Vector2 lastPosition = caster.GetAnchorPoint();
     for (int jump = 0; jump < maxJumps && current != null; ++jump)
     {
       hit.Add(current);
       // The multiplier rises 0.25 per jump: 1.0 on the first hit, 2.5 on the seventh.
-      long baseDamage = (long) (caster.bF() * 2f * damageMultiplier);
+      long baseDamage = (long) (caster.Damage() * 2f * damageMultiplier);
       long damage = item.ScaleLong(caster, baseDamage);
       long dealt = caster.A(damage, out bool critical, current);
       current.A(dealt, ElementType.Energy, caster, false, default (Color?), 1f, critical, (Enemy?) null, false);
@@ -975,7 +975,7 @@ internal class ItemFactory
       {
         current.kqx(0f, stunDuration);
         // The jump number is in the key so each stun shows its own text.
-        FloatingTextManager.Show($"{caster.lqp}{StringTable.GetString6753()}{jump}", StringTable.GetString6754(), current.kfg, Color.Yellow, false, false, null, false, false, 1f, false, 0f);
+        FloatingTextManager.Show($"{caster.CurrentIndex}{StringTable.GetString6753()}{jump}", StringTable.GetString6754(), current.kfg, Color.Yellow, false, false, null, false, false, 1f, false, 0f);
       }
       GameSession.GetInstance().GetParticleSystem().SpawnLightningArc(lastPosition, current.kfg, Color.Cyan, 1f);
       GameSession.GetInstance().GetParticleSystem().SpawnExplosionParticles(current.kfg, 8, Color.Cyan, 0.8f);
@@ -985,25 +985,25 @@ internal class ItemFactory
       // chain ends early.
       current = ItemFactory.FindTargetsInRange(caster, lastPosition, jumpRange).Where<Enemy>((Func<Enemy, bool>) (enemy => !hit.Contains(enemy))).OrderBy<Enemy, float>((Func<Enemy, float>) (enemy => Vector2.Distance(enemy.kfg, lastPosition))).FirstOrDefault<Enemy>();
     }
-    Vector2 labelPosition = caster.ah() + new Vector2(0f, 55f);
-    FloatingTextManager.Show($"{caster.lqp}{StringTable.GetString6755()}", StringTable.GetString6756(), labelPosition, Color.Cyan, false, false, null, false, false, 1f, false, 0f);
-    string countKey = $"{caster.lqp}{StringTable.GetString6757()}";
-    FloatingTextManager.Show(countKey, $"{hit.Count}{StringTable.GetString6758()}", caster.ah(), Color.Yellow, false, false, null, false, false, 1f, false, 0f);
+    Vector2 labelPosition = caster.GetAnchorPoint() + new Vector2(0f, 55f);
+    FloatingTextManager.Show($"{caster.CurrentIndex}{StringTable.GetString6755()}", StringTable.GetString6756(), labelPosition, Color.Cyan, false, false, null, false, false, 1f, false, 0f);
+    string countKey = $"{caster.CurrentIndex}{StringTable.GetString6757()}";
+    FloatingTextManager.Show(countKey, $"{hit.Count}{StringTable.GetString6758()}", caster.GetAnchorPoint(), Color.Yellow, false, false, null, false, false, 1f, false, 0f);
     GameSession.GetInstance().GetParticleSystem().SpawnUpwardParticles(ItemFactory.GetCasterPosition(caster), 20, Color.Cyan, 2f, 1f);
-    GameSession.GetInstance().GetParticleSystem().SpawnSpiralParticles(caster.ah(), 15, Color.Yellow, 1f);
+    GameSession.GetInstance().GetParticleSystem().SpawnSpiralParticles(caster.GetAnchorPoint(), 15, Color.Yellow, 1f);
   }
 
   private static void CastMeteorRain(Building caster, int cost, ItemDefinition item)
   {
-    Vector2 center = caster.lqz;
-    float radius = caster.J() + 400f;
+    Vector2 center = caster.Position;
+    float radius = caster.AttackRange() + 400f;
     List<Enemy> targets = ItemFactory.FindTargetsInRange(caster, center, radius);
     if (targets.Count <= 0)
       return;
     caster.c(cost);
     item.CooldownTimer = item.Radius;
     Random random = GameSession.GetInstance().random;
-    long baseDamage = (long) (caster.bF() * 3.5f);
+    long baseDamage = (long) (caster.Damage() * 3.5f);
     long damage = item.ScaleLong(caster, baseDamage);
     int baseMeteors = 3;
     int meteorCount = (int) item.ScaleFloat(caster, (float) baseMeteors);
@@ -1031,16 +1031,16 @@ internal class ItemFactory
           victim.A(dealt, ElementType.Fire, caster, false, default (Color?), 1f, critical, (Enemy?) null, false);
           hit.Add(victim);
           // The hash code keeps each victim's floating text key distinct.
-          FloatingTextManager.Show($"{caster.lqp}{StringTable.GetString6759()}{victim.GetHashCode()}", StringTable.GetString6734(), victim.kfg, Color.OrangeRed, false, false, null, false, false, 1f, false, 0f);
+          FloatingTextManager.Show($"{caster.CurrentIndex}{StringTable.GetString6759()}{victim.GetHashCode()}", StringTable.GetString6734(), victim.kfg, Color.OrangeRed, false, false, null, false, false, 1f, false, 0f);
         }
       }
       ++meteorsFallen;
     }
-    Vector2 labelPosition = caster.ah() + new Vector2(0f, 55f);
-    FloatingTextManager.Show($"{caster.lqp}{StringTable.GetString6760()}", StringTable.GetString6761(), labelPosition, Color.Orange, false, false, null, false, false, 1f, false, 0f);
-    string countKey = $"{caster.lqp}{StringTable.GetString6762()}";
-    FloatingTextManager.Show(countKey, $"{meteorsFallen}{StringTable.GetString6763()}", caster.ah(), Color.Yellow, false, false, null, false, false, 1f, false, 0f);
+    Vector2 labelPosition = caster.GetAnchorPoint() + new Vector2(0f, 55f);
+    FloatingTextManager.Show($"{caster.CurrentIndex}{StringTable.GetString6760()}", StringTable.GetString6761(), labelPosition, Color.Orange, false, false, null, false, false, 1f, false, 0f);
+    string countKey = $"{caster.CurrentIndex}{StringTable.GetString6762()}";
+    FloatingTextManager.Show(countKey, $"{meteorsFallen}{StringTable.GetString6763()}", caster.GetAnchorPoint(), Color.Yellow, false, false, null, false, false, 1f, false, 0f);
     GameSession.GetInstance().GetParticleSystem().SpawnUpwardParticles(ItemFactory.GetCasterPosition(caster), 25, Color.OrangeRed, 2f, 1f);
-    GameSession.GetInstance().GetParticleSystem().SpawnSpiralParticles(caster.ah(), 20, Color.Orange, 1f);
+    GameSession.GetInstance().GetParticleSystem().SpawnSpiralParticles(caster.GetAnchorPoint(), 20, Color.Orange, 1f);
   }
 }

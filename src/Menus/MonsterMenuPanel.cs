@@ -146,7 +146,7 @@ namespace Menus
                         // id is 742. int.Parse throws once the joined digits go beyond
                         // int.MaxValue, and a negative nextId would make the string unparsable.
                         int instanceId = int.Parse(level + spawner.nextId.ToString());
-                        GameSession.GetInstance().ActiveDialog.SendEntityFull(Monster.Id, building.GetSpawnPosition(), attack, health, defense, range, luck, hero.Level, instanceId, false, 0f, false, 0L, false, 0, 0, false, 0, 0, -1);
+                        GameSession.GetInstance().ActiveDialog.SendEntityFull(Monster.Id, building.GetCenter(), attack, health, defense, range, luck, hero.Level, instanceId, false, 0f, false, 0L, false, 0, 0, false, 0, 0, -1);
                     }
                     else
                     {

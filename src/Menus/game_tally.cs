@@ -137,16 +137,16 @@ namespace Menus
 
             foreach (var building in GameSession.GetInstance().BuildingsByCell.Values)
             {
-                if (!building.IsActive()) continue;
+                if (!building.HasHealth()) continue;
 
-                int ownerId = building.OwnerId;
+                int ownerId = building.Group;
                 // A negative owner means unowned, and such buildings count for no one.
                 if (ownerId < 0) continue;
 
                 var stats = GetPlayer(ownerId);
-                stats.SetDamage(stats.GetDamage() + building.DamageDealt);
-                stats.SetHealing(stats.GetHealing() + building.HealingDone);
-                stats.SetTanked(stats.GetTanked() + building.DamageTaken);
+                stats.SetDamage(stats.GetDamage() + building.TotalDamage);
+                stats.SetHealing(stats.GetHealing() + building.TotalHealing);
+                stats.SetTanked(stats.GetTanked() + building.AccumulatedDamage);
             }
         }
 

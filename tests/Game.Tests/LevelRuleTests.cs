@@ -97,7 +97,7 @@ public class LevelGenerationAndPathRules
             Assert.False(PathFinder.TryGetNextStep(9004, At(8, 2), At(8, 20), map, out _));
             // A standing building closes its cell: the way to (9,1) now goes round by (8,1).
             App.Rendering.Building tower = DamageAndElementRules.Place(game, new Point(9, 2), StringTable.eT());
-            Assert.True(tower.W());
+            Assert.True(tower.HasHealth());
             Assert.False(PathFinder.TryGetNextStep(9005, At(8, 2), At(9, 2), map, out _));
             Assert.True(PathFinder.TryGetNextStep(9006, At(8, 2), At(9, 1), map, out step));
             Assert.Equal(At(8, 1), step);

@@ -335,7 +335,7 @@ namespace App.Rendering
 					hint = StringTable.aMB();
 					break;
 				}
-				if (session.Actions != null && session.Actions.HasTarget && session.Actions.Target != null && session.Actions.Target.lrb == StringTable.ee())
+				if (session.Actions != null && session.Actions.HasTarget && session.Actions.Target != null && session.Actions.Target.Kind == StringTable.ee())
 				{
 					body = StringTable.aMb();
 					hint = StringTable.aMC();

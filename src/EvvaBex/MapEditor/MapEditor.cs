@@ -247,8 +247,8 @@ namespace EvvaBex.MapEditor
             tower.SetTile(tile);
             // Enemy-owned editor towers join the enemy side.
             if (pt.EnemyOwned)
-                tower.OwnerId = -500;
-            tower.Initialize();
+                tower.Group = -500;
+            tower.AssignId();
 
             // Tier upgrades up to the saved tier.
             for (int t = 1; t < Math.Min(pt.Tier, 100); t++)
@@ -266,17 +266,17 @@ namespace EvvaBex.MapEditor
 
             // Abilities — seed the owned set.
             if (pt.Abilities != null && pt.Abilities.Count > 0)
-                tower.Abilities = new HashSet<string>(pt.Abilities);
+                tower.Tags = new HashSet<string>(pt.Abilities);
 
             // Stat overrides — applied only when the map sets them.
-            if (pt.MaxHealth > 0) { tower.SetMaxHealth(pt.MaxHealth); tower.SetHealth(tower.GetMaxHealth()); } // re-heal after the cap raise
+            if (pt.MaxHealth > 0) { tower.SetMaxHealth(pt.MaxHealth); tower.SetHealth(tower.ComputeSurvivability()); } // re-heal after the cap raise
             // A negative value means not set. Zero is a real override here, so a tower can be
             // saved with 0 damage or 0 crit.
             if (pt.Damage   >= 0) tower.SetDamage(pt.Damage);
             if (pt.Range     > 0) tower.SetRange(pt.Range);
             if (pt.AttackCooldown > 0) tower.AttackCooldown = pt.AttackCooldown;
             if (pt.CritChance >= 0) tower.SetCritChance(pt.CritChance);
-            if (!string.IsNullOrEmpty(pt.CustomName)) tower.CustomName = pt.CustomName;
+            if (!string.IsNullOrEmpty(pt.CustomName)) tower.CustomLabel = pt.CustomName;
 
             // Pre-equip declared custom items in slot order before play starts.
             if (pt.Items != null)
@@ -284,9 +284,9 @@ namespace EvvaBex.MapEditor
                 {
                     // Items beyond the tower's slot count are dropped, and an item that fails to
                     // build takes no slot.
-                    if (tower.Items.Count >= tower.GetItemSlotCount()) break;
+                    if (tower.Effects2.Count >= tower.GetCapacity()) break;
                     var item = BuildItem(spec);
-                    if (item != null) tower.Items.Add(item);
+                    if (item != null) tower.Effects2.Add(item);
                 }
 
             session.BuildingsByCell[tile] = tower;

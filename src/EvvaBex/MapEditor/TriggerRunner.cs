@@ -75,7 +75,7 @@ namespace EvvaBex.MapEditor
             return o switch
             {
                 Enemy m => m.IsAlive(),
-                Building t => t.IsPlaced() && GameSession.GetInstance().BuildingsByCell.ContainsValue(t),
+                Building t => t.HasHealth() && GameSession.GetInstance().BuildingsByCell.ContainsValue(t),
                 Caster p => !p.IsDead2(),
                 Core.Hero np => !np.IsDead,
                 _ => false
