@@ -113,7 +113,7 @@ namespace Core {
 					// With 2 stacks and 500 crit damage, each enemy in range takes 600.
 					long num6 = Math.Max(1L, (long)(GetCriticalDamage() * 0.6f * num5));
 					int num7 = 0;
-					foreach (Enemy item in GameSession.GetInstance().ActiveLevel.h().Values) {
+					foreach (Enemy item in GameSession.GetInstance().ActiveLevel.GetEnemies().Values) {
 						if (item != ca && item.IsAlive() && IsTargetable(item)) {
 							Vector2 vector5 = GetPosition(item);
 							if (!(Vector2.Distance(center, vector5) > 1000f)) {
@@ -149,7 +149,7 @@ namespace Core {
 				long num9 = Math.Max(1L, (long)(GetCriticalDamage() * 0.6));
 				int num10 = 0;
 				// Chains to at most 3 other enemies within 600 of the target.
-				foreach (Enemy item2 in GameSession.GetInstance().ActiveLevel.h().Values) {
+				foreach (Enemy item2 in GameSession.GetInstance().ActiveLevel.GetEnemies().Values) {
 					if (item2 != ca && item2.IsAlive() && IsTargetable(item2) && !(Vector2.Distance(center2, GetPosition(item2)) > 600f)) {
 						GameSession.GetInstance().GetParticleSystem()?.SpawnLightningArc(center2, GetPosition(item2), color8, 1.4f);
 						this.ApplyHitDamage(item2, num9);
@@ -191,7 +191,7 @@ namespace Core {
 					ParticleSystem particleSystem7 = GameSession.GetInstance().GetParticleSystem();
 					long b2 = Math.Max(1L, (long)(GetCriticalDamage() * 2f));
 					int num13 = 0;
-					foreach (Enemy item3 in GameSession.GetInstance().ActiveLevel.h().Values) {
+					foreach (Enemy item3 in GameSession.GetInstance().ActiveLevel.GetEnemies().Values) {
 						// The range is measured from the hero, not the target, and the struck
 						// enemy is included.
 						if (item3.IsAlive() && IsTargetable(item3) && !(Vector2.Distance(Position, item3.Position) > 1200.0)) {

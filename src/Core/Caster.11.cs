@@ -40,7 +40,7 @@ namespace Core
                 if (this.CurseTickTimer <= 0f)
                 {
                     this.CurseTickTimer = 0.15f;
-                    foreach (Enemy enemy in session.ActiveLevel.h().Values)
+                    foreach (Enemy enemy in session.ActiveLevel.GetEnemies().Values)
                     {
                         if (enemy.IsAlive() && this.IsTargetable(enemy) && !(Vector2.Distance(this.Position, GetPosition(enemy)) > 170f))
                         {
@@ -87,7 +87,7 @@ namespace Core
                     // 30% of the critical damage, floored at 1: 10 gives 3, and 2 rounds down to 0
                     // and is lifted to 1.
                     long auraDamage = Math.Max(1L, (long)(this.GetCriticalDamage() * 0.3));
-                    foreach (Enemy enemy in session.ActiveLevel.h().Values)
+                    foreach (Enemy enemy in session.ActiveLevel.GetEnemies().Values)
                     {
                         if (enemy.IsAlive() && this.IsTargetable(enemy) && Vector2.Distance(this.BlastCenter, GetPosition(enemy)) <= 700f)
                         {
@@ -107,7 +107,7 @@ namespace Core
                     // Frost pulses every 0.4 seconds on enemies within 800 units of FrostCenter.
                     this.FrostInterval = 0.4f;
                     Color frostColor = new Color(150, 225, 255);
-                    foreach (Enemy enemy in session.ActiveLevel.h().Values)
+                    foreach (Enemy enemy in session.ActiveLevel.GetEnemies().Values)
                     {
                         if (enemy.IsAlive() && this.IsTargetable(enemy) && Vector2.Distance(this.FrostCenter, GetPosition(enemy)) <= 800f)
                         {
@@ -152,7 +152,7 @@ namespace Core
             if (this.ImplodedEnemies.Count > 0)
             {
                 bool anyOffLane = false;
-                foreach (Enemy enemy in session.ActiveLevel.h().Values)
+                foreach (Enemy enemy in session.ActiveLevel.GetEnemies().Values)
                 {
                     if (enemy.IsAlive() && enemy.Lane < 0)
                     {
@@ -303,7 +303,7 @@ namespace Core
                 if (this.ImplosionTickTimer <= 0f)
                 {
                     this.ImplosionTickTimer = 0.1f;
-                    foreach (Enemy enemy in session.ActiveLevel.h().Values)
+                    foreach (Enemy enemy in session.ActiveLevel.GetEnemies().Values)
                     {
                         if (enemy.IsAlive() && this.IsTargetable(enemy))
                         {
@@ -357,7 +357,7 @@ namespace Core
                     // Adding a sixth of a full turn per beam spaces the six beams evenly.
                     float beamAngle = this.SpinAngle + 6.2831855f * (float)beam / 6f;
                     Vector2 beamDirection = new Vector2(MathF.Cos(beamAngle), MathF.Sin(beamAngle));
-                    foreach (Enemy enemy in session.ActiveLevel.h().Values)
+                    foreach (Enemy enemy in session.ActiveLevel.GetEnemies().Values)
                     {
                         // HitEnemyIds limits each enemy to one hit per spin across all six beams;
                         // the set is emptied only when the spin ends.

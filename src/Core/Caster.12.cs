@@ -102,7 +102,7 @@ namespace Core
 				BoltEffects.SweepBolts(arcStart, arcEnd, 60f, particles);
 				Vector2 arcVector = arcEnd - arcStart;
 				float arcLengthSquared = arcVector.LengthSquared();
-				foreach (Enemy enemy in session.ActiveLevel.h().Values)
+				foreach (Enemy enemy in session.ActiveLevel.GetEnemies().Values)
 				{
 					if (!enemy.IsAlive() || !IsTargetable(enemy) || hitEnemyIds.Contains(enemy.Coins))
 					{
@@ -175,7 +175,7 @@ namespace Core
 					}
 					Enemy nearest = null;
 					float nearestDistance = ShouldStopTimers() ? 1400f : 600f;
-					foreach (Enemy enemy in session.ActiveLevel.h().Values)
+					foreach (Enemy enemy in session.ActiveLevel.GetEnemies().Values)
 					{
 						if (!enemy.IsAlive() || !IsTargetable(enemy))
 						{
@@ -234,7 +234,7 @@ namespace Core
 
 				Enemy nearest = null;
 				float nearestDistance = 1400f;
-				foreach (Enemy enemy in session.ActiveLevel.h().Values)
+				foreach (Enemy enemy in session.ActiveLevel.GetEnemies().Values)
 				{
 					if (!enemy.IsAlive() || !IsTargetable(enemy))
 					{
@@ -301,7 +301,7 @@ namespace Core
 					particles?.SpawnCustomParticle(flame.Position, -flame.Velocity * 120f + new Vector2(0, -40f), BetaFactor, flameColor, 8f, 1f, 0f);
 				}
 				bool attached = false;
-				foreach (Enemy enemy in session.ActiveLevel.h().Values)
+				foreach (Enemy enemy in session.ActiveLevel.GetEnemies().Values)
 				{
 					if (!enemy.IsAlive() || !IsTargetable(enemy) || Vector2.Distance(flame.Position, GetPosition(enemy)) > 90f + enemy.Level * 0.5f)
 					{
@@ -341,7 +341,7 @@ namespace Core
 					flamePulseTimer = 0.5f;
 					long sweepDamage = Math.Max(1L, flameNovaDamage / 2L);
 					int jetCount = 0;
-					foreach (Enemy enemy in session.ActiveLevel.h().Values)
+					foreach (Enemy enemy in session.ActiveLevel.GetEnemies().Values)
 					{
 						if (!enemy.IsAlive() || !IsTargetable(enemy))
 						{
@@ -475,7 +475,7 @@ namespace Core
 				{
 					frostDamageTimer = 0.25f;
 					long zoneDamage = Math.Max(1L, GetCriticalDamage() / 4L);
-					foreach (Enemy enemy in session.ActiveLevel.h().Values)
+					foreach (Enemy enemy in session.ActiveLevel.GetEnemies().Values)
 					{
 						if (!enemy.IsAlive() || !IsTargetable(enemy))
 						{
@@ -577,7 +577,7 @@ namespace Core
 		private List<Enemy> FindEnemiesInRange(Vector2 center, float range)
 		{
 			List<Enemy> result = new List<Enemy>();
-			foreach (Enemy enemy in GameSession.GetInstance().ActiveLevel.h().Values)
+			foreach (Enemy enemy in GameSession.GetInstance().ActiveLevel.GetEnemies().Values)
 			{
 				if (enemy.IsAlive() && IsTargetable(enemy) && Vector2.Distance(center, GetPosition(enemy)) <= range)
 				{

@@ -242,7 +242,7 @@ public partial class Caster
                         // and the nearest such enemy wins. Dead, untargetable and already-struck
                         // enemies are excluded.
                         float best = 300f;
-                        foreach (Enemy candidate in GameSession.GetInstance().ActiveLevel.h().Values)
+                        foreach (Enemy candidate in GameSession.GetInstance().ActiveLevel.GetEnemies().Values)
                         {
                             // The current enemy was added to struck above, so the chain cannot
                             // jump back onto it.
@@ -704,7 +704,7 @@ public partial class Caster
                         // Looks for an enemy within 2500 of the building. Aggro is still raised
                         // when none is found.
                         float best = 2500f;
-                        foreach (Enemy u in GameSession.GetInstance().ActiveLevel.h().Values)
+                        foreach (Enemy u in GameSession.GetInstance().ActiveLevel.GetEnemies().Values)
                         {
                             if (!u.IsAlive() || !IsTargetable(u)) continue;
                             float gap = Vector2.Distance(ap, GetPosition(u));

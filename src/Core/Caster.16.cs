@@ -208,7 +208,7 @@ namespace Core {
     }
 
     private static Vector2 GetPosition(Effects2.Enemy enemy) {
-      return enemy.kfg;
+      return enemy.Position;
     }
 
     internal static Vector2 ToScreenOffset(Vector2 from, Vector2 to) {
@@ -279,8 +279,8 @@ namespace Core {
         var frostPos = IsoGrid.IsometricEnabled ? IsoGrid.WorldToScreen(frost.Position.X, frost.Position.Y) : frost.Position;
         this.Appearance.Draw(spriteBatch, frostPos, 447.3f, new Color(150, 200, 255) * frostAlpha, 1f);
       }
-      var glowTexture = GameSession.GetInstance().textures.n();
-      var pixelTexture = GameSession.GetInstance().textures.A();
+      var glowTexture = GameSession.GetInstance().textures.GetTexture282();
+      var pixelTexture = GameSession.GetInstance().textures.GetTexture01();
       foreach (var marker in this.TargetMarkers) {
         var markerPos = IsoGrid.IsometricEnabled ? IsoGrid.WorldToScreen(marker.Position.X, marker.Position.Y) : marker.Position;
         // Marker alpha never drops below 0.3 while the marker exists.
@@ -348,7 +348,7 @@ namespace Core {
       this.DrawFlameGlow(spriteBatch, screenPos);
       this.DrawStatusBars(spriteBatch, screenPos);
       if (this.HasPaladinFlag && this.ChargeAmount > 450f) {
-        var chargeTexture = GameSession.GetInstance().textures.n();
+        var chargeTexture = GameSession.GetInstance().textures.GetTexture282();
         if (chargeTexture != null) {
           // Charge is normalized over 3000 and only drawn above 450. For example, 1500 gives
           // charge 0.5, a size factor of 0.575, and a wobble at 17 rad/s.
@@ -364,7 +364,7 @@ namespace Core {
         }
       }
       if (GameSession.GetInstance().HasBossLevelFive()) {
-        var auraTexture = GameSession.GetInstance().textures.n();
+        var auraTexture = GameSession.GetInstance().textures.GetTexture282();
         if (auraTexture != null) {
           var seconds = (float)GameSession.GetInstance().GetElapsedTime().TotalSeconds;
           var breathe = 1f + 0.1f * MathF.Sin(seconds * 2.2f);
@@ -375,7 +375,7 @@ namespace Core {
         }
       }
       if (this.FlashTimer > 0f) {
-        var flashTexture = GameSession.GetInstance().textures.n();
+        var flashTexture = GameSession.GetInstance().textures.GetTexture282();
         if (flashTexture != null) {
           // Full flash while the timer is 2 s or more, fading linearly below that.
           var flash = MathHelper.Clamp(this.FlashTimer / 2f, 0f, 1f);
@@ -423,8 +423,8 @@ namespace Core {
 
     private void DrawOrbitRunes(SpriteBatch spriteBatch) {
       if (this.OrbitRunes.Count == 0) return;
-      var pixel = GameSession.GetInstance().textures.A();
-      var glow = GameSession.GetInstance().textures.n();
+      var pixel = GameSession.GetInstance().textures.GetTexture01();
+      var glow = GameSession.GetInstance().textures.GetTexture282();
       if (pixel == null) return;
       foreach (var rune in this.OrbitRunes) {
         var progress = rune.Age / 0.3f;

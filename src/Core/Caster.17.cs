@@ -128,7 +128,7 @@ namespace Core
 
         void DrawAura(SpriteBatch sb)
         {
-            Texture2D pixel = GameSession.GetInstance().textures.GetPixel();
+            Texture2D pixel = GameSession.GetInstance().textures.GetTexture01();
             if (pixel == null)
                 return;
 
@@ -188,8 +188,8 @@ namespace Core
             if (Slashes.Count == 0)
                 return;
 
-            Texture2D pixel = GameSession.GetInstance().textures.GetPixel();
-            Texture2D glow = GameSession.GetInstance().textures.GetGlow();
+            Texture2D pixel = GameSession.GetInstance().textures.GetTexture01();
+            Texture2D glow = GameSession.GetInstance().textures.GetTexture282();
             if (pixel == null)
                 return;
 
@@ -249,8 +249,8 @@ namespace Core
             if (projectiles.Count == 0)
                 return;
 
-            Texture2D pixel = GameSession.GetInstance().textures.GetPixel();
-            Texture2D glow = GameSession.GetInstance().textures.GetGlow();
+            Texture2D pixel = GameSession.GetInstance().textures.GetTexture01();
+            Texture2D glow = GameSession.GetInstance().textures.GetTexture282();
             float time = (float)GameSession.GetInstance().GetElapsedTime().TotalSeconds;
             foreach (ProjectileData p in projectiles)
             {
@@ -406,7 +406,7 @@ namespace Core
 
         internal static void DrawGaugeBar(SpriteBatch sb, Vector2 anchor, long current, long max, long pending, int level)
         {
-            Texture2D pixel = GameSession.GetInstance().textures.GetPixel();
+            Texture2D pixel = GameSession.GetInstance().textures.GetTexture01();
             SpriteFont font = GameSession.GetInstance().Font;
             int x = (int)(anchor.X - 120f);
             int y = (int)(anchor.Y - 233.59f);

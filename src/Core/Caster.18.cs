@@ -356,7 +356,7 @@ namespace Core
                 {
                     return;
                 }
-                foreach (Enemy cb in GameSession.GetInstance().ActiveLevel.h().Values)
+                foreach (Enemy cb in GameSession.GetInstance().ActiveLevel.GetEnemies().Values)
                 {
                     if (cb.IsAlive() && Data.Context.Owner.IsTargetable(cb))
                     {
@@ -435,7 +435,7 @@ namespace Core
                 }
                 ca.Session = GameSession.GetInstance();
                 List<Enemy> cb = new List<Enemy>();
-                foreach (Enemy ce in ca.Session.ActiveLevel.h().Values)
+                foreach (Enemy ce in ca.Session.ActiveLevel.GetEnemies().Values)
                 {
                     if (ce.IsAlive() && Data.Context.Owner.IsTargetable(ce))
                     {
@@ -801,7 +801,7 @@ namespace Core
                 // The limit is the starting best distance, so only enemies strictly nearer than cb
                 // qualify. If none qualify, the result is null.
                 float cd = cb;
-                foreach (Enemy cf in GameSession.GetInstance().ActiveLevel.h().Values)
+                foreach (Enemy cf in GameSession.GetInstance().ActiveLevel.GetEnemies().Values)
                 {
                     if (!cf.IsAlive() || !Context.Owner.IsTargetable(cf) || ExcludedIds.Contains(cf.Coins))
                     {

@@ -20,8 +20,8 @@ namespace Core {
             if (frameTicks == lastCastId) return;
             lastCastId = frameTicks;
 
-            Texture2D pixel = GameSession.GetInstance().textures.GetPixel();
-            Texture2D glow = GameSession.GetInstance().textures.GetGlow();
+            Texture2D pixel = GameSession.GetInstance().textures.GetTexture01();
+            Texture2D glow = GameSession.GetInstance().textures.GetTexture282();
             // Only the pixel texture is required. Glow may be null, and the falling strike checks
             // for that before it uses it.
             if (pixel == null) return;

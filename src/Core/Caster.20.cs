@@ -90,7 +90,7 @@ namespace Core
                     // still deals damage while LastDamage is 0.
                     long chainDamage = ScaleByFill(Math.Max(1L, (long)((double)Math.Max(LastDamage, GetCriticalDamage()) * (double)ElementalEffects.GetCappedBonus(item) * ElementalEffects.GetElementalBonusMultiplier(this, item.Element))), ref factor);
                     int arcs = 0;
-                    foreach (Enemy other in game.ActiveLevel.h().Values)
+                    foreach (Enemy other in game.ActiveLevel.GetEnemies().Values)
                     {
                         if (other != target && other.IsAlive() && IsTargetable(other) && !(Vector2.Distance(position, GetPosition(other)) > 450f))
                         {
@@ -211,7 +211,7 @@ namespace Core
                     long chainDamage = Math.Max(1L, (long)((double)damage * 0.4000000059604645));
                     Enemy nearest = null;
                     float nearestDistance = 320f;
-                    foreach (Enemy other in game.ActiveLevel.h().Values)
+                    foreach (Enemy other in game.ActiveLevel.GetEnemies().Values)
                     {
                         if (other != target && other.IsAlive() && IsTargetable(other))
                         {

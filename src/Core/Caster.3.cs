@@ -698,7 +698,7 @@ namespace Core
 			}
 			Enemy target = null;
 			float num = 3000f;
-			foreach (Enemy enemy in GameSession.GetInstance().ActiveLevel.h().Values)
+			foreach (Enemy enemy in GameSession.GetInstance().ActiveLevel.GetEnemies().Values)
 			{
 				if (enemy.IsAlive() && IsTargetable(enemy))
 				{
@@ -734,7 +734,7 @@ namespace Core
 			}
 			Enemy target = null;
 			float num = 3000f;
-			foreach (Enemy enemy in GameSession.GetInstance().ActiveLevel.h().Values)
+			foreach (Enemy enemy in GameSession.GetInstance().ActiveLevel.GetEnemies().Values)
 			{
 				if (enemy.IsAlive() && IsTargetable(enemy))
 				{

@@ -134,7 +134,7 @@ namespace Core
             // Draws while burning or while an echo strike is ready. Being dead always suppresses
             // it.
             if (FireTimer <= 0f && !CanEchoStrike() || IsDead2()) return;
-            Texture2D pixel = GameSession.GetInstance().textures.Pixel();
+            Texture2D pixel = GameSession.GetInstance().textures.GetTexture01();
             if (pixel == null) return;
 
             float time = pulsePhase;
@@ -177,7 +177,7 @@ namespace Core
 
         private void DrawStatusBars(SpriteBatch spriteBatch, Vector2 basePos)
         {
-            Texture2D pixel = GameSession.GetInstance().textures.Pixel();
+            Texture2D pixel = GameSession.GetInstance().textures.GetTexture01();
             SpriteFont font = GameSession.GetInstance().Font;
             if (pixel == null || font == null) return;
 

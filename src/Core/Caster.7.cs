@@ -149,7 +149,7 @@ public partial class Caster
 				Color roar = new Color(140, 210, 255);
 				long per = Math.Max(1L, (long)(GetCriticalDamage() * (ChargeAmount / 1000f)));
 				int arcs = 0;
-				foreach (Enemy m in GameSession.GetInstance().ActiveLevel.h().Values)
+				foreach (Enemy m in GameSession.GetInstance().ActiveLevel.GetEnemies().Values)
 				{
 					if (m.IsAlive() && IsTargetable(m))
 					{
@@ -210,7 +210,7 @@ public partial class Caster
 				if ((double)glowTimer <= 0.0)
 				{
 					glowTimer = 2f;
-					foreach (Enemy m in GameSession.GetInstance().ActiveLevel.h().Values)
+					foreach (Enemy m in GameSession.GetInstance().ActiveLevel.GetEnemies().Values)
 					{
 						if (m.IsAlive() && IsTargetable(m) && Vector2.Distance(Position, GetPosition(m)) <= 600f)
 						{
@@ -286,7 +286,7 @@ public partial class Caster
 					// Damage is applied per node, so an enemy within 110 of two nodes is hit twice
 					// in one tick.
 					long cdps = Math.Max(1L, GetCriticalDamage() / 2);
-					foreach (Enemy m in GameSession.GetInstance().ActiveLevel.h().Values)
+					foreach (Enemy m in GameSession.GetInstance().ActiveLevel.GetEnemies().Values)
 					{
 						if (m.IsAlive() && IsTargetable(m) && !(Vector2.Distance(node, GetPosition(m)) > 110f))
 						{
@@ -308,7 +308,7 @@ public partial class Caster
 				quakeTimer = 0.5f;
 				// The factor drops 0.15 per tally and stops at 0.55 from a tally of 3 upward.
 				float slowF = Math.Max(0.55f, 1f - 0.15f * ArrowTally);
-				foreach (Enemy m in GameSession.GetInstance().ActiveLevel.h().Values)
+				foreach (Enemy m in GameSession.GetInstance().ActiveLevel.GetEnemies().Values)
 				{
 					if (m.IsAlive() && IsTargetable(m) && !(Vector2.Distance(Position, GetPosition(m)) > wi))
 					{
@@ -335,7 +335,7 @@ public partial class Caster
 				bool any = false;
 				Color rc = new Color(120, 220, 90);
 				int fx = 0;
-				foreach (Enemy m in GameSession.GetInstance().ActiveLevel.h().Values)
+				foreach (Enemy m in GameSession.GetInstance().ActiveLevel.GetEnemies().Values)
 				{
 					if (m.IsAlive() && IsTargetable(m) && !(Vector2.Distance(Position, GetPosition(m)) > 280f))
 					{
@@ -410,7 +410,7 @@ public partial class Caster
 				inst.Direction = toPlayer / dist;
 			}
 			bool removed = false;
-			foreach (Enemy m in GameSession.GetInstance().ActiveLevel.h().Values)
+			foreach (Enemy m in GameSession.GetInstance().ActiveLevel.GetEnemies().Values)
 			{
 				// jlf holds m.Coins of enemies already hit, so an enemy counts once until jlf is
 				// cleared.
@@ -519,7 +519,7 @@ public partial class Caster
 			{
 				Enemy forward = null;
 				float bestF = 700f;
-				foreach (Enemy m in GameSession.GetInstance().ActiveLevel.h().Values)
+				foreach (Enemy m in GameSession.GetInstance().ActiveLevel.GetEnemies().Values)
 				{
 					if (!m.IsAlive() || !IsTargetable(m) || inst.ChainedTargets.Contains(m.Coins))
 					{
@@ -661,7 +661,7 @@ public partial class Caster
 		ParticleSystem ps = GameSession.GetInstance().GetParticleSystem();
 		Color mc = new Color(210, 175, 110);
 		int hits = 0;
-		foreach (Enemy m in GameSession.GetInstance().ActiveLevel.h().Values)
+		foreach (Enemy m in GameSession.GetInstance().ActiveLevel.GetEnemies().Values)
 		{
 			if (!m.IsAlive() || !IsTargetable(m))
 			{

@@ -38,7 +38,7 @@ namespace Core
 
                     int tethered = 0;
 
-                    foreach (Enemy enemy in session.ActiveLevel.Enemies().Values)
+                    foreach (Enemy enemy in session.ActiveLevel.GetEnemies().Values)
                     {
                         if (!enemy.IsAlive() || !IsTargetable(enemy))
                             continue;
@@ -176,7 +176,7 @@ namespace Core
                         // picked.
                         float best = orbSearchRange;
 
-                        foreach (Enemy enemy in session.ActiveLevel.Enemies().Values)
+                        foreach (Enemy enemy in session.ActiveLevel.GetEnemies().Values)
                         {
                             if (!enemy.IsAlive() || !IsTargetable(enemy))
                                 continue;
@@ -497,7 +497,7 @@ namespace Core
                     // flameRatio.
                     long damage = Math.Max(GetCriticalDamage(), (long)((double)GetSpawnTicks() * (double)flameRatio));
 
-                    foreach (Enemy enemy in GameSession.GetInstance().ActiveLevel.Enemies().Values)
+                    foreach (Enemy enemy in GameSession.GetInstance().ActiveLevel.GetEnemies().Values)
                     {
                         if (!enemy.IsAlive() || !IsTargetable(enemy))
                             continue;
@@ -551,7 +551,7 @@ namespace Core
                     // 25% of critical damage, at least 1.
                     long damage = Math.Max(1L, (long)(GetCriticalDamage() * 0.25f));
 
-                    foreach (Enemy enemy in GameSession.GetInstance().ActiveLevel.Enemies().Values)
+                    foreach (Enemy enemy in GameSession.GetInstance().ActiveLevel.GetEnemies().Values)
                     {
                         if (!enemy.IsAlive() || !IsTargetable(enemy) || Vector2.Distance(ArcCenter, GetPosition(enemy)) > range)
                             continue;
@@ -680,7 +680,7 @@ namespace Core
 
                 int hits = 0;
 
-                foreach (Enemy enemy in GameSession.GetInstance().ActiveLevel.Enemies().Values)
+                foreach (Enemy enemy in GameSession.GetInstance().ActiveLevel.GetEnemies().Values)
                 {
                     if (!enemy.IsAlive() || !IsTargetable(enemy))
                         continue;
@@ -797,7 +797,7 @@ namespace Core
 
                 int slamHits = 0;
 
-                foreach (Enemy enemy in GameSession.GetInstance().ActiveLevel.Enemies().Values)
+                foreach (Enemy enemy in GameSession.GetInstance().ActiveLevel.GetEnemies().Values)
                 {
                     if (!enemy.IsAlive() || !IsTargetable(enemy))
                         continue;
@@ -836,7 +836,7 @@ namespace Core
 
                 int coneHits = 0;
 
-                foreach (Enemy enemy in GameSession.GetInstance().ActiveLevel.Enemies().Values)
+                foreach (Enemy enemy in GameSession.GetInstance().ActiveLevel.GetEnemies().Values)
                 {
                     if (!enemy.IsAlive() || !IsTargetable(enemy))
                         continue;
@@ -899,7 +899,7 @@ namespace Core
             // Only enemies whose Level-adjusted distance is under 1.3 × total power qualify.
             float nearestDist = GetTotalPower() * 1.3f;
 
-            foreach (Enemy enemy in GameSession.GetInstance().ActiveLevel.Enemies().Values)
+            foreach (Enemy enemy in GameSession.GetInstance().ActiveLevel.GetEnemies().Values)
             {
                 if (!enemy.IsAlive() || !IsTargetable(enemy))
                     continue;
@@ -1026,7 +1026,7 @@ namespace Core
 
             int chained = 0;
 
-            foreach (Enemy enemy in GameSession.GetInstance().ActiveLevel.Enemies().Values)
+            foreach (Enemy enemy in GameSession.GetInstance().ActiveLevel.GetEnemies().Values)
             {
                 if (ReferenceEquals(enemy, source) || !enemy.IsAlive() || !IsTargetable(enemy) || Vector2.Distance(origin, GetPosition(enemy)) > 180f)
                     continue;

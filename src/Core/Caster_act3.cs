@@ -19,7 +19,7 @@ namespace Core
         private void DamageInArea(Vector2 center, float radius, long damage, float knockback, TileMap map, int maxTargets = 2147483647)
         {
             int num = 0;
-            foreach (global::Effects2.Enemy item in global::Core.GameSession.GetInstance().ActiveLevel.h().Values)
+            foreach (global::Effects2.Enemy item in global::Core.GameSession.GetInstance().ActiveLevel.GetEnemies().Values)
             {
                 if (num >= maxTargets)
                 {
@@ -156,7 +156,7 @@ namespace Core
         {
             global::Effects2.Enemy item = null;
             float num = maxDistance;
-            foreach (global::Effects2.Enemy item2 in global::Core.GameSession.GetInstance().ActiveLevel.h().Values)
+            foreach (global::Effects2.Enemy item2 in global::Core.GameSession.GetInstance().ActiveLevel.GetEnemies().Values)
             {
                 if (item2.IsAlive() && IsTargetable(item2))
                 {
@@ -421,7 +421,7 @@ namespace Core
                     queuedTarget = null;
                     pendingEffects?.Clear();
                     Color dustColor = new Color(210, 175, 110);
-                    foreach (global::Effects2.Enemy item in global::Core.GameSession.GetInstance().ActiveLevel.h().Values)
+                    foreach (global::Effects2.Enemy item in global::Core.GameSession.GetInstance().ActiveLevel.GetEnemies().Values)
                     {
                         if (!item.IsAlive() || !IsTargetable(item))
                         {
@@ -455,7 +455,7 @@ namespace Core
                 if (novaTickTimer <= 0f)
                 {
                     novaTickTimer = 0.250f;
-                    foreach (global::Effects2.Enemy item in global::Core.GameSession.GetInstance().ActiveLevel.h().Values)
+                    foreach (global::Effects2.Enemy item in global::Core.GameSession.GetInstance().ActiveLevel.GetEnemies().Values)
                     {
                         if (!item.IsAlive() || !IsTargetable(item))
                         {

@@ -175,8 +175,8 @@ internal static class ChainLightning
 		{
 			if (target.Enemy != null)
 			{
-				target.Enemy.kow = 0f;
-				if (target.Enemy.b())
+				target.Enemy.Elevation = 0f;
+				if (target.Enemy.IsAlive())
 				{
 					target.Enemy.A(0L);
 				}
@@ -201,7 +201,7 @@ internal static class ChainLightning
 			int num = 0;
 			foreach (ChainTarget item in targets)
 			{
-				if (item.Enemy != null && item.Enemy.b())
+				if (item.Enemy != null && item.Enemy.IsAlive())
 				{
 					num++;
 				}
@@ -276,10 +276,10 @@ internal static class ChainLightning
 	/// <returns>The scaled damage amount, at least 1.</returns>
 	private static long ScaleDamage(ChainTarget target, double multiplier)
 	{
-		double num = target.Enemy.kfp * multiplier;
+		double num = target.Enemy.BaseDamage * multiplier;
 		// Integer threshold kfn * 2 / 5: kfn 100 gives 40, kfn 7 gives 2. The kfn > 0 check skips
 		// Execute when kfn is zero or less.
-		if (HasTrait(target, ChainTrait.Execute) && target.Enemy.kfn > 0L && target.Enemy.A() <= target.Enemy.kfn * 2L / 5L)
+		if (HasTrait(target, ChainTrait.Execute) && target.Enemy.MaxHealth > 0L && target.Enemy.A() <= target.Enemy.MaxHealth * 2L / 5L)
 		{
 			num *= 1.5;
 		}
@@ -309,12 +309,12 @@ internal static class ChainLightning
 
 	private static void Heal(ChainTarget target, long amount)
 	{
-		if (amount <= 0L || !target.Enemy.b())
+		if (amount <= 0L || !target.Enemy.IsAlive())
 		{
 			return;
 		}
 		// Healing never lifts health above kfn.
-		target.Enemy.A(Math.Min(target.Enemy.kfn, target.Enemy.A() + amount));
+		target.Enemy.A(Math.Min(target.Enemy.MaxHealth, target.Enemy.A() + amount));
 		// Updating lastHealth here keeps Regenerate from treating the heal as a change to react
 		// to.
 		target.lastHealth = target.Enemy.A();
@@ -335,9 +335,9 @@ internal static class ChainLightning
 		{
 			// Only enemies whose retargetTimer has run out and that are within 480 units of origin
 			// react.
-			if (target.Enemy != null && target.Enemy.b() && !(target.retargetTimer > 0f) && !(Vector2.Distance(target.Enemy.kfg, origin) > 480f))
+			if (target.Enemy != null && target.Enemy.IsAlive() && !(target.retargetTimer > 0f) && !(Vector2.Distance(target.Enemy.Position, origin) > 480f))
 			{
-				Vector2 val = target.Enemy.kfg - origin;
+				Vector2 val = target.Enemy.Position - origin;
 				if (val == Vector2.Zero)
 				{
 					// Falls back to +X when the enemy sits exactly on origin, since normalizing a
@@ -348,7 +348,7 @@ internal static class ChainLightning
 				// Perpendicular to the away direction, with the side picked at random.
 				Vector2 val2 = new Vector2(0f - val.Y, val.X) * ((session.random.Next(2) == 0) ? 1f : (-1f));
 				// The blink moves 420 units sideways and 120 units further away from origin.
-				Blink(target, target.Enemy.kfg + val2 * 420f + val * 120f);
+				Blink(target, target.Enemy.Position + val2 * 420f + val * 120f);
 				target.retargetTimer = (HasTrait(target, ChainTrait.Tethered) ? 2f : 4.5f);
 			}
 		}
@@ -370,14 +370,14 @@ internal static class ChainLightning
 				destination = map.GetOrigin() + val * num;
 			}
 		}
-		Vector2 start = target.Enemy.kfg;
+		Vector2 start = target.Enemy.Position;
 		ParticleSystem particleSystem = session.GetParticleSystem();
 		// Start-point effects are spawned before kfg changes, so they appear where the enemy left
 		// from.
 		particleSystem?.SpawnTracerLine(start, destination, chainColor, 12);
 		particleSystem?.SpawnGlowingExplosionParticles(start, 8, chainColor, 0.7f);
-		target.Enemy.kfg = destination;
-		target.Enemy.BI();
+		target.Enemy.Position = destination;
+		target.Enemy.ClearPath();
 		particleSystem?.SpawnGlowingExplosionParticles(destination, 10, chainColor, 0.9f);
 		// Start and destination are both captured before the move, so the trail covers the whole
 		// jump.
@@ -390,14 +390,14 @@ internal static class ChainLightning
 		ParticleSystem particleSystem = session.GetParticleSystem();
 		Color flashColor = new Color(235, 70, 45);
 		Color dustColor = new Color(210, 175, 110);
-		Caster.SpawnBurstEffect(target.Enemy.kfg, flashColor, 1.8f);
-		particleSystem?.SpawnMeteorShockwave(target.Enemy.kfg, 300f, dustColor, new Color(140, 105, 60), 1.1f);
-		Caster.SpawnRingParticles(target.Enemy.kfg, 300f, dustColor);
-		Caster.PlayHitSound(target.Enemy.kfg, 0.8f);
+		Caster.SpawnBurstEffect(target.Enemy.Position, flashColor, 1.8f);
+		particleSystem?.SpawnMeteorShockwave(target.Enemy.Position, 300f, dustColor, new Color(140, 105, 60), 1.1f);
+		Caster.SpawnRingParticles(target.Enemy.Position, 300f, dustColor);
+		Caster.PlayHitSound(target.Enemy.Position, 0.8f);
 		session.Camera2?.A(4f, 0.2f);
 		// Hits only a caster within 300 units of the landing point, the same radius as the
 		// shockwave.
-		if (caster != null && !caster.IsDead2() && Vector2.Distance(target.Enemy.kfg, caster.Position) <= 300f)
+		if (caster != null && !caster.IsDead2() && Vector2.Distance(target.Enemy.Position, caster.Position) <= 300f)
 		{
 			Strike(target, caster, ScaleDamage(target, 2.0));
 			caster.ApplySlow(0.35f, 1.2f);
@@ -526,13 +526,13 @@ internal static class ChainLightning
 				decayTimer = 1f;
 				foreach (ChainTarget item in targets)
 				{
-					if (item.Enemy != null && item.Enemy.b())
+					if (item.Enemy != null && item.Enemy.IsAlive())
 					{
 						// 1% of kfn per second, at least 1: kfn 250 loses 2 a second and kfn 50
 						// loses 1.
-						long num2 = Math.Max(1L, item.Enemy.kfn / 100L);
+						long num2 = Math.Max(1L, item.Enemy.MaxHealth / 100L);
 						item.Enemy.A(num2, ElementType.None, (Building)null, true, (Color?)null, 1f, false, (Enemy)null, false);
-						session.GetParticleSystem()?.SpawnGlowingUpwardParticles(item.Enemy.kfg, 4, chainColor, 1.1f);
+						session.GetParticleSystem()?.SpawnGlowingUpwardParticles(item.Enemy.Position, 4, chainColor, 1.1f);
 					}
 				}
 			}
@@ -541,13 +541,13 @@ internal static class ChainLightning
 		for (int num3 = targets.Count - 1; num3 >= 0; num3--)
 		{
 			ChainTarget target = targets[num3];
-			if (target.Enemy == null || !target.Enemy.b())
+			if (target.Enemy == null || !target.Enemy.IsAlive())
 			{
 				if (target.Enemy != null)
 				{
 					session.Messages.Add(StringTable.T());
 					session.MessageTimes.Add(0f);
-					session.GetParticleSystem()?.SpawnGlowingSpiralParticles(target.Enemy.kfg, 18, chainColor, 1.5f);
+					session.GetParticleSystem()?.SpawnGlowingSpiralParticles(target.Enemy.Position, 18, chainColor, 1.5f);
 				}
 				targets.RemoveAt(num3);
 				continue;
@@ -585,13 +585,13 @@ internal static class ChainLightning
 			{
 				target.implodeProgress += deltaTime / 0.55f;
 				float num4 = Math.Min(1f, target.implodeProgress);
-				target.Enemy.kfg = Vector2.Lerp(target.implodeFrom, target.implodeTo, num4);
-				target.Enemy.kow = MathF.Sin(num4 * (float)Math.PI) * 260f;
-				target.Enemy.BI();
+				target.Enemy.Position = Vector2.Lerp(target.implodeFrom, target.implodeTo, num4);
+				target.Enemy.Elevation = MathF.Sin(num4 * (float)Math.PI) * 260f;
+				target.Enemy.ClearPath();
 				if (num4 >= 1f)
 				{
 					target.implodeProgress = 0f;
-					target.Enemy.kow = 0f;
+					target.Enemy.Elevation = 0f;
 					Implode(target, session.player);
 				}
 				// Refreshing lastHealth during the leap keeps Regenerate from healing damage taken
@@ -603,7 +603,7 @@ internal static class ChainLightning
 			{
 				// 1.5% of kfn per second, at least 1 per tick: kfn 1000 at 1/60 s would give 0.25
 				// and is raised to 1.
-				Heal(target, Math.Max(1L, (long)(target.Enemy.kfn * 0.015 * deltaTime)));
+				Heal(target, Math.Max(1L, (long)(target.Enemy.MaxHealth * 0.015 * deltaTime)));
 			}
 			if (HasTrait(target, ChainTrait.Regenerate) && target.Enemy.A() < target.lastHealth)
 			{
@@ -623,21 +623,21 @@ internal static class ChainLightning
 					{
 						// Four bolts a quarter turn apart, each shifted by up to 0.5 radians.
 						float num5 = (float)Math.PI * 2f * (float)j / 4f + (float)session.random.NextDouble() * 0.5f;
-						BoltEffects.FireBolt(target.Enemy.kfg, new Vector2(MathF.Cos(num5), MathF.Sin(num5)), 420f, BoltEffects.BoltKind.Gold, Math.Max(1L, target.Enemy.kfp / 2L), 3f, 22f, 0, 0, 0f, 0f, false);
+						BoltEffects.FireBolt(target.Enemy.Position, new Vector2(MathF.Cos(num5), MathF.Sin(num5)), 420f, BoltEffects.BoltKind.Gold, Math.Max(1L, target.Enemy.BaseDamage / 2L), 3f, 22f, 0, 0, 0f, 0f, false);
 					}
-					Caster.SpawnRingParticles(target.Enemy.kfg, 220f, new Color(255, 245, 120));
+					Caster.SpawnRingParticles(target.Enemy.Position, 220f, new Color(255, 245, 120));
 				}
 			}
 			if (caster == null || caster.IsDead2())
 			{
 				continue;
 			}
-			float num6 = Vector2.Distance(target.Enemy.kfg, caster.Position);
+			float num6 = Vector2.Distance(target.Enemy.Position, caster.Position);
 			// The strike is checked before the leap and the other abilities, so a close caster
 			// always gets it first.
 			if (target.reactTimer <= 0f && num6 < 340f)
 			{
-				Vector2 normalizedDirection_ = caster.Position - target.Enemy.kfg;
+				Vector2 normalizedDirection_ = caster.Position - target.Enemy.Position;
 				if (normalizedDirection_ == Vector2.Zero)
 				{
 					normalizedDirection_ = new Vector2(1f, 0f);
@@ -655,10 +655,10 @@ internal static class ChainLightning
 			{
 				// A tiny positive value starts the leap, since zero means no leap is running.
 				target.implodeProgress = 0.0001f;
-				target.implodeFrom = target.Enemy.kfg;
+				target.implodeFrom = target.Enemy.Position;
 				target.implodeTo = caster.Position;
 				target.strikeCooldown = 8f;
-				GameSession.GetInstance().GetParticleSystem()?.SpawnImplosion(target.Enemy.kfg, 160f, 16, new Color(235, 70, 45));
+				GameSession.GetInstance().GetParticleSystem()?.SpawnImplosion(target.Enemy.Position, 160f, 16, new Color(235, 70, 45));
 			}
 			else
 			{
@@ -666,9 +666,9 @@ internal static class ChainLightning
 				// at least 290.
 				if (target.DamageInfo <= 0f && num6 > 450f)
 				{
-					Vector2 normalizedDirection_2 = caster.Position - target.Enemy.kfg;
+					Vector2 normalizedDirection_2 = caster.Position - target.Enemy.Position;
 					normalizedDirection_2.Normalize();
-					Blink(target, target.Enemy.kfg + normalizedDirection_2 * Math.Min(560f, num6 - 160f));
+					Blink(target, target.Enemy.Position + normalizedDirection_2 * Math.Min(560f, num6 - 160f));
 					target.DamageInfo = 2.5f;
 				}
 				if (target.abilityCooldown > 0f)
@@ -703,8 +703,8 @@ internal static class ChainLightning
 			{
 				return false;
 			}
-			particleSystem?.SpawnImplosion(enemy.kfg, 180f, 22, chainColor);
-			Vector2 normalizedDirection_ = caster.Position - enemy.kfg;
+			particleSystem?.SpawnImplosion(enemy.Position, 180f, 22, chainColor);
+			Vector2 normalizedDirection_ = caster.Position - enemy.Position;
 			// Normalizes only a non-zero direction; on zero the blink lands on the caster.
 			if (normalizedDirection_ != Vector2.Zero)
 			{
@@ -724,7 +724,7 @@ internal static class ChainLightning
 				return false;
 			}
 			Color color = new Color(255, 225, 120);
-			Caster.SpawnTetherBeam(enemy.kfg, caster.Position, color);
+			Caster.SpawnTetherBeam(enemy.Position, caster.Position, color);
 			Strike(target, caster, ScaleDamage(target, 2.5));
 			Caster.SpawnBurstEffect(caster.Position, color, 1.1f);
 			target.cooldowns[index] = 10f;
@@ -737,7 +737,7 @@ internal static class ChainLightning
 				return false;
 			}
 			Color frostColor = new Color(150, 225, 255);
-			Caster.SpawnTetherBeam(enemy.kfg, caster.Position, frostColor);
+			Caster.SpawnTetherBeam(enemy.Position, caster.Position, frostColor);
 			Strike(target, caster, ScaleDamage(target, 1.5));
 			caster.ApplySlow(0.45f, 2.5f);
 			Caster.SpawnBurstEffect(caster.Position, frostColor, 1.1f);
@@ -751,7 +751,7 @@ internal static class ChainLightning
 				return false;
 			}
 			Color hexColor = new Color(255, 80, 200);
-			Caster.SpawnTetherBeam(enemy.kfg, caster.Position, hexColor);
+			Caster.SpawnTetherBeam(enemy.Position, caster.Position, hexColor);
 			Strike(target, caster, ScaleDamage(target, 1.5));
 			caster.ApplyBinding(0.4f, 3f);
 			Caster.SpawnBurstEffect(caster.Position, hexColor, 1.1f);
@@ -764,7 +764,7 @@ internal static class ChainLightning
 			{
 				return false;
 			}
-			Vector2 normalizedDirection_3 = caster.Position - enemy.kfg;
+			Vector2 normalizedDirection_3 = caster.Position - enemy.Position;
 			if (normalizedDirection_3 == Vector2.Zero)
 			{
 				normalizedDirection_3 = new Vector2(1f, 0f);
@@ -775,9 +775,9 @@ internal static class ChainLightning
 			{
 				// Five bolts 11 degrees apart, covering 44 degrees centered on the caster.
 				float num2 = num + (float)i * MathHelper.ToRadians(11f);
-				BoltEffects.FireBolt(enemy.kfg, new Vector2(MathF.Cos(num2), MathF.Sin(num2)), 560f, kind, Math.Max(1L, ScaleDamage(target, 0.8)), 3.2f, 22f, 0, 0, 0f, 0f, false);
+				BoltEffects.FireBolt(enemy.Position, new Vector2(MathF.Cos(num2), MathF.Sin(num2)), 560f, kind, Math.Max(1L, ScaleDamage(target, 0.8)), 3.2f, 22f, 0, 0, 0f, 0f, false);
 			}
-			Caster.SpawnBurstEffect(enemy.kfg, BoltEffects.ColorFor(kind), 0.9f);
+			Caster.SpawnBurstEffect(enemy.Position, BoltEffects.ColorFor(kind), 0.9f);
 			target.cooldowns[index] = 9f;
 			return true;
 		}
@@ -788,23 +788,23 @@ internal static class ChainLightning
 				return false;
 			}
 			Color color2 = new Color(70, 25, 120);
-			particleSystem?.SpawnImplosion(enemy.kfg, 300f, 26, color2);
-			particleSystem?.SpawnNovaPulse(enemy.kfg, 320f, chainColor, 46, 420f, 22, 1f);
-			Caster.SpawnRingParticles(enemy.kfg, 320f, chainColor);
+			particleSystem?.SpawnImplosion(enemy.Position, 300f, 26, color2);
+			particleSystem?.SpawnNovaPulse(enemy.Position, 320f, chainColor, 46, 420f, 22, 1f);
+			Caster.SpawnRingParticles(enemy.Position, 320f, chainColor);
 			Strike(target, caster, ScaleDamage(target, 2.0));
 			target.cooldowns[index] = 10f;
 			return true;
 		}
 		case ChainEffect.Mend:
 			// Works only at or below half of kfn, and never when kfn is zero or less.
-			if (enemy.kfn <= 0L || enemy.A() > enemy.kfn / 2L)
+			if (enemy.MaxHealth <= 0L || enemy.A() > enemy.MaxHealth / 2L)
 			{
 				return false;
 			}
 			// Heals 18% of kfn: kfn 500 heals 90.
-			Heal(target, (long)(enemy.kfn * 0.18));
-			particleSystem?.SpawnUpwardParticles(enemy.kfg, 22, new Color(255, 245, 180), 2f, 1f);
-			Caster.SpawnRingParticles(enemy.kfg, 240f, new Color(255, 245, 180));
+			Heal(target, (long)(enemy.MaxHealth * 0.18));
+			particleSystem?.SpawnUpwardParticles(enemy.Position, 22, new Color(255, 245, 180), 2f, 1f);
+			Caster.SpawnRingParticles(enemy.Position, 240f, new Color(255, 245, 180));
 			target.cooldowns[index] = 24f;
 			return true;
 		default:

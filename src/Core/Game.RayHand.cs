@@ -376,7 +376,7 @@ namespace Core
             enemyAttack = Math.Max(0L, enemyAttack);
             extraDefense = Math.Max(0, extraDefense);
             ActiveLevel.SetStats(enemyHealth, speed, enemyAttack, (long)extraDefense);
-            ActiveLevel.SpawnOverride = IsTutorialActive || IsInventoryOpen ? Grid.GetVelocity() : (Vector2?)null;
+            ActiveLevel.spawnOverride = IsTutorialActive || IsInventoryOpen ? Grid.GetVelocity() : (Vector2?)null;
             // The reward is half the enemy attack, with a minimum of 1.
             Reward = Math.Max(1L, enemyAttack / 2L);
             if (IsInventoryOpen)

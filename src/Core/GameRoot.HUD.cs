@@ -228,15 +228,15 @@ public partial class GameSession
             CacheKeyD = resolvedLiveConnections;
             SetLabelText(ref chargeLabel, resolvedLiveConnections >= 0 ? $"{ScoreValue}{StringTable.cp()}{ActionLimit}" : $"{ScoreValue}");
         }
-        if (CacheStampA != ActiveLevel.gold || goldLabel.Text is null)
+        if (CacheStampA != ActiveLevel.baseHealth || goldLabel.Text is null)
         {
-            CacheStampA = ActiveLevel.gold;
-            SetLabelText(ref goldLabel, ActiveLevel.gold.ToString(StringTable.DO()));
+            CacheStampA = ActiveLevel.baseHealth;
+            SetLabelText(ref goldLabel, ActiveLevel.baseHealth.ToString(StringTable.DO()));
         }
-        if (CacheStampB != ActiveLevel.score || scoreLabel.Text is null)
+        if (CacheStampB != ActiveLevel.baseDamage || scoreLabel.Text is null)
         {
-            CacheStampB = ActiveLevel.score;
-            SetLabelText(ref scoreLabel, $"{ActiveLevel.score}");
+            CacheStampB = ActiveLevel.baseDamage;
+            SetLabelText(ref scoreLabel, $"{ActiveLevel.baseDamage}");
         }
         if (CacheScale != DifficultyScale || timeLabel.Text is null)
         {

@@ -60,10 +60,10 @@ namespace Core
       this.Board = new InventoryPanel(this.overlayTexture, this.ScreenWidth, this.ScreenHeight, new Color(33, 28, 28), this.textures, this.Font);
       if (this.ActiveDialog != null)
         this.LocalPlayer.Energy = 2000L;
-      this.Minimap = new MinimapPanel(this.Grid, this.textures.GetWhiteTexture());
+      this.Minimap = new MinimapPanel(this.Grid, this.textures.GetTexture01());
       this.Minimap.UpdateLayout(this.ScreenWidth, this.ScreenHeight);
       this.AudioManager = new LeaderboardOverlay();
-      this.AudioManager.SetAssets(this.textures.GetWhiteTexture(), this.Font);
+      this.AudioManager.SetAssets(this.textures.GetTexture01(), this.Font);
     }
 
     private void LoadCustomMap2(CustomMapData mapData)
@@ -155,10 +155,10 @@ namespace Core
         this.overlayTexture.SetData<Color>(new Color[1]{ Color.White });
         this.Board = new InventoryPanel(this.overlayTexture, this.ScreenWidth, this.ScreenHeight, new Color(33, 28, 28), this.textures, this.Font);
         this.LocalPlayer.Energy = 2000L;
-        this.Minimap = new MinimapPanel(this.Grid, this.textures.GetWhiteTexture());
+        this.Minimap = new MinimapPanel(this.Grid, this.textures.GetTexture01());
         this.Minimap.UpdateLayout(this.ScreenWidth, this.ScreenHeight);
         this.AudioManager = new LeaderboardOverlay();
-        this.AudioManager.SetAssets(this.textures.GetWhiteTexture(), this.Font);
+        this.AudioManager.SetAssets(this.textures.GetTexture01(), this.Font);
         this.Messages.Add(StringTable.GJ() + mapData.Name);
         this.MessageTimes.Add(0.0f);
       }
@@ -187,7 +187,7 @@ namespace Core
         this.LocalPlayer.Energy = 2000L;
       this.Minimap = (MinimapPanel) null;
       this.AudioManager = new LeaderboardOverlay();
-      this.AudioManager.SetAssets(this.textures.GetWhiteTexture(), this.Font);
+      this.AudioManager.SetAssets(this.textures.GetTexture01(), this.Font);
     }
 
     public void ResetGame()

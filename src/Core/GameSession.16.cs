@@ -47,7 +47,7 @@ namespace Core
                 }
                 else if (!IsoGrid.IsometricEnabled)
                 {
-                    spriteBatch.Draw(textures.Pixel(), new Rectangle(cell.X * Grid.TileSize(), cell.Y * Grid.TileSize(), Grid.TileSize(), Grid.TileSize()), tint);
+                    spriteBatch.Draw(textures.GetTexture01(), new Rectangle(cell.X * Grid.TileSize(), cell.Y * Grid.TileSize(), Grid.TileSize(), Grid.TileSize()), tint);
                 }
                 Microsoft.Xna.Framework.Vector2 center = IsoGrid.TileCenterToWorld(cell.X, cell.Y);
                 // Ceiling makes 0.2 s left show as 1, so a visible marker never reads 0.

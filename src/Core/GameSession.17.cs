@@ -292,7 +292,7 @@ public partial class GameSession : Game
 		// ended by force.
 		if (!levelFinished && SpawnCooldown >= 120f && !HasActiveLayout())
 		{
-			ActiveLevel?.M();
+			ActiveLevel?.Reset();
 			levelFinished = true;
 		}
 
@@ -405,7 +405,7 @@ public partial class GameSession : Game
 
 	public void AddLane(Vector2 from, Vector2 to, long damage)
 	{
-		Projectile item = new Projectile(from, to, 1100f, 5500f, damage, textures.n(), null);
+		Projectile item = new Projectile(from, to, 1100f, 5500f, damage, textures.GetTexture282(), null);
 		LocalPlayer.kxm.Add(item);
 	}
 
@@ -453,33 +453,33 @@ public partial class GameSession : Game
 					Color color = ElementSpread.ElementColor(neighbor.PrimaryElement());
 					if (IsoGrid.IsometricEnabled)
 					{
-						IsoGrid.DrawTileFitted(spriteBatch, textures.a(), cell.X, cell.Y, color * (0.35f * pulse));
+						IsoGrid.DrawTileFitted(spriteBatch, textures.GetTexture022(), cell.X, cell.Y, color * (0.35f * pulse));
 						continue;
 					}
 
 					Rectangle cellRect = new Rectangle(cell.X * Grid.B(), cell.Y * Grid.B(), Grid.B(), Grid.B());
-					spriteBatch.Draw(textures.A(), cellRect, color * (0.25f * pulse));
+					spriteBatch.Draw(textures.GetTexture01(), cellRect, color * (0.25f * pulse));
 					int border = 3;
-					spriteBatch.Draw(textures.A(), new Rectangle(cellRect.X, cellRect.Y, cellRect.Width, border), color * (0.6f * pulse));
-					spriteBatch.Draw(textures.A(), new Rectangle(cellRect.X, cellRect.Bottom - border, cellRect.Width, border), color * (0.6f * pulse));
-					spriteBatch.Draw(textures.A(), new Rectangle(cellRect.X, cellRect.Y, border, cellRect.Height), color * (0.6f * pulse));
-					spriteBatch.Draw(textures.A(), new Rectangle(cellRect.Right - border, cellRect.Y, border, cellRect.Height), color * (0.6f * pulse));
+					spriteBatch.Draw(textures.GetTexture01(), new Rectangle(cellRect.X, cellRect.Y, cellRect.Width, border), color * (0.6f * pulse));
+					spriteBatch.Draw(textures.GetTexture01(), new Rectangle(cellRect.X, cellRect.Bottom - border, cellRect.Width, border), color * (0.6f * pulse));
+					spriteBatch.Draw(textures.GetTexture01(), new Rectangle(cellRect.X, cellRect.Y, border, cellRect.Height), color * (0.6f * pulse));
+					spriteBatch.Draw(textures.GetTexture01(), new Rectangle(cellRect.Right - border, cellRect.Y, border, cellRect.Height), color * (0.6f * pulse));
 				}
 				else if (IsoGrid.IsometricEnabled)
 				{
-					IsoGrid.DrawTileFitted(spriteBatch, textures.a(), cell.X, cell.Y, Color.White * (0.1f * pulse));
+					IsoGrid.DrawTileFitted(spriteBatch, textures.GetTexture022(), cell.X, cell.Y, Color.White * (0.1f * pulse));
 				}
 				else
 				{
 					Rectangle emptyRect = new Rectangle(cell.X * Grid.B(), cell.Y * Grid.B(), Grid.B(), Grid.B());
-					spriteBatch.Draw(textures.A(), emptyRect, Color.White * (0.08f * pulse));
+					spriteBatch.Draw(textures.GetTexture01(), emptyRect, Color.White * (0.08f * pulse));
 				}
 			}
 		}
 
 		if (IsoGrid.IsometricEnabled && GetPendingEntity() != null && GetPendingEntity().HasHealth() && !GetPendingEntity().IsMoving)
 		{
-			IsoGrid.DrawTileAtPosition(spriteBatch, textures.a(), GetPendingEntity().Position.X, GetPendingEntity().Position.Y, Color.LimeGreen * 0.6f);
+			IsoGrid.DrawTileAtPosition(spriteBatch, textures.GetTexture022(), GetPendingEntity().Position.X, GetPendingEntity().Position.Y, Color.LimeGreen * 0.6f);
 		}
 
 		if (hoveredCell.HasValue && LocalPlayer != null)
@@ -499,11 +499,11 @@ public partial class GameSession : Game
 
 				if (IsoGrid.IsometricEnabled)
 				{
-					IsoGrid.DrawTileAtPosition(spriteBatch, textures.a(), building.Position.X, building.Position.Y, highlightColor);
+					IsoGrid.DrawTileAtPosition(spriteBatch, textures.GetTexture022(), building.Position.X, building.Position.Y, highlightColor);
 				}
 				else
 				{
-					spriteBatch.Draw(textures.A(), new Rectangle((int)building.Position.X, (int)building.Position.Y, Grid.B(), Grid.B()), highlightColor);
+					spriteBatch.Draw(textures.GetTexture01(), new Rectangle((int)building.Position.X, (int)building.Position.Y, Grid.B(), Grid.B()), highlightColor);
 				}
 			}
 		}
@@ -681,13 +681,13 @@ public partial class GameSession : Game
 			{
 				if (building.Kind != StringTable.fC())
 				{
-					IsoGrid.DrawTileAtPosition(spriteBatch, textures.a(), building.Position.X, building.Position.Y, Color.LimeGreen * 0.35f);
+					IsoGrid.DrawTileAtPosition(spriteBatch, textures.GetTexture022(), building.Position.X, building.Position.Y, Color.LimeGreen * 0.35f);
 				}
 			}
 			else
 			{
 				Rectangle destinationRectangle = new Rectangle((int)building.Position.X, (int)building.Position.Y, Grid.B(), Grid.B());
-				spriteBatch.Draw(textures.A(), destinationRectangle, Color.LimeGreen * 0.1f);
+				spriteBatch.Draw(textures.GetTexture01(), destinationRectangle, Color.LimeGreen * 0.1f);
 			}
 		}
 	}

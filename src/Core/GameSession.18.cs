@@ -223,7 +223,7 @@ public partial class GameSession : Game
             {
                 ScoreValue = Math.Max(ScoreValue, ActionLimit);
                 ActionTaken = true;
-                ActiveLevel?.M();
+                ActiveLevel?.Reset();
                 ChainLightning.Reset();
                 TurnLocked = true;
             }
@@ -280,7 +280,7 @@ public partial class GameSession : Game
             // Ten times the critical damage, with a minimum of 1. It hits living enemies within
             // 1000 units whose Lane differs from fs.GetLevel().
             long blastDamage = Math.Max(1L, fs.GetCriticalDamage() * 10L);
-            foreach (Enemy value in ActiveLevel.h().Values)
+            foreach (Enemy value in ActiveLevel.GetEnemies().Values)
             {
                 if (value.IsAlive() && value.Lane != fs.GetLevel() && !(Vector2.Distance(center, value.Position) > 1000f))
                 {
@@ -305,7 +305,7 @@ public partial class GameSession : Game
             Messages.Add(StringTable.Ja());
             MessageTimes.Add(0f);
             ScoreBoard?.Open(stage);
-            ActiveLevel?.M();
+            ActiveLevel?.Reset();
             IsLevelActive = false;
             Mode = Alignment.Ended;
             ActiveDialog2?.ResetSession();

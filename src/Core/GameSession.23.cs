@@ -61,7 +61,7 @@ namespace Core
 
             internal void InitializePathfinder()
             {
-                Owner.Minimap = new MinimapPanel(Owner.Grid, Owner.textures.GetPixel());
+                Owner.Minimap = new MinimapPanel(Owner.Grid, Owner.textures.GetTexture01());
                 Owner.Minimap.UpdateLayout(Owner.ScreenWidth, Owner.ScreenHeight);
             }
 
@@ -74,7 +74,7 @@ namespace Core
             internal void StartNewRun()
             {
                 Owner.AudioManager = new LeaderboardOverlay();
-                Owner.AudioManager.SetAssets(Owner.textures.GetPixel(), Owner.Font);
+                Owner.AudioManager.SetAssets(Owner.textures.GetTexture01(), Owner.Font);
                 Owner.IsSuspended = false;
                 Owner.Messages.Add(StringTable.CustomMapStartedPrefix() + MapData.Name);
                 // Each message is paired with a timer entry starting at 0, so Messages and

@@ -293,7 +293,7 @@ public partial class GameSession : Microsoft.Xna.Framework.Game
         if (this.Grid != null)
         {
             this.Grid.DrawMap(this.spriteBatch, this.Camera2);
-            this.Grid.DrawRoomTextures(this.spriteBatch, this.Camera2, this.textures.C());
+            this.Grid.DrawRoomTextures(this.spriteBatch, this.Camera2, this.textures.GetTexture052());
             if (this.Board != null)
             {
                 this.DrawHoverOverlay();
@@ -479,16 +479,16 @@ public partial class GameSession : Microsoft.Xna.Framework.Game
         AmbientEffects.DrawFrostOverlay(this.spriteBatch);
         // The fraction is D()/c() in doubles, and c() > 0 guards the division; e.g. 30 of 120
         // gives 0.25. Otherwise -1 is passed.
-        PulseOverlay.Draw(this.spriteBatch, this.textures?.A(), this.ScreenWidth, this.ScreenHeight, (this.HasActiveLayout() && this.IsTyping && this.player != null && !this.player.z() && this.player.c() > 0L) ? (float)((double)this.player.D() / (double)this.player.c()) : -1f, this.GetElapsedTime().TotalSeconds);
-        if (this.inputConsumed && this.IsTyping && !this.isDialogPending && this.textures?.A() != null)
+        PulseOverlay.Draw(this.spriteBatch, this.textures?.GetTexture01(), this.ScreenWidth, this.ScreenHeight, (this.HasActiveLayout() && this.IsTyping && this.player != null && !this.player.z() && this.player.c() > 0L) ? (float)((double)this.player.D() / (double)this.player.c()) : -1f, this.GetElapsedTime().TotalSeconds);
+        if (this.inputConsumed && this.IsTyping && !this.isDialogPending && this.textures?.GetTexture01() != null)
         {
             Rectangle buttonBounds = this.GetBottomButtonBounds();
             bool hovered = buttonBounds.Contains(ScaledMouse.GetScaledState().Position);
             Rectangle frameBounds = buttonBounds;
             // The gold frame extends 2 pixels past the button on each side.
             frameBounds.Inflate(2, 2);
-            this.spriteBatch.Draw(this.textures.A(), frameBounds, Color.Gold * (hovered ? 0.9f : 0.55f));
-            this.spriteBatch.Draw(this.textures.A(), buttonBounds, (hovered ? new Color(90, 60, 150) : new Color(45, 32, 80)) * 0.95f);
+            this.spriteBatch.Draw(this.textures.GetTexture01(), frameBounds, Color.Gold * (hovered ? 0.9f : 0.55f));
+            this.spriteBatch.Draw(this.textures.GetTexture01(), buttonBounds, (hovered ? new Color(90, 60, 150) : new Color(45, 32, 80)) * 0.95f);
             string label = StringTable.eR();
             Vector2 labelSize = this.Font.MeasureString(label);
             // Centred, e.g. width 200 with a label 120 wide puts it 40 in from the left.
@@ -620,7 +620,7 @@ public partial class GameSession : Microsoft.Xna.Framework.Game
         this.DrawSelectionBox(this.spriteBatch);
         if (this.Minimap != null && !this.HasActiveLayout() && this.HasListeners())
         {
-            this.spriteBatch.Draw(this.textures.A(), new Rectangle(0, 0, this.ScreenWidth, this.ScreenHeight), Color.Black * 0.55f);
+            this.spriteBatch.Draw(this.textures.GetTexture01(), new Rectangle(0, 0, this.ScreenWidth, this.ScreenHeight), Color.Black * 0.55f);
             this.Minimap.A(this.spriteBatch, this.LocalPlayer.kwl);
         }
         if (this.Tutorial != null && this.Tutorial.IsEnabled && !this.isDialogPending)

@@ -462,7 +462,7 @@ namespace Core
             Vector2? moveTarget = null;
             if (enemy != null || boss || building != null)
             {
-                Vector2 targetPosition = enemy != null ? enemy.kfg : boss ? GameSession.GetInstance().player.Position
+                Vector2 targetPosition = enemy != null ? enemy.Position : boss ? GameSession.GetInstance().player.Position
                     : building.Position + new Vector2((map?.B() ?? 300) / 2f, (map?.B() ?? 300) / 2f);
                 float targetRadius = enemy != null ? enemy.a() * 0.5f
                     : (boss ? 60f : (map?.B() ?? 300) * 0.5f);
@@ -613,11 +613,11 @@ namespace Core
             Enemy nearestEnemy = null;
             float nearestEnemyDistance = SeekRadius;
 
-            foreach (Enemy enemy in GameSession.GetInstance().ActiveLevel.h().Values)
+            foreach (Enemy enemy in GameSession.GetInstance().ActiveLevel.GetEnemies().Values)
             {
-                if (enemy.b() && enemy.kfd >= 0)
+                if (enemy.IsAlive() && enemy.Lane >= 0)
                 {
-                    float distance = Vector2.Distance(origin, enemy.kfg);
+                    float distance = Vector2.Distance(origin, enemy.Position);
                     if (distance < nearestEnemyDistance)
                     {
                         nearestEnemyDistance = distance;
@@ -682,17 +682,17 @@ namespace Core
             if (!IsMelee)
             {
                 Vector2 target = pendingEnemy != null
-                    ? pendingEnemy.kfg
+                    ? pendingEnemy.Position
                     : (pendingBoss && GameSession.GetInstance().player != null
                         ? GameSession.GetInstance().player.Position
                         : (pendingBuilding != null ? pendingBuilding.GetAnchorPoint() : Position));
                 Caster.SpawnTetherBeam(Position, target, Class == HeroClass.Holy ? Caster.ArcColor : new Color(255, 120, 100));
             }
 
-            if (pendingEnemy != null && pendingEnemy.b())
+            if (pendingEnemy != null && pendingEnemy.IsAlive())
             {
                 pendingEnemy.A(Attack, ElementType.None, null, false, null, 1f, false, null, false);
-                Caster.PlayHitSound(pendingEnemy.kfg, 0.7f);
+                Caster.PlayHitSound(pendingEnemy.Position, 0.7f);
             }
             else if (pendingBoss && GameSession.GetInstance().player != null && !GameSession.GetInstance().player.IsDead2())
             {
@@ -727,7 +727,7 @@ namespace Core
                         foreach (Enemy enemy in EnemiesNear(Position, 320f))
                         {
                             enemy.A(Attack * 2L, ElementType.None, null, false, null, 1f, false, null, false);
-                            if (enemy.b()) enemy.kqx(0.01f, 1.2f);
+                            if (enemy.IsAlive()) enemy.kqx(0.01f, 1.2f);
                         }
                         Caster.SpawnBurstEffect(Position, dust, 1.8f);
                         Caster.SpawnRingParticles(Position, 320f, dust);
@@ -755,8 +755,8 @@ namespace Core
                             // but the only check after the loop is whether it is zero.
                             if (hits++ >= 3) break;
                             enemy.A((long)(Attack * 2.5f), ElementType.None, null, false, null, 1f, false, null, false);
-                            Caster.SpawnTetherBeam(Position, enemy.kfg, light);
-                            Caster.SpawnBurstEffect(enemy.kfg, light, 1f);
+                            Caster.SpawnTetherBeam(Position, enemy.Position, light);
+                            Caster.SpawnBurstEffect(enemy.Position, light, 1f);
                         }
                         // The boss is struck only when no enemy was hit.
                         if (hits == 0 && GameSession.GetInstance().player != null && !GameSession.GetInstance().player.IsDead2() && Vector2.Distance(Position, GameSession.GetInstance().player.Position) <= 600f)
@@ -781,11 +781,11 @@ namespace Core
                     if (primarySkillCooldown <= 0f)
                     {
                         Vector2? leapTarget = null;
-                        Enemy victim = target != null && target.b() ? target : null;
+                        Enemy victim = target != null && target.IsAlive() ? target : null;
                         Caster boss = null;
                         if (victim != null)
                         {
-                            leapTarget = victim.kfg;
+                            leapTarget = victim.Position;
                         }
                         else if (GameSession.GetInstance().player != null && !GameSession.GetInstance().player.IsDead2() && Vector2.Distance(Position, GameSession.GetInstance().player.Position) <= 600f)
                         {
@@ -815,7 +815,7 @@ namespace Core
                             if (victim != null)
                             {
                                 victim.A(damage, ElementType.None, null, false, null, 1f, false, null, false);
-                                Caster.SpawnBurstEffect(victim.kfg, glow, 1.2f);
+                                Caster.SpawnBurstEffect(victim.Position, glow, 1.2f);
                             }
                             else
                             {
@@ -831,7 +831,7 @@ namespace Core
                         foreach (Enemy enemy in EnemiesNear(Position, 300f))
                         {
                             enemy.A(Attack * 2L, ElementType.None, null, false, null, 1f, false, null, false);
-                            if (enemy.b()) enemy.kqx(0.4f, 2f);
+                            if (enemy.IsAlive()) enemy.kqx(0.4f, 2f);
                             hits++;
                         }
                         Caster boss = GameSession.GetInstance().player;
@@ -863,8 +863,8 @@ namespace Core
                     if (primarySkillCooldown <= 0f)
                     {
                         Vector2? leapTarget = null;
-                        Enemy victim = target != null && target.b() ? target : null;
-                        if (victim != null) leapTarget = victim.kfg;
+                        Enemy victim = target != null && target.IsAlive() ? target : null;
+                        if (victim != null) leapTarget = victim.Position;
                         else if (GameSession.GetInstance().player != null && !GameSession.GetInstance().player.IsDead2() && Vector2.Distance(Position, GameSession.GetInstance().player.Position) <= 600f)
                             leapTarget = GameSession.GetInstance().player.Position;
                         if (leapTarget.HasValue)
@@ -884,7 +884,7 @@ namespace Core
                             foreach (Enemy enemy in EnemiesNear(landing, 260f))
                             {
                                 enemy.A(damage, ElementType.None, null, false, null, 1f, false, null, false);
-                                if (enemy.b()) enemy.kqx(0.01f, 0.7f);
+                                if (enemy.IsAlive()) enemy.kqx(0.01f, 0.7f);
                             }
                             Caster boss = GameSession.GetInstance().player;
                             if (boss != null && !boss.IsDead2() && Vector2.Distance(landing, boss.Position) <= 260f)
@@ -918,9 +918,9 @@ namespace Core
                         primarySkillCooldown = 12f;
                         Color frost = new Color(150, 225, 255);
                         target.A(Attack * 3L, ElementType.None, null, false, null, 1f, false, null, false);
-                        if (target.b()) target.kqx(0.1f, 2.5f);
-                        Caster.SpawnTetherBeam(Position, target.kfg, frost);
-                        Caster.SpawnBurstEffect(target.kfg, frost, 1.3f);
+                        if (target.IsAlive()) target.kqx(0.1f, 2.5f);
+                        Caster.SpawnTetherBeam(Position, target.Position, frost);
+                        Caster.SpawnBurstEffect(target.Position, frost, 1.3f);
                     }
                     else if (secondarySkillCooldown <= 0f)
                     {
@@ -943,11 +943,11 @@ namespace Core
 
         private IEnumerable<Enemy> EnemiesNear(Vector2 center, float radius)
         {
-            foreach (Enemy enemy in GameSession.GetInstance().ActiveLevel.h().Values)
+            foreach (Enemy enemy in GameSession.GetInstance().ActiveLevel.GetEnemies().Values)
             {
                 // The same liveness and kfd checks as in FindTarget, so skills only touch enemies
                 // that can also be targeted.
-                if (enemy.b() && enemy.kfd >= 0 && Vector2.Distance(center, enemy.kfg) <= radius)
+                if (enemy.IsAlive() && enemy.Lane >= 0 && Vector2.Distance(center, enemy.Position) <= radius)
                     yield return enemy;
             }
         }
@@ -1045,7 +1045,7 @@ namespace Core
 
         private void DrawHealthBar(SpriteBatch spriteBatch, Vector2 anchor)
         {
-            Texture2D pixel = GameSession.GetInstance().textures.A();
+            Texture2D pixel = GameSession.GetInstance().textures.GetTexture01();
             SpriteFont font = GameSession.GetInstance().Font;
             int left = (int)(anchor.X - 120f);
             int top = (int)(anchor.Y - 233.59f);

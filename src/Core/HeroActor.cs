@@ -528,8 +528,8 @@ public class HeroActor
         {
             return;
         }
-        Texture2D glowTexture = GameSession.GetInstance().textures.A();
-        Texture2D streakTexture = GameSession.GetInstance().textures.n();
+        Texture2D glowTexture = GameSession.GetInstance().textures.GetTexture01();
+        Texture2D streakTexture = GameSession.GetInstance().textures.GetTexture282();
         float time = (float)GameSession.GetInstance().GetElapsedTime().TotalSeconds;
         foreach (Projectile item in projectiles)
         {

@@ -65,10 +65,10 @@ public static class ParticleSystem2
             Sheet = sprite.Index,
             clip = array[GameSession.GetInstance().random.Next(array.Length)],
             Direction = sprite.Direction,
-            Position = enemy.kfg,
+            Position = enemy.Position,
             Scale = Math.Max(enemy.a(), enemy.B()) * sprite.Scale,
             // Gold-tinted burst when kfd is set, plain white otherwise.
-            Tint = ((enemy.kfd >= 0) ? Color.Lerp(Color.White, Color.Gold, 0.45f) : Color.White)
+            Tint = ((enemy.Lane >= 0) ? Color.Lerp(Color.White, Color.Gold, 0.45f) : Color.White)
         });
     }
 

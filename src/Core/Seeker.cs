@@ -114,7 +114,7 @@ namespace Core
                 {
                     return 400f;
                 }
-                return GameSession.GetInstance().ActiveLevel.ksq;
+                return GameSession.GetInstance().ActiveLevel.baseSpeed;
             }
         }
 
@@ -220,7 +220,7 @@ namespace Core
         {
             if (this.targetSeeker != null && !this.targetSeeker.IsAlive)
                 this.targetSeeker = null;
-            if (this.targetEnemy != null && !this.targetEnemy.b())
+            if (this.targetEnemy != null && !this.targetEnemy.IsAlive())
                 this.targetEnemy = null;
             if (this.targetBuilding != null && !this.targetBuilding.HasHealth())
                 this.targetBuilding = null;
@@ -262,15 +262,15 @@ namespace Core
             float bestEnemyDistance = searchRadiusSquared;
             foreach (Enemy enemy in enemies)
             {
-                if (enemy.b() && !AutoBuilder.AreAllies(enemy.kfd, this.Team))
+                if (enemy.IsAlive() && !AutoBuilder.AreAllies(enemy.Lane, this.Team))
                 {
-                    int tileX = (int)(enemy.kfg.X / tileSize);
-                    int tileY = (int)(enemy.kfg.Y / tileSize);
+                    int tileX = (int)(enemy.Position.X / tileSize);
+                    int tileY = (int)(enemy.Position.Y / tileSize);
                     // Enemies count only when they stand on an in-bounds tile of kind B. An enemy
                     // whose position falls outside the map array is skipped rather than indexed.
                     if (tileX >= 0 && tileY >= 0 && tileX < width && tileY < height && map.kam[tileX, tileY] == TileKind.B)
                     {
-                        float distance = Vector2.DistanceSquared(enemy.kfg, this.Position);
+                        float distance = Vector2.DistanceSquared(enemy.Position, this.Position);
                         if (distance < bestEnemyDistance)
                         {
                             bestEnemyDistance = distance;
@@ -346,8 +346,8 @@ namespace Core
         {
             if (this.targetSeeker != null && this.targetSeeker.IsAlive)
                 return new Vector2(this.targetSeeker.Position.X, this.targetSeeker.Position.Y);
-            if (this.targetEnemy != null && this.targetEnemy.b())
-                return new Vector2(this.targetEnemy.kfg.X, this.targetEnemy.kfg.Y);
+            if (this.targetEnemy != null && this.targetEnemy.IsAlive())
+                return new Vector2(this.targetEnemy.Position.X, this.targetEnemy.Position.Y);
             if (this.targetBuilding != null && this.targetBuilding.HasHealth())
                 return new Vector2(this.targetBuilding.GetCenter2().X, this.targetBuilding.GetCenter2().Y);
             return default(Vector2?);
@@ -375,16 +375,16 @@ namespace Core
             float bestDistance = rangeSquared;
             foreach (Enemy enemy in enemies)
             {
-                if (enemy.b() && !AutoBuilder.AreAllies(enemy.kfd, this.Team))
+                if (enemy.IsAlive() && !AutoBuilder.AreAllies(enemy.Lane, this.Team))
                 {
-                    float distance = Vector2.DistanceSquared(enemy.kfg, this.Position);
+                    float distance = Vector2.DistanceSquared(enemy.Position, this.Position);
                     // The distance check runs before the tile lookup so that out-of-range enemies
                     // skip the array bounds test. Equal distance still qualifies, so an enemy
                     // exactly at range can be engaged.
                     if (!(distance > bestDistance))
                     {
-                        int tileX = (int)(enemy.kfg.X / tileSize);
-                        int tileY = (int)(enemy.kfg.Y / tileSize);
+                        int tileX = (int)(enemy.Position.X / tileSize);
+                        int tileY = (int)(enemy.Position.Y / tileSize);
                         if (tileX >= 0 && tileY >= 0 && tileX < width && tileY < height && map.kam[tileX, tileY] == TileKind.B)
                         {
                             bestDistance = distance;
@@ -650,7 +650,7 @@ namespace Core
 
         private void DrawHeightGuide(SpriteBatch spriteBatch, Vector2 groundPosition)
         {
-            Texture2D pixel = GameSession.GetInstance().textures?.A();
+            Texture2D pixel = GameSession.GetInstance().textures?.GetTexture01();
             if (pixel == null)
                 return;
             float height = this.HoverHeight;
@@ -674,7 +674,7 @@ namespace Core
             GameSession session = GameSession.GetInstance();
             Vector2 bodyPosition = screenPosition - new Vector2(0f, this.HoverHeight);
             ArtCatalog art = session.textures;
-            Texture2D pixel = art.A();
+            Texture2D pixel = art.GetTexture01();
             if (pixel != null)
             {
                 this.DrawTrail(spriteBatch, pixel);
@@ -690,7 +690,7 @@ namespace Core
                 Color tint = AutoBuilder.IsAutoTeam(this.Team) ? new Color(255, 150, 150) : Color.White;
                 float height = texture.Height * scale * this.Body.GetRecoilScale();
                 spriteBatch.Draw(texture, this.TiltedAnchor(bodyPosition, height), null, tint, this.tilt, new Vector2(texture.Width / 2f, texture.Height), new Vector2(scale, scale * Body.GetRecoilScale()), SpriteEffects.None, 0f);
-                Texture2D barTexture = art.A();
+                Texture2D barTexture = art.GetTexture01();
                 // The bar is skipped when max health is 0, so the fraction never divides by zero.
                 if (barTexture != null && this.Body.ComputeSurvivability() > 0L)
                 {
@@ -795,7 +795,7 @@ namespace Core
         private void DrawStatsCard(SpriteBatch spriteBatch, Vector2 anchor, float lift)
         {
             GameSession session = GameSession.GetInstance();
-            Texture2D pixel = session.textures.A();
+            Texture2D pixel = session.textures.GetTexture01();
             SpriteFont font = session.HudFont ?? session.Font;
             if (pixel == null || font == null) {
                 return;

@@ -726,7 +726,7 @@ namespace Core
         {
             if (texture is null || catalog is null || !CacheFolderExists()) return -1;
             int index = -1;
-            if (texture == catalog.P() || texture == catalog.GetTexture55() || texture == catalog.GetTexture60() || texture == catalog.Z() || texture == catalog.z() || texture == catalog.GetTexture54() || texture == catalog.GetTexture53() || texture == catalog.GetTexture56() || texture == catalog.GetTexture57() || texture == catalog.GetTexture58() || texture == catalog.p()) index = SpriteSetForLevel(GameSession.GetInstance().stage);
+            if (texture == catalog.GetTexture31() || texture == catalog.GetTexture55() || texture == catalog.GetTexture60() || texture == catalog.GetTexture51() || texture == catalog.GetTexture522() || texture == catalog.GetTexture54() || texture == catalog.GetTexture53() || texture == catalog.GetTexture56() || texture == catalog.GetTexture57() || texture == catalog.GetTexture58() || texture == catalog.GetTexture322()) index = SpriteSetForLevel(GameSession.GetInstance().stage);
             else if (texture == catalog.GetTexture59()) index = 6;
             else if (texture == catalog.GetSprite23()) index = 7;
             else if (texture == catalog.GetSprite21()) index = 8;

@@ -872,7 +872,7 @@ namespace Core
             GameNetwork network = GameSession.GetInstance().ActiveDialog;
             // The origin is seeded as already struck, so the search never picks it as a target.
             HashSet<Enemy> struck = new HashSet<Enemy> { origin };
-            Vector2 from = origin.kfg;
+            Vector2 from = origin.Position;
             long remaining = damage;
             int jump = 0;
             // Runs at most 12 passes: jump is incremented in the condition, so the body sees jump
@@ -888,8 +888,8 @@ namespace Core
                 {
                     // A candidate must be non-null, pass b(), not have been struck yet, and share
                     // the origin's kfd value.
-                    if (candidate == null || !candidate.b() || struck.Contains(candidate) || candidate.kfd != origin.kfd) continue;
-                    float distance = Vector2.Distance(from, candidate.kfg);
+                    if (candidate == null || !candidate.IsAlive() || struck.Contains(candidate) || candidate.Lane != origin.Lane) continue;
+                    float distance = Vector2.Distance(from, candidate.Position);
                     if (distance >= nearest) continue;
                     nearest = distance;
                     target = candidate;
@@ -903,23 +903,23 @@ namespace Core
                 // On a client that is not the host, the hit is only sent over the network,
                 // carrying the full remaining amount. When there is no network, or this machine is
                 // the host, the damage is applied directly to the target.
-                if (network != null && !network.IsHost) { network.SendItemDrop(target.K(), remaining); }
+                if (network != null && !network.IsHost) { network.SendItemDrop(target.get_Coins(), remaining); }
                 else target.A(remaining, element, null, false, new Color(255, 160, 60), 1f, false, null, false);
                 ParticleSystem particles = GameSession.GetInstance().GetParticleSystem();
                 Color arcColor = new Color(255, 140, 40);
-                particles?.SpawnLightningArc(from, target.kfg, arcColor, 1.2f + 0.25f * jump);
-                particles?.SpawnGlowingExplosionParticles(target.kfg, 8 + 2 * jump, arcColor, 0.8f);
-                particles?.SpawnExplosionParticles(target.kfg, 6, Color.White, 0.5f);
+                particles?.SpawnLightningArc(from, target.Position, arcColor, 1.2f + 0.25f * jump);
+                particles?.SpawnGlowingExplosionParticles(target.Position, 8 + 2 * jump, arcColor, 0.8f);
+                particles?.SpawnExplosionParticles(target.Position, 6, Color.White, 0.5f);
                 // The key is built from the target's K() value, so each struck enemy gets its own
                 // floating-text key.
-                string key = StringTable.aBC() + target.K();
+                string key = StringTable.aBC() + target.get_Coins();
                 string label = jump <= 1 ? StringTable.aBD() : StringTable.aBc() + jump + StringTable.bS();
-                FloatingTextManager.Show(key, label, target.kfg + new Vector2(0f, -70f), arcColor, false, false, null, false, false, 1f, false, 0f);
+                FloatingTextManager.Show(key, label, target.Position + new Vector2(0f, -70f), arcColor, false, false, null, false, false, 1f, false, 0f);
                 // The chain stops once a target soaks all that is left. Otherwise the target is
                 // marked as struck, so it is never picked again, and it becomes the start point
                 // for the next hop.
                 if (remaining <= absorbed) return;
-                struck.Add(target); from = target.kfg; remaining -= absorbed;
+                struck.Add(target); from = target.Position; remaining -= absorbed;
             }
         }
     }

@@ -43,7 +43,7 @@ namespace Effects
 
         private bool AcquireTarget(Vector2 origin, float range)
         {
-            Enemy found = Enumerable.FirstOrDefault(Enumerable.OrderBy(Enumerable.Where(GameSession.GetInstance().ActiveLevel.h().Values, delegate (Enemy enemy)
+            Enemy found = Enumerable.FirstOrDefault(Enumerable.OrderBy(Enumerable.Where(GameSession.GetInstance().ActiveLevel.GetEnemies().Values, delegate (Enemy enemy)
             {
                 if (!enemy.IsAlive())
                 {
@@ -153,7 +153,7 @@ namespace Effects
         {
             // Picks up to MaxChainTargets living enemies within ChainRange of the impact, nearest
             // first, leaving out the enemy just hit.
-            List<Enemy> targets = Enumerable.ToList(Enumerable.Take(Enumerable.OrderBy(Enumerable.Where(Enumerable.Where(GameSession.GetInstance().ActiveLevel.h().Values, delegate (Enemy enemy)
+            List<Enemy> targets = Enumerable.ToList(Enumerable.Take(Enumerable.OrderBy(Enumerable.Where(Enumerable.Where(GameSession.GetInstance().ActiveLevel.GetEnemies().Values, delegate (Enemy enemy)
             {
                 if (!enemy.IsAlive())
                 {
@@ -233,7 +233,7 @@ namespace Effects
             {
                 Position.Y -= HeightOffset;
             }
-            Texture2D pixel = GameSession.GetInstance().textures.A();
+            Texture2D pixel = GameSession.GetInstance().textures.GetTexture01();
             for (int i = 0; i < trail.Count; i++)
             {
                 // Older points come first in the list, so the trail fades and shrinks toward its

@@ -210,7 +210,7 @@ namespace Effects
                 {
                     return;
                 }
-                Texture2D pixel = GameSession.GetInstance().textures.A();
+                Texture2D pixel = GameSession.GetInstance().textures.GetTexture01();
                 if (pixel == null)
                 {
                     base.Draw(sprite_batch);

@@ -279,16 +279,16 @@ namespace Effects
                 int trailSize = System.Math.Max(1, (int)((3f + 2f * lifeRatio) * (this.SeekRange())));
                 Vector2 screenPoint = IsoGrid.IsometricEnabled ? IsoGrid.WorldToScreen(point.Position.X, point.Position.Y) : point.Position;
                 Rectangle trailRect = new Rectangle((int)(screenPoint.X - (float)trailSize / 2f), (int)(screenPoint.Y - (float)trailSize / 2f), trailSize, trailSize);
-                sprite_batch.Draw(GameSession.GetInstance().textures.A(), trailRect, trailColor);
+                sprite_batch.Draw(GameSession.GetInstance().textures.GetTexture01(), trailRect, trailColor);
             }
 
             Color color = this.GetChargeColor();
             int coreSize = System.Math.Max(1, (int)(6f * SeekRange()));
             Rectangle coreRect = new Rectangle((int)(Position.X - (float)coreSize / 2f), (int)(Position.Y - (float)coreSize / 2f), coreSize, coreSize);
-            sprite_batch.Draw(GameSession.GetInstance().textures.A(), coreRect, color);
+            sprite_batch.Draw(GameSession.GetInstance().textures.GetTexture01(), coreRect, color);
             int glowSize = System.Math.Max(1, (int)(12f * SeekRange()));
             Rectangle glowRect = new Rectangle((int)(Position.X - (float)glowSize / 2f), (int)(Position.Y - (float)glowSize / 2f), glowSize, glowSize);
-            sprite_batch.Draw(GameSession.GetInstance().textures.A(), glowRect, color * 0.3f);
+            sprite_batch.Draw(GameSession.GetInstance().textures.GetTexture01(), glowRect, color * 0.3f);
             Position = savedPosition;
         }
 

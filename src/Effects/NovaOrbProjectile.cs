@@ -56,7 +56,7 @@ namespace Effects
             : base(startPosition, direction, damage, speed, bulletID, texture, philosophy)
         {
             // Load star texture
-            _starTexture = GameSession.GetInstance().textures.A();
+            _starTexture = GameSession.GetInstance().textures.GetTexture01();
             
             Target = true;
 

@@ -427,7 +427,7 @@ namespace Effects2
         public static void Draw(SpriteBatch b)
         {
             if (SpiralProjectiles.Count == 0) { return; }
-            Texture2D sprite = GameSession.GetInstance().textures.A();
+            Texture2D sprite = GameSession.GetInstance().textures.GetTexture01();
             if (sprite == null) { return; }
             // A looping clock in seconds for the flicker; the modulo keeps the float small so
             // precision holds over long sessions.

@@ -97,7 +97,7 @@ internal static class BonusHud
         }
         // The target is respawned whenever it is missing or the registry entry under its key is a
         // different object.
-        if (target is null || !session.ActiveLevel.h().TryGetValue(target.get_Coins(), out var value) || value != target)
+        if (target is null || !session.ActiveLevel.GetEnemies().TryGetValue(target.get_Coins(), out var value) || value != target)
         {
             // The registry is cleared before spawning, so only one target exists at a time.
             session.ActiveLevel.RemoveDecoys();
@@ -167,7 +167,7 @@ internal static class BonusHud
             return;
         }
         GameSession session = GameSession.GetInstance();
-        if (!session.HasActiveLayout() || session.ActiveLevel == null || !session.ActiveLevel.h().TryGetValue(target.get_Coins(), out var value) || value != target)
+        if (!session.HasActiveLayout() || session.ActiveLevel == null || !session.ActiveLevel.GetEnemies().TryGetValue(target.get_Coins(), out var value) || value != target)
         {
             return;
         }
@@ -226,7 +226,7 @@ internal static class BonusHud
         float height = totalHeight + 44f;
         // The panel sits 90 px above the target's top edge, with half of B() taken as its radius.
         Rectangle panel = new Rectangle((int)MathF.Round(anchor.X - width / 2f), (int)MathF.Round(anchor.Y - target.Charges * 0.5f - 90f - height), (int)MathF.Round(width), (int)MathF.Round(height));
-        Texture2D whitePixel = session.textures?.A();
+        Texture2D whitePixel = session.textures?.GetTexture01();
         if (whitePixel != null)
         {
             Rectangle border = panel;

@@ -47,36 +47,6 @@ public partial class Enemy
 
 	// Short names that other classes read these members by.
 
-	internal int kfd { get => Lane; set => Lane = value; }
-
-	internal Vector2 kfg { get => Position; set => Position = value; }
-
-	internal long kfm { get => FrozenBacklog; set => FrozenBacklog = value; }
-
-	internal long kfn { get => MaxHealth; set => MaxHealth = value; }
-
-	internal int kfo { get => BaseSpeed; set => BaseSpeed = value; }
-
-	internal long kfp { get => BaseDamage; set => BaseDamage = value; }
-
-	internal int kfq { get => Resistance; set => Resistance = value; }
-
-	internal int kfr { get => BonusScore; set => BonusScore = value; }
-
-	internal string kll { get => Label; set => Label = value; }
-
-	internal float kmf { get => Weight; set => Weight = value; }
-
-	internal int OwnerId { get => Lane; set => Lane = value; }
-
-	internal int PathIndex { get => Lane; set => Lane = value; }
-
-	internal int Id => Coins;
-
-	internal long Damage { get => BaseDamage; set => BaseDamage = value; }
-
-	internal int Speed { get => BaseSpeed; set => BaseSpeed = value; }
-
 	internal long A() => get_Health();
 
 	internal void A(long value) => set_Health(value);
@@ -89,25 +59,7 @@ public partial class Enemy
 
 	internal int B() => Charges;
 
-	internal bool b() => IsAlive();
-
-	internal void BI() => ClearPath();
-
-	internal bool BK() => GetIsBoss();
-
 	internal AnimatedSprite g() => Controller;
-
-	internal int K() => get_Coins();
-
-	internal SpecialType N() => GetSpecialType();
-
-	internal ElementType q() => GetPrimaryElement();
-
-	internal ElementType R() => GetSecondaryElement();
-
-	internal int S() => GetTier();
-
-	internal float U() => GetEtherealBonus();
 
 	internal void kqx(float factor, float duration) => ApplyChill(factor, duration);
 
@@ -115,31 +67,11 @@ public partial class Enemy
 
 	internal void SetStats(long health, int speed, long damage, long lastHitTick = 0L) => SetBaseStats(health, speed, damage, lastHitTick);
 
-	internal bool IsBoss() => GetIsBoss();
-
 	internal void MakeBoss(BossType bossType) => InitializeBoss(bossType);
-
-	internal ElementType GetElement() => GetPrimaryElement();
-
-	internal ElementType GetSubElement() => GetSecondaryElement();
-
-	internal Color Tint() => GetTint();
-
-	internal int Hits { get => chargeHits; set => chargeHits = value; }
-
-	internal int TypeId { get => Kind; set => Kind = value; }
-
-	internal bool IsSummoned => IsAirborne;
-
-	internal float FadeAlpha => FadeAmount;
 
 	internal int Width() => Level;
 
 	internal int Height() => Charges;
-
-	internal float ScaleMultiplier() => GetScaleMultiplier();
-
-	internal float SizeMultiplier() => FervorMultiplier();
 
 	internal void SetPosition(Vector2 position) => Position = position;
 
@@ -149,20 +81,6 @@ public partial class Enemy
 
 	internal void Pull(Vector2 direction, float duration) => ApplyKnockback(direction, duration);
 
-	internal void Die() => Disable();
-
-	internal bool s() => HasTier();
-
-	internal int T() => GetNextTier();
-
-	internal LoreKey p() => GetElementStatus();
-
-	internal long Q() => GetLastHitTick();
-
-	internal long BM() => NetValue();
-
-	internal float aL() => CurrentAttackInterval();
-
 	internal AnimatedSprite Definition() => Controller;
 
 	/// <summary>
@@ -171,15 +89,11 @@ public partial class Enemy
 	/// </summary>
 	internal float Elevation;
 
-	internal float kow { get => Elevation; set => Elevation = value; }
-
 	internal void ApplyStats(long health, int speed, long damage, long lastHitTick) => SetBaseStats(health, speed, damage, lastHitTick);
 
 	internal void SetLoreKey(LoreKey status) => SetElementStatus(status);
 
 	internal void Transform(int tier, SpecialType specialType, ElementType primary, ElementType secondary) => Initialize(tier, specialType, primary, secondary);
 
-	internal long GetHealth() => get_Health();
-
-	internal long Status { get => Shield; set => Shield = value; }
+	internal int Hits { get => chargeHits; set => chargeHits = value; }
 }

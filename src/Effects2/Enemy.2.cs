@@ -725,7 +725,7 @@ namespace Effects2
             {
                 // Without a texture, a fallback sheet is used with fixed 64×64, 8-frame settings,
                 // and the frame arguments are ignored.
-                Sprite = new FrameAnimation(GameSession.GetInstance().textures.P(), 64, 64, 8, 0.1f);
+                Sprite = new FrameAnimation(GameSession.GetInstance().textures.GetTexture31(), 64, 64, 8, 0.1f);
             }
 
             sprite = texture;
@@ -802,12 +802,12 @@ namespace Effects2
 
             if (IsoGrid.IsometricEnabled)
             {
-                IsoGrid.DrawTileFitted(spriteBatch, GameSession.GetInstance().textures.a(), targetCell.X, targetCell.Y, Color.Red * 0.25f);
+                IsoGrid.DrawTileFitted(spriteBatch, GameSession.GetInstance().textures.GetTexture022(), targetCell.X, targetCell.Y, Color.Red * 0.25f);
                 return;
             }
 
             var cellRect = new Microsoft.Xna.Framework.Rectangle(targetCell.X * tileSize, targetCell.Y * tileSize, tileSize, tileSize);
-            spriteBatch.Draw(GameSession.GetInstance().textures.A(), cellRect, Color.Red * 0.1f);
+            spriteBatch.Draw(GameSession.GetInstance().textures.GetTexture01(), cellRect, Color.Red * 0.1f);
         }
 
         public bool IsEmittingEmbers()

@@ -58,7 +58,7 @@ public partial class Enemy
 
     private void DrawAura(SpriteBatch spriteBatch, Vector2 center, float size)
     {
-        Texture2D pixel = GameSession.GetInstance().textures.A();
+        Texture2D pixel = GameSession.GetInstance().textures.GetTexture01();
         if (pixel == null)
         {
             return;

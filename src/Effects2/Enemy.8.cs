@@ -197,7 +197,7 @@ public partial class Enemy
                 if (airborneHeight > 1f)
                 {
                     position.Y -= airborneHeight;
-                    Texture2D texture = GameSession.GetInstance().textures.O();
+                    Texture2D texture = GameSession.GetInstance().textures.GetTexture29();
                     if (texture != null)
                     {
                         // The shadow shrinks as the unit rises. A 300 px lift gives 0.5, and lifts
@@ -219,7 +219,7 @@ public partial class Enemy
                         // This lift adds to the dash arc lift above, so both can raise the sprite
                         // at once.
                         position.Y -= Acceleration;
-                        Texture2D texture = GameSession.GetInstance().textures.O();
+                        Texture2D texture = GameSession.GetInstance().textures.GetTexture29();
                         if (texture != null)
                         {
                             // A lift of 450 gives a shadow scale of 0.5, and the scale never drops
@@ -304,7 +304,7 @@ public partial class Enemy
 
     private void DrawHealthBar(SpriteBatch spriteBatch)
     {
-        Texture2D pixel = GameSession.GetInstance().textures.A();
+        Texture2D pixel = GameSession.GetInstance().textures.GetTexture01();
         GameSession.GetInstance().textures.GetSprite09();
         SpriteFont font = GameSession.GetInstance().Font;
         // The clamp keeps the fill inside the bar when health is above the maximum or below zero.
@@ -451,7 +451,7 @@ public partial class Enemy
 
     private void DrawInfoPlate(SpriteBatch spriteBatch, Vector2 anchor, int plateWidth, int offsetY, bool large)
     {
-        Texture2D pixel = GameSession.GetInstance().textures.A();
+        Texture2D pixel = GameSession.GetInstance().textures.GetTexture01();
         Texture2D icon = GameSession.GetInstance().textures.GetSprite09();
         SpriteFont font = GameSession.GetInstance().Font;
         UpdateValueText(font);
@@ -499,7 +499,7 @@ public partial class Enemy
 
     private void DrawStatusDots(SpriteBatch spriteBatch)
     {
-        Texture2D pixel = GameSession.GetInstance().textures.A();
+        Texture2D pixel = GameSession.GetInstance().textures.GetTexture01();
         if (pixel == null)
             return;
         // A second dot appears only when the secondary element exists and differs from the

@@ -19,7 +19,7 @@ namespace Effects2
                 return;
             }
 
-            var pixel = GameSession.GetInstance().textures.A();
+            var pixel = GameSession.GetInstance().textures.GetTexture01();
             var font = GameSession.GetInstance().Font;
             // The marker sits above the top edge of the bounds, which are Charges tall.
             var center = Position + new Vector2(0, -this.Charges / 2f - 20);

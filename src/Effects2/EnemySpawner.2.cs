@@ -13,9 +13,6 @@ namespace Effects2
     /// </summary>
     internal partial class EnemySpawner
     {
-        internal Dictionary<int, Enemy> h() => GetEnemies();
-
-        internal Dictionary<int, Enemy> Enemies() => GetEnemies();
 
         internal Dictionary<int, Enemy>.ValueCollection d() => ActiveEnemies;
 
@@ -25,21 +22,9 @@ namespace Effects2
 
         internal Dictionary<int, Enemy>.ValueCollection EnumerateEnemies() => ActiveEnemies;
 
-        internal Dictionary<int, Enemy>.ValueCollection LiveEnemies => ActiveEnemies;
-
         internal Dictionary<Point, Creature> e() => GetSlotMap;
 
         internal bool E() => HasEnemies;
-
-        internal void M() => Reset();
-
-        internal long ksp { get => baseHealth; set => baseHealth = value; }
-
-        internal int ksq { get => baseSpeed; set => baseSpeed = value; }
-
-        internal long ksr { get => baseDamage; set => baseDamage = value; }
-
-        internal Vector2? SpawnOverride { get => spawnOverride; set => spawnOverride = value; }
 
         internal Enemy A(Vector2 position, long health, int speed, long damage, int sprite = -1, int size = 190) => QueueMinion(position, health, speed, damage, sprite, size);
 
@@ -53,7 +38,6 @@ namespace Effects2
 
         internal void RemoveCreature(Creature slot) => ClearTargetsAt(slot);
 
-
         internal string a(LoreKey key) => KeyLabel(key);
 
         internal void a(SpriteBatch spriteBatch) => DrawWorld(spriteBatch);
@@ -62,21 +46,7 @@ namespace Effects2
 
         internal void C(SpriteBatch spriteBatch) => DrawShadows(spriteBatch);
 
-        internal int baseRange => baseSpeed;
-
-        internal long MinionHealth => baseHealth;
-
-        internal int MinionSpeed => baseSpeed;
-
-        internal long MinionDamage => baseDamage;
-
-        internal void K() => RemoveDummies();
-
         internal Enemy a(Vector2 position) => AddDummy(position);
-
-        internal long gold => baseHealth;
-
-        internal long score => baseDamage;
 
         // The floor modifiers set these five spawn bonuses in declaration order.
         internal void SetChainCount(int value) => ArmorBonus = value;
@@ -100,12 +70,6 @@ namespace Effects2
         internal bool RemoveSpawnPoint(Point cell) => RemoveSpawnArea(cell);
 
         internal Enemy SpawnGuardian(Vector2 position, long health, long damage, int size = 300) => QueuePoisonCloud(position, health, damage, size);
-
-        internal long MinDamage => baseHealth;
-
-        internal int MinDuration => baseSpeed;
-
-        internal long MinElementalDamage => baseDamage;
 
         internal void SpawnMinion(Vector2 position, int owner, long health, int speed, long damage, bool broadcast = true, int tier = 0, long bonusExtra = 0, float resistance = 0f, ElementType primary = ElementType.None, ElementType secondary = ElementType.None, float critChance = 0f, float critMultiplier = 1.75f, string effectName = null, float effectDuration = 5f, bool elite = false, float eliteValue = 750f, string ownerName = null, Building source = null, int extraArmor = 0, int extraValue = 0, bool isDuplicate = false)
             => SpawnEnemy(position, owner, health, speed, damage, broadcast, tier, bonusExtra, resistance, primary, secondary, critChance, critMultiplier, effectName, effectDuration, elite, eliteValue, ownerName, source, extraArmor, extraValue, isDuplicate);

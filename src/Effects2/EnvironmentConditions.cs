@@ -254,7 +254,7 @@ internal static class AmbientEffects
 
 		if (frostIntensity <= 0.01f || !session.IsTyping) return;
 
-		Texture2D? pixel = session.textures?.A();
+		Texture2D? pixel = session.textures?.GetTexture01();
 
 		if (pixel == null) return;
 
@@ -752,7 +752,7 @@ internal static class AmbientEffects
 
 		if (tileMap == null || !tileMap.IsEditing() || !IsoGrid.IsometricEnabled) return;
 
-		Texture2D? pixel = session.textures?.A();
+		Texture2D? pixel = session.textures?.GetTexture01();
 		Texture2D ring = GetAuraTexture(session.GraphicsDevice);
 
 		if (ring == null) return;

@@ -693,7 +693,7 @@ public class Hero
 			{
 				direction = ((aim.Y > 0f) ? StringTable.aEL() : StringTable.aEo());
 			}
-			Texture2D projectileTexture = artCatalog.n();
+			Texture2D projectileTexture = artCatalog.GetTexture282();
 			// The projectile spawns at the sprite's center and takes Reserve as its fourth value,
 			// which perks raise through RefreshStats.
 			Vector2 spawn = new Vector2(Position.X + (float)(Width / 2), Position.Y + (float)(Height / 2));

@@ -274,7 +274,7 @@ namespace Effects2
         public static void Draw(SpriteBatch batch)
         {
             if (SupersonicProjectiles.Count == 0) { return; }
-            if (GameSession.GetInstance().textures.A() == null) { return; }
+            if (GameSession.GetInstance().textures.GetTexture01() == null) { return; }
             foreach (var orb in SupersonicProjectiles)
             {
                 Vector2 center = IsoGrid.IsometricEnabled ? IsoGrid.WorldToScreen(orb.Position.X, orb.Position.Y) : orb.Position;

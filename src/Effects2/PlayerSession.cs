@@ -266,7 +266,7 @@ namespace Effects2 {
 			this.peer.RemoveConnectionListener(this.connectedHandler);
 			this.peer.RemovePeerLeftListener(this.peerLeftHandler);
 			try {
-				PlayerSession.GetGame().ActiveLevel?.K();
+				PlayerSession.GetGame().ActiveLevel?.RemoveDummies();
 			} catch {
 			}
 			OrbitalEffects.LoadHalos(StringTable.t());
@@ -880,7 +880,7 @@ namespace Effects2 {
 			this.SetHero(new HeroActor(heroClass, spawn, NoSlot) { ForceHighlight = true });
 			// Health 1/1 is a placeholder until the first snapshot arrives.
 			this.Hero().ApplyState(spawn, false, 0, false, 1L, 1L, 0L, this.remote.Seed, false);
-			game.ActiveLevel?.K();
+			game.ActiveLevel?.RemoveDummies();
 			this.opponent = game.ActiveLevel?.a(spawn);
 			this.SetState(MatchState.Countdown);
 			this.phaseTimer = CountdownSeconds;
@@ -891,7 +891,7 @@ namespace Effects2 {
 			this.Hero()?.Update(gameTime);
 			this.spectating = false;
 			if (this.opponent != null && this.Hero() != null) {
-				this.opponent.kfg = this.Hero().jpu;
+				this.opponent.Position = this.Hero().jpu;
 				this.opponent.SetMaxHealth(Math.Max(1L, this.Hero().Charge), Math.Max(1L, this.Hero().MaxCharge));
 			}
 			this.snapshotTimer += (double)elapsed;
@@ -903,7 +903,7 @@ namespace Effects2 {
 			case MatchState.Countdown:
 				if (this.opponent != null) {
 					// Damage done during the countdown is thrown away.
-					this.opponent.kfm = 0L;
+					this.opponent.FrozenBacklog = 0L;
 				}
 				this.phaseTimer -= elapsed;
 				if (this.phaseTimer <= 0f) {
@@ -917,11 +917,11 @@ namespace Effects2 {
 				}
 				break;
 			case MatchState.Running: {
-				if (this.opponent != null && this.opponent.kfm > 0L) {
+				if (this.opponent != null && this.opponent.FrozenBacklog > 0L) {
 					// Damage builds up here between sends. The sum is capped at 2^61-1 so repeated
 					// hits cannot overflow the long.
-					this.pendingDamage = Math.Min(2305843009213693951L, this.pendingDamage + this.opponent.kfm);
-					this.opponent.kfm = 0L;
+					this.pendingDamage = Math.Min(2305843009213693951L, this.pendingDamage + this.opponent.FrozenBacklog);
+					this.opponent.FrozenBacklog = 0L;
 				}
 				this.damageTimer += (double)elapsed;
 				// Damage goes out at most once every 0.05s and only while the hero's jqa is false.
@@ -991,7 +991,7 @@ namespace Effects2 {
 				this.SetSecondScore(this.SecondScore() + 1);
 			}
 			this.lostLast = lost;
-			PlayerSession.GetGame().ActiveLevel?.K();
+			PlayerSession.GetGame().ActiveLevel?.RemoveDummies();
 			this.opponent = null;
 			this.pendingDamage = 0L;
 			this.resultText = (won ? StringTable.cK() : (lost ? StringTable.ago() : StringTable.agO()));
@@ -1015,7 +1015,7 @@ namespace Effects2 {
 		private void FinishRound() {
 			this.SetState(MatchState.Waiting);
 			this.SetHero(null);
-			PlayerSession.GetGame().ActiveLevel?.K();
+			PlayerSession.GetGame().ActiveLevel?.RemoveDummies();
 			this.opponent = null;
 			PlayerSession.GetGame().HandleTurnAction(this.lostLast);
 			this.lostLast = false;

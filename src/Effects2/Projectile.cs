@@ -782,7 +782,7 @@ internal class Projectile
             return;
         }
 
-        Texture2D pixel = GameSession.GetInstance().textures.Pixel();
+        Texture2D pixel = GameSession.GetInstance().textures.GetTexture01();
         if (pixel == null)
             return;
 
@@ -1413,7 +1413,7 @@ internal class Projectile
 
     private void DrawHealerOrb(SpriteBatch spriteBatch)
     {
-        Texture2D pixel = GameSession.GetInstance().textures.Pixel();
+        Texture2D pixel = GameSession.GetInstance().textures.GetTexture01();
         float time = (float)GameSession.GetInstance().TotalTime().TotalSeconds;
         float spin = DistanceTravelled * 0.05f + time * 6f;
         Vector2 center = Position;
@@ -1556,7 +1556,7 @@ internal class Projectile
 
     internal static void DrawLightning(SpriteBatch spriteBatch, Vector2 start, Vector2 end, Color color, float alpha)
     {
-        Texture2D pixel = GameSession.GetInstance().textures.Pixel();
+        Texture2D pixel = GameSession.GetInstance().textures.GetTexture01();
         if (pixel == null)
             return;
 

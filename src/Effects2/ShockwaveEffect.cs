@@ -171,7 +171,7 @@ internal static class ShockwaveEffect
 			return;
 		}
 		GameSession session = GameSession.GetInstance();
-		Texture2D pixel = session.textures?.GetPixel();
+		Texture2D pixel = session.textures?.GetTexture01();
 		SpriteFont font = session.Font;
 		if (pixel == null)
 		{

@@ -89,7 +89,7 @@ namespace Effects2 {
         return;
       }
 
-      var pixel = global::Core.GameSession.GetInstance().textures?.Pixel();
+      var pixel = global::Core.GameSession.GetInstance().textures?.GetTexture01();
       if (pixel == null) {
         return;
       }

@@ -223,7 +223,7 @@ internal class ChoiceOverlay
         }
 
         GameSession session = GameSession.GetInstance();
-        Texture2D pixel = session.textures?.A();
+        Texture2D pixel = session.textures?.GetTexture01();
         SpriteFont font = session.Font;
         if (pixel == null || font == null)
         {

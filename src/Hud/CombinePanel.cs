@@ -1042,7 +1042,7 @@ namespace Hud
                 return;
             }
             GameSession session = GameSession.GetInstance();
-            Texture2D pixel = session.textures.A();
+            Texture2D pixel = session.textures.GetTexture01();
             SpriteFont font = session.Font;
             if (pixel == null || font == null)
             {

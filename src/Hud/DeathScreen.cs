@@ -93,7 +93,7 @@ namespace Hud {
         public void Draw(SpriteBatch spriteBatch) {
             if (!open) return;
             Core.GameSession session = Core.GameSession.GetInstance();
-            Texture2D pixel = session.textures.A();
+            Texture2D pixel = session.textures.GetTexture01();
             SpriteFont font = session.Font;
             // Nothing is drawn until both the pixel texture and the font are available.
             if (pixel == null || font == null) return;

@@ -90,7 +90,7 @@ namespace Hud {
 
         private Microsoft.Xna.Framework.Graphics.SpriteFont Font => global::Core.GameSession.GetInstance().Font;
 
-        private Microsoft.Xna.Framework.Graphics.Texture2D Pixel => global::Core.GameSession.GetInstance().textures.A();
+        private Microsoft.Xna.Framework.Graphics.Texture2D Pixel => global::Core.GameSession.GetInstance().textures.GetTexture01();
 
         public bool IsOpen { get; private set; }
 

@@ -441,7 +441,7 @@ internal class EvolutionScreen
 
         if (m_pixel is null)
         {
-            m_pixel = GameSession.GetInstance().textures.A();
+            m_pixel = GameSession.GetInstance().textures.GetTexture01();
         }
 
         if (m_font is null || m_pixel is null)

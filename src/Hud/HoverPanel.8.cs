@@ -397,9 +397,9 @@ public partial class HoverPanel
 	{
 		EnemySpawner level = GameSession.GetInstance()?.ActiveLevel;
 		// With no active level, the defaults are health 10, damage 1 and range 430.
-		long baseHealth = ((level != null) ? Math.Max(10L, level.ksp) : 10);
-		long baseDamage = ((level != null) ? Math.Max(1L, level.ksr) : 1);
-		int baseRange = ((level != null) ? level.ksq : 430);
+		long baseHealth = ((level != null) ? Math.Max(10L, level.baseHealth) : 10);
+		long baseDamage = ((level != null) ? Math.Max(1L, level.baseDamage) : 1);
+		int baseRange = ((level != null) ? level.baseSpeed : 430);
 		long health = EnemySpawner.SaturatingAdd(baseHealth, building.GetBaseDamage());
 		long damage = EnemySpawner.SaturatingAdd(baseDamage, building.GetElementalDamage());
 		// Range is floored at 120 before the block bonus applies, so 430 with 20% block gives 516.

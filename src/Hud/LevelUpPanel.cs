@@ -1086,7 +1086,7 @@ namespace Hud
             // The cost is reset to match the new level, so it does not keep the higher level's
             // price.
             unit.GoldPerTick = GetUpgradeCost(newLevel);
-            unit.Sprite = ((newLevel > 1) ? GameSession.GetInstance().textures.T() : GameSession.GetInstance().textures.GetTexture382());
+            unit.Sprite = ((newLevel > 1) ? GameSession.GetInstance().textures.GetTexture39() : GameSession.GetInstance().textures.GetTexture382());
             GameSession.GetInstance().Messages.Add($"{StringTable.Blv()}{oldLevel}{StringTable.aZA()}{newLevel}{StringTable.BlW()}");
             GameSession.GetInstance().MessageTimes.Add(0f);
         }
@@ -1206,7 +1206,7 @@ namespace Hud
             }
             if (rerollAllAvailable && !rerollAllUsed)
             {
-                Texture2D buttonTexture = GameSession.GetInstance().textures.A();
+                Texture2D buttonTexture = GameSession.GetInstance().textures.GetTexture01();
                 int buttonWidth = 300;
                 int buttonHeight = 46;
                 // The button sits 14 px below the footer and is stored for Update's click test.

@@ -262,7 +262,7 @@ internal class LootChoicePanel {
 
     var dk = GameSession.GetInstance();
 
-    var pixel = dk.textures.A();
+    var pixel = dk.textures.GetTexture01();
     var font = dk.Font;
     if (pixel is null || font is null) return;
 

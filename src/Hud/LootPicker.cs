@@ -459,7 +459,7 @@ internal class LootPicker
 		{
 			return;
 		}
-		Texture2D pixel = GameSession.GetInstance().textures.Pixel();
+		Texture2D pixel = GameSession.GetInstance().textures.GetTexture01();
 		SpriteFont font = GameSession.GetInstance().Font;
 		// A frame without the pixel texture or the font draws nothing. Update keeps running
 		// regardless.
@@ -533,7 +533,7 @@ internal class LootPicker
 	// item art over a ray burst, a name badge, the item summary, the stats block.
 	private void DrawCard(SpriteBatch spriteBatch, int index, float alpha, float pulse)
 	{
-		Texture2D pixel = GameSession.GetInstance().textures.Pixel();
+		Texture2D pixel = GameSession.GetInstance().textures.GetTexture01();
 		SpriteFont font = GameSession.GetInstance().Font;
 		ItemDefinition item = items[index];
 		Rectangle card = cardRects[index];

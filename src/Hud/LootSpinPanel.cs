@@ -428,7 +428,7 @@ internal class LootSpinPanel
             return;
         }
         GameSession session = GameSession.GetInstance();
-        var pixel = session.textures.A();
+        var pixel = session.textures.GetTexture01();
         var font = session.Font;
         if (pixel == null || font == null)
         {

@@ -248,7 +248,7 @@ namespace Hud
             }
             if (uiPix == null)
             {
-                uiPix = GameSession.GetInstance().textures.A();
+                uiPix = GameSession.GetInstance().textures.GetTexture01();
             }
             // Until both assets are available the whole dialog is skipped for this frame.
             if (fontTitle == null || uiPix == null)

@@ -150,7 +150,7 @@ namespace Hud
         {
             if (!this.isOpen) return;
             var session = GameSession.GetInstance();
-            var pixel = session.textures.Pixel();
+            var pixel = session.textures.GetTexture01();
             var font = session.Font;
             // Nothing is drawn until the pixel texture and font exist. Update lays out the buttons
             // itself so clicks still work.

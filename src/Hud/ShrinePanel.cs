@@ -816,7 +816,7 @@ namespace Hud
                 return;
             }
             GameSession session = GameSession.GetInstance();
-            Texture2D pixel = session.textures.A();
+            Texture2D pixel = session.textures.GetTexture01();
             SpriteFont font = session.Font;
             if (pixel == null || font == null)
             {
@@ -923,7 +923,7 @@ namespace Hud
 
         private static void DrawGlow(SpriteBatch spriteBatch, Vector2 center, float radius, Color color, float alpha)
         {
-            Texture2D glow = GameSession.GetInstance().textures.n();
+            Texture2D glow = GameSession.GetInstance().textures.GetTexture282();
             if (glow == null || alpha <= 0f)
             {
                 return;

@@ -85,7 +85,7 @@ namespace Hud
             // The box is 20 taller than the computed height, leaving room for the price line below
             // the last stat.
             Rectangle background = new Rectangle((int)topLeft.X, (int)topLeft.Y, width, height + 20);
-            spriteBatch.Draw(GameSession.GetInstance().textures.A(), background, Color.Black * 0.85f);
+            spriteBatch.Draw(GameSession.GetInstance().textures.GetTexture01(), background, Color.Black * 0.85f);
 
             // Rysuj nazwę i opis
             Vector2 cursor = topLeft + new Vector2(padding, padding);

@@ -273,7 +273,7 @@ namespace Hud
          }
 
          var world = GameSession.GetInstance();
-         var pixel = world.textures.GetPixel();
+         var pixel = world.textures.GetTexture01();
          var font = world.Font;
 
          // Nothing is drawn until both the pixel texture and the font exist.

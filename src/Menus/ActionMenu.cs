@@ -526,7 +526,7 @@ public class ActionMenu
 
         if (pixel == null)
         {
-            pixel = GameSession.GetInstance().textures.A();
+            pixel = GameSession.GetInstance().textures.GetTexture01();
         }
 
         // Font or pixel can still be unavailable early on; drawing is skipped rather than failing,

@@ -153,7 +153,7 @@ internal class BattleScreen
     public void Draw(SpriteBatch spriteBatch)
     {
         GameSession session = GameSession.GetInstance();
-        Texture2D pixel = session.textures?.A();
+        Texture2D pixel = session.textures?.GetTexture01();
         SpriteFont font = session.Font;
         if (pixel == null || font == null)
             return;

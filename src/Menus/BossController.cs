@@ -209,7 +209,7 @@ public class BossController
 
         // Draw cooldown bar
         Microsoft.Xna.Framework.Graphics.SpriteFont font = Core.GameSession.GetInstance().Font;
-        Microsoft.Xna.Framework.Graphics.Texture2D? pixel = Core.GameSession.GetInstance().textures.GetPixel();
+        Microsoft.Xna.Framework.Graphics.Texture2D? pixel = Core.GameSession.GetInstance().textures.GetTexture01();
 
         Microsoft.Xna.Framework.Vector2 position = screenPosition;
 

@@ -164,7 +164,7 @@ internal class DeckBuilderDialog
             return;
 
         GameSession session = GameSession.GetInstance();
-        Texture2D px = session.textures?.A();
+        Texture2D px = session.textures?.GetTexture01();
         the.Font = session.Font;
         if (px is null || the.Font is null) return;
 

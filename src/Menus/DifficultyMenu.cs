@@ -784,7 +784,7 @@ namespace Menus
             float ease = EaseOutBack(fade);
 
             Rectangle screenRect = new(0, 0, screenWidth, screenHeight);
-            spriteBatch.Draw(art.GetPixel(), screenRect, Color.Black * (0.85f * fade));
+            spriteBatch.Draw(art.GetTexture01(), screenRect, Color.Black * (0.85f * fade));
 
             bool showingItems = showingOptions || choosingSacrifices;
             int itemCount = showingItems ? optionCards.Count : cards.Count;
@@ -844,7 +844,7 @@ namespace Menus
 
                     if (choosingSacrifices && selectedSacrifices.Contains(optionCards[i].Index))
                     {
-                        Texture2D pixel = art.GetPixel();
+                        Texture2D pixel = art.GetTexture01();
                         Color glow = Color.Gold * ((0.7f + 0.3f * (float)Math.Sin(time * 4f)) * cardAlpha);
                         Rectangle outline = rect;
                         outline.Inflate(4, 4);
@@ -882,7 +882,7 @@ namespace Menus
                 // Hover here uses the scaled mouse state, not the MouseState given to Update.
                 bool btnHovered = confirmBtnRect.Contains(ScaledMouse.GetScaledState().Position);
 
-                Texture2D pixel = art.GetPixel();
+                Texture2D pixel = art.GetTexture01();
                 spriteBatch.Draw(pixel, new Rectangle(confirmBtnRect.X - 2, confirmBtnRect.Y - 2, btnWidth + 4, btnHeight + 4), (btnHovered ? Color.White : Color.Gold * 0.85f) * (0.8f * alpha));
                 spriteBatch.Draw(pixel, confirmBtnRect, new Color(12, 10, 22) * (0.96f * alpha));
 
@@ -922,7 +922,7 @@ namespace Menus
         /// </summary>
         private void DrawMilestonePanel(SpriteBatch spriteBatch, int screenWidth, int screenHeight, float alpha, float time)
         {
-            Texture2D pixel = art.GetPixel();
+            Texture2D pixel = art.GetTexture01();
             if (pixel == null) return;
 
             int width = 350;
@@ -988,23 +988,23 @@ namespace Menus
 
             Rectangle outer = rect;
             outer.Inflate(16, 16);
-            spriteBatch.Draw(art.GetPixel(), outer, neonPurple * (glow * 0.3f));
+            spriteBatch.Draw(art.GetTexture01(), outer, neonPurple * (glow * 0.3f));
 
             Rectangle middle = rect;
             middle.Inflate(10, 10);
-            spriteBatch.Draw(art.GetPixel(), middle, neonPurple * (glow * 0.5f));
+            spriteBatch.Draw(art.GetTexture01(), middle, neonPurple * (glow * 0.5f));
 
             Rectangle inner = rect;
             inner.Inflate(4, 4);
-            spriteBatch.Draw(art.GetPixel(), inner, neonPurple * glow);
+            spriteBatch.Draw(art.GetTexture01(), inner, neonPurple * glow);
 
             Rectangle border = rect;
             border.Inflate(2, 2);
-            spriteBatch.Draw(art.GetPixel(), border, neonCrimson * (0.8f * alpha));
-            spriteBatch.Draw(art.GetPixel(), rect, panelBg * (0.97f * alpha));
+            spriteBatch.Draw(art.GetTexture01(), border, neonCrimson * (0.8f * alpha));
+            spriteBatch.Draw(art.GetTexture01(), rect, panelBg * (0.97f * alpha));
 
             Rectangle topLine = new(rect.X + 2, rect.Y + 2, rect.Width - 4, 3);
-            spriteBatch.Draw(art.GetPixel(), topLine, neonGold * (0.2f * alpha));
+            spriteBatch.Draw(art.GetTexture01(), topLine, neonGold * (0.2f * alpha));
 
             DrawCorners(spriteBatch, rect, alpha);
         }
@@ -1014,14 +1014,14 @@ namespace Menus
             int length = 20;
             int thickness = 3;
             Color color = neonGold * (0.9f * alpha);
-            spriteBatch.Draw(art.GetPixel(), new Rectangle(rect.X, rect.Y, length, thickness), color);
-            spriteBatch.Draw(art.GetPixel(), new Rectangle(rect.X, rect.Y, thickness, length), color);
-            spriteBatch.Draw(art.GetPixel(), new Rectangle(rect.Right - length, rect.Y, length, thickness), color);
-            spriteBatch.Draw(art.GetPixel(), new Rectangle(rect.Right - thickness, rect.Y, thickness, length), color);
-            spriteBatch.Draw(art.GetPixel(), new Rectangle(rect.X, rect.Bottom - thickness, length, thickness), color);
-            spriteBatch.Draw(art.GetPixel(), new Rectangle(rect.X, rect.Bottom - length, thickness, length), color);
-            spriteBatch.Draw(art.GetPixel(), new Rectangle(rect.Right - length, rect.Bottom - thickness, length, thickness), color);
-            spriteBatch.Draw(art.GetPixel(), new Rectangle(rect.Right - thickness, rect.Bottom - length, thickness, length), color);
+            spriteBatch.Draw(art.GetTexture01(), new Rectangle(rect.X, rect.Y, length, thickness), color);
+            spriteBatch.Draw(art.GetTexture01(), new Rectangle(rect.X, rect.Y, thickness, length), color);
+            spriteBatch.Draw(art.GetTexture01(), new Rectangle(rect.Right - length, rect.Y, length, thickness), color);
+            spriteBatch.Draw(art.GetTexture01(), new Rectangle(rect.Right - thickness, rect.Y, thickness, length), color);
+            spriteBatch.Draw(art.GetTexture01(), new Rectangle(rect.X, rect.Bottom - thickness, length, thickness), color);
+            spriteBatch.Draw(art.GetTexture01(), new Rectangle(rect.X, rect.Bottom - length, thickness, length), color);
+            spriteBatch.Draw(art.GetTexture01(), new Rectangle(rect.Right - length, rect.Bottom - thickness, length, thickness), color);
+            spriteBatch.Draw(art.GetTexture01(), new Rectangle(rect.Right - thickness, rect.Bottom - length, thickness, length), color);
         }
 
         private void DrawTitle(SpriteBatch spriteBatch, int x, int y, int width, float time, float alpha, string text)
@@ -1040,9 +1040,9 @@ namespace Menus
             int lineX = (int)(centerX - lineWidth / 2f);
             int lineY = (int)(pos.Y + size.Y + 8f);
             Rectangle line = new(lineX, lineY, lineWidth, 2);
-            spriteBatch.Draw(art.GetPixel(), line, neonGold * (0.6f * alpha));
+            spriteBatch.Draw(art.GetTexture01(), line, neonGold * (0.6f * alpha));
             Rectangle subLine = new(lineX + lineWidth / 4, lineY + 5, lineWidth / 2, 1);
-            spriteBatch.Draw(art.GetPixel(), subLine, neonPurple * (0.4f * alpha));
+            spriteBatch.Draw(art.GetTexture01(), subLine, neonPurple * (0.4f * alpha));
         }
 
         /// <summary>
@@ -1070,21 +1070,21 @@ namespace Menus
             {
                 Rectangle glow = cardRect;
                 glow.Inflate(8, 8);
-                spriteBatch.Draw(art.GetPixel(), glow, accent * (0.4f * hover * alpha));
+                spriteBatch.Draw(art.GetTexture01(), glow, accent * (0.4f * hover * alpha));
             }
 
             Rectangle border = cardRect;
             border.Inflate(2, 2);
             Color borderColor = isHovered ? accent : neonCrimson;
-            spriteBatch.Draw(art.GetPixel(), border, borderColor * (0.8f * alpha));
+            spriteBatch.Draw(art.GetTexture01(), border, borderColor * (0.8f * alpha));
 
             Color background = isHovered ? Color.Lerp(panelBg, accent, 0.15f) : panelBg;
-            spriteBatch.Draw(art.GetPixel(), cardRect, background * (0.95f * alpha));
+            spriteBatch.Draw(art.GetTexture01(), cardRect, background * (0.95f * alpha));
 
             Rectangle strip = new(cardRect.X, cardRect.Y, 5, cardRect.Height);
-            spriteBatch.Draw(art.GetPixel(), strip, accent * (0.9f * alpha));
+            spriteBatch.Draw(art.GetTexture01(), strip, accent * (0.9f * alpha));
             Rectangle shine = new(cardRect.X + 5, cardRect.Y + 2, cardRect.Width - 10, 2);
-            spriteBatch.Draw(art.GetPixel(), shine, Color.White * (0.1f * alpha));
+            spriteBatch.Draw(art.GetTexture01(), shine, Color.White * (0.1f * alpha));
 
             float nameScale = 1.2f;
             string name = card.Style.FontName.ToUpper();
@@ -1106,7 +1106,7 @@ namespace Menus
 
             if (locked)
             {
-                spriteBatch.Draw(art.GetPixel(), cardRect, Color.Black * (0.55f * alpha));
+                spriteBatch.Draw(art.GetTexture01(), cardRect, Color.Black * (0.55f * alpha));
                 string lockText = StringTable.LockedLabel();
                 float lockScale = 0.8f;
                 Vector2 lockSize = font.MeasureString(lockText) * lockScale;
@@ -1140,17 +1140,17 @@ namespace Menus
             {
                 Rectangle glow = cardRect;
                 glow.Inflate(8, 8);
-                spriteBatch.Draw(art.GetPixel(), glow, accent * (0.4f * hover * alpha));
+                spriteBatch.Draw(art.GetTexture01(), glow, accent * (0.4f * hover * alpha));
             }
 
             Rectangle border = cardRect;
             border.Inflate(2, 2);
-            spriteBatch.Draw(art.GetPixel(), border, (isHovered ? accent : neonCrimson) * (0.8f * alpha));
+            spriteBatch.Draw(art.GetTexture01(), border, (isHovered ? accent : neonCrimson) * (0.8f * alpha));
 
             Color background = isHovered ? Color.Lerp(panelBg, accent, 0.15f) : panelBg;
-            spriteBatch.Draw(art.GetPixel(), cardRect, background * (0.95f * alpha));
-            spriteBatch.Draw(art.GetPixel(), new Rectangle(cardRect.X, cardRect.Y, 5, cardRect.Height), accent * (0.9f * alpha));
-            spriteBatch.Draw(art.GetPixel(), new Rectangle(cardRect.X + 5, cardRect.Y + 2, cardRect.Width - 10, 2), Color.White * (0.1f * alpha));
+            spriteBatch.Draw(art.GetTexture01(), cardRect, background * (0.95f * alpha));
+            spriteBatch.Draw(art.GetTexture01(), new Rectangle(cardRect.X, cardRect.Y, 5, cardRect.Height), accent * (0.9f * alpha));
+            spriteBatch.Draw(art.GetTexture01(), new Rectangle(cardRect.X + 5, cardRect.Y + 2, cardRect.Width - 10, 2), Color.White * (0.1f * alpha));
 
             float nameScale = 1.2f;
             Vector2 namePos = new(cardRect.X + 20, cardRect.Y + 15);
@@ -1216,12 +1216,12 @@ namespace Menus
                 float pulse = (float)(Math.Sin(time * 3f) * 0.5 + 0.5);
                 Rectangle glow = badge;
                 glow.Inflate(3, 3);
-                spriteBatch.Draw(art.GetPixel(), glow, color * (0.35f * pulse * alpha));
+                spriteBatch.Draw(art.GetTexture01(), glow, color * (0.35f * pulse * alpha));
             }
 
-            spriteBatch.Draw(art.GetPixel(), badge, new Color(12, 10, 22) * (0.9f * alpha));
-            spriteBatch.Draw(art.GetPixel(), new Rectangle(badge.X, badge.Y, badge.Width, 1), color * (0.8f * alpha));
-            spriteBatch.Draw(art.GetPixel(), new Rectangle(badge.X, badge.Bottom - 1, badge.Width, 1), color * (0.8f * alpha));
+            spriteBatch.Draw(art.GetTexture01(), badge, new Color(12, 10, 22) * (0.9f * alpha));
+            spriteBatch.Draw(art.GetTexture01(), new Rectangle(badge.X, badge.Y, badge.Width, 1), color * (0.8f * alpha));
+            spriteBatch.Draw(art.GetTexture01(), new Rectangle(badge.X, badge.Bottom - 1, badge.Width, 1), color * (0.8f * alpha));
             spriteBatch.DrawString(font, text, new Vector2(badge.X + 6, badge.Y + 3), color * alpha, 0f, Vector2.Zero, scale, SpriteEffects.None, 0f);
 
             if (!unlocked)
@@ -1243,8 +1243,8 @@ namespace Menus
 
             Rectangle glow = badge;
             glow.Inflate(3, 3);
-            spriteBatch.Draw(art.GetPixel(), glow, Color.Crimson * (0.5f * pulse * alpha));
-            spriteBatch.Draw(art.GetPixel(), badge, Color.Crimson * (0.8f * alpha));
+            spriteBatch.Draw(art.GetTexture01(), glow, Color.Crimson * (0.5f * pulse * alpha));
+            spriteBatch.Draw(art.GetTexture01(), badge, Color.Crimson * (0.8f * alpha));
 
             Vector2 textPos = new(badge.X + 6, badge.Y + 3);
             spriteBatch.DrawString(font, text, textPos, Color.White * alpha, 0f, Vector2.Zero, scale, SpriteEffects.None, 0f);
@@ -1281,15 +1281,15 @@ namespace Menus
 
             Rectangle outer = box;
             outer.Inflate(4, 4);
-            spriteBatch.Draw(art.GetPixel(), outer, info.Foreground * 0.3f);
+            spriteBatch.Draw(art.GetTexture01(), outer, info.Foreground * 0.3f);
 
             Rectangle border = box;
             border.Inflate(2, 2);
-            spriteBatch.Draw(art.GetPixel(), border, info.Foreground * 0.6f);
-            spriteBatch.Draw(art.GetPixel(), box, panelBg * 0.97f);
+            spriteBatch.Draw(art.GetTexture01(), border, info.Foreground * 0.6f);
+            spriteBatch.Draw(art.GetTexture01(), box, panelBg * 0.97f);
 
             Rectangle strip = new(box.X, box.Y, 4, box.Height);
-            spriteBatch.Draw(art.GetPixel(), strip, info.Foreground * 0.8f);
+            spriteBatch.Draw(art.GetTexture01(), strip, info.Foreground * 0.8f);
 
             int textX = box.X + padding;
             int textY = box.Y + padding;

@@ -337,7 +337,7 @@ namespace Menus
             long baseHealth = ((spawner == null) ? 10L : Math.Max(10L, spawner.baseHealth));
             long baseDamage = ((spawner == null) ? 1L : Math.Max(1L, spawner.baseDamage));
             // Range is floored at 120 whether it comes from the spawner or the 430 default.
-            int baseRange = Math.Max(120, (spawner == null) ? 430 : spawner.baseRange);
+            int baseRange = Math.Max(120, (spawner == null) ? 430 : spawner.baseSpeed);
             // Bonuses are added with saturation so a large health or damage bonus clamps instead
             // of wrapping negative.
             long health = EnemySpawner.SaturatingAdd(baseHealth, this.building.GetBaseDamage());
@@ -436,7 +436,7 @@ namespace Menus
             }
             if (this.pixel == null)
             {
-                this.pixel = GameSession.GetInstance().textures.GetPixel();
+                this.pixel = GameSession.GetInstance().textures.GetTexture01();
             }
             if (this.font == null || this.pixel == null)
             {

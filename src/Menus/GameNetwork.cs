@@ -1825,7 +1825,7 @@ namespace Menus
 							if (removed.IsAlive())
 							{
 								removed.SetHealth(0L);
-								removed.Die();
+								removed.Disable();
 							}
 							GameSession.GetInstance().OnEnemyRemoved(removed);
 						}
@@ -1838,8 +1838,8 @@ namespace Menus
 					}
 					enemy.SetPosition(pos);
 					enemy.SetHealth(health);
-					enemy.Status = status;
-					enemy.Damage = damage;
+					enemy.Shield = status;
+					enemy.BaseDamage = damage;
 					enemy.Hits = hits;
 					enemy.HitWall = false;
 				}
@@ -2456,7 +2456,7 @@ namespace Menus
 					break;
 				}
 				enemy.SetHealth(0L);
-				enemy.Die();
+				enemy.Disable();
 				GameSession.GetInstance().ActiveLevel.DespawnEnemy(key);
 				GameSession.GetInstance().OnEnemyRemoved(enemy);
 				break;
@@ -2497,10 +2497,10 @@ namespace Menus
 						break;
 					}
 					enemy.SetHealth(0L);
-					enemy.Die();
+					enemy.Disable();
 					GameSession.GetInstance().ActiveLevel.DespawnEnemy(key);
 					GameSession.GetInstance().OnEnemyRemoved(enemy);
-					if (GameSession.GetInstance().IsTransitionActive() && enemy.OwnerId < 0 && !enemy.IsSummoned)
+					if (GameSession.GetInstance().IsTransitionActive() && enemy.Lane < 0 && !enemy.IsAirborne)
 					{
 						GameSession.GetInstance().ScoreValue += 1 + enemy.GetTier();
 					}
@@ -3289,10 +3289,10 @@ namespace Menus
 				if (GameSession.GetInstance().ActiveLevel.GetEnemies().TryGetValue(id, out var value))
 				{
 					value.SetHealth(0L);
-					value.Die();
+					value.Disable();
 					GameSession.GetInstance().ActiveLevel.DespawnEnemy(id);
 					GameSession.GetInstance().OnEnemyRemoved(value);
-					if (GameSession.GetInstance().IsTransitionActive() && value.OwnerId < 0 && !value.IsSummoned)
+					if (GameSession.GetInstance().IsTransitionActive() && value.Lane < 0 && !value.IsAirborne)
 					{
 						GameSession.GetInstance().ScoreValue += 1 + value.GetTier();
 					}
@@ -3703,7 +3703,7 @@ namespace Menus
 			{
 				obj.Level2 = num;
 				obj.GoldPerTick = ((GameSession.GetInstance().ActiveDialog != null && !GameSession.GetInstance().IsTransitionActive()) ? (100 + 25 * (num - 1)) : (7 + 9 * (num - 1)));
-				obj.Sprite = ((num > 1) ? GameSession.GetInstance().textures.T() : GameSession.GetInstance().GetBuildingTexture(obj.Kind));
+				obj.Sprite = ((num > 1) ? GameSession.GetInstance().textures.GetTexture39() : GameSession.GetInstance().GetBuildingTexture(obj.Kind));
 			}
 		}
 
@@ -3807,8 +3807,8 @@ namespace Menus
 					writer.Put(enemy.Position.X);
 					writer.Put(enemy.Position.Y);
 					writer.Put(enemy.Health);
-					writer.Put(enemy.Status);
-					writer.Put(enemy.Damage);
+					writer.Put(enemy.Shield);
+					writer.Put(enemy.BaseDamage);
 					writer.Put(enemy.Hits);
 					writer.Put(enemy.IsAlive());
 				}
@@ -4267,12 +4267,12 @@ namespace Menus
 				netDataWriter5.Put(enemy.BaseDamage);
 				netDataWriter5.Put(enemy.Resistance);
 				netDataWriter5.Put(enemy.BonusScore);
-				netDataWriter5.Put(enemy.OwnerId);
+				netDataWriter5.Put(enemy.Lane);
 				netDataWriter5.Put(item.Key);
 				netDataWriter5.Put(enemy.GetEtherealBonus());
 				netDataWriter5.Put(enemy.IsHeld());
 				netDataWriter5.Put(enemy.GetCooldownTicks());
-				netDataWriter5.Put(enemy.IsBoss());
+				netDataWriter5.Put(enemy.GetIsBoss());
 				netDataWriter5.Put((int)enemy.GetBossType());
 				netDataWriter5.Put((int)enemy.GetSpecialType());
 				netDataWriter5.Put(enemy.IsAirborne);

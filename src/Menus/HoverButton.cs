@@ -287,7 +287,7 @@ namespace Menus
                     // is drawn; only Pixel is null-checked.
                     if (GameSession.GetInstance().textures != null)
                     {
-                        spriteBatch.Draw(GameSession.GetInstance().textures.GetPixel(), blackBg, Color.Black * 0.85f);
+                        spriteBatch.Draw(GameSession.GetInstance().textures.GetTexture01(), blackBg, Color.Black * 0.85f);
                     }
                 }
 

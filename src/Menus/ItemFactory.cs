@@ -651,12 +651,12 @@ internal class ItemFactory
   /// A target must be non-null and pass b(). When there is a caster, the target's kfd must also
   /// differ from the caster's lqo.
   /// </summary>
-  private static bool IsValidTarget(Building? caster, Enemy? enemy) => enemy != null && enemy.b() && (caster == null || enemy.kfd != caster.Group);
+  private static bool IsValidTarget(Building? caster, Enemy? enemy) => enemy != null && enemy.IsAlive() && (caster == null || enemy.Lane != caster.Group);
 
   /// <summary>
   /// Range uses a strict less-than on distance from origin to kfg.
   /// </summary>
-  private static List<Enemy> FindTargetsInRange(Building caster, Vector2 origin, float radius) => GameSession.GetInstance().ActiveLevel.h().Values.Where<Enemy>((Func<Enemy, bool>) (enemy => ItemFactory.IsValidTarget(caster, enemy) && Vector2.Distance(enemy.kfg, origin) < radius)).ToList<Enemy>();
+  private static List<Enemy> FindTargetsInRange(Building caster, Vector2 origin, float radius) => GameSession.GetInstance().ActiveLevel.GetEnemies().Values.Where<Enemy>((Func<Enemy, bool>) (enemy => ItemFactory.IsValidTarget(caster, enemy) && Vector2.Distance(enemy.Position, origin) < radius)).ToList<Enemy>();
 
   private static Callback InfernoSpell() => new Callback(ItemFactory.CastInferno);
 
@@ -704,8 +704,8 @@ internal class ItemFactory
     {
       long dealt = caster.B(damage, target);
       target.A(dealt, ElementType.Fire, caster, false, default (Color?), 1f, false, (Enemy?) null, false);
-      GameSession.GetInstance().GetParticleSystem().SpawnUpwardParticles(target.kfg, particles, Color.OrangeRed, 0.4f, 1f);
-      FloatingTextManager.Show($"{caster.CurrentIndex}{StringTable.GetString6733()}", StringTable.GetString6734(), target.kfg, Color.MonoGameOrange, false, false, null, false, false, 1f, false, 0f);
+      GameSession.GetInstance().GetParticleSystem().SpawnUpwardParticles(target.Position, particles, Color.OrangeRed, 0.4f, 1f);
+      FloatingTextManager.Show($"{caster.CurrentIndex}{StringTable.GetString6733()}", StringTable.GetString6734(), target.Position, Color.MonoGameOrange, false, false, null, false, false, 1f, false, 0f);
     }
     // Here the cost and cooldown come after the damage, whereas most spells charge first. Either
     // way, both are applied only when a target exists.
@@ -732,8 +732,8 @@ internal class ItemFactory
       long dealt = caster.A(damage, out bool critical, target);
       target.A(dealt, ElementType.Ice, caster, false, default (Color?), 1f, critical, (Enemy?) null, false);
       target.kqx(0.4f, freezeDuration);
-      GameSession.GetInstance().GetParticleSystem().SpawnFrostShards(target.kfg, particles, Color.AliceBlue);
-      FloatingTextManager.Show($"{caster.CurrentIndex}{StringTable.GetString6736()}", StringTable.GetString6737(), target.kfg, Color.LightBlue, false, false, null, false, false, 1f, false, 0f);
+      GameSession.GetInstance().GetParticleSystem().SpawnFrostShards(target.Position, particles, Color.AliceBlue);
+      FloatingTextManager.Show($"{caster.CurrentIndex}{StringTable.GetString6736()}", StringTable.GetString6737(), target.Position, Color.LightBlue, false, false, null, false, false, 1f, false, 0f);
     }
     caster.c(cost);
     item.CooldownTimer = item.Radius;
@@ -760,12 +760,12 @@ internal class ItemFactory
     target.A(dealt, ElementType.Ice, caster, false, default (Color?), 1f, critical, (Enemy?) null, false);
     target.kqx(0f, freezeDuration);
     Vector2 origin = ItemFactory.GetCasterPosition(caster);
-    GameSession.GetInstance().GetParticleSystem().SpawnTracerLine(origin, target.kfg, Color.Cyan, 24);
-    GameSession.GetInstance().GetParticleSystem().SpawnCrystalCage(target.kfg, freezeDuration, Color.Cyan, 8, 26f, 46f);
-    GameSession.GetInstance().GetParticleSystem().SpawnImplosion(target.kfg, 90f, 16, Color.AliceBlue);
+    GameSession.GetInstance().GetParticleSystem().SpawnTracerLine(origin, target.Position, Color.Cyan, 24);
+    GameSession.GetInstance().GetParticleSystem().SpawnCrystalCage(target.Position, freezeDuration, Color.Cyan, 8, 26f, 46f);
+    GameSession.GetInstance().GetParticleSystem().SpawnImplosion(target.Position, 90f, 16, Color.AliceBlue);
     Vector2 labelPosition = caster.GetAnchorPoint() + new Vector2(0f, 45f);
     FloatingTextManager.Show($"{caster.CurrentIndex}{StringTable.GetString6739()}", StringTable.g(), labelPosition, Color.Cyan, false, false, null, false, false, 1f, false, 0f);
-    FloatingTextManager.Show($"{caster.CurrentIndex}{StringTable.GetString6740()}", StringTable.GetString6741(), target.kfg, Color.Cyan, false, false, null, false, false, 1f, false, 0f);
+    FloatingTextManager.Show($"{caster.CurrentIndex}{StringTable.GetString6740()}", StringTable.GetString6741(), target.Position, Color.Cyan, false, false, null, false, false, 1f, false, 0f);
     GameSession.GetInstance().GetParticleSystem().SpawnUpwardParticles(origin, 10, Color.Cyan, 2f, 1f);
   }
 
@@ -789,8 +789,8 @@ internal class ItemFactory
     // caster.A or B.
     target.A(amount, ElementType.Energy, caster, false, default (Color?), 1f, false, (Enemy?) null, false);
     Vector2 origin = ItemFactory.GetCasterPosition(caster);
-    GameSession.GetInstance().GetParticleSystem().SpawnDivinePillar(target.kfg, 70, Color.White, Color.Gold, 550f, 44f);
-    GameSession.GetInstance().GetParticleSystem().SpawnExplosionParticles(target.kfg, 12, Color.White, 1f);
+    GameSession.GetInstance().GetParticleSystem().SpawnDivinePillar(target.Position, 70, Color.White, Color.Gold, 550f, 44f);
+    GameSession.GetInstance().GetParticleSystem().SpawnExplosionParticles(target.Position, 12, Color.White, 1f);
     // Max(1) keeps the division safe when no ally is wounded.
     int particles = Math.Clamp(30 / Math.Max(1, woundedAllies.Count), 3, 8);
     foreach (Building ally in woundedAllies)
@@ -798,7 +798,7 @@ internal class ItemFactory
     Vector2 labelPosition = caster.GetAnchorPoint() + new Vector2(0f, 55f);
     FloatingTextManager.Show($"{caster.CurrentIndex}{StringTable.GetString6742()}", StringTable.f(), labelPosition, Color.White, false, false, null, false, false, 1f, false, 0f);
     GameSession.GetInstance().GetParticleSystem().SpawnUpwardParticles(origin, 15, Color.White, 2f, 1f);
-    FloatingTextManager.Show($"{caster.CurrentIndex}{StringTable.GetString6743()}", StringTable.WY(), target.kfg, Color.White, false, false, null, false, false, 1f, false, 0f);
+    FloatingTextManager.Show($"{caster.CurrentIndex}{StringTable.GetString6743()}", StringTable.WY(), target.Position, Color.White, false, false, null, false, false, 1f, false, 0f);
   }
 
   private static void CastBlastBarrage(Building caster, int cost, ItemDefinition item)
@@ -817,12 +817,12 @@ internal class ItemFactory
     target.A(dealt, ElementType.None, caster, false, default (Color?), 1f, critical, (Enemy?) null, false);
     Vector2 origin = ItemFactory.GetCasterPosition(caster);
     GameSession.GetInstance().GetParticleSystem().SpawnExplosionParticles(origin, 6, Color.White, 0.4f);
-    GameSession.GetInstance().GetParticleSystem().SpawnTracerLine(origin, target.kfg, Color.YellowGreen, 24);
-    GameSession.GetInstance().GetParticleSystem().SpawnExplosionParticles(target.kfg, 14, Color.YellowGreen, 1.1f);
-    GameSession.GetInstance().GetParticleSystem().SpawnExplosionParticles(target.kfg, 6, Color.White, 0.5f);
+    GameSession.GetInstance().GetParticleSystem().SpawnTracerLine(origin, target.Position, Color.YellowGreen, 24);
+    GameSession.GetInstance().GetParticleSystem().SpawnExplosionParticles(target.Position, 14, Color.YellowGreen, 1.1f);
+    GameSession.GetInstance().GetParticleSystem().SpawnExplosionParticles(target.Position, 6, Color.White, 0.5f);
     Vector2 labelPosition = caster.GetAnchorPoint() + new Vector2(0f, 55f);
     FloatingTextManager.Show($"{caster.CurrentIndex}{StringTable.GetString6744()}", StringTable.GetString6745(), labelPosition, Color.YellowGreen, false, false, null, false, false, 1f, false, 0f);
-    FloatingTextManager.Show($"{caster.CurrentIndex}{StringTable.GetString6746()}", StringTable.WZ(), target.kfg, Color.YellowGreen, false, false, null, false, false, 1f, false, 0f);
+    FloatingTextManager.Show($"{caster.CurrentIndex}{StringTable.GetString6746()}", StringTable.WZ(), target.Position, Color.YellowGreen, false, false, null, false, false, 1f, false, 0f);
     GameSession.GetInstance().GetParticleSystem().SpawnUpwardParticles(origin, 10, Color.YellowGreen, 3f, 1f);
   }
 
@@ -850,7 +850,7 @@ internal class ItemFactory
     {
       long dealt = caster.A(damage, out bool critical, target);
       target.A(dealt, ElementType.Energy, caster, false, default (Color?), 1f, critical, (Enemy?) null, false);
-      GameSession.GetInstance().GetParticleSystem().SpawnExplosionParticles(target.kfg, particles, Color.Gold, 0.8f);
+      GameSession.GetInstance().GetParticleSystem().SpawnExplosionParticles(target.Position, particles, Color.Gold, 0.8f);
     }
     GameSession.GetInstance().GetParticleSystem().SpawnNovaPulse(origin, Math.Min(radius, 500f), Color.Gold, 60, 380f, 20, 0.9f);
     GameSession.GetInstance().GetParticleSystem().SpawnImplosion(caster.GetAnchorPoint(), 150f, 24, Color.DeepSkyBlue);
@@ -880,7 +880,7 @@ internal class ItemFactory
       long dealt = caster.A(damage, out bool critical, target);
       target.A(dealt, ElementType.None, caster, false, default (Color?), 1f, critical, (Enemy?) null, false);
       totalDealt += dealt;
-      GameSession.GetInstance().GetParticleSystem().SpawnHealingBoltParticles(target.kfg, origin, particles, Color.Crimson);
+      GameSession.GetInstance().GetParticleSystem().SpawnHealingBoltParticles(target.Position, origin, particles, Color.Crimson);
     }
     GameSession.GetInstance().GetParticleSystem().SpawnNovaPulse(origin, Math.Min(radius, 450f), Color.DarkViolet, 45, 380f, 15, 0.7f);
     float leech = item.ScaleFloat(caster, 0.1f);
@@ -914,7 +914,7 @@ internal class ItemFactory
       long dealt = caster.A(damage, out bool critical, target);
       target.A(dealt, ElementType.Energy, caster, false, default (Color?), 1f, critical, (Enemy?) null, false);
       target.kqx(0.1f, slowDuration);
-      GameSession.GetInstance().GetParticleSystem().SpawnParticles(target.kfg, particles, Color.LightSteelBlue, 0.25f);
+      GameSession.GetInstance().GetParticleSystem().SpawnParticles(target.Position, particles, Color.LightSteelBlue, 0.25f);
     }
     GameSession.GetInstance().GetParticleSystem().SpawnImplosion(origin, Math.Min(radius, 420f), 45, Color.MediumPurple);
     // The caster is excluded, so it never resets its own cooldowns.
@@ -961,7 +961,7 @@ internal class ItemFactory
     float stunDuration = item.ScaleFloat(caster, 1f);
     HashSet<Enemy> hit = new HashSet<Enemy>();
     // The chain starts at the enemy nearest the centre.
-    Enemy? current = targets.OrderBy<Enemy, float>((Func<Enemy, float>) (enemy => Vector2.Distance(enemy.kfg, center))).First<Enemy>();
+    Enemy? current = targets.OrderBy<Enemy, float>((Func<Enemy, float>) (enemy => Vector2.Distance(enemy.Position, center))).First<Enemy>();
     Vector2 lastPosition = caster.GetAnchorPoint();
     for (int jump = 0; jump < maxJumps && current != null; ++jump)
     {
@@ -975,15 +975,15 @@ internal class ItemFactory
       {
         current.kqx(0f, stunDuration);
         // The jump number is in the key so each stun shows its own text.
-        FloatingTextManager.Show($"{caster.CurrentIndex}{StringTable.GetString6753()}{jump}", StringTable.GetString6754(), current.kfg, Color.Yellow, false, false, null, false, false, 1f, false, 0f);
+        FloatingTextManager.Show($"{caster.CurrentIndex}{StringTable.GetString6753()}{jump}", StringTable.GetString6754(), current.Position, Color.Yellow, false, false, null, false, false, 1f, false, 0f);
       }
-      GameSession.GetInstance().GetParticleSystem().SpawnLightningArc(lastPosition, current.kfg, Color.Cyan, 1f);
-      GameSession.GetInstance().GetParticleSystem().SpawnExplosionParticles(current.kfg, 8, Color.Cyan, 0.8f);
-      lastPosition = current.kfg;
+      GameSession.GetInstance().GetParticleSystem().SpawnLightningArc(lastPosition, current.Position, Color.Cyan, 1f);
+      GameSession.GetInstance().GetParticleSystem().SpawnExplosionParticles(current.Position, 8, Color.Cyan, 0.8f);
+      lastPosition = current.Position;
       damageMultiplier += multiplierStep;
       // The next link is the nearest enemy not yet hit within 250 of the last one. With none, the
       // chain ends early.
-      current = ItemFactory.FindTargetsInRange(caster, lastPosition, jumpRange).Where<Enemy>((Func<Enemy, bool>) (enemy => !hit.Contains(enemy))).OrderBy<Enemy, float>((Func<Enemy, float>) (enemy => Vector2.Distance(enemy.kfg, lastPosition))).FirstOrDefault<Enemy>();
+      current = ItemFactory.FindTargetsInRange(caster, lastPosition, jumpRange).Where<Enemy>((Func<Enemy, bool>) (enemy => !hit.Contains(enemy))).OrderBy<Enemy, float>((Func<Enemy, float>) (enemy => Vector2.Distance(enemy.Position, lastPosition))).FirstOrDefault<Enemy>();
     }
     Vector2 labelPosition = caster.GetAnchorPoint() + new Vector2(0f, 55f);
     FloatingTextManager.Show($"{caster.CurrentIndex}{StringTable.GetString6755()}", StringTable.GetString6756(), labelPosition, Color.Cyan, false, false, null, false, false, 1f, false, 0f);
@@ -1016,7 +1016,7 @@ internal class ItemFactory
     HashSet<Enemy> hit = new HashSet<Enemy>();
     foreach (Enemy impactTarget in impactTargets)
     {
-      Vector2 impact = impactTarget.kfg;
+      Vector2 impact = impactTarget.Position;
       float height = 500f + (float) random.NextDouble() * 150f;
       float drift = ((float) random.NextDouble() - 0.5f) * 100f;
       Vector2 start = impact + new Vector2(drift, -height);
@@ -1031,7 +1031,7 @@ internal class ItemFactory
           victim.A(dealt, ElementType.Fire, caster, false, default (Color?), 1f, critical, (Enemy?) null, false);
           hit.Add(victim);
           // The hash code keeps each victim's floating text key distinct.
-          FloatingTextManager.Show($"{caster.CurrentIndex}{StringTable.GetString6759()}{victim.GetHashCode()}", StringTable.GetString6734(), victim.kfg, Color.OrangeRed, false, false, null, false, false, 1f, false, 0f);
+          FloatingTextManager.Show($"{caster.CurrentIndex}{StringTable.GetString6759()}{victim.GetHashCode()}", StringTable.GetString6734(), victim.Position, Color.OrangeRed, false, false, null, false, false, 1f, false, 0f);
         }
       }
       ++meteorsFallen;

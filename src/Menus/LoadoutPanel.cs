@@ -920,7 +920,7 @@ font = GameSession.GetInstance().Font;
 }
 if (pixel == null)
 {
-pixel = GameSession.GetInstance().textures.A();
+pixel = GameSession.GetInstance().textures.GetTexture01();
 }
 // If either resource is still unavailable, nothing is drawn, and the hit rectangles keep their
 // previous values.

@@ -180,7 +180,7 @@ internal class MainMenu
 		{
 			return false;
 		}
-		Texture2D pixel = Current().textures.A();
+		Texture2D pixel = Current().textures.GetTexture01();
 		SpriteFont font = Current().Font;
 		if (pixel == null || font == null)
 		{
@@ -413,7 +413,7 @@ internal class MainMenu
 		{
 			return;
 		}
-		Texture2D pixel = Current().textures.A();
+		Texture2D pixel = Current().textures.GetTexture01();
 		// AltFont is preferred. When the panel falls back to Font, every scale is doubled.
 		SpriteFont font = Current().SmallFont ?? Current().Font;
 		if (pixel == null || font == null)

@@ -14,7 +14,7 @@ namespace Menus;
 
 internal class MapSelectMenu {
     public MapSelectMenu() {
-        this.pixel = GameSession.GetInstance().textures.A();
+        this.pixel = GameSession.GetInstance().textures.GetTexture01();
         this.font = GameSession.GetInstance().Font;
     }
 

@@ -1037,7 +1037,7 @@ namespace Menus
             }
             Enemy enemy = new Enemy(position, sprite.Texture, sprite.Width, sprite.Height, sprite.FrameCount, sprite.FrameWidth, sprite.FrameHeight);
             enemy.ApplyStats(attack, health, defense, 0L);
-            enemy.OwnerId = ownerId;
+            enemy.Lane = ownerId;
             enemy.SetLoreKey(LoreKey.A);
             GameSession.GetInstance().ActiveLevel.AddEnemyDirect(enemy);
         }

@@ -743,7 +743,7 @@ namespace Menus
             {
                 return;
             }
-            Microsoft.Xna.Framework.Graphics.Texture2D pixel = GameSession.GetInstance().textures.A();
+            Microsoft.Xna.Framework.Graphics.Texture2D pixel = GameSession.GetInstance().textures.GetTexture01();
             Microsoft.Xna.Framework.Graphics.SpriteFont font = GameSession.GetInstance().Font;
             if (pixel is null || font is null)
             {
@@ -854,7 +854,7 @@ namespace Menus
 
         private void DrawCard(Microsoft.Xna.Framework.Graphics.SpriteBatch spriteBatch, int index, float fade, float pulse)
         {
-            Microsoft.Xna.Framework.Graphics.Texture2D pixel = GameSession.GetInstance().textures.A();
+            Microsoft.Xna.Framework.Graphics.Texture2D pixel = GameSession.GetInstance().textures.GetTexture01();
             Microsoft.Xna.Framework.Graphics.SpriteFont font = GameSession.GetInstance().Font;
             ItemDefinition item = offers[index];
             Microsoft.Xna.Framework.Rectangle rectangle = cardBounds[index];

@@ -211,7 +211,7 @@ namespace Menus
             GameSession session = GameSession.GetInstance();
             Caster hero = session.Q();
             if (hero == null) return;
-            Texture2D pixel = session.textures.A();
+            Texture2D pixel = session.textures.GetTexture01();
             SpriteFont font = session.Font;
             if (pixel == null || font == null) return;
 

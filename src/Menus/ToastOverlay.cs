@@ -84,7 +84,7 @@ namespace Menus
             if (upgrade == null) { return; }
             GameSession session = GameSession.GetInstance();
             SpriteFont font = session?.Font;
-            Texture2D pixel = session?.textures?.A();
+            Texture2D pixel = session?.textures?.GetTexture01();
             if (font == null || pixel == null) { return; }
             float alpha = 1f;
             float slide = 1f;

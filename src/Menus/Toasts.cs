@@ -114,7 +114,7 @@ namespace Menus
             if (Items.Count == 0) return;
             GameSession session = GameSession.GetInstance();
             SpriteFont font = session?.Font;
-            Texture2D tex = session?.textures?.A();
+            Texture2D tex = session?.textures?.GetTexture01();
             // Drawing is skipped until both the font and the texture are available.
             if (font == null || tex == null) return;
 

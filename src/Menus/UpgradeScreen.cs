@@ -198,7 +198,7 @@ namespace Menus
             }
 
             GameSession session = GameSession.GetInstance();
-            Texture2D texture = session.textures.GetPixel();
+            Texture2D texture = session.textures.GetTexture01();
             SpriteFont font = session.Font;
             // Nothing is drawn until both the texture and the font are available.
             if (texture == null || font == null)

@@ -84,7 +84,7 @@ namespace Menus
         {
             // The texture and font come from the running GameSession, so the panel can only be
             // built after that session exists.
-            pixel = GameSession.GetInstance().textures.A();
+            pixel = GameSession.GetInstance().textures.GetTexture01();
             font = GameSession.GetInstance().Font;
         }
         public void Open()

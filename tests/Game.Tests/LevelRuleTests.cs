@@ -146,7 +146,7 @@ public class WaveAndSpawnRules
             T2.Call(game, "ShowObjectives");
             T2.FinishSequence(game);
             EnemySpawner spawner = game.ActiveLevel;
-            spawner.SetTexture(game.textures.P());
+            spawner.SetTexture(game.textures.GetTexture31());
             Vector2 at = spawner.RandomSpawnPoint();
 
             spawner.SpawnEnemy(at, -1, 0, 10, -5, false, critMultiplier: 0.5f);
@@ -168,7 +168,7 @@ public class WaveAndSpawnRules
 
             // Without spawn areas there is no boss.
             EnemySpawner empty = new EnemySpawner(new Dictionary<Point, Rectangle>());
-            Assert.Null(empty.SpawnBoss(game.textures.P()));
+            Assert.Null(empty.SpawnBoss(game.textures.GetTexture31()));
             T2.Frames(game, 5);
         });
     }

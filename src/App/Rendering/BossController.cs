@@ -4325,7 +4325,7 @@ internal static class BossController
 	public static void DrawBossEffects(SpriteBatch spriteBatch)
 	{
 		GameSession session = GameSession.GetInstance();
-		Texture2D pixel = session.textures?.A();
+		Texture2D pixel = session.textures?.GetTexture01();
 		if ((object)pixel == null)
 		{
 			return;
@@ -4589,7 +4589,7 @@ internal static class BossController
 		{
 			return;
 		}
-		Texture2D pixel = session.textures?.A();
+		Texture2D pixel = session.textures?.GetTexture01();
 		SpriteFont font = session.Font;
 		if ((object)pixel == null || (object)font == null)
 		{

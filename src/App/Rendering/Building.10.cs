@@ -178,7 +178,7 @@ namespace App.Rendering
                         }
                     }
                     // The sprite is set on every level of this kind, previews included.
-                    Sprite = GameSession.GetInstance().textures.T();
+                    Sprite = GameSession.GetInstance().textures.GetTexture39();
                     if (!isPreviewCheck)
                     {
                         GameSession.GetInstance().Messages.Add("Heat Tower is auto leveling Up " + Level2.ToString() + " times.");

@@ -533,7 +533,7 @@ namespace App.Rendering
                     {
                         // Arc copies get the arc texture and the source hit interval. Plain copies
                         // reuse projectileTexture and copy the colour and growth of the source.
-                        ArcSlashProjectile arc = new ArcSlashProjectile(origin, rotated, source.Speed, source.Range, damage, GameSession.GetInstance().textures.A(), this);
+                        ArcSlashProjectile arc = new ArcSlashProjectile(origin, rotated, source.Speed, source.Range, damage, GameSession.GetInstance().textures.GetTexture01(), this);
                         arc.A(PrimaryElement());
                         arc.A(enabled);
                         arc.Duration(duration);

@@ -182,7 +182,7 @@ namespace App.Rendering
                 (int)(height + 4f));
 
             // The background is drawn before both strings so the text lands on top of it.
-            spriteBatch.Draw(GameSession.GetInstance().textures.A(), background, Color.Black * 0.6f);
+            spriteBatch.Draw(GameSession.GetInstance().textures.GetTexture01(), background, Color.Black * 0.6f);
             spriteBatch.DrawString(GameSession.GetInstance().Font, title, titlePosition, titleColor, 0f, Vector2.Zero, scale, SpriteEffects.None, 0f);
             spriteBatch.DrawString(GameSession.GetInstance().Font, text, textPosition, textColor, 0f, Vector2.Zero, scale, SpriteEffects.None, 0f);
         }

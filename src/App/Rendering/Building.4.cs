@@ -434,9 +434,9 @@ public partial class Building
         if (SpawnTimer >= spawnInterval) {
           SpawnTimer = 0f;
           // The minion stats from the level are floored at 10 health, 1 damage and speed 120.
-          long minionHealth = System.Math.Max(10L, GameSession.GetInstance().ActiveLevel.MinionHealth);
-          long minionDamage = System.Math.Max(1L, GameSession.GetInstance().ActiveLevel.MinionDamage);
-          int minionSpeed = System.Math.Max(120, GameSession.GetInstance().ActiveLevel.MinionSpeed);
+          long minionHealth = System.Math.Max(10L, GameSession.GetInstance().ActiveLevel.baseHealth);
+          long minionDamage = System.Math.Max(1L, GameSession.GetInstance().ActiveLevel.baseDamage);
+          int minionSpeed = System.Math.Max(120, GameSession.GetInstance().ActiveLevel.baseSpeed);
           GameSession.GetInstance().ActiveLevel.SpawnMinion(this.GetAnchorPoint(), Group, minionHealth, minionSpeed, minionDamage, true,
                        0, 0L, 0f, ElementType.None, ElementType.None, 0f, 1.75f, null, 5f, false, 750f, null, this, 0, 0, false);
           Vector2 position = this.GetAnchorPoint();

@@ -135,7 +135,7 @@ public partial class Building
         // building's own part is added. Duration starts from at least 120 and grows with block
         // percent, so 25% block gives 150. The building is passed as owner only when Group is not
         // negative.
-        dm.LaunchVolley(origin, this.Group, EnemySpawner.SaturatingAdd(System.Math.Max(10L, dm.MinDamage), GetBaseDamage()), (int)(System.Math.Max(120, dm.MinDuration) * (1f + GetBlockPercent() / 100f)), EnemySpawner.SaturatingAdd(System.Math.Max(1L, dm.MinElementalDamage), GetElementalDamage()), true, 0, GetHealingPower(), GetRangePercent(), this.PrimaryElement(), this.SecondaryElement(), AuraPower(), this.ComputeOutgoingDamage(), this.TargetName(), this.FindTargetRange(), !IsBombardType(), 750f, Kind, this.Group >= 0 ? this : null, GetRoundedStatPercent(), GetRoundedDefensePercent(), false);
+        dm.LaunchVolley(origin, this.Group, EnemySpawner.SaturatingAdd(System.Math.Max(10L, dm.baseHealth), GetBaseDamage()), (int)(System.Math.Max(120, dm.baseSpeed) * (1f + GetBlockPercent() / 100f)), EnemySpawner.SaturatingAdd(System.Math.Max(1L, dm.baseDamage), GetElementalDamage()), true, 0, GetHealingPower(), GetRangePercent(), this.PrimaryElement(), this.SecondaryElement(), AuraPower(), this.ComputeOutgoingDamage(), this.TargetName(), this.FindTargetRange(), !IsBombardType(), 750f, Kind, this.Group >= 0 ? this : null, GetRoundedStatPercent(), GetRoundedDefensePercent(), false);
     }
 
     public void StrikeNearestTarget(GameTime gameTime, List<Enemy> enemies)

@@ -399,7 +399,7 @@ namespace App.Rendering
         {
             GameSession session = GameSession.GetInstance();
             SpriteFont font = session.Font;
-            Texture2D pixel = session.textures.A();
+            Texture2D pixel = session.textures.GetTexture01();
             float now = (float)session.GetElapsedTime().TotalSeconds;
             if (changed)
             {

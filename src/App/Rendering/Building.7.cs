@@ -254,7 +254,7 @@ namespace App.Rendering
             Regen(5L);
             Scale = 0.5f;
             IsHiddenState(true);
-            projectileTexture = GameSession.GetInstance().textures.n();
+            projectileTexture = GameSession.GetInstance().textures.GetTexture282();
             IsSelected(true);
             PrimaryElement(ElementType.Spirit);
             Level(800);
@@ -287,7 +287,7 @@ namespace App.Rendering
             Regen(5L);
             Scale = 1f;
             IsHiddenState(true);
-            projectileTexture = GameSession.GetInstance().textures.n();
+            projectileTexture = GameSession.GetInstance().textures.GetTexture282();
             IsSelected(true);
             PrimaryElement(ElementType.Ethereal);
             Level(5000);
@@ -303,7 +303,7 @@ namespace App.Rendering
             Regen(6L);
             Scale = 1f;
             IsHiddenState(true);
-            projectileTexture = GameSession.GetInstance().textures.n();
+            projectileTexture = GameSession.GetInstance().textures.GetTexture282();
             IsSelected(false);
             PrimaryElement(ElementType.Energy);
             Level(500);
@@ -319,7 +319,7 @@ namespace App.Rendering
             Regen(200L);
             Scale = 20f;
             IsHiddenState(true);
-            projectileTexture = GameSession.GetInstance().textures.A();
+            projectileTexture = GameSession.GetInstance().textures.GetTexture01();
             IsSelected(true);
             DetectRange(500f);
             PrimaryElement(ElementType.Energy);
@@ -352,7 +352,7 @@ namespace App.Rendering
             Regen(105L);
             Scale = 1.2f;
             IsHiddenState(true);
-            projectileTexture = GameSession.GetInstance().textures.n();
+            projectileTexture = GameSession.GetInstance().textures.GetTexture282();
             IsSelected(false);
             PrimaryElement(ElementType.Ethereal);
             Level(5000);
@@ -370,7 +370,7 @@ namespace App.Rendering
             Regen(110L);
             Scale = 1.5f;
             IsHiddenState(true);
-            projectileTexture = GameSession.GetInstance().textures.A();
+            projectileTexture = GameSession.GetInstance().textures.GetTexture01();
             IsSelected(false);
             PrimaryElement(ElementType.Fire);
             Level(500);
@@ -444,7 +444,7 @@ namespace App.Rendering
             Regen(5L);
             Scale = 1.5f;
             IsHiddenState(true);
-            projectileTexture = GameSession.GetInstance().textures.A();
+            projectileTexture = GameSession.GetInstance().textures.GetTexture01();
             IsSelected(false);
             PrimaryElement(ElementType.None);
             Level(150);
@@ -460,7 +460,7 @@ namespace App.Rendering
             Regen(10L);
             Scale = 1.2f;
             IsHiddenState(true);
-            projectileTexture = GameSession.GetInstance().textures.A();
+            projectileTexture = GameSession.GetInstance().textures.GetTexture01();
             IsSelected(true);
             DetectRange(300f);
             PrimaryElement(ElementType.None);

@@ -112,8 +112,8 @@ namespace App.Rendering
 			// The gold rectangle is drawn first and the black one on top of it. Only the 1-pixel
 			// inflated rim stays gold.
 			destinationRectangle.Inflate(1, 1);
-			spriteBatch.Draw(session.textures.A(), destinationRectangle, Color.Gold * 0.55f);
-			spriteBatch.Draw(session.textures.A(), background, Color.Black * 0.6f);
+			spriteBatch.Draw(session.textures.GetTexture01(), destinationRectangle, Color.Gold * 0.55f);
+			spriteBatch.Draw(session.textures.GetTexture01(), background, Color.Black * 0.6f);
 			// The shadow, offset by one pixel, must be drawn before the gold text so it stays
 			// behind it.
 			spriteBatch.DrawString(font, text, textPosition + new Vector2(1f, 1f), Color.Black * 0.8f, 0f, Vector2.Zero, textScale, SpriteEffects.None, 0f);
@@ -342,7 +342,7 @@ namespace App.Rendering
 			this.Speed(0.25f);
 			this.IsSelected(false);
 			this.IsHiddenState(true);
-			this.projectileTexture = GameSession.GetInstance().textures.n();
+			this.projectileTexture = GameSession.GetInstance().textures.GetTexture282();
 			this.PrimaryElement(EvvaBex.ElementType.Lightning);
 			this.HasSpecialAttack = true;
 			this.IsBlocking = true;
@@ -358,7 +358,7 @@ namespace App.Rendering
 			this.Regen(109L);
 			this.Scale = 1.2f;
 			this.IsHiddenState(true);
-			this.projectileTexture = GameSession.GetInstance().textures.n();
+			this.projectileTexture = GameSession.GetInstance().textures.GetTexture282();
 			this.IsSelected(false);
 			this.PrimaryElement(EvvaBex.ElementType.Ice);
 			this.Level(5000);
@@ -375,7 +375,7 @@ namespace App.Rendering
 			this.Regen(12L);
 			this.Scale = 0.9f;
 			this.IsHiddenState(true);
-			this.projectileTexture = GameSession.GetInstance().textures.n();
+			this.projectileTexture = GameSession.GetInstance().textures.GetTexture282();
 			this.IsSelected(false);
 			this.PrimaryElement(EvvaBex.ElementType.Holy);
 			this.Level(500);
@@ -538,7 +538,7 @@ namespace App.Rendering
 			this.Regen(6L);
 			this.Scale = 1f;
 			this.IsHiddenState(true);
-			this.projectileTexture = GameSession.GetInstance().textures.n();
+			this.projectileTexture = GameSession.GetInstance().textures.GetTexture282();
 			this.IsSelected(true);
 			this.PrimaryElement(EvvaBex.ElementType.Energy);
 			this.Level(500);
@@ -555,7 +555,7 @@ namespace App.Rendering
 			this.Regen(110L);
 			this.Scale = 0.55f;
 			this.IsHiddenState(true);
-			this.projectileTexture = GameSession.GetInstance().textures.A();
+			this.projectileTexture = GameSession.GetInstance().textures.GetTexture01();
 			this.IsSelected(true);
 			this.PrimaryElement(EvvaBex.ElementType.Poison);
 			this.Speed(0f);
@@ -573,7 +573,7 @@ namespace App.Rendering
 			this.Regen(120L);
 			this.Scale = 3f;
 			this.IsHiddenState(true);
-			this.projectileTexture = GameSession.GetInstance().textures.A();
+			this.projectileTexture = GameSession.GetInstance().textures.GetTexture01();
 			this.IsSelected(true);
 			this.DetectRange(400f);
 			this.PrimaryElement(EvvaBex.ElementType.Energy);
@@ -594,7 +594,7 @@ namespace App.Rendering
 			this.Speed(0.4f);
 			this.IsSelected(false);
 			this.IsHiddenState(true);
-			this.projectileTexture = GameSession.GetInstance().textures.n();
+			this.projectileTexture = GameSession.GetInstance().textures.GetTexture282();
 			this.PrimaryElement(EvvaBex.ElementType.Lightning);
 			this.HasSpecialAttack = true;
 			this.IsBlocking = true;
@@ -628,7 +628,7 @@ namespace App.Rendering
 			this.Regen(6L);
 			this.Scale = 1f;
 			this.IsHiddenState(true);
-			this.projectileTexture = GameSession.GetInstance().textures.n();
+			this.projectileTexture = GameSession.GetInstance().textures.GetTexture282();
 			this.IsSelected(true);
 			this.PrimaryElement(EvvaBex.ElementType.Ice);
 			this.Speed(0f);
@@ -664,7 +664,7 @@ namespace App.Rendering
 			this.Regen(8L);
 			this.Scale = 2f;
 			this.IsHiddenState(true);
-			this.projectileTexture = GameSession.GetInstance().textures.n();
+			this.projectileTexture = GameSession.GetInstance().textures.GetTexture282();
 			this.IsSelected(true);
 			this.PrimaryElement(EvvaBex.ElementType.Poison);
 			this.Speed(0f);
@@ -761,7 +761,7 @@ namespace App.Rendering
 			this.Regen(3L);
 			this.Scale = 1f;
 			this.IsHiddenState(false);
-			this.projectileTexture = GameSession.GetInstance().textures.n();
+			this.projectileTexture = GameSession.GetInstance().textures.GetTexture282();
 			this.IsSelected(true);
 			this.PrimaryElement(EvvaBex.ElementType.Ice);
 			this.Speed(0f);
@@ -781,7 +781,7 @@ namespace App.Rendering
 			this.Regen(3L);
 			this.Scale = 1f;
 			this.IsHiddenState(false);
-			this.projectileTexture = GameSession.GetInstance().textures.n();
+			this.projectileTexture = GameSession.GetInstance().textures.GetTexture282();
 			this.IsSelected(true);
 			this.PrimaryElement(EvvaBex.ElementType.Fire);
 			this.Speed(0f);

@@ -99,7 +99,7 @@ namespace App.Rendering
     private double NatureAccumulator;
     private double NatureSmoothed;
     private double NatureHealRemainder;
-    private Texture2D projectileTexture = GameSession.GetInstance().textures.n();
+    private Texture2D projectileTexture = GameSession.GetInstance().textures.GetTexture282();
     private float RegenTimer;
     private float hitFlash;
     private const float FlashDuration = 0.2f;

@@ -213,7 +213,7 @@ namespace App.Rendering
             }
 
             var cache = GameSession.GetInstance()?.textures;
-            var pixel = cache?.GetTexture282() ?? cache?.Pixel();
+            var pixel = cache?.GetTexture282() ?? cache?.GetTexture01();
             if (pixel == null)
             {
                 return;

@@ -569,11 +569,11 @@ namespace App.Rendering
 				return;
 			}
 			GameSession session = GameSession.GetInstance();
-			if (((session != null) ? session.textures?.A() : null) == null || session.Grid == null)
+			if (((session != null) ? session.textures?.GetTexture01() : null) == null || session.Grid == null)
 			{
 				return;
 			}
-			Texture2D pixel = session.textures.A();
+			Texture2D pixel = session.textures.GetTexture01();
 			int tileSize = session.Grid.B();
 			float seconds = (float)session.GetElapsedTime().TotalSeconds;
 			float pulse = 0.65f + 0.35f * (float)Math.Sin(seconds * 5.0);
@@ -658,7 +658,7 @@ namespace App.Rendering
 				return;
 			}
 			GameSession session = GameSession.GetInstance();
-			if (((session != null) ? session.textures?.A() : null) == null || session.Grid == null)
+			if (((session != null) ? session.textures?.GetTexture01() : null) == null || session.Grid == null)
 			{
 				return;
 			}
@@ -766,7 +766,7 @@ namespace App.Rendering
 				return;
 			}
 			GameSession session = GameSession.GetInstance();
-			Texture2D pixel = session?.textures?.A();
+			Texture2D pixel = session?.textures?.GetTexture01();
 			// The index advances even without a texture, so a caller looping until MaxValue still
 			// terminates.
 			EdgeSegment segment = segments[segmentIndex++];

@@ -362,7 +362,7 @@ namespace App.Rendering
                 {
                     // Only enemies passing b() with a negative kfd become targets, both for the
                     // monster update and for the nearest-enemy search.
-                    if (enemy != null && enemy.b() && enemy.kfd < 0)
+                    if (enemy != null && enemy.IsAlive() && enemy.Lane < 0)
                     {
                         targets.Add(enemy);
                     }
@@ -516,7 +516,7 @@ namespace App.Rendering
                         float nearestDistance = spirit.Monster.AttackRange();
                         for (int candidate = 0; candidate < targets.Count; candidate++)
                         {
-                            float distance = Vector2.Distance(targets[candidate].kfg, spirit.Position);
+                            float distance = Vector2.Distance(targets[candidate].Position, spirit.Position);
                             if (distance < nearestDistance)
                             {
                                 nearestDistance = distance;
@@ -563,7 +563,7 @@ namespace App.Rendering
             {
                 return;
             }
-            Texture2D glow = global::Core.GameSession.GetInstance().textures?.O();
+            Texture2D glow = global::Core.GameSession.GetInstance().textures?.GetTexture29();
             if (glow == null)
             {
                 return;
@@ -596,7 +596,7 @@ namespace App.Rendering
             {
                 return;
             }
-            Texture2D glow = global::Core.GameSession.GetInstance().textures?.O();
+            Texture2D glow = global::Core.GameSession.GetInstance().textures?.GetTexture29();
             if (halosActive)
             {
                 foreach (OrbitalHalo halo in halos)

@@ -201,7 +201,7 @@ namespace App.Rendering
         public static void Draw(SpriteBatch sb)
         {
             if (!Enabled || _particles.Count == 0) return;
-            Texture2D tex = GameSession.GetInstance()?.textures?.GetPixel();
+            Texture2D tex = GameSession.GetInstance()?.textures?.GetTexture01();
             if (tex == null) return;
 
             for (int i = 0; i < _particles.Count; i++)
@@ -259,7 +259,7 @@ namespace App.Rendering
 
         private static void DrawEmbers(SpriteBatch sb, Rectangle area)
         {
-            Texture2D tex = GameSession.GetInstance()?.textures?.GetPixel();
+            Texture2D tex = GameSession.GetInstance()?.textures?.GetTexture01();
             if (tex == null || area.Width <= 0 || area.Height <= 0) return;
             float time = (float)GameSession.GetInstance().GetElapsedTime().TotalSeconds;
             // Twelve embers loop upward through the area, each on its own phase, fading as they rise.

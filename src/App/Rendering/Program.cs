@@ -325,7 +325,7 @@ internal static class CreatureRenderer
                     {
                         light = 1f;
                     }
-                    float rawSize = System.Math.Max(enemy.Width(), enemy.Height()) * enemy.Definition().Scale * 1.1f * enemy.ScaleMultiplier() * enemy.SizeMultiplier();
+                    float rawSize = System.Math.Max(enemy.Width(), enemy.Height()) * enemy.Definition().Scale * 1.1f * enemy.GetScaleMultiplier() * enemy.FervorMultiplier();
                     float size = System.Math.Max(30f, rawSize * SizeFactor);
                     // Shrunk or fading enemies are drawn at half scale and all others at 0.6.
                     size *= enemy.IsSlowed() || enemy.IsBoosted() ? 0.5f : 0.6f;
@@ -382,12 +382,12 @@ internal static class CreatureRenderer
                         Lift = IsHovering(enemy.Definition().Index) ? 0.7f : 0.35f + 0.5f * MathHelper.Clamp(lift / 300f, 0f, 1f)
                     };
                     Matrix world = context.Atlas.GetWorldMatrix(name, enemy.Position.X, enemy.Position.Y, elevation, size, state.Angle);
-                    float alpha = enemy.IsBoosted() ? MathHelper.Clamp(enemy.FadeAlpha, 0f, 1f) : 1f;
+                    float alpha = enemy.IsBoosted() ? MathHelper.Clamp(enemy.FadeAmount, 0f, 1f) : 1f;
                     if (alpha < 1f)
                     {
                         context.Device.BlendState = BlendState.AlphaBlend;
                     }
-                    Vector3 color = enemy.Tint().ToVector3() * light;
+                    Vector3 color = enemy.GetTint().ToVector3() * light;
                     context.Atlas.DrawModel(name, world, context.View, context.Projection, color, Vector3.Zero, context.Pulse, state.Phase * 0.1f, null, alpha, sample, default);
                     if (alpha < 1f)
                     {

@@ -43,7 +43,7 @@ namespace App.Rendering
             this.owner = owner;
             this.attacker = attacker;
             // Keeps 0 when there is no attacker.
-            this.attackerId = attacker != null ? attacker.Id : 0;
+            this.attackerId = attacker != null ? attacker.Coins : 0;
             this.ownerPuid = ownerPuid;
             this.speed = speed;
             this.spellCaster = spellCaster;
@@ -188,7 +188,7 @@ namespace App.Rendering
                 return;
             }
 
-            Texture2D texture = cache.GetTexture282() ?? cache.Pixel();
+            Texture2D texture = cache.GetTexture282() ?? cache.GetTexture01();
             if (texture == null)
             {
                 return;

@@ -72,7 +72,7 @@ public static class TileLookup {
             if (ReferenceEquals(texture, catalog.GetTexture312())) {
                 return (StringTable.aoK(), TileLookup.DefaultSize);
             }
-            if (ReferenceEquals(texture, catalog.T())) {
+            if (ReferenceEquals(texture, catalog.GetTexture39())) {
                 return (StringTable.aOt(), TileLookup.DefaultSize);
             }
         }

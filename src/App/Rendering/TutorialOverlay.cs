@@ -84,7 +84,7 @@ namespace App.Rendering
 		public TutorialOverlay()
 		{
 			font = GameSession.GetInstance().Font;
-			pixel = GameSession.GetInstance().textures.A();
+			pixel = GameSession.GetInstance().textures.GetTexture01();
 			previousKeyboard = Keyboard.GetState();
 		}
 

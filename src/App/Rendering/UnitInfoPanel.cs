@@ -117,7 +117,7 @@ public class UnitInfoPanel
     }
 
     /// <summary> True while a unit is on show and still there. </summary>
-    public bool IsVisible => _unit != null && _unit.b();
+    public bool IsVisible => _unit != null && _unit.IsAlive();
 
     /// <summary> The unit currently on show, or null. </summary>
     public Enemy CurrentUnit => _unit;
@@ -147,7 +147,7 @@ public class UnitInfoPanel
     /// <summary> Advances the reveal animation and notices when the displayed unit is gone. </summary>
     public void Update(GameTime gameTime)
     {
-        if (_unit != null && !_unit.b())
+        if (_unit != null && !_unit.IsAlive())
         {
             Hide();
         }
@@ -218,7 +218,7 @@ public class UnitInfoPanel
             return;
         }
 
-        var accent = _unit.q() != ElementType.None ? ElementSpread.ElementColor(_unit.q()) : _highlight;
+        var accent = _unit.GetPrimaryElement() != ElementType.None ? ElementSpread.ElementColor(_unit.GetPrimaryElement()) : _highlight;
 
         spriteBatch.Draw(_pixel, new Rectangle(_panelRect.X + 4, _panelRect.Y + 5, _panelRect.Width, _panelRect.Height), Color.Black * 0.35f);
         DrawGradient(spriteBatch, _panelRect, _panelTop, _panelBottom);
@@ -266,13 +266,13 @@ public class UnitInfoPanel
 
         chipX += assigneeWidth + 8;
 
-        if (_unit.s())
+        if (_unit.HasTier())
         {
             chipX +=
                 DrawText(spriteBatch, GetRankTag(), new Vector2(chipX, y), new Color(230, 170, 60)) + 8;
         }
 
-        if (_unit.BK())
+        if (_unit.GetIsBoss())
         {
             chipX += DrawText(
                          spriteBatch,
@@ -283,12 +283,12 @@ public class UnitInfoPanel
                      8;
         }
 
-        if (_unit.N() != Enemy.SpecialType.None)
+        if (_unit.GetSpecialType() != Enemy.SpecialType.None)
         {
             chipX +=
                 DrawText(
                     spriteBatch,
-                    SpecialLabel(_unit.N()),
+                    SpecialLabel(_unit.GetSpecialType()),
                     new Vector2(chipX, y),
                     new Color(150, 110, 200)
                 ) +
@@ -297,7 +297,7 @@ public class UnitInfoPanel
 
         y += (int)(_font.LineSpacing * 0.8f) + 14;
 
-        if (_unit.s())
+        if (_unit.HasTier())
         {
             spriteBatch.DrawString(
                 _font,
@@ -316,7 +316,7 @@ public class UnitInfoPanel
 
         var descWidth = Math.Min(_infoRect.Width, 300);
 
-        DrawMeter(spriteBatch, new Rectangle(x, y, descWidth, 18), _unit.A(), _unit.kfn);
+        DrawMeter(spriteBatch, new Rectangle(x, y, descWidth, 18), _unit.A(), _unit.MaxHealth);
         y += 28;
 
         //The stat grid: an icon for the stats that have one, optional stats only when they apply.
@@ -328,22 +328,22 @@ public class UnitInfoPanel
         chips.Add((null, StringTable.ajq(), GetArmorText(), new Color(150, 220, 255)));
         chips.Add((assets?.GetSprite09(), StringTable.DR(), GetRewardText(), new Color(200, 205, 215)));
 
-        if (_unit.kmf > 0)
+        if (_unit.Weight > 0)
         {
             chips.Add((assets?.GetSprite14(), StringTable.Dp(), GetChanceText(), new Color(234, 143, 0)));
         }
 
-        if (_unit.kfr > 0)
+        if (_unit.BonusScore > 0)
         {
             chips.Add((null, StringTable.ajR(), GetRegenText(), new Color(120, 220, 140)));
         }
 
-        if (_unit.U() > 0)
+        if (_unit.GetEtherealBonus() > 0)
         {
             chips.Add((null, StringTable.ajr(), GetDurationText(), new Color(120, 220, 140)));
         }
 
-        if (_unit.kfq > 0)
+        if (_unit.Resistance > 0)
         {
             chips.Add((null, StringTable.ajS(), GetCountText(), new Color(220, 180, 120)));
         }
@@ -356,8 +356,8 @@ public class UnitInfoPanel
     /// <summary> The element name(s) under the sprite, rebuilt only when the elements change. </summary>
     private string GetNameLabel()
     {
-        var primary = _unit.q();
-        var secondary = _unit.R();
+        var primary = _unit.GetPrimaryElement();
+        var secondary = _unit.GetSecondaryElement();
 
         if (_nameLabel != null && _nameLabelPrimary == primary && _nameLabelSecondary == secondary)
         {
@@ -379,10 +379,10 @@ public class UnitInfoPanel
     /// <summary> The headline, rebuilt only when the values it shows change. </summary>
     private string GetHeadline()
     {
-        var element = _unit.q();
-        var special = _unit.N();
-        var marked = _unit.BK();
-        var ranked = _unit.s();
+        var element = _unit.GetPrimaryElement();
+        var special = _unit.GetSpecialType();
+        var marked = _unit.GetIsBoss();
+        var ranked = _unit.HasTier();
 
         if (_headlineReady &&
             _headlineElement == element &&
@@ -406,7 +406,7 @@ public class UnitInfoPanel
     /// <summary> Refreshes the assignee tag when the unit's assignee or the player changes. </summary>
     private void ResolveAssignee()
     {
-        var assigneeId = _unit.kfd;
+        var assigneeId = _unit.Lane;
         var playerId = GameSession.GetInstance().LocalPlayer.A();
 
         if (_assigneeText != null && _assigneeId == assigneeId && _playerId == playerId)
@@ -424,11 +424,11 @@ public class UnitInfoPanel
 
     private string GetRankTag()
     {
-        var key = _unit.S();
+        var key = _unit.GetTier();
 
         if (_rankTag == null || _rankTagKey != key)
         {
-            _rankTag = $"{StringTable.ajT()}{_unit.T()}";
+            _rankTag = $"{StringTable.ajT()}{_unit.GetNextTier()}";
             _rankTagKey = key;
         }
 
@@ -437,12 +437,12 @@ public class UnitInfoPanel
 
     private string GetRankLine()
     {
-        var rank = _unit.S();
+        var rank = _unit.GetTier();
 
         if (_rankLine == null || _rankLineKey != rank)
         {
             _rankLine =
-                $"{StringTable.ajt()}{rank}{StringTable.ajU()}{(rank == 1 ? StringTable.t() : StringTable.Is())}{StringTable.FJ()}{_unit.T()}{StringTable.aju()}";
+                $"{StringTable.ajt()}{rank}{StringTable.ajU()}{(rank == 1 ? StringTable.t() : StringTable.Is())}{StringTable.FJ()}{_unit.GetNextTier()}{StringTable.aju()}";
 
             _rankLineKey = rank;
         }
@@ -452,7 +452,7 @@ public class UnitInfoPanel
 
     private string GetPowerText()
     {
-        var value = _unit.kfp;
+        var value = _unit.BaseDamage;
 
         if (_powerText == null || _powerValue != value)
         {
@@ -465,7 +465,7 @@ public class UnitInfoPanel
 
     private string GetArmorText()
     {
-        var value = _unit.kfo;
+        var value = _unit.BaseSpeed;
 
         if (_armorText == null || _armorValue != value)
         {
@@ -478,7 +478,7 @@ public class UnitInfoPanel
 
     private string GetRateText()
     {
-        var value = _unit.aL();
+        var value = _unit.CurrentAttackInterval();
 
         if (_rateText == null || !_rateValue.Equals(value))
         {
@@ -491,8 +491,8 @@ public class UnitInfoPanel
 
     private string GetRewardText()
     {
-        var baseValue = _unit.Q();
-        var total = _unit.BM();
+        var baseValue = _unit.GetLastHitTick();
+        var total = _unit.NetValue();
 
         if (_rewardText == null || _rewardBase != baseValue || _rewardTotal != total)
         {
@@ -509,7 +509,7 @@ public class UnitInfoPanel
 
     private string GetChanceText()
     {
-        var value = _unit.kmf;
+        var value = _unit.Weight;
 
         if (!_chanceReady || !_chanceValue.Equals(value))
         {
@@ -523,7 +523,7 @@ public class UnitInfoPanel
 
     private string GetRegenText()
     {
-        var value = _unit.kfr;
+        var value = _unit.BonusScore;
 
         if (_regenText == null || _regenValue != value)
         {
@@ -536,7 +536,7 @@ public class UnitInfoPanel
 
     private string GetDurationText()
     {
-        var value = _unit.U();
+        var value = _unit.GetEtherealBonus();
 
         if (!_durationReady || !_durationValue.Equals(value))
         {
@@ -550,7 +550,7 @@ public class UnitInfoPanel
 
     private string GetCountText()
     {
-        var value = _unit.kfq;
+        var value = _unit.Resistance;
 
         if (_countText == null || _countValue != value)
         {
@@ -712,7 +712,7 @@ public class UnitInfoPanel
         var textX = _descriptionRect.X + 12;
         var y = _descriptionRect.Y + 10;
 
-        var minion = MinionRegistry.Find(_unit.kll);
+        var minion = MinionRegistry.Find(_unit.Label);
 
         if (minion != null)
         {
@@ -792,7 +792,7 @@ public class UnitInfoPanel
         const float loreScale = 0.78f;
         const float noElementScale = 0.82f;
 
-        if (_unit.q() == ElementType.None)
+        if (_unit.GetPrimaryElement() == ElementType.None)
         {
             spriteBatch.DrawString(
                 _font,
@@ -811,31 +811,31 @@ public class UnitInfoPanel
 
         y = DrawElementLine(
             spriteBatch,
-            _unit.q(),
+            _unit.GetPrimaryElement(),
             textX,
             y,
             _descriptionRect.Width - 24
         );
 
-        if (_unit.R() != ElementType.None && _unit.R() != _unit.q())
+        if (_unit.GetSecondaryElement() != ElementType.None && _unit.GetSecondaryElement() != _unit.GetPrimaryElement())
         {
             y = DrawElementLine(
                 spriteBatch,
-                _unit.R(),
+                _unit.GetSecondaryElement(),
                 textX,
                 y,
                 _descriptionRect.Width - 24
             );
         }
 
-        if (_unit.p() == default)
+        if (_unit.GetElementStatus() == default)
         {
             return;
         }
 
         y += 4;
 
-        var lines = GetLoreLines(_unit.p());
+        var lines = GetLoreLines(_unit.GetElementStatus());
 
         for (var i = 0; i < lines.Count; i++)
         {
@@ -1154,29 +1154,29 @@ public class UnitInfoPanel
     /// <summary> Composes the headline: the element, then the ability or behavior readout. </summary>
     private string BuildHeadline()
     {
-        var ability = _unit.N() switch
+        var ability = _unit.GetSpecialType() switch
         {
             Enemy.SpecialType.ShadowBlink => StringTable.ajz(),
             Enemy.SpecialType.FlameDasher => StringTable.aKA(),
             Enemy.SpecialType.Juggernaut => StringTable.Bv(),
-            _ => _unit.BK() ? StringTable.aKB() : StringTable.aKa(),
+            _ => _unit.GetIsBoss() ? StringTable.aKB() : StringTable.aKa(),
         };
 
         var text = ability;
 
-        if (_unit.s())
+        if (_unit.HasTier())
         {
-            text = _unit.N() != Enemy.SpecialType.None
+            text = _unit.GetSpecialType() != Enemy.SpecialType.None
                 ? StringTable.aKC() + text
                 : StringTable.aKb();
         }
 
-        if (_unit.q() == ElementType.None)
+        if (_unit.GetPrimaryElement() == ElementType.None)
         {
             return text;
         }
 
-        return _unit.q() + StringTable.DL() + text;
+        return _unit.GetPrimaryElement() + StringTable.DL() + text;
     }
 
     /// <summary>
@@ -1184,7 +1184,7 @@ public class UnitInfoPanel
     /// </summary>
     private (string, Color) DescribeAssignee()
     {
-        var id = _unit.kfd;
+        var id = _unit.Lane;
 
         if (id == GameSession.GetInstance().LocalPlayer.A())
         {

@@ -601,7 +601,7 @@ public sealed class WorldRenderer
         {
             if (texture == null)
             {
-                texture = GameSession.GetInstance().textures.A();
+                texture = GameSession.GetInstance().textures.GetTexture01();
             }
             if (!meshCache.TryGetValue((texture, wrapped), out ChunkMesh? found))
             {

@@ -104,8 +104,8 @@ namespace EvvaBex.MapEditor
             // (112, 80).
             Vector2 pos = new Vector2(pm.TileX * ts + ts / 2f, pm.TileY * ts + ts / 2f);
             Enemy placed = new Enemy(pos, cand.Texture, cand.DrawWidth, cand.DrawHeight, cand.FrameCount, cand.FrameWidth, cand.FrameHeight);
-            placed.TypeId = pm.TypeId;
-            placed.PathIndex = -1;
+            placed.Kind = pm.TypeId;
+            placed.Lane = -1;
             // Health and speed are clamped to at least 1 and damage and armor to at least 0, so a
             // zero or negative saved value cannot produce a monster with no health or no speed.
             placed.SetStats(Math.Max(1, pm.Health), Math.Max(1, pm.Speed), Math.Max(0, pm.Damage), Math.Max(0, pm.Armor));
@@ -142,9 +142,9 @@ namespace EvvaBex.MapEditor
             var network = session.ActiveDialog;
             // Only the host broadcasts. Clients and offline games spawn the monster locally only.
             if (network != null && network.IsHost)
-                network.SendEntityFull(pm.TypeId, pos, placed.MaxHealth, placed.Speed, placed.Damage, 0, 0, placed.PathIndex, idx, true, 0f,
-                    false, 0L, placed.IsBoss(), (int)placed.GetBossType(), (int)placed.GetSpecialType(),
-                    false, (int)placed.GetElement(), (int)placed.GetSubElement(), -1);
+                network.SendEntityFull(pm.TypeId, pos, placed.MaxHealth, placed.BaseSpeed, placed.BaseDamage, 0, 0, placed.Lane, idx, true, 0f,
+                    false, 0L, placed.GetIsBoss(), (int)placed.GetBossType(), (int)placed.GetSpecialType(),
+                    false, (int)placed.GetPrimaryElement(), (int)placed.GetSecondaryElement(), -1);
         }
 
         // ---- HERO PLACEMENT ----

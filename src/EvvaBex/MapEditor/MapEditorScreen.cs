@@ -149,7 +149,7 @@ namespace EvvaBex.MapEditor
         /// </summary>
         public MapEditorScreen()
         {
-            _pixel = GameSession.GetInstance().textures.GetPixel();
+            _pixel = GameSession.GetInstance().textures.GetTexture01();
             _font = GameSession.GetInstance().Font;
             InitializeToolButtons();
             InitializeAvailableDecorations();

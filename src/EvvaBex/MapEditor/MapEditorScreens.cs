@@ -80,7 +80,7 @@ namespace EvvaBex.MapEditor
         public MapListScreen()
         {
             var game = GameSession.GetInstance();
-            _pixel = game.textures.GetPixel();
+            _pixel = game.textures.GetTexture01();
             _font = game.Font;
         }
 

@@ -384,7 +384,7 @@ namespace EvvaBex.MapEditor
                 m.MaxHealth = Math.Max(1, (long)(m.MaxHealth * hm));
                 // Current health is scaled by the same factor as maxHealth, so the health fraction
                 // is kept, with a floor of 1 so the buff cannot kill.
-                m.SetHealth(Math.Max(1, (long)(m.GetHealth() * hm)));
+                m.SetHealth(Math.Max(1, (long)(m.get_Health() * hm)));
             }
         }
     }
