@@ -45,6 +45,8 @@ public class AccountTests
     {
         Drive.Call(menu, "Submit");
         Drive.Until(game, () => !Drive.Get<bool>(menu, "busy"));
+        // The answer is applied on the thread the request finished on, just after busy clears.
+        Thread.Sleep(300);
     }
 
     [Fact]
