@@ -424,8 +424,8 @@ namespace Core
                 {
                     HandleHotkeys(keyboard);
                 }
-                // Follow runs after any pan, within the same frame.
-                Camera2.Follow(LocalPlayer);
+                // The camera update runs after any pan, within the same frame.
+                Camera2.Update(LocalPlayer);
             }
 
             if (showMessage)

@@ -153,6 +153,16 @@ public class OnlineTests
                 string toClient = StringTable.GL() + "1" + StringTable.Fx() + "hello client";
                 host.BroadcastLog(toClient);
                 Drive.Until(game, () => { client.Tick(); return client.GetLogLines().Contains(toClient); });
+
+                // The host's countdown ends the team lobby; then a building that the client
+                // places (what its placement sends) stands on the host.
+                game.StartTimer();
+                Drive.Until(game, () => { client.Tick(); return game.isAutoPlay; });
+                Point heroCell = new Point((int)(game.LocalPlayer.Position.X / game.Grid.GetTileSize()), (int)(game.LocalPlayer.Position.Y / game.Grid.GetTileSize()));
+                Point cell = Enumerable.Range(1, 6).SelectMany(d => new[] { new Point(heroCell.X + d, heroCell.Y), new Point(heroCell.X, heroCell.Y + d), new Point(heroCell.X - d, heroCell.Y) })
+                    .First(p => game.Grid.IsFree(p.X, p.Y) && !game.BuildingsByCell.ContainsKey(p));
+                client.SendObjectDamage(cell, StringTable.fH(), 2, 77, false, 0f);
+                Drive.Until(game, () => { client.Tick(); return game.BuildingsByCell.TryGetValue(cell, out var placed) && placed.Kind == StringTable.fH() && placed.CurrentIndex == 77; });
             }
             finally
             {

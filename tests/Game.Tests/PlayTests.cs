@@ -461,6 +461,11 @@ public class PlayTests
             T2.Key(game, Keys.Escape);
             Assert.Null(game.GetPendingEntity());
 
+            // The camera follows the hero: the middle of the screen shows the hero's cell.
+            T2.Frames(game, 100);
+            Vector2 middle = game.Camera2.ScreenToWorld(new Vector2(game.ScreenWidth, game.ScreenHeight) / 2f / GameSession.GetUiScale());
+            Assert.Equal(heroCell, Effects2.IsoGrid.WorldToTile(middle.X, middle.Y));
+
             // The hero walks where a right click sends it (its MoveTo); enemies from the level's
             // spawn areas walk.
             Vector2 start = game.LocalPlayer.Position;
