@@ -3643,11 +3643,11 @@ namespace Menus
 					}
 					else if (key == StringTable.ArmorKey())
 					{
-						building.SetArmor(building.Armor + amount);
+						building.SetArmor(building.Attack() + amount);
 					}
 					else if (key == StringTable.HealthKey())
 					{
-						building.SetHealth(building.Health() + amount);
+						building.SetHealth(building.MaxHealth() + amount);
 						building.SetMaxHealth(building.Health() + amount);
 					}
 					else if (key == StringTable.BaseArmorKey())
@@ -4183,9 +4183,9 @@ namespace Menus
 				netDataWriter.Put((int)value.PrimaryElement());
 				netDataWriter.Put((int)value.SecondaryElement());
 				netDataWriter.Put(value.ShotCount());
-				netDataWriter.Put(value.MaxHealth());
 				netDataWriter.Put(value.Health());
-				netDataWriter.Put(value.Armor);
+				netDataWriter.Put(value.MaxHealth());
+				netDataWriter.Put(value.Attack());
 				netDataWriter.Put(value.Damage());
 				netDataWriter.Put(value.Speed());
 				netDataWriter.Put(value.AttackRange());

@@ -136,6 +136,9 @@ public class OnlineTests
             Drive.Until(game, () => listener.IsRunning);
             Assert.Equal(25565, listener.LocalPort);
 
+            // The joining client gets every building's state; in this one process it lands on the
+            // host's own buildings, so a faithful packet leaves their stats as they were.
+            var stats = game.BuildingsByCell.Values.Select(b => (b.Health(), b.MaxHealth(), b.Experience(), b.Regen())).ToList();
             GameNetwork client = new GameNetwork(false);
             try
             {
@@ -146,6 +149,10 @@ public class OnlineTests
                     return host.ConnectedPlayerIds().Any() && Drive.Get<NetPeer>(client, "serverPeer")?.ConnectionState == ConnectionState.Connected;
                 });
 
+                // What a client's session sends once it has the map (the shared session already
+                // holds the id that the host gave the client).
+                client.RequestRoster();
+
                 string toHost = StringTable.GL() + "2" + StringTable.Fx() + "hello host";
                 client.BroadcastLog(toHost);
                 Drive.Until(game, () => { client.Tick(); return host.GetLogLines().Contains(toHost); });
@@ -153,6 +160,8 @@ public class OnlineTests
                 string toClient = StringTable.GL() + "1" + StringTable.Fx() + "hello client";
                 host.BroadcastLog(toClient);
                 Drive.Until(game, () => { client.Tick(); return client.GetLogLines().Contains(toClient); });
+                Assert.DoesNotContain(client.GetLogLines(), line => line.StartsWith(StringTable.PacketFailedPrefix()));
+                Assert.Equal(stats, game.BuildingsByCell.Values.Take(stats.Count).Select(b => (b.Health(), b.MaxHealth(), b.Experience(), b.Regen())));
 
                 // The host's countdown ends the team lobby; then a building that the client
                 // places (what its placement sends) stands on the host.

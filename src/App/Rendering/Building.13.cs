@@ -120,9 +120,9 @@ namespace App.Rendering
 
         internal void SetPower(long value) => Power = value;
 
-        internal void SetArmor(float value) => Armor = value;
+        internal void SetArmor(long value) => Experience(value);
 
-        internal float BaseArmor() => Armor;
+        internal long BaseArmor() => Experience();
 
         internal void SetRange(float value) => AttackRange(value);
 
