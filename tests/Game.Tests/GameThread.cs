@@ -7,7 +7,8 @@ namespace Game.Tests;
 
 /// <summary>
 /// MonoGame ties its graphics device to the first thread that makes one, so every test that
-/// starts the game runs its body on this one long-lived thread, one after another.
+/// starts the game runs its body on this one long-lived thread, one after another, each after the
+/// graphics objects that an earlier session left in static fields are dropped.
 /// </summary>
 internal static class GameThread
 {
@@ -33,6 +34,7 @@ internal static class GameThread
         {
             try
             {
+                T2.ForgetOldDevice();
                 body();
             }
             catch (Exception ex)

@@ -79,7 +79,7 @@ internal static class T2
     /// old, disposed device. They are dropped (the rasterizer state replaced) so that this session
     /// makes its own.
     /// </summary>
-    private static void ForgetOldDevice()
+    internal static void ForgetOldDevice()
     {
         foreach (Assembly assembly in new[] { typeof(GameSession).Assembly, typeof(Myra.Graphics2D.UI.Desktop).Assembly })
         {
@@ -119,7 +119,6 @@ internal static class T2
 
     private static GameSession Start()
     {
-        ForgetOldDevice();
         // One update per frame: a fixed step would catch up with several updates after a slow
         // frame and read one key press as several.
         GameSession game = new GameSession { IsFixedTimeStep = false };

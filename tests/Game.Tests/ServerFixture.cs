@@ -38,18 +38,16 @@ public sealed class ServerFixture : IDisposable
             RedirectStandardError = true,
             UseShellExecute = false,
         });
-        server.OutputDataReceived += (_, _) => { };
+        // The server prints its "listening" line once its listener has started; a port taken in
+        // the meantime makes it exit instead.
+        ManualResetEventSlim listening = new ManualResetEventSlim();
+        server.OutputDataReceived += (_, e) => { if (e.Data?.Contains("listening") == true) listening.Set(); };
         server.ErrorDataReceived += (_, _) => { };
         server.BeginOutputReadLine();
         server.BeginErrorReadLine();
-        Stopwatch waited = Stopwatch.StartNew();
-        while (!Answers())
+        if (!listening.Wait(TimeSpan.FromSeconds(30)))
         {
-            if (server.HasExited || waited.Elapsed > TimeSpan.FromSeconds(30))
-            {
-                throw new InvalidOperationException("The stand-in server did not start on port " + Port);
-            }
-            Thread.Sleep(100);
+            throw new InvalidOperationException("The stand-in server did not start on port " + Port + (server.HasExited ? " (it exited)" : ""));
         }
     }
 
@@ -67,20 +65,6 @@ public sealed class ServerFixture : IDisposable
         }
         catch (IOException)
         {
-        }
-    }
-
-    private static bool Answers()
-    {
-        try
-        {
-            using TcpClient client = new TcpClient();
-            client.Connect(IPAddress.Loopback, Port);
-            return true;
-        }
-        catch (SocketException)
-        {
-            return false;
         }
     }
 
