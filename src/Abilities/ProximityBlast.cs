@@ -53,7 +53,7 @@ namespace Abilities
             }
 
             GameSession.GetInstance().GetParticleSystem().SpawnExplosionParticles(p.Position, 30, Tint, 1.2f);
-            AudioManager.PlaySoundAt(GameSession.GetInstance().EffectHost.Effect09(), 2f, p.Position, GameSession.GetInstance().Camera2.A(), 5000f);
+            AudioManager.PlaySoundAt(GameSession.GetInstance().EffectHost.Effect09(), 2f, p.Position, GameSession.GetInstance().Camera2.GetCenter(), 5000f);
 
             return true;
         }

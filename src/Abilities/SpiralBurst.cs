@@ -42,7 +42,7 @@ namespace Abilities
                     5, Color.Cyan, 0.5f);
             }
 
-            AudioManager.PlaySoundAt(GameSession.GetInstance().EffectHost.Effect25(), 1.5f, p.Position, GameSession.GetInstance().Camera2.A(), 5000f);
+            AudioManager.PlaySoundAt(GameSession.GetInstance().EffectHost.Effect25(), 1.5f, p.Position, GameSession.GetInstance().Camera2.GetCenter(), 5000f);
 
             return true;
         }

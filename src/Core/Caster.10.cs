@@ -71,7 +71,7 @@ namespace Core {
 					particleSystem3?.SpawnDivinePillar(vector3, 24, Color.White, color4, 520f, 40f);
 					particleSystem3?.SpawnShockwaveRing(vector3, 320f, color4, 0.5f, 12f);
 					particleSystem3?.SpawnShockedStatic(vector3);
-					GameSession.GetInstance().Camera2?.A(3f, 0.2f);
+					GameSession.GetInstance().Camera2?.StartShake(3f, 0.2f);
 					this.ApplyHitDamage(ca, Math.Max(1L, GetCriticalDamage() * num2));
 					FloatingTextManager.Show(StringTable.vY() + GetLevel(), StringTable.vy(), vector3 + new Vector2(0f, -90f), color4, false, false, null, false, false, 1f, false, 0f);
 					if (!ca.IsAlive()) {
@@ -129,7 +129,7 @@ namespace Core {
 					}
 					particleSystem5?.SpawnShockwaveRing(center, 1000f, color6, 0.7f, 14f);
 					particleSystem5?.SpawnNovaPulse(center, 1000f, color6, 60, 560f, 30, 1.1f);
-					GameSession.GetInstance().Camera2?.A(4f, 0.25f);
+					GameSession.GetInstance().Camera2?.StartShake(4f, 0.25f);
 					FloatingTextManager.Show(StringTable.vi() + GetLevel(), StringTable.vz(), center + new Vector2(0f, -100f), color6, false, false, null, false, false, 1f, false, 0f);
 					if (!ca.IsAlive()) {
 						return;
@@ -206,7 +206,7 @@ namespace Core {
 						}
 					}
 					if (num13 > 0) {
-						GameSession.GetInstance().Camera2?.A(5f, 0.2f);
+						GameSession.GetInstance().Camera2?.StartShake(5f, 0.2f);
 						FloatingTextManager.Show(StringTable.WA() + GetLevel(), StringTable.Wa(), Position + new Vector2(0f, -210f), color9, false, false, null, false, false, 1.4f, false, 0f);
 					}
 				}
@@ -430,7 +430,7 @@ namespace Core {
 				Delay = 0.46f,
 				Callback = cd.FireNova
 			});
-			GameSession.GetInstance().Camera2?.A(8f, 0.4f);
+			GameSession.GetInstance().Camera2?.StartShake(8f, 0.4f);
 		}
 
 		private void ReleaseStoredCharge() {

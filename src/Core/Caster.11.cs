@@ -336,7 +336,7 @@ namespace Core
                     burst.Tint = implosionColor;
                     // The burst runs 0.12 seconds after the blast.
                     this.delayedActions.Add(new DelayedAction { Delay = 0.12f, Callback = new Action(burst.Execute) });
-                    session.Camera2?.A(8f, 0.4f);
+                    session.Camera2?.StartShake(8f, 0.4f);
                     FloatingTextManager.Show(StringTable.WE() + this.GetLevel(), StringTable.We(), this.ImplosionCenter + new Vector2(0f, -120f), implosionColor, false, false, null, false, false, 1.6f, false, 0f);
                 }
             }

@@ -77,7 +77,7 @@ namespace Core
 						}
 						particles?.SpawnNovaPulse(Position, 500f, implosionColor, 60, 520f, 30, 1.3f);
 						particles?.SpawnShockwaveRing(Position, 500f, implosionColor, 0.6f, 12f);
-						session.Camera2?.A(5f, BetaFactor);
+						session.Camera2?.StartShake(5f, BetaFactor);
 						string title = $"{StringTable.WF()}{GetLevel()}";
 						string subtitle = $"{StringTable.Wf()}{implosionCharge}";
 						FloatingTextManager.Show(title, subtitle, Position + new Vector2(0, -190f), implosionColor,
@@ -424,7 +424,7 @@ namespace Core
 				{
 					shockwavePulseTimer = 0.25f;
 					particles?.SpawnUpwardParticles(Position + new Vector2(0, 40f), 5, new Color(200, 190, 160), 0.7f, 1f);
-					session.Camera2?.A(1.5f, 0.1f);
+					session.Camera2?.StartShake(1.5f, 0.1f);
 				}
 				if (ChannelTimer <= 0f)
 				{

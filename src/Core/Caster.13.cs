@@ -36,7 +36,7 @@ public partial class Caster
             GameSession.GetInstance().ActiveDialog2?.SendBanner(targeting.Stats.Tooltip, textColor);
         }
         SoundEffect cast = GameSession.GetInstance().EffectHost?.Effect22();
-        if (cast != null) AudioManager.PlaySoundAt(cast, 0.9f, Position, GameSession.GetInstance().Camera2.A(), 5000f);
+        if (cast != null) AudioManager.PlaySoundAt(cast, 0.9f, Position, GameSession.GetInstance().Camera2.GetCenter(), 5000f);
         // A null target or an empty tooltip skips every named spell. Cases that later read target,
         // such as the single-target picks, depend on this guard for a non-null start value.
         if (target != null && !string.IsNullOrEmpty(targeting.Stats.Tooltip))
@@ -590,7 +590,7 @@ public partial class Caster
                     float stormRadius = grid != null && grid.GetParallax() > 0f ? grid.GetParallax() : 1600f;
                     targeting.Particles?.SpawnFireNova(epicenter, stormRadius, 120);
                     targeting.Particles?.SpawnShockwaveRing(epicenter, stormRadius - 400f, stormColor, 0.9f, 24f);
-                    GameSession.GetInstance().Camera2?.A(6f, 0.4f);
+                    GameSession.GetInstance().Camera2?.StartShake(6f, 0.4f);
                     FloatingTextManager.Show(StringTable.wR() + GetLevel(), StringTable.wr(), Position + new Vector2(0f, -190f), stormColor, false, false, null, false, false, 1.5f, false, 0f);
                     return;
                 }
@@ -641,7 +641,7 @@ public partial class Caster
                         Vector2 blossom = beamStart + heading * (span * segment / 4f);
                         targeting.Particles?.SpawnMeteorShockwave(blossom, 260f, kiloColor, new Color(120, 90, 50), 0.9f);
                     }
-                    GameSession.GetInstance().Camera2?.A(9f, 0.45f);
+                    GameSession.GetInstance().Camera2?.StartShake(9f, 0.45f);
                     FloatingTextManager.Show(StringTable.wS() + GetLevel(), StringTable.ws(), Position + new Vector2(0f, -190f), kiloColor, false, false, null, false, false, 1.5f, false, 0f);
                     return;
                 }
@@ -664,7 +664,7 @@ public partial class Caster
                     pushVelocity = Vector2.Zero;
                     targeting.Particles?.SpawnMeteorShockwave(Position, 400f, meteorColor, new Color(120, 90, 50), 1.2f);
                     targeting.Particles?.SpawnUpwardParticles(Position, 20, meteorColor, 1.4f, 1f);
-                    GameSession.GetInstance().Camera2?.A(7f, 0.4f);
+                    GameSession.GetInstance().Camera2?.StartShake(7f, 0.4f);
                     FloatingTextManager.Show(StringTable.wU() + GetLevel(), StringTable.wu(), Position + new Vector2(0f, -260f), meteorColor, false, false, null, false, false, 1.6f, false, 0f);
                     return;
                 }
@@ -822,7 +822,7 @@ public partial class Caster
                     targeting.Particles?.SpawnImplosion(Position, 420f, 22, quarryColor);
                     targeting.Particles?.SpawnShockwaveRing(Position, 700f, quarryColor, 0.6f, 14f);
                     targeting.Particles?.SpawnDivinePillar(Position, 24, Color.White, quarryColor, 460f, 45f);
-                    GameSession.GetInstance().Camera2?.A(4f, 0.25f);
+                    GameSession.GetInstance().Camera2?.StartShake(4f, 0.25f);
                     FloatingTextManager.Show(StringTable.Xa() + GetLevel(), seized <= 0 ? StringTable.XB() : StringTable.Xb() + seized, Position + new Vector2(0f, -190f), quarryColor, false, false, null, false, false, 1.4f, false, 0f);
                     return;
                 }
@@ -835,7 +835,7 @@ public partial class Caster
                     targeting.Particles?.SpawnShockwaveRing(Position, 600f, coreColor, 0.7f, RingWidth);
                     targeting.Particles?.SpawnGlowingSpiralParticles(Position, 24, coreColor, 1.6f);
                     targeting.Particles?.SpawnDivinePillar(Position, 26, coreColor, rimColor, 520f, 50f);
-                    GameSession.GetInstance().Camera2?.A(4f, BetaFactor);
+                    GameSession.GetInstance().Camera2?.StartShake(4f, BetaFactor);
                     FloatingTextManager.Show(StringTable.XC() + GetLevel(), StringTable.Xc(), Position + new Vector2(0f, -190f), coreColor, false, false, null, false, false, 1.4f, false, 0f);
                     return;
                 }
@@ -865,7 +865,7 @@ public partial class Caster
                         targeting.Particles?.SpawnGlowingExplosionParticles(up, 6, executeColor, 0.9f);
                         FloatingTextManager.Show(StringTable.XD() + u.get_Coins(), StringTable.Xd(), up + new Vector2(0f, -110f), executeColor, false, false, null, false, false, 1f, false, 0f);
                     }
-                    GameSession.GetInstance().Camera2?.A(3f, 0.2f);
+                    GameSession.GetInstance().Camera2?.StartShake(3f, 0.2f);
                     FloatingTextManager.Show(StringTable.XE() + GetLevel(), StringTable.Xe(), Position + new Vector2(0f, -190f), executeColor, false, false, null, false, false, 1.4f, false, 0f);
                     return;
                 }
@@ -889,7 +889,7 @@ public partial class Caster
                     targeting.Particles?.SpawnShockwaveRing(Position, 1400f, Color.White, 1.1f, 14f);
                     targeting.Particles?.SpawnNovaPulse(Position, ChainRange, siegeColor, 50, 520f, 30, 1.2f);
                     targeting.Particles?.SpawnDivinePillar(Position, 34, Color.White, siegeColor, 620f, 60f);
-                    GameSession.GetInstance().Camera2?.A(6f, 0.4f);
+                    GameSession.GetInstance().Camera2?.StartShake(6f, 0.4f);
                     FloatingTextManager.Show(StringTable.XG() + GetLevel(), StringTable.Xg(), Position + new Vector2(0f, -190f), siegeColor, false, false, null, false, false, 1.5f, false, 0f);
                     return;
                 }
@@ -908,7 +908,7 @@ public partial class Caster
                     }
                     DamageInArea(targeting.Origin, 300f, firebreakDamage, 0f, targeting.Source, 8);
                     SpawnBlastWave(targeting.Origin, 300f, Color.Orange);
-                    GameSession.GetInstance().Camera2?.A(6f, 0.35f);
+                    GameSession.GetInstance().Camera2?.StartShake(6f, 0.35f);
                     return;
                 }
                 default:

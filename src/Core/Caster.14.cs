@@ -267,7 +267,7 @@ namespace Core
                     dj?.SpawnFireNova(dh, 1000f, 90);
                     dj?.SpawnShockwaveRing(dh, 1000f, Color.OrangeRed, 0.8f, 18f);
                     dj?.SpawnDivinePillar(dh, 24, Color.White, Color.OrangeRed, 480f, 45f);
-                    GameSession.GetInstance().Camera2?.Shake(5f, 0.3f);
+                    GameSession.GetInstance().Camera2?.StartShake(5f, 0.3f);
                     FloatingTextManager.Show($"{StringTable.Xl()}{GetLevel()}", StringTable.XM(), dh + new Vector2(0f, -120f), Color.OrangeRed, false, false, null, false, false, 1.4f);
                 }
                 // Remove is true only for a marked target, so the six-way burst fires once per

@@ -343,7 +343,7 @@ public partial class Caster
                     SpawnBurstEffect(target, flash.Context.Tint, 1.5f);
                     flash.Context.Particles?.SpawnDivinePillar(target, 36, Color.White, flash.Context.Tint, 480f, 55f);
                     flash.Context.Particles?.SpawnNovaPulse(target, 190f, flash.Context.Tint, 50, 400f, 26, 1f);
-                    GameSession.GetInstance().Camera2?.A(4f, 0.22f);
+                    GameSession.GetInstance().Camera2?.StartShake(4f, 0.22f);
                     flash.Center = target;
                     delayedActions.Add(new DelayedAction
                     {
@@ -419,7 +419,7 @@ public partial class Caster
                     SpawnBurstEffect(target, context.Tint, 2.1f);
                     context.Particles?.SpawnNovaPulse(target, radius, context.Tint, 80, 420f, 44, 1.2f);
                     TriggerNovaBurst(target, radius, context.Tint);
-                    GameSession.GetInstance().Camera2?.A(6f, BetaFactor);
+                    GameSession.GetInstance().Camera2?.StartShake(6f, BetaFactor);
                 }
                 break;
             case Category.Blizzard:
@@ -451,7 +451,7 @@ public partial class Caster
                 context.Particles?.SpawnFireNova(Position, radius, 90);
                 context.Particles?.SpawnFlameJet(Position, 18);
                 TriggerNovaBurst(Position, radius, new Color(255, 110, 30));
-                GameSession.GetInstance().Camera2?.A(5f, 0.28f);
+                GameSession.GetInstance().Camera2?.StartShake(5f, 0.28f);
                 break;
             }
             case Category.Thunderbolt:
@@ -599,7 +599,7 @@ public partial class Caster
                 SpawnBurstEffect(destination, context.Tint, 1.8f);
                 context.Particles?.SpawnNovaPulse(destination, context.ScaleDamage(upgrade.Range), context.Tint, 70, 460f, 36, 1.1f);
                 TriggerNovaBurst(destination, context.ScaleDamage(upgrade.Range), context.Tint);
-                GameSession.GetInstance().Camera2?.A(5f, 0.25f);
+                GameSession.GetInstance().Camera2?.StartShake(5f, 0.25f);
                 break;
             }
             case Category.Dash:
@@ -614,7 +614,7 @@ public partial class Caster
                 SpawnBurstEffect(Position, context.Tint, 1.4f);
                 context.Particles?.SpawnNovaPulse(Position, blastRadius, context.Tint, 50, 440f, 26, 1f);
                 TriggerNovaBurst(Position, blastRadius, context.Tint);
-                GameSession.GetInstance().Camera2?.A(3f, 0.18f);
+                GameSession.GetInstance().Camera2?.StartShake(3f, 0.18f);
                 break;
             }
             case Category.Assault:
@@ -802,7 +802,7 @@ public partial class Caster
                 voidBlast.Context.Particles?.SpawnShockwaveRing(voidBlast.Center, voidBlast.Radius * 0.6f, AuraTint, 0.6f, 12f);
                 voidBlast.Context.Particles?.SpawnNovaPulse(voidBlast.Center, voidBlast.Radius, AuraTint, 80, 520f, 40, 1.3f);
                 voidBlast.Context.Particles?.SpawnDivinePillar(voidBlast.Center, 36, Color.White, AuraTint, 600f, 60f);
-                GameSession.GetInstance().Camera2?.A(7f, 0.4f);
+                GameSession.GetInstance().Camera2?.StartShake(7f, 0.4f);
                 voidBlast.Damage = Math.Max(1L, (long)(damage * upgrade.Damage));
                 for (int i = 0; i < 3; i++)
                 {
@@ -870,7 +870,7 @@ public partial class Caster
                 SpawnBurstEffect(Position, context.Tint, 1.6f);
                 context.Particles?.SpawnNovaPulse(Position, radius, ArcaneGlow, 70, 480f, 36, 1.2f);
                 TriggerNovaBurst(Position, radius, context.Tint);
-                GameSession.GetInstance().Camera2?.A(5f, BetaFactor);
+                GameSession.GetInstance().Camera2?.StartShake(5f, BetaFactor);
                 break;
             }
             case Category.Execute:
@@ -919,7 +919,7 @@ public partial class Caster
                 {
                     FloatingTextManager.Show($"{StringTable.WA()}{GetLevel()}", StringTable.XY(), strikePoint + new Vector2(0f, -140f), Color.White, false, false, null, false, false, 1.5f, false, 0f);
                 }
-                GameSession.GetInstance().Camera2?.A(finisher ? 7f : 4f, BetaFactor);
+                GameSession.GetInstance().Camera2?.StartShake(finisher ? 7f : 4f, BetaFactor);
                 break;
             }
             case Category.Shockwave:
@@ -931,7 +931,7 @@ public partial class Caster
                 sweep.Damage = Math.Max(1L, (long)(damage * upgrade.Damage));
                 sweep.Strength = upgrade.Duration;
                 sweep.Tint = new Color(210, 175, 110);
-                GameSession.GetInstance().Camera2?.A(8f, 0.5f);
+                GameSession.GetInstance().Camera2?.StartShake(8f, 0.5f);
                 sweep.Context.Particles?.SpawnMeteorShockwave(sweep.Center, sweepRadius * 0.45f, sweep.Tint, new Color(140, 105, 60), 1.2f);
                 for (int i = 0; i < 3; i++)
                 {
@@ -959,7 +959,7 @@ public partial class Caster
                 context.Particles?.SpawnDivinePillar(Position, 44, Color.White, EmberColor, 620f, 70f);
                 context.Particles?.SpawnNovaPulse(Position, 420f, EmberColor, 80, 500f, 40, 1.3f);
                 TriggerNovaBurst(Position, 420f, EmberColor);
-                GameSession.GetInstance().Camera2?.A(8f, 0.45f);
+                GameSession.GetInstance().Camera2?.StartShake(8f, 0.45f);
                 FloatingTextManager.Show($"{StringTable.Xy()}{GetLevel()}", StringTable.Wc(), Position + new Vector2(0f, -220f), EmberColor, false, false, null, false, false, 1.6f, false, 0f);
                 break;
             }
@@ -981,7 +981,7 @@ public partial class Caster
                 SpawnBurstEffect(Position, tauntColor, 1.6f);
                 context.Particles?.SpawnNovaPulse(Position, context.ScaleDamage(upgrade.Range), tauntColor, 80, 480f, 40, 1.2f);
                 TriggerNovaBurst(Position, context.ScaleDamage(upgrade.Range), tauntColor);
-                GameSession.GetInstance().Camera2?.A(5f, BetaFactor);
+                GameSession.GetInstance().Camera2?.StartShake(5f, BetaFactor);
                 break;
             }
             case Category.Earthquake:
@@ -1011,7 +1011,7 @@ public partial class Caster
                 }
                 SpawnBurstEffect(quake.Center, quake.Tint, 2f);
                 quake.Context.Particles?.SpawnMeteorShockwave(quake.Center, quakeRadius, quake.Tint, new Color(140, 105, 60), 1.3f);
-                GameSession.GetInstance().Camera2?.A(9f, 0.45f);
+                GameSession.GetInstance().Camera2?.StartShake(9f, 0.45f);
                 SpawnRingParticles(quake.Center, quakeRadius * 0.45f, quake.Tint);
                 // The delayed hits land at 0.12s within 75% of the radius and at 0.26s across the
                 // full radius.
@@ -1063,7 +1063,7 @@ public partial class Caster
                 context.Particles?.SpawnNovaPulse(Position, radius, sacrificeColor, 70, 460f, 36, 1.2f);
                 context.Particles?.SpawnGlowingSpiralParticles(Position, 12, sacrificeColor, 1.2f);
                 TriggerNovaBurst(Position, radius, sacrificeColor);
-                GameSession.GetInstance().Camera2?.A(5f, BetaFactor);
+                GameSession.GetInstance().Camera2?.StartShake(5f, BetaFactor);
                 break;
             }
             case Category.Vortex:
@@ -1101,7 +1101,7 @@ public partial class Caster
                 context.Particles?.SpawnImplosion(Position, radius, 40, vortexColor);
                 context.Particles?.SpawnShockwaveRing(Position, radius, vortexColor, 0.5f, 10f);
                 TriggerNovaBurst(Position, radius * 0.5f, vortexColor);
-                GameSession.GetInstance().Camera2?.A(5f, BetaFactor);
+                GameSession.GetInstance().Camera2?.StartShake(5f, BetaFactor);
                 break;
             }
             case Category.SolarFlare:
@@ -1117,7 +1117,7 @@ public partial class Caster
                 context.Particles?.SpawnDivinePillar(Position, 40, Color.White, flareColor, 600f, 65f);
                 context.Particles?.SpawnShockwaveRing(Position, radius, flareColor, 0.5f, 12f);
                 TriggerNovaBurst(Position, radius * 0.6f, flareColor);
-                GameSession.GetInstance().Camera2?.A(6f, 0.35f);
+                GameSession.GetInstance().Camera2?.StartShake(6f, 0.35f);
                 FloatingTextManager.Show($"{StringTable.vp()}{GetLevel()}", StringTable.Xz(), Position + new Vector2(0f, -220f), flareColor, false, false, null, false, false, 1.6f, false, 0f);
                 break;
             }
@@ -1211,7 +1211,7 @@ public partial class Caster
                 context.Particles?.SpawnNovaPulse(Position, 400f, EmberColor, 70, 500f, 36, 1.2f);
                 context.Particles?.SpawnDivinePillar(Position, 36, Color.White, EmberColor, 560f, 60f);
                 TriggerNovaBurst(Position, 380f, EmberColor);
-                GameSession.GetInstance().Camera2?.A(7f, 0.4f);
+                GameSession.GetInstance().Camera2?.StartShake(7f, 0.4f);
                 FloatingTextManager.Show($"{StringTable.vq()}{GetLevel()}", StringTable.xD(), Position + new Vector2(0f, -220f), EmberColor, false, false, null, false, false, 1.6f, false, 0f);
                 break;
             }
@@ -1231,7 +1231,7 @@ public partial class Caster
                 context.Particles?.SpawnMeteorShockwave(Position, 420f, earthColor, new Color(140, 105, 60), 1.3f);
                 context.Particles?.SpawnUpwardParticles(Position, 24, earthColor, 2f, 1f);
                 TriggerNovaBurst(Position, 420f, earthColor);
-                GameSession.GetInstance().Camera2?.A(8f, 0.45f);
+                GameSession.GetInstance().Camera2?.StartShake(8f, 0.45f);
                 break;
             }
             case Category.Volley:
@@ -1276,7 +1276,7 @@ public partial class Caster
                     PlaySoundAt(GameSession.GetInstance().EffectHost?.Effects02(), Position, 0.95f);
                     FireBolt(aim, volley.Damage, 3f, boltRange, 999, false, 0f);
                     CastSpellEffect(upgrade, Position, target, this, 0f, boltRange);
-                    GameSession.GetInstance().Camera2?.A(3f, 0.15f);
+                    GameSession.GetInstance().Camera2?.StartShake(3f, 0.15f);
                 }
                 break;
             }
@@ -1339,7 +1339,7 @@ public partial class Caster
                 context.Particles?.SpawnNovaPulse(Position, context.ScaleDamage(upgrade.Range), holyColor, 80, 460f, 40, 1.2f);
                 context.Particles?.SpawnGlowingUpwardParticles(Position, 24, Color.White, 2.2f);
                 context.Particles?.SpawnExplosionParticles(Position, 22, holyColor, 1.5f);
-                GameSession.GetInstance().Camera2?.A(5f, BetaFactor);
+                GameSession.GetInstance().Camera2?.StartShake(5f, BetaFactor);
                 break;
             }
             case Category.PulseField:
@@ -1392,7 +1392,7 @@ public partial class Caster
                 SpawnBurstEffect(Position, new Color(150, 240, 170), 1.2f);
                 context.Particles?.SpawnNovaPulse(Position, 150f, new Color(150, 240, 170), 40, 460f, 20, 0.9f);
                 context.Particles?.SpawnTracerLine(Position, Position + heading * 700f, new Color(150, 240, 170), 30);
-                GameSession.GetInstance().Camera2?.A(4f, 0.2f);
+                GameSession.GetInstance().Camera2?.StartShake(4f, 0.2f);
                 break;
             }
             case Category.PoisonCloud:

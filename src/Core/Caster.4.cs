@@ -343,7 +343,7 @@ namespace Core {
 			pushVelocity += pos * xPerSec;
 			queuedTarget = null;
 			pendingEffects?.Clear();
-			GameSession.GetInstance().Camera2?.Shake(5f, 0.2f);
+			GameSession.GetInstance().Camera2?.StartShake(5f, 0.2f);
 		}
 		private void UpdateStatusEffects(float dt, TileMap map) {
 			if (frostTimer > 0f) frostTimer -= dt;

@@ -205,7 +205,7 @@ namespace Core
                     particles?.SpawnTracerLine(origin, Position, Color.White, 16);
                     particles?.SpawnDivinePillar(Position, 40, Color.White, rewindColor, 600f, 60f);
                     particles?.SpawnNovaPulse(Position, 500f, rewindColor, 60, 480f, 30, 1.2f);
-                    GameSession.GetInstance().Camera2?.Shake(6f, 0.4f);
+                    GameSession.GetInstance().Camera2?.StartShake(6f, 0.4f);
                     FloatingTextManager.Show($"{StringTable.vC()}{GetLevel()}", StringTable.vc(), Position + new Vector2(0f, -200f), rewindColor, false, false, null, false, false, 1.9f, false, 0f);
                     return;
                 }
@@ -224,7 +224,7 @@ namespace Core
                 ParticleSystem particles = GameSession.GetInstance().GetParticleSystem();
                 particles?.SpawnDivinePillar(Position, 50, Color.White, angelColor, 600f, 60f);
                 particles?.SpawnNovaPulse(Position, 260f, angelColor, 60, 440f, 30, 1f);
-                GameSession.GetInstance().Camera2?.Shake(6f, 0.35f);
+                GameSession.GetInstance().Camera2?.StartShake(6f, 0.35f);
                 FloatingTextManager.Show($"{StringTable.hm()}{GetLevel()}{StringTable.vD()}", StringTable.vd(), Position + new Vector2(0f, -180f), angelColor, false, false, null, false, false, 1.8f, false, 0f);
                 return;
             }
@@ -331,7 +331,7 @@ namespace Core
                 particles?.SpawnShockwaveRing(Position, 600f, frostColor, 0.9f, RingWidth);
                 particles?.SpawnNovaPulse(Position, 600f, frostColor, 60, 420f, 30, 1.1f);
                 particles?.SpawnImplosion(Position, 360f, 30, frostColor);
-                GameSession.GetInstance().Camera2?.Shake(4f, BetaFactor);
+                GameSession.GetInstance().Camera2?.StartShake(4f, BetaFactor);
                 FloatingTextManager.Show($"{StringTable.vF()}{GetLevel()}", StringTable.vf(), Position + new Vector2(0f, -190f), frostColor, false, false, null, false, false, 1.5f, false, 0f);
             }
 

@@ -170,7 +170,7 @@ public partial class Caster
 				ps?.SpawnShockwaveRing(Position, 750f, roar, 0.7f, 18f);
 				ps?.SpawnNovaPulse(Position, 750f, roar, 70, 520f, 40, 1.2f);
 				ps?.SpawnDivinePillar(Position, 24, Color.White, roar, 480f, 45f);
-				GameSession.GetInstance().Camera2?.A(6f, 0.3f);
+				GameSession.GetInstance().Camera2?.StartShake(6f, 0.3f);
 				FloatingTextManager.Show(StringTable.vi() + GetLevel(), StringTable.vJ(), Position + new Vector2(0f, -190f), roar, false, false, null, false, false, 1.6f, false, 0f);
 				// Emptying the charge makes the release fire once per build-up.
 				ChargeAmount = 0f;
@@ -686,7 +686,7 @@ public partial class Caster
 		ps?.SpawnMeteorShockwave(Position, 1000f, mc, new Color(140, 105, 60), 1.4f);
 		ps?.SpawnShockwaveRing(Position, 1000f, mc, 0.8f, 22f);
 		ps?.SpawnNovaPulse(Position, 1000f, Color.Lerp(mc, Color.White, 0.4f), 80, 560f, 40, 1.3f);
-		GameSession.GetInstance().Camera2?.A(9f, 0.45f);
+		GameSession.GetInstance().Camera2?.StartShake(9f, 0.45f);
 		FloatingTextManager.Show(StringTable.vm() + GetLevel(), StringTable.vN(), Position + new Vector2(0f, -190f), mc, false, false, null, false, false, 1.6f, false, 0f);
 	}
 

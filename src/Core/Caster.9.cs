@@ -67,7 +67,7 @@ namespace Core
                     particles?.SpawnImplosion(Position, flareRadius, 30, color);
                     particles?.SpawnShockwaveRing(Position, flareRadius, color, 0.45f, 8f);
 
-                    session.Camera2?.Shake(3f, 0.2f);
+                    session.Camera2?.StartShake(3f, 0.2f);
                 }
 
                 glowTickTimer -= elapsed;
@@ -109,7 +109,7 @@ namespace Core
 
                     TriggerNovaBurst(Position, flareRadius, color);
 
-                    session.Camera2?.Shake(9f, 0.45f);
+                    session.Camera2?.StartShake(9f, 0.45f);
 
                     FloatingTextManager.Show($"{StringTable.vp()}{GetLevel()}", StringTable.vQ(), Position + new Vector2(0f, -210f), color, false, false, null, false, false, 1.8f, false, 0f);
                 }
@@ -286,7 +286,7 @@ namespace Core
                     particles?.SpawnNovaPulse(Position, 420f, EmberColor, 70, 500f, 36, 1.2f);
                     particles?.SpawnShockwaveRing(Position, 480f, EmberColor, 0.6f, 14f);
 
-                    session.Camera2?.Shake(7f, 0.4f);
+                    session.Camera2?.StartShake(7f, 0.4f);
 
                     string title = $"{StringTable.vq()}{GetLevel()}";
 
@@ -363,7 +363,7 @@ namespace Core
 
             TriggerNovaBurst(Position, radius, color);
 
-            GameSession.GetInstance().Camera2?.Shake(7f, 0.35f);
+            GameSession.GetInstance().Camera2?.StartShake(7f, 0.35f);
 
             FloatingTextManager.Show($"{StringTable.vs()}{GetLevel()}", StringTable.vT(), Position + new Vector2(0f, -190f), color, false, false, null, false, false, 1.6f, false, 0f);
         }
@@ -520,7 +520,7 @@ namespace Core
                     particles?.SpawnShockwaveRing(Position, radius, color, 0.45f, 9f);
                     particles?.SpawnUpwardParticles(Position, 8, color, 1.4f, 1f);
 
-                    GameSession.GetInstance().Camera2?.Shake(3f, 0.15f);
+                    GameSession.GetInstance().Camera2?.StartShake(3f, 0.15f);
                 }
 
                 if (pulseFlameTimer <= 0f && particles != null)
@@ -820,7 +820,7 @@ namespace Core
                 particles?.SpawnShockwaveRing(Position, slamRadius, new Color(200, 190, 160), 0.4f, 12f);
                 particles?.SpawnMeteorShockwave(Position, slamRadius, new Color(210, 175, 110), new Color(120, 90, 50), 0.8f);
 
-                GameSession.GetInstance().Camera2?.Shake(4f, 0.2f);
+                GameSession.GetInstance().Camera2?.StartShake(4f, 0.2f);
 
                 // If the slam hits nothing, the attack falls through to the cone and single-target
                 // checks.

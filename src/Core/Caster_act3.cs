@@ -364,7 +364,7 @@ namespace Core
                 particles?.SpawnImplosion(vector, 220f, 24, ChillColor);
                 SpawnBurstEffect(vector, AuraTint, 1.5f);
                 particles?.SpawnDivinePillar(vector, 24, Microsoft.Xna.Framework.Color.White, AuraTint, 460f, 44f);
-                global::Core.GameSession.GetInstance().Camera2?.A(5f, 0.25f);
+                global::Core.GameSession.GetInstance().Camera2?.StartShake(5f, 0.25f);
                 global::Menus.FloatingTextManager.Show(StringTable.xe() + GetLevel(), StringTable.xF(), vector + new Vector2(0f, -150f), Microsoft.Xna.Framework.Color.Lerp(AuraTint, Microsoft.Xna.Framework.Color.White, 0.4f), false, false, null, false, false, 1.8f, false, 0f);
             }
             return damage;
@@ -442,7 +442,7 @@ namespace Core
                     particles?.SpawnNovaPulse(Position, leapRadius, ArcaneGlow, 60, 460f, 30, 1.1f);
                     SpawnRingParticles(Position, leapRadius * 0.5f, ArcaneGlow);
                     SpawnRingParticles(Position, leapRadius, dustColor);
-                    global::Core.GameSession.GetInstance().Camera2?.A(8f, 0.4f);
+                    global::Core.GameSession.GetInstance().Camera2?.StartShake(8f, 0.4f);
                 }
             }
             if (novaTimer > 0f)
@@ -566,7 +566,7 @@ namespace Core
                         particles?.SpawnDivinePillar(vector2, 34, Microsoft.Xna.Framework.Color.White, AuraTint, 560f, 56f);
                         particles?.SpawnNovaPulse(vector2, 320f, AuraTint, 56, 460f, 30, 1.2f);
                         TriggerNovaBurst(vector2, 300f, AuraTint);
-                        global::Core.GameSession.GetInstance().Camera2?.A(6f, 0.3f);
+                        global::Core.GameSession.GetInstance().Camera2?.StartShake(6f, 0.3f);
                         global::Menus.FloatingTextManager.Show(StringTable.Xw() + GetLevel(), StringTable.xf(), vector2 + new Vector2(0f, -170f), Microsoft.Xna.Framework.Color.Lerp(AuraTint, Microsoft.Xna.Framework.Color.White, 0.4f), false, false, null, false, false, 1.9f, false, 0f);
                     }
                 }
@@ -690,7 +690,7 @@ namespace Core
             effect.Particles.SpawnDivinePillar(effect.Center, 30, Microsoft.Xna.Framework.Color.White, color, 520f, 55f);
             effect.Particles.SpawnGlowingExplosionParticles(effect.Center, 16, color, 1.4f);
             effect.Particles.SpawnGlowingSpiralParticles(effect.Center, 14, effect.Tint, 1.2f);
-            global::Core.GameSession.GetInstance().Camera2?.A(6f, 0.32f);
+            global::Core.GameSession.GetInstance().Camera2?.StartShake(6f, 0.32f);
         }
     }
 }

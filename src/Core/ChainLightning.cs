@@ -394,7 +394,7 @@ internal static class ChainLightning
 		particleSystem?.SpawnMeteorShockwave(target.Enemy.Position, 300f, dustColor, new Color(140, 105, 60), 1.1f);
 		Caster.SpawnRingParticles(target.Enemy.Position, 300f, dustColor);
 		Caster.PlayHitSound(target.Enemy.Position, 0.8f);
-		session.Camera2?.A(4f, 0.2f);
+		session.Camera2?.StartShake(4f, 0.2f);
 		// Hits only a caster within 300 units of the landing point, the same radius as the
 		// shockwave.
 		if (caster != null && !caster.IsDead2() && Vector2.Distance(target.Enemy.Position, caster.Position) <= 300f)

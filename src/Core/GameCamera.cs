@@ -348,42 +348,10 @@ namespace Core
 
         /// <summary>
         /// The world point at the centre of the view. In flat isometric mode Position is kept in
-        /// screen space, so it is projected back first. A is the short name other classes use.
+        /// screen space, so it is projected back first.
         /// </summary>
         public Vector2 GetCenter() =>
             (IsoGrid.IsometricEnabled && !IsoGrid.ExternalProjectorEnabled) ? IsoGrid.ScreenToWorld(this.Position.X, this.Position.Y) : this.Position;
 
-        public Vector2 A() => this.GetCenter();
-
-        public Vector2 GetPosition() => this.Position;
-
-        /// <summary>
-        /// Shake and A(intensity, duration) start a screen shake; see StartShake.
-        /// </summary>
-        public void Shake(float intensity, float duration) => this.StartShake(intensity, duration);
-
-        public void A(float intensity, float duration) => this.StartShake(intensity, duration);
-
-        /// <summary>
-        /// Stops following and pans to target; see MoveTo.
-        /// </summary>
-        public void FocusOn(Vector2 target) => this.MoveTo(target);
-
-        /// <summary>
-        /// True while the camera is held on the hero and free panning is off.
-        /// </summary>
-        public bool IsLocked() => this.FollowEnabled;
-
-        public void Pan(Vector2 direction) => this.PanBy(direction);
-
-        public Vector2 Project(Vector2 worldPosition) => this.WorldToScreen(worldPosition);
-
-        /// <summary>
-        /// The view matrix (a) and the visible world rectangle (e), by the names the draw passes
-        /// read them.
-        /// </summary>
-        public Matrix a() => this.Transform;
-
-        public Rectangle e() => this.GetVisibleBounds();
     }
 }

@@ -520,7 +520,7 @@ namespace Core
             ActiveDialog?.SendEntityUpdate(id, index);
             Messages.Add(StringTable.Iw() + GameConfig.Entries[index].Title + StringTable.IX());
             MessageTimes.Add(0f);
-            global::Effects2.AudioManager.PlaySoundAt(EffectHost.Effect17(), 2.5f, LocalPlayer.Position, Camera2.GetPosition());
+            global::Effects2.AudioManager.PlaySoundAt(EffectHost.Effect17(), 2.5f, LocalPlayer.Position, Camera2.Position);
             return true;
         }
 
@@ -633,7 +633,7 @@ namespace Core
                         }
                     }
                 }
-                Camera2?.Shake(8f, 0.5f);
+                Camera2?.StartShake(8f, 0.5f);
                 Messages.Add((count <= 0) ? StringTable.IY() : ($"{StringTable.Iy()}{count}{StringTable.IZ()}"));
                 MessageTimes.Add(0f);
             }
@@ -1049,7 +1049,7 @@ namespace Core
                 if (now - BestScore > 0.3f)
                 {
                     BestScore = now;
-                    global::Effects2.AudioManager.PlaySoundAt(EffectHost.Effect12(), 0.6f, hop.Second.GetAnchorPoint(), Camera2.GetPosition());
+                    global::Effects2.AudioManager.PlaySoundAt(EffectHost.Effect12(), 0.6f, hop.Second.GetAnchorPoint(), Camera2.Position);
                 }
             }
         }

@@ -293,7 +293,7 @@ public partial class GameSession : Game
             GetParticleSystem()?.SpawnMeteorShockwave(center, 1000f, color, new Color(120, 30, 10), 1.6f);
             GetParticleSystem()?.SpawnNovaPulse(center, 1000f, Color.Lerp(color, Color.White, 0.4f), 100, 560f, 60, 1.5f);
             GetParticleSystem()?.SpawnDivinePillar(center, 60, Color.White, color, 700f, 80f);
-            Camera2?.A(12f, 0.55f);
+            Camera2?.StartShake(12f, 0.55f);
             FloatingTextManager.Show(StringTable.iZ(), StringTable.iz(), center + new Vector2(0f, -200f), color, false, false, null, false, false, 2.2f, false, 0f);
             Messages.Add(StringTable.JA());
             MessageTimes.Add(0f);

@@ -379,7 +379,7 @@ namespace Core
                 {
                     if (GetIsFading() && player != null && !player.IsDead2())
                     {
-                        Camera2.FocusOn(player.Position);
+                        Camera2.MoveTo(player.Position);
                     }
                     else
                     {
@@ -390,10 +390,10 @@ namespace Core
                 // the manual pan below is skipped.
                 if (GetIsFading() && player != null && !player.IsDead2())
                 {
-                    Camera2.FocusOn(player.Position);
+                    Camera2.MoveTo(player.Position);
                 }
 
-                if (!Camera2.IsLocked() && !GetIsFading())
+                if (!Camera2.FollowEnabled && !GetIsFading())
                 {
                     // Each axis ends in -1, 0 or 1. Opposite keys cancel, so W plus S gives 0, and
                     // a diagonal gives (1,-1) or similar.
@@ -416,7 +416,7 @@ namespace Core
                     }
                     if (pan != Vector2.Zero)
                     {
-                        Camera2.Pan(pan);
+                        Camera2.PanBy(pan);
                     }
                 }
 

@@ -320,7 +320,7 @@ namespace Core
 			{
 				return;
 			}
-			Rectangle view = GameSession.GetInstance().Camera2.e();
+			Rectangle view = GameSession.GetInstance().Camera2.GetVisibleBounds();
 			float amplitude = 28.8f;
 			foreach (KeyValuePair<Point, Texture2D> item in decorations)
 			{
@@ -421,7 +421,7 @@ namespace Core
 			{
 				return;
 			}
-			scan.Bounds = GameSession.GetInstance().Camera2.e();
+			scan.Bounds = GameSession.GetInstance().Camera2.GetVisibleBounds();
 			// Order is X+Y, so every tile on one screen diagonal shares a depth. drawOrder decides
 			// among them.
 			foreach (KeyValuePair<Point, Texture2D> floor in floorTextures)

@@ -53,7 +53,7 @@ public partial class Enemy
         FloatingTextManager.Show($"{StringTable.aDo()}{GetHashCode()}", StringTable.aDP(), Position + new Vector2(0f, -260f), red, false, false, null, false, false, 2.2f, false, 0f);
         GameSession.GetInstance().Messages.Add(StringTable.aDp());
         GameSession.GetInstance().MessageTimes.Add(0f);
-        GameSession.GetInstance().Camera2?.A(14f, 0.6f);
+        GameSession.GetInstance().Camera2?.StartShake(14f, 0.6f);
     }
 
     private void DrawAura(SpriteBatch spriteBatch, Vector2 center, float size)

@@ -137,7 +137,7 @@ public partial class Enemy
             offsetParam?.SetValue(outlineTextureSize);
             // Immediate mode submits each draw at once, using the effect and parameter values set
             // above.
-            spriteBatch.Begin(SpriteSortMode.Immediate, BlendState.AlphaBlend, SamplerState.PointClamp, null, null, outlineEffect, GameSession.GetInstance().Camera2.a());
+            spriteBatch.Begin(SpriteSortMode.Immediate, BlendState.AlphaBlend, SamplerState.PointClamp, null, null, outlineEffect, GameSession.GetInstance().Camera2.Transform);
             ShaderPass.Apply();
         }
         Color color = CanUseController && hasStatusEffect ? Color.White : GetTypeColor();
@@ -254,7 +254,7 @@ public partial class Enemy
             // Deferred with no effect, so flares, text, bars and dots are drawn without the
             // outline.
             spriteBatch.End();
-            spriteBatch.Begin(SpriteSortMode.Deferred, BlendState.AlphaBlend, SamplerState.PointClamp, null, null, null, GameSession.GetInstance().Camera2.a());
+            spriteBatch.Begin(SpriteSortMode.Deferred, BlendState.AlphaBlend, SamplerState.PointClamp, null, null, null, GameSession.GetInstance().Camera2.Transform);
         }
         if (Shield > 0L)
         {

@@ -937,7 +937,7 @@ public partial class Enemy
 						Color ringColor = GetAbilityColor(Ability);
 						particleSystem?.SpawnShockwaveRing(Position, 320f, ringColor, 0.5f, 10f);
 						particleSystem?.SpawnShockedStatic(Position);
-						session.Camera2?.A(3f, 0.2f);
+						session.Camera2?.StartShake(3f, 0.2f);
 						abilityCooldown = 6f + (float)session.random.NextDouble() * 2.5f;
 						break;
 					}
@@ -946,7 +946,7 @@ public partial class Enemy
 						particleSystem?.SpawnShockwaveRing(castTarget, 300f, new Color(255, 90, 30), 0.6f, 16f);
 						particleSystem?.SpawnMeteorShockwave(castTarget, 300f, Color.OrangeRed, new Color(120, 30, 10), 1.1f);
 						particleSystem?.SpawnDivinePillar(castTarget, 20, Color.White, Color.OrangeRed, 420f, 40f);
-						GameSession.GetInstance().Camera2?.A(4f, 0.25f);
+						GameSession.GetInstance().Camera2?.StartShake(4f, 0.25f);
 						// Damage is checked against the spot fixed when the windup began. A player
 						// who leaves the 300-unit radius during the 0.9 s windup takes none.
 						if (player != null && !player.IsDead2() && Vector2.Distance(player.Position, castTarget) <= 300f)

@@ -519,7 +519,7 @@ namespace Effects2
             // AlphaBlend, PointClamp mode with the session transform, whatever mode it was in
             // before.
             spriteBatch.End();
-            spriteBatch.Begin(SpriteSortMode.Immediate, BlendState.AlphaBlend, SamplerState.PointClamp, null, null, shader, session.Camera2.a());
+            spriteBatch.Begin(SpriteSortMode.Immediate, BlendState.AlphaBlend, SamplerState.PointClamp, null, null, shader, session.Camera2.Transform);
 
             foreach (var enemy in enemies.Values)
             {
@@ -530,7 +530,7 @@ namespace Effects2
             }
 
             spriteBatch.End();
-            spriteBatch.Begin(SpriteSortMode.Deferred, BlendState.AlphaBlend, SamplerState.PointClamp, null, null, null, session.Camera2.a());
+            spriteBatch.Begin(SpriteSortMode.Deferred, BlendState.AlphaBlend, SamplerState.PointClamp, null, null, null, session.Camera2.Transform);
         }
 
         public void DrawShadows(SpriteBatch spriteBatch)

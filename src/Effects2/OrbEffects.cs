@@ -189,7 +189,7 @@ namespace Effects2
                     Color hit = MainColor(orb.Kind);
                     particles?.SpawnShockwaveRing(battle.iyf, 300f, hit, 0.5f, 9f);
                     particles?.SpawnGlowingExplosionParticles(battle.iyf, 24, hit, 1.4f);
-                    game.Camera2?.A(8f, 0.35f);
+                    game.Camera2?.StartShake(8f, 0.35f);
                     if (!battle.W())
                     {
                         if (BiomeData.CurrentKind == BiomeKind.Standard)

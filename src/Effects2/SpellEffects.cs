@@ -552,7 +552,7 @@ internal static class SpellEffects
 
                     particles?.SpawnShockwaveRing(enemy.Position, 240f, new Color(255, 120, 40), 0.4f, 8f);
 
-                    session.Camera2?.A(6f, 0.3f);
+                    session.Camera2?.StartShake(6f, 0.3f);
 
                     if (!player.W() && Vector2.DistanceSquared(playerPos, enemy.Position) <= 62500f)
                     {
@@ -769,7 +769,7 @@ internal static class SpellEffects
 
                 particles?.SpawnShockwaveRing(pulse.Center, pulse.Radius, new Color(255, 120, 40), 0.4f, 8f);
 
-                session.Camera2?.A(7f, 0.3f);
+                session.Camera2?.StartShake(7f, 0.3f);
 
                 if (hitsPlayer)
                 {
@@ -811,7 +811,7 @@ internal static class SpellEffects
 
                 particles?.SpawnNovaPulse(pulse.Center, pulse.Radius, new Color(255, 240, 180), 40, 440f, 28, 1.1f);
 
-                session.Camera2?.A(6f, 0.3f);
+                session.Camera2?.StartShake(6f, 0.3f);
 
                 if (hitsPlayer)
                 {
@@ -844,7 +844,7 @@ internal static class SpellEffects
 
                 particles?.SpawnExplosionParticles(pulse.Center, 20, new Color(210, 180, 115), 1.2f);
 
-                session.Camera2?.A(5f, 0.25f);
+                session.Camera2?.StartShake(5f, 0.25f);
 
                 if (hitsPlayer)
                 {

@@ -379,7 +379,7 @@ public partial class HoverPanel {
 						// The camera projection is divided by the UI scale before being compared
 						// with half the screen width. isCentered is true for buildings on the left
 						// half.
-						float screenX = session.Camera2.Project(projected).X / GameSession.GetUiScale();
+						float screenX = session.Camera2.WorldToScreen(projected).X / GameSession.GetUiScale();
 						this.isCentered = (screenX < session.ScreenWidth / 2f);
 					}
 				}

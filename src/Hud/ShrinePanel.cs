@@ -563,7 +563,7 @@ namespace Hud
                 session.ForceSpecial = true;
                 session.Messages.Add(StringTable.BCP());
                 session.MessageTimes.Add(0f);
-                session.Camera2?.A(6f, 0.4f);
+                session.Camera2?.StartShake(6f, 0.4f);
             }
             session.MessageTimes.Add(0f);
         }

@@ -369,7 +369,7 @@ namespace Items
             SoundEffect sound = GameSession.GetInstance().EffectHost?.Effect22();
             if (sound != null)
             {
-                AudioManager.PlaySoundAt(sound, 0.9f, building.GetAnchorPoint(), GameSession.GetInstance().Camera2.A(), 5000f);
+                AudioManager.PlaySoundAt(sound, 0.9f, building.GetAnchorPoint(), GameSession.GetInstance().Camera2.GetCenter(), 5000f);
             }
             Model?.Invoke(building, count, this);
             // Cooldown starts only after the callback has run. For the special building kind it

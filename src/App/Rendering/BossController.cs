@@ -889,7 +889,7 @@ internal static class BossController
 			particleSystem?.SpawnNovaPulse(CurrentBoss.Position, 1500f, CrimsonColor, 100, 600f, 70, 1.5f);
 			particleSystem?.SpawnShockwaveRing(CurrentBoss.Position, 1800f, VioletColor, 1f, 20f);
 			particleSystem?.SpawnDivinePillar(CurrentBoss.Position, 80, Color.White, CrimsonColor, 1500f, 200f);
-			session.Camera2?.A(18f, 0.8f);
+			session.Camera2?.StartShake(18f, 0.8f);
 			CurrentBoss.Controller?.PlayOverride(StringTable.yl(), 1.2f, false);
 			FacePlayer();
 			SetBanner(StringTable.aKP(), VioletColor, 3f);
@@ -965,7 +965,7 @@ internal static class BossController
 			introStep = 1;
 			particleSystem?.SpawnImplosion(position, 1300f, 90, color);
 			particleSystem?.SpawnGlowingUpwardParticles(position, 40, CrimsonColor, 4f);
-			session.Camera2?.A(8f, 0.5f);
+			session.Camera2?.StartShake(8f, 0.5f);
 		}
 		else if (introStep == 1 && stateTimer >= 0.9f)
 		{
@@ -996,7 +996,7 @@ internal static class BossController
 			introStep = 4;
 			particleSystem?.SpawnMeteorShockwave(position, 1100f, EmberColor, new Color(90, 30, 15), 1.6f);
 			particleSystem?.SpawnShockwaveRing(position, 1800f, Color.White, 0.7f, 12f);
-			session.Camera2?.A(20f, 0.8f);
+			session.Camera2?.StartShake(20f, 0.8f);
 			FloatingTextManager.Show(StringTable.aKQ(), bossTitle, position + new Vector2(0f, -650f), CrimsonColor, false, false, null, false, false, 2.6f, false, 0f);
 			if (bossKind == BossKind.Ember)
 			{
@@ -1134,7 +1134,7 @@ internal static class BossController
 				CurrentBoss.ImmobileTime = 0f;
 				CurrentBoss.Controller?.ClearOverride();
 				session.GetParticleSystem()?.SpawnFireNova(CurrentBoss.Position, 420f, 40);
-				session.Camera2?.A(9f, 0.35f);
+				session.Camera2?.StartShake(9f, 0.35f);
 				MarkFireAt(CurrentBoss.Position, 3f);
 			}
 			break;
@@ -1728,7 +1728,7 @@ internal static class BossController
 			particleSystem?.SpawnMeteorShockwave(position, 1000f, EmberColor, new Color(90, 30, 15), 1.7f);
 			particleSystem?.SpawnNovaPulse(position, 900f, EmberColor, 80, 540f, 50, 1.3f);
 			particleSystem?.SpawnShockwaveRing(position, 800f, Color.White, 0.6f, 12f);
-			session.Camera2?.A(22f, 0.75f);
+			session.Camera2?.StartShake(22f, 0.75f);
 			// Rings start at 0, -420 and -840. At 950 per second, each later ring reaches radius
 			// zero about 0.44 s after the one before, which gives three pulses from one landing.
 			// Each ring can hit the player once.
@@ -1898,7 +1898,7 @@ internal static class BossController
 				{
 					particleSystem?.SpawnFrostShards(value.Position, 18, Color.LightCyan);
 				}
-				session.Camera2?.A(6f, 0.25f);
+				session.Camera2?.StartShake(6f, 0.25f);
 				if (value.delayed)
 				{
 					MarkFireArea(value.Position, 1, 6f);
@@ -2025,14 +2025,14 @@ internal static class BossController
 			if (TryHitPlayer(1.4, player.Position))
 			{
 				player.ApplyKnockback(dashDirection, 480f);
-				session.Camera2?.A(12f, 0.4f);
+				session.Camera2?.StartShake(12f, 0.4f);
 			}
 		}
 		if (dashTravelled >= dashLength)
 		{
 			CurrentBoss.Controller?.ClearOverride();
 			session.GetParticleSystem()?.SpawnShockwaveRing(CurrentBoss.Position, 600f, EmberColor, 0.6f, 12f);
-			session.Camera2?.A(10f, 0.4f);
+			session.Camera2?.StartShake(10f, 0.4f);
 			FinishAttack();
 		}
 	}
@@ -2116,7 +2116,7 @@ internal static class BossController
 		Vector2 right = ((player != null) ? (player.Position - position) : new Vector2(1f, 0f));
 		BoltEffects.FireBolt(position, right, 300f, BoltEffects.BoltKind.Rose, ScaledDamage(1.0), 6f, 30f, 0, 0, 0.9f, 0f, true);
 		session.GetParticleSystem()?.SpawnNovaPulse(position, 700f, BoltEffects.ColorFor(modePrimary), 50, 480f, 30, 1f);
-		session.Camera2?.A(6f, 0.25f);
+		session.Camera2?.StartShake(6f, 0.25f);
 	}
 
 	private static void UpdateSweep(float deltaTime)
@@ -2159,7 +2159,7 @@ internal static class BossController
 			}
 			if (spokeReach >= num)
 			{
-				session.Camera2?.A(8f, 0.35f);
+				session.Camera2?.StartShake(8f, 0.35f);
 				FinishAttack();
 			}
 		}
@@ -2189,7 +2189,7 @@ internal static class BossController
 		{
 			CurrentBoss.Controller?.PlayOverride(StringTable.yg(), 1.5f + 0.2f, false);
 			session.GetParticleSystem()?.SpawnFireNova(CurrentBoss.Position + breathDirection * 450f, 300f, 40);
-			session.Camera2?.A(8f, 0.4f);
+			session.Camera2?.StartShake(8f, 0.4f);
 			breathReach = 400f;
 		}
 		breathBoltTimer -= deltaTime;
@@ -2279,7 +2279,7 @@ internal static class BossController
 			MarkFireArea(value.Position, value.count, 8f);
 			session.GetParticleSystem()?.SpawnFireNova(value.Position, 300f + (float)value.count * 120f, 40);
 			session.GetParticleSystem()?.SpawnDivinePillar(value.Position, 16, EmberColor, CrimsonColor, 420f, 60f);
-			session.Camera2?.A(5f, 0.2f);
+			session.Camera2?.StartShake(5f, 0.2f);
 			shockwaves.RemoveAt(num);
 		}
 	}
@@ -2364,7 +2364,7 @@ internal static class BossController
 				CurrentBoss.Acceleration = 0f;
 				CurrentBoss.Controller?.ClearOverride();
 				session.GetParticleSystem()?.SpawnMeteorShockwave(CurrentBoss.Position, 700f, EmberColor, new Color(90, 30, 15), 1.3f);
-				session.Camera2?.A(12f, 0.5f);
+				session.Camera2?.StartShake(12f, 0.5f);
 				MarkFireArea(CurrentBoss.Position, 1, 5f);
 				FinishAttack();
 			}
@@ -2417,7 +2417,7 @@ internal static class BossController
 		{
 			Vector2 position = CurrentBoss.Position;
 			session.GetParticleSystem()?.SpawnMeteorShockwave(position, 800f, EmberColor, new Color(90, 30, 15), 1.4f);
-			session.Camera2?.A(15f, 0.55f);
+			session.Camera2?.StartShake(15f, 0.55f);
 			// Both rings are marked fromPlayer, so they burn on hit and paint the fire annulus.
 			// The second ring trails the first by 350.
 			blastRings.Add(new BlastRing
@@ -2504,7 +2504,7 @@ internal static class BossController
 			summonWave++;
 			GameSession session = GameSession.GetInstance();
 			session.GetParticleSystem()?.SpawnNovaPulse(CurrentBoss.Position, 420f, VioletColor, 24, 380f, 18, 0.8f);
-			session.Camera2?.A(4f, 0.2f);
+			session.Camera2?.StartShake(4f, 0.2f);
 			int num = ((!enraged) ? 2 : 3);
 			for (int i = 0; i < num; i++)
 			{
@@ -2570,7 +2570,7 @@ internal static class BossController
 				particleSystem?.SpawnLightningArc(value.Position + new Vector2(420f, -1100f), value.Position, FrostColor, 1.5f);
 				particleSystem?.SpawnLightningArc(value.Position + new Vector2(-260f, -900f), value.Position, Color.White, 1f);
 				particleSystem?.SpawnNovaPulse(value.Position, 320f, FrostColor, 24, 380f, 16, 0.8f);
-				session.Camera2?.A(5f, 0.2f);
+				session.Camera2?.StartShake(5f, 0.2f);
 				Caster player = session.player;
 				// The hit radius of 250 (StrikeRadius) matches the ring drawn for each strike.
 				if (player != null && !player.IsDead2() && Vector2.Distance(player.Position, value.Position) < StrikeRadius && TryHitPlayer(1.0, player.Position))
@@ -2661,7 +2661,7 @@ internal static class BossController
 			if (TryHitPlayer(0.9, player.Position))
 			{
 				player.ApplyKnockback(chainDashDirection, 380f);
-				session.Camera2?.A(9f, 0.3f);
+				session.Camera2?.StartShake(9f, 0.3f);
 			}
 		}
 		if (chainDashTravelled >= chainDashLength)
@@ -2718,7 +2718,7 @@ internal static class BossController
 		if (stateTimer - deltaTime < 1.3f)
 		{
 			ParticleSystem particleSystem = session.GetParticleSystem();
-			session.Camera2?.A(10f, 0.4f);
+			session.Camera2?.StartShake(10f, 0.4f);
 			Caster player = session.player;
 			for (int i = 0; i < lineCount; i++)
 			{
@@ -2771,7 +2771,7 @@ internal static class BossController
 			ParticleSystem particleSystem = session.GetParticleSystem();
 			particleSystem?.SpawnImplosion(position, 900f, 60, VioletColor);
 			particleSystem?.SpawnNovaPulse(position, 700f, VioletColor, 40, 420f, 26, 1f);
-			session.Camera2?.A(9f, 0.4f);
+			session.Camera2?.StartShake(9f, 0.4f);
 			FloatingTextManager.Show(StringTable.akL(), StringTable.akl(), position + new Vector2(0f, -400f), VioletColor, false, false, null, false, false, 1.8f, false, 0f);
 			Caster player = session.player;
 			Vector2 direction = ((player != null) ? (player.Position - position) : new Vector2(1f, 0f));
@@ -3069,7 +3069,7 @@ internal static class BossController
 		particleSystem?.SpawnShockwaveRing(position, 2200f, CrimsonColor, 1.1f, 22f);
 		particleSystem?.SpawnDivinePillar(position, 100, Color.White, EmberColor, 1600f, 240f);
 		particleSystem?.SpawnImplosion(position, 900f, 60, VioletColor);
-		session.Camera2?.A(24f, 1f);
+		session.Camera2?.StartShake(24f, 1f);
 		FloatingTextManager.Show(StringTable.akP(), bossKind switch
 		{
 			BossKind.Ember => StringTable.akM(),
@@ -3184,7 +3184,7 @@ internal static class BossController
 				CurrentBoss.Controller?.PlayOverride(StringTable.yG(), 0.45f, false);
 				PlayAppearEffect(CurrentBoss.Position);
 				session.GetParticleSystem()?.SpawnNovaPulse(CurrentBoss.Position, 520f, ToxicColor, 40, 420f, 26, 1f);
-				session.Camera2?.A(10f, 0.35f);
+				session.Camera2?.StartShake(10f, 0.35f);
 				if (player != null && !player.IsDead2() && Vector2.Distance(player.Position, ambushTarget) < AmbushRadius && TryHitPlayer(1.3, player.Position))
 				{
 					PoisonPlayer();
@@ -3244,7 +3244,7 @@ internal static class BossController
 			{
 				PoisonPlayer();
 				player.ApplyKnockback(toxicDashDirection, 300f);
-				session.Camera2?.A(8f, 0.25f);
+				session.Camera2?.StartShake(8f, 0.25f);
 			}
 		}
 		if (toxicDashTravelled >= toxicDashLength)
@@ -3359,7 +3359,7 @@ internal static class BossController
 			particleSystem?.SpawnNovaPulse(position, 900f, MintColor, 70, 520f, 50, 1.3f);
 			particleSystem?.SpawnShockwaveRing(position, 1000f, ToxicColor, 0.8f, 14f);
 			particleSystem?.SpawnGlowingUpwardParticles(position, 26, MintColor, 3f);
-			session.Camera2?.A(14f, 0.5f);
+			session.Camera2?.StartShake(14f, 0.5f);
 			for (int i = 0; i < 3; i++)
 			{
 				blastRings.Add(new BlastRing
@@ -3483,7 +3483,7 @@ internal static class BossController
 			particleSystem?.SpawnShockwaveRing(position, 800f, ToxicColor, 0.7f, 12f);
 			particleSystem?.SpawnNovaPulse(position, 700f, MintColor, 50, 480f, 36, 1.1f);
 			particleSystem?.SpawnGlowingUpwardParticles(position, 18, ToxicColor, 2.4f);
-			session.Camera2?.A(16f, 0.5f);
+			session.Camera2?.StartShake(16f, 0.5f);
 			Caster player = session.player;
 			if (player != null && !player.IsDead2() && Vector2.Distance(player.Position, position) < VineLeapRadius && TryHitPlayer(1.5, player.Position))
 			{
@@ -3519,7 +3519,7 @@ internal static class BossController
 		{
 			CurrentBoss.Controller?.PlayOverride(StringTable.yg(), 1.5f + 0.2f, false);
 			session.GetParticleSystem()?.SpawnSnowflakeBurst(CurrentBoss.Position + breathDirection * 450f, 320f, FrostColor, 6);
-			session.Camera2?.A(8f, 0.4f);
+			session.Camera2?.StartShake(8f, 0.4f);
 			breathReach = 400f;
 		}
 		breathBoltTimer -= deltaTime;
@@ -3651,7 +3651,7 @@ internal static class BossController
 		}
 		session.GetParticleSystem()?.SpawnNovaPulse(position, 700f, FrostColor, 50, 480f, 30, 1f);
 		session.GetParticleSystem()?.SpawnSnowflakeBurst(position, 420f, Color.LightCyan, 6);
-		session.Camera2?.A(6f, 0.25f);
+		session.Camera2?.StartShake(6f, 0.25f);
 	}
 
 	private static void UpdateIceQuake(float deltaTime)
@@ -3665,7 +3665,7 @@ internal static class BossController
 			GameSession session = GameSession.GetInstance();
 			session.GetParticleSystem()?.SpawnNovaPulse(CurrentBoss.Position, 800f, FrostColor, 60, 500f, 40, 1.2f);
 			session.GetParticleSystem()?.SpawnSnowflakeBurst(CurrentBoss.Position, 600f, Color.LightCyan, 6);
-			session.Camera2?.A(12f, 0.5f);
+			session.Camera2?.StartShake(12f, 0.5f);
 			for (int i = 0; i < 2; i++)
 			{
 				blastRings.Add(new BlastRing
@@ -3707,7 +3707,7 @@ internal static class BossController
 			particleSystem?.SpawnMeteorShockwave(position, 1000f, FrostColor, new Color(30, 60, 110), 1.7f);
 			particleSystem?.SpawnNovaPulse(position, 900f, Color.White, 80, 540f, 50, 1.3f);
 			particleSystem?.SpawnFrostShards(position, 32, Color.LightCyan);
-			session.Camera2?.A(22f, 0.75f);
+			session.Camera2?.StartShake(22f, 0.75f);
 			MarkFrostArea(position, 3, 8f);
 			for (int i = 0; i < 2; i++)
 			{
@@ -3783,7 +3783,7 @@ internal static class BossController
 				rageTravelled = 0f;
 				rageTrailDistance = 0f;
 				CurrentBoss.Controller?.PlayOverride(StringTable.xI(), 0.6f, true);
-				session.Camera2?.A(6f, 0.25f);
+				session.Camera2?.StartShake(6f, 0.25f);
 			}
 			return;
 		}
@@ -3816,7 +3816,7 @@ internal static class BossController
 			{
 				player.ApplyKnockback(rageDirection, 450f);
 				player.ApplyFireDamage(ScaledDamage(0.12), 3f);
-				session.Camera2?.A(12f, 0.4f);
+				session.Camera2?.StartShake(12f, 0.4f);
 			}
 		}
 		if (rageTravelled >= rageLength)
@@ -3868,7 +3868,7 @@ internal static class BossController
 			particleSystem?.SpawnNovaPulse(position, 1100f, CrimsonColor, 100, 600f, 60, 1.5f);
 			particleSystem?.SpawnShockwaveRing(position, 1600f, Color.White, 0.8f, 16f);
 			particleSystem?.SpawnDivinePillar(position, 40, Color.White, EmberColor, 900f, 120f);
-			session.Camera2?.A(26f, 0.9f);
+			session.Camera2?.StartShake(26f, 0.9f);
 			MarkFireArea(position, phaseTwo ? 3 : 2, 8f);
 			for (int i = 0; i < 3; i++)
 			{
@@ -3932,7 +3932,7 @@ internal static class BossController
 			BoltEffects.FireBolt(position, right, 320f, BoltEffects.BoltKind.Rose, ScaledDamage(1.0), 6f, 30f, 0, 0, 1f, 0f, true);
 		}
 		session.GetParticleSystem()?.SpawnNovaPulse(position, 750f, BoltEffects.ColorFor(modePrimary), 50, 500f, 30, 1f);
-		session.Camera2?.A(7f, 0.25f);
+		session.Camera2?.StartShake(7f, 0.25f);
 	}
 
 	private static void UpdateThunder(float deltaTime)
@@ -3968,7 +3968,7 @@ internal static class BossController
 				player.ApplyBinding(0.35f, 3f);
 				player.ApplyFireDamage(ScaledDamage(0.1), 3f);
 				FloatingTextManager.Show(StringTable.akJ(), StringTable.akj(), player.Position + new Vector2(0f, -160f), VioletColor, false, false, null, false, false, 1.6f, false, 0f);
-				session.Camera2?.A(10f, 0.4f);
+				session.Camera2?.StartShake(10f, 0.4f);
 			}
 		}
 		if (stateTimer >= 1.4f)
@@ -3985,7 +3985,7 @@ internal static class BossController
 			guardWave++;
 			GameSession session = GameSession.GetInstance();
 			session.GetParticleSystem()?.SpawnNovaPulse(CurrentBoss.Position, 500f, CrimsonColor, 28, 400f, 20, 0.9f);
-			session.Camera2?.A(5f, 0.2f);
+			session.Camera2?.StartShake(5f, 0.2f);
 			// The first wave summons 2 guards and the second summons 1, or 2 in phase two. All are
 			// subject to the shared cap of 5.
 			int num = ((guardWave == 1) ? 2 : (phaseTwo ? 2 : 1));
@@ -4175,7 +4175,7 @@ internal static class BossController
 		GameSession session = GameSession.GetInstance();
 		enraged = true;
 		session.GetParticleSystem()?.SpawnNovaPulse(CurrentBoss.Position, 1100f, CrimsonColor, 90, 520f, 60, 1.4f);
-		session.Camera2?.A(14f, 0.6f);
+		session.Camera2?.StartShake(14f, 0.6f);
 		SetBanner(bossTitle + StringTable.akW(), CrimsonColor, 2.5f);
 		session.Messages.Add(bossKind switch
 		{

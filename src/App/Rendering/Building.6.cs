@@ -182,7 +182,7 @@ namespace App.Rendering
             if (shaded)
             {
                 spriteBatch.End();
-                spriteBatch.Begin(SpriteSortMode.Deferred, BlendState.AlphaBlend, SamplerState.PointClamp, null, null, null, session.Camera2.a());
+                spriteBatch.Begin(SpriteSortMode.Deferred, BlendState.AlphaBlend, SamplerState.PointClamp, null, null, null, session.Camera2.Transform);
             }
 
             if (isPending)
@@ -372,7 +372,7 @@ namespace App.Rendering
             effect.Parameters[StringTable.C()]?.SetValue(spriteSize);
             // Immediate mode lets the parameters set before this call and the pass applied next
             // take effect on the sprite drawn right after.
-            spriteBatch.Begin(SpriteSortMode.Immediate, BlendState.AlphaBlend, SamplerState.PointClamp, null, null, effect, GameSession.GetInstance().Camera2.a());
+            spriteBatch.Begin(SpriteSortMode.Immediate, BlendState.AlphaBlend, SamplerState.PointClamp, null, null, effect, GameSession.GetInstance().Camera2.Transform);
             effect.CurrentTechnique.Passes[0].Apply();
         }
 

@@ -26,7 +26,7 @@ namespace App.Rendering
 			}
 			Random random = GameSession.GetInstance().random;
 			Vector2 center = this.GetCenter();
-			AudioManager.PlaySoundAt(GameSession.GetInstance().EffectHost.Effect16(), 0.7f, new Vector2?(center), new Vector2?(GameSession.GetInstance().Camera2.A()), 5000f);
+			AudioManager.PlaySoundAt(GameSession.GetInstance().EffectHost.Effect16(), 0.7f, new Vector2?(center), new Vector2?(GameSession.GetInstance().Camera2.GetCenter()), 5000f);
 			for (int i = 0; i < 22; i++)
 			{
 				// Sparks start anywhere in a 240 by 240 square centred on the building (±120 on
@@ -328,7 +328,7 @@ namespace App.Rendering
 			{
 				GameSession.GetInstance().GetParticleSystem().SpawnTowerChargeStatic(origin, 1f);
 			}
-			AudioManager.PlaySoundAt(GameSession.GetInstance().EffectHost.Effect12(), charged ? 1f : 0.7f, new Vector2?(origin), new Vector2?(GameSession.GetInstance().Camera2.A()), 5000f);
+			AudioManager.PlaySoundAt(GameSession.GetInstance().EffectHost.Effect12(), charged ? 1f : 0.7f, new Vector2?(origin), new Vector2?(GameSession.GetInstance().Camera2.GetCenter()), 5000f);
 		}
 
 		private void ConfigureLightningSpell()
