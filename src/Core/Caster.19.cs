@@ -284,53 +284,9 @@ namespace Core
 
         internal static Color jip => ArcColor;
 
-        public bool z() => IsDead2();
-
-        public bool W() => IsInvulnerable();
-
-        public HeroClass B() => GetHeroClass();
-
         public List<Items.ItemDefinition> izd => Abilities;
 
-        public bool Y() => IsNotSupportClass();
-
-        public int N() => GetLevel2();
-
-        public int aL() => GetInventoryCapacity();
-
-        public long D() => GetElapsedTicks();
-
-        public long c() => GetSpawnTicks();
-
-        public int A(ItemTrait trait) => CountTrait(trait);
-
-        public int A(Priority stat) => CountStat(stat);
-
-        public void A(long damage, Enemy attacker, Building source = null) => TakeDamage(damage, attacker, source);
-
-        public void A(Vector2 position, float strength) => ApplyKnockback(position, strength);
-
-        public void a(float amount, float duration) => ApplySlow(amount, duration);
-
-        public void B(float amount, float duration) => ApplyBinding(amount, duration);
-
         public static (long Damage, long Health, float AttackTime, float Range, bool IsRanged) A(HeroClass heroClass) => GetClassStats(heroClass);
-
-        internal static void A(Vector2 position, Color color, float scale) => SpawnBurstEffect(position, color, scale);
-
-        internal static void A(Vector2 from, Vector2 to, Color color) => SpawnTetherBeam(from, to, color);
-
-        internal static void a(Vector2 center, float radius, Color color) => SpawnRingParticles(center, radius, color);
-
-        internal static int a(HeroClass heroClass) => GetPortraitId(heroClass);
-
-        public static string B(HeroClass heroClass) => GetHeroNameKey(heroClass);
-
-        internal static void B(Vector2 position, float volume) => PlayHitSound(position, volume);
-
-        internal static Vector2 B(Vector2 from, Vector2 to) => ToScreenOffset(from, to);
-
-        internal static Color b(HeroClass heroClass) => GetClassColor(heroClass);
 
         /// <summary>
         /// The order abilities unlock in: by level, with ordinary abilities before special ones

@@ -848,7 +848,7 @@ namespace Core
 				long health = Math.Max(1L, (long)((double)source.MaxHealth * 0.35));
 				long amount = source.BaseDamage;
 				long num = Math.Max(1L, (long)((double)amount * 0.35));
-				Enemy item = session.ActiveLevel.A(position, health, Math.Max(100, source.BaseSpeed), num, 190);
+				Enemy item = session.ActiveLevel.QueueMinion(position, health, Math.Max(100, source.BaseSpeed), num, 190);
 				if (item != null)
 				{
 					ImplodedEnemies.Add(item);

@@ -531,7 +531,7 @@ internal static class ChainLightning
 						// 1% of kfn per second, at least 1: kfn 250 loses 2 a second and kfn 50
 						// loses 1.
 						long num2 = Math.Max(1L, item.Enemy.MaxHealth / 100L);
-						item.Enemy.A(num2, ElementType.None, (Building)null, true, (Color?)null, 1f, false, (Enemy)null, false);
+						item.Enemy.TakeHit(num2, ElementType.None, (Building)null, true, (Color?)null, 1f, false, (Enemy)null, false);
 						session.GetParticleSystem()?.SpawnGlowingUpwardParticles(item.Enemy.Position, 4, chainColor, 1.1f);
 					}
 				}

@@ -516,7 +516,7 @@ public partial class GameSession : Game
 
 		if (ActiveLevel != null)
 		{
-			ActiveLevel.C(spriteBatch);
+			ActiveLevel.DrawShadows(spriteBatch);
 		}
 
 		bool depthSorted = IsoGrid.IsometricEnabled && Grid != null;
@@ -1023,10 +1023,10 @@ public partial class GameSession : Game
 
 		if (player == null || player.IsDead2())
 		{
-			LevelPlanner.Slot[] slots = Lighting.c(level);
+			LevelPlanner.Slot[] slots = Lighting.GetVisibleSlots(level);
 			// Without a living hero, the first planned slot's lane is used, or lane 3 if there are
 			// no slots.
-			Lighting.b(level, (slots.Length != 0) ? slots[0].Lane : 3);
+			Lighting.SetCheckpoint(level, (slots.Length != 0) ? slots[0].Lane : 3);
 			CommandBar?.Apply(Setting.A, level);
 			return;
 		}

@@ -21,7 +21,7 @@ public partial class GameSession : Game
         // Uses ShockwaveEffect.Tier() when it is positive and falls back to the current stage
         // otherwise, so a zero or negative tier never reaches Lighting or the command bar.
         int tier = ShockwaveEffect.Tier > 0 ? ShockwaveEffect.Tier : stage;
-        Lighting.b(tier, faWave);
+        Lighting.SetCheckpoint(tier, faWave);
         // When faFloating is set, Setting.A replaces fiFind whatever was passed in.
         CommandBar?.Apply(faFloating ? Setting.A : fiFind, tier);
     }
@@ -132,7 +132,7 @@ public partial class GameSession : Game
                         long r = Math.Max(1L, (long)(item4.BaseDamage * 1.5f));
                         int radius = 430 + stage * 4;
                         Vector2 vector = new Vector2(random.Next(-60, 61), random.Next(-60, 61));
-                        ActiveLevel.A(item4.Position + vector, damage, radius, r, -1, 190);
+                        ActiveLevel.QueueMinion(item4.Position + vector, damage, radius, r, -1, 190);
                         airborneCount++;
                         GetParticleSystem()?.SpawnGlowingExplosionParticles(item4.Position, 5, new Color(150, 230, 120), 0.7f);
                     }

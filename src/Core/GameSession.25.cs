@@ -13,13 +13,9 @@ public partial class GameSession : Microsoft.Xna.Framework.Game
     /// <summary>
     /// The hero the local player controls, or the one still waiting to be placed.
     /// </summary>
-    internal Caster Q() => GetCurrentScreen();
-
     /// <summary>
     /// The flag that SetTransitionActive sets, read as IsTransitionActive.
     /// </summary>
-    internal bool w() => IsTransitionActive();
-
     internal bool TryPlaceBuilding(Microsoft.Xna.Framework.Point cell, string kind, int owner, bool broadcast, out Building placed, bool ignoreLimit = false)
         => TryPlaceEntity(cell, kind, owner, broadcast, out placed, ignoreLimit);
 

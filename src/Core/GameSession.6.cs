@@ -36,7 +36,7 @@ public partial class GameSession : Microsoft.Xna.Framework.Game
         if (scaleChanged)
         {
             this.LayoutItems();
-            this.Minimap?.A(this.ScreenWidth, this.ScreenHeight);
+            this.Minimap?.UpdateLayout(this.ScreenWidth, this.ScreenHeight);
             this.Leaderboard?.SetViewport(this.ScreenWidth, this.ScreenHeight);
         }
         if (this.confirmAccepted)
@@ -320,7 +320,7 @@ public partial class GameSession : Microsoft.Xna.Framework.Game
             this.Spawners[k].DrawArea(this.spriteBatch);
         }
         AmbientEffects.DrawAuraRings(this.spriteBatch);
-        this.ActiveLevel?.a(this.spriteBatch);
+        this.ActiveLevel?.DrawWorld(this.spriteBatch);
         this.HitTester.DrawItems(this.spriteBatch);
         OrbitalEffects.DrawShadows(this.spriteBatch);
         Profiler.EndSample();
@@ -376,7 +376,7 @@ public partial class GameSession : Microsoft.Xna.Framework.Game
                 }
             }
         }
-        this.ActiveLevel?.B(this.spriteBatch);
+        this.ActiveLevel?.DrawOverlays(this.spriteBatch);
         ChainLightning.DrawTrails(this.spriteBatch);
         BonusHud.Draw(this.spriteBatch);
         BoltEffects.Draw(this.spriteBatch);
@@ -479,7 +479,7 @@ public partial class GameSession : Microsoft.Xna.Framework.Game
         AmbientEffects.DrawFrostOverlay(this.spriteBatch);
         // The fraction is D()/c() in doubles, and c() > 0 guards the division; e.g. 30 of 120
         // gives 0.25. Otherwise -1 is passed.
-        PulseOverlay.Draw(this.spriteBatch, this.textures?.GetTexture01(), this.ScreenWidth, this.ScreenHeight, (this.HasActiveLayout() && this.IsTyping && this.player != null && !this.player.z() && this.player.c() > 0L) ? (float)((double)this.player.D() / (double)this.player.c()) : -1f, this.GetElapsedTime().TotalSeconds);
+        PulseOverlay.Draw(this.spriteBatch, this.textures?.GetTexture01(), this.ScreenWidth, this.ScreenHeight, (this.HasActiveLayout() && this.IsTyping && this.player != null && !this.player.IsDead2() && this.player.GetSpawnTicks() > 0L) ? (float)((double)this.player.GetElapsedTicks() / (double)this.player.GetSpawnTicks()) : -1f, this.GetElapsedTime().TotalSeconds);
         if (this.inputConsumed && this.IsTyping && !this.isDialogPending && this.textures?.GetTexture01() != null)
         {
             Rectangle buttonBounds = this.GetBottomButtonBounds();
@@ -583,7 +583,7 @@ public partial class GameSession : Microsoft.Xna.Framework.Game
         // 55% dim, so it never appears twice.
         if (this.Minimap != null && !this.HasActiveLayout() && !this.HasListeners() && SettingsManager.Current.ShowMinimap)
         {
-            this.Minimap.A(this.spriteBatch, this.LocalPlayer.kwl);
+            this.Minimap.Draw(this.spriteBatch, this.LocalPlayer.kwl);
         }
         this.AudioManager?.Draw(this.spriteBatch, this.ScreenWidth, this.ScreenHeight);
         if (canShowActions && this.Mode != Alignment.Ended)
@@ -621,7 +621,7 @@ public partial class GameSession : Microsoft.Xna.Framework.Game
         if (this.Minimap != null && !this.HasActiveLayout() && this.HasListeners())
         {
             this.spriteBatch.Draw(this.textures.GetTexture01(), new Rectangle(0, 0, this.ScreenWidth, this.ScreenHeight), Color.Black * 0.55f);
-            this.Minimap.A(this.spriteBatch, this.LocalPlayer.kwl);
+            this.Minimap.Draw(this.spriteBatch, this.LocalPlayer.kwl);
         }
         if (this.Tutorial != null && this.Tutorial.IsEnabled && !this.isDialogPending)
         {

@@ -691,7 +691,7 @@ namespace Core
 
             if (pendingEnemy != null && pendingEnemy.IsAlive())
             {
-                pendingEnemy.A(Attack, ElementType.None, null, false, null, 1f, false, null, false);
+                pendingEnemy.TakeHit(Attack, ElementType.None, null, false, null, 1f, false, null, false);
                 Caster.PlayHitSound(pendingEnemy.Position, 0.7f);
             }
             else if (pendingBoss && GameSession.GetInstance().player != null && !GameSession.GetInstance().player.IsDead2())
@@ -704,7 +704,7 @@ namespace Core
             }
             else if (pendingBuilding != null && pendingBuilding.HasHealth())
             {
-                pendingBuilding.A(Attack, null);
+                pendingBuilding.TakeDamage(Attack, null);
                 Caster.PlayHitSound(pendingBuilding.GetAnchorPoint(), 0.6f);
             }
 
@@ -726,8 +726,8 @@ namespace Core
                         Color dust = new Color(210, 175, 110);
                         foreach (Enemy enemy in EnemiesNear(Position, 320f))
                         {
-                            enemy.A(Attack * 2L, ElementType.None, null, false, null, 1f, false, null, false);
-                            if (enemy.IsAlive()) enemy.kqx(0.01f, 1.2f);
+                            enemy.TakeHit(Attack * 2L, ElementType.None, null, false, null, 1f, false, null, false);
+                            if (enemy.IsAlive()) enemy.ApplyChill(0.01f, 1.2f);
                         }
                         Caster.SpawnBurstEffect(Position, dust, 1.8f);
                         Caster.SpawnRingParticles(Position, 320f, dust);
@@ -735,7 +735,7 @@ namespace Core
                     else if (secondarySkillCooldown <= 0f)
                     {
                         secondarySkillCooldown = 22f;
-                        foreach (Enemy enemy in EnemiesNear(Position, 300f)) enemy.A(3f, Attack, null, int.MinValue);
+                        foreach (Enemy enemy in EnemiesNear(Position, 300f)) enemy.ApplyBurn(3f, Attack, null, int.MinValue);
                         Caster.SpawnRingParticles(Position, 300f, new Color(255, 110, 30));
                     }
                     break;
@@ -754,7 +754,7 @@ namespace Core
                             // This stops after at most three enemies. The counter can end at 4,
                             // but the only check after the loop is whether it is zero.
                             if (hits++ >= 3) break;
-                            enemy.A((long)(Attack * 2.5f), ElementType.None, null, false, null, 1f, false, null, false);
+                            enemy.TakeHit((long)(Attack * 2.5f), ElementType.None, null, false, null, 1f, false, null, false);
                             Caster.SpawnTetherBeam(Position, enemy.Position, light);
                             Caster.SpawnBurstEffect(enemy.Position, light, 1f);
                         }
@@ -814,7 +814,7 @@ namespace Core
                             long damage = Attack * 3L;
                             if (victim != null)
                             {
-                                victim.A(damage, ElementType.None, null, false, null, 1f, false, null, false);
+                                victim.TakeHit(damage, ElementType.None, null, false, null, 1f, false, null, false);
                                 Caster.SpawnBurstEffect(victim.Position, glow, 1.2f);
                             }
                             else
@@ -830,8 +830,8 @@ namespace Core
                         int hits = 0;
                         foreach (Enemy enemy in EnemiesNear(Position, 300f))
                         {
-                            enemy.A(Attack * 2L, ElementType.None, null, false, null, 1f, false, null, false);
-                            if (enemy.IsAlive()) enemy.kqx(0.4f, 2f);
+                            enemy.TakeHit(Attack * 2L, ElementType.None, null, false, null, 1f, false, null, false);
+                            if (enemy.IsAlive()) enemy.ApplyChill(0.4f, 2f);
                             hits++;
                         }
                         Caster boss = GameSession.GetInstance().player;
@@ -883,8 +883,8 @@ namespace Core
                             long damage = (long)(Attack * 2.5f);
                             foreach (Enemy enemy in EnemiesNear(landing, 260f))
                             {
-                                enemy.A(damage, ElementType.None, null, false, null, 1f, false, null, false);
-                                if (enemy.IsAlive()) enemy.kqx(0.01f, 0.7f);
+                                enemy.TakeHit(damage, ElementType.None, null, false, null, 1f, false, null, false);
+                                if (enemy.IsAlive()) enemy.ApplyChill(0.01f, 0.7f);
                             }
                             Caster boss = GameSession.GetInstance().player;
                             if (boss != null && !boss.IsDead2() && Vector2.Distance(landing, boss.Position) <= 260f)
@@ -917,8 +917,8 @@ namespace Core
                     {
                         primarySkillCooldown = 12f;
                         Color frost = new Color(150, 225, 255);
-                        target.A(Attack * 3L, ElementType.None, null, false, null, 1f, false, null, false);
-                        if (target.IsAlive()) target.kqx(0.1f, 2.5f);
+                        target.TakeHit(Attack * 3L, ElementType.None, null, false, null, 1f, false, null, false);
+                        if (target.IsAlive()) target.ApplyChill(0.1f, 2.5f);
                         Caster.SpawnTetherBeam(Position, target.Position, frost);
                         Caster.SpawnBurstEffect(target.Position, frost, 1.3f);
                     }
@@ -931,7 +931,7 @@ namespace Core
                         {
                             // The volley hits at most five enemies around the target.
                             if (hits++ >= 5) break;
-                            enemy.A((long)(Attack * 1.5f), ElementType.None, null, false, null, 1f, false, null, false);
+                            enemy.TakeHit((long)(Attack * 1.5f), ElementType.None, null, false, null, 1f, false, null, false);
                         }
                         Caster.SpawnRingParticles(targetPosition, 280f, volley);
                         Caster.SpawnBurstEffect(targetPosition, volley, 1.2f);
@@ -974,7 +974,7 @@ namespace Core
             if (!IsBlocked(new Vector2(result.X, destination.Y))) result.Y = destination.Y;
             return result;
 
-            bool IsBlocked(Vector2 point) => map.A(point.X, point.Y);
+            bool IsBlocked(Vector2 point) => map.IsBlockedAt(point.X, point.Y);
         }
 
         /// <summary>

@@ -146,7 +146,7 @@ namespace Core
             // The body's stored position is offset up-left by a tenth of a tile from the seeker's
             // centre.
             this.Body.Position = this.Position - new Vector2(tileSize * 0.1f, tileSize * 0.1f);
-            this.Body.A(new Point((int)(this.Position.X / tileSize), (int)(this.Position.Y / tileSize)));
+            this.Body.TilePoint(new Point((int)(this.Position.X / tileSize), (int)(this.Position.Y / tileSize)));
             this.Body.OrbitRadius = this.HoverHeight + 55f;
         }
 
@@ -157,15 +157,15 @@ namespace Core
             // The first lzs call returns the damage actually dealt, and health is then reduced by
             // that amount. The death check below reads IsAlive again, so the explosion and the
             // attacker callback fire only on the hit that kills.
-            long dealt = this.Body.lzs(amount, null);
-            this.Body.lzs(this.Body.C() - dealt);
+            long dealt = this.Body.ResistedDamage(amount, null);
+            this.Body.MaxHealth(this.Body.MaxHealth() - dealt);
             Vector2 hitPosition = Projectile.ApplyHeightOffset(this.Position, this.VisualTop + 25f);
             FloatingTextManager.Show($"{StringTable.Dl()}{GetHashCode()}", '\0', dealt, hitPosition, critical ? Color.OrangeRed : Color.Khaki, true, false, null, false, false, 1f, critical);
             if (!this.IsAlive)
             {
                 GameSession.GetInstance().GetParticleSystem().SpawnExplosionParticles(hitPosition, 22, Color.OrangeRed, 1f);
                 GameSession.GetInstance().GetParticleSystem().SpawnExplosionParticles(hitPosition, 14, Color.Gray, 0.8f);
-                attacker?.A(this.Position, this.VisualTop);
+                attacker?.Detonate(this.Position, this.VisualTop);
             }
         }
 
@@ -363,7 +363,7 @@ namespace Core
             float rangeSquared = range * range;
             if (this.targetSeeker != null && this.targetSeeker.IsAlive && Vector2.DistanceSquared(new Vector2(this.targetSeeker.Position.X, this.targetSeeker.Position.Y), this.Position) <= rangeSquared)
             {
-                this.Body.A(null, this.targetSeeker, 0f, null, null);
+                this.Body.FireAt(null, this.targetSeeker, 0f, null, null);
                 this.Body.ResetReload();
                 return true;
             }
@@ -395,12 +395,12 @@ namespace Core
             }
             if (nearestEnemy != null)
             {
-                this.Body.lzs(nearestEnemy, enemies);
+                this.Body.AttackEnemies(nearestEnemy, enemies);
                 return true;
             }
             if (this.targetBuilding != null && this.targetBuilding.HasHealth() && Vector2.DistanceSquared(new Vector2(this.targetBuilding.GetCenter2().X, this.targetBuilding.GetCenter2().Y), this.Position) <= rangeSquared)
             {
-                this.Body.A(this.targetBuilding, null, 0f, null, null);
+                this.Body.FireAt(this.targetBuilding, null, 0f, null, null);
                 this.Body.ResetReload();
                 return true;
             }
@@ -508,7 +508,7 @@ namespace Core
             {
                 // Pathfinding may be refused this frame. In that case the stale path stays in use
                 // and the timers are not reset, so the request is retried next frame.
-                if (Enemy.PathFinder.A() || SpriteOverlay.TryBeginPass())
+                if (Enemy.PathFinder.CanSearch() || SpriteOverlay.TryBeginPass())
                 {
                     this.path = Enemy.PathFinder.FindPath(this.Position, target, map, null, this.Team, this.path);
                     this.pathIndex = 0;
@@ -694,7 +694,7 @@ namespace Core
                 // The bar is skipped when max health is 0, so the fraction never divides by zero.
                 if (barTexture != null && this.Body.ComputeSurvivability() > 0L)
                 {
-                    float healthFraction = MathHelper.Clamp(this.Body.C() / (float)this.Body.ComputeSurvivability(), 0f, 1f);
+                    float healthFraction = MathHelper.Clamp(this.Body.MaxHealth() / (float)this.Body.ComputeSurvivability(), 0f, 1f);
                     float barWidth = 64f;
                     float barHeight = 5f;
                     Vector2 barPosition = bodyPosition - new Vector2(barWidth / 2f, height + 12f);
@@ -805,7 +805,7 @@ namespace Core
             string name = this.Body.Kind;
             string subtitle = StringTable.DN();
             string levelText = $"{StringTable.Dn()}{this.Body.Level2}{StringTable.DL()}";
-            string healthText = this.Body.C().ToString(StringTable.DO(), cardFormat) + StringTable.DA() + this.Body.ComputeSurvivability().ToString(StringTable.DO(), cardFormat);
+            string healthText = this.Body.MaxHealth().ToString(StringTable.DO(), cardFormat) + StringTable.DA() + this.Body.ComputeSurvivability().ToString(StringTable.DO(), cardFormat);
             (string, string)[] leftStats = new (string, string)[]
             {
                 new (StringTable.Do(), this.Body.Damage().ToString(StringTable.DO(), cardFormat)),
@@ -871,7 +871,7 @@ namespace Core
             spriteBatch.Draw(pixel, levelBadge, null, CardAccent, 0f, Vector2.Zero, new Vector2(2f, lineHeight + 3f), SpriteEffects.None, 0f);
             spriteBatch.DrawString(font, levelText, levelBadge + new Vector2(3f, 1f), CardHighlight);
             cursor.Y += System.Math.Max(36f, lineHeight * 2f + 4f) + 9f;
-            float healthFraction = this.Body.ComputeSurvivability() > 0L ? MathHelper.Clamp((float)this.Body.C() / (float)this.Body.ComputeSurvivability(), 0f, 1f) : 0f;
+            float healthFraction = this.Body.ComputeSurvivability() > 0L ? MathHelper.Clamp((float)this.Body.MaxHealth() / (float)this.Body.ComputeSurvivability(), 0f, 1f) : 0f;
             float barWidth = cardWidth - 24f;
             Color barColor = (healthFraction > 0.5f) ? Color.LimeGreen : ((healthFraction > 0.25f) ? Color.Orange : Color.Red);
             spriteBatch.Draw(pixel, cursor, null, Color.Black * 0.7f, 0f, Vector2.Zero, new Vector2(barWidth, 9f), SpriteEffects.None, 0f);

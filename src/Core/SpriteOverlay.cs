@@ -118,7 +118,7 @@ public class SpriteOverlay {
         DrawBodies(spriteBatch);
         for (int i = 0; i < seekers.Count; i++) {
             seekers[i].Draw(spriteBatch);
-            seekers[i].Body.C(spriteBatch);
+            seekers[i].Body.FlushBlasts(spriteBatch);
         }
     }
 

@@ -34,8 +34,6 @@ public partial class TileMap
     /// <summary>
     /// Whether the world point lies on a blocked cell; see IsBlockedAt.
     /// </summary>
-    public bool A(float worldX, float worldY) => IsBlockedAt(worldX, worldY);
-
     /// <summary>
     /// The wall grid, indexed [x, y]: 0 is open floor, anything else blocks. Walls and jxp are
     /// the names other classes read it by.

@@ -904,7 +904,7 @@ namespace Core
                 // carrying the full remaining amount. When there is no network, or this machine is
                 // the host, the damage is applied directly to the target.
                 if (network != null && !network.IsHost) { network.SendItemDrop(target.get_Coins(), remaining); }
-                else target.A(remaining, element, null, false, new Color(255, 160, 60), 1f, false, null, false);
+                else target.TakeHit(remaining, element, null, false, new Color(255, 160, 60), 1f, false, null, false);
                 ParticleSystem particles = GameSession.GetInstance().GetParticleSystem();
                 Color arcColor = new Color(255, 140, 40);
                 particles?.SpawnLightningArc(from, target.Position, arcColor, 1.2f + 0.25f * jump);

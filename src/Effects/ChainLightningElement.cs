@@ -189,7 +189,7 @@ namespace Effects
                 ((Projectile)bolt).TrackingEnd = Tint.PrimaryElement();
                 bolt.Tint = (Color?)Color.HotPink;
                 bolt.Piercing = true;
-                caster.lzs(bolt);
+                caster.AddProjectile(bolt);
             }
             GameSession.GetInstance().GetParticleSystem().SpawnExplosionParticles(center, 8, Color.HotPink, 0.6f);
         }

@@ -158,7 +158,7 @@ namespace Effects2
             var playerShip = game.Grid;
             var playerPos = playerShip.GetOrigin();
             float playerRadius = playerShip.GetParallax();
-            bool defensiveBoon = battle != null && !battle.z() && battle.A(EvvaBex.ItemTrait.BulletWard) > 0;
+            bool defensiveBoon = battle != null && !battle.IsDead2() && battle.CountTrait(EvvaBex.ItemTrait.BulletWard) > 0;
 
             // Iterates backwards because many branches remove the current bolt and continue.
             for (int i = SpiralProjectiles.Count - 1; i >= 0; i--)
@@ -169,7 +169,7 @@ namespace Effects2
                 proj.Age += elapsedTimeInSeconds;
                 // Steer toward the target, limited by the bolt's turn rate
                 // (bolts without a turn rate fly straight).
-                if (proj.TurnRate > 0f && battle != null && !battle.z())
+                if (proj.TurnRate > 0f && battle != null && !battle.IsDead2())
                 {
                     Vector2 toTarget = battle.iyf - proj.Position;
                     if (toTarget != Vector2.Zero)
@@ -272,7 +272,7 @@ namespace Effects2
                     continue;
                 }
 
-                if (battle != null && !battle.z())
+                if (battle != null && !battle.IsDead2())
                 {
                     // The hit test, block checks and effects all take the target position, so the
                     // bolt is removed on the first of them that succeeds.
@@ -386,12 +386,12 @@ namespace Effects2
             Color c = ColorFor(bolt.Kind);
             particles?.SpawnGlowingExplosionParticles(battle.iyf, 14, c, 0.9f);
             particles?.SpawnShockwaveRing(battle.iyf, 200f, c, 0.35f, 6f);
-            if (battle.W())
+            if (battle.IsInvulnerable())
             {
                 // Splash effect only, no damage.
                 return;
             }
-            battle.A(bolt.Damage, null, (Building)null);
+            battle.TakeDamage(bolt.Damage, null, (Building)null);
             switch (bolt.Kind)
             {
                 case BoltKind.Ember:
@@ -400,7 +400,7 @@ namespace Effects2
                     battle.ApplyFireDamage(Math.Max(1L, bolt.Damage / 3L), 3.0f);
                     break;
                 case BoltKind.Frost:
-                    battle.a(0.45f, 3.0f);
+                    battle.ApplySlow(0.45f, 3.0f);
                     break;
                 case BoltKind.Arcane:
                     battle.ApplyCurse(3f);
@@ -409,7 +409,7 @@ namespace Effects2
                     battle.ApplyFireDamage(Math.Max(1L, bolt.Damage / 2L), 4.0f);
                     break;
                 case BoltKind.Rose:
-                    battle.B(0.4f, 4.0f);
+                    battle.ApplyBinding(0.4f, 4.0f);
                     break;
                 case BoltKind.Gold:
                     // Pushes the target along the bolt's flight direction.
@@ -417,7 +417,7 @@ namespace Effects2
                     // Guards Normalize against a zero velocity, as in FireBolt.
                     if (capDir == Vector2.Zero) { capDir = new Vector2(1f, 0f); }
                     capDir.Normalize();
-                    battle.A(capDir, 380f);
+                    battle.ApplyKnockback(capDir, 380f);
                     break;
                 default:
                     break;

@@ -63,7 +63,7 @@ internal static class BonusHud
         {
             return false;
         }
-        if (session.player is null || session.player.z())
+        if (session.player is null || session.player.IsDead2())
         {
             return false;
         }
@@ -109,7 +109,7 @@ internal static class BonusHud
             Vector2 cellCenter = new Vector2((cell.X + 0.5f) * cellSize, (cell.Y + 0.5f) * cellSize);
             // The value read is clamped before multiplying by 10 so the product cannot overflow
             // long; the capacity is at least 10000.
-            long capacity = Math.Max(10000L, Math.Min(0x07FFFFFFFFFFFFFFL, session.player.c()) * 10);
+            long capacity = Math.Max(10000L, Math.Min(0x07FFFFFFFFFFFFFFL, session.player.GetSpawnTicks()) * 10);
             target = session.ActiveLevel.AddDecoy(cellCenter, capacity);
             ResetCounters();
         }

@@ -89,8 +89,6 @@ public partial class Enemy
 
 	public static class PathFinder
 	{
-		public static bool A() => CanSearch();
-
 		public const int MaxSearches = 6;
 
 		private static int SearchCount;

@@ -51,17 +51,11 @@ public partial class Enemy
 
 	internal void A(long value) => set_Health(value);
 
-	internal void A(long damage, ElementType element, Building tower, bool hidePopup, Color? color, float textScale, bool isCritical, Enemy attacker, bool fromNetwork) => TakeHit(damage, element, tower, hidePopup, color, textScale, isCritical, attacker, fromNetwork);
-
-	internal void A(float duration, long damage, Caster caster, int casterId) => ApplyBurn(duration, damage, caster, casterId);
-
 	internal int a() => Level;
 
 	internal int B() => Charges;
 
 	internal AnimatedSprite g() => Controller;
-
-	internal void kqx(float factor, float duration) => ApplyChill(factor, duration);
 
 	internal void SetHealth(long value) => set_Health(value);
 

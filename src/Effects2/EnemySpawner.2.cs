@@ -26,8 +26,6 @@ namespace Effects2
 
         internal bool E() => HasEnemies;
 
-        internal Enemy A(Vector2 position, long health, int speed, long damage, int sprite = -1, int size = 190) => QueueMinion(position, health, speed, damage, sprite, size);
-
         internal void AddEnemy(Enemy enemy, int id) => AddEnemyWithId(enemy, id);
 
         internal void AddBoss(Enemy boss) => AddEnemyDirect(boss);
@@ -37,16 +35,6 @@ namespace Effects2
         internal void UpdateIdle(GameTime gameTime, Vector2 focus) => UpdateEnemiesOnly(gameTime, focus);
 
         internal void RemoveCreature(Creature slot) => ClearTargetsAt(slot);
-
-        internal string a(LoreKey key) => KeyLabel(key);
-
-        internal void a(SpriteBatch spriteBatch) => DrawWorld(spriteBatch);
-
-        internal void B(SpriteBatch spriteBatch) => DrawOverlays(spriteBatch);
-
-        internal void C(SpriteBatch spriteBatch) => DrawShadows(spriteBatch);
-
-        internal Enemy a(Vector2 position) => AddDummy(position);
 
         // The floor modifiers set these five spawn bonuses in declaration order.
         internal void SetChainCount(int value) => ArmorBonus = value;

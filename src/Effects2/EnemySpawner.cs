@@ -353,7 +353,7 @@ namespace Effects2
                 spawnTimer = 0;
                 // Spawning runs in single player, or when the first session check holds and the
                 // multiplayer object has its ntm flag set.
-                if (session.ActiveDialog == null || (session.w() && session.ActiveDialog.IsHost))
+                if (session.ActiveDialog == null || (session.IsTransitionActive() && session.ActiveDialog.IsHost))
                 {
                     if (!session.ActionTaken && !session.HasPendingHeal())
                     {
@@ -408,7 +408,7 @@ namespace Effects2
                         session.ScoreValue += xp;
                     }
 
-                    if (session.w() || session.CanSpawnEnemies())
+                    if (session.IsTransitionActive() || session.CanSpawnEnemies())
                     {
                         if (session.ActiveDialog != null && session.ActiveDialog.IsHost) { session.ActiveDialog.NotifyEntityRemoved(id); }
                     }
@@ -445,7 +445,7 @@ namespace Effects2
                 int id = nextId++;
                 enemies.Add(id, queued);
 
-                if (session.w() && session.ActiveDialog != null && session.ActiveDialog.IsHost)
+                if (session.IsTransitionActive() && session.ActiveDialog != null && session.ActiveDialog.IsHost)
                 {
                     // A queued enemy's own targetIndex slot wins over the slot resolved from the session
                     // when it is not negative.
@@ -607,7 +607,7 @@ namespace Effects2
             if (spawnType != int.MinValue)
                 enemy.Lane = spawnType;
             else if (GameSession.GetInstance().ActiveDialog != null)
-                if (GameSession.GetInstance().w())
+                if (GameSession.GetInstance().IsTransitionActive())
                     enemy.Lane = -1;
                 else
                     enemy.Lane = GameSession.GetInstance().LocalPlayer.A();
@@ -637,7 +637,7 @@ namespace Effects2
 
             if (GameSession.GetInstance() != null && GameSession.GetInstance().ActiveDialog != null)
             {
-                int owner = spawnType != int.MinValue ? spawnType : GameSession.GetInstance().w() ? -1 : GameSession.GetInstance().LocalPlayer.A();
+                int owner = spawnType != int.MinValue ? spawnType : GameSession.GetInstance().IsTransitionActive() ? -1 : GameSession.GetInstance().LocalPlayer.A();
 
                 // The id is the absolute owner's digits followed by the counter's digits. For
                 // example, owner 2 and counter 15 give 215. int.Parse throws OverflowException
@@ -645,7 +645,7 @@ namespace Effects2
                 int id = (int.Parse(Math.Abs(owner).ToString() + nextId++.ToString()));
                 enemies.Add(id, enemy);
 
-                if (GameSession.GetInstance().w() && GameSession.GetInstance().ActiveDialog.IsHost)
+                if (GameSession.GetInstance().IsTransitionActive() && GameSession.GetInstance().ActiveDialog.IsHost)
                 {
                     int slot = EntryTable.ResolveSlot(GameSession.GetInstance().stage);
                     GameSession.GetInstance().ActiveDialog.SendEntityFull(slot, position, baseHealth, baseSpeed, baseDamage, 0, ArmorBonus, owner, id, true, ShieldBonus, ExplodeOnDeath, enemy.GetCooldownTicks(), false, 0, (int)enemy.GetSpecialType(), false, 0, 0, -1);
@@ -788,7 +788,7 @@ namespace Effects2
                 // The accumulated resistance bonus is multiplied by 100 before it is added.
                 resistance += resistBonus * 100f;
 
-                int spymasters = source.A(ItemTrait.WarlordsStandard);
+                int spymasters = source.CountItemTrait(ItemTrait.WarlordsStandard);
                 if (spymasters > 0)
                 {
                     // Each Spymaster adds half of the base again. For example, 2 Spymasters give a
@@ -801,7 +801,7 @@ namespace Effects2
 
                 if (!isDuplicate)
                 {
-                    int skinchangers = source.A(ItemTrait.CloningVat);
+                    int skinchangers = source.CountItemTrait(ItemTrait.CloningVat);
                     if (skinchangers > 0)
                     {
                         // The counter lives on the building. Every fifth non-duplicate spawn is
@@ -863,7 +863,7 @@ namespace Effects2
             if (source != null && source.Effects2 != null && source.Effects2.Count > 0)
             {
                 enemy.ApplyItems(source.Effects2);
-                int bottlenecks = source.A(ItemTrait.Drillmaster);
+                int bottlenecks = source.CountItemTrait(ItemTrait.Drillmaster);
                 if (bottlenecks > 0)
                 {
                     // Each Bottleneck lowers the value from 3, down to a floor of 1. For example,
@@ -925,7 +925,7 @@ namespace Effects2
 
             if (broadcast)
             {
-                if (GameSession.GetInstance().w() || GameSession.GetInstance().CanSpawnEnemies())
+                if (GameSession.GetInstance().IsTransitionActive() || GameSession.GetInstance().CanSpawnEnemies())
                 {
                     if (GameSession.GetInstance().ActiveDialog != null && GameSession.GetInstance().ActiveDialog.IsHost)
                     {
@@ -968,7 +968,7 @@ namespace Effects2
             if (spawnType != int.MinValue)
                 boss.Lane = spawnType;
             else if (GameSession.GetInstance().ActiveDialog != null)
-                if (GameSession.GetInstance().w())
+                if (GameSession.GetInstance().IsTransitionActive())
                     boss.Lane = -1;
                 else
                     boss.Lane = GameSession.GetInstance().LocalPlayer.A();
@@ -990,11 +990,11 @@ namespace Effects2
 
             if (GameSession.GetInstance() != null && GameSession.GetInstance().ActiveDialog != null)
             {
-                int owner = spawnType != int.MinValue ? spawnType : (GameSession.GetInstance().w() ? -1 : GameSession.GetInstance().LocalPlayer.A());
+                int owner = spawnType != int.MinValue ? spawnType : (GameSession.GetInstance().IsTransitionActive() ? -1 : GameSession.GetInstance().LocalPlayer.A());
                 int id = (int.Parse(Math.Abs(owner).ToString() + nextId++.ToString()));
                 enemies.Add(id, boss);
 
-                if (GameSession.GetInstance().w() && GameSession.GetInstance().ActiveDialog.IsHost)
+                if (GameSession.GetInstance().IsTransitionActive() && GameSession.GetInstance().ActiveDialog.IsHost)
                 {
                     // The slot and boss type sent to peers are chosen by reference identity of the
                     // texture. Any texture not matched below is sent as slot 9, Golem.
@@ -1574,7 +1574,7 @@ namespace Effects2
                 if (Vector2.Distance(pos, center) <= radius)
                 {
                     long hit = blastDamage;
-                    building.A(hit, null);
+                    building.TakeDamage(hit, null);
                     FloatingTextManager.Show($"{StringTable.aED()}{building.CurrentIndex}", $"{StringTable.bZ()}{hit}", building.Position + new Vector2(GameSession.GetInstance().Grid.B() / 2f, 0), Color.OrangeRed, false, false, null, false, false, 1f, false, 0f);
                 }
             }

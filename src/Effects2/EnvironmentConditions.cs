@@ -360,17 +360,17 @@ internal static class AmbientEffects
 		// Popups and particles fire at most once per second, shared by every effect this frame.
 		if (showPopup) popupTimer = 1f;
 
-		if (player != null && !player.z())
+		if (player != null && !player.IsDead2())
 		{
 			//
 			// Searing heat: a steady share of the player's current health drains away.
 			//
-			if (modifiers.DrainRate > 0f && player.D() > 1L)
+			if (modifiers.DrainRate > 0f && player.GetElapsedTicks() > 1L)
 			{
 				// Fractional drain carries over in the accumulator, so low rates or high frame
 				// rates still remove whole health points over time instead of rounding to zero
 				// each frame.
-				burnAccumulator += (float)(player.D() * modifiers.DrainRate) * dt;
+				burnAccumulator += (float)(player.GetElapsedTicks() * modifiers.DrainRate) * dt;
 
 				long drain = (long)burnAccumulator;
 
@@ -379,7 +379,7 @@ internal static class AmbientEffects
 					burnAccumulator -= drain;
 					// Health is never drained below 1 here; this drain alone cannot kill the
 					// player.
-					player.SetElapsedTicks(System.Math.Max(1L, player.D() - drain));
+					player.SetElapsedTicks(System.Math.Max(1L, player.GetElapsedTicks() - drain));
 				}
 
 				if (showPopup)
@@ -414,18 +414,18 @@ internal static class AmbientEffects
 					stillStacks = System.Math.Min(5, System.Math.Max(0, (int)(stillTime - 2f) + (stillTime > 2f ? 1 : 0)));
 				}
 
-				if (stillStacks > 0 && player.D() > 1L)
+				if (stillStacks > 0 && player.GetElapsedTicks() > 1L)
 				{
 					// Each stack drains 0.5% of current health per second. Example: 1000 health at
 					// five stacks loses about 25 per second.
-					stillDrainAccumulator += (float)(player.D() * 0.005 * stillStacks) * dt;
+					stillDrainAccumulator += (float)(player.GetElapsedTicks() * 0.005 * stillStacks) * dt;
 
 					long drain = (long)stillDrainAccumulator;
 
 					if (drain > 0L)
 					{
 						stillDrainAccumulator -= drain;
-						player.SetElapsedTicks(System.Math.Max(1L, player.D() - drain));
+						player.SetElapsedTicks(System.Math.Max(1L, player.GetElapsedTicks() - drain));
 					}
 
 					if (showPopup)
@@ -453,7 +453,7 @@ internal static class AmbientEffects
 						if (hazardPushTimer <= 0f)
 						{
 							hazardPushTimer = 0.4f;
-							player.a(0.35f, 0.6f);
+							player.ApplySlow(0.35f, 0.6f);
 						}
 
 						if (showPopup)
@@ -522,13 +522,13 @@ internal static class AmbientEffects
 						}
 					}
 
-					if (!player.z() && Vector2.DistanceSquared(player.iyf, target) <= 32400f)
+					if (!player.IsDead2() && Vector2.DistanceSquared(player.iyf, target) <= 32400f)
 					{
 						// The player loses 8% of current health, at least 1, and is never taken
 						// below 1.
-						long loss = System.Math.Max(1L, (long)(player.D() * 0.08));
+						long loss = System.Math.Max(1L, (long)(player.GetElapsedTicks() * 0.08));
 
-						player.SetElapsedTicks(System.Math.Max(1L, player.D() - loss));
+						player.SetElapsedTicks(System.Math.Max(1L, player.GetElapsedTicks() - loss));
 						FloatingTextManager.Show(StringTable.aeI(), StringTable.aei(), player.iyf, new Color(255, 225, 130));
 					}
 				}
@@ -610,24 +610,24 @@ internal static class AmbientEffects
 		// Aura: standing within the aura around the spawn point drains health and pushes an effect on the player
 		// every 0.4 seconds.
 		//
-		if (modifiers.ImplodesEnemies && tileMap != null && tileMap.IsEditing() && player != null && !player.z())
+		if (modifiers.ImplodesEnemies && tileMap != null && tileMap.IsEditing() && player != null && !player.IsDead2())
 		{
 			float radius = ComputeAuraRadius();
 
 			if (Vector2.DistanceSquared(player.iyf, tileMap.GetOrigin()) <= radius * radius)
 			{
-				if (player.D() > 1L)
+				if (player.GetElapsedTicks() > 1L)
 				{
 					// Drains 5% of current health per second while inside the aura, again never
 					// below 1.
-					auraDrainAccumulator += (float)(player.D() * 0.05f) * dt;
+					auraDrainAccumulator += (float)(player.GetElapsedTicks() * 0.05f) * dt;
 
 					long drain = (long)auraDrainAccumulator;
 
 					if (drain > 0L)
 					{
 						auraDrainAccumulator -= drain;
-						player.SetElapsedTicks(System.Math.Max(1L, player.D() - drain));
+						player.SetElapsedTicks(System.Math.Max(1L, player.GetElapsedTicks() - drain));
 					}
 				}
 
@@ -636,7 +636,7 @@ internal static class AmbientEffects
 				if (auraPushTimer <= 0f)
 				{
 					auraPushTimer = 0.4f;
-					player.a(0.45f, 0.6f);
+					player.ApplySlow(0.45f, 0.6f);
 				}
 
 				if (showPopup)
@@ -652,7 +652,7 @@ internal static class AmbientEffects
 		// Chill: while the overlay intensity is above a threshold, an effect scaled by it is pushed on the player
 		// every 0.4 seconds.
 		//
-		if (modifiers.ChillsNearby && player != null && !player.z())
+		if (modifiers.ChillsNearby && player != null && !player.IsDead2())
 		{
 			float intensity = ComputeColdIntensity();
 
@@ -663,7 +663,7 @@ internal static class AmbientEffects
 				if (coldPushTimer <= 0f)
 				{
 					coldPushTimer = 0.4f;
-					player.a(0.6f * intensity, 0.6f);
+					player.ApplySlow(0.6f * intensity, 0.6f);
 				}
 
 				if (showPopup && intensity > 0.4f)
@@ -803,10 +803,10 @@ internal static class AmbientEffects
 
 		Caster player = session.player;
 
-		if (modifiers.RegenRatio > 0f && player != null && !player.z())
-			player.AbsorbDamage(System.Math.Max(1L, (long)(player.c() * modifiers.RegenRatio)));
+		if (modifiers.RegenRatio > 0f && player != null && !player.IsDead2())
+			player.AbsorbDamage(System.Math.Max(1L, (long)(player.GetSpawnTicks() * modifiers.RegenRatio)));
 
-		if (modifiers.ExplodesOnDeath && !enemy.IsBoosted() && session.IsLevelActive && player != null && !player.z())
+		if (modifiers.ExplodesOnDeath && !enemy.IsBoosted() && session.IsLevelActive && player != null && !player.IsDead2())
 		{
 			session.GetParticleSystem()?.SpawnExplosionParticles(enemy.Position, 14, new Color(255, 110, 45), 1.3f);
 			session.GetParticleSystem()?.SpawnShockwaveRing(enemy.Position, 200f, new Color(255, 90, 40), 0.35f, 5f);
@@ -814,7 +814,7 @@ internal static class AmbientEffects
 			// 40000 is 200 squared, matching the 200 radius of the shockwave ring; the player
 			// takes half of BaseDamage.
 			if (Vector2.DistanceSquared(player.iyf, enemy.Position) < 40000f)
-				player.A(System.Math.Max(1L, enemy.BaseDamage / 2L), null, null);
+				player.TakeDamage(System.Math.Max(1L, enemy.BaseDamage / 2L), null, null);
 		}
 
 		if (modifiers.HitsPerSpawn > 0 && session.IsLevelActive && !enemy.IsBoosted() && !enemy.GetIsBoss() && !enemy.IsAirborne && !enemy.IsVisibleToEnemies && !enemy.IsVisible)

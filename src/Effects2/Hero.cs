@@ -624,9 +624,9 @@ public class Hero
 			float bottom = rectangle.Bottom - 1;
 			float centerX = (left + right) * 0.5f;
 			float centerY = (top + bottom) * 0.5f;
-			if (!map.A(left, top) && !map.A(right, top) && !map.A(left, bottom) && !map.A(right, bottom))
+			if (!map.IsBlockedAt(left, top) && !map.IsBlockedAt(right, top) && !map.IsBlockedAt(left, bottom) && !map.IsBlockedAt(right, bottom))
 			{
-				return map.A(centerX, centerY);
+				return map.IsBlockedAt(centerX, centerY);
 			}
 			return true;
 		}
@@ -838,5 +838,4 @@ public class Hero
 
 	internal void MoveTo(Vector2 target) => SetDestination(target);
 
-	internal bool a(global::Items.ItemDefinition item) => AddItem(item);
 }

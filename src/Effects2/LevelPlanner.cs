@@ -39,10 +39,6 @@ namespace Effects2
         // Short names other classes call the planner by.
         internal void Regenerate(int newSeed, int difficulty) => Configure(newSeed, difficulty);
 
-        internal Slot[] c(int level) => GetVisibleSlots(level);
-
-        internal void b(int level, int lane) => SetCheckpoint(level, lane);
-
         public void Configure(int newSeed, int difficulty)
         {
             seed = newSeed;

@@ -79,10 +79,6 @@ namespace Effects2
         }
 
         // Short names other classes call the layout and draw steps by.
-        internal void A(int screenWidth, int screenHeight) => UpdateLayout(screenWidth, screenHeight);
-
-        internal void A(SpriteBatch spriteBatch, Vector2 playerPosition) => Draw(spriteBatch, playerPosition);
-
         public void UpdateLayout(int screenWidth, int screenHeight)
         {
             float scale = SettingsManager.Current.MinimapScale;
@@ -365,7 +361,7 @@ namespace Effects2
             spriteBatch.Draw(pixel, new Rectangle(legendX, legendY - legendSize, legendSize, legendSize), playerColor);
             spriteBatch.Draw(pixel, new Rectangle(legendX + legendSize + legendGap, legendY - legendSize, legendSize, legendSize), buildingColor);
             spriteBatch.Draw(pixel, new Rectangle(legendX + ((legendSize + legendGap) * 2), legendY - legendSize, legendSize, legendSize), hazardColor);
-            if (GameSession.GetInstance() != null && GameSession.GetInstance().w() && combatMeter != null)
+            if (GameSession.GetInstance() != null && GameSession.GetInstance().IsTransitionActive() && combatMeter != null)
             {
                 if (GameSession.GetInstance().Font != null)
                 {
@@ -622,7 +618,7 @@ namespace Effects2
         private void DrawCaster(SpriteBatch spriteBatch, float tileSize)
         {
             Caster caster = GameSession.GetInstance()?.player;
-            if (caster == null || caster.z())
+            if (caster == null || caster.IsDead2())
             {
                 return;
             }

@@ -183,14 +183,14 @@ namespace Effects2
                 }
 
                 // Passing close to the target hits it once.
-                if (!orb.Ignited && battle != null && !battle.z() && Vector2.Distance(orb.Position, battle.iyf) <= 167f)
+                if (!orb.Ignited && battle != null && !battle.IsDead2() && Vector2.Distance(orb.Position, battle.iyf) <= 167f)
                 {
                     orb.Ignited = true;
                     Color hit = MainColor(orb.Kind);
                     particles?.SpawnShockwaveRing(battle.iyf, 300f, hit, 0.5f, 9f);
                     particles?.SpawnGlowingExplosionParticles(battle.iyf, 24, hit, 1.4f);
                     game.Camera2?.StartShake(8f, 0.35f);
-                    if (!battle.W())
+                    if (!battle.IsInvulnerable())
                     {
                         if (BiomeData.CurrentKind == BiomeKind.Standard)
                         {
@@ -199,7 +199,7 @@ namespace Effects2
                         switch (orb.Kind)
                         {
                             case OrbKind.Flame:
-                                battle.A(Math.Max(1L, (game.ActiveLevel?.baseDamage ?? 1L) * 3L), null, (Building)null);
+                                battle.TakeDamage(Math.Max(1L, (game.ActiveLevel?.baseDamage ?? 1L) * 3L), null, (Building)null);
                                 battle.ApplyFireDamage(Math.Max(1L, game.ActiveLevel?.baseDamage ?? 1L), 2f);
                                 break;
                             case OrbKind.Ice:

@@ -515,7 +515,7 @@ namespace Effects2 {
 			// The local player's state is shared every 0.1s while they are alive and not
 			// Secondary. When sharing stops, one reliable hidden snapshot follows, so the peer is
 			// sure to remove the ghost.
-			if (this.IsPending() && local != null && !local.z() && this.GetRole() != PlayerRole.Secondary) {
+			if (this.IsPending() && local != null && !local.IsDead2() && this.GetRole() != PlayerRole.Secondary) {
 				this.spectating = true;
 				this.snapshotTimer += elapsed;
 				if (this.snapshotTimer >= LobbySnapshotInterval) {
@@ -544,9 +544,9 @@ namespace Effects2 {
 			}
 			this.stateTimer += elapsed;
 			GameSession game = PlayerSession.GetGame();
-			Caster local = game.Q();
-			byte heroClassId = (local != null) ? (byte)local.B() : byte.MaxValue;
-			int seed = local?.N() ?? 1;
+			Caster local = game.GetCurrentScreen();
+			byte heroClassId = (local != null) ? (byte)local.GetHeroClass() : byte.MaxValue;
+			int seed = local?.GetLevel2() ?? 1;
 			int level = game.stage;
 			int rounds = game.MaxLives;
 			byte role = (byte)this.GetRole();
@@ -654,7 +654,7 @@ namespace Effects2 {
 				if (hasBanner && !this.remote.HasBanner) {
 					this.remote.HasBanner = true;
 					Color color = new Color(255, 215, 90);
-					Caster local = PlayerSession.GetGame().Q();
+					Caster local = PlayerSession.GetGame().GetCurrentScreen();
 					if (local != null) {
 						FloatingTextManager.Show(StringTable.agJ(), StringTable.agj(), local.iyf + new Vector2(0f, -260f), color, false, false, null, false, false, 2.6f, false, 0f);
 					}
@@ -811,11 +811,11 @@ namespace Effects2 {
 				long damage = reader.GetLong();
 				if (this.State() == MatchState.Running && damage > 0L) {
 					Caster local = PlayerSession.GetGame().player;
-					if (local != null && !local.z()) {
+					if (local != null && !local.IsDead2()) {
 						// Incoming damage is capped at 2^61-1 before it is scaled, so the double
 						// product stays well inside the long range. Any positive amount lands at
 						// least 1. Example: 10 damage * 0.35 = 3.5, which truncates to 3.
-						local.A(Math.Max(1L, (long)((double)Math.Min(damage, 2305843009213693951L) * ScaleStep)), (Enemy)null, (Building)null);
+						local.TakeDamage(Math.Max(1L, (long)((double)Math.Min(damage, 2305843009213693951L) * ScaleStep)), (Enemy)null, (Building)null);
 					}
 				}
 				break;
@@ -826,9 +826,9 @@ namespace Effects2 {
 				float duration = reader.GetFloat();
 				if (this.State() == MatchState.Running) {
 					Caster local = PlayerSession.GetGame().player;
-					if (local != null && !local.z()) {
+					if (local != null && !local.IsDead2()) {
 						if (kind == 0) {
-							local.a(MathHelper.Clamp(amount, 0.05f, 0.6f), MathHelper.Clamp(duration, 0.2f, 3f));
+							local.ApplySlow(MathHelper.Clamp(amount, 0.05f, 0.6f), MathHelper.Clamp(duration, 0.2f, 3f));
 						} else if (kind == 1) {
 							local.ApplyHealingAura(MathHelper.Clamp(amount, 0.2f, 1.25f));
 						}
@@ -881,7 +881,7 @@ namespace Effects2 {
 			// Health 1/1 is a placeholder until the first snapshot arrives.
 			this.Hero().ApplyState(spawn, false, 0, false, 1L, 1L, 0L, this.remote.Seed, false);
 			game.ActiveLevel?.RemoveDummies();
-			this.opponent = game.ActiveLevel?.a(spawn);
+			this.opponent = game.ActiveLevel?.AddDummy(spawn);
 			this.SetState(MatchState.Countdown);
 			this.phaseTimer = CountdownSeconds;
 			PlayerSession.Log(StringTable.agM() + this.remote.Name + StringTable.agm());
@@ -934,10 +934,10 @@ namespace Effects2 {
 					this.Send(writer, true);
 					this.pendingDamage = 0L;
 				}
-				Caster own = game.Q();
+				Caster own = game.GetCurrentScreen();
 				// Defeat is reported only once per round. The guest only tells the host. The host
 				// alone decides and broadcasts the result, so both sides count the same score.
-				if (!this.defeatReported && (own == null || own.z())) {
+				if (!this.defeatReported && (own == null || own.IsDead2())) {
 					this.defeatReported = true;
 					if (this.IsHost()) {
 						this.ReportResult(ResultGuest);
@@ -953,7 +953,7 @@ namespace Effects2 {
 				// 0.48 goes to the host.
 				if (this.IsHost() && this.State() == MatchState.Running && this.phaseTimer <= 0f) {
 					Caster local = game.player;
-					double ownRatio = (local != null && local.c() > 0L) ? ((double)local.D() / (double)local.c()) : 0.0;
+					double ownRatio = (local != null && local.GetSpawnTicks() > 0L) ? ((double)local.GetElapsedTicks() / (double)local.GetSpawnTicks()) : 0.0;
 					double otherRatio = (this.Hero() != null && this.Hero().MaxCharge > 0L) ? ((double)this.Hero().Charge / (double)this.Hero().MaxCharge) : 0.0;
 					this.ReportResult((Math.Abs(ownRatio - otherRatio) < 0.01) ? ResultDraw : ((ownRatio >= otherRatio) ? ResultHost : ResultGuest));
 				}
@@ -1005,7 +1005,7 @@ namespace Effects2 {
 				message = StringTable.agP();
 			}
 			PlayerSession.Log(message);
-			Caster local = PlayerSession.GetGame().Q();
+			Caster local = PlayerSession.GetGame().GetCurrentScreen();
 			if (local != null) {
 				PlayerSession.GetGame().GetParticleSystem()?.SpawnShockwaveRing(local.iyf, 620f, this.resultColor, 0.8f, 16f);
 			}
@@ -1021,7 +1021,7 @@ namespace Effects2 {
 			this.lostLast = false;
 		}
 		private void SendSnapshot(byte flags, bool reliable) {
-			Caster local = PlayerSession.GetGame().Q();
+			Caster local = PlayerSession.GetGame().GetCurrentScreen();
 			NetDataWriter writer = new NetDataWriter();
 			writer.Put(MsgSnapshot);
 			// The sequence wraps at 65535, and the receiver's signed comparison handles that.
@@ -1048,11 +1048,11 @@ namespace Effects2 {
 				writer.Put(local.IsStealthed());
 				writer.Put(local.GetResourceCount());
 				writer.Put(local.IsAtMaxLevel());
-				writer.Put(local.D());
-				writer.Put(local.c());
+				writer.Put(local.GetElapsedTicks());
+				writer.Put(local.GetSpawnTicks());
 				writer.Put(local.GetLifetimeXp());
-				writer.Put(local.N());
-				writer.Put(local.z());
+				writer.Put(local.GetLevel2());
+				writer.Put(local.IsDead2());
 				this.projectiles.Clear();
 				local.FillDamageEvents(this.projectiles, MaxProjectiles);
 				// The count fits in a byte only because the collect call above is capped at

@@ -189,7 +189,7 @@ internal static class SpellEffects
 
         // Cast timers, the regeneration buff and cooldowns only count down while these conditions
         // hold, so they freeze whenever casting is blocked.
-        if (modifiers != null && session.IsLevelActive && player != null && !player.z())
+        if (modifiers != null && session.IsLevelActive && player != null && !player.IsDead2())
         {
             if (!App.Rendering.BossController.HasBoss)
             {
@@ -352,11 +352,11 @@ internal static class SpellEffects
 
                     // 57600 is 240 squared, so the hit reaches farther than the 220-unit visual
                     // nova.
-                    if (!player.W() && Vector2.DistanceSquared(playerPos, enemyPos) <= 57600f)
+                    if (!player.IsInvulnerable() && Vector2.DistanceSquared(playerPos, enemyPos) <= 57600f)
                     {
                         // Direct hit for half power, followed by a power-scaled second effect
                         // lasting 3 seconds.
-                        player.A(Math.Max(1L, power / 2L), enemy);
+                        player.TakeDamage(Math.Max(1L, power / 2L), enemy);
 
                         player.ApplyFireDamage(power, 3f);
                     }
@@ -410,7 +410,7 @@ internal static class SpellEffects
                     {
                         pull.Normalize();
 
-                        player.A(pull, 190f);
+                        player.ApplyKnockback(pull, 190f);
                     }
                 }
 
@@ -423,13 +423,13 @@ internal static class SpellEffects
                     particles?.SpawnNovaPulse(enemyPos, 280f, new Color(190, 235, 255), 40, 420f, 26, 1f);
 
                     // 78400 is 280 squared, matching the shockwave radius.
-                    if (!player.W() && Vector2.DistanceSquared(playerPos, enemyPos) <= 78400f)
+                    if (!player.IsInvulnerable() && Vector2.DistanceSquared(playerPos, enemyPos) <= 78400f)
                     {
-                        player.A(Math.Max(1L, (long)((float)power * 0.8f)), enemy);
+                        player.TakeDamage(Math.Max(1L, (long)((float)power * 0.8f)), enemy);
 
                         // a(0.45f, 2.5f) is used like the slow calls elsewhere: first value a
                         // factor, second a duration.
-                        player.a(0.45f, 2.5f);
+                        player.ApplySlow(0.45f, 2.5f);
                     }
                 }
                 else if (roll == 1)
@@ -473,9 +473,9 @@ internal static class SpellEffects
                         particles?.SpawnGlowingExplosionParticles(summoned.Position, 16, new Color(160, 80, 220), 1.1f);
                     }
                 }
-                else if (!player.W())
+                else if (!player.IsInvulnerable())
                 {
-                    player.A(power, enemy);
+                    player.TakeDamage(power, enemy);
 
                     enemy.set_Health(Math.Min(enemy.MaxHealth, enemy.get_Health() + power * 3));
 
@@ -509,11 +509,11 @@ internal static class SpellEffects
 
                         // 48400 is 220 squared, checked from the landing point, and the knockback
                         // pushes along the dash direction.
-                        if (!player.W() && Vector2.DistanceSquared(playerPos, enemy.Position) <= 48400f)
+                        if (!player.IsInvulnerable() && Vector2.DistanceSquared(playerPos, enemy.Position) <= 48400f)
                         {
-                            player.A(Math.Max(1L, (long)((float)power * 0.8f)), enemy);
+                            player.TakeDamage(Math.Max(1L, (long)((float)power * 0.8f)), enemy);
 
-                            player.A(dash, 200f);
+                            player.ApplyKnockback(dash, 200f);
                         }
                     }
                 }
@@ -554,9 +554,9 @@ internal static class SpellEffects
 
                     session.Camera2?.StartShake(6f, 0.3f);
 
-                    if (!player.W() && Vector2.DistanceSquared(playerPos, enemy.Position) <= 62500f)
+                    if (!player.IsInvulnerable() && Vector2.DistanceSquared(playerPos, enemy.Position) <= 62500f)
                     {
-                        player.A((long)((float)power * 1.2f), enemy);
+                        player.TakeDamage((long)((float)power * 1.2f), enemy);
                     }
                 }
                 else
@@ -612,9 +612,9 @@ internal static class SpellEffects
 
                         particles?.SpawnShockwaveRing(landing, 190f, new Color(255, 230, 150), 0.3f, 6f);
 
-                        if (!player.W() && Vector2.DistanceSquared(playerPos, landing) <= 44100f)
+                        if (!player.IsInvulnerable() && Vector2.DistanceSquared(playerPos, landing) <= 44100f)
                         {
-                            player.A(Math.Max(1L, (long)((float)power * 0.6f)), enemy);
+                            player.TakeDamage(Math.Max(1L, (long)((float)power * 0.6f)), enemy);
                         }
                     }
                 }
@@ -662,7 +662,7 @@ internal static class SpellEffects
                     {
                         pull.Normalize();
 
-                        player.A(pull, 220f);
+                        player.ApplyKnockback(pull, 220f);
                     }
                 }
                 else if (roll == 1)
@@ -750,7 +750,7 @@ internal static class SpellEffects
 
         // The radius check is inclusive, and the player is tested at the moment of detonation, not
         // when the pulse was cast.
-        bool hitsPlayer = player != null && !player.z() && !player.W() && Vector2.DistanceSquared(player.iyf, pulse.Center) <= pulse.Radius * pulse.Radius;
+        bool hitsPlayer = player != null && !player.IsDead2() && !player.IsInvulnerable() && Vector2.DistanceSquared(player.iyf, pulse.Center) <= pulse.Radius * pulse.Radius;
 
         Enemy source = null;
 
@@ -773,7 +773,7 @@ internal static class SpellEffects
 
                 if (hitsPlayer)
                 {
-                    player.A(pulse.Power, source);
+                    player.TakeDamage(pulse.Power, source);
 
                     if (isFireBiome)
                     {
@@ -800,9 +800,9 @@ internal static class SpellEffects
 
                 if (hitsPlayer)
                 {
-                    player.A(pulse.Power, source);
+                    player.TakeDamage(pulse.Power, source);
 
-                    player.a(0.4f, 2f);
+                    player.ApplySlow(0.4f, 2f);
                 }
 
                 break;
@@ -815,7 +815,7 @@ internal static class SpellEffects
 
                 if (hitsPlayer)
                 {
-                    player.A(pulse.Power, source);
+                    player.TakeDamage(pulse.Power, source);
                 }
                 break;
 
@@ -826,9 +826,9 @@ internal static class SpellEffects
 
                 if (hitsPlayer)
                 {
-                    player.A(pulse.Power, source);
+                    player.TakeDamage(pulse.Power, source);
 
-                    player.a(0.92f, 0.9f);
+                    player.ApplySlow(0.92f, 0.9f);
 
                     FloatingTextManager.Show(StringTable.aEF(), StringTable.Vo(), player.iyf, new Color(130, 230, 100));
                 }
@@ -848,7 +848,7 @@ internal static class SpellEffects
 
                 if (hitsPlayer)
                 {
-                    player.A(pulse.Power, source);
+                    player.TakeDamage(pulse.Power, source);
                 }
                 break;
             case PulseKind.Arcane:
@@ -860,9 +860,9 @@ internal static class SpellEffects
 
                 if (hitsPlayer)
                 {
-                    player.A(pulse.Power, source);
+                    player.TakeDamage(pulse.Power, source);
 
-                    player.a(0.3f, 1.2f);
+                    player.ApplySlow(0.3f, 1.2f);
                 }
 
                 break;
@@ -876,7 +876,7 @@ internal static class SpellEffects
 
                 if (hitsPlayer)
                 {
-                    player.A(pulse.Power, source);
+                    player.TakeDamage(pulse.Power, source);
                 }
 
                 break;
@@ -887,7 +887,7 @@ internal static class SpellEffects
 
                 if (hitsPlayer)
                 {
-                    player.A(pulse.Power, source);
+                    player.TakeDamage(pulse.Power, source);
                 }
 
                 break;
@@ -1002,7 +1002,7 @@ internal static class SpellEffects
                     }
                 }
             }
-            else if (player != null && !player.z() && !player.W() && Vector2.DistanceSquared(player.iyf, ring.Center) <= ring.Radius * ring.Radius)
+            else if (player != null && !player.IsDead2() && !player.IsInvulnerable() && Vector2.DistanceSquared(player.iyf, ring.Center) <= ring.Radius * ring.Radius)
             {
                 // ProcTimer only advances while the player is inside, so leaving and returning
                 // resumes the count instead of resetting it.
@@ -1018,7 +1018,7 @@ internal static class SpellEffects
                         case RingKind.Aqua:
                             // Aqua rings come from Venom beams, which have no caster id, so this
                             // damage is applied with a null source.
-                            player.A(Math.Max(1L, ring.Power / 2), null);
+                            player.TakeDamage(Math.Max(1L, ring.Power / 2), null);
 
                             break;
                         case RingKind.Ember:
@@ -1113,7 +1113,7 @@ internal static class SpellEffects
 
             // A homing beam hits within 150 units (22500 is 150 squared) and is consumed; it does
             // not steer, only travels straight.
-            if (beam.Kind == BeamKind.Homing && player != null && !player.z() && !player.W() && Vector2.DistanceSquared(player.iyf, beam.Position) <= 22500f)
+            if (beam.Kind == BeamKind.Homing && player != null && !player.IsDead2() && !player.IsInvulnerable() && Vector2.DistanceSquared(player.iyf, beam.Position) <= 22500f)
             {
                 player.TakeDamage(beam.Power);
 
@@ -1122,7 +1122,7 @@ internal static class SpellEffects
                 // Velocity is never zero once launched, so normalizing is well defined.
                 push.Normalize();
 
-                player.A(push, 230f);
+                player.ApplyKnockback(push, 230f);
 
                 particles?.SpawnExplosionParticles(beam.Position, 14, new Color(225, 195, 130), 1f);
 
@@ -1152,7 +1152,7 @@ internal static class SpellEffects
                     particles?.SpawnShockwaveRing(beam.Position, 190f, new Color(255, 130, 40), 0.35f, 7f);
 
                     // 40000 is 200 squared, slightly larger than the 190-unit visual.
-                    if (player != null && !player.z() && !player.W() && Vector2.DistanceSquared(player.iyf, beam.Position) <= 40000f)
+                    if (player != null && !player.IsDead2() && !player.IsInvulnerable() && Vector2.DistanceSquared(player.iyf, beam.Position) <= 40000f)
                     {
                         player.TakeDamage(beam.Power);
 

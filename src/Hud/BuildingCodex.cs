@@ -547,7 +547,7 @@ namespace Hud
             var entry = new Item(name, description, icon, rank, option) { Segments = this.BuildSegments(name) };
             // Kind falls back to ElementType.None when no building is found under the resolved
             // name. That leaves the card with the category's tint and no element strip.
-            entry.Kind = Building.lzs(ResolveBuildingName(name))?.PrimaryElement() ?? ElementType.None;
+            entry.Kind = Building.Create(ResolveBuildingName(name))?.PrimaryElement() ?? ElementType.None;
             // The name is resolved first because resource card names differ from the building
             // names they place.
             entry.Anchor = MinionRegistry.Find(ResolveBuildingName(name));
@@ -560,7 +560,7 @@ namespace Hud
             var art = GameSession.GetInstance().textures;
             var segments = new List<(Texture2D, string, Microsoft.Xna.Framework.Color?)>();
             var buildingName = ResolveBuildingName(name);
-            var building = Building.lzs(buildingName);
+            var building = Building.Create(buildingName);
             // An unknown building produces no stat lines at all, not even a cost.
             if (building == null)
             {
@@ -593,7 +593,7 @@ namespace Hud
                 }
             }
 
-            var cost = building.c();
+            var cost = building.Health();
             segments.Add((art.GetSprite11(), $"{cost}{StringTable.aur()}", Microsoft.Xna.Framework.Color.GreenYellow));
 
             // Buildings with direct damage show the number. Those without may instead show the
@@ -623,16 +623,16 @@ namespace Hud
                 segments.Add((art.GetSprite09(), $"{amount}{StringTable.aLG()}", Microsoft.Xna.Framework.Color.BurlyWood));
             }
 
-            if (building.f() > 0)
+            if (building.Damage2() > 0)
             {
-                segments.Add((art.GetSprite11(), $"{building.f()}{StringTable.BIl()}", Microsoft.Xna.Framework.Color.Cyan));
+                segments.Add((art.GetSprite11(), $"{building.Damage2()}{StringTable.BIl()}", Microsoft.Xna.Framework.Color.Cyan));
             }
 
             if (buildingName == StringTable.jC())
             {
                 // The refund is half the cost, truncated toward zero. For example, a cost of 250
                 // gives 125 and 251 gives 125.
-                var refund = (long)(building.c() * 0.5f);
+                var refund = (long)(building.Health() * 0.5f);
                 segments.Add((art.GetSprite09(), $"{refund}{StringTable.BIM()}", Microsoft.Xna.Framework.Color.DeepSkyBlue));
             }
 

@@ -436,7 +436,7 @@ namespace Hud
                 }
                 // Hero slots are clickable only while the hero check fails. A left click sends the
                 // item to an input and a right click sends it to the backpack.
-                if (caster != null && !caster.z())
+                if (caster != null && !caster.IsDead2())
                 {
                     for (int i = 0; i < this.combineCasterSlotRects.Count && i < caster.izd.Count; i++)
                     {
@@ -505,7 +505,7 @@ namespace Hud
                     }
                     // Equipping is refused while the hero check holds, or while the hero has no
                     // free capacity. The message shows the capacity value.
-                    if (caster.z())
+                    if (caster.IsDead2())
                     {
                         session.Messages.Add(StringTable.BeJ());
                         session.MessageTimes.Add(0f);
@@ -513,7 +513,7 @@ namespace Hud
                     }
                     if (!caster.HasInventorySpace())
                     {
-                        session.Messages.Add(StringTable.Bej() + caster.aL() + StringTable.BeK());
+                        session.Messages.Add(StringTable.Bej() + caster.GetInventoryCapacity() + StringTable.BeK());
                         session.MessageTimes.Add(0f);
                         return;
                     }
@@ -887,7 +887,7 @@ namespace Hud
             // items in their slots and the gold untouched.
             this.inputs[0] = this.inputs[1] = null;
             this.ResetChoices();
-            int baneCount = session.player?.A(EvvaBex.ItemTrait.MirrorForge) ?? 0;
+            int baneCount = session.player?.CountTrait(EvvaBex.ItemTrait.MirrorForge) ?? 0;
             // Each bane adds a 50% chance, capped at 90%: one bane gives 0.5, two or more give
             // 0.9.
             if (baneCount > 0 && session.random.NextDouble() < Math.Min(0.9f, 0.5f * baneCount))
@@ -959,7 +959,7 @@ namespace Hud
             int toggleY = this.portraitRect.Bottom + 80;
             this.modeToggleRect = new Rectangle(leftColumn.X + 10, toggleY, leftColumn.Width - 20, toggleHeight);
             // Slot rows are laid out for the hero's capacity, or 4 when there is no hero.
-            int capacity = session.player?.aL() ?? 4;
+            int capacity = session.player?.GetInventoryCapacity() ?? 4;
             int slotSize = 84;
             int slotGap = 16;
             int casterHeight = slotSize + 62;
@@ -1332,7 +1332,7 @@ namespace Hud
             hoveredItem = null;
             hoveredRect = Rectangle.Empty;
             Caster caster = GameSession.GetInstance().player;
-            int capacity = caster?.aL() ?? 4;
+            int capacity = caster?.GetInventoryCapacity() ?? 4;
             int count = caster != null ? caster.izd.Count : 0;
             string casterName = caster != null ? caster.GetClassName() : StringTable.aua();
             this.DrawSectionHeader(spriteBatch, pixel, font, this.casterSectionRect, StringTable.BFB(), casterName + StringTable.Ct() + count + StringTable.cp() + capacity + StringTable.BFb(), alpha);
@@ -1360,7 +1360,7 @@ namespace Hud
             this.DrawSectionHeader(spriteBatch, pixel, font, this.combineSectionRect, StringTable.BFC(), Math.Min(100, level) + StringTable.BFc(), alpha);
             Caster caster = session.player;
             // The return value is not used.
-            caster?.aL();
+            caster?.GetInventoryCapacity();
             if (this.combineCasterSlotRects.Count > 0)
             {
                 string stripLabel = StringTable.BFB();

@@ -30,9 +30,9 @@ internal class HeroUnit : Combatant
 	{
 		IsReady = true;
 		Kind = heroClass;
-		Title = Caster.B(heroClass);
+		Title = Caster.GetHeroNameKey(heroClass);
 		Upgrades = HeroCatalog.ForRole(heroClass);
-		Items = new AnimatedSprite(Caster.a(heroClass));
+		Items = new AnimatedSprite(Caster.GetPortraitId(heroClass));
 		Items.SetDirection(4);
 		Duration = 540f;
 		// Stats must be computed before Combo copies Damage, so a new hero starts at full Combo.

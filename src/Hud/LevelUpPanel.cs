@@ -80,7 +80,7 @@ namespace Hud
                 new MenuItem2(StringTable.BkI(), $"{StringTable.Bki()}{count}{StringTable.BkJ()}", GameSession.GetInstance().textures.GetSprite09(), () =>
                 {
                     IItem item = ItemFactory.CreateItem(count, true, true, -1, EvvaBex.ItemTrait.None, null, null);
-                    GameSession.GetInstance().LocalPlayer.a((ItemDefinition)item);
+                    GameSession.GetInstance().LocalPlayer.AddItem((ItemDefinition)item);
                 }, Hud.Choice.First, true),
                 new MenuItem2(StringTable.Bkj(), $"{StringTable.bm()}{ammo}{StringTable.BkK()}", GameSession.GetInstance().textures.GetSprite10(), () => ApplyUpgrade(StringTable.Em(), ammo, level), Hud.Choice.First, true),
                 new MenuItem2(StringTable.Bkk(), StringTable.BkL(), GameSession.GetInstance().textures.GetSprite14(), () => GameSession.GetInstance().quests.Open(), Hud.Choice.Third, true),
@@ -110,7 +110,7 @@ namespace Hud
                     where offer.Heading != StringTable.avp() || !GameSession.GetInstance().IsHidden(level)
                     where offer.Heading != StringTable.BLa() || !GameSession.GetInstance().IsLocked(level)
                     where offer.Heading != StringTable.BkZ() || GameSession.GetInstance().GetCellLevel(level) < 4
-                    where offer.Heading != StringTable.avp() && offer.Heading != StringTable.BLa() && offer.Heading != StringTable.Bko() || GameSession.GetInstance().Q() != null
+                    where offer.Heading != StringTable.avp() && offer.Heading != StringTable.BLa() && offer.Heading != StringTable.Bko() || GameSession.GetInstance().GetCurrentScreen() != null
                     orderby Math.Pow(GameSession.GetInstance().random.NextDouble(), 1.0 / (double)offer.Duration) descending
                     select offer).Take(GameSession.GetInstance().ConsumePendingFlag() ? 2 : 3).ToList();
         }
@@ -170,7 +170,7 @@ namespace Hud
                 new MenuItem2(StringTable.BLL(), StringTable.BLl(), art.GetSprite10(), () => ApplyToPlayer(c => c.AttackSpeedMultiplier += 0.12f), Hud.Choice.First, true),
                 new MenuItem2(StringTable.Bao(), StringTable.BLM(), art.GetSprite11(), () => ApplyToPlayer(c => c.HealthScale += 0.005f), Hud.Choice.First, true),
                 new MenuItem2(StringTable.tw(), StringTable.BLm(), art.GetSprite14(), () => ApplyToPlayer(c => c.BonusFlatArmor += 0.08f), Hud.Choice.Second, true),
-                new MenuItem2(StringTable.BLN(), StringTable.BLn(), art.GetSprite09(), () => game.Q()?.AddSkillPoints(5), Hud.Choice.First, true)
+                new MenuItem2(StringTable.BLN(), StringTable.BLn(), art.GetSprite09(), () => game.GetCurrentScreen()?.AddSkillPoints(5), Hud.Choice.First, true)
             };
             list.Add(new MenuItem2(StringTable.BLO(), $"{StringTable.BLC()}{goldAmount}{StringTable.Bm()}", art.GetSprite12(), () => { game.LocalPlayer.kwk += goldAmount; }, Hud.Choice.First, true));
             list.Add(new MenuItem2(StringTable.Bko(), StringTable.BkP(), art.GetSprite14(), () => { game.SelectedIndex++; }, Hud.Choice.Second, true));
@@ -183,7 +183,7 @@ namespace Hud
                 {
                     // The beacon appears at the caster's iyf when a caster exists, otherwise at
                     // hjb.kwl.
-                    game.Rewards.Add(new LootBeacon(item, game.Q()?.iyf ?? game.LocalPlayer.kwl, item.Icon));
+                    game.Rewards.Add(new LootBeacon(item, game.GetCurrentScreen()?.iyf ?? game.LocalPlayer.kwl, item.Icon));
                 }
                 game.CloseOverlay();
             }, Hud.Choice.Second, true));
@@ -193,7 +193,7 @@ namespace Hud
             list.Add(new MenuItem2(StringTable.BLQ(), StringTable.BLq(), art.GetSprite10(), () => ApplyToPlayer(c => c.BonusHealing += 0.4f), Hud.Choice.Second, true));
             list.Add(new MenuItem2(StringTable.sb(), StringTable.BLR(), art.GetSprite10(), () =>
             {
-                Caster current = game.Q();
+                Caster current = game.GetCurrentScreen();
                 if (current != null)
                 {
                     current.BerserkerStacks++;
@@ -202,7 +202,7 @@ namespace Hud
             }, Hud.Choice.Second, true));
             list.Add(new MenuItem2(StringTable.US(), StringTable.BLr(), art.GetSprite10(), () =>
             {
-                Caster current = game.Q();
+                Caster current = game.GetCurrentScreen();
                 if (current != null)
                 {
                     current.ChainLevel++;
@@ -210,14 +210,14 @@ namespace Hud
             }, Hud.Choice.Second, true));
             list.Add(new MenuItem2(StringTable.UM(), StringTable.BLS(), art.GetSprite14(), () =>
             {
-                Caster current = game.Q();
+                Caster current = game.GetCurrentScreen();
                 if (current == null)
                 {
                     return;
                 }
                 // Only the first stack taken while Y() is true raises the one-time jgp flag and
                 // its message. Later stacks, or stacks gained while Y() was false, just count up.
-                bool firstStack = current.Y() && current.ExtraStrikes == 0;
+                bool firstStack = current.IsNotSupportClass() && current.ExtraStrikes == 0;
                 current.ExtraStrikes++;
                 if (firstStack && !current.HasRecallFlag)
                 {
@@ -230,7 +230,7 @@ namespace Hud
             }, Hud.Choice.Third, true));
             list.Add(new MenuItem2(StringTable.BLs(), StringTable.BLT(), art.GetSprite10(), () =>
             {
-                Caster current = game.Q();
+                Caster current = game.GetCurrentScreen();
                 if (current != null)
                 {
                     current.BrandStacks++;
@@ -238,7 +238,7 @@ namespace Hud
             }, Hud.Choice.First, true));
             list.Add(new MenuItem2(StringTable.sw(), StringTable.BLt(), art.GetSprite11(), () =>
             {
-                Caster current = game.Q();
+                Caster current = game.GetCurrentScreen();
                 if (current != null)
                 {
                     current.PulseCount++;
@@ -246,7 +246,7 @@ namespace Hud
             }, Hud.Choice.Second, true));
             list.Add(new MenuItem2(StringTable.sp(), StringTable.BLU(), art.GetSprite09(), () =>
             {
-                Caster current = game.Q();
+                Caster current = game.GetCurrentScreen();
                 if (current != null)
                 {
                     current.MarkCount++;
@@ -255,21 +255,21 @@ namespace Hud
             }, Hud.Choice.First, true));
             list.Add(new MenuItem2(StringTable.tg(), StringTable.BLu(), art.GetSprite12(), () =>
             {
-                Caster current = game.Q();
+                Caster current = game.GetCurrentScreen();
                 if (current != null)
                 {
                     current.ChainCount++;
                 }
             }, Hud.Choice.Second, true));
             List<MenuItem2> list2 = list;
-            Caster player = game.Q();
+            Caster player = game.GetCurrentScreen();
             if (player != null)
             {
                 if (!player.HasPaladinFlag)
                 {
                     list2.Add(new MenuItem2(StringTable.yP(), StringTable.BLV(), art.GetSprite14(), () =>
                     {
-                        Caster current = game.Q();
+                        Caster current = game.GetCurrentScreen();
                         if (current != null)
                         {
                             current.HasPaladinFlag = true;
@@ -280,7 +280,7 @@ namespace Hud
                 {
                     list2.Add(new MenuItem2(StringTable.SX(), StringTable.BLv(), art.GetSprite10(), () =>
                     {
-                        Caster current = game.Q();
+                        Caster current = game.GetCurrentScreen();
                         if (current != null)
                         {
                             current.HasBleedFlag = true;
@@ -291,7 +291,7 @@ namespace Hud
                 {
                     list2.Add(new MenuItem2(StringTable.Un(), StringTable.BLW(), art.GetSprite14(), () =>
                     {
-                        Caster current = game.Q();
+                        Caster current = game.GetCurrentScreen();
                         if (current != null)
                         {
                             current.HasGlassDancer = true;
@@ -302,7 +302,7 @@ namespace Hud
                 {
                     list2.Add(new MenuItem2(StringTable.sq(), StringTable.BLw(), art.GetSprite09(), () =>
                     {
-                        Caster current = game.Q();
+                        Caster current = game.GetCurrentScreen();
                         if (current != null)
                         {
                             current.HasBulwark = true;
@@ -313,7 +313,7 @@ namespace Hud
                 {
                     list2.Add(new MenuItem2(StringTable.UF(), StringTable.BLX(), art.GetSprite14(), () =>
                     {
-                        Caster current = game.Q();
+                        Caster current = game.GetCurrentScreen();
                         if (current != null)
                         {
                             current.HasCurseFlag = true;
@@ -324,7 +324,7 @@ namespace Hud
                 {
                     list2.Add(new MenuItem2(StringTable.tV(), StringTable.BLx(), art.GetSprite11(), () =>
                     {
-                        Caster current = game.Q();
+                        Caster current = game.GetCurrentScreen();
                         if (current != null)
                         {
                             current.HasBloodRitual = true;
@@ -335,7 +335,7 @@ namespace Hud
                 {
                     list2.Add(new MenuItem2(StringTable.BLY(), StringTable.BLy(), art.GetSprite10(), () =>
                     {
-                        Caster current = game.Q();
+                        Caster current = game.GetCurrentScreen();
                         if (current != null)
                         {
                             current.HasRampage = true;
@@ -346,7 +346,7 @@ namespace Hud
                 {
                     list2.Add(new MenuItem2(StringTable.BLZ(), StringTable.BLz(), art.GetSprite10(), () =>
                     {
-                        Caster current = game.Q();
+                        Caster current = game.GetCurrentScreen();
                         if (current != null)
                         {
                             current.ExplosionTally++;
@@ -357,7 +357,7 @@ namespace Hud
                 {
                     list2.Add(new MenuItem2(StringTable.ts(), StringTable.BlA(), art.GetSprite12(), () =>
                     {
-                        Caster current = game.Q();
+                        Caster current = game.GetCurrentScreen();
                         if (current != null)
                         {
                             current.ArrowTally++;
@@ -368,7 +368,7 @@ namespace Hud
                 {
                     list2.Add(new MenuItem2(StringTable.Bla(), StringTable.BlB(), art.GetSprite12(), () =>
                     {
-                        Caster current = game.Q();
+                        Caster current = game.GetCurrentScreen();
                         if (current != null)
                         {
                             current.HasGravityWell = true;
@@ -379,7 +379,7 @@ namespace Hud
                 {
                     list2.Add(new MenuItem2(StringTable.sY(), StringTable.Blb(), art.GetSprite09(), () =>
                     {
-                        Caster current = game.Q();
+                        Caster current = game.GetCurrentScreen();
                         if (current != null)
                         {
                             current.HasFreezeFlag = true;
@@ -390,7 +390,7 @@ namespace Hud
                 {
                     list2.Add(new MenuItem2(StringTable.sH(), StringTable.BlC(), art.GetSprite13(), () =>
                     {
-                        Caster current = game.Q();
+                        Caster current = game.GetCurrentScreen();
                         if (current != null)
                         {
                             current.HasShieldFlag = true;
@@ -399,7 +399,7 @@ namespace Hud
                 }
                 list2.Add(new MenuItem2(StringTable.Blc(), StringTable.BlD(), art.GetSprite09(), () =>
                 {
-                    Caster current = game.Q();
+                    Caster current = game.GetCurrentScreen();
                     if (current != null)
                     {
                         current.EngineerStacks++;
@@ -409,7 +409,7 @@ namespace Hud
                 {
                     list2.Add(new MenuItem2(StringTable.Bld(), StringTable.BlE(), art.GetSprite11(), () =>
                     {
-                        Caster current = game.Q();
+                        Caster current = game.GetCurrentScreen();
                         if (current != null)
                         {
                             current.HasLastLaugh = true;
@@ -420,7 +420,7 @@ namespace Hud
                 {
                     list2.Add(new MenuItem2(StringTable.Ble(), StringTable.BlF(), art.GetSprite12(), () =>
                     {
-                        Caster current = game.Q();
+                        Caster current = game.GetCurrentScreen();
                         if (current != null)
                         {
                             current.HasEchoCast = true;
@@ -432,7 +432,7 @@ namespace Hud
             {
                 list2.Add(new MenuItem2(StringTable.st(), StringTable.Blf(), art.GetSprite11(), () =>
                 {
-                    Caster current = game.Q();
+                    Caster current = game.GetCurrentScreen();
                     if (current != null)
                     {
                         current.HasGuardianAngel = true;
@@ -484,12 +484,12 @@ namespace Hud
             // a raised maximum. When no caster exists it does nothing.
             void ApplyToPlayer(Action<Caster> apply)
             {
-                Caster target = game.Q();
+                Caster target = game.GetCurrentScreen();
                 if (target == null)
                 {
                     return;
                 }
-                long before = target.c();
+                long before = target.GetSpawnTicks();
                 apply(target);
                 // Recalculation must run before c() is read again, or the gain would be measured
                 // against stale stats.
@@ -497,9 +497,9 @@ namespace Hud
                 // If the change raised the maximum c(), the current value D() is raised by the
                 // same gain, capped at the new maximum. Example: max 100 -> 120 with current 90
                 // gives 110. A lowered maximum leaves the current value untouched.
-                if (target.c() > before)
+                if (target.GetSpawnTicks() > before)
                 {
-                    target.SetElapsedTicks(Math.Min(target.c(), target.D() + (target.c() - before)));
+                    target.SetElapsedTicks(Math.Min(target.GetSpawnTicks(), target.GetElapsedTicks() + (target.GetSpawnTicks() - before)));
                 }
                 target.SetIsActive(true);
             }
@@ -646,25 +646,25 @@ namespace Hud
                     }
                     if (upgrade == StringTable.EM())
                     {
-                        building.C(building.Experience() + amount);
+                        building.Experience(building.Experience() + amount);
                     }
                     else if (upgrade == StringTable.Em())
                     {
-                        building.b(building.Regen() + amount);
+                        building.Regen(building.Regen() + amount);
                     }
                     else if (upgrade == StringTable.EN())
                     {
                         // This upgrade raises two separate building values by the same amount.
-                        building.lzs(building.C() + amount);
-                        building.B(building.c() + amount);
+                        building.MaxHealth(building.MaxHealth() + amount);
+                        building.Health(building.Health() + amount);
                     }
                     else if (upgrade == StringTable.En())
                     {
-                        building.b(building.f() + amount);
+                        building.BaseDamage(building.Damage2() + amount);
                     }
                     else if (upgrade == StringTable.Eo())
                     {
-                        building.C(building.Stacks() + amount);
+                        building.Stacks(building.Stacks() + amount);
                     }
                     else if (upgrade == StringTable.EO())
                     {
@@ -679,7 +679,7 @@ namespace Hud
                     {
                         for (int i = 0; i < amount; i++)
                         {
-                            building.C(false, true);
+                            building.TryRunAction(false, true);
                         }
                     }
                     else if (upgrade == StringTable.avx())
@@ -691,7 +691,7 @@ namespace Hud
                         {
                             for (int i = building.Level2; i < 5; i++)
                             {
-                                building.C(false, true);
+                                building.TryRunAction(false, true);
                             }
                         }
                     }
@@ -903,7 +903,7 @@ namespace Hud
                 Choice.Reroll
             };
             // Bulwark joins the pool only when hkj exists and its z() is false.
-            if (GameSession.GetInstance().player != null && !GameSession.GetInstance().player.z())
+            if (GameSession.GetInstance().player != null && !GameSession.GetInstance().player.IsDead2())
             {
                 pool.Add(Choice.Bulwark);
             }
@@ -1096,7 +1096,7 @@ namespace Hud
         /// </summary>
         private int GetUpgradeCost(int level)
         {
-            if (GameSession.GetInstance().ActiveDialog != null && !GameSession.GetInstance().w())
+            if (GameSession.GetInstance().ActiveDialog != null && !GameSession.GetInstance().IsTransitionActive())
             {
                 return 100 + 25 * (level - 1);
             }

@@ -691,7 +691,7 @@ namespace Hud
                 case PactCost.Frailty: session.SpawnWave = Math.Max(session.SpawnWave, 1); break;
             }
             // With the DoubleBargain trait the boon is applied twice while the cost is paid once.
-            int repeats = (caster.A(EvvaBex.ItemTrait.Haggler) > 0) ? 2 : 1;
+            int repeats = (caster.CountTrait(EvvaBex.ItemTrait.Haggler) > 0) ? 2 : 1;
             for (int i = 0; i < repeats; i++)
             {
                 switch (pact.Boon)
@@ -729,7 +729,7 @@ namespace Hud
             // changed above.
             caster.RecalculateStats();
             // Runs only for Vitality, after caster.ad(), passing the result of caster.c().
-            if (pact.Boon == PactBoon.Vitality) caster.SetElapsedTicks(caster.c());
+            if (pact.Boon == PactBoon.Vitality) caster.SetElapsedTicks(caster.GetSpawnTicks());
             session.Messages.Add(StringTable.BCY() + DescribeCost(pact.Cost, level) + StringTable.BCy() + DescribeBoon(pact.Boon) + StringTable.BL());
             session.MessageTimes.Add(0f);
             ParticleSystem particles = session.GetParticleSystem();

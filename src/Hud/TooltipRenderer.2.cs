@@ -228,18 +228,18 @@ internal partial class TooltipRenderer
         // The ratio is clamped to 0..1. When e() is zero the division gives infinity or NaN, and
         // the clamp decides what is drawn. The bar turns green above 50 %, yellow above 25 %, and
         // orange-red otherwise.
-        float healthRatio = MathHelper.Clamp((float)Actor.C() / (float)Actor.ComputeSurvivability(), 0.0f, 1.0f);
+        float healthRatio = MathHelper.Clamp((float)Actor.MaxHealth() / (float)Actor.ComputeSurvivability(), 0.0f, 1.0f);
         Vector2 healthPosition = origin + cursor;
         // Each tracker rebuilds its label only when its keys change, which avoids building the
         // string every frame.
-        if (trackerHealth.Update(Actor.C(), Actor.ComputeSurvivability(), 0L)) trackerHealth.label = $"{App.Strings.StringTable.aEl()}{Actor.C().ToString(App.Strings.StringTable.DO())}{App.Strings.StringTable.DA()}{Actor.ComputeSurvivability().ToString(App.Strings.StringTable.DO())}";
+        if (trackerHealth.Update(Actor.MaxHealth(), Actor.ComputeSurvivability(), 0L)) trackerHealth.label = $"{App.Strings.StringTable.aEl()}{Actor.MaxHealth().ToString(App.Strings.StringTable.DO())}{App.Strings.StringTable.DA()}{Actor.ComputeSurvivability().ToString(App.Strings.StringTable.DO())}";
         string healthLabel = trackerHealth.label;
         this.DrawBar(spriteBatch, healthPosition, barWidth, barHeight, barBorder, healthRatio, healthRatio > 0.5f ? Color.LimeGreen : healthRatio > 0.25f ? Color.Yellow : Color.OrangeRed, healthLabel, false, Actor.NextActionTick(), Actor.GetHalfSurvivability());
         cursor.Y += barHeight + 6;
 
-        float manaRatio = MathHelper.Clamp((float)Actor.ArmorValue() / (float)Actor.f(), 0.0f, 1.0f);
+        float manaRatio = MathHelper.Clamp((float)Actor.ArmorValue() / (float)Actor.Damage2(), 0.0f, 1.0f);
         Vector2 manaPosition = origin + cursor;
-        if (trackerScore.Update(Actor.ArmorValue(), Actor.f(), 0L)) trackerScore.label = $"{App.Strings.StringTable.aEO()}{Actor.ArmorValue().ToString(App.Strings.StringTable.DO())}{App.Strings.StringTable.DA()}{Actor.f().ToString(App.Strings.StringTable.DO())}";
+        if (trackerScore.Update(Actor.ArmorValue(), Actor.Damage2(), 0L)) trackerScore.label = $"{App.Strings.StringTable.aEO()}{Actor.ArmorValue().ToString(App.Strings.StringTable.DO())}{App.Strings.StringTable.DA()}{Actor.Damage2().ToString(App.Strings.StringTable.DO())}";
         this.DrawBar(spriteBatch, manaPosition, barWidth, barHeight, barBorder, manaRatio, new Color(70, 130, 220), trackerScore.label, false, 0L, 0L);
         cursor.Y += barHeight + sectionGap;
 
@@ -292,7 +292,7 @@ internal partial class TooltipRenderer
                 // never shows the full-mana state. The bonus is bonusLevel * 10 % of h(): level 3
                 // with h() = 500 gives 30 % and 150. The row is dimmed to 55 % while mana is not
                 // full.
-                bool manaFull = Actor.f() > 0 && Actor.ArmorValue() >= Actor.f();
+                bool manaFull = Actor.Damage2() > 0 && Actor.ArmorValue() >= Actor.Damage2();
                 float bonusPercent = bonusLevel * 10f;
                 long bonusAmount = (long)(Actor.Regen() * (bonusPercent / 100f));
                 Color bonusColor = manaFull ? new Color(80, 170, 255) : new Color(80, 170, 255) * 0.55f;

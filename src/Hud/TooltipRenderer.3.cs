@@ -271,7 +271,7 @@ namespace Hud
             // The rebuild is skipped only when the same actor, the same set instance with the same
             // count, and every listed actor value are unchanged. A value that FormatStat or the
             // filter reads but that is not compared here will not trigger a refresh.
-            if (CacheValid && CachedActor == Actor && CachedKeys == hashSet && CachedSetCount == hashSet.Count && CachedStrength == Actor.PrimaryElement() && CachedWeakness == Actor.SecondaryElement() && CachedTimeStamp == Actor.Damage() && CachedHealth == Actor.NextActionTick() && CachedArmor == Actor.GetHalfSurvivability() && CachedMaxHealth == Actor.ComputeSurvivability() && CachedAmmo == Actor.Attack() && CachedMaxAmmo == Actor.EnergyRegen() && CachedSize == Actor.ChargeStacks && CachedTrait == Actor.Streak && CachedBonus == Actor.GetNearbyAllyCount() && CachedLevel == Actor.f() && CachedFlag == Actor.CanUseSpirit())
+            if (CacheValid && CachedActor == Actor && CachedKeys == hashSet && CachedSetCount == hashSet.Count && CachedStrength == Actor.PrimaryElement() && CachedWeakness == Actor.SecondaryElement() && CachedTimeStamp == Actor.Damage() && CachedHealth == Actor.NextActionTick() && CachedArmor == Actor.GetHalfSurvivability() && CachedMaxHealth == Actor.ComputeSurvivability() && CachedAmmo == Actor.Attack() && CachedMaxAmmo == Actor.EnergyRegen() && CachedSize == Actor.ChargeStacks && CachedTrait == Actor.Streak && CachedBonus == Actor.GetNearbyAllyCount() && CachedLevel == Actor.Damage2() && CachedFlag == Actor.CanUseSpirit())
             {
                 return source;
             }
@@ -292,7 +292,7 @@ namespace Hud
             CachedSize = Actor.ChargeStacks;
             CachedTrait = Actor.Streak;
             CachedBonus = Actor.GetNearbyAllyCount();
-            CachedLevel = Actor.f();
+            CachedLevel = Actor.Damage2();
             CachedFlag = Actor.CanUseSpirit();
             source.Clear();
             foreach (string item in hashSet)

@@ -174,7 +174,7 @@ internal partial class TooltipRenderer
         }
         if (u == StringTable.aJH())
         {
-            return StringTable.bm() + v.f().ToString(StringTable.DO()) + StringTable.BgB();
+            return StringTable.bm() + v.Damage2().ToString(StringTable.DO()) + StringTable.BgB();
         }
         if (u == StringTable.adS())
         {

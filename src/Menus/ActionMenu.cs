@@ -288,7 +288,7 @@ public class ActionMenu
             Color.LimeGreen,
             (Building building) => true,
             (Building building) => 2000,
-            (Building building, bool flag) => building.A(false, flag),
+            (Building building, bool flag) => building.UpgradeFirepower(false, flag),
             StringTable.ayx());
         if (!restricted)
         {
@@ -296,14 +296,14 @@ public class ActionMenu
                 Color.OrangeRed,
                 (Building building) => true,
                 (Building building) => 2000 + building.DamageLevel * 200,
-                (Building building, bool flag) => building.lzs(false, flag),
+                (Building building, bool flag) => building.UpgradeDamage(false, flag),
                 StringTable.Do());
         }
 
         AddTypeAction(StringTable.azw(), art?.GetSprite14(), Color.Crimson,
             (Building building) => true,
             (Building building) => 750,
-            (Building building, bool flag) => building.B(false, flag),
+            (Building building, bool flag) => building.UpgradeSpeed(false, flag),
             StringTable.aFC());
         if (!session.HasHeavyShield() && !selected[0].IsDisabled)
         {
@@ -311,7 +311,7 @@ public class ActionMenu
                 Color.Cyan,
                 (Building building) => building.EnhanceCount < 10,
                 (Building building) => 500,
-                (Building building, bool flag) => building.b(false, flag),
+                (Building building, bool flag) => building.UpgradeRange(false, flag),
                 StringTable.aIg());
         }
 
@@ -348,7 +348,7 @@ public class ActionMenu
                         // buildings are skipped rather than the whole action failing.
                         if (!IsBelowLimit(building) ||
                             GameSession.GetInstance().LocalPlayer.kwk < CostFor(building) ||
-                            !building.C(false, false))
+                            !building.TryRunAction(false, false))
                         {
                             continue;
                         }
@@ -356,7 +356,7 @@ public class ActionMenu
                         used++;
                         if (GameSession.GetInstance().ActiveDialog != null)
                         {
-                            GameSession.GetInstance().ActiveDialog.SendObjectTag(building.lzs(),
+                            GameSession.GetInstance().ActiveDialog.SendObjectTag(building.TilePoint(),
                                 StringTable.eF(),
                                 building.CurrentIndex);
                         }
@@ -408,7 +408,7 @@ public class ActionMenu
                     {
                         foreach (Building building in selected)
                         {
-                            building.A(targetLevel, false);
+                            building.TryAddOne(targetLevel, false);
                         }
                     }
                 });

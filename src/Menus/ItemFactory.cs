@@ -702,14 +702,14 @@ internal class ItemFactory
     int particles = Math.Clamp(48 / targets.Count, 2, 8);
     foreach (Enemy target in targets)
     {
-      long dealt = caster.B(damage, target);
-      target.A(dealt, ElementType.Fire, caster, false, default (Color?), 1f, false, (Enemy?) null, false);
+      long dealt = caster.ComputeDamageAgainst(damage, target);
+      target.TakeHit(dealt, ElementType.Fire, caster, false, default (Color?), 1f, false, (Enemy?) null, false);
       GameSession.GetInstance().GetParticleSystem().SpawnUpwardParticles(target.Position, particles, Color.OrangeRed, 0.4f, 1f);
       FloatingTextManager.Show($"{caster.CurrentIndex}{StringTable.GetString6733()}", StringTable.GetString6734(), target.Position, Color.MonoGameOrange, false, false, null, false, false, 1f, false, 0f);
     }
     // Here the cost and cooldown come after the damage, whereas most spells charge first. Either
     // way, both are applied only when a target exists.
-    caster.c(cost);
+    caster.AbsorbArmor(cost);
     item.CooldownTimer = item.Radius;
     GameSession.GetInstance().GetParticleSystem().SpawnFireNova(center, caster.AttackRange(), 70);
     GameSession.GetInstance().GetParticleSystem().SpawnFlameJet(origin, 28);
@@ -729,13 +729,13 @@ internal class ItemFactory
     int particles = Math.Clamp(40 / targets.Count, 2, 6);
     foreach (Enemy target in targets)
     {
-      long dealt = caster.A(damage, out bool critical, target);
-      target.A(dealt, ElementType.Ice, caster, false, default (Color?), 1f, critical, (Enemy?) null, false);
-      target.kqx(0.4f, freezeDuration);
+      long dealt = caster.ComputeDamageFull(damage, out bool critical, target);
+      target.TakeHit(dealt, ElementType.Ice, caster, false, default (Color?), 1f, critical, (Enemy?) null, false);
+      target.ApplyChill(0.4f, freezeDuration);
       GameSession.GetInstance().GetParticleSystem().SpawnFrostShards(target.Position, particles, Color.AliceBlue);
       FloatingTextManager.Show($"{caster.CurrentIndex}{StringTable.GetString6736()}", StringTable.GetString6737(), target.Position, Color.LightBlue, false, false, null, false, false, 1f, false, 0f);
     }
-    caster.c(cost);
+    caster.AbsorbArmor(cost);
     item.CooldownTimer = item.Radius;
     GameSession.GetInstance().GetParticleSystem().SpawnSnowflakeBurst(center, caster.AttackRange(), Color.LightBlue, 6);
     GameSession.GetInstance().GetParticleSystem().SpawnSnowfall(center, caster.AttackRange(), 35);
@@ -749,16 +749,16 @@ internal class ItemFactory
     List<Enemy> targets = ItemFactory.FindTargetsInRange(caster, center, caster.AttackRange());
     if (targets.Count <= 0)
       return;
-    caster.c(cost);
+    caster.AbsorbArmor(cost);
     item.CooldownTimer = item.Radius;
     Random random = GameSession.GetInstance().random;
     Enemy target = targets[random.Next(targets.Count)];
     long baseDamage = (long) (caster.Damage() * 2f);
     long damage = item.ScaleLong(caster, baseDamage);
-    long dealt = caster.A(damage, out bool critical, target);
+    long dealt = caster.ComputeDamageFull(damage, out bool critical, target);
     float freezeDuration = item.ScaleFloat(caster, 1.5f);
-    target.A(dealt, ElementType.Ice, caster, false, default (Color?), 1f, critical, (Enemy?) null, false);
-    target.kqx(0f, freezeDuration);
+    target.TakeHit(dealt, ElementType.Ice, caster, false, default (Color?), 1f, critical, (Enemy?) null, false);
+    target.ApplyChill(0f, freezeDuration);
     Vector2 origin = ItemFactory.GetCasterPosition(caster);
     GameSession.GetInstance().GetParticleSystem().SpawnTracerLine(origin, target.Position, Color.Cyan, 24);
     GameSession.GetInstance().GetParticleSystem().SpawnCrystalCage(target.Position, freezeDuration, Color.Cyan, 8, 26f, 46f);
@@ -775,19 +775,19 @@ internal class ItemFactory
     List<Enemy> targets = ItemFactory.FindTargetsInRange(caster, center, caster.AttackRange());
     // Wounded allies are those within range whose C() is below e(). They are healed only if an
     // enemy target exists.
-    List<Building> woundedAllies = GameSession.GetInstance().BuildingsByCell.Values.Where<Building>((Func<Building, bool>) (ally => Vector2.Distance(ally.Position, center) < caster.AttackRange() && ally.C() < ally.ComputeSurvivability())).ToList<Building>();
+    List<Building> woundedAllies = GameSession.GetInstance().BuildingsByCell.Values.Where<Building>((Func<Building, bool>) (ally => Vector2.Distance(ally.Position, center) < caster.AttackRange() && ally.MaxHealth() < ally.ComputeSurvivability())).ToList<Building>();
     if (targets.Count <= 0)
       return;
-    caster.c(cost);
+    caster.AbsorbArmor(cost);
     item.CooldownTimer = item.Radius;
     Random random = GameSession.GetInstance().random;
     Enemy target = targets[random.Next(targets.Count)];
     long baseAmount = (long) (caster.Damage() * 2f);
     long amount = item.ScaleLong(caster, baseAmount);
-    woundedAllies.ForEach((Action<Building>) (ally => ally.f(amount)));
+    woundedAllies.ForEach((Action<Building>) (ally => ally.ApplyIncomingDamage(amount)));
     // The same scaled amount heals the allies and hits the enemy, and it does not go through
     // caster.A or B.
-    target.A(amount, ElementType.Energy, caster, false, default (Color?), 1f, false, (Enemy?) null, false);
+    target.TakeHit(amount, ElementType.Energy, caster, false, default (Color?), 1f, false, (Enemy?) null, false);
     Vector2 origin = ItemFactory.GetCasterPosition(caster);
     GameSession.GetInstance().GetParticleSystem().SpawnDivinePillar(target.Position, 70, Color.White, Color.Gold, 550f, 44f);
     GameSession.GetInstance().GetParticleSystem().SpawnExplosionParticles(target.Position, 12, Color.White, 1f);
@@ -807,14 +807,14 @@ internal class ItemFactory
     List<Enemy> targets = ItemFactory.FindTargetsInRange(caster, center, caster.AttackRange());
     if (targets.Count <= 0)
       return;
-    caster.c(cost);
+    caster.AbsorbArmor(cost);
     item.CooldownTimer = item.Radius;
     // The target is the enemy with the largest A() value; on ties, the first in list order.
     Enemy target = targets.OrderByDescending<Enemy, long>((Func<Enemy, long>) (enemy => enemy.A())).First<Enemy>();
     long baseDamage = (long) (caster.Damage() * 4f);
     long damage = item.ScaleLong(caster, baseDamage);
-    long dealt = caster.A(damage, out bool critical, target);
-    target.A(dealt, ElementType.None, caster, false, default (Color?), 1f, critical, (Enemy?) null, false);
+    long dealt = caster.ComputeDamageFull(damage, out bool critical, target);
+    target.TakeHit(dealt, ElementType.None, caster, false, default (Color?), 1f, critical, (Enemy?) null, false);
     Vector2 origin = ItemFactory.GetCasterPosition(caster);
     GameSession.GetInstance().GetParticleSystem().SpawnExplosionParticles(origin, 6, Color.White, 0.4f);
     GameSession.GetInstance().GetParticleSystem().SpawnTracerLine(origin, target.Position, Color.YellowGreen, 24);
@@ -833,7 +833,7 @@ internal class ItemFactory
     List<Enemy> targets = ItemFactory.FindTargetsInRange(caster, center, radius);
     if (targets.Count <= 0)
       return;
-    caster.c(cost);
+    caster.AbsorbArmor(cost);
     item.CooldownTimer = item.Radius;
     // Example: at hjd 10 the base restore is 20 + 10 × 2 = 40, before item scaling.
     int baseRestore = 20 + GameSession.GetInstance().stage * 2;
@@ -841,15 +841,15 @@ internal class ItemFactory
     // The restore is clamped to aA(), so restored is the actual gain and may be 0.
     long newValue = Math.Min(caster.NextActionTick() + restore, caster.GetHalfSurvivability());
     long restored = newValue - caster.NextActionTick();
-    caster.c(newValue);
+    caster.NextActionTick(newValue);
     long baseDamage = (long) (caster.Damage() * 2.5f);
     long damage = item.ScaleLong(caster, baseDamage);
     Vector2 origin = ItemFactory.GetCasterPosition(caster);
     int particles = Math.Clamp(45 / targets.Count, 2, 6);
     foreach (Enemy target in targets)
     {
-      long dealt = caster.A(damage, out bool critical, target);
-      target.A(dealt, ElementType.Energy, caster, false, default (Color?), 1f, critical, (Enemy?) null, false);
+      long dealt = caster.ComputeDamageFull(damage, out bool critical, target);
+      target.TakeHit(dealt, ElementType.Energy, caster, false, default (Color?), 1f, critical, (Enemy?) null, false);
       GameSession.GetInstance().GetParticleSystem().SpawnExplosionParticles(target.Position, particles, Color.Gold, 0.8f);
     }
     GameSession.GetInstance().GetParticleSystem().SpawnNovaPulse(origin, Math.Min(radius, 500f), Color.Gold, 60, 380f, 20, 0.9f);
@@ -868,7 +868,7 @@ internal class ItemFactory
     List<Enemy> targets = ItemFactory.FindTargetsInRange(caster, center, radius);
     if (targets.Count <= 0)
       return;
-    caster.c(cost);
+    caster.AbsorbArmor(cost);
     item.CooldownTimer = item.Radius;
     long baseDamage = (long) (caster.Damage() * 2f);
     long damage = item.ScaleLong(caster, baseDamage);
@@ -877,8 +877,8 @@ internal class ItemFactory
     int particles = Math.Clamp(50 / targets.Count, 2, 7);
     foreach (Enemy target in targets)
     {
-      long dealt = caster.A(damage, out bool critical, target);
-      target.A(dealt, ElementType.None, caster, false, default (Color?), 1f, critical, (Enemy?) null, false);
+      long dealt = caster.ComputeDamageFull(damage, out bool critical, target);
+      target.TakeHit(dealt, ElementType.None, caster, false, default (Color?), 1f, critical, (Enemy?) null, false);
       totalDealt += dealt;
       GameSession.GetInstance().GetParticleSystem().SpawnHealingBoltParticles(target.Position, origin, particles, Color.Crimson);
     }
@@ -886,7 +886,7 @@ internal class ItemFactory
     float leech = item.ScaleFloat(caster, 0.1f);
     // Example: 1000 total damage with a leech of 0.1 heals 100. The cast truncates any fraction.
     long healed = (long) (totalDealt * leech);
-    caster.f(healed);
+    caster.ApplyIncomingDamage(healed);
     Vector2 labelPosition = caster.GetAnchorPoint() + new Vector2(0f, 55f);
     FloatingTextManager.Show($"{caster.CurrentIndex}{StringTable.GetString6749()}", StringTable.h(), labelPosition, Color.Purple, false, false, null, false, false, 1f, false, 0f);
     string healKey = $"{caster.CurrentIndex}{StringTable.aEW()}";
@@ -902,7 +902,7 @@ internal class ItemFactory
     List<Enemy> targets = ItemFactory.FindTargetsInRange(caster, center, radius);
     if (targets.Count <= 0)
       return;
-    caster.c(cost);
+    caster.AbsorbArmor(cost);
     item.CooldownTimer = item.Radius;
     long baseDamage = (long) (caster.Damage() * 3f);
     long damage = item.ScaleLong(caster, baseDamage);
@@ -911,9 +911,9 @@ internal class ItemFactory
     int particles = Math.Clamp(40 / targets.Count, 2, 5);
     foreach (Enemy target in targets)
     {
-      long dealt = caster.A(damage, out bool critical, target);
-      target.A(dealt, ElementType.Energy, caster, false, default (Color?), 1f, critical, (Enemy?) null, false);
-      target.kqx(0.1f, slowDuration);
+      long dealt = caster.ComputeDamageFull(damage, out bool critical, target);
+      target.TakeHit(dealt, ElementType.Energy, caster, false, default (Color?), 1f, critical, (Enemy?) null, false);
+      target.ApplyChill(0.1f, slowDuration);
       GameSession.GetInstance().GetParticleSystem().SpawnParticles(target.Position, particles, Color.LightSteelBlue, 0.25f);
     }
     GameSession.GetInstance().GetParticleSystem().SpawnImplosion(origin, Math.Min(radius, 420f), 45, Color.MediumPurple);
@@ -950,7 +950,7 @@ internal class ItemFactory
     List<Enemy> targets = ItemFactory.FindTargetsInRange(caster, center, radius);
     if (targets.Count <= 0)
       return;
-    caster.c(cost);
+    caster.AbsorbArmor(cost);
     item.CooldownTimer = item.Radius;
     Random random = GameSession.GetInstance().random;
     int maxJumps = 7;
@@ -969,11 +969,11 @@ internal class ItemFactory
       // The multiplier rises 0.25 per jump: 1.0 on the first hit, 2.5 on the seventh.
       long baseDamage = (long) (caster.Damage() * 2f * damageMultiplier);
       long damage = item.ScaleLong(caster, baseDamage);
-      long dealt = caster.A(damage, out bool critical, current);
-      current.A(dealt, ElementType.Energy, caster, false, default (Color?), 1f, critical, (Enemy?) null, false);
+      long dealt = caster.ComputeDamageFull(damage, out bool critical, current);
+      current.TakeHit(dealt, ElementType.Energy, caster, false, default (Color?), 1f, critical, (Enemy?) null, false);
       if (random.NextDouble() < stunChance)
       {
-        current.kqx(0f, stunDuration);
+        current.ApplyChill(0f, stunDuration);
         // The jump number is in the key so each stun shows its own text.
         FloatingTextManager.Show($"{caster.CurrentIndex}{StringTable.GetString6753()}{jump}", StringTable.GetString6754(), current.Position, Color.Yellow, false, false, null, false, false, 1f, false, 0f);
       }
@@ -1000,7 +1000,7 @@ internal class ItemFactory
     List<Enemy> targets = ItemFactory.FindTargetsInRange(caster, center, radius);
     if (targets.Count <= 0)
       return;
-    caster.c(cost);
+    caster.AbsorbArmor(cost);
     item.CooldownTimer = item.Radius;
     Random random = GameSession.GetInstance().random;
     long baseDamage = (long) (caster.Damage() * 3.5f);
@@ -1027,8 +1027,8 @@ internal class ItemFactory
         // Each enemy is damaged at most once, even when impact areas overlap.
         if (!hit.Contains(victim))
         {
-          long dealt = caster.A(damage, out bool critical, victim);
-          victim.A(dealt, ElementType.Fire, caster, false, default (Color?), 1f, critical, (Enemy?) null, false);
+          long dealt = caster.ComputeDamageFull(damage, out bool critical, victim);
+          victim.TakeHit(dealt, ElementType.Fire, caster, false, default (Color?), 1f, critical, (Enemy?) null, false);
           hit.Add(victim);
           // The hash code keeps each victim's floating text key distinct.
           FloatingTextManager.Show($"{caster.CurrentIndex}{StringTable.GetString6759()}{victim.GetHashCode()}", StringTable.GetString6734(), victim.Position, Color.OrangeRed, false, false, null, false, false, 1f, false, 0f);

@@ -261,8 +261,8 @@ return damageText;
 
 private string GetHealthText(Caster caster)
 {
-long current = caster.D();
-long max = caster.c();
+long current = caster.GetElapsedTicks();
+long max = caster.GetSpawnTicks();
 if (healthText == null || healthCurrent != current || healthMax != max)
 {
 healthText = current + StringTable.DA() + max;
@@ -274,7 +274,7 @@ return healthText;
 
 private string GetMaxHealthText(Caster caster)
 {
-long value = caster.c();
+long value = caster.GetSpawnTicks();
 if (maxHealthText == null || maxHealthValue != value)
 {
 maxHealthText = value.ToString();
@@ -332,7 +332,7 @@ return regenText;
 
 private string GetRangeText(Caster caster)
 {
-bool flag = caster.Y();
+bool flag = caster.IsNotSupportClass();
 float value = caster.GetTotalPower();
 if (rangeText == null || rangeFlag != flag || !rangeValue.Equals(value))
 {
@@ -542,7 +542,7 @@ Close();
 else
 {
 // A null caster means no hero has been chosen yet, so only the class cards respond.
-Caster caster = GameSession.GetInstance().Q();
+Caster caster = GameSession.GetInstance().GetCurrentScreen();
 if (caster == null)
 {
 hoveredHero = -1;
@@ -675,7 +675,7 @@ if (!handled)
 {
 // The start button is Empty while the caster is locked, and the check on the locked state is
 // repeated here against a rectangle left over from an earlier frame.
-if (startButton != Rectangle.Empty && startButton.Contains(mouse.Position) && !caster.z())
+if (startButton != Rectangle.Empty && startButton.Contains(mouse.Position) && !caster.IsDead2())
 {
 AudioManager.PlaySoundAt(GameSession.GetInstance().EffectHost.Effect24(), 1f, null, null, 5000f);
 GameSession.GetInstance().SetAimMode(true);
@@ -845,7 +845,7 @@ inventoryView = false;
 }
 }
 }
-else if (clicked && startButton != Rectangle.Empty && startButton.Contains(mouse.Position) && !caster.z())
+else if (clicked && startButton != Rectangle.Empty && startButton.Contains(mouse.Position) && !caster.IsDead2())
 {
 AudioManager.PlaySoundAt(GameSession.GetInstance().EffectHost.Effect24(), 1f, null, null, 5000f);
 GameSession.GetInstance().SetAimMode(true);
@@ -939,7 +939,7 @@ spriteBatch.Draw(pixel, panel, backgroundColor * fade);
 spriteBatch.Draw(pixel, new Rectangle(panel.X, panel.Y, panel.Width, 82), accentColor * (0.1f * fade));
 spriteBatch.Draw(pixel, new Rectangle(panel.X, panel.Y + 80, panel.Width, 2), accentColor * (0.5f * fade));
 DrawCornerAccents(spriteBatch, panel);
-Caster caster = GameSession.GetInstance().Q();
+Caster caster = GameSession.GetInstance().GetCurrentScreen();
 bool choosingHero = caster == null;
 bool dashboard = GameSession.GetInstance().HasActiveLayout() && !choosingHero && !inventoryView;
 string title = choosingHero ? StringTable.aYe() : dashboard ? StringTable.aYE() : upgradesView ? StringTable.aYd() : inventoryView ? StringTable.aYD() : StringTable.aYc();
@@ -1021,7 +1021,7 @@ if (portrait != null)
 {
 spriteBatch.Draw(portrait, portraitRect, Color.White * fade);
 }
-string name = Caster.B(heroClass);
+string name = Caster.GetHeroNameKey(heroClass);
 float nameScale = 1.2f;
 Vector2 nameSize = font.MeasureString(name) * nameScale;
 Vector2 namePosition = new Vector2(card.X + (card.Width - nameSize.X) / 2f, portraitRect.Bottom + 18);
@@ -1062,13 +1062,13 @@ spriteBatch.DrawString(font, pick, new Vector2(pickRect.X + (pickRect.Width - pi
 
 private void DrawOverview(SpriteBatch spriteBatch, Rectangle panel, Caster caster)
 {
-Color classColor = GetClassColor(caster.B());
+Color classColor = GetClassColor(caster.GetHeroClass());
 int top = panel.Y + 100;
 Rectangle side = new Rectangle(panel.X + 30, top, 300, panel.Height - 130);
 spriteBatch.Draw(pixel, side, panelColor * (0.85f * fade));
 DrawFrame(spriteBatch, side, 1, classColor * (0.4f * fade));
 spriteBatch.Draw(pixel, new Rectangle(side.X, side.Y, side.Width, 3), Color.White * (0.05f * fade));
-Texture2D portrait = GetClassPortrait(caster.B());
+Texture2D portrait = GetClassPortrait(caster.GetHeroClass());
 int portraitSize = 140;
 Rectangle portraitRect = new Rectangle(side.X + (side.Width - portraitSize) / 2, side.Y + 22, portraitSize, portraitSize);
 Rectangle portraitFrame = portraitRect;
@@ -1085,23 +1085,23 @@ Vector2 nameSize = font.MeasureString(name) * nameScale;
 Vector2 namePosition = new Vector2(side.X + (side.Width - nameSize.X) / 2f, portraitRect.Bottom + 16);
 spriteBatch.DrawString(font, name, namePosition + Vector2.One, Color.Black * (0.6f * fade), 0f, Vector2.Zero, nameScale, SpriteEffects.None, 0f);
 spriteBatch.DrawString(font, name, namePosition, classColor * fade, 0f, Vector2.Zero, nameScale, SpriteEffects.None, 0f);
-string role = GetClassTitle(caster.B());
+string role = GetClassTitle(caster.GetHeroClass());
 Vector2 roleSize = font.MeasureString(role) * 0.85f;
 spriteBatch.DrawString(font, role, new Vector2(side.X + (side.Width - roleSize.X) / 2f, namePosition.Y + nameSize.Y + 2f), Color.LightGray * (0.8f * fade), 0f, Vector2.Zero, 0.85f, SpriteEffects.None, 0f);
 int levelY = (int)(namePosition.Y + nameSize.Y + 34f);
 string levelLabel;
 // int.MaxValue from N() marks the level cap and swaps the level and experience text for fixed
 // labels.
-if (caster.N() >= int.MaxValue)
+if (caster.GetLevel2() >= int.MaxValue)
 {
 levelLabel = StringTable.aYH();
 }
 else
 {
-if (levelText == null || levelTextValue != caster.N())
+if (levelText == null || levelTextValue != caster.GetLevel2())
 {
-levelText = StringTable.aYh() + caster.N();
-levelTextValue = caster.N();
+levelText = StringTable.aYh() + caster.GetLevel2();
+levelTextValue = caster.GetLevel2();
 }
 levelLabel = levelText;
 }
@@ -1110,11 +1110,11 @@ Rectangle xpBar = new Rectangle(side.X + 24, levelY + 26, side.Width - 48, 16);
 spriteBatch.Draw(pixel, xpBar, deepColor * (0.8f * fade));
 // At the level cap the bar is shown full and O() is never called, avoiding a divide by a
 // required-experience value that may not apply.
-float progress = caster.N() >= int.MaxValue ? 1f : (float)caster.GetTier() / (float)caster.GetLevelAlias();
+float progress = caster.GetLevel2() >= int.MaxValue ? 1f : (float)caster.GetTier() / (float)caster.GetLevelAlias();
 spriteBatch.Draw(pixel, new Rectangle(xpBar.X, xpBar.Y, (int)(xpBar.Width * progress), xpBar.Height), new Color(255, 205, 90) * fade);
 DrawFrame(spriteBatch, xpBar, 1, new Color(255, 225, 140) * (0.5f * fade));
 string xpLabel;
-if (caster.N() >= int.MaxValue)
+if (caster.GetLevel2() >= int.MaxValue)
 {
 xpLabel = StringTable.aYI();
 }
@@ -1131,7 +1131,7 @@ xpLabel = xpText;
 }
 Vector2 xpSize = font.MeasureString(xpLabel) * 0.7f;
 spriteBatch.DrawString(font, xpLabel, new Vector2(xpBar.X + (xpBar.Width - xpSize.X) / 2f, xpBar.Y + (xpBar.Height - xpSize.Y) / 2f), Color.White * fade, 0f, Vector2.Zero, 0.7f, SpriteEffects.None, 0f);
-bool locked = caster.z();
+bool locked = caster.IsDead2();
 string status = locked ? StringTable.cn() : StringTable.aYi();
 Color statusColor = locked ? new Color(120, 40, 35) : new Color(60, 160, 80);
 Vector2 statusSize = font.MeasureString(status) * 0.9f;
@@ -1188,7 +1188,7 @@ rows[4] = (StringTable.EM(), GetArmorText(caster), Color.BurlyWood, Priority.C);
 rows[5] = (StringTable.aYL(), GetRegenText(caster), Color.SpringGreen, Priority.c);
 // Range gets a plus button only when the flag is clear and fewer than 40 points have gone into
 // range. Crit never gets one.
-bool rangeUpgradable = !caster.Y() && caster.A(Priority.D) < 40;
+bool rangeUpgradable = !caster.IsNotSupportClass() && caster.CountStat(Priority.D) < 40;
 rows[6] = (StringTable.aIg(), GetRangeText(caster), Color.LightSkyBlue, rangeUpgradable ? Priority.D : (Priority?)null);
 rows[7] = (StringTable.aFC(), GetCritText(caster), Color.Crimson, null);
 float pulse = 0.5f + 0.5f * (float)Math.Sin(GameSession.GetInstance().GetElapsedTime().TotalSeconds * 5d);
@@ -1225,10 +1225,10 @@ DrawFrame(spriteBatch, prestigeButton, prestigeHovered ? 2 : 1, prestigeColor * 
 DrawCenteredText(spriteBatch, PrestigeLabel, prestigeButton, canAffordPrestige ? new Color(255, 210, 160) : Color.Gray, 0.85f);
 if (prestigeHovered)
 {
-if (prestigeHintText == null || prestigeHintLevel != caster.N())
+if (prestigeHintText == null || prestigeHintLevel != caster.GetLevel2())
 {
-prestigeHintText = StringTable.aYl() + caster.N() + StringTable.aYM();
-prestigeHintLevel = caster.N();
+prestigeHintText = StringTable.aYl() + caster.GetLevel2() + StringTable.aYM();
+prestigeHintLevel = caster.GetLevel2();
 }
 string prestigeHint = prestigeHintText;
 Vector2 prestigeHintSize = font.MeasureString(prestigeHint) * 0.72f;
@@ -1237,7 +1237,7 @@ spriteBatch.DrawString(font, prestigeHint, new Vector2(panel.X + (panel.Width - 
 bonusButton = Rectangle.Empty;
 // The bonus button exists only from level 50. Below that it stays Empty, so Update ignores clicks
 // on it.
-if (caster.N() >= 50)
+if (caster.GetLevel2() >= 50)
 {
 bonusButton = new Rectangle(side.X + 24, side.Bottom - 128, side.Width - 48, 40);
 bool bonusHovered = bonusButton.Contains(ScaledMouse.GetScaledState().Position);
@@ -1251,7 +1251,7 @@ DrawCenteredText(spriteBatch, StringTable.aYm(), bonusButton, canAffordBonus ? n
 // above it.
 int unlockTop = statsTop + 208 + 14;
 DrawSectionHeader(spriteBatch, StringTable.aXn(), contentX, unlockTop, contentWidth);
-List<Upgrade> upgrades = UpgradeCatalog.UpgradesFor(caster.B());
+List<Upgrade> upgrades = UpgradeCatalog.UpgradesFor(caster.GetHeroClass());
 int unlocked = 0;
 foreach (Upgrade upgrade in upgrades)
 {
@@ -1301,7 +1301,7 @@ DrawFrame(spriteBatch, inventoryButton, inventoryHovered ? 2 : 1, classColor * (
 int equipped = caster.izd.Count;
 if (slotsText == null || slotsCount != equipped)
 {
-slotsText = StringTable.aYn() + equipped + StringTable.cp() + caster.aL() + StringTable.cd();
+slotsText = StringTable.aYn() + equipped + StringTable.cp() + caster.GetInventoryCapacity() + StringTable.cd();
 slotsCount = equipped;
 }
 DrawCenteredText(spriteBatch, slotsText, inventoryButton, Color.White, 0.9f);
@@ -1315,17 +1315,17 @@ private void DrawUpgradeList(SpriteBatch spriteBatch, Rectangle panel, Caster ca
 unlockButtons.Clear();
 dragSources.Clear();
 slotBounds.Clear();
-Color classColor = GetClassColor(caster.B());
+Color classColor = GetClassColor(caster.GetHeroClass());
 MouseState mouse = ScaledMouse.GetScaledState();
-List<Upgrade> upgrades = UpgradeCatalog.UpgradesFor(caster.B());
+List<Upgrade> upgrades = UpgradeCatalog.UpgradesFor(caster.GetHeroClass());
 // This list is sorted by level alone, unlike the merged dashboard list, and the specials are drawn
 // in a separate column.
 upgrades.Sort((x, y) => x.Level.CompareTo(y.Level));
-List<Upgrade> specials = UpgradeCatalog.SpecialUpgradesFor(caster.B());
-if (subtitleText == null || subtitleLevel != caster.N() || !string.Equals(subtitleName, caster.GetClassName(), StringComparison.Ordinal))
+List<Upgrade> specials = UpgradeCatalog.SpecialUpgradesFor(caster.GetHeroClass());
+if (subtitleText == null || subtitleLevel != caster.GetLevel2() || !string.Equals(subtitleName, caster.GetClassName(), StringComparison.Ordinal))
 {
-subtitleText = caster.GetClassName() + StringTable.aYo() + caster.N() + StringTable.aYP();
-subtitleLevel = caster.N();
+subtitleText = caster.GetClassName() + StringTable.aYo() + caster.GetLevel2() + StringTable.aYP();
+subtitleLevel = caster.GetLevel2();
 subtitleName = caster.GetClassName();
 }
 string subtitle = subtitleText;
@@ -1399,7 +1399,7 @@ private void DrawUpgradeRow(SpriteBatch spriteBatch, Rectangle row, Upgrade upgr
 {
 MouseState mouse = ScaledMouse.GetScaledState();
 bool owned = caster.HasTalent(upgrade.Name);
-bool levelReached = caster.N() >= upgrade.Level;
+bool levelReached = caster.GetLevel2() >= upgrade.Level;
 int cost = upgrade.Tier;
 // An ability is unlockable when it is not owned, its level is reached and the skill points cover
 // its cost. When it is not owned and the level is reached but points are short, it is shown as too
@@ -1479,7 +1479,7 @@ upgradeRows.Clear();
 // The upgrades button is not drawn on the dashboard, so it is cleared here so that a stale
 // rectangle from the overview cannot be clicked.
 upgradesButton = Rectangle.Empty;
-Color classColor = GetClassColor(caster.B());
+Color classColor = GetClassColor(caster.GetHeroClass());
 MouseState mouse = ScaledMouse.GetScaledState();
 float pulse = 0.5f + 0.5f * (float)Math.Sin(elapsed * 4d);
 DrawBiomeBackdrop(spriteBatch, panel);
@@ -1490,7 +1490,7 @@ int gap = 24;
 Rectangle header = new Rectangle(panel.X + margin, panel.Y + 90, panel.Width - margin * 2, 56);
 LootPicker.DrawVerticalGradient(spriteBatch, pixel, header, Color.Lerp(panelColor, classColor, 0.16f), panelColor, 0.86f * fade);
 DrawFrame(spriteBatch, header, 1, classColor * (0.45f * fade));
-Texture2D portrait = GetClassPortrait(caster.B());
+Texture2D portrait = GetClassPortrait(caster.GetHeroClass());
 Rectangle portraitRect = new Rectangle(header.X + 8, header.Y + 6, 44, 44);
 Rectangle portraitFrame = portraitRect;
 portraitFrame.Inflate(4, 4);
@@ -1503,20 +1503,20 @@ spriteBatch.Draw(portrait, portraitRect, Color.White * fade);
 int nameX = portraitRect.Right + 14;
 spriteBatch.DrawString(font, caster.GetClassName(), new Vector2(nameX, header.Y + 6) + Vector2.One, Color.Black * (0.6f * fade), 0f, Vector2.Zero, 1f, SpriteEffects.None, 0f);
 spriteBatch.DrawString(font, caster.GetClassName(), new Vector2(nameX, header.Y + 6), classColor * fade, 0f, Vector2.Zero, 1f, SpriteEffects.None, 0f);
-spriteBatch.DrawString(font, GetClassTitle(caster.B()), new Vector2(nameX, header.Y + 32), Color.LightGray * (0.75f * fade), 0f, Vector2.Zero, 0.7f, SpriteEffects.None, 0f);
-if (levelText == null || levelTextValue != caster.N())
+spriteBatch.DrawString(font, GetClassTitle(caster.GetHeroClass()), new Vector2(nameX, header.Y + 32), Color.LightGray * (0.75f * fade), 0f, Vector2.Zero, 0.7f, SpriteEffects.None, 0f);
+if (levelText == null || levelTextValue != caster.GetLevel2())
 {
-levelText = StringTable.aYh() + caster.N();
-levelTextValue = caster.N();
+levelText = StringTable.aYh() + caster.GetLevel2();
+levelTextValue = caster.GetLevel2();
 }
 // The level text is refreshed even at the cap. The capped label is picked only at display time.
-string levelLabel = caster.N() >= int.MaxValue ? StringTable.aYH() : levelText;
+string levelLabel = caster.GetLevel2() >= int.MaxValue ? StringTable.aYH() : levelText;
 Vector2 levelSize = font.MeasureString(levelLabel) * 1.05f;
 int levelX = header.X + 330;
 spriteBatch.DrawString(font, levelLabel, new Vector2(levelX, header.Y + (header.Height - levelSize.Y) / 2f), new Color(255, 225, 140) * fade, 0f, Vector2.Zero, 1.05f, SpriteEffects.None, 0f);
 Rectangle xpBar = new Rectangle(levelX + (int)levelSize.X + 18, header.Y + (header.Height - 16) / 2, 330, 16);
 spriteBatch.Draw(pixel, xpBar, deepColor * (0.8f * fade));
-float progress = caster.N() >= int.MaxValue ? 1f : (float)caster.GetTier() / (float)caster.GetLevelAlias();
+float progress = caster.GetLevel2() >= int.MaxValue ? 1f : (float)caster.GetTier() / (float)caster.GetLevelAlias();
 spriteBatch.Draw(pixel, new Rectangle(xpBar.X, xpBar.Y, (int)(xpBar.Width * progress), xpBar.Height), new Color(255, 205, 90) * fade);
 int glintWidth = 26;
 // The glint sweeps back and forth across the bar and is drawn only when it lies wholly inside the
@@ -1527,7 +1527,7 @@ if (glintX + glintWidth < xpBar.X + xpBar.Width * progress)
 spriteBatch.Draw(pixel, new Rectangle(glintX, xpBar.Y, glintWidth, xpBar.Height), Color.White * (0.1f * fade));
 }
 DrawFrame(spriteBatch, xpBar, 1, new Color(255, 225, 140) * (0.5f * fade));
-if (caster.N() < int.MaxValue)
+if (caster.GetLevel2() < int.MaxValue)
 {
 int required = caster.GetLevelAlias();
 if (xpText == null || xpCurrent != caster.GetTier() || xpRequired != required)
@@ -1539,7 +1539,7 @@ xpRequired = required;
 Vector2 xpSize = font.MeasureString(xpText) * 0.62f;
 spriteBatch.DrawString(font, xpText, new Vector2(xpBar.X + (xpBar.Width - xpSize.X) / 2f, xpBar.Y + (xpBar.Height - xpSize.Y) / 2f), Color.White * fade, 0f, Vector2.Zero, 0.62f, SpriteEffects.None, 0f);
 }
-bool locked = caster.z();
+bool locked = caster.IsDead2();
 startButton = Rectangle.Empty;
 int statusRight = header.Right - 10;
 if (locked)
@@ -1563,7 +1563,7 @@ int inventoryWidth = 280;
 int prestigeWidth = 250;
 int bonusWidth = 250;
 int buttonGap = 20;
-bool bonusAvailable = caster.N() >= 50;
+bool bonusAvailable = caster.GetLevel2() >= 50;
 // The button row is centred, and it grows by one gap and one button width when the bonus button is
 // available.
 int buttonRowWidth = inventoryWidth + buttonGap + prestigeWidth + (bonusAvailable ? buttonGap + bonusWidth : 0);
@@ -1575,7 +1575,7 @@ DrawFrame(spriteBatch, inventoryButton, inventoryHovered ? 2 : 1, classColor * (
 int equipped = caster.izd.Count;
 if (slotsText == null || slotsCount != equipped)
 {
-slotsText = StringTable.aYn() + equipped + StringTable.cp() + caster.aL() + StringTable.cd();
+slotsText = StringTable.aYn() + equipped + StringTable.cp() + caster.GetInventoryCapacity() + StringTable.cd();
 slotsCount = equipped;
 }
 DrawCenteredText(spriteBatch, slotsText, inventoryButton, Color.White, 0.88f);
@@ -1628,7 +1628,7 @@ rows[2] = (StringTable.aEf(), GetRateText(caster), Color.HotPink, Priority.B);
 rows[3] = (StringTable.aeu(), GetBonusText(caster), Color.MediumPurple, Priority.b);
 rows[4] = (StringTable.EM(), GetArmorText(caster), Color.BurlyWood, Priority.C);
 rows[5] = (StringTable.aYL(), GetRegenText(caster), Color.SpringGreen, Priority.c);
-bool rangeUpgradable = !caster.Y() && caster.A(Priority.D) < 40;
+bool rangeUpgradable = !caster.IsNotSupportClass() && caster.CountStat(Priority.D) < 40;
 rows[6] = (StringTable.aIg(), GetRangeText(caster), Color.LightSkyBlue, rangeUpgradable ? Priority.D : (Priority?)null);
 rows[7] = (StringTable.aFC(), GetCritText(caster), Color.Crimson, null);
 for (int i = 0; i < rows.Length; i++)
@@ -1688,7 +1688,7 @@ spriteBatch.Draw(pixel, biomeRect, Color.Lerp(biome.SecondaryColor, Color.Black,
 DrawFrame(spriteBatch, biomeRect, 1, biome.PrimaryColor * (0.85f * fade));
 spriteBatch.DrawString(font, biomeLabel, new Vector2(biomeRect.X + 10, biomeRect.Y + 5), Color.Lerp(biome.PrimaryColor, Color.White, 0.4f) * fade, 0f, Vector2.Zero, 0.66f, SpriteEffects.None, 0f);
 }
-List<Upgrade> upgrades = GetSortedUpgrades(caster.B());
+List<Upgrade> upgrades = GetSortedUpgrades(caster.GetHeroClass());
 int slotSize = 54;
 int slotGap = 12;
 int slotsY = right.Bottom - 12 - slotSize;
@@ -1886,9 +1886,9 @@ return RankLabels[Math.Clamp(rank, 0, 10)];
 private int NextUnlockLevel(Caster caster)
 {
 int next = int.MaxValue;
-foreach (Upgrade upgrade in GetSortedUpgrades(caster.B()))
+foreach (Upgrade upgrade in GetSortedUpgrades(caster.GetHeroClass()))
 {
-if (!caster.HasTalent(upgrade.Name) && upgrade.Level > caster.N() && upgrade.Level < next)
+if (!caster.HasTalent(upgrade.Name) && upgrade.Level > caster.GetLevel2() && upgrade.Level < next)
 {
 next = upgrade.Level;
 }
@@ -2048,7 +2048,7 @@ Viewport viewport = GameSession.GetScreenViewport();
 int boxX = Math.Min(mouse.Position.X + 22, viewport.Width - boxWidth - 8);
 int boxY = Math.Min(mouse.Position.Y + 22, viewport.Height - boxHeight - 8);
 Rectangle box = new Rectangle(boxX, boxY, boxWidth, boxHeight);
-Color classColor = GetClassColor(caster.B());
+Color classColor = GetClassColor(caster.GetHeroClass());
 Rectangle glow = box;
 glow.Inflate(3, 3);
 spriteBatch.Draw(pixel, glow, classColor * (0.35f * fade));
@@ -2304,12 +2304,12 @@ spriteBatch.DrawString(font, StringTable.ayG(), new Vector2(leftX, gridTop), Col
 int equipped = caster.izd.Count;
 if (stashText == null || stashCount != equipped)
 {
-stashText = StringTable.aXO() + equipped + StringTable.cp() + caster.aL() + StringTable.cd();
+stashText = StringTable.aXO() + equipped + StringTable.cp() + caster.GetInventoryCapacity() + StringTable.cd();
 stashCount = equipped;
 }
 DrawSectionHeader(spriteBatch, stashText, rightX, gridTop - 26, columnWidth);
 int equipColumns = 3;
-for (int i = 0; i < caster.aL(); i++)
+for (int i = 0; i < caster.GetInventoryCapacity(); i++)
 {
 int column = i % equipColumns;
 int row = i / equipColumns;
@@ -2336,7 +2336,7 @@ equippedCells.Add((cell, equippedItem));
 }
 }
 // This is a ceiling division. For example, 7 slots in 3 columns need 3 rows.
-int equipRows = (caster.aL() + equipColumns - 1) / equipColumns;
+int equipRows = (caster.GetInventoryCapacity() + equipColumns - 1) / equipColumns;
 int statsHeaderY = gridTop + equipRows * (cellSize + cellGap) + 16;
 DrawSectionHeader(spriteBatch, StringTable.ayg(), rightX, statsHeaderY, columnWidth);
 int statsTop = statsHeaderY + 32;

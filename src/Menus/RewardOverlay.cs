@@ -224,7 +224,7 @@ namespace Menus
             this.passesLeft = System.Math.Max(1, passes);
             // The ExtraOffer trait adds one more pass on top of the requested passes, which are
             // clamped to at least 1.
-            if ((session.player?.A(ItemTrait.KitBag) ?? 0) > 0)
+            if ((session.player?.CountTrait(ItemTrait.KitBag) ?? 0) > 0)
             {
                 this.passesLeft++;
             }
@@ -283,7 +283,7 @@ namespace Menus
             }
             // Bonus relics are rolled after the normal picks so they can displace a normal card; a
             // quarter are GODLY, the rest LEGENDARY.
-            int bonus = session.player?.A(ItemTrait.MerchantsLuck) ?? 0;
+            int bonus = session.player?.CountTrait(ItemTrait.MerchantsLuck) ?? 0;
             for (int n = 0; n < bonus; n++)
             {
                 rarity bonusRarity = random.NextDouble() < 0.25

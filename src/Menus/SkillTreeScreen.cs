@@ -62,7 +62,7 @@ namespace Menus
         {
             // Without a hero the screen refuses to open and queues a message instead. The paired
             // zero is added alongside each message, as everywhere else in this file.
-            if (GameSession.GetInstance().Q() == null) { GameSession.GetInstance().Messages.Add(StringTable.ayP()); GameSession.GetInstance().MessageTimes.Add(0f); return; }
+            if (GameSession.GetInstance().GetCurrentScreen() == null) { GameSession.GetInstance().Messages.Add(StringTable.ayP()); GameSession.GetInstance().MessageTimes.Add(0f); return; }
             isOpen = true;
             sinceOpened = 0f;
             awaitingRelease = true;                                   // Ignore the click that opened the screen.
@@ -134,21 +134,21 @@ namespace Menus
             }
 
             GameSession session = GameSession.GetInstance();
-            Caster hero = session.Q();
+            Caster hero = session.GetCurrentScreen();
             if (hero == null)
                 // No hero to show: close quietly.
             { Close(); return; }
 
             // The layout is rebuilt every frame so it follows virtual-resolution changes. It must
             // run before the hover pass, which indexes nodePositions by every node key.
-            LayoutNodes(hero.B(), session.ScreenWidth, session.ScreenHeight);
+            LayoutNodes(hero.GetHeroClass(), session.ScreenWidth, session.ScreenHeight);
 
             MouseState mouse = ScaledMouse.GetScaledState();
             Point cursor = mouse.Position;
 
             // Hover: ease each node's glow toward 1 under the cursor and 0 away from it.
             hovered = null;
-            foreach (ItemDefinition node in ItemCatalog.GetItems(hero.B()))
+            foreach (ItemDefinition node in ItemCatalog.GetItems(hero.GetHeroClass()))
             {
                 Point point = nodePositions[node.Key];
                 // The hit radius of 34 is a little wider than NodeRadius (30), so the edge of an
@@ -198,7 +198,7 @@ namespace Menus
             // message then reads back the new level.
             session.MaxSlots--;
             hero.ApplyItemGrants(hovered);
-            bursts.Add(new UnlockBurst { Position = nodePositions[hovered.Key].ToVector2(), Tint = ItemCatalog.GetClassColor(hero.B()) });
+            bursts.Add(new UnlockBurst { Position = nodePositions[hovered.Key].ToVector2(), Tint = ItemCatalog.GetClassColor(hero.GetHeroClass()) });
             AudioManager.PlaySoundAt(session.EffectHost.Effect24(), 1f, null, null, 5000f);
             session.Messages.Add($"{StringTable.ayp()}{hovered.Name}{StringTable.ayr()}{hero.GetCount(hovered.Key)}{StringTable.cp()}{hovered.Quantity}{StringTable.gF()}");
             session.MessageTimes.Add(0f);
@@ -209,7 +209,7 @@ namespace Menus
         {
             if (!isOpen) return;
             GameSession session = GameSession.GetInstance();
-            Caster hero = session.Q();
+            Caster hero = session.GetCurrentScreen();
             if (hero == null) return;
             Texture2D pixel = session.textures.GetTexture01();
             SpriteFont font = session.Font;
@@ -220,11 +220,11 @@ namespace Menus
             // Reaches full opacity 0.25 seconds after opening. Every draw call scales by this
             // value, so the whole overlay fades in together.
             float appear = MathHelper.Clamp(sinceOpened * 4f, 0f, 1f);      // Quick 0.25s fade-in once interactable.
-            Color accent = ItemCatalog.GetClassColor(hero.B());
-            List<ItemDefinition> nodes = ItemCatalog.GetItems(hero.B());
+            Color accent = ItemCatalog.GetClassColor(hero.GetHeroClass());
+            List<ItemDefinition> nodes = ItemCatalog.GetItems(hero.GetHeroClass());
             // Layout runs again here because Draw can come before any Update after opening, and
             // DrawNode indexes nodePositions directly.
-            LayoutNodes(hero.B(), virtualWidth, virtualHeight);
+            LayoutNodes(hero.GetHeroClass(), virtualWidth, virtualHeight);
             Rectangle bounds = GetTreeBounds(virtualWidth, virtualHeight);
             Vector2 root = new Vector2(bounds.X + bounds.Width / 2f, bounds.Y + bounds.Height / 2f);
 
@@ -247,7 +247,7 @@ namespace Menus
             Vector2 headerMetrics = font.MeasureString(header) * titleScale;
             DrawOutlinedText(spriteBatch, font, header, new Vector2(panelLeft, panelTop + 14),
                 titleScale, Gold * appear, Color.Black * (0.8f * appear));
-            string flagName = Caster.B(hero.B()).ToUpperInvariant();
+            string flagName = Caster.GetHeroNameKey(hero.GetHeroClass()).ToUpperInvariant();
             DrawOutlinedText(spriteBatch, font, flagName, new Vector2(panelLeft, panelTop + 14 + headerMetrics.Y + 4f),
                 0.95f, accent * appear, Color.Black * (0.8f * appear));
             float at = panelTop + 14 + headerMetrics.Y + 4f + font.MeasureString(flagName).Y * 0.95f + 26f;
@@ -279,7 +279,7 @@ namespace Menus
             string cap = $"{StringTable.ayt()}{5}{StringTable.ayU()}";
             DrawOutlinedText(spriteBatch, font, cap, new Vector2(panelLeft, at), 0.65f, new Color(150, 140, 180) * appear, Color.Black * (0.7f * appear));
 
-            string[] columnTitles = ItemCatalog.GetAbilityIds(hero.B());
+            string[] columnTitles = ItemCatalog.GetAbilityIds(hero.GetHeroClass());
             // Exactly three titles are drawn, at columns 0, 2 and 4. This assumes GetAbilityIds
             // returns at least three entries, or the index throws.
             for (int title = 0; title < 3; title++)
@@ -435,7 +435,7 @@ namespace Menus
                 StringBuilder gates = new StringBuilder(StringTable.ayv());
                 for (int index = 0; index < node.Tags.Length; index++)
                 {
-                    ItemDefinition gate = ItemCatalog.FindItem(hero.B(), node.Tags[index]);
+                    ItemDefinition gate = ItemCatalog.FindItem(hero.GetHeroClass(), node.Tags[index]);
                     gates.Append(gate?.Name ?? node.Tags[index]);
                     if (index < node.Tags.Length - 1) gates.Append(StringTable.ayW());
                 }

@@ -2486,7 +2486,7 @@ internal static class BossController
 			long health = Math.Max(1L, (long)((double)CurrentBoss.MaxHealth * 0.015));
 			long damage = ScaledDamage(0.35);
 			int speed = (int)Math.Round((double)CurrentBoss.BaseSpeed * 1.35);
-			Enemy minion = session.ActiveLevel.A(vector, health, speed, damage, -1, 190);
+			Enemy minion = session.ActiveLevel.QueueMinion(vector, health, speed, damage, -1, 190);
 			if (minion != null)
 			{
 				minions.Add(minion);
@@ -4013,7 +4013,7 @@ internal static class BossController
 		long health = Math.Max(1L, (long)((double)CurrentBoss.MaxHealth * 0.02));
 		long damage = ScaledDamage(0.5);
 		int speed = (int)Math.Round((double)CurrentBoss.BaseSpeed * 1.2);
-		Enemy guard = session.ActiveLevel.A(vector, health, speed, damage, 3, 260);
+		Enemy guard = session.ActiveLevel.QueueMinion(vector, health, speed, damage, 3, 260);
 		if (guard != null)
 		{
 			minions.Add(guard);

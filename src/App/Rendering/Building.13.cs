@@ -16,73 +16,7 @@ namespace App.Rendering
     public partial class Building
     {
 
-        internal void A(Point value) => TilePoint(value);
-
-        internal void A(Vector2 position, float height) => Detonate(position, height);
-
-        internal void A(Building targetBuilding, Seeker seeker, float startHeight, Caster caster, Core.Hero hero) => FireAt(targetBuilding, seeker, startHeight, caster, hero);
-
-        internal int A(EvvaBex.ItemTrait trait) => CountItemTrait(trait);
-
-        internal void A(bool free, bool silent) => UpgradeFirepower(free, silent);
-
-        internal bool A(int index, bool silent) => TryAddOne(index, silent);
-
-        internal void A(int startIndex, float height) => ChargeProjectiles(startIndex, height);
-
-        internal long A(long damage, out bool isCritical, Enemy enemy) => ComputeDamageFull(damage, out isCritical, enemy);
-
-        internal void A(long damage, Enemy attacker) => TakeDamage(damage, attacker);
-
-        internal void B(bool free, bool silent) => UpgradeSpeed(free, silent);
-
-        internal void B(long value) => Health(value);
-
-        internal long B(long damage, Enemy enemy) => ComputeDamageAgainst(damage, enemy);
-
-        internal void b(bool free, bool silent) => UpgradeRange(free, silent);
-
-        internal void b(long value) => Regen(value);
-
-        internal void b(int value) => BaseDamage(value);
-
-        internal long C() => MaxHealth();
-
-        internal void C(long value) => Experience(value);
-
-        internal void C(int value) => Stacks(value);
-
-        internal bool C(bool isPreviewCheck, bool isUpgradeCheck) => TryRunAction(isPreviewCheck, isUpgradeCheck);
-
-        internal void C(SpriteBatch spriteBatch) => FlushBlasts(spriteBatch);
-
-        internal long c() => Health();
-
-        internal void c(int amount) => AbsorbArmor(amount);
-
-        internal void c(long value) => NextActionTick(value);
-
-        internal int f() => Damage2();
-
-        internal long f(long amount) => ApplyIncomingDamage(amount);
-
-        internal Point lzs() => TilePoint();
-
-        internal void lzs(long value) => MaxHealth(value);
-
-        internal void lzs(float value) => Speed(value);
-
-        internal long lzs(long damage, Enemy enemy) => ResistedDamage(damage, enemy);
-
         internal void lzs(GameTime gameTime, List<Enemy> enemies, Dictionary<Point, Rectangle> blockedCells) => Update(gameTime, enemies, blockedCells);
-
-        internal void lzs(Enemy target, List<Enemy> enemies) => AttackEnemies(target, enemies);
-
-        internal void lzs(bool free, bool silent) => UpgradeDamage(free, silent);
-
-        internal void lzs(Projectile projectile) => AddProjectile(projectile);
-
-        internal static Building lzs(string type) => Create(type);
 
         internal void SetSubElement(EvvaBex.ElementType element) => SecondaryElement(element);
 

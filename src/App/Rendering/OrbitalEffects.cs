@@ -106,7 +106,7 @@ namespace App.Rendering
             global::Hud.LootTable.LootEntry entry = global::Hud.LootTable.FindEntry(item.Tags);
             // The scale is floored at 0.15 so that a low aF() cannot zero out damage.
             float scale = Math.Max(0.15f, monster.Scale);
-            global::Core.Caster caster = global::Core.GameSession.GetInstance()?.Q();
+            global::Core.Caster caster = global::Core.GameSession.GetInstance()?.GetCurrentScreen();
             if (caster == null)
             {
                 // Without a caster, a missing loot entry counts as value 500, giving 10 + 2 = 12
@@ -140,12 +140,12 @@ namespace App.Rendering
 
         public static float GetInventoryBonus()
         {
-            global::Core.Caster caster = global::Core.GameSession.GetInstance()?.Q();
+            global::Core.Caster caster = global::Core.GameSession.GetInstance()?.GetCurrentScreen();
             if (caster == null)
             {
                 return 0f;
             }
-            int count = caster.A(EvvaBex.ItemTrait.FamiliarBond);
+            int count = caster.CountTrait(EvvaBex.ItemTrait.FamiliarBond);
             if (count <= 0)
             {
                 return 0f;
@@ -354,7 +354,7 @@ namespace App.Rendering
             }
 
             global::Effects2.EnemySpawner spawner = session.ActiveLevel;
-            bool canCast = !caster.z();
+            bool canCast = !caster.IsDead2();
             targets.Clear(); // reused scratch list — avoids a per-frame List allocation
             if (spawner != null)
             {
@@ -479,7 +479,7 @@ namespace App.Rendering
                     if (spirit.Monster.Kind == global::App.Strings.StringTable.ER())
                     {
                         // Support cast: restore the owner's health.
-                        if (caster.D() < caster.c())
+                        if (caster.GetElapsedTicks() < caster.GetSpawnTicks())
                         {
                             // For example, with E() at 1000 and a bonus of 1.7, this gives max(5,
                             // 68) = 68 before the item multiplier.

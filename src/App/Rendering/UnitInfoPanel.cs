@@ -615,7 +615,7 @@ public class UnitInfoPanel
             return _loreLines;
         }
 
-        foreach (var line in spawner.a(key).Split('\n'))
+        foreach (var line in spawner.KeyLabel(key).Split('\n'))
         {
             _loreLines.Add(line);
         }
