@@ -807,7 +807,7 @@ internal class ParticleSystem
 
         // Close the current batch and reopen it as the additive glow pass.
         spriteBatch.End();
-        fx.Parameters["Time"]?.SetValue((float)game.TotalTime().TotalSeconds);
+        fx.Parameters["Time"]?.SetValue((float)game.GetElapsedTime().TotalSeconds);
         fx.Parameters["DepthBlend"]?.SetValue(0.2f);
         fx.Parameters["GradientStrength"]?.SetValue(1.2f);
         if (allGlowsShareTexture)

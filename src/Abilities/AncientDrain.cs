@@ -51,7 +51,7 @@ public class AncientDrain : Menus.Ability
                 // A player in range with no energy is not counted and gets no effect.
                 if (healthToSiphon > 0)
                 {
-                    playerData.SetEnergy(playerData.ArmorValue() - healthToSiphon);
+                    playerData.ArmorValue(playerData.ArmorValue() - healthToSiphon);
                     totalSiphoned += healthToSiphon;
                     playersAffected++;
 

@@ -64,7 +64,7 @@ internal class BurningArea
             if (inst != null)
             {
                 // Iterate over all mobs
-                foreach (Enemy mob in inst.d())
+                foreach (Enemy mob in inst.ActiveEnemies)
                 {
                     if (mob != null)
                         if (mob.IsAlive())

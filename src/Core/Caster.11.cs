@@ -64,7 +64,7 @@ namespace Core
                         // 2.5% of GetSpawnTicks, at least 1.
                         this.AbsorbDamage(Math.Max(1L, (long)(this.GetSpawnTicks() * 0.025)));
                     }
-                    int cellSize = session.Grid?.B() ?? 300;
+                    int cellSize = session.Grid?.GetTileSize() ?? 300;
                     foreach (Building building in session.BuildingsByCell.Values)
                     {
                         if (building != null && building.HasHealth() && building.Group >= 0)
@@ -199,7 +199,7 @@ namespace Core
                         }
                         else
                         {
-                            float cellSize = (float)session.Grid.B();
+                            float cellSize = (float)session.Grid.GetTileSize();
                             foreach (Point cell in session.Grid.OverlayEntries.Keys)
                             {
                                 Vector2 cellCenter = new Vector2((float)cell.X * cellSize + cellSize / 2f, (float)cell.Y * cellSize + cellSize / 2f);

@@ -463,7 +463,7 @@ namespace Core
             if (healAuraLevel > 0f)
             {
                 long cd = System.Math.Max(1L, (long)(ca * 0.1));
-                int ce = GameSession.GetInstance().Grid?.GetCellSize() ?? 300;
+                int ce = GameSession.GetInstance().Grid?.GetTileSize() ?? 300;
                 foreach (Building cg in GameSession.GetInstance().BuildingsByCell.Values)
                 {
                     if (cg == null || !cg.HasHealth() || cg.Group != (int)GetLevel() || !IsOrdinaryBuilding(cg))
@@ -485,7 +485,7 @@ namespace Core
             }
             if (IsStatUnlocked(Direction.Mending))
             {
-                int cj = GameSession.GetInstance().Grid?.GetCellSize() ?? 300;
+                int cj = GameSession.GetInstance().Grid?.GetTileSize() ?? 300;
                 bool ck = false;
                 foreach (Building cl in GameSession.GetInstance().BuildingsByCell.Values)
                 {

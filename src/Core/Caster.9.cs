@@ -598,7 +598,7 @@ namespace Core
                 {
                     arcaneTickTimer = 1f;
 
-                    int cellSize = GameSession.GetInstance().Grid?.CellSize() ?? 300;
+                    int cellSize = GameSession.GetInstance().Grid?.GetTileSize() ?? 300;
 
                     foreach (Building building in GameSession.GetInstance().BuildingsByCell.Values)
                     {
@@ -960,7 +960,7 @@ namespace Core
                 return;
             }
 
-            int cellSize = GameSession.GetInstance().Grid?.CellSize() ?? 300;
+            int cellSize = GameSession.GetInstance().Grid?.GetTileSize() ?? 300;
 
             Building nearestBuilding = null;
 

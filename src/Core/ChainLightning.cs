@@ -178,7 +178,7 @@ internal static class ChainLightning
 				target.Enemy.Elevation = 0f;
 				if (target.Enemy.IsAlive())
 				{
-					target.Enemy.A(0L);
+					target.Enemy.set_Health(0L);
 				}
 			}
 		}
@@ -228,7 +228,7 @@ internal static class ChainLightning
 		target.reactTimer = 3f;
 		target.strikeCooldown = 4f;
 		target.novaTimer = 4f;
-		target.lastHealth = enemy.A();
+		target.lastHealth = enemy.get_Health();
 		// Each effect gets its own random first wait of 2 to 6 seconds, so the picked abilities do
 		// not all fire together.
 		target.cooldowns = new float[target.Effects.Length];
@@ -279,7 +279,7 @@ internal static class ChainLightning
 		double num = target.Enemy.BaseDamage * multiplier;
 		// Integer threshold kfn * 2 / 5: kfn 100 gives 40, kfn 7 gives 2. The kfn > 0 check skips
 		// Execute when kfn is zero or less.
-		if (HasTrait(target, ChainTrait.Execute) && target.Enemy.MaxHealth > 0L && target.Enemy.A() <= target.Enemy.MaxHealth * 2L / 5L)
+		if (HasTrait(target, ChainTrait.Execute) && target.Enemy.MaxHealth > 0L && target.Enemy.get_Health() <= target.Enemy.MaxHealth * 2L / 5L)
 		{
 			num *= 1.5;
 		}
@@ -314,10 +314,10 @@ internal static class ChainLightning
 			return;
 		}
 		// Healing never lifts health above kfn.
-		target.Enemy.A(Math.Min(target.Enemy.MaxHealth, target.Enemy.A() + amount));
+		target.Enemy.set_Health(Math.Min(target.Enemy.MaxHealth, target.Enemy.get_Health() + amount));
 		// Updating lastHealth here keeps Regenerate from treating the heal as a change to react
 		// to.
-		target.lastHealth = target.Enemy.A();
+		target.lastHealth = target.Enemy.get_Health();
 	}
 
 	/// <summary>
@@ -406,7 +406,7 @@ internal static class ChainLightning
 
 	private static void LeaveTrail(ChainTarget target, Vector2 from, Vector2 to)
 	{
-		AnimatedSprite sprite = target.Enemy.g();
+		AnimatedSprite sprite = target.Enemy.Controller;
 		if (sprite == null)
 		{
 			return;
@@ -440,7 +440,7 @@ internal static class ChainLightning
 					texture = texture,
 					sourceRect = frames,
 					frame = frame,
-					depth = target.Enemy.a()
+					depth = target.Enemy.Level
 				});
 			}
 			if (trails.Count > 40)
@@ -596,7 +596,7 @@ internal static class ChainLightning
 				}
 				// Refreshing lastHealth during the leap keeps Regenerate from healing damage taken
 				// while in the air.
-				target.lastHealth = target.Enemy.A();
+				target.lastHealth = target.Enemy.get_Health();
 				continue;
 			}
 			if (HasTrait(target, ChainTrait.Burning))
@@ -605,12 +605,12 @@ internal static class ChainLightning
 				// and is raised to 1.
 				Heal(target, Math.Max(1L, (long)(target.Enemy.MaxHealth * 0.015 * deltaTime)));
 			}
-			if (HasTrait(target, ChainTrait.Regenerate) && target.Enemy.A() < target.lastHealth)
+			if (HasTrait(target, ChainTrait.Regenerate) && target.Enemy.get_Health() < target.lastHealth)
 			{
 				// Returns 20% of health lost since the last tick, at least 1: losing 50 heals 10.
-				Heal(target, Math.Max(1L, (long)((target.lastHealth - target.Enemy.A()) * 0.2)));
+				Heal(target, Math.Max(1L, (long)((target.lastHealth - target.Enemy.get_Health()) * 0.2)));
 			}
-			target.lastHealth = target.Enemy.A();
+			target.lastHealth = target.Enemy.get_Health();
 			if (HasTrait(target, ChainTrait.Volatile))
 			{
 				target.novaTimer -= deltaTime;
@@ -797,7 +797,7 @@ internal static class ChainLightning
 		}
 		case ChainEffect.Mend:
 			// Works only at or below half of kfn, and never when kfn is zero or less.
-			if (enemy.MaxHealth <= 0L || enemy.A() > enemy.MaxHealth / 2L)
+			if (enemy.MaxHealth <= 0L || enemy.get_Health() > enemy.MaxHealth / 2L)
 			{
 				return false;
 			}

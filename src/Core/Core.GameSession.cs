@@ -907,7 +907,7 @@ public partial class GameSession : Game
 	private void OnPathChosen(int stage, global::Effects2.LevelPlanner.Slot slot)
 	{
 		Lighting.SetCheckpoint(stage, slot.Lane);
-		CommandBar?.Open(global::Effects2.LevelPlanner.IsMilestone(stage) ? global::Hud.Setting.Milestone : slot.Kind, stage);
+		CommandBar?.Apply(global::Effects2.LevelPlanner.IsMilestone(stage) ? global::Hud.Setting.Milestone : slot.Kind, stage);
 	}
 
 	private void CreateRunMenu()

@@ -115,7 +115,7 @@ namespace Core
                 {
                     // A Prismatic neighbour counts even with no element of its own, and each copy
                     // of the trait adds one full pass over every element.
-                    int traitCount = neighbor.TraitCount(ItemTrait.PrismHousing);
+                    int traitCount = neighbor.CountItemTrait(ItemTrait.PrismHousing);
                     bool hasTrait = traitCount > 0;
                     if (neighbor.PrimaryElement() != 0 || hasTrait)
                     {

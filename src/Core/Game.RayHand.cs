@@ -578,7 +578,7 @@ namespace Core
                     // −90°, which is straight up with screen y pointing down.
                     float angle = MathHelper.TwoPi * i / 3f - MathHelper.PiOver2;
                     Vector2 spot = origin + new Vector2(MathF.Cos(angle), MathF.Sin(angle)) * (5.5f * tileSize);
-                    ActiveLevel.SpawnGuardian(spot, guardianHealth, guardianAttack, 300);
+                    ActiveLevel.QueuePoisonCloud(spot, guardianHealth, guardianAttack, 300);
                 }
             }
             if (HasActiveLayout() && CurrentRoomKind == Setting.Rest && level % 5 != 0)

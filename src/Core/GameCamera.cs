@@ -304,8 +304,8 @@ namespace Core
             TileMap tileMap = GameSession.GetInstance()?.Grid;
             if (tileMap == null)
                 return;
-            float num1 = tileMap.A() * tileMap.B();
-            float num2 = tileMap.a() * tileMap.B();
+            float num1 = tileMap.Width() * tileMap.GetTileSize();
+            float num2 = tileMap.Height() * tileMap.GetTileSize();
             // Isometric projection turns the map rectangle into a diamond, so the bounds are taken
             // from the box around its four projected corners.
             if (IsoGrid.IsometricEnabled && !IsoGrid.ExternalProjectorEnabled)

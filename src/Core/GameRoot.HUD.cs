@@ -257,7 +257,7 @@ public partial class GameSession
         DrawQueue.Add((textures.GetTexture28(), StringTable.Fh(), goldLabel.Text, new Color(100, 255, 100), goldLabel.Position));
         DrawQueue.Add((textures.GetTexture272(), StringTable.Em(), scoreLabel.Text, new Color(255, 120, 120), scoreLabel.Position));
         DrawQueue.Add((textures.GetTexture292(), StringTable.FI(), timeLabel.Text, new Color(135, 206, 250), timeLabel.Position));
-        DrawQueue.Add((textures.GetTexture26(), StringTable.Fi(), stateLabel.Text, ActiveLevel.GetElementColor(ActiveLevel.element), stateLabel.Position));
+        DrawQueue.Add((textures.GetTexture26(), StringTable.Fi(), stateLabel.Text, ActiveLevel.KeyColor(ActiveLevel.element), stateLabel.Position));
 
         // Progress row
         if (ActiveLevel.extraDamage > 0)
@@ -337,7 +337,7 @@ public partial class GameSession
         if (CacheKeyF != (int)ActiveLevel.element)
         {
             CacheKeyF = (int)ActiveLevel.element;
-            helpText = ActiveLevel.GetElementHint(ActiveLevel.element);
+            helpText = ActiveLevel.KeyLabel(ActiveLevel.element);
             helpSize = string.IsNullOrEmpty(helpText) ? Vector2.Zero : Font.MeasureString(helpText);
         }
         var msg = helpText;

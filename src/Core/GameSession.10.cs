@@ -519,7 +519,7 @@ namespace Core
             target.Health((long)((target.Health() + source.Health()) * 1d));
             target.Speed((target.Speed() + source.Speed()) * 1f);
             target.Experience((int)((target.Experience() + source.Experience()) * 1d));
-            target.AccentColor = Projectile.GetKindColor(source.Kind);
+            target.AccentColor = Projectile.ColorForBuilding(source.Kind);
             target.AssignSprite();
 
             Point cell = BuildingsByCell.FirstOrDefault(entry => entry.Value == source).Key;
@@ -616,7 +616,7 @@ namespace Core
             target.Health(target.Health() + source.Health());
             target.Speed(target.Speed() + source.Speed());
             target.Experience(target.Experience() + source.Experience());
-            target.AccentColor = Projectile.GetKindColor(source.Kind);
+            target.AccentColor = Projectile.ColorForBuilding(source.Kind);
             target.AssignSprite();
 
             Messages.Add(StringTable.fe() + source.Kind + StringTable.fF() + source.Level2 + StringTable.ff() + target.Kind + StringTable.BL());

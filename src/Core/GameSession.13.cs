@@ -50,7 +50,7 @@ namespace Core
       {
         // The modulo wraps player numbers onto the spawn points. With 3 connectors, player 4 lands
         // on index 1, so several players can share a point.
-        Point point = this.Grid.Connectors[this.LocalPlayer.PlayerNumber() % this.Grid.Connectors.Count];
+        Point point = this.Grid.Connectors[this.LocalPlayer.Level % this.Grid.Connectors.Count];
         Point cell = this.Grid.FindNearestOpenCell(point, 12);
         this.LocalPlayer.Position = this.CellCenter(cell);
       }
@@ -288,7 +288,7 @@ namespace Core
         this.Hud?.Reset();
         this.ResetRound2();
         this.InputController = null;
-        this.GetCamera().IsTransitioning();
+        this.GetCamera().ClearAll();
         this.SpawnInterval = 500;
         this.previousWheel = 0;
         this.MaxSpawnInterval = 1000;
@@ -429,7 +429,7 @@ namespace Core
       var actions = this.Actions;
       // Returning here leaves previousKeyboard unchanged. A key held while input is blocked then
       // counts as a fresh press on the first frame it is let through.
-      if (actions != null && actions.IsBusy())
+      if (actions != null && actions.IsNaming())
         return;
       if (!this.chatPanelVisible)
         return;
@@ -477,7 +477,7 @@ namespace Core
                 // A numbered name is used when the profile has no status text or a blank label. A
                 // real label has non-printable characters removed first.
                 if (!PlayerProfile.HasStatusText || string.IsNullOrWhiteSpace(PlayerProfile.PrimaryLabel))
-                  sender = $"{StringTable.Gk()}{this.LocalPlayer.PlayerNumber()}";
+                  sender = $"{StringTable.Gk()}{this.LocalPlayer.Level}";
                 else
                   sender = GameSession.StripNonPrintable(PlayerProfile.PrimaryLabel);
                 string message = StringTable.GL() + sender + StringTable.Fx() + this.Title;
@@ -537,14 +537,14 @@ namespace Core
         {
           this.Grid.Connectors.Clear();
           this.Grid.Connectors.AddRange((IEnumerable<Point>) points);
-          this.Messages.Add(StringTable.GM() + this.LocalPlayer.PlayerNumber().ToString() + StringTable.Gm());
-          Toasts.Show(StringTable.Gk() + this.LocalPlayer.PlayerNumber().ToString() + StringTable.GN(), (string) null, ToastKind.Info, 4.5f, (string) null);
+          this.Messages.Add(StringTable.GM() + this.LocalPlayer.Level.ToString() + StringTable.Gm());
+          Toasts.Show(StringTable.Gk() + this.LocalPlayer.Level.ToString() + StringTable.GN(), (string) null, ToastKind.Info, 4.5f, (string) null);
         }
         if (this.Grid.Connectors == null || this.Grid.Connectors.Count <= 0)
           return;
         // Player numbers are taken as 1-based and clamped. With 2 spawn points, player 1 takes
         // index 0 and players 2, 5 or 9 all take index 1; player number 0 also maps to index 0.
-        Point spawn = this.Grid.Connectors[Math.Clamp(this.LocalPlayer.PlayerNumber() - 1, 0, this.Grid.Connectors.Count - 1)];
+        Point spawn = this.Grid.Connectors[Math.Clamp(this.LocalPlayer.Level - 1, 0, this.Grid.Connectors.Count - 1)];
         Point cell = this.Grid.FindNearestOpenCell(spawn, 12);
         this.LocalPlayer.Position = this.CellCenter(cell);
         this.LocalPlayer.Energy = 2000L;

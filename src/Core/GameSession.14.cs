@@ -66,7 +66,7 @@ public partial class GameSession : Microsoft.Xna.Framework.Game
         boss.SetBaseStats(5000L, 100, 50L, 10L);
         boss.Lane = -1;
         boss.InitializeBoss(bossType);
-        ActiveLevel.AddBoss(boss);
+        ActiveLevel.AddEnemyDirect(boss);
         string bossName = bossType switch {
             BossType.Golem => StringTable.gw(),
             BossType.Crystal => StringTable.gX(),
@@ -128,8 +128,8 @@ public partial class GameSession : Microsoft.Xna.Framework.Game
                 if (Grid.GetSpawnPoints() != null && Grid.GetSpawnPoints().Count > 0) {
                     // The player index is used directly as an index into SpawnPoints, so it must
                     // be below Count.
-                    Point spawnPoint = Grid.GetSpawnPoints()[LocalPlayer.GetPlayerIndex()];
-                    Point openCell = Grid.FindNearestOpen(spawnPoint, 12);
+                    Point spawnPoint = Grid.GetSpawnPoints()[LocalPlayer.Level];
+                    Point openCell = Grid.FindNearestOpenCell(spawnPoint, 12);
                     LocalPlayer.Position = this.CellCenter(openCell);
                 }
                 chatPanelVisible = true;
@@ -335,7 +335,7 @@ public partial class GameSession : Microsoft.Xna.Framework.Game
                 enemy.EquipSpell(spellIndex);
             enemy.ApplySpecialType((Enemy.SpecialType)specialType);
             enemy.SetElements((ElementType)primaryElement, (ElementType)secondaryElement);
-            ActiveLevel.AddEnemy(enemy, waveIndex);
+            ActiveLevel.AddEnemyWithId(enemy, waveIndex);
             // The element marker appears only on a networked client, not on the host or with no
             // network.
             if (ActiveDialog != null && !ActiveDialog.IsHost)
@@ -450,7 +450,7 @@ public partial class GameSession : Microsoft.Xna.Framework.Game
             int barrierPieces = BuildingsByCell.Values.Count(IsOwnLivingTower);
             // The barrier cap comes from the player's threat level. A cap of 1 picks the singular
             // message.
-            int barrierPieceCap = GetThreatLevel(LocalPlayer.GetPlayerIndex());
+            int barrierPieceCap = GetThreatLevel(LocalPlayer.Level);
             if (Board.Caption == StringTable.eT() && barrierPieces >= barrierPieceCap) {
                 Messages.Add((barrierPieceCap == 1) ? StringTable.Hn() : StringTable.HN());
                 MessageTimes.Add(0f);
@@ -501,7 +501,7 @@ public partial class GameSession : Microsoft.Xna.Framework.Game
                     MessageTimes.Add(0f);
                     return;
                 }
-                if (IsWalkable(cell, LocalPlayer.GetPlayerIndex())) {
+                if (IsWalkable(cell, LocalPlayer.Level)) {
                     Messages.Add(StringTable.Hs());
                     MessageTimes.Add(0f);
                     return;
@@ -557,7 +557,7 @@ public partial class GameSession : Microsoft.Xna.Framework.Game
                     if (HasActiveLayout())
                         building.ApplyScaledReset(player);
                     if (placingHeld) {
-                        LocalPlayer.GetInventory().Remove(Held);
+                        LocalPlayer.Items.Remove(Held);
                         Messages.Add($"{StringTable.HW()}{Held.Name}{StringTable.Hw()}{building.Kind}{StringTable.HX()}");
                         int salvageLevel = player?.CountTrait(ItemTrait.GreedyHands) ?? 0;
                         // Salvage chance is 0.3 per trait level, capped at 0.9: level 1 gives 30%,
@@ -601,7 +601,7 @@ public partial class GameSession : Microsoft.Xna.Framework.Game
                         Board.ClearSelection(false);
                     }
                     global::Effects2.AudioManager.PlaySoundAt(GetInstance().EffectHost.Effect25(), 3.7f, building.Position, Camera2.Position, 5000f);
-                    ActiveDialog?.SendObjectDamage(cell, Board.Caption, LocalPlayer.GetPlayerIndex(), building.CurrentIndex, TutorialShown, ZoomFactor);
+                    ActiveDialog?.SendObjectDamage(cell, Board.Caption, LocalPlayer.Level, building.CurrentIndex, TutorialShown, ZoomFactor);
                     return;
                 }
                 Messages.Add(StringTable.ha() + Board.Caption);
@@ -635,7 +635,6 @@ public partial class GameSession : Microsoft.Xna.Framework.Game
         Messages.Add(StringTable.hB());
         MessageTimes.Add(0f);
     }
-    internal bool IsTimedEffectActive() => HintDismissed;
     /// <summary>
     /// Each call takes one step off the countdown, so readiness comes on the 10th call after the
     /// start.

@@ -47,7 +47,7 @@ namespace Core
                 }
                 else if (!IsoGrid.IsometricEnabled)
                 {
-                    spriteBatch.Draw(textures.GetTexture01(), new Rectangle(cell.X * Grid.TileSize(), cell.Y * Grid.TileSize(), Grid.TileSize(), Grid.TileSize()), tint);
+                    spriteBatch.Draw(textures.GetTexture01(), new Rectangle(cell.X * Grid.GetTileSize(), cell.Y * Grid.GetTileSize(), Grid.GetTileSize(), Grid.GetTileSize()), tint);
                 }
                 Microsoft.Xna.Framework.Vector2 center = IsoGrid.TileCenterToWorld(cell.X, cell.Y);
                 // Ceiling makes 0.2 s left show as 1, so a visible marker never reads 0.
@@ -120,11 +120,11 @@ namespace Core
             value = Math.Clamp(value, 0, 1);
             if (ActiveDialog.IsHost)
             {
-                StoreCellValue(LocalPlayer.GetId(), value);
+                StoreCellValue(LocalPlayer.Level, value);
                 return;
             }
-            StockById[LocalPlayer.GetId()] = value;
-            ActiveDialog.SendWorldEvent(LocalPlayer.GetId(), value);
+            StockById[LocalPlayer.Level] = value;
+            ActiveDialog.SendWorldEvent(LocalPlayer.Level, value);
         }
 
         internal void StoreCellValue(int playerId, int value)
@@ -144,15 +144,15 @@ namespace Core
                 return;
             }
             // A missing flag reads as false, so the first toggle marks the player ready.
-            _ = FlagsById.TryGetValue(LocalPlayer.GetId(), out bool current);
+            _ = FlagsById.TryGetValue(LocalPlayer.Level, out bool current);
             bool next = !current;
             if (ActiveDialog.IsHost)
             {
-                SetFlagAndCheck(LocalPlayer.GetId(), next);
+                SetFlagAndCheck(LocalPlayer.Level, next);
                 return;
             }
-            FlagsById[LocalPlayer.GetId()] = next;
-            ActiveDialog.SendWorldToggle(LocalPlayer.GetId(), next);
+            FlagsById[LocalPlayer.Level] = next;
+            ActiveDialog.SendWorldToggle(LocalPlayer.Level, next);
         }
 
         internal void SetFlagAndCheck(int playerId, bool ready)
@@ -190,9 +190,9 @@ namespace Core
             }
             // The host's own entry is added first so that it is counted when balancing the
             // newcomer.
-            if (LocalPlayer != null && !StockById.ContainsKey(LocalPlayer.GetId()))
+            if (LocalPlayer != null && !StockById.ContainsKey(LocalPlayer.Level))
             {
-                StockById[LocalPlayer.GetId()] = ToTileIndex(LocalPlayer.GetId());
+                StockById[LocalPlayer.Level] = ToTileIndex(LocalPlayer.Level);
             }
             if (!StockById.ContainsKey(playerId))
             {
@@ -352,12 +352,12 @@ namespace Core
                 var seeker = LocalPlayer;
                 if (seeker != null)
                 {
-                    int teamNumber = ToTileIndex(seeker.GetId());
+                    int teamNumber = ToTileIndex(seeker.Level);
                     Point spawn = ((teamNumber == 0) ? hunt.GetSampleOrigin() : hunt.GetSampleEnd());
                     // The player appears 2 cells from their own spawn, toward the inside of the
                     // map for each team, and is then moved to an open cell near there.
                     spawn.X += ((teamNumber == 0) ? 2 : (-2));
-                    seeker.Position = CellCenter(hunt.FindOpenCell(spawn, 12));
+                    seeker.Position = CellCenter(hunt.FindNearestOpenCell(spawn, 12));
                 }
             }
         }
@@ -447,7 +447,7 @@ namespace Core
                         long count = 0L;
                         foreach (Building wall3 in BuildingsByCell.Values)
                         {
-                            if (wall3 != null && wall3.HasHealth() && wall3.Group == LocalPlayer.GetId())
+                            if (wall3 != null && wall3.HasHealth() && wall3.Group == LocalPlayer.Level)
                             {
                                 count++;
                             }
@@ -460,7 +460,7 @@ namespace Core
                         long total = 0L;
                         foreach (Building wall4 in BuildingsByCell.Values)
                         {
-                            if (wall4 != null && wall4.Group == LocalPlayer.GetId())
+                            if (wall4 != null && wall4.Group == LocalPlayer.Level)
                             {
                                 // Saturating addition keeps a large sum of startTick values from
                                 // wrapping to a negative number.
@@ -494,7 +494,7 @@ namespace Core
             {
                 return false;
             }
-            int id = LocalPlayer.GetId();
+            int id = LocalPlayer.Level;
             if (HasUpgrade(id, index))
             {
                 return false;
@@ -561,7 +561,7 @@ namespace Core
         {
             if (!IsoGrid.IsometricEnabled)
             {
-                return new Point((int)(position.X / (float)Grid.TileSize()), (int)(position.Y / (float)Grid.TileSize()));
+                return new Point((int)(position.X / (float)Grid.GetTileSize()), (int)(position.Y / (float)Grid.GetTileSize()));
             }
             if (!HasBoard() && !HasActiveLayout())
             {
@@ -927,7 +927,7 @@ namespace Core
             ClearPendingTower();
             // The lighting seed changes every reset. The second argument is 4 when HasBossLevelOne
             // is true and 3 otherwise.
-            Lighting.Regenerate(random.Next(), (HasBossLevelOne()) ? 4 : 3);
+            Lighting.Configure(random.Next(), (HasBossLevelOne()) ? 4 : 3);
             HintPanel?.Close();
             ShockwaveEffect.Clear();
             if (Grid != null && Grid.IsEditing())
@@ -942,7 +942,7 @@ namespace Core
             {
                 return true;
             }
-            if (!(Actions?.IsBusy() ?? false))
+            if (!(Actions?.IsNaming() ?? false))
             {
                 // The shop flag pauses the game only while the shop panel is actually open.
                 if (accountMenuOpen)
@@ -968,7 +968,7 @@ namespace Core
             {
                 return result;
             }
-            foreach (LayoutMetrics zone in Grid.Zones())
+            foreach (LayoutMetrics zone in Grid.GetZones())
             {
                 if (isAiGroup && GetCellIndex(zone) != group)
                 {
@@ -1086,9 +1086,9 @@ namespace Core
             {
                 return -1;
             }
-            int cellX = (int)(position.X / Grid.TileSize());
-            int cellY = (int)(position.Y / Grid.TileSize());
-            foreach (LayoutMetrics zone in Grid.Zones())
+            int cellX = (int)(position.X / Grid.GetTileSize());
+            int cellY = (int)(position.Y / Grid.GetTileSize());
+            foreach (LayoutMetrics zone in Grid.GetZones())
             {
                 // The first zone containing the tile wins. If none does, -1 is returned.
                 if (zone.Bounds.Contains(cellX, cellY))
@@ -1103,7 +1103,7 @@ namespace Core
         {
             if (HasPlayerAgents())
             {
-                foreach (LayoutMetrics zone in Grid.Zones())
+                foreach (LayoutMetrics zone in Grid.GetZones())
                 {
                     // A double negation here is plain equality. The cell matches if it is any of
                     // the zone's four points.
@@ -1128,7 +1128,7 @@ namespace Core
                 return false;
             }
             bool anyClaimed = false;
-            foreach (LayoutMetrics zone in Grid.Zones())
+            foreach (LayoutMetrics zone in Grid.GetZones())
             {
                 int teamNumber = GetCellIndex(zone);
                 if (teamNumber != int.MinValue && Encounter.HasActiveSlot(teamNumber))
@@ -1157,8 +1157,8 @@ namespace Core
                 return;
             }
             // With no local player, the actor id defaults to 1.
-            int actorId = LocalPlayer?.GetId() ?? 1;
-            foreach (LayoutMetrics zone in Grid.Zones())
+            int actorId = LocalPlayer?.Level ?? 1;
+            foreach (LayoutMetrics zone in Grid.GetZones())
             {
                 // Origin and Anchor belong to the acting player. Offset and Pivot are filled only
                 // for zones whose AI team is active.

@@ -163,7 +163,7 @@ public partial class GameSession : Game
 			}
 			else
 			{
-				int playerGroup = LocalPlayer.A();
+				int playerGroup = LocalPlayer.Level;
 				foreach (Building building in BuildingsByCell.Values)
 				{
 					if (building.Kind == StringTable.fH() && building.HasHealth() && building.Group == playerGroup)
@@ -287,7 +287,7 @@ public partial class GameSession : Game
 		}
 
 		SpawnCooldown += (float)gameTime.ElapsedGameTime.TotalSeconds;
-		levelFinished = ActiveLevel == null || !ActiveLevel.E();
+		levelFinished = ActiveLevel == null || !ActiveLevel.HasEnemies;
 		// Outside layout mode, a level still running 120 seconds after the action is taken is
 		// ended by force.
 		if (!levelFinished && SpawnCooldown >= 120f && !HasActiveLayout())
@@ -416,8 +416,8 @@ public partial class GameSession : Game
 			return true;
 		}
 
-		int column = (int)(building.Position.X / (float)Grid.B());
-		int row = (int)(building.Position.Y / (float)Grid.B());
+		int column = (int)(building.Position.X / (float)Grid.GetTileSize());
+		int row = (int)(building.Position.Y / (float)Grid.GetTileSize());
 		if (column < 0 || row < 0 || column >= Grid.kam.GetLength(0) || row >= Grid.kam.GetLength(1))
 		{
 			return false;
@@ -443,7 +443,7 @@ public partial class GameSession : Game
 			{
 				Point offset = neighborOffsets[i];
 				Point cell = new Point(origin.X + offset.X, origin.Y + offset.Y);
-				if (cell.X < 0 || cell.Y < 0 || cell.X >= Grid.A() || cell.Y >= Grid.a())
+				if (cell.X < 0 || cell.Y < 0 || cell.X >= Grid.Width() || cell.Y >= Grid.Height())
 				{
 					continue;
 				}
@@ -457,7 +457,7 @@ public partial class GameSession : Game
 						continue;
 					}
 
-					Rectangle cellRect = new Rectangle(cell.X * Grid.B(), cell.Y * Grid.B(), Grid.B(), Grid.B());
+					Rectangle cellRect = new Rectangle(cell.X * Grid.GetTileSize(), cell.Y * Grid.GetTileSize(), Grid.GetTileSize(), Grid.GetTileSize());
 					spriteBatch.Draw(textures.GetTexture01(), cellRect, color * (0.25f * pulse));
 					int border = 3;
 					spriteBatch.Draw(textures.GetTexture01(), new Rectangle(cellRect.X, cellRect.Y, cellRect.Width, border), color * (0.6f * pulse));
@@ -471,7 +471,7 @@ public partial class GameSession : Game
 				}
 				else
 				{
-					Rectangle emptyRect = new Rectangle(cell.X * Grid.B(), cell.Y * Grid.B(), Grid.B(), Grid.B());
+					Rectangle emptyRect = new Rectangle(cell.X * Grid.GetTileSize(), cell.Y * Grid.GetTileSize(), Grid.GetTileSize(), Grid.GetTileSize());
 					spriteBatch.Draw(textures.GetTexture01(), emptyRect, Color.White * (0.08f * pulse));
 				}
 			}
@@ -492,7 +492,7 @@ public partial class GameSession : Game
 			{
 				// Destination is in pixels and is turned into a cell before being compared with
 				// the highlighted cell.
-				if (building == null || !building.HasHealth() || building.Group != LocalPlayer.A() || !building.Destination.HasValue || !(new Point((int)(building.Destination.Value.X / (float)Grid.B()), (int)(building.Destination.Value.Y / (float)Grid.B())) == hoveredCell.Value))
+				if (building == null || !building.HasHealth() || building.Group != LocalPlayer.Level || !building.Destination.HasValue || !(new Point((int)(building.Destination.Value.X / (float)Grid.GetTileSize()), (int)(building.Destination.Value.Y / (float)Grid.GetTileSize())) == hoveredCell.Value))
 				{
 					continue;
 				}
@@ -503,7 +503,7 @@ public partial class GameSession : Game
 				}
 				else
 				{
-					spriteBatch.Draw(textures.GetTexture01(), new Rectangle((int)building.Position.X, (int)building.Position.Y, Grid.B(), Grid.B()), highlightColor);
+					spriteBatch.Draw(textures.GetTexture01(), new Rectangle((int)building.Position.X, (int)building.Position.Y, Grid.GetTileSize(), Grid.GetTileSize()), highlightColor);
 				}
 			}
 		}
@@ -524,7 +524,7 @@ public partial class GameSession : Game
 		if (depthSorted)
 		{
 			Sequences.Clear();
-			float inverseTileSize = 1f / (float)Grid.B();
+			float inverseTileSize = 1f / (float)Grid.GetTileSize();
 			int index = 0;
 			foreach (KeyValuePair<Point, Building> entry in BuildingsByCell)
 			{
@@ -610,17 +610,17 @@ public partial class GameSession : Game
 			ApplyEffect(entry.Value, entry.Key);
 			// Items of a dead chest go back to the local inventory, up to 50 items. With 8 items
 			// and 45 already held, 5 come back and 3 are reported lost.
-			if (entry.Value.Kind == StringTable.fc() && entry.Value.Group == LocalPlayer.A() && entry.Value.Effects2.Count > 0)
+			if (entry.Value.Kind == StringTable.fc() && entry.Value.Group == LocalPlayer.Level && entry.Value.Effects2.Count > 0)
 			{
 				int recovered = 0;
 				foreach (global::Items.ItemDefinition item in entry.Value.Effects2)
 				{
-					if (LocalPlayer.g().Count >= 50)
+					if (LocalPlayer.Items.Count >= 50)
 					{
 						break;
 					}
 
-					LocalPlayer.g().Add(item);
+					LocalPlayer.Items.Add(item);
 					recovered++;
 				}
 
@@ -639,7 +639,7 @@ public partial class GameSession : Game
 			}
 
 			// Losing the local player's headquarters ends the run and saves.
-			if (entry.Value.Kind == StringTable.fH() && entry.Value.Group == LocalPlayer.A())
+			if (entry.Value.Kind == StringTable.fH() && entry.Value.Group == LocalPlayer.Level)
 			{
 				Mode = Alignment.Ended;
 				SubmitRankedResult(false);
@@ -657,7 +657,7 @@ public partial class GameSession : Game
 			{
 				// Grid layers between the previous building's depth and this one are drawn first,
 				// so buildings and grid interleave in depth order.
-				float depth = (entry.Value.Position.X + entry.Value.Position.Y) / (float)Grid.B();
+				float depth = (entry.Value.Position.X + entry.Value.Position.Y) / (float)Grid.GetTileSize();
 				if (depth > drawnDepth)
 				{
 					Grid.DrawBoundaryRange(spriteBatch, drawnDepth, depth);
@@ -686,7 +686,7 @@ public partial class GameSession : Game
 			}
 			else
 			{
-				Rectangle destinationRectangle = new Rectangle((int)building.Position.X, (int)building.Position.Y, Grid.B(), Grid.B());
+				Rectangle destinationRectangle = new Rectangle((int)building.Position.X, (int)building.Position.Y, Grid.GetTileSize(), Grid.GetTileSize());
 				spriteBatch.Draw(textures.GetTexture01(), destinationRectangle, Color.LimeGreen * 0.1f);
 			}
 		}
@@ -724,7 +724,7 @@ public partial class GameSession : Game
 
 		if (!BuildingsByCell.ContainsKey(cell))
 		{
-			Vector2 from = new Vector2(cell.X * Grid.B(), cell.Y * Grid.B());
+			Vector2 from = new Vector2(cell.X * Grid.GetTileSize(), cell.Y * Grid.GetTileSize());
 			Texture2D texture = GetBuildingTexture(kind);
 			Building value = new Building((int)from.X, (int)from.Y, kind, texture, null);
 			value.Group = group;
@@ -788,7 +788,7 @@ public partial class GameSession : Game
 
 		Vector2 vector = ((home != null) ? HeroPosition(home) : Grid.GetCenterPosition());
 		player = new Caster(heroClass, vector, home);
-		player.SetLevel(LocalPlayer.A());
+		player.SetLevel(LocalPlayer.Level);
 		FallbackScreen = null;
 		// retryCount (the pending hero level) is set by TryUpgradeHero and is used once. A value of 1 or less leaves
 		// the level unchanged.
@@ -812,8 +812,8 @@ public partial class GameSession : Game
 
 		Messages.Add(StringTable.iO() + player.GetClassName() + StringTable.iP());
 		MessageTimes.Add(0f);
-		ActiveDialog?.SendHeroClass(LocalPlayer.A(), (byte)heroClass, vector);
-		ActiveDialog?.SendInventory(LocalPlayer.A(), player);
+		ActiveDialog?.SendHeroClass(LocalPlayer.Level, (byte)heroClass, vector);
+		ActiveDialog?.SendInventory(LocalPlayer.Level, player);
 		if (HasActiveLayout())
 		{
 			AnimationQueue.Close();
@@ -856,7 +856,7 @@ public partial class GameSession : Game
 		retryCount = hero.GetLevel2();
 		foreach (global::Items.ItemDefinition item in hero.Abilities)
 		{
-			LocalPlayer.g().Add(item);
+			LocalPlayer.Items.Add(item);
 		}
 
 		CloseOverlay();
@@ -874,7 +874,7 @@ public partial class GameSession : Game
 	internal Vector2 HeroPosition(Building home)
 	{
 		Point point = Grid.FindNearestOpenCell(new Point(home.TilePoint().X, home.TilePoint().Y + 1), 12);
-		return new Vector2(point.X * Grid.B() + (float)Grid.B() / 2f, point.Y * Grid.B() + (float)Grid.B() / 2f);
+		return new Vector2(point.X * Grid.GetTileSize() + (float)Grid.GetTileSize() / 2f, point.Y * Grid.GetTileSize() + (float)Grid.GetTileSize() / 2f);
 	}
 
 	public void PlaceHeroCandidate()
@@ -913,8 +913,8 @@ public partial class GameSession : Game
 			FallbackScreen = null;
 			Messages.Add(StringTable.iO() + player.GetClassName() + StringTable.@is());
 			MessageTimes.Add(0f);
-			ActiveDialog?.SendHeroClass(LocalPlayer.A(), (byte)player.GetHeroClass(), vector);
-			ActiveDialog?.SendInventory(LocalPlayer.A(), player);
+			ActiveDialog?.SendHeroClass(LocalPlayer.Level, (byte)player.GetHeroClass(), vector);
+			ActiveDialog?.SendInventory(LocalPlayer.Level, player);
 		}
 	}
 
@@ -937,7 +937,7 @@ public partial class GameSession : Game
 			return;
 		}
 
-		float tileSize = Grid.B();
+		float tileSize = Grid.GetTileSize();
 		Vector2 center = source.Position + new Vector2(tileSize / 2f, tileSize / 2f);
 		// Seven tiles. Squared distances avoid a square root.
 		float radius = 7f * tileSize;
@@ -1005,7 +1005,7 @@ public partial class GameSession : Game
 			// Each call costs 10 coins while a guard exists, the inventory is open and a level is
 			// active. Coins never go below 0.
 			LocalPlayer.kwk = Math.Max(0, LocalPlayer.kwk - 10);
-			Vector2 center = guard.Position + new Vector2((float)Grid.B() / 2f, (float)Grid.B() / 2f);
+			Vector2 center = guard.Position + new Vector2((float)Grid.GetTileSize() / 2f, (float)Grid.GetTileSize() / 2f);
 			// The running counter gives each popup its own key.
 			string key = StringTable.iu() + guardIndex++;
 			string text = StringTable.bZ() + 10 + StringTable.iV();

@@ -58,7 +58,7 @@ public partial class GameSession : Game
         int visibleCount = 0;
         // First pass only counts. Airborne enemies are counted before visible ones, so an enemy
         // that is both counts as airborne only.
-        foreach (Enemy item in ActiveLevel.d())
+        foreach (Enemy item in ActiveLevel.ActiveEnemies)
         {
             if (item != null && item.IsAlive())
             {
@@ -81,7 +81,7 @@ public partial class GameSession : Game
             {
                 Messages.Add(StringTable.iw());
                 MessageTimes.Add(0f);
-                foreach (Enemy item2 in ActiveLevel.d())
+                foreach (Enemy item2 in ActiveLevel.ActiveEnemies)
                 {
                     if (item2 != null && item2.IsAlive() && item2.IsVisible)
                     {
@@ -101,7 +101,7 @@ public partial class GameSession : Game
             {
                 return;
             }
-            foreach (Enemy item3 in ActiveLevel.d())
+            foreach (Enemy item3 in ActiveLevel.ActiveEnemies)
             {
                 if (item3 != null && item3.IsAlive() && item3.IsAirborne)
                 {
@@ -112,7 +112,7 @@ public partial class GameSession : Game
             return;
         }
         // This loop runs only when visible enemies exist and the cooldown has not expired yet.
-        foreach (Enemy item4 in ActiveLevel.d())
+        foreach (Enemy item4 in ActiveLevel.ActiveEnemies)
         {
             if (item4 != null && item4.IsAlive() && item4.IsVisible)
             {
@@ -173,7 +173,7 @@ public partial class GameSession : Game
         {
             // A full turn in radians, so the angle can point anywhere.
             float angle = (float)(random.NextDouble() * 6.2831854820251465);
-            float distance = Grid.B() * (1.5f + (float)random.NextDouble() * 2.5f);
+            float distance = Grid.GetTileSize() * (1.5f + (float)random.NextDouble() * 2.5f);
             faSpark = player.Position + new Vector2(MathF.Cos(angle), MathF.Sin(angle)) * distance;
         }
         else
@@ -242,10 +242,10 @@ public partial class GameSession : Game
         bool flag = false;
         // With trait 81 and at least 50 bag items, the highest-rarity item is spent instead of a
         // life. The strict > keeps the first of several equally rare items.
-        if (fs.CountTrait((ItemTrait)81) > 0 && LocalPlayer.g().Count >= 50)
+        if (fs.CountTrait((ItemTrait)81) > 0 && LocalPlayer.Items.Count >= 50)
         {
             IItem bestItem = null;
-            foreach (IItem item in LocalPlayer.g())
+            foreach (IItem item in LocalPlayer.Items)
             {
                 if (item != null && (bestItem == null || (int)item.Rarity > (int)bestItem.Rarity))
                 {
@@ -254,7 +254,7 @@ public partial class GameSession : Game
             }
             if (bestItem != null)
             {
-                LocalPlayer.g().Remove(bestItem);
+                LocalPlayer.Items.Remove(bestItem);
                 CloseOverlay();
                 flag = true;
                 Color faColor = new Color(200, 120, 255);
@@ -764,10 +764,10 @@ public partial class GameSession : Game
                 Point faTile = new Point(item5.TileX, item5.TileY);
                 // If the saved tile rejects the tower, one retry is made at Grid.A(faTile, 24).
                 // Towers that fail both attempts are skipped.
-                if (!TryPlaceEntity(faTile, item5.Type, LocalPlayer.A(), false, out var faTower, true) || faTower == null)
+                if (!TryPlaceEntity(faTile, item5.Type, LocalPlayer.Level, false, out var faTower, true) || faTower == null)
                 {
                     faTile = Grid.FindNearestOpenCell(faTile, 24);
-                    if (!TryPlaceEntity(faTile, item5.Type, LocalPlayer.A(), false, out faTower, true) || faTower == null)
+                    if (!TryPlaceEntity(faTile, item5.Type, LocalPlayer.Level, false, out faTower, true) || faTower == null)
                     {
                         continue;
                     }
@@ -847,7 +847,7 @@ public partial class GameSession : Game
         }
         if (LocalPlayer != null)
         {
-            foreach (IItem item2 in LocalPlayer.g())
+            foreach (IItem item2 in LocalPlayer.Items)
             {
                 if (item2 is global::Items.ItemDefinition faItem)
                 {
@@ -945,7 +945,7 @@ public partial class GameSession : Game
                     for (int k = -i; k <= i && !found; k++)
                     {
                         Point candidate = new Point(start.X + j, start.Y + k);
-                        if (candidate.X >= 0 && candidate.Y >= 0 && candidate.X < Grid.A() && candidate.Y < Grid.a() && Grid.jxp[candidate.X, candidate.Y] == 0 && !Grid.IsOccupied(candidate) && !BuildingsByCell.ContainsKey(candidate))
+                        if (candidate.X >= 0 && candidate.Y >= 0 && candidate.X < Grid.Width() && candidate.Y < Grid.Height() && Grid.jxp[candidate.X, candidate.Y] == 0 && !Grid.IsOccupied(candidate) && !BuildingsByCell.ContainsKey(candidate))
                         {
                             target = candidate;
                             found = true;
@@ -958,7 +958,7 @@ public partial class GameSession : Game
                 BuildingsByCell.Remove(point);
                 tower.TilePoint(target);
                 // Position is the tile index times Grid.B() on each axis, matching the new key.
-                tower.Position = new Vector2(target.X * Grid.B(), target.Y * Grid.B());
+                tower.Position = new Vector2(target.X * Grid.GetTileSize(), target.Y * Grid.GetTileSize());
                 BuildingsByCell[target] = tower;
                 GetParticleSystem()?.SpawnGlowingUpwardParticles(tower.GetAnchorPoint(), 8, new Color(180, 220, 255), 1.1f);
             }

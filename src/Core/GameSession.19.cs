@@ -234,7 +234,7 @@ public partial class GameSession : Game
             Color overlayColor = Color.Lerp(new Color(255, 220, 140), BiomeData.AccentColor, 0.75f);
             // Bounds are fetched once, and motes spawn only when particles run, outside
             // interactive mode, with a camera.
-            bool spawnOverlayMotes = ParticleBatch.IsActive() && !IsInteractive() && Camera2 != null;
+            bool spawnOverlayMotes = ParticleBatch.IsAvailable && !IsInteractive() && Camera2 != null;
             Rectangle overlayBounds = spawnOverlayMotes ? Camera2.GetVisibleBounds() : default;
             foreach (var entry in Grid.OverlayEntries)
             {
@@ -304,7 +304,7 @@ public partial class GameSession : Game
         // Heat ripples and embers occur in normal grids, or in special grids only when the region
         // is lava.
         bool emitsHeat = !Grid.IsSpecial() || Grid.Biome == RoguelikeBiome.Lava;
-        bool spawnEmbers = emitsHeat && ParticleBatch.IsActive() && !IsInteractive() && Camera2 != null;
+        bool spawnEmbers = emitsHeat && ParticleBatch.IsAvailable && !IsInteractive() && Camera2 != null;
         Rectangle emberBounds = spawnEmbers ? Camera2.GetVisibleBounds() : default;
         // Same generator as the overlay motes, so both loops draw from one sequence.
         Random rng = random;

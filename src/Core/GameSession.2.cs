@@ -489,7 +489,7 @@ void SetDifficulty(EvvaBex.Interfaces.DifficultyLevel difficulty)
         public void ClearCell(Point cell, bool endRun)
         {
             Grid?.DecorBounds.Remove(cell);
-            ActiveLevel?.RemoveCell(cell);
+            ActiveLevel?.RemoveSpawnArea(cell);
 
             Messages.Add(StringTable.dR() + cell.X + StringTable.ce() + cell.Y + StringTable.dr());
             MessageTimes.Add(0f);

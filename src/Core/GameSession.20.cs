@@ -733,7 +733,7 @@ public partial class GameSession : Game
         // gives 10.5, which becomes 10.
         var scaledHealth = ToTicks(health * 25d);
         var scaledReward = ToTicks(reward * 2d);
-        var enemy = ActiveLevel.SpawnCustom(texture, 8, 128, 128, true, scaledHealth, (int)Math.Round(attack * 1.05), scaledReward, 0L);
+        var enemy = ActiveLevel.SpawnBoss(texture, 8, 128, 128, true, scaledHealth, (int)Math.Round(attack * 1.05), scaledReward, 0L);
         if (enemy == null)
         {
             return;
@@ -753,7 +753,7 @@ public partial class GameSession : Game
             return;
         }
 
-        var enemy = ActiveLevel.SpawnCustom(textures.GetTexture56(), 8, 128, 128, false, health, attack, reward, 0L);
+        var enemy = ActiveLevel.SpawnBoss(textures.GetTexture56(), 8, 128, 128, false, health, attack, reward, 0L);
         if (enemy == null)
         {
             return;

@@ -27,8 +27,8 @@ namespace Core
                 {
                     Point spawnCell = Owner.Grid.FindNearestOpenCell(Owner.Grid.GetSpawnPoints()[0], 12);
                     Owner.LocalPlayer.Position = new Vector2(
-                        spawnCell.X * Owner.Grid.TileSize() + Owner.Grid.TileSize() / 2f,
-                        spawnCell.Y * Owner.Grid.TileSize() + Owner.Grid.TileSize() / 2f);
+                        spawnCell.X * Owner.Grid.GetTileSize() + Owner.Grid.GetTileSize() / 2f,
+                        spawnCell.Y * Owner.Grid.GetTileSize() + Owner.Grid.GetTileSize() / 2f);
                     return;
                 }
 
@@ -43,8 +43,8 @@ namespace Core
                             // Cell centre in world units. For example, x = 3 with a tile size of
                             // 32 gives 3 * 32 + 16 = 112.
                             Owner.LocalPlayer.Position = new Vector2(
-                                x * Owner.Grid.TileSize() + Owner.Grid.TileSize() / 2f,
-                                y * Owner.Grid.TileSize() + Owner.Grid.TileSize() / 2f);
+                                x * Owner.Grid.GetTileSize() + Owner.Grid.GetTileSize() / 2f,
+                                y * Owner.Grid.GetTileSize() + Owner.Grid.GetTileSize() / 2f);
                             break;
                         }
                     }

@@ -8,14 +8,6 @@ namespace Core;
 
 public partial class GameSession : Microsoft.Xna.Framework.Game
 {
-    internal System.TimeSpan TotalTime() => GetElapsedTime();
-
-    /// <summary>
-    /// The hero the local player controls, or the one still waiting to be placed.
-    /// </summary>
-    /// <summary>
-    /// The flag that SetTransitionActive sets, read as IsTransitionActive.
-    /// </summary>
     internal bool TryPlaceBuilding(Microsoft.Xna.Framework.Point cell, string kind, int owner, bool broadcast, out Building placed, bool ignoreLimit = false)
         => TryPlaceEntity(cell, kind, owner, broadcast, out placed, ignoreLimit);
 
@@ -27,10 +19,6 @@ public partial class GameSession : Microsoft.Xna.Framework.Game
 
     // The map list, the map editor and the network layer leave to the main menu and open the
     // editor under these names.
-    public void ReturnToMenu() => ResetGame();
-
-    public void EnterEditor(CustomMapData map) => ShowMapEditor(map);
-
     /// <summary>
     /// Called by the network layer after it has killed and despawned an enemy. An enemy that was
     /// being inspected is dropped together with its info panel, as when the panel is closed.

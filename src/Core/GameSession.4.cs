@@ -216,7 +216,7 @@ namespace Core
                     else if (altPanelVisible)
                         altPanelVisible = false;
                     else if (ClearSelection()) { }
-                    else if (Actions?.IsCapturingInput() is true) { }
+                    else if (Actions?.IsNaming() is true) { }
                     else if (InfoPanel?.IsOpen is true)
                         InfoPanel.Close();
                     else if (Menu?.IsOpen is true)
@@ -369,7 +369,7 @@ namespace Core
                 Profiler.EndSample();
                 if (ActiveDialog != null)
                 {
-                    ActiveDialog?.SendHeroMovement(LocalPlayer.Position, LocalPlayer.GetFacing(), LocalPlayer.GetState());
+                    ActiveDialog?.SendHeroMovement(LocalPlayer.Position, LocalPlayer.IsMoving, LocalPlayer.GetState());
                 }
             }
             if (Camera2 != null && base.IsActive && !IsPaused() && LocalPlayer != null)
@@ -458,7 +458,7 @@ namespace Core
                         // The spawn connector is picked by group modulo the connector count, so
                         // group 5 with 3 connectors uses connector 2. Groups beyond the count wrap
                         // around.
-                        Microsoft.Xna.Framework.Point connector = Grid.Connectors[LocalPlayer.GetGroup() % Grid.Connectors.Count];
+                        Microsoft.Xna.Framework.Point connector = Grid.Connectors[LocalPlayer.Level % Grid.Connectors.Count];
                         Microsoft.Xna.Framework.Point openCell = Grid.FindNearestOpenCell(connector, 12);
                         LocalPlayer.Position = CellCenter(openCell);
                     }
@@ -588,7 +588,7 @@ namespace Core
 
                 Profiler.BeginSample(StringTable.ProfileEffects());
                 GetParticleSystem().Update(stepTime);
-                GetCamera().Update((float)stepTime.ElapsedGameTime.TotalSeconds);
+                GetCamera().UpdateTrails((float)stepTime.ElapsedGameTime.TotalSeconds);
 
                 AttackEffects.Update(stepTime);
                 ParticleField.Update(stepTime);
@@ -623,7 +623,7 @@ namespace Core
                 }
                 else if (ActiveLevel != null)
                 {
-                    ActiveLevel.UpdateIdle(stepTime, LocalPlayer.Position);
+                    ActiveLevel.UpdateEnemiesOnly(stepTime, LocalPlayer.Position);
                 }
                 Profiler.EndSample();
 
@@ -759,7 +759,7 @@ namespace Core
                 // slot.
                 if (rightClick && LocalPlayer != null && Grid != null && !AnimationQueue.IsOpen && !ClickHandler.IsOpen && !Collision.IsOpen && !wasDragging && !Board.IsEnabled && !hadPendingMove && !hasPendingMove && !Board.IsOpen() && !Board.IsPointerOver())
                 {
-                    if (Actions == null || !Actions.IsVisible() || !Actions.Contains(mouse.Position))
+                    if (Actions == null || !Actions.IsVisible() || !Actions.ContainsPoint(mouse.Position))
                     {
                         if (Minimap == null || !SettingsManager.Current.ShowMinimap || !Minimap.IsInsidePanel(mouse.Position))
                         {
@@ -775,7 +775,7 @@ namespace Core
                                 }
                                 else
                                 {
-                                    LocalPlayer.MoveTo(worldTarget);
+                                    LocalPlayer.SetDestination(worldTarget);
                                 }
                             }
                         }
@@ -785,7 +785,7 @@ namespace Core
                 {
                     Vector2 screenPoint = Camera2.ScreenToWorld(new Vector2((float)mouse.X, (float)mouse.Y));
                     Vector2 worldPoint = IsoGrid.IsometricEnabled ? IsoGrid.ScreenToWorld(screenPoint.X, screenPoint.Y) : screenPoint;
-                    bool overPanel = (Actions?.Contains(mouse.Position) ?? false) || (hudPanel?.ContainsPoint(mouse.Position) ?? false);
+                    bool overPanel = (Actions?.ContainsPoint(mouse.Position) ?? false) || (hudPanel?.ContainsPoint(mouse.Position) ?? false);
                     if (GetIsFading() && player != null && !player.IsDead2())
                     {
                         bool handled = false;
@@ -825,7 +825,7 @@ namespace Core
                                 // corner, and the first hit in dictionary order wins.
                                 foreach (Building building in BuildingsByCell.Values)
                                 {
-                                    if (building?.HasHealth() is true && building.Group == LocalPlayer.GetGroup())
+                                    if (building?.HasHealth() is true && building.Group == LocalPlayer.Level)
                                     {
                                         Rectangle buildingBounds = new Rectangle((int)building.Position.X, (int)building.Position.Y, Grid.GetTileSize(), Grid.GetTileSize());
                                         if (buildingBounds.Contains(worldPoint))
@@ -921,13 +921,13 @@ namespace Core
                             Rectangle slotBounds = new Rectangle((int)slot.GetPosition().X, (int)slot.GetPosition().Y, slot.width, slot.height);
                             // Slots can outnumber items, so the index is checked against the item
                             // count before reading it.
-                            if (slotBounds.Contains(ScaledMouse.GetScaledState().Position) && i < LocalPlayer.GetItems().Count)
+                            if (slotBounds.Contains(ScaledMouse.GetScaledState().Position) && i < LocalPlayer.Items.Count)
                             {
                                 if (DraggedItem != null)
                                 {
                                     return;
                                 }
-                                DraggedItem = LocalPlayer.GetItems()[i];
+                                DraggedItem = LocalPlayer.Items[i];
                                 SelectedIndex2 = i;
                                 break;
                             }
@@ -1027,10 +1027,10 @@ namespace Core
                 Hud.SetDetailAnchor(Rectangle.Empty);
                 Hud.Update(gameTime);
             }
-            else if (Hud != null && IsTyping && Actions != null && Actions.IsVisible() && Actions.GetSelected()?.IsMoving != true)
+            else if (Hud != null && IsTyping && Actions != null && Actions.IsVisible() && Actions.Target?.IsMoving != true)
             {
-                Hud.SetAnchor(Actions.GetBounds());
-                Hud.SetDetailAnchor(Actions.GetDetailBounds());
+                Hud.SetAnchor(Actions.Bounds);
+                Hud.SetDetailAnchor(Actions.Slot1Bounds);
                 if (!Hud.IsShown())
                 {
                     if (Actions.IsExpanded())

@@ -173,7 +173,7 @@ public partial class GameSession : Microsoft.Xna.Framework.Game
         }
         useGrading = (useGrading && this.Achievements.HasEffect);
         // Set whenever the texture exists, regardless of settings.
-        if (!ParticleBatch.HasEffect() && this.textures?.postEffect06 != null)
+        if (!ParticleBatch.IsAvailable && this.textures?.postEffect06 != null)
         {
             ParticleBatch.SetEffect(this.textures.postEffect06);
         }
@@ -349,7 +349,7 @@ public partial class GameSession : Microsoft.Xna.Framework.Game
             }
             if (this.ActiveLevel != null)
             {
-                foreach (Enemy enemy in this.ActiveLevel.d())
+                foreach (Enemy enemy in this.ActiveLevel.ActiveEnemies)
                 {
                     enemy.Draw(this.spriteBatch);
                 }
@@ -446,7 +446,7 @@ public partial class GameSession : Microsoft.Xna.Framework.Game
         }
         // The relief texture and output are passed only while Options is rendering this frame;
         // otherwise both are null.
-        if (this.GetCamera().A())
+        if (this.GetCamera().LightMapReady)
         {
             Profiler.BeginSample(StringTable.eo());
             this.GetCamera().Composite(this.spriteBatch, base.GraphicsDevice.Viewport.Width, base.GraphicsDevice.Viewport.Height, this.Options.IsRendering ? this.textures?.postEffect07 : null, this.Options.IsRendering ? this.Options.OutputTexture : null, null);

@@ -436,7 +436,7 @@ namespace Core
                 return false;
             // One living enemy in a blocked lane is enough to refuse. Dead enemies in blocked
             // lanes are ignored.
-            foreach (Enemy enemy in this.ActiveLevel.GetActiveEnemies())
+            foreach (Enemy enemy in this.ActiveLevel.ActiveEnemies)
             {
                 if (enemy.IsAlive() && AutoBuilder.IsAutoTeam(enemy.Lane))
                     return false;

@@ -46,7 +46,7 @@ public static class GlowEffects
         float heightScale;
         if (IsoGrid.IsometricEnabled)
         {
-            float widthMod = (float)Math.Sqrt(2) / GameSession.GetInstance().Grid.B();
+            float widthMod = (float)Math.Sqrt(2) / GameSession.GetInstance().Grid.GetTileSize();
             // The isometric footprint keeps a 424:240 width-to-height ratio.
             widthScale = (effectiveRadius * 2f) * 424f * widthMod * 0.5f;
             heightScale = (effectiveRadius * 2f) * 240f * widthMod * 0.5f;

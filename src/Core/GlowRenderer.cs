@@ -51,7 +51,7 @@ internal static class GlowRenderer
 	{
 		if (enemy.Lane >= 0)
 		{
-			int? localLane = GameSession.GetInstance()?.LocalPlayer?.GetLane();
+			int? localLane = GameSession.GetInstance()?.LocalPlayer?.Level;
 			if (enemy.Lane != localLane.GetValueOrDefault())
 			{
 				return LocalPeerMarker;

@@ -344,7 +344,7 @@ namespace Core
 
         private static Vector2 TileCenter(Point cell, TileMap map)
         {
-            return new Vector2(cell.X * map.B() + map.B() / 2f, cell.Y * map.B() + map.B() / 2f);
+            return new Vector2(cell.X * map.GetTileSize() + map.GetTileSize() / 2f, cell.Y * map.GetTileSize() + map.GetTileSize() / 2f);
         }
 
         /// <summary>
@@ -358,8 +358,8 @@ namespace Core
             int width = map.jxp.GetLength(0);
             int height = map.jxp.GetLength(1);
 
-            Point start = new Point((int)(from.X / map.B()), (int)(from.Y / map.B()));
-            Point goal = new Point((int)(to.X / map.B()), (int)(to.Y / map.B()));
+            Point start = new Point((int)(from.X / map.GetTileSize()), (int)(from.Y / map.GetTileSize()));
+            Point goal = new Point((int)(to.X / map.GetTileSize()), (int)(to.Y / map.GetTileSize()));
 
             var structures = GameSession.GetInstance().BuildingsByCell;
             // The start maps to itself so it is never queued again, and so the rebuild loop below
@@ -463,9 +463,9 @@ namespace Core
             if (enemy != null || boss || building != null)
             {
                 Vector2 targetPosition = enemy != null ? enemy.Position : boss ? GameSession.GetInstance().player.Position
-                    : building.Position + new Vector2((map?.B() ?? 300) / 2f, (map?.B() ?? 300) / 2f);
-                float targetRadius = enemy != null ? enemy.a() * 0.5f
-                    : (boss ? 60f : (map?.B() ?? 300) * 0.5f);
+                    : building.Position + new Vector2((map?.GetTileSize() ?? 300) / 2f, (map?.GetTileSize() ?? 300) / 2f);
+                float targetRadius = enemy != null ? enemy.Level * 0.5f
+                    : (boss ? 60f : (map?.GetTileSize() ?? 300) * 0.5f);
 
                 // Range is measured to the edge of the target. Half the enemy's size, 60 for the
                 // boss or half a tile for a building is subtracted, with a tile size of 300 used
@@ -639,7 +639,7 @@ namespace Core
 
             Building nearestBuilding = null;
             float nearestBuildingDistance = SeekRadius;
-            int tileSize = map?.B() ?? 300;
+            int tileSize = map?.GetTileSize() ?? 300;
 
             foreach (Building building in GameSession.GetInstance().BuildingsByCell.Values)
             {
@@ -1002,8 +1002,8 @@ namespace Core
             // and not at all outside the grid.
             if (map?.kam != null && GameSession.GetInstance().ActiveDialog == null)
             {
-                var cell = new Point((int)(Position.X / map.B()), (int)(Position.Y / map.B()));
-                if (cell.X < 0 || cell.Y < 0 || cell.X >= map.A() || cell.Y >= map.a()) return;
+                var cell = new Point((int)(Position.X / map.GetTileSize()), (int)(Position.Y / map.GetTileSize()));
+                if (cell.X < 0 || cell.Y < 0 || cell.X >= map.Width() || cell.Y >= map.Height()) return;
                 if (map.kam[cell.X, cell.Y] != TileKind.B) return;
             }
 
@@ -1035,8 +1035,8 @@ namespace Core
             TileMap map = GameSession.GetInstance().Grid;
             if (map?.kam != null && GameSession.GetInstance().ActiveDialog == null)
             {
-                var cell = new Point((int)(Position.X / map.B()), (int)(Position.Y / map.B()));
-                if (cell.X < 0 || cell.Y < 0 || cell.X >= map.A() || cell.Y >= map.a()) return;
+                var cell = new Point((int)(Position.X / map.GetTileSize()), (int)(Position.Y / map.GetTileSize()));
+                if (cell.X < 0 || cell.Y < 0 || cell.X >= map.Width() || cell.Y >= map.Height()) return;
                 if (map.kam[cell.X, cell.Y] != TileKind.B) return;
             }
             Vector2 drawPosition = IsoGrid.IsometricEnabled ? IsoGrid.WorldToScreen(Position.X, Position.Y) : Position;

@@ -519,7 +519,7 @@ public class HeroActor
         GameSession session = GameSession.GetInstance();
         // Highlight needs a valid slot, a non-null hig and a false w(), and applies when
         // AutoBuilder.AreAllies rejects this slot.
-        return SlotIndex >= 0 && session.ActiveDialog != null && !session.IsTransitionActive() && !Menus.AutoBuilder.AreAllies(SlotIndex, session.LocalPlayer.A());
+        return SlotIndex >= 0 && session.ActiveDialog != null && !session.IsTransitionActive() && !Menus.AutoBuilder.AreAllies(SlotIndex, session.LocalPlayer.Level);
     }
 
     private void DrawProjectiles(SpriteBatch spriteBatch)

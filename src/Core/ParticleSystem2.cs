@@ -48,7 +48,7 @@ public static class ParticleSystem2
         {
             return;
         }
-        AnimatedSprite sprite = enemy?.g();
+        AnimatedSprite sprite = enemy?.Controller;
         if (sprite == null)
         {
             return;
@@ -66,7 +66,7 @@ public static class ParticleSystem2
             clip = array[GameSession.GetInstance().random.Next(array.Length)],
             Direction = sprite.Direction,
             Position = enemy.Position,
-            Scale = Math.Max(enemy.a(), enemy.B()) * sprite.Scale,
+            Scale = Math.Max(enemy.Level, enemy.Charges) * sprite.Scale,
             // Gold-tinted burst when kfd is set, plain white otherwise.
             Tint = ((enemy.Lane >= 0) ? Color.Lerp(Color.White, Color.Gold, 0.45f) : Color.White)
         });
@@ -168,8 +168,8 @@ public static class ParticleSystem2
         {
             // Bursts outside the map grid are skipped before indexing kam, which would otherwise
             // throw.
-            Point point = new Point((int)(item.Position.X / (float)map.B()), (int)(item.Position.Y / (float)map.B()));
-            if (point.X < 0 || point.Y < 0 || point.X >= map.A() || point.Y >= map.a())
+            Point point = new Point((int)(item.Position.X / (float)map.GetTileSize()), (int)(item.Position.Y / (float)map.GetTileSize()));
+            if (point.X < 0 || point.Y < 0 || point.X >= map.Width() || point.Y >= map.Height())
             {
                 continue;
             }

@@ -26,7 +26,7 @@ namespace Core
             // The search is rooted at the start, so a target's parent is the tile just before it
             // on the path back to the enemy; that parent is the step returned.
             SearchState state = GetState(id, start, map);
-            Point targetTile = new((int)(target.X / map.B()), (int)(target.Y / map.B()));
+            Point targetTile = new((int)(target.X / map.GetTileSize()), (int)(target.Y / map.GetTileSize()));
             int localX = targetTile.X - state.MinX;
             int localY = targetTile.Y - state.MinY;
             if (localX < 0 || localY < 0 || localX >= WindowSize || localY >= WindowSize) return false;
@@ -36,7 +36,7 @@ namespace Core
             if (state.Visited[index] != state.Version) return false;
             Point parent = state.Parents[index];
             // World coords of tile TOP-LEFT are tileX*B, tileY*B; center is +B/2
-            nextStep = new Microsoft.Xna.Framework.Vector2(parent.X * map.B() + (map.B() / 2f), parent.Y * map.B() + (map.B() / 2f));
+            nextStep = new Microsoft.Xna.Framework.Vector2(parent.X * map.GetTileSize() + (map.GetTileSize() / 2f), parent.Y * map.GetTileSize() + (map.GetTileSize() / 2f));
             return true;
         }
 
@@ -44,7 +44,7 @@ namespace Core
 
         private static SearchState GetState(int id, Microsoft.Xna.Framework.Vector2 start, TileMap map)
         {
-            Point startTile = new((int)(start.X / map.B()), (int)(start.Y / map.B()));
+            Point startTile = new((int)(start.X / map.GetTileSize()), (int)(start.Y / map.GetTileSize()));
             double now = GameSession.GetInstance().GetElapsedTime().TotalSeconds;
             if (Cache.TryGetValue(id, out SearchState state))
             {

@@ -142,7 +142,7 @@ namespace Core
 
             // When no map is loaded a 300-unit tile is assumed, so the body can still be placed
             // before the map exists.
-            float tileSize = map != null ? map.B() : 300;
+            float tileSize = map != null ? map.GetTileSize() : 300;
             // The body's stored position is offset up-left by a tenth of a tile from the seeker's
             // centre.
             this.Body.Position = this.Position - new Vector2(tileSize * 0.1f, tileSize * 0.1f);
@@ -194,7 +194,7 @@ namespace Core
                 if (Vector2.Distance(this.Position, chaseTarget.Value) > engageRange)
                     this.FollowPath(chaseTarget.Value, dt, map);
             }
-            else if (Vector2.DistanceSquared(this.Position, this.homePosition) > map.B() * 1.2f * (map.B() * 1.2f))
+            else if (Vector2.DistanceSquared(this.Position, this.homePosition) > map.GetTileSize() * 1.2f * (map.GetTileSize() * 1.2f))
                 this.FollowPath(this.homePosition, dt, map);
             // Attacks are allowed only once the seeker has risen to 120, which is three quarters
             // of MaxHoverHeight, so it does not fire during its takeoff.
@@ -208,7 +208,7 @@ namespace Core
             // Charge state is sampled before the body update so that a charge ending during this
             // frame can be detected and shown as an energy dissipation burst.
             bool wasCharging = this.Body.IsRecoiling();
-            this.Body.lzs(gameTime, enemies, blockedTiles);
+            this.Body.Update(gameTime, enemies, blockedTiles);
             if (wasCharging && !this.Body.IsRecoiling())
             {
                 float spriteSize = IsoGrid.IsometricEnabled ? 144f : BaseSpriteSize;
@@ -255,7 +255,7 @@ namespace Core
             this.targetSeeker = null;
 
             TileMap map = GameSession.GetInstance().Grid;
-            int tileSize = map.B();
+            int tileSize = map.GetTileSize();
             int width = map.kam.GetLength(0);
             int height = map.kam.GetLength(1);
             Enemy nearestEnemy = null;
@@ -295,7 +295,7 @@ namespace Core
             float laneTileSize = 1f;
             if (restrictToLane)
             {
-                laneTileSize = map.B();
+                laneTileSize = map.GetTileSize();
                 laneArea = map.GetZones()[this.laneIndex].Bounds;
                 // Team 0 and above use one base area and negative teams use the other, so each
                 // side walks only toward its own side's base.
@@ -368,7 +368,7 @@ namespace Core
                 return true;
             }
             TileMap map = GameSession.GetInstance().Grid;
-            int tileSize = map.B();
+            int tileSize = map.GetTileSize();
             int width = map.kam.GetLength(0);
             int height = map.kam.GetLength(1);
             Enemy nearestEnemy = null;
@@ -557,7 +557,7 @@ namespace Core
                 {
                     // Seekers of team 0 and above are coloured as own when they match the local
                     // team (0 if unknown) and as allies otherwise. Negative teams are hostile.
-                    int localTeam = GameSession.GetInstance()?.LocalPlayer?.A() ?? 0;
+                    int localTeam = GameSession.GetInstance()?.LocalPlayer?.Level ?? 0;
                     if (this.Team != localTeam)
                     {
                         return AllyColor;
@@ -606,7 +606,7 @@ namespace Core
             {
                 return false;
             }
-            int tileSize = map.B();
+            int tileSize = map.GetTileSize();
             int tileX = (int)(this.Position.X / tileSize);
             int tileY = (int)(this.Position.Y / tileSize);
             if (tileX < 0 || tileY < 0 || tileX >= map.kam.GetLength(0) || tileY >= map.kam.GetLength(1))

@@ -125,19 +125,19 @@ namespace Core
                         // tile at lighting 0.5 gets 0.8 * (1 + 0.6) = 1.28.
                         anchorEffect.Parameters[StringTable.abN()]?.SetValue((molten ? 0.45f : watery ? 1f : 0.8f) * (1f + 1.2f * lighting));
                         LightRenderer lights = GameSession.GetInstance().GetCamera();
-                        bool useLightMap = lights.IsEnabled() && lights.GetLightMap() != null;
+                        bool useLightMap = lights.LightMapReady && lights.LightMap != null;
                         anchorEffect.Parameters[StringTable.abn()]?.SetValue(useLightMap ? (molten ? 0.55f : 0.9f) : 0f);
                         // One texture slot carries the light map when it is used, and the tile
                         // texture otherwise. The weight set just above is 0 in the second case.
-                        anchorEffect.Parameters[StringTable.abO()]?.SetValue((Texture)(useLightMap ? lights.GetLightMap() : anchorTexture));
+                        anchorEffect.Parameters[StringTable.abO()]?.SetValue((Texture)(useLightMap ? lights.LightMap : anchorTexture));
                         if (useLightMap)
                         {
                             Matrix transform = GameSession.GetInstance().Camera2.Transform;
                             // The camera scale (M11, M22) and translation (M41, M42) are divided
                             // by four times the light map size. For example, with a 320-pixel-wide
                             // light map, M11 of 2 becomes 2 / 1280.
-                            float lightWidth = lights.GetLightMap().Width * 4;
-                            float lightHeight = lights.GetLightMap().Height * 4;
+                            float lightWidth = lights.LightMap.Width * 4;
+                            float lightHeight = lights.LightMap.Height * 4;
                             anchorEffect.Parameters[StringTable.abo()]?.SetValue(new Vector4(transform.M11 / lightWidth, transform.M22 / lightHeight, transform.M41 / lightWidth, transform.M42 / lightHeight));
                             anchorEffect.Parameters[StringTable.abP()]?.SetValue(lights.ClearColor.ToVector3());
                         }

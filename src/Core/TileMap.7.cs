@@ -9,31 +9,12 @@ namespace Core;
 public partial class TileMap
 {
     /// <summary>
-    /// The side of one square cell in world units, the same value as GetTileSize. The short forms
-    /// B, CellSize and GetCellSize are the names other classes read it by.
-    /// </summary>
-    public int TileSize() => tileSize;
-
-    public int B() => tileSize;
-
-    public int CellSize() => tileSize;
-
-    public int GetCellSize() => tileSize;
-
-    /// <summary>
-    /// Cells across (x) and down (y). A and a are the short names of the same two counts.
+    /// Cells across (x) and down (y).
     /// </summary>
     public int Width() => width;
 
     public int Height() => height;
 
-    public int A() => width;
-
-    public int a() => height;
-
-    /// <summary>
-    /// Whether the world point lies on a blocked cell; see IsBlockedAt.
-    /// </summary>
     /// <summary>
     /// The wall grid, indexed [x, y]: 0 is open floor, anything else blocks. Walls and jxp are
     /// the names other classes read it by.
@@ -64,15 +45,6 @@ public partial class TileMap
     public bool IsLoaded => IsBuilt;
 
     public bool IsReady => IsBuilt;
-
-    public List<LayoutMetrics> Zones() => GetZones();
-
-    /// <summary>
-    /// The open cell nearest to origin within maxRadius cells; see FindNearestOpenCell.
-    /// </summary>
-    public Point FindNearestOpen(Point origin, int maxRadius = 12) => FindNearestOpenCell(origin, maxRadius);
-
-    public Point FindOpenCell(Point origin, int maxRadius = 12) => FindNearestOpenCell(origin, maxRadius);
 
     /// <summary>
     /// The biome behaviour whose textures RefreshThemeTextures last loaded, as the behaviour's

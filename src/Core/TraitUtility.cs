@@ -884,7 +884,7 @@ namespace Core
                 // units to the last struck point. If nothing is in range, the method returns
                 // before any hop is drawn.
                 Enemy target = null; float nearest = 500f;
-                foreach (Enemy candidate in spawner.d())
+                foreach (Enemy candidate in spawner.ActiveEnemies)
                 {
                     // A candidate must be non-null, pass b(), not have been struck yet, and share
                     // the origin's kfd value.
@@ -899,11 +899,11 @@ namespace Core
                 // hop and the chain cannot stall on a target that soaks nothing. For example, with
                 // 300 damage the first target soaks 120 and is hit for 300, leaving 180. If the
                 // next target soaks 200, it is hit for the full 180 and the chain ends there.
-                long absorbed = Math.Max(1L, target.A());
+                long absorbed = Math.Max(1L, target.get_Health());
                 // On a client that is not the host, the hit is only sent over the network,
                 // carrying the full remaining amount. When there is no network, or this machine is
                 // the host, the damage is applied directly to the target.
-                if (network != null && !network.IsHost) { network.SendItemDrop(target.get_Coins(), remaining); }
+                if (network != null && !network.IsHost) { network.SendItemDrop(target.Coins, remaining); }
                 else target.TakeHit(remaining, element, null, false, new Color(255, 160, 60), 1f, false, null, false);
                 ParticleSystem particles = GameSession.GetInstance().GetParticleSystem();
                 Color arcColor = new Color(255, 140, 40);
@@ -912,7 +912,7 @@ namespace Core
                 particles?.SpawnExplosionParticles(target.Position, 6, Color.White, 0.5f);
                 // The key is built from the target's K() value, so each struck enemy gets its own
                 // floating-text key.
-                string key = StringTable.aBC() + target.get_Coins();
+                string key = StringTable.aBC() + target.Coins;
                 string label = jump <= 1 ? StringTable.aBD() : StringTable.aBc() + jump + StringTable.bS();
                 FloatingTextManager.Show(key, label, target.Position + new Vector2(0f, -70f), arcColor, false, false, null, false, false, 1f, false, 0f);
                 // The chain stops once a target soaks all that is left. Otherwise the target is

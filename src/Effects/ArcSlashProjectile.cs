@@ -91,11 +91,11 @@ namespace Effects
                 if (!IsNearSegment(enemyCenter, tail, head, SWEEP_RADIUS)) continue;
 
                 // An enemy staying inside the sweep can be hit at most about ten times per second.
-                if (_lastHitTimes.TryGetValue(enemy.get_Coins(), out float lastHit) && _time - lastHit < HIT_INTERVAL) continue;
+                if (_lastHitTimes.TryGetValue(enemy.Coins, out float lastHit) && _time - lastHit < HIT_INTERVAL) continue;
 
                 // The time is recorded even when Piercing() suppresses damage, so the cosmetic
                 // effect follows the same interval.
-                _lastHitTimes[enemy.get_Coins()] = _time;
+                _lastHitTimes[enemy.Coins] = _time;
 
                 if (!Piercing)
                 {
@@ -266,7 +266,7 @@ namespace Effects
                 return false;
             }
 
-            int tileSize = map.B();
+            int tileSize = map.GetTileSize();
             Point tile = new Point(
                 (int)(worldPosition.X / tileSize),
                 (int)(worldPosition.Y / tileSize)

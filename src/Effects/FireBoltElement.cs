@@ -238,7 +238,7 @@ namespace Effects
             }
 
             TileMap map = GameSession.GetInstance().Grid;
-            int tileSize = map.B();
+            int tileSize = map.GetTileSize();
             Point tile = new Point((int)(Position.X / tileSize), (int)(Position.Y / tileSize));
             // The bolt is not drawn while its tile lies outside the map or isn't TileKind.B.
             if (tile.X < 0 || tile.Y < 0 || tile.X >= map.kam.GetLength(0) || tile.Y >= map.kam.GetLength(1) || map.kam[tile.X, tile.Y] != TileKind.B)

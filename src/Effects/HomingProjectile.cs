@@ -364,7 +364,7 @@ namespace Effects
             }
             TileMap map = GameSession.GetInstance().Grid;
             if (map == null) return;
-            int tileSize = map.TileSize();
+            int tileSize = map.GetTileSize();
             Point point = new Point((int)(this.Position.X / tileSize), (int)(this.Position.Y / tileSize));
             // Drawn only over floor tiles inside the map, so shots over walls or outside the grid
             // are not shown.

@@ -320,7 +320,7 @@ namespace Effects
                 return;
             // The cast truncates toward zero, so positions between -width and 0 map to tile 0 and
             // pass the bounds check.
-            int width = flag.B();
+            int width = flag.GetTileSize();
             Point pt = new Point(
                 (int)(Position.X / width),
                 (int)(Position.Y / width)

@@ -97,11 +97,11 @@ internal static class BonusHud
         }
         // The target is respawned whenever it is missing or the registry entry under its key is a
         // different object.
-        if (target is null || !session.ActiveLevel.GetEnemies().TryGetValue(target.get_Coins(), out var value) || value != target)
+        if (target is null || !session.ActiveLevel.GetEnemies().TryGetValue(target.Coins, out var value) || value != target)
         {
             // The registry is cleared before spawning, so only one target exists at a time.
             session.ActiveLevel.RemoveDecoys();
-            int cellSize = session.Grid.B();
+            int cellSize = session.Grid.GetTileSize();
             // The spawn point is three cells below the anchor point; the cell found from it is
             // then passed with 6.
             Vector2 anchor = session.Grid.GetOffset2() + new Vector2(0f, 3 * cellSize);
@@ -167,7 +167,7 @@ internal static class BonusHud
             return;
         }
         GameSession session = GameSession.GetInstance();
-        if (!session.HasActiveLayout() || session.ActiveLevel == null || !session.ActiveLevel.GetEnemies().TryGetValue(target.get_Coins(), out var value) || value != target)
+        if (!session.HasActiveLayout() || session.ActiveLevel == null || !session.ActiveLevel.GetEnemies().TryGetValue(target.Coins, out var value) || value != target)
         {
             return;
         }

@@ -635,7 +635,7 @@ public partial class Enemy
 	{
 		// 2^33 is larger than the int range of coins, so the score is positive for any coin count
 		// and cannot overflow.
-		return 8589934592L + this.get_Coins();
+		return 8589934592L + this.Coins;
 	}
 
 	internal int CountTrait(EvvaBex.ItemTrait trait)
@@ -1168,8 +1168,6 @@ public partial class Enemy
 			return multiplier * 1.35f;
 		}
 	}
-
-	public int get_Coins() => Coins;
 
 	public void set_Coins(int value) => Coins = value;
 

@@ -160,7 +160,7 @@ namespace Effects2
 
             // With no map or a zero tile size, no cell lookup is built and slotsByCell stays
             // empty.
-            int tileSize = session.Grid != null ? session.Grid.B() : 0;
+            int tileSize = session.Grid != null ? session.Grid.GetTileSize() : 0;
             foreach (var building in session.BuildingsByCell.Values)
             {
                 if (!slotsByBuilding.TryGetValue(building, out var slot))
@@ -256,13 +256,13 @@ namespace Effects2
             // map footprint in cells; a single cell when no tile map is loaded
             var map = session.Grid;
             int columns = 1, rows = 1;
-            if (map != null && map.jxp != null && map.B() > 0)
+            if (map != null && map.jxp != null && map.GetTileSize() > 0)
             {
                 // Map extent is the product of the two map values, divided by the cell size and
                 // rounded up, with at least one cell. For example, a product of 3200 gives 4
                 // columns.
-                columns = Math.Max(1, (int)Math.Ceiling((double)map.A() * map.B() / CellSize));
-                rows = Math.Max(1, (int)Math.Ceiling((double)map.a() * map.B() / CellSize));
+                columns = Math.Max(1, (int)Math.Ceiling((double)map.Width() * map.GetTileSize() / CellSize));
+                rows = Math.Max(1, (int)Math.Ceiling((double)map.Height() * map.GetTileSize() / CellSize));
             }
 
             // grow the head array if the map footprint grew
@@ -610,7 +610,7 @@ namespace Effects2
                 if (GameSession.GetInstance().IsTransitionActive())
                     enemy.Lane = -1;
                 else
-                    enemy.Lane = GameSession.GetInstance().LocalPlayer.A();
+                    enemy.Lane = GameSession.GetInstance().LocalPlayer.Level;
 
             enemy.SetBaseStats(baseHealth, baseSpeed, baseDamage, extraDamage);
             enemy.SetElementStatus(element);
@@ -637,7 +637,7 @@ namespace Effects2
 
             if (GameSession.GetInstance() != null && GameSession.GetInstance().ActiveDialog != null)
             {
-                int owner = spawnType != int.MinValue ? spawnType : GameSession.GetInstance().IsTransitionActive() ? -1 : GameSession.GetInstance().LocalPlayer.A();
+                int owner = spawnType != int.MinValue ? spawnType : GameSession.GetInstance().IsTransitionActive() ? -1 : GameSession.GetInstance().LocalPlayer.Level;
 
                 // The id is the absolute owner's digits followed by the counter's digits. For
                 // example, owner 2 and counter 15 give 215. int.Parse throws OverflowException
@@ -971,7 +971,7 @@ namespace Effects2
                 if (GameSession.GetInstance().IsTransitionActive())
                     boss.Lane = -1;
                 else
-                    boss.Lane = GameSession.GetInstance().LocalPlayer.A();
+                    boss.Lane = GameSession.GetInstance().LocalPlayer.Level;
 
             boss.SetBaseStats(health >= 0 ? health : baseHealth, speed >= 0 ? speed : baseSpeed, damage >= 0 ? damage : baseDamage, extra >= 0 ? extra : extraDamage);
             boss.BonusScore = ArmorBonus;
@@ -990,7 +990,7 @@ namespace Effects2
 
             if (GameSession.GetInstance() != null && GameSession.GetInstance().ActiveDialog != null)
             {
-                int owner = spawnType != int.MinValue ? spawnType : (GameSession.GetInstance().IsTransitionActive() ? -1 : GameSession.GetInstance().LocalPlayer.A());
+                int owner = spawnType != int.MinValue ? spawnType : (GameSession.GetInstance().IsTransitionActive() ? -1 : GameSession.GetInstance().LocalPlayer.Level);
                 int id = (int.Parse(Math.Abs(owner).ToString() + nextId++.ToString()));
                 enemies.Add(id, boss);
 
@@ -1105,7 +1105,7 @@ namespace Effects2
         public Enemy QueueSummon(Vector2 position, long health, int speed, long damage, int size = 190)
         {
             var summon = new Enemy(position, texture, size, size, 8, 64, 64);
-            summon.Lane = GameSession.GetInstance().LocalPlayer?.A() ?? 0;
+            summon.Lane = GameSession.GetInstance().LocalPlayer?.Level ?? 0;
             summon.IsVisibleToEnemies = true;
             summon.SetBaseStats(health, speed, damage, 0);
 
@@ -1537,11 +1537,11 @@ namespace Effects2
         /// </summary>
         public void ClearTargetsAt(Creature slot)
         {
-            Rectangle tileBounds = new Rectangle((int)slot.Position.X, (int)slot.Position.Y, GameSession.GetInstance().Grid.B(), GameSession.GetInstance().Grid.B());
+            Rectangle tileBounds = new Rectangle((int)slot.Position.X, (int)slot.Position.Y, GameSession.GetInstance().Grid.GetTileSize(), GameSession.GetInstance().Grid.GetTileSize());
             foreach (var enemy in enemies.Values)
             {
                 bool overlaps = enemy.GetBounds().Intersects(tileBounds);
-                bool sameTile = enemy.CurrentWaypoint() == (new Point((int)(slot.Position.X / GameSession.GetInstance().Grid.B()), (int)(slot.Position.Y / GameSession.GetInstance().Grid.B())));
+                bool sameTile = enemy.CurrentWaypoint() == (new Point((int)(slot.Position.X / GameSession.GetInstance().Grid.GetTileSize()), (int)(slot.Position.Y / GameSession.GetInstance().Grid.GetTileSize())));
 
                 if (overlaps || sameTile)
                 {
@@ -1570,12 +1570,12 @@ namespace Effects2
                 if (!building.HasHealth() || building.IsDisabled) continue;
                 if (GameSession.GetInstance().HasBoard() && building.Kind != StringTable.fH()) { continue; }
 
-                Vector2 center = building.Position + new Vector2(GameSession.GetInstance().Grid.B() / 2f, GameSession.GetInstance().Grid.B() / 2f);
+                Vector2 center = building.Position + new Vector2(GameSession.GetInstance().Grid.GetTileSize() / 2f, GameSession.GetInstance().Grid.GetTileSize() / 2f);
                 if (Vector2.Distance(pos, center) <= radius)
                 {
                     long hit = blastDamage;
                     building.TakeDamage(hit, null);
-                    FloatingTextManager.Show($"{StringTable.aED()}{building.CurrentIndex}", $"{StringTable.bZ()}{hit}", building.Position + new Vector2(GameSession.GetInstance().Grid.B() / 2f, 0), Color.OrangeRed, false, false, null, false, false, 1f, false, 0f);
+                    FloatingTextManager.Show($"{StringTable.aED()}{building.CurrentIndex}", $"{StringTable.bZ()}{hit}", building.Position + new Vector2(GameSession.GetInstance().Grid.GetTileSize() / 2f, 0), Color.OrangeRed, false, false, null, false, false, 1f, false, 0f);
                 }
             }
         }

@@ -153,7 +153,7 @@ internal static class AmbientEffects
 	{
 		GameSession session = GameSession.GetInstance();
 		float scale = 3.5f;
-		float radius = scale * (session.Grid?.B() ?? 100f);
+		float radius = scale * (session.Grid?.GetTileSize() ?? 100f);
 
 		if (session.Grid == null || !session.IsLevelActive || !session.CanDamage) return radius;
 
@@ -294,7 +294,7 @@ internal static class AmbientEffects
 		}
 
 		Vector2 center = tileMap.GetOrigin();
-		float tileSize = tileMap.B();
+		float tileSize = tileMap.GetTileSize();
 		float radius = ComputeAuraRadius();
 
 		for (int i = 0; i < 2 && orbitParticles.Count < 90; i++)
@@ -444,7 +444,7 @@ internal static class AmbientEffects
 			{
 				if (tileMap != null)
 				{
-					Point tile = new Point((int)(player.iyf.X / tileMap.B()), (int)(player.iyf.Y / tileMap.B()));
+					Point tile = new Point((int)(player.iyf.X / tileMap.GetTileSize()), (int)(player.iyf.Y / tileMap.GetTileSize()));
 
 					if (hazardTiles.Contains(tile) || modifiers.AffectsAllTiles && tileMap.GetPaintedCells().Contains(tile))
 					{
@@ -545,7 +545,7 @@ internal static class AmbientEffects
 				{
 					blossomTimer = 7f + (float)session.random.NextDouble() * 4f;
 					// tileMap is not null-checked on this path; the blossoms need the tile size.
-					float tileSize = tileMap.B();
+					float tileSize = tileMap.GetTileSize();
 
 					for (int count = 3 + session.random.Next(3), i = 0; i < count; i++)
 					{
@@ -569,7 +569,7 @@ internal static class AmbientEffects
 				bloomTimer = 20f;
 
 				Rectangle bounds = tileMap.MapBounds();
-				float tileSize = tileMap.B();
+				float tileSize = tileMap.GetTileSize();
 				int spawned = 0;
 
 				foreach (Point tile in tileMap.GetPaintedCells())
@@ -584,7 +584,7 @@ internal static class AmbientEffects
 						{
 							int x = tile.X + dx, y = tile.Y + dy;
 
-							if (x < 0 || y < 0 || x >= tileMap.A() || y >= tileMap.a() || tileMap.jxp[x, y] != 0) continue;
+							if (x < 0 || y < 0 || x >= tileMap.Width() || y >= tileMap.Height() || tileMap.jxp[x, y] != 0) continue;
 
 							// Each open neighbour has a 50% chance per cycle, so the bloom thins
 							// out instead of filling every tile.
@@ -762,7 +762,7 @@ internal static class AmbientEffects
 		float radius = ComputeAuraRadius();
 		// Converts the world radius in tiles to screen pixels on the isometric grid; scaleY
 		// flattens the ring vertically to match the projection.
-		float screenRadius = radius / tileMap.B() * 1.41421f * 424f * 0.5f;
+		float screenRadius = radius / tileMap.GetTileSize() * 1.41421f * 424f * 0.5f;
 		float origin = (ring.Width - 1) / 2f;
 		// The solid part of the texture ends at 0.78 of its half-width, so the scale maps that
 		// edge onto the aura radius.
@@ -831,7 +831,7 @@ internal static class AmbientEffects
 				if (spawned != null)
 				{
 					session.GetParticleSystem()?.SpawnUpwardParticles(enemy.Position, 10, new Color(170, 220, 255), 0.8f, 1f);
-					FloatingTextManager.Show($"{StringTable.ael()}{spawned.get_Coins()}", StringTable.aeM(), enemy.Position + new Vector2(0f, -60f), new Color(170, 220, 255), false, false, null, false, false, 1f, false, 0f);
+					FloatingTextManager.Show($"{StringTable.ael()}{spawned.Coins}", StringTable.aeM(), enemy.Position + new Vector2(0f, -60f), new Color(170, 220, 255), false, false, null, false, false, 1f, false, 0f);
 				}
 			}
 		}

@@ -38,7 +38,7 @@ public static class GlowRenderer
         {
             // Isometric mode stretches the disc into an ellipse 424:240 wide to tall, scaled by √2
             // over the grid cell size, so the glow matches the projected footprint.
-            float lsSquashRatio = (float)Math.Sqrt(2.0) / GameSession.GetInstance().Grid.B();
+            float lsSquashRatio = (float)Math.Sqrt(2.0) / GameSession.GetInstance().Grid.GetTileSize();
             lsOuterA = radius * 424f * lsSquashRatio * 0.5f;
             lsOuterB = radius * 240f * lsSquashRatio * 0.5f;
         }

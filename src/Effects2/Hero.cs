@@ -798,20 +798,6 @@ public class Hero
 
 	// Short names that other classes read the avatar by. Level holds the player's id.
 
-	internal int A() => Level;
-
-	internal int GetId() => Level;
-
-	internal int GroupId() => Level;
-
-	internal int GetGroup() => Level;
-
-	internal int GetLane() => Level;
-
-	internal int PlayerNumber() => Level;
-
-	internal int GetPlayerIndex() => Level;
-
 	internal int Gold { get => Target; set => Target = value; }
 
 	internal int Credits => Target;
@@ -824,18 +810,8 @@ public class Hero
 
 	internal List<Projectile> kxm => projectiles;
 
-	internal List<IItem> g() => Items;
-
-	internal List<IItem> GetItems() => Items;
-
-	internal List<IItem> GetInventory() => Items;
-
 	internal Dictionary<Texture2D, string> StatusIcons => Labels;
 
-	internal bool GetFacing() => IsMoving;
-
 	internal bool GetState() => isDashing;
-
-	internal void MoveTo(Vector2 target) => SetDestination(target);
 
 }

@@ -36,9 +36,6 @@ namespace Effects2
         private static readonly int[] TargetLanes = new[] { 1, 3, 5 };
         private static readonly int[] StartLanes = new[] { 1, 3, 5 };
 
-        // Short names other classes call the planner by.
-        internal void Regenerate(int newSeed, int difficulty) => Configure(newSeed, difficulty);
-
         public void Configure(int newSeed, int difficulty)
         {
             seed = newSeed;

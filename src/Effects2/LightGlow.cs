@@ -82,7 +82,7 @@ public static class LightGlow
         {
             // The iso diamond footprint (424x240 per tile) gives an elliptical disc; sqrt(2) over
             // the divisor sets the size per radius unit.
-            float s = (float)Math.Sqrt(2.0) / GameSession.GetInstance().Grid.B();
+            float s = (float)Math.Sqrt(2.0) / GameSession.GetInstance().Grid.GetTileSize();
             halfW = radius * 424f * s * 0.5f;
             halfH = radius * 240f * s * 0.5f;
             return;

@@ -122,16 +122,6 @@ namespace Effects2
 		}
 
 		// Names other classes call the light renderer by.
-		internal bool A() => LightMapReady;
-
-		internal bool IsEnabled() => LightMapReady;
-
-		internal Texture2D GetLightMap() => LightMap;
-
-		internal void Update(float seconds) => UpdateTrails(seconds);
-
-		internal void IsTransitioning() => ClearAll();
-
 		public void AddLight(Vector2 position, float radius, Color tint, float intensity = 1f)
 		{
 			// Extra lights past the cap are silently dropped, as are lights with zero or negative

@@ -78,7 +78,6 @@ namespace Effects2
             combatMeter?.Load(pixel, spriteFont);
         }
 
-        // Short names other classes call the layout and draw steps by.
         public void UpdateLayout(int screenWidth, int screenHeight)
         {
             float scale = SettingsManager.Current.MinimapScale;
@@ -163,9 +162,9 @@ namespace Effects2
             graphicsDevice.SetRenderTarget(terrainCache);
             graphicsDevice.Clear(Color.Transparent);
             cacheBatch.Begin();
-            for (int i = 0; i < map.A(); i++)
+            for (int i = 0; i < map.Width(); i++)
             {
-                for (int j = 0; j < map.a(); j++)
+                for (int j = 0; j < map.Height(); j++)
                 {
                     Vector2 vector = ToMinimap(i + 0.5f, j + 0.5f);
                     Rectangle destinationRectangle = new Rectangle((int)(vector.X - (cellWidth * 0.5f)) - mapArea.X, (int)(vector.Y - (cellHeight * 0.5f)) - mapArea.Y, cellWidth, cellHeight);
@@ -193,7 +192,7 @@ namespace Effects2
 
         private void RecalculateProjection()
         {
-            int span = (map?.A() ?? 0) + (map?.a() ?? 0);
+            int span = (map?.Width() ?? 0) + (map?.Height() ?? 0);
             // An empty or missing map would make span zero and the fits infinite, so span is
             // forced to 1.
             if (span <= 0) span = 1;
@@ -214,7 +213,7 @@ namespace Effects2
             // The tile at (0, a()) sits a() * tileWidth / 2 left of the origin. Subtracting this
             // negative shift moves the origin right so that the whole diamond is centered in the
             // map area.
-            float leftShift = -(map?.a() ?? 0) * tileWidth * 0.5f;
+            float leftShift = -(map?.Height() ?? 0) * tileWidth * 0.5f;
             originX = mapArea.X + ((panelWidth - diamondWidth) * 0.5f) - leftShift;
             originY = mapArea.Y + ((mapHeight - diamondHeight) * 0.5f);
         }
@@ -305,9 +304,9 @@ namespace Effects2
             {
                 int cellWidth = Math.Max(2, (int)Math.Ceiling(tileWidth));
                 int cellHeight = Math.Max(2, (int)Math.Ceiling(tileHeight));
-                for (int i = 0; i < map.A(); i++)
+                for (int i = 0; i < map.Width(); i++)
                 {
-                    for (int j = 0; j < map.a(); j++)
+                    for (int j = 0; j < map.Height(); j++)
                     {
                         Vector2 cell = ToMinimap(i + 0.5f, j + 0.5f);
                         Rectangle cellRect = new Rectangle((int)(cell.X - (cellWidth * 0.5f)), (int)(cell.Y - (cellHeight * 0.5f)), cellWidth, cellHeight);
@@ -384,11 +383,11 @@ namespace Effects2
             {
                 if (enemy != null && enemy.IsAlive())
                 {
-                    float tileX = enemy.Position.X / map.B();
-                    float tileY = enemy.Position.Y / map.B();
+                    float tileX = enemy.Position.X / map.GetTileSize();
+                    float tileY = enemy.Position.Y / map.GetTileSize();
                     // Enemies outside the map bounds are skipped rather than clamped onto the
                     // edge.
-                    if (tileX < 0f || tileY < 0f || tileX > map.A() || tileY > map.a()) continue;
+                    if (tileX < 0f || tileY < 0f || tileX > map.Width() || tileY > map.Height()) continue;
                     // An enemy with a negative kfd is drawn in the inactive color. Inactive
                     // enemies are shown only when the kam value of their cell is nonzero.
                     bool active = enemy.Lane >= 0;
@@ -396,8 +395,8 @@ namespace Effects2
                     {
                         // The cell index is clamped because tileX can equal A() exactly, which
                         // would index past the array.
-                        int cellX = Math.Clamp((int)tileX, 0, map.A() - 1);
-                        int cellY = Math.Clamp((int)tileY, 0, map.a() - 1);
+                        int cellX = Math.Clamp((int)tileX, 0, map.Width() - 1);
+                        int cellY = Math.Clamp((int)tileY, 0, map.Height() - 1);
                         if (map.kam[cellX, cellY] == 0) continue;
                     }
 
@@ -425,8 +424,8 @@ namespace Effects2
         private Vector2 ScreenToMinimap(float screenX, float screenY)
         {
             Vector2 world = IsoGrid.ScreenToWorld(screenX, screenY);
-            float tileX = MathHelper.Clamp(world.X / map.B(), 0f, map.A());
-            float tileY = MathHelper.Clamp(world.Y / map.B(), 0f, map.a());
+            float tileX = MathHelper.Clamp(world.X / map.GetTileSize(), 0f, map.Width());
+            float tileY = MathHelper.Clamp(world.Y / map.GetTileSize(), 0f, map.Height());
             return ToMinimap(tileX, tileY);
         }
 
@@ -451,7 +450,7 @@ namespace Effects2
             if (enemies == null || map == null) return;
             // Enemies are grouped into square buckets four tiles wide. Two close enemies on either
             // side of a bucket border count toward different clusters.
-            float bucketSize = map.B() * 4f;
+            float bucketSize = map.GetTileSize() * 4f;
             foreach (Enemy enemy in enemies.Values)
             {
                 if (enemy != null && enemy.get_IsEngaged())
@@ -483,8 +482,8 @@ namespace Effects2
             float thickness = Math.Max(2f, length * 0.22f);
             foreach (Vector2 cluster in clusters)
             {
-                float tileX = MathHelper.Clamp(cluster.X / map.B(), 0f, map.A());
-                float tileY = MathHelper.Clamp(cluster.Y / map.B(), 0f, map.a());
+                float tileX = MathHelper.Clamp(cluster.X / map.GetTileSize(), 0f, map.Width());
+                float tileY = MathHelper.Clamp(cluster.Y / map.GetTileSize(), 0f, map.Height());
                 Vector2 center = ToMinimap(tileX, tileY);
                 // Two wide, faint bars at plus and minus 45 degrees form the glow of an X. The
                 // narrower opaque pair drawn next sits on top of it.
@@ -519,14 +518,14 @@ namespace Effects2
 
             // -999 serves as the team when no hjb exists. Targets are only considered for
             // buildings whose lqo matches the team.
-            int team = session.LocalPlayer != null ? session.LocalPlayer.A() : -999;
+            int team = session.LocalPlayer != null ? session.LocalPlayer.Level : -999;
             Texture2D icon = session.textures?.GetSprite06();
             foreach (Building building in session.BuildingsByCell.Values)
             {
                 if (building.HasHealth() && building.Group == team && building.Destination.HasValue)
                 {
                     Vector2 target = building.Destination.Value;
-                    Vector2 marker = ToMinimap(MathHelper.Clamp(target.X / map.B(), 0f, map.A()), MathHelper.Clamp(target.Y / map.B(), 0f, map.a()));
+                    Vector2 marker = ToMinimap(MathHelper.Clamp(target.X / map.GetTileSize(), 0f, map.Width()), MathHelper.Clamp(target.Y / map.GetTileSize(), 0f, map.Height()));
                     Rectangle markerBounds;
                     if (icon != null)
                     {
@@ -548,7 +547,7 @@ namespace Effects2
                     {
                         // Clears, then sets, the hover state that DrawTargets reads to enlarge the
                         // matching marker. The first matching building wins.
-                        HoveredCell = new Point((int)(target.X / map.B()), (int)(target.Y / map.B()));
+                        HoveredCell = new Point((int)(target.X / map.GetTileSize()), (int)(target.Y / map.GetTileSize()));
                         return HoveredCell;
                     }
                 }
@@ -565,19 +564,19 @@ namespace Effects2
                 return;
             }
 
-            int team = session.LocalPlayer != null ? session.LocalPlayer.A() : -999;
+            int team = session.LocalPlayer != null ? session.LocalPlayer.Level : -999;
             drawnTargets.Clear();
             foreach (Building building in session.BuildingsByCell.Values)
             {
                 if (building.HasHealth() && building.Group == team && building.Destination.HasValue)
                 {
                     Vector2 target = building.Destination.Value;
-                    Point cell = new Point((int)(target.X / map.B()), (int)(target.Y / map.B()));
+                    Point cell = new Point((int)(target.X / map.GetTileSize()), (int)(target.Y / map.GetTileSize()));
                     // Only one marker is drawn per target cell, so buildings that share a target
                     // do not stack their markers.
                     if (drawnTargets.Add(cell))
                     {
-                        Vector2 marker = ToMinimap(MathHelper.Clamp(target.X / map.B(), 0f, map.A()), MathHelper.Clamp(target.Y / map.B(), 0f, map.a()));
+                        Vector2 marker = ToMinimap(MathHelper.Clamp(target.X / map.GetTileSize(), 0f, map.Width()), MathHelper.Clamp(target.Y / map.GetTileSize(), 0f, map.Height()));
                         bool hovered = HoveredCell.HasValue && HoveredCell.Value == cell;
                         DrawTargetMarker(spriteBatch, marker, time, 1f, hovered ? 1.35f : 1f);
                     }
@@ -623,8 +622,8 @@ namespace Effects2
                 return;
             }
 
-            float tileX = MathHelper.Clamp(caster.iyf.X / map.B(), 0f, map.A());
-            float tileY = MathHelper.Clamp(caster.iyf.Y / map.B(), 0f, map.a());
+            float tileX = MathHelper.Clamp(caster.iyf.X / map.GetTileSize(), 0f, map.Width());
+            float tileY = MathHelper.Clamp(caster.iyf.Y / map.GetTileSize(), 0f, map.Height());
             Vector2 marker = ToMinimap(tileX, tileY);
             float pulse = (float)((Math.Sin((float)GameSession.GetInstance().GetElapsedTime().TotalSeconds * 5f) * 0.5) + 0.5);
             Color color = new Color(90, 220, 255);
@@ -636,10 +635,10 @@ namespace Effects2
 
         private void DrawPlayer(SpriteBatch spriteBatch, Vector2 playerPosition, float tileSize, float tileDepth)
         {
-            float tileX = playerPosition.X / map.B();
-            float tileY = playerPosition.Y / map.B();
-            tileX = MathHelper.Clamp(tileX, 0f, map.A());
-            tileY = MathHelper.Clamp(tileY, 0f, map.a());
+            float tileX = playerPosition.X / map.GetTileSize();
+            float tileY = playerPosition.Y / map.GetTileSize();
+            tileX = MathHelper.Clamp(tileX, 0f, map.Width());
+            tileY = MathHelper.Clamp(tileY, 0f, map.Height());
             Vector2 marker = ToMinimap(tileX, tileY);
             float pulse = (float)((Math.Sin((GameSession.GetInstance() != null ? (float)GameSession.GetInstance().GetElapsedTime().TotalSeconds : 0f) * 4f) * 0.5) + 0.5);
             int size = Math.Max(5, (int)(tileSize * 1.3f));
@@ -666,8 +665,8 @@ namespace Effects2
                 {
                     // Buildings are placed at the center of the tile given by lqz, offset by half
                     // a tile.
-                    float tileX = (building.Position.X / map.B()) + 0.5f;
-                    float tileY = (building.Position.Y / map.B()) + 0.5f;
+                    float tileX = (building.Position.X / map.GetTileSize()) + 0.5f;
+                    float tileY = (building.Position.Y / map.GetTileSize()) + 0.5f;
                     Vector2 vector = ToMinimap(tileX, tileY);
                     int size = Math.Max(3, (int)(tileSize * 0.9f));
                     Rectangle rectangle = new Rectangle((int)(vector.X - (size / 2)), (int)(vector.Y - (size / 2)), size, size);
@@ -732,10 +731,10 @@ namespace Effects2
             {
                 if (!loot.IsExpired)
                 {
-                    float tileX = loot.Position.X / map.B();
-                    float tileY = loot.Position.Y / map.B();
-                    tileX = MathHelper.Clamp(tileX, 0f, map.A());
-                    tileY = MathHelper.Clamp(tileY, 0f, map.a());
+                    float tileX = loot.Position.X / map.GetTileSize();
+                    float tileY = loot.Position.Y / map.GetTileSize();
+                    tileX = MathHelper.Clamp(tileX, 0f, map.Width());
+                    tileY = MathHelper.Clamp(tileY, 0f, map.Height());
                     Vector2 marker = ToMinimap(tileX, tileY);
                     Color color;
                     switch (loot.Item.Rarity)
@@ -828,11 +827,11 @@ namespace Effects2
             float tileY = scaledY - scaledX;
             // Clamps to the last valid index rather than to the map size, so a click on the
             // diamond's far edge still maps to an existing cell.
-            tileX = MathHelper.Clamp(tileX, 0f, map.A() - 1);
-            tileY = MathHelper.Clamp(tileY, 0f, map.a() - 1);
+            tileX = MathHelper.Clamp(tileX, 0f, map.Width() - 1);
+            tileY = MathHelper.Clamp(tileY, 0f, map.Height() - 1);
             // Returns the world-space center of the cell. The tile index is multiplied by map.B()
             // and half a cell is added on top.
-            return new Vector2((tileX * map.B()) + (map.B() / 2f), (tileY * map.B()) + (map.B() / 2f));
+            return new Vector2((tileX * map.GetTileSize()) + (map.GetTileSize() / 2f), (tileY * map.GetTileSize()) + (map.GetTileSize() / 2f));
         }
     }
 }

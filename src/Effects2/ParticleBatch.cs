@@ -94,10 +94,6 @@ namespace Effects2
 			}
 		}
 
-		public static bool HasEffect() => IsAvailable;
-
-		public static bool IsActive() => IsAvailable;
-
 		public static int Capacity
 		{
 			get

@@ -285,7 +285,7 @@ namespace Effects2 {
 			if (this.IsHost() && (this.IsEnded() || (this.IsPending() && id != this.peerId))) {
 				NetDataWriter writer = new NetDataWriter();
 				writer.Put(MsgReject);
-				this.peer.SendPacket(id, writer.CopyData(), true);
+				this.peer.TrySendPacket(id, writer.CopyData(), true);
 				return;
 			}
 			// A connection that arrives while a peer is already active only updates the id. The
@@ -590,7 +590,7 @@ namespace Effects2 {
 				return;
 			}
 			// A guest sends only to peer id 1, while the host broadcasts.
-			this.peer.SendPacket(1, data, reliable);
+			this.peer.TrySendPacket(1, data, reliable);
 		}
 		private void HandlePacket(int fromPeer, byte[] data) {
 			if (data == null || data.Length == 0) {

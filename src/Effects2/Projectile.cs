@@ -136,14 +136,6 @@ internal class Projectile
 
     internal void GrowthRate(float value) => RetargetOnLoss = value;
 
-    internal static void StrikeInstant(Building attacker, Building building, Seeker seeker, long damage, bool special, Vector2 position, float height, Caster caster = null, global::Core.Hero hero = null) => DamageTarget(attacker, building, seeker, damage, special, position, height, caster, hero);
-
-    internal static Vector2 LiftPoint(Vector2 position, float height) => ApplyHeightOffset(position, height);
-
-    internal static Vector2 RaiseByHeight(Vector2 position, float height) => ApplyHeightOffset(position, height);
-
-    internal static Color GetKindColor(string name) => ColorForBuilding(name);
-
     public Projectile(Vector2 position, Vector2 direction, float speed, float range, long damage, Texture2D texture, Building tower = null)
     {
         Position = position;
@@ -663,7 +655,7 @@ internal class Projectile
 
             if (attacker?.Link != null)
             {
-                building.RespondTo(attacker.Link.Position);
+                building.ScheduleBurstTo(attacker.Link.Position);
             }
 
             // Once a building falls, every live enemy is retargeted so none keeps attacking the
@@ -758,7 +750,7 @@ internal class Projectile
     private void DrawSegment(SpriteBatch spriteBatch)
     {
         TileMap map = GameSession.GetInstance().Grid;
-        int tileSize = map.TileSize();
+        int tileSize = map.GetTileSize();
         Point tile = new Point((int)(SegmentStart.X / tileSize), (int)(SegmentStart.Y / tileSize));
 
         // Nothing is drawn unless the segment start lies on a floor tile inside the map.
@@ -1129,7 +1121,7 @@ internal class Projectile
             shard.SeekRange = Color.LightCyan;
             shard.RetargetOnLoss = 0.8f;
 
-            Tint.SpawnProjectile(shard);
+            Tint.AddProjectile(shard);
         }
     }
 
@@ -1179,7 +1171,7 @@ internal class Projectile
         // avoid dividing by zero.
         Body body = new Body { Count = GetHashCode(), Age = DistanceTravelled / Math.Max(1f, Speed), Alpha = 1f };
 
-        float tileSize = GameSession.GetInstance()?.Grid?.TileSize() ?? 300;
+        float tileSize = GameSession.GetInstance()?.Grid?.GetTileSize() ?? 300;
         body.Offset = new Vector2(tileSize * 0.4f, tileSize * 0.4f);
 
         if (IsSegment)
@@ -1312,7 +1304,7 @@ internal class Projectile
         }
 
         TileMap map = GameSession.GetInstance().Grid;
-        int tileSize = map.TileSize();
+        int tileSize = map.GetTileSize();
         Point tile = new Point((int)(Position.X / tileSize), (int)(Position.Y / tileSize));
 
         if (tile.X >= 0 && tile.Y >= 0 && tile.X < map.Tiles.GetLength(0) && tile.Y < map.Tiles.GetLength(1)
@@ -1414,7 +1406,7 @@ internal class Projectile
     private void DrawHealerOrb(SpriteBatch spriteBatch)
     {
         Texture2D pixel = GameSession.GetInstance().textures.GetTexture01();
-        float time = (float)GameSession.GetInstance().TotalTime().TotalSeconds;
+        float time = (float)GameSession.GetInstance().GetElapsedTime().TotalSeconds;
         float spin = DistanceTravelled * 0.05f + time * 6f;
         Vector2 center = Position;
         Vector2 origin = new Vector2(0.5f, 0.5f);

@@ -19,7 +19,7 @@ namespace Effects2 {
         Active.Clear();
         return;
       }
-      var time = (float) global::Core.GameSession.GetInstance().TotalTime().TotalSeconds;
+      var time = (float) global::Core.GameSession.GetInstance().GetElapsedTime().TotalSeconds;
       // Iterates backwards so RemoveAt does not skip the next element.
       for (int index = Active.Count - 1; index >= 0; index--) {
         var sparkle = Active[index];
@@ -54,7 +54,7 @@ namespace Effects2 {
         return;
       }
 
-      var tileSize = map.TileSize();
+      var tileSize = map.GetTileSize();
       // At most four tries per frame, so the population refills gradually and a view with no floor
       // cannot loop forever.
       for (int attempt = 0; attempt < 4 && Active.Count < target; attempt++) {
@@ -94,7 +94,7 @@ namespace Effects2 {
         return;
       }
 
-      var time = (float) global::Core.GameSession.GetInstance().TotalTime().TotalSeconds;
+      var time = (float) global::Core.GameSession.GetInstance().GetElapsedTime().TotalSeconds;
       foreach (var sparkle in Active) {
         var brightness = Brightness(sparkle, time);
         if (brightness <= 0.02f) {
@@ -114,7 +114,7 @@ namespace Effects2 {
         return;
       }
 
-      var time = (float) global::Core.GameSession.GetInstance().TotalTime().TotalSeconds;
+      var time = (float) global::Core.GameSession.GetInstance().GetElapsedTime().TotalSeconds;
       foreach (var sparkle in Active) {
         // Light uses the last Intensity from Update, so lights dim with intensity even when the
         // sprites do not.

@@ -864,7 +864,7 @@ namespace Hud
             {
                 // Only buildings for which W() holds and whose lqo matches the current profile's
                 // A() are counted.
-                if (building == null || !building.HasHealth() || building.Group != session.LocalPlayer.A())
+                if (building == null || !building.HasHealth() || building.Group != session.LocalPlayer.Level)
                 {
                     continue;
                 }
@@ -896,7 +896,7 @@ namespace Hud
             // are capped at 3.
             return name == StringTable.aDx() ? 1
                 : (name == StringTable.HP() ? 1
-                : (name == StringTable.eT() ? (session?.LocalPlayer != null ? session.GetThreatLevel(session.LocalPlayer.A()) : 1)
+                : (name == StringTable.eT() ? (session?.LocalPlayer != null ? session.GetThreatLevel(session.LocalPlayer.Level) : 1)
                 : (name == StringTable.HO() ? 3
                 : (GameSession.IsSpecialKey(name) ? 3 : 0))));
         }

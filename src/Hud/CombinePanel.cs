@@ -447,7 +447,7 @@ namespace Hud
                         }
                     }
                 }
-                List<IItem> backpackItems = session.LocalPlayer.g();
+                List<IItem> backpackItems = session.LocalPlayer.Items;
                 for (int i = 0; i < backpackItems.Count && i < this.backpackSlotRects.Length; i++)
                 {
                     if (this.backpackSlotRects[i].Contains(mousePos))
@@ -482,7 +482,7 @@ namespace Hud
                     return;
                 }
             }
-            List<IItem> backpack = session.LocalPlayer.g();
+            List<IItem> backpack = session.LocalPlayer.Items;
             for (int i = 0; i < backpack.Count && i < this.backpackSlotRects.Length; i++)
             {
                 if (this.backpackSlotRects[i].Contains(mousePos))
@@ -679,7 +679,7 @@ namespace Hud
                 {
                     this.inputs[i] = item;
                     this.ResetChoices();
-                    session.LocalPlayer.g().Remove(item);
+                    session.LocalPlayer.Items.Remove(item);
                     session.CloseOverlay();
                     AudioManager.PlaySoundAt(session.EffectHost.Effect24(), 1f);
                     return;
@@ -701,9 +701,9 @@ namespace Hud
             this.ResetChoices();
             // 50 matches the backpack grid size; beyond it the item drops as a beacon, so a
             // returned input is never lost.
-            if (session.LocalPlayer.g().Count < 50)
+            if (session.LocalPlayer.Items.Count < 50)
             {
-                session.LocalPlayer.g().Add(item);
+                session.LocalPlayer.Items.Add(item);
             }
             else
             {
@@ -724,9 +724,9 @@ namespace Hud
                 {
                     this.inputs[i] = null;
                     changed = true;
-                    if (session.LocalPlayer.g().Count < 50)
+                    if (session.LocalPlayer.Items.Count < 50)
                     {
-                        session.LocalPlayer.g().Add(item);
+                        session.LocalPlayer.Items.Add(item);
                     }
                     else
                     {
@@ -746,7 +746,7 @@ namespace Hud
         private List<ItemDefinition> GetCombinableItems()
         {
             List<ItemDefinition> result = new List<ItemDefinition>();
-            foreach (IItem entry in GameSession.GetInstance().LocalPlayer.g())
+            foreach (IItem entry in GameSession.GetInstance().LocalPlayer.Items)
             {
                 ItemDefinition item = entry as ItemDefinition;
                 if (item != null && !item.HasTags)
@@ -828,7 +828,7 @@ namespace Hud
             session.LocalPlayer.kwk -= cost;
             foreach (ItemDefinition item in items)
             {
-                session.LocalPlayer.g().Remove(item);
+                session.LocalPlayer.Items.Remove(item);
             }
             // If the backpack refuses the result it is dropped as a beacon at the hero's position,
             // or at the fallback position when there is no hero.
@@ -1509,7 +1509,7 @@ namespace Hud
         {
             hoveredItem = null;
             hoveredRect = Rectangle.Empty;
-            List<IItem> items = GameSession.GetInstance().LocalPlayer.g();
+            List<IItem> items = GameSession.GetInstance().LocalPlayer.Items;
             this.DrawSectionHeader(spriteBatch, pixel, font, this.backpackSectionRect, StringTable.BFG(), items.Count + StringTable.cp() + 50, alpha);
             for (int i = 0; i < this.backpackSlotRects.Length; i++)
             {

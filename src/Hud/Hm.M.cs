@@ -151,7 +151,7 @@ namespace Hud
         {
             // With no current session the time is treated as 0, which still passes the first
             // refresh because nextRefreshTime starts at negative infinity.
-            double now = Core.GameSession.GetInstance()?.TotalTime().TotalSeconds ?? 0.0;
+            double now = Core.GameSession.GetInstance()?.GetElapsedTime().TotalSeconds ?? 0.0;
             // Between refreshes the cached list is returned as is, so scores change on screen at
             // most four times a second unless an entry goes inactive.
             if (now < nextRefreshTime && !HasInactiveEntry())
@@ -240,7 +240,7 @@ namespace Hud
                 
             // Sine of twice the time, mapped from -1..1 to 0..1, gives a pulse with a period of
             // about 3.14 seconds.
-            float pulse = (float)(Math.Sin((float)Core.GameSession.GetInstance().TotalTime().TotalSeconds * 2f) * 0.5 + 0.5);
+            float pulse = (float)(Math.Sin((float)Core.GameSession.GetInstance().GetElapsedTime().TotalSeconds * 2f) * 0.5 + 0.5);
             float glowStrength = 0.15f + pulse * 0.1f;
             // Layout scales with screen height against 1080; a 720-high screen gives 0.667 and a
             // 2160-high screen is capped at 1.6.

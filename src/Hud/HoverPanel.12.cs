@@ -14,15 +14,7 @@ namespace Hud
             return this.target != null && this.PreviousProgress > 0f;
         }
 
-        internal bool Contains(Point point) => this.ContainsPoint(point);
-
-        internal Rectangle GetBounds() => this.Bounds;
-
         /// <summary>The stats column, which the item grid's detail card lines up with.</summary>
-        internal Rectangle GetDetailBounds() => this.Slot1Bounds;
-
-        internal Building GetSelected() => this.Target;
-
         /// <summary>The vertical view is the expanded one, with the target-name bar under the buttons.</summary>
         internal bool IsExpanded()
         {
@@ -30,10 +22,6 @@ namespace Hud
         }
 
         /// <summary>While a name is being typed the panel takes the keyboard.</summary>
-        internal bool IsCapturingInput() => this.IsNaming();
-
-        internal bool IsBusy() => this.IsNaming();
-
         /// <summary>Drops the pending-move range view.</summary>
         internal void Clear()
         {

@@ -374,7 +374,7 @@ public partial class HoverPanel {
 					if (session?.Camera2 != null && session.Grid != null)
 					{
 						// Uses the cell centre: position plus half a cell on each axis.
-						Vector2 center = building.Position + new Vector2(session.Grid.GetCellSize() / 2f, session.Grid.GetCellSize() / 2f);
+						Vector2 center = building.Position + new Vector2(session.Grid.GetTileSize() / 2f, session.Grid.GetTileSize() / 2f);
 						Vector2 projected = IsoGrid.IsometricEnabled ? IsoGrid.WorldToScreen(center.X, center.Y) : center;
 						// The camera projection is divided by the UI scale before being compared
 						// with half the screen width. isCentered is true for buildings on the left

@@ -172,7 +172,7 @@ public partial class HoverPanel
 
     private void ReturnSlotsToInventory()
     {
-        var inv = GameSession.GetInstance().LocalPlayer?.g();
+        var inv = GameSession.GetInstance().LocalPlayer?.Items;
         for (int i = 0; i < slotWidgets.Length; i++)
         {
             if (slotWidgets[i] == null)
@@ -201,7 +201,7 @@ public partial class HoverPanel
                 // The slot is filled before the item leaves the inventory. The method returns true
                 // on the first empty slot, so one call never fills both slots.
                 slotWidgets[i] = item;
-                GameSession.GetInstance().LocalPlayer?.g().Remove(item);
+                GameSession.GetInstance().LocalPlayer?.Items.Remove(item);
                 GameSession.GetInstance().CloseOverlay();
                 return true;
             }
@@ -238,7 +238,7 @@ public partial class HoverPanel
         if (slotWidgets[index] == null)
             return;
 
-        var inv = GameSession.GetInstance().LocalPlayer?.g();
+        var inv = GameSession.GetInstance().LocalPlayer?.Items;
         // The same 50-item limit applies as in ReturnSlotsToInventory, and the slot is emptied in
         // either case.
         if (inv != null && inv.Count < 50)
@@ -296,7 +296,7 @@ public partial class HoverPanel
         slotWidgets[0] = null;
         slotWidgets[1] = null;
 
-        var inv = GameSession.GetInstance().LocalPlayer?.g();
+        var inv = GameSession.GetInstance().LocalPlayer?.Items;
         // The inventory takes items only while it holds fewer than 50. Otherwise the result is
         // dropped at the target's position as a LootBeacon, with its icon indexed by Charges.
         if (inv != null && inv.Count < 50)

@@ -74,7 +74,7 @@ namespace Hud
             int count = GameSession.GetInstance().stage * 3;
             int ammo = GameSession.GetInstance().stage;
             int gold = GameSession.GetInstance().stage * 65;
-            int level = GameSession.GetInstance().LocalPlayer.A();
+            int level = GameSession.GetInstance().LocalPlayer.Level;
             List<MenuItem2> candidates = new List<MenuItem2>
             {
                 new MenuItem2(StringTable.BkI(), $"{StringTable.Bki()}{count}{StringTable.BkJ()}", GameSession.GetInstance().textures.GetSprite09(), () =>
@@ -709,7 +709,7 @@ namespace Hud
         public void Open(List<MenuItem2> choices)
         {
             offers = choices;
-            AssignSecondaryChoices(GameSession.GetInstance().LocalPlayer.A());
+            AssignSecondaryChoices(GameSession.GetInstance().LocalPlayer.Level);
             rerollAllAvailable = pendingRerollAll;
             pendingRerollAll = false;
             rerollAllUsed = false;
@@ -911,7 +911,7 @@ namespace Hud
             // plus their own session checks.
             if (GameSession.GetInstance().BuildingsByCell.Values.Any((Building building) => building.HasHealth() && building.Kind == StringTable.eT() && building.Group == ownerId))
             {
-                if (!GameSession.GetInstance().IsTimedEffectActive())
+                if (!GameSession.GetInstance().HintDismissed)
                 {
                     pool.Add(Choice.Sharpen);
                 }

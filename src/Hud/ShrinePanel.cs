@@ -401,8 +401,6 @@ namespace Hud
         }
 
         /// <summary>Opens the panel on the given blessing for a floor (see Apply).</summary>
-        internal void Open(Setting passive, int floor) => Apply(passive, floor);
-
         /// <summary>
         /// Applies the blessing's state and, for the three branching blessings, switches the panel
         /// into the matching sub-choice and keeps it open. Every other blessing closes the panel.

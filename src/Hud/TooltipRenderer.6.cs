@@ -310,9 +310,9 @@ private void DrawEarth(SpriteBatch u, Rectangle v, float w, int x, float z)
                    // Button index z is also the item index, so buttons beyond the item count show
                    // no tooltip. Only the first hovered button is used, because the method returns
                    // at once.
-                   if (ab.Contains(x) && z < GameSession.GetInstance().LocalPlayer.g().Count)
+                   if (ab.Contains(x) && z < GameSession.GetInstance().LocalPlayer.Items.Count)
                   {
-                         IItem ao = GameSession.GetInstance().LocalPlayer.g()[z];
+                         IItem ao = GameSession.GetInstance().LocalPlayer.Items[z];
                          string ac = ao.Name;
                          StringBuilder ad = new StringBuilder();
                          ItemDefinition ae = ao as ItemDefinition;

@@ -1349,7 +1349,7 @@ namespace Menus
                 return false;
             }
 
-            if (!building.TryLevelUp(true, true))
+            if (!building.TryRunAction(true, true))
             {
                 return false;
             }
@@ -1537,8 +1537,8 @@ namespace Menus
                     long addedHealth = Math.Max(0L, grownHealth - baseHealth);
                     if (addedHealth > 0L)
                     {
-                        building.SetBaseHealth(grownHealth);
-                        building.SetHealth(ClampNonNegative(building.Health() + addedHealth));
+                        building.Health(grownHealth);
+                        building.MaxHealth(ClampNonNegative(building.Health() + addedHealth));
                     }
 
                     int specialPowerBoost = (IsLegendary ? LegendaryCorePowerBonus : 0) + (_lastLapBossProgressionLevel * ProgressionPowerStep);
@@ -1547,7 +1547,7 @@ namespace Menus
                         long increasedAttack = ClampNonNegative(building.Attack() + specialPowerBoost);
                         if (increasedAttack > building.Attack())
                         {
-                            building.SetAttack(increasedAttack);
+                            building.Experience(increasedAttack);
                         }
 
                         if (building.Power > 0L)
@@ -1603,7 +1603,7 @@ namespace Menus
             }
 
             ItemDefinition item = ItemFactory.CreateItemOfRarity(Math.Max(1, activeTierValue), rarity.GODLY, false) as ItemDefinition;
-            if (item == null || !target.TryEquip(item))
+            if (item == null || !target.TryAddEffect(item))
             {
                 return false;
             }
@@ -1754,7 +1754,7 @@ namespace Menus
         /// </summary>
         private void EnsureOutpostAndHero(ActorState tower)
         {
-            int tileSize = _world.Grid.TileSize();
+            int tileSize = _world.Grid.GetTileSize();
             if (!tower.IsHidden)
             {
                 for (int ring = 1; ring <= 4 && !tower.IsHidden; ring++)
@@ -1959,35 +1959,35 @@ namespace Menus
         private static bool TryRaiseAttackSpeed(Building building)
         {
             float before = building.Speed();
-            building.UpgradeAttackSpeed(true);
+            building.UpgradeSpeed(true);
             return building.Speed() > before;
         }
 
         private static bool TryRaiseHealth(Building building)
         {
             long before = building.MaxHealth();
-            building.UpgradeHealth(true, false);
+            building.UpgradeFirepower(true, false);
             return building.MaxHealth() > before;
         }
 
         private static bool TryRaiseAttack(Building building)
         {
             long before = building.Attack();
-            building.UpgradeAttack(true);
+            building.Upgrade(true);
             return building.Attack() > before;
         }
 
         private static bool TryRaiseTier(Building building)
         {
             int before = building.Tier();
-            building.UpgradeTier(true, false);
+            building.UpgradeDamage(true, false);
             return building.Tier() > before;
         }
 
         private static bool TryRaiseCritChance(Building building)
         {
             float before = building.Speed();
-            building.UpgradeCritChance(true, false);
+            building.UpgradeSpeed(true, false);
             return building.Speed() > before;
         }
 
@@ -2093,7 +2093,7 @@ namespace Menus
 
             tower.IsEnabled = false;
             _world.Grid?.DecorBounds.Remove(position);
-            _world.ActiveLevel?.RemoveSpawnPoint(position);
+            _world.ActiveLevel?.RemoveSpawnArea(position);
             _world.Messages.Add(StringTable.SlotLostPrefix() + position.X + StringTable.SlotLostSeparator() + position.Y + StringTable.SlotLostSuffix());
             _world.MessageTimes.Add(0f);
             bool allSlotsLost = _tileRoster.Values.All(slot => !slot.IsEnabled);
@@ -2164,9 +2164,9 @@ namespace Menus
 
         private void ApplyLastStandBonus(Building building)
         {
-            building.SetAttack(building.Attack() + LastStandAttackBonus);
-            building.SetBaseHealth(building.Health() + LastStandHealthBonus);
-            building.SetHealth(building.Health() + LastStandHealthBonus);
+            building.Experience(building.Attack() + LastStandAttackBonus);
+            building.Health(building.Health() + LastStandHealthBonus);
+            building.MaxHealth(building.Health() + LastStandHealthBonus);
             Vector2 position = building.GetCenter();
             FloatingTextManager.Show(building.CurrentIndex + StringTable.LastStandTextSuffix(), StringTable.LastStandTextKey(), position + new Vector2(0f, -40f), Color.OrangeRed, false, false, null, false, false, 1f, false, 0f);
             GameSession.GetInstance().GetParticleSystem().SpawnSpiralParticles(position, 15, Color.OrangeRed, 1f);
@@ -2184,7 +2184,7 @@ namespace Menus
                 return cachedCost;
             }
 
-            Building template = Building.FindTemplate(invocation);
+            Building template = Building.Create(invocation);
             // With no template the cost is int.MaxValue, which callers treat as unbuildable.
             // Otherwise the cost is half the template cost, rounded up, at least 1. Results are
             // cached without regard to case.

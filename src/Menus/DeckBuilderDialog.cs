@@ -110,7 +110,7 @@ internal class DeckBuilderDialog
                     Toast(StringTable.aXi());
                     return;
                 }
-                List<IItem> inventory = GameSession.GetInstance().LocalPlayer.g();
+                List<IItem> inventory = GameSession.GetInstance().LocalPlayer.Items;
                 if (inLoadout)
                 {
                     // The stash is full at 50 entries, the same count as the grid drawn in Draw.
@@ -242,7 +242,7 @@ internal class DeckBuilderDialog
         }
 
         DrawShadowedText(the.Batch, the.Font, StringTable.aXP(), new Vector2(inventoryX, the.Bounds.Y + 136), 0.78f, DevValueColor);
-        List<IItem> invRows = session.LocalPlayer.g();
+        List<IItem> invRows = session.LocalPlayer.Items;
         int invColumns = 10, invRowsCount = 5;
         int invSlot = 50, slotGap = 8;
         int invArea = the.Bounds.Right - 24 - inventoryX;

@@ -777,7 +777,7 @@ namespace Menus
 
             int screenWidth = GameSession.GetScreenViewport().Width;
             int screenHeight = GameSession.GetScreenViewport().Height;
-            float time = (float)GameSession.GetInstance().TotalTime().TotalSeconds;
+            float time = (float)GameSession.GetInstance().GetElapsedTime().TotalSeconds;
             // With entryDuration 0.6, the fade goes from 0 to 1 over 0.6 s. EaseOutBack can pass 1
             // before it settles, so the panel slides up past its rest position and back.
             float fade = Math.Min(entryProgress / entryDuration, 1f);

@@ -255,13 +255,13 @@ namespace Menus
             }
             // Upgrade, effect and reset buttons react only for the local owner; for anyone else
             // those clicks fall through to the outside-click check.
-            if (this.building.Group == GameSession.GetInstance().LocalPlayer.GetId())
+            if (this.building.Group == GameSession.GetInstance().LocalPlayer.Level)
             {
                 for (int row = 0; row < this.plusButtons.Length; row++)
                 {
                     if (this.plusButtons[row].Contains(mousePoint))
                     {
-                        if (this.building.TryUpgrade(row, false))
+                        if (this.building.TryAddOne(row, false))
                         {
                             AudioManager.PlaySoundAt(GameSession.GetInstance().EffectHost.Effect24(), 1f, null, null, 5_000f);
                             this.statsDirty = true;
@@ -272,7 +272,7 @@ namespace Menus
                     }
                     if (this.plusTenButtons[row].Contains(mousePoint))
                     {
-                        if (this.building.UpgradeMany(row, 10, false) > 0)
+                        if (this.building.TryAddAmount(row, 10, false) > 0)
                         {
                             AudioManager.PlaySoundAt(GameSession.GetInstance().EffectHost.Effect24(), 1f, null, null, 5_000f);
                             this.statsDirty = true;
@@ -291,7 +291,7 @@ namespace Menus
                 // and, being inside the panel, does nothing.
                 if (this.resetButton.Contains(mousePoint) && this.building.GetUsedSlots() > 0)
                 {
-                    this.building.ResetUpgrades(false);
+                    this.building.ClearCounts(false);
                     AudioManager.PlaySoundAt(GameSession.GetInstance().EffectHost.Effect24(), 1f, null, null, 5_000f);
                     this.statsDirty = true;
                     return;
@@ -348,7 +348,7 @@ namespace Menus
             // Percent bonus scales the base range, e.g. base 430 with a 20 percent bonus gives 430
             // * 1.2 = 516, truncated toward zero.
             int range = (int)((float)baseRange * (1f + (float)this.building.GetRangePercent() / 100f));
-            float crit = ((spawner != null) ? spawner.GetCritChance() : 0f) + this.building.GetBlockPercent();
+            float crit = ((spawner != null) ? spawner.ShieldBonus : 0f) + this.building.GetBlockPercent();
             int targets = this.building.GetRoundedStatPercent();
             float interval = 1.5f;
             // Element bonuses run after the flat bonuses, so a multiplier applies to base plus
@@ -520,7 +520,7 @@ namespace Menus
                 // gold.
                 string optionText = this.building.TargetName() ?? StringTable.NoneLabel();
                 int optionY = portrait.Bottom - 58;
-                bool canEdit = this.building.Group == GameSession.GetInstance().LocalPlayer.GetId();
+                bool canEdit = this.building.Group == GameSession.GetInstance().LocalPlayer.Level;
                 this.previousButton = new Rectangle((int)textX, optionY, 28, 28);
                 Rectangle optionBox = new Rectangle(this.previousButton.Right + 6, optionY, 190, 28);
                 this.nextButton = new Rectangle(optionBox.Right + 6, optionY, 28, 28);
@@ -784,7 +784,7 @@ namespace Menus
             // Adding the count before the second modulo keeps a backward step from index 0
             // positive, e.g. (0 - 1) % 4 + 4 = 3.
             index = ((index + step) % list.Count + list.Count) % list.Count;
-            this.building.SelectEffect(list[index], false);
+            this.building.SetTargetName(list[index], false);
             AudioManager.PlaySoundAt(GameSession.GetInstance().EffectHost.Effect24(), 1f, null, null, 5_000f);
         }
         /// <summary>Draws a small button, highlighted when enabled and hovered.</summary>

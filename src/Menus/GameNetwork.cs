@@ -515,7 +515,7 @@ namespace Menus
 				logLines.Add(StringTable.LobbyLockedPrefix() + playerId + StringTable.LobbyLockedSuffix());
 				NetDataWriter netDataWriter = new NetDataWriter();
 				netDataWriter.Put((byte)151);
-				peerSession.SendPacket(playerId, netDataWriter.Data, true);
+				peerSession.TrySendPacket(playerId, netDataWriter.Data, true);
 			}
 			else
 			{
@@ -525,7 +525,7 @@ namespace Menus
 				NetDataWriter netDataWriter2 = new NetDataWriter();
 				netDataWriter2.Put((byte)103);
 				netDataWriter2.Put(playerId);
-				peerSession.SendPacket(playerId, netDataWriter2.Data, true);
+				peerSession.TrySendPacket(playerId, netDataWriter2.Data, true);
 				SendHubModeTo(playerId, GameSession.GetInstance().IsTransitionActive());
 				SendTileIdsTo(playerId);
 				SendTileFlagsTo(playerId);
@@ -542,7 +542,7 @@ namespace Menus
 					netDataWriter3.Put(GameSession.GetInstance().Difficulty.Spacing);
 					netDataWriter3.Put(GameSession.GetInstance().Difficulty.Opacity);
 					netDataWriter3.Put(GameSession.GetInstance().GetActiveLevel());
-					peerSession.SendPacket(playerId, netDataWriter3.Data, true);
+					peerSession.TrySendPacket(playerId, netDataWriter3.Data, true);
 				}
 				if (GameSession.GetInstance().IsTransitionActive() && GameSession.GetInstance().IsLevelActive)
 				{
@@ -574,11 +574,11 @@ namespace Menus
 								netDataWriter4.Put(item.Lifetime);
 							}
 						}
-						peerSession.SendPacket(playerId, netDataWriter4.Data, true);
+						peerSession.TrySendPacket(playerId, netDataWriter4.Data, true);
 						NetDataWriter netDataWriter5 = new NetDataWriter();
 						netDataWriter5.Put((byte)114);
 						netDataWriter5.Put(GameSession.GetInstance().ScoreValue);
-						peerSession.SendPacket(playerId, netDataWriter5.Data, true);
+						peerSession.TrySendPacket(playerId, netDataWriter5.Data, true);
 					}
 				}
 				SendBuildingsTo(playerId);
@@ -602,7 +602,7 @@ namespace Menus
 					netDataWriter.Put(value.CurrentIndex);
 					netDataWriter.Put(value.IsRunning());
 					netDataWriter.Put(value.Cooldown());
-					peerSession.SendPacket(playerId, netDataWriter.Data, true);
+					peerSession.TrySendPacket(playerId, netDataWriter.Data, true);
 					if (!string.IsNullOrEmpty(value.DisplayName))
 					{
 						NetDataWriter netDataWriter2 = new NetDataWriter();
@@ -611,7 +611,7 @@ namespace Menus
 						netDataWriter2.Put(item.Key.Y);
 						netDataWriter2.Put(value.CurrentIndex);
 						netDataWriter2.Put(value.DisplayName);
-						peerSession.SendPacket(playerId, netDataWriter2.Data, true);
+						peerSession.TrySendPacket(playerId, netDataWriter2.Data, true);
 					}
 				}
 			}
@@ -623,7 +623,7 @@ namespace Menus
 			NetDataWriter netDataWriter = new NetDataWriter();
 			netDataWriter.Put((byte)110);
 			netDataWriter.Put(hub);
-			peerSession.SendPacket(playerId, netDataWriter.Data, true);
+			peerSession.TrySendPacket(playerId, netDataWriter.Data, true);
 		}
 
 		private void SendTileIdsTo(int playerId)
@@ -683,7 +683,7 @@ namespace Menus
 				netDataWriter.Put(item.Key.X);
 				netDataWriter.Put(item.Key.Y);
 			}
-			peerSession.SendPacket(playerId, netDataWriter.Data, true);
+			peerSession.TrySendPacket(playerId, netDataWriter.Data, true);
 		}
 
 		private void SendSpawnPointsTo(int clientId, IReadOnlyList<Point> npcSpawns)
@@ -696,7 +696,7 @@ namespace Menus
 				netDataWriter.Put(npcSpawns[i].X);
 				netDataWriter.Put(npcSpawns[i].Y);
 			}
-			peerSession.SendPacket(clientId, netDataWriter.Data, true);
+			peerSession.TrySendPacket(clientId, netDataWriter.Data, true);
 		}
 
 		private void SendDecorationsTo(int playerId)
@@ -719,7 +719,7 @@ namespace Menus
 				netDataWriter.Put(item.Rotation);
 				netDataWriter.Put(item.IsOnWalkable);
 			}
-			peerSession.SendPacket(playerId, netDataWriter.Data, true);
+			peerSession.TrySendPacket(playerId, netDataWriter.Data, true);
 		}
 
 		private void SendLavaTilesTo(int playerId)
@@ -747,7 +747,7 @@ namespace Menus
 					netDataWriter.Put(customMapData.LavaTiles[num2].Y);
 					num2++;
 				}
-				peerSession.SendPacket(playerId, netDataWriter.Data, true);
+				peerSession.TrySendPacket(playerId, netDataWriter.Data, true);
 				Thread.Sleep(2);
 			}
 		}
@@ -1087,7 +1087,7 @@ namespace Menus
 			if (useRelay && peerSession != null)
 			{
 				bool reliable = method != DeliveryMethod.Unreliable && method != DeliveryMethod.Sequenced;
-				peerSession.SendPacket(playerId, writer.Data, reliable);
+				peerSession.TrySendPacket(playerId, writer.Data, reliable);
 			}
 		}
 
@@ -1096,7 +1096,7 @@ namespace Menus
 			if (useRelay && peerSession != null)
 			{
 				bool reliable = method != DeliveryMethod.Unreliable && method != DeliveryMethod.Sequenced;
-				peerSession.SendPacket(1, writer.Data, reliable);
+				peerSession.TrySendPacket(1, writer.Data, reliable);
 			}
 			else
 			{
@@ -1592,11 +1592,11 @@ namespace Menus
 					}
 					if (key == StringTable.CooldownKey())
 					{
-						building.UpgradeCooldown(true, false);
+						building.UpgradeSpeed(true, false);
 					}
 					else if (key == StringTable.TierKey())
 					{
-						building.LevelUp(true, true);
+						building.TryRunAction(true, true);
 					}
 					else if (key == StringTable.RangeKey())
 					{
@@ -1608,7 +1608,7 @@ namespace Menus
 					}
 					else if (key == StringTable.HealthKey())
 					{
-						building.UpgradeHealth(true, false);
+						building.UpgradeFirepower(true, false);
 					}
 					else if (key == StringTable.ArmorKey())
 					{
@@ -1616,7 +1616,7 @@ namespace Menus
 					}
 					else if (key == StringTable.BonusKey())
 					{
-						building.UpgradeBonus(true);
+						building.UpgradeYield(true);
 					}
 					break;
 				}
@@ -1790,7 +1790,7 @@ namespace Menus
 				Point key = new Point(x, y);
 				if (GameSession.GetInstance().BuildingsByCell.TryGetValue(key, out var building))
 				{
-					building.SetHealth(0L);
+					building.MaxHealth(0L);
 					GameSession.GetInstance().BuildingsByCell.Remove(key);
 				}
 				NetDataWriter netDataWriter = new NetDataWriter();
@@ -1824,7 +1824,7 @@ namespace Menus
 						{
 							if (removed.IsAlive())
 							{
-								removed.SetHealth(0L);
+								removed.set_Health(0L);
 								removed.Disable();
 							}
 							GameSession.GetInstance().OnEnemyRemoved(removed);
@@ -1837,7 +1837,7 @@ namespace Menus
 						continue;
 					}
 					enemy.SetPosition(pos);
-					enemy.SetHealth(health);
+					enemy.set_Health(health);
 					enemy.Shield = status;
 					enemy.BaseDamage = damage;
 					enemy.Hits = hits;
@@ -1865,7 +1865,7 @@ namespace Menus
 				{
 					break;
 				}
-				building.SetHealth(0L);
+				building.MaxHealth(0L);
 				GameSession.GetInstance().BuildingsByCell.Remove(point);
 				break;
 			}
@@ -1932,7 +1932,7 @@ namespace Menus
 			case 151:
 				GameSession.GetInstance().Messages.Add(StringTable.LobbyFullMessage());
 				GameSession.GetInstance().MessageTimes.Add(0f);
-				GameSession.GetInstance().ReturnToMenu();
+				GameSession.GetInstance().ResetGame();
 				break;
 			case 144:
 			{
@@ -1967,15 +1967,15 @@ namespace Menus
 				}
 				building.Level2 = level;
 				building.PrimaryElement((ElementType)element);
-				building.SetSubElement((ElementType)aura);
+				building.SecondaryElement((ElementType)aura);
 				building.SetShotCount(shots);
-				building.SetMaxHealth(maxHealth);
-				building.SetArmor(armor);
-				building.SetDamage(damage);
+				building.Health(maxHealth);
+				building.Experience(armor);
+				building.Regen(damage);
 				building.Speed(block);
 				building.AttackRange(slow);
 				building.Scale2 = speedScale;
-				building.SetHealth(health);
+				building.MaxHealth(health);
 				building.NextActionTick(stasisTimer);
 				if (!string.IsNullOrEmpty(portalId))
 				{
@@ -2455,7 +2455,7 @@ namespace Menus
 				{
 					break;
 				}
-				enemy.SetHealth(0L);
+				enemy.set_Health(0L);
 				enemy.Disable();
 				GameSession.GetInstance().ActiveLevel.DespawnEnemy(key);
 				GameSession.GetInstance().OnEnemyRemoved(enemy);
@@ -2473,7 +2473,7 @@ namespace Menus
 				enemies.TryGetValue(sourceId, out var source);
 				if (enemies.TryGetValue(id, out var enemy))
 				{
-					enemy.Transform(phase, (Enemy.SpecialType)special, (ElementType)element, (ElementType)secondElement);
+					enemy.Initialize(phase, (Enemy.SpecialType)special, (ElementType)element, (ElementType)secondElement);
 					GameSession.GetInstance().ActiveLevel.PlayMergeEffect(enemy.Position);
 					if (source != null)
 					{
@@ -2496,7 +2496,7 @@ namespace Menus
 					{
 						break;
 					}
-					enemy.SetHealth(0L);
+					enemy.set_Health(0L);
 					enemy.Disable();
 					GameSession.GetInstance().ActiveLevel.DespawnEnemy(key);
 					GameSession.GetInstance().OnEnemyRemoved(enemy);
@@ -2742,7 +2742,7 @@ namespace Menus
 					Building building = item.Value;
 					if (building.CurrentIndex == id)
 					{
-						building.SetExits(array);
+						building.SetCounts(array);
 						break;
 					}
 				}
@@ -2780,7 +2780,7 @@ namespace Menus
 				}
 				GameSession session = GameSession.GetInstance();
 				session.Grid?.DecorBounds.Remove(position);
-				session.ActiveLevel?.RemoveSpawnPoint(position);
+				session.ActiveLevel?.RemoveSpawnArea(position);
 				session.Messages.Add(StringTable.SlotLostPrefix() + position.X + StringTable.SlotLostSeparator() + position.Y + StringTable.SlotLostSuffix());
 				session.MessageTimes.Add(0f);
 				if (allSlotsLost)
@@ -2883,7 +2883,7 @@ namespace Menus
 					int num7 = num5 % length2;
 					netDataWriter.Put(map.Obstacles[num6, num7]);
 				}
-				peerSession.SendPacket(playerId, netDataWriter.Data, true);
+				peerSession.TrySendPacket(playerId, netDataWriter.Data, true);
 				num3 += num4;
 				Thread.Sleep(5);
 			}
@@ -3288,7 +3288,7 @@ namespace Menus
 			{
 				if (GameSession.GetInstance().ActiveLevel.GetEnemies().TryGetValue(id, out var value))
 				{
-					value.SetHealth(0L);
+					value.set_Health(0L);
 					value.Disable();
 					GameSession.GetInstance().ActiveLevel.DespawnEnemy(id);
 					GameSession.GetInstance().OnEnemyRemoved(value);
@@ -3639,20 +3639,20 @@ namespace Menus
 					}
 					if (key == StringTable.DamageKey())
 					{
-						building.SetDamage(building.Damage() + amount);
+						building.Regen(building.Damage() + amount);
 					}
 					else if (key == StringTable.ArmorKey())
 					{
-						building.SetArmor(building.Attack() + amount);
+						building.Experience(building.Attack() + amount);
 					}
 					else if (key == StringTable.HealthKey())
 					{
-						building.SetHealth(building.MaxHealth() + amount);
-						building.SetMaxHealth(building.Health() + amount);
+						building.MaxHealth(building.MaxHealth() + amount);
+						building.Health(building.Health() + amount);
 					}
 					else if (key == StringTable.BaseArmorKey())
 					{
-						building.SetArmor(building.BaseArmor() + amount);
+						building.Experience(building.Experience() + amount);
 					}
 					else if (key == StringTable.CounterKey())
 					{
@@ -3667,20 +3667,20 @@ namespace Menus
 					}
 					else if (key == StringTable.ShotsKey())
 					{
-						building.SetShotCount(building.ShotCount() + amount);
+						building.SetShotCount(building.Ammo + amount);
 					}
 					else if (key == StringTable.TierKey())
 					{
 						for (int i = 0; i < amount; i++)
 						{
-							building.LevelUp(true, true);
+							building.TryRunAction(true, true);
 						}
 					}
 					else if (key == StringTable.MaxLevelKey() && building.Level2 < 5)
 					{
 						for (int j = building.Level2; j < 5; j++)
 						{
-							building.LevelUp(true, true);
+							building.TryRunAction(true, true);
 						}
 					}
 				}
@@ -4128,7 +4128,7 @@ namespace Menus
 						}
 						else
 						{
-							peerSession.SendPacket(playerId, netDataWriter.Data, true);
+							peerSession.TrySendPacket(playerId, netDataWriter.Data, true);
 						}
 					}
 				}
@@ -4182,7 +4182,7 @@ namespace Menus
 				netDataWriter.Put(value.Level2);
 				netDataWriter.Put((int)value.PrimaryElement());
 				netDataWriter.Put((int)value.SecondaryElement());
-				netDataWriter.Put(value.ShotCount());
+				netDataWriter.Put(value.Ammo);
 				netDataWriter.Put(value.Health());
 				netDataWriter.Put(value.MaxHealth());
 				netDataWriter.Put(value.Attack());
@@ -4290,7 +4290,7 @@ namespace Menus
 				}
 				else
 				{
-					peerSession.SendPacket(playerId, writer.Data, true);
+					peerSession.TrySendPacket(playerId, writer.Data, true);
 				}
 				if (viaRelay)
 				{
@@ -4342,7 +4342,7 @@ namespace Menus
 			{
 				if (GameSession.GetInstance().BuildingsByCell.TryGetValue(point, out var building))
 				{
-					building.SetHealth(0L);
+					building.MaxHealth(0L);
 					GameSession.GetInstance().BuildingsByCell.Remove(point);
 				}
 				NetDataWriter netDataWriter = new NetDataWriter();

@@ -265,7 +265,7 @@ internal class InventoryPanel
 		{
 			return false;
 		}
-		int playerId = session.LocalPlayer.GetId();
+		int playerId = session.LocalPlayer.Level;
 		for (int index = 0; index < 12; index++)
 		{
 			if (!session.HasUpgrade(playerId, index))
@@ -872,8 +872,8 @@ internal class InventoryPanel
 			};
 			break;
 		case PanelMode.Inventory:
-			labels = GameSession.GetInstance().LocalPlayer.GetItems().Select((IItem item) => item.Name).ToArray();
-			icons = GameSession.GetInstance().LocalPlayer.GetItems().Select((IItem item) => item.Icon ?? SlotTexture).ToList();
+			labels = GameSession.GetInstance().LocalPlayer.Items.Select((IItem item) => item.Name).ToArray();
+			icons = GameSession.GetInstance().LocalPlayer.Items.Select((IItem item) => item.Icon ?? SlotTexture).ToList();
 			break;
 		case PanelMode.Options:
 			labels = new string[6]
@@ -935,7 +935,7 @@ internal class InventoryPanel
 		// button is made, so popupButtons stays empty.
 		if (mode == PanelMode.Inventory)
 		{
-			int itemCount = GameSession.GetInstance().LocalPlayer.GetItems().Count;
+			int itemCount = GameSession.GetInstance().LocalPlayer.Items.Count;
 			int perColumn = 5;
 			if (itemCount == 0 || perColumn <= 0)
 			{
@@ -967,11 +967,11 @@ internal class InventoryPanel
 			HoverButton button = new HoverButton(icon, Font, label, new Vector2(x, y), buttonWidth, buttonHeight, true);
 			popupButtons.Add(button);
 			y += buttonHeight + spacingY;
-			if (mode != PanelMode.Inventory || i >= GameSession.GetInstance().LocalPlayer.GetItems().Count)
+			if (mode != PanelMode.Inventory || i >= GameSession.GetInstance().LocalPlayer.Items.Count)
 			{
 				continue;
 			}
-			IItem item = GameSession.GetInstance().LocalPlayer.GetItems()[i];
+			IItem item = GameSession.GetInstance().LocalPlayer.Items[i];
 			// The label text is made transparent on inventory slots, and rarity is shown through
 			// the tint. This mapping must match the tooltip colours in DrawTooltip.
 			button.SetTextColor(Color.Transparent);
@@ -1175,8 +1175,8 @@ internal class InventoryPanel
 			break;
 		}
 		}
-		Vector2 startPosition = source.Position + new Vector2((float)GameSession.GetInstance().Grid.GetCellSize() / 2f, (float)GameSession.GetInstance().Grid.GetCellSize() / 3f);
-		Vector2 endPosition = target.Position + new Vector2((float)GameSession.GetInstance().Grid.GetCellSize() / 2f, (float)GameSession.GetInstance().Grid.GetCellSize() / 3f);
+		Vector2 startPosition = source.Position + new Vector2((float)GameSession.GetInstance().Grid.GetTileSize() / 2f, (float)GameSession.GetInstance().Grid.GetTileSize() / 3f);
+		Vector2 endPosition = target.Position + new Vector2((float)GameSession.GetInstance().Grid.GetTileSize() / 2f, (float)GameSession.GetInstance().Grid.GetTileSize() / 3f);
 		GameSession.GetInstance().GetParticleSystem().SpawnTetherParticles(startPosition, endPosition, Color.White, 0.2f, 0.6f);
 	}
 
@@ -1379,10 +1379,10 @@ internal class InventoryPanel
 			Vector2 screenSize = new Vector2(GameSession.GetScreenViewport().Width, GameSession.GetScreenViewport().Height);
 			// Button i maps to item i because inventory buttons are built in item order. The count
 			// check guards against the item list having shrunk since the buttons were built.
-			if (currentMode == PanelMode.Inventory && i < GameSession.GetInstance().LocalPlayer.GetItems().Count)
+			if (currentMode == PanelMode.Inventory && i < GameSession.GetInstance().LocalPlayer.Items.Count)
 			{
 				tooltipShown = true;
-				IItem item = GameSession.GetInstance().LocalPlayer.GetItems()[i];
+				IItem item = GameSession.GetInstance().LocalPlayer.Items[i];
 				StringBuilder stringBuilder = new StringBuilder();
 				if (item.MaxDamage > 0f)
 				{

@@ -344,7 +344,7 @@ internal class ItemChoiceScreen
 		{
 			return;
 		}
-		TimeSpan elapsed = GameSession.GetInstance().TotalTime();
+		TimeSpan elapsed = GameSession.GetInstance().GetElapsedTime();
 		float time = (float)elapsed.TotalSeconds;
 		// If Reset emptied the cards but the screen is still active, the cards are rebuilt here so
 		// the layout never sees zero cards.

@@ -810,7 +810,7 @@ internal class ItemFactory
     caster.AbsorbArmor(cost);
     item.CooldownTimer = item.Radius;
     // The target is the enemy with the largest A() value; on ties, the first in list order.
-    Enemy target = targets.OrderByDescending<Enemy, long>((Func<Enemy, long>) (enemy => enemy.A())).First<Enemy>();
+    Enemy target = targets.OrderByDescending<Enemy, long>((Func<Enemy, long>) (enemy => enemy.get_Health())).First<Enemy>();
     long baseDamage = (long) (caster.Damage() * 4f);
     long damage = item.ScaleLong(caster, baseDamage);
     long dealt = caster.ComputeDamageFull(damage, out bool critical, target);

@@ -817,7 +817,7 @@ break;
 // unchanged.
 if (caster.TryAddItem(item))
 {
-GameSession.GetInstance().LocalPlayer.g().Remove((IItem)item);
+GameSession.GetInstance().LocalPlayer.Items.Remove((IItem)item);
 GameSession.GetInstance().CloseOverlay();
 AudioManager.PlaySoundAt(GameSession.GetInstance().EffectHost.Effect24(), 1f, null, null, 5000f);
 }
@@ -831,7 +831,7 @@ if (rect.Contains(mouse.Position))
 // Unequipping hands the item back to the stash only if the caster accepts the removal.
 if (caster.TryRemoveItem(item))
 {
-GameSession.GetInstance().LocalPlayer.g().Add((IItem)item);
+GameSession.GetInstance().LocalPlayer.Items.Add((IItem)item);
 GameSession.GetInstance().CloseOverlay();
 AudioManager.PlaySoundAt(GameSession.GetInstance().EffectHost.Effect24(), 1f, null, null, 5000f);
 }
@@ -2268,7 +2268,7 @@ DrawSectionHeader(spriteBatch, StringTable.ayf(), leftX, gridTop - 26, columnWid
 int cellSize = 64;
 int cellGap = 10;
 int columns = Math.Max(1, (columnWidth + cellGap) / (cellSize + cellGap));
-List<IItem> items = GameSession.GetInstance().LocalPlayer.g();
+List<IItem> items = GameSession.GetInstance().LocalPlayer.Items;
 for (int i = 0; i < items.Count; i++)
 {
 int column = i % columns;

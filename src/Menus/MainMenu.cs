@@ -97,7 +97,7 @@ internal class MainMenu
 	private static List<int> GetRosterIds()
 	{
 		List<int> list = new List<int>(Current().StockById.Keys);
-		int currentId = Current().LocalPlayer?.GetId() ?? (-1);
+		int currentId = Current().LocalPlayer?.Level ?? (-1);
 		if (currentId >= 0 && !list.Contains(currentId))
 		{
 			list.Add(currentId);
@@ -131,7 +131,7 @@ internal class MainMenu
 			}
 			// A negative aimAngle means no countdown is running. DrawMenu uses the same test.
 			bool countdownRunning = Current().ProgressRatio >= 0f;
-			int ownerSlot = GameSession.ToTileIndex(Current().LocalPlayer?.GetId() ?? (-1));
+			int ownerSlot = GameSession.ToTileIndex(Current().LocalPlayer?.Level ?? (-1));
 			// Only the column header is clickable, because leftColumnBounds holds the header
 			// rectangle that DrawColumn returns. Clicking the side already owned falls through to
 			// the countdown check.
@@ -248,7 +248,7 @@ internal class MainMenu
 		DrawText(spriteBatch, font, subtitle, new Vector2((float)width / 2f - subtitleSize.X / 2f, titlePosition.Y + titleSize.Y + 20f), Subtle, 0.75f);
 
 		List<int> rosterIds = GetRosterIds();
-		int currentId = Current().LocalPlayer?.GetId() ?? (-1);
+		int currentId = Current().LocalPlayer?.Level ?? (-1);
 		List<int> leftIds = new List<int>();
 		List<int> rightIds = new List<int>();
 		// Any slot other than 0 goes to the right column.
@@ -449,7 +449,7 @@ internal class MainMenu
 		}
 		DrawText(spriteBatch, font, subheading, new Vector2((float)seatPanelBounds.Center.X - subheadingWidth / 2f, seatPanelBounds.Y + 12 + headingSize.Y + 2f), new Color(214, 208, 236), subheadingScale);
 		int rowTop = seatPanelBounds.Y + headerHeight;
-		int currentId = Current().LocalPlayer?.GetId() ?? (-1);
+		int currentId = Current().LocalPlayer?.Level ?? (-1);
 		int labelHeight = (int)((float)font.LineSpacing * 0.56f * fontScale);
 		int statusHeight = (int)((float)font.LineSpacing * 0.5f * fontScale);
 		foreach (int item in rosterIds)

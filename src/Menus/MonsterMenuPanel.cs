@@ -156,7 +156,7 @@ namespace Menus
                         {
                             spawner.AdvanceId();
                             int instanceId = int.Parse(level + spawner.nextId.ToString());
-                            Vector2 position = spawner.GetLanePosition(lane);
+                            Vector2 position = spawner.SpawnPointAt(lane);
                             GameSession.GetInstance().ActiveDialog.SendEntityFull(Monster.Id, position, attack, health, defense, range, luck, hero.Level, instanceId, false, 0f, false, 0L, false, 0, 0, false, 0, 0, -1);
                         }
                     }
@@ -1036,9 +1036,9 @@ namespace Menus
                 return;
             }
             Enemy enemy = new Enemy(position, sprite.Texture, sprite.Width, sprite.Height, sprite.FrameCount, sprite.FrameWidth, sprite.FrameHeight);
-            enemy.ApplyStats(attack, health, defense, 0L);
+            enemy.SetBaseStats(attack, health, defense, 0L);
             enemy.Lane = ownerId;
-            enemy.SetLoreKey(LoreKey.A);
+            enemy.SetElementStatus(LoreKey.A);
             GameSession.GetInstance().ActiveLevel.AddEnemyDirect(enemy);
         }
 

@@ -284,7 +284,7 @@ namespace Menus
                 sprite_batch.DrawString(font, label, new Vector2(first.Center.X - label_size.X / 2f, header.Y + 5), color, 0f, Vector2.Zero, label_scale, SpriteEffects.None, 0f);
             }
 
-            int unlocked = session.LocalPlayer.GetId();
+            int unlocked = session.LocalPlayer.Level;
             for (int i = 0; i < 12; i++)
             {
                 GameConfig.Item entry = GameConfig.Entries[i];

@@ -88,7 +88,7 @@ public class DamageAndElementRules
     {
         Building building = new Building(cell.X * game.Grid.GetTileSize(), cell.Y * game.Grid.GetTileSize(), kind, null, null);
         building.TilePoint(cell);
-        building.Group = game.LocalPlayer.A();
+        building.Group = game.LocalPlayer.Level;
         building.AssignId();
         game.BuildingsByCell[cell] = building;
         return building;
@@ -105,7 +105,7 @@ public class BuildingPlacementAndUpgradeRules
         {
             T2.Call(game, "ShowPauseMenu");
             T2.FinishSequence(game);
-            int owner = game.LocalPlayer.A();
+            int owner = game.LocalPlayer.Level;
             Point open = new Point(20, 6);
             Assert.True(game.Grid.IsFree(open.X, open.Y));
             Assert.False(game.TryPlaceBuilding(new Point(-1, 6), StringTable.fH(), owner, false, out _));

@@ -53,8 +53,8 @@ public class LevelGenerationAndPathRules
             TileMap rooms = new TileMap(game.Content, game.GraphicsDevice);
             rooms.GenerateRoomLevel();
             HashSet<Point> roomHome = Reachable(rooms, Cell(rooms, rooms.GetCenterPosition()));
-            Assert.Equal(4, rooms.Zones().Count);
-            Assert.All(rooms.Zones(), zone =>
+            Assert.Equal(4, rooms.GetZones().Count);
+            Assert.All(rooms.GetZones(), zone =>
             {
                 Assert.Contains(zone.Origin, roomHome);
                 Assert.Contains(zone.Corner, roomHome);

@@ -279,7 +279,7 @@ public class PlayTests
                 case "newMapButton":
                     // Four-corridor room level: four zones, difficulty choice next.
                     Assert.Equal(5, T2.FinishSequence(game));
-                    Assert.Equal(4, game.Grid.Zones().Count);
+                    Assert.Equal(4, game.Grid.GetZones().Count);
                     Assert.True(game.Quest.GetIsOpen());
                     break;
                 case "editMapButton":
@@ -454,7 +454,7 @@ public class PlayTests
             Point heroCell = new Point((int)(game.LocalPlayer.Position.X / game.Grid.GetTileSize()), (int)(game.LocalPlayer.Position.Y / game.Grid.GetTileSize()));
             Point cell = Enumerable.Range(1, 6).SelectMany(d => new[] { new Point(heroCell.X + d, heroCell.Y), new Point(heroCell.X, heroCell.Y + d), new Point(heroCell.X - d, heroCell.Y) })
                 .First(p => game.Grid.IsFree(p.X, p.Y) && !game.BuildingsByCell.ContainsKey(p));
-            Assert.True(game.TryPlaceBuilding(cell, StringTable.fH(), game.LocalPlayer.A(), false, out var hq));
+            Assert.True(game.TryPlaceBuilding(cell, StringTable.fH(), game.LocalPlayer.Level, false, out var hq));
             game.SelectAt(hq.Position + new Vector2(5f, 5f));
             Assert.Same(hq, game.GetPendingEntity());
             T2.Key(game, Keys.Escape);
@@ -469,7 +469,7 @@ public class PlayTests
             // spawn areas walk.
             Vector2 start = game.LocalPlayer.Position;
             Vector2 goal = start + new Vector2(0f, -2 * game.Grid.GetTileSize());
-            game.LocalPlayer.MoveTo(goal);
+            game.LocalPlayer.SetDestination(goal);
             Vector2 spawn = game.ActiveLevel.RandomSpawnPoint();
             game.ActiveLevel.SpawnEnemy(spawn, -1, 100, 300, 1);
             var enemy = game.ActiveLevel.GetLastEnemy();

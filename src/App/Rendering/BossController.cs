@@ -3119,10 +3119,10 @@ internal static class BossController
 		string text2;
 		// With fewer than 50 items in the inventory the reward is a GODLY item. With a full
 		// inventory it is an extra 2000 instead.
-		if (session.LocalPlayer.g().Count < 50)
+		if (session.LocalPlayer.Items.Count < 50)
 		{
 			IItem item = ItemFactory.CreateItemOfRarity(bossLevel, EvvaBex.Interfaces.rarity.GODLY, false);
-			session.LocalPlayer.g().Add(item);
+			session.LocalPlayer.Items.Add(item);
 			session.CloseOverlay();
 			text2 = StringTable.aks() + item.Name + StringTable.akT() + num + StringTable.iV();
 		}

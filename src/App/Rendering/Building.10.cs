@@ -35,7 +35,7 @@ namespace App.Rendering
                 // This is decided once, before any branch. Only a paid run (not a preview or
                 // upgrade check) counts. The building's Group must equal LocalPlayer.A() and hnw
                 // must be above 0. Later changes to hnw in this call do not affect it.
-                bool isChained = !isUpgradeCheck && !isPreviewCheck && Group == GameSession.GetInstance().LocalPlayer.A() && GameSession.GetInstance().HintCount > 0;
+                bool isChained = !isUpgradeCheck && !isPreviewCheck && Group == GameSession.GetInstance().LocalPlayer.Level && GameSession.GetInstance().HintCount > 0;
                 // These two kinds have extra gates that run before the shared cap at 50. Because
                 // they apply to every call, chained previews are also held to the cap of 5.
                 if (Kind == StringTable.fH() || Kind == StringTable.ahH())
@@ -1259,7 +1259,7 @@ namespace App.Rendering
 
                 // This applies only to paid runs on a building whose Group matches
                 // LocalPlayer.A(). Previews and upgrade checks never get a refund.
-                if (!isUpgradeCheck && !isPreviewCheck && Group == GameSession.GetInstance().LocalPlayer.A())
+                if (!isUpgradeCheck && !isPreviewCheck && Group == GameSession.GetInstance().LocalPlayer.Level)
                 {
                     float discount = GameSession.GetInstance().GetLevelBonus(Group);
                     if (discount > 0.0f)

@@ -360,11 +360,11 @@ namespace App.Rendering
                     // Targets the in-range enemy with the fewest Coins. On a tie, the first one
                     // found is kept.
                     int lowestCoins = int.MaxValue;
-                    float tileSize = GameSession.GetInstance().Grid.B();
+                    float tileSize = GameSession.GetInstance().Grid.GetTileSize();
                     // Adds half a tile to Position so that ranges are measured from the tile
                     // centre.
                     Vector2 center = Position + new Vector2(tileSize / 2f, tileSize / 2f);
-                    foreach (Enemy enemy in session.ActiveLevel.d())
+                    foreach (Enemy enemy in session.ActiveLevel.ActiveEnemies)
                     {
                         if (!IsHostileProjectile(enemy) || Vector2.Distance(enemy.Position, center) > ComputeDamage())
                         {
@@ -393,10 +393,10 @@ namespace App.Rendering
                     // Pulses once per second and hits every enemy within 220 units for twice the
                     // current Damage().
                     RadiationTimer = 1f;
-                    float tileSize = GameSession.GetInstance().Grid.B();
+                    float tileSize = GameSession.GetInstance().Grid.GetTileSize();
                     Vector2 center = Position + new Vector2(tileSize / 2f, tileSize / 2f);
 
-                    foreach (Enemy enemy in session.ActiveLevel.d())
+                    foreach (Enemy enemy in session.ActiveLevel.ActiveEnemies)
                     {
                         if (IsHostileProjectile(enemy) && Vector2.Distance(enemy.Position, center) <= 220f)
                         {
@@ -415,9 +415,9 @@ namespace App.Rendering
                 {
                     // Every 6 seconds, chills only enemies whose boss type is 0.
                     EarthTimer = 6f;
-                    float tileSize = GameSession.GetInstance().Grid.B();
+                    float tileSize = GameSession.GetInstance().Grid.GetTileSize();
                     Vector2 center = Position + new Vector2(tileSize / 2f, tileSize / 2f);
-                    foreach (Enemy enemy in session.ActiveLevel.d())
+                    foreach (Enemy enemy in session.ActiveLevel.ActiveEnemies)
                     {
                         if (IsHostileProjectile(enemy) && (int)enemy.GetBossType() == 0 && Vector2.Distance(enemy.Position, center) <= 200f)
                         {

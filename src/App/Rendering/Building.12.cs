@@ -102,7 +102,7 @@ namespace App.Rendering
         /// This offsets the position by half a grid cell on both axes.
         /// </summary>
         public Vector2 GetCenter2() =>
-            new(Position.X + GameSession.GetInstance().Grid.B() / 2f, Position.Y + GameSession.GetInstance().Grid.B() / 2f);
+            new(Position.X + GameSession.GetInstance().Grid.GetTileSize() / 2f, Position.Y + GameSession.GetInstance().Grid.GetTileSize() / 2f);
 
         /// <summary>
         /// The texture takes precedence, then the animation frame, then 64 when both are null.
@@ -146,7 +146,7 @@ namespace App.Rendering
 
         public void AssignId()
         {
-            string vorld = GameSession.GetInstance().LocalPlayer.A().ToString();
+            string vorld = GameSession.GetInstance().LocalPlayer.Level.ToString();
 
             GameSession.GetInstance().TutorialStep++;
             // The id is the local player's A() digits followed by the incremented counter, so
@@ -165,7 +165,7 @@ namespace App.Rendering
             // Sizes are scaled because DrawString below uses the same scale.
             Vector2 titleSize = GameSession.GetInstance().Font.MeasureString(title) * scale;
             Vector2 textSize = GameSession.GetInstance().Font.MeasureString(text) * scale;
-            float halfCell = GameSession.GetInstance().Grid.B() / 2f;
+            float halfCell = GameSession.GetInstance().Grid.GetTileSize() / 2f;
             Vector2 anchor = this.Position + new Vector2(halfCell, offsetY);
             Vector2 textPosition = anchor - new Vector2(textSize.X / 2f, textSize.Y + 10f);
             // The title is centred over the text and sits 4px above it. The text ends 10px above

@@ -106,7 +106,7 @@ namespace App.Rendering {
                 long gold = (long)((damage / 2) * (double)GameSession.GetInstance().GetMarkedFactor(Group));
                 // The local player's gold is capped at int.MaxValue before the cast. Other groups
                 // get their gold sent through the dialog.
-                if (Group == GameSession.GetInstance().LocalPlayer.GroupId())
+                if (Group == GameSession.GetInstance().LocalPlayer.Level)
                     GameSession.GetInstance().LocalPlayer.Gold = (int)Math.Min(GameSession.GetInstance().LocalPlayer.Gold + gold, int.MaxValue);
                 else
                     GameSession.GetInstance().ActiveDialog?.SendHeroGoldChange(Group, gold);

@@ -733,7 +733,7 @@ namespace App.Rendering
 			if (flag)
 			{
 				flag2 = TraitUtility.TickThreeStack(StateMachine, this.CountItemTrait(ItemTrait.RhythmCrit));
-				TraitUtility.UpdateStreak(StateMachine, this.CountItemTrait(ItemTrait.Momentum), 8589934592L + enemy.get_Coins());
+				TraitUtility.UpdateStreak(StateMachine, this.CountItemTrait(ItemTrait.Momentum), 8589934592L + enemy.Coins);
 			}
 			long num;
 			// NextDouble is in [0, 1), so AuraPower of 1 or more always crits and 0 or less never
@@ -808,7 +808,7 @@ namespace App.Rendering
 			Vector2 vector = this.Position + new Vector2(num * 0.5f, num * 0.5f);
 			if (IsMoving && OrbitRadius > 0f)
 			{
-				return Projectile.RaiseByHeight(vector, OrbitRadius);
+				return Projectile.ApplyHeightOffset(vector, OrbitRadius);
 			}
 			return vector;
 		}
@@ -819,7 +819,7 @@ namespace App.Rendering
 			Vector2 vector = this.Position + new Vector2(num * 0.1f, num * 0.1f);
 			if (IsMoving && OrbitRadius > 0f)
 			{
-				return Projectile.RaiseByHeight(vector, OrbitRadius);
+				return Projectile.ApplyHeightOffset(vector, OrbitRadius);
 			}
 			return vector;
 		}

@@ -126,7 +126,7 @@ public partial class Building
       // Beam kinds deal their damage instantly through StrikeInstant. The projectile made here
       // carries 0 speed and 0 damage and only draws the segment.
       if (kind == StringTable.TeslaKind() || kind == StringTable.LaserKind() || kind == StringTable.FrostKind() || kind == StringTable.CharmKind() || kind == StringTable.PrismKind()) {
-        Projectile.StrikeInstant(this, targetBuilding, seeker, damage, isCrit, destination, endHeight, caster, hero);
+        Projectile.DamageTarget(this, targetBuilding, seeker, damage, isCrit, destination, endHeight, caster, hero);
         Projectile beam = new Projectile(origin, direction, 0f, 1f, 0L, texture, this);
         beam.IsSegment = true;
         beam.SegmentStart = origin;
@@ -138,14 +138,14 @@ public partial class Building
         beam.BeamColor = kind == StringTable.PrismKind() ? GlowColor : this.PrimaryElement() != ElementType.None ? ElementSpread.ElementColor(this.PrimaryElement()) : kind == StringTable.FrostKind() ? Color.AliceBlue : kind == StringTable.CharmKind() ? Color.DeepPink : Color.Yellow;
         this.Projectiles.Add(beam);
         beam.PlayImpactSound();
-        GameSession.GetInstance().GetParticleSystem().SpawnExplosionParticles(Projectile.LiftPoint(origin, startHeight), 8, burstColor, .45f);
+        GameSession.GetInstance().GetParticleSystem().SpawnExplosionParticles(Projectile.ApplyHeightOffset(origin, startHeight), 8, burstColor, .45f);
       } else if (kind == StringTable.NovaKind()) {
-        Projectile.StrikeInstant(this, targetBuilding, seeker, damage, isCrit, destination, endHeight, caster, hero);
+        Projectile.DamageTarget(this, targetBuilding, seeker, damage, isCrit, destination, endHeight, caster, hero);
         ParticleSystem particles = GameSession.GetInstance().GetParticleSystem();
-        Vector2 muzzle = Projectile.LiftPoint(origin, startHeight);
+        Vector2 muzzle = Projectile.ApplyHeightOffset(origin, startHeight);
         particles.SpawnExplosionParticles(muzzle, 34, Color.White, 1.4f);
         particles.SpawnExplosionParticles(muzzle, 16, Color.LightYellow, 1f);
-        particles.SpawnExplosionParticles(Projectile.LiftPoint(destination, endHeight), 20, burstColor, 1f);
+        particles.SpawnExplosionParticles(Projectile.ApplyHeightOffset(destination, endHeight), 20, burstColor, 1f);
         AudioManager.PlaySoundAt(GameSession.GetInstance().EffectHost.Effect02(), .9f, origin, GameSession.GetInstance().Camera2.GetCenter(), 5000f);
       } else if (kind == StringTable.FireballKind()) {
         // The range is set 600 past the target so the bolt can still reach it if it moves
@@ -160,7 +160,7 @@ public partial class Building
         fireball.HeightOffset = startHeight;
         fireball.Scale(2.4f);
         this.Projectiles.Add(fireball);
-        GameSession.GetInstance().GetParticleSystem().SpawnExplosionParticles(Projectile.LiftPoint(origin, startHeight), 10, burstColor, .5f);
+        GameSession.GetInstance().GetParticleSystem().SpawnExplosionParticles(Projectile.ApplyHeightOffset(origin, startHeight), 10, burstColor, .5f);
       } else if (kind == StringTable.MortarKind()) {
         Projectile shell = new Projectile(origin, direction, 800f, distance + 600f, damage, texture, this);
         shell.SetElement(this.PrimaryElement());
@@ -178,7 +178,7 @@ public partial class Building
         shell.ArcDuration = MathHelper.Clamp(distance / 700f, .6f, 1.6f);
         shell.ArcHeight = 260f;
         this.Projectiles.Add(shell);
-        GameSession.GetInstance().GetParticleSystem().SpawnExplosionParticles(Projectile.LiftPoint(origin, startHeight), 8, burstColor, .45f);
+        GameSession.GetInstance().GetParticleSystem().SpawnExplosionParticles(Projectile.ApplyHeightOffset(origin, startHeight), 8, burstColor, .45f);
       } else if (kind == StringTable.VolleyKind() || kind == StringTable.RainbowKind()) {
         // Damage is split evenly with a floor of 1 per shot, and truncation can lose up to 3. For
         // example, 10 damage gives four shots of 2.
@@ -199,7 +199,7 @@ public partial class Building
             shot.SetTint(ChainColors[i % ChainColors.Length]);
           this.Projectiles.Add(shot);
         }
-        GameSession.GetInstance().GetParticleSystem().SpawnExplosionParticles(Projectile.LiftPoint(origin, startHeight), 10, burstColor, .5f);
+        GameSession.GetInstance().GetParticleSystem().SpawnExplosionParticles(Projectile.ApplyHeightOffset(origin, startHeight), 10, burstColor, .5f);
       } else if (kind == StringTable.VenomKind()) {
         long shotDamage = System.Math.Max(1L, damage / 3L);
         for (int i = 0; i < 3; i++) {
@@ -218,7 +218,7 @@ public partial class Building
           shot.GrowthRate(1.2f);
           this.Projectiles.Add(shot);
         }
-        GameSession.GetInstance().GetParticleSystem().SpawnExplosionParticles(Projectile.LiftPoint(origin, startHeight), 10, Color.LimeGreen, .5f);
+        GameSession.GetInstance().GetParticleSystem().SpawnExplosionParticles(Projectile.ApplyHeightOffset(origin, startHeight), 10, Color.LimeGreen, .5f);
       } else if (kind == StringTable.ShockKind()) {
         Projectile shot = new Projectile(origin, direction, 700f, distance + 600f, damage, texture, this);
         shot.SetElement(this.PrimaryElement());
@@ -230,7 +230,7 @@ public partial class Building
         shot.HeightOffset = startHeight;
         shot.ImpactKind = 4;
         this.Projectiles.Add(shot);
-        GameSession.GetInstance().GetParticleSystem().SpawnExplosionParticles(Projectile.LiftPoint(origin, startHeight), 10, burstColor, .5f);
+        GameSession.GetInstance().GetParticleSystem().SpawnExplosionParticles(Projectile.ApplyHeightOffset(origin, startHeight), 10, burstColor, .5f);
       } else if (kind == StringTable.EmberKind()) {
         FireBoltElement ember = new FireBoltElement(origin, direction, 700f, distance + 600f, damage, GameSession.GetInstance().textures.GetSprite20(), this);
         ember.SetElement(this.PrimaryElement());
@@ -242,7 +242,7 @@ public partial class Building
         ember.HeightOffset = startHeight;
         ember.Scale(1.4f);
         this.Projectiles.Add(ember);
-        GameSession.GetInstance().GetParticleSystem().SpawnExplosionParticles(Projectile.LiftPoint(origin, startHeight), 8, burstColor, .45f);
+        GameSession.GetInstance().GetParticleSystem().SpawnExplosionParticles(Projectile.ApplyHeightOffset(origin, startHeight), 8, burstColor, .45f);
       } else if (kind == StringTable.OrbKind()) {
         NovaOrbProjectile orb = new NovaOrbProjectile(origin, direction, 450f, distance + 600f, damage, GameSession.GetInstance().textures.GetSprite20(), this);
         orb.SetElement(this.PrimaryElement());
@@ -254,7 +254,7 @@ public partial class Building
         orb.HeightOffset = startHeight;
         orb.ImpactKind = 2;
         this.Projectiles.Add(orb);
-        GameSession.GetInstance().GetParticleSystem().SpawnExplosionParticles(Projectile.LiftPoint(origin, startHeight), 12, Color.White, .6f);
+        GameSession.GetInstance().GetParticleSystem().SpawnExplosionParticles(Projectile.ApplyHeightOffset(origin, startHeight), 12, Color.White, .6f);
       } else if (kind == StringTable.VoidKind() || kind == StringTable.HeartKind()) {
         Projectile shot = new Projectile(origin, direction, 650f, distance + 600f, damage, texture, this);
         shot.SetElement(this.PrimaryElement());
@@ -268,7 +268,7 @@ public partial class Building
         shot.GrowthRate(1.15f);
         shot.ImpactKind = kind == StringTable.VoidKind() ? (byte) 1 : (byte) 3;
         this.Projectiles.Add(shot);
-        GameSession.GetInstance().GetParticleSystem().SpawnExplosionParticles(Projectile.LiftPoint(origin, startHeight), 10, burstColor, .5f);
+        GameSession.GetInstance().GetParticleSystem().SpawnExplosionParticles(Projectile.ApplyHeightOffset(origin, startHeight), 10, burstColor, .5f);
       } else {
         Projectile shot = new Projectile(origin, direction, 800f, distance + 600f, damage, texture, this);
         shot.SetElement(this.PrimaryElement());
@@ -279,7 +279,7 @@ public partial class Building
         shot.TargetHero = hero;
         shot.HeightOffset = startHeight;
         this.Projectiles.Add(shot);
-        GameSession.GetInstance().GetParticleSystem().SpawnExplosionParticles(Projectile.LiftPoint(origin, startHeight), 8, burstColor, .45f);
+        GameSession.GetInstance().GetParticleSystem().SpawnExplosionParticles(Projectile.ApplyHeightOffset(origin, startHeight), 8, burstColor, .45f);
       }
   }
   internal void Update2(GameTime gameTime, List<Enemy> enemies, Dictionary<Point, Rectangle> obstacles) {
@@ -392,7 +392,7 @@ public partial class Building
                            GameSession.GetInstance().GetDamageFactor(Group));
           // Negative timed modifiers can cancel the income but never take gold away.
           int goldGained = System.Math.Max(0, gold + GameSession.GetInstance().GetTimedModifier(Group));
-          if (Group == GameSession.GetInstance().LocalPlayer.GetId()) {
+          if (Group == GameSession.GetInstance().LocalPlayer.Level) {
             // GoldEarned records the unscaled GoldPerTick, while the player receives the scaled
             // and modified amount.
             this.GoldEarned += GoldPerTick;
@@ -415,7 +415,7 @@ public partial class Building
         // The heal timer advances even when healing is not allowed; a tick that fires then is used
         // up without crediting anything.
         if (HealTimer >= 1f) {
-          if (canHeal && Group == GameSession.GetInstance().LocalPlayer.GetId()) {
+          if (canHeal && Group == GameSession.GetInstance().LocalPlayer.Level) {
             this.TotalHealed += HealPerTick;
             GameSession.GetInstance().LocalPlayer.HealingDone += HealPerTick;
             Vector2 position = this.GetAnchorPoint();
@@ -511,7 +511,7 @@ public partial class Building
     long splash = Math.Max(1L, (long)(damage * factor));
     Vector2 origin = GetAnchorPoint();
     float radius = this.ComputeDamage();
-    foreach (Enemy enemy in level.AliveEnemies())
+    foreach (Enemy enemy in level.ActiveEnemies)
       if (!(enemy == null || enemy == source || !enemy.IsAlive() || Vector2.Distance(origin, enemy.Position) > radius))
             enemy.TakeHit(splash, PrimaryElement(), this, false, null, .8f, false, null, false);
   }
@@ -533,7 +533,7 @@ public partial class Building
           Vector2 center = building.GetCenter2();
           if (!(Vector2.DistanceSquared(origin, center) > radiusSquared))
           {
-            Projectile.StrikeInstant(this, building, null, blastDamage, false, center, 0f, null, null);
+            Projectile.DamageTarget(this, building, null, blastDamage, false, center, 0f, null, null);
           }
         }
       }
@@ -545,7 +545,7 @@ public partial class Building
       {
         if (seeker != null && seeker != sourceSeeker && seeker.IsAlive && !AutoBuilder.AreAllies(seeker.Team, this.Group) && !(Vector2.DistanceSquared(origin, seeker.Position) > radiusSquared))
         {
-          Projectile.StrikeInstant(this, null, seeker, blastDamage, false, seeker.Position, seeker.VisualTop, null, null);
+          Projectile.DamageTarget(this, null, seeker, blastDamage, false, seeker.Position, seeker.VisualTop, null, null);
         }
       }
     }
@@ -556,7 +556,7 @@ public partial class Building
       Caster caster = GameSession.GetInstance().player;
       if (caster != null && !caster.IsDead2() && caster != sourceCaster && Vector2.DistanceSquared(origin, caster.Position) <= radiusSquared)
       {
-        Projectile.StrikeInstant(this, null, null, blastDamage, false, caster.Position, 0f, caster, null);
+        Projectile.DamageTarget(this, null, null, blastDamage, false, caster.Position, 0f, caster, null);
       }
     }
     else if (this.Group >= 0)
@@ -565,7 +565,7 @@ public partial class Building
       {
         if (hero != null && !hero.IsDead && hero != sourceHero && !(Vector2.DistanceSquared(origin, hero.Position) > radiusSquared))
         {
-          Projectile.StrikeInstant(this, null, null, blastDamage, false, hero.Position, 0f, null, hero);
+          Projectile.DamageTarget(this, null, null, blastDamage, false, hero.Position, 0f, null, hero);
         }
       }
     }
@@ -662,7 +662,7 @@ public partial class Building
       return Math.Max(0, this.GetMaxAmmo() - this.GetUsedSlots());
   }
   public bool CanUpgrade() {
-      return !GameSession.GetInstance().HasBoard() && !GameSession.GetInstance().HasActiveLayout() && this.CanAct() && this.Group == GameSession.GetInstance().LocalPlayer.GetId() && this.GetFreeSlots() > 0;
+      return !GameSession.GetInstance().HasBoard() && !GameSession.GetInstance().HasActiveLayout() && this.CanAct() && this.Group == GameSession.GetInstance().LocalPlayer.Level && this.GetFreeSlots() > 0;
   }
   public bool TryAddOne(int index, bool silent = false) {
       if (index < 0 || index >= this.Counts.Length)

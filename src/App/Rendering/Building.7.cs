@@ -429,7 +429,7 @@ namespace App.Rendering
             var particle = GameSession.GetInstance()?.GetParticleSystem();
             if (particle != null)
             {
-                var burstPosition = Projectile.RaiseByHeight(position, height);
+                var burstPosition = Projectile.ApplyHeightOffset(position, height);
                 particle.SpawnExplosionParticles(burstPosition, 30, Color.OrangeRed, 1.6f);
                 particle.SpawnExplosionParticles(burstPosition, 18, Color.Gold, 1.1f);
                 particle.SpawnFireNova(burstPosition, 250f, 46);

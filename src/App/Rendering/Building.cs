@@ -248,7 +248,7 @@ namespace App.Rendering
     public Building(int x, int y, string type, Texture2D sprite = null, Texture2D animationSheet = null)
     {
       // Falls back to group 0 when there is no session or local player.
-      this.Group = GameSession.GetInstance()?.LocalPlayer?.A() ?? 0;
+      this.Group = GameSession.GetInstance()?.LocalPlayer?.Level ?? 0;
       this.Sprite = sprite;
       if (animationSheet != null)
       {

@@ -149,7 +149,7 @@ namespace App.Rendering
             this.Position += this.direction * step;
             try
             {
-                GameSession.GetInstance().GetParticleSystem().SpawnExplosionParticles(Projectile.RaiseByHeight(this.Position, this.height), 2, this.color, 0.3f);
+                GameSession.GetInstance().GetParticleSystem().SpawnExplosionParticles(Projectile.ApplyHeightOffset(this.Position, this.height), 2, this.color, 0.3f);
             }
             catch { }
         }
@@ -173,7 +173,7 @@ namespace App.Rendering
 
             try
             {
-                GameSession.GetInstance().GetParticleSystem().SpawnExplosionParticles(Projectile.RaiseByHeight(this.Position, this.height), 12, this.color, 0.9f);
+                GameSession.GetInstance().GetParticleSystem().SpawnExplosionParticles(Projectile.ApplyHeightOffset(this.Position, this.height), 12, this.color, 0.9f);
             }
             catch { }
         }

@@ -66,7 +66,7 @@ namespace App.Rendering
 			// edge is 1 - exp(-7.5 * delta): about 0.12 at 1/60 s and about 0.53 at the 0.1 cap.
 			float delta = MathHelper.Clamp(time - lastSparkTime, 0f, 0.1f);
 			lastSparkTime = time;
-			int tileSize = session.Grid.B();
+			int tileSize = session.Grid.GetTileSize();
 			foreach (FenceRegion region in regions)
 			{
 				foreach (Point cell in region.cells)
@@ -574,7 +574,7 @@ namespace App.Rendering
 				return;
 			}
 			Texture2D pixel = session.textures.GetTexture01();
-			int tileSize = session.Grid.B();
+			int tileSize = session.Grid.GetTileSize();
 			float seconds = (float)session.GetElapsedTime().TotalSeconds;
 			float pulse = 0.65f + 0.35f * (float)Math.Sin(seconds * 5.0);
 			float breath = 0.5f + 0.5f * (float)Math.Sin(seconds * 3.0);
@@ -662,7 +662,7 @@ namespace App.Rendering
 			{
 				return;
 			}
-			int tileSize = session.Grid.B();
+			int tileSize = session.Grid.GetTileSize();
 			float seconds = (float)session.GetElapsedTime().TotalSeconds;
 			float pulse = 0.65f + 0.35f * (float)Math.Sin(seconds * 5.0);
 			float breath = 0.5f + 0.5f * (float)Math.Sin(seconds * 3.0);

@@ -358,7 +358,7 @@ namespace App.Rendering
             targets.Clear(); // reused scratch list — avoids a per-frame List allocation
             if (spawner != null)
             {
-                foreach (global::Effects2.Enemy enemy in spawner.d())
+                foreach (global::Effects2.Enemy enemy in spawner.ActiveEnemies)
                 {
                     // Only enemies passing b() with a negative kfd become targets, both for the
                     // monster update and for the nearest-enemy search.

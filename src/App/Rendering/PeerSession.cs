@@ -105,13 +105,11 @@ namespace App.Rendering
             return peers.Contains(peerId) && platform != null;
         }
 
-        public void SendPacket(int peerId, byte[] data, bool reliable) => TrySendPacket(peerId, data, reliable);
-
         public void BroadcastPacket(byte[] data, bool reliable)
         {
             foreach (int peerId in peers)
             {
-                SendPacket(peerId, data, reliable);
+                TrySendPacket(peerId, data, reliable);
             }
         }
 
@@ -120,7 +118,7 @@ namespace App.Rendering
         {
             foreach (int peerId in peers.Where(id => id != senderId))
             {
-                SendPacket(peerId, data, reliable);
+                TrySendPacket(peerId, data, reliable);
             }
         }
 

@@ -74,11 +74,11 @@ internal static class CreatureRenderer
     public static bool IsVisibleEntity(Enemy enemy)
     {
         ModelLibrary? models = GameSession.GetInstance()?.Renderer3D?.Atlas;
-        if (models == null || enemy?.Definition() == null)
+        if (models == null || enemy?.Controller == null)
         {
             return false;
         }
-        string? name = GetSpriteName(enemy.Definition().Index);
+        string? name = GetSpriteName(enemy.Controller.Index);
         return name != null && models.HasModel(name);
     }
 
@@ -288,7 +288,7 @@ internal static class CreatureRenderer
         {
             return;
         }
-        context.TileSize = context.Grid.TileSize();
+        context.TileSize = context.Grid.GetTileSize();
         context.View = OrbitCamera.View;
         // ShadowProjection is used as the projection for the model draws.
         context.Projection = OrbitCamera.ShadowProjection;
@@ -299,13 +299,13 @@ internal static class CreatureRenderer
         EnemySpawner? spawner = session.ActiveLevel;
         if (spawner != null)
         {
-            foreach (Enemy enemy in spawner.EnumerateEnemies())
+            foreach (Enemy enemy in spawner.ActiveEnemies)
             {
-                if (enemy == null || !enemy.IsAlive() || enemy.Definition() == null || enemy.IsFrozen2)
+                if (enemy == null || !enemy.IsAlive() || enemy.Controller == null || enemy.IsFrozen2)
                 {
                     continue;
                 }
-                string? name = GetSpriteName(enemy.Definition().Index);
+                string? name = GetSpriteName(enemy.Controller.Index);
                 if (name == null || !context.Atlas.HasModel(name))
                 {
                     continue;
@@ -325,7 +325,7 @@ internal static class CreatureRenderer
                     {
                         light = 1f;
                     }
-                    float rawSize = System.Math.Max(enemy.Width(), enemy.Height()) * enemy.Definition().Scale * 1.1f * enemy.GetScaleMultiplier() * enemy.FervorMultiplier();
+                    float rawSize = System.Math.Max(enemy.Level, enemy.Charges) * enemy.Controller.Scale * 1.1f * enemy.GetScaleMultiplier() * enemy.FervorMultiplier();
                     float size = System.Math.Max(30f, rawSize * SizeFactor);
                     // Shrunk or fading enemies are drawn at half scale and all others at 0.6.
                     size *= enemy.IsSlowed() || enemy.IsBoosted() ? 0.5f : 0.6f;
@@ -334,15 +334,15 @@ internal static class CreatureRenderer
                     // The heading is updated before turning, because the movement branch below
                     // reads the smoothed heading.
                     UpdateHeading(state, movement, context.Time);
-                    Vector2 facing = enemy.Definition().Position;
+                    Vector2 facing = enemy.Controller.Position;
                     // An enemy with locked facing only turns toward its definition facing.
                     // Otherwise it follows its heading only when moving noticeably (intensity
                     // above 0.2, heading length above about 0.63).
-                    if (enemy.Definition().IsPlaying && facing != Vector2.Zero)
+                    if (enemy.Controller.IsPlaying && facing != Vector2.Zero)
                     {
                         TurnTowards(state, AngleFromDirection(facing), context.Time);
                     }
-                    else if (!enemy.Definition().IsPlaying && state.Intensity > 0.2f && state.Heading.LengthSquared() > 0.4f)
+                    else if (!enemy.Controller.IsPlaying && state.Intensity > 0.2f && state.Heading.LengthSquared() > 0.4f)
                     {
                         TurnTowards(state, MathF.Atan2(state.Heading.X, state.Heading.Y), context.Time);
                     }
@@ -352,11 +352,11 @@ internal static class CreatureRenderer
                     }
                     else
                     {
-                        TurnTowards(state, AngleFromDegrees(enemy.Definition().DirectionAngle), context.Time);
+                        TurnTowards(state, AngleFromDegrees(enemy.Controller.DirectionAngle), context.Time);
                     }
                     UpdateMotion(state, enemy.Position, size, context.Time);
                     float lift = enemy.Elevation * ElevationFactor;
-                    if (IsHovering(enemy.Definition().Index))
+                    if (IsHovering(enemy.Controller.Index))
                     {
                         // A hovering sprite floats about 0.45 of its size up and bobs by ±6% of
                         // its size.
@@ -376,10 +376,10 @@ internal static class CreatureRenderer
                         Animated = true,
                         Phase = state.Phase,
                         Intensity = state.Intensity,
-                        Action = enemy.Definition().Progress,
+                        Action = enemy.Controller.Progress,
                         Time = context.Pulse,
-                        Glow = GetGlowStrength(enemy.Definition().Index),
-                        Lift = IsHovering(enemy.Definition().Index) ? 0.7f : 0.35f + 0.5f * MathHelper.Clamp(lift / 300f, 0f, 1f)
+                        Glow = GetGlowStrength(enemy.Controller.Index),
+                        Lift = IsHovering(enemy.Controller.Index) ? 0.7f : 0.35f + 0.5f * MathHelper.Clamp(lift / 300f, 0f, 1f)
                     };
                     Matrix world = context.Atlas.GetWorldMatrix(name, enemy.Position.X, enemy.Position.Y, elevation, size, state.Angle);
                     float alpha = enemy.IsBoosted() ? MathHelper.Clamp(enemy.FadeAmount, 0f, 1f) : 1f;

@@ -44,9 +44,9 @@ namespace App.Rendering
         /// </summary>
         public void Render(SpriteBatch spriteBatch, GameCamera cam, TileMap map, Action<SpriteBatch> paint)
         {
-            Log($"{StringTable.aHi()}{map.Width()}{StringTable.aHJ()}{map.TileSize()}{StringTable.aHj()}{graphicsDevice.Viewport.Width}{StringTable.Fg()}{graphicsDevice.Viewport.Height}");
-            worldWidth = map.Width() * map.TileSize();
-            worldHeight = map.Height() * map.TileSize();
+            Log($"{StringTable.aHi()}{map.Width()}{StringTable.aHJ()}{map.GetTileSize()}{StringTable.aHj()}{graphicsDevice.Viewport.Width}{StringTable.Fg()}{graphicsDevice.Viewport.Height}");
+            worldWidth = map.Width() * map.GetTileSize();
+            worldHeight = map.Height() * map.GetTileSize();
 
             // Scale the target from its true aspect ratio - never stretched.
             float largest = Math.Max(worldWidth, worldHeight);

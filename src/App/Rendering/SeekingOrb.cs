@@ -223,7 +223,7 @@ namespace App.Rendering
             // Draw main projectile with layered glows
             Rectangle mainRect = new Rectangle((int)(this.Position.X - 14f), (int)(this.Position.Y - 14f), 28, 28);
             // Pulses between 0.7 and 1.0 at 12 rad/s, a little under two cycles per second.
-            float pulse = 0.85f + 0.15f * (float)Math.Sin((GameSession.GetInstance()?.TotalTime().TotalSeconds ?? 0.0) * 12.0);
+            float pulse = 0.85f + 0.15f * (float)Math.Sin((GameSession.GetInstance()?.GetElapsedTime().TotalSeconds ?? 0.0) * 12.0);
             Rectangle outerGlow = new Rectangle(mainRect.X - 10, mainRect.Y - 10, mainRect.Width + 20, mainRect.Height + 20);
             spriteBatch.Draw(texture, outerGlow, new Color(138, 43, 226) * 0.30f * pulse);
             Rectangle midGlow = new Rectangle(mainRect.X - 6, mainRect.Y - 6, mainRect.Width + 12, mainRect.Height + 12);

@@ -526,7 +526,7 @@ namespace App.Rendering
 			{
 				// Only the first match is returned, so any owned building with this key satisfies
 				// a step.
-				if (building != null && building.HasHealth() && building.Group == session.LocalPlayer.A() && building.Kind == key)
+				if (building != null && building.HasHealth() && building.Group == session.LocalPlayer.Level && building.Kind == key)
 				{
 					return building;
 				}
@@ -546,7 +546,7 @@ namespace App.Rendering
 			{
 				// This is a Chebyshev distance of at most 1 on the grid, so the eight surrounding
 				// cells count, including diagonals, but the center building itself does not.
-				if (building != null && building.HasHealth() && building.Group == session.LocalPlayer.A() && building != center && AdjacentTypes.Contains(building.Kind) && Math.Abs(building.TilePoint().X - center.TilePoint().X) <= 1 && Math.Abs(building.TilePoint().Y - center.TilePoint().Y) <= 1)
+				if (building != null && building.HasHealth() && building.Group == session.LocalPlayer.Level && building != center && AdjacentTypes.Contains(building.Kind) && Math.Abs(building.TilePoint().X - center.TilePoint().X) <= 1 && Math.Abs(building.TilePoint().Y - center.TilePoint().Y) <= 1)
 				{
 					return true;
 				}
@@ -559,7 +559,7 @@ namespace App.Rendering
 			GameSession session = GameSession.GetInstance();
 			foreach (Building building in session.BuildingsByCell.Values)
 			{
-				if (building != null && building.HasHealth() && building.Group == session.LocalPlayer.A() && building.IsInvulnerable)
+				if (building != null && building.HasHealth() && building.Group == session.LocalPlayer.Level && building.IsInvulnerable)
 				{
 					return true;
 				}
@@ -573,7 +573,7 @@ namespace App.Rendering
 			int total = 0;
 			foreach (Building building in session.BuildingsByCell.Values)
 			{
-				if (building != null && building.HasHealth() && building.Group == session.LocalPlayer.A())
+				if (building != null && building.HasHealth() && building.Group == session.LocalPlayer.Level)
 				{
 					total += building.DamageLevel;
 				}
@@ -584,7 +584,7 @@ namespace App.Rendering
 		private static int InventoryCount()
 		{
 			// A missing hjb counts as an empty inventory, not as an error.
-			List<IItem> items = GameSession.GetInstance().LocalPlayer?.g();
+			List<IItem> items = GameSession.GetInstance().LocalPlayer?.Items;
 			if (items == null)
 			{
 				return 0;
@@ -598,7 +598,7 @@ namespace App.Rendering
 			int total = 0;
 			foreach (Building building in session.BuildingsByCell.Values)
 			{
-				if (building != null && building.HasHealth() && building.Group == session.LocalPlayer.A() && building.Effects2 != null)
+				if (building != null && building.HasHealth() && building.Group == session.LocalPlayer.Level && building.Effects2 != null)
 				{
 					total += building.Effects2.Count;
 				}

@@ -316,7 +316,7 @@ public class UnitInfoPanel
 
         var descWidth = Math.Min(_infoRect.Width, 300);
 
-        DrawMeter(spriteBatch, new Rectangle(x, y, descWidth, 18), _unit.A(), _unit.MaxHealth);
+        DrawMeter(spriteBatch, new Rectangle(x, y, descWidth, 18), _unit.get_Health(), _unit.MaxHealth);
         y += 28;
 
         //The stat grid: an icon for the stats that have one, optional stats only when they apply.
@@ -407,7 +407,7 @@ public class UnitInfoPanel
     private void ResolveAssignee()
     {
         var assigneeId = _unit.Lane;
-        var playerId = GameSession.GetInstance().LocalPlayer.A();
+        var playerId = GameSession.GetInstance().LocalPlayer.Level;
 
         if (_assigneeText != null && _assigneeId == assigneeId && _playerId == playerId)
         {
@@ -1186,7 +1186,7 @@ public class UnitInfoPanel
     {
         var id = _unit.Lane;
 
-        if (id == GameSession.GetInstance().LocalPlayer.A())
+        if (id == GameSession.GetInstance().LocalPlayer.Level)
         {
             return (StringTable.aKc(), new Color(60, 180, 110));
         }

@@ -310,8 +310,8 @@ public sealed class WorldRenderer
             return 0L;
         }
         long hash = 17L;
-        hash = (hash * 31L) + level.A();
-        hash = (hash * 31L) + level.a();
+        hash = (hash * 31L) + level.Width();
+        hash = (hash * 31L) + level.Height();
         hash = (hash * 31L) + (int)level.Biome;
         hash = (hash * 31L) + level.OverlayEntries.Count;
         hash = (hash * 31L) + level.GetDecorTextures().Count;
@@ -321,8 +321,8 @@ public sealed class WorldRenderer
         hash = (hash * 31L) + level.DecorBounds.Count;
         hash = (hash * 31L) + (level.IsAmbient() ? 1 : 0);
         hash = (hash * 31L) + (level.IsSealed() ? 1 : 0);
-        int width = level.A();
-        int height = level.a();
+        int width = level.Width();
+        int height = level.Height();
         // The flat index i is split into a column (i % width) and a row (i / width). This loop
         // assumes width > 0.
         for (int i = 0; i < width * height; i += 7)
@@ -349,8 +349,8 @@ public sealed class WorldRenderer
         // The chunk grid starts margin tiles before 0 on both axes, so chunk (0,0) covers tiles
         // from -margin upward.
         this.chunkOrigin = -margin;
-        int width = this.map.A() + (margin * 2);
-        int height = this.map.a() + (margin * 2);
+        int width = this.map.Width() + (margin * 2);
+        int height = this.map.Height() + (margin * 2);
         // Ceiling division. A width of 20 plus a margin of 2 on each side gives 24 tiles, which
         // makes 3 chunks.
         this.chunkCountX = (width + ChunkSize - 1) / ChunkSize;
@@ -401,7 +401,7 @@ public sealed class WorldRenderer
 
     private bool InBounds(int x, int y)
     {
-        return x >= 0 && y >= 0 && x < this.map.A() && y < this.map.a();
+        return x >= 0 && y >= 0 && x < this.map.Width() && y < this.map.Height();
     }
 
     private TileKind GetTileKind(int x, int y)
@@ -481,8 +481,8 @@ public sealed class WorldRenderer
         }
         // Outside the map, the side texture comes from the nearest edge tile, clamped. This
         // assumes the map is at least 1x1.
-        int clampedX = Math.Clamp(x, 0, this.map.A() - 1);
-        int clampedY = Math.Clamp(y, 0, this.map.a() - 1);
+        int clampedX = Math.Clamp(x, 0, this.map.Width() - 1);
+        int clampedY = Math.Clamp(y, 0, this.map.Height() - 1);
         return this.map.GetTileTexture(clampedX, clampedY)!;
     }
 
@@ -513,7 +513,7 @@ public sealed class WorldRenderer
         // One mesh per (texture, wrapped) pair per chunk. Pit tiles and wall faces that share a
         // texture still land in separate meshes because they differ in the wrapped flag.
         Dictionary<(Texture2D, bool), ChunkMesh> meshCache = new Dictionary<(Texture2D, bool), ChunkMesh>();
-        float tileSize = this.map.B();
+        float tileSize = this.map.GetTileSize();
         float minHeight = 0f;
         float maxHeight = 0f;
         int margin = 0;
@@ -532,7 +532,7 @@ public sealed class WorldRenderer
                 margin = TileMap.GetMaxRoomSize();
                 // The chunk grid can overhang the margin ring by up to 7 tiles. Tiles past the
                 // ring are skipped, which leaves their slots in TileDensities without geometry.
-                if (tileX < -margin || tileY < -margin || tileX >= this.map.A() + margin || tileY >= this.map.a() + margin)
+                if (tileX < -margin || tileY < -margin || tileX >= this.map.Width() + margin || tileY >= this.map.Height() + margin)
                 {
                     continue;
                 }
@@ -620,7 +620,7 @@ public sealed class WorldRenderer
         {
             // Neighbours beyond the margin produce no geometry, so there is no face toward an
             // unbuilt area.
-            if (x < -margin || y < -margin || x >= this.map.A() + margin || y >= this.map.a() + margin)
+            if (x < -margin || y < -margin || x >= this.map.Width() + margin || y >= this.map.Height() + margin)
             {
                 return;
             }
@@ -737,7 +737,7 @@ public sealed class WorldRenderer
         {
             return;
         }
-        float tileSize = this.map.B();
+        float tileSize = this.map.GetTileSize();
         float x = (tile.X + 0.5f) * tileSize + offsetX;
         float z = (tile.Y + 0.5f) * tileSize + offsetZ;
         float y = height ?? this.GetTileHeight(tile.X, tile.Y);
@@ -888,7 +888,7 @@ public sealed class WorldRenderer
     {
         // The radius in tiles is the model's width/height ratio times the size times 0.35, divided
         // by the tile size. Tiles outside the map are ignored.
-        int radius = (int)MathF.Ceiling(this.models.GetModelWidth(model) / this.models.GetModelHeight(model) * size * 0.35f / this.map.B());
+        int radius = (int)MathF.Ceiling(this.models.GetModelWidth(model) / this.models.GetModelHeight(model) * size * 0.35f / this.map.GetTileSize());
         for (int y = tile.Y - radius; y <= tile.Y + radius; y++)
         {
             for (int x = tile.X - radius; x <= tile.X + radius; x++)
@@ -914,8 +914,8 @@ public sealed class WorldRenderer
         // Reads back the decoration AddDecoration just appended. If the model is missing,
         // AddDecoration returns without adding one, so the HasModel check above must stay.
         Decoration pile = this.decorations[this.decorations.Count - 1];
-        float centerX = (tile.X + 0.5f) * this.map.B() + offsetX;
-        float centerZ = (tile.Y + 0.5f) * this.map.B() + offsetZ;
+        float centerX = (tile.X + 0.5f) * this.map.GetTileSize() + offsetX;
+        float centerZ = (tile.Y + 0.5f) * this.map.GetTileSize() + offsetZ;
         float footprint = this.models.GetModelWidth(model) / this.models.GetModelHeight(model) * size;
         for (int i = 0; i < debrisCount; i++)
         {
@@ -927,7 +927,7 @@ public sealed class WorldRenderer
             // surface height is found.
             if (this.models.TryGetHeightAt(model, pile.Transform, x, z, out float surface))
             {
-                this.AddDebris(tile, x - (tile.X + 0.5f) * this.map.B(), z - (tile.Y + 0.5f) * this.map.B(), 0.55f + Hash(tile.X, tile.Y, seed + 50 + i) * 0.4f, seed + 60 + i, surface - 10f);
+                this.AddDebris(tile, x - (tile.X + 0.5f) * this.map.GetTileSize(), z - (tile.Y + 0.5f) * this.map.GetTileSize(), 0.55f + Hash(tile.X, tile.Y, seed + 50 + i) * 0.4f, seed + 60 + i, surface - 10f);
             }
         }
     }
@@ -946,9 +946,9 @@ public sealed class WorldRenderer
             occupied.UnionWith(this.map.GetSolidCells());
             occupied.UnionWith(this.map.GetDecorCells());
             occupied.UnionWith(this.map.DecorBounds.Keys);
-            for (int y = 0; y < this.map.a(); y++)
+            for (int y = 0; y < this.map.Height(); y++)
             {
-                for (int x = 0; x < this.map.A(); x++)
+                for (int x = 0; x < this.map.Width(); x++)
                 {
                     Point tile = new Point(x, y);
                     if (this.map.jxp[x, y] == 0 || this.map.IsPainted(x, y) || occupied.Contains(tile))
@@ -957,7 +957,7 @@ public sealed class WorldRenderer
                     }
                     if (Hash(x, y, 140) < 0.03f && this.models.HasModel(State.i))
                     {
-                        this.AddDecoration((State)17, tile, 52f, Vector3.One, Vector3.Zero, (Hash(x, y, 141) - 0.5f) * this.map.B() * 0.5f, (Hash(x, y, 142) - 0.5f) * this.map.B() * 0.5f, 0.3f, 143, null, this.GetBiomeTint());
+                        this.AddDecoration((State)17, tile, 52f, Vector3.One, Vector3.Zero, (Hash(x, y, 141) - 0.5f) * this.map.GetTileSize() * 0.5f, (Hash(x, y, 142) - 0.5f) * this.map.GetTileSize() * 0.5f, 0.3f, 143, null, this.GetBiomeTint());
                         continue;
                     }
                     // Density is rolled per 4x4 block, so debris clusters in patches of 62% or 22%
@@ -967,7 +967,7 @@ public sealed class WorldRenderer
                     {
                         continue;
                     }
-                    float tileSize = this.map.B();
+                    float tileSize = this.map.GetTileSize();
                     this.AddDebris(tile, (Hash(x, y, 106) - 0.5f) * tileSize * 0.35f, (Hash(x, y, 107) - 0.5f) * tileSize * 0.35f, 1.1f, 108);
                     if (Hash(x, y, 109) < 0.3f)
                     {
@@ -989,7 +989,7 @@ public sealed class WorldRenderer
                 this.AddDecoration((State)6, tile, 200f, Vector3.One, Vector3.Zero, 0f, 0f, 0f, 3);
                 Decoration lamp = this.decorations[this.decorations.Count - 1];
                 lamp.EmitsGlow = true;
-                float tileSize = this.map.B();
+                float tileSize = this.map.GetTileSize();
                 // The lamp glow centre sits 184 units above the tile surface. The struct is a
                 // copy, so it is written back into the list below.
                 lamp.GlowCenter = new Vector3((tile.X + 0.5f) * tileSize, this.GetTileHeight(tile.X, tile.Y) + 184f, (tile.Y + 0.5f) * tileSize);
@@ -1019,9 +1019,9 @@ public sealed class WorldRenderer
             int margin = TileMap.GetMaxRoomSize();
             // Piles are scattered on every second tile from two tiles inside the margin ring, so
             // the outer two rows stay empty.
-            for (int y = (-margin) + 2; y < this.map.a() + margin - 2; y += 2)
+            for (int y = (-margin) + 2; y < this.map.Height() + margin - 2; y += 2)
             {
-                for (int x = (-margin) + 2; x < this.map.A() + margin - 2; x += 2)
+                for (int x = (-margin) + 2; x < this.map.Width() + margin - 2; x += 2)
                 {
                     Point tile = new Point(x, y);
                     bool outside = !this.InBounds(x, y);
@@ -1037,7 +1037,7 @@ public sealed class WorldRenderer
                     // allowed anywhere except over a pit.
                     if ((outside ? (!overPit) : (this.map.jxp[x, y] != 0)) && Hash(x, y, 136) < 0.12f && this.models.HasModel(State.i))
                     {
-                        this.AddDecoration((State)17, tile, 58f, Vector3.One, Vector3.Zero, (Hash(x, y, 137) - 0.5f) * this.map.B(), (Hash(x, y, 138) - 0.5f) * this.map.B(), 0.3f, 139, null, this.GetBiomeTint());
+                        this.AddDecoration((State)17, tile, 58f, Vector3.One, Vector3.Zero, (Hash(x, y, 137) - 0.5f) * this.map.GetTileSize(), (Hash(x, y, 138) - 0.5f) * this.map.GetTileSize(), 0.3f, 139, null, this.GetBiomeTint());
                         continue;
                     }
                     if (Hash(x, y, 130) > (outside ? 0.85f : 0.78f))
@@ -1114,10 +1114,10 @@ public sealed class WorldRenderer
         }
         if (this.models.HasModel(State.J))
         {
-            float tileSize = this.map.B();
-            for (int y = 0; y < this.map.a(); y++)
+            float tileSize = this.map.GetTileSize();
+            for (int y = 0; y < this.map.Height(); y++)
             {
-                for (int x = 0; x < this.map.A(); x++)
+                for (int x = 0; x < this.map.Width(); x++)
                 {
                     if (this.map.jxp[x, y] != 0 || this.map.IsPainted(x, y))
                     {
@@ -1277,7 +1277,7 @@ public sealed class WorldRenderer
         {
             return;
         }
-        float tileSize = this.map.B();
+        float tileSize = this.map.GetTileSize();
         foreach (ChunkMesh mesh in chunk.Meshes)
         {
             if (mesh.IsWrapped && mesh.GpuVertexBuffer != null && mesh.BaseUvs != null)
@@ -1350,7 +1350,7 @@ public sealed class WorldRenderer
                 this.VisibleChunkCount++;
                 // The glow pulse is computed once per chunk from its mid-row, so liquid surfaces
                 // brighten in bands along Z.
-                float pulse = (chunk.AnimatedUvScale != Vector2.Zero) ? GlowPulse(chunk, (float)level.B()) : 0f;
+                float pulse = (chunk.AnimatedUvScale != Vector2.Zero) ? GlowPulse(chunk, (float)level.GetTileSize()) : 0f;
                 foreach (ChunkMesh mesh in chunk.Meshes)
                 {
                     if (mesh.GpuVertexBuffer != null)
@@ -1445,7 +1445,7 @@ public sealed class WorldRenderer
             return;
         }
         device.SamplerStates[0] = SamplerState.PointClamp;
-        float tileSize = this.map.B();
+        float tileSize = this.map.GetTileSize();
         foreach (Building building in buildings.Values)
         {
             if (building == null || !building.HasHealth())

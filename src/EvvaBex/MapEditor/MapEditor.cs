@@ -108,11 +108,11 @@ namespace EvvaBex.MapEditor
             placed.Lane = -1;
             // Health and speed are clamped to at least 1 and damage and armor to at least 0, so a
             // zero or negative saved value cannot produce a monster with no health or no speed.
-            placed.SetStats(Math.Max(1, pm.Health), Math.Max(1, pm.Speed), Math.Max(0, pm.Damage), Math.Max(0, pm.Armor));
+            placed.SetBaseStats(Math.Max(1, pm.Health), Math.Max(1, pm.Speed), Math.Max(0, pm.Damage), Math.Max(0, pm.Armor));
 
             Bosses.BossType bossType;
             if (Enum.TryParse(pm.BossType, true, out bossType) && bossType != Bosses.BossType.None)
-                placed.MakeBoss(bossType);
+                placed.InitializeBoss(bossType);
 
             Enemy.SpecialType special;
             if (Enum.TryParse(pm.SpecialType, true, out special))
@@ -133,7 +133,7 @@ namespace EvvaBex.MapEditor
             idx = monsters.nextId++;
             // The same idx is sent to clients below, so host and clients key this monster the same
             // way.
-            monsters.AddEnemy(placed, idx);
+            monsters.AddEnemyWithId(placed, idx);
 
             TriggerRunner.RegisterUnit(pm.Id, placed);
 
@@ -244,7 +244,7 @@ namespace EvvaBex.MapEditor
                 tile.X * worldMap.GetTileSize(),
                 tile.Y * worldMap.GetTileSize());
             Building tower = new Building((int)pos.X, (int)pos.Y, pt.Type, session.GetBuildingTexture(pt.Type), null);
-            tower.SetTile(tile);
+            tower.TilePoint(tile);
             // Enemy-owned editor towers join the enemy side.
             if (pt.EnemyOwned)
                 tower.Group = -500;
@@ -252,7 +252,7 @@ namespace EvvaBex.MapEditor
 
             // Tier upgrades up to the saved tier.
             for (int t = 1; t < Math.Min(pt.Tier, 100); t++)
-                tower.UpgradeTier(true, true);
+                tower.UpgradeDamage(true, true);
 
             // Apply elements, including an optional sub-element.
             ElementType el;
@@ -260,7 +260,7 @@ namespace EvvaBex.MapEditor
                 tower.PrimaryElement(el);
             ElementType sub;
             if (Enum.TryParse(pt.SubElement, true, out sub) && sub != ElementType.None)
-                tower.SetSubElement(sub);
+                tower.SecondaryElement(sub);
             if (!string.IsNullOrEmpty(pt.AttackType) && pt.AttackType != "Default")
                 tower.DisplayName = pt.AttackType;
 
@@ -269,13 +269,13 @@ namespace EvvaBex.MapEditor
                 tower.Tags = new HashSet<string>(pt.Abilities);
 
             // Stat overrides — applied only when the map sets them.
-            if (pt.MaxHealth > 0) { tower.SetMaxHealth(pt.MaxHealth); tower.SetHealth(tower.ComputeSurvivability()); } // re-heal after the cap raise
+            if (pt.MaxHealth > 0) { tower.Health(pt.MaxHealth); tower.MaxHealth(tower.ComputeSurvivability()); } // re-heal after the cap raise
             // A negative value means not set. Zero is a real override here, so a tower can be
             // saved with 0 damage or 0 crit.
-            if (pt.Damage   >= 0) tower.SetDamage(pt.Damage);
-            if (pt.Range     > 0) tower.SetRange(pt.Range);
+            if (pt.Damage   >= 0) tower.Regen(pt.Damage);
+            if (pt.Range     > 0) tower.AttackRange(pt.Range);
             if (pt.AttackCooldown > 0) tower.AttackCooldown = pt.AttackCooldown;
-            if (pt.CritChance >= 0) tower.SetCritChance(pt.CritChance);
+            if (pt.CritChance >= 0) tower.Speed(pt.CritChance);
             if (!string.IsNullOrEmpty(pt.CustomName)) tower.CustomLabel = pt.CustomName;
 
             // Pre-equip declared custom items in slot order before play starts.

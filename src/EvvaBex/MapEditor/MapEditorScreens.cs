@@ -181,7 +181,7 @@ namespace EvvaBex.MapEditor
             if (keyboard.IsKeyDown(Keys.Escape) && !prevKeyboard.IsKeyDown(Keys.Escape))
             {
                 Hide();
-                GameSession.GetInstance().ReturnToMenu();
+                GameSession.GetInstance().ResetGame();
             }
 
             if (mouse.LeftButton == ButtonState.Pressed && GameSession.GetInstance().PreviousMouse.LeftButton == ButtonState.Released)
@@ -255,7 +255,7 @@ namespace EvvaBex.MapEditor
             if (_backButtonBounds.Contains(mousePos))
             {
                 Hide();
-                GameSession.GetInstance().ReturnToMenu();
+                GameSession.GetInstance().ResetGame();
             }
         }
 
@@ -280,7 +280,7 @@ namespace EvvaBex.MapEditor
         {
             Hide();
             // A null map asks the editor for a new blank map.
-            GameSession.GetInstance().EnterEditor((CustomMapData)null);
+            GameSession.GetInstance().ShowMapEditor((CustomMapData)null);
         }
 
         private void EditSelectedMap()
@@ -291,7 +291,7 @@ namespace EvvaBex.MapEditor
             if (loaded != null)
             {
                 Hide();
-                GameSession.GetInstance().EnterEditor(loaded);
+                GameSession.GetInstance().ShowMapEditor(loaded);
             }
         }
 

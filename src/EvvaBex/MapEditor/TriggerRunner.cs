@@ -151,8 +151,8 @@ namespace EvvaBex.MapEditor
                     {
                         var hp = gs.player;
                         bool inside = hp != null && !hp.IsDead2()
-                            && (int)(hp.Position.X / gs.Grid.TileSize()) == d.EventTileX
-                            && (int)(hp.Position.Y / gs.Grid.TileSize()) == d.EventTileY;
+                            && (int)(hp.Position.X / gs.Grid.GetTileSize()) == d.EventTileX
+                            && (int)(hp.Position.Y / gs.Grid.GetTileSize()) == d.EventTileY;
                         // Fires on entry only. The hero must leave the tile, or die, before the
                         // trigger can fire again.
                         if (inside && !live.HeroInside) TryFire(d);
@@ -231,7 +231,7 @@ namespace EvvaBex.MapEditor
         {
             var gs = GameSession.GetInstance();
             var host = gs.ActiveDialog;
-            int ts = gs.Grid.TileSize();
+            int ts = gs.Grid.GetTileSize();
             // Actions target the centre of their tile. For example, with a tile size of 32, tile
             // (2,3) maps to (80,112).
             Vector2 world = new Vector2(a.TileX * ts + ts / 2f, a.TileY * ts + ts / 2f);
@@ -384,7 +384,7 @@ namespace EvvaBex.MapEditor
                 m.MaxHealth = Math.Max(1, (long)(m.MaxHealth * hm));
                 // Current health is scaled by the same factor as maxHealth, so the health fraction
                 // is kept, with a floor of 1 so the buff cannot kill.
-                m.SetHealth(Math.Max(1, (long)(m.get_Health() * hm)));
+                m.set_Health(Math.Max(1, (long)(m.get_Health() * hm)));
             }
         }
     }
