@@ -136,6 +136,14 @@ public class AccountTests
                     Drive.Until(game, () => PlayerProfile.HasRankData);
                     Assert.Equal(name, PlayerProfile.PrimaryLabel);
                     Assert.Equal(saved.Token, PlayerProfile.StatusText);
+
+                    // The Account menu signs out too once the server has forgotten the token.
+                    Assert.True(EvvabexAccountApi.LogoutAsync(saved.Token).Result.Success);
+                    AccountMenu menu = OpenAccountMenu(game);
+                    Drive.Until(game, () => AccountStore.Load() == null);
+                    Thread.Sleep(300);
+                    Assert.False(PlayerProfile.HasStatusText);
+                    Assert.Equal("Login", Drive.Get<object>(menu, "mode").ToString());
                 }
 
                 // A token the server no longer knows signs the player out and forgets it.

@@ -138,6 +138,14 @@ public class EditorTests
             Assert.False(File.Exists(dropped));
             Assert.NotNull(MapEditorSaveLoad.LoadMap(friend));
 
+            // From TMX without its file: the failed load is told and a blank map opens; Esc goes back.
+            ClickAt(list, "_fromTmxButtonBounds");
+            MapEditorScreen editor = Drive.Get<MapEditorScreen>(game, "mapEditor");
+            Assert.True(editor.IsActive);
+            Assert.Contains(game.Messages, m => m.Contains("Failed to load TMX"));
+            Press(editor, Keys.Escape);
+            Assert.True(list.IsActive);
+
             // Back returns to the main menu.
             ClickAt(list, "_backButtonBounds");
             Assert.False(list.IsActive);

@@ -74,8 +74,8 @@ namespace EvvaBex.Leaderboard
 
         /// <summary>
         /// The server answers with the result's members as JSON (an error as { "error": ... }).
-        /// A rejected session token (401) puts the session-expired code in front of the error, which
-        /// is what callers look for before they sign out.
+        /// A rejected session token (401) puts the session-expired codes in front of the error, which
+        /// are what callers (the start's session check and the Account menu) look for before they sign out.
         /// </summary>
         private static async Task<AccountApiResult> SendAsync(HttpMethod method, string path, string token, object body)
         {
@@ -96,7 +96,7 @@ namespace EvvaBex.Leaderboard
                     if (string.IsNullOrEmpty(result.Error))
                         result.Error = response.ReasonPhrase ?? ((int)response.StatusCode).ToString();
                     if (response.StatusCode == HttpStatusCode.Unauthorized)
-                        result.Error = StringTable.SessionExpiredCode() + " " + result.Error;
+                        result.Error = StringTable.SessionExpiredCode() + " " + StringTable.GetString6679() + " " + result.Error;
                 }
                 return result;
             }

@@ -47,11 +47,12 @@ namespace Menus
         /// <summary>
         /// wallLayers names the tile layers whose tiles are walls; null takes every layer whose
         /// name contains "wall". A map with no such layer has walls where no layer has a tile.
-        /// A missing file gives null.
+        /// The start map is game content, which is not in the tree (README): like other missing
+        /// content it loads blank.
         /// </summary>
         public static TileMap LoadMap(string path, HashSet<string> wallLayers)
         {
-            if (!File.Exists(path)) return null;
+            if (path == App.Strings.StringTable.StartMapName() && !File.Exists(path)) return new TileMap { Path = path, WallMask = new int[0, 0] };
             XElement root = XDocument.Load(path).Root;
             if (root == null || root.Name.LocalName != "map") throw new InvalidDataException(path);
             string folder = System.IO.Path.GetDirectoryName(System.IO.Path.GetFullPath(path));
