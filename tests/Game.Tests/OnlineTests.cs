@@ -117,6 +117,12 @@ public class OnlineTests
             Assert.False(session.IsConnected());
             game.RunOneFrame();
             Assert.True(panel.IsOpen());
+            // The next frame answers the refresh: busy ends with the not-connected status.
+            Assert.False(Drive.Get<bool>(panel, "busy"));
+            Assert.Equal(StringTable.KC(), Drive.Get<string>(panel, "statusText"));
+            ClickRefresh(3);
+            game.RunOneFrame();
+            Assert.False(Drive.Get<bool>(panel, "busy"));
         });
     }
 

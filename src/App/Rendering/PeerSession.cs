@@ -20,6 +20,7 @@ namespace App.Rendering
         private PlatformInterface platform;
         private ProductUserId localUserId;
         private bool voiceActive;
+        private bool refreshUnanswered;
 
         private Action<string> logListeners;
         private Action<bool> connectionListeners;
@@ -64,7 +65,12 @@ namespace App.Rendering
             connectionListeners?.Invoke(sessions.Initialize(platform, localUserId));
         }
 
-        public void RefreshPeerList() => sessions.FindSessions();
+        /// <summary>Without the service no search starts, so the next Update answers: an empty list, not connected.</summary>
+        public void RefreshPeerList()
+        {
+            sessions.FindSessions();
+            refreshUnanswered = !IsConnected();
+        }
 
         public void StartSession(bool advertise, string mapName, string gameMode)
         {
@@ -83,6 +89,12 @@ namespace App.Rendering
         public void Update()
         {
             platform?.Tick();
+            if (refreshUnanswered)
+            {
+                refreshUnanswered = false;
+                listListeners?.Invoke(new List<TraceRecord>());
+                connectionListeners?.Invoke(false);
+            }
         }
 
         public bool TryDequeuePacket(out int peerId, out byte[] data)
