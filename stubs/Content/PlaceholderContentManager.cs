@@ -35,6 +35,20 @@ namespace Core
             }
         }
 
+        // The placeholders go with the rest of the content, as the assets that base.Load reads
+        // do: Game.Dispose unloads the content before it shuts the audio down, and a looping song
+        // left playing past that is restarted by MonoGame's streaming thread with no streamer
+        // left, an exception that ends the process.
+        public override void Unload()
+        {
+            foreach (IDisposable asset in placeholders.Values.OfType<IDisposable>())
+            {
+                asset.Dispose();
+            }
+            placeholders.Clear();
+            base.Unload();
+        }
+
         private object CreatePlaceholder(Type type, string assetName)
         {
             GraphicsDevice device = ((IGraphicsDeviceService)ServiceProvider.GetService(typeof(IGraphicsDeviceService))).GraphicsDevice;

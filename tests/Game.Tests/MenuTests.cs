@@ -173,9 +173,16 @@ public class MenuTests
         {
             using var game = new GameSession();
             Level.StartMaze(game);
-            Hidden.Press(game, Keys.Escape);
             MenuScreen menu = Hidden.Get<MenuScreen>(game, "NameInputDialog");
-            Assert.True(menu.IsVisible());
+            void Open()
+            {
+                Hidden.Press(game, Keys.Escape);
+                Assert.True(menu.IsVisible());
+                // The panel slides up into place while it fades in (a quarter second of updates,
+                // however many the last frames caught up on); its entries are clicked where it stops.
+                Drive.Until(game, () => Hidden.Get<float>(menu, "fadeIn") >= 1f);
+            }
+            Open();
             // Entries, in order: continue, settings, stats page, fullscreen, quit to menu.
             Rectangle[] entries = Hidden.Get<System.Collections.IList>(menu, "entries").Cast<object>().Select(e => (Rectangle)Hidden.Call(e, "Bounds")).ToArray();
             Assert.Equal(5, entries.Length);
@@ -213,8 +220,7 @@ public class MenuTests
             Assert.False(menu.IsVisible());
             Assert.False(Hidden.Get<bool>(game, "isDialogPending"));
 
-            Hidden.Press(game, Keys.Escape);
-            Assert.True(menu.IsVisible());
+            Open();
             // Last of the Escape presses: a window-mode change can take the focus for a while.
             bool fullscreen = SettingsManager.Current.IsFullscreen;
             Click(entries[3]);
@@ -223,6 +229,10 @@ public class MenuTests
             Click(entries[4]);
             Assert.Equal(Alignment.MainMenu, game.Mode);
             Assert.Equal(7, Buttons(game).Count);
+            // The new window mode is drawn before the game is disposed, as a running game always
+            // does: closing the display with the mode change's drawing still queued can hang
+            // Mesa's software renderer (llvmpipe) in XCloseDisplay.
+            game.RunOneFrame();
         });
     }
 }
