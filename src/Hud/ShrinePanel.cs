@@ -400,7 +400,6 @@ namespace Hud
             Apply(card.Passive, level);
         }
 
-        /// <summary>Opens the panel on the given blessing for a floor (see Apply).</summary>
         /// <summary>
         /// Applies the blessing's state and, for the three branching blessings, switches the panel
         /// into the matching sub-choice and keeps it open. Every other blessing closes the panel.

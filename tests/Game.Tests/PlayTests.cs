@@ -440,6 +440,28 @@ public class PlayTests
     }
 
     [Fact]
+    public void RoguelikeStartingPickOfASummonItemSendsItsCreatureOrbitingTheHero()
+    {
+        T2.Play(game =>
+        {
+            T2.Call(game, "StartRoguelikeRun", 0L, false);
+            T2.FinishSequence(game);
+            T2.Frames(game, 5);
+            PickDifficulty(game, DifficultyLevel.Normal);
+            // The hero picker spawns the hero; the run's opening loot offer follows.
+            game.SpawnHero(EvvaBex.HeroClass.Tank, null);
+            Assert.True(game.Lobby.IsShowing);
+            // The first card is a summon item as the loot table deals it, and it is picked.
+            T2.Get<List<Items.ItemDefinition>>(game.Lobby, "offers")[0] = Hud.LootTable.CreateItem(Hud.LootTable.Entries[0], 1);
+            T2.Call(game.Lobby, "Pick", 0);
+            // Its creature joins the hero's orbit and is drawn with the sprite of its kind.
+            T2.Frames(game, 60);
+            var spirit = Assert.Single(T2.Get<System.Collections.IList>(typeof(App.Rendering.OrbitalEffects), "spirits").Cast<object>());
+            Assert.NotNull(T2.Get<App.Rendering.Building>(spirit, "Monster").Sprite);
+        });
+    }
+
+    [Fact]
     public void StandardLevelPlaysForManyFramesWithBuildingHeroAndEnemies()
     {
         T2.Play(game =>

@@ -329,7 +329,7 @@ namespace App.Rendering
                 {
                     continue;
                 }
-                Building monster = global::App.Rendering.Building.Create(item.Tags);
+                Building monster = new global::App.Rendering.Building(0, 0, item.Tags, session.GetBuildingTexture(item.Tags), null);
                 if (monster == null)
                 {
                     continue;
