@@ -576,7 +576,7 @@ public partial class GameSession : Game
 			drawnDepth = float.PositiveInfinity;
 		}
 
-		bool resetGlow = glowTimer <= 0f;
+		bool resetGlow = wheelZoom <= 0f;
 		foreach (Building building in BuildingsByCell.Values)
 		{
 			if (building.HasHealth() && (IsBlocked(building) || building.HasProjectiles()))
@@ -587,7 +587,7 @@ public partial class GameSession : Game
 
 		if (resetGlow)
 		{
-			glowTimer = 0.85f;
+			wheelZoom = 0.85f;
 		}
 
 		foreach (Point cell in removed)

@@ -458,6 +458,12 @@ public class PlayTests
             T2.Frames(game, 60);
             var spirit = Assert.Single(T2.Get<System.Collections.IList>(typeof(App.Rendering.OrbitalEffects), "spirits").Cast<object>());
             Assert.NotNull(T2.Get<App.Rendering.Building>(spirit, "Monster").Sprite);
+            // Wave 1's clock runs with the game's time (the draw's own timer is not the heal pause).
+            game.StartRound(1);
+            T2.Frames(game, 5);
+            float left = game.ShieldStrength;
+            T2.Frames(game, 60);
+            Assert.True(left - game.ShieldStrength >= 0.9f, "the clock ran " + (left - game.ShieldStrength) + " s in 60 frames");
         });
     }
 
