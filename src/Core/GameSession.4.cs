@@ -440,6 +440,10 @@ namespace Core
             if (ActiveDialog != null)
             {
                 ActiveDialog.Tick();
+            }
+            // A Tick that refused the join or found the lobby full has reset the game.
+            if (ActiveDialog != null)
+            {
                 Messages = ActiveDialog.GetLogLines();
                 int[,] tiles = ActiveDialog.GetTileIds();
                 // The grid is built from the dialog only once; IsBuilt is set at the end of this

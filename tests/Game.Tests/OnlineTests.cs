@@ -2,6 +2,7 @@ using App.Rendering;
 using App.Strings;
 using Core;
 using LiteNetLib;
+using LiteNetLib.Utils;
 using Menus;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Input;
@@ -182,6 +183,48 @@ public class OnlineTests
             finally
             {
                 Drive.Get<NetManager>(client, "netManager").Stop();
+            }
+        });
+    }
+
+    [Fact]
+    public void DirectClientThatTheHostTurnsAwayIsBackOnTheMainMenu()
+    {
+        GameThread.Run(() =>
+        {
+            Drive.SignOut();
+            using GameSession game = Drive.NewGame();
+            // A host outside menu B: it tells each player who joins that hub mode is off (packet 110).
+            EventBasedNetListener events = new EventBasedNetListener();
+            events.ConnectionRequestEvent += request => request.Accept();
+            events.PeerConnectedEvent += peer =>
+            {
+                NetDataWriter writer = new NetDataWriter();
+                writer.Put((byte)110);
+                writer.Put(false);
+                peer.Send(writer, DeliveryMethod.ReliableOrdered);
+            };
+            NetManager host = new NetManager(events);
+            host.Start();
+            try
+            {
+                // Multiplayer B → direct join → the address, then Enter.
+                Drive.Click(Drive.Buttons(game)[2]);
+                Drive.Click(Drive.Buttons(game)[4]);
+                Drive.Set(game, "Caption", "localhost:" + host.LocalPort);
+                Hidden.Press(game, Keys.Enter);
+                Assert.NotNull(Drive.Get<GameNetwork>(game, "ActiveDialog"));
+
+                // A guest is refused: the notice, and the game goes on in the main menu.
+                Drive.Until(game, () => { host.PollEvents(); return Drive.Get<GameNetwork>(game, "ActiveDialog") == null; });
+                Assert.Contains(StringTable.SessionLostNotice(), game.Messages);
+                T2.Frames(game, 30);
+                Assert.Equal(Alignment.MainMenu, game.Mode);
+                Assert.Equal(7, Drive.Buttons(game).Count);
+            }
+            finally
+            {
+                host.Stop();
             }
         });
     }
