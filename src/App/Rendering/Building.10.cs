@@ -1248,7 +1248,7 @@ namespace App.Rendering
                         // The amount is 30% of the spend, rounded up. Example: spent 1000 gives
                         // 300, and spent 5 gives 1.5, which rounds up to 2.
                         int reduction = (int)Math.Ceiling((double)((float)spent * 0.3f));
-                        GameSession.GetInstance().LocalPlayer.kwk = Math.Max(0, GameSession.GetInstance().LocalPlayer.kwk - reduction);
+                        GameSession.GetInstance().LocalPlayer.kwk = GameSession.GetInstance().LocalPlayer.kwk + reduction;
                         // hnw is used up only when something was actually spent, and it never goes
                         // below 0. A free run (spent 0) leaves it unchanged.
                         GameSession.GetInstance().HintCount = Math.Max(0, GameSession.GetInstance().HintCount - 1);
@@ -1264,8 +1264,8 @@ namespace App.Rendering
                     float discount = GameSession.GetInstance().GetLevelBonus(Group);
                     if (discount > 0.0f)
                     {
-                        // This runs after the chaining step, so the spend here includes any amount
-                        // taken at 1154. The cast truncates. Example: spent 999 with discount 0.1
+                        // This runs after the chaining step, so the spend here is net of any amount
+                        // returned at 1154. The cast truncates. Example: spent 999 with discount 0.1
                         // gives 99.9, which becomes 99. Spent 1300 with discount 0.1 gives 130.
                         int refund = (int)((float)Math.Max(0, startCurrency - GameSession.GetInstance().LocalPlayer.kwk) * discount);
                         if (refund > 0)
