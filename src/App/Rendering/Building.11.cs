@@ -188,7 +188,7 @@ namespace App.Rendering
 
             if (NextActionTick() > 0 && HasElement(EvvaBex.ElementType.Energy) && SpellKeys.HasSkill(this, StringTable.aJh()))
             {
-                flatBonus = NextActionTick() * 0.1;
+                flatBonus += NextActionTick() * 0.1;
             }
             double allyMultiplier = 1.0;
             if (NearbyAllies > 0 && HasElement(EvvaBex.ElementType.Energy) && SpellKeys.HasSkill(this, StringTable.aJI()))
