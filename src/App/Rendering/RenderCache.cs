@@ -179,7 +179,7 @@ namespace App.Rendering
             // straight down from distance above; the up vector stays perpendicular to the view
             // direction.
             Vector3 eye = focus + distance * new Vector3(0f, c, -s);
-            Vector3 up = new Vector3(0f, s, -c);
+            Vector3 up = new Vector3(0f, -s, -c);
             Matrix view = Matrix.CreateLookAt(eye, focus, up);
 
             float viewWidth = gd.Viewport.Width / cam.Zoom;
