@@ -99,6 +99,8 @@ namespace Epic.OnlineServices.Sessions
     public struct DestroySessionCallbackInfo
     {
         public Result ResultCode { get; set; }
+
+        public object ClientData { get; set; }
     }
 
     public struct CreateSessionSearchOptions
@@ -198,7 +200,7 @@ namespace Epic.OnlineServices.Sessions
 
         public void DestroySession(ref DestroySessionOptions options, object clientData, OnDestroySessionCallback completionDelegate)
         {
-            DestroySessionCallbackInfo info = new DestroySessionCallbackInfo { ResultCode = Result.NotConfigured };
+            DestroySessionCallbackInfo info = new DestroySessionCallbackInfo { ResultCode = Result.NotConfigured, ClientData = clientData };
             completionDelegate(ref info);
         }
 

@@ -309,7 +309,7 @@ namespace App.Rendering
             {
                 SessionName = sessionName
             };
-            sessionsInterface.DestroySession(ref options, null, OnDestroySessionComplete);
+            sessionsInterface.DestroySession(ref options, sessionName, OnDestroySessionComplete);
         }
 
         private void OnDestroySessionComplete(ref DestroySessionCallbackInfo info)
@@ -324,10 +324,15 @@ namespace App.Rendering
             }
 
             // State is reset whether or not the destroy succeeded, so a failed destroy never
-            // leaves the manager stuck in hosting mode. Listeners are told in both cases.
-            isHosting = false;
-            sessionName = null;
-            sessionId = null;
+            // leaves the manager stuck in hosting mode, unless a newer session has taken its
+            // place. Listeners are told in both cases.
+            if (sessionName == null || sessionName == info.ClientData as string)
+            {
+                isHosting = false;
+                sessionName = null;
+                sessionId = null;
+            }
+
             SessionDestroyed?.Invoke();
         }
 
