@@ -158,9 +158,9 @@ namespace App.Rendering
             Vector3 lookAtTarget = new Vector3(camera.Position.X, 0f, camera.Position.Y);
             float cos = MathF.Cos(cameraAngle);
             float sin = MathF.Sin(cameraAngle);
-            // The eye rises by cos and pulls back along -Z by sin. At 35° and distance 1000, that
+            // The eye rises by cos and pulls back along +Z by sin. At 35° and distance 1000, that
             // puts it about 819 up and 574 back from the target.
-            Vector3 eye = lookAtTarget + viewDistance * new Vector3(0f, cos, -sin);
+            Vector3 eye = lookAtTarget + viewDistance * new Vector3(0f, cos, sin);
             // Up vector tilted along with the camera.
             Vector3 upOrtho = new Vector3(0f, sin, -cos);
             Matrix view = Matrix.CreateLookAt(eye, lookAtTarget, upOrtho);
