@@ -663,7 +663,7 @@ namespace Boss
 				if (hero != null && !hero.IsDead() && Vector2.Distance(hero.Position, impact) < SafeRadius && TryDamageTarget(1.5, hero.Position))
 				{
 					OnHeroHit();
-					TryDamageTarget(ComputeScaledDamage(1.5), hero.Position);
+					DrainHeal(ComputeScaledDamage(1.5), hero.Position);
 				}
 			}
 			if (progress >= 1f)
