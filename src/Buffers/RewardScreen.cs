@@ -972,7 +972,6 @@ internal class RewardScreen
                     else
                     {
                         choice.sus?.Invoke();
-                        choice.sus?.Invoke();
                     }
                     choice.sut?.Invoke();
                     active = false;
