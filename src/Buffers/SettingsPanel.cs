@@ -114,12 +114,12 @@ namespace Buffers
         // Settings categories
         private static readonly string[] TabLabels = new string[]
         {
-            "Graphics",
             "Audio",
+            "Graphics",
             "Gameplay",
             "Interface",
-            "Controls",
             "Accessibility",
+            "Controls",
         };
 
         public SettingsPanel(SpriteFont font, Texture2D pixel)
@@ -319,7 +319,7 @@ namespace Buffers
 
                     // Toggles flip only on the press edge; the slider check above has no such
                     // edge.
-                    if (switchRect.Contains(mouse.Position) && mouse.LeftButton == ButtonState.Pressed && previousMouse.LeftButton == ButtonState.Released)
+                    if (switchRect.Contains(mouse.Position) && mouse.Y >= contentTop && mouse.Y < contentTop + (panelHeight - 200) && mouse.LeftButton == ButtonState.Pressed && previousMouse.LeftButton == ButtonState.Released)
                     {
                         toggle.IsOn = !toggle.IsOn;
                         toggle.OnChanged?.Invoke(toggle.IsOn);
