@@ -518,6 +518,8 @@ public partial class ArtCatalog
     public Texture2D PanelTexture { get => texture284; private set => texture284 = value; }
     public Texture2D ShadowTexture { get => texture285; private set => texture285 = value; }
 
+    private static Texture2D[] sharedHeaderFrames;
+
     private void LoadCornerSet(GraphicsDevice device)
     {
         if (sharedDevice13 == device
@@ -525,6 +527,7 @@ public partial class ArtCatalog
             && IsTextureUsable(sharedTexture11, device)
             && IsTextureUsable(sharedTexture12, device))
         {
+            HeaderFrames = sharedHeaderFrames;
             HeaderTexture = sharedTexture10;
             PanelTexture = sharedTexture11;
             ShadowTexture = sharedTexture12;
@@ -544,6 +547,7 @@ public partial class ArtCatalog
         // The shadow is built from the panel's pixels, so it must follow PanelTexture. A null
         // panel gives a null shadow.
         ShadowTexture = SwapRedBlueCopy(device, PanelTexture);
+        sharedHeaderFrames = HeaderFrames;
         sharedTexture10 = HeaderTexture;
         sharedTexture11 = PanelTexture;
         sharedTexture12 = ShadowTexture;
