@@ -436,7 +436,6 @@ namespace Core
 			{
 				ChillTimer -= deltaTime;
 				frostSpawnTimer -= deltaTime;
-				frostDamageTimer -= deltaTime;
 				Color frostColor = new Color(120, 120, 200);
 				if (frostSpawnTimer <= 0f)
 				{
