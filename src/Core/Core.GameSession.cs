@@ -1176,7 +1176,7 @@ public partial class GameSession : Game
 		}
 		else if (!connected)
 		{
-			versusPanel.SetStatus(StringTable.KC());
+			versusPanel?.SetStatus(StringTable.KC());
 			versusPanel?.AppendLog(StringTable.Kc());
 		}
 	}
