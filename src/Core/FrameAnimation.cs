@@ -101,11 +101,11 @@ namespace Core
             float scale = width / (float)frameWidth;
             Vector2 origin = new Vector2((float)frameWidth / 2f, (float)frameHeight / 2f);
             Vector2 drawPosition = position;
-            // Moves the centre down by half the added height so the bottom edge stays fixed; for
-            // example heightScale 1.5 with a 100 px frame at scale 2 moves it 50 px down.
+            // Moves the centre up by half the added height so the bottom edge stays fixed; for
+            // example heightScale 1.5 with a 100 px frame at scale 2 moves it 50 px up.
             if (heightScale != 1f)
             {
-                drawPosition.Y += (heightScale - 1f) * (float)frameHeight * scale / 2f;
+                drawPosition.Y -= (heightScale - 1f) * (float)frameHeight * scale / 2f;
             }
             spriteBatch.Draw(texture, drawPosition, source, color ?? Color.White, 0f, origin, new Vector2(scale, scale * heightScale), effects, 0f);
         }
