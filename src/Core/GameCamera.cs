@@ -265,7 +265,7 @@ namespace Core
             this.viewportWidth = GameSession.GetInstance().GraphicsDevice.Viewport.Width;
             this.viewportHeight = GameSession.GetInstance().GraphicsDevice.Viewport.Height;
             // Rebuilds the matrix without shake, for callers that need it outside Update.
-            this.Transform = Matrix.CreateTranslation(new Vector3(-this.Position, 0.0f)) * Matrix.CreateScale(this.Zoom) * Matrix.CreateTranslation(new Vector3((float) this.viewportWidth / 2f, (float) this.viewportHeight / 2f, 0.0f));
+            this.Transform = Matrix.CreateTranslation(new Vector3(IsoGrid.ExternalProjectorEnabled ? Vector2.Zero : -this.Position, 0.0f)) * Matrix.CreateScale(this.Zoom) * Matrix.CreateTranslation(new Vector3((float) this.viewportWidth / 2f, (float) this.viewportHeight / 2f, 0.0f));
         }
 
         public void MoveTo(Vector2 target)
