@@ -35,7 +35,7 @@ namespace Core
                 // The tag keeps the separator and the rest skips both the separator and the one
                 // character after it. With the separator at index 5, the tag is characters 0 to 5
                 // and the words start at index 7.
-                string rest = text.Substring(separator + 2);
+                string rest = text.Substring(Math.Min(separator + 2, text.Length));
 
                 Color tagColor = accentColor;
                 string tag = label.footer.Trim(new char[] { '[', ']', ' ' }).ToUpper();
@@ -320,7 +320,7 @@ namespace Core
                     var source = Board.selectedCreature;
                     if (source != null)
                     {
-                        if (BuildingsByCell.Values.Any(other => other == source))
+                        if (building == source)
                         {
                             // Every message is paired with a MessageTimes entry starting at 0.
                             GetInstance().Messages.Add(StringTable.FZ());
