@@ -325,6 +325,7 @@ namespace Core
             int cellX = (int)(worldPoint.X / GetInstance().Grid.GetTileSize());
             int cellY = (int)(worldPoint.Y / GetInstance().Grid.GetTileSize());
             Microsoft.Xna.Framework.Point cell = new Microsoft.Xna.Framework.Point(cellX, cellY);
+            global::App.Rendering.Building selected = null;
             foreach (global::App.Rendering.Building building in BuildingsByCell.Values)
             {
                 // The building's pixel position is divided by tile size; a position of (96, 160)
@@ -333,8 +334,9 @@ namespace Core
                 int buildingY = (int)(building.Position.Y / GetInstance().Grid.GetTileSize());
                 Microsoft.Xna.Framework.Point buildingCell = new Microsoft.Xna.Framework.Point(buildingX, buildingY);
                 building.IsBlockedState(false);
-                if (buildingCell == cell) { SelectionController.SetProgress(building); building.IsBlockedState(true); return; }
+                if (buildingCell == cell && selected == null) selected = building;
             }
+            if (selected != null) { SelectionController.SetProgress(selected); selected.IsBlockedState(true); return; }
             foreach (global::Effects2.Enemy enemy in ActiveLevel.GetEnemies().Values)
             {
                 if (enemy.GetBounds().Contains(worldPoint.ToPoint())) { SelectionController.SetProfile(enemy); return; }
