@@ -480,6 +480,7 @@ namespace Core
                     PlayerProfile.HasStatusText ? PlayerProfile.StatusText : null);
                 string cleanResponse = StripNonPrintable(response);
                 Messages.Add(StringTable.ScoreSubmittedPrefix() + cleanResponse);
+                MessageTimes.Add(0f);
                 // The marker check uses the raw response, not the stripped text. The session is
                 // reset whether or not the submission was accepted.
                 if (!response.Contains(StringTable.ErrorMarker()) && !response.Contains(StringTable.FailureMarker()))
