@@ -310,7 +310,7 @@ public partial class GameSession : Microsoft.Xna.Framework.Game
         }
         Profiler.EndSample();
         Profiler.BeginSample(StringTable.el());
-        Rectangle visibleBounds = this.Camera2.GetVisibleBounds();
+        Rectangle visibleBounds = this.Camera2 != null ? this.Camera2.GetVisibleBounds() : base.GraphicsDevice.Viewport.Bounds;
         foreach (LootBeacon beacon in this.Rewards)
         {
             beacon.Draw(this.spriteBatch, this.Font, visibleBounds);
@@ -393,11 +393,14 @@ public partial class GameSession : Microsoft.Xna.Framework.Game
         }
         Projectile.ActiveProjectiles.Clear();
         PopupEffect.DrawAll(this.spriteBatch);
-        foreach (Building building in this.BuildingsByCell.Values)
+        if (this.BuildingsByCell != null)
         {
-            building.DrawTitle(this.spriteBatch);
-            building.DrawHint(this.spriteBatch);
-            building.DrawLabel(this.spriteBatch);
+            foreach (Building building in this.BuildingsByCell.Values)
+            {
+                building.DrawTitle(this.spriteBatch);
+                building.DrawHint(this.spriteBatch);
+                building.DrawLabel(this.spriteBatch);
+            }
         }
         Profiler.EndSample();
         Profiler.BeginSample(StringTable.em());
