@@ -143,7 +143,7 @@ namespace Core
             this.DrawLabelWithValue(StringTable.Fb(), day ? StringTable.Fc() : StringTable.FC(), day ? daa.Tint : daf, ref daa);
             this.DrawLabelWithValue(StringTable.FD(), dba ? StringTable.Fc() : StringTable.Fd(), dba ? daa.Tint : daf, ref daa);
             daa.Spacing += 4f;
-            spriteBatch.Draw(dab, new Rectangle((int)daa.Scale, (int)daa.Spacing, dap.Width - 20, 1), dad * 0.5f);
+            spriteBatch.Draw(dab, new Rectangle((int)daa.Scale, (int)daa.Spacing, daq.Width - 20, 1), dad * 0.5f);
             spriteBatch.DrawString(daa.Font, StringTable.FE(), new Vector2(daa.Scale, daa.Spacing + 5f), dae, 0f, Vector2.Zero, 0.58f, SpriteEffects.None, 0f);
             daa.Spacing += 26f;
             if (PendingIds.Count == 0)
