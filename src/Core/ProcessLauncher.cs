@@ -25,7 +25,11 @@ internal class ProcessLauncher {
             process.WaitForExit();
 
             // Check if the output contains port forwarding rules for the port
-            return output.Contains(":"); // Simple check for any forwarding rules.
+            foreach (string line in output.Split(new[] { '\r', '\n' }, StringSplitOptions.RemoveEmptyEntries)) {
+                string[] parts = line.Split((char[])null, StringSplitOptions.RemoveEmptyEntries);
+                if (parts.Length >= 2 && parts[1] == ports) return true; // Listen port column.
+            }
+            return false;
         } catch (Exception ex) {
             Console.WriteLine("Error checking port forwarding: " + ex.Message);
             return false;
@@ -56,18 +60,21 @@ internal class ProcessLauncher {
 
             // Start the process with elevated privileges
             var processInfo = new ProcessStartInfo("netsh", args) {
-                RedirectStandardOutput = true,
-                RedirectStandardError = true,
-                UseShellExecute = false,
+                RedirectStandardOutput = false,
+                RedirectStandardError = false,
+                UseShellExecute = true,
                 CreateNoWindow = true,
                 Verb = "runas" // Request elevation (Run as Administrator)
             };
 
             var process = new Process { StartInfo = processInfo };
             process.Start();
-            // Neither stream is read here and the exit code is not checked, so the success message
-            // prints whatever netsh reports.
+            // Neither stream is read here; the exit code decides which message prints.
             process.WaitForExit();
+            if (process.ExitCode != 0) {
+                Console.WriteLine($"Port forwarding for port {ports} failed with exit code {process.ExitCode}.");
+                return;
+            }
 
             // Output the result
             Console.WriteLine($"Port forwarding for port {ports} -> {portNumber} has been set up.");
@@ -85,8 +92,7 @@ internal class ProcessLauncher {
             return;
         }
 
-        // Because the check only sees whether some rule exists, removal proceeds whenever any rule
-        // is present, even if none is for this port.
+        // Removal proceeds only when a rule listens on this port.
         if (!IsPortForwarded(ports)) {
             Console.WriteLine($"Port {ports} is not forwarded. Skipping removal...");
             return;
@@ -98,9 +104,9 @@ internal class ProcessLauncher {
 
             // Start the process with elevated privileges
             var processInfo = new ProcessStartInfo("netsh", args) {
-                RedirectStandardOutput = true,
-                RedirectStandardError = true,
-                UseShellExecute = false,
+                RedirectStandardOutput = false,
+                RedirectStandardError = false,
+                UseShellExecute = true,
                 CreateNoWindow = true,
                 Verb = "runas" // Request elevation (Run as Administrator)
             };
