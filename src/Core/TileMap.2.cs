@@ -283,7 +283,7 @@ namespace Core
 
 		private readonly List<LayoutMetrics> zones = new List<LayoutMetrics>();
 
-		private Texture2D backdrop = GameSession.GetInstance().textures.GetTexture01();
+		private Texture2D backdrop;
 
 		private readonly List<SortEntry> drawItems = new List<SortEntry>();
 
@@ -300,6 +300,7 @@ namespace Core
 			// With no running session a private catalog is built from the given content manager
 			// and device.
 			textures = GameSession.GetInstance()?.textures ?? new ArtCatalog(content, graphicsDevice);
+			backdrop = textures.GetTexture01();
 		}
 
 		public void SetDecorations(List<MapDecoration> value)
