@@ -170,7 +170,7 @@ namespace Core
                         {
                             int nx = x + offsets[i, 0];
                             int ny = y + offsets[i, 1];
-                            if (nx >= 0 && ny >= 0 && nx < width && ny < height && grid[nx, ny] != 0 && Cells[nx, ny] != TileKind.Visible)
+                            if (nx >= 0 && ny >= 0 && nx < width && ny < height && grid[nx, ny] == 0 && Cells[nx, ny] != TileKind.Visible)
                             {
                                 Cells[nx, ny] = TileKind.Visible;
                                 // Only tiles newly made Visible go into next, so each step grows
