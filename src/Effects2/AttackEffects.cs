@@ -125,6 +125,10 @@ namespace Effects2
 					// Launch or Clear does not see a flight that has already landed.
 					_active.RemoveAt(i);
 					P.OnArrive?.Invoke();
+					if (i > _active.Count)
+					{
+						break;
+					}
 				}
 			}
 		}
