@@ -125,6 +125,14 @@ namespace Effects2
             IsPrepared = false;
             if (sceneTarget == null || effect == null)
             {
+                if (sceneTarget != null)
+                {
+                    device.SetRenderTarget(null);
+                    device.Clear(Color.Black);
+                    spriteBatch.Begin(SpriteSortMode.Immediate, BlendState.Opaque, SamplerState.PointClamp, null, null, null);
+                    spriteBatch.Draw(sceneTarget, new Rectangle(0, 0, width, height), Color.White);
+                    spriteBatch.End();
+                }
                 return;
             }
             effect.Parameters[StringTable.aEY()]?.SetValue(current.Tint);
