@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using App.Rendering;
 using App.Strings;
 using Core;
@@ -319,10 +320,10 @@ public partial class Enemy
 
         Microsoft.Xna.Framework.Point currentCell = new Microsoft.Xna.Framework.Point((int)(Position.X / map.GetTileSize()),
             (int)(Position.Y / map.GetTileSize()));
-        // The queue keeps at most ten cells. Peek returns the oldest entry, not the newest, and
-        // IsOscillating() also reads from the oldest end.
+        // The queue keeps at most ten cells. A cell is added only when it differs from the newest
+        // entry, and IsOscillating() reads from the oldest end.
         if (recentCells.Count >= 10) recentCells.Dequeue();
-        if (recentCells.Count == 0 || recentCells.Peek() != currentCell) recentCells.Enqueue(currentCell);
+        if (recentCells.Count == 0 || recentCells.Last() != currentCell) recentCells.Enqueue(currentCell);
         if (HasGoal || IsChasing) IdleTimer = 0f;
         else
         {
