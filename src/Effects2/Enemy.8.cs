@@ -87,7 +87,7 @@ public partial class Enemy
             if (!ReservedCells.Contains(cell))
             {
                 ReservedCells.Add(cell);
-                Vector2 position = IsoGrid.IsometricEnabled ? IsoGrid.WorldToScreen(cell.X, cell.Y) : new Vector2(cell.X * tileSize + tileSize / 2f, cell.Y * tileSize + tileSize / 2f);
+                Vector2 position = IsoGrid.IsometricEnabled ? IsoGrid.WorldToScreen(cell.X * tileSize + tileSize / 2f, cell.Y * tileSize + tileSize / 2f) : new Vector2(cell.X * tileSize + tileSize / 2f, cell.Y * tileSize + tileSize / 2f);
                 SpriteFont font = GameSession.GetInstance().Font;
                 Vector2 pos = new Vector2(position.X, position.Y - tileSize / 2f);
                 TextRenderer.DrawWavingText(spriteBatch, font, StringTable.bS(), pos, Color.Red, 6f, 1.6f, Color.Black * 0.7f, 20f);
