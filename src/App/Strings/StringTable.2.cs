@@ -3,7 +3,7 @@ namespace App.Strings
 	internal partial class StringTable
 	{
 		// Every index has a slot; the slots start empty, so each accessor reaches rdp.
-		private static readonly string[] CachedStrings = new string[13431];
+		private static readonly string[] CachedStrings = new string[13432];
 
 		/// <summary>
 		/// Stands in for the string data, which is not in the tree: it decodes nothing and gives the
@@ -33342,6 +33342,11 @@ namespace App.Strings
 		public static string vX()
 		{
 			return CachedStrings[13430] ?? rdp(13430, 218377, 7);
+		}
+
+		public static string monsters_cyberdemon_p1
+		{
+			get { return CachedStrings[13431] ?? rdp(13431, 218384, 7); }
 		}
 	}
 }
