@@ -537,14 +537,14 @@ internal static class AmbientEffects
 			//
 			// Blossoms: every seven to eleven seconds a few blossoms spawn around the player.
 			//
-			if (modifiers.Radius > 1f)
+			if (modifiers.Radius > 1f && tileMap != null)
 			{
 				blossomTimer -= dt;
 
 				if (blossomTimer <= 0f)
 				{
 					blossomTimer = 7f + (float)session.random.NextDouble() * 4f;
-					// tileMap is not null-checked on this path; the blossoms need the tile size.
+					// tileMap is null-checked above; the blossoms need the tile size.
 					float tileSize = tileMap.GetTileSize();
 
 					for (int count = 3 + session.random.Next(3), i = 0; i < count; i++)
