@@ -317,8 +317,7 @@ public class Hero
 					}
 				}
 				// With no direction key held, the dash goes the way the hero is facing. This
-				// fallback is only converted when ExternalProjectorEnabled is set, unlike the
-				// keyboard direction above, which is converted in either mode.
+				// fallback is converted in either mode, like the keyboard direction above.
 				if (dashDirection == Vector2.Zero)
 				{
 					Vector2 fallback;
@@ -343,7 +342,7 @@ public class Hero
 						fallback = new Vector2(0f, 1f);
 					}
 					dashDirection = fallback;
-					if (IsoGrid.ExternalProjectorEnabled)
+					if (IsoGrid.ExternalProjectorEnabled || IsoGrid.IsometricEnabled)
 					{
 						dashDirection = IsoGrid.ScreenToGrid(dashDirection);
 					}
