@@ -225,9 +225,9 @@ public static class IsoGrid
         }
         Vector2 center = TileCenterToWorld(wx, wy);
         Vector2 origin = new Vector2(tex.Width * 0.5f, tex.Height * 0.5f);
-        // Rotating the square sprite by IsoRotation (about 45 degrees) around its centre turns it
-        // into the diamond.
-        sb.Draw(tex, center, null, c, IsoRotation, origin, new Vector2(sx, sy), SpriteEffects.None, 0f);
+        // The sprite is drawn unrotated around its centre and stretched to the 424x240 diamond
+        // footprint.
+        sb.Draw(tex, center, null, c, 0f, origin, new Vector2(sx * 424f / TileSize, sy * 240f / TileSize), SpriteEffects.None, 0f);
     }
 
     public static void DrawTileAtHeight(SpriteBatch sb, Texture2D tex, int wx, int wy, Color c, float width, float offsetY = 0f)
