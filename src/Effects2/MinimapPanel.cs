@@ -797,11 +797,13 @@ namespace Effects2
                 return false;
             }
 
-            // Normalizes the point against the map area's half-sizes. The test |dx| + |dy| <= 1
-            // then accepts only points inside the inscribed diamond, not the rectangle's corners.
-            float dx = (point.X - (mapArea.X + halfWidth)) / halfWidth;
-            float dy = (point.Y - (mapArea.Y + halfHeight)) / halfHeight;
-            return Math.Abs(dx) + Math.Abs(dy) <= 1f;
+            // Inverts the projection, as ToWorldPosition does, and accepts only points whose tile
+            // coordinates fall on the drawn terrain diamond, not the rectangle's corners.
+            float dx = (point.X - originX) / tileWidth;
+            float dy = (point.Y - originY) / tileHeight;
+            float tileX = dy + dx;
+            float tileY = dy - dx;
+            return tileX >= 0f && tileY >= 0f && tileX <= (map?.Width() ?? 0) && tileY <= (map?.Height() ?? 0);
         }
 
         public Vector2? ToWorldPosition(Point point)
