@@ -36,7 +36,7 @@ namespace Epic.OnlineServices.AntiCheatClient
 
 		public void Dispose()
 		{
-			Helper.Dispose(ref m_Handle);
+			m_Handle = IntPtr.Zero;
 		}
 	}
 }
