@@ -34,7 +34,7 @@ namespace Epic.OnlineServices.Friends
 	/// <summary>
 	/// Field order must match the native struct; the account IDs go across as handle pointers.
 	/// </summary>
-	[StructLayoutAttribute(LayoutKind.Sequential, Pack = 4)]
+	[StructLayoutAttribute(LayoutKind.Sequential, Pack = 8)]
 	internal struct AcceptInviteOptionsInternal : ISettable<AcceptInviteOptions>, IDisposable
 	{
 		private int m_ApiVersion;
