@@ -49,7 +49,7 @@ namespace Epic.OnlineServices.Friends
 		public Result? GetResultCode() { return ResultCode; }
 	}
 
-	[StructLayoutAttribute(LayoutKind.Sequential, Pack = 4)]
+	[StructLayoutAttribute(LayoutKind.Sequential, Pack = 8)]
 	internal struct AcceptInviteCallbackInfoInternal : ICallbackInfoInternal, IGettable<AcceptInviteCallbackInfo>
 	{
 		/// <summary>
