@@ -42,8 +42,8 @@ namespace Epic.OnlineServices.IntegratedPlatform
 		[MonoPInvokeCallback(typeof(OnUserPreLogoutCallbackInternal))]
 		public static IntegratedPlatformPreLogoutAction HandlePreLogout(ref UserPreLogoutCallbackInfoInternal data)
 		{
-			// Removes the stored callback, so each registration answers one pre-logout event only.
-			if (Helper.TryGetAndRemoveCallback(ref data, out OnUserPreLogoutCallback callback, out UserPreLogoutCallbackInfo callbackInfo))
+			// Keeps the stored callback, so each registration answers every pre-logout event until it is cleared.
+			if (Helper.TryGetCallback(ref data, out OnUserPreLogoutCallback callback, out UserPreLogoutCallbackInfo callbackInfo))
 			{
 				return callback(ref callbackInfo);
 			}
