@@ -9,7 +9,8 @@ namespace Epic.OnlineServices.Lobby
 		Left,
 		Disconnected,
 		Kicked,
-		Banned,
-		Promoted
+		Promoted,
+		Closed,
+		Banned
 	}
 }
