@@ -19,7 +19,7 @@ namespace Epic.OnlineServices.P2P
 			Dispose();
 			m_ApiVersion = 1;
 			m_Port = other.MinPort;
-			m_MaxAdditionalPortsToTry = other.MaxPort;
+			m_MaxAdditionalPortsToTry = (ushort)(other.MaxPort - other.MinPort);
 		}
 
 		public void Dispose()
