@@ -80,7 +80,14 @@ internal abstract class EditorPanelBase
     private void Walk()
     {
         _cursorY = _bounds.Y + 10 - _scroll;
+        bool processing = _processing;
+        // Rows hidden under the open creator card take no clicks.
+        if (_showItemCreator && HasSelection && CreatorCardRect().Contains(_mouse.Position))
+        {
+            _processing = false;
+        }
         WalkPanel();
+        _processing = processing;
         // Content height leaves out the scroll offset, so it measures the full layout. Example:
         // bounds.Y 195, scroll 40, cursor ends at 700 gives 700 + 40 - 195 + 20 = 565. It is taken
         // before the creator card and dropdown are walked, so neither adds to the scroll range.
@@ -203,10 +210,12 @@ internal abstract class EditorPanelBase
         _ddJustOpened = false;
     }
 
+    private Rectangle CreatorCardRect() => new Rectangle(_bounds.X - 40, _bounds.Y + 60, _bounds.Width + 20, 330);
+
     /// <summary>The item-creator card, drawn over the panel.</summary>
     private void WalkItemCreator()
     {
-        Rectangle card = new Rectangle(_bounds.X - 40, _bounds.Y + 60, _bounds.Width + 20, 330);
+        Rectangle card = CreatorCardRect();
         if (_sb != null)
         {
             _sb.Draw(_pixel, card, new Color(18, 14, 28) * 0.98f);
