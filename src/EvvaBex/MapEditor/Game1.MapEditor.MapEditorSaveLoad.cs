@@ -129,8 +129,8 @@ namespace EvvaBex.MapEditor
                             if (file.EndsWith(".evvabexmap", StringComparison.OrdinalIgnoreCase))
                             {
                                 // Re-save as native .json and remove the imported file.
-                                SaveMap(mapData);
-                                try { File.Delete(file); } catch { }
+                                if (SaveMap(mapData))
+                                    try { File.Delete(file); } catch { }
                             }
                             entries.Add(new MapListEntry
                             {
