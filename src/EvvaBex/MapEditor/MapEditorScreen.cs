@@ -478,6 +478,7 @@ namespace EvvaBex.MapEditor
                 _lavaTiles = new HashSet<Point>();
                 _lavaStyle = "Lava";
                 _triggers = new List<MapTriggerData>();
+                _tmxPath = "";
             }
             _towerPanel.Close();
             _monsterPanel.Close();
