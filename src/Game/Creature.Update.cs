@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 
@@ -277,6 +278,7 @@ namespace Game
                         this.SpawnTimer = 0f;
                         this.IsFollowing = true;
                     }
+                    this.RecentCells.Clear();
                 }
                 return;
             }
@@ -458,7 +460,7 @@ namespace Game
             // RecentCells holds at most 10 entries; the oldest is dropped first.
             if (this.RecentCells.Count >= 10)
                 this.RecentCells.Dequeue();
-            if (this.RecentCells.Count == 0 || this.RecentCells.Peek() != newPoint)
+            if (this.RecentCells.Count == 0 || this.RecentCells.Last() != newPoint)
                 this.RecentCells.Enqueue(newPoint);
 
             // While aggro or engaged, the stuck clock is held at 0.
