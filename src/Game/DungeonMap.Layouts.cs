@@ -360,6 +360,10 @@ namespace Game
             IsGenerated = true;
             SetDiscovered(true);
 
+            // The fixed halls below reach x 56 and y 55, so the grid must be at least 57×56.
+            width = Math.Max(width, 57);
+            height = Math.Max(height, 56);
+
             // Initialize level array and all others
             Tiles = new int[width, height];
             Blockers = new byte[width, height];
