@@ -999,6 +999,13 @@ namespace Game
             }
 
             int copies = 0;
+            long originalHealth = health;
+            int originalMoveSpeed = moveSpeed;
+            long originalAttack = attack;
+            long originalExtraHealth = extraHealth;
+            float originalIntervalReduction = intervalReduction;
+            float originalMass = mass;
+            int originalBonusBounty = bonusBounty;
             if (carrier?.ncv != null && carrier.ncv.Count > 0)
             {
                 double attackBonus = 0.0;
@@ -1197,11 +1204,12 @@ namespace Game
                 MainGame.Instance().ActiveBattle.A(slot, position, creature.MaxHealth, creature.MoveSpeed, creature.Attack, creature.Level2, creature.Bounty, owner, id, true, creature.CritChance(), IsMarkedSpawn(), creature.LastHit(), false, 0, (int)creature.Special2(), false, (int)creature.PrimaryElement(), (int)creature.SecondaryElement2(), creature.GetAuraId());
             }
 
-            // Copies are offset (40, 20), (80, 20) and so on. They receive the health and attack
-            // already adjusted above.
+            // Copies are offset (40, 20), (80, 20) and so on. They start from this call's
+            // arguments with health and attack cut to 60 percent, and gain item and mark bonuses
+            // in their own call.
             for (int j = 0; j < copies; j++)
             {
-                SpawnUnit(position + new Vector2(40 * (j + 1), 20f), owner, health, moveSpeed, attack, broadcast, bonusDamagePercent, extraHealth, intervalReduction, primaryElement, secondaryElement, mass, procMultiplier, line, lineDuration, hiddenSpawn, hiddenRange, abilityName, carrier, bonusBounty, bonusLevel, isCopy: true);
+                SpawnUnit(position + new Vector2(40 * (j + 1), 20f), owner, Math.Max(1L, (long)((float)originalHealth * 0.6f)), originalMoveSpeed, Math.Max(1L, (long)((float)originalAttack * 0.6f)), broadcast, bonusDamagePercent, originalExtraHealth, originalIntervalReduction, primaryElement, secondaryElement, originalMass, procMultiplier, line, lineDuration, hiddenSpawn, hiddenRange, abilityName, carrier, originalBonusBounty, bonusLevel, isCopy: true);
             }
         }
 
