@@ -706,7 +706,12 @@ namespace Game.Ui
         /// </summary>
         private async void ValidateSessionAsync()
         {
-            EvvaBex.Leaderboard.AccountApiResult result = await EvvaBex.Leaderboard.EvvabexAccountApi.ValidateSessionAsync(AccountSession.Token);
+            string token = AccountSession.Token;
+            EvvaBex.Leaderboard.AccountApiResult result = await EvvaBex.Leaderboard.EvvabexAccountApi.ValidateSessionAsync(token);
+
+            // The session may have changed while the check was in flight.
+            if (!AccountSession.IsLoggedIn || AccountSession.Token != token)
+                return;
 
             if (result.Success)
             {
