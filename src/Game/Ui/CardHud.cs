@@ -136,6 +136,7 @@ namespace Game.Ui
             for (int i = 0; i < SlotCount; i++)
             {
                 States[i] = default;
+                ValueTexts[i] = null;
             }
 
             // Makes the next frame use dt 0.
