@@ -406,9 +406,15 @@ namespace Game.Ui
                 newHeight = MinHeight;
             }
             if (newX < 0) {
+                if (activeGrip == Grip.Left || activeGrip == Grip.TopLeft || activeGrip == Grip.BottomLeft) {
+                    newWidth += newX;
+                }
                 newX = 0;
             }
             if (newY < 0) {
+                if (activeGrip == Grip.Top || activeGrip == Grip.TopLeft || activeGrip == Grip.TopRight) {
+                    newHeight += newY;
+                }
                 newY = 0;
             }
             if ((newX + newWidth) > maxWidth) {
