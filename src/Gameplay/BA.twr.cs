@@ -774,6 +774,7 @@ namespace Gameplay
             this.tileMap.Hotspots.Clear();
             this.tileMap.Hotspots.AddRange(positions);
             this.Messages.Add((Localization.LocalizedText.GO() + (this.Player.A().ToString() + Localization.LocalizedText.Go())));
+            this.LogTimes.Add(0);
             global::Game.Ui.Notifier.A((Localization.LocalizedText.Gm() + (this.Player.A().ToString() + Localization.LocalizedText.GP())), null, global::Game.Ui.Kind.Kind1, 4.5f, null);
             if (((this.tileMap.Hotspots != null) 
                         && (this.tileMap.Hotspots.Count > 0)))
