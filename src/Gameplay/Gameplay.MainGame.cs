@@ -221,10 +221,19 @@ namespace Gameplay
                 return 0;
             }
 
+            consumed = consumed ?? new System.Collections.Generic.List<global::f.Item>();
             var total = 0;
             foreach (var component in entry.Components)
             {
-                var owned = MainGame.FindItemWithTrait(hero, component.Trait);
+                global::f.Item owned = null;
+                foreach (var item in hero.Allies)
+                {
+                    if (item != null && item.k() == component.Trait && !consumed.Contains(item))
+                    {
+                        owned = item;
+                        break;
+                    }
+                }
                 if (owned != null)
                 {
                     consumed?.Add(owned);
