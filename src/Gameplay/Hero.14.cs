@@ -397,7 +397,6 @@ namespace Gameplay
 			{
 				this.AttackCooldown -= d;
 				this.frostPulseTimer -= d;
-				this.frostSlowTimer -= d;
 				Color color7 = new Color(120, 120, 200);
 				if (this.frostPulseTimer <= 0f)
 				{
