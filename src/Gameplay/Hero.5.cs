@@ -78,7 +78,7 @@ namespace Gameplay {
 			itemArmor = 0f;
 			itemTimer = 0f;
 			foreach (Item item in Allies) {
-				if (!item.p()) {
+				if (item != null && !item.p()) {
 					itemAttack += (long)item.B();
 					itemHealth += item.d();
 					itemGold += item.D();
