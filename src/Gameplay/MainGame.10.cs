@@ -305,10 +305,10 @@ namespace Gameplay {
 			target.SetRange((long)((int)((target.GetRange() + occupant.occupantObject.GetRange()) * 1.0)));
 			target.ProjectileKind = Projectile.KindFor(occupant.occupantObject.TypeName);
 			target.RecalculateStats();
-			// FirstOrDefault yields a pair whose key is Point(0,0) when no cell holds the source,
-			// so (0,0) is read as "not found" and nothing is removed.
-			var key = Cells.FirstOrDefault(occupant.IsSameOccupant).Key;
-			if (!key.Equals(default(Point))) Cells.Remove(key);
+			// FirstOrDefault yields a pair with a null value when no cell holds the source,
+			// so a null value is read as "not found" and nothing is removed.
+			var match = Cells.FirstOrDefault(occupant.IsSameOccupant);
+			if (match.Value != null) Cells.Remove(match.Key);
 			Particles().SpawnSpiralParticles(target.Position + new Vector2(64, 64), 20, Color.LightGoldenrodYellow, 1f);
 		}
 
@@ -358,8 +358,8 @@ namespace Gameplay {
 			Messages.Add($"{Localization.LocalizedText.fg()}{filter.cursorObject.TypeName}{Localization.LocalizedText.fH()}{filter.cursorObject.Level}{Localization.LocalizedText.fh()}{target.TypeName}{Localization.LocalizedText.BL()}");
 			Particles().SpawnSpiralParticles(target.Position + new Vector2(64, 64), 20, Color.LightGoldenrodYellow, 1f);
 			// The source is removed only after all its stats have been read above.
-			var key = Cells.FirstOrDefault(filter.IsSameCursor).Key;
-			if (!key.Equals(default(Point))) Cells.Remove(key);
+			var match = Cells.FirstOrDefault(filter.IsSameCursor);
+			if (match.Value != null) Cells.Remove(match.Key);
 			if (ActiveBattle != null) ActiveBattle.SendMerge(target.NetworkId(), filter.cursorObject.NetworkId());
 			// Ends the merge-choice state so later clicks select normally.
 			IsGameOver = false; PlayerTarget = null; SetTarget(null); Highlight?.Close();
