@@ -252,6 +252,7 @@ public partial class MainGame : Microsoft.Xna.Framework.Game {
             accountSession = new global::Gameplay.Ui.AccountSession();
             accountSession.OnStatus(_ => { });
             accountSession.OnConnectionChanged(_ => { });
+            accountSession.OnAccountsLoaded(CollectCreepPositions);
             accountSession.Start();
         }
         if (mapPreview == null) {
@@ -313,6 +314,7 @@ public partial class MainGame : Microsoft.Xna.Framework.Game {
             accountSession = new global::Gameplay.Ui.AccountSession();
             accountSession.OnStatus(_ => { });
             accountSession.OnConnectionChanged(_ => { });
+            accountSession.OnAccountsLoaded(CollectCreepPositions);
             accountSession.Start();
         }
         if (mapPreview == null) {
