@@ -506,6 +506,7 @@ public partial class MainGame : Microsoft.Xna.Framework.Game
 			if (keys == Keys.Enter && currentMapName.Length > 0)
 			{
 				Messages.Add(Localization.LocalizedText.He() + currentMapName);
+				LogTimes.Add(0f);
 				ActiveBattle = new Battle(false, hasAccount);
 				ActiveBattle.A(tileMap);
 				ActiveBattle.a(currentMapName);
