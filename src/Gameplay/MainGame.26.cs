@@ -603,6 +603,7 @@ namespace Gameplay
                         string msg = awaiter2.GetResult();
                         string shortMsg = MainGame.StripNonPrintable(msg);
                         owner.Messages.Add("   Global Score upload: " + shortMsg);
+                        owner.LogTimes.Add(0f);
                         // Both checks are ordinal and case-sensitive. hudReady is set for any
                         // reply that contains neither marker.
                         if (!msg.Contains("SUBMITTED") && !msg.Contains("Rate-limit"))
