@@ -92,9 +92,9 @@ namespace Gameplay
                 if (text == Localization.LocalizedText.ModifierAttack()) { pc.SetAttack(pc.GetAttack() + amount); continue; }
                 if (text == Localization.LocalizedText.ModifierRange()) { pc.SetRange(pc.GetRange() + amount); continue; }
                 if (text == Localization.LocalizedText.ModifierDamage()) { pc.SetDamageMin(pc.GetDamageMin() + amount); pc.SetDamageMax(pc.GetDamageMax() + amount); continue; }
-                if (text == Localization.LocalizedText.ModifierRate()) { pc.SetRange(pc.GetRate() + amount); continue; }
+                if (text == Localization.LocalizedText.ModifierRate()) { pc.SetRate(pc.GetRate() + amount); continue; }
                 if (text == Localization.LocalizedText.ModifierFlatBonus()) { if (pc.Kind != Localization.LocalizedText.FlatBonusKind()) { continue; } pc.FlatBonus += amount; continue; }
-                if (text == Localization.LocalizedText.ModifierArmor()) { pc.SetAttack(pc.GetArmor() + amount); continue; }
+                if (text == Localization.LocalizedText.ModifierArmor()) { pc.SetArmor(pc.GetArmor() + amount); continue; }
                 // Per-member modifiers use the member count at the time of the call. For example,
                 // amount 3 with 4 members adds 12, and later member changes do not revisit it.
                 if (text == Localization.LocalizedText.ModifierRangePerMember()) { pc.SetRange(pc.GetRange() + amount * pc.Members.Count); continue; }
