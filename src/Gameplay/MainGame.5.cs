@@ -965,9 +965,9 @@ public partial class MainGame : Microsoft.Xna.Framework.Game
 							}
 							if (Board.M() && Board.P() == BoardPhase.D)
 							{
-								// If an item is already being dragged, the method returns here,
-								// before Keyboard, PreviousMouse and base.Update are reached. The
-								// index check keeps i within Player.g().
+								// If an item is already being dragged, the method saves input
+								// state and returns here. The index check keeps i within
+								// Player.g().
 								for (int i = 0; i < Board.o().Count; i++)
 								{
 									MenuButton slotButton = Board.o()[i];
@@ -975,6 +975,9 @@ public partial class MainGame : Microsoft.Xna.Framework.Game
 									{
 										if (DraggedItem != null)
 										{
+											Keyboard = keys;
+											PreviousMouse = mouse;
+											base.Update(gameTime);
 											return;
 										}
 										DraggedItem = Player.g()[i];
