@@ -26,6 +26,10 @@ public partial class MainGame : Microsoft.Xna.Framework.Game
 		{
 			// Picks the first cell whose htn() is true; null cells count as false.
 			GameContext target = Cells.Values.FirstOrDefault((GameContext cell) => cell?.htn() ?? false);
+			if (target == null)
+			{
+				return;
+			}
 			if (ActiveBattle != null)
 			{
 				Point key = Cells.FirstOrDefault((KeyValuePair<Point, GameContext> entry) => entry.Value == target).Key;
