@@ -802,18 +802,24 @@ namespace Gameplay
             int x = (int)(worldPoint.X / Instance().tileMap.B());
             int y = (int)(worldPoint.Y / Instance().tileMap.B());
             var pos = new Point(x, y);
+            global::Boss.GameContext selected = null;
             foreach (global::Boss.GameContext building in Cells.Values)
             {
                 int bx = (int)(building.myf.X / Instance().tileMap.B());
                 int by = (int)(building.myf.Y / Instance().tileMap.B());
                 Point loc = new Point(bx, by);
                 building.B(false);
-                if (loc == pos)
+                if (selected == null && loc == pos)
                 {
                     CameraController.A(building);
                     building.B(true);
-                    return;
+                    selected = building;
                 }
+            }
+
+            if (selected != null)
+            {
+                return;
             }
 
             foreach (global::Game.Creature value2 in Enemies.J().Values)
