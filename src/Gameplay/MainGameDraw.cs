@@ -460,7 +460,7 @@ public partial class MainGame
         Profiler.End();
 
         Profiler.Begin(Localization.LocalizedText.EntitiesLabel());
-        Rectangle viewBounds = Camera.GetViewBounds();
+        Rectangle viewBounds = Camera != null ? Camera.GetViewBounds() : GraphicsDevice.Viewport.Bounds;
         foreach (DroppedItem item in DroppedItems)
             item.Draw(spriteBatch, Font, viewBounds);
         for (int i = 0; i < Listeners.Count; i++)
@@ -574,6 +574,7 @@ public partial class MainGame
             global::Game.Projectile.PendingDraws[i].Draw(spriteBatch);
         global::Game.Projectile.PendingDraws.Clear();
         global::Boss.MenuRenderer.Draw(spriteBatch);
+        if (Cells != null)
         foreach (var cell in Cells.Values)
         {
             cell.DrawBase(spriteBatch);
