@@ -255,6 +255,7 @@ namespace Hud
             this.inputs[0] = this.inputs[1] = null;
             this.ResetChoices();
             this.toggleHover = this.combineHover = this.returnHover = 0f;
+            this.combineAllConfirmTimer = 0f;
             this.resultFlash = 0f;
             this.previousMouse = ScaledMouse.GetScaledState();
             GameSession.GetInstance().Hud?.Collapse();
