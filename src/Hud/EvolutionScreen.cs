@@ -856,7 +856,7 @@ internal class EvolutionScreen
     private void DrawArrow(SpriteBatch sb, Rectangle rect, bool left, float hot)
     {
         var color     = Color.Lerp(new Color(120, 140, 175), Selected.PrimaryColor, hot) * ((0.6f + 0.4f * hot) * m_alpha);
-        var tipX      = rect.Center.X + (left ? 6 : -6);
+        var tipX      = rect.Center.X + (left ? -30 : 30);
         var centerY   = rect.Center.Y;
         var halfSpan  = rect.Height / 2 - 12;
         int thickness = 6;
@@ -866,7 +866,7 @@ internal class EvolutionScreen
         {
             var progress = (float)i / halfSpan;
             var width    = (int)(thickness * (1f - progress * 0.3f));
-            var x        = tipX + (left ? -1 : 1) * (int)(progress * (rect.Width - 18));
+            var x        = tipX + (left ? 1 : -1) * (int)(progress * (rect.Width - 18));
             sb.Draw(m_pixel, new Rectangle(x, centerY - i, width, 2), color);
             sb.Draw(m_pixel, new Rectangle(x, centerY + i, width, 2), color);
         }
