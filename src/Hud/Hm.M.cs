@@ -235,7 +235,7 @@ namespace Hud
                 return;
                 
             List<App.Rendering.Building> entries = GetTopEntries();
-            if (entries.Count == 0)
+            if (entries.Count == 0 || Core.GameSession.GetInstance() == null)
                 return;
                 
             // Sine of twice the time, mapped from -1..1 to 0..1, gives a pulse with a period of
