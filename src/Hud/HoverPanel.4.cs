@@ -178,13 +178,21 @@ public partial class HoverPanel
             if (slotWidgets[i] == null)
                 continue;
 
-            // Items go back only while the inventory holds fewer than 50. The slot is emptied in
-            // either case.
+            // Items go back only while the inventory holds fewer than 50. Otherwise they are
+            // dropped at the target's position. The slot is emptied in either case.
             if (inv != null && inv.Count < 50)
                 inv.Add(slotWidgets[i]);
+            else if (target != null)
+                DropSlotItem(slotWidgets[i]);
             slotWidgets[i] = null;
         }
         GameSession.GetInstance().CloseOverlay();
+    }
+
+    private void DropSlotItem(IItem item)
+    {
+        var icon = GameSession.GetInstance().textures.GetTextureList()[item.Charges];
+        GameSession.GetInstance().Rewards.Add(new LootBeacon(item, target.Position, icon));
     }
 
     // Tries to place an item (picked from inventory) into the first empty slot.
@@ -239,13 +247,13 @@ public partial class HoverPanel
             return;
 
         var inv = GameSession.GetInstance().LocalPlayer?.Items;
-        // The same 50-item limit applies as in ReturnSlotsToInventory, and the slot is emptied in
-        // either case.
+        // The same 50-item limit applies as in ReturnSlotsToInventory, and the item stays in its
+        // slot when it cannot go back.
         if (inv != null && inv.Count < 50)
         {
             inv.Add(slotWidgets[index]);
+            slotWidgets[index] = null;
         }
-        slotWidgets[index] = null;
         GameSession.GetInstance().CloseOverlay();
     }
 
