@@ -548,7 +548,7 @@ internal static class PanelRenderer
         DrawBar(batch, pixel, new Vector2(bounds.X, bounds.Y + chamfer), -MathF.PI / 4, diagonal, thickness, color);
         DrawBar(batch, pixel, new Vector2(bounds.Right - chamfer, bounds.Y), MathF.PI / 4, diagonal, thickness, color);
         DrawBar(batch, pixel, new Vector2(bounds.X + chamfer, bounds.Bottom - thickness), -3 * MathF.PI / 4, diagonal, thickness, color);
-        DrawBar(batch, pixel, new Vector2(bounds.Right - thickness, bounds.Bottom - chamfer), -MathF.PI / 4, diagonal, thickness, color);
+        DrawBar(batch, pixel, new Vector2(bounds.Right - thickness, bounds.Bottom - chamfer), 3 * MathF.PI / 4, diagonal, thickness, color);
     }
 
     // Maps 0..1 around a chamfered rectangle's outline, starting along the top edge and going right.
