@@ -421,7 +421,7 @@ public class SettingsOverlay
             // This reacts only on the press edge, when the button was released last frame and is
             // pressed now. Without that check, holding the button would flip the toggle every
             // frame.
-            if (toggleRect.Contains(mouseState.Position) && mouseState.LeftButton == ButtonState.Pressed && prevMouseState.LeftButton == ButtonState.Released)
+            if (toggleRect.Contains(mouseState.Position) && mouseState.Y >= contentStartY && mouseState.Y < contentStartY + contentHeight && mouseState.LeftButton == ButtonState.Pressed && prevMouseState.LeftButton == ButtonState.Released)
             {
                 toggle.IsOn = !toggle.IsOn;
                 toggle.OnChanged?.Invoke(toggle.IsOn);
