@@ -702,7 +702,11 @@ namespace Hud
                     case PactBoon.Relic:
                         {
                             ItemDefinition item = ItemFactory.CreateItemOfRarity(Math.Max(1, level), rarity.LEGENDARY, false) as ItemDefinition;
-                            if (item != null) GrantItem(item, StringTable.BCX());
+                            if (item != null)
+                            {
+                                GrantItem(item, StringTable.BCX());
+                                session.MessageTimes.Add(0f);
+                            }
                             break;
                         }
                     case PactBoon.Swiftness:
