@@ -271,13 +271,21 @@ namespace Menus
                 newHeight = this.MinHeight;
             }
             // Clamping X and Y to zero before the far-edge check means a left-edge resize past the
-            // screen edge keeps its width and shifts instead of shrinking.
+            // screen edge shrinks by the overshoot, so the right edge stays put.
             if (newX < 0)
             {
+                if (this.activeZone == ResizablePanel.HitZone.Left || this.activeZone == ResizablePanel.HitZone.TopLeft || this.activeZone == ResizablePanel.HitZone.BottomLeft)
+                {
+                    newWidth += newX;
+                }
                 newX = 0;
             }
             if (newY < 0)
             {
+                if (this.activeZone == ResizablePanel.HitZone.Top || this.activeZone == ResizablePanel.HitZone.TopLeft || this.activeZone == ResizablePanel.HitZone.TopRight)
+                {
+                    newHeight += newY;
+                }
                 newY = 0;
             }
             // Moving shifts the panel back inside; resizing trims the size, so the opposite edge
