@@ -131,6 +131,7 @@ namespace Menus
             }
             // Each new list selects the first entry, or none when the list is empty.
             selectedIndex = (items.Count > 0) ? 0 : -1;
+            scrollOffset = 0;
         }
 
         public void SetBusy(bool value)
