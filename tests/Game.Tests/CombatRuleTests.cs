@@ -156,4 +156,22 @@ public class BuildingPlacementAndUpgradeRules
             Assert.False(tower.TryAddOne(1, true));
         });
     }
+
+    [Fact]
+    public void ChainedLevelStepGivesBackThirtyPercentOfItsCost()
+    {
+        T2.Play(game =>
+        {
+            T2.Call(game, "ShowObjectives");
+            T2.FinishSequence(game);
+            Building tower = DamageAndElementRules.Place(game, new Point(20, 20), StringTable.jI());
+
+            game.LocalPlayer.kwk = 3000;
+            game.HintCount = 1;
+            Assert.True(tower.TryRunAction());
+            // 1000 paid, 300 of it given back; the chaining charge is used up.
+            Assert.Equal(2300, game.LocalPlayer.kwk);
+            Assert.Equal(0, game.HintCount);
+        });
+    }
 }
