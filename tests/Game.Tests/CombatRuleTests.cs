@@ -84,6 +84,32 @@ public class DamageAndElementRules
         });
     }
 
+    [Fact]
+    public void FrostZonesHitOnceEveryQuarterSecond()
+    {
+        T2.Play(game =>
+        {
+            T2.Call(game, "ShowObjectives");
+            T2.FinishSequence(game);
+            PlayTests.PickDifficulty(game, EvvaBex.Interfaces.DifficultyLevel.Normal);
+            game.Lobby.Close();
+            Caster hero = new Caster(HeroClass.Tank, game.Grid.GetCenterPosition(), null);
+            game.ActiveLevel.SpawnEnemy(hero.Position, -1, 1000000, 0, 1, false);
+            Enemy enemy = game.ActiveLevel.GetLastEnemy();
+            // As the frost spell starts it: four seconds of chill, the first hit due at once.
+            T2.Set(hero, "ChillTimer", 4f);
+            int hits = 0;
+            for (int frame = 0; frame < 60; frame++)
+            {
+                long health = enemy.Health;
+                T2.Call(hero, "Update", 1f / 60f);
+                hits += enemy.Health < health ? 1 : 0;
+            }
+            // One second: a hit at once, then one each 0.25 s.
+            Assert.Equal(4, hits);
+        });
+    }
+
     internal static Building Place(GameSession game, Point cell, string kind)
     {
         Building building = new Building(cell.X * game.Grid.GetTileSize(), cell.Y * game.Grid.GetTileSize(), kind, null, null);
