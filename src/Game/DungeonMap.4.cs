@@ -177,7 +177,7 @@ namespace Game
 							int x	= l + offsets[n, 0];
 							int y	= m + offsets[n, 1];
 
-							if (x < 0 || y < 0 || x >= width || y >= height || Tiles[x, y] == 0 || Tiles2[x, y] == Tile.Visible)
+							if (x < 0 || y < 0 || x >= width || y >= height || Tiles[x, y] != 0 || Tiles2[x, y] == Tile.Visible)
 								continue;
 
 							Tiles2[x, y]		= Tile.Visible;
