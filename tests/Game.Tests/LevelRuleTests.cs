@@ -103,6 +103,23 @@ public class LevelGenerationAndPathRules
             Assert.Equal(At(8, 1), step);
         });
     }
+
+    [Fact]
+    public void LightSpreadsAlongOpenFloorAndNotThroughWalls()
+    {
+        T2.Play(game =>
+        {
+            // The top corridor is rows 4..8 under solid rows 0..3; the hero stands at (20,6).
+            TileMap rooms = new TileMap(game.Content, game.GraphicsDevice);
+            rooms.GenerateRoomLevel();
+            int size = rooms.GetTileSize();
+            rooms.UpdateLighting(new Vector2(20 * size + size / 2f, 6 * size + size / 2f), new List<App.Rendering.Building>());
+            // Floor one step past the cast's reach is lit by the spread; the wall behind the
+            // corridor's wall is not.
+            Assert.Equal(TileKind.Visible, rooms.Cells[27, 6]);
+            Assert.NotEqual(TileKind.Visible, rooms.Cells[20, 2]);
+        });
+    }
 }
 
 /// <summary>What each difficulty profile hands the auto builder for a level.</summary>
