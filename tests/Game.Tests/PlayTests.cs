@@ -506,4 +506,20 @@ public class PlayTests
             Assert.True(enemy.Position != spawn || !enemy.IsAlive());
         });
     }
+
+    [Fact]
+    public void MinimapTakesAClickOnAnyDrawnCellOfAWideMap()
+    {
+        T2.Play(game =>
+        {
+            // A 40x10 map draws as a flat, skewed diamond: its far right cell lies outside the
+            // rhombus inscribed in the map area, and a click there still leads somewhere.
+            TileMap map = new TileMap(game.Content, game.GraphicsDevice);
+            map.LoadTiles(new int[40, 10]);
+            Effects2.MinimapPanel minimap = new Effects2.MinimapPanel(map, game.textures.GetTexture01());
+            minimap.UpdateLayout(game.ScreenWidth, game.ScreenHeight);
+            Vector2 cell = (Vector2)T2.Call(minimap, "ToMinimap", 39.5f, 0.5f);
+            Assert.NotNull(minimap.ToWorldPosition(new Point((int)cell.X, (int)cell.Y)));
+        });
+    }
 }
