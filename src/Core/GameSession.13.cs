@@ -538,6 +538,7 @@ namespace Core
           this.Grid.Connectors.Clear();
           this.Grid.Connectors.AddRange((IEnumerable<Point>) points);
           this.Messages.Add(StringTable.GM() + this.LocalPlayer.Level.ToString() + StringTable.Gm());
+          this.MessageTimes.Add(0.0f);
           Toasts.Show(StringTable.Gk() + this.LocalPlayer.Level.ToString() + StringTable.GN(), (string) null, ToastKind.Info, 4.5f, (string) null);
         }
         if (this.Grid.Connectors == null || this.Grid.Connectors.Count <= 0)
