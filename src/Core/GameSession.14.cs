@@ -121,6 +121,7 @@ public partial class GameSession : Microsoft.Xna.Framework.Game
             }
             else if (key == Keys.Enter && Caption.Length > 0) {
                 Messages.Add(StringTable.HB() + Caption);
+                MessageTimes.Add(0f);
                 ActiveDialog = new GameNetwork(false, pendingResize);
                 ActiveDialog.SetHostMap(Grid);
                 // The prompt closes below without waiting on the outcome of ConnectAsync.
