@@ -259,6 +259,7 @@ public partial class GameSession : Microsoft.Xna.Framework.Game
             SaveSlotSource = new PeerSession();
             SaveSlotSource.AddConnectionListener(GameSession.DelegateCache.onTextChanged ?? (GameSession.DelegateCache.onTextChanged = new System.Action<string>(GameSession.DelegateCache.Instance.IgnoreText)));
             SaveSlotSource.AddConnectionListener(GameSession.DelegateCache.onFlagChanged ?? (GameSession.DelegateCache.onFlagChanged = new System.Action<bool>(GameSession.DelegateCache.Instance.IgnoreFlag)));
+            SaveSlotSource.AddConnectionListener(new System.Action<System.Collections.Generic.List<TraceRecord>>(this.OnTracesReceived));
             SaveSlotSource.Connect();
         }
         if (mapSelect == null)
@@ -320,6 +321,7 @@ public partial class GameSession : Microsoft.Xna.Framework.Game
             SaveSlotSource = new PeerSession();
             SaveSlotSource.AddConnectionListener(GameSession.DelegateCache.onTextUpdated ?? (GameSession.DelegateCache.onTextUpdated = new System.Action<string>(GameSession.DelegateCache.Instance.IgnoreTextAlt)));
             SaveSlotSource.AddConnectionListener(GameSession.DelegateCache.onFlagUpdated ?? (GameSession.DelegateCache.onFlagUpdated = new System.Action<bool>(GameSession.DelegateCache.Instance.IgnoreFlagAlt)));
+            SaveSlotSource.AddConnectionListener(new System.Action<System.Collections.Generic.List<TraceRecord>>(this.OnTracesReceived));
             SaveSlotSource.Connect();
         }
         if (mapSelect == null)
