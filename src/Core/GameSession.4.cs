@@ -929,6 +929,9 @@ namespace Core
                             {
                                 if (DraggedItem != null)
                                 {
+                                    previousKeyboard = keyboard;
+                                    PreviousMouse = ScaledMouse.GetScaledState();
+                                    base.Update(gameTime);
                                     return;
                                 }
                                 DraggedItem = LocalPlayer.Items[i];
