@@ -1093,10 +1093,12 @@ namespace Core
                         {
                             target = BuildingsByCell.Values.FirstOrDefault(DelegateCache.matchActor ??= new Func<Building, bool>(DelegateCache.Instance.IsTower))
                         };
+                        if (match.target == null)
+                        {
+                            return;
+                        }
                         if (ActiveDialog != null)
                         {
-                            // If no entry matches, FirstOrDefault yields the default pair and the
-                            // cell sent is (0,0).
                             Microsoft.Xna.Framework.Point cell = BuildingsByCell.FirstOrDefault(match.Matches).Key;
                             // Activation commands are throttled: nothing is sent or run until
                             // LocalPlayer.Target (gold) reaches MaxSpawnInterval.
