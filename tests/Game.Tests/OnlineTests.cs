@@ -128,6 +128,24 @@ public class OnlineTests
     }
 
     [Fact]
+    public void SessionBrowserOpenedAfterMenuBsMapMenuAnswersItsRefresh()
+    {
+        WithSignedInGame(game =>
+        {
+            // Menu B's map menu makes the online session; the browser opened after it reuses it.
+            Drive.Click(Drive.Buttons(game)[2]);
+            Drive.Click(Drive.Buttons(game)[1]);
+            Drive.Get<MapSelectMenu>(game, "mapSelect").OnClose();
+            Drive.Click(Drive.Buttons(game)[0]);
+            VersusPanel panel = Drive.Get<VersusPanel>(game, "versusPanel");
+            panel.StartRequested();
+            Assert.True(Drive.Get<bool>(panel, "busy"));
+            game.RunOneFrame();
+            Assert.False(Drive.Get<bool>(panel, "busy"));
+        });
+    }
+
+    [Fact]
     public void HostListensOnItsPortAndAClientOnLoopbackTalksToIt()
     {
         WithSignedInGame(game =>
