@@ -522,4 +522,29 @@ public class PlayTests
             Assert.NotNull(minimap.ToWorldPosition(new Point((int)cell.X, (int)cell.Y)));
         });
     }
+
+    [Fact]
+    public void ActivateButtonClickedAfterItsTowerFellDoesNothing()
+    {
+        T2.Play(game =>
+        {
+            T2.Call(game, "ShowObjectives");
+            T2.FinishSequence(game);
+            PickDifficulty(game, DifficultyLevel.Normal);
+            game.Lobby.Close();
+            // A tower puts the activate button in the corner; once it falls the button's place stays.
+            Point cell = Enumerable.Range(2, 20).Select(x => new Point(x, 20)).First(p => game.Grid.IsFree(p.X, p.Y) && !game.BuildingsByCell.ContainsKey(p));
+            Assert.True(game.TryPlaceBuilding(cell, StringTable.eT(), game.LocalPlayer.Level, false, out _));
+            game.RunOneFrame();
+            Rectangle button = game.ViewportBounds;
+            Assert.NotEqual(Rectangle.Empty, button);
+            foreach (var tower in game.BuildingsByCell.Values.Where(b => b.Kind == StringTable.eT()))
+            {
+                tower.MaxHealth(0);
+            }
+            game.RunOneFrame();
+            Assert.DoesNotContain(game.BuildingsByCell.Values, b => b.Kind == StringTable.eT());
+            T2.Click(game, button.Center);
+        });
+    }
 }
