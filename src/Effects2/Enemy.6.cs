@@ -174,8 +174,8 @@ public partial class Enemy
         Creature candidateTarget = PathFinder.CanSearch() && !HasGoal && !IsChasing && !engaged && !followingTarget && !manualMove && RepathDelay >= BaseRepathDelay ? ApplyItems(creatures) : null;
         // IsOscillating() looks at the four oldest cells in recentCells, for example A,B,A,B.
         // While it holds, this branch always returns. That skips movement, attacks and the
-        // recentCells update for the frame. After 1.5 s it paths to the nearest living valid enemy
-        // and resets IdleTimer, so the retarget repeats every 1.5 s while the pattern lasts.
+        // recentCells update for the frame. After 1.5 s it paths to the nearest living valid enemy,
+        // resets IdleTimer and clears recentCells, so the unit moves on.
         if (!HasGoal && !IsChasing && IsOscillating())
         {
             isDisabled = false; IdleTimer += (float)gameTime.ElapsedGameTime.TotalSeconds;
@@ -193,6 +193,7 @@ public partial class Enemy
                     currentTarget = closest; Trail = PathFinder.FindPath(Position, closest.Position, map, creatures, Lane, Trail);
                     pathIndex = 0; IdleTimer = 0; followingTarget = true;
                 }
+                recentCells.Clear();
             }
 
             return;
