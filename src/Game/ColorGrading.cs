@@ -135,6 +135,14 @@ namespace Game
 			IsActive = false;
 			if (sceneTarget == null || gradeEffect == null)
 			{
+				if (sceneTarget != null)
+				{
+					graphicsDevice.SetRenderTarget(null);
+					graphicsDevice.Clear(Color.Black);
+					spriteBatch.Begin(SpriteSortMode.Immediate, BlendState.Opaque, SamplerState.PointClamp, null, null, null);
+					spriteBatch.Draw(sceneTarget, new Rectangle(0, 0, width, height), Color.White);
+					spriteBatch.End();
+				}
 				return;
 			}
 			gradeEffect.Parameters[Localization.LocalizedText.aIp()]?.SetValue(current.Tint);
