@@ -752,6 +752,13 @@ namespace Effects2
             if (GameSession.GetInstance().ActiveDialog == null && enemies.Count >= 200) { return; }
 
             int duplicates = 0;
+            long originalHealth = health;
+            int originalSpeed = speed;
+            long originalDamage = damage;
+            long originalBonusExtra = bonusExtra;
+            float originalResistance = resistance;
+            float originalCritChance = critChance;
+            int originalExtraArmor = extraArmor;
 
             // Item bonuses apply only when the spawn has a source building with at least one item.
             if (source != null
@@ -935,11 +942,12 @@ namespace Effects2
                 }
             }
 
-            // Copies are offset 40 units further along x each, and 20 down. They receive the
-            // already weakened health and damage.
+            // Copies are offset 40 units further along x each, and 20 down. They start from this
+            // call's arguments with health and damage weakened to 60 percent, and gain item and
+            // session bonuses in their own call.
             for (int i = 0; i < duplicates; i++)
             {
-                SpawnEnemy(position + new Vector2(40f * (i + 1), 20), owner, health, speed, damage, broadcast, tier, bonusExtra, resistance, primary, secondary, critChance, critMultiplier, effectName, effectDuration, elite, eliteValue, ownerName, source, extraArmor, extraValue, true);
+                SpawnEnemy(position + new Vector2(40f * (i + 1), 20), owner, Math.Max(1, (long)(originalHealth * 0.6f)), originalSpeed, Math.Max(1, (long)(originalDamage * 0.6f)), broadcast, tier, originalBonusExtra, originalResistance, primary, secondary, originalCritChance, critMultiplier, effectName, effectDuration, elite, eliteValue, ownerName, source, originalExtraArmor, extraValue, true);
             }
         }
 
