@@ -152,7 +152,7 @@ public class DifficultyProfileRules
     private static EvvaBex.Interfaces.DifficultyLevel DifficultyLevel(LevelProviderBase profile) => profile.Difficulty;
 }
 
-/// <summary>EnemySpawner's spawn floors, cap and ids.</summary>
+/// <summary>EnemySpawner's spawn floors, cap, ids and Skinchanger copies.</summary>
 public class WaveAndSpawnRules
 {
     [Fact]
@@ -187,6 +187,30 @@ public class WaveAndSpawnRules
             EnemySpawner empty = new EnemySpawner(new Dictionary<Point, Rectangle>());
             Assert.Null(empty.SpawnBoss(game.textures.GetTexture31()));
             T2.Frames(game, 5);
+        });
+    }
+
+    [Fact]
+    public void SkinchangerCopiesGetTheItemBonusOnce()
+    {
+        T2.Play(game =>
+        {
+            T2.Call(game, "ShowObjectives");
+            T2.FinishSequence(game);
+            EnemySpawner spawner = game.ActiveLevel;
+            spawner.SetTexture(game.textures.GetTexture31());
+            // A Quartermaster item of range 5 adds half the health; with a Skinchanger item every
+            // fifth spawn is cut to 60 percent and followed by one copy.
+            App.Rendering.Building source = new App.Rendering.Building(0, 0, StringTable.eT(), null, null);
+            source.Effects2.Add(new Items.ItemDefinition(1, null, EvvaBex.Interfaces.rarity.COMMON, 0, null, range: 5f) { Traits = EvvaBex.ItemTrait.Quartermaster });
+            source.Effects2.Add(new Items.ItemDefinition(1, null, EvvaBex.Interfaces.rarity.COMMON, 0, null) { Traits = EvvaBex.ItemTrait.CloningVat });
+            for (int i = 0; i < 5; i++)
+            {
+                spawner.SpawnEnemy(spawner.RandomSpawnPoint(), -1, 1000, 300, 10, false, source: source);
+            }
+            Enemy[] lastTwo = spawner.GetEnemies().OrderBy(pair => pair.Key).Select(pair => pair.Value).TakeLast(2).ToArray();
+            Assert.Equal(900, lastTwo[0].MaxHealth);
+            Assert.Equal(900, lastTwo[1].MaxHealth);
         });
     }
 }
