@@ -547,4 +547,35 @@ public class PlayTests
             T2.Click(game, button.Center);
         });
     }
+
+    [Fact]
+    public void EnemyBouncingBetweenTwoTilesWalksOnAfterItsRetarget()
+    {
+        T2.Play(game =>
+        {
+            T2.Call(game, "ShowObjectives");
+            T2.FinishSequence(game);
+            PickDifficulty(game, DifficultyLevel.Normal);
+            game.Lobby.Close();
+            // An HQ next to the hero gives the enemy something to walk to.
+            Point heroCell = new Point((int)(game.LocalPlayer.Position.X / game.Grid.GetTileSize()), (int)(game.LocalPlayer.Position.Y / game.Grid.GetTileSize()));
+            Point hqCell = Enumerable.Range(1, 6).SelectMany(d => new[] { new Point(heroCell.X + d, heroCell.Y), new Point(heroCell.X, heroCell.Y + d), new Point(heroCell.X - d, heroCell.Y) })
+                .First(p => game.Grid.IsFree(p.X, p.Y) && !game.BuildingsByCell.ContainsKey(p));
+            Assert.True(game.TryPlaceBuilding(hqCell, StringTable.fH(), game.LocalPlayer.Level, false, out _));
+
+            // The enemy's last cells alternate between its own tile and the next one; after its
+            // 1.5 s retarget it walks on.
+            game.ActiveLevel.SpawnEnemy(game.ActiveLevel.RandomSpawnPoint(), -1, 100, 300, 1);
+            var enemy = game.ActiveLevel.GetLastEnemy();
+            Vector2 start = enemy.Position;
+            Point cell = new Point((int)(start.X / game.Grid.GetTileSize()), (int)(start.Y / game.Grid.GetTileSize()));
+            Queue<Point> recent = T2.Get<Queue<Point>>(enemy, "recentCells");
+            foreach (Point step in new[] { cell, new Point(cell.X + 1, cell.Y), cell, new Point(cell.X + 1, cell.Y) })
+            {
+                recent.Enqueue(step);
+            }
+            T2.Frames(game, 200);
+            Assert.True(enemy.Position != start || !enemy.IsAlive());
+        });
+    }
 }
