@@ -828,9 +828,6 @@ namespace Hud
                     }
                     else
                     {
-                        // The primary action is invoked twice here, so choosing a secondary also
-                        // grants the main reward double.
-                        item.OnClick?.Invoke();
                         item.OnClick?.Invoke();
                     }
                     // The secondary choice, if any, runs after the main effect.
