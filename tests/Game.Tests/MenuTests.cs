@@ -120,6 +120,33 @@ public class MenuTests
         });
     }
 
+    /// <summary>
+    /// Job 20: with the Display tab scrolled so that a row sits at the content's lower edge, its
+    /// switch reaches under the Back button; Back closes the overlay and leaves that setting.
+    /// </summary>
+    [Fact]
+    public void SettingsBackOverAPartlyShownRowLeavesItsSetting()
+    {
+        GameThread.Run(() =>
+        {
+            using var game = new GameSession();
+            game.RunOneFrame();
+            Hidden.Click(Buttons(game)[5]);
+            SettingsOverlay overlay = Hidden.Get<SettingsOverlay>(game, "SettingsDialog");
+            bool lighting = SettingsManager.Current.DynamicLighting;
+            Point panel = new Point((game.ScreenWidth - 700) / 2, (game.ScreenHeight - 550) / 2);
+            Point display = panel + new Point(140 + 70, 70);
+            overlay.Update(Frame, Hidden.Mouse(display, true), Hidden.Mouse(display, false), new KeyboardState());
+            // A wheel step of 80 scrolls 24 px: Dynamic Lighting, the tab's seventh row, then
+            // starts 10 px above the content's lower edge.
+            Point back = panel + new Point(575, 485);
+            overlay.Update(Frame, new MouseState(back.X, back.Y, -80, ButtonState.Released, ButtonState.Released, ButtonState.Released, ButtonState.Released, ButtonState.Released), Hidden.Mouse(back, false), new KeyboardState());
+            overlay.Update(Frame, Hidden.Mouse(back, true), Hidden.Mouse(back, false), new KeyboardState());
+            Assert.False(overlay.IsOpen);
+            Assert.Equal(lighting, SettingsManager.Current.DynamicLighting);
+        });
+    }
+
     /// <summary>Job 21: Credits opens from the corner button, its link goes to the shell, Escape closes it.</summary>
     [Fact]
     public void CreditsOpenTheLinkInTheShellAndCloseOnEscape()
