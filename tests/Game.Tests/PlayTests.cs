@@ -467,6 +467,42 @@ public class PlayTests
         });
     }
 
+    /// <summary>
+    /// Job 8: combine-all merges the backpack only on a second click; a first click armed in an
+    /// earlier opening of the CombinePanel does not carry over to the next one.
+    /// </summary>
+    [Fact]
+    public void CombineAllAsksAgainAfterTheCombinePanelIsReopened()
+    {
+        T2.Play(game =>
+        {
+            T2.Call(game, "StartRoguelikeRun", 0L, false);
+            T2.FinishSequence(game);
+            T2.Frames(game, 5);
+            PickDifficulty(game, DifficultyLevel.Normal);
+            game.SpawnHero(EvvaBex.HeroClass.Tank, null);
+            game.Lobby.Close();
+            game.LocalPlayer.Items.Add(ItemFactory.CreateItemOfRarity(1, rarity.COMMON));
+            game.LocalPlayer.Items.Add(ItemFactory.CreateItemOfRarity(1, rarity.COMMON));
+            game.LocalPlayer.kwk = 100000;
+            Hud.CombinePanel panel = game.BannerOverlay;
+            App.Rendering.Building building = game.BuildingsByCell.Values.First(b => b.HasHealth());
+            void ClickCombineAll()
+            {
+                panel.Open(building);
+                // Clicks count 0.2 s after the panel opens.
+                Drive.Until(game, () => T2.Get<float>(panel, "openTime") >= 0.2f);
+                T2.Click(game, T2.Get<Rectangle>(panel, "combineAllButtonRect").Center);
+                Assert.True(panel.IsOpen());
+            }
+            ClickCombineAll();
+            panel.Close();
+            ClickCombineAll();
+            Assert.Equal(2, game.LocalPlayer.Items.Count);
+            Assert.Equal(100000, game.LocalPlayer.kwk);
+        });
+    }
+
     [Fact]
     public void StandardLevelPlaysForManyFramesWithBuildingHeroAndEnemies()
     {
