@@ -445,7 +445,10 @@ namespace Menus
             // On success the existing token is kept and the other data comes from the server. Only
             // an error containing the specific expiry text clears the session; other failures,
             // such as network errors, leave it in place.
-            AccountApiResult result = await EvvabexAccountApi.ValidateSessionAsync(PlayerProfile.StatusText);
+            string token = PlayerProfile.StatusText;
+            AccountApiResult result = await EvvabexAccountApi.ValidateSessionAsync(token);
+            // The session may have changed while the check was in flight.
+            if (PlayerProfile.StatusText != token) return;
             if (result.Success)
             {
                 PlayerProfile.SetLabels(result.Username, result.Email, PlayerProfile.StatusText);
