@@ -140,7 +140,10 @@ namespace Core
         {
             // As an async void method, any exception thrown after the await cannot be caught by
             // the caller.
-            var result = await EvvabexAccountApi.ValidateSessionAsync(PlayerProfile.StatusText);
+            string token = PlayerProfile.StatusText;
+            var result = await EvvabexAccountApi.ValidateSessionAsync(token);
+            // The session may have changed while the check was in flight.
+            if (PlayerProfile.StatusText != token) return;
             if (result.Success)
             {
                 PlayerProfile.SetLabels(result.Username, result.Email, PlayerProfile.StatusText);
