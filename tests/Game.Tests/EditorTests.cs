@@ -152,4 +152,29 @@ public class EditorTests
             Assert.Equal(Alignment.MainMenu, game.Mode);
         });
     }
+
+    [Fact]
+    public void AClickOnTheItemCreatorCardLeavesThePanelRowUnderItAlone()
+    {
+        GameThread.Run(() =>
+        {
+            using GameSession game = Drive.NewGame();
+            MapListScreen list = OpenMapList(game);
+            ClickAt(list, "_createButtonBounds");
+            MapEditorScreen editor = Drive.Get<MapEditorScreen>(game, "mapEditor");
+            Press(editor);
+            Press(editor, Keys.D9);
+            ClickTile(editor, new Point(game.ScreenWidth / 2, game.ScreenHeight / 2));
+            HeroEditorPanel panel = Drive.Get<HeroEditorPanel>(editor, "_heroPanel");
+            PlacedHeroData hero = panel.Selected;
+            Assert.NotNull(hero);
+            Drive.Set(panel, "_showItemCreator", true);
+
+            // The card's Cancel button (y 481 to 515) reaches over the hero's Bonus HP + button
+            // (y 485 to 509, 340 to 370 px into the panel, which starts 400 px from the right).
+            ClickTile(editor, new Point(game.ScreenWidth - 400 + 345, 498));
+            Assert.False(Drive.Get<bool>(panel, "_showItemCreator"));
+            Assert.Equal(0L, hero.BonusHealth);
+        });
+    }
 }
