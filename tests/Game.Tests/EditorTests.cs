@@ -177,4 +177,25 @@ public class EditorTests
             Assert.Equal(0L, hero.BonusHealth);
         });
     }
+
+    [Fact]
+    public void ANewMapMadeAfterABackdropMapIsSavedWithoutThatBackdrop()
+    {
+        GameThread.Run(() =>
+        {
+            using GameSession game = Drive.NewGame();
+            string tmx = Path.Combine(MapEditorSaveLoad.MapsFolderPath, "backdrop" + Guid.NewGuid().ToString("N").Substring(0, 8) + ".tmx");
+            File.WriteAllText(tmx, "<map width=\"4\" height=\"4\" tilewidth=\"32\" tileheight=\"32\"/>");
+            game.ShowMapFromTmx(tmx);
+            MapEditorScreen editor = Drive.Get<MapEditorScreen>(game, "mapEditor");
+            Assert.Equal(tmx, Drive.Get<CustomMapData>(editor, "_currentMap").TmxPath);
+            Press(editor, Keys.Escape);
+
+            ClickAt(Drive.Get<MapListScreen>(game, "mapList"), "_createButtonBounds");
+            string name = "map" + Guid.NewGuid().ToString("N").Substring(0, 8);
+            Drive.Set(editor, "_mapNameInput", name);
+            Press(editor, Keys.LeftControl, Keys.S);
+            Assert.Equal("", MapEditorSaveLoad.LoadMap(name).TmxPath);
+        });
+    }
 }
