@@ -522,10 +522,10 @@ namespace Core
             target.AccentColor = Projectile.ColorForBuilding(source.Kind);
             target.AssignSprite();
 
-            Point cell = BuildingsByCell.FirstOrDefault(entry => entry.Value == source).Key;
-            if (cell != default)
+            var match = BuildingsByCell.FirstOrDefault(entry => entry.Value == source);
+            if (match.Value != null)
             {
-                BuildingsByCell.Remove(cell);
+                BuildingsByCell.Remove(match.Key);
             }
 
             this.GetParticleSystem().SpawnSpiralParticles(target.Position + new Vector2(64, 64), 20, Color.LightGoldenrodYellow, 1f);
@@ -622,10 +622,10 @@ namespace Core
             Messages.Add(StringTable.fe() + source.Kind + StringTable.fF() + source.Level2 + StringTable.ff() + target.Kind + StringTable.BL());
 
             this.GetParticleSystem().SpawnSpiralParticles(target.Position + new Vector2(64, 64), 20, Color.LightGoldenrodYellow, 1f);
-            Point cell = BuildingsByCell.FirstOrDefault(entry => entry.Value == source).Key;
-            if (cell != default)
+            var match = BuildingsByCell.FirstOrDefault(entry => entry.Value == source);
+            if (match.Value != null)
             {
-                BuildingsByCell.Remove(cell);
+                BuildingsByCell.Remove(match.Key);
             }
 
             if (ActiveDialog != null)
