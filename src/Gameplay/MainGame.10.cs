@@ -31,7 +31,7 @@ namespace Gameplay {
 				// Body keeps everything up to and including the character at the separator index,
 				// and the rest starts two past it; with the separator at 5, body is clean[0..5]
 				// and rest starts at index 7.
-				string rest = clean.Substring(separator + 2);
+				string rest = clean.Substring(Math.Min(separator + 2, clean.Length));
 				Color tagColor = accentColor;
 				if (namedColors.TryGetValue(content.body.Trim('[', ']', ' ').ToUpper(), out var namedColor)) tagColor = namedColor;
 				content.textColor = tagColor; content.offset = Font.MeasureString(content.body);
