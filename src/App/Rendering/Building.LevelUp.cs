@@ -1265,7 +1265,7 @@ namespace App.Rendering
                     if (discount > 0.0f)
                     {
                         // This runs after the chaining step, so the spend here is net of any amount
-                        // returned at 1154. The cast truncates. Example: spent 999 with discount 0.1
+                        // that step returned. The cast truncates. Example: spent 999 with discount 0.1
                         // gives 99.9, which becomes 99. Spent 1300 with discount 0.1 gives 130.
                         int refund = (int)((float)Math.Max(0, startCurrency - GameSession.GetInstance().LocalPlayer.kwk) * discount);
                         if (refund > 0)
