@@ -145,7 +145,7 @@ namespace Game
                 if (!reservedCells.Contains(cell))
                 {
                     reservedCells.Add(cell);
-                    Microsoft.Xna.Framework.Vector2 cellCenter = (Camera.IsIsometric ? Camera.ToScreen((float)(cell.X) * tileSize + tileSize / 2f, (float)(cell.Y) * tileSize + tileSize / 2f) : new Microsoft.Xna.Framework.Vector2((float)(cell.X) * tileSize + tileSize / 2f, (float)(cell.Y) * tileSize + tileSize / 2f));
+                    Microsoft.Xna.Framework.Vector2 cellCenter = (Camera.IsIsometric ? Camera.ToScreen(cell.X * tileSize + tileSize / 2f, cell.Y * tileSize + tileSize / 2f) : new Microsoft.Xna.Framework.Vector2(cell.X * tileSize + tileSize / 2f, cell.Y * tileSize + tileSize / 2f));
                     Microsoft.Xna.Framework.Graphics.SpriteFont font = global::Gameplay.MainGame.Instance().Font;
                     Microsoft.Xna.Framework.Vector2 labelPosition = (new Microsoft.Xna.Framework.Vector2(cellCenter.X, cellCenter.Y - tileSize / 2f));
                     global::Boss.TextRenderer.DrawOutlined(spriteBatch, font, Localization.LocalizedText.bS(), labelPosition, Microsoft.Xna.Framework.Color.Red, 6f, 1.6f, new Microsoft.Xna.Framework.Color?(Microsoft.Xna.Framework.Color.Black * 0.7f), 20f);
