@@ -29,8 +29,8 @@ public partial class GameSession : Microsoft.Xna.Framework.Game
         bool scaleChanged = previousScale != GameSession.GetUiScale();
         // Screen size is in UI units: viewport divided by scale, rounded. For example, 1920x1080
         // at scale 1.5 gives 1280x720, and 1366 at 1.25 gives 1093.
-        this.ScreenWidth = (int)Math.Round((float)(base.GraphicsDevice.Viewport.Width / GameSession.GetUiScale()));
-        this.ScreenHeight = (int)Math.Round((float)(base.GraphicsDevice.Viewport.Height / GameSession.GetUiScale()));
+        this.ScreenWidth = (int)Math.Round(base.GraphicsDevice.Viewport.Width / GameSession.GetUiScale());
+        this.ScreenHeight = (int)Math.Round(base.GraphicsDevice.Viewport.Height / GameSession.GetUiScale());
         // Sizes are computed before re-layout so the minimap and leaderboard receive the new
         // dimensions.
         if (scaleChanged)
@@ -41,7 +41,7 @@ public partial class GameSession : Microsoft.Xna.Framework.Game
         }
         if (this.confirmAccepted)
         {
-            this.spriteBatch.Begin(SpriteSortMode.Deferred, null, null, null, null, null, new Matrix?(GameSession.GetUiScaleMatrix()));
+            this.spriteBatch.Begin(SpriteSortMode.Deferred, null, null, null, null, null, GameSession.GetUiScaleMatrix());
             this.DrawLevelDialog();
             this.spriteBatch.End();
             this.isProgressVisible = true;
@@ -51,7 +51,7 @@ public partial class GameSession : Microsoft.Xna.Framework.Game
         if (this.Mode == Alignment.MapList && this.mapList != null && this.mapList.IsActive)
         {
             base.GraphicsDevice.Clear(Color.Black);
-            this.spriteBatch.Begin(SpriteSortMode.Deferred, null, null, null, null, null, new Matrix?(GameSession.GetUiScaleMatrix()));
+            this.spriteBatch.Begin(SpriteSortMode.Deferred, null, null, null, null, null, GameSession.GetUiScaleMatrix());
             this.DrawBackdrop();
             this.mapList.Draw(this.spriteBatch);
             this.spriteBatch.End();
@@ -61,7 +61,7 @@ public partial class GameSession : Microsoft.Xna.Framework.Game
         if (this.Mode == Alignment.MapEditor && this.mapEditor != null && this.mapEditor.IsActive)
         {
             base.GraphicsDevice.Clear(new Color(20, 15, 30));
-            this.spriteBatch.Begin(SpriteSortMode.Deferred, null, null, null, null, null, new Matrix?(GameSession.GetUiScaleMatrix()));
+            this.spriteBatch.Begin(SpriteSortMode.Deferred, null, null, null, null, null, GameSession.GetUiScaleMatrix());
             this.mapEditor.Draw(this.spriteBatch);
             this.spriteBatch.End();
             base.Draw(gameTime);
@@ -71,7 +71,7 @@ public partial class GameSession : Microsoft.Xna.Framework.Game
         {
             base.GraphicsDevice.Clear(Color.Black);
             this.GetCamera().ResetRedraw();
-            this.spriteBatch.Begin(SpriteSortMode.Deferred, null, null, null, null, null, new Matrix?(GameSession.GetUiScaleMatrix()));
+            this.spriteBatch.Begin(SpriteSortMode.Deferred, null, null, null, null, null, GameSession.GetUiScaleMatrix());
             this.InputController.Draw(this.spriteBatch);
             this.DrawChatPanel();
             this.spriteBatch.End();
@@ -87,7 +87,7 @@ public partial class GameSession : Microsoft.Xna.Framework.Game
             {
                 this.GetCamera().ClearColor = new Color(74, 64, 98);
                 this.DrawLightPass();
-                this.GetCamera().RenderLightMap(base.GraphicsDevice, this.spriteBatch, this.ScreenWidth, this.ScreenHeight, null, new Action<SpriteBatch>(this.DrawLogoBloom));
+                this.GetCamera().RenderLightMap(base.GraphicsDevice, this.spriteBatch, this.ScreenWidth, this.ScreenHeight, null, this.DrawLogoBloom);
                 this.GetCamera().ClearLights();
                 // The back buffer is cleared again after the light map pass so the menu starts on
                 // black.
@@ -98,14 +98,14 @@ public partial class GameSession : Microsoft.Xna.Framework.Game
                 // Whenever the light pass is skipped, the camera's redraw state is reset instead.
                 this.GetCamera().ResetRedraw();
             }
-            this.spriteBatch.Begin(SpriteSortMode.Deferred, null, null, null, null, null, new Matrix?(GameSession.GetUiScaleMatrix()));
+            this.spriteBatch.Begin(SpriteSortMode.Deferred, null, null, null, null, null, GameSession.GetUiScaleMatrix());
             this.DrawBackdrop();
             this.DrawSparkles();
             this.DrawOrbs();
             this.DrawMotes();
             this.spriteBatch.End();
-            this.GetCamera().Composite(this.spriteBatch, this.ScreenWidth, this.ScreenHeight, null, null, new Matrix?(GameSession.GetUiScaleMatrix()));
-            this.spriteBatch.Begin(SpriteSortMode.Deferred, null, null, null, null, null, new Matrix?(GameSession.GetUiScaleMatrix()));
+            this.GetCamera().Composite(this.spriteBatch, this.ScreenWidth, this.ScreenHeight, null, null, GameSession.GetUiScaleMatrix());
+            this.spriteBatch.Begin(SpriteSortMode.Deferred, null, null, null, null, null, GameSession.GetUiScaleMatrix());
             this.DrawLogo();
             this.DrawSlotCards();
             this.DrawSelectedSlot();
@@ -113,7 +113,7 @@ public partial class GameSession : Microsoft.Xna.Framework.Game
             this.spriteBatch.End();
             // Called between End and Begin, so it runs with no batch open.
             this.GetParticleSystem().DrawMenuGlows(this.spriteBatch, this.glowTexture);
-            this.spriteBatch.Begin(SpriteSortMode.Deferred, null, null, null, null, null, new Matrix?(GameSession.GetUiScaleMatrix()));
+            this.spriteBatch.Begin(SpriteSortMode.Deferred, null, null, null, null, null, GameSession.GetUiScaleMatrix());
             this.GetParticleSystem().Draw(this.spriteBatch);
             if (this.SettingsDialog != null && this.settingsChanged)
             {
@@ -222,7 +222,7 @@ public partial class GameSession : Microsoft.Xna.Framework.Game
             Action<SpriteBatch, GameCamera> drawEffects = null;
             if (this.HasActiveLayout() && this.Grid != null)
             {
-                drawEffects = new Action<SpriteBatch, GameCamera>(this.Grid.DrawEffectLayer);
+                drawEffects = this.Grid.DrawEffectLayer;
             }
             this.GetCamera().Render(base.GraphicsDevice, this.spriteBatch, this.Camera2, base.GraphicsDevice.Viewport.Width, base.GraphicsDevice.Viewport.Height, null, drawEffects);
             this.GetCamera().ClearLights();
@@ -281,7 +281,7 @@ public partial class GameSession : Microsoft.Xna.Framework.Game
         {
             // The world batch uses point sampling and the camera transform; it is untransformed
             // when there is no camera.
-            this.spriteBatch.Begin(SpriteSortMode.Deferred, null, SamplerState.PointClamp, null, null, null, new Matrix?(this.Camera2.Transform));
+            this.spriteBatch.Begin(SpriteSortMode.Deferred, null, SamplerState.PointClamp, null, null, null, this.Camera2.Transform);
         }
         else
         {
@@ -478,7 +478,7 @@ public partial class GameSession : Microsoft.Xna.Framework.Game
         }
         Profiler.BeginSample(StringTable.eq());
         // The UI batch works in scaled units, matching ScreenWidth and ScreenHeight.
-        this.spriteBatch.Begin(SpriteSortMode.Deferred, null, null, null, null, null, new Matrix?(GameSession.GetUiScaleMatrix()));
+        this.spriteBatch.Begin(SpriteSortMode.Deferred, null, null, null, null, null, GameSession.GetUiScaleMatrix());
         AmbientEffects.DrawFrostOverlay(this.spriteBatch);
         // The fraction is D()/c() in doubles, and c() > 0 guards the division; e.g. 30 of 120
         // gives 0.25. Otherwise -1 is passed.
@@ -672,7 +672,7 @@ public partial class GameSession : Microsoft.Xna.Framework.Game
         this.textPulse += (float)gameTime.ElapsedGameTime.TotalSeconds;
         if (this.textPulse >= 0.5f)
         {
-            this.scoreAnim = (float)this.lastScore / this.textPulse;
+            this.scoreAnim = this.lastScore / this.textPulse;
             this.lastScore = 0;
             this.textPulse = 0f;
             this.lastStatusText = null;

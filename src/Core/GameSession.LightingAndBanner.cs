@@ -94,7 +94,7 @@ public partial class GameSession : Game
             // Runs even when no pool matched, leaving the ability null but keeping the saved name
             // and description.
             item.Configure(ability, savedItem.AbilityName, savedItem.Description);
-            item.MaxCharges = new int?(savedItem.AbilityId);
+            item.MaxCharges = savedItem.AbilityId;
             item.Tier = savedItem.ManaCost;
             item.Radius = savedItem.Cooldown;
         }

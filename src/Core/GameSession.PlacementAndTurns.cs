@@ -455,7 +455,7 @@ namespace Core
         {
             this.isWaitingInput = false;
             this.ShowLevelBrowser(false, true);
-            this.pendingDialogTrigger = new ValueTuple<long, bool>(seed, flag);
+            this.pendingDialogTrigger = (seed, flag);
         }
 
         private void OpenDialog(long seed, bool flag, bool host, string code)

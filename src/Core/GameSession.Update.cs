@@ -284,7 +284,7 @@ namespace Core
             }
             if (!showMessage && base.IsActive && !menuBlocked && IsStartSelected() && selectedSlot != null)
             {
-                selectedSlot.SetPosition(new Vector2((float)(ScreenWidth - selectedSlot.width - 24), (float)(ScreenHeight - selectedSlot.height - 24)));
+                selectedSlot.SetPosition(new Vector2(ScreenWidth - selectedSlot.width - 24, ScreenHeight - selectedSlot.height - 24));
                 selectedSlot.Update(mouse);
             }
             if (!showMessage && base.IsActive && !menuBlocked && IsStartSelected() && PlayerProfile.HasStatusText && ParticleTexture != null)
@@ -706,7 +706,7 @@ namespace Core
                             break;
                         case WavePanel.PanelAction.ToggleClick:
                             setter.autoStart = !SettingsManager.Current.AutoStartWaves;
-                            SettingsManager.UpdateSetting(new Action<GameSettings>(setter.Apply), false);
+                            SettingsManager.UpdateSetting(setter.Apply, false);
                             // From stage 2 on, the cursor is shown exactly when auto-start is off.
                             if (stage > 1)
                             {
@@ -771,7 +771,7 @@ namespace Core
                             {
                                 // The screen point goes through the camera, then through the
                                 // isometric mapping when that is enabled.
-                                Vector2 screenTarget = Camera2.ScreenToWorld(new Vector2((float)mouse.X, (float)mouse.Y));
+                                Vector2 screenTarget = Camera2.ScreenToWorld(new Vector2(mouse.X, mouse.Y));
                                 Vector2 worldTarget = IsoGrid.IsometricEnabled ? IsoGrid.ScreenToWorld(screenTarget.X, screenTarget.Y) : screenTarget;
                                 if (GetIsFading() && player != null && !player.IsDead2())
                                 {
@@ -787,7 +787,7 @@ namespace Core
                 }
                 if (leftClick)
                 {
-                    Vector2 screenPoint = Camera2.ScreenToWorld(new Vector2((float)mouse.X, (float)mouse.Y));
+                    Vector2 screenPoint = Camera2.ScreenToWorld(new Vector2(mouse.X, mouse.Y));
                     Vector2 worldPoint = IsoGrid.IsometricEnabled ? IsoGrid.ScreenToWorld(screenPoint.X, screenPoint.Y) : screenPoint;
                     bool overPanel = (Actions?.ContainsPoint(mouse.Position) ?? false) || (hudPanel?.ContainsPoint(mouse.Position) ?? false);
                     if (GetIsFading() && player != null && !player.IsDead2())
