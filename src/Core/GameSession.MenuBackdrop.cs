@@ -77,14 +77,11 @@ public partial class GameSession : Game
 			// Without the sprite, a gold square inset 4 px stands in for the icon.
 			spriteBatch.Draw(pixelTexture, new Rectangle(num10 + 4, num11 + 4, num9 - 8, num9 - 8), color3);
 		}
-		string text = null;
-		DefaultInterpolatedStringHandler handler = new DefaultInterpolatedStringHandler(0, 1);
-		handler.AppendFormatted(LocalPlayer.Target, StringTable.DO());
-		text = handler.ToStringAndClear();
+		string text = LocalPlayer.Target.ToString(StringTable.DO());
 		float num12 = 1.2f;
 		Vector2 vector = Font.MeasureString(text) * num12;
-		float num13 = (float)(num10 + num9 + 15);
-		float num14 = (float)rectangle.Y + (float)((float)num2 - vector.Y) / 2f;
+		float num13 = num10 + num9 + 15;
+		float num14 = rectangle.Y + (num2 - vector.Y) / 2f;
 		spriteBatch.DrawString(Font, text, new Vector2(num13 + 2f, num14 + 2f), Color.Black * 0.6f, 0f, Vector2.Zero, num12, SpriteEffects.None, 0f);
 		spriteBatch.DrawString(Font, text, new Vector2(num13 + 1f, num14 + 1f), color4 * 0.4f, 0f, Vector2.Zero, num12, SpriteEffects.None, 0f);
 		spriteBatch.DrawString(Font, text, new Vector2(num13, num14), color3, 0f, Vector2.Zero, num12, SpriteEffects.None, 0f);
@@ -92,7 +89,7 @@ public partial class GameSession : Game
 		float num15 = 0.6f;
 		Vector2 vector2 = Font.MeasureString(text2) * num15;
 		// The label is centred over the value's width and sits 2 px above it.
-		float num16 = num13 + (float)(vector.X - vector2.X) / 2f;
+		float num16 = num13 + (vector.X - vector2.X) / 2f;
 		float num17 = num14 - vector2.Y - 2f;
 		spriteBatch.DrawString(Font, text2, new Vector2(num16, num17), (Color.Gray * 0.8f), 0f, Vector2.Zero, num15, SpriteEffects.None, 0f);
 	}
@@ -119,7 +116,7 @@ public partial class GameSession : Game
 		string text = StringTable.FS();
 		float num = 1.6f;
 		Vector2 vector = Font.MeasureString(text) * num;
-		Vector2 vector2 = new Vector2((float)rectangle.X + (float)(rectangle.Width - vector.X) / 2f, rectangle.Y + 30);
+		Vector2 vector2 = new Vector2(rectangle.X + (rectangle.Width - vector.X) / 2f, rectangle.Y + 30);
 		spriteBatch.DrawString(Font, text, vector2 + new Vector2(2f, 2f), Color.Black * 0.65f, 0f, Vector2.Zero, num, SpriteEffects.None, 0f);
 		spriteBatch.DrawString(Font, text, vector2, Color.Gold, 0f, Vector2.Zero, num, SpriteEffects.None, 0f);
 		// The number 300 is placed between the two strings.
@@ -130,9 +127,9 @@ public partial class GameSession : Game
 		Vector2 vector3 = Font.MeasureString(text2) * num2;
 		Vector2 vector4 = Font.MeasureString(text3) * num2;
 		Vector2 vector5 = Font.MeasureString(text4) * 0.78f;
-		spriteBatch.DrawString(Font, text2, new Vector2((float)rectangle.X + (float)(rectangle.Width - vector3.X) / 2f, rectangle.Y + 105), Color.White, 0f, Vector2.Zero, num2, SpriteEffects.None, 0f);
-		spriteBatch.DrawString(Font, text3, new Vector2((float)rectangle.X + (float)(rectangle.Width - vector4.X) / 2f, rectangle.Y + 138), Color.LightGoldenrodYellow, 0f, Vector2.Zero, num2, SpriteEffects.None, 0f);
-		spriteBatch.DrawString(Font, text4, new Vector2((float)rectangle.X + (float)(rectangle.Width - vector5.X) / 2f, (float)rectangle.Bottom - 38), Color.Gray, 0f, Vector2.Zero, 0.78f, SpriteEffects.None, 0f);
+		spriteBatch.DrawString(Font, text2, new Vector2(rectangle.X + (rectangle.Width - vector3.X) / 2f, rectangle.Y + 105), Color.White, 0f, Vector2.Zero, num2, SpriteEffects.None, 0f);
+		spriteBatch.DrawString(Font, text3, new Vector2(rectangle.X + (rectangle.Width - vector4.X) / 2f, rectangle.Y + 138), Color.LightGoldenrodYellow, 0f, Vector2.Zero, num2, SpriteEffects.None, 0f);
+		spriteBatch.DrawString(Font, text4, new Vector2(rectangle.X + (rectangle.Width - vector5.X) / 2f, (float)rectangle.Bottom - 38), Color.Gray, 0f, Vector2.Zero, 0.78f, SpriteEffects.None, 0f);
 	}
 
 	private void DrawBackdrop()
@@ -142,28 +139,28 @@ public partial class GameSession : Game
 			// Zoom never falls below 1.035x, so each side overhangs by 1.75% of the width. That is
 			// more than the ±1.2% horizontal drift, so the screen edges stay covered.
 			float num = 1.06f + 0.025f * (float)Math.Sin(Time * 0.05f);
-			float num2 = (float)Math.Sin(Time * 0.031f) * (float)ScreenWidth * 0.012f;
-			int num3 = (int)((float)ScreenWidth * num);
-			int num4 = (int)((float)ScreenHeight * num);
+			float num2 = (float)Math.Sin(Time * 0.031f) * ScreenWidth * 0.012f;
+			int num3 = (int)(ScreenWidth * num);
+			int num4 = (int)(ScreenHeight * num);
 			Rectangle destinationRectangle = new Rectangle((ScreenWidth - num3) / 2 + (int)num2, (ScreenHeight - num4) / 2, num3, num4);
 			spriteBatch.Draw(textures.GetTexture082(), destinationRectangle, new Color(165, 150, 170));
 		}
-		float num5 = (float)ScreenHeight * 0.35f;
+		float num5 = ScreenHeight * 0.35f;
 		for (int i = 0; i < 24; i++)
 		{
-			float num6 = (1f - (float)i / 24f) * 0.8f;
+			float num6 = (1f - i / 24f) * 0.8f;
 			// The darkening eases quadratically from 0.656 at the top band toward zero at 35% of
 			// the height.
 			num6 *= num6 * 0.9f + 0.1f;
 			// The +1 pixel covers the gaps left by truncating band heights to int.
-			Rectangle destinationRectangle2 = new Rectangle(0, (int)((float)i * num5 / 24f), ScreenWidth, (int)(num5 / 24f) + 1);
+			Rectangle destinationRectangle2 = new Rectangle(0, (int)(i * num5 / 24f), ScreenWidth, (int)(num5 / 24f) + 1);
 			spriteBatch.Draw(pixelTexture, destinationRectangle2, new Color(4, 2, 10) * num6);
 		}
-		float num7 = (float)ScreenHeight * 0.45f;
+		float num7 = ScreenHeight * 0.45f;
 		float num8 = 0.85f + 0.15f * (float)Math.Sin(Time * 1.3f);
 		for (int j = 0; j < 32; j++)
 		{
-			float num9 = (float)j / 32f;
+			float num9 = j / 32f;
 			float num10 = num9 * num9 * 0.75f * num8;
 			// Bands run from 45% above the bottom down to the bottom edge, and alpha and redness
 			// grow toward the bottom.
@@ -172,10 +169,10 @@ public partial class GameSession : Game
 			Color color = Color.Lerp(new Color(28, 6, 14), new Color(140, 42, 12), num9);
 			spriteBatch.Draw(pixelTexture, destinationRectangle3, color * num10);
 		}
-		int num11 = (int)((float)ScreenWidth * 0.14f);
+		int num11 = (int)(ScreenWidth * 0.14f);
 		for (int k = 0; k < 14; k++)
 		{
-			float num12 = 1f - (float)k / 14f;
+			float num12 = 1f - k / 14f;
 			num12 = num12 * num12 * 0.35f;
 			// The +1 pixel width makes neighbouring vignette strips overlap, so truncation leaves
 			// no gaps.
@@ -187,10 +184,10 @@ public partial class GameSession : Game
 		for (int l = 0; l < 5; l++)
 		{
 			// Odd and even fog bands sway in opposite directions by up to 22 px.
-			float y2 = (float)((float)ScreenHeight * 0.62f + (float)(l * 42) + num14 * (float)((l % 2 == 0) ? 1 : (-1)));
+			float y2 = ScreenHeight * 0.62f + l * 42 + num14 * ((l % 2 == 0) ? 1 : (-1));
 			Rectangle destinationRectangle4 = new Rectangle(0, (int)y2, ScreenWidth, 90);
 			Color color2 = ((l >= 2) ? new Color(220, 90, 30) : new Color(120, 70, 160));
-			spriteBatch.Draw(pixelTexture, destinationRectangle4, color2 * (0.035f - (float)l * 0.005f));
+			spriteBatch.Draw(pixelTexture, destinationRectangle4, color2 * (0.035f - l * 0.005f));
 		}
 		float num15 = 0.5f + 0.5f * (float)Math.Sin(Time * 2.2f);
 		Rectangle destinationRectangle5 = new Rectangle(0, ScreenHeight - 6, ScreenWidth, 6);
@@ -274,7 +271,7 @@ public partial class GameSession : Game
 				{
 					// Four dots spaced 90° apart sit at 0.4 × sweep from the centre and are
 					// rotated by the mote's radius field.
-					float num4 = num2 + (float)i * ((float)Math.PI / 2f);
+					float num4 = num2 + i * ((float)Math.PI / 2f);
 					Vector2 vector = center + new Vector2((float)Math.Cos(num4) * num3, (float)Math.Sin(num4) * num3);
 					Rectangle destinationRectangle3 = new Rectangle((int)(vector.X - 2f), (int)(vector.Y - 2f), 4, 4);
 					spriteBatch.Draw(pixelTexture, destinationRectangle3, color * (item.thickness * 0.7f));
@@ -293,9 +290,9 @@ public partial class GameSession : Game
 		// The size and bob here must match DrawLogo, or the light and bloom drift off the logo.
 		// Scale is capped at 1, so the logo is never enlarged. At 1920x1080 with a 1000x400 logo
 		// the scale is min(768/1000, 216/400) = 0.54, giving 540x216.
-		float num = Math.Min(1f, Math.Min((float)ScreenWidth * 0.4f / (float)logoTexture.Width, (float)ScreenHeight * 0.2f / (float)logoTexture.Height));
+		float num = Math.Min(1f, Math.Min(ScreenWidth * 0.4f / logoTexture.Width, ScreenHeight * 0.2f / logoTexture.Height));
 		float num2 = (float)Math.Sin(Time * 1.5f) * 6f;
-		return new Rectangle((int)((float)ScreenWidth * 0.055f), (int)((float)ScreenHeight * 0.05f + num2), (int)((float)logoTexture.Width * num), (int)((float)logoTexture.Height * num));
+		return new Rectangle((int)(ScreenWidth * 0.055f), (int)(ScreenHeight * 0.05f + num2), (int)(logoTexture.Width * num), (int)(logoTexture.Height * num));
 	}
 
 	private void DrawLightPass()
@@ -323,19 +320,19 @@ public partial class GameSession : Game
 		{
 			// The four floor lights sit at 12.5%, 37.5%, 62.5% and 87.5% of the width, 40 px below
 			// the screen, and sway ±60 px.
-			float num3 = (float)((float)ScreenWidth * (0.125f + 0.25f * (float)i)) + (float)Math.Sin(Time * 0.6f + (float)i * 1.7f) * 60f;
-			q.AddLightDirect(new Vector2(num3, ScreenHeight + 40), (float)ScreenWidth * 0.33f, new Color(200, 70, 20), 0.5f * num2);
+			float num3 = ScreenWidth * (0.125f + 0.25f * i) + (float)Math.Sin(Time * 0.6f + i * 1.7f) * 60f;
+			q.AddLightDirect(new Vector2(num3, ScreenHeight + 40), ScreenWidth * 0.33f, new Color(200, 70, 20), 0.5f * num2);
 		}
 		Rectangle rectangle = GetLogoBounds();
 		if (rectangle != Rectangle.Empty)
 		{
-			q.AddLightDirect(new Vector2(rectangle.Center.X, rectangle.Center.Y), (float)rectangle.Width * 0.9f, new Color(255, 140, 50), 0.8f);
+			q.AddLightDirect(new Vector2(rectangle.Center.X, rectangle.Center.Y), rectangle.Width * 0.9f, new Color(255, 140, 50), 0.8f);
 		}
 		if (Embers != null)
 		{
 			foreach (HoverButton item3 in Embers)
 			{
-				Vector2 position = new Vector2((float)item3.GetPosition().X + item3.width / 2f, (float)item3.GetPosition().Y + item3.height / 2f);
+				Vector2 position = new Vector2(item3.GetPosition().X + item3.width / 2f, item3.GetPosition().Y + item3.height / 2f);
 				Color color2 = Color.Lerp(new Color(255, 150, 60), new Color(255, 210, 120), item3.GetHoverProgress());
 				// With no hover the light uses 0.85x the button width at 0.28. At full hover it
 				// uses 1.4x at 0.9.
@@ -374,11 +371,11 @@ public partial class GameSession : Game
 		{
 			return;
 		}
-		float num = Math.Min(1f, Math.Min((float)ScreenWidth * 0.4f / (float)logoTexture.Width, (float)ScreenHeight * 0.2f / (float)logoTexture.Height));
+		float num = Math.Min(1f, Math.Min(ScreenWidth * 0.4f / logoTexture.Width, ScreenHeight * 0.2f / logoTexture.Height));
 		float num2 = (float)Math.Sin(Time * 1.5f) * 6f;
 		Vector2 vector = new Vector2(logoTexture.Width, logoTexture.Height) * num;
-		float num3 = (float)ScreenWidth * 0.055f;
-		float num4 = (float)ScreenHeight * 0.05f;
+		float num3 = ScreenWidth * 0.055f;
+		float num4 = ScreenHeight * 0.05f;
 		Vector2 position = new Vector2(num3, num4 + num2);
 		if (glowEffect == null)
 		{
@@ -393,12 +390,12 @@ public partial class GameSession : Game
 			// to 0.11.
 			for (int num5 = 4; num5 >= 0; num5--)
 			{
-				float num6 = num * (1f + (float)num5 * 0.028f);
-				float num7 = 0.11f - (float)num5 * 0.016f;
+				float num6 = num * (1f + num5 * 0.028f);
+				float num7 = 0.11f - num5 * 0.016f;
 				Vector2 vector2 = new Vector2(logoTexture.Width, logoTexture.Height) * num6;
 				// This offset keeps each enlarged copy centred on the logo rather than growing
 				// from its top-left corner.
-				Vector2 vector3 = new Vector2(num3 - (num6 - num) * (float)logoTexture.Width / 2f, num4 + num2 - (num6 - num) * (float)logoTexture.Height / 2f);
+				Vector2 vector3 = new Vector2(num3 - (num6 - num) * logoTexture.Width / 2f, num4 + num2 - (num6 - num) * logoTexture.Height / 2f);
 				Color color = array[num5 % array.Length];
 				spriteBatch.Draw(logoTexture, new Rectangle((int)vector3.X, (int)vector3.Y, (int)vector2.X, (int)vector2.Y), color * num7);
 			}
@@ -415,7 +412,7 @@ public partial class GameSession : Game
 			// hand to land where the scaled pass drew it.
 			spriteBatch.Begin(SpriteSortMode.Immediate, BlendState.AlphaBlend, SamplerState.LinearClamp, null, null, glowEffect);
 			float num8 = GetUiScale();
-			Rectangle destinationRectangle = new Rectangle((int)((float)rectangle.X * num8), (int)((float)rectangle.Y * num8), (int)((float)rectangle.Width * num8), (int)((float)rectangle.Height * num8));
+			Rectangle destinationRectangle = new Rectangle((int)(rectangle.X * num8), (int)(rectangle.Y * num8), (int)(rectangle.Width * num8), (int)(rectangle.Height * num8));
 			spriteBatch.Draw(logoTexture, destinationRectangle, Color.White);
 			spriteBatch.End();
 			// This restarts the batch in the state the rest of the frame expects, so callers must

@@ -93,8 +93,8 @@ namespace Core
                 // Fontes de partículas de fumaça animadas nas cliques
                 if (clickPulse && isHovered)
                 {
-                    float relX = (float)rect.Center.X;
-                    float relY = (float)rect.Center.Y;
+                    float relX = rect.Center.X;
+                    float relY = rect.Center.Y;
                     this.GetParticleSystem().SpawnMenuSmoke(
                         new Vector2(relX, relY), 
                         20, 
@@ -316,7 +316,7 @@ namespace Core
         {
             // The badge side is 8.5% of screen height, clamped to 64..100. 1080 gives 91 and 720
             // gives 64.
-            int num = (int)MathHelper.Clamp((float)ScreenHeight * 0.085f, 64f, 100f);
+            int num = (int)MathHelper.Clamp(ScreenHeight * 0.085f, 64f, 100f);
             return new Rectangle(ScreenWidth - num - 30, 22, num, num);
         }
 
@@ -429,12 +429,12 @@ namespace Core
             int num = Math.Min(this.ScreenWidth, this.ScreenHeight) / 3;
             for (int i = 0; i < num; i++)
             {
-                float a = (1f - (float)i / (float)num) * 0.4f;
+                float a = (1f - (float)i / num) * 0.4f;
                 a *= a;
                 Rectangle rec = new Rectangle(0, i, this.ScreenWidth, 1);
                 this.spriteBatch.Draw(this.pixelTexture, rec, Color.Black * (a * 0.3f));
                 Rectangle rec2 = new Rectangle(0, this.ScreenHeight - i - 1, this.ScreenWidth, 1);
-                Color color = Color.Lerp(new Color(30, 10, 5), Color.Black, (float)i / (float)num);
+                Color color = Color.Lerp(new Color(30, 10, 5), Color.Black, (float)i / num);
                 this.spriteBatch.Draw(this.pixelTexture, rec2, color * (a * 0.5f));
                 Rectangle rec3 = new Rectangle(i, 0, 1, this.ScreenHeight);
                 this.spriteBatch.Draw(this.pixelTexture, rec3, Color.Black * (a * 0.3f));
@@ -442,17 +442,17 @@ namespace Core
                 this.spriteBatch.Draw(this.pixelTexture, rec4, Color.Black * (a * 0.3f));
             }
             // The beam centre swings ±20% of the screen width, one full swing about every 12.6s.
-            float num3 = (float)Math.Sin(this.Time * 0.5f) * (float)this.ScreenWidth * 0.2f;
+            float num3 = (float)Math.Sin(this.Time * 0.5f) * this.ScreenWidth * 0.2f;
             float num4 = 200f;
-            float num5 = (float)(this.ScreenWidth / 2) + num3 - num4 / 2f;
+            float num5 = this.ScreenWidth / 2 + num3 - num4 / 2f;
             for (int i = 0; i < 50; i++)
             {
-                float num2 = (float)i / 50f;
+                float num2 = i / 50f;
                 float a = (1f - num2) * 0.03f;
                 // Each row widens from 200px at the top to almost 600px, covering the top 60% of
                 // the screen in 50 rows, each 1px taller to hide rounding gaps.
                 float width = num4 * (1f + num2 * 2f);
-                Rectangle rec = new Rectangle((int)(num5 + (num4 - width) / 2f), (int)(num2 * (float)this.ScreenHeight * 0.6f), (int)width, (int)((float)this.ScreenHeight * 0.6f / 50f) + 1);
+                Rectangle rec = new Rectangle((int)(num5 + (num4 - width) / 2f), (int)(num2 * this.ScreenHeight * 0.6f), (int)width, (int)(this.ScreenHeight * 0.6f / 50f) + 1);
                 this.spriteBatch.Draw(this.pixelTexture, rec, new Color(255, 220, 180) * a);
             }
         }
@@ -463,8 +463,8 @@ namespace Core
             {
                 // Both lines start 100px left of screen centre. The caption sits 50px below the
                 // title.
-                this.spriteBatch.DrawString(this.Font, StringTable.MessageTitle(), new Vector2((float)(this.ScreenWidth / 2 - 100), (float)(this.ScreenHeight / 2 - 50)), Color.White);
-                this.spriteBatch.DrawString(this.Font, this.Caption + StringTable.MessageSuffix(), new Vector2((float)(this.ScreenWidth / 2 - 100), (float)(this.ScreenHeight / 2)), Color.Yellow);
+                this.spriteBatch.DrawString(this.Font, StringTable.MessageTitle(), new Vector2(this.ScreenWidth / 2 - 100, this.ScreenHeight / 2 - 50), Color.White);
+                this.spriteBatch.DrawString(this.Font, this.Caption + StringTable.MessageSuffix(), new Vector2(this.ScreenWidth / 2 - 100, this.ScreenHeight / 2), Color.Yellow);
             }
         }
 
@@ -545,7 +545,7 @@ namespace Core
                     return;
                 }
                 MouseState ms = ScaledMouse.GetScaledState();
-                Vector2 value = new Vector2((float)ms.X, (float)ms.Y);
+                Vector2 value = new Vector2(ms.X, ms.Y);
                 // SlotCount can be larger than Loot.Count, so a slot is taken only when it also
                 // indexes an existing item.
                 for (int i = 0; i < this.GetPendingEntity().GetCapacity(); i++)
