@@ -19,7 +19,7 @@ public partial class GameSession : Microsoft.Xna.Framework.Game
         if (!hasPendingMove || pendingUnit == null)
             return;
         Microsoft.Xna.Framework.Input.MouseState mouse = ScaledMouse.GetScaledState();
-        Microsoft.Xna.Framework.Vector2 worldPosition = Camera2.ScreenToWorld(new Microsoft.Xna.Framework.Vector2((float) mouse.X, (float) mouse.Y));
+        Microsoft.Xna.Framework.Vector2 worldPosition = Camera2.ScreenToWorld(new Microsoft.Xna.Framework.Vector2(mouse.X, mouse.Y));
         Microsoft.Xna.Framework.Point cell = this.ToCellPoint(worldPosition);
         // A hovered cell outside the grid draws nothing at all, not even the ghost at the origin.
         if (cell.X < 0 || cell.X >= Grid.GetWidth() || cell.Y < 0 || cell.Y >= Grid.GetHeight())
@@ -30,23 +30,23 @@ public partial class GameSession : Microsoft.Xna.Framework.Game
         {
             Microsoft.Xna.Framework.Vector2 originCenter = IsoGrid.TileCenterToWorld(pendingOrigin.X, pendingOrigin.Y);
             Microsoft.Xna.Framework.Vector2 targetCenter = IsoGrid.TileCenterToWorld(cell.X, cell.Y);
-            int isoTileSize = 240 /*0xF0*/;
+            int isoTileSize = 240;
             // In isometric mode the preview is a fixed 240-pixel square centred on the tile,
             // independent of Grid.GetTileSize(). A tile centre at (500,300) gives a top-left
             // corner of (380,180).
-            originPosition = new Microsoft.Xna.Framework.Vector2(originCenter.X - (float) ((double) isoTileSize * 0.5), originCenter.Y - (float) ((double) isoTileSize * 0.5));
-            targetPosition = new Microsoft.Xna.Framework.Vector2(targetCenter.X - (float) ((double) isoTileSize * 0.5), targetCenter.Y - (float) ((double) isoTileSize * 0.5));
+            originPosition = new Microsoft.Xna.Framework.Vector2(originCenter.X - (float) (isoTileSize * 0.5), originCenter.Y - (float) (isoTileSize * 0.5));
+            targetPosition = new Microsoft.Xna.Framework.Vector2(targetCenter.X - (float) (isoTileSize * 0.5), targetCenter.Y - (float) (isoTileSize * 0.5));
         }
         else
         {
-            originPosition = new Microsoft.Xna.Framework.Vector2((float) (pendingOrigin.X * Grid.GetTileSize()), (float) (pendingOrigin.Y * Grid.GetTileSize()));
-            targetPosition = new Microsoft.Xna.Framework.Vector2((float) (cell.X * Grid.GetTileSize()), (float) (cell.Y * Grid.GetTileSize()));
+            originPosition = new Microsoft.Xna.Framework.Vector2(pendingOrigin.X * Grid.GetTileSize(), pendingOrigin.Y * Grid.GetTileSize());
+            targetPosition = new Microsoft.Xna.Framework.Vector2(cell.X * Grid.GetTileSize(), cell.Y * Grid.GetTileSize());
         }
         if (pendingUnit.Sprite != null)
         {
             if (IsoGrid.IsometricEnabled)
             {
-                int ghostSize = 240 /*0xF0*/;
+                int ghostSize = 240;
                 spriteBatch.Draw(pendingUnit.Sprite, new Microsoft.Xna.Framework.Rectangle((int) originPosition.X, (int) originPosition.Y, ghostSize, ghostSize), Microsoft.Xna.Framework.Color.White * 0.3f);
             }
             else
@@ -76,7 +76,7 @@ public partial class GameSession : Microsoft.Xna.Framework.Game
         {
             if (IsoGrid.IsometricEnabled)
             {
-                int previewSize = 240 /*0xF0*/;
+                int previewSize = 240;
                 spriteBatch.Draw(pendingUnit.Sprite, new Microsoft.Xna.Framework.Rectangle((int) targetPosition.X, (int) targetPosition.Y, previewSize, previewSize), tint);
             }
             else
@@ -237,10 +237,10 @@ public partial class GameSession : Microsoft.Xna.Framework.Game
         int top = (ScreenHeight - totalHeight) / 2 + 60;
         Embers = new System.Collections.Generic.List<HoverButton>()
         {
-            new HoverButton(blankTexture, Font, StringTable.TitlePrimaryLabel(), new Microsoft.Xna.Framework.Vector2((float) left, (float) top), buttonWidth, buttonHeight, false),
-            new HoverButton(blankTexture, Font, StringTable.SharedButtonLabel1(), new Microsoft.Xna.Framework.Vector2((float) left, (float) (top + (buttonHeight + spacing))), buttonWidth, buttonHeight, false),
-            new HoverButton(blankTexture, Font, StringTable.SharedButtonLabel2(), new Microsoft.Xna.Framework.Vector2((float) left, (float) (top + (buttonHeight + spacing) * 2)), buttonWidth, buttonHeight, false),
-            new HoverButton(blankTexture, Font, StringTable.SharedButtonLabel3(), new Microsoft.Xna.Framework.Vector2((float) left, (float) (top + (buttonHeight + spacing) * 3)), buttonWidth, buttonHeight, false)
+            new HoverButton(blankTexture, Font, StringTable.TitlePrimaryLabel(), new Microsoft.Xna.Framework.Vector2(left, top), buttonWidth, buttonHeight, false),
+            new HoverButton(blankTexture, Font, StringTable.SharedButtonLabel1(), new Microsoft.Xna.Framework.Vector2(left, top + (buttonHeight + spacing)), buttonWidth, buttonHeight, false),
+            new HoverButton(blankTexture, Font, StringTable.SharedButtonLabel2(), new Microsoft.Xna.Framework.Vector2(left, top + (buttonHeight + spacing) * 2), buttonWidth, buttonHeight, false),
+            new HoverButton(blankTexture, Font, StringTable.SharedButtonLabel3(), new Microsoft.Xna.Framework.Vector2(left, top + (buttonHeight + spacing) * 3), buttonWidth, buttonHeight, false)
         };
         // Handlers are bound by list index, so they must follow the order of the buttons above.
         Embers[0].AddClicked(new System.Action(OnBrowseLevels));
@@ -299,12 +299,12 @@ public partial class GameSession : Microsoft.Xna.Framework.Game
         int top = (ScreenHeight - totalHeight) / 2 + 60;
         Embers = new System.Collections.Generic.List<HoverButton>()
         {
-            new HoverButton(blankTexture, Font, StringTable.ExtendedPrimaryLabel(), new Microsoft.Xna.Framework.Vector2((float) left, (float) top), buttonWidth, buttonHeight, false),
-            new HoverButton(blankTexture, Font, StringTable.ExtendedSecondLabel(), new Microsoft.Xna.Framework.Vector2((float) left, (float) (top + (buttonHeight + spacing))), buttonWidth, buttonHeight, false),
-            new HoverButton(blankTexture, Font, StringTable.ExtendedThirdLabel(), new Microsoft.Xna.Framework.Vector2((float) left, (float) (top + (buttonHeight + spacing) * 2)), buttonWidth, buttonHeight, false),
-            new HoverButton(blankTexture, Font, StringTable.SharedButtonLabel1(), new Microsoft.Xna.Framework.Vector2((float) left, (float) (top + (buttonHeight + spacing) * 3)), buttonWidth, buttonHeight, false),
-            new HoverButton(blankTexture, Font, StringTable.SharedButtonLabel2(), new Microsoft.Xna.Framework.Vector2((float) left, (float) (top + (buttonHeight + spacing) * 4)), buttonWidth, buttonHeight, false),
-            new HoverButton(blankTexture, Font, StringTable.SharedButtonLabel3(), new Microsoft.Xna.Framework.Vector2((float) left, (float) (top + (buttonHeight + spacing) * 5)), buttonWidth, buttonHeight, false)
+            new HoverButton(blankTexture, Font, StringTable.ExtendedPrimaryLabel(), new Microsoft.Xna.Framework.Vector2(left, top), buttonWidth, buttonHeight, false),
+            new HoverButton(blankTexture, Font, StringTable.ExtendedSecondLabel(), new Microsoft.Xna.Framework.Vector2(left, top + (buttonHeight + spacing)), buttonWidth, buttonHeight, false),
+            new HoverButton(blankTexture, Font, StringTable.ExtendedThirdLabel(), new Microsoft.Xna.Framework.Vector2(left, top + (buttonHeight + spacing) * 2), buttonWidth, buttonHeight, false),
+            new HoverButton(blankTexture, Font, StringTable.SharedButtonLabel1(), new Microsoft.Xna.Framework.Vector2(left, top + (buttonHeight + spacing) * 3), buttonWidth, buttonHeight, false),
+            new HoverButton(blankTexture, Font, StringTable.SharedButtonLabel2(), new Microsoft.Xna.Framework.Vector2(left, top + (buttonHeight + spacing) * 4), buttonWidth, buttonHeight, false),
+            new HoverButton(blankTexture, Font, StringTable.SharedButtonLabel3(), new Microsoft.Xna.Framework.Vector2(left, top + (buttonHeight + spacing) * 5), buttonWidth, buttonHeight, false)
         };
         Embers[0].AddClicked(new System.Action(OnBrowseLevelsAlt));
         Embers[1].AddClicked(new System.Action(OnEditorMapsFromBrowser));

@@ -20,7 +20,7 @@ namespace Core
     {
       this.Mode = Alignment.Playing;
       this.ResetLevel();
-      this.Menu = new MonsterMenuPanel(this.Desktop, 6, new Point?(), new Thickness?());
+      this.Menu = new MonsterMenuPanel(this.Desktop);
       this.Camera2 = new GameCamera(this.GraphicsDevice.Viewport);
       // Embers also holds the main-menu buttons that ResetGame builds, so clearing it here removes
       // them once play begins.
@@ -77,7 +77,7 @@ namespace Core
       {
         this.Mode = Alignment.Playing;
         this.ResetLevel();
-        this.Menu = new MonsterMenuPanel(this.Desktop, 6, new Point?(), new Thickness?());
+        this.Menu = new MonsterMenuPanel(this.Desktop);
         this.Camera2 = new GameCamera(this.GraphicsDevice.Viewport);
         this.Embers.Clear();
         this.Grid = new TileMap(this.Content, this.GraphicsDevice);
@@ -169,7 +169,7 @@ namespace Core
       this.Mode = Alignment.Playing;
       this.Effects.Clear();
       this.ResetLevel();
-      this.Menu = new MonsterMenuPanel(this.Desktop, 6, new Point?(), new Thickness?());
+      this.Menu = new MonsterMenuPanel(this.Desktop);
       this.Camera2 = new GameCamera(this.GraphicsDevice.Viewport);
       this.Embers.Clear();
       this.Grid = new TileMap(this.Content, this.GraphicsDevice);
@@ -333,13 +333,13 @@ namespace Core
       int top = (this.ScreenHeight - totalHeight) / 2 + 60;
       this.Embers = new List<HoverButton>()
       {
-        new HoverButton(this.blankTexture, this.Font, StringTable.EA(), new Vector2((float) left, (float) top), buttonWidth, buttonHeight, false),
-        new HoverButton(this.blankTexture, this.Font, StringTable.Ea(), new Vector2((float) left, (float) (top + buttonHeight + spacing)), buttonWidth, buttonHeight, false),
-        new HoverButton(this.blankTexture, this.Font, StringTable.EB(), new Vector2((float) left, (float) (top + (buttonHeight + spacing) * 2)), buttonWidth, buttonHeight, false),
-        new HoverButton(this.blankTexture, this.Font, StringTable.Eb(), new Vector2((float) left, (float) (top + (buttonHeight + spacing) * 3)), buttonWidth, buttonHeight, false),
-        new HoverButton(this.blankTexture, this.Font, StringTable.EC(), new Vector2((float) left, (float) (top + (buttonHeight + spacing) * 4)), buttonWidth, buttonHeight, false),
-        new HoverButton(this.blankTexture, this.Font, StringTable.Ec(), new Vector2((float) left, (float) (top + (buttonHeight + spacing) * 5)), buttonWidth, buttonHeight, false),
-        new HoverButton(this.blankTexture, this.Font, StringTable.ED(), new Vector2((float) left, (float) (top + (buttonHeight + spacing) * 6)), buttonWidth, buttonHeight, false)
+        new HoverButton(this.blankTexture, this.Font, StringTable.EA(), new Vector2(left, top), buttonWidth, buttonHeight, false),
+        new HoverButton(this.blankTexture, this.Font, StringTable.Ea(), new Vector2(left, top + buttonHeight + spacing), buttonWidth, buttonHeight, false),
+        new HoverButton(this.blankTexture, this.Font, StringTable.EB(), new Vector2(left, top + (buttonHeight + spacing) * 2), buttonWidth, buttonHeight, false),
+        new HoverButton(this.blankTexture, this.Font, StringTable.Eb(), new Vector2(left, top + (buttonHeight + spacing) * 3), buttonWidth, buttonHeight, false),
+        new HoverButton(this.blankTexture, this.Font, StringTable.EC(), new Vector2(left, top + (buttonHeight + spacing) * 4), buttonWidth, buttonHeight, false),
+        new HoverButton(this.blankTexture, this.Font, StringTable.Ec(), new Vector2(left, top + (buttonHeight + spacing) * 5), buttonWidth, buttonHeight, false),
+        new HoverButton(this.blankTexture, this.Font, StringTable.ED(), new Vector2(left, top + (buttonHeight + spacing) * 6), buttonWidth, buttonHeight, false)
       };
       // Button i is wired to handler i + 1, in the same order as the labels in the list above.
       this.Embers[0].AddClicked(new Action(this.OnMainMenuClicked));
@@ -401,7 +401,7 @@ namespace Core
       string inputField = StringTable.Gj();
       float scale = 1.2f;
       Vector2 labelSize = this.Font.MeasureString(inputField) * scale;
-      Vector2 labelPosition = new Vector2((float) this.altPanelBounds.X + ((float) width - labelSize.X) / 2f, (float) top - labelSize.Y - (float) labelGap);
+      Vector2 labelPosition = new Vector2(this.altPanelBounds.X + (width - labelSize.X) / 2f, top - labelSize.Y - labelGap);
       Rectangle labelBackground = new Rectangle((int) (labelPosition.X - 10f), (int) (labelPosition.Y - 5f), (int) (labelSize.X + 20f), (int) (labelSize.Y + 10f));
       this.spriteBatch.Draw(this.pixelTexture, labelBackground, Color.Black * 0.6f);
       this.spriteBatch.DrawString(this.Font, inputField, labelPosition, Color.Gold, 0.0f, Vector2.Zero, scale, SpriteEffects.None, 0.0f);
@@ -420,7 +420,7 @@ namespace Core
         text += StringTable.FX();
       Color textColor = string.IsNullOrEmpty(this.Subtitle) ? Color.Gray : Color.White;
       Vector2 textSize = this.Font.MeasureString(text);
-      Vector2 position = new Vector2((float) this.altPanelBounds.X + ((float) this.altPanelBounds.Width - textSize.X) / 2f, (float) this.altPanelBounds.Y + ((float) this.altPanelBounds.Height - textSize.Y) / 2f);
+      Vector2 position = new Vector2(this.altPanelBounds.X + (this.altPanelBounds.Width - textSize.X) / 2f, this.altPanelBounds.Y + (this.altPanelBounds.Height - textSize.Y) / 2f);
       this.spriteBatch.DrawString(this.Font, text, position, textColor);
     }
 
@@ -554,10 +554,10 @@ namespace Core
 
     private void CenterCameraOn(Point cell)
     {
-      float tileSize = (float) this.Grid.GetTileSize();
+      float tileSize = this.Grid.GetTileSize();
       // The 0.5 offset moves from the cell's top-left corner to its centre: with 32 px tiles, cell
       // (32, 24) becomes (1040, 784). Only the player's position and energy change here.
-      this.LocalPlayer.Position = new Vector2(((float) cell.X + 0.5f) * tileSize, ((float) cell.Y + 0.5f) * tileSize);
+      this.LocalPlayer.Position = new Vector2((cell.X + 0.5f) * tileSize, (cell.Y + 0.5f) * tileSize);
       this.LocalPlayer.Energy = 2000L;
     }
 

@@ -53,11 +53,11 @@ namespace Core
                     // Keeps 16 px spare across and 34 px down so the kind label fits under the
                     // sprite. A 120×150 portrait with a 64×64 sprite gives min(1.625, 1.8125) =
                     // 1.625, drawn at 104×104.
-                    float spriteScale = Math.Min((float)(portrait.Width - 16) / (float)sprite.Width, (float)(portrait.Height - 34) / (float)sprite.Height);
+                    float spriteScale = Math.Min((float)(portrait.Width - 16) / sprite.Width, (float)(portrait.Height - 34) / sprite.Height);
                     // Keeps the scale positive when the portrait is smaller than the margins.
                     spriteScale = Math.Max(0.01f, spriteScale);
-                    int spriteWidth = (int)((float)sprite.Width * spriteScale);
-                    int spriteHeight = (int)((float)sprite.Height * spriteScale);
+                    int spriteWidth = (int)(sprite.Width * spriteScale);
+                    int spriteHeight = (int)(sprite.Height * spriteScale);
                     Rectangle spriteRect = new Rectangle(portrait.X + (portrait.Width - spriteWidth) / 2, portrait.Y + 10, spriteWidth, spriteHeight);
                     this.spriteBatch.Draw(sprite, spriteRect, Color.White);
                     if (ParticleField.Target() == building)
@@ -68,19 +68,19 @@ namespace Core
                 string kindText = building.Kind;
                 float kindScale = 0.6f;
                 Vector2 kindSize = this.Font.MeasureString(kindText) * kindScale;
-                Vector2 kindPos = new Vector2((float)portrait.X + ((float)portrait.Width - kindSize.X) / 2f, (float)((float)portrait.Bottom - kindSize.Y - 6f));
+                Vector2 kindPos = new Vector2(portrait.X + (portrait.Width - kindSize.X) / 2f, portrait.Bottom - kindSize.Y - 6f);
                 this.spriteBatch.DrawString(this.Font, kindText, kindPos, accent, 0f, Vector2.Zero, kindScale, SpriteEffects.None, 0f);
             }
             int capacity = building.GetCapacity(); string title = (isStorage ? $"{building.FallbackLabel}{StringTable.fG()}{building.Effects2.Count}{StringTable.cp()}{100}{StringTable.cd()}" : StringTable.dW());
             float titleScale = (isStorage ? 1f : 1f);
             this.MeasureLabels();
-            Vector2 titleSize = ((!isStorage) ? (this.SubtitleSize * titleScale) : (this.Font.MeasureString(title) * titleScale)); Vector2 titlePos = new Vector2((float)(panel.X + (panel.Width - titleSize.X) / 2f), panel.Y + 10);
+            Vector2 titleSize = ((!isStorage) ? (this.SubtitleSize * titleScale) : (this.Font.MeasureString(title) * titleScale)); Vector2 titlePos = new Vector2(panel.X + (panel.Width - titleSize.X) / 2f, panel.Y + 10);
             // Shadow is drawn first, offset 1 px, so the accent text lands on top of it.
             this.spriteBatch.DrawString(this.Font, title, titlePos + new Vector2(1f, 1f), Color.Black * 0.6f, 0f, Vector2.Zero, titleScale, SpriteEffects.None, 0f);
             this.spriteBatch.DrawString(this.Font, title, titlePos, accent, 0f, Vector2.Zero, titleScale, SpriteEffects.None, 0f);
             // Divider is 60% of the panel width, centred, 6 px below the title. The grid starts 12
             // px below it.
-            int dividerY = (int)(titlePos.Y + titleSize.Y + 6f); int dividerWidth = (int)((float)panel.Width * 0.6f);
+            int dividerY = (int)(titlePos.Y + titleSize.Y + 6f); int dividerWidth = (int)(panel.Width * 0.6f);
             Rectangle divider = new Rectangle(panel.X + (panel.Width - dividerWidth) / 2, dividerY, dividerWidth, 1);
             this.spriteBatch.Draw(this.textures.GetTexture01(), divider, accent * 0.3f);
             int gridX = panel.X + padding; int gridY = dividerY + 12; MouseState mouse = ScaledMouse.GetScaledState(); Vector2 mousePos = new Vector2(mouse.X, mouse.Y);
@@ -165,7 +165,7 @@ namespace Core
                     continue;
                 }
                 this.hoveredUnit = building.Effects2[i];
-                this.hoverPosition = new Vector2((float)(slot.Right + 10), (float)slot.Y);
+                this.hoverPosition = new Vector2(slot.Right + 10, slot.Y);
                 break;
             }
         }
@@ -237,7 +237,7 @@ namespace Core
                 return;
             }
             MouseState mouse = ScaledMouse.GetScaledState();
-            Vector2 worldPos = this.Camera2.ScreenToWorld(new Vector2((float)mouse.X, (float)mouse.Y));
+            Vector2 worldPos = this.Camera2.ScreenToWorld(new Vector2(mouse.X, mouse.Y));
             Point cell = this.ToCellPoint(worldPos);
             if (cell.X < 0 || cell.X >= this.Grid.GetWidth() || cell.Y < 0 || cell.Y >= this.Grid.GetHeight())
             {
@@ -336,9 +336,9 @@ namespace Core
                 // 64 px tile, cell (3,2) becomes (192,128).
                 this.BuildingsByCell.Remove(from);
                 this.BuildingsByCell.Remove(to);
-                unit.Position = new Vector2((float)(to.X * this.Grid.GetTileSize()), (float)(to.Y * this.Grid.GetTileSize()));
+                unit.Position = new Vector2(to.X * this.Grid.GetTileSize(), to.Y * this.Grid.GetTileSize());
                 unit.TilePoint(to);
-                other.Position = new Vector2((float)(from.X * this.Grid.GetTileSize()), (float)(from.Y * this.Grid.GetTileSize()));
+                other.Position = new Vector2(from.X * this.Grid.GetTileSize(), from.Y * this.Grid.GetTileSize());
                 other.TilePoint(from);
                 this.BuildingsByCell[to] = unit;
                 this.BuildingsByCell[from] = other;
@@ -352,7 +352,7 @@ namespace Core
             else
             {
                 this.BuildingsByCell.Remove(from);
-                unit.Position = new Vector2((float)(to.X * this.Grid.GetTileSize()), (float)(to.Y * this.Grid.GetTileSize()));
+                unit.Position = new Vector2(to.X * this.Grid.GetTileSize(), to.Y * this.Grid.GetTileSize());
                 unit.TilePoint(to);
                 this.BuildingsByCell[to] = unit;
                 global::Effects2.AudioManager.PlaySoundAt(this.EffectHost.Effect25(), 2.5f, unit.Position, this.Camera2.Position, 5000f);
@@ -708,10 +708,10 @@ namespace Core
                         // The chat panel is stored as fractions of the screen so it scales with
                         // resolution. X = 480 on a 1920 px screen is stored as 0.25. The size
                         // guard avoids dividing by zero.
-                        EvvaBex.Settings.SettingsManager.Current.ChatPanelFracX = (float)this.LargePanel.X / (float)this.ScreenWidth;
-                        EvvaBex.Settings.SettingsManager.Current.ChatPanelFracY = (float)this.LargePanel.Y / (float)this.ScreenHeight;
-                        EvvaBex.Settings.SettingsManager.Current.ChatPanelFracW = (float)this.LargePanel.Width / (float)this.ScreenWidth;
-                        EvvaBex.Settings.SettingsManager.Current.ChatPanelFracH = (float)this.LargePanel.Height / (float)this.ScreenHeight;
+                        EvvaBex.Settings.SettingsManager.Current.ChatPanelFracX = (float)this.LargePanel.X / this.ScreenWidth;
+                        EvvaBex.Settings.SettingsManager.Current.ChatPanelFracY = (float)this.LargePanel.Y / this.ScreenHeight;
+                        EvvaBex.Settings.SettingsManager.Current.ChatPanelFracW = (float)this.LargePanel.Width / this.ScreenWidth;
+                        EvvaBex.Settings.SettingsManager.Current.ChatPanelFracH = (float)this.LargePanel.Height / this.ScreenHeight;
                     }
                     if (this.LargePanel.IsDragEnded())
                     {
@@ -753,12 +753,12 @@ namespace Core
                 }
                 else
                 {
-                    center = new Vector2((float)cell.X * (float)this.Grid.GetTileSize() + (float)this.Grid.GetTileSize() * 0.5f, (float)cell.Y * (float)this.Grid.GetTileSize() + (float)this.Grid.GetTileSize() * 0.5f);
-                    height = (float)this.Grid.GetTileSize() * 1.4f;
+                    center = new Vector2((float)cell.X * this.Grid.GetTileSize() + this.Grid.GetTileSize() * 0.5f, (float)cell.Y * this.Grid.GetTileSize() + this.Grid.GetTileSize() * 0.5f);
+                    height = this.Grid.GetTileSize() * 1.4f;
                 }
                 if (marker != null)
                 {
-                    float width = (float)marker.Width * (height / (float)marker.Height);
+                    float width = marker.Width * (height / marker.Height);
                     // The marker's bottom edge sits on the tile centre, and the bob moves it up
                     // and down. Width keeps the aspect ratio: a 40×80 marker at a height of 216 is
                     // 108 px wide.
