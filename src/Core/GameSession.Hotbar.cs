@@ -355,15 +355,14 @@ namespace Core
         private SoundEffect PickSound(Building building)
         {
             SoundBank obj = EffectHost;
-            string text = building?.Kind;
-            if (text == null)
+            string kind = building?.Kind;
+            if (kind == null)
             {
                 // A null building or a null kind falls through to the same matching as a building
                 // with the default kind.
-                text = StringTable.t();
+                kind = StringTable.t();
             }
 
-            string kind = text;
             // Checks run in order and the first match wins. Exact-name checks come before
             // substring checks, so a kind containing two matched fragments gets the earlier rule's
             // effect.

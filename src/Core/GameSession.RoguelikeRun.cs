@@ -354,7 +354,7 @@ public partial class GameSession : Game
             {
                 // Rounds up with a minimum of 1, and gold never drops below 0. Example: 250 gold
                 // at 0.1 drains 25, and 5 gold at 0.05 still drains 1.
-                int drained = Math.Max(1, (int)Math.Ceiling((double)((float)LocalPlayer.kwk * modifiers.Threshold)));
+                int drained = Math.Max(1, (int)Math.Ceiling(LocalPlayer.kwk * modifiers.Threshold));
                 LocalPlayer.kwk = Math.Max(0, LocalPlayer.kwk - drained);
                 Messages.Add($"{StringTable.GL()}{modifiers.DisplayName}{StringTable.JE()}{drained}{StringTable.Bm()}");
                 MessageTimes.Add(0f);

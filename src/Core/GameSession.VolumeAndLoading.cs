@@ -200,7 +200,7 @@ namespace Core
             spriteBatch.Draw(pixelTexture, consoleBarRect, new Color(30, 20, 24));
             // A maximum of zero or less shows an empty bar instead of dividing by zero. For
             // example, 30 of 120 gives 0.25.
-            float progress = ((ProgressMax <= 0) ? 0f : MathHelper.Clamp((float)ProgressValue / (float)ProgressMax, 0f, 1f));
+            float progress = ((ProgressMax <= 0) ? 0f : MathHelper.Clamp((float)ProgressValue / ProgressMax, 0f, 1f));
             // The fill is inset 2px on each side, so its full width is 426px; at 0.25 it is 106px.
             int fillWidth = (int)((consoleBarRect.Width - 4) * progress);
             if (fillWidth > 0)
@@ -218,8 +218,7 @@ namespace Core
             if (MessageTimer > 0f)
             {
                 string hint = StringTable.LoadingHint();
-                var consoleOutput = HintSize2;
-                Vector2 hintSize = consoleOutput;
+                Vector2 hintSize = HintSize2;
                 Vector2 hintPosition = new Vector2(windowRect.X + (windowRect.Width - hintSize.X) / 2f, windowRect.Bottom + 20);
                 spriteBatch.DrawString(Font, hint, hintPosition, Color.LightGray);
             }

@@ -438,7 +438,7 @@ public partial class GameSession : Game
 			Point origin = GetPendingEntity().TilePoint();
 			TimeSpan elapsed = GetElapsedTime();
 			// The pulse swings between 0.7 and 1.0, with a period of about 2.1 s.
-			float pulse = (float)(Math.Sin((double)((float)elapsed.TotalSeconds * 3f)) * 0.15 + 0.85);
+			float pulse = (float)(Math.Sin((float)elapsed.TotalSeconds * 3f) * 0.15 + 0.85);
 			for (int i = 0; i < neighborOffsets.Length; i++)
 			{
 				Point offset = neighborOffsets[i];
@@ -486,7 +486,7 @@ public partial class GameSession : Game
 		{
 			TimeSpan highlightTime = GetElapsedTime();
 			// The alpha swings between 0.35 and 0.65, with a period of about 1.6 s.
-			float glow = (float)(Math.Sin((double)((float)highlightTime.TotalSeconds * 4f)) * 0.5 + 0.5);
+			float glow = (float)(Math.Sin((float)highlightTime.TotalSeconds * 4f) * 0.5 + 0.5);
 			Color highlightColor = Color.Gold * (0.35f + 0.3f * glow);
 			foreach (Building building in BuildingsByCell.Values)
 			{
@@ -958,7 +958,7 @@ public partial class GameSession : Game
 				return;
 			}
 
-			focusTimer += (float)((double)hero.GetElapsedTicks() * 0.02) * elapsed;
+			focusTimer += (float)(hero.GetElapsedTicks() * 0.02) * elapsed;
 			long drained = (long)focusTimer;
 			if (drained > 0)
 			{

@@ -244,8 +244,8 @@ namespace Core
             RefreshUiScale();
             // ScreenWidth and ScreenHeight are in UI units, not pixels. For example, a 1920x1080
             // backbuffer at scale 1.5 gives 1280x720.
-            ScreenWidth = (int)System.Math.Round((double)(width / GetUiScale()));
-            ScreenHeight = (int)System.Math.Round((double)(height / GetUiScale()));
+            ScreenWidth = (int)System.Math.Round(width / GetUiScale());
+            ScreenHeight = (int)System.Math.Round(height / GetUiScale());
             textures?.EnsureViewportTarget(base.GraphicsDevice);
             LayoutItems();
             Minimap?.UpdateLayout(ScreenWidth, ScreenHeight);
@@ -584,14 +584,12 @@ void SetDifficulty(EvvaBex.Interfaces.DifficultyLevel difficulty)
                 long newCoins = ToTicks(coinsRaw);
                 long newXP = ToTicks(xpRaw);
 
-                int newCraft = baseCraftLevel;
-
                 // The modifier totals are applied to the values already rounded by the first
                 // ToTicks, so each of these stats is converted twice.
                 double coinsScaled = (double)newCoins * modifiers.TotalDamageMultiplier;
                 double xpScaled = (double)newXP * modifiers.TotalRangeMultiplier;
                 long newCoinsMult = ToTicks(coinsScaled);
-                int newCraftMult = (int)(newCraft * modifiers.TotalSpeedMultiplier);
+                int newCraftMult = (int)(baseCraftLevel * modifiers.TotalSpeedMultiplier);
                 long newXpMult = ToTicks(xpScaled);
                 // Flat XP is clamped at zero, so a negative pierce total cannot make it negative.
                 long newXpFlat = Math.Max(0L, (long)flatXp + (long)modifiers.TotalExtraPierce);
@@ -665,8 +663,6 @@ EvvaBex.Interfaces.DifficultyLevel level,
             settings.SetPrimaryScale(primaryScale);
             settings.SetSecondaryScale(secondaryScale);
 
-            var profile = settings;
-
             HasShield = level == EvvaBex.Interfaces.DifficultyLevel.Impossible;
             // The tier only matters on Impossible (clamped to 1–5) and Legendary (clamped to 1–7).
             // Every other level resets both tiers to 1, so tier 9 on Legendary becomes 7.
@@ -681,7 +677,7 @@ level == EvvaBex.Interfaces.DifficultyLevel.Legendary
     : 1;
             // The profile is stored before SetDifficulty runs. It is therefore replaced even when
             // SetDifficulty returns early because a board or layout already exists.
-            Difficulty = profile;
+            Difficulty = settings;
             SetDifficulty(level);
 
             // Gold is scaled only once per IsHealthScaled, and the result is truncated. 1000 at
