@@ -79,7 +79,7 @@ public partial class GameSession : Game
 			Vector2 from = source.GetCenter2();
 			foreach (Building neighbor in BuildingsByCell.Values)
 			{
-				if (neighbor != null && neighbor.HasHealth() && neighbor != source && neighbor.Group == source.Group && Vector2.Distance(from, neighbor.GetCenter2()) <= source.ComputeDamage())
+				if (neighbor != null && neighbor.HasHealth() && neighbor != source && neighbor.Group == source.Group && Vector2.Distance(from, neighbor.GetCenter2()) <= source.EffectiveRange())
 				{
 					neighbor.Regen(neighbor.Regen() + bonus);
 				}

@@ -185,7 +185,7 @@ namespace Core
             }
             // The seeker stops chasing at 85% of its attack range, so it engages from slightly
             // inside the limit. When v() holds, the range is further capped at 80% of R().
-            float engageRange = this.Body.ComputeDamage() * 0.85f;
+            float engageRange = this.Body.EffectiveRange() * 0.85f;
             if (this.Body.IsHiddenState())
                 engageRange = System.Math.Min(engageRange, this.Body.GetScaledRange() * 0.8f);
             Vector2? chaseTarget = this.GetChaseTarget();
@@ -815,7 +815,7 @@ namespace Core
             (string, string)[] rightStats = new (string, string)[]
             {
                 new (StringTable.DR(), this.Body.Attack().ToString(StringTable.DO(), cardFormat)),
-                new (StringTable.Dr(), (this.Body.ComputeDamage()).ToString(StringTable.DS(), cardFormat)),
+                new (StringTable.Dr(), (this.Body.EffectiveRange()).ToString(StringTable.DS(), cardFormat)),
                 new (StringTable.Ds(), this.Body.startTick.ToString(StringTable.DO(), cardFormat))
             };
             float lineHeight = font.MeasureString(StringTable.DT()).Y;

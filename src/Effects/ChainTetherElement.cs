@@ -76,7 +76,7 @@ namespace Effects
             for (int m = 0; m <= ChainLength; m++)
             {
                 // Range is read again on each hop; without a Tint the fallback reach is 900.
-                float range = (Tint != null) ? Tint.ComputeDamage() : 900f;
+                float range = (Tint != null) ? Tint.EffectiveRange() : 900f;
                 Enemy next = Enumerable.Where(hit_tiles, delegate (Enemy enemy)
                 {
                     if (!enemy.IsAlive())

@@ -510,7 +510,7 @@ public partial class Building
 
     long splash = Math.Max(1L, (long)(damage * factor));
     Vector2 origin = GetAnchorPoint();
-    float radius = this.ComputeDamage();
+    float radius = this.EffectiveRange();
     foreach (Enemy enemy in level.ActiveEnemies)
       if (!(enemy == null || enemy == source || !enemy.IsAlive() || Vector2.Distance(origin, enemy.Position) > radius))
             enemy.TakeHit(splash, PrimaryElement(), this, false, null, .8f, false, null, false);
@@ -519,7 +519,7 @@ public partial class Building
     long blastDamage = Math.Max(1L, (long)(damage * factor));
     Vector2 origin = GetAnchorPoint();
     // Squared distances are compared so no square root is needed per target.
-    float radiusSquared = this.ComputeDamage() * this.ComputeDamage();
+    float radiusSquared = this.EffectiveRange() * this.EffectiveRange();
     Dictionary<Point, Building> buildings = GameSession.GetInstance().BuildingsByCell;
     if (buildings != null)
     {

@@ -338,9 +338,9 @@ namespace App.Rendering
                     foreach (Building other in session.BuildingsByCell.Values)
                     {
                         // Counts living Energy buildings that AutoBuilder.AreAllies pairs with this Group
-                        // and that lie within ComputeDamage distance. This building itself is
+                        // and that lie within EffectiveRange distance. This building itself is
                         // excluded.
-                        if (other != this && other.HasHealth() && other.HasElement(EvvaBex.ElementType.Energy) && AutoBuilder.AreAllies(other.Group, Group) && Vector2.Distance(other.Position, Position) <= (float)ComputeDamage())
+                        if (other != this && other.HasHealth() && other.HasElement(EvvaBex.ElementType.Energy) && AutoBuilder.AreAllies(other.Group, Group) && Vector2.Distance(other.Position, Position) <= (float)EffectiveRange())
                         {
                             count++;
                         }
@@ -366,7 +366,7 @@ namespace App.Rendering
                     Vector2 center = Position + new Vector2(tileSize / 2f, tileSize / 2f);
                     foreach (Enemy enemy in session.ActiveLevel.ActiveEnemies)
                     {
-                        if (!IsHostileProjectile(enemy) || Vector2.Distance(enemy.Position, center) > ComputeDamage())
+                        if (!IsHostileProjectile(enemy) || Vector2.Distance(enemy.Position, center) > EffectiveRange())
                         {
                             continue;
                         }

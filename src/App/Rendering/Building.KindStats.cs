@@ -258,9 +258,9 @@ namespace App.Rendering
 			TileMap currentMapData = GameSession.GetInstance().Grid;
 			float tilePixelSize = (float)currentMapData.GetTileSize();
 			comparer.Origin = this.Position + new Vector2(tilePixelSize / 2f, tilePixelSize / 2f);
-			// The ComputeDamage value serves as the radius here. It is squared so it can be
+			// The EffectiveRange value serves as the radius here. It is squared so it can be
 			// compared with DistanceSquared without a square root.
-			float rangeSquared = this.ComputeDamage() * this.ComputeDamage();
+			float rangeSquared = this.EffectiveRange() * this.EffectiveRange();
 			int width = currentMapData.Cells.GetLength(0);
 			int height = currentMapData.Cells.GetLength(1);
 			// Candidates is a shared static buffer. It is cleared before and after each volley so

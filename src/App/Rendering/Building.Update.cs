@@ -297,7 +297,7 @@ namespace App.Rendering {
                     Vector2 center = Position + new Vector2(tileSize / 2f, tileSize / 2f);
                     Vector2 halfTile = new Vector2(tileSize / 2f, tileSize / 2f);
 
-                    float range = ComputeDamage();
+                    float range = EffectiveRange();
                     float rangeSquared = range * range;
                     Building nearest = null;
                     float nearestDistance = float.MaxValue;
@@ -346,7 +346,7 @@ namespace App.Rendering {
             // themselves are handled by the path pass below.
             if (attackCooldown <= 0f && Group >= 0 && !IsDisabled && CanAttack() && GameSession.GetInstance().Agents.Count > 0) {
                 Vector2 anchor = GetAnchorPoint();
-                float range = ComputeDamage();
+                float range = EffectiveRange();
                 float rangeSquared = range * range;
                 bool enemyInRange = false;
 
@@ -409,7 +409,7 @@ namespace App.Rendering {
                     int tileSize = grid.GetTileSize();
                     Vector2 center = Position + new Vector2(tileSize / 2f, tileSize / 2f);
 
-                    float range = ComputeDamage();
+                    float range = EffectiveRange();
                     float rangeSquared = range * range;
                     int width = grid.Cells.GetLength(0);
                     int height = grid.Cells.GetLength(1);
@@ -506,7 +506,7 @@ namespace App.Rendering {
                         ? GameSession.GetInstance().Grid.GetTileSize()
                         : 300f;
                     Vector2 center = Position + new Vector2(tileSize / 2f, tileSize / 2f);
-                    float rangeSquared = ComputeDamage() * ComputeDamage();
+                    float rangeSquared = EffectiveRange() * EffectiveRange();
                     Seeker nearestSeeker = null;
                     float seekerDistance = rangeSquared;
 
@@ -602,7 +602,7 @@ namespace App.Rendering {
         }
 
         /// <summary>
-        /// Every 0.5 s, allied buildings of the same element within ComputeDamage() get the larger
+        /// Every 0.5 s, allied buildings of the same element within EffectiveRange() get the larger
         /// of their bonus and this ScaleBonus. Height 1.1 outlasts the 0.5 s period, so the bonus
         /// does not lapse between pulses while the ally stays in range.
         /// </summary>
@@ -614,7 +614,7 @@ namespace App.Rendering {
             foreach (Building other in GameSession.GetInstance().BuildingsByCell.Values) {
                 if (other == this || !other.HasHealth() || other.IsDefaultType()) continue;
                 if (other.PrimaryElement() != PrimaryElement()) continue;
-                if (!AutoBuilder.AreAllies(other.Group, Group) || Vector2.Distance(Position, other.Position) > ComputeDamage()) continue;
+                if (!AutoBuilder.AreAllies(other.Group, Group) || Vector2.Distance(Position, other.Position) > EffectiveRange()) continue;
                 other.NatureBonus = Math.Max(other.NatureBonus, ScaleBonus());
                 other.Height = 1.1f;
             }

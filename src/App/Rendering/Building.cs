@@ -572,12 +572,12 @@ namespace App.Rendering
       return this.isFlagged;
     }
 
-    public float ComputeDamage()
+    public float EffectiveRange()
     {
-      float damage = this.AttackRange() * (1f + this.Stats().LightningLevel) * GameSession.GetInstance().GetWeakenModifier(this.Group) * GameSession.GetInstance().GetBoostMultiplier() * this.GetEmpowerMultiplier();
+      float range = this.AttackRange() * (1f + this.Stats().LightningLevel) * GameSession.GetInstance().GetWeakenModifier(this.Group) * GameSession.GetInstance().GetBoostMultiplier() * this.GetEmpowerMultiplier();
       // While a burst window is open, the larger of the normal figure and the burst amount is
       // used.
-      return (double) this.cooldownLeft > 0.0 ? Math.Max(damage, this.burstDamage) : damage;
+      return (double) this.cooldownLeft > 0.0 ? Math.Max(range, this.burstDamage) : range;
     }
 
     internal float GetEmpowerMultiplier() => !this.IsIsolated ? 1f : 1.3f;
