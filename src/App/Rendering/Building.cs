@@ -67,7 +67,7 @@ namespace App.Rendering
     private string lastTypeName;
     private bool isFlagged;
     private float cooldownLeft;
-    private float burstDamage;
+    private float burstRange;
     private const float BurstWindow = 5f;
     private int stacks = 1;
     private double accumulator;
@@ -577,7 +577,7 @@ namespace App.Rendering
       float range = this.AttackRange() * (1f + this.Stats().LightningLevel) * GameSession.GetInstance().GetWeakenModifier(this.Group) * GameSession.GetInstance().GetBoostMultiplier() * this.GetEmpowerMultiplier();
       // While a burst window is open, the larger of the normal figure and the burst amount is
       // used.
-      return (double) this.cooldownLeft > 0.0 ? Math.Max(range, this.burstDamage) : range;
+      return (double) this.cooldownLeft > 0.0 ? Math.Max(range, this.burstRange) : range;
     }
 
     internal float GetEmpowerMultiplier() => !this.IsIsolated ? 1f : 1.3f;
@@ -588,7 +588,7 @@ namespace App.Rendering
     {
       // Inside an open window a smaller amount never lowers the burst. Every call restarts the
       // window at the full 5 seconds.
-      this.burstDamage = (double) this.cooldownLeft > 0.0 ? Math.Max(this.burstDamage, amount) : amount;
+      this.burstRange = (double) this.cooldownLeft > 0.0 ? Math.Max(this.burstRange, amount) : amount;
       this.cooldownLeft = 5f;
     }
 
