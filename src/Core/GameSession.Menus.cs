@@ -175,7 +175,7 @@ public partial class GameSession : Microsoft.Xna.Framework.Game
         // The character is loaded only for a positive id and only when the profile has status
         // text. With the default id 0 the load task stays null.
         if (characterId > 0L && PlayerProfile.HasStatusText)
-            sessionTask = EvvaBex.Leaderboard.EvvabexAccountApi.LoadRoguelikeCharacterAsync(PlayerProfile.StatusText, characterId);
+            sessionTask = EvvaBex.Leaderboard.EvvabexAccountApi.LoadRoguelikeCharacterAsync(PlayerProfile.Token, characterId);
         this.StartSequence(new (string, System.Action)[]
         {
             (StringTable.MenuFirstOption(), new System.Action(ResetRunLevel)),

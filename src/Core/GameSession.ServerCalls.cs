@@ -140,13 +140,13 @@ namespace Core
         {
             // As an async void method, any exception thrown after the await cannot be caught by
             // the caller.
-            string token = PlayerProfile.StatusText;
+            string token = PlayerProfile.Token;
             var result = await EvvabexAccountApi.ValidateSessionAsync(token);
             // The session may have changed while the check was in flight.
-            if (PlayerProfile.StatusText != token) return;
+            if (PlayerProfile.Token != token) return;
             if (result.Success)
             {
-                PlayerProfile.SetLabels(result.Username, result.Email, PlayerProfile.StatusText);
+                PlayerProfile.SetLabels(result.Username, result.Email, PlayerProfile.Token);
                 PlayerProfile.ApplyRankedInfo(result.Ranked);
                 PlayerProfile.ApplyAccountInfo(result);
             }
@@ -196,7 +196,7 @@ namespace Core
             // show the old rank next to the new one.
             string previousRank = PlayerProfile.RankTitle;
             AccountApiResult matchResult = await EvvabexAccountApi.SubmitRankedResultAsync(
-                PlayerProfile.StatusText,
+                PlayerProfile.Token,
                 isRanked,
                 HasBoost,
                 GetActiveLevel(),
@@ -293,7 +293,7 @@ namespace Core
             try
             {
                 var accountResult = await EvvabexAccountApi.SaveRoguelikeCharacterAsync(
-                    PlayerProfile.StatusText,
+                    PlayerProfile.Token,
                     sessionStartTicks,
                     saveData.Planet,
                     saveData.Ranked,
@@ -409,7 +409,7 @@ namespace Core
             // fails.
             lastSaveTime = DateTime.UtcNow;
             AccountApiResult matchResult = await EvvabexAccountApi.StartRankedMatchAsync(
-                PlayerProfile.StatusText,
+                PlayerProfile.Token,
                 HasBoost,
                 GetActiveLevel(),
                 StringTable.ClientVersion());
@@ -480,7 +480,7 @@ namespace Core
                     stage,
                     score,
                     PlayerProfile.HasStatusText ? StringTable.AccountIdPrefix() + PlayerProfile.PrimaryLabel : Guid.NewGuid().ToString(),
-                    PlayerProfile.HasStatusText ? PlayerProfile.StatusText : null);
+                    PlayerProfile.HasStatusText ? PlayerProfile.Token : null);
                 string cleanResponse = StripNonPrintable(response);
                 Messages.Add(StringTable.ScoreSubmittedPrefix() + cleanResponse);
                 MessageTimes.Add(0f);

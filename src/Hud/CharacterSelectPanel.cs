@@ -143,7 +143,7 @@ namespace Hud
 
             loading = true;
             errorText = StringTable.t();
-            listTask = EvvabexAccountApi.ListRoguelikeCharactersAsync(Menus.PlayerProfile.StatusText);
+            listTask = EvvabexAccountApi.ListRoguelikeCharactersAsync(Menus.PlayerProfile.Token);
         }
 
         /// <summary>
@@ -154,7 +154,7 @@ namespace Hud
         {
             if (deleteTask != null && !deleteTask.IsCompleted) return;
             pendingDeleteId = 0L;
-            deleteTask = EvvabexAccountApi.DeleteRoguelikeCharacterAsync(Menus.PlayerProfile.StatusText, characterId);
+            deleteTask = EvvabexAccountApi.DeleteRoguelikeCharacterAsync(Menus.PlayerProfile.Token, characterId);
         }
 
         /// <summary>Harvest finished list/delete tasks on the update thread.</summary>

@@ -432,7 +432,7 @@ namespace Menus
             // The token is captured before Reset clears the profile. The server logout is sent
             // without waiting, after local state is already gone, so a failed call leaves the
             // player logged out locally anyway.
-            string token = PlayerProfile.StatusText;
+            string token = PlayerProfile.Token;
             PlayerProfile.Reset();
             AccountStore.Clear();
             SwitchTo(MenuState.Login);
@@ -445,13 +445,13 @@ namespace Menus
             // On success the existing token is kept and the other data comes from the server. Only
             // an error containing the specific expiry text clears the session; other failures,
             // such as network errors, leave it in place.
-            string token = PlayerProfile.StatusText;
+            string token = PlayerProfile.Token;
             AccountApiResult result = await EvvabexAccountApi.ValidateSessionAsync(token);
             // The session may have changed while the check was in flight.
-            if (PlayerProfile.StatusText != token) return;
+            if (PlayerProfile.Token != token) return;
             if (result.Success)
             {
-                PlayerProfile.SetLabels(result.Username, result.Email, PlayerProfile.StatusText);
+                PlayerProfile.SetLabels(result.Username, result.Email, PlayerProfile.Token);
                 PlayerProfile.ApplyRankedInfo(result.Ranked);
                 PlayerProfile.ApplyAccountInfo(result);
             }

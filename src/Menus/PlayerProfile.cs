@@ -10,7 +10,7 @@ namespace Menus
     {
         public static string PrimaryLabel = StringTable.t();
         public static string SecondaryLabel = StringTable.t();
-        public static string StatusText = StringTable.t();
+        public static string Token = StringTable.t();
 
         public static bool HasRankData = false;
         public static int Division = 0; // 0..5
@@ -30,9 +30,9 @@ namespace Menus
         /// </summary>
         public static int RoguelikeLevel => ProgressionTable.LevelOf(RoguelikePoints);
         public static int RoguelikeSubLevel => ProgressionTable.StarsWithinLevel(RoguelikePoints);
-        // StatusText starts as t(), the empty text, which the hidden-text placeholder does not keep
+        // Token starts as t(), the empty text, which the hidden-text placeholder does not keep
         // empty, so it is compared as well.
-        public static bool HasStatusText => StatusText.Length > 0 && StatusText != StringTable.t();
+        public static bool HasStatusText => Token.Length > 0 && Token != StringTable.t();
         /// <summary>
         /// Division 5 has a single title with no tier; other divisions append a tier name, with
         /// Tier clamped to 1..5 since index 0 of TierNames is unused.
@@ -40,7 +40,7 @@ namespace Menus
         public static string RankTitle { get { int division = System.Math.Clamp(Division, 0, 5); if (division == 5) return StringTable.aGg(); return RankNames[division] + StringTable.DL() + TierNames[System.Math.Clamp(Tier, 1, 5)]; } }
         public static string RoguelikeLabel => ProgressionTable.LevelTitle(RoguelikePoints);
 
-        public static void SetLabels(string primary, string secondary, string status) { PrimaryLabel = primary; SecondaryLabel = secondary; StatusText = status; }
+        public static void SetLabels(string primary, string secondary, string token) { PrimaryLabel = primary; SecondaryLabel = secondary; Token = token; }
 
         public static void ApplyRankedInfo(RankedInfo info)
         {
@@ -70,7 +70,7 @@ namespace Menus
         {
             PrimaryLabel = StringTable.t();
             SecondaryLabel = StringTable.t();
-            StatusText = StringTable.t();
+            Token = StringTable.t();
             HasRankData = false;
             Division = 0;
             Tier = 5;

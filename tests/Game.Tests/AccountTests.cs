@@ -64,7 +64,7 @@ public class AccountTests
                 Fill(menu, "registerFields", name, name + "@example.org", "secret123", "secret123");
                 SubmitAndWait(game, menu);
                 Assert.Equal(name, PlayerProfile.PrimaryLabel);
-                Assert.Equal(PlayerProfile.StatusText, AccountStore.Load()?.Token);
+                Assert.Equal(PlayerProfile.Token, AccountStore.Load()?.Token);
 
                 Drive.Call(menu, "Logout");
                 Assert.False(PlayerProfile.HasStatusText);
@@ -79,7 +79,7 @@ public class AccountTests
                 Fill(menu, "loginFields", name, "secret123");
                 SubmitAndWait(game, menu);
                 Assert.Equal(name, PlayerProfile.PrimaryLabel);
-                Assert.Equal(PlayerProfile.StatusText, AccountStore.Load()?.Token);
+                Assert.Equal(PlayerProfile.Token, AccountStore.Load()?.Token);
             }
             finally
             {
@@ -135,7 +135,7 @@ public class AccountTests
                 {
                     Drive.Until(game, () => PlayerProfile.HasRankData);
                     Assert.Equal(name, PlayerProfile.PrimaryLabel);
-                    Assert.Equal(saved.Token, PlayerProfile.StatusText);
+                    Assert.Equal(saved.Token, PlayerProfile.Token);
 
                     // The Account menu signs out too once the server has forgotten the token.
                     Assert.True(EvvabexAccountApi.LogoutAsync(saved.Token).Result.Success);
@@ -208,7 +208,7 @@ public class AccountTests
             try
             {
                 Drive.SignIn();
-                string token = PlayerProfile.StatusText;
+                string token = PlayerProfile.Token;
                 long Seed(bool ranked) => EvvabexAccountApi.SaveRoguelikeCharacterAsync(token, 0, 1, ranked, 2, 0, 1, 5, 3, 100, 4, false, false, "", "").Result.CharacterId;
                 long first = Seed(true), second = Seed(false);
 
