@@ -322,7 +322,7 @@ namespace Core
 
         private void DrawPortrait()
         {
-            if (!this.IsStartSelected() || !PlayerProfile.HasStatusText || ParticleTexture == null) return;
+            if (!this.IsStartSelected() || !PlayerProfile.HasToken || ParticleTexture == null) return;
             var adventurBox = this.GetPortraitBounds();
             bool isHover = adventurBox.Contains(ScaledMouse.GetScaledState().Position);
             float cSeed = 0.5f + 0.5f * (float)Math.Sin(this.Time * 3f);

@@ -174,7 +174,7 @@ public partial class GameSession : Microsoft.Xna.Framework.Game
         IsDirty = false;
         // The character is loaded only for a positive id and only when the profile has status
         // text. With the default id 0 the load task stays null.
-        if (characterId > 0L && PlayerProfile.HasStatusText)
+        if (characterId > 0L && PlayerProfile.HasToken)
             sessionTask = EvvaBex.Leaderboard.EvvabexAccountApi.LoadRoguelikeCharacterAsync(PlayerProfile.Token, characterId);
         this.StartSequence(new (string, System.Action)[]
         {
@@ -207,7 +207,7 @@ public partial class GameSession : Microsoft.Xna.Framework.Game
     private void ShowStartMenu()
     {
         // Without a logged-in profile, the account screen is shown instead of the title menu.
-        if (!PlayerProfile.HasStatusText)
+        if (!PlayerProfile.HasToken)
         {
             Messages.Add(StringTable.LoginRequiredMessage());
             // Messages and MessageTimes are parallel lists and are always appended together, with
@@ -827,7 +827,7 @@ public partial class GameSession : Microsoft.Xna.Framework.Game
         isConfirmShown = false;
         // Without a logged-in profile, a message is queued and the account screen opens instead of
         // character select.
-        if (!PlayerProfile.HasStatusText)
+        if (!PlayerProfile.HasToken)
         {
             Messages.Add(StringTable.CharacterLoginRequiredMessage());
             MessageTimes.Add(0.0f);

@@ -476,7 +476,7 @@ namespace Core
                 string sender;
                 // A numbered name is used when the profile has no status text or a blank label. A
                 // real label has non-printable characters removed first.
-                if (!PlayerProfile.HasStatusText || string.IsNullOrWhiteSpace(PlayerProfile.PrimaryLabel))
+                if (!PlayerProfile.HasToken || string.IsNullOrWhiteSpace(PlayerProfile.PrimaryLabel))
                   sender = $"{StringTable.Gk()}{this.LocalPlayer.Level}";
                 else
                   sender = GameSession.StripNonPrintable(PlayerProfile.PrimaryLabel);

@@ -164,7 +164,7 @@ namespace Core
                 return;
             }
 
-            if (!IsNoDialog() || !PlayerProfile.HasStatusText)
+            if (!IsNoDialog() || !PlayerProfile.HasToken)
             {
                 return;
             }
@@ -253,7 +253,7 @@ namespace Core
                 return;
             }
 
-            if (!PlayerProfile.HasStatusText)
+            if (!PlayerProfile.HasToken)
             {
                 Messages.Add(StringTable.NotLoggedInMessage());
                 MessageTimes.Add(0f);
@@ -385,7 +385,7 @@ namespace Core
                 return;
             }
 
-            if (!IsNoDialog() || !PlayerProfile.HasStatusText)
+            if (!IsNoDialog() || !PlayerProfile.HasToken)
             {
                 return;
             }
@@ -466,7 +466,7 @@ namespace Core
                 // The name comes from the dialog text, then Subtitle, then the logged-in label if
                 // still blank, and finally the default name. It is trimmed before use.
                 string playerName = NameInputDialog?.StatusText() ?? Subtitle;
-                if (string.IsNullOrWhiteSpace(playerName) && PlayerProfile.HasStatusText)
+                if (string.IsNullOrWhiteSpace(playerName) && PlayerProfile.HasToken)
                 {
                     playerName = PlayerProfile.PrimaryLabel;
                 }
@@ -479,8 +479,8 @@ namespace Core
                     playerName,
                     stage,
                     score,
-                    PlayerProfile.HasStatusText ? StringTable.AccountIdPrefix() + PlayerProfile.PrimaryLabel : Guid.NewGuid().ToString(),
-                    PlayerProfile.HasStatusText ? PlayerProfile.Token : null);
+                    PlayerProfile.HasToken ? StringTable.AccountIdPrefix() + PlayerProfile.PrimaryLabel : Guid.NewGuid().ToString(),
+                    PlayerProfile.HasToken ? PlayerProfile.Token : null);
                 string cleanResponse = StripNonPrintable(response);
                 Messages.Add(StringTable.ScoreSubmittedPrefix() + cleanResponse);
                 MessageTimes.Add(0f);

@@ -60,7 +60,7 @@ public partial class GameSession : Microsoft.Xna.Framework.Game
         selectedSlot.AddClicked(ShowEventLog);
         AccountData account = AccountStore.Load();
         // A saved account starts loading only when no status text is set yet.
-        if (account != null && !PlayerProfile.HasStatusText)
+        if (account != null && !PlayerProfile.HasToken)
         {
             PlayerProfile.SetLabels(account.Username, account.Email, account.Token);
             CheckAccountAsync();

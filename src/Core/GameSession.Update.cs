@@ -287,7 +287,7 @@ namespace Core
                 selectedSlot.SetPosition(new Vector2(ScreenWidth - selectedSlot.width - 24, ScreenHeight - selectedSlot.height - 24));
                 selectedSlot.Update(mouse);
             }
-            if (!showMessage && base.IsActive && !menuBlocked && IsStartSelected() && PlayerProfile.HasStatusText && ParticleTexture != null)
+            if (!showMessage && base.IsActive && !menuBlocked && IsStartSelected() && PlayerProfile.HasToken && ParticleTexture != null)
             {
                 // The portrait opens the info screen on release, and only when the release lands
                 // inside its bounds after a press.

@@ -478,7 +478,7 @@ void SetDifficulty(EvvaBex.Interfaces.DifficultyLevel difficulty)
             // A save needs no open dialog, at least one power-up, status text, and a grid that is
             // not visible, locked, editing or hovered. force only bypasses the suspended check.
             if (IsNoDialog() == false || HasAnyPowerUp() == false) return;
-            if (PlayerProfile.HasStatusText == false) return;
+            if (PlayerProfile.HasToken == false) return;
 
             if (Grid != null && (Grid.IsVisible() || Grid.IsLocked() || Grid.IsEditing() || Grid.IsHovered())) return;
             if (IsSuspended == true && force == false) return;

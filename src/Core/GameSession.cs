@@ -719,7 +719,7 @@ namespace Core
             this.SetTransitionActive(active);
             // Only a deactivation with a dialog still set and no profile status text posts the
             // notice and resets the game. Activating never does.
-            if (active || this.ActiveDialog == null || PlayerProfile.HasStatusText)
+            if (active || this.ActiveDialog == null || PlayerProfile.HasToken)
                 return;
             this.Messages.Add(StringTable.SessionLostNotice());
             this.MessageTimes.Add(0.0f);
@@ -731,12 +731,12 @@ namespace Core
         /// result as &amp;&amp;. The tier is 0 whenever the grid is visible or there is a board, a
         /// layout or an exit. Otherwise the division is clamped to 0–5.
         /// </summary>
-        internal int GetScoreTier() => !(this.IsNoDialog() & this.HasAnyPowerUp() && PlayerProfile.HasStatusText) || this.Grid?.IsVisible() == true || this.HasBoard() || this.HasActiveLayout() || this.HasExit() ? 0 : Math.Clamp(PlayerProfile.Division, 0, 5);
+        internal int GetScoreTier() => !(this.IsNoDialog() & this.HasAnyPowerUp() && PlayerProfile.HasToken) || this.Grid?.IsVisible() == true || this.HasBoard() || this.HasActiveLayout() || this.HasExit() ? 0 : Math.Clamp(PlayerProfile.Division, 0, 5);
 
         /// <summary>
         /// GetIsReady needs both an active layout and a ranked run, so unranked runs always give 0.
         /// </summary>
-        internal int GetRageLevel() => !this.GetIsReady() || !PlayerProfile.HasStatusText ? 0 : Math.Clamp(PlayerProfile.RoguelikeLevel, 0, 5);
+        internal int GetRageLevel() => !this.GetIsReady() || !PlayerProfile.HasToken ? 0 : Math.Clamp(PlayerProfile.RoguelikeLevel, 0, 5);
 
         /// <summary>
         /// Level 0 gives exactly 1.0, and the first level jumps to 1.15. Each further level adds
@@ -747,7 +747,7 @@ namespace Core
         /// <summary>
         /// Unlike GetRageLevel, this needs only an active layout, not a ranked run.
         /// </summary>
-        internal int GetBossLevel() => !this.HasActiveLayout() || !PlayerProfile.HasStatusText ? 0 : Math.Clamp(PlayerProfile.RoguelikeLevel, 0, 5);
+        internal int GetBossLevel() => !this.HasActiveLayout() || !PlayerProfile.HasToken ? 0 : Math.Clamp(PlayerProfile.RoguelikeLevel, 0, 5);
 
         internal bool HasBossLevelOne() => this.GetBossLevel() >= 1;
 
@@ -794,7 +794,7 @@ namespace Core
         /// <summary>
         /// Without profile status text there is no bonus, and the rank table is not consulted.
         /// </summary>
-        internal int GetBonusScore() => !PlayerProfile.HasStatusText ? 0 : ProgressionTable.RankIndex(PlayerProfile.RoguelikePoints);
+        internal int GetBonusScore() => !PlayerProfile.HasToken ? 0 : ProgressionTable.RankIndex(PlayerProfile.RoguelikePoints);
 
         internal int GetCounter(string key)
         {
@@ -827,7 +827,7 @@ namespace Core
 
         internal void LogDefeatMessage()
         {
-            if (!this.HasActiveLayout() || !PlayerProfile.HasStatusText)
+            if (!this.HasActiveLayout() || !PlayerProfile.HasToken)
                 return;
             // The pending amount is five per rank step. For example, rank index 3 gives 15. It
             // stays assigned even when the message below is skipped.

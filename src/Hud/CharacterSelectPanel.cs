@@ -133,7 +133,7 @@ namespace Hud
         /// <summary>Requests the character list from the account service.</summary>
         private void Load()
         {
-            if (!Menus.PlayerProfile.HasStatusText)
+            if (!Menus.PlayerProfile.HasToken)
             {
                 errorText = StringTable.Bbh();
                 return;

@@ -30,7 +30,7 @@ namespace Hud {
             string currentMap = App.Rendering.BossController.CurrentTitle;
             locationText = currentMap != null ? App.Strings.StringTable.BCJ() + currentMap : App.Strings.StringTable.BCi();
             showNotice = session.IsRankedRunActive();
-            profileText = Menus.PlayerProfile.HasStatusText ? App.Strings.StringTable.BbV() + Menus.PlayerProfile.RoguelikeLabel : App.Strings.StringTable.t();
+            profileText = Menus.PlayerProfile.HasToken ? App.Strings.StringTable.BbV() + Menus.PlayerProfile.RoguelikeLabel : App.Strings.StringTable.t();
             open = true;
             pulseTime = 0f;
             fadeTime = 0f;

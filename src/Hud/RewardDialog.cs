@@ -43,7 +43,7 @@ namespace Hud
         {
             // With no status text the line is empty, and Draw then skips that row and its 30 px
             // step.
-            if (!PlayerProfile.HasStatusText) return StringTable.Empty();
+            if (!PlayerProfile.HasToken) return StringTable.Empty();
             return StringTable.RoguelikeLabelPrefix() + PlayerProfile.RoguelikeLabel;
         }
 

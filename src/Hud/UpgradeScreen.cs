@@ -336,7 +336,7 @@ namespace Hud
          LootPicker.DrawVerticalGradient(spriteBatch, pixel, new Rectangle((int)(headingPos.X + headingSize.X) + 26, rulerY - 1, rulerPad, 3), chamberGold, chamberGold, 0.55f * openness);
          LootPicker.DrawSweepGlint(spriteBatch, pixel, new Rectangle((int)headingPos.X, (int)headingPos.Y, (int)headingSize.X, (int)headingSize.Y), phaseTimer, 0.35f * openness);
 
-         string balance = Menus.PlayerProfile.HasStatusText
+         string balance = Menus.PlayerProfile.HasToken
             ? "Host Gold: " + Menus.PlayerProfile.RoguelikeLabel + "   •   Total Gold: " + Menus.PlayerProfile.RoguelikePoints.ToString("N0")
             : "Offline run — gold earned here won't count.";
 

@@ -119,11 +119,11 @@ namespace Menus
             showPassword = false;
             // Having status text is what decides whether a stored session exists. If it does, the
             // menu opens on the profile, otherwise on login.
-            mode = PlayerProfile.HasStatusText ? MenuState.Profile : MenuState.Login;
+            mode = PlayerProfile.HasToken ? MenuState.Profile : MenuState.Login;
             ClearFields();
             // The stored token is revalidated at most once at a time. The busy flag blocks a new
             // refresh while a form request is running.
-            if (PlayerProfile.HasStatusText && !busy) RefreshSession();
+            if (PlayerProfile.HasToken && !busy) RefreshSession();
         }
         public void Close () => active = false;
         private InputField[] CurrentFields ()

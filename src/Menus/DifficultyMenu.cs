@@ -144,7 +144,7 @@ namespace Menus
         /// </summary>
         private static bool IsLocked(DifficultyLevel difficulty)
         {
-            return IsHighTier(difficulty) && !PlayerProfile.HasStatusText;
+            return IsHighTier(difficulty) && !PlayerProfile.HasToken;
         }
 
         /// <summary>Creates the difficulty menu.</summary>
@@ -932,7 +932,7 @@ namespace Menus
             if (x < panelRect.Right - 40) return;
 
             Rectangle box = new(x, y, width, height);
-            bool hasRank = PlayerProfile.HasStatusText;
+            bool hasRank = PlayerProfile.HasToken;
             // Without a rank, reached is -1, so no tier is marked reached and none pulses. With a
             // rank, the level is clamped to 0 to 5 to match the five milestone tiers.
             int reached = hasRank ? Math.Clamp(PlayerProfile.RoguelikeLevel, 0, 5) : -1;

@@ -32,7 +32,7 @@ namespace Menus
         public static int RoguelikeSubLevel => ProgressionTable.StarsWithinLevel(RoguelikePoints);
         // Token starts as t(), the empty text, which the hidden-text placeholder does not keep
         // empty, so it is compared as well.
-        public static bool HasStatusText => Token.Length > 0 && Token != StringTable.t();
+        public static bool HasToken => Token.Length > 0 && Token != StringTable.t();
         /// <summary>
         /// Division 5 has a single title with no tier; other divisions append a tier name, with
         /// Tier clamped to 1..5 since index 0 of TierNames is unused.

@@ -67,13 +67,13 @@ public class AccountTests
                 Assert.Equal(PlayerProfile.Token, AccountStore.Load()?.Token);
 
                 Drive.Call(menu, "Logout");
-                Assert.False(PlayerProfile.HasStatusText);
+                Assert.False(PlayerProfile.HasToken);
                 Assert.Null(AccountStore.Load());
 
                 Fill(menu, "loginFields", name, "secret124");
                 SubmitAndWait(game, menu);
                 Assert.True(Drive.Get<bool>(menu, "realError"));
-                Assert.False(PlayerProfile.HasStatusText);
+                Assert.False(PlayerProfile.HasToken);
                 Assert.Null(AccountStore.Load());
 
                 Fill(menu, "loginFields", name, "secret123");
@@ -111,7 +111,7 @@ public class AccountTests
                 Drive.Call(menu, "Submit");
                 Assert.False(Drive.Get<bool>(menu, "busy"));
                 Assert.Equal(new[] { StringTable.GetString39(), StringTable.GetString39(), StringTable.GetString5063(), StringTable.GetString39() }, Errors());
-                Assert.False(PlayerProfile.HasStatusText);
+                Assert.False(PlayerProfile.HasToken);
             }
             finally
             {
@@ -142,7 +142,7 @@ public class AccountTests
                     AccountMenu menu = OpenAccountMenu(game);
                     Drive.Until(game, () => AccountStore.Load() == null);
                     Thread.Sleep(300);
-                    Assert.False(PlayerProfile.HasStatusText);
+                    Assert.False(PlayerProfile.HasToken);
                     Assert.Equal("Login", Drive.Get<object>(menu, "mode").ToString());
                 }
 
@@ -152,7 +152,7 @@ public class AccountTests
                 using (GameSession game = Drive.NewGame())
                 {
                     Drive.Until(game, () => AccountStore.Load() == null);
-                    Assert.False(PlayerProfile.HasStatusText);
+                    Assert.False(PlayerProfile.HasToken);
                 }
             }
             finally

@@ -307,7 +307,7 @@ public class PlayTests
                 case "duplicateMapButton":
                     // Roguelike needs an account: signed out, the account screen opens instead.
                     Assert.False(T2.Get<bool>(game, "confirmAccepted"));
-                    Assert.False(Menus.PlayerProfile.HasStatusText, Menus.PlayerProfile.Token);
+                    Assert.False(Menus.PlayerProfile.HasToken, Menus.PlayerProfile.Token);
                     Assert.True(T2.Get<bool>(game, "accountMenuOpen"));
                     Assert.Contains(StringTable.CharacterLoginRequiredMessage(), game.Messages);
                     break;
