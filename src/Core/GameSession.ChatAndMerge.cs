@@ -697,10 +697,10 @@ namespace Core
             int padding = 15;
 
             // For kind fc, the grid switches to 10 columns with 4 px gaps, and the slot size comes
-            // from Actions.SelectedIndex().
+            // from Actions.StorageSlotSize().
             if (Actions?.Target?.Kind == StringTable.fc())
             {
-                slotSize = Actions.SelectedIndex();
+                slotSize = Actions.StorageSlotSize();
                 spacing = 4;
                 columns = 10;
             }

@@ -33,7 +33,7 @@ namespace Core
             bool isStorage = building.Kind == StringTable.fc();
             if (isStorage)
             {
-                slotSize = this.Actions?.SelectedIndex() ?? 32;
+                slotSize = this.Actions?.StorageSlotSize() ?? 32;
                 slotGap = 4;
                 columns = 10;
             }

@@ -47,14 +47,14 @@ namespace Hud
             }
         }
 
-        internal int SelectedIndex()
+        internal int StorageSlotSize()
         {
-            return selectedIndex;
+            return storageSlotSize;
         }
 
-        private void SetSelectedIndex(int value)
+        private void SetStorageSlotSize(int value)
         {
-            selectedIndex = value;
+            storageSlotSize = value;
         }
 
         internal bool IsNaming()
@@ -567,8 +567,8 @@ namespace Hud
                 slotGap = 4;
                 int visibleRows = (int)Math.Ceiling(10.0);
                 slotSize = Math.Clamp((screenHeight / 2 - 170) / visibleRows - 4, 20, 36);
-                // After this, SelectedIndex() returns this slot size.
-                SetSelectedIndex(slotSize);
+                // After this, StorageSlotSize() returns this slot size.
+                SetStorageSlotSize(slotSize);
             }
             int capacity = target != null ? target.GetCapacity() : 0;
             // Zero capacity still reserves one row, so the grid never collapses to a negative

@@ -312,7 +312,7 @@ public partial class HoverPanel {
 
         private readonly Rectangle[] slotAreas = new Rectangle[2];
 
-        private int selectedIndex = 32;
+        private int storageSlotSize = 32;
 
         private string lastLabel = StringTable.Blank();
 
