@@ -350,12 +350,12 @@ public partial class GameSession : Game
         if (!fxIntermission)
         {
             Modifiers modifiers = BiomeData.CurrentBiome;
-            if (modifiers != null && modifiers.Threshold > 0f && LocalPlayer != null && LocalPlayer.kwk > 0)
+            if (modifiers != null && modifiers.Threshold > 0f && LocalPlayer != null && LocalPlayer.Gold > 0)
             {
                 // Rounds up with a minimum of 1, and gold never drops below 0. Example: 250 gold
                 // at 0.1 drains 25, and 5 gold at 0.05 still drains 1.
-                int drained = Math.Max(1, (int)Math.Ceiling(LocalPlayer.kwk * modifiers.Threshold));
-                LocalPlayer.kwk = Math.Max(0, LocalPlayer.kwk - drained);
+                int drained = Math.Max(1, (int)Math.Ceiling(LocalPlayer.Gold * modifiers.Threshold));
+                LocalPlayer.Gold = Math.Max(0, LocalPlayer.Gold - drained);
                 Messages.Add($"{StringTable.GL()}{modifiers.DisplayName}{StringTable.JE()}{drained}{StringTable.Bm()}");
                 MessageTimes.Add(0f);
             }
@@ -785,7 +785,7 @@ public partial class GameSession : Game
         MaxLives = Math.Clamp(faData.Lives, 1, Math.Max(1, MaxRerolls));
         if (LocalPlayer != null)
         {
-            LocalPlayer.kwk = Math.Max(0, faData.Gold);
+            LocalPlayer.Gold = Math.Max(0, faData.Gold);
         }
         player.Relocate(Grid.GetOffset2());
         SetAimMode(true);
@@ -807,7 +807,7 @@ public partial class GameSession : Game
             Wave = Math.Max(1, stage),
             Difficulty = (int)(Quest?.GetSelectedDifficulty() ?? DifficultyLevel.Normal),
             Lives = MaxLives,
-            Gold = (LocalPlayer?.kwk ?? 0),
+            Gold = (LocalPlayer?.Gold ?? 0),
             Planet = (int)BiomeData.CurrentKind,
             CharacterId = sessionStartTicks,
             Ranked = sessionChecked,

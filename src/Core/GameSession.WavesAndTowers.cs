@@ -355,7 +355,7 @@ public partial class GameSession : Game
 			// The base reward is 1000 coins, which the hero may boost. If the boost returns 1200,
 			// the message shows 1200 with an extra 200.
 			int reward = ((HasActiveLayout() && player != null) ? player.BoostAttack(baseReward) : baseReward);
-			LocalPlayer.kwk += reward;
+			LocalPlayer.Gold += reward;
 			Messages.Add((reward == baseReward) ? (StringTable.iJ() + baseReward + StringTable.ij()) : (StringTable.iJ() + reward + StringTable.iK() + (reward - baseReward) + StringTable.cd()));
 			MessageTimes.Add(0f);
 			player?.LevelUp();
@@ -845,14 +845,14 @@ public partial class GameSession : Game
 			return false;
 		}
 
-		if (LocalPlayer.kwk < 100000)
+		if (LocalPlayer.Gold < 100000)
 		{
 			Messages.Add(StringTable.iR() + 100000.ToString(StringTable.DO()) + StringTable.Bm());
 			MessageTimes.Add(0f);
 			return false;
 		}
 
-		LocalPlayer.kwk -= 100000;
+		LocalPlayer.Gold -= 100000;
 		retryCount = hero.GetLevel2();
 		foreach (global::Items.ItemDefinition item in hero.Abilities)
 		{
@@ -1004,7 +1004,7 @@ public partial class GameSession : Game
 		{
 			// Each call costs 10 coins while a guard exists, the inventory is open and a level is
 			// active. Coins never go below 0.
-			LocalPlayer.kwk = Math.Max(0, LocalPlayer.kwk - 10);
+			LocalPlayer.Gold = Math.Max(0, LocalPlayer.Gold - 10);
 			Vector2 center = guard.Position + new Vector2((float)Grid.GetTileSize() / 2f, (float)Grid.GetTileSize() / 2f);
 			// The running counter gives each popup its own key.
 			string key = StringTable.iu() + guardIndex++;

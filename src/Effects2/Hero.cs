@@ -801,8 +801,6 @@ public class Hero
 
 	internal int Credits => Target;
 
-	internal int kwk { get => Target; set => Target = value; }
-
 	internal int kvx { get => Capacity; set => Capacity = value; }
 
 	internal Vector2 kwl => Position;

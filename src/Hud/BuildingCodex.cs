@@ -472,7 +472,7 @@ namespace Hud
         {
             this.categories.Clear();
             // Each entry's last argument before the option is its rank gate. 0 means free from the
-            // start; otherwise the player's kwk must reach it.
+            // start; otherwise the player's Gold must reach it.
             var art = GameSession.GetInstance().textures;
 
             var basics = new Group(StringTable.aLy(), Microsoft.Xna.Framework.Color.LimeGreen);
@@ -1057,7 +1057,7 @@ namespace Hud
             this.DrawOutlined(spriteBatch, title, titlePosition, titleScale, Microsoft.Xna.Framework.Color.Lerp(new Microsoft.Xna.Framework.Color(238, 248, 255), highlight, 0.35f));
 
             // This reads hjb without a null check, unlike CountPlacedBuildings.
-            long progress = GameSession.GetInstance().LocalPlayer.kwk;
+            long progress = GameSession.GetInstance().LocalPlayer.Gold;
 
             // Current progression, centred over the detail column.
             if (this.progressText == null || this.progressTextValue != progress)
@@ -1255,8 +1255,8 @@ namespace Hud
             var hover = entry.Progress;
 
             var categoryTint = this.categories[this.activeCategory].Tint;
-            // Rank 0 is always unlocked; otherwise the current kwk must be at least the rank.
-            var unlocked = entry.Rank == 0 || GameSession.GetInstance().LocalPlayer.kwk >= entry.Rank;
+            // Rank 0 is always unlocked; otherwise the current Gold must be at least the rank.
+            var unlocked = entry.Rank == 0 || GameSession.GetInstance().LocalPlayer.Gold >= entry.Rank;
 
             // Elemental buildings wear their element tint; the rest keep the category's accent.
             var tint = entry.Kind != ElementType.None ? this.ElementTint(entry.Kind) : categoryTint;
@@ -1634,7 +1634,7 @@ namespace Hud
             var badge = GetRankBadge(entry);
             // This uses the same unlock rule as the cards, so the pane and card badge always
             // agree.
-            var unlocked = entry.Rank == 0 || GameSession.GetInstance().LocalPlayer.kwk >= entry.Rank;
+            var unlocked = entry.Rank == 0 || GameSession.GetInstance().LocalPlayer.Gold >= entry.Rank;
             var badgeHeight = this.font.LineSpacing * 0.85f + 8f;
             var footerHeight = (int)badgeHeight + 16;
             var footerY = pane.Bottom - footerHeight;
@@ -1653,7 +1653,7 @@ namespace Hud
 
             var status = unlocked
                 ? StringTable.BiN()
-                : StringTable.aYU() + (entry.Rank - GameSession.GetInstance().LocalPlayer.kwk).ToString(StringTable.DO()) + StringTable.Bin();
+                : StringTable.aYU() + (entry.Rank - GameSession.GetInstance().LocalPlayer.Gold).ToString(StringTable.DO()) + StringTable.Bin();
             var statusSize = this.font.MeasureString(status) * 0.62f;
             spriteBatch.DrawString(this.font, status, new Microsoft.Xna.Framework.Vector2(pane.Right - 14 - statusSize.X, badgeRect.Center.Y - statusSize.Y / 2f),
                 (unlocked ? Microsoft.Xna.Framework.Color.LightGray * 0.7f : Microsoft.Xna.Framework.Color.Salmon * 0.95f) * this.fade, 0f, Microsoft.Xna.Framework.Vector2.Zero, 0.62f, Microsoft.Xna.Framework.Graphics.SpriteEffects.None, 0f);

@@ -778,9 +778,9 @@ namespace Hud
             // Merging n items takes n - 1 pairwise merges, each at the scaled single cost. With a
             // scaled cost of 1000 and 5 items, that is 4000.
             int cost = ScaleCost(1000) * (items.Count - 1);
-            if (session.LocalPlayer.kwk < cost)
+            if (session.LocalPlayer.Gold < cost)
             {
-                session.Messages.Add(StringTable.Bem() + cost.ToString(StringTable.DO()) + StringTable.BeN() + (cost - session.LocalPlayer.kwk).ToString(StringTable.DO()) + StringTable.Ben());
+                session.Messages.Add(StringTable.Bem() + cost.ToString(StringTable.DO()) + StringTable.BeN() + (cost - session.LocalPlayer.Gold).ToString(StringTable.DO()) + StringTable.Ben());
                 session.MessageTimes.Add(0f);
                 this.shakeTimer = 1f;
                 return;
@@ -826,7 +826,7 @@ namespace Hud
             }
             // Gold is taken and the source items are removed only after a non-null result is in
             // hand, so a failed merge changes nothing.
-            session.LocalPlayer.kwk -= cost;
+            session.LocalPlayer.Gold -= cost;
             foreach (ItemDefinition item in items)
             {
                 session.LocalPlayer.Items.Remove(item);
@@ -865,9 +865,9 @@ namespace Hud
                 return;
             }
             int cost = ScaleCost(1000);
-            if (session.LocalPlayer.kwk < cost)
+            if (session.LocalPlayer.Gold < cost)
             {
-                session.Messages.Add(StringTable.BeS() + (cost - session.LocalPlayer.kwk).ToString(StringTable.DO()) + StringTable.Ben());
+                session.Messages.Add(StringTable.BeS() + (cost - session.LocalPlayer.Gold).ToString(StringTable.DO()) + StringTable.Ben());
                 session.MessageTimes.Add(0f);
                 this.shakeTimer = 1f;
                 return;
@@ -881,7 +881,7 @@ namespace Hud
             }
             // Gold is deducted only once a result exists; if the merge returns null the player
             // pays nothing.
-            session.LocalPlayer.kwk -= cost;
+            session.LocalPlayer.Gold -= cost;
             IItem first = this.inputs[0];
             IItem second = this.inputs[1];
             // Inputs are cleared only after the merge succeeded, so a failed merge leaves both
@@ -1158,7 +1158,7 @@ namespace Hud
         internal static void DrawGoldCounter(SpriteBatch spriteBatch, Texture2D pixel, SpriteFont font, Vector2 position, float alpha)
         {
             GameSession session = GameSession.GetInstance();
-            string text = session.LocalPlayer.kwk.ToString(StringTable.DO());
+            string text = session.LocalPlayer.Gold.ToString(StringTable.DO());
             float scale = 0.95f;
             Vector2 textSize = font.MeasureString(text) * scale;
             int iconSize = 26;
@@ -1462,7 +1462,7 @@ namespace Hud
             bool hasResult = preview != null;
             // The merge button is enabled only when a preview exists and the player can pay the
             // single cost.
-            bool canAfford = session.LocalPlayer.kwk >= ScaleCost(1000);
+            bool canAfford = session.LocalPlayer.Gold >= ScaleCost(1000);
             this.DrawButton(spriteBatch, pixel, font, this.combineButtonRect, StringTable.BFC(), ScaleCost(1000).ToString(StringTable.DO()) + StringTable.iV(), StringTable.t(), Gold, hasResult && canAfford, this.combineHover, alpha, pulse);
             this.DrawButton(spriteBatch, pixel, font, this.returnButtonRect, StringTable.BFE(), StringTable.t(), StringTable.t(), TextMuted, true, this.returnHover, alpha, pulse);
             int combinableCount = this.GetCombinableItems().Count;
@@ -1470,7 +1470,7 @@ namespace Hud
             // Same n - 1 pricing as CombineAll, so the label matches what will be charged.
             int combineAllCost = canCombineAll ? ScaleCost(1000) * (combinableCount - 1) : 0;
             bool confirming = this.combineAllConfirmTimer > 0f;
-            this.DrawButton(spriteBatch, pixel, font, this.combineAllButtonRect, confirming ? StringTable.BCe() : StringTable.BFe(), !canCombineAll ? StringTable.BFF() : (combinableCount + StringTable.BFf() + combineAllCost.ToString(StringTable.DO()) + StringTable.iV()), StringTable.t(), confirming ? new Color(255, 120, 60) : Violet, canCombineAll && session.LocalPlayer.kwk >= combineAllCost, this.combineAllHover, alpha, pulse);
+            this.DrawButton(spriteBatch, pixel, font, this.combineAllButtonRect, confirming ? StringTable.BCe() : StringTable.BFe(), !canCombineAll ? StringTable.BFF() : (combinableCount + StringTable.BFf() + combineAllCost.ToString(StringTable.DO()) + StringTable.iV()), StringTable.t(), confirming ? new Color(255, 120, 60) : Violet, canCombineAll && session.LocalPlayer.Gold >= combineAllCost, this.combineAllHover, alpha, pulse);
         }
 
         private void DrawChoiceRow(SpriteBatch spriteBatch, Texture2D pixel, SpriteFont font, Rectangle[] rects, string label, string firstText, string secondText, int selected, Point mousePos, float alpha, float pulse)

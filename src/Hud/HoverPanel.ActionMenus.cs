@@ -246,7 +246,7 @@ namespace Hud
             // The reward is added before the two branches below, so it is paid in both. Level 5
             // with multiplier 0.75 adds (int)3.75 = 3.
             float multiplier = GameSession.GetInstance().GetMarkedFactor(GameSession.GetInstance().LocalPlayer.Level);
-            GameSession.GetInstance().LocalPlayer.kwk += (int)(match.Value.Level() * multiplier);
+            GameSession.GetInstance().LocalPlayer.Gold += (int)(match.Value.Level() * multiplier);
             // The building is removed locally only when there is no active dialog. Otherwise the
             // cell is handed to ActiveDialog.B.
             if (GameSession.GetInstance().ActiveDialog == null)

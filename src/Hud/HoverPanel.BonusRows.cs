@@ -298,8 +298,8 @@ public partial class HoverPanel
 		float hover = item.Opacity;
 		bool enabled = item.Callback != null;
 		// An item with Level() ≤ 0 always counts as affordable. Otherwise its caption turns red
-		// when kwk is below the level.
-		bool affordable = item.Level <= 0 || GameSession.GetInstance().LocalPlayer.kwk >= item.Level;
+		// when Gold is below the level.
+		bool affordable = item.Level <= 0 || GameSession.GetInstance().LocalPlayer.Gold >= item.Level;
 		Color accent = (enabled ? item.Tint : new Color(120, 130, 150));
 		// Hover grows the body by up to 2 px on every side.
 		int grow = (int)(hover * 2f);

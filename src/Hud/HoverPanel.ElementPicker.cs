@@ -85,7 +85,7 @@ namespace Hud
             }
             // The affordability check here uses GetLimit, not the per-key GetElementLimit used in
             // the options panel.
-            bool canAfford = GameSession.GetInstance().LocalPlayer.kwk >= this.GetLimit();
+            bool canAfford = GameSession.GetInstance().LocalPlayer.Gold >= this.GetLimit();
             bool isCurrent = this.target != null && this.ElementKind == this.target.PrimaryElement();
             bool enabled = canAfford && !isCurrent;
             this.DrawButton(spriteBatch, this.IconBounds, StringTable.auW(), enabled ? new Color(40, 90, 50) : new Color(50, 50, 50), enabled ? Color.LimeGreen : Color.Gray, point);
@@ -193,7 +193,7 @@ namespace Hud
                 return;
             }
             int cost = HoverPanel.GetElementLimit(this.pendingElementKey);
-            if (GameSession.GetInstance().LocalPlayer.kwk < cost)
+            if (GameSession.GetInstance().LocalPlayer.Gold < cost)
             {
                 GameSession.GetInstance().Messages.Add($"{StringTable.Bit()}{cost.ToString(StringTable.DO())}{StringTable.BiZ()}");
                 GameSession.GetInstance().MessageTimes.Add(0f);
@@ -203,7 +203,7 @@ namespace Hud
             }
             // Gold is deducted before the new key is stored. Both happen only after the
             // unchanged-choice check and the affordability check have passed.
-            GameSession.GetInstance().LocalPlayer.kwk -= cost;
+            GameSession.GetInstance().LocalPlayer.Gold -= cost;
             // An empty pending key is stored as null. Null DisplayName is read back as
             // StringTable.t() everywhere in this panel, so the two compare as equal.
             this.target.DisplayName = (string.IsNullOrEmpty(this.pendingElementKey) ? null : this.pendingElementKey);
@@ -410,12 +410,12 @@ namespace Hud
                 Vector2 vector3 = new Vector2(textLeft + (textWidth - vector2.X) / 2f, top + vector.Y + 2f);
                 // Each entry's cost turns red when the player's gold is below that entry's own
                 // cost.
-                Color org = (GameSession.GetInstance().LocalPlayer.kwk >= entry.cost) ? this.highlightColor : new Color(220, 120, 120);
+                Color org = (GameSession.GetInstance().LocalPlayer.Gold >= entry.cost) ? this.highlightColor : new Color(220, 120, 120);
                 spriteBatch.DrawString(this.font, text, vector3 + new Vector2(1f, 1f), Color.Black * 0.8f, 0f, Vector2.Zero, costScale, SpriteEffects.None, 0f);
                 spriteBatch.DrawString(this.font, text, vector3, org, 0f, Vector2.Zero, costScale, SpriteEffects.None, 0f);
             }
             int cost = HoverPanel.GetElementLimit(this.pendingElementKey);
-            bool canAfford = GameSession.GetInstance().LocalPlayer.kwk >= cost;
+            bool canAfford = GameSession.GetInstance().LocalPlayer.Gold >= cost;
             // This compares keys against DisplayName. DrawPanel instead compares ElementKind with
             // PrimaryElement.
             bool isCurrent = this.target != null && this.pendingElementKey == (this.target.DisplayName ?? StringTable.t());

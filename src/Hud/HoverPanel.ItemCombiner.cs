@@ -280,7 +280,7 @@ public partial class HoverPanel
         // A null preview costs 0.
         int moneyCost = preview != null ? GetRarityCost(preview.Rarity) : 0;
 
-        if (GameSession.GetInstance().LocalPlayer.kwk < moneyCost)
+        if (GameSession.GetInstance().LocalPlayer.Gold < moneyCost)
         {
             GameSession.GetInstance().Messages.Add($"{StringTable.Bit()}{moneyCost}{StringTable.BJk()}");
             GameSession.GetInstance().MessageTimes.Add(0f);
@@ -299,7 +299,7 @@ public partial class HoverPanel
 
         // Coins are taken only after CombineAndUpgrade returns an item, so a failed combine keeps
         // the coins and leaves both slots filled.
-        GameSession.GetInstance().LocalPlayer.kwk -= moneyCost;
+        GameSession.GetInstance().LocalPlayer.Gold -= moneyCost;
 
         slotWidgets[0] = null;
         slotWidgets[1] = null;
@@ -481,7 +481,7 @@ public partial class HoverPanel
 
         if (preview != null)
         {
-            bool canAfford = GameSession.GetInstance().LocalPlayer.kwk >= moneyCost;
+            bool canAfford = GameSession.GetInstance().LocalPlayer.Gold >= moneyCost;
             string moneyCostText = $"{StringTable.aZx()}{moneyCost}{StringTable.BJo()}";
 
             float hintScale = 0.75f;
@@ -496,7 +496,7 @@ public partial class HoverPanel
         }
 
         // With no preview the cost is 0, so only the two filled slots decide the button colour.
-        bool canMerge = slotWidgets[0] != null && slotWidgets[1] != null && !(GameSession.GetInstance().LocalPlayer.kwk < moneyCost);
+        bool canMerge = slotWidgets[0] != null && slotWidgets[1] != null && !(GameSession.GetInstance().LocalPlayer.Gold < moneyCost);
         DrawButton(spriteBatch, FooterBounds, StringTable.BJP(),
             canMerge ? new Color(40, 90, 50) : new Color(50, 50, 50),
             canMerge ? Color.LimeGreen : Color.Gray,

@@ -120,7 +120,7 @@ namespace Hud
             int goldAmount = GameSession.GetInstance().stage * 1500;
             List<MenuItem2> choices = new List<MenuItem2>
             {
-                new MenuItem2(StringTable.BLb(), $"{StringTable.BLC()}{goldAmount}{StringTable.Bm()}", GameSession.GetInstance().textures.GetSprite12(), () => { GameSession.GetInstance().LocalPlayer.kwk += goldAmount; }, Hud.Choice.Third, true),
+                new MenuItem2(StringTable.BLb(), $"{StringTable.BLC()}{goldAmount}{StringTable.Bm()}", GameSession.GetInstance().textures.GetSprite12(), () => { GameSession.GetInstance().LocalPlayer.Gold += goldAmount; }, Hud.Choice.Third, true),
                 new MenuItem2(StringTable.Bkk(), StringTable.BLc(), GameSession.GetInstance().textures.GetSprite14(), () => GameSession.GetInstance().quests.Open(), Hud.Choice.Third, true),
                 new MenuItem2(StringTable.BLD(), StringTable.BLd(), GameSession.GetInstance().textures.GetSprite11(), () =>
                 {
@@ -172,7 +172,7 @@ namespace Hud
                 new MenuItem2(StringTable.tw(), StringTable.BLm(), art.GetSprite14(), () => ApplyToPlayer(c => c.BonusFlatArmor += 0.08f), Hud.Choice.Second, true),
                 new MenuItem2(StringTable.BLN(), StringTable.BLn(), art.GetSprite09(), () => game.GetCurrentScreen()?.AddSkillPoints(5), Hud.Choice.First, true)
             };
-            list.Add(new MenuItem2(StringTable.BLO(), $"{StringTable.BLC()}{goldAmount}{StringTable.Bm()}", art.GetSprite12(), () => { game.LocalPlayer.kwk += goldAmount; }, Hud.Choice.First, true));
+            list.Add(new MenuItem2(StringTable.BLO(), $"{StringTable.BLC()}{goldAmount}{StringTable.Bm()}", art.GetSprite12(), () => { game.LocalPlayer.Gold += goldAmount; }, Hud.Choice.First, true));
             list.Add(new MenuItem2(StringTable.Bko(), StringTable.BkP(), art.GetSprite14(), () => { game.SelectedIndex++; }, Hud.Choice.Second, true));
             list.Add(new MenuItem2(StringTable.BLo(), StringTable.BLP(), art.GetSprite09(), () =>
             {

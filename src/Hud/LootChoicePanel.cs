@@ -192,7 +192,7 @@ internal class LootChoicePanel {
 
     // When the player can't afford it, nothing is spent. A message is shown and this card shakes
     // instead.
-    if (dk.LocalPlayer.kwk < UnlockCost) {
+    if (dk.LocalPlayer.Gold < UnlockCost) {
       dk.Messages.Add(StringTable.BEl() + UnlockCost.ToString(StringTable.DO()) + StringTable.BL());
       dk.MessageTimes.Add(0f);
       shake = 1; shakeIndex = index;
@@ -201,7 +201,7 @@ internal class LootChoicePanel {
 
     // The cost is paid and the slot marked taken before delivery, so the card cannot be bought
     // twice whichever delivery path runs.
-    dk.LocalPlayer.kwk -= UnlockCost;
+    dk.LocalPlayer.Gold -= UnlockCost;
     slot.Taken = true;
 
     var item = slot.Item as ItemDefinition;
@@ -470,7 +470,7 @@ internal class LootChoicePanel {
 
     // Affordability is checked again every frame, so the button turns gold as soon as the balance
     // reaches UnlockCost.
-    bool canAfford = dk.LocalPlayer.kwk >= UnlockCost;
+    bool canAfford = dk.LocalPlayer.Gold >= UnlockCost;
 
     var buttonColor = canAfford ? Color.Lerp(new Color(55, 42, 14), Gold, 0.18f + 0.25f * buttonHover[index]) : new(45, 38, 26);
     sb.Draw(pixel, button, buttonColor * appear);

@@ -254,14 +254,14 @@ internal class LootSpinPanel
     private void Spin()
     {
         GameSession session = GameSession.GetInstance();
-        if (session.LocalPlayer.kwk < 2000)
+        if (session.LocalPlayer.Gold < 2000)
         {
             session.Messages.Add(StringTable.Bdx() + SpinCost.ToString(StringTable.DO()) + StringTable.BL());
             session.MessageTimes.Add(0f);
             shakeTimer = 1f;
             return;
         }
-        session.LocalPlayer.kwk -= 2000;
+        session.LocalPlayer.Gold -= 2000;
         var roll = session.random.NextDouble();
         isBust = false;
         rarity tier;
@@ -291,7 +291,7 @@ internal class LootSpinPanel
         // is charged for nothing.
         if (wonItem == null)
         {
-            session.LocalPlayer.kwk += 2000;
+            session.LocalPlayer.Gold += 2000;
             return;
         }
         reelItems.Clear();
@@ -500,7 +500,7 @@ internal class LootSpinPanel
         var closeSize = font.MeasureString(StringTable.awl()) * 0.9f;
         spriteBatch.DrawString(font, StringTable.awl(), new Vector2(closeButtonRect.Center.X - closeSize.X / 2f, closeButtonRect.Center.Y - closeSize.Y / 2f), closeColor * alpha, 0f, Vector2.Zero, 0.9f, SpriteEffects.None, 0f);
         DrawReel(spriteBatch, pixel, font, alpha);
-        var coins = session.LocalPlayer.kwk;
+        var coins = session.LocalPlayer.Gold;
         // Mirrors the check in Spin, so the button looks disabled exactly when a click would be
         // refused.
         var canSpin = !isSpinning && coins >= 2000;

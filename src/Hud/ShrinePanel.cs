@@ -191,7 +191,7 @@ namespace Hud
                 pool.Remove(Setting.C);
             }
             // The wager blessing is dropped when the player can't afford even the smallest stake.
-            if (session.LocalPlayer.kwk < WagerCosts[0])
+            if (session.LocalPlayer.Gold < WagerCosts[0])
             {
                 pool.Remove(Setting.c);
             }
@@ -544,7 +544,7 @@ namespace Hud
             sinceOpened = 0f;
             if (offer.Gold > 0)
             {
-                session.LocalPlayer.kwk += offer.Gold;
+                session.LocalPlayer.Gold += offer.Gold;
                 session.Messages.Add(StringTable.BCn() + offer.Gold + StringTable.BCO());
                 AudioManager.PlaySoundAt(session.EffectHost.Effect15(), 1f, null, null, 5000f);
             }
@@ -653,7 +653,7 @@ namespace Hud
             Caster caster = session.player;
             switch (cost)
             {
-                case PactCost.Gold: return session.LocalPlayer.kwk >= GetGoldCost(floor);
+                case PactCost.Gold: return session.LocalPlayer.Gold >= GetGoldCost(floor);
                 case PactCost.Life: return session.MaxLives > 1;
                 case PactCost.Weakness:
                 case PactCost.Slowness:
@@ -678,7 +678,7 @@ namespace Hud
             }
             switch (pact.Cost)
             {
-                case PactCost.Gold: session.LocalPlayer.kwk -= GetGoldCost(level); break;
+                case PactCost.Gold: session.LocalPlayer.Gold -= GetGoldCost(level); break;
                 case PactCost.Life: session.MaxLives--; break;
                 // Math.Max only raises these levels, so taking a pact never lowers a stronger
                 // effect already in place.
@@ -749,14 +749,14 @@ namespace Hud
             GameSession session = GameSession.GetInstance();
             // Too little gold shakes the card and logs a message. The panel stays open for another
             // choice.
-            if (session.LocalPlayer.kwk < cost)
+            if (session.LocalPlayer.Gold < cost)
             {
                 shake = 1f;
                 session.Messages.Add(StringTable.BCZ());
                 session.MessageTimes.Add(0f);
                 return;
             }
-            session.LocalPlayer.kwk -= cost;
+            session.LocalPlayer.Gold -= cost;
             // Records the stake in session.hyp. Nothing here resolves the bet; this method only
             // takes the gold.
             session.ImplodeCount = cost;
@@ -1615,7 +1615,7 @@ namespace Hud
             int cost = WagerCosts[index];
             Rectangle rect = cardRects[index];
             float hover = hoverAmounts[index];
-            bool affordable = GameSession.GetInstance().LocalPlayer.kwk >= cost;
+            bool affordable = GameSession.GetInstance().LocalPlayer.Gold >= cost;
             Color accent = Catalog[Setting.c].Accent;
             int jitter = !affordable && shake > 0f && hover > 0.5f ? (int)(Math.Sin((double)(elapsed * 60f)) * 5d * shake) : 0;
             rect.X += jitter;

@@ -347,7 +347,7 @@ public class ActionMenu
                         // checked against the gold at that moment, so once gold runs low the later
                         // buildings are skipped rather than the whole action failing.
                         if (!IsBelowLimit(building) ||
-                            GameSession.GetInstance().LocalPlayer.kwk < CostFor(building) ||
+                            GameSession.GetInstance().LocalPlayer.Gold < CostFor(building) ||
                             !building.TryRunAction(false, false))
                         {
                             continue;
@@ -466,7 +466,7 @@ public class ActionMenu
                 foreach (Building building in selected)
                 {
                     if (canApply(building) &&
-                        GameSession.GetInstance().LocalPlayer.kwk >= getCost(building))
+                        GameSession.GetInstance().LocalPlayer.Gold >= getCost(building))
                     {
                         applyEffect(building, true);
                         applied++;
@@ -582,7 +582,7 @@ public class ActionMenu
             Color.White * openProgress, 0.8f);
         DrawGrid(spriteBatch);
         MouseState mouse = ScaledMouse.GetScaledState();
-        long gold = GameSession.GetInstance().LocalPlayer.kwk;
+        long gold = GameSession.GetInstance().LocalPlayer.Gold;
         for (int index = 0; index < entries.Count; index++)
         {
             MenuEntry entry;

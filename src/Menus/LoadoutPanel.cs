@@ -1218,7 +1218,7 @@ prestigeButton = new Rectangle(side.X + 24, side.Bottom - 176, side.Width - 48, 
 bool prestigeHovered = prestigeButton.Contains(ScaledMouse.GetScaledState().Position);
 // The currency thresholds here only change the label colour. The purchase itself is decided by the
 // session call on click.
-bool canAffordPrestige = GameSession.GetInstance().LocalPlayer.kwk >= 100000;
+bool canAffordPrestige = GameSession.GetInstance().LocalPlayer.Gold >= 100000;
 Color prestigeColor = new Color(200, 120, 60);
 spriteBatch.Draw(pixel, prestigeButton, prestigeColor * ((prestigeHovered ? 0.5f : 0.22f) * fade));
 DrawFrame(spriteBatch, prestigeButton, prestigeHovered ? 2 : 1, prestigeColor * ((prestigeHovered ? 1f : 0.65f) * fade));
@@ -1241,7 +1241,7 @@ if (caster.GetLevel2() >= 50)
 {
 bonusButton = new Rectangle(side.X + 24, side.Bottom - 128, side.Width - 48, 40);
 bool bonusHovered = bonusButton.Contains(ScaledMouse.GetScaledState().Position);
-bool canAffordBonus = GameSession.GetInstance().LocalPlayer.kwk >= 5000;
+bool canAffordBonus = GameSession.GetInstance().LocalPlayer.Gold >= 5000;
 Color bonusColor = new Color(200, 165, 60);
 spriteBatch.Draw(pixel, bonusButton, bonusColor * ((bonusHovered ? 0.5f : 0.25f) * fade));
 DrawFrame(spriteBatch, bonusButton, bonusHovered ? 2 : 1, bonusColor * ((bonusHovered ? 1f : 0.7f) * fade));
@@ -1584,7 +1584,7 @@ bool prestigeHovered = prestigeButton.Contains(mouse.Position);
 Color prestigeColor = new Color(200, 120, 60);
 spriteBatch.Draw(pixel, prestigeButton, prestigeColor * ((prestigeHovered ? 0.5f : 0.2f) * fade));
 DrawFrame(spriteBatch, prestigeButton, prestigeHovered ? 2 : 1, prestigeColor * ((prestigeHovered ? 1f : 0.6f) * fade));
-DrawCenteredText(spriteBatch, PrestigeLabel, prestigeButton, GameSession.GetInstance().LocalPlayer.kwk >= 100000 ? new Color(255, 210, 160) : Color.Gray, 0.78f);
+DrawCenteredText(spriteBatch, PrestigeLabel, prestigeButton, GameSession.GetInstance().LocalPlayer.Gold >= 100000 ? new Color(255, 210, 160) : Color.Gray, 0.78f);
 bonusButton = Rectangle.Empty;
 if (bonusAvailable)
 {
@@ -1593,7 +1593,7 @@ bool bonusHovered = bonusButton.Contains(mouse.Position);
 Color bonusColor = new Color(200, 165, 60);
 spriteBatch.Draw(pixel, bonusButton, bonusColor * ((bonusHovered ? 0.5f : 0.22f) * fade));
 DrawFrame(spriteBatch, bonusButton, bonusHovered ? 2 : 1, bonusColor * ((bonusHovered ? 1f : 0.65f) * fade));
-DrawCenteredText(spriteBatch, StringTable.aYm(), bonusButton, GameSession.GetInstance().LocalPlayer.kwk >= 5000 ? new Color(255, 230, 150) : Color.Gray, 0.78f);
+DrawCenteredText(spriteBatch, StringTable.aYm(), bonusButton, GameSession.GetInstance().LocalPlayer.Gold >= 5000 ? new Color(255, 230, 150) : Color.Gray, 0.78f);
 }
 int columnsTop = header.Bottom + 16;
 int columnsHeight = buttonY - 14 - columnsTop;

@@ -154,12 +154,12 @@ public class BuildingPlacementAndUpgradeRules
             T2.FinishSequence(game);
             Building tower = DamageAndElementRules.Place(game, new Point(20, 20), StringTable.eT());
 
-            game.LocalPlayer.kwk = 4200;
+            game.LocalPlayer.Gold = 4200;
             long regen = tower.Regen();
             tower.UpgradeDamage();
             tower.UpgradeDamage();
             // 2000, then 2200; each adds Level2 to the building's damage stat.
-            Assert.Equal(0, game.LocalPlayer.kwk);
+            Assert.Equal(0, game.LocalPlayer.Gold);
             Assert.Equal(2, tower.DamageLevel);
             Assert.Equal(regen + 2 * tower.Level2, tower.Regen());
             // Without the 2400 the next one costs, nothing changes.
@@ -192,11 +192,11 @@ public class BuildingPlacementAndUpgradeRules
             T2.FinishSequence(game);
             Building tower = DamageAndElementRules.Place(game, new Point(20, 20), StringTable.jI());
 
-            game.LocalPlayer.kwk = 3000;
+            game.LocalPlayer.Gold = 3000;
             game.HintCount = 1;
             Assert.True(tower.TryRunAction());
             // 1000 paid, 300 of it given back; the chaining charge is used up.
-            Assert.Equal(2300, game.LocalPlayer.kwk);
+            Assert.Equal(2300, game.LocalPlayer.Gold);
             Assert.Equal(0, game.HintCount);
         });
     }

@@ -484,7 +484,7 @@ public class PlayTests
             game.Lobby.Close();
             game.LocalPlayer.Items.Add(ItemFactory.CreateItemOfRarity(1, rarity.COMMON));
             game.LocalPlayer.Items.Add(ItemFactory.CreateItemOfRarity(1, rarity.COMMON));
-            game.LocalPlayer.kwk = 100000;
+            game.LocalPlayer.Gold = 100000;
             Hud.CombinePanel panel = game.BannerOverlay;
             App.Rendering.Building building = game.BuildingsByCell.Values.First(b => b.HasHealth());
             void ClickCombineAll()
@@ -499,7 +499,7 @@ public class PlayTests
             panel.Close();
             ClickCombineAll();
             Assert.Equal(2, game.LocalPlayer.Items.Count);
-            Assert.Equal(100000, game.LocalPlayer.kwk);
+            Assert.Equal(100000, game.LocalPlayer.Gold);
         });
     }
 

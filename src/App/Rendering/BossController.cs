@@ -3131,7 +3131,7 @@ internal static class BossController
 			num += 2000;
 			text2 = StringTable.akt() + num + StringTable.akU();
 		}
-		session.LocalPlayer.kwk += num;
+		session.LocalPlayer.Gold += num;
 		// MaxLives goes up by one, but never past MaxRerolls.
 		if (session.MaxLives < session.MaxRerolls)
 		{

@@ -797,12 +797,12 @@ namespace App.Rendering
 		/// </summary>
 		public void UpgradeFirepower(bool free = false, bool silent = false)
 		{
-			if (GameSession.GetInstance().LocalPlayer.kwk >= 2000 || free)
+			if (GameSession.GetInstance().LocalPlayer.Gold >= 2000 || free)
 			{
 				int bonus = 25 * this.Level2;
 				if (!free)
 				{
-					GameSession.GetInstance().LocalPlayer.kwk = GameSession.GetInstance().LocalPlayer.kwk - 2000;
+					GameSession.GetInstance().LocalPlayer.Gold = GameSession.GetInstance().LocalPlayer.Gold - 2000;
 					if (!silent)
 					{
 						GameSession.GetInstance().Messages.Add(StringTable.ahT() + bonus);
@@ -840,11 +840,11 @@ namespace App.Rendering
 		/// </summary>
 		public void UpgradeYield(bool free = false)
 		{
-			if (GameSession.GetInstance().LocalPlayer.kwk >= 2000 || free)
+			if (GameSession.GetInstance().LocalPlayer.Gold >= 2000 || free)
 			{
 				if (!free)
 				{
-					GameSession.GetInstance().LocalPlayer.kwk = GameSession.GetInstance().LocalPlayer.kwk - 2000;
+					GameSession.GetInstance().LocalPlayer.Gold = GameSession.GetInstance().LocalPlayer.Gold - 2000;
 					// The message shows HealAmount from before this upgrade adds to it.
 					GameSession.GetInstance().Messages.Add(StringTable.ahV() + this.HealAmount.ToString());
 					GameSession.GetInstance().MessageTimes.Add(0f);
@@ -873,11 +873,11 @@ namespace App.Rendering
 		/// </summary>
 		public void LaunchMissile(bool free = false)
 		{
-			if (GameSession.GetInstance().LocalPlayer.kwk >= 2000 || free)
+			if (GameSession.GetInstance().LocalPlayer.Gold >= 2000 || free)
 			{
 				if (!free)
 				{
-					GameSession.GetInstance().LocalPlayer.kwk = GameSession.GetInstance().LocalPlayer.kwk - 2000;
+					GameSession.GetInstance().LocalPlayer.Gold = GameSession.GetInstance().LocalPlayer.Gold - 2000;
 					GameSession.GetInstance().Messages.Add(StringTable.ahX());
 					GameSession.GetInstance().MessageTimes.Add(0f);
 				}
@@ -911,13 +911,13 @@ namespace App.Rendering
 			}
 			// The cost rises by 200 per level bought: DamageLevel 3 costs 2600.
 			int cost = 2000 + this.DamageLevel * 200;
-			if (GameSession.GetInstance().LocalPlayer.kwk >= cost || free)
+			if (GameSession.GetInstance().LocalPlayer.Gold >= cost || free)
 			{
 				// The fb kind gains the current stage (at least 1); every other kind gains Level2.
 				int bonus = (this.Kind == StringTable.fb()) ? Math.Max(1, GameSession.GetInstance().stage) : this.Level2;
 				if (!free)
 				{
-					GameSession.GetInstance().LocalPlayer.kwk -= cost;
+					GameSession.GetInstance().LocalPlayer.Gold -= cost;
 					if (!silent)
 					{
 						GameSession.GetInstance().Messages.Add(string.Concat(new object[]
@@ -968,11 +968,11 @@ namespace App.Rendering
 		/// </summary>
 		public void UpgradeSpeed(bool free = false, bool silent = false)
 		{
-			if (GameSession.GetInstance().LocalPlayer.kwk >= 750 || free)
+			if (GameSession.GetInstance().LocalPlayer.Gold >= 750 || free)
 			{
 				if (!free)
 				{
-					GameSession.GetInstance().LocalPlayer.kwk = GameSession.GetInstance().LocalPlayer.kwk - 750;
+					GameSession.GetInstance().LocalPlayer.Gold = GameSession.GetInstance().LocalPlayer.Gold - 750;
 					if (!silent)
 					{
 						GameSession.GetInstance().Messages.Add(StringTable.aIb());
@@ -1033,11 +1033,11 @@ namespace App.Rendering
 				return;
 			}
 			// Costs 500 gold. Each step adds 150 range, so ten steps add 1500 at most.
-			if (GameSession.GetInstance().LocalPlayer.kwk >= 500 || free)
+			if (GameSession.GetInstance().LocalPlayer.Gold >= 500 || free)
 			{
 				if (!free)
 				{
-					GameSession.GetInstance().LocalPlayer.kwk = GameSession.GetInstance().LocalPlayer.kwk - 500;
+					GameSession.GetInstance().LocalPlayer.Gold = GameSession.GetInstance().LocalPlayer.Gold - 500;
 					if (!silent)
 					{
 						GameSession.GetInstance().Messages.Add(StringTable.aIF());

@@ -31,7 +31,7 @@ namespace App.Rendering
                 // This snapshot must be taken before any deduction. Both the chaining step (1150)
                 // and the refund (1166) measure spending as startCurrency minus the current
                 // balance. Taking it later would make the spend zero and turn both off.
-                int startCurrency = GameSession.GetInstance().LocalPlayer.kwk;
+                int startCurrency = GameSession.GetInstance().LocalPlayer.Gold;
                 // This is decided once, before any branch. Only a paid run (not a preview or
                 // upgrade check) counts. The building's Group must equal LocalPlayer.A() and hnw
                 // must be above 0. Later changes to hnw in this call do not affect it.
@@ -79,7 +79,7 @@ namespace App.Rendering
                     isUpgradeCheck = true;
                 // This is the shared minimum for paid runs. The kind checked at 108 is left out
                 // because its price is MaxSpawnInterval.
-                if (GameSession.GetInstance().LocalPlayer.kwk < 1000 && Kind != StringTable.eT() && !isUpgradeCheck && !isPreviewCheck)
+                if (GameSession.GetInstance().LocalPlayer.Gold < 1000 && Kind != StringTable.eT() && !isUpgradeCheck && !isPreviewCheck)
                 {
                     if (!isPreviewCheck)
                     {
@@ -96,7 +96,7 @@ namespace App.Rendering
                 // It has its own 5000 price and gate.
                 if (Kind == StringTable.ee())
                 {
-                    if (GameSession.GetInstance().LocalPlayer.kwk < 5000 && !isUpgradeCheck)
+                    if (GameSession.GetInstance().LocalPlayer.Gold < 5000 && !isUpgradeCheck)
                     {
                         if (!isPreviewCheck)
                         {
@@ -116,7 +116,7 @@ namespace App.Rendering
                     }
                     if (!isUpgradeCheck)
                     {
-                        GameSession.GetInstance().LocalPlayer.kwk -= 5000;
+                        GameSession.GetInstance().LocalPlayer.Gold -= 5000;
                     }
                     Level2 += 1;
                     // IncomeMultiplier grows by a fixed step, so 10 levels add 0.10.
@@ -137,7 +137,7 @@ namespace App.Rendering
                     // This kind's price is MaxSpawnInterval, not a fixed amount, and the 1000 gate
                     // at 59 skips this kind. So the price can be below or above 1000, and it rises
                     // as the level rises (see 137).
-                    if (GameSession.GetInstance().LocalPlayer.kwk < GameSession.GetInstance().MaxSpawnInterval && !isUpgradeCheck)
+                    if (GameSession.GetInstance().LocalPlayer.Gold < GameSession.GetInstance().MaxSpawnInterval && !isUpgradeCheck)
                     {
                         if (!isPreviewCheck)
                         {
@@ -148,7 +148,7 @@ namespace App.Rendering
                     }
                     if (!isUpgradeCheck)
                     {
-                        GameSession.GetInstance().LocalPlayer.kwk -= GameSession.GetInstance().MaxSpawnInterval;
+                        GameSession.GetInstance().LocalPlayer.Gold -= GameSession.GetInstance().MaxSpawnInterval;
                     }
 
                     Level2 += 1;
@@ -190,7 +190,7 @@ namespace App.Rendering
                 }
                 else if (Kind == StringTable.HO())
                 {
-                    if (GameSession.GetInstance().LocalPlayer.kwk < 1000 && !isUpgradeCheck)
+                    if (GameSession.GetInstance().LocalPlayer.Gold < 1000 && !isUpgradeCheck)
                     {
                         if (!isPreviewCheck)
                         {
@@ -203,9 +203,9 @@ namespace App.Rendering
                     {
                         if (isPreviewCheck)
                         {
-                            GameSession.GetInstance().LocalPlayer.kwk = GameSession.GetInstance().LocalPlayer.kwk + 1000;
+                            GameSession.GetInstance().LocalPlayer.Gold = GameSession.GetInstance().LocalPlayer.Gold + 1000;
                         }
-                        GameSession.GetInstance().LocalPlayer.kwk = GameSession.GetInstance().LocalPlayer.kwk - 1000;
+                        GameSession.GetInstance().LocalPlayer.Gold = GameSession.GetInstance().LocalPlayer.Gold - 1000;
                     }
 
                     Level2 += 1;
@@ -235,10 +235,10 @@ namespace App.Rendering
                     }
                     if (!isUpgradeCheck)
                     {
-                        GameSession.GetInstance().LocalPlayer.kwk = GameSession.GetInstance().LocalPlayer.kwk - 1000;
+                        GameSession.GetInstance().LocalPlayer.Gold = GameSession.GetInstance().LocalPlayer.Gold - 1000;
                         if (isPreviewCheck)
                         {
-                            GameSession.GetInstance().LocalPlayer.kwk = GameSession.GetInstance().LocalPlayer.kwk + 1000;
+                            GameSession.GetInstance().LocalPlayer.Gold = GameSession.GetInstance().LocalPlayer.Gold + 1000;
                         }
                     }
                     Level2 += 1;
@@ -262,10 +262,10 @@ namespace App.Rendering
                 {
                     if (!isUpgradeCheck)
                     {
-                        GameSession.GetInstance().LocalPlayer.kwk = GameSession.GetInstance().LocalPlayer.kwk - 1000;
+                        GameSession.GetInstance().LocalPlayer.Gold = GameSession.GetInstance().LocalPlayer.Gold - 1000;
                         if (isPreviewCheck)
                         {
-                            GameSession.GetInstance().LocalPlayer.kwk = GameSession.GetInstance().LocalPlayer.kwk + 1000;
+                            GameSession.GetInstance().LocalPlayer.Gold = GameSession.GetInstance().LocalPlayer.Gold + 1000;
                         }
                     }
                     Level2 += 1;
@@ -282,10 +282,10 @@ namespace App.Rendering
                 {
                     if (!isUpgradeCheck)
                     {
-                        GameSession.GetInstance().LocalPlayer.kwk = GameSession.GetInstance().LocalPlayer.kwk - 1000;
+                        GameSession.GetInstance().LocalPlayer.Gold = GameSession.GetInstance().LocalPlayer.Gold - 1000;
                         if (isPreviewCheck)
                         {
-                            GameSession.GetInstance().LocalPlayer.kwk = GameSession.GetInstance().LocalPlayer.kwk + 1000;
+                            GameSession.GetInstance().LocalPlayer.Gold = GameSession.GetInstance().LocalPlayer.Gold + 1000;
                         }
                     }
 
@@ -304,10 +304,10 @@ namespace App.Rendering
                 {
                     if (!isUpgradeCheck)
                     {
-                        GameSession.GetInstance().LocalPlayer.kwk = GameSession.GetInstance().LocalPlayer.kwk - 1000;
+                        GameSession.GetInstance().LocalPlayer.Gold = GameSession.GetInstance().LocalPlayer.Gold - 1000;
                         if (isPreviewCheck)
                         {
-                            GameSession.GetInstance().LocalPlayer.kwk = GameSession.GetInstance().LocalPlayer.kwk + 1000;
+                            GameSession.GetInstance().LocalPlayer.Gold = GameSession.GetInstance().LocalPlayer.Gold + 1000;
                         }
                     }
                     Level2 += 1;
@@ -333,10 +333,10 @@ namespace App.Rendering
                     }
                     if (!isUpgradeCheck)
                     {
-                        GameSession.GetInstance().LocalPlayer.kwk = GameSession.GetInstance().LocalPlayer.kwk - 1000;
+                        GameSession.GetInstance().LocalPlayer.Gold = GameSession.GetInstance().LocalPlayer.Gold - 1000;
                         if (isPreviewCheck)
                         {
-                            GameSession.GetInstance().LocalPlayer.kwk = GameSession.GetInstance().LocalPlayer.kwk + 1000;
+                            GameSession.GetInstance().LocalPlayer.Gold = GameSession.GetInstance().LocalPlayer.Gold + 1000;
                         }
                     }
                     Level2 += 1;
@@ -364,10 +364,10 @@ namespace App.Rendering
                     }
                     if (!isUpgradeCheck)
                     {
-                        GameSession.GetInstance().LocalPlayer.kwk = GameSession.GetInstance().LocalPlayer.kwk - 1000;
+                        GameSession.GetInstance().LocalPlayer.Gold = GameSession.GetInstance().LocalPlayer.Gold - 1000;
                         if (isPreviewCheck)
                         {
-                            GameSession.GetInstance().LocalPlayer.kwk = GameSession.GetInstance().LocalPlayer.kwk + 1000;
+                            GameSession.GetInstance().LocalPlayer.Gold = GameSession.GetInstance().LocalPlayer.Gold + 1000;
                         }
                     }
                     Level2 += 1;
@@ -395,10 +395,10 @@ namespace App.Rendering
                     }
                     if (!isUpgradeCheck)
                     {
-                        GameSession.GetInstance().LocalPlayer.kwk = GameSession.GetInstance().LocalPlayer.kwk - 1000;
+                        GameSession.GetInstance().LocalPlayer.Gold = GameSession.GetInstance().LocalPlayer.Gold - 1000;
                         if (isPreviewCheck)
                         {
-                            GameSession.GetInstance().LocalPlayer.kwk = GameSession.GetInstance().LocalPlayer.kwk + 1000;
+                            GameSession.GetInstance().LocalPlayer.Gold = GameSession.GetInstance().LocalPlayer.Gold + 1000;
                         }
                     }
                     Level2 += 1;
@@ -425,10 +425,10 @@ namespace App.Rendering
                     }
                     if (!isUpgradeCheck)
                     {
-                        GameSession.GetInstance().LocalPlayer.kwk = GameSession.GetInstance().LocalPlayer.kwk - 1000;
+                        GameSession.GetInstance().LocalPlayer.Gold = GameSession.GetInstance().LocalPlayer.Gold - 1000;
                         if (isPreviewCheck)
                         {
-                            GameSession.GetInstance().LocalPlayer.kwk = GameSession.GetInstance().LocalPlayer.kwk + 1000;
+                            GameSession.GetInstance().LocalPlayer.Gold = GameSession.GetInstance().LocalPlayer.Gold + 1000;
                         }
                     }
                     Level2 += 1;
@@ -454,10 +454,10 @@ namespace App.Rendering
                     }
                     if (!isUpgradeCheck)
                     {
-                        GameSession.GetInstance().LocalPlayer.kwk = GameSession.GetInstance().LocalPlayer.kwk - 1000;
+                        GameSession.GetInstance().LocalPlayer.Gold = GameSession.GetInstance().LocalPlayer.Gold - 1000;
                         if (isPreviewCheck)
                         {
-                            GameSession.GetInstance().LocalPlayer.kwk = GameSession.GetInstance().LocalPlayer.kwk + 1000;
+                            GameSession.GetInstance().LocalPlayer.Gold = GameSession.GetInstance().LocalPlayer.Gold + 1000;
                         }
                     }
                     // Chance rises by 0.01 per level and stops at 0.7. Levels after that still add
@@ -488,10 +488,10 @@ namespace App.Rendering
                     }
                     if (!isUpgradeCheck)
                     {
-                        GameSession.GetInstance().LocalPlayer.kwk = GameSession.GetInstance().LocalPlayer.kwk - 1000;
+                        GameSession.GetInstance().LocalPlayer.Gold = GameSession.GetInstance().LocalPlayer.Gold - 1000;
                         if (isPreviewCheck)
                         {
-                            GameSession.GetInstance().LocalPlayer.kwk = GameSession.GetInstance().LocalPlayer.kwk + 1000;
+                            GameSession.GetInstance().LocalPlayer.Gold = GameSession.GetInstance().LocalPlayer.Gold + 1000;
                         }
                     }
 
@@ -523,10 +523,10 @@ namespace App.Rendering
                     }
                     if (!isUpgradeCheck)
                     {
-                        GameSession.GetInstance().LocalPlayer.kwk = GameSession.GetInstance().LocalPlayer.kwk - 1000;
+                        GameSession.GetInstance().LocalPlayer.Gold = GameSession.GetInstance().LocalPlayer.Gold - 1000;
                         if (isPreviewCheck)
                         {
-                            GameSession.GetInstance().LocalPlayer.kwk = GameSession.GetInstance().LocalPlayer.kwk + 1000;
+                            GameSession.GetInstance().LocalPlayer.Gold = GameSession.GetInstance().LocalPlayer.Gold + 1000;
                         }
                     }
                     Level2 += 1;
@@ -556,10 +556,10 @@ namespace App.Rendering
                     }
                     if (!isUpgradeCheck)
                     {
-                        GameSession.GetInstance().LocalPlayer.kwk = GameSession.GetInstance().LocalPlayer.kwk - 1000;
+                        GameSession.GetInstance().LocalPlayer.Gold = GameSession.GetInstance().LocalPlayer.Gold - 1000;
                         if (isPreviewCheck)
                         {
-                            GameSession.GetInstance().LocalPlayer.kwk = GameSession.GetInstance().LocalPlayer.kwk + 1000;
+                            GameSession.GetInstance().LocalPlayer.Gold = GameSession.GetInstance().LocalPlayer.Gold + 1000;
                         }
                     }
                     Level2 += 1;
@@ -592,10 +592,10 @@ namespace App.Rendering
                 {
                     if (!isUpgradeCheck)
                     {
-                        GameSession.GetInstance().LocalPlayer.kwk = GameSession.GetInstance().LocalPlayer.kwk - 1000;
+                        GameSession.GetInstance().LocalPlayer.Gold = GameSession.GetInstance().LocalPlayer.Gold - 1000;
                         if (isPreviewCheck)
                         {
-                            GameSession.GetInstance().LocalPlayer.kwk = GameSession.GetInstance().LocalPlayer.kwk + 1000;
+                            GameSession.GetInstance().LocalPlayer.Gold = GameSession.GetInstance().LocalPlayer.Gold + 1000;
                         }
                     }
                     Level2 += 1;
@@ -620,10 +620,10 @@ namespace App.Rendering
                     ChargeBonus = totalChance;
                     if (!isUpgradeCheck)
                     {
-                        GameSession.GetInstance().LocalPlayer.kwk = GameSession.GetInstance().LocalPlayer.kwk - 1000;
+                        GameSession.GetInstance().LocalPlayer.Gold = GameSession.GetInstance().LocalPlayer.Gold - 1000;
                         if (isPreviewCheck)
                         {
-                            GameSession.GetInstance().LocalPlayer.kwk = GameSession.GetInstance().LocalPlayer.kwk + 1000;
+                            GameSession.GetInstance().LocalPlayer.Gold = GameSession.GetInstance().LocalPlayer.Gold + 1000;
                         }
                     }
                     Level2 += 1;
@@ -648,10 +648,10 @@ namespace App.Rendering
                     }
                     if (!isUpgradeCheck)
                     {
-                        GameSession.GetInstance().LocalPlayer.kwk = GameSession.GetInstance().LocalPlayer.kwk - 1000;
+                        GameSession.GetInstance().LocalPlayer.Gold = GameSession.GetInstance().LocalPlayer.Gold - 1000;
                         if (isPreviewCheck)
                         {
-                            GameSession.GetInstance().LocalPlayer.kwk = GameSession.GetInstance().LocalPlayer.kwk + 1000;
+                            GameSession.GetInstance().LocalPlayer.Gold = GameSession.GetInstance().LocalPlayer.Gold + 1000;
                         }
                     }
                     Level2 += 1;
@@ -679,10 +679,10 @@ namespace App.Rendering
                     }
                     if (!isUpgradeCheck)
                     {
-                        GameSession.GetInstance().LocalPlayer.kwk = GameSession.GetInstance().LocalPlayer.kwk - 1000;
+                        GameSession.GetInstance().LocalPlayer.Gold = GameSession.GetInstance().LocalPlayer.Gold - 1000;
                         if (isPreviewCheck)
                         {
-                            GameSession.GetInstance().LocalPlayer.kwk = GameSession.GetInstance().LocalPlayer.kwk + 1000;
+                            GameSession.GetInstance().LocalPlayer.Gold = GameSession.GetInstance().LocalPlayer.Gold + 1000;
                         }
                     }
                     Level2 += 1;
@@ -708,10 +708,10 @@ namespace App.Rendering
                     }
                     if (!isUpgradeCheck)
                     {
-                        GameSession.GetInstance().LocalPlayer.kwk = GameSession.GetInstance().LocalPlayer.kwk - 1000;
+                        GameSession.GetInstance().LocalPlayer.Gold = GameSession.GetInstance().LocalPlayer.Gold - 1000;
                         if (isPreviewCheck)
                         {
-                            GameSession.GetInstance().LocalPlayer.kwk = GameSession.GetInstance().LocalPlayer.kwk + 1000;
+                            GameSession.GetInstance().LocalPlayer.Gold = GameSession.GetInstance().LocalPlayer.Gold + 1000;
                         }
                     }
                     Level2 += 1;
@@ -737,10 +737,10 @@ namespace App.Rendering
                     }
                     if (!isUpgradeCheck)
                     {
-                        GameSession.GetInstance().LocalPlayer.kwk = GameSession.GetInstance().LocalPlayer.kwk - 1000;
+                        GameSession.GetInstance().LocalPlayer.Gold = GameSession.GetInstance().LocalPlayer.Gold - 1000;
                         if (isPreviewCheck)
                         {
-                            GameSession.GetInstance().LocalPlayer.kwk = GameSession.GetInstance().LocalPlayer.kwk + 1000;
+                            GameSession.GetInstance().LocalPlayer.Gold = GameSession.GetInstance().LocalPlayer.Gold + 1000;
                         }
                     }
                     Level2 += 1;
@@ -765,10 +765,10 @@ namespace App.Rendering
                     }
                     if (!isUpgradeCheck)
                     {
-                        GameSession.GetInstance().LocalPlayer.kwk = GameSession.GetInstance().LocalPlayer.kwk - 1000;
+                        GameSession.GetInstance().LocalPlayer.Gold = GameSession.GetInstance().LocalPlayer.Gold - 1000;
                         if (isPreviewCheck)
                         {
-                            GameSession.GetInstance().LocalPlayer.kwk = GameSession.GetInstance().LocalPlayer.kwk + 1000;
+                            GameSession.GetInstance().LocalPlayer.Gold = GameSession.GetInstance().LocalPlayer.Gold + 1000;
                         }
                     }
                     Level2 += 1;
@@ -794,10 +794,10 @@ namespace App.Rendering
                     }
                     if (!isUpgradeCheck)
                     {
-                        GameSession.GetInstance().LocalPlayer.kwk = GameSession.GetInstance().LocalPlayer.kwk - 1000;
+                        GameSession.GetInstance().LocalPlayer.Gold = GameSession.GetInstance().LocalPlayer.Gold - 1000;
                         if (isPreviewCheck)
                         {
-                            GameSession.GetInstance().LocalPlayer.kwk = GameSession.GetInstance().LocalPlayer.kwk + 1000;
+                            GameSession.GetInstance().LocalPlayer.Gold = GameSession.GetInstance().LocalPlayer.Gold + 1000;
                         }
                     }
                     Level2 += 1;
@@ -823,10 +823,10 @@ namespace App.Rendering
                     }
                     if (!isUpgradeCheck)
                     {
-                        GameSession.GetInstance().LocalPlayer.kwk = GameSession.GetInstance().LocalPlayer.kwk - 1000;
+                        GameSession.GetInstance().LocalPlayer.Gold = GameSession.GetInstance().LocalPlayer.Gold - 1000;
                         if (isPreviewCheck)
                         {
-                            GameSession.GetInstance().LocalPlayer.kwk = GameSession.GetInstance().LocalPlayer.kwk + 1000;
+                            GameSession.GetInstance().LocalPlayer.Gold = GameSession.GetInstance().LocalPlayer.Gold + 1000;
                         }
                     }
                     Level2 += 1;
@@ -851,10 +851,10 @@ namespace App.Rendering
                     }
                     if (!isUpgradeCheck)
                     {
-                        GameSession.GetInstance().LocalPlayer.kwk = GameSession.GetInstance().LocalPlayer.kwk - 1000;
+                        GameSession.GetInstance().LocalPlayer.Gold = GameSession.GetInstance().LocalPlayer.Gold - 1000;
                         if (isPreviewCheck)
                         {
-                            GameSession.GetInstance().LocalPlayer.kwk = GameSession.GetInstance().LocalPlayer.kwk + 1000;
+                            GameSession.GetInstance().LocalPlayer.Gold = GameSession.GetInstance().LocalPlayer.Gold + 1000;
                         }
                     }
                     Level2 += 1;
@@ -879,10 +879,10 @@ namespace App.Rendering
                     }
                     if (!isUpgradeCheck)
                     {
-                        GameSession.GetInstance().LocalPlayer.kwk = GameSession.GetInstance().LocalPlayer.kwk - 1000;
+                        GameSession.GetInstance().LocalPlayer.Gold = GameSession.GetInstance().LocalPlayer.Gold - 1000;
                         if (isPreviewCheck)
                         {
-                            GameSession.GetInstance().LocalPlayer.kwk = GameSession.GetInstance().LocalPlayer.kwk + 1000;
+                            GameSession.GetInstance().LocalPlayer.Gold = GameSession.GetInstance().LocalPlayer.Gold + 1000;
                         }
                     }
                     Level2 += 1;
@@ -907,10 +907,10 @@ namespace App.Rendering
                     }
                     if (!isUpgradeCheck)
                     {
-                        GameSession.GetInstance().LocalPlayer.kwk = GameSession.GetInstance().LocalPlayer.kwk - 1000;
+                        GameSession.GetInstance().LocalPlayer.Gold = GameSession.GetInstance().LocalPlayer.Gold - 1000;
                         if (isPreviewCheck)
                         {
-                            GameSession.GetInstance().LocalPlayer.kwk = GameSession.GetInstance().LocalPlayer.kwk + 1000;
+                            GameSession.GetInstance().LocalPlayer.Gold = GameSession.GetInstance().LocalPlayer.Gold + 1000;
                         }
                     }
                     Level2 += 1;
@@ -935,10 +935,10 @@ namespace App.Rendering
                     }
                     if (!isUpgradeCheck)
                     {
-                        GameSession.GetInstance().LocalPlayer.kwk = GameSession.GetInstance().LocalPlayer.kwk - 1000;
+                        GameSession.GetInstance().LocalPlayer.Gold = GameSession.GetInstance().LocalPlayer.Gold - 1000;
                         if (isPreviewCheck)
                         {
-                            GameSession.GetInstance().LocalPlayer.kwk = GameSession.GetInstance().LocalPlayer.kwk + 1000;
+                            GameSession.GetInstance().LocalPlayer.Gold = GameSession.GetInstance().LocalPlayer.Gold + 1000;
                         }
                     }
                     Level2 += 1;
@@ -965,10 +965,10 @@ namespace App.Rendering
                     }
                     if (!isUpgradeCheck)
                     {
-                        GameSession.GetInstance().LocalPlayer.kwk = GameSession.GetInstance().LocalPlayer.kwk - 1000;
+                        GameSession.GetInstance().LocalPlayer.Gold = GameSession.GetInstance().LocalPlayer.Gold - 1000;
                         if (isPreviewCheck)
                         {
-                            GameSession.GetInstance().LocalPlayer.kwk = GameSession.GetInstance().LocalPlayer.kwk + 1000;
+                            GameSession.GetInstance().LocalPlayer.Gold = GameSession.GetInstance().LocalPlayer.Gold + 1000;
                         }
                     }
                     Level2 += 1;
@@ -994,10 +994,10 @@ namespace App.Rendering
                     }
                     if (!isUpgradeCheck)
                     {
-                        GameSession.GetInstance().LocalPlayer.kwk = GameSession.GetInstance().LocalPlayer.kwk - 1000;
+                        GameSession.GetInstance().LocalPlayer.Gold = GameSession.GetInstance().LocalPlayer.Gold - 1000;
                         if (isPreviewCheck)
                         {
-                            GameSession.GetInstance().LocalPlayer.kwk = GameSession.GetInstance().LocalPlayer.kwk + 1000;
+                            GameSession.GetInstance().LocalPlayer.Gold = GameSession.GetInstance().LocalPlayer.Gold + 1000;
                         }
                     }
                     Level2 += 1;
@@ -1022,10 +1022,10 @@ namespace App.Rendering
                     }
                     if (!isUpgradeCheck)
                     {
-                        GameSession.GetInstance().LocalPlayer.kwk = GameSession.GetInstance().LocalPlayer.kwk - 1000;
+                        GameSession.GetInstance().LocalPlayer.Gold = GameSession.GetInstance().LocalPlayer.Gold - 1000;
                         if (isPreviewCheck)
                         {
-                            GameSession.GetInstance().LocalPlayer.kwk = GameSession.GetInstance().LocalPlayer.kwk + 1000;
+                            GameSession.GetInstance().LocalPlayer.Gold = GameSession.GetInstance().LocalPlayer.Gold + 1000;
                         }
                     }
                     Level2 += 1;
@@ -1051,10 +1051,10 @@ namespace App.Rendering
                     }
                     if (!isUpgradeCheck)
                     {
-                        GameSession.GetInstance().LocalPlayer.kwk = GameSession.GetInstance().LocalPlayer.kwk - 1000;
+                        GameSession.GetInstance().LocalPlayer.Gold = GameSession.GetInstance().LocalPlayer.Gold - 1000;
                         if (isPreviewCheck)
                         {
-                            GameSession.GetInstance().LocalPlayer.kwk = GameSession.GetInstance().LocalPlayer.kwk + 1000;
+                            GameSession.GetInstance().LocalPlayer.Gold = GameSession.GetInstance().LocalPlayer.Gold + 1000;
                         }
                     }
                     Level2 += 1;
@@ -1082,10 +1082,10 @@ namespace App.Rendering
                     {
                         // This kind takes 150 instead of 1000. A paid run must still pass the 1000
                         // gate at 59 before it gets here.
-                        GameSession.GetInstance().LocalPlayer.kwk = GameSession.GetInstance().LocalPlayer.kwk - 150;
+                        GameSession.GetInstance().LocalPlayer.Gold = GameSession.GetInstance().LocalPlayer.Gold - 150;
                         if (isPreviewCheck)
                         {
-                            GameSession.GetInstance().LocalPlayer.kwk = GameSession.GetInstance().LocalPlayer.kwk + 150;
+                            GameSession.GetInstance().LocalPlayer.Gold = GameSession.GetInstance().LocalPlayer.Gold + 150;
                         }
                     }
                     Level2 += 1;
@@ -1111,10 +1111,10 @@ namespace App.Rendering
                     }
                     if (!isUpgradeCheck)
                     {
-                        GameSession.GetInstance().LocalPlayer.kwk = GameSession.GetInstance().LocalPlayer.kwk - 1000;
+                        GameSession.GetInstance().LocalPlayer.Gold = GameSession.GetInstance().LocalPlayer.Gold - 1000;
                         if (isPreviewCheck)
                         {
-                            GameSession.GetInstance().LocalPlayer.kwk = GameSession.GetInstance().LocalPlayer.kwk + 1000;
+                            GameSession.GetInstance().LocalPlayer.Gold = GameSession.GetInstance().LocalPlayer.Gold + 1000;
                         }
                     }
                     Level2 += 1;
@@ -1139,10 +1139,10 @@ namespace App.Rendering
                     }
                     if (!isUpgradeCheck)
                     {
-                        GameSession.GetInstance().LocalPlayer.kwk = GameSession.GetInstance().LocalPlayer.kwk - 1000;
+                        GameSession.GetInstance().LocalPlayer.Gold = GameSession.GetInstance().LocalPlayer.Gold - 1000;
                         if (isPreviewCheck)
                         {
-                            GameSession.GetInstance().LocalPlayer.kwk = GameSession.GetInstance().LocalPlayer.kwk + 1000;
+                            GameSession.GetInstance().LocalPlayer.Gold = GameSession.GetInstance().LocalPlayer.Gold + 1000;
                         }
                     }
                     Level2 += 1;
@@ -1168,10 +1168,10 @@ namespace App.Rendering
                     }
                     if (!isUpgradeCheck)
                     {
-                        GameSession.GetInstance().LocalPlayer.kwk = GameSession.GetInstance().LocalPlayer.kwk - 1000;
+                        GameSession.GetInstance().LocalPlayer.Gold = GameSession.GetInstance().LocalPlayer.Gold - 1000;
                         if (isPreviewCheck)
                         {
-                            GameSession.GetInstance().LocalPlayer.kwk = GameSession.GetInstance().LocalPlayer.kwk + 1000;
+                            GameSession.GetInstance().LocalPlayer.Gold = GameSession.GetInstance().LocalPlayer.Gold + 1000;
                         }
                     }
                     Level2 += 1;
@@ -1242,13 +1242,13 @@ namespace App.Rendering
                     // The spend is measured after the whole branch and the neighbour triggers. It
                     // is clamped at 0, so a balance that went up during the call counts as no
                     // spend. Example: start 3000, now 2000, spent 1000.
-                    int spent = Math.Max(0, startCurrency - GameSession.GetInstance().LocalPlayer.kwk);
+                    int spent = Math.Max(0, startCurrency - GameSession.GetInstance().LocalPlayer.Gold);
                     if (spent > 0)
                     {
                         // The amount is 30% of the spend, rounded up. Example: spent 1000 gives
                         // 300, and spent 5 gives 1.5, which rounds up to 2.
                         int reduction = (int)Math.Ceiling((double)((float)spent * 0.3f));
-                        GameSession.GetInstance().LocalPlayer.kwk = GameSession.GetInstance().LocalPlayer.kwk + reduction;
+                        GameSession.GetInstance().LocalPlayer.Gold = GameSession.GetInstance().LocalPlayer.Gold + reduction;
                         // hnw is used up only when something was actually spent, and it never goes
                         // below 0. A free run (spent 0) leaves it unchanged.
                         GameSession.GetInstance().HintCount = Math.Max(0, GameSession.GetInstance().HintCount - 1);
@@ -1267,10 +1267,10 @@ namespace App.Rendering
                         // This runs after the chaining step, so the spend here is net of any amount
                         // that step returned. The cast truncates. Example: spent 999 with discount 0.1
                         // gives 99.9, which becomes 99. Spent 1300 with discount 0.1 gives 130.
-                        int refund = (int)((float)Math.Max(0, startCurrency - GameSession.GetInstance().LocalPlayer.kwk) * discount);
+                        int refund = (int)((float)Math.Max(0, startCurrency - GameSession.GetInstance().LocalPlayer.Gold) * discount);
                         if (refund > 0)
                         {
-                            GameSession.GetInstance().LocalPlayer.kwk += refund;
+                            GameSession.GetInstance().LocalPlayer.Gold += refund;
                         }
                     }
                 }

@@ -10,7 +10,7 @@ namespace App.Rendering
 		public void Upgrade(bool br = false)
 		{
 			// A free upgrade (br true) skips the currency check. A paid one needs at least 2000.
-			if (GameSession.GetInstance().LocalPlayer.kwk >= 2000 | br)
+			if (GameSession.GetInstance().LocalPlayer.Gold >= 2000 | br)
 			{
 				// Experience gain is half of Level2 by integer division, at least 1. Level2 5
 				// gives 2, and Level2 0 or 1 gives 1.
@@ -21,7 +21,7 @@ namespace App.Rendering
 				}
 				if (!br)
 				{
-					GameSession.GetInstance().LocalPlayer.kwk = GameSession.GetInstance().LocalPlayer.kwk - 2000;
+					GameSession.GetInstance().LocalPlayer.Gold = GameSession.GetInstance().LocalPlayer.Gold - 2000;
 					GameSession.GetInstance().Messages.Add(StringTable.aIh() + bs);
 					GameSession.GetInstance().MessageTimes.Add(0f);
 					Microsoft.Xna.Framework.Input.MouseState mouseState = ScaledMouse.GetScaledState();

@@ -434,7 +434,7 @@ namespace App.Rendering
 			if (next == TutorialStep.RewardStage && !rewardGranted)
 			{
 				rewardGranted = true;
-				session.LocalPlayer.kwk += 1000000;
+				session.LocalPlayer.Gold += 1000000;
 				session.Messages.Add(StringTable.aMM());
 				session.MessageTimes.Add(0f);
 			}

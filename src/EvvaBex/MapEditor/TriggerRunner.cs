@@ -201,7 +201,7 @@ namespace EvvaBex.MapEditor
                 {
                     "WaveAtLeast" => gs.stage >= c.A,
                     "WaveAtMost" => gs.stage <= c.A,
-                    "GoldAtLeast" => gs.LocalPlayer != null && gs.LocalPlayer.kwk >= c.A,
+                    "GoldAtLeast" => gs.LocalPlayer != null && gs.LocalPlayer.Gold >= c.A,
                     "TimeAtLeast" => _elapsed >= c.A,
                     "UnitAlive" => IsUnitAlive(c.UnitId),
                     "UnitDead" => !IsUnitAlive(c.UnitId),
@@ -283,7 +283,7 @@ namespace EvvaBex.MapEditor
                     long amt = Math.Max(0, a.A);
                     // Adding as long avoids int overflow. The sum is capped at int.MaxValue before
                     // narrowing.
-                    gs.LocalPlayer.kwk = (int)Math.Min(gs.LocalPlayer.kwk + amt, int.MaxValue);
+                    gs.LocalPlayer.Gold = (int)Math.Min(gs.LocalPlayer.Gold + amt, int.MaxValue);
                     gs.Messages.Add($"[Map] +{amt} gold");
                     gs.MessageTimes.Add(0);
                     // -1 is passed as the first argument to SendHeroGoldChange.
