@@ -33,7 +33,7 @@ namespace Abilities
 
             foreach (var enemyBullet in e)
             {
-                // A target is hit only if ksf is not null, A() is above zero, and it lies within
+                // A target is hit only if Vitality is not null, RemainingLife() is above zero, and it lies within
                 // Range, inclusive of the edge.
                 if (enemyBullet.Vitality != null && enemyBullet.RemainingLife() > 0 && Vector2.Distance(p.Position, enemyBullet.Position) <= Range)
                 {

@@ -278,7 +278,7 @@ namespace Core
 					if (flame.TickTimer <= 0f)
 					{
 						flame.TickTimer = 0.5f;
-						// Each tick deals half of jjx, never less than 1.
+						// Each tick deals half of Damage, never less than 1.
 						ApplyHitDamage(flame.Target, Math.Max(1L, flame.Damage / 2L));
 						if (flame.Target.IsAlive())
 						{

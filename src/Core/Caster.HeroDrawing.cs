@@ -428,7 +428,7 @@ namespace Core {
       if (pixel == null) return;
       foreach (var rune in this.OrbitRunes) {
         var progress = rune.Age / 0.3f;
-        // Fade falls quadratically. jkb at 0.15 s gives progress 0.5 and fade 0.75, and 0.3 s
+        // Fade falls quadratically. Age at 0.15 s gives progress 0.5 and fade 0.75, and 0.3 s
         // gives 0.
         var fade = 1f - (progress * progress);
         var center = IsoGrid.IsometricEnabled ? IsoGrid.WorldToScreen(rune.Position.X, rune.Position.Y) : rune.Position;

@@ -390,7 +390,7 @@ public partial class Caster
 			inst.Position += inst.Direction * cStep;
 			inst.Traveled += cStep;
 			inst.Trail.Add(inst.Position);
-			// The jlh history keeps at most 18 entries and drops the oldest.
+			// The Trail history keeps at most 18 entries and drops the oldest.
 			if (inst.Trail.Count > 18)
 			{
 				inst.Trail.RemoveAt(0);
@@ -400,7 +400,7 @@ public partial class Caster
 			{
 				Vector2 toPlayer = Position - inst.Position;
 				float dist = toPlayer.Length();
-				// Once jld is set, the instance homes on Position and is removed within 70. Past
+				// Once FullIntensity is set, the instance homes on Position and is removed within 70. Past
 				// that distance, dist is nonzero for the division.
 				if (dist <= 70f)
 				{
@@ -412,13 +412,13 @@ public partial class Caster
 			bool removed = false;
 			foreach (Enemy m in GameSession.GetInstance().ActiveLevel.GetEnemies().Values)
 			{
-				// jlf holds m.Coins of enemies already hit, so an enemy counts once until jlf is
+				// ChainedTargets holds m.Coins of enemies already hit, so an enemy counts once until ChainedTargets is
 				// cleared.
 				if (!m.IsAlive() || !IsTargetable(m) || inst.ChainedTargets.Contains(m.Coins))
 				{
 					continue;
 				}
-				// The radius is max(90, Level/2) plus a term set by jkx. When jkx is true the term
+				// The radius is max(90, Level/2) plus a term set by IsFlame. When IsFlame is true the term
 				// is 40 + 45*b, giving 85 at b=1. Otherwise it is 35*(b-1), which is zero at b=1
 				// and -3.5 for fan bolts (b=0.9).
 				if (Vector2.Distance(inst.Position, GetPosition(m)) <= Math.Max(90f, m.Level * 0.5f) + ((!inst.IsFlame) ? (35f * (inst.Scale - 1f)) : (40f + 45f * inst.Scale)))
@@ -484,7 +484,7 @@ public partial class Caster
 					}
 				}
 			}
-			// Buildings are checked only with jla set or before any hit. Without jla, a building
+			// Buildings are checked only with Piercing set or before any hit. Without Piercing, a building
 			// hit ends the instance.
 			if (!removed && (inst.Piercing || inst.HitCount == 0))
 			{
@@ -512,8 +512,8 @@ public partial class Caster
 					}
 				}
 			}
-			// An exhausted instance with jlb left is redirected to the nearest unhit enemy within
-			// 700. jlf is kept, so it cannot re-hit earlier enemies. Each leg deals 0.8x: 1000,
+			// An exhausted instance with Bounces left is redirected to the nearest unhit enemy within
+			// 700. ChainedTargets is kept, so it cannot re-hit earlier enemies. Each leg deals 0.8x: 1000,
 			// then 800, then 640.
 			if (removed && inst.Bounces > 0)
 			{
@@ -551,7 +551,7 @@ public partial class Caster
 					removed = false;
 				}
 			}
-			// This runs once per instance: jlc is cleared, and jkt = MaxValue stops removal by
+			// This runs once per instance: IsPrimary is cleared, and Range = MaxValue stops removal by
 			// distance. All hit sets are emptied, so targets can be struck again on the way back
 			// at 0.6x damage.
 			if (!removed && inst.Traveled >= inst.Range && inst.IsPrimary && !inst.FullIntensity && CountTrait((ItemTrait)76) > 0)

@@ -238,7 +238,7 @@ internal static class ChainLightning
 		}
 		targets.Add(target);
 		GameSession session = GameSession.GetInstance();
-		// hij and hik are filled in pairs, one message and one 0f, here and in Update; keep them
+		// Messages and MessageTimes are filled in pairs, one message and one 0f, here and in Update; keep them
 		// paired.
 		session.Messages.Add(StringTable.R() + string.Join(StringTable.r(), target.Effects) + StringTable.S() + string.Join(StringTable.r(), target.Traits));
 		session.MessageTimes.Add(0f);
@@ -277,13 +277,13 @@ internal static class ChainLightning
 	private static long ScaleDamage(ChainTarget target, double multiplier)
 	{
 		double num = target.Enemy.BaseDamage * multiplier;
-		// Integer threshold kfn * 2 / 5: kfn 100 gives 40, kfn 7 gives 2. The kfn > 0 check skips
-		// Execute when kfn is zero or less.
+		// Integer threshold MaxHealth * 2 / 5: MaxHealth 100 gives 40, MaxHealth 7 gives 2. The MaxHealth > 0 check skips
+		// Execute when MaxHealth is zero or less.
 		if (HasTrait(target, ChainTrait.Execute) && target.Enemy.MaxHealth > 0L && target.Enemy.get_Health() <= target.Enemy.MaxHealth * 2L / 5L)
 		{
 			num *= 1.5;
 		}
-		// Floors to at least 1, so a small kfp or multiplier still deals damage.
+		// Floors to at least 1, so a small BaseDamage or multiplier still deals damage.
 		return Math.Max(1L, (long)num);
 	}
 
@@ -313,7 +313,7 @@ internal static class ChainLightning
 		{
 			return;
 		}
-		// Healing never lifts health above kfn.
+		// Healing never lifts health above MaxHealth.
 		target.Enemy.set_Health(Math.Min(target.Enemy.MaxHealth, target.Enemy.get_Health() + amount));
 		// Updating lastHealth here keeps Regenerate from treating the heal as a change to react
 		// to.
@@ -372,7 +372,7 @@ internal static class ChainLightning
 		}
 		Vector2 start = target.Enemy.Position;
 		ParticleSystem particleSystem = session.GetParticleSystem();
-		// Start-point effects are spawned before kfg changes, so they appear where the enemy left
+		// Start-point effects are spawned before Position changes, so they appear where the enemy left
 		// from.
 		particleSystem?.SpawnTracerLine(start, destination, chainColor, 12);
 		particleSystem?.SpawnGlowingExplosionParticles(start, 8, chainColor, 0.7f);
@@ -506,7 +506,7 @@ internal static class ChainLightning
 		GameSession session = GameSession.GetInstance();
 		if (!session.HasActiveLayout())
 		{
-			// Clears all state as soon as bR() is false.
+			// Clears all state as soon as HasActiveLayout() is false.
 			Reset();
 			return;
 		}
@@ -528,7 +528,7 @@ internal static class ChainLightning
 				{
 					if (item.Enemy != null && item.Enemy.IsAlive())
 					{
-						// 1% of kfn per second, at least 1: kfn 250 loses 2 a second and kfn 50
+						// 1% of MaxHealth per second, at least 1: MaxHealth 250 loses 2 a second and MaxHealth 50
 						// loses 1.
 						long num2 = Math.Max(1L, item.Enemy.MaxHealth / 100L);
 						item.Enemy.TakeHit(num2, ElementType.None, (Building)null, true, (Color?)null, 1f, false, (Enemy)null, false);
@@ -601,7 +601,7 @@ internal static class ChainLightning
 			}
 			if (HasTrait(target, ChainTrait.Burning))
 			{
-				// 1.5% of kfn per second, at least 1 per tick: kfn 1000 at 1/60 s would give 0.25
+				// 1.5% of MaxHealth per second, at least 1 per tick: MaxHealth 1000 at 1/60 s would give 0.25
 				// and is raised to 1.
 				Heal(target, Math.Max(1L, (long)(target.Enemy.MaxHealth * 0.015 * deltaTime)));
 			}
@@ -796,12 +796,12 @@ internal static class ChainLightning
 			return true;
 		}
 		case ChainEffect.Mend:
-			// Works only at or below half of kfn, and never when kfn is zero or less.
+			// Works only at or below half of MaxHealth, and never when MaxHealth is zero or less.
 			if (enemy.MaxHealth <= 0L || enemy.get_Health() > enemy.MaxHealth / 2L)
 			{
 				return false;
 			}
-			// Heals 18% of kfn: kfn 500 heals 90.
+			// Heals 18% of MaxHealth: MaxHealth 500 heals 90.
 			Heal(target, (long)(enemy.MaxHealth * 0.18));
 			particleSystem?.SpawnUpwardParticles(enemy.Position, 22, new Color(255, 245, 180), 2f, 1f);
 			Caster.SpawnRingParticles(enemy.Position, 240f, new Color(255, 245, 180));

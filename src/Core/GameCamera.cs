@@ -140,7 +140,7 @@ namespace Core
             float zoomSpeed = current.ZoomSpeed;
             MouseState state = Mouse.GetState();
             int num = state.ScrollWheelValue - this.previousScrollValue;
-            // Wheel input is ignored while CA() is true; the scroll baseline is still updated
+            // Wheel input is ignored while AnyPanelOpen() is true; the scroll baseline is still updated
             // below so the skipped delta is not applied later.
             if (num != 0 && (!(GameSession.GetInstance()?.AnyPanelOpen() ?? false)))
             {

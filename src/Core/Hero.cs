@@ -453,7 +453,7 @@ namespace Core
             Enemy enemy = null;
             bool boss = false;
             Building building = null;
-            // While walking home, the hero ignores targets unless GameSession.GetInstance().CK() is true.
+            // While walking home, the hero ignores targets unless GameSession.GetInstance().CanAct() is true.
             if (!returningHome || GameSession.GetInstance().CanAct())
             {
                 (enemy, boss, building) = FindTarget(searchOrigin, map);
@@ -945,7 +945,7 @@ namespace Core
         {
             foreach (Enemy enemy in GameSession.GetInstance().ActiveLevel.GetEnemies().Values)
             {
-                // The same liveness and kfd checks as in FindTarget, so skills only touch enemies
+                // The same liveness and Lane checks as in FindTarget, so skills only touch enemies
                 // that can also be targeted.
                 if (enemy.IsAlive() && enemy.Lane >= 0 && Vector2.Distance(center, enemy.Position) <= radius)
                     yield return enemy;

@@ -517,7 +517,7 @@ public class HeroActor
             return true;
         }
         GameSession session = GameSession.GetInstance();
-        // Highlight needs a valid slot, a non-null hig and a false w(), and applies when
+        // Highlight needs a valid slot, a non-null ActiveDialog and a false IsTransitionActive(), and applies when
         // AutoBuilder.AreAllies rejects this slot.
         return SlotIndex >= 0 && session.ActiveDialog != null && !session.IsTransitionActive() && !Menus.AutoBuilder.AreAllies(SlotIndex, session.LocalPlayer.Level);
     }

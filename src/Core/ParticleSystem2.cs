@@ -67,7 +67,7 @@ public static class ParticleSystem2
             Direction = sprite.Direction,
             Position = enemy.Position,
             Scale = Math.Max(enemy.Level, enemy.Charges) * sprite.Scale,
-            // Gold-tinted burst when kfd is set, plain white otherwise.
+            // Gold-tinted burst when Lane is set, plain white otherwise.
             Tint = ((enemy.Lane >= 0) ? Color.Lerp(Color.White, Color.Gold, 0.45f) : Color.White)
         });
     }

@@ -154,7 +154,7 @@ namespace Core
         {
             if (!this.IsAlive)
                 return;
-            // The first lzs call returns the damage actually dealt, and health is then reduced by
+            // The ResistedDamage call returns the damage actually dealt, and health is then reduced by
             // that amount. The death check below reads IsAlive again, so the explosion and the
             // attacker callback fire only on the hit that kills.
             long dealt = this.Body.ResistedDamage(amount, null);
@@ -305,7 +305,7 @@ namespace Core
             float bestBuildingDistance = float.MaxValue;
             foreach (Building building in GameSession.GetInstance().BuildingsByCell.Values)
             {
-                // Buildings count only if they are alive, are not flagged lvg, and are not
+                // Buildings count only if they are alive, are not flagged IsDisabled, and are not
                 // friendly. For team 0 and above they must also pass AutoBuilder.IsAutoTeam; a negative
                 // team only goes after buildings of team 0 and above.
                 if (building != null && building.HasHealth() && !building.IsDisabled && !AutoBuilder.AreAllies(building.Group, this.Team) && ((this.Team >= 0) ? AutoBuilder.IsAutoTeam(building.Group) : (building.Group >= 0)))
@@ -893,7 +893,7 @@ namespace Core
             }
             cursor.Y += 3f * (lineHeight + 3f) + 8f;
             // There are six item slots at a 31-unit pitch. Slots past the end of the list, or when
-            // lvp is null, are drawn empty.
+            // Effects2 is null, are drawn empty.
             for (int slot = 0; slot < 6; slot++)
             {
                 Vector2 slotPosition = cursor + new Vector2(slot * 31f, 0f);

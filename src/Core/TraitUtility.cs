@@ -719,7 +719,7 @@ namespace Core
         /// </summary>
         public static ItemTrait RollTraitWithChance(rarity itemRarity, Random random)
         {
-            // When there is no session, or bR() is false, the capstone-era pools are skipped and
+            // When there is no session, or HasActiveLayout() is false, the capstone-era pools are skipped and
             // the older common and godly pools are used.
             bool hasCapstonePool = GameSession.GetInstance()?.HasActiveLayout() ?? false;
             if (itemRarity == rarity.GODLY || itemRarity == rarity.CURSED)
@@ -886,8 +886,8 @@ namespace Core
                 Enemy target = null; float nearest = 500f;
                 foreach (Enemy candidate in spawner.ActiveEnemies)
                 {
-                    // A candidate must be non-null, pass b(), not have been struck yet, and share
-                    // the origin's kfd value.
+                    // A candidate must be non-null, pass IsAlive(), not have been struck yet, and share
+                    // the origin's Lane value.
                     if (candidate == null || !candidate.IsAlive() || struck.Contains(candidate) || candidate.Lane != origin.Lane) continue;
                     float distance = Vector2.Distance(from, candidate.Position);
                     if (distance >= nearest) continue;

@@ -84,7 +84,7 @@ namespace Effects
             {
                 Enemy enemy = enemies[i];
                 if (!enemy.IsAlive()) continue;
-                // Enemies whose kfd equals Tint().lqo are never hit.
+                // Enemies whose Lane equals Tint.Group are never hit.
                 if (Tint != null && enemy.Lane == Tint.Group) continue;
 
                 Vector2 enemyCenter = enemy.GetBounds().Center.ToVector2();

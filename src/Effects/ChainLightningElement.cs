@@ -131,7 +131,7 @@ namespace Effects
             {
                 return;
             }
-            // Enemies that match the tint's lqo value take no damage and spawn no fragments.
+            // Enemies that match the tint's Group value take no damage and spawn no fragments.
             if (target.Lane != Tint.Group)
             {
                 Vector2 hitPosition = Position;
@@ -165,7 +165,7 @@ namespace Effects
             {
                 return;
             }
-            // Fragments are attached to the building whose lqp matches the tint's; if none is
+            // Fragments are attached to the building whose CurrentIndex matches the tint's; if none is
             // found, no fragments spawn.
             Building caster = Enumerable.FirstOrDefault(GameSession.GetInstance().BuildingsByCell.Values, (Building building) => building.CurrentIndex == Tint.CurrentIndex);
             if (caster == null)

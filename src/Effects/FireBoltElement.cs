@@ -177,7 +177,7 @@ namespace Effects
 
             long damage = this.Damage;
             // Below the threshold, the bonus scales with how far under it the enemy is. With
-            // threshold 0.5 and bonus 0.2, an enemy at 25% of kfn has ratio 0.5 and takes 1.1×
+            // threshold 0.5 and bonus 0.2, an enemy at 25% of MaxHealth has ratio 0.5 and takes 1.1×
             // damage.
             if (hit_tile.get_Health() < hit_tile.MaxHealth * this.RetargetOnLoss())
             {

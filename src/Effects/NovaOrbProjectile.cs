@@ -174,8 +174,8 @@ namespace Effects
             {
                 foreach (var enemy in enemies)
                 {
-                    // Uses the enemy's kfg point and a circular radius, while in-flight hits test
-                    // BH() bounds against a square.
+                    // Uses the enemy's Position point and a circular radius, while in-flight hits test
+                    // GetBounds() bounds against a square.
                     if (enemy.IsAlive() && Vector2.Distance(enemy.Position, Position) <= TurnRate)
                     {
                         ApplyHit(enemy, Tint);

@@ -352,7 +352,7 @@ namespace Effects2
                 // is dropped and at most one spawn happens per frame.
                 spawnTimer = 0;
                 // Spawning runs in single player, or when the first session check holds and the
-                // multiplayer object has its ntm flag set.
+                // multiplayer object has its IsHost flag set.
                 if (session.ActiveDialog == null || (session.IsTransitionActive() && session.ActiveDialog.IsHost))
                 {
                     if (!session.ActionTaken && !session.HasPendingHeal())
@@ -1562,7 +1562,7 @@ namespace Effects2
 
         /// <summary>
         /// Damages every building within the dead enemy's radius, measured from the building's tile
-        /// centre. Under bQ(), only buildings whose lrb matches the fixed string are hit.
+        /// centre. Under HasBoard(), only buildings whose Kind matches the fixed string are hit.
         /// </summary>
         private void Explode(Enemy enemy)
         {

@@ -78,8 +78,8 @@ internal static class AmbientEffects
 		GameSession session = GameSession.GetInstance();
 		if (session.Grid == null || !session.IsLevelActive || !session.CanDamage) return 0f;
 
-		// Progress runs 0 to 1 as hxe falls toward zero against hxf; Max(1, hxf) avoids dividing
-		// by zero, and hxi forces full progress. Example: hxe 30 of hxf 120 gives 0.75, so a level
+		// Progress runs 0 to 1 as ShieldStrength falls toward zero against FieldOfView; Max(1, FieldOfView) avoids dividing
+		// by zero, and Invulnerable forces full progress. Example: ShieldStrength 30 of FieldOfView 120 gives 0.75, so a level
 		// of 6.
 		float progress = session.Invulnerable ? 1f : 1f - session.ShieldStrength / System.Math.Max(1f, session.FieldOfView);
 

@@ -198,7 +198,7 @@ namespace Effects2
             if (span <= 0) span = 1;
             float usableWidth = Math.Max(2f, panelWidth - 4f);
             float usableHeight = Math.Max(2f, mapHeight - 4f);
-            // A diamond spanning A() + a() tiles is span * tileWidth / 2 wide and span *
+            // A diamond spanning Width() + Height() tiles is span * tileWidth / 2 wide and span *
             // tileHeight / 2 = span * tileWidth / 4 tall, hence the factors 2 and 4. Example: a 40
             // by 40 map in a 200 by 100 area gives widthFit 9.8 and heightFit 9.6, so tileWidth is
             // 9.6.
@@ -210,7 +210,7 @@ namespace Effects2
             tileHeight = tileWidth * 0.5f;
             float diamondWidth = span * tileWidth * 0.5f;
             float diamondHeight = span * tileHeight * 0.5f;
-            // The tile at (0, a()) sits a() * tileWidth / 2 left of the origin. Subtracting this
+            // The tile at (0, Height()) sits Height() * tileWidth / 2 left of the origin. Subtracting this
             // negative shift moves the origin right so that the whole diamond is centered in the
             // map area.
             float leftShift = -(map?.Height() ?? 0) * tileWidth * 0.5f;
@@ -388,12 +388,12 @@ namespace Effects2
                     // Enemies outside the map bounds are skipped rather than clamped onto the
                     // edge.
                     if (tileX < 0f || tileY < 0f || tileX > map.Width() || tileY > map.Height()) continue;
-                    // An enemy with a negative kfd is drawn in the inactive color. Inactive
+                    // An enemy with a negative Lane is drawn in the inactive color. Inactive
                     // enemies are shown only when the kam value of their cell is nonzero.
                     bool active = enemy.Lane >= 0;
                     if (!active && map.kam != null)
                     {
-                        // The cell index is clamped because tileX can equal A() exactly, which
+                        // The cell index is clamped because tileX can equal Width() exactly, which
                         // would index past the array.
                         int cellX = Math.Clamp((int)tileX, 0, map.Width() - 1);
                         int cellY = Math.Clamp((int)tileY, 0, map.Height() - 1);
@@ -516,8 +516,8 @@ namespace Effects2
             hitArea.Inflate(8, 48);
             if (!hitArea.Contains(point)) return null;
 
-            // -999 serves as the team when no hjb exists. Targets are only considered for
-            // buildings whose lqo matches the team.
+            // -999 serves as the team when no LocalPlayer exists. Targets are only considered for
+            // buildings whose Group matches the team.
             int team = session.LocalPlayer != null ? session.LocalPlayer.Level : -999;
             Texture2D icon = session.textures?.GetSprite06();
             foreach (Building building in session.BuildingsByCell.Values)
@@ -663,7 +663,7 @@ namespace Effects2
             {
                 if (building.HasHealth())
                 {
-                    // Buildings are placed at the center of the tile given by lqz, offset by half
+                    // Buildings are placed at the center of the tile given by Position, offset by half
                     // a tile.
                     float tileX = (building.Position.X / map.GetTileSize()) + 0.5f;
                     float tileY = (building.Position.Y / map.GetTileSize()) + 0.5f;
@@ -682,8 +682,8 @@ namespace Effects2
 
                     bool isAuto = AutoBuilder.IsAutoTeam(building.Group);
                     bool isSpecial = building.Kind == StringTable.fH();
-                    // Special buildings are those whose lrb matches fH(). The color is chosen
-                    // first by that test and then by whether AutoBuilder.IsAutoTeam accepts the owner lqo.
+                    // Special buildings are those whose Kind matches fH(). The color is chosen
+                    // first by that test and then by whether AutoBuilder.IsAutoTeam accepts the owner Group.
                     Color color = isSpecial ? isAuto ? autoSpecialBuildingColor : specialBuildingColor : isAuto ? autoBuildingColor : buildingColor;
                     if (isSpecial)
                     {
@@ -778,7 +778,7 @@ namespace Effects2
 
         public bool IsInsidePanel(Point point)
         {
-            // While bR() is true, nothing counts as inside the panel, so hover previews and click
+            // While HasActiveLayout() is true, nothing counts as inside the panel, so hover previews and click
             // conversion are disabled.
             if (GameSession.GetInstance()?.HasActiveLayout() ?? false)
             {

@@ -160,7 +160,7 @@ internal static class SpellEffects
 
         Caster player = session.player;
 
-        // jbj is a curse timer on the player, set to 4 seconds by a cast below; it only counts
+        // chargeProgress is a curse timer on the player, set to 4 seconds by a cast below; it only counts
         // down here, with a purple particle on roughly one frame in four.
         if (player != null && player.chargeProgress > 0f)
         {
@@ -216,7 +216,7 @@ internal static class SpellEffects
                             enemy.SpellStatusTimer -= elapsed;
 
                             // Status 3 is the self-buff from the frost cast: each frame it calls
-                            // kqx and regenerates 4% of MaxHealth per second. At least 1 point is
+                            // ApplyChill and regenerates 4% of MaxHealth per second. At least 1 point is
                             // restored per frame, so low-MaxHealth enemies still regenerate.
                             if (enemy.SpellStatus == 3)
                             {

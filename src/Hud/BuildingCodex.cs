@@ -190,8 +190,8 @@ namespace Hud
             this.scroll = 0f;
             this.scrollTarget = 0f;
 
-            // Categories are rebuilt on every open. This re-reads the bQ()/bK() conditions that
-            // decide which groups and entries exist, the hlj rank, and each building's stats.
+            // Categories are rebuilt on every open. This re-reads the HasBoard()/CanSpawnEnemies() conditions that
+            // decide which groups and entries exist, the SpawnInterval rank, and each building's stats.
             this.BuildCategories();
             this.detailEntry = null;
             // A width of -1 never matches a real pane width. Together with the null entry, this
@@ -479,7 +479,7 @@ namespace Hud
             basics.Items.Add(this.CreateEntry(StringTable.aDx(), StringTable.Bhr(), art.GetSprite48(), 0, TowerKind.Kind04));
             basics.Items.Add(this.CreateEntry(StringTable.eT(), StringTable.BhS(), art.GetSprite40(), 0, TowerKind.Kind08));
             basics.Items.Add(this.CreateEntry(StringTable.aly(), StringTable.Bhs(), art.GetSprite41(), 800, TowerKind.Kind12));
-            // This basic building is listed only when neither bQ() nor bK() holds.
+            // This basic building is listed only when neither HasBoard() nor CanSpawnEnemies() holds.
             if (!GameSession.GetInstance().HasBoard() && !GameSession.GetInstance().CanSpawnEnemies())
             {
                 basics.Items.Add(this.CreateEntry(StringTable.HP(), StringTable.BhT(), art.GetTexture212(), 0, TowerKind.Kind36));
@@ -663,7 +663,7 @@ namespace Hud
 
             if (GameSession.GetInstance().TutorialShown)
             {
-                // hnt is a multiplier shown as a whole percentage. For example, 1.25 gives 25 and
+                // ZoomFactor is a multiplier shown as a whole percentage. For example, 1.25 gives 25 and
                 // 1.004 rounds to 0.
                 var bonus = (int)System.Math.Round((GameSession.GetInstance().ZoomFactor - 1f) * 100f);
                 segments.Add((art.GetSprite11(), StringTable.bm() + bonus + StringTable.auu(), Microsoft.Xna.Framework.Color.LimeGreen));
@@ -862,14 +862,14 @@ namespace Hud
 
             foreach (Building building in session.BuildingsByCell.Values)
             {
-                // Only buildings for which W() holds and whose lqo matches the current profile's
-                // A() are counted.
+                // Only buildings for which HasHealth() holds and whose Group matches the current profile's
+                // Level are counted.
                 if (building == null || !building.HasHealth() || building.Group != session.LocalPlayer.Level)
                 {
                     continue;
                 }
 
-                // Buildings whose lrb equals ahH() are tallied under fH(). That is the same key
+                // Buildings whose Kind equals ahH() are tallied under fH(). That is the same key
                 // GetTallyKey gives the aDx() card, so they count against that card.
                 var key = string.Equals(building.Kind, StringTable.ahH()) ? StringTable.fH() : building.Kind;
                 this.placedCounts.TryGetValue(key, out var count);
@@ -1056,7 +1056,7 @@ namespace Hud
             PanelRenderer.DrawRaisedPanel(spriteBatch, this.pixel, PanelRenderer.GetGlowBounds(titlePosition, titleSize, 1f), Microsoft.Xna.Framework.Color.Lerp(highlight, tint, 0.45f), time, fade, true, 1f);
             this.DrawOutlined(spriteBatch, title, titlePosition, titleScale, Microsoft.Xna.Framework.Color.Lerp(new Microsoft.Xna.Framework.Color(238, 248, 255), highlight, 0.35f));
 
-            // This reads hjb without a null check, unlike CountPlacedBuildings.
+            // This reads LocalPlayer without a null check, unlike CountPlacedBuildings.
             long progress = GameSession.GetInstance().LocalPlayer.Gold;
 
             // Current progression, centred over the detail column.

@@ -114,7 +114,7 @@ namespace Hud
             items.Add(new MenuItem(StringTable.aYc(), 0, new Color(120, 205, 255), context.Demolish, false));
             context.playerState = GameSession.GetInstance().GetCurrentScreen();
             // The toggle entry appears only when a current screen exists. Its label and colour
-            // follow jhm.
+            // follow AutoCastEnabled.
             if (context.playerState != null)
             {
                 items.Add(new MenuItem(context.playerState.AutoCastEnabled ? StringTable.BJt() : StringTable.BJT(), 0, context.playerState.AutoCastEnabled ? Color.OrangeRed : Color.LightGreen, context.ToggleEnabled, false));

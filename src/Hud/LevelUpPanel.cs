@@ -177,17 +177,17 @@ namespace Hud
             list.Add(new MenuItem2(StringTable.BLo(), StringTable.BLP(), art.GetSprite09(), () =>
             {
                 ItemDefinition item = LootTable.RollItem(game.random, null, game.stage);
-                // An item is dropped as a beacon only when one was rolled and hjb.A does not
-                // report it. aO() runs in both cases.
+                // An item is dropped as a beacon only when one was rolled and LocalPlayer.AddItem does not
+                // report it. CloseOverlay() runs in both cases.
                 if (item != null && !game.LocalPlayer.AddItem(item))
                 {
                     // The beacon appears at the caster's iyf when a caster exists, otherwise at
-                    // hjb.kwl.
+                    // LocalPlayer.kwl.
                     game.Rewards.Add(new LootBeacon(item, game.GetCurrentScreen()?.iyf ?? game.LocalPlayer.kwl, item.Icon));
                 }
                 game.CloseOverlay();
             }, Hud.Choice.Second, true));
-            // hxa is raised by one but held at or below hzj.
+            // MaxLives is raised by one but held at or below MaxRerolls.
             list.Add(new MenuItem2(StringTable.Zv(), StringTable.BLp(), art.GetSprite11(), () => { game.MaxLives = Math.Min(game.MaxRerolls, game.MaxLives + 1); }, Hud.Choice.Third, false));
             list.Add(new MenuItem2(StringTable.Bkk(), StringTable.BkL(), art.GetSprite14(), () => { game.quests.Open(); }, Hud.Choice.Third, false));
             list.Add(new MenuItem2(StringTable.BLQ(), StringTable.BLq(), art.GetSprite10(), () => ApplyToPlayer(c => c.BonusHealing += 0.4f), Hud.Choice.Second, true));
@@ -215,14 +215,14 @@ namespace Hud
                 {
                     return;
                 }
-                // Only the first stack taken while Y() is true raises the one-time jgp flag and
-                // its message. Later stacks, or stacks gained while Y() was false, just count up.
+                // Only the first stack taken while IsNotSupportClass() is true raises the one-time HasRecallFlag flag and
+                // its message. Later stacks, or stacks gained while IsNotSupportClass() was false, just count up.
                 bool firstStack = current.IsNotSupportClass() && current.ExtraStrikes == 0;
                 current.ExtraStrikes++;
                 if (firstStack && !current.HasRecallFlag)
                 {
                     current.HasRecallFlag = true;
-                    // Messages go to hij with a matching 0 in hik; both lists are added to
+                    // Messages go to Messages with a matching 0 in MessageTimes; both lists are added to
                     // together so they stay the same length.
                     game.Messages.Add(StringTable.GetString6805());
                     game.MessageTimes.Add(0f);
@@ -443,7 +443,7 @@ namespace Hud
             {
                 list2.Add(new MenuItem2(StringTable.BlG(), StringTable.Blg(), art.GetSprite09(), () =>
                 {
-                    // Doubles hzh but never past 4, so 3 becomes 4, not 6; the offer disappears
+                    // Doubles ChestScale but never past 4, so 3 becomes 4, not 6; the offer disappears
                     // once 4 is reached.
                     game.ChestScale = Math.Min(4f, game.ChestScale * 2f);
                 }, Hud.Choice.First, true));
@@ -455,8 +455,8 @@ namespace Hud
                     game.ComboCount = Math.Min(2, game.ComboCount + 1);
                 }, Hud.Choice.Second, false));
             }
-            // Offered only while hzj is exactly 3, so it can raise hzj once to 4. The same pick
-            // also raises hxa by one, clamped to the new hzj.
+            // Offered only while MaxRerolls is exactly 3, so it can raise MaxRerolls once to 4. The same pick
+            // also raises MaxLives by one, clamped to the new MaxRerolls.
             if (game.MaxRerolls == 3)
             {
                 list2.Add(new MenuItem2(StringTable.BlI(), StringTable.Bli(), art.GetSprite11(), () =>
@@ -639,7 +639,7 @@ namespace Hud
                 foreach (Building building in GameSession.GetInstance().BuildingsByCell.Values)
                 {
                     // Only buildings of this owner are changed; a null upgrade name touches
-                    // nothing here but is still passed on to hig below.
+                    // nothing here but is still passed on to ActiveDialog below.
                     if (building.Group != ownerId || upgrade == null)
                     {
                         continue;
@@ -668,7 +668,7 @@ namespace Hud
                     }
                     else if (upgrade == StringTable.EO())
                     {
-                        // Only buildings whose lrb matches this type gain lve; others owned by the
+                        // Only buildings whose Kind matches this type gain Growth; others owned by the
                         // same player ignore it.
                         if (building.Kind == StringTable.ER())
                         {
@@ -684,8 +684,8 @@ namespace Hud
                     }
                     else if (upgrade == StringTable.avx())
                     {
-                        // Calls C(false, true) until luy would reach 5. A building at level 2 gets
-                        // 3 calls; one at 5 or more gets none. luy is read once, so the count is
+                        // Calls TryRunAction(false, true) until Level2 would reach 5. A building at level 2 gets
+                        // 3 calls; one at 5 or more gets none. Level2 is read once, so the count is
                         // fixed before the calls run.
                         if (building.Level2 < 5)
                         {
@@ -697,7 +697,7 @@ namespace Hud
                     }
                 }
             }
-            // hig, when set, is told about every upgrade, handled or not, including null names.
+            // ActiveDialog, when set, is told about every upgrade, handled or not, including null names.
             GameSession.GetInstance().ActiveDialog?.SendMapEvent(upgrade, amount, ownerId);
         }
 
@@ -728,7 +728,7 @@ namespace Hud
             {
                 hoverAmounts[i] = 0f;
             }
-            // hne flags the panel as open to the session; it is cleared on pick unless hnj reports
+            // IsSaveLoading flags the panel as open to the session; it is cleared on pick unless quests reports
             // it still needs it.
             GameSession.GetInstance().IsSaveLoading = true;
         }
@@ -787,7 +787,7 @@ namespace Hud
                 }
             }
             // A click counts only on the frame the left button goes down: pressed now while the
-            // stored previous state hkc was released. It also needs the click delay to have
+            // stored previous state PreviousMouse was released. It also needs the click delay to have
             // elapsed.
             if (!(clickDelay <= 0f) || mouse.LeftButton != ButtonState.Pressed || GameSession.GetInstance().PreviousMouse.LeftButton != ButtonState.Released)
             {
@@ -855,7 +855,7 @@ namespace Hud
         private void ActivateGamble(MenuItem2 offer)
         {
             // Uses the session RNG. A win runs the action three times, a loss once; the BLD
-            // heading instead sets hnt to 1.9 on a win and 1.45 on a loss.
+            // heading instead sets ZoomFactor to 1.9 on a win and 1.45 on a loss.
             bool won = GameSession.GetInstance().random.NextDouble() < 0.5;
             if (offer.Heading == StringTable.BLD())
             {
@@ -899,7 +899,7 @@ namespace Hud
                 Choice.Rush,
                 Choice.Reroll
             };
-            // Bulwark joins the pool only when hkj exists and its z() is false.
+            // Bulwark joins the pool only when player exists and its IsDead2() is false.
             if (GameSession.GetInstance().player != null && !GameSession.GetInstance().player.IsDead2())
             {
                 pool.Add(Choice.Bulwark);
@@ -1060,8 +1060,8 @@ namespace Hud
         }
 
         /// <summary>
-        /// Halves the level of this owner's eT unit with the smallest lqp, never below 1. Example:
-        /// 7 -&gt; 3, 1 stays 1 and returns without a message. V(ownerId) runs first, even when no
+        /// Halves the level of this owner's eT unit with the smallest CurrentIndex, never below 1. Example:
+        /// 7 -&gt; 3, 1 stays 1 and returns without a message. TrackId(ownerId) runs first, even when no
         /// unit is found.
         /// </summary>
         private void HalveUnitLevel(int ownerId)
@@ -1089,7 +1089,7 @@ namespace Hud
         }
 
         /// <summary>
-        /// Example: level 3 costs 150 when hig is set and w() is false, otherwise 25.
+        /// Example: level 3 costs 150 when ActiveDialog is set and IsTransitionActive() is false, otherwise 25.
         /// </summary>
         private int GetUpgradeCost(int level)
         {

@@ -148,7 +148,7 @@ internal class LootChoicePanel {
     openTime += dt;
     if (shake > 0) shake = DMath.Max(0, shake - dt * 2.5f);
 
-    // The panel closes itself when the owner is gone or not valid, or when hkj is null. hkj also
+    // The panel closes itself when the owner is gone or not valid, or when player is null. player also
     // supplies the drop position in TryUnlock.
     if (owner == null || !owner.HasHealth() || dk.player == null) { Close(); return; }
 
@@ -210,7 +210,7 @@ internal class LootChoicePanel {
     if (item != null && dk.LocalPlayer.AddItem(item))
       dk.Messages.Add(StringTable.BEM() + item.Name + StringTable.FJ() + item.Summarize() + StringTable.BEm());
     else if (item != null) {
-      // The drop uses hkj's position when hkj exists and falls back to kwl.
+      // The drop uses player's position when player exists and falls back to kwl.
       Vector2 position = dk.player?.iyf ?? dk.LocalPlayer.kwl;
       dk.Rewards.Add(new LootBeacon(item, position, item.Icon));
       dk.Messages.Add(StringTable.BEM() + item.Name + StringTable.BdZ());

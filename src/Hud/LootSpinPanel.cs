@@ -179,7 +179,7 @@ internal class LootSpinPanel
             resultFlash = Math.Max(0f, resultFlash - delta * 0.8f);
         }
         // The panel closes itself, paying any pending prize, once the building is no longer valid
-        // or hkj is missing.
+        // or player is missing.
         if (building == null || !building.HasHealth() || session.player == null)
         {
             Close();
@@ -357,7 +357,7 @@ internal class LootSpinPanel
         else if (item != null)
         {
             // The drop happens when the inventory will not take the item. It lands at that
-            // position if present, otherwise at the position read from hjb.
+            // position if present, otherwise at the position read from LocalPlayer.
             Vector2 dropPosition = session.player?.iyf ?? session.LocalPlayer.kwl;
             session.Rewards.Add(new LootBeacon(item, dropPosition, item.Icon));
             session.Messages.Add(prefix + StringTable.DL() + item.Name + StringTable.BdZ());

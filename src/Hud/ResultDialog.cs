@@ -81,7 +81,7 @@ namespace Hud
         public void Close()
         {
             IsOpen = false;
-            // The hne flag is cleared only when bU() is false, so another owner that still needs
+            // The IsSaveLoading flag is cleared only when HasPendingDialog() is false, so another owner that still needs
             // it keeps it set.
             if (!GameSession.GetInstance().HasPendingDialog())
             {
@@ -204,7 +204,7 @@ namespace Hud
 
             if (rightCard.Contains(cursor))
             {
-                // Right card closes the other screens but leaves this dialog open; hxu may be null
+                // Right card closes the other screens but leaves this dialog open; OverlayMenu may be null
                 // and is closed only if present.
                 session.Economy.Close();
                 session.OverlayMenu?.Close();

@@ -157,7 +157,7 @@ namespace Hud
         }
 
         /// <summary>
-        /// Does nothing if session.bR() is false. Otherwise it deals a fresh set of passive cards
+        /// Does nothing if session.HasActiveLayout() is false. Otherwise it deals a fresh set of passive cards
         /// for the floor and shows the panel.
         /// </summary>
         public void Open(int floor)
@@ -231,7 +231,7 @@ namespace Hud
             {
                 hoverAmounts[i] = 0f;
             }
-            // The null-conditional makes this call a no-op when session.hnl isn't set.
+            // The null-conditional makes this call a no-op when session.Hud isn't set.
             session.Hud?.Collapse();
             AudioManager.PlaySoundAt(session.EffectHost.Effect22(), 0.7f, null, null, 5000f);
         }
@@ -387,7 +387,7 @@ namespace Hud
         private void Decline(string reason)
         {
             GameSession session = GameSession.GetInstance();
-            // session.hij and session.hik are appended in pairs throughout this class. Each
+            // session.Messages and session.MessageTimes are appended in pairs throughout this class. Each
             // message line gets a 0f entry at the same index.
             session.Messages.Add(StringTable.HW() + reason);
             session.MessageTimes.Add(0f);
@@ -567,7 +567,7 @@ namespace Hud
 
         /// <summary>
         /// Tries to add the item straight to the inventory. If that fails, it drops a loot beacon
-        /// at the caster's position, or at session.hjb.kwl when there is no caster, so the item is
+        /// at the caster's position, or at session.LocalPlayer.kwl when there is no caster, so the item is
         /// never lost.
         /// </summary>
         private static void GrantItem(ItemDefinition item, string prefix)
@@ -757,7 +757,7 @@ namespace Hud
                 return;
             }
             session.LocalPlayer.Gold -= cost;
-            // Records the stake in session.hyp. Nothing here resolves the bet; this method only
+            // Records the stake in session.ImplodeCount. Nothing here resolves the bet; this method only
             // takes the gold.
             session.ImplodeCount = cost;
             session.Messages.Add(StringTable.BCz() + cost + StringTable.BcA() + cost * 3 + StringTable.BL());

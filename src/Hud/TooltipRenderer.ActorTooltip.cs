@@ -60,9 +60,9 @@ internal partial class TooltipRenderer
         string status = cachedStatus;
         string description = Actor.GetDescription();
 
-        // Ice actors replace their description with a generated footer. The first value is l() *
-        // 0.5 capped at 55, so l() = 80 gives 40 and l() = 200 gives 55. The second is 5 * luy
-        // capped at 80, so luy = 10 gives 50 and luy = 20 gives 80.
+        // Ice actors replace their description with a generated footer. The first value is Stacks() *
+        // 0.5 capped at 55, so Stacks() = 80 gives 40 and Stacks() = 200 gives 55. The second is 5 * Level2
+        // capped at 80, so Level2 = 10 gives 50 and Level2 = 20 gives 80.
         if (Actor.PrimaryElement() == EvvaBex.ElementType.Ice)
         {
             if (cachedFooter == null || lastScore != Actor.Stacks() || lastGold != Actor.Level2)
@@ -443,7 +443,7 @@ internal partial class TooltipRenderer
             this.DrawDivider(spriteBatch, origin + cursor, bounds.Width, null);
             cursor.Y += spacing;
 
-            // Shows luz - lva as a remaining count, then lva beside it, offset by the first
+            // Shows startTick - endTick as a remaining count, then endTick beside it, offset by the first
             // label's width at 0.9 scale.
             if (trackerTimer.Update(Actor.startTick - Actor.endTick, 0L, 0L)) trackerTimer.label = $"{App.Strings.StringTable.BGE()}{(Actor.startTick - Actor.endTick).ToString(App.Strings.StringTable.DO())}{App.Strings.StringTable.cf()}";
             string remainingText = trackerTimer.label;

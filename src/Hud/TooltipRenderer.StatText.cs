@@ -18,14 +18,14 @@ internal partial class TooltipRenderer
         {
             return StringTable.t();
         }
-        // w is read before the null-key check, so bF() is still called when the key is null.
+        // w is read before the null-key check, so Damage() is still called when the key is null.
         long w = v.Damage();
         if (u == null)
         {
             return StringTable.t();
         }
 
-        // All values except the lsz, bk, ltr (divided form) and luy ones go through this one
+        // All values except the ChargeStacks, bk, Streak (divided form) and Level2 ones go through this one
         // format string, so one change to DO() applies across the tooltip.
         string Number(long value) => value.ToString(StringTable.DO());
 
@@ -160,7 +160,7 @@ internal partial class TooltipRenderer
         }
         if (u == StringTable.aHV())
         {
-            // The first number is ltr / 10 with default formatting; the second is ltr itself
+            // The first number is Streak / 10 with default formatting; the second is Streak itself
             // formatted with DO().
             return StringTable.bm() + (v.Streak / 10).ToString() + StringTable.BGy() + v.Streak.ToString(StringTable.DO()) + StringTable.BGZ();
         }
@@ -270,7 +270,7 @@ internal partial class TooltipRenderer
         }
         if (u == StringTable.aJS())
         {
-            // luy * 0.2 is computed in double and formatted with Jv() instead of DO(), so it can
+            // Level2 * 0.2 is computed in double and formatted with Jv() instead of DO(), so it can
             // show a fractional part.
             return StringTable.Bgo() + (v.Level2 * 0.2).ToString(StringTable.Jv()) + StringTable.BgP();
         }

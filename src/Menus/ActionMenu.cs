@@ -99,7 +99,7 @@ public class ActionMenu
             return;
         }
 
-        // The first building's lrb names the whole group, so the title, the restricted check and
+        // The first building's Kind names the whole group, so the title, the restricted check and
         // the result messages all assume the selection is one kind.
         typeName = selected[0].Kind;
         IsOpen = true;
@@ -416,7 +416,7 @@ public class ActionMenu
         }
 
         // A local function lets the lambda above capture session; the cost is fixed by the
-        // building's lrb.
+        // building's Kind.
         int CostFor(Building building)
         {
             if (building.Kind == StringTable.ee())
@@ -502,7 +502,7 @@ public class ActionMenu
         GameSession.GetInstance().Messages.Add(
             StringTable.azY() + label + StringTable.azy() + count + StringTable.aUK() + typeName +
             StringTable.BL());
-        // hik receives a 0 entry alongside each hij message.
+        // MessageTimes receives a 0 entry alongside each Messages message.
         GameSession.GetInstance().MessageTimes.Add(0f);
         // The text is placed at the mouse position from the last Update, which is where the click
         // occurred.

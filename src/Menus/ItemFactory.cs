@@ -181,7 +181,7 @@ internal class ItemFactory
     rarity itemRarity = ItemFactory.RollRarity();
     bool special = ItemFactory.Rng.Next(5) == 0;
     double rarityMultiplier = ItemFactory.GetRarityMultiplier(itemRarity);
-    // itemLevel drives only the stat multiplier. The name and Rank still use GameSession.GetInstance().hjd.
+    // itemLevel drives only the stat multiplier. The name and Rank still use GameSession.GetInstance().stage.
     double levelMultiplier = 1.0 + (double) itemLevel * 0.1;
     double baseValue = 0.0;
     int iconIndex = ItemFactory.Rng.Next(0, 100);
@@ -382,7 +382,7 @@ internal class ItemFactory
   private static void ApplyRandomDrawback(ItemDefinition item)
   {
     GameSession session = GameSession.GetInstance();
-    // There is no drawback without a session, when bR() is false, when hza is 0 or less, for
+    // There is no drawback without a session, when HasActiveLayout() is false, when StreakBonus is 0 or less, for
     // tagged items, or for CURSED items.
     if (session == null || !session.HasActiveLayout() || session.StreakBonus <= 0 || item == null || item.HasTags || item.Rarity == rarity.CURSED)
       return;
@@ -406,7 +406,7 @@ internal class ItemFactory
 
   private static string PickBaseStat()
   {
-    // When bR() is true, one extra slot is added past the end of BaseNames; landing on it picks
+    // When HasActiveLayout() is true, one extra slot is added past the end of BaseNames; landing on it picks
     // the sharpness stat.
     int length = ItemFactory.BaseNames.Length + (GameSession.GetInstance()?.HasActiveLayout() ?? false ? 1 : 0);
     int index = ItemFactory.Rng.Next(length);
@@ -648,13 +648,13 @@ internal class ItemFactory
   }
 
   /// <summary>
-  /// A target must be non-null and pass b(). When there is a caster, the target's kfd must also
-  /// differ from the caster's lqo.
+  /// A target must be non-null and pass IsAlive(). When there is a caster, the target's Lane must also
+  /// differ from the caster's Group.
   /// </summary>
   private static bool IsValidTarget(Building? caster, Enemy? enemy) => enemy != null && enemy.IsAlive() && (caster == null || enemy.Lane != caster.Group);
 
   /// <summary>
-  /// Range uses a strict less-than on distance from origin to kfg.
+  /// Range uses a strict less-than on distance from origin to Position.
   /// </summary>
   private static List<Enemy> FindTargetsInRange(Building caster, Vector2 origin, float radius) => GameSession.GetInstance().ActiveLevel.GetEnemies().Values.Where<Enemy>((Func<Enemy, bool>) (enemy => ItemFactory.IsValidTarget(caster, enemy) && Vector2.Distance(enemy.Position, origin) < radius)).ToList<Enemy>();
 
@@ -835,10 +835,10 @@ internal class ItemFactory
       return;
     caster.AbsorbArmor(cost);
     item.CooldownTimer = item.Radius;
-    // Example: at hjd 10 the base restore is 20 + 10 × 2 = 40, before item scaling.
+    // Example: at stage 10 the base restore is 20 + 10 × 2 = 40, before item scaling.
     int baseRestore = 20 + GameSession.GetInstance().stage * 2;
     int restore = (int) item.ScaleFloat(caster, (float) baseRestore);
-    // The restore is clamped to aA(), so restored is the actual gain and may be 0.
+    // The restore is clamped to GetHalfSurvivability(), so restored is the actual gain and may be 0.
     long newValue = Math.Min(caster.NextActionTick() + restore, caster.GetHalfSurvivability());
     long restored = newValue - caster.NextActionTick();
     caster.NextActionTick(newValue);

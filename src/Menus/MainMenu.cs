@@ -57,7 +57,7 @@ internal class MainMenu
 	}
 
 	/// <summary>
-	/// The seat panel shows only while all of these hold. tileMap is null-checked before kph is
+	/// The seat panel shows only while all of these hold. Grid is null-checked before IsReady is
 	/// read.
 	/// </summary>
 	private static bool IsSeatPromptOpen()

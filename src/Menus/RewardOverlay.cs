@@ -208,7 +208,7 @@ namespace Menus
             this.rerollUsed = false;
             this.cursedChance = (allowCursed ? 0.08f : 0f);
             int count = MaxChoiceCount;
-            // A pending hyy charge is spent here: this offer shrinks from five choices to three
+            // A pending StreakCount charge is spent here: this offer shrinks from five choices to three
             // and a message is queued.
             if (session.StreakCount > 0)
             {
@@ -436,7 +436,7 @@ namespace Menus
             this.sparks.Clear();
             this.motes.Clear();
             this.passesLeft = 1;
-            // The hne flag is only lowered when bU() is false, so another screen that still needs
+            // The IsSaveLoading flag is only lowered when HasPendingDialog() is false, so another screen that still needs
             // it keeps it raised.
             if (!GameSession.GetInstance().HasPendingDialog())
             {

@@ -149,9 +149,9 @@ namespace App.Rendering
             string vorld = GameSession.GetInstance().LocalPlayer.Level.ToString();
 
             GameSession.GetInstance().TutorialStep++;
-            // The id is the local player's A() digits followed by the incremented counter, so
+            // The id is the local player's Level digits followed by the incremented counter, so
             // player 3 with counter 41 gives 341. int.Parse throws OverflowException once the
-            // joined digits exceed int range, and hnr has already been incremented by then.
+            // joined digits exceed int range, and TutorialStep has already been incremented by then.
             this.CurrentIndex = int.Parse(vorld + GameSession.GetInstance().TutorialStep.ToString());
         }
         /// <summary>

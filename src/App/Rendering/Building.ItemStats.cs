@@ -170,7 +170,7 @@ namespace App.Rendering
             double bonusMultiplier = 1.0 + Bonus2;
             double statsMultiplier = 1.0 + Stats().FireLevel;
             double armorMultiplier = 1.0;
-            // Applies only once ArmorValue has reached Damage2. Each point of hnu adds 10%, so hnu
+            // Applies only once ArmorValue has reached Damage2. Each point of HintIndex adds 10%, so HintIndex
             // 3 gives 1.3.
             if (GameSession.GetInstance().HintIndex > 0 && ArmorValue() >= Damage2())
             {

@@ -275,7 +275,7 @@ namespace App.Rendering
 
 		/// <summary>
 		/// The comparison walks the dictionary in enumeration order. Any change in order, key,
-		/// building instance, W(), p() or lqo counts as stale and forces a full rebuild.
+		/// building instance, HasHealth(), CanAct() or Group counts as stale and forces a full rebuild.
 		/// </summary>
 		private static bool IsSnapshotCurrent(Dictionary<Point, Building> buildings)
 		{
@@ -441,8 +441,8 @@ namespace App.Rendering
 					for (int i = 0; i < 4; i++)
 					{
 						Point neighbor = new Point(point.X + NeighborDx[i], point.Y + NeighborDy[i]);
-						// Only orthogonal neighbours with the same lqo join a region. Adjacent
-						// buildings at different lqo values form separate fences.
+						// Only orthogonal neighbours with the same Group join a region. Adjacent
+						// buildings at different Group values form separate fences.
 						if (!seen.Contains(neighbor) && buildings.TryGetValue(neighbor, out var neighborBuilding) && neighborBuilding != null && neighborBuilding.HasHealth() && building.Group == neighborBuilding.Group)
 						{
 							seen.Add(neighbor);

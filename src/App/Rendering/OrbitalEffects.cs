@@ -282,7 +282,7 @@ namespace App.Rendering
         public static void UpdateOrbitals(float elapsed)
         {
             global::Core.GameSession session = global::Core.GameSession.GetInstance();
-            // Spirits are dropped and the clock is frozen while bR() is false.
+            // Spirits are dropped and the clock is frozen while HasActiveLayout() is false.
             if (!session.HasActiveLayout())
             {
                 if (spirits.Count > 0)
@@ -360,7 +360,7 @@ namespace App.Rendering
             {
                 foreach (global::Effects2.Enemy enemy in spawner.ActiveEnemies)
                 {
-                    // Only enemies passing b() with a negative kfd become targets, both for the
+                    // Only enemies passing IsAlive() with a negative Lane become targets, both for the
                     // monster update and for the nearest-enemy search.
                     if (enemy != null && enemy.IsAlive() && enemy.Lane < 0)
                     {

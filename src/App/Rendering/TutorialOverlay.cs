@@ -327,7 +327,7 @@ namespace App.Rendering
 					SetStep(TutorialStep.LinkTarget);
 					break;
 				}
-				// Once the hmh collection has entries, only the text changes and nothing is
+				// Once the Rewards collection has entries, only the text changes and nothing is
 				// highlighted.
 				if (session.Rewards.Count > 0)
 				{
@@ -429,7 +429,7 @@ namespace App.Rendering
 		{
 			step = next;
 			GameSession session = GameSession.GetInstance();
-			// The rewardGranted flag keeps the currency bonus, and the matching hij/hik entries,
+			// The rewardGranted flag keeps the currency bonus, and the matching Messages/MessageTimes entries,
 			// to a single grant even if RewardStage is entered again.
 			if (next == TutorialStep.RewardStage && !rewardGranted)
 			{
@@ -583,7 +583,7 @@ namespace App.Rendering
 
 		private static int InventoryCount()
 		{
-			// A missing hjb counts as an empty inventory, not as an error.
+			// A missing LocalPlayer counts as an empty inventory, not as an error.
 			List<IItem> items = GameSession.GetInstance().LocalPlayer?.Items;
 			if (items == null)
 			{

@@ -894,7 +894,7 @@ public sealed class WorldRenderer
             for (int x = tile.X - radius; x <= tile.X + radius; x++)
             {
                 // Returns false as soon as any in-map tile in the square is open (value 0) or
-                // listed in jxj.
+                // listed in DecorBounds.
                 if (this.InBounds(x, y) && (this.map.jxp[x, y] == 0 || this.map.DecorBounds.ContainsKey(new Point(x, y))))
                 {
                     return false;
