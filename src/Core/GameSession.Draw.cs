@@ -586,7 +586,7 @@ public partial class GameSession : Microsoft.Xna.Framework.Game
         // 55% dim, so it never appears twice.
         if (this.Minimap != null && !this.HasActiveLayout() && !this.HasListeners() && SettingsManager.Current.ShowMinimap)
         {
-            this.Minimap.Draw(this.spriteBatch, this.LocalPlayer.kwl);
+            this.Minimap.Draw(this.spriteBatch, this.LocalPlayer.Position);
         }
         this.AudioManager?.Draw(this.spriteBatch, this.ScreenWidth, this.ScreenHeight);
         if (canShowActions && this.Mode != Alignment.Ended)
@@ -624,7 +624,7 @@ public partial class GameSession : Microsoft.Xna.Framework.Game
         if (this.Minimap != null && !this.HasActiveLayout() && this.HasListeners())
         {
             this.spriteBatch.Draw(this.textures.GetTexture01(), new Rectangle(0, 0, this.ScreenWidth, this.ScreenHeight), Color.Black * 0.55f);
-            this.Minimap.Draw(this.spriteBatch, this.LocalPlayer.kwl);
+            this.Minimap.Draw(this.spriteBatch, this.LocalPlayer.Position);
         }
         if (this.Tutorial != null && this.Tutorial.IsEnabled && !this.isDialogPending)
         {

@@ -803,8 +803,6 @@ public class Hero
 
 	internal int kvx { get => Capacity; set => Capacity = value; }
 
-	internal Vector2 kwl => Position;
-
 	internal List<Projectile> kxm => projectiles;
 
 	internal Dictionary<Texture2D, string> StatusIcons => Labels;

@@ -708,7 +708,7 @@ namespace Hud
             }
             else
             {
-                session.Rewards.Add(new LootBeacon(item, session.player?.iyf ?? session.LocalPlayer.kwl, item.Icon));
+                session.Rewards.Add(new LootBeacon(item, session.player?.iyf ?? session.LocalPlayer.Position, item.Icon));
             }
             session.CloseOverlay();
             AudioManager.PlaySoundAt(session.EffectHost.Effect24(), 1f);
@@ -731,7 +731,7 @@ namespace Hud
                     }
                     else
                     {
-                        session.Rewards.Add(new LootBeacon(item, session.player?.iyf ?? session.LocalPlayer.kwl, item.Icon));
+                        session.Rewards.Add(new LootBeacon(item, session.player?.iyf ?? session.LocalPlayer.Position, item.Icon));
                     }
                 }
             }
@@ -835,7 +835,7 @@ namespace Hud
             // or at the fallback position when there is no hero.
             if (!session.LocalPlayer.AddItem(result))
             {
-                session.Rewards.Add(new LootBeacon(result, session.player?.iyf ?? session.LocalPlayer.kwl, result.Icon));
+                session.Rewards.Add(new LootBeacon(result, session.player?.iyf ?? session.LocalPlayer.Position, result.Icon));
             }
             session.CloseOverlay();
             this.resultFlash = 1f;
@@ -902,7 +902,7 @@ namespace Hud
                 {
                     if (!session.LocalPlayer.AddItem(spared as ItemDefinition))
                     {
-                        session.Rewards.Add(new LootBeacon(spared, session.player?.iyf ?? session.LocalPlayer.kwl, spared.Icon));
+                        session.Rewards.Add(new LootBeacon(spared, session.player?.iyf ?? session.LocalPlayer.Position, spared.Icon));
                     }
                     session.Messages.Add(StringTable.BeT() + spared.Name + StringTable.Bet());
                     session.MessageTimes.Add(0f);
@@ -919,7 +919,7 @@ namespace Hud
             }
             else
             {
-                session.Rewards.Add(new LootBeacon(result, session.player?.iyf ?? session.LocalPlayer.kwl, result.Icon));
+                session.Rewards.Add(new LootBeacon(result, session.player?.iyf ?? session.LocalPlayer.Position, result.Icon));
                 session.Messages.Add(StringTable.BeV() + result.Name + StringTable.BdZ());
             }
             session.MessageTimes.Add(0f);

@@ -182,8 +182,8 @@ namespace Hud
                 if (item != null && !game.LocalPlayer.AddItem(item))
                 {
                     // The beacon appears at the caster's iyf when a caster exists, otherwise at
-                    // LocalPlayer.kwl.
-                    game.Rewards.Add(new LootBeacon(item, game.GetCurrentScreen()?.iyf ?? game.LocalPlayer.kwl, item.Icon));
+                    // LocalPlayer.Position.
+                    game.Rewards.Add(new LootBeacon(item, game.GetCurrentScreen()?.iyf ?? game.LocalPlayer.Position, item.Icon));
                 }
                 game.CloseOverlay();
             }, Hud.Choice.Second, true));

@@ -210,8 +210,8 @@ internal class LootChoicePanel {
     if (item != null && dk.LocalPlayer.AddItem(item))
       dk.Messages.Add(StringTable.BEM() + item.Name + StringTable.FJ() + item.Summarize() + StringTable.BEm());
     else if (item != null) {
-      // The drop uses player's position when player exists and falls back to kwl.
-      Vector2 position = dk.player?.iyf ?? dk.LocalPlayer.kwl;
+      // The drop uses player's position when player exists and falls back to LocalPlayer.Position.
+      Vector2 position = dk.player?.iyf ?? dk.LocalPlayer.Position;
       dk.Rewards.Add(new LootBeacon(item, position, item.Icon));
       dk.Messages.Add(StringTable.BEM() + item.Name + StringTable.BdZ());
     }

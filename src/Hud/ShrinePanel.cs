@@ -567,7 +567,7 @@ namespace Hud
 
         /// <summary>
         /// Tries to add the item straight to the inventory. If that fails, it drops a loot beacon
-        /// at the caster's position, or at session.LocalPlayer.kwl when there is no caster, so the item is
+        /// at the caster's position, or at session.LocalPlayer.Position when there is no caster, so the item is
         /// never lost.
         /// </summary>
         private static void GrantItem(ItemDefinition item, string prefix)
@@ -579,7 +579,7 @@ namespace Hud
             }
             else
             {
-                session.Rewards.Add(new LootBeacon(item, session.player?.iyf ?? session.LocalPlayer.kwl, item.Icon));
+                session.Rewards.Add(new LootBeacon(item, session.player?.iyf ?? session.LocalPlayer.Position, item.Icon));
                 session.Messages.Add(prefix + StringTable.BCQ() + item.Name + StringTable.id());
             }
             session.CloseOverlay();

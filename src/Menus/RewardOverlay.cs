@@ -553,7 +553,7 @@ namespace Menus
             {
                 if (!session.LocalPlayer.AddItem(item))
                 {
-                    session.Rewards.Add(new LootBeacon(item, session.LocalPlayer.kwl, item.Icon));
+                    session.Rewards.Add(new LootBeacon(item, session.LocalPlayer.Position, item.Icon));
                 }
                 session.Messages.Add(StringTable.axg() + item.Name + StringTable.BL());
                 session.MessageTimes.Add(0f);
