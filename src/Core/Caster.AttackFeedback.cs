@@ -280,8 +280,6 @@ namespace Core
 
         // Short names the draw, menu and network code call these members by.
 
-        public Vector2 iyf => Position;
-
         internal static Color jip => ArcColor;
 
         public List<Items.ItemDefinition> izd => Abilities;

@@ -171,7 +171,7 @@ namespace Effects2
                 // (bolts without a turn rate fly straight).
                 if (proj.TurnRate > 0f && battle != null && !battle.IsDead2())
                 {
-                    Vector2 toTarget = battle.iyf - proj.Position;
+                    Vector2 toTarget = battle.Position - proj.Position;
                     if (toTarget != Vector2.Zero)
                     {
                         toTarget.Normalize();
@@ -194,7 +194,7 @@ namespace Effects2
                 float terrainMul = 1f;
                 // 490,000 is 700 squared: bolts within 700 units of the target move at 30% speed
                 // while the trait is held.
-                if (defensiveBoon && Vector2.DistanceSquared(proj.Position, battle.iyf) < 490_000f)
+                if (defensiveBoon && Vector2.DistanceSquared(proj.Position, battle.Position) < 490_000f)
                 {
                     terrainMul = 0.3f;
                 }
@@ -276,7 +276,7 @@ namespace Effects2
                 {
                     // The hit test, block checks and effects all take the target position, so the
                     // bolt is removed on the first of them that succeeds.
-                    float hitDist = Vector2.Distance(proj.Position, battle.iyf);
+                    float hitDist = Vector2.Distance(proj.Position, battle.Position);
                     float hitGate = HitRange + proj.Radius;
                     if (hitDist <= hitGate)
                     {
@@ -384,8 +384,8 @@ namespace Effects2
         private static void ApplyTokenEffect(Bolt bolt, Caster battle, ParticleSystem particles)
         {
             Color c = ColorFor(bolt.Kind);
-            particles?.SpawnGlowingExplosionParticles(battle.iyf, 14, c, 0.9f);
-            particles?.SpawnShockwaveRing(battle.iyf, 200f, c, 0.35f, 6f);
+            particles?.SpawnGlowingExplosionParticles(battle.Position, 14, c, 0.9f);
+            particles?.SpawnShockwaveRing(battle.Position, 200f, c, 0.35f, 6f);
             if (battle.IsInvulnerable())
             {
                 // Splash effect only, no damage.

@@ -384,8 +384,8 @@ internal static class AmbientEffects
 
 				if (showPopup)
 				{
-					FloatingTextManager.Show(StringTable.aef(), StringTable.Vq(), player.iyf, new Color(255, 140, 60));
-					session.GetParticleSystem()?.SpawnUpwardParticles(player.iyf, 4, Color.OrangeRed, 0.5f, 1f);
+					FloatingTextManager.Show(StringTable.aef(), StringTable.Vq(), player.Position, new Color(255, 140, 60));
+					session.GetParticleSystem()?.SpawnUpwardParticles(player.Position, 4, Color.OrangeRed, 0.5f, 1f);
 				}
 			}
 
@@ -397,8 +397,8 @@ internal static class AmbientEffects
 			{
 				// Movement of five world units or less in a frame (25 squared) counts as standing
 				// still, so small jitter doesn't reset the stacks.
-				bool moved = Vector2.DistanceSquared(player.iyf, lastPlayerPosition) > 25f;
-				lastPlayerPosition = player.iyf;
+				bool moved = Vector2.DistanceSquared(player.Position, lastPlayerPosition) > 25f;
+				lastPlayerPosition = player.Position;
 
 				if (moved)
 				{
@@ -430,8 +430,8 @@ internal static class AmbientEffects
 
 					if (showPopup)
 					{
-						FloatingTextManager.Show(StringTable.aeG(), $"{StringTable.aeg()}{stillStacks}", player.iyf, new Color(120, 230, 90));
-						session.GetParticleSystem()?.SpawnUpwardParticles(player.iyf, 2 + stillStacks, new Color(110, 220, 80), 0.5f, 1f);
+						FloatingTextManager.Show(StringTable.aeG(), $"{StringTable.aeg()}{stillStacks}", player.Position, new Color(120, 230, 90));
+						session.GetParticleSystem()?.SpawnUpwardParticles(player.Position, 2 + stillStacks, new Color(110, 220, 80), 0.5f, 1f);
 					}
 				}
 			}
@@ -444,7 +444,7 @@ internal static class AmbientEffects
 			{
 				if (tileMap != null)
 				{
-					Point tile = new Point((int)(player.iyf.X / tileMap.GetTileSize()), (int)(player.iyf.Y / tileMap.GetTileSize()));
+					Point tile = new Point((int)(player.Position.X / tileMap.GetTileSize()), (int)(player.Position.Y / tileMap.GetTileSize()));
 
 					if (hazardTiles.Contains(tile) || modifiers.AffectsAllTiles && tileMap.GetPaintedCells().Contains(tile))
 					{
@@ -458,8 +458,8 @@ internal static class AmbientEffects
 
 						if (showPopup)
 						{
-							FloatingTextManager.Show(StringTable.aeH(), StringTable.aeh(), player.iyf, new Color(120, 220, 235));
-							session.GetParticleSystem()?.SpawnParticles(player.iyf, 5, new Color(160, 235, 245), 0.4f);
+							FloatingTextManager.Show(StringTable.aeH(), StringTable.aeh(), player.Position, new Color(120, 220, 235));
+							session.GetParticleSystem()?.SpawnParticles(player.Position, 5, new Color(160, 235, 245), 0.4f);
 						}
 					}
 					else hazardPushTimer = 0f;
@@ -478,7 +478,7 @@ internal static class AmbientEffects
 				{
 					pillarTimer = 4f + (float)session.random.NextDouble() * 3f;
 
-					Vector2 target = player.iyf;
+					Vector2 target = player.Position;
 					Dictionary<int, Enemy>.ValueCollection? enemies = session.ActiveLevel?.GetEnemies().Values;
 					Enemy? chosen = null;
 
@@ -502,7 +502,7 @@ internal static class AmbientEffects
 					else
 					{
 						double angle = session.random.NextDouble() * System.Math.PI * 2d;
-						target = player.iyf + new Vector2((float)System.Math.Cos(angle), (float)System.Math.Sin(angle)) * (250f + (float)session.random.NextDouble() * 450f);
+						target = player.Position + new Vector2((float)System.Math.Cos(angle), (float)System.Math.Sin(angle)) * (250f + (float)session.random.NextDouble() * 450f);
 					}
 
 					session.GetParticleSystem()?.SpawnDivinePillar(target, 20, Color.White, new Color(255, 225, 130), 420f, 36f);
@@ -522,14 +522,14 @@ internal static class AmbientEffects
 						}
 					}
 
-					if (!player.IsDead2() && Vector2.DistanceSquared(player.iyf, target) <= 32400f)
+					if (!player.IsDead2() && Vector2.DistanceSquared(player.Position, target) <= 32400f)
 					{
 						// The player loses 8% of current health, at least 1, and is never taken
 						// below 1.
 						long loss = System.Math.Max(1L, (long)(player.GetElapsedTicks() * 0.08));
 
 						player.SetElapsedTicks(System.Math.Max(1L, player.GetElapsedTicks() - loss));
-						FloatingTextManager.Show(StringTable.aeI(), StringTable.aei(), player.iyf, new Color(255, 225, 130));
+						FloatingTextManager.Show(StringTable.aeI(), StringTable.aei(), player.Position, new Color(255, 225, 130));
 					}
 				}
 			}
@@ -551,7 +551,7 @@ internal static class AmbientEffects
 					{
 						double angle = session.random.NextDouble() * System.Math.PI * 2d;
 
-						App.Rendering.BossController.QueueNovaA(player.iyf + new Vector2((float)System.Math.Cos(angle), (float)System.Math.Sin(angle)) * ((2f + (float)session.random.NextDouble() * 4f) * tileSize), 1, 4f);
+						App.Rendering.BossController.QueueNovaA(player.Position + new Vector2((float)System.Math.Cos(angle), (float)System.Math.Sin(angle)) * ((2f + (float)session.random.NextDouble() * 4f) * tileSize), 1, 4f);
 					}
 				}
 			}
@@ -614,7 +614,7 @@ internal static class AmbientEffects
 		{
 			float radius = ComputeAuraRadius();
 
-			if (Vector2.DistanceSquared(player.iyf, tileMap.GetOrigin()) <= radius * radius)
+			if (Vector2.DistanceSquared(player.Position, tileMap.GetOrigin()) <= radius * radius)
 			{
 				if (player.GetElapsedTicks() > 1L)
 				{
@@ -641,8 +641,8 @@ internal static class AmbientEffects
 
 				if (showPopup)
 				{
-					FloatingTextManager.Show(StringTable.aej(), StringTable.aeK(), player.iyf, new Color(170, 90, 255));
-					session.GetParticleSystem()?.SpawnImplosion(player.iyf, 180f, 8, new Color(160, 85, 255));
+					FloatingTextManager.Show(StringTable.aej(), StringTable.aeK(), player.Position, new Color(170, 90, 255));
+					session.GetParticleSystem()?.SpawnImplosion(player.Position, 180f, 8, new Color(160, 85, 255));
 				}
 			}
 			else auraPushTimer = 0f;
@@ -668,8 +668,8 @@ internal static class AmbientEffects
 
 				if (showPopup && intensity > 0.4f)
 				{
-					FloatingTextManager.Show(StringTable.aek(), StringTable.aeL(), player.iyf, new Color(200, 230, 255));
-					session.GetParticleSystem()?.SpawnParticles(player.iyf, 4, new Color(225, 240, 255), 0.4f);
+					FloatingTextManager.Show(StringTable.aek(), StringTable.aeL(), player.Position, new Color(200, 230, 255));
+					session.GetParticleSystem()?.SpawnParticles(player.Position, 4, new Color(225, 240, 255), 0.4f);
 				}
 			}
 			else coldPushTimer = 0f;
@@ -813,7 +813,7 @@ internal static class AmbientEffects
 
 			// 40000 is 200 squared, matching the 200 radius of the shockwave ring; the player
 			// takes half of BaseDamage.
-			if (Vector2.DistanceSquared(player.iyf, enemy.Position) < 40000f)
+			if (Vector2.DistanceSquared(player.Position, enemy.Position) < 40000f)
 				player.TakeDamage(System.Math.Max(1L, enemy.BaseDamage / 2L), null, null);
 		}
 

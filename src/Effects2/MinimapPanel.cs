@@ -622,8 +622,8 @@ namespace Effects2
                 return;
             }
 
-            float tileX = MathHelper.Clamp(caster.iyf.X / map.GetTileSize(), 0f, map.Width());
-            float tileY = MathHelper.Clamp(caster.iyf.Y / map.GetTileSize(), 0f, map.Height());
+            float tileX = MathHelper.Clamp(caster.Position.X / map.GetTileSize(), 0f, map.Width());
+            float tileY = MathHelper.Clamp(caster.Position.Y / map.GetTileSize(), 0f, map.Height());
             Vector2 marker = ToMinimap(tileX, tileY);
             float pulse = (float)((Math.Sin((float)GameSession.GetInstance().GetElapsedTime().TotalSeconds * 5f) * 0.5) + 0.5);
             Color color = new Color(90, 220, 255);

@@ -183,12 +183,12 @@ namespace Effects2
                 }
 
                 // Passing close to the target hits it once.
-                if (!orb.Ignited && battle != null && !battle.IsDead2() && Vector2.Distance(orb.Position, battle.iyf) <= 167f)
+                if (!orb.Ignited && battle != null && !battle.IsDead2() && Vector2.Distance(orb.Position, battle.Position) <= 167f)
                 {
                     orb.Ignited = true;
                     Color hit = MainColor(orb.Kind);
-                    particles?.SpawnShockwaveRing(battle.iyf, 300f, hit, 0.5f, 9f);
-                    particles?.SpawnGlowingExplosionParticles(battle.iyf, 24, hit, 1.4f);
+                    particles?.SpawnShockwaveRing(battle.Position, 300f, hit, 0.5f, 9f);
+                    particles?.SpawnGlowingExplosionParticles(battle.Position, 24, hit, 1.4f);
                     game.Camera2?.StartShake(8f, 0.35f);
                     if (!battle.IsInvulnerable())
                     {

@@ -656,7 +656,7 @@ namespace Effects2 {
 					Color color = new Color(255, 215, 90);
 					Caster local = PlayerSession.GetGame().GetCurrentScreen();
 					if (local != null) {
-						FloatingTextManager.Show(StringTable.agJ(), StringTable.agj(), local.iyf + new Vector2(0f, -260f), color, false, false, null, false, false, 2.6f, false, 0f);
+						FloatingTextManager.Show(StringTable.agJ(), StringTable.agj(), local.Position + new Vector2(0f, -260f), color, false, false, null, false, false, 2.6f, false, 0f);
 					}
 					this.EndSession(StringTable.jR() + this.remote.Name + StringTable.agK(), ToastKind.Success);
 				}
@@ -911,8 +911,8 @@ namespace Effects2 {
 					this.phaseTimer = MatchSeconds;
 					Caster local = game.player;
 					if (local != null) {
-						FloatingTextManager.Show(StringTable.agN(), StringTable.agn(), local.iyf + new Vector2(0f, -260f), new Color(255, 90, 70), false, false, null, false, false, 2.8f, false, 0f);
-						game.GetParticleSystem()?.SpawnShockwaveRing(local.iyf, 520f, new Color(255, 90, 70), 0.7f, 14f);
+						FloatingTextManager.Show(StringTable.agN(), StringTable.agn(), local.Position + new Vector2(0f, -260f), new Color(255, 90, 70), false, false, null, false, false, 2.8f, false, 0f);
+						game.GetParticleSystem()?.SpawnShockwaveRing(local.Position, 520f, new Color(255, 90, 70), 0.7f, 14f);
 					}
 				}
 				break;
@@ -1007,7 +1007,7 @@ namespace Effects2 {
 			PlayerSession.Log(message);
 			Caster local = PlayerSession.GetGame().GetCurrentScreen();
 			if (local != null) {
-				PlayerSession.GetGame().GetParticleSystem()?.SpawnShockwaveRing(local.iyf, 620f, this.resultColor, 0.8f, 16f);
+				PlayerSession.GetGame().GetParticleSystem()?.SpawnShockwaveRing(local.Position, 620f, this.resultColor, 0.8f, 16f);
 			}
 			this.SetState(MatchState.Finished);
 			this.phaseTimer = ResultSeconds;
@@ -1043,8 +1043,8 @@ namespace Effects2 {
 				writer.Put(true);
 				writer.Put((byte)0);
 			} else {
-				writer.Put(local.iyf.X);
-				writer.Put(local.iyf.Y);
+				writer.Put(local.Position.X);
+				writer.Put(local.Position.Y);
 				writer.Put(local.IsStealthed());
 				writer.Put(local.GetResourceCount());
 				writer.Put(local.IsAtMaxLevel());

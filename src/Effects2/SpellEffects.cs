@@ -168,7 +168,7 @@ internal static class SpellEffects
 
             if (session.random.Next(4) == 0)
             {
-                session.GetParticleSystem()?.SpawnUpwardParticles(player.iyf, 1, new Color(200, 80, 235), 0.5f, 1f);
+                session.GetParticleSystem()?.SpawnUpwardParticles(player.Position, 1, new Color(200, 80, 235), 0.5f, 1f);
             }
         }
 
@@ -249,7 +249,7 @@ internal static class SpellEffects
                         {
                             enemy.SpellCooldown -= elapsed;
                         }
-                        else if (!(castCooldown > 0f) && CanCast(enemy) && !enemy.IsBlinded && !(Vector2.DistanceSquared(enemy.Position, player.iyf) > 2560000f))
+                        else if (!(castCooldown > 0f) && CanCast(enemy) && !enemy.IsBlinded && !(Vector2.DistanceSquared(enemy.Position, player.Position) > 2560000f))
                         {
                             // The pulse count is recorded so the sound at line 221 plays only for
                             // casts that did not queue a pulse. Pulses play their own sound when
@@ -290,7 +290,7 @@ internal static class SpellEffects
 
         Vector2 enemyPos = enemy.Position;
 
-        Vector2 playerPos = player.iyf;
+        Vector2 playerPos = player.Position;
 
         switch (behavior)
         {
@@ -750,7 +750,7 @@ internal static class SpellEffects
 
         // The radius check is inclusive, and the player is tested at the moment of detonation, not
         // when the pulse was cast.
-        bool hitsPlayer = player != null && !player.IsDead2() && !player.IsInvulnerable() && Vector2.DistanceSquared(player.iyf, pulse.Center) <= pulse.Radius * pulse.Radius;
+        bool hitsPlayer = player != null && !player.IsDead2() && !player.IsInvulnerable() && Vector2.DistanceSquared(player.Position, pulse.Center) <= pulse.Radius * pulse.Radius;
 
         Enemy source = null;
 
@@ -830,7 +830,7 @@ internal static class SpellEffects
 
                     player.ApplySlow(0.92f, 0.9f);
 
-                    FloatingTextManager.Show(StringTable.aEF(), StringTable.Vo(), player.iyf, new Color(130, 230, 100));
+                    FloatingTextManager.Show(StringTable.aEF(), StringTable.Vo(), player.Position, new Color(130, 230, 100));
                 }
 
                 break;
@@ -1002,7 +1002,7 @@ internal static class SpellEffects
                     }
                 }
             }
-            else if (player != null && !player.IsDead2() && !player.IsInvulnerable() && Vector2.DistanceSquared(player.iyf, ring.Center) <= ring.Radius * ring.Radius)
+            else if (player != null && !player.IsDead2() && !player.IsInvulnerable() && Vector2.DistanceSquared(player.Position, ring.Center) <= ring.Radius * ring.Radius)
             {
                 // ProcTimer only advances while the player is inside, so leaving and returning
                 // resumes the count instead of resetting it.
@@ -1113,7 +1113,7 @@ internal static class SpellEffects
 
             // A homing beam hits within 150 units (22500 is 150 squared) and is consumed; it does
             // not steer, only travels straight.
-            if (beam.Kind == BeamKind.Homing && player != null && !player.IsDead2() && !player.IsInvulnerable() && Vector2.DistanceSquared(player.iyf, beam.Position) <= 22500f)
+            if (beam.Kind == BeamKind.Homing && player != null && !player.IsDead2() && !player.IsInvulnerable() && Vector2.DistanceSquared(player.Position, beam.Position) <= 22500f)
             {
                 player.TakeDamage(beam.Power);
 
@@ -1152,7 +1152,7 @@ internal static class SpellEffects
                     particles?.SpawnShockwaveRing(beam.Position, 190f, new Color(255, 130, 40), 0.35f, 7f);
 
                     // 40000 is 200 squared, slightly larger than the 190-unit visual.
-                    if (player != null && !player.IsDead2() && !player.IsInvulnerable() && Vector2.DistanceSquared(player.iyf, beam.Position) <= 40000f)
+                    if (player != null && !player.IsDead2() && !player.IsInvulnerable() && Vector2.DistanceSquared(player.Position, beam.Position) <= 40000f)
                     {
                         player.TakeDamage(beam.Power);
 

@@ -475,7 +475,7 @@ namespace Hud
                     {
                         if (!session.LocalPlayer.AddItem(equipped))
                         {
-                            session.Rewards.Add(new LootBeacon(equipped, caster.iyf, equipped.Icon));
+                            session.Rewards.Add(new LootBeacon(equipped, caster.Position, equipped.Icon));
                         }
                         session.CloseOverlay();
                         AudioManager.PlaySoundAt(session.EffectHost.Effect24(), 1f);
@@ -640,7 +640,7 @@ namespace Hud
             }
             else if (!session.LocalPlayer.AddItem(item))
             {
-                session.Rewards.Add(new LootBeacon(item, caster.iyf, item.Icon));
+                session.Rewards.Add(new LootBeacon(item, caster.Position, item.Icon));
             }
             session.CloseOverlay();
             AudioManager.PlaySoundAt(session.EffectHost.Effect24(), 1f);
@@ -708,7 +708,7 @@ namespace Hud
             }
             else
             {
-                session.Rewards.Add(new LootBeacon(item, session.player?.iyf ?? session.LocalPlayer.Position, item.Icon));
+                session.Rewards.Add(new LootBeacon(item, session.player?.Position ?? session.LocalPlayer.Position, item.Icon));
             }
             session.CloseOverlay();
             AudioManager.PlaySoundAt(session.EffectHost.Effect24(), 1f);
@@ -731,7 +731,7 @@ namespace Hud
                     }
                     else
                     {
-                        session.Rewards.Add(new LootBeacon(item, session.player?.iyf ?? session.LocalPlayer.Position, item.Icon));
+                        session.Rewards.Add(new LootBeacon(item, session.player?.Position ?? session.LocalPlayer.Position, item.Icon));
                     }
                 }
             }
@@ -835,7 +835,7 @@ namespace Hud
             // or at the fallback position when there is no hero.
             if (!session.LocalPlayer.AddItem(result))
             {
-                session.Rewards.Add(new LootBeacon(result, session.player?.iyf ?? session.LocalPlayer.Position, result.Icon));
+                session.Rewards.Add(new LootBeacon(result, session.player?.Position ?? session.LocalPlayer.Position, result.Icon));
             }
             session.CloseOverlay();
             this.resultFlash = 1f;
@@ -902,7 +902,7 @@ namespace Hud
                 {
                     if (!session.LocalPlayer.AddItem(spared as ItemDefinition))
                     {
-                        session.Rewards.Add(new LootBeacon(spared, session.player?.iyf ?? session.LocalPlayer.Position, spared.Icon));
+                        session.Rewards.Add(new LootBeacon(spared, session.player?.Position ?? session.LocalPlayer.Position, spared.Icon));
                     }
                     session.Messages.Add(StringTable.BeT() + spared.Name + StringTable.Bet());
                     session.MessageTimes.Add(0f);
@@ -919,7 +919,7 @@ namespace Hud
             }
             else
             {
-                session.Rewards.Add(new LootBeacon(result, session.player?.iyf ?? session.LocalPlayer.Position, result.Icon));
+                session.Rewards.Add(new LootBeacon(result, session.player?.Position ?? session.LocalPlayer.Position, result.Icon));
                 session.Messages.Add(StringTable.BeV() + result.Name + StringTable.BdZ());
             }
             session.MessageTimes.Add(0f);

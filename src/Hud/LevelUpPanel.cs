@@ -181,9 +181,9 @@ namespace Hud
                 // report it. CloseOverlay() runs in both cases.
                 if (item != null && !game.LocalPlayer.AddItem(item))
                 {
-                    // The beacon appears at the caster's iyf when a caster exists, otherwise at
+                    // The beacon appears at the caster's Position when a caster exists, otherwise at
                     // LocalPlayer.Position.
-                    game.Rewards.Add(new LootBeacon(item, game.GetCurrentScreen()?.iyf ?? game.LocalPlayer.Position, item.Icon));
+                    game.Rewards.Add(new LootBeacon(item, game.GetCurrentScreen()?.Position ?? game.LocalPlayer.Position, item.Icon));
                 }
                 game.CloseOverlay();
             }, Hud.Choice.Second, true));

@@ -211,7 +211,7 @@ internal class LootChoicePanel {
       dk.Messages.Add(StringTable.BEM() + item.Name + StringTable.FJ() + item.Summarize() + StringTable.BEm());
     else if (item != null) {
       // The drop uses player's position when player exists and falls back to LocalPlayer.Position.
-      Vector2 position = dk.player?.iyf ?? dk.LocalPlayer.Position;
+      Vector2 position = dk.player?.Position ?? dk.LocalPlayer.Position;
       dk.Rewards.Add(new LootBeacon(item, position, item.Icon));
       dk.Messages.Add(StringTable.BEM() + item.Name + StringTable.BdZ());
     }

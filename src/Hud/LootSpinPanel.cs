@@ -358,7 +358,7 @@ internal class LootSpinPanel
         {
             // The drop happens when the inventory will not take the item. It lands at that
             // position if present, otherwise at the position read from LocalPlayer.
-            Vector2 dropPosition = session.player?.iyf ?? session.LocalPlayer.Position;
+            Vector2 dropPosition = session.player?.Position ?? session.LocalPlayer.Position;
             session.Rewards.Add(new LootBeacon(item, dropPosition, item.Icon));
             session.Messages.Add(prefix + StringTable.DL() + item.Name + StringTable.BdZ());
         }

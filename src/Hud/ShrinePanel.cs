@@ -579,7 +579,7 @@ namespace Hud
             }
             else
             {
-                session.Rewards.Add(new LootBeacon(item, session.player?.iyf ?? session.LocalPlayer.Position, item.Icon));
+                session.Rewards.Add(new LootBeacon(item, session.player?.Position ?? session.LocalPlayer.Position, item.Icon));
                 session.Messages.Add(prefix + StringTable.BCQ() + item.Name + StringTable.id());
             }
             session.CloseOverlay();
@@ -736,9 +736,9 @@ namespace Hud
             ParticleSystem particles = session.GetParticleSystem();
             if (caster != null && particles != null)
             {
-                particles.SpawnImplosion(caster.iyf, 260f, 30, new Color(70, 25, 120));
-                particles.SpawnDivinePillar(caster.iyf, 30, Color.White, Purple, 560f, 56f);
-                particles.SpawnGlowingSpiralParticles(caster.iyf, 18, Purple, 1.3f);
+                particles.SpawnImplosion(caster.Position, 260f, 30, new Color(70, 25, 120));
+                particles.SpawnDivinePillar(caster.Position, 30, Color.White, Purple, 560f, 56f);
+                particles.SpawnGlowingSpiralParticles(caster.Position, 18, Purple, 1.3f);
             }
             AudioManager.PlaySoundAt(session.EffectHost.Effect22(), 1f, null, null, 5000f);
             Close();

@@ -343,10 +343,10 @@ namespace App.Rendering
                     Source = item,
                     Monster = monster,
                     Offset = monster.GetCenter() - monster.Position,
-                    Position = caster.iyf + new Vector2(random.Next(-60, 61), random.Next(-60, 61)),
+                    Position = caster.Position + new Vector2(random.Next(-60, 61), random.Next(-60, 61)),
                     Phase = (float)random.NextDouble() * 6.2831855f
                 });
-                session.GetParticleSystem()?.SpawnGlowingSpiralParticles(caster.iyf, 10, global::Core.ElementSpread.ElementColor(monster.PrimaryElement()), 1f);
+                session.GetParticleSystem()?.SpawnGlowingSpiralParticles(caster.Position, 10, global::Core.ElementSpread.ElementColor(monster.PrimaryElement()), 1f);
             }
             if (spirits.Count == 0)
             {
@@ -379,7 +379,7 @@ namespace App.Rendering
 
                 // Point on the player's ring, spring-followed.
                 float angle = (6.2831855f * index / spirits.Count) + (clock * 0.35f);
-                Vector2 anchor = caster.iyf + new Vector2((float)System.Math.Cos(angle), (float)System.Math.Sin(angle)) * OrbitRadius;
+                Vector2 anchor = caster.Position + new Vector2((float)System.Math.Cos(angle), (float)System.Math.Sin(angle)) * OrbitRadius;
                 if (Vector2.Distance(spirit.Position, anchor) > SnapDistance)
                 {
                     spirit.Position = anchor;
@@ -486,7 +486,7 @@ namespace App.Rendering
                             double heal = Math.Max(5d, caster.GetEndTicks() * 0.04 * bonus);
                             long amount = Math.Max(1L, (long)(heal * multiplier));
                             caster.AbsorbDamage(amount);
-                            session.GetParticleSystem()?.SpawnHealingBoltParticles(spirit.Position, caster.iyf, 5, Color.LimeGreen);
+                            session.GetParticleSystem()?.SpawnHealingBoltParticles(spirit.Position, caster.Position, 5, Color.LimeGreen);
                             spirit.Cooldown = 0.15f;
                         }
                         spirit.Monster.ResetReload();
@@ -501,7 +501,7 @@ namespace App.Rendering
                         long cap = Math.Max(1L, (long)(caster.GetEndTicks() * 3d * bonus));
                         if (caster.TryConsumeBarrier(amount, cap))
                         {
-                            session.GetParticleSystem()?.SpawnHealingBoltParticles(spirit.Position, caster.iyf, 4, new Color(150, 210, 255));
+                            session.GetParticleSystem()?.SpawnHealingBoltParticles(spirit.Position, caster.Position, 4, new Color(150, 210, 255));
                             spirit.Cooldown = 0.15f;
                         }
                         spirit.Monster.ResetReload();
