@@ -282,8 +282,6 @@ namespace Core
 
         internal static Color jip => ArcColor;
 
-        public List<Items.ItemDefinition> izd => Abilities;
-
         public static (long Damage, long Health, float AttackTime, float Range, bool IsRanged) A(HeroClass heroClass) => GetClassStats(heroClass);
 
         /// <summary>

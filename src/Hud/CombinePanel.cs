@@ -439,11 +439,11 @@ namespace Hud
                 // item to an input and a right click sends it to the backpack.
                 if (caster != null && !caster.IsDead2())
                 {
-                    for (int i = 0; i < this.combineCasterSlotRects.Count && i < caster.izd.Count; i++)
+                    for (int i = 0; i < this.combineCasterSlotRects.Count && i < caster.Abilities.Count; i++)
                     {
                         if (this.combineCasterSlotRects[i].Contains(mousePos))
                         {
-                            this.TakeFromCaster(caster.izd[i], leftClick);
+                            this.TakeFromCaster(caster.Abilities[i], leftClick);
                             return;
                         }
                     }
@@ -466,11 +466,11 @@ namespace Hud
             }
             // Equip mode. Clicking a hero slot unequips the item into the backpack, or drops it as
             // a beacon if the backpack refuses it.
-            for (int i = 0; i < this.casterSlotRects.Count && i < caster.izd.Count; i++)
+            for (int i = 0; i < this.casterSlotRects.Count && i < caster.Abilities.Count; i++)
             {
                 if (this.casterSlotRects[i].Contains(mousePos))
                 {
-                    ItemDefinition equipped = caster.izd[i];
+                    ItemDefinition equipped = caster.Abilities[i];
                     if (caster.TryRemoveItem(equipped))
                     {
                         if (!session.LocalPlayer.AddItem(equipped))
@@ -1334,13 +1334,13 @@ namespace Hud
             hoveredRect = Rectangle.Empty;
             Caster caster = GameSession.GetInstance().player;
             int capacity = caster?.GetInventoryCapacity() ?? 4;
-            int count = caster != null ? caster.izd.Count : 0;
+            int count = caster != null ? caster.Abilities.Count : 0;
             string casterName = caster != null ? caster.GetClassName() : StringTable.aua();
             this.DrawSectionHeader(spriteBatch, pixel, font, this.casterSectionRect, StringTable.BFB(), casterName + StringTable.Ct() + count + StringTable.cp() + capacity + StringTable.BFb(), alpha);
             for (int i = 0; i < this.casterSlotRects.Count; i++)
             {
                 Rectangle slot = this.casterSlotRects[i];
-                ItemDefinition item = (caster != null && i < caster.izd.Count) ? caster.izd[i] : null;
+                ItemDefinition item = (caster != null && i < caster.Abilities.Count) ? caster.Abilities[i] : null;
                 bool hovered = slot.Contains(mousePos);
                 this.DrawSlot(spriteBatch, pixel, font, slot, item, hovered, alpha, pulse, i, true);
                 if (item != null && hovered)
@@ -1372,7 +1372,7 @@ namespace Hud
                 for (int i = 0; i < this.combineCasterSlotRects.Count; i++)
                 {
                     Rectangle slot = this.combineCasterSlotRects[i];
-                    ItemDefinition item = (caster != null && i < caster.izd.Count) ? caster.izd[i] : null;
+                    ItemDefinition item = (caster != null && i < caster.Abilities.Count) ? caster.Abilities[i] : null;
                     bool hovered = slot.Contains(mousePos);
                     this.DrawSlot(spriteBatch, pixel, font, slot, item, hovered, alpha, pulse, 30 + i, true, false, false, true);
                     if (item != null && hovered)

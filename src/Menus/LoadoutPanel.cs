@@ -794,7 +794,7 @@ else if (inventoryView)
 int wheel = mouse.ScrollWheelValue - previousMouse.ScrollWheelValue;
 // The wheel only moves the raw comparison index here. It is wrapped into the range of equipped
 // items when the tooltip is drawn.
-if (wheel != 0 && caster.izd.Count > 0)
+if (wheel != 0 && caster.Abilities.Count > 0)
 {
 compareIndex += wheel < 0 ? 1 : -1;
 }
@@ -1298,7 +1298,7 @@ inventoryButton = new Rectangle(contentX + buttonWidth + 16, buttonTop, buttonWi
 bool inventoryHovered = inventoryButton.Contains(ScaledMouse.GetScaledState().Position);
 spriteBatch.Draw(pixel, inventoryButton, Color.Lerp(deepColor, classColor, inventoryHovered ? 0.4f : 0.15f) * fade);
 DrawFrame(spriteBatch, inventoryButton, inventoryHovered ? 2 : 1, classColor * ((inventoryHovered ? 1f : 0.6f) * fade));
-int equipped = caster.izd.Count;
+int equipped = caster.Abilities.Count;
 if (slotsText == null || slotsCount != equipped)
 {
 slotsText = StringTable.aYn() + equipped + StringTable.cp() + caster.GetInventoryCapacity() + StringTable.cd();
@@ -1572,7 +1572,7 @@ inventoryButton = new Rectangle(buttonRowX, buttonY, inventoryWidth, buttonHeigh
 bool inventoryHovered = inventoryButton.Contains(mouse.Position);
 spriteBatch.Draw(pixel, inventoryButton, Color.Lerp(deepColor, classColor, inventoryHovered ? 0.4f : 0.15f) * fade);
 DrawFrame(spriteBatch, inventoryButton, inventoryHovered ? 2 : 1, classColor * ((inventoryHovered ? 1f : 0.6f) * fade));
-int equipped = caster.izd.Count;
+int equipped = caster.Abilities.Count;
 if (slotsText == null || slotsCount != equipped)
 {
 slotsText = StringTable.aYn() + equipped + StringTable.cp() + caster.GetInventoryCapacity() + StringTable.cd();
@@ -2301,7 +2301,7 @@ if (items.Count == 0)
 {
 spriteBatch.DrawString(font, StringTable.ayG(), new Vector2(leftX, gridTop), Color.Gray * (0.7f * fade), 0f, Vector2.Zero, 0.85f, SpriteEffects.None, 0f);
 }
-int equipped = caster.izd.Count;
+int equipped = caster.Abilities.Count;
 if (stashText == null || stashCount != equipped)
 {
 stashText = StringTable.aXO() + equipped + StringTable.cp() + caster.GetInventoryCapacity() + StringTable.cd();
@@ -2318,12 +2318,12 @@ bool hovered = cell.Contains(mouse.Position);
 spriteBatch.Draw(pixel, cell, panelColor * (0.9f * fade));
 // Equipped items fill slots from the start, and the slots after the last item are drawn as empty
 // frames.
-ItemDefinition item = i < caster.izd.Count ? caster.izd[i] : null;
+ItemDefinition item = i < caster.Abilities.Count ? caster.Abilities[i] : null;
 Color rarityColor = item != null ? GetRarityColor(item.Rarity) : accentColor * 0.5f;
 DrawFrame(spriteBatch, cell, hovered ? 2 : 1, (hovered ? Color.Lerp(rarityColor, Color.White, 0.45f) : rarityColor * 0.85f) * fade);
-if (i < caster.izd.Count)
+if (i < caster.Abilities.Count)
 {
-ItemDefinition equippedItem = caster.izd[i];
+ItemDefinition equippedItem = caster.Abilities[i];
 if (equippedItem.Icon != null)
 {
 spriteBatch.Draw(equippedItem.Icon, new Rectangle(cell.X + 4, cell.Y + 4, cell.Width - 8, cell.Height - 8), Color.White * fade);
@@ -2385,7 +2385,7 @@ if (!rect.Contains(mouse.Position))
 {
 continue;
 }
-List<ItemDefinition> equipped = caster.izd;
+List<ItemDefinition> equipped = caster.Abilities;
 if (equipped.Count == 0)
 {
 GameSession.GetInstance().SelectionController?.DrawInBounds(spriteBatch, rect, (IItem)item, fade);

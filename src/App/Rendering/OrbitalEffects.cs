@@ -183,7 +183,7 @@ namespace App.Rendering
             }
             System.Text.StringBuilder builder = new System.Text.StringBuilder();
             int count = 0;
-            foreach (global::Items.ItemDefinition item in caster.izd)
+            foreach (global::Items.ItemDefinition item in caster.Abilities)
             {
                 if (item == null || !item.HasTags || item.HasTag || string.IsNullOrEmpty(item.Tags))
                 {
@@ -305,12 +305,12 @@ namespace App.Rendering
             // Cull spirits whose item was removed, then spawn missing ones.
             for (int index = spirits.Count - 1; index >= 0; index--)
             {
-                if (!caster.izd.Contains(spirits[index].Source))
+                if (!caster.Abilities.Contains(spirits[index].Source))
                 {
                     spirits.RemoveAt(index);
                 }
             }
-            foreach (global::Items.ItemDefinition item in caster.izd)
+            foreach (global::Items.ItemDefinition item in caster.Abilities)
             {
                 if (item == null || !item.HasTags || item.HasTag)
                 {
@@ -463,7 +463,7 @@ namespace App.Rendering
                 // Rebuilt every frame so the monster always sees the caster's current non-null
                 // equipment.
                 spirit.Monster.Effects2.Clear();
-                foreach (global::Items.ItemDefinition equipped in caster.izd)
+                foreach (global::Items.ItemDefinition equipped in caster.Abilities)
                 {
                     if (equipped != null)
                     {
