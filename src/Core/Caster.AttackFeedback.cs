@@ -282,8 +282,6 @@ namespace Core
 
         internal static Color jip => ArcColor;
 
-        public static (long Damage, long Health, float AttackTime, float Range, bool IsRanged) A(HeroClass heroClass) => GetClassStats(heroClass);
-
         /// <summary>
         /// The order abilities unlock in: by level, with ordinary abilities before special ones
         /// at the same level. The delegate is created once and cached.

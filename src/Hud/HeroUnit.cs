@@ -48,7 +48,7 @@ internal class HeroUnit : Combatant
 
 	public new void Power()
 	{
-		var (basePower, baseDamage, _, _, _) = Caster.A(Kind);
+		var (basePower, baseDamage, _, _, _) = Caster.GetClassStats(Kind);
 		// Each tier past the first adds 10% to class base stats: tier 3 scales by 1.2.
 		float tierScale = 1f + 0.1f * (float)(Tier - 1);
 		double itemPower = 0.0;

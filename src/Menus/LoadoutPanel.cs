@@ -172,7 +172,7 @@ HeroCard[] cards = new HeroCard[HeroClasses.Length];
 for (int i = 0; i < cards.Length; i++)
 {
 HeroClass heroClass = HeroClasses[i];
-var (damage, health, rate, _, isBoss) = Caster.A(heroClass);
+var (damage, health, rate, _, isBoss) = Caster.GetClassStats(heroClass);
 string rangeLabel = isBoss ? StringTable.axU() : StringTable.axt();
 cards[i] = new HeroCard
 {
