@@ -278,10 +278,6 @@ namespace Core
             GameSession.GetInstance().GetParticleSystem()?.SpawnGlowingExplosionParticles(Position, 5, GetHeroColor(), 0.5f);
         }
 
-        // Short names the draw, menu and network code call these members by.
-
-        internal static Color jip => ArcColor;
-
         /// <summary>
         /// The order abilities unlock in: by level, with ordinary abilities before special ones
         /// at the same level. The delegate is created once and cached.
