@@ -33,10 +33,8 @@ public class HeroActor
     public bool IsDead;
 
     /// <summary>
-    /// Short names other classes read IsDead and Position by.
+    /// Short name other classes read Position by.
     /// </summary>
-    public bool jqa => IsDead;
-
     public Vector2 jpu => Position;
 
     public int UpgradePoints;

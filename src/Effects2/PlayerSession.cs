@@ -924,9 +924,9 @@ namespace Effects2 {
 					this.opponent.FrozenBacklog = 0L;
 				}
 				this.damageTimer += (double)elapsed;
-				// Damage goes out at most once every 0.05s and only while the hero's jqa is false.
+				// Damage goes out at most once every 0.05s and only while the hero's IsDead is false.
 				// The amount stays pending until a send succeeds, so it is never lost.
-				if (this.pendingDamage > 0L && this.damageTimer >= DamageSendInterval && this.Hero()?.jqa == false) {
+				if (this.pendingDamage > 0L && this.damageTimer >= DamageSendInterval && this.Hero()?.IsDead == false) {
 					this.damageTimer = 0.0;
 					NetDataWriter writer = new NetDataWriter();
 					writer.Put(MsgDamage);

@@ -251,7 +251,7 @@ namespace App.Rendering
         {
             // Drawing and lights read this flag, so it must be updated every frame before they
             // run.
-            halosActive = hero != null && !hero.jqa && halos.Count > 0;
+            halosActive = hero != null && !hero.IsDead && halos.Count > 0;
             if (!halosActive)
             {
                 return;
