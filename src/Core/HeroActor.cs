@@ -32,11 +32,6 @@ public class HeroActor
 
     public bool IsDead;
 
-    /// <summary>
-    /// Short name other classes read Position by.
-    /// </summary>
-    public Vector2 jpu => Position;
-
     public int UpgradePoints;
 
     public readonly List<string> UpgradeNames = new List<string>();

@@ -1112,7 +1112,7 @@ public partial class Enemy
 		{
 			foreach (HeroActor actor in actors.Values)
 			{
-				if (actor != null && !actor.IsDead && !actor.ForceHighlight && Vector2.DistanceSquared(Position, actor.jpu) <= 122500f && actor.HasMatchingPlacement(Direction.G))
+				if (actor != null && !actor.IsDead && !actor.ForceHighlight && Vector2.DistanceSquared(Position, actor.Position) <= 122500f && actor.HasMatchingPlacement(Direction.G))
 				{
 					return Math.Max(1L, (long)((double)amount * 0.85));
 				}

@@ -787,11 +787,11 @@ namespace Effects2 {
 					string text = GameSession.StripNonPrintable(reader.GetString(64));
 					var color = new Color((int)reader.GetByte(), (int)reader.GetByte(), (int)reader.GetByte());
 					if (text.Length > 0) {
-						FloatingTextManager.Show(StringTable.Wh() + NoSlot.ToString(), text, this.Hero().jpu + new Vector2(0f, -150f), color, false, false, null, false, false, 1f, false, 0f);
+						FloatingTextManager.Show(StringTable.Wh() + NoSlot.ToString(), text, this.Hero().Position + new Vector2(0f, -150f), color, false, false, null, false, false, 1f, false, 0f);
 					}
 					ParticleSystem particles = PlayerSession.GetGame().GetParticleSystem();
-					particles?.SpawnGlowingSpiralParticles(this.Hero().jpu, 12, color, 1.1f);
-					particles?.SpawnUpwardParticles(this.Hero().jpu, 12, color, 1.4f, 1f);
+					particles?.SpawnGlowingSpiralParticles(this.Hero().Position, 12, color, 1.1f);
+					particles?.SpawnUpwardParticles(this.Hero().Position, 12, color, 1.4f, 1f);
 				}
 				break;
 			case MsgBurst:
@@ -891,7 +891,7 @@ namespace Effects2 {
 			this.Hero()?.Update(gameTime);
 			this.spectating = false;
 			if (this.opponent != null && this.Hero() != null) {
-				this.opponent.Position = this.Hero().jpu;
+				this.opponent.Position = this.Hero().Position;
 				this.opponent.SetMaxHealth(Math.Max(1L, this.Hero().Charge), Math.Max(1L, this.Hero().MaxCharge));
 			}
 			this.snapshotTimer += (double)elapsed;

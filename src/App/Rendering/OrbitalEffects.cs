@@ -263,7 +263,7 @@ namespace App.Rendering
                 // matches OrbitRadius. Dividing by the count spaces the halos evenly, so with 4
                 // halos they sit a quarter turn apart.
                 float angle = (6.2831855f * index / halos.Count) + (clock * OrbitSpeed) + 3.1415927f;
-                Vector2 anchor = hero.jpu + (new Vector2((float)System.Math.Cos(angle), (float)System.Math.Sin(angle)) * 240f);
+                Vector2 anchor = hero.Position + (new Vector2((float)System.Math.Cos(angle), (float)System.Math.Sin(angle)) * 240f);
                 if (Vector2.Distance(halo.Anchor, anchor) > SnapDistance)
                 {
                     halo.Anchor = anchor;
