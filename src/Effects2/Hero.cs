@@ -801,8 +801,6 @@ public class Hero
 
 	internal int Credits => Target;
 
-	internal int kvx { get => Capacity; set => Capacity = value; }
-
 	internal List<Projectile> kxm => projectiles;
 
 	internal Dictionary<Texture2D, string> StatusIcons => Labels;
