@@ -406,7 +406,7 @@ public partial class GameSession : Game
 	public void AddLane(Vector2 from, Vector2 to, long damage)
 	{
 		Projectile item = new Projectile(from, to, 1100f, 5500f, damage, textures.GetTexture282(), null);
-		LocalPlayer.kxm.Add(item);
+		LocalPlayer.Projectiles.Add(item);
 	}
 
 	private bool IsBlocked(Building building)

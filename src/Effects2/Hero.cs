@@ -801,7 +801,7 @@ public class Hero
 
 	internal int Credits => Target;
 
-	internal List<Projectile> kxm => projectiles;
+	internal List<Projectile> Projectiles => projectiles;
 
 	internal Dictionary<Texture2D, string> StatusIcons => Labels;
 
