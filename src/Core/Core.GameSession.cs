@@ -760,7 +760,7 @@ public partial class GameSession : Game
 		if (LocalPlayer != null)
 		{
 			// Raises Target to at least 5000 and never lowers a higher value.
-			LocalPlayer.Target = Math.Max(LocalPlayer.Target, 5000);
+			LocalPlayer.Gold = Math.Max(LocalPlayer.Gold, 5000);
 		}
 		Tutorial = new global::App.Rendering.TutorialOverlay();
 	}

@@ -450,13 +450,13 @@ public partial class GameSession : Game
         {
             return false;
         }
-        if (LocalPlayer!.Target < 5000)
+        if (LocalPlayer!.Gold < 5000)
         {
             Messages.Add(StringTable.NotEnoughGoldMessage());
             MessageTimes.Add(0f);
             return false;
         }
-        LocalPlayer.Target -= 5000;
+        LocalPlayer.Gold -= 5000;
         player.AddSkillPoints(2);
         Messages.Add(StringTable.SkillPointsPurchasedMessage());
         MessageTimes.Add(0f);

@@ -214,10 +214,10 @@ public partial class GameSession
         float numScale = 0.9f;
 
         // Build the sample lines to measure and display
-        if (CacheKeyB != LocalPlayer.Target || killLabel.Text is null)
+        if (CacheKeyB != LocalPlayer.Gold || killLabel.Text is null)
         {
-            CacheKeyB = LocalPlayer.Target;
-            SetLabelText(ref killLabel, LocalPlayer.Target.ToString(StringTable.DO()));
+            CacheKeyB = LocalPlayer.Gold;
+            SetLabelText(ref killLabel, LocalPlayer.Gold.ToString(StringTable.DO()));
         }
         // -1 hides the limit, so only the score is shown. Caching on the resolved value makes a
         // mode switch rebuild the text even when the score is unchanged.

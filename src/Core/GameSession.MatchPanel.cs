@@ -128,7 +128,7 @@ namespace Core
                 das = $"{dat / 60}{StringTable.ey()}{(dat % 60).ToString(StringTable.eZ())}";
             }
             this.DrawLabelWithValue(StringTable.ez(), das, Color.White, ref daa);
-            this.DrawLabelWithValue(StringTable.FA(), $"{LocalPlayer.Target.ToString(StringTable.DO())}", daf, ref daa);
+            this.DrawLabelWithValue(StringTable.FA(), $"{LocalPlayer.Gold.ToString(StringTable.DO())}", daf, ref daa);
             this.DrawLabelWithValue(StringTable.Fa(), $"{PlayerScore.ToString(StringTable.DO())}", new(120, 255, 120), ref daa);
             this.DrawLabelWithValue(StringTable.FB(), $"{RivalScore.ToString(StringTable.DO())}", new(255, 130, 110), ref daa);
             // Assumes teams are numbered 0 and 1, so this picks the opposing team.

@@ -77,7 +77,7 @@ public partial class GameSession : Game
 			// Without the sprite, a gold square inset 4 px stands in for the icon.
 			spriteBatch.Draw(pixelTexture, new Rectangle(num10 + 4, num11 + 4, num9 - 8, num9 - 8), color3);
 		}
-		string text = LocalPlayer.Target.ToString(StringTable.DO());
+		string text = LocalPlayer.Gold.ToString(StringTable.DO());
 		float num12 = 1.2f;
 		Vector2 vector = Font.MeasureString(text) * num12;
 		float num13 = num10 + num9 + 15;

@@ -269,7 +269,7 @@ namespace Core
             // The 5000 cost is checked here, but it is deducted only inside TryMoveUnit. When
             // ActiveDialog is set, the change is sent through SendTileChange and nothing is
             // deducted in this method.
-            if (this.LocalPlayer.Target < 5000)
+            if (this.LocalPlayer.Gold < 5000)
             {
                 this.Messages.Add(StringTable.fk() + 5000 + StringTable.fL()); this.MessageTimes.Add(0f);
                 this.CancelPendingMove();
@@ -346,7 +346,7 @@ namespace Core
                 this.Messages.Add(StringTable.fn() + unit.Kind + StringTable.fO() + other.Kind + StringTable.fo()); this.MessageTimes.Add(0f);
                 if (owner == this.LocalPlayer.Level)
                 {
-                    this.LocalPlayer.Target -= 5000;
+                    this.LocalPlayer.Gold -= 5000;
                 }
             }
             else
@@ -359,7 +359,7 @@ namespace Core
                 this.Messages.Add(StringTable.fP() + unit.Kind + StringTable.fo()); this.MessageTimes.Add(0f);
                 if (owner == this.LocalPlayer.Level)
                 {
-                    this.LocalPlayer.Target -= 5000;
+                    this.LocalPlayer.Gold -= 5000;
                 }
             }
             // Every building's stats are reset after any successful move or swap, not only the two

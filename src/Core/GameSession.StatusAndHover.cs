@@ -126,17 +126,17 @@ namespace Core
                 return;
 
             int num = GetCellCount(LocalPlayer.Level);
-            if (num <= 0 || LocalPlayer.Target <= 0)
+            if (num <= 0 || LocalPlayer.Gold <= 0)
                 return;
 
             // Interest is 2% of Target per stack, clamped so the sum cannot pass int.MaxValue.
             // Example: Target 1000 with 3 stacks gives 60. A small Target can truncate to 0, which
             // the next check skips.
-            long num2 = (long)Math.Min((double)LocalPlayer.Target * 0.02 * (double)num, 2147483647.0 - (double)LocalPlayer.Target);
+            long num2 = (long)Math.Min((double)LocalPlayer.Gold * 0.02 * (double)num, 2147483647.0 - (double)LocalPlayer.Gold);
             if (num2 <= 0)
                 return;
 
-            LocalPlayer.Target += (int)num2;
+            LocalPlayer.Gold += (int)num2;
             Messages.Add(StringTable.hJ() + num2 + StringTable.Bm());
             MessageTimes.Add(0f);
         }

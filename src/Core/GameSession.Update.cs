@@ -945,7 +945,7 @@ namespace Core
                 // reaches this point.
                 if (Mode == Alignment.Main)
                 {
-                    LocalPlayer.Target = 0;
+                    LocalPlayer.Gold = 0;
                 }
             }
             // The cooldown keeps decreasing below zero; nothing here clamps it.
@@ -1101,8 +1101,8 @@ namespace Core
                         {
                             Microsoft.Xna.Framework.Point cell = BuildingsByCell.FirstOrDefault(match.Matches).Key;
                             // Activation commands are throttled: nothing is sent or run until
-                            // LocalPlayer.Target (gold) reaches MaxSpawnInterval.
-                            if (LocalPlayer.Target < GetInstance().MaxSpawnInterval)
+                            // LocalPlayer.Gold reaches MaxSpawnInterval.
+                            if (LocalPlayer.Gold < GetInstance().MaxSpawnInterval)
                             {
                                 return;
                             }

@@ -328,7 +328,7 @@ namespace Core
             }
             else if (powerUp == StringTable.dj())
             {
-                LocalPlayer.Target += 1500;
+                LocalPlayer.Gold += 1500;
             }
             else if (powerUp == StringTable.dK())
             {
@@ -348,7 +348,7 @@ namespace Core
             }
             else if (powerUp == StringTable.dI())
             {
-                LocalPlayer.Target += 5000;
+                LocalPlayer.Gold += 5000;
                 EvvaBex.Interfaces.rarity _legendaryTierChest2 = EvvaBex.Interfaces.rarity.LEGENDARY;
                 // The item tier is at least 1, even on stage 0.
                 int _tierOffsetChest2 = System.Math.Max(1, stage);
@@ -629,7 +629,7 @@ void SetDifficulty(EvvaBex.Interfaces.DifficultyLevel difficulty)
             TickTimedEffect();
             DecayEffects();
 
-            LocalPlayer.Target += reward;
+            LocalPlayer.Gold += reward;
             // This also fires for level 0, because 0 % 5 == 0. The capacity grant below does not,
             // since it needs level > 0. IsDeckDealt is set before the panel opens.
             if (ActionPanel != null && (level % 5 == 0))
@@ -685,7 +685,7 @@ level == EvvaBex.Interfaces.DifficultyLevel.Legendary
             if (LocalPlayer != null && IsHealthScaled == false)
             {
                 IsHealthScaled = true;
-                LocalPlayer.Target = (int)(LocalPlayer.Target * goldScale);
+                LocalPlayer.Gold = (int)(LocalPlayer.Gold * goldScale);
             }
             Quest?.Close();
 

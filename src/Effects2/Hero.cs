@@ -47,7 +47,7 @@ public class Hero
 
 	private float attackTimer;
 
-	public int Target = 6000;
+	public int Gold = 6000;
 
 	public Vector2 Position;
 
@@ -658,7 +658,7 @@ public class Hero
 		Vector2 energySize = font.MeasureString(energyText);
 		Vector2 energyPosition = new Vector2(barPosition.X + ((float)barWidth - energySize.X) / 2f, barPosition.Y - energySize.Y - 5f);
 		spriteBatch.DrawString(font, energyText, energyPosition, Color.Beige);
-		string targetText = $"{StringTable.aEQ()}{Target}";
+		string targetText = $"{StringTable.aEQ()}{Gold}";
 		Vector2 targetSize = font.MeasureString(targetText);
 		Vector2 targetPosition = new Vector2(barPosition.X + ((float)barWidth - targetSize.X) / 2f, barPosition.Y + (float)barHeight + 5f);
 		spriteBatch.DrawString(font, targetText, targetPosition, Color.Gold);
@@ -797,9 +797,7 @@ public class Hero
 
 	// Short names that other classes read the avatar by. Level holds the player's id.
 
-	internal int Gold { get => Target; set => Target = value; }
-
-	internal int Credits => Target;
+	internal int Credits => Gold;
 
 	internal List<Projectile> Projectiles => projectiles;
 

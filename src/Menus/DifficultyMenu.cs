@@ -602,9 +602,9 @@ namespace Menus
                 }
             }
 
-            // The current LocalPlayer.Target is multiplied, not replaced, so each Apply scales it again.
+            // The current LocalPlayer.Gold is multiplied, not replaced, so each Apply scales it again.
             // Truncating to int with Easy's 1.5 turns 7 into 10.
-            GameSession.GetInstance().LocalPlayer.Target = (int)(GameSession.GetInstance().LocalPlayer.Target * finalInfo.Scale);
+            GameSession.GetInstance().LocalPlayer.Gold = (int)(GameSession.GetInstance().LocalPlayer.Gold * finalInfo.Scale);
             GameSession.GetInstance().Difficulty = finalInfo;
 
             // In legendary-only mode the impossible and legendary flags are always cleared. The

@@ -2018,7 +2018,7 @@ namespace Menus
 				long amount = reader.GetLong();
 				if ((id == GameSession.GetInstance().LocalPlayer.Level || id == -1) && amount > 0)
 				{
-					GameSession.GetInstance().LocalPlayer.Target = (int)Math.Min((long)GameSession.GetInstance().LocalPlayer.Target + amount, int.MaxValue);
+					GameSession.GetInstance().LocalPlayer.Gold = (int)Math.Min((long)GameSession.GetInstance().LocalPlayer.Gold + amount, int.MaxValue);
 					if (id == -1)
 					{
 						logLines.Add(StringTable.GoldReceivedPrefix() + amount + StringTable.GoldReceivedSuffix());

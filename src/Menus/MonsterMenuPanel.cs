@@ -93,7 +93,7 @@ namespace Menus
                 // Reads gold from hero.Target and refuses when it is below the monster's cost, so
                 // the balance after the purchase is never negative. A null hero also lands here
                 // and gets the same message.
-                if (hero == null || hero.Target < Monster.Cost)
+                if (hero == null || hero.Gold < Monster.Cost)
                 {
                     GameSession.GetInstance().Messages.Add(StringTable.GetString6801());
                     return;
@@ -114,7 +114,7 @@ namespace Menus
                 // Gold is taken and rank granted before the spawner and icon checks below, so a
                 // monster with no icon or a session with no spawner still costs gold and still
                 // pays out rank.
-                hero.Target -= Monster.Cost;
+                hero.Gold -= Monster.Cost;
                 // Rank earned is half the cost with integer division: a 325-gold monster gives 162
                 // rank, and a 1-gold monster would give none.
                 hero.Rank += Monster.Cost / 2;

@@ -377,13 +377,13 @@ public class PlayTests
             T2.Call(game, "ShowObjectives");
             T2.FinishSequence(game);
             Assert.True(game.Quest.GetIsOpen());
-            long target = game.LocalPlayer.Target;
+            long target = game.LocalPlayer.Gold;
             PickDifficulty(game, DifficultyLevel.Hard);
 
             Assert.False(game.Quest.GetIsOpen());
             Assert.Equal(DifficultyLevel.Hard, game.Quest.GetSelectedDifficulty());
             Assert.Equal(StringTable.HardName(), game.Difficulty.FontName);
-            Assert.Equal((int)(target * 0.75f), game.LocalPlayer.Target);
+            Assert.Equal((int)(target * 0.75f), game.LocalPlayer.Gold);
             Assert.True(T2.Get<bool>(game, "IsBossSpawned"));
             // A standard level offers the starting item; other levels the level-up panel.
             Assert.True(game.Lobby.IsShowing || T2.Get<Hud.LevelUpPanel>(game, "ActionPanel").IsOpen());

@@ -1074,9 +1074,9 @@ namespace App.Rendering
         internal void TryPurchaseBlessing()
         {
             // The 30000 is deducted before the pending move is queued.
-            if (GameSession.GetInstance().LocalPlayer.Target >= 30000)
+            if (GameSession.GetInstance().LocalPlayer.Gold >= 30000)
             {
-                GameSession.GetInstance().LocalPlayer.Target -= 30000;
+                GameSession.GetInstance().LocalPlayer.Gold -= 30000;
                 GameSession.GetInstance().IsMovePending = true;
                 GameSession.GetInstance().PendingTarget = this;
                 GameSession.GetInstance().Messages.Add(StringTable.aJv());

@@ -24,7 +24,7 @@ namespace EvvaBex.SaveLoad
             var data = new SaveData
             {
                 WaveReached = _currentLevel,
-                Gold = player.Target,
+                Gold = player.Gold,
                 Timestamp = DateTime.UtcNow,
                 playerLevel = player.Score,
                 skillTreePoints = player.Capacity
