@@ -362,7 +362,7 @@ public partial class GameSession : Game
 			// Stage 0 gives no 5-point bonus.
 			if (finishedStage > 0 && (IsNoDialog() || IsTransitionActive()))
 			{
-				LocalPlayer.Capacity += 5;
+				LocalPlayer.SkillPoints += 5;
 				Messages.Add(StringTable.dT());
 				MessageTimes.Add(0f);
 			}

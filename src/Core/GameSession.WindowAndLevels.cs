@@ -640,8 +640,8 @@ void SetDifficulty(EvvaBex.Interfaces.DifficultyLevel difficulty)
             }
             if (level > 0)
             {
-                // Every level above 0 adds 5 capacity.
-                LocalPlayer.Capacity += 5;
+                // Every level above 0 adds 5 skill points.
+                LocalPlayer.SkillPoints += 5;
                 Messages.Add(StringTable.dT());
                 MessageTimes.Add(0f);
             }

@@ -21,7 +21,7 @@ public class Hero
 
 	public int Score;
 
-	public int Capacity = 50;
+	public int SkillPoints = 50;
 
 	private long energy;
 

@@ -256,12 +256,12 @@ namespace Hud {
             }
             // Capacity equal to Cost is enough; it can reach exactly 0 but never goes negative
             // here.
-            if (hero.Capacity < skill.Cost) {
+            if (hero.SkillPoints < skill.Cost) {
                 global::Core.GameSession.GetInstance().Messages.Add(App.Strings.StringTable.BfH() + skill.Title + App.Strings.StringTable.BL());
                 global::Core.GameSession.GetInstance().MessageTimes.Add(0f);
                 return;
             }
-            hero.Capacity -= skill.Cost;
+            hero.SkillPoints -= skill.Cost;
             skill.Level++;
             skill.Effect?.Invoke(hero);
             if (!string.IsNullOrEmpty(skill.UnlockKey)) {
@@ -478,7 +478,7 @@ namespace Hud {
             global::Hud.PanelRenderer.DrawRaisedPanel(spriteBatch, Pixel, global::Hud.PanelRenderer.GetGlowBounds(titlePos, titleSize, 1f), Microsoft.Xna.Framework.Color.Lerp(highlightColor, currentTint, 0.5f), time, fadeAlpha, true, 1f);
             DrawOutlinedString(spriteBatch, title, titlePos, titleScale, Microsoft.Xna.Framework.Color.Lerp(new Microsoft.Xna.Framework.Color(238, 248, 255), highlightColor, 0.35f));
 
-            int points = hero.Capacity;
+            int points = hero.SkillPoints;
             bool hasPoints = points > 0;
             // The label is rebuilt only when the point total changes, which avoids a string
             // allocation every frame.
@@ -824,12 +824,12 @@ namespace Hud {
             Microsoft.Xna.Framework.Rectangle costRect = new Microsoft.Xna.Framework.Rectangle((int)(rect.Right - costSize.X - 18f), (int)(rect.Bottom - costSize.Y - 10f), (int)costSize.X + 14, (int)costSize.Y + 6);
             // The cost colour is recomputed each frame from current points, even though the text
             // is cached.
-            Microsoft.Xna.Framework.Color costColor = skill.IsMaxLevel ? Microsoft.Xna.Framework.Color.DarkGoldenrod : hero.Capacity >= skill.Cost ? new Microsoft.Xna.Framework.Color(50, 130, 70) : new Microsoft.Xna.Framework.Color(120, 40, 35);
+            Microsoft.Xna.Framework.Color costColor = skill.IsMaxLevel ? Microsoft.Xna.Framework.Color.DarkGoldenrod : hero.SkillPoints >= skill.Cost ? new Microsoft.Xna.Framework.Color(50, 130, 70) : new Microsoft.Xna.Framework.Color(120, 40, 35);
             Microsoft.Xna.Framework.Rectangle costFrame = costRect;
             costFrame.Inflate(1, 1);
             spriteBatch.Draw(Pixel, costFrame, costColor * (0.6f * fadeAlpha));
             spriteBatch.Draw(Pixel, costRect, costColor * (0.3f * fadeAlpha));
-            Microsoft.Xna.Framework.Color costTextColor = skill.IsMaxLevel ? Microsoft.Xna.Framework.Color.Gold : hero.Capacity >= skill.Cost ? Microsoft.Xna.Framework.Color.LightGreen : Microsoft.Xna.Framework.Color.Salmon;
+            Microsoft.Xna.Framework.Color costTextColor = skill.IsMaxLevel ? Microsoft.Xna.Framework.Color.Gold : hero.SkillPoints >= skill.Cost ? Microsoft.Xna.Framework.Color.LightGreen : Microsoft.Xna.Framework.Color.Salmon;
             spriteBatch.DrawString(Font, costText, new Microsoft.Xna.Framework.Vector2(costRect.X + 7, costRect.Y + 3), costTextColor * fadeAlpha, 0f, Microsoft.Xna.Framework.Vector2.Zero, costScale, Microsoft.Xna.Framework.Graphics.SpriteEffects.None, 0f);
         }
 

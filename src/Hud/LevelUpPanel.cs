@@ -555,7 +555,7 @@ namespace Hud
                 }
                 else if (upgrade == StringTable.Blj())
                 {
-                    GameSession.GetInstance().LocalPlayer.Capacity += 5;
+                    GameSession.GetInstance().LocalPlayer.SkillPoints += 5;
                 }
                 else if (upgrade == StringTable.avq())
                 {

@@ -104,7 +104,7 @@ public class SaveLoadTests
             game.RunOneFrame();
             Assert.Equal(Alignment.Ended, game.Mode);
             SaveData saved = SaveGame.LoadData();
-            Assert.Equal((game.stage, game.LocalPlayer.Gold, game.LocalPlayer.Score, game.LocalPlayer.Capacity), (saved.WaveReached, saved.Gold, saved.playerLevel, saved.skillTreePoints));
+            Assert.Equal((game.stage, game.LocalPlayer.Gold, game.LocalPlayer.Score, game.LocalPlayer.SkillPoints), (saved.WaveReached, saved.Gold, saved.playerLevel, saved.skillTreePoints));
             Assert.InRange(DateTime.UtcNow - saved.Timestamp, TimeSpan.Zero, TimeSpan.FromMinutes(1));
         });
     }

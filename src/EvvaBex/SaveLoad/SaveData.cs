@@ -27,7 +27,7 @@ namespace EvvaBex.SaveLoad
                 Gold = player.Gold,
                 Timestamp = DateTime.UtcNow,
                 playerLevel = player.Score,
-                skillTreePoints = player.Capacity
+                skillTreePoints = player.SkillPoints
             };
 
             // SaveData keeps its values in fields, which System.Text.Json writes only when asked.
