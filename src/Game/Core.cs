@@ -746,10 +746,10 @@ public static class Core
             // even when GetHealth reports zero or less.
             long health = Math.Max(1L, next.GetHealth());
             // On a battle client that isn't the host, the hit is sent through the battle with
-            // next.Level and the full pool instead of being applied locally. With no battle, or on
+            // next.Id and the full pool instead of being applied locally. With no battle, or on
             // the host, it is applied here.
             if (battle != null && !battle.IsHost)
-                battle.SendDamage(next.Level, remaining);
+                battle.SendDamage(next.Id, remaining);
             else
                 next.TakeDamage(remaining, element, null, false, new Color(255, 160, 60), 1f, false, null, false);
 
@@ -761,7 +761,7 @@ public static class Core
             particles?.SpawnGlowingExplosionParticles(next.Position, 8 + 2 * jumps, color, 0.8f);
             particles?.SpawnExplosionParticles(next.Position, 6, Color.White, 0.5f);
 
-            string title = $"{LocalizedText.adp()}{next.Level}";
+            string title = $"{LocalizedText.adp()}{next.Id}";
             // The first target gets its own subtitle, while later ones show the jump number.
             string subtitle = jumps > 1 ? $"{LocalizedText.adQ()}{jumps}{LocalizedText.bS()}" : LocalizedText.adq();
             FloatingText.Show(title, subtitle, next.Position + new Vector2(0f, -70f), color, false, false, null, false, false, 1f, false, 0f);

@@ -389,12 +389,12 @@ namespace Game
 
         /// <summary>
         /// Ids come from a post-increment, so the first creature gets the current nextId. A
-        /// repeated Level overwrites the earlier entry.
+        /// repeated id overwrites the earlier entry.
         /// </summary>
         public void Register(Creature creature)
         {
-            creature.SetLevel(this.nextId++);
-            this.monstersById[creature.Level()] = creature;
+            creature.SetId(this.nextId++);
+            this.monstersById[creature.Id()] = creature;
         }
 
         /// <summary>
@@ -696,12 +696,12 @@ namespace Game
             if (amount <= 0L) return;
             long healed = (long)(amount * GetBleedMultiplier());
             this.SetHealth(Math.Min(this.GetHealth() + healed, this.MaxHealth));
-            FloatingText.A(Localization.LocalizedText.aHG() + this.Level() + Localization.LocalizedText.aHg(), Localization.LocalizedText.bm() + healed, this.Position + new Vector2(0f, -50f), Color.LimeGreen, false, false, null, false, false, 1f, false, 0f);
+            FloatingText.A(Localization.LocalizedText.aHG() + this.Id() + Localization.LocalizedText.aHg(), Localization.LocalizedText.bm() + healed, this.Position + new Vector2(0f, -50f), Color.LimeGreen, false, false, null, false, false, 1f, false, 0f);
         }
 
         private void ShowFloatingText(string text, Color color)
         {
-            FloatingText.A(Localization.LocalizedText.aHG() + this.Level() + Localization.LocalizedText.aHH(), text, this.Position + new Vector2(0f, -80f), color, false, false, null, false, false, 1f, false, 0f);
+            FloatingText.A(Localization.LocalizedText.aHG() + this.Id() + Localization.LocalizedText.aHH(), text, this.Position + new Vector2(0f, -80f), color, false, false, null, false, false, 1f, false, 0f);
         }
 
         /// <summary>

@@ -51,7 +51,7 @@ namespace Game
             IsGrounded = true;
             float reductionClamped = MathHelper.Clamp(reduction, 0f, 0.95f);
             Attack = Math.Max(1L, (long)Math.Ceiling(Attack * (1 - reductionClamped)));
-            global::Gameplay.Ui.FloatingText.Show($"{Level()}{Localization.LocalizedText.CorruptionSuffix()}", Localization.LocalizedText.CorruptionText(), Position + new Vector2(0f, -70f), Color.LightGoldenrodYellow, false, false, null, false, false, 1f, false, 0f);
+            global::Gameplay.Ui.FloatingText.Show($"{Id()}{Localization.LocalizedText.CorruptionSuffix()}", Localization.LocalizedText.CorruptionText(), Position + new Vector2(0f, -70f), Color.LightGoldenrodYellow, false, false, null, false, false, 1f, false, 0f);
         }
         /// <summary>
         /// Armor gives diminishing returns: effective / (effective + 100). Example: 100 armor
@@ -502,7 +502,7 @@ namespace Game
                             SetHealth(GetHealth() - voidStrike);
                             source.DamageDealt += Math.Min(voidStrike, Math.Max(0L, GetHealth() + voidStrike));
                             string strikeLabel =
-                                $"{Level()}{Localization.LocalizedText.Joiner()}{source.Id}{Localization.LocalizedText.VoidStrikeSuffix()}";
+                                $"{Id()}{Localization.LocalizedText.Joiner()}{source.Id}{Localization.LocalizedText.VoidStrikeSuffix()}";
                             string strikeText = $"{Localization.LocalizedText.VoidStrikeText()}{voidStrike}";
                             global::Gameplay.Ui.FloatingText.Show(strikeLabel, strikeText, textPosition + new Vector2(0f, -55f), Color.MediumPurple, true, false,
                                 null, false, false, 1.2f, false, 0f);
@@ -718,7 +718,7 @@ namespace Game
                                 {
                                     source.DamageDealt += dealt;
                                 }
-                                string purifyLabel = $"{Level()}{Localization.LocalizedText.Joiner()}{source.Id}{Localization.LocalizedText.PurifySuffix()}";
+                                string purifyLabel = $"{Id()}{Localization.LocalizedText.Joiner()}{source.Id}{Localization.LocalizedText.PurifySuffix()}";
                                 string purifyText = $"{Localization.LocalizedText.PlusSign()}{dealt}";
                                 global::Gameplay.Ui.FloatingText.Show(purifyLabel, purifyText, textPosition + (new Vector2(0f, -82f)), Color.Gold, true, false, null, false, false, 1.2f, false, 0.0f);
                                 global::Gameplay.MainGame.Instance().Particles().SpawnExplosionParticles(Position, 10, Color.Gold, 1.1f);

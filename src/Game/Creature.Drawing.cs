@@ -111,7 +111,7 @@ namespace Game
                 // 66. The ring is centered 0.28*66 ≈ 18.5 px below Position.
                 float auraSize = (this.HasSprite() ? ((float)System.Math.Max(this.BodyWidth, this.BodyHeight) * this.Controller.Scale() * 1.1f) : ((float)System.Math.Max(this.BodyWidth, this.BodyHeight) * 1.1f)) * this.GetStackBonus();
                 Microsoft.Xna.Framework.Color auraTint = (this.AbilityName == Localization.LocalizedText.Km() && this.PrimaryElement() != ElementType.None) ? global::Gameplay.ElementColors.Get(this.PrimaryElement()) : this.Container.Tint;
-                global::Gameplay.AuraRing.Draw(spriteBatch, new Microsoft.Xna.Framework.Vector2(this.Position.X, this.Position.Y + auraSize * 0.28f), auraSize, auraTint, this.Level());
+                global::Gameplay.AuraRing.Draw(spriteBatch, new Microsoft.Xna.Framework.Vector2(this.Position.X, this.Position.Y + auraSize * 0.28f), auraSize, auraTint, this.Id());
             }
             if ((object)global::Gameplay.MainGame.Instance().Spell() == (object)this)
             {
@@ -222,7 +222,7 @@ namespace Game
                 // blink swings 0..1 about once per 1.05 s. Each level shifts the phase by 0.7 rad,
                 // so creatures of different levels pulse out of step. The red mix ranges from 0.38
                 // to 0.52.
-                float blink = (0.5f + 0.5f * (float)(System.Math.Sin((float)global::Gameplay.MainGame.Instance().Elapsed().TotalSeconds * 6f + this.Level() * 0.7f)));
+                float blink = (0.5f + 0.5f * (float)(System.Math.Sin((float)global::Gameplay.MainGame.Instance().Elapsed().TotalSeconds * 6f + this.Id() * 0.7f)));
                 drawColor = (Microsoft.Xna.Framework.Color.Lerp(drawColor, new Microsoft.Xna.Framework.Color(255, 55, 35), 0.38f + 0.14f * blink));
             }
             if (this.DissipateTimer > 0)
@@ -360,7 +360,7 @@ namespace Game
             if (this.Essence > 0)
             {
                 float shieldSize = (this.HasSprite() ? ((float)System.Math.Max(this.BodyWidth, this.BodyHeight) * this.Controller.Scale() * 1.1f) : ((float)System.Math.Max(this.BodyWidth, this.BodyHeight) * 1.1f)) * this.GetStackBonus();
-                global::Boss.ShieldRenderer.Draw(spriteBatch, this.Position, shieldSize * 0.28f, this.Level());
+                global::Boss.ShieldRenderer.Draw(spriteBatch, this.Position, shieldSize * 0.28f, this.Id());
             }
             if (this.IsPlaced())
             {

@@ -294,11 +294,11 @@ public partial class Creature
             return;
         }
         // Near-coincident creatures have no usable direction and would divide by almost zero.
-        // Level times the golden ratio fraction picks a unit direction instead, so Level 1 gives
+        // Id times the golden ratio fraction picks a unit direction instead, so Id 1 gives
         // about 0.618 of a turn.
         if (distanceSquared < 1f)
         {
-            float angle = Level * 0.618034f % 1f * 6.2831855f;
+            float angle = Id * 0.618034f % 1f * 6.2831855f;
             context.Push += new Vector2(MathF.Cos(angle), MathF.Sin(angle));
             return;
         }

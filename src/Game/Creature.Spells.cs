@@ -71,7 +71,7 @@ namespace Game
                 // heals 25.
                 long heal = System.Math.Max(1L, (long)(ally.MaxHealth * 0.1 * ally.GetBleedMultiplier()));
                 ally.Heal(heal);
-                FloatingText.A(Localization.LocalizedText.aHG() + ally.Level() + Localization.LocalizedText.aHj(), Localization.LocalizedText.bm() + heal, ally.Position + new Vector2(0f, -50f), Color.LimeGreen);
+                FloatingText.A(Localization.LocalizedText.aHG() + ally.Id() + Localization.LocalizedText.aHj(), Localization.LocalizedText.bm() + heal, ally.Position + new Vector2(0f, -50f), Color.LimeGreen);
                 // Only the first eight allies get a bolt effect; every ally is still healed.
                 if (fxBudget++ < 8) MainGame.Instance().Particles().SpawnHealingBoltParticles(Position, ally.Position, 6, Color.LimeGreen);
             }
@@ -384,7 +384,7 @@ namespace Game
                     Bounty += 300;
                 }
                 Vector2 position = Position + new Vector2(GetWidth() / 2f, 0f);
-                FloatingText.A(Level() + Localization.LocalizedText.aHK(), Localization.LocalizedText.aHk(), position + new Vector2(0f, -100f), Color.Red, true, false, null, false, false, 1.8f, false, 0f);
+                FloatingText.A(Id() + Localization.LocalizedText.aHK(), Localization.LocalizedText.aHk(), position + new Vector2(0f, -100f), Color.Red, true, false, null, false, false, 1.8f, false, 0f);
                 MainGame.Instance().Particles()?.SpawnExplosionParticles(Position + new Vector2(GetWidth() / 2f, GetHeight() / 2f), 24, Color.OrangeRed, 1.6f);
             }
         }
@@ -401,7 +401,7 @@ namespace Game
                 SetPlaced(true);
                 Bounty += 300;
                 Vector2 lifepos = Position + new Vector2(GetWidth() / 2f, 0f);
-                FloatingText.A(Level() + Localization.LocalizedText.aHK(), Localization.LocalizedText.aHk(), lifepos + new Vector2(0f, -100f), Color.Red, true, false, null, false, false, 1.8f, false, 0f);
+                FloatingText.A(Id() + Localization.LocalizedText.aHK(), Localization.LocalizedText.aHk(), lifepos + new Vector2(0f, -100f), Color.Red, true, false, null, false, false, 1.8f, false, 0f);
                 MainGame.Instance().Particles().SpawnExplosionParticles(Position + new Vector2(GetWidth() / 2f, GetHeight() / 2f), 20, Color.OrangeRed, 1.5f);
                 MainGame.Instance().Messages.Add(Localization.LocalizedText.aHL());
                 MainGame.Instance().LogTimes.Add(0f);
@@ -423,7 +423,7 @@ namespace Game
                     {
                         Heal(refund);
                         Vector2 pos = Position + new Vector2(GetWidth() / 2f, 0f);
-                        FloatingText.A(Level() + Localization.LocalizedText.aHl(), Localization.LocalizedText.bm() + refund + Localization.LocalizedText.aHM(), pos + new Vector2(0f, -80f), Color.MediumPurple, true, false, null, false, false, 1.4f, false, 0f);
+                        FloatingText.A(Id() + Localization.LocalizedText.aHl(), Localization.LocalizedText.bm() + refund + Localization.LocalizedText.aHM(), pos + new Vector2(0f, -80f), Color.MediumPurple, true, false, null, false, false, 1.4f, false, 0f);
                         MainGame.Instance().Particles().SpawnSpiralParticles(Position + new Vector2(125f, 125f), 20, new Color(180, 100, 255), 1f);
                         MainGame.Instance().Messages.Add(Localization.LocalizedText.aHm() + ArmorBreakDamage.ToString(Localization.LocalizedText.DN()) + Localization.LocalizedText.aHN() + refund.ToString(Localization.LocalizedText.DN()) + Localization.LocalizedText.bS());
                         MainGame.Instance().LogTimes.Add(0f);

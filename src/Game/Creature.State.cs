@@ -123,9 +123,9 @@ public partial class Creature
             * (HasteTimer > 0f ? 1.35f : 1f);
     }
 
-    public int Level() => Depth;
+    public int Id() => Depth;
 
-    public void SetLevel(int value) => Depth = value;
+    public void SetId(int value) => Depth = value;
 
     public Dictionary<int, Creature> GetNeighbors() => monstersById;
 
@@ -133,16 +133,16 @@ public partial class Creature
     {
         // lastLevel starts at int.MinValue, so the first call always builds the labels; after that
         // they are rebuilt only when the level changes.
-        if (lastLevel == Level())
+        if (lastLevel == Id())
             return;
-        lastLevel = Level();
-        FireLabel = $"{Level()}{Localization.LocalizedText.FireLevelSuffix()}";
-        IceLabel = $"{Level()}{Localization.LocalizedText.IceLevelSuffix()}";
-        PoisonLabel = $"{Level()}{Localization.LocalizedText.PoisonLevelSuffix()}";
-        Caption = $"{Level()}{Localization.LocalizedText.CaptionLevelSuffix()}";
-        DamageLabel = $"{Level()}{Localization.LocalizedText.DamageLevelSuffix()}";
-        BloodLabel = $"{Level()}{Localization.LocalizedText.BloodLevelSuffix()}";
-        Footnote = $"{Level()}{Localization.LocalizedText.FootnoteLevelSuffix()}";
+        lastLevel = Id();
+        FireLabel = $"{Id()}{Localization.LocalizedText.FireLevelSuffix()}";
+        IceLabel = $"{Id()}{Localization.LocalizedText.IceLevelSuffix()}";
+        PoisonLabel = $"{Id()}{Localization.LocalizedText.PoisonLevelSuffix()}";
+        Caption = $"{Id()}{Localization.LocalizedText.CaptionLevelSuffix()}";
+        DamageLabel = $"{Id()}{Localization.LocalizedText.DamageLevelSuffix()}";
+        BloodLabel = $"{Id()}{Localization.LocalizedText.BloodLevelSuffix()}";
+        Footnote = $"{Id()}{Localization.LocalizedText.FootnoteLevelSuffix()}";
     }
 
     public void RecordHit(int shots)
@@ -200,7 +200,7 @@ public partial class Creature
             return;
         // Rescans are throttled to 0.30–0.44 s by the low three bits of the level; e.g. level 13
         // gives 13 & 7 = 5, so 0.40 s.
-        PathPause = 0.3f + (Level() & 7) * 0.02f;
+        PathPause = 0.3f + (Id() & 7) * 0.02f;
         if (!MainGame.Instance().TryGetAimPoint(this, out Vector2 aimPoint, out bool direct))
         {
             IsFocusing = false;

@@ -29,9 +29,9 @@ namespace Game
             float totalW = orbCount * 6f + (orbCount - 1) * 3f;
             float startX = cx - totalW / 2f;
             float time = (float)MainGame.Instance().Elapsed().TotalSeconds;
-            // Pulse runs from 0.56 to 1.0. The Level() phase offset keeps creatures of different
-            // levels from pulsing in step.
-            float pulse = 0.78f + 0.22f * (float)Math.Sin(time * 4f + Level() * 0.7f);
+            // Pulse runs from 0.56 to 1.0. The Id() phase offset keeps creatures with different
+            // ids from pulsing in step.
+            float pulse = 0.78f + 0.22f * (float)Math.Sin(time * 4f + Id() * 0.7f);
             for (int i = 0; i < orbCount; i++)
             {
                 Color col = global::Gameplay.C.a(i == 0 ? PrimaryElement() : SecondaryElement2());
@@ -306,7 +306,7 @@ namespace Game
                         damage = Math.Min(damage, long.MaxValue / 2) * 2;
                         if (!silent)
                         {
-                            FloatingText.A($"{Localization.LocalizedText.aHQ()}{Level()}{Localization.LocalizedText.bZ()}{tower.mxv}", Localization.LocalizedText.aHq(),
+                            FloatingText.A($"{Localization.LocalizedText.aHQ()}{Id()}{Localization.LocalizedText.bZ()}{tower.mxv}", Localization.LocalizedText.aHq(),
                                 Position, new Color(255, 90, 90), false, false, null, false, false, 1f, false, 0f);
                         }
                     }
@@ -367,7 +367,7 @@ namespace Game
             // Receives the fully modified damage, not the element-scaled display figure.
             if (battle != null && battle.pbw)
             {
-                battle.A(Level(), damage, element);
+                battle.A(Id(), damage, element);
             }
             // Calls a different overload: a Creature argument cannot bind to this method's bool
             // silent.
@@ -425,7 +425,7 @@ namespace Game
                 IsCompleted = true;
                 SetHealth(1L);
                 UpdateLevelLabels();
-                FloatingText.A($"{Level()}{Localization.LocalizedText.aHr()}", Localization.LocalizedText.aHS(),
+                FloatingText.A($"{Id()}{Localization.LocalizedText.aHr()}", Localization.LocalizedText.aHS(),
                     Position + new Vector2(0, -70f), new Color(180, 220, 255), false, false, null, false, false, 1f, false, 0f);
                 t.Particles().SpawnShockwaveRing(Position, 220f, new Color(180, 220, 255), 0.5f, 8f);
             }
@@ -439,12 +439,12 @@ namespace Game
                 {
                     long heal = Math.Max(1, attacker.MaxHealth / 4);
                     attacker.SetHealth(Math.Min(attacker.MaxHealth, attacker.GetHealth() + heal));
-                    FloatingText.A($"{attacker.Level()}{Localization.LocalizedText.aHs()}", Localization.LocalizedText.aHT(),
+                    FloatingText.A($"{attacker.Id()}{Localization.LocalizedText.aHs()}", Localization.LocalizedText.aHT(),
                         attacker.Position + new Vector2(0, -70f), new Color(220, 90, 90), false, false, null, false, false, 1f, false, 0f);
                 }
                 if (battle != null && !ignoreModifiers)
                 {
-                    battle.e(Level());
+                    battle.e(Id());
                 }
                 // The loot roll happens only without special charges, with a chance equal to
                 // GetTickInterval().
@@ -589,7 +589,7 @@ namespace Game
             // Text and particles fire only when the shock starts, not on refresh.
             if (wasUnshocked)
             {
-                FloatingText.A($"{Localization.LocalizedText.aHW()}{Level()}",
+                FloatingText.A($"{Localization.LocalizedText.aHW()}{Id()}",
                     Localization.LocalizedText.aHw(), Position + new Vector2(0, -70f),
                     IceColor, false, false, null, false, false, 1f, false, 0f);
                 MainGame.Instance().Particles().SpawnShockedStatic(Position);

@@ -664,7 +664,7 @@ namespace Game
                     {
                         // The label shows -1 when the target has no status.
                         int layer = enemy.Status?.mxv ?? -1;
-                        global::Gameplay.Ui.FloatingText.A($"{this.Level()}{global::Localization.LocalizedText.bZ()}{layer}{global::Localization.LocalizedText.aHO()}", '\0', dmg, enemyCenter + new Vector2(0f, -70f), new Color(234, 143, 0), true, false, null, false, false, 1.5f, true);
+                        global::Gameplay.Ui.FloatingText.A($"{this.Id()}{global::Localization.LocalizedText.bZ()}{layer}{global::Localization.LocalizedText.aHO()}", '\0', dmg, enemyCenter + new Vector2(0f, -70f), new Color(234, 143, 0), true, false, null, false, false, 1.5f, true);
                     }
 
                     if (this.BonusDamagePercent > 0)
@@ -695,7 +695,7 @@ namespace Game
                 Creature monster = this.FindNearestMonster(searchRange);
                 if (monster != null)
                 {
-                    long dmg = this.ScaleCostForEnemies(this.ModifyDamage(this.ApplyDamageModifiers(this.Attack), out bool isCrit, 8589934592L + monster.Level()));
+                    long dmg = this.ScaleCostForEnemies(this.ModifyDamage(this.ApplyDamageModifiers(this.Attack), out bool isCrit, 8589934592L + monster.Id()));
                     monster.TakeDamage(dmg, this.PrimaryElement(), null, false, null, 1f, isCrit, this, false);
                     monster.ReflectDamage(this, dmg);
                     if (this.Special2() == SpecialType.FlameDasher)
@@ -777,7 +777,7 @@ namespace Game
                 Vector2 dir = monster.Position - this.Position;
                 if (dir != Vector2.Zero) dir.Normalize();
                 Vector2 start = this.Position + dir * (Math.Max(this.BodyWidth, this.BodyHeight) * 0.3f);
-                long damage = this.ModifyDamage(this.ApplyDamageModifiers(this.Attack), out bool isCrit, 8589934592L + monster.Level());
+                long damage = this.ModifyDamage(this.ApplyDamageModifiers(this.Attack), out bool isCrit, 8589934592L + monster.Id());
                 global::Boss.P projectile = new global::Boss.P(start, monster, this, damage, 700f, this.PrimaryElement(), projectileColor, isCrit);
                 global::Gameplay.MainGame.Instance().Enemies?.A(projectile);
                 if (this.HasSprite())

@@ -825,7 +825,7 @@ namespace Game
 
         internal long GetEssenceCap()
         {
-            return 8589934592L + Level();
+            return 8589934592L + Id();
         }
 
         internal int CountTrait(EvvaBex.ItemTrait trait)

@@ -1196,7 +1196,7 @@ namespace Game
             }
 
             int id = newId;
-            creature.SetLevel(id);
+            creature.SetId(id);
             entities[id] = creature;
             if (broadcast && (MainGame.Instance().IsLoadingScreen() || MainGame.Instance().CanPlaceUnits()) && MainGame.Instance().ActiveBattle != null && MainGame.Instance().ActiveBattle.pbw)
             {
@@ -1245,7 +1245,7 @@ namespace Game
             }
             while (entities.ContainsKey(id));
 
-            creature.SetLevel(id);
+            creature.SetId(id);
             entities[id] = creature;
             MainGame.Instance().AssignCreepTarget(creature, position);
             Battle battle = MainGame.Instance().ActiveBattle;
@@ -1474,7 +1474,7 @@ namespace Game
                 nextEntityId++;
             }
 
-            creature.SetLevel(nextEntityId);
+            creature.SetId(nextEntityId);
             entities.Add(nextEntityId++, creature);
             return creature;
         }
@@ -1496,7 +1496,7 @@ namespace Game
             creature.SetStats(1000L, 0, 0L, 0L);
             creature.IsDead2 = true;
             creature.LastFrame = owner;
-            creature.SetLevel(70000000 + owner);
+            creature.SetId(70000000 + owner);
             return creature;
         }
         /// <summary>
@@ -1515,7 +1515,7 @@ namespace Game
                 nextEntityId++;
             }
 
-            creature.SetLevel(nextEntityId);
+            creature.SetId(nextEntityId);
             entities.Add(nextEntityId++, creature);
             return creature;
         }
@@ -1805,7 +1805,7 @@ namespace Game
         {
             if (!entities.ContainsKey(id))
             {
-                creature.SetLevel(id);
+                creature.SetId(id);
                 entities.Add(id, creature);
             }
         }

@@ -531,7 +531,7 @@ namespace Gameplay
             this.activeSpawners.AddRange(this.Spawners);
             foreach (var preview in this.previewTowers.Values)
             {
-                this.allTowers[preview.Level()] = preview;
+                this.allTowers[preview.Id()] = preview;
                 this.activeSpawners.Add(preview);
             }
             this.hasPreviewTowers = true;

@@ -314,7 +314,7 @@ namespace Gameplay
                     float ang = SpinAngle + MathHelper.TwoPi * k / 6;
                     var dir = new Vector2(MathF.Cos(ang), MathF.Sin(ang));
                     foreach (var enemy in GetUnitsById().Values)
-                        if (enemy.HasHealth() && IsValidTarget(enemy) && !HitEnemyIds.Contains(enemy.Level()))
+                        if (enemy.HasHealth() && IsValidTarget(enemy) && !HitEnemyIds.Contains(enemy.Id()))
                         {
                             var rel = GetAnchorPosition(enemy) - Position;
                             var dist = rel.Length();
@@ -328,7 +328,7 @@ namespace Gameplay
                             // line, so a beam is 110 units wide plus 35% of the enemy's width. A
                             // width of 100 gives 145.
                             if (Vector2.Distance(dir * proj, rel) > 110f + enemy.GetWidth() * 0.35f) continue;
-                            HitEnemyIds.Add(enemy.Level());
+                            HitEnemyIds.Add(enemy.Id());
                             ApplyDamage(enemy, SpinDamage);
                             dephasePerkRef.kbo?.SpawnGlowingExplosionParticles(GetAnchorPosition(enemy), 6, col, 0.8f);
                         }

@@ -50,7 +50,7 @@ namespace Gameplay
 				float nearestDistance = searchRange;
 				foreach (Creature candidate in GetUnitsById().Values)
 				{
-					if (candidate.HasHealth() && IsValidTarget(candidate) && !taken.Contains(candidate.Level))
+					if (candidate.HasHealth() && IsValidTarget(candidate) && !taken.Contains(candidate.Id))
 					{
 						float distance = Vector2.Distance(Position, GetAnchorPosition(candidate));
 						if (distance < nearestDistance)
@@ -63,7 +63,7 @@ namespace Gameplay
 				Vector2 heading;
 				if (nearest != null)
 				{
-					taken.Add(nearest.Level);
+					taken.Add(nearest.Id);
 					heading = GetAnchorPosition(nearest) - Position;
 					// Normalizing a zero vector would give NaN components, so a target standing on
 					// the hero falls back to the swing direction.

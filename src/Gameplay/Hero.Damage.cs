@@ -87,7 +87,7 @@ namespace Gameplay
             {
                 // Creature values are offset by 2^33 and building values by 2^32, which keeps the
                 // two kinds in separate ranges for non-negative levels and keys below 2^32.
-                Core.UpdateStreakCounter(ItemBag, CountTrait(ItemTrait.Charge), 8589934592L + target.Level());
+                Core.UpdateStreakCounter(ItemBag, CountTrait(ItemTrait.Charge), 8589934592L + target.Id());
                 int percent = CountTrait(ItemTrait.DamagePercent);
                 int flat = CountTrait(ItemTrait.FlatDamage);
                 int overTime = CountTrait(ItemTrait.OverTime);
@@ -113,9 +113,9 @@ namespace Gameplay
             {
                 // The first hit on a target only marks it, with no bonus. Later hits while it is
                 // marked add 20% per trait (2 traits gives 1.4x), except while chaining.
-                if (!RecentHitIds.Contains(target.Level()))
+                if (!RecentHitIds.Contains(target.Id()))
                 {
-                    RecentHitIds.Add(target.Level());
+                    RecentHitIds.Add(target.Id());
                     // The whole set is dropped past 600 entries to bound its size, which also
                     // unmarks every target.
                     if (RecentHitIds.Count > 600) { RecentHitIds.Clear(); }
@@ -131,7 +131,7 @@ namespace Gameplay
             int stacking = CountTrait(ItemTrait.StackingPerHit);
             if (stacking > 0)
             {
-                int stacks = HitStacks.TryGetValue(target.Level(), out int stored) ? stored : 0;
+                int stacks = HitStacks.TryGetValue(target.Id(), out int stored) ? stored : 0;
                 if (stacks > 0)
                 {
                     damage = (long)(damage * (1d + Math.Min(0.4f, 0.05f * stacking * stacks)));
@@ -139,13 +139,13 @@ namespace Gameplay
                 // The bonus above uses the count from before this hit, so the first hit on a
                 // target gets none. The stored count is capped at 8, and 5% per trait per stack is
                 // capped at 40%.
-                HitStacks[target.Level()] = Math.Min(stacks + 1, 8);
+                HitStacks[target.Id()] = Math.Min(stacks + 1, 8);
                 if (HitStacks.Count > 600) { HitStacks.Clear(); }
                 // A stored count of 7 means this hit reached the cap of 8. Later hits read 8, so
                 // the text shows once per climb to the cap.
                 if (stacks == 7)
                 {
-                    FloatingText.Show(LocalizedText.StackCapKey() + target.Level(), LocalizedText.StackCapText(), GetAnchorPosition(target) + new Vector2(0f, -80f), new Color(255, 200, 120), false, false, null, false, false, 1f, false, 0f);
+                    FloatingText.Show(LocalizedText.StackCapKey() + target.Id(), LocalizedText.StackCapText(), GetAnchorPosition(target) + new Vector2(0f, -80f), new Color(255, 200, 120), false, false, null, false, false, 1f, false, 0f);
                 }
             }
             if (IsChaining || IsOverdrive)
@@ -200,7 +200,7 @@ namespace Gameplay
                     // bonuses and on-hit effects.
                     if (hits++ >= 6) { break; }
                 }
-                FloatingText.Show(LocalizedText.ShatterKey() + target.Level(), LocalizedText.ShatterText(), center + new Vector2(0f, -90f), frost, false, false, null, false, false, 1f, false, 0f);
+                FloatingText.Show(LocalizedText.ShatterKey() + target.Id(), LocalizedText.ShatterText(), center + new Vector2(0f, -90f), frost, false, false, null, false, false, 1f, false, 0f);
             }
             // This only plays effects. It fires when a hit leaves a living, unrooted target at or
             // below a quarter of max health.
@@ -212,7 +212,7 @@ namespace Gameplay
                 Vector2 center = GetAnchorPosition(target);
                 particles?.SpawnShockwaveRing(center, 240f, executeColor, 0.5f, 10f);
                 particles?.SpawnDivinePillar(center, 16, Color.White, executeColor, 360f, 30f);
-                FloatingText.Show(LocalizedText.ExecuteKey() + target.Level(), LocalizedText.ExecuteText(), center + new Vector2(0f, -80f), executeColor, false, false, null, false, false, 1f, false, 0f);
+                FloatingText.Show(LocalizedText.ExecuteKey() + target.Id(), LocalizedText.ExecuteText(), center + new Vector2(0f, -80f), executeColor, false, false, null, false, false, 1f, false, 0f);
             }
             if (killed)
             {
@@ -224,7 +224,7 @@ namespace Gameplay
                         Vector2 dropAt = GetAnchorPosition(target);
                         MainGame.Instance().DroppedItems.Add(new DroppedItem(drop, dropAt, drop.Rarity()));
                         MainGame.Instance().Particles()?.SpawnGlowingSpiralParticles(dropAt, 12, new Color(255, 215, 90), 1.2f);
-                        FloatingText.Show(LocalizedText.LootDropKey() + target.Level(), LocalizedText.LootDropText(), dropAt + new Vector2(0f, -110f), new Color(255, 215, 90), false, false, null, false, false, 1.3f, false, 0f);
+                        FloatingText.Show(LocalizedText.LootDropKey() + target.Id(), LocalizedText.LootDropText(), dropAt + new Vector2(0f, -110f), new Color(255, 215, 90), false, false, null, false, false, 1.3f, false, 0f);
                         List<string> messages = MainGame.Instance().Messages;
                         messages.Add(LocalizedText.LootLogPrefix() + drop.Name() + LocalizedText.LootLogSeparator() + drop.RarityName() + LocalizedText.LootLogSuffix());
                         MainGame.Instance().LogTimes.Add(0f);
@@ -257,7 +257,7 @@ namespace Gameplay
                 }
                 // Remove both tests for the mark and clears it, so a marked kill fires its burst
                 // only once.
-                if (marked > 0 && RecentHitIds.Remove(target.Level()))
+                if (marked > 0 && RecentHitIds.Remove(target.Id()))
                 {
                     Vector2 center = GetAnchorPosition(target);
                     long burstDamage = Math.Max(1L, (long)(damage * 0.5));

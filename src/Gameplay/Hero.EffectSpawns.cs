@@ -240,8 +240,8 @@ public partial class Hero
         ParticleSystem particles = MainGame.Instance().Particles();
         Vector2 position = GetAnchorPosition(target);
         // HashSet.Add returns false for an id already present, so the bonus applies only once per
-        // target.Level() value. With a multiplier of 0.5, 100 damage becomes 150.
-        if (HasAbility(O.L) && MarkedIds.Add(target.Level()))
+        // target.Id() value. With a multiplier of 0.5, 100 damage becomes 150.
+        if (HasAbility(O.L) && MarkedIds.Add(target.Id()))
         {
             // Clearing above 600 entries keeps the set bounded, but every id seen so far becomes
             // eligible for the bonus again.

@@ -255,18 +255,18 @@ namespace Gameplay
                         {
                             MainGame.Instance().MoveEntity(current, 0.01f, 0.8f);
                         }
-                        // Struck creatures are recorded by their Level() value, and candidates
+                        // Struck creatures are recorded by their Id() value, and candidates
                         // with a recorded value are skipped. Each jump goes to the nearest such
                         // candidate within 300 of the last hit. The chain ends early when none
                         // qualifies.
-                        struck.Add(current.Level());
+                        struck.Add(current.Id());
                         multiplier += 0.25f;
                         arcFrom = arcTo;
                         Creature next = null;
                         float bestDistance = 300f;
                         foreach (Creature candidate in GetUnitsById().Values)
                         {
-                            if (candidate.HasHealth() && IsValidTarget(candidate) && !struck.Contains(candidate.Level()))
+                            if (candidate.HasHealth() && IsValidTarget(candidate) && !struck.Contains(candidate.Id()))
                             {
                                 float distance = Vector2.Distance(arcFrom, GetAnchorPosition(candidate));
                                 if (distance < bestDistance)
@@ -1007,7 +1007,7 @@ namespace Gameplay
                         Vector2 linkedPosition = GetAnchorPosition(linked);
                         context.kby?.SpawnImplosion(linkedPosition, 160f, 8, linkColor);
                         context.kby?.SpawnGlowingExplosionParticles(linkedPosition, 6, linkColor, 0.9f);
-                        FloatingText.A($"{Localization.LocalizedText.ZR()}{linked.Level()}", Localization.LocalizedText.Zr(), linkedPosition + new Vector2(0f, -110f), linkColor, false, false, null, false, false, 1f, false, 0f);
+                        FloatingText.A($"{Localization.LocalizedText.ZR()}{linked.Id()}", Localization.LocalizedText.Zr(), linkedPosition + new Vector2(0f, -110f), linkColor, false, false, null, false, false, 1f, false, 0f);
                     }
                     MainGame.Instance().Camera?.A(3f, 0.2f);
                     FloatingText.A($"{Localization.LocalizedText.ZS()}{GetLevel()}", Localization.LocalizedText.Zs(), Position + new Vector2(0f, -190f), linkColor, false, false, null, false, false, 1.4f, false, 0f);

@@ -37,8 +37,8 @@ namespace Gameplay {
 				// A mark counts as new when there is no entry or it has already expired. Every hit
 				// refreshes the expiry to four seconds from now, but the spiral and text only show
 				// for new marks.
-				var isNewMark = !this.markExpiry.TryGetValue(target.Level(), out float expiry) || expiry <= this.Clock;
-				this.markExpiry[target.Level()] = this.Clock + 4f;
+				var isNewMark = !this.markExpiry.TryGetValue(target.Id(), out float expiry) || expiry <= this.Clock;
+				this.markExpiry[target.Id()] = this.Clock + 4f;
 				// The whole table is wiped above 400 entries, including the entry just written, so
 				// the next hit on this target shows the mark again.
 				if (this.markExpiry.Count > 400) {
@@ -48,7 +48,7 @@ namespace Gameplay {
 					var markColor = new global::Microsoft.Xna.Framework.Color(255, 80, 200);
 					global::Microsoft.Xna.Framework.Vector2 markPosition = this.GetAnchorPosition(target);
 					global::Gameplay.MainGame.Instance().Particles()?.SpawnGlowingSpiralParticles(markPosition, 8, markColor, 0.9f);
-					global::Gameplay.Ui.FloatingText.A($"{Localization.LocalizedText.Yk()}{target.Level()}", Localization.LocalizedText.xG(), markPosition + new global::Microsoft.Xna.Framework.Vector2(0f, -80f), markColor, false, false, null, false, false, 1f, false, 0f);
+					global::Gameplay.Ui.FloatingText.A($"{Localization.LocalizedText.Yk()}{target.Id()}", Localization.LocalizedText.xG(), markPosition + new global::Microsoft.Xna.Framework.Vector2(0f, -80f), markColor, false, false, null, false, false, 1f, false, 0f);
 				}
 			}
 			int tempestCount = this.CountTrait(EvvaBex.ItemTrait.Tempest);
@@ -80,9 +80,9 @@ namespace Gameplay {
 				// 0.85, and four or more give 0.4.
 				global::Gameplay.MainGame.Instance().MoveEntity(target, global::System.Math.Max(0.4f, 1f - 0.15f * glacierCount), 2f);
 				int hits, previousHits;
-				// Hits are keyed by target.Level(), so targets returning the same value share one
+				// Hits are keyed by target.Id(), so targets returning the same value share one
 				// count.
-				hits = (this.hitCounts.TryGetValue(target.Level(), out previousHits) ? previousHits : 0) + 1;
+				hits = (this.hitCounts.TryGetValue(target.Id(), out previousHits) ? previousHits : 0) + 1;
 				// The fourth hit freezes the target for one second at a 0.01 factor and resets the
 				// count to zero.
 				if (hits >= 4) {
@@ -94,9 +94,9 @@ namespace Gameplay {
 					frostParticles?.SpawnCrystalCage(frostPosition, 1f, frostColor, 8, 90f, Hero.RingRadius);
 					frostParticles?.SpawnFrostShards(frostPosition, 16, global::Microsoft.Xna.Framework.Color.LightCyan);
 					frostParticles?.SpawnShockwaveRing(frostPosition, 220f, frostColor, 0.4f, 8f);
-					global::Gameplay.Ui.FloatingText.A($"{Localization.LocalizedText.YM()}{target.Level()}", Localization.LocalizedText.bY(), frostPosition + new global::Microsoft.Xna.Framework.Vector2(0f, -80f), frostColor, false, false, null, false, false, 1f, false, 0f);
+					global::Gameplay.Ui.FloatingText.A($"{Localization.LocalizedText.YM()}{target.Id()}", Localization.LocalizedText.bY(), frostPosition + new global::Microsoft.Xna.Framework.Vector2(0f, -80f), frostColor, false, false, null, false, false, 1f, false, 0f);
 				}
-				this.hitCounts[target.Level()] = hits;
+				this.hitCounts[target.Id()] = hits;
 				if (this.hitCounts.Count > 400) {
 					this.hitCounts.Clear();
 				}

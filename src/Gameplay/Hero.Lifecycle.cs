@@ -84,9 +84,9 @@ public partial class Hero
             }
         }
 
-        // Marks are keyed by attacker.Level(). A marked attacker whose mark has not expired deals
+        // Marks are keyed by attacker.Id(). A marked attacker whose mark has not expired deals
         // 60%.
-        if (attacker != null && markExpiry.TryGetValue(attacker.Level(), out float expiry) && expiry > Clock)
+        if (attacker != null && markExpiry.TryGetValue(attacker.Id(), out float expiry) && expiry > Clock)
         {
             damage = Math.Max(1L, (long)(damage * (double)0.6f));
         }

@@ -420,7 +420,7 @@ namespace Gameplay
                 bool finished = false;
                 foreach (var creature in GetUnitsById().Values)
                 {
-                    if (!creature.HasHealth() || !IsValidTarget(creature) || shot.HitCreatures.Contains(creature.Level()))
+                    if (!creature.HasHealth() || !IsValidTarget(creature) || shot.HitCreatures.Contains(creature.Id()))
                     {
                         continue;
                     }
@@ -440,7 +440,7 @@ namespace Gameplay
                     {
                         // Recorded before damage is applied, so this shot never hits the same
                         // creature twice until the lists are cleared when it returns.
-                        shot.HitCreatures.Add(creature.Level());
+                        shot.HitCreatures.Add(creature.Id());
                         long damage = shot.Damage;
                         int soulReaper = CountTrait(ItemTrait.SoulReaperBead);
                         if (soulReaper > 0)
@@ -557,7 +557,7 @@ namespace Gameplay
                     float nearest = 700f;
                     foreach (var candidate in GetUnitsById().Values)
                     {
-                        if (!candidate.HasHealth() || !IsValidTarget(candidate) || shot.HitCreatures.Contains(candidate.Level()))
+                        if (!candidate.HasHealth() || !IsValidTarget(candidate) || shot.HitCreatures.Contains(candidate.Id()))
                         {
                             continue;
                         }

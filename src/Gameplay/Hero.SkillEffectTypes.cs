@@ -625,9 +625,9 @@ public partial class Hero
             float num = range;
             foreach (Creature value in GetUnitsById().Values)
             {
-                // Creatures whose Level() is already in HitIds are skipped, so a chain never picks
+                // Creatures whose Id() is already in HitIds are skipped, so a chain never picks
                 // the same one twice.
-                if (value.HasHealth() && Scaling.Owner.IsValidTarget(value) && !HitIds.Contains(value.Level()))
+                if (value.HasHealth() && Scaling.Owner.IsValidTarget(value) && !HitIds.Contains(value.Id()))
                 {
                     float num2 = Vector2.Distance(from, GetAnchorPosition(value));
                     // The comparison is strict, so a creature at exactly the range limit is
@@ -657,7 +657,7 @@ public partial class Hero
                 {
                     // The target is recorded before the next jump is scheduled, so the delayed
                     // search already excludes it.
-                    HitIds.Add(target.Level());
+                    HitIds.Add(target.Id());
                     Vector2 vector = GetAnchorPosition(target);
                     Vector2 vector2 = vector - Scaling.Owner.Position;
                     // Normalizing a zero vector would give NaN, so a hero standing exactly on the

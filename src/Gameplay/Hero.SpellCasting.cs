@@ -163,10 +163,10 @@ namespace Gameplay
                             // approached from.
                             orb.Center = targetPos - toTarget * 90f;
                             long damage = Math.Max(1L, (long)((double)GetDamageOutput() * OrbitDrainRatio));
-                            // The bonus applies only the first time target.Level() enters
+                            // The bonus applies only the first time target.Id() enters
                             // MarkedIds. Past 600 entries the whole set is cleared, the new key
                             // included, so earlier targets can get the bonus again.
-                            if (HasAbility(Skill.FirstStrike) && MarkedIds.Add(target.Level()))
+                            if (HasAbility(Skill.FirstStrike) && MarkedIds.Add(target.Id()))
                             {
                                 if (MarkedIds.Count > 600)
                                 {

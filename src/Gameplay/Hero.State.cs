@@ -632,7 +632,7 @@ namespace Gameplay
 			particles?.SpawnDivinePillar(position, 20, glow, shadow, 420f, 40f);
 			particles?.SpawnGlowingUpwardParticles(position, 10, glow, 1.4f);
 			particles?.SpawnShockwaveRing(position, 200f, shadow, 0.4f, 8f);
-			FloatingText.A($"{Localization.LocalizedText.XV()}{minion.Level()}", Localization.LocalizedText.Xv(), position + new Vector2(0f, -120f), glow, false, false, null, false, false, 1.2f, false, 0f);
+			FloatingText.A($"{Localization.LocalizedText.XV()}{minion.Id()}", Localization.LocalizedText.Xv(), position + new Vector2(0f, -120f), glow, false, false, null, false, false, 1.2f, false, 0f);
 		}
 
 		internal void ChainTracers(Creature target, long damage)

@@ -743,7 +743,7 @@ namespace Gameplay
             if (da.TargetEnemy != null)
             {
                 // A target this shot already hit is dropped so the shot doesn't turn back to it.
-                if (!da.TargetEnemy.HasHealth() || da.TargetEnemy.IsSolid || da.HitEnemies.Contains(da.TargetEnemy.Level()))
+                if (!da.TargetEnemy.HasHealth() || da.TargetEnemy.IsSolid || da.HitEnemies.Contains(da.TargetEnemy.Id()))
                 {
                     da.TargetEnemy = null;
                     return false;

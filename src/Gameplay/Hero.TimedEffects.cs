@@ -86,9 +86,9 @@ namespace Gameplay
 				float lengthSquared = segment.LengthSquared();
 				foreach (Creature creature in GetUnitsById().Values)
 				{
-					// hitIds, keyed by Level(), lets each creature be hit only once per beam. It
+					// hitIds, keyed by Id(), lets each creature be hit only once per beam. It
 					// is cleared only when the beam ends.
-					if (creature.HasHealth() && this.IsValidTarget(creature) && !this.hitIds.Contains(creature.Level()))
+					if (creature.HasHealth() && this.IsValidTarget(creature) && !this.hitIds.Contains(creature.Id()))
 					{
 						Vector2 targetPosition = GetAnchorPosition(creature);
 						// This is the projection onto the beam segment, clamped to its ends. A
@@ -97,7 +97,7 @@ namespace Gameplay
 						Vector2 closest = this.beamStart + segment * along;
 						if (Vector2.Distance(closest, targetPosition) <= 70f + creature.GetWidth() * 0.5f)
 						{
-							this.hitIds.Add(creature.Level());
+							this.hitIds.Add(creature.Id());
 							this.ApplyDamage(creature, this.chainDamage);
 							// Only a survivor is moved, which skips creatures the hit just killed.
 							if (creature.HasHealth())
@@ -289,7 +289,7 @@ namespace Gameplay
 							streak.TickTimer = 0f;
 							game.MoveEntity(candidate, 0.01f, 4f);
 							F?.SpawnGlowingExplosionParticles(GetAnchorPosition(candidate), 10, color5, 1f);
-							global::Gameplay.Ui.FloatingText.Show($"{global::Localization.LocalizedText.IgnitedPrefix()}{candidate.Level()}", global::Localization.LocalizedText.BurnPrimed(), GetAnchorPosition(candidate) + new Vector2(0f, -90f), color5, false, false, null, false, false, 1f, false, 0f);
+							global::Gameplay.Ui.FloatingText.Show($"{global::Localization.LocalizedText.IgnitedPrefix()}{candidate.Id()}", global::Localization.LocalizedText.BurnPrimed(), GetAnchorPosition(candidate) + new Vector2(0f, -90f), color5, false, false, null, false, false, 1f, false, 0f);
 							attached = true;
 							break;
 						}

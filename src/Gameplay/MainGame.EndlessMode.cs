@@ -356,10 +356,10 @@ namespace Gameplay
         }
         // Aims six tiles ahead along the lane, one tile past the reach tested above.
         Microsoft.Xna.Framework.Vector2 ahead = PointAlongPath(points, lengths, progress + 6f * tileSize, out var direction);
-        // Multiplying by this odd constant scatters neighbouring Level() values. Bit 9 picks the
+        // Multiplying by this odd constant scatters neighbouring Id() values. Bit 9 picks the
         // side of the lane and bits 12–19 an offset of 1.2 to 2.6 tiles, so the same creep always
         // gets the same lateral slot.
-        uint hash = (uint)(creep.Level() * -1640531535);
+        uint hash = (uint)(creep.Id() * -1640531535);
         float sideSign = (((hash >> 9) & 1u) == 0) ? 1f : (-1f);
         float offset = (1.2f + (float)((hash >> 12) & 0xFFu) / 255f * 1.4f) * tileSize;
         Microsoft.Xna.Framework.Vector2 normal = new Microsoft.Xna.Framework.Vector2(0f - direction.Y, direction.X) * sideSign;
@@ -574,9 +574,9 @@ namespace Gameplay
             global::Game.Creature creep = Enemies.A(origin + offset, -1, hitPoints, stat, power, ranged, 600f, SpriteLibrary.IsUnitAvailable(sprite) ? sprite : (-1));
             if (creep != null)
             {
-                // Level() is stored as the id, matching the keys TickWaves looks up in
+                // Id() is stored, matching the keys TickWaves looks up in
                 // Enemies.J().
-                spawned.Add(creep.Level());
+                spawned.Add(creep.Id());
             }
         }
     }

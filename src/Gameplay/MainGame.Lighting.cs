@@ -267,7 +267,7 @@ namespace Gameplay
                     }
                     if (visible)
                     {
-                        float glow = 1f + 0.08f * MathF.Sin(time * 2.9f + enemy.Level() % 31 * 0.7f);
+                        float glow = 1f + 0.08f * MathF.Sin(time * 2.9f + enemy.Id() % 31 * 0.7f);
                         Color c = enemy.ElementKind != default ? Color.Lerp(ElementPalette.GetColor(enemy.ElementKind), Color.White, 0.35f) : baseGlow;
                         // While dimmed, the glow shrinks to 45% radius and 60% intensity.
                         lm.AddHighlight(enemy.Position, (380f + enemy.GetWidth() * 0.4f) * glow * (lightDim < 1f ? 0.45f : 1f), c, 0.9f * (lightDim < 1f ? 0.6f : 1f) * fade);

@@ -86,7 +86,7 @@ namespace Gameplay
                 {
                     // Same split as the other effect methods: with no battle, or with pbw set, the
                     // effect applies locally. Otherwise it is sent to ActiveBattle keyed by
-                    // target.Level().
+                    // target.Id().
                     bool flag3 = this.ActiveBattle == null || this.ActiveBattle.pbw;
                     if (flag3)
                     {
@@ -117,7 +117,7 @@ namespace Gameplay
                         {
                             target.IsPaused = true;
                         }
-                        this.ActiveBattle.B(target.Level(), amount);
+                        this.ActiveBattle.B(target.Id(), amount);
                         result = flag7;
                     }
                 }
@@ -178,7 +178,7 @@ namespace Gameplay
                         // The int argument selects the effect on the network message. Codes are 0
                         // slow, 1 damage aura, 2 poison, 3 hide, 4 stun extension, 5 root, 6
                         // impact, 7 nudge and 8 combo. Keep each one distinct.
-                        this.ActiveBattle.A(target.Level(), 0, amount, duration, 0L);
+                        this.ActiveBattle.A(target.Id(), 0, amount, duration, 0L);
                     }
                 }
             }
@@ -207,7 +207,7 @@ namespace Gameplay
                     }
                     else
                     {
-                        this.ActiveBattle.A(target.Level(), 1, duration, 0f, amount);
+                        this.ActiveBattle.A(target.Id(), 1, duration, 0f, amount);
                     }
                 }
             }
@@ -236,7 +236,7 @@ namespace Gameplay
                     }
                     else
                     {
-                        this.ActiveBattle.A(target.Level(), 2, duration, 0f, amount);
+                        this.ActiveBattle.A(target.Id(), 2, duration, 0f, amount);
                     }
                 }
             }
@@ -255,7 +255,7 @@ namespace Gameplay
                     bool flag3 = this.ActiveBattle != null && !this.ActiveBattle.pbw;
                     if (flag3)
                     {
-                        this.ActiveBattle.A(target.Level(), 3, 0f, 0f, 0L);
+                        this.ActiveBattle.A(target.Id(), 3, 0f, 0f, 0L);
                     }
                 }
             }
@@ -274,7 +274,7 @@ namespace Gameplay
                     bool flag3 = this.ActiveBattle != null && !this.ActiveBattle.pbw;
                     if (flag3)
                     {
-                        this.ActiveBattle.A(target.Level(), 5, 0f, 0f, 0L);
+                        this.ActiveBattle.A(target.Id(), 5, 0f, 0f, 0L);
                     }
                 }
             }
@@ -297,7 +297,7 @@ namespace Gameplay
                         // Force is sent in thousandths in the long field and truncated toward
                         // zero. For example, 2.5 becomes 2500, and anything finer than 0.001 is
                         // lost.
-                        this.ActiveBattle.A(target.Level(), 6, direction.X, direction.Y, (long)(force * 1000f));
+                        this.ActiveBattle.A(target.Id(), 6, direction.X, direction.Y, (long)(force * 1000f));
                     }
                 }
             }
@@ -324,7 +324,7 @@ namespace Gameplay
                     }
                     else
                     {
-                        this.ActiveBattle.A(target.Level(), 7, offset.X, offset.Y, 0L);
+                        this.ActiveBattle.A(target.Id(), 7, offset.X, offset.Y, 0L);
                     }
                 }
             }
@@ -350,7 +350,7 @@ namespace Gameplay
                     }
                     else
                     {
-                        this.ActiveBattle.A(target.Level(), 8, 0f, 0f, (long)amount);
+                        this.ActiveBattle.A(target.Id(), 8, 0f, 0f, (long)amount);
                     }
                 }
             }
@@ -371,7 +371,7 @@ namespace Gameplay
                     }
                     else
                     {
-                        this.ActiveBattle.A(target.Level(), 4, amount, 0f, 0L);
+                        this.ActiveBattle.A(target.Id(), 4, amount, 0f, 0L);
                     }
                 }
             }

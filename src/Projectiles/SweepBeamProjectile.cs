@@ -43,7 +43,7 @@ namespace Projectiles
         private float trailAccum;
         private float arcAccum;
         /// <summary>
-        /// Keyed by entity.Level(), and entries are only added or overwritten for as long as the
+        /// Keyed by entity.Id(), and entries are only added or overwritten for as long as the
         /// beam lives.
         /// </summary>
         private readonly Dictionary<int, float> lastHitTimes = new();
@@ -99,13 +99,13 @@ namespace Projectiles
                 if (!IsNearSegment(center, end, start, FIELDSPLITTER_WIDTH))
                     continue;
 
-                if (lastHitTimes.TryGetValue(entity.Level(), out float lastHitTime) &&
+                if (lastHitTimes.TryGetValue(entity.Id(), out float lastHitTime) &&
                     waveTimer - lastHitTime < RAPID_HIT_BASE_INTERVAL)
                     continue;
 
                 // The time is recorded before the remote check, so remote copies keep the same
                 // cadence for their sparks.
-                lastHitTimes[entity.Level()] = waveTimer;
+                lastHitTimes[entity.Id()] = waveTimer;
                 if (!IsRemote())
                     HitEntity(entity, Owner());
 
