@@ -123,9 +123,9 @@ public partial class Creature
             * (HasteTimer > 0f ? 1.35f : 1f);
     }
 
-    public int Id() => Depth;
+    public int Id() => id;
 
-    public void SetId(int value) => Depth = value;
+    public void SetId(int value) => id = value;
 
     public Dictionary<int, Creature> GetNeighbors() => monstersById;
 

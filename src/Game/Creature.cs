@@ -237,7 +237,7 @@ namespace Game
 
         private const float CooldownFloor = 0.5f;
 
-        private int Depth;
+        private int id;
 
         private string FireLabel;
 
