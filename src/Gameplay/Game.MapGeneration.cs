@@ -63,7 +63,7 @@ namespace Gameplay
             return GetOwnerSlot(Player?.OwnerCode() ?? -1);
         }
 
-        internal bool CanPlaceAt(Point cell, int owner)
+        internal bool IsPlacementBlocked(Point cell, int owner)
         {
             if (!CanPlaceUnits())
                 return false;

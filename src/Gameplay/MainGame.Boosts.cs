@@ -88,7 +88,7 @@ public partial class MainGame : Microsoft.Xna.Framework.Game
 
                         if (IsOccupied(mouseGridPos)) { Messages.Add(Localization.LocalizedText.HV()); LogTimes.Add(0.0f); return; }
                         if (CanPlaceUnits() && !IsDefending) { Messages.Add(Localization.LocalizedText.Hv()); LogTimes.Add(0.0f); return; }
-                        if (CanPlaceAt(mouseGridPos, Player.Id())) { Messages.Add(Localization.LocalizedText.HW()); LogTimes.Add(0.0f); return; }
+                        if (IsPlacementBlocked(mouseGridPos, Player.Id())) { Messages.Add(Localization.LocalizedText.HW()); LogTimes.Add(0.0f); return; }
                         if (IsTileOutside(mouseGridPos)) { Messages.Add(Localization.LocalizedText.Hw()); LogTimes.Add(0.0f); return; }
                         if ((HasLevel() || CanPlaceUnits()) && Board.SelectedType() == Localization.LocalizedText.Hs()) { Messages.Add(CanPlaceUnits() ? Localization.LocalizedText.Hx() : Localization.LocalizedText.HX()); LogTimes.Add(0.0f); Board.SetBuildMode(false); return; }
                         Vector2 tilePosition = new(mouseGridPos.X * tileMap.TileSize(), mouseGridPos.Y * tileMap.TileSize());
@@ -628,8 +628,8 @@ public partial class MainGame : Microsoft.Xna.Framework.Game
             float range = preview.Range() * GetTierMultiplier();
             Game.EffectRenderer.DrawRangeCircle(spriteBatch, center, range, new Color(130, 205, 255));
             // The tile shows red when any placement rule would reject it. A true result from
-            // CanPlaceAt blocks placement, as in ProcessLeftClick.
-            Color tint = IsTileOutside(tile) || CanPlaceAt(tile, Player.Id()) || IsOccupied(tile) ? Color.Red * 0.35f : Color.Green * 0.35f;
+            // IsPlacementBlocked blocks placement, as in ProcessLeftClick.
+            Color tint = IsTileOutside(tile) || IsPlacementBlocked(tile, Player.Id()) || IsOccupied(tile) ? Color.Red * 0.35f : Color.Green * 0.35f;
             if (Game.Camera.IsIsometric) Game.Camera.DrawTile(spriteBatch, Assets.IsoPixel(), tile.X, tile.Y, tint);
             else spriteBatch.Draw(Assets.Pixel(), tileRect, tint);
             if (Board.SelectedTexture() != null)

@@ -42,12 +42,12 @@ public partial class MainGame : Microsoft.Xna.Framework.Game
 
     public void TryPlaceTile(Point cell, string kind, int owner, int tier, bool timed, float duration)
     {
-        // The two special kinds skip the occupancy and CanPlaceAt checks, but the Cells key check
+        // The two special kinds skip the occupancy and IsPlacementBlocked checks, but the Cells key check
         // below still applies to them.
         bool isSpecial = kind == LocalizedText.fd() || kind == LocalizedText.fE();
         if (!isSpecial && IsOccupied(cell))
             return;
-        if (!isSpecial && CanPlaceAt(cell, owner))
+        if (!isSpecial && IsPlacementBlocked(cell, owner))
             return;
         if (IsEndlessMode() && owner >= 0)
             return;

@@ -432,8 +432,8 @@ namespace Gameplay
                 return false;
             }
 
-            // A move is refused whenever CanPlaceAt returns true for the destination.
-            if (CanPlaceAt(to, chunk.mxu))
+            // A move is refused whenever IsPlacementBlocked returns true for the destination.
+            if (IsPlacementBlocked(to, chunk.mxu))
             {
                 Messages.Add(Localization.LocalizedText.fO());
                 LogTimes.Add(0f);

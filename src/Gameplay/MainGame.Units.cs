@@ -526,7 +526,7 @@ namespace Gameplay
                 return false;
             }
 
-            // The fd and fE kinds skip the occupancy check, the CanPlaceAt check and the
+            // The fd and fE kinds skip the occupancy check, the IsPlacementBlocked check and the
             // BossTrigger cap below.
             bool staysWithHero = filter.ownerTag == Localization.LocalizedText.fd() || filter.ownerTag == Localization.LocalizedText.fE();
             if (this.IsOccupied(pos) && !staysWithHero)
@@ -534,7 +534,7 @@ namespace Gameplay
                 return false;
             }
 
-            if (!staysWithHero && this.CanPlaceAt(pos, filter.ownerId))
+            if (!staysWithHero && this.IsPlacementBlocked(pos, filter.ownerId))
             {
                 return false;
             }
