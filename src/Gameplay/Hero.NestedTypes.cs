@@ -215,9 +215,9 @@ namespace Gameplay
 			return false;
 		}
 
-		internal static float GetAttackRange(HeroAbility ability)
+		internal static float GetAbilityDuration(HeroAbility ability)
 		{
-			// A missing ability or a non-positive value always gives range 0, whatever the skill
+			// A missing ability or a non-positive value always gives duration 0, whatever the skill
 			// kind.
 			if (ability == null || ability.jep <= 0f)
 			{
@@ -248,7 +248,7 @@ namespace Gameplay
 			case SkillKind.Z:
 				return ability.jep;
 			default:
-				// Kinds 6 through 8 also report the ability value as their range. All other
+				// Kinds 6 through 8 also report the ability value as their duration. All other
 				// unlisted kinds report 0.
 				return (ability.jem >= (SkillKind)6 && ability.jem <= (SkillKind)8) ? ability.jep : 0f;
 			}

@@ -858,7 +858,7 @@ namespace Gameplay
                     AddStatus(spell.Effect, spell.Duration, radius);
                     break;
             }
-            TrackCooldown(spell, Hero.GetAttackRange(spell), now);
+            TrackCooldown(spell, Hero.GetAbilityDuration(spell), now);
         }
 
         private float ScaleRadius(float radius)
