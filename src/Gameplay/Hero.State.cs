@@ -154,8 +154,8 @@ namespace Gameplay
 			int baseStat = GetClassBaseStat(heroClass);
 			AttackController = new SpriteAnimator(baseStat);
 			(long, long, float, float, bool) stats = GetClassStats(heroClass);
-			BaseDamage = stats.Item2;
-			BaseArmor = stats.Item1;
+			BaseHealth = stats.Item2;
+			BaseDamage = stats.Item1;
 			BaseCooldown = stats.Item3;
 			BaseAbilityPower = stats.Item4;
 			// Only Holy and the default class set this flag, giving 600 base defense against 110.

@@ -103,7 +103,7 @@ namespace Gameplay {
 			// Uses the raw tier, not the aura-reduced one.
 			bonusHealth = (TierLevel() - 1) * 250 + GetStat(StatKind.A) * healthPerPoint;
 			game = MainGame.Instance();
-			maxHealth = (long)(((float)(BaseDamage + bonusHealth + itemHealth) * healthFactor + (float)BaseDamage * itemHealthPct) * (float)DamageMultiplier * game.RankHealthMult) + BonusDamageFlat;
+			maxHealth = (long)(((float)(BaseHealth + bonusHealth + itemHealth) * healthFactor + (float)BaseHealth * itemHealthPct) * (float)DamageMultiplier * game.RankHealthMult) + BonusDamageFlat;
 			// speedScale only ever lowers health, but attack is multiplied by it whatever its
 			// value.
 			speedScale = 1.0 - game.SpeedMultiplier();
@@ -119,8 +119,8 @@ namespace Gameplay {
 			// points keep the bonus of the tier they were bought at. Points times 5
 			// (GetTierBonus(1)) is the floor.
 			bonusAttack = (MainGame.Instance().IsEndlessMode() ? Math.Max(AccumulatedSurge, GetStat(StatKind.a) * GetTierBonus(1)) : (GetStat(StatKind.a) * statStep));
-			SetExperienceTotal(Math.Max(1L, (long)(((float)(BaseArmor + bonusAttack + itemAttack) * attackFactor * (1f + itemAttackPct) * (float)DamageMult * game.AttackSpeedMult * speedScale))));
-			SetGoldTotal((long)(((double)(BaseHealth + GetStat(StatKind.C) + itemGold + job + game.ElapsedTime)) * (double)cageFactor));
+			SetExperienceTotal(Math.Max(1L, (long)(((float)(BaseDamage + bonusAttack + itemAttack) * attackFactor * (1f + itemAttackPct) * (float)DamageMult * game.AttackSpeedMult * speedScale))));
+			SetGoldTotal((long)(((double)(BaseArmor + GetStat(StatKind.C) + itemGold + job + game.ElapsedTime)) * (double)cageFactor));
 			cooldownReduction = (MainGame.Instance().IsEndlessMode() ? 0f : (GetStat(StatKind.B) * 0.05f));
 			// The 0.02 floor keeps the interval positive for the ratios below.
 			attackInterval = Math.Max(0.02f, (BaseCooldown - cooldownReduction - itemCooldown) / (speedFactor * (1f + AttackSpeedBonus) * (float)AttackSpeedMult * game.DamageMult));

@@ -137,10 +137,10 @@ namespace Gameplay {
         private long killCount;
         private readonly float baseDefense;
         public float RangeFlat;
-        private readonly long BaseDamage;
-        private readonly long BaseArmor;
-        private readonly float BaseCooldown;
         private readonly long BaseHealth;
+        private readonly long BaseDamage;
+        private readonly float BaseCooldown;
+        private readonly long BaseArmor;
         private readonly float BaseAbilityPower;
         public const int HitParam1 = 2;
         private bool LastHitWasProc;
