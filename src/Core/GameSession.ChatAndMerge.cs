@@ -676,7 +676,7 @@ namespace Core
             return false;
         }
 
-        public Vector2 ScreenToWorld(Vector2 position)
+        public Vector2 WorldToScreen(Vector2 position)
         {
             // The isometric projection is applied when enabled, then the camera transform, then
             // division by the UI scale. Without a camera, the projection alone is returned and the

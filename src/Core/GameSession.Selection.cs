@@ -558,7 +558,7 @@ namespace Core
                 {
                     continue;
                 }
-                Vector2 screenPos = this.ScreenToWorld(building.GetAnchorPoint());
+                Vector2 screenPos = this.WorldToScreen(building.GetAnchorPoint());
                 if (!selection.Contains((int)screenPos.X, (int)screenPos.Y))
                 {
                     continue;
