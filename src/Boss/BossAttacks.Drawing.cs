@@ -135,7 +135,7 @@ namespace Boss
                     // One marker is drawn every 220 units until mapSize.
                     for (float distance = startDistance; distance < mapSize; distance += 220f)
                     {
-                        Microsoft.Xna.Framework.Vector2 screen = ToWorldPosition(arenaCenter + laneDirection * distance);
+                        Microsoft.Xna.Framework.Vector2 screen = ToScreen(arenaCenter + laneDirection * distance);
                         int size = 10 + (int)(4f * pulse);
                         // Markers are flattened rectangles half as tall as wide, centred on their
                         // point.
@@ -173,7 +173,7 @@ namespace Boss
                 for (float offset = -0.5f; offset <= 0.5f; offset += 0.125f)
                 {
                     Microsoft.Xna.Framework.Vector2 arcDirection = new Microsoft.Xna.Framework.Vector2(mW.Cos(beamAngle + offset), mW.Sin(beamAngle + offset));
-                    Microsoft.Xna.Framework.Vector2 arcPoint = ToWorldPosition(A().kzu + arcDirection * 2300f);
+                    Microsoft.Xna.Framework.Vector2 arcPoint = ToScreen(A().kzu + arcDirection * 2300f);
                     spriteBatch.Draw(pixel, new Microsoft.Xna.Framework.Rectangle((int)arcPoint.X - 5, (int)arcPoint.Y - 3, 10, 6), edgeColor);
                 }
             }
@@ -232,7 +232,7 @@ namespace Boss
 
             foreach (Streak orb in orbs)
             {
-                Microsoft.Xna.Framework.Vector2 orbScreen = ToWorldPosition(orb.Start);
+                Microsoft.Xna.Framework.Vector2 orbScreen = ToScreen(orb.Start);
                 // Orb markers are flattened rectangles with a half-size highlight at the centre.
                 int orbSize = 16 + (int)(4f * pulse);
                 spriteBatch.Draw(pixel, new Microsoft.Xna.Framework.Rectangle((int)orbScreen.X - orbSize / 2, (int)orbScreen.Y - orbSize / 4, orbSize, orbSize / 2),
@@ -400,7 +400,7 @@ namespace Boss
                 DrawRing(spriteBatch, pixel, A().kzu, pillarRadius, DarkColor * (0.3f * strength), 3);
                 for (int pillar = 0; pillar < 10; pillar++)
                 {
-                    Microsoft.Xna.Framework.Vector2 pillarScreen = ToWorldPosition(GetPillarPoint(pillar, pillarRadius));
+                    Microsoft.Xna.Framework.Vector2 pillarScreen = ToScreen(GetPillarPoint(pillar, pillarRadius));
                     int pillarSize = 24 + (int)(6f * pulse);
                     spriteBatch.Draw(pixel, new Microsoft.Xna.Framework.Rectangle((int)pillarScreen.X - pillarSize / 2, (int)pillarScreen.Y - pillarSize / 4, pillarSize, pillarSize / 2),
                             DarkColor * (PulseScale * strength));
@@ -412,7 +412,7 @@ namespace Boss
 
             foreach (Puff wave in PendingWaves)
             {
-                Microsoft.Xna.Framework.Vector2 waveScreen = ToWorldPosition(wave.Position);
+                Microsoft.Xna.Framework.Vector2 waveScreen = ToScreen(wave.Position);
                 // Waves reach full strength at Radius 2.4, so Radius 1.2 gives half. The same ramp
                 // scales their light in DrawLights.
                 float strength = Microsoft.Xna.Framework.MathHelper.Clamp(wave.Radius / 2.4f, 0f, 1f);
@@ -737,7 +737,7 @@ namespace Boss
 
         /// <summary>
         /// Draws a dotted circle of 44 square dots, one every 2π/44 radians, each size pixels wide
-        /// and centred on its point. The radius is applied before ToWorldPosition, so it is in the
+        /// and centred on its point. The radius is applied before ToScreen, so it is in the
         /// same units as center. A radius of 0 stacks all 44 dots on one spot.
         /// </summary>
         private static void DrawRing(Microsoft.Xna.Framework.Graphics.SpriteBatch spriteBatch, Microsoft.Xna.Framework.Graphics.Texture2D texture,
@@ -746,7 +746,7 @@ namespace Boss
             for (int point = 0; point < 44; point++)
             {
                 float angle = Microsoft.Xna.Framework.MathHelper.TwoPi * point / 44f;
-                Microsoft.Xna.Framework.Vector2 screen = ToWorldPosition(center + new Microsoft.Xna.Framework.Vector2(mW.Cos(angle), mW.Sin(angle)) * radius);
+                Microsoft.Xna.Framework.Vector2 screen = ToScreen(center + new Microsoft.Xna.Framework.Vector2(mW.Cos(angle), mW.Sin(angle)) * radius);
                 spriteBatch.Draw(texture, new Microsoft.Xna.Framework.Rectangle((int)screen.X - size / 2, (int)screen.Y - size / 2, size, size), color);
             }
         }
@@ -763,7 +763,7 @@ namespace Boss
             int steps = System.Math.Max(2, (int)(length / ArcMinRadius));
             for (int step = 0; step <= steps; step++)
             {
-                Microsoft.Xna.Framework.Vector2 screen = ToWorldPosition(Microsoft.Xna.Framework.Vector2.Lerp(start, end, (float)step / steps));
+                Microsoft.Xna.Framework.Vector2 screen = ToScreen(Microsoft.Xna.Framework.Vector2.Lerp(start, end, (float)step / steps));
                 spriteBatch.Draw(texture, new Microsoft.Xna.Framework.Rectangle((int)screen.X - size / 2, (int)screen.Y - size / 2, size, size), color);
             }
         }

@@ -600,7 +600,7 @@ internal static partial class BossAttacks
         return Math.Max(300f, 0f - along + MathF.Sqrt(discriminant));
     }
 
-    private static Vector2 ToWorldPosition(Vector2 position)
+    private static Vector2 ToScreen(Vector2 position)
     {
         if (!Camera.IsIsometric)
         {
