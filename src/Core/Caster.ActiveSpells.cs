@@ -104,7 +104,7 @@ namespace Core
 				float arcLengthSquared = arcVector.LengthSquared();
 				foreach (Enemy enemy in session.ActiveLevel.GetEnemies().Values)
 				{
-					if (!enemy.IsAlive() || !IsTargetable(enemy) || hitEnemyIds.Contains(enemy.Coins))
+					if (!enemy.IsAlive() || !IsTargetable(enemy) || hitEnemyIds.Contains(enemy.Id))
 					{
 						continue;
 					}
@@ -121,9 +121,9 @@ namespace Core
 						continue;
 					}
 
-					// Enemies are keyed by Coins so each is hit at most once per arc. The set is
+					// Enemies are keyed by Id so each is hit at most once per arc. The set is
 					// cleared only when the arc ends.
-					hitEnemyIds.Add(enemy.Coins);
+					hitEnemyIds.Add(enemy.Id);
 					ApplyHitDamage(enemy, arcDamage);
 					if (enemy.IsAlive())
 					{
@@ -314,7 +314,7 @@ namespace Core
 					flame.TickTimer = 0f;
 					session.ApplyKnockback(enemy, 0.01f, 4f);
 					particles?.SpawnGlowingExplosionParticles(GetPosition(enemy), 10, flameColor, 1f);
-					FloatingTextManager.Show($"{StringTable.Wg()}{enemy.Coins}", StringTable.WH(), GetPosition(enemy) + new Vector2(0, -90f), flameColor,
+					FloatingTextManager.Show($"{StringTable.Wg()}{enemy.Id}", StringTable.WH(), GetPosition(enemy) + new Vector2(0, -90f), flameColor,
 						false, false, null, false, false, 1f, false, 0f);
 					attached = true;
 					break;

@@ -339,7 +339,7 @@ namespace Core
             Vector2 vector = GetPosition(target);
             // HashSet.Add returns false for an id already present, so the L bonus applies only on
             // the first hit per target id.
-            if (IsStatUnlocked(global::Core.Direction.L) && hitIds.Add(target.Coins))
+            if (IsStatUnlocked(global::Core.Direction.L) && hitIds.Add(target.Id))
             {
                 // Clearing drops the id just added as well, so after more than 600 distinct ids
                 // every target can earn the bonus again.

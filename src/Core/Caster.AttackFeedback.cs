@@ -235,7 +235,7 @@ namespace Core
                 float nearestDistance = searchRange;
                 foreach (Enemy candidate in GameSession.GetInstance().ActiveLevel.GetEnemies().Values)
                 {
-                    if (candidate.IsAlive() && IsTargetable(candidate) && !taken.Contains(candidate.Coins))
+                    if (candidate.IsAlive() && IsTargetable(candidate) && !taken.Contains(candidate.Id))
                     {
                         float distance = Vector2.Distance(Position, GetPosition(candidate));
                         if (distance < nearestDistance)
@@ -248,7 +248,7 @@ namespace Core
                 Vector2 heading;
                 if (nearest != null)
                 {
-                    taken.Add(nearest.Coins);
+                    taken.Add(nearest.Id);
                     heading = GetPosition(nearest) - Position;
                     // A target standing on the hero falls back to the swing direction.
                     if (heading == Vector2.Zero)

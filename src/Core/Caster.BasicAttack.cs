@@ -210,10 +210,10 @@ namespace Core
 
                             long damage = Math.Max(1L, (long)((double)GetCriticalDamage() * (double)orbDamageScale));
 
-                            // HashSet.Add is true only the first time a Coins value is seen, so
+                            // HashSet.Add is true only the first time an Id value is seen, so
                             // the bonus goes to the first strike per key. Clearing the set past
                             // 600 entries lets those keys earn the bonus again.
-                            if (IsStatUnlocked(Direction.FirstHitBonus) && hitIds.Add(target.Coins))
+                            if (IsStatUnlocked(Direction.FirstHitBonus) && hitIds.Add(target.Id))
                             {
                                 if (hitIds.Count > 600)
                                     hitIds.Clear();

@@ -71,9 +71,9 @@ namespace Core
                 }
             }
 
-            // DamageOverTime is keyed by attacker.Coins and holds an expiry time. While that is
+            // DamageOverTime is keyed by attacker.Id and holds an expiry time. While that is
             // later than pulsePhase, this attacker's hits lose 40%.
-            if (attacker != null && DamageOverTime.TryGetValue(attacker.Coins, out float markedUntil) && markedUntil > pulsePhase)
+            if (attacker != null && DamageOverTime.TryGetValue(attacker.Id, out float markedUntil) && markedUntil > pulsePhase)
                 damage = Math.Max(1L, (long)(damage * (1d - 0.4f)));
 
             if (attacker != null && BiomeData.Gloom > 0f)

@@ -112,9 +112,9 @@ namespace Core
             int cc;
             if (this.Abilities.Count > 0)
             {
-                // Streak keys add 2^33 to the enemy's Coins; buildings use 2^32 plus CurrentIndex,
+                // Streak keys add 2^33 to the enemy's Id; buildings use 2^32 plus CurrentIndex,
                 // which keeps the two key ranges apart while the ids fit in an int.
-                TraitUtility.UpdateStreak(Balance, CountTrait(ItemTrait.Momentum), (long)ca.Coins + 8589934592L);
+                TraitUtility.UpdateStreak(Balance, CountTrait(ItemTrait.Momentum), (long)ca.Id + 8589934592L);
                 int ch = CountTrait(ItemTrait.FirstStrike);
                 int ci = CountTrait(ItemTrait.Execute);
                 int cj = CountTrait(ItemTrait.Bully);
@@ -134,9 +134,9 @@ namespace Core
             {
                 // The first hit only marks; later hits add 20% per stack unless EchoActive. Past
                 // 600 entries all marks are dropped at once.
-                if (!markedIds.Contains(ca.Coins))
+                if (!markedIds.Contains(ca.Id))
                 {
-                    markedIds.Add(ca.Coins);
+                    markedIds.Add(ca.Id);
                     if (markedIds.Count > 600) markedIds.Clear();
                     GameSession.GetInstance().GetParticleSystem()?.SpawnGlowingSpiralParticles(GetPosition(ca), 6, GetHeroColor(), 0.8f);
                 }
@@ -157,15 +157,15 @@ namespace Core
                 // The bonus uses the stack count from before this hit, so the first hit gets none.
                 // 5% per stack per trait, capped at 40%: one trait at 7 stacks gives +35%, two
                 // traits at 4 stacks reach the cap.
-                int cm = stackCounts.TryGetValue(ca.Coins, out int cn) ? cn : 0;
+                int cm = stackCounts.TryGetValue(ca.Id, out int cn) ? cn : 0;
                 if (cm > 0)
                     cb = (long)((double)cb * (1.0 + System.Math.Min(0.4f, 0.05f * ce * cm)));
-                stackCounts[ca.Coins] = System.Math.Min(cm + 1, 8);
+                stackCounts[ca.Id] = System.Math.Min(cm + 1, 8);
                 if (stackCounts.Count > 600) stackCounts.Clear();
                 // cm is 7 only on the hit that fills the eighth and last stack, so this text shows
                 // once per climb.
                 if (cm == 7)
-                    FloatingTextManager.Show($"{StringTable.XH()}{ca.Coins}", StringTable.Xh(), GetPosition(ca) + new Vector2(0f, -80f), new Color(255, 200, 120), false, false, null, false, false, 1f);
+                    FloatingTextManager.Show($"{StringTable.XH()}{ca.Id}", StringTable.Xh(), GetPosition(ca) + new Vector2(0f, -80f), new Color(255, 200, 120), false, false, null, false, false, 1f);
             }
             // Scales by 1 plus the cooldown timer: a timer of 0.5 gives 1.5x.
             if ((EchoActive || BuffActive) && GetCooldownTimer() > 0f && GameSession.GetInstance().HasActiveLayout())
@@ -213,7 +213,7 @@ namespace Core
                         if (cs++ >= 6) break;
                     }
                 }
-                FloatingTextManager.Show($"{StringTable.XI()}{ca.Coins}", StringTable.Xi(), cq + new Vector2(0f, -90f), cp, false, false, null, false, false, 1f);
+                FloatingTextManager.Show($"{StringTable.XI()}{ca.Id}", StringTable.Xi(), cq + new Vector2(0f, -90f), cp, false, false, null, false, false, 1f);
             }
             // Execute only applies to a target that survived at 25% of max health or less; targets
             // flagged isDoubled are left out.
@@ -225,7 +225,7 @@ namespace Core
                 Vector2 cx = GetPosition(ca);
                 el?.SpawnShockwaveRing(cx, 240f, cw, 0.5f, 10f);
                 el?.SpawnDivinePillar(cx, 16, Color.White, cw, 360f, 30f);
-                FloatingTextManager.Show($"{StringTable.XJ()}{ca.Coins}", StringTable.bx(), cx + new Vector2(0f, -80f), cw, false, false, null, false, false, 1f);
+                FloatingTextManager.Show($"{StringTable.XJ()}{ca.Id}", StringTable.bx(), cx + new Vector2(0f, -80f), cw, false, false, null, false, false, 1f);
             }
             // The effects in this block run only when ApplyEntityEffect returned true; Execute
             // above needs it false.
@@ -239,7 +239,7 @@ namespace Core
                         Vector2 de = GetPosition(ca);
                         GameSession.GetInstance().Rewards.Add(new LootBeacon(dd, de, dd.Icon));
                         GameSession.GetInstance().GetParticleSystem()?.SpawnGlowingSpiralParticles(de, 12, new Color(255, 215, 90), 1.2f);
-                        FloatingTextManager.Show($"{StringTable.Xj()}{ca.Coins}", StringTable.XK(), de + new Vector2(0f, -110f), new Color(255, 215, 90), false, false, null, false, false, 1.3f);
+                        FloatingTextManager.Show($"{StringTable.Xj()}{ca.Id}", StringTable.XK(), de + new Vector2(0f, -110f), new Color(255, 215, 90), false, false, null, false, false, 1.3f);
                         GameSession.GetInstance().Messages.Add($"{StringTable.Xk()}{dd.Summarize()}{StringTable.DL()}{dd.Name}{StringTable.XL()}");
                         GameSession.GetInstance().MessageTimes.Add(0f);
                     }
@@ -272,7 +272,7 @@ namespace Core
                 }
                 // Remove is true only for a marked target, so the six-way burst fires once per
                 // mark and consumes it.
-                if (cc > 0 && markedIds.Remove(ca.Coins))
+                if (cc > 0 && markedIds.Remove(ca.Id))
                 {
                     Vector2 @do = GetPosition(ca);
                     long dp = System.Math.Max(1L, (long)(cb * 0.5));

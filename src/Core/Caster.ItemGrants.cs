@@ -859,7 +859,7 @@ namespace Core
 					particleSystem?.SpawnDivinePillar(position, 20, color, color2, 420f, 40f);
 					particleSystem?.SpawnGlowingUpwardParticles(position, 10, color, 1.4f);
 					particleSystem?.SpawnShockwaveRing(position, 200f, color2, 0.4f, 8f);
-					FloatingTextManager.Show("" + StringTable.VJ() + item.Coins, StringTable.Vj(), position + new Vector2(0f, -120f), color, false, false, null, false, false, 1.2f, false, 0f);
+					FloatingTextManager.Show("" + StringTable.VJ() + item.Id, StringTable.Vj(), position + new Vector2(0f, -120f), color, false, false, null, false, false, 1.2f, false, 0f);
 				}
 			}
 		}

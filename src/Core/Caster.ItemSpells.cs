@@ -234,7 +234,7 @@ public partial class Caster
                         // Each surviving enemy has a 15% chance to be knocked back.
                         if (current.IsAlive() && GameSession.GetInstance().random.NextDouble() < 0.15)
                             GameSession.GetInstance().ApplyKnockback(current, 0.01f, 0.8f);
-                        struck.Add(current.Coins);
+                        struck.Add(current.Id);
                         multiplier += 0.25f;
                         from = to;
                         Enemy next = null;
@@ -246,7 +246,7 @@ public partial class Caster
                         {
                             // The current enemy was added to struck above, so the chain cannot
                             // jump back onto it.
-                            if (!candidate.IsAlive() || !IsTargetable(candidate) || struck.Contains(candidate.Coins)) continue;
+                            if (!candidate.IsAlive() || !IsTargetable(candidate) || struck.Contains(candidate.Id)) continue;
                             float gap = Vector2.Distance(from, GetPosition(candidate));
                             if (gap < best) { best = gap; next = candidate; }
                         }
@@ -863,7 +863,7 @@ public partial class Caster
                         var up = GetPosition(u);
                         targeting.Particles?.SpawnImplosion(up, 160f, 8, executeColor);
                         targeting.Particles?.SpawnGlowingExplosionParticles(up, 6, executeColor, 0.9f);
-                        FloatingTextManager.Show(StringTable.XD() + u.Coins, StringTable.Xd(), up + new Vector2(0f, -110f), executeColor, false, false, null, false, false, 1f, false, 0f);
+                        FloatingTextManager.Show(StringTable.XD() + u.Id, StringTable.Xd(), up + new Vector2(0f, -110f), executeColor, false, false, null, false, false, 1f, false, 0f);
                     }
                     GameSession.GetInstance().Camera2?.StartShake(3f, 0.2f);
                     FloatingTextManager.Show(StringTable.XE() + GetLevel(), StringTable.Xe(), Position + new Vector2(0f, -190f), executeColor, false, false, null, false, false, 1.4f, false, 0f);

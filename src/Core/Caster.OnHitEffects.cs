@@ -44,8 +44,8 @@ namespace Core {
 				float value;
 				// The pulse visual shows only when this enemy has no entry or its entry has
 				// expired. Each showing pushes the expiry 4 pulsePhase units ahead.
-				bool flag = !DamageOverTime.TryGetValue(ca.Coins, out value) || value <= pulsePhase;
-				DamageOverTime[ca.Coins] = pulsePhase + 4f;
+				bool flag = !DamageOverTime.TryGetValue(ca.Id, out value) || value <= pulsePhase;
+				DamageOverTime[ca.Id] = pulsePhase + 4f;
 				// Clearing bounds the table's size, but it also lets pulses for enemies still
 				// alive show again early.
 				if (DamageOverTime.Count > 400) {
@@ -55,7 +55,7 @@ namespace Core {
 					Color color3 = new Color(255, 80, 200);
 					Vector2 vector2 = GetPosition(ca);
 					GameSession.GetInstance().GetParticleSystem()?.SpawnGlowingSpiralParticles(vector2, 8, color3, 0.9f);
-					FloatingTextManager.Show(StringTable.vx() + ca.Coins, StringTable.Vt(), vector2 + new Vector2(0f, -80f), color3, false, false, null, false, false, 1f, false, 0f);
+					FloatingTextManager.Show(StringTable.vx() + ca.Id, StringTable.Vt(), vector2 + new Vector2(0f, -80f), color3, false, false, null, false, false, 1f, false, 0f);
 				}
 			}
 			int num2 = CountTrait(ItemTrait.StormcallersVerdict);
@@ -86,7 +86,7 @@ namespace Core {
 				GameSession.GetInstance().ApplyKnockback(ca, Math.Max(0.4f, 1f - 0.15f * num3), 2f);
 				// This is a per-enemy hit count. The 4th hit triggers the cage and stores 0, so
 				// counting starts over.
-				int num4 = (frostHitCounts.TryGetValue(ca.Coins, out int value2) ? value2 : 0) + 1;
+				int num4 = (frostHitCounts.TryGetValue(ca.Id, out int value2) ? value2 : 0) + 1;
 				if (num4 >= 4) {
 					num4 = 0;
 					Color color5 = new Color(150, 225, 255);
@@ -96,9 +96,9 @@ namespace Core {
 					particleSystem4?.SpawnCrystalCage(vector4, 1f, color5, 8, 90f, 140f);
 					particleSystem4?.SpawnFrostShards(vector4, 16, Color.LightCyan);
 					particleSystem4?.SpawnShockwaveRing(vector4, 220f, color5, 0.4f, 8f);
-					FloatingTextManager.Show(StringTable.vZ() + ca.Coins, StringTable.bY(), vector4 + new Vector2(0f, -80f), color5, false, false, null, false, false, 1f, false, 0f);
+					FloatingTextManager.Show(StringTable.vZ() + ca.Id, StringTable.bY(), vector4 + new Vector2(0f, -80f), color5, false, false, null, false, false, 1f, false, 0f);
 				}
-				frostHitCounts[ca.Coins] = num4;
+				frostHitCounts[ca.Id] = num4;
 				if (frostHitCounts.Count > 400) {
 					frostHitCounts.Clear();
 				}

@@ -412,9 +412,9 @@ public partial class Caster
 			bool removed = false;
 			foreach (Enemy m in GameSession.GetInstance().ActiveLevel.GetEnemies().Values)
 			{
-				// ChainedTargets holds m.Coins of enemies already hit, so an enemy counts once until ChainedTargets is
+				// ChainedTargets holds m.Id of enemies already hit, so an enemy counts once until ChainedTargets is
 				// cleared.
-				if (!m.IsAlive() || !IsTargetable(m) || inst.ChainedTargets.Contains(m.Coins))
+				if (!m.IsAlive() || !IsTargetable(m) || inst.ChainedTargets.Contains(m.Id))
 				{
 					continue;
 				}
@@ -423,7 +423,7 @@ public partial class Caster
 				// and -3.5 for fan bolts (b=0.9).
 				if (Vector2.Distance(inst.Position, GetPosition(m)) <= Math.Max(90f, m.Level * 0.5f) + ((!inst.IsFlame) ? (35f * (inst.Scale - 1f)) : (40f + 45f * inst.Scale)))
 				{
-					inst.ChainedTargets.Add(m.Coins);
+					inst.ChainedTargets.Add(m.Id);
 					long dmg = (long)(inst.Damage * inst.DamageScale);
 					int cframe = CountTrait((ItemTrait)74);
 					if (cframe > 0)
@@ -521,7 +521,7 @@ public partial class Caster
 				float bestF = 700f;
 				foreach (Enemy m in GameSession.GetInstance().ActiveLevel.GetEnemies().Values)
 				{
-					if (!m.IsAlive() || !IsTargetable(m) || inst.ChainedTargets.Contains(m.Coins))
+					if (!m.IsAlive() || !IsTargetable(m) || inst.ChainedTargets.Contains(m.Id))
 					{
 						continue;
 					}

@@ -361,7 +361,7 @@ namespace Core
                     {
                         // HitEnemyIds limits each enemy to one hit per spin across all six beams;
                         // the set is emptied only when the spin ends.
-                        if (enemy.IsAlive() && this.IsTargetable(enemy) && !this.HitEnemyIds.Contains(enemy.Coins))
+                        if (enemy.IsAlive() && this.IsTargetable(enemy) && !this.HitEnemyIds.Contains(enemy.Id))
                         {
                             Vector2 offset = GetPosition(enemy) - this.Position;
                             float distance = offset.Length();
@@ -373,7 +373,7 @@ namespace Core
                                 // units.
                                 if (!(along <= 0f) && !(Vector2.Distance(beamDirection * along, offset) > 110f + enemy.Level * 0.35f))
                                 {
-                                    this.HitEnemyIds.Add(enemy.Coins);
+                                    this.HitEnemyIds.Add(enemy.Id);
                                     this.ApplyHitDamage(enemy, this.SpinDamage);
                                     particles?.SpawnGlowingExplosionParticles(GetPosition(enemy), 6, beamColor, 0.8f);
                                 }

@@ -803,7 +803,7 @@ namespace Core
                 float cd = cb;
                 foreach (Enemy cf in GameSession.GetInstance().ActiveLevel.GetEnemies().Values)
                 {
-                    if (!cf.IsAlive() || !Context.Owner.IsTargetable(cf) || ExcludedIds.Contains(cf.Coins))
+                    if (!cf.IsAlive() || !Context.Owner.IsTargetable(cf) || ExcludedIds.Contains(cf.Id))
                     {
                         continue;
                     }
@@ -840,8 +840,8 @@ namespace Core
                     return;
                 }
                 // Ids are recorded before the hit so no enemy is chosen twice in one chain.
-                // Identity here is the Coins value.
-                ExcludedIds.Add(cc.Coins);
+                // Identity here is the Id value.
+                ExcludedIds.Add(cc.Id);
                 Vector2 cd = Caster.GetPosition(cc);
                 Vector2 ce = cd - Context.Owner.Position;
                 // A zero offset cannot be normalized without producing NaN, so a fixed downward

@@ -179,7 +179,7 @@ public partial class GameSession : Game
         // whose amount reaches the local Health returns true (Health 50, amount 50 predicts the
         // kill). Local Health is never reduced here, and every hit is still sent, including those
         // after the prediction.
-        ActiveDialog.SendItemDrop(enemy.Coins, amount);
+        ActiveDialog.SendItemDrop(enemy.Id, amount);
         return isFirstDeath;
     }
 
@@ -215,7 +215,7 @@ public partial class GameSession : Game
         // Each effect is sent with its own code in the second argument (0 chill, 1 burn, 2 poison,
         // 3 isAmplified, 4 evade, 5 isDoubled, 6 knockback, 7 nudge, 8 stacks). The receiving side
         // has to map the same numbers.
-        ActiveDialog.SendEntityImpulse(enemy.Coins, 0, amount, duration, 0L);
+        ActiveDialog.SendEntityImpulse(enemy.Id, 0, amount, duration, 0L);
     }
 
     public void ApplyDamage(Enemy enemy, float duration, long amount)
@@ -230,7 +230,7 @@ public partial class GameSession : Game
             return;
         }
 
-        ActiveDialog.SendEntityImpulse(enemy.Coins, 1, duration, 0f, amount);
+        ActiveDialog.SendEntityImpulse(enemy.Id, 1, duration, 0f, amount);
     }
 
     public void ApplyStatus(Enemy enemy, float duration, long amount)
@@ -245,7 +245,7 @@ public partial class GameSession : Game
             return;
         }
 
-        ActiveDialog.SendEntityImpulse(enemy.Coins, 2, duration, 0f, amount);
+        ActiveDialog.SendEntityImpulse(enemy.Id, 2, duration, 0f, amount);
     }
 
     public void MarkStunned(Enemy enemy)
@@ -260,7 +260,7 @@ public partial class GameSession : Game
         // the host only the flag is set.
         if (ActiveDialog != null && !ActiveDialog.IsHost)
         {
-            ActiveDialog.SendEntityImpulse(enemy.Coins, 3, 0f, 0f, 0L);
+            ActiveDialog.SendEntityImpulse(enemy.Id, 3, 0f, 0f, 0L);
         }
     }
 
@@ -274,7 +274,7 @@ public partial class GameSession : Game
         enemy.isDoubled = true;
         if (ActiveDialog != null && !ActiveDialog.IsHost)
         {
-            ActiveDialog.SendEntityImpulse(enemy.Coins, 5, 0f, 0f, 0L);
+            ActiveDialog.SendEntityImpulse(enemy.Id, 5, 0f, 0f, 0L);
         }
     }
 
@@ -292,7 +292,7 @@ public partial class GameSession : Game
 
         // The long field carries strength in thousandths: 1.25 is sent as 1250, and anything below
         // 0.001 is lost to truncation.
-        ActiveDialog.SendEntityImpulse(enemy.Coins, 6, direction.X, direction.Y, (long)(strength * 1000f));
+        ActiveDialog.SendEntityImpulse(enemy.Id, 6, direction.X, direction.Y, (long)(strength * 1000f));
     }
 
     public void SetActorVelocity(Enemy enemy, Vector2 offset)
@@ -311,7 +311,7 @@ public partial class GameSession : Game
             return;
         }
 
-        ActiveDialog.SendEntityImpulse(enemy.Coins, 7, offset.X, offset.Y, 0L);
+        ActiveDialog.SendEntityImpulse(enemy.Id, 7, offset.X, offset.Y, 0L);
     }
 
     public void RestoreActorHealth(Enemy enemy, int stacks)
@@ -326,7 +326,7 @@ public partial class GameSession : Game
             return;
         }
 
-        ActiveDialog.SendEntityImpulse(enemy.Coins, 8, 0f, 0f, stacks);
+        ActiveDialog.SendEntityImpulse(enemy.Id, 8, 0f, 0f, stacks);
     }
 
     public void SetActorSpeed(Enemy enemy, float duration)
@@ -341,7 +341,7 @@ public partial class GameSession : Game
             return;
         }
 
-        ActiveDialog.SendEntityImpulse(enemy.Coins, 4, duration, 0f, 0L);
+        ActiveDialog.SendEntityImpulse(enemy.Id, 4, duration, 0f, 0L);
     }
 
     public bool TryApplyTargetEffect(Building building, long amount)

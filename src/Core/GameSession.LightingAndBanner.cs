@@ -420,8 +420,8 @@ public partial class GameSession : Game
 
                 if (visible)
                 {
-                    // Coins only offsets the phase, so enemies don't pulse in unison.
-                    float pulse = 1f + 0.08f * MathF.Sin(time * 2.9f + enemy.Coins % 31 * 0.7f);
+                    // Id only offsets the phase, so enemies don't pulse in unison.
+                    float pulse = 1f + 0.08f * MathF.Sin(time * 2.9f + enemy.Id % 31 * 0.7f);
                     Color color = enemy.ActiveElement != ElementType.None
                         ? Color.Lerp(ElementSpread.ElementColor(enemy.ActiveElement), Color.White, 0.35f)
                         : enemyColor;

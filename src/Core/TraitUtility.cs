@@ -903,7 +903,7 @@ namespace Core
                 // On a client that is not the host, the hit is only sent over the network,
                 // carrying the full remaining amount. When there is no network, or this machine is
                 // the host, the damage is applied directly to the target.
-                if (network != null && !network.IsHost) { network.SendItemDrop(target.Coins, remaining); }
+                if (network != null && !network.IsHost) { network.SendItemDrop(target.Id, remaining); }
                 else target.TakeHit(remaining, element, null, false, new Color(255, 160, 60), 1f, false, null, false);
                 ParticleSystem particles = GameSession.GetInstance().GetParticleSystem();
                 Color arcColor = new Color(255, 140, 40);
@@ -912,7 +912,7 @@ namespace Core
                 particles?.SpawnExplosionParticles(target.Position, 6, Color.White, 0.5f);
                 // The key is built from the target's K() value, so each struck enemy gets its own
                 // floating-text key.
-                string key = StringTable.aBC() + target.Coins;
+                string key = StringTable.aBC() + target.Id;
                 string label = jump <= 1 ? StringTable.aBD() : StringTable.aBc() + jump + StringTable.bS();
                 FloatingTextManager.Show(key, label, target.Position + new Vector2(0f, -70f), arcColor, false, false, null, false, false, 1f, false, 0f);
                 // The chain stops once a target soaks all that is left. Otherwise the target is

@@ -91,11 +91,11 @@ namespace Effects
                 if (!IsNearSegment(enemyCenter, tail, head, SWEEP_RADIUS)) continue;
 
                 // An enemy staying inside the sweep can be hit at most about ten times per second.
-                if (_lastHitTimes.TryGetValue(enemy.Coins, out float lastHit) && _time - lastHit < HIT_INTERVAL) continue;
+                if (_lastHitTimes.TryGetValue(enemy.Id, out float lastHit) && _time - lastHit < HIT_INTERVAL) continue;
 
                 // The time is recorded even when Piercing() suppresses damage, so the cosmetic
                 // effect follows the same interval.
-                _lastHitTimes[enemy.Coins] = _time;
+                _lastHitTimes[enemy.Id] = _time;
 
                 if (!Piercing)
                 {

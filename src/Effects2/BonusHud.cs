@@ -97,7 +97,7 @@ internal static class BonusHud
         }
         // The target is respawned whenever it is missing or the registry entry under its key is a
         // different object.
-        if (target is null || !session.ActiveLevel.GetEnemies().TryGetValue(target.Coins, out var value) || value != target)
+        if (target is null || !session.ActiveLevel.GetEnemies().TryGetValue(target.Id, out var value) || value != target)
         {
             // The registry is cleared before spawning, so only one target exists at a time.
             session.ActiveLevel.RemoveDecoys();
@@ -167,7 +167,7 @@ internal static class BonusHud
             return;
         }
         GameSession session = GameSession.GetInstance();
-        if (!session.HasActiveLayout() || session.ActiveLevel == null || !session.ActiveLevel.GetEnemies().TryGetValue(target.Coins, out var value) || value != target)
+        if (!session.HasActiveLayout() || session.ActiveLevel == null || !session.ActiveLevel.GetEnemies().TryGetValue(target.Id, out var value) || value != target)
         {
             return;
         }

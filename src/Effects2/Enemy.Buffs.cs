@@ -401,7 +401,7 @@ namespace Effects2
                     BonusScore += 300;
                 }
                 Vector2 top = Position + new Vector2(Level / 2f, 0f);
-                FloatingTextManager.Show($"{Coins}{StringTable.aDU()}", StringTable.aDu(), top + new Vector2(0f, -100f), Color.Red, true, false, (Texture2D)null, false, false, 1.8f, false, 0f);
+                FloatingTextManager.Show($"{Id}{StringTable.aDU()}", StringTable.aDu(), top + new Vector2(0f, -100f), Color.Red, true, false, (Texture2D)null, false, false, 1.8f, false, 0f);
                 GameSession.GetInstance().GetParticleSystem()?.SpawnExplosionParticles(Position + new Vector2(Level / 2f, Charges / 2f), 24, Color.OrangeRed, 1.6f);
             }
         }
@@ -420,7 +420,7 @@ namespace Effects2
                 SetFrozen(true);
                 BonusScore += 300;
                 Vector2 top = Position + new Vector2(Level / 2f, 0f);
-                FloatingTextManager.Show($"{Coins}{StringTable.aDU()}", StringTable.aDu(), top + new Vector2(0f, -100f), Color.Red, true, false, (Texture2D)null, false, false, 1.8f, false, 0f);
+                FloatingTextManager.Show($"{Id}{StringTable.aDU()}", StringTable.aDu(), top + new Vector2(0f, -100f), Color.Red, true, false, (Texture2D)null, false, false, 1.8f, false, 0f);
                 GameSession.GetInstance().GetParticleSystem().SpawnExplosionParticles(Position + new Vector2(Level / 2f, Charges / 2f), 20, Color.OrangeRed, 1.5f);
                 GameSession.GetInstance().Messages.Add(StringTable.aDV());
                 GameSession.GetInstance().MessageTimes.Add(0f);
@@ -446,7 +446,7 @@ namespace Effects2
                     {
                         Charge(damage);
                         Vector2 top = Position + new Vector2(Level / 2f, 0f);
-                        string title = $"{Coins}{StringTable.aDv()}";
+                        string title = $"{Id}{StringTable.aDv()}";
                         string text = $"{StringTable.bm()}{damage}{StringTable.aDW()}";
                         FloatingTextManager.Show(title, text, top + new Vector2(0f, -80f), Color.MediumPurple, true, false, (Texture2D)null, false, false, 1.4f, false, 0f);
                         GameSession.GetInstance().GetParticleSystem().SpawnSpiralParticles(Position + new Vector2(125f, 125f), 20, new Color(180, 100, 255), 1f);

@@ -46,7 +46,7 @@ public partial class Enemy
             Color auraColour = Label == StringTable.ji() && GetPrimaryElement() != default
                 ? ElementSpread.ElementColor(GetPrimaryElement())
                 : profile.Color;
-            AuraRenderer.DrawAura(spriteBatch, new Vector2(Position.X, Position.Y + auraRadius * 0.28f), auraRadius, auraColour, Coins);
+            AuraRenderer.DrawAura(spriteBatch, new Vector2(Position.X, Position.Y + auraRadius * 0.28f), auraRadius, auraColour, Id);
         }
 
         // Soft halo behind the active unit's sprite.
@@ -146,9 +146,9 @@ public partial class Enemy
             color = Color.Lerp(color, new Color(50, 255, 70), 0.65f);
         if (IsTransformed() && !IsFrozen())
         {
-            // The phase is offset by Coins so that units do not pulse in step. The red blend
+            // The phase is offset by Id so that units do not pulse in step. The red blend
             // weight swings between 0.38 and 0.52.
-            float aggroPulse = 0.5f + 0.5f * (float) Math.Sin((float) GameSession.GetInstance().GetElapsedTime().TotalSeconds * 6f + Coins * 0.7f);
+            float aggroPulse = 0.5f + 0.5f * (float) Math.Sin((float) GameSession.GetInstance().GetElapsedTime().TotalSeconds * 6f + Id * 0.7f);
             Color aggroTarget = new Color(255, 55, 35);
             color = Color.Lerp(color, aggroTarget, 0.38f + 0.14f * aggroPulse);
         }
@@ -259,7 +259,7 @@ public partial class Enemy
         if (Shield > 0L)
         {
             float flareRadius = (CanUseController ? Math.Max(width, height) * AnimatedSprite.Scale * 1.1f : Math.Max(width, height) * 1.1f) * FervorMultiplier();
-            FlareRenderer.DrawFlare(spriteBatch, Position, flareRadius * 0.28f, Coins);
+            FlareRenderer.DrawFlare(spriteBatch, Position, flareRadius * 0.28f, Id);
         }
         if (IsFrozen() && Health > 0L)
         {
@@ -513,9 +513,9 @@ public partial class Enemy
         float rowWidth = dotCount * 6f + (dotCount - 1) * 3f;
         float startX = centerX - rowWidth / 2f;
         float time = (float) GameSession.GetInstance().GetElapsedTime().TotalSeconds;
-        // Brightness swings between 0.78 and 1.0. The phase is offset by Coins so units do not
+        // Brightness swings between 0.78 and 1.0. The phase is offset by Id so units do not
         // pulse in step.
-        float pulse = 0.78f + 0.22f * (float) Math.Sin(time * 4f + Coins * 0.7f);
+        float pulse = 0.78f + 0.22f * (float) Math.Sin(time * 4f + Id * 0.7f);
         for (int i = 0; i < dotCount; i++)
         {
             Color dotColour = ElementSpread.ElementColor(i == 0 ? GetPrimaryElement() : GetSecondaryElement());

@@ -399,7 +399,7 @@ public partial class Enemy
 						// Credit is the echo capped at the health that was left. Health 40 with an
 						// echo of 100 credits 40.
 						source.startTick += Math.Min(echo, Math.Max(0L, Health + echo));
-						FloatingTextManager.Show(Coins.ToString() + StringTable.bZ() + source.CurrentIndex + StringTable.ads(), StringTable.adT() + echo, textPosition + new Vector2(0f, -55f), Color.MediumPurple, true, false, null, false, false, 1.2f, false, 0f);
+						FloatingTextManager.Show(Id.ToString() + StringTable.bZ() + source.CurrentIndex + StringTable.ads(), StringTable.adT() + echo, textPosition + new Vector2(0f, -55f), Color.MediumPurple, true, false, null, false, false, 1.2f, false, 0f);
 						GameSession.GetInstance().GetParticleSystem().SpawnParticles(Position, 6, Color.MediumPurple);
 					}
 				}
@@ -595,7 +595,7 @@ public partial class Enemy
 					{
 						source.startTick += smiteDealt;
 					}
-					FloatingTextManager.Show(Coins.ToString() + StringTable.bZ() + source.CurrentIndex + StringTable.aEB(), StringTable.bm() + smiteDealt, textPosition + new Vector2(0f, -82f), Color.Gold, true, false, null, false, false, 1.2f, false, 0f);
+					FloatingTextManager.Show(Id.ToString() + StringTable.bZ() + source.CurrentIndex + StringTable.aEB(), StringTable.bm() + smiteDealt, textPosition + new Vector2(0f, -82f), Color.Gold, true, false, null, false, false, 1.2f, false, 0f);
 					GameSession.GetInstance().GetParticleSystem().SpawnExplosionParticles(Position, 10, Color.Gold, 1.1f);
 					if (Health <= 0)
 					{

@@ -395,7 +395,7 @@ public partial class Enemy
 		GameNetwork network = GameSession.GetInstance().ActiveDialog;
 		if (network != null && network.IsHost)
 		{
-			network.SendStatusText(Coins, Label, MarkedTarget != null && MarkedTarget.HasHealth() ? MarkedTarget.CurrentIndex : -1);
+			network.SendStatusText(Id, Label, MarkedTarget != null && MarkedTarget.HasHealth() ? MarkedTarget.CurrentIndex : -1);
 		}
 	}
 	
@@ -429,7 +429,7 @@ public partial class Enemy
 		// Drain of 50 at 300/400 gives 350/450.
 		MaxHealth = EnemySpawner.SaturatingAdd(MaxHealth, amount);
 		Health = Math.Min(MaxHealth, EnemySpawner.SaturatingAdd(Health, amount));
-		string key = string.Concat(StringTable.PopupKeyPrefix(), Coins, StringTable.DrainPopupSuffix());
+		string key = string.Concat(StringTable.PopupKeyPrefix(), Id, StringTable.DrainPopupSuffix());
 		string text = $"{StringTable.ValuePrefix()}{amount}{StringTable.DrainTextSuffix()}";
 		FloatingTextManager.Show(key, text, Position + new Vector2(0f, -60f), new Color(220, 60, 80), false, false, null, false, false, 1f, false, 0f);
 		GameSession.GetInstance().GetParticleSystem().SpawnImplosion(Position, 70f, 14, new Color(180, 40, 60));
@@ -692,7 +692,7 @@ public partial class Enemy
 		GameSession.GetInstance().GetParticleSystem().SpawnGlowingUpwardParticles(Position, 8, color, 1.2f);
 		if (flag)
 		{
-			string key = $"{StringTable.SpeedCapPopupPrefix()}{Coins}";
+			string key = $"{StringTable.SpeedCapPopupPrefix()}{Id}";
 			FloatingTextManager.Show(key, StringTable.SpeedCapText(), Position + new Vector2(0f, -60f), color, false, false, null, false, false, 1f, false, 0f);
 		}
 	}
@@ -885,7 +885,7 @@ public partial class Enemy
 			// included.
 			long num2 = Math.Max(1L, (long)((double)ally.MaxHealth * 0.1 * ally.SlowMultiplier()));
 			ally.Charge(num2);
-			string key = string.Concat(StringTable.PopupKeyPrefix(), ally.Coins, StringTable.HealPopupSuffix());
+			string key = string.Concat(StringTable.PopupKeyPrefix(), ally.Id, StringTable.HealPopupSuffix());
 			string text = $"{StringTable.ValuePrefix()}{num2}";
 			FloatingTextManager.Show(key, text, ally.Position + new Vector2(0f, -50f), Color.LimeGreen, false, false, null, false, false, 1f, false, 0f);
 			// The post-increment limits bolt particles to the first eight allies; healing still

@@ -519,11 +519,11 @@ public partial class Enemy
 			if (!(distanceSq >= reach * reach))
 			{
 				// Units almost on top of each other would divide by about zero. Instead they take
-				// a unit push whose angle is set by Coins times the golden-ratio fraction, so
-				// different Coins values give different angles.
+				// a unit push whose angle is set by Id times the golden-ratio fraction, so
+				// different Id values give different angles.
 				if (distanceSq < 1f)
 				{
-					float angle = Coins * 0.618034f % 1f * (MathF.PI * 2f);
+					float angle = Id * 0.618034f % 1f * (MathF.PI * 2f);
 					state.Steering += new Vector2(MathF.Cos(angle), MathF.Sin(angle));
 					return;
 				}

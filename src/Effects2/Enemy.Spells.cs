@@ -290,10 +290,10 @@ public partial class Enemy
 
     public void RegisterUnit(Enemy unit)
     {
-        // Each call hands out the next id from idCounter. The id is stored in the unit's Coins and
+        // Each call hands out the next id from idCounter. The id is stored in the unit's Id and
         // used as its key in companionsById.
-        unit.Coins = idCounter++;
-        companionsById[unit.Coins] = unit;
+        unit.Id = idCounter++;
+        companionsById[unit.Id] = unit;
     }
 
     private bool IsValidEnemy(Creature creature)
@@ -686,12 +686,12 @@ public partial class Enemy
         // amount even when the cap let less through.
         long healed = (long)((float)amount * SlowMultiplier());
         Health = Math.Min(Health + healed, MaxHealth);
-        FloatingTextManager.Show($"{StringTable.aDQ()}{Coins}{StringTable.aDq()}", $"{StringTable.bm()}{healed}", Position + new Vector2(0f, -50f), Color.LimeGreen, false, false, null, false, false, 1f, false, 0f);
+        FloatingTextManager.Show($"{StringTable.aDQ()}{Id}{StringTable.aDq()}", $"{StringTable.bm()}{healed}", Position + new Vector2(0f, -50f), Color.LimeGreen, false, false, null, false, false, 1f, false, 0f);
     }
 
     private void ShowSpellLabel(string text, Color color)
     {
-        FloatingTextManager.Show($"{StringTable.aDQ()}{Coins}{StringTable.aDR()}", text, Position + new Vector2(0f, -80f), color, false, false, null, false, false, 1f, false, 0f);
+        FloatingTextManager.Show($"{StringTable.aDQ()}{Id}{StringTable.aDR()}", text, Position + new Vector2(0f, -80f), color, false, false, null, false, false, 1f, false, 0f);
     }
 
     private void DispatchSpell(string spell)

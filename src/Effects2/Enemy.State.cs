@@ -38,20 +38,20 @@ namespace Effects2
 
         private void UpdateLabels()
         {
-            // The labels are rebuilt only when Coins changes. lastHash starts at int.MinValue so
+            // The labels are rebuilt only when Id changes. lastHash starts at int.MinValue so
             // that the first call builds them.
-            if (lastHash == Coins)
+            if (lastHash == Id)
             {
                 return;
             }
-            lastHash = Coins;
-            displayName = Coins + StringTable.aDg();
-            damageLabel = Coins + StringTable.aDH();
-            iconKey = Coins + StringTable.aDh();
-            cooldownLabel = Coins + StringTable.aDI();
-            popupText = Coins + StringTable.aDi();
-            bloodLabel = Coins + StringTable.aDJ();
-            category = Coins + StringTable.aDj();
+            lastHash = Id;
+            displayName = Id + StringTable.aDg();
+            damageLabel = Id + StringTable.aDH();
+            iconKey = Id + StringTable.aDh();
+            cooldownLabel = Id + StringTable.aDI();
+            popupText = Id + StringTable.aDi();
+            bloodLabel = Id + StringTable.aDJ();
+            category = Id + StringTable.aDj();
         }
 
         internal List<(float, float)> Effects = new();

@@ -265,7 +265,7 @@ namespace Effects2
                         damage = Math.Min(damage, long.MaxValue >> 1) * 2;
                         if (!hidePopup)
                         {
-                            FloatingTextManager.Show($"{StringTable.adA()}{this.Coins}{StringTable.bZ()}{tower.CurrentIndex}", StringTable.ada(), Position, new Color(255, 90, 90),
+                            FloatingTextManager.Show($"{StringTable.adA()}{this.Id}{StringTable.bZ()}{tower.CurrentIndex}", StringTable.ada(), Position, new Color(255, 90, 90),
                                 false, false, null, false, false, 1f, false, 0f);
                         }
                     }
@@ -336,7 +336,7 @@ namespace Effects2
             // damage after modifiers, not finalDamage.
             if (network != null && network.IsHost)
             {
-                network.SendElementEffect(this.Coins, damage, element);
+                network.SendElementEffect(this.Id, damage, element);
             }
 
             this.TakeDamage(damage, element, tower, attacker);
@@ -395,7 +395,7 @@ namespace Effects2
                 hasDetonated = true;
                 this.Health = 1;
                 this.UpdateLabels();
-                FloatingTextManager.Show($"{this.Coins}{StringTable.adb()}", StringTable.adC(),
+                FloatingTextManager.Show($"{this.Id}{StringTable.adb()}", StringTable.adC(),
                     Position + new Vector2(0, -70), new Color(180, 220, 255), false, false, null, false, false, 1f, false, 0f);
 
                 GameSession.GetInstance().GetParticleSystem().SpawnShockwaveRing(Position, 220, new Color(180, 220, 255), 0.5f, 8f);
@@ -413,7 +413,7 @@ namespace Effects2
                     // MaxHealth. With MaxHealth 200 it heals 50.
                     var heal = Math.Max(1, attacker.MaxHealth / 4);
                     attacker.Health = Math.Min(attacker.MaxHealth, attacker.Health + heal);
-                    FloatingTextManager.Show($"{attacker.Coins}{StringTable.adc()}", StringTable.adD(),
+                    FloatingTextManager.Show($"{attacker.Id}{StringTable.adc()}", StringTable.adD(),
                         attacker.Position + new Vector2(0, -70), new Color(220, 90, 90), false, false, null, false, false, 1f, false, 0f);
                 }
 
@@ -421,7 +421,7 @@ namespace Effects2
                 // death is not echoed back.
                 if (network != null && !fromNetwork)
                 {
-                    network.SendEntityRemove(this.Coins);
+                    network.SendEntityRemove(this.Id);
                 }
 
                 if (!GameSession.GetInstance().HasBonusSlots())
@@ -606,7 +606,7 @@ namespace Effects2
             if (isNew)
             {
                 var textPos = Position + new Vector2(0, -70);
-                FloatingTextManager.Show($"{StringTable.adG()}{this.Coins}", StringTable.adg(), textPos, IceTint, false, false, null, false, false, 1f, false, 0f);
+                FloatingTextManager.Show($"{StringTable.adG()}{this.Id}", StringTable.adg(), textPos, IceTint, false, false, null, false, false, 1f, false, 0f);
                 GameSession.GetInstance().GetParticleSystem().SpawnShockedStatic(Position);
                 GameSession.GetInstance().GetParticleSystem().SpawnExplosionParticles(Position, 10, IceTint, .9f);
             }
@@ -1015,7 +1015,7 @@ namespace Effects2
             var fraction = MathHelper.Clamp(amount, 0f, .95f);
             BaseDamage = Math.Max(1, (long)Math.Ceiling(BaseDamage * (1f - fraction)));
 
-            FloatingTextManager.Show($"{this.Coins}{StringTable.adH()}", StringTable.adh(), Position + new Vector2(0, -70), Color.LightGoldenrodYellow,
+            FloatingTextManager.Show($"{this.Id}{StringTable.adH()}", StringTable.adh(), Position + new Vector2(0, -70), Color.LightGoldenrodYellow,
                 false, false, null, false, false, 1f, false, 0f);
         }
 

@@ -396,7 +396,7 @@ public partial class Enemy
             if (HasGoal && Cooldown <= 0f && IsMarked() && GetDecayRate() > 0 && !isArmorBroken && Microsoft.Xna.Framework.Vector2.Distance(Position, GoalPosition) <= GetDecayRate())
             {
                 // The last argument has a different high part in each branch: 3 here, 1 plus the
-                // structure index, 2 plus opponent.Coins, and a negated value for seekers. For
+                // structure index, 2 plus opponent.Id, and a negated value for seekers. For
                 // example, a structure with CurrentIndex 5 gives (1L << 32) + 5 = 4294967301.
                 var rawDamage = AbsorbDamage(BaseDamage, out var isCritical, 3L << 32);
                 var damage = ReduceCost(rawDamage);
@@ -468,7 +468,7 @@ public partial class Enemy
                 if (isCritical)
                 {
                     int structureIndex = structure.Vitality?.CurrentIndex ?? -1;
-                    FloatingTextManager.Show($"{Coins}{StringTable.bZ()}{structureIndex}{StringTable.aDY()}",
+                    FloatingTextManager.Show($"{Id}{StringTable.bZ()}{structureIndex}{StringTable.aDY()}",
                         '\0',
                         damage,
                         structureCenter + new Vector2(0, -70f), new Color(234, 143, 0),
@@ -493,7 +493,7 @@ public partial class Enemy
             var opponent = FindNearestOpponent(meleeReach);
             if (opponent != null)
             {
-                var damage = ReduceCost(AbsorbDamage(ModifyDamage(BaseDamage), out var isCritical, (2L << 32) + opponent.Coins));
+                var damage = ReduceCost(AbsorbDamage(ModifyDamage(BaseDamage), out var isCritical, (2L << 32) + opponent.Id));
                 opponent.TakeHit(damage, GetPrimaryElement(), null, false, null, 1f, isCritical, this, false);
                 opponent.Retaliate(this, damage);
                 if (GetSpecialType() == SpecialType.FlameDasher) SpreadBurn(opponent, damage);
@@ -552,7 +552,7 @@ public partial class Enemy
             if (direction != Vector2.Zero) direction.Normalize();
             // Offset the bolt origin outward along its direction so it starts at the sprite's edge.
             Vector2 origin = Position + direction * (System.Math.Max(width, height) * 0.3f);
-            long damage = AbsorbDamage(ModifyDamage(BaseDamage), out var isCritical, (2L << 32) + opponent.Coins);
+            long damage = AbsorbDamage(ModifyDamage(BaseDamage), out var isCritical, (2L << 32) + opponent.Id);
             ElementalBolt bolt = new ElementalBolt(origin, opponent, this, damage, 700f, GetPrimaryElement(), boltColor, isCritical);
             GameSession.GetInstance().ActiveLevel?.AddEffect(bolt);
             if (CanUseController) { Vector2 facing = IsoGrid.IsometricEnabled ? IsoGrid.WorldToScreen(opponent.Position.X, opponent.Position.Y) - IsoGrid.WorldToScreen(Position.X, Position.Y) : opponent.Position - Position; AnimatedSprite.StartMoving(facing, 1.1f); }

@@ -219,7 +219,7 @@ public partial class Enemy
 
 	private const float FocusRate = 0.5f;
 
-	internal int Coins;
+	internal int Id;
 
 	private string displayName;
 
@@ -633,9 +633,9 @@ public partial class Enemy
 
 	internal long GetChainScore()
 	{
-		// 2^33 is larger than the int range of coins, so the score is positive for any coin count
+		// 2^33 is larger than the int range of Id, so the score is positive for any Id
 		// and cannot overflow.
-		return 8589934592L + this.Coins;
+		return 8589934592L + this.Id;
 	}
 
 	internal int CountTrait(EvvaBex.ItemTrait trait)
@@ -1169,7 +1169,7 @@ public partial class Enemy
 		}
 	}
 
-	public void set_Coins(int value) => Coins = value;
+	public void set_Id(int value) => Id = value;
 
 	public Dictionary<int, Enemy> GetCompanions() => companionsById;
 }

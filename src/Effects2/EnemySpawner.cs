@@ -927,7 +927,7 @@ namespace Effects2
             // Ids are concatenated as in SpawnTick. Assigning by index lets a repeated id replace
             // the existing enemy instead of throwing.
             int id = (GameSession.GetInstance().ActiveDialog == null) ? nextId++ : (int.Parse(Math.Abs(owner).ToString() + nextId++.ToString()));
-            enemy.set_Coins(id);
+            enemy.set_Id(id);
             enemies[id] = enemy;
 
             if (broadcast)
@@ -1176,7 +1176,7 @@ namespace Effects2
             while (enemies.ContainsKey(nextId))
                 nextId++;
 
-            dummy.set_Coins(nextId);
+            dummy.set_Id(nextId);
             enemies.Add(nextId++, dummy);
 
             return dummy;
@@ -1193,7 +1193,7 @@ namespace Effects2
             while (enemies.ContainsKey(nextId))
                 nextId++;
 
-            decoy.set_Coins(nextId);
+            decoy.set_Id(nextId);
             enemies.Add(nextId++, decoy);
 
             return decoy;

@@ -831,7 +831,7 @@ internal static class AmbientEffects
 				if (spawned != null)
 				{
 					session.GetParticleSystem()?.SpawnUpwardParticles(enemy.Position, 10, new Color(170, 220, 255), 0.8f, 1f);
-					FloatingTextManager.Show($"{StringTable.ael()}{spawned.Coins}", StringTable.aeM(), enemy.Position + new Vector2(0f, -60f), new Color(170, 220, 255), false, false, null, false, false, 1f, false, 0f);
+					FloatingTextManager.Show($"{StringTable.ael()}{spawned.Id}", StringTable.aeM(), enemy.Position + new Vector2(0f, -60f), new Color(170, 220, 255), false, false, null, false, false, 1f, false, 0f);
 				}
 			}
 		}

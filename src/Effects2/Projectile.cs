@@ -409,7 +409,7 @@ internal class Projectile
                     // once, and the projectile keeps flying until Range runs out.
                     if (TrackingStart)
                     {
-                        if (hitEnemyIds.Add(enemies[i].Coins))
+                        if (hitEnemyIds.Add(enemies[i].Id))
                         {
                             ApplyHit(enemies[i], Tint);
                             PlayImpactSound();

@@ -132,7 +132,7 @@ internal static class SpellEffects
         {
             // Multiplying by 2654435761 and truncating to uint spreads consecutive ids across the
             // range before the modulo, so neighbouring ids do not all pass or all fail together.
-            return (uint)(enemy.Coins * 2654435761L) % 100u < 30;
+            return (uint)(enemy.Id * 2654435761L) % 100u < 30;
         }
 
         return true;
@@ -299,11 +299,11 @@ internal static class SpellEffects
                 {
                     // Nature pulse: half power, but AddPulse floors it at 1, so a power of 1 still
                     // deals 1.
-                    AddPulse(playerPos, 0.8f, 200f, new Color(110, 220, 90), PulseKind.Nature, enemy.Coins, power / 2L);
+                    AddPulse(playerPos, 0.8f, 200f, new Color(110, 220, 90), PulseKind.Nature, enemy.Id, power / 2L);
                 }
                 else if (roll == 1)
                 {
-                    AddRing(playerPos, 4.5f, 210f, RingKind.Verdant, Math.Max(1L, power / 2L), enemy.Coins);
+                    AddRing(playerPos, 4.5f, 210f, RingKind.Verdant, Math.Max(1L, power / 2L), enemy.Id);
 
                     particles?.SpawnGlowingUpwardParticles(playerPos, 14, new Color(120, 230, 90), 1f);
                 }
@@ -365,7 +365,7 @@ internal static class SpellEffects
                 {
                     // The Blaze pulse carries double power and, in the fire biome, adds a burn on
                     // detonation.
-                    AddPulse(playerPos, 1f, 260f, new Color(255, 150, 50), PulseKind.Blaze, enemy.Coins, power * 2L);
+                    AddPulse(playerPos, 1f, 260f, new Color(255, 150, 50), PulseKind.Blaze, enemy.Id, power * 2L);
                 }
 
                 break;
@@ -394,7 +394,7 @@ internal static class SpellEffects
                 {
                     particles?.SpawnGlowingSpiralParticles(enemyPos, 10, new Color(170, 215, 255), 0.8f);
 
-                    AddPulse(playerPos, 0.45f, 130f, new Color(160, 210, 255), PulseKind.Mist, enemy.Coins, (long)((float)power * 1.2f));
+                    AddPulse(playerPos, 0.45f, 130f, new Color(160, 210, 255), PulseKind.Mist, enemy.Id, (long)((float)power * 1.2f));
                 }
                 else
                 {
@@ -446,7 +446,7 @@ internal static class SpellEffects
                 }
                 else
                 {
-                    AddPulse(playerPos, 0.9f, 240f, new Color(200, 235, 255), PulseKind.Frost, enemy.Coins, (long)((float)power * 1.5f));
+                    AddPulse(playerPos, 0.9f, 240f, new Color(200, 235, 255), PulseKind.Frost, enemy.Id, (long)((float)power * 1.5f));
                 }
 
                 break;
@@ -523,7 +523,7 @@ internal static class SpellEffects
                 }
                 else
                 {
-                    AddPulse(playerPos, 0.7f, 200f, new Color(90, 230, 210), PulseKind.Tide, enemy.Coins, (long)((float)power * 1.5f));
+                    AddPulse(playerPos, 0.7f, 200f, new Color(90, 230, 210), PulseKind.Tide, enemy.Id, (long)((float)power * 1.5f));
                 }
 
                 break;
@@ -532,7 +532,7 @@ internal static class SpellEffects
                 {
                     // Ember ring is centered on the caster and follows it each tick in
                     // UpdateRings.
-                    AddRing(enemyPos, 6f, 200f, RingKind.Ember, Math.Max(1L, power / 2L), enemy.Coins);
+                    AddRing(enemyPos, 6f, 200f, RingKind.Ember, Math.Max(1L, power / 2L), enemy.Id);
                 }
                 else if (roll == 1)
                 {
@@ -563,7 +563,7 @@ internal static class SpellEffects
                 {
                     // Stasis ring has zero power: it deals no damage and only applies status 1 to
                     // enemies inside it.
-                    AddRing(enemyPos, 5f, 260f, RingKind.Stasis, 0L, enemy.Coins);
+                    AddRing(enemyPos, 5f, 260f, RingKind.Stasis, 0L, enemy.Id);
 
                     particles?.SpawnUpwardParticles(enemyPos, 18, new Color(70, 65, 70), 1.2f);
                 }
@@ -572,7 +572,7 @@ internal static class SpellEffects
             case BiomeKind.Radiant:
                 if (roll == 0)
                 {
-                    AddPulse(playerPos, 1f, 230f, new Color(255, 225, 130), PulseKind.Solar, enemy.Coins, (long)((float)power * 2.5f));
+                    AddPulse(playerPos, 1f, 230f, new Color(255, 225, 130), PulseKind.Solar, enemy.Id, (long)((float)power * 2.5f));
                 }
                 else if (roll == 1)
                 {
@@ -629,7 +629,7 @@ internal static class SpellEffects
 
                     // The Earth pulse lands up to 130 units off the player on each axis. On
                     // detonation it teleports the caster to its center.
-                    AddPulse(playerPos + new Vector2(((float)session.random.NextDouble() - 0.5f) * 260f, ((float)session.random.NextDouble() - 0.5f) * 260f), 0.8f, 200f, new Color(230, 200, 130), PulseKind.Earth, enemy.Coins, power);
+                    AddPulse(playerPos + new Vector2(((float)session.random.NextDouble() - 0.5f) * 260f, ((float)session.random.NextDouble() - 0.5f) * 260f), 0.8f, 200f, new Color(230, 200, 130), PulseKind.Earth, enemy.Id, power);
 
                     enemy.ApplyChill(0f, 0.8f);
                 }
@@ -667,13 +667,13 @@ internal static class SpellEffects
                 }
                 else if (roll == 1)
                 {
-                    AddPulse(enemyPos, 0.8f, 280f, new Color(170, 90, 255), PulseKind.Arcane, enemy.Coins, (long)((float)power * 1.5f));
+                    AddPulse(enemyPos, 0.8f, 280f, new Color(170, 90, 255), PulseKind.Arcane, enemy.Id, (long)((float)power * 1.5f));
                 }
                 else
                 {
                     // Dusk ring has zero power; it calls F(1.2f) on the player instead of dealing
                     // damage.
-                    AddRing(playerPos, 4f, 230f, RingKind.Dusk, 0L, enemy.Coins);
+                    AddRing(playerPos, 4f, 230f, RingKind.Dusk, 0L, enemy.Id);
                 }
 
                 break;

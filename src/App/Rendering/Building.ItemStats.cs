@@ -357,9 +357,9 @@ namespace App.Rendering
                     // The timer resets every 3 seconds even when no target is found.
                     LightningTimer = 3f;
                     Enemy target = null;
-                    // Targets the in-range enemy with the fewest Coins. On a tie, the first one
+                    // Targets the in-range enemy with the lowest Id. On a tie, the first one
                     // found is kept.
-                    int lowestCoins = int.MaxValue;
+                    int lowestId = int.MaxValue;
                     float tileSize = GameSession.GetInstance().Grid.GetTileSize();
                     // Adds half a tile to Position so that ranges are measured from the tile
                     // centre.
@@ -370,10 +370,10 @@ namespace App.Rendering
                         {
                             continue;
                         }
-                        int coins = enemy.Coins;
-                        if (coins < lowestCoins)
+                        int id = enemy.Id;
+                        if (id < lowestId)
                         {
-                            lowestCoins = coins;
+                            lowestId = id;
                             target = enemy;
                         }
                     }

@@ -733,7 +733,7 @@ namespace App.Rendering
 			if (flag)
 			{
 				flag2 = TraitUtility.TickThreeStack(StateMachine, this.CountItemTrait(ItemTrait.RhythmCrit));
-				TraitUtility.UpdateStreak(StateMachine, this.CountItemTrait(ItemTrait.Momentum), 8589934592L + enemy.Coins);
+				TraitUtility.UpdateStreak(StateMachine, this.CountItemTrait(ItemTrait.Momentum), 8589934592L + enemy.Id);
 			}
 			long num;
 			// NextDouble is in [0, 1), so AuraPower of 1 or more always crits and 0 or less never

@@ -43,7 +43,7 @@ namespace App.Rendering
             this.owner = owner;
             this.attacker = attacker;
             // Keeps 0 when there is no attacker.
-            this.attackerId = attacker != null ? attacker.Coins : 0;
+            this.attackerId = attacker != null ? attacker.Id : 0;
             this.ownerPuid = ownerPuid;
             this.speed = speed;
             this.spellCaster = spellCaster;
