@@ -756,7 +756,7 @@ public partial class GameSession : Game
 		// Unlike the other modes, the tutorial starts with IsBossSpawned set to true.
 		IsBossSpawned = true;
 		IsSuspended = false;
-		IsSaveLoading = true;
+		IsWavePaused = true;
 		if (LocalPlayer != null)
 		{
 			// Raises Target to at least 5000 and never lowers a higher value.

@@ -401,7 +401,7 @@ namespace Core
                         bool highlighted = (this.IsNoDialog() && IsCursorVisible) || (ActiveDialog2 != null && ActiveDialog2.IsActionable());
                         ReplayRecorder.Title = ActiveDialog2?.BuildStatusText();
                         ReplayRecorder.ButtonLabel = ActiveDialog2?.BuildHintText();
-                        ReplayRecorder.Draw(spriteBatch, this.ScreenWidth, this.ScreenHeight, TimeLimit, stage, IsSaveLoading, icon, highlighted, this.IsNoDialog() && (ActiveDialog2 == null || ActiveDialog2.IsEnded()));
+                        ReplayRecorder.Draw(spriteBatch, this.ScreenWidth, this.ScreenHeight, TimeLimit, stage, IsWavePaused, icon, highlighted, this.IsNoDialog() && (ActiveDialog2 == null || ActiveDialog2.IsEnded()));
                     }
                 }
             }

@@ -528,12 +528,12 @@ namespace Core
                         }
                         else if (CanStartRound())
                         {
-                            IsSaveLoading = true;
+                            IsWavePaused = true;
                             Lobby.OpenStarterOffer();
                         }
                         else
                         {
-                            IsSaveLoading = true;
+                            IsWavePaused = true;
                             List<MenuItem2> items = ActionPanel.BuildSecondaryOffers();
                             ActionPanel.Open(items);
                         }
@@ -686,7 +686,7 @@ namespace Core
                     switch (ReplayRecorder.GetClickedAction(mouse, PreviousMouse))
                     {
                         case WavePanel.PanelAction.IconClick:
-                            IsSaveLoading = !IsSaveLoading;
+                            IsWavePaused = !IsWavePaused;
                             break;
                         case WavePanel.PanelAction.StartClick:
                             if (ActiveDialog2 != null && ActiveDialog2.IsActionable())

@@ -118,21 +118,21 @@ public partial class GameSession : Game
 		if (!isRemoteClient && ActionPanel != null && !ActionPanel.IsOpen() && !IsDeckDealt && stage % 5 == 0)
 		{
 			IsDeckDealt = true;
-			IsSaveLoading = true;
+			IsWavePaused = true;
 			List<MenuItem2> items = (HasActiveLayout() ? ActionPanel.BuildShopOffers() : ActionPanel.BuildPrimaryOffers());
 			ActionPanel.Open(items);
 		}
 
-		if (IsSaveLoading && !IsNoDialog())
+		if (IsWavePaused && !IsNoDialog())
 		{
-			IsSaveLoading = false;
+			IsWavePaused = false;
 			Messages.Add(StringTable.iI());
 			MessageTimes.Add(0f);
 		}
 
-		// Waves stay paused while IsSaveLoading is set and IsNoDialog holds. The flag is cleared
+		// Waves stay paused while IsWavePaused is set and IsNoDialog holds. The flag is cleared
 		// only by the branch above, once IsNoDialog turns false.
-		if (IsSaveLoading && IsNoDialog())
+		if (IsWavePaused && IsNoDialog())
 		{
 			return;
 		}

@@ -693,7 +693,7 @@ level == EvvaBex.Interfaces.DifficultyLevel.Legendary
             if (IsBossSpawned == false && ActionPanel != null)
             {
                 IsBossSpawned = true;
-                IsSaveLoading = true;
+                IsWavePaused = true;
 
                 if (CanStartRound()) 
                 {

@@ -145,7 +145,7 @@ namespace Core
         private TileKind[,] tileKinds;
         public bool IsMovePending;
         public Building PendingTarget;
-        internal bool IsSaveLoading;
+        internal bool IsWavePaused;
         private Rectangle saveButtonBounds;
         private LevelUpPanel ActionPanel;
         internal RewardOverlay Lobby;

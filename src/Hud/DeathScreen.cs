@@ -38,7 +38,7 @@ namespace Hud {
             // same press could count as the first click on the overlay.
             waitForRelease = true;
             previousMouse = App.Rendering.ScaledMouse.GetScaledState();
-            session.IsSaveLoading = true;
+            session.IsWavePaused = true;
         }
 
         public bool BlocksPoint(Point point) => open;

@@ -728,9 +728,9 @@ namespace Hud
             {
                 hoverAmounts[i] = 0f;
             }
-            // IsSaveLoading flags the panel as open to the session; it is cleared on pick unless quests reports
+            // IsWavePaused flags the panel as open to the session; it is cleared on pick unless quests reports
             // it still needs it.
-            GameSession.GetInstance().IsSaveLoading = true;
+            GameSession.GetInstance().IsWavePaused = true;
         }
 
         public void Update(MouseState mouse, GameTime gameTime)
@@ -835,7 +835,7 @@ namespace Hud
                     isOpen = false;
                     if (GameSession.GetInstance().quests?.IsActive != true)
                     {
-                        GameSession.GetInstance().IsSaveLoading = false;
+                        GameSession.GetInstance().IsWavePaused = false;
                     }
                     break;
                 }
@@ -845,7 +845,7 @@ namespace Hud
                     isOpen = false;
                     if (GameSession.GetInstance().quests?.IsActive != true)
                     {
-                        GameSession.GetInstance().IsSaveLoading = false;
+                        GameSession.GetInstance().IsWavePaused = false;
                     }
                     break;
                 }

@@ -125,7 +125,7 @@ internal class LootPicker
 		this.ResetCardAnimation();
 		// The mouse stays captured until ConsumePick closes the picker and no other modal or
 		// resume screen needs it.
-		GameSession.GetInstance().IsSaveLoading = true;
+		GameSession.GetInstance().IsWavePaused = true;
 	}
 
 	// Roll the cards (with distinct tags where the loot table supplies them), add any
@@ -264,7 +264,7 @@ internal class LootPicker
 		{
 			if (!(GameSession.GetInstance().Hud?.IsOpen() ?? false))
 			{
-				GameSession.GetInstance().IsSaveLoading = false;   // give the mouse back to the player
+				GameSession.GetInstance().IsWavePaused = false;   // give the mouse back to the player
 			}
 		}
 	}

@@ -75,17 +75,17 @@ namespace Hud
             uiPrevMouse = ScaledMouse.GetScaledState();
             uiPrevKeyboard = Keyboard.GetState();
             // Set while the dialog is open; Close clears it again under the bU() check.
-            GameSession.GetInstance().IsSaveLoading = true;
+            GameSession.GetInstance().IsWavePaused = true;
         }
 
         public void Close()
         {
             IsOpen = false;
-            // The IsSaveLoading flag is cleared only when HasPendingDialog() is false, so another owner that still needs
+            // The IsWavePaused flag is cleared only when HasPendingDialog() is false, so another owner that still needs
             // it keeps it set.
             if (!GameSession.GetInstance().HasPendingDialog())
             {
-                GameSession.GetInstance().IsSaveLoading = false;
+                GameSession.GetInstance().IsWavePaused = false;
             }
         }
 

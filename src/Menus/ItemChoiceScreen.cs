@@ -155,7 +155,7 @@ internal class ItemChoiceScreen
 		}
 		// This runs on every call, not just the first, so the overlay flag stays set for as long
 		// as picks are queued.
-		GameSession.GetInstance().IsSaveLoading = true;
+		GameSession.GetInstance().IsWavePaused = true;
 	}
 
 	private void BuildCards()
@@ -332,7 +332,7 @@ internal class ItemChoiceScreen
 			}
 			this.isActive = false;
 			this.total = 0;
-			GameSession.GetInstance().IsSaveLoading = false;
+			GameSession.GetInstance().IsWavePaused = false;
 			break;
 		}
 		}

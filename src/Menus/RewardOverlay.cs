@@ -329,7 +329,7 @@ namespace Menus
             this.sparks.Clear();
             this.motes.Clear();
             ResetSelection();
-            GameSession.GetInstance().IsSaveLoading = true;
+            GameSession.GetInstance().IsWavePaused = true;
         }
 
         private void ResetSelection()
@@ -436,11 +436,11 @@ namespace Menus
             this.sparks.Clear();
             this.motes.Clear();
             this.passesLeft = 1;
-            // The IsSaveLoading flag is only lowered when HasPendingDialog() is false, so another screen that still needs
+            // The IsWavePaused flag is only lowered when HasPendingDialog() is false, so another screen that still needs
             // it keeps it raised.
             if (!GameSession.GetInstance().HasPendingDialog())
             {
-                GameSession.GetInstance().IsSaveLoading = false;
+                GameSession.GetInstance().IsWavePaused = false;
             }
             // Same take-then-clear order as in Open: the callback may open the overlay again and
             // set a new onClosed.

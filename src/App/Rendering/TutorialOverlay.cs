@@ -452,7 +452,7 @@ namespace App.Rendering
 			}
 			if (next == TutorialStep.Complete)
 			{
-				session.IsSaveLoading = false;
+				session.IsWavePaused = false;
 			}
 		}
 
