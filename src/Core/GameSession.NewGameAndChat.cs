@@ -292,7 +292,7 @@ namespace Core
         this.SpawnInterval = 500;
         this.previousWheel = 0;
         this.MaxSpawnInterval = 1000;
-        this.HintCount = 0;
+        this.ChainCharges = 0;
         this.HintLimit = 0;
         this.HintPending = false;
         this.HintDismissed = false;

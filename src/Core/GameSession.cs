@@ -162,7 +162,7 @@ namespace Core
         internal bool TutorialShown;
         internal int HintIndex;
         internal bool HintShown;
-        internal int HintCount;
+        internal int ChainCharges;
         internal int HintLimit;
         internal bool HintPending;
         internal bool HintDismissed;

@@ -1012,7 +1012,7 @@ namespace Hud
                     GameSession.GetInstance().UpgradeSkillTwo(ownerId);
                     break;
                 case Choice.Shield:
-                    GameSession.GetInstance().HintCount += 3;
+                    GameSession.GetInstance().ChainCharges += 3;
                     GameSession.GetInstance().Messages.Add(StringTable.BlV());
                     GameSession.GetInstance().MessageTimes.Add(0f);
                     break;

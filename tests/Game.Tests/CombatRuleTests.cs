@@ -193,11 +193,11 @@ public class BuildingPlacementAndUpgradeRules
             Building tower = DamageAndElementRules.Place(game, new Point(20, 20), StringTable.jI());
 
             game.LocalPlayer.Gold = 3000;
-            game.HintCount = 1;
+            game.ChainCharges = 1;
             Assert.True(tower.TryRunAction());
             // 1000 paid, 300 of it given back; the chaining charge is used up.
             Assert.Equal(2300, game.LocalPlayer.Gold);
-            Assert.Equal(0, game.HintCount);
+            Assert.Equal(0, game.ChainCharges);
         });
     }
 }

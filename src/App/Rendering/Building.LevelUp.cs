@@ -33,9 +33,9 @@ namespace App.Rendering
                 // balance. Taking it later would make the spend zero and turn both off.
                 int startCurrency = GameSession.GetInstance().LocalPlayer.Gold;
                 // This is decided once, before any branch. Only a paid run (not a preview or
-                // upgrade check) counts. The building's Group must equal LocalPlayer.Level and HintCount
-                // must be above 0. Later changes to HintCount in this call do not affect it.
-                bool isChained = !isUpgradeCheck && !isPreviewCheck && Group == GameSession.GetInstance().LocalPlayer.Level && GameSession.GetInstance().HintCount > 0;
+                // upgrade check) counts. The building's Group must equal LocalPlayer.Level and ChainCharges
+                // must be above 0. Later changes to ChainCharges in this call do not affect it.
+                bool isChained = !isUpgradeCheck && !isPreviewCheck && Group == GameSession.GetInstance().LocalPlayer.Level && GameSession.GetInstance().ChainCharges > 0;
                 // These two kinds have extra gates that run before the shared cap at 50. Because
                 // they apply to every call, chained previews are also held to the cap of 5.
                 if (Kind == StringTable.fH() || Kind == StringTable.ahH())
@@ -1249,9 +1249,9 @@ namespace App.Rendering
                         // 300, and spent 5 gives 1.5, which rounds up to 2.
                         int reduction = (int)Math.Ceiling((double)((float)spent * 0.3f));
                         GameSession.GetInstance().LocalPlayer.Gold = GameSession.GetInstance().LocalPlayer.Gold + reduction;
-                        // HintCount is used up only when something was actually spent, and it never goes
+                        // ChainCharges is used up only when something was actually spent, and it never goes
                         // below 0. A free run (spent 0) leaves it unchanged.
-                        GameSession.GetInstance().HintCount = Math.Max(0, GameSession.GetInstance().HintCount - 1);
+                        GameSession.GetInstance().ChainCharges = Math.Max(0, GameSession.GetInstance().ChainCharges - 1);
                         GameSession.GetInstance().Messages.Add("Cost Reduced by: " + reduction.ToString() + " for upgrade chaining.");
                         GameSession.GetInstance().MessageTimes.Add(0.0f);
                     }
