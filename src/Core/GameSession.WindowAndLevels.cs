@@ -57,7 +57,7 @@ namespace Core
         private List<LoreKey> Particles = new List<LoreKey>();
         private float DefaultVolume = global::Effects2.AudioManager.GetSfxVolume();
         public Alignment Mode = Alignment.MainMenu;
-        internal float ZoomFactor = 1.45f;
+        internal float AmplifyFactor = 1.45f;
         internal HashSet<int> ActiveIds = new HashSet<int>();
         internal Dictionary<int, int> ArmorByCell = new Dictionary<int, int>();
         internal Dictionary<int, int> FreezeTimers = new Dictionary<int, int>();

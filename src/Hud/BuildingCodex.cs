@@ -663,9 +663,9 @@ namespace Hud
 
             if (GameSession.GetInstance().TutorialShown)
             {
-                // ZoomFactor is a multiplier shown as a whole percentage. For example, 1.25 gives 25 and
+                // AmplifyFactor is a multiplier shown as a whole percentage. For example, 1.25 gives 25 and
                 // 1.004 rounds to 0.
-                var bonus = (int)System.Math.Round((GameSession.GetInstance().ZoomFactor - 1f) * 100f);
+                var bonus = (int)System.Math.Round((GameSession.GetInstance().AmplifyFactor - 1f) * 100f);
                 segments.Add((art.GetSprite11(), StringTable.bm() + bonus + StringTable.auu(), Microsoft.Xna.Framework.Color.LimeGreen));
             }
 

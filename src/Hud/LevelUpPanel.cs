@@ -125,7 +125,7 @@ namespace Hud
                 new MenuItem2(StringTable.BLD(), StringTable.BLd(), GameSession.GetInstance().textures.GetSprite11(), () =>
                 {
                     GameSession.GetInstance().TutorialShown = true;
-                    GameSession.GetInstance().ZoomFactor = 1.45f;
+                    GameSession.GetInstance().AmplifyFactor = 1.45f;
                 }, Hud.Choice.Third, true)
             };
             return choices;
@@ -824,7 +824,7 @@ namespace Hud
                     else if (item.Heading == StringTable.BLD())
                     {
                         GameSession.GetInstance().TutorialShown = true;
-                        GameSession.GetInstance().ZoomFactor = 1.6f;
+                        GameSession.GetInstance().AmplifyFactor = 1.6f;
                     }
                     else
                     {
@@ -855,12 +855,12 @@ namespace Hud
         private void ActivateGamble(MenuItem2 offer)
         {
             // Uses the session RNG. A win runs the action three times, a loss once; the BLD
-            // heading instead sets ZoomFactor to 1.9 on a win and 1.45 on a loss.
+            // heading instead sets AmplifyFactor to 1.9 on a win and 1.45 on a loss.
             bool won = GameSession.GetInstance().random.NextDouble() < 0.5;
             if (offer.Heading == StringTable.BLD())
             {
                 GameSession.GetInstance().TutorialShown = true;
-                GameSession.GetInstance().ZoomFactor = (won ? 1.9f : 1.45f);
+                GameSession.GetInstance().AmplifyFactor = (won ? 1.9f : 1.45f);
             }
             else
             {

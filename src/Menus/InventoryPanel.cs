@@ -423,8 +423,8 @@ internal class InventoryPanel
 			}
 			if (GameSession.GetInstance().TutorialShown)
 			{
-				// Example: a ZoomFactor of 1.25 is shown as 25.
-				int zoomPercent = (int)Math.Round((double)((GameSession.GetInstance().ZoomFactor - 1f) * 100f));
+				// Example: a AmplifyFactor of 1.25 is shown as 25.
+				int zoomPercent = (int)Math.Round((double)((GameSession.GetInstance().AmplifyFactor - 1f) * 100f));
 				lines.Add((atlas.GetSprite11(), $"{StringTable.bm()}{zoomPercent}{StringTable.auu()}", Color.LimeGreen));
 			}
 			// Line order here is the order the stats panel shows them in. A repeated name
