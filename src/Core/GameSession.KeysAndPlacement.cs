@@ -548,9 +548,9 @@ public partial class GameSession : Microsoft.Xna.Framework.Game
                         LocalPlayer.Gold = LocalPlayer.Gold - building.Level();
                     building.TilePoint(cell);
                     building.AssignId();
-                    // TutorialShown (the amplify flag) and AmplifyFactor are also sent to peers below, so they apply
+                    // AmplifyUnlocked and AmplifyFactor are also sent to peers below, so they apply
                     // the same amplification.
-                    if (TutorialShown)
+                    if (AmplifyUnlocked)
                         building.Amplify(AmplifyFactor);
                     // BuildingsByCell holds one building per cell. The ContainsKey test in the
                     // range check keeps this Add from throwing on a taken cell.
@@ -602,7 +602,7 @@ public partial class GameSession : Microsoft.Xna.Framework.Game
                         Board.ClearSelection(false);
                     }
                     global::Effects2.AudioManager.PlaySoundAt(GetInstance().EffectHost.Effect25(), 3.7f, building.Position, Camera2.Position, 5000f);
-                    ActiveDialog?.SendObjectDamage(cell, Board.Caption, LocalPlayer.Level, building.CurrentIndex, TutorialShown, AmplifyFactor);
+                    ActiveDialog?.SendObjectDamage(cell, Board.Caption, LocalPlayer.Level, building.CurrentIndex, AmplifyUnlocked, AmplifyFactor);
                     return;
                 }
                 Messages.Add(StringTable.ha() + Board.Caption);

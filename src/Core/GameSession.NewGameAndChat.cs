@@ -194,7 +194,7 @@ namespace Core
     {
       this.Mode = Alignment.MainMenu;
       this.Effects.Clear();
-      GameSession.GetInstance().TutorialShown = false;
+      GameSession.GetInstance().AmplifyUnlocked = false;
       this.SetTransitionActive(false);
       this.ClearDialog();
       this.player = null;

@@ -159,7 +159,7 @@ namespace Core
         internal HoverPanel Actions;
         internal TutorialOverlay Tutorial;
         internal int TutorialStep;
-        internal bool TutorialShown;
+        internal bool AmplifyUnlocked;
         internal int HintIndex;
         internal bool HintShown;
         internal int ChainCharges;

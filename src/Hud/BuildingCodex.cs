@@ -661,7 +661,7 @@ namespace Hud
                 }
             }
 
-            if (GameSession.GetInstance().TutorialShown)
+            if (GameSession.GetInstance().AmplifyUnlocked)
             {
                 // AmplifyFactor is a multiplier shown as a whole percentage. For example, 1.25 gives 25 and
                 // 1.004 rounds to 0.

@@ -124,7 +124,7 @@ namespace Hud
                 new MenuItem2(StringTable.Bkk(), StringTable.BLc(), GameSession.GetInstance().textures.GetSprite14(), () => GameSession.GetInstance().quests.Open(), Hud.Choice.Third, true),
                 new MenuItem2(StringTable.BLD(), StringTable.BLd(), GameSession.GetInstance().textures.GetSprite11(), () =>
                 {
-                    GameSession.GetInstance().TutorialShown = true;
+                    GameSession.GetInstance().AmplifyUnlocked = true;
                     GameSession.GetInstance().AmplifyFactor = 1.45f;
                 }, Hud.Choice.Third, true)
             };
@@ -823,7 +823,7 @@ namespace Hud
                     }
                     else if (item.Heading == StringTable.BLD())
                     {
-                        GameSession.GetInstance().TutorialShown = true;
+                        GameSession.GetInstance().AmplifyUnlocked = true;
                         GameSession.GetInstance().AmplifyFactor = 1.6f;
                     }
                     else
@@ -859,7 +859,7 @@ namespace Hud
             bool won = GameSession.GetInstance().random.NextDouble() < 0.5;
             if (offer.Heading == StringTable.BLD())
             {
-                GameSession.GetInstance().TutorialShown = true;
+                GameSession.GetInstance().AmplifyUnlocked = true;
                 GameSession.GetInstance().AmplifyFactor = (won ? 1.9f : 1.45f);
             }
             else

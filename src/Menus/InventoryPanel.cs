@@ -421,7 +421,7 @@ internal class InventoryPanel
 					}
 				}
 			}
-			if (GameSession.GetInstance().TutorialShown)
+			if (GameSession.GetInstance().AmplifyUnlocked)
 			{
 				// Example: a AmplifyFactor of 1.25 is shown as 25.
 				int zoomPercent = (int)Math.Round((double)((GameSession.GetInstance().AmplifyFactor - 1f) * 100f));
