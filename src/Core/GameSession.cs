@@ -158,7 +158,7 @@ namespace Core
         private bool IsMenuOpen;
         internal HoverPanel Actions;
         internal TutorialOverlay Tutorial;
-        internal int TutorialStep;
+        internal int BuildingIdCounter;
         internal bool AmplifyUnlocked;
         internal int HintIndex;
         internal bool HintShown;

@@ -148,11 +148,11 @@ namespace App.Rendering
         {
             string vorld = GameSession.GetInstance().LocalPlayer.Level.ToString();
 
-            GameSession.GetInstance().TutorialStep++;
+            GameSession.GetInstance().BuildingIdCounter++;
             // The id is the local player's Level digits followed by the incremented counter, so
             // player 3 with counter 41 gives 341. int.Parse throws OverflowException once the
-            // joined digits exceed int range, and TutorialStep has already been incremented by then.
-            this.CurrentIndex = int.Parse(vorld + GameSession.GetInstance().TutorialStep.ToString());
+            // joined digits exceed int range, and BuildingIdCounter has already been incremented by then.
+            this.CurrentIndex = int.Parse(vorld + GameSession.GetInstance().BuildingIdCounter.ToString());
         }
         /// <summary>
         /// Distance is measured to a point 150px left of and above the other building's position,
