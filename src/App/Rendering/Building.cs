@@ -589,7 +589,7 @@ namespace App.Rendering
       // Inside an open window a smaller amount never lowers the burst. Every call restarts the
       // window at the full 5 seconds.
       this.burstRange = (double) this.cooldownLeft > 0.0 ? Math.Max(this.burstRange, amount) : amount;
-      this.cooldownLeft = 5f;
+      this.cooldownLeft = BurstWindow;
     }
 
     /// <summary>
