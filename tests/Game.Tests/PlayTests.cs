@@ -568,8 +568,11 @@ public class PlayTests
             T2.FinishSequence(game);
             PickDifficulty(game, DifficultyLevel.Normal);
             game.Lobby.Close();
-            // A tower puts the activate button in the corner; once it falls the button's place stays.
-            Point cell = Enumerable.Range(2, 20).Select(x => new Point(x, 20)).First(p => game.Grid.IsFree(p.X, p.Y) && !game.BuildingsByCell.ContainsKey(p));
+            // A tower next to the hero puts the activate button in the corner; once it falls the
+            // button's place stays.
+            Point heroCell = new Point((int)(game.LocalPlayer.Position.X / game.Grid.GetTileSize()), (int)(game.LocalPlayer.Position.Y / game.Grid.GetTileSize()));
+            Point cell = Enumerable.Range(1, 6).SelectMany(d => new[] { new Point(heroCell.X + d, heroCell.Y), new Point(heroCell.X, heroCell.Y + d), new Point(heroCell.X - d, heroCell.Y) })
+                .First(p => game.Grid.IsFree(p.X, p.Y) && !game.BuildingsByCell.ContainsKey(p));
             Assert.True(game.TryPlaceBuilding(cell, StringTable.eT(), game.LocalPlayer.Level, false, out _));
             game.RunOneFrame();
             Rectangle button = game.ViewportBounds;
