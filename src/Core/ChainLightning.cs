@@ -599,16 +599,16 @@ internal static class ChainLightning
 				target.lastHealth = target.Enemy.get_Health();
 				continue;
 			}
+			if (HasTrait(target, ChainTrait.Regenerate) && target.Enemy.get_Health() < target.lastHealth)
+			{
+				// Returns 20% of health lost since the last tick, at least 1: losing 50 heals 10.
+				Heal(target, Math.Max(1L, (long)((target.lastHealth - target.Enemy.get_Health()) * 0.2)));
+			}
 			if (HasTrait(target, ChainTrait.Burning))
 			{
 				// 1.5% of MaxHealth per second, at least 1 per tick: MaxHealth 1000 at 1/60 s would give 0.25
 				// and is raised to 1.
 				Heal(target, Math.Max(1L, (long)(target.Enemy.MaxHealth * 0.015 * deltaTime)));
-			}
-			if (HasTrait(target, ChainTrait.Regenerate) && target.Enemy.get_Health() < target.lastHealth)
-			{
-				// Returns 20% of health lost since the last tick, at least 1: losing 50 heals 10.
-				Heal(target, Math.Max(1L, (long)((target.lastHealth - target.Enemy.get_Health()) * 0.2)));
 			}
 			target.lastHealth = target.Enemy.get_Health();
 			if (HasTrait(target, ChainTrait.Volatile))

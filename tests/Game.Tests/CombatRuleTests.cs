@@ -201,3 +201,30 @@ public class BuildingPlacementAndUpgradeRules
         });
     }
 }
+
+/// <summary>The passive traits that ChainLightning rolls for enemies in a roguelike layout.</summary>
+public class KittedEnemyTraitRules
+{
+    [Fact]
+    public void RegenerateStillReturnsAFifthOfTheLossBesideBurning()
+    {
+        T2.Play(game =>
+        {
+            T2.Call(game, "StartRoguelikeRun", 0L, false);
+            T2.FinishSequence(game);
+            Assert.True(game.HasActiveLayout());
+            ChainLightning.Reset();
+            Enemy enemy = new Enemy(Vector2.Zero, null);
+            enemy.SetBaseStats(100000, 200, 10);
+            ChainLightning.Attach(enemy);
+            object kit = T2.Get<System.Collections.IList>(typeof(ChainLightning), "targets")[0];
+            T2.Set(kit, "Traits", new[] { ChainLightning.ChainTrait.Burning, ChainLightning.ChainTrait.Regenerate });
+
+            enemy.TakeDamage(10000, ElementType.None);
+            Assert.Equal(90000, enemy.Health);
+            ChainLightning.Update(1f / 60f);
+            // Regenerate gives back 20% of the 10000 lost, Burning 1.5% of max health a second.
+            Assert.Equal(90000 + 2000 + 25, enemy.Health);
+        });
+    }
+}
