@@ -266,9 +266,10 @@ namespace Effects2
                 if (proj.Splits > 0 && proj.SplitAfter > 0f && proj.Age >= proj.SplitAfter)
                 {
                     // A bolt retired by its split time spawns pellets, which are appended at the
-                    // end of the list and so are not visited in this backwards pass.
-                    SplitRetire(proj, particles);
+                    // end of the list and so are not visited in this backwards pass. It is removed
+                    // first, while index i is still its own: AddBolt may evict index 0.
                     SpiralProjectiles.RemoveAt(i);
+                    SplitRetire(proj, particles);
                     continue;
                 }
 
@@ -301,11 +302,11 @@ namespace Effects2
                         // A bolt that lands still splits if it has splits left, so splitters
                         // scatter pellets from the impact point.
                         ApplyTokenEffect(proj, battle, particles);
+                        SpiralProjectiles.RemoveAt(i);
                         if (proj.Splits > 0)
                         {
                             SplitRetire(proj, particles);
                         }
-                        SpiralProjectiles.RemoveAt(i);
                         continue;
                     }
                     // Gives at most one warning per bolt, when it comes within 40 units outside
@@ -321,6 +322,7 @@ namespace Effects2
                 // pellets unless it is absorbed, blocked or leaves the arena.
                 if (proj.Age >= proj.Lifetime)
                 {
+                    SpiralProjectiles.RemoveAt(i);
                     if (proj.Splits > 0)
                     {
                         SplitRetire(proj, particles);
@@ -329,7 +331,6 @@ namespace Effects2
                     {
                         FadePop(ref proj, particles);
                     }
-                    SpiralProjectiles.RemoveAt(i);
                 }
                 else
                 {

@@ -618,3 +618,36 @@ public class PlayTests
         });
     }
 }
+
+/// <summary>Issue 30: bolts, enemy leaps and projectiles in a running level.</summary>
+public class ShotTests
+{
+    /// <summary>
+    /// A splitter that reaches its split time while the bolt list is full bursts once: the pellets
+    /// evict the oldest bolts, and the splitter itself is the bolt that is retired.
+    /// </summary>
+    [Fact]
+    public void SplitterAtTheBoltCapBurstsOnceAndIsRetired()
+    {
+        T2.Play(game =>
+        {
+            T2.Call(game, "StartRoguelikeRun", 0L, false);
+            T2.FinishSequence(game);
+            Assert.True(game.HasActiveLayout());
+            // Still bolts in the middle of the arena, away from the hero.
+            Vector2 spot = game.Grid.GetOrigin();
+            Assert.True(game.player == null || Vector2.Distance(spot, game.player.Position) > 300f, "hero at " + game.player?.Position + ", arena " + spot);
+            Effects2.BoltEffects.Clear();
+            for (int i = 0; i < 900; i++)
+            {
+                bool splitter = i == 450;
+                Effects2.BoltEffects.FireBolt(spot, Vector2.UnitX, 0f, Effects2.BoltEffects.BoltKind.Frost, splitter ? 10 : 1000, 60f, 22f, (byte)(splitter ? 1 : 0), 0, 0f, splitter ? 0.001f : 0f);
+            }
+            Effects2.BoltEffects.Update(1f / 60f);
+            var bolts = T2.Get<List<Effects2.BoltEffects.Bolt>>(typeof(Effects2.BoltEffects), "SpiralProjectiles");
+            Assert.Equal(900, bolts.Count);
+            Assert.DoesNotContain(bolts, b => b.Damage == 10);
+            Assert.Equal(6, bolts.Count(b => b.Damage == 5));
+        });
+    }
+}
