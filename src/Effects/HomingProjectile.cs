@@ -40,7 +40,7 @@ namespace Effects
         private bool hasLockedOn = false; // Has found a target
         private float trailTimer = 0f; // Time since the last trail particle
         private const float TrailInterval = 0.02f; // Time between trail particles (~50Hz)
-        private float hitCooldownTimer = 0f; // Time since the last hit while piercing
+        private float hitCooldownTimer = float.MaxValue; // Time since the last hit while piercing (none yet at launch)
         public Color? Tint { get; set; } // Optional custom color for particles and sprite
 
         // Setters by the names other classes call them; these reach this class's own homing

@@ -650,4 +650,39 @@ public class ShotTests
             Assert.Equal(6, bolts.Count(b => b.Damage == 5));
         });
     }
+
+    /// <summary>A standard level with a tower next to the hero and one enemy walking in.</summary>
+    private static (App.Rendering.Building Tower, Effects2.Enemy Enemy) TowerAndEnemy(GameSession game)
+    {
+        T2.Call(game, "ShowObjectives");
+        T2.FinishSequence(game);
+        PlayTests.PickDifficulty(game, DifficultyLevel.Normal);
+        game.Lobby.Close();
+        Point heroCell = new Point((int)(game.LocalPlayer.Position.X / game.Grid.GetTileSize()), (int)(game.LocalPlayer.Position.Y / game.Grid.GetTileSize()));
+        Point cell = Enumerable.Range(1, 6).SelectMany(d => new[] { new Point(heroCell.X + d, heroCell.Y), new Point(heroCell.X, heroCell.Y + d), new Point(heroCell.X - d, heroCell.Y) })
+            .First(p => game.Grid.IsFree(p.X, p.Y) && !game.BuildingsByCell.ContainsKey(p));
+        Assert.True(game.TryPlaceBuilding(cell, StringTable.eT(), game.LocalPlayer.Level, false, out var tower));
+        game.ActiveLevel.SpawnEnemy(game.ActiveLevel.RandomSpawnPoint(), -1, 1000, 300, 1);
+        return (tower, game.ActiveLevel.GetLastEnemy());
+    }
+
+    private static GameTime Frame => new GameTime(TimeSpan.Zero, TimeSpan.FromSeconds(1.0 / 60.0));
+
+    /// <summary>
+    /// A piercing homing fragment (as a chain orb sends them) that meets an enemy at once hits it:
+    /// the pause between piercing hits counts from a hit, and there has been none yet.
+    /// </summary>
+    [Fact]
+    public void PiercingHomingShotHitsAnEnemyItMeetsRightAfterLaunch()
+    {
+        T2.Play(game =>
+        {
+            var (tower, enemy) = TowerAndEnemy(game);
+            long health = enemy.Health;
+            var shot = new Effects.HomingProjectile(enemy.Position, Vector2.UnitX, enemy, 500f, 800f, 20, tower.ProjectileTexture(), tower);
+            shot.Piercing = true;
+            shot.Update(Frame, new List<Effects2.Enemy> { enemy }, new Dictionary<Point, Rectangle>());
+            Assert.True(enemy.Health < health, "no hit: " + enemy.Health + " of " + health);
+        });
+    }
 }
