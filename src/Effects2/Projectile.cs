@@ -1131,9 +1131,8 @@ internal class Projectile
     /// </summary>
     private void Bounce(Rectangle wall)
     {
-        // Position is treated here as a top-left corner, while the hit bounds in Update treat it
-        // as the centre.
-        Vector2 center = new Vector2(Position.X + projectileTexture.Width / 2, Position.Y + projectileTexture.Height / 2);
+        // Position is the centre, as the hit bounds in Update treat it.
+        Vector2 center = Position;
         bool outsideX = center.X < wall.Left || center.X > wall.Right;
         bool outsideY = center.Y < wall.Top || center.Y > wall.Bottom;
 

@@ -685,4 +685,22 @@ public class ShotTests
             Assert.True(enemy.Health < health, "no hit: " + enemy.Health + " of " + health);
         });
     }
+
+    /// <summary>
+    /// A tower's shot that flies down and right into the left face of a wall bounces back to the
+    /// left and keeps going down: the side it hit is judged from its centre, where its hit box is.
+    /// </summary>
+    [Fact]
+    public void ShotGrazingAWallFaceReflectsOnThatFaceAxisOnly()
+    {
+        T2.Play(game =>
+        {
+            var (tower, _) = TowerAndEnemy(game);
+            using var sprite = new Microsoft.Xna.Framework.Graphics.Texture2D(game.GraphicsDevice, 40, 40);
+            var walls = new Dictionary<Point, Rectangle> { [new Point(1, 0)] = new Rectangle(300, 0, 300, 900) };
+            var shot = new Effects2.Projectile(new Vector2(281f, 450f), new Vector2(0.6f, 0.8f), 60f, 1000f, 10, sprite, tower);
+            Assert.False(shot.Update(Frame, new List<Effects2.Enemy>(), walls));
+            Assert.True(shot.Direction.X < 0f && shot.Direction.Y > 0f, "bounced to " + shot.Direction);
+        });
+    }
 }
