@@ -198,4 +198,38 @@ public class EditorTests
             Assert.Equal("", MapEditorSaveLoad.LoadMap(name).TmxPath);
         });
     }
+
+    [Fact]
+    public void ATowerWhoseElementsAreCycledBackToNoneIsSavedWithoutItsOldAbilities()
+    {
+        GameThread.Run(() =>
+        {
+            using GameSession game = Drive.NewGame();
+            MapListScreen list = OpenMapList(game);
+            ClickAt(list, "_createButtonBounds");
+            MapEditorScreen editor = Drive.Get<MapEditorScreen>(game, "mapEditor");
+            string name = "map" + Guid.NewGuid().ToString("N").Substring(0, 8);
+            Drive.Set(editor, "_mapNameInput", name);
+            Press(editor);
+            Press(editor, Keys.D6);
+            // The tower picker's first type, then a tile for the tower; its panel opens.
+            Rectangle picker = Drive.Get<Rectangle>(editor, "_decorationPopupBounds");
+            ClickTile(editor, new Point(picker.X + 60, picker.Y + 90));
+            ClickTile(editor, new Point(game.ScreenWidth / 2, game.ScreenHeight / 2));
+            PlacedTowerData tower = Drive.Get<TowerEditorPanel>(editor, "_towerPanel").Selected;
+            Assert.NotNull(tower);
+
+            // The panel starts 400 px from the right at y 195: the Element row's arrows sit at
+            // y 537 to 561, the first ability's box at y 659 to 677.
+            int panelX = game.ScreenWidth - 400;
+            ClickTile(editor, new Point(panelX + 359, 549));
+            ClickTile(editor, new Point(panelX + 100, 668));
+            Assert.Single(tower.Abilities);
+            ClickTile(editor, new Point(panelX + 131, 549));
+            Assert.Equal("None", tower.Element);
+
+            Press(editor, Keys.LeftControl, Keys.S);
+            Assert.Empty(MapEditorSaveLoad.LoadMap(name).Towers.Single().Abilities);
+        });
+    }
 }

@@ -122,11 +122,11 @@ namespace EvvaBex.MapEditor
                         if (picked) t.Abilities.Remove(id); else t.Abilities.Add(id);
                     }
                 }
-                // Abilities whose element is no longer selected are removed, so changing an
-                // element discards its old picks; this only runs when the kit is not empty.
-                t.Abilities.RemoveAll(id => !(t.Element != "None" && id.StartsWith(t.Element + "_")) &&
-                                             !(t.SubElement != "None" && id.StartsWith(t.SubElement + "_")));
             }
+            // Abilities whose element is no longer selected are removed, so changing an
+            // element discards its old picks, also when the kit is left empty.
+            t.Abilities.RemoveAll(id => !(t.Element != "None" && id.StartsWith(t.Element + "_")) &&
+                                         !(t.SubElement != "None" && id.StartsWith(t.SubElement + "_")));
 
             WalkItemsSection();
 
