@@ -619,7 +619,7 @@ public class PlayTests
     }
 }
 
-/// <summary>Issue 30: bolts, enemy leaps and projectiles in a running level.</summary>
+/// <summary>Bolts and projectiles in a running level.</summary>
 public class ShotTests
 {
     /// <summary>
