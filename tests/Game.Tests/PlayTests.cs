@@ -361,6 +361,14 @@ public class PlayTests
         }
     }
 
+    /// <summary>A free cell up to six tiles right of, below or left of the hero, where a generated level has one.</summary>
+    internal static Point FreeCellNextToHero(GameSession game)
+    {
+        Point heroCell = new Point((int)(game.LocalPlayer.Position.X / game.Grid.GetTileSize()), (int)(game.LocalPlayer.Position.Y / game.Grid.GetTileSize()));
+        return Enumerable.Range(1, 6).SelectMany(d => new[] { new Point(heroCell.X + d, heroCell.Y), new Point(heroCell.X, heroCell.Y + d), new Point(heroCell.X - d, heroCell.Y) })
+            .First(p => game.Grid.IsFree(p.X, p.Y) && !game.BuildingsByCell.ContainsKey(p));
+    }
+
     /// <summary>Waits out the menu's opening guard, then clicks the card of that tier.</summary>
     internal static void PickDifficulty(GameSession game, DifficultyLevel level)
     {
@@ -570,9 +578,7 @@ public class PlayTests
             game.Lobby.Close();
             // A tower next to the hero puts the activate button in the corner; once it falls the
             // button's place stays.
-            Point heroCell = new Point((int)(game.LocalPlayer.Position.X / game.Grid.GetTileSize()), (int)(game.LocalPlayer.Position.Y / game.Grid.GetTileSize()));
-            Point cell = Enumerable.Range(1, 6).SelectMany(d => new[] { new Point(heroCell.X + d, heroCell.Y), new Point(heroCell.X, heroCell.Y + d), new Point(heroCell.X - d, heroCell.Y) })
-                .First(p => game.Grid.IsFree(p.X, p.Y) && !game.BuildingsByCell.ContainsKey(p));
+            Point cell = FreeCellNextToHero(game);
             Assert.True(game.TryPlaceBuilding(cell, StringTable.eT(), game.LocalPlayer.Level, false, out _));
             game.RunOneFrame();
             Rectangle button = game.ViewportBounds;
@@ -597,9 +603,7 @@ public class PlayTests
             PickDifficulty(game, DifficultyLevel.Normal);
             game.Lobby.Close();
             // An HQ next to the hero gives the enemy something to walk to.
-            Point heroCell = new Point((int)(game.LocalPlayer.Position.X / game.Grid.GetTileSize()), (int)(game.LocalPlayer.Position.Y / game.Grid.GetTileSize()));
-            Point hqCell = Enumerable.Range(1, 6).SelectMany(d => new[] { new Point(heroCell.X + d, heroCell.Y), new Point(heroCell.X, heroCell.Y + d), new Point(heroCell.X - d, heroCell.Y) })
-                .First(p => game.Grid.IsFree(p.X, p.Y) && !game.BuildingsByCell.ContainsKey(p));
+            Point hqCell = FreeCellNextToHero(game);
             Assert.True(game.TryPlaceBuilding(hqCell, StringTable.fH(), game.LocalPlayer.Level, false, out _));
 
             // The enemy's last cells alternate between its own tile and the next one; after its
@@ -658,9 +662,7 @@ public class ShotTests
         T2.FinishSequence(game);
         PlayTests.PickDifficulty(game, DifficultyLevel.Normal);
         game.Lobby.Close();
-        Point heroCell = new Point((int)(game.LocalPlayer.Position.X / game.Grid.GetTileSize()), (int)(game.LocalPlayer.Position.Y / game.Grid.GetTileSize()));
-        Point cell = Enumerable.Range(1, 6).SelectMany(d => new[] { new Point(heroCell.X + d, heroCell.Y), new Point(heroCell.X, heroCell.Y + d), new Point(heroCell.X - d, heroCell.Y) })
-            .First(p => game.Grid.IsFree(p.X, p.Y) && !game.BuildingsByCell.ContainsKey(p));
+        Point cell = PlayTests.FreeCellNextToHero(game);
         Assert.True(game.TryPlaceBuilding(cell, StringTable.eT(), game.LocalPlayer.Level, false, out var tower));
         game.ActiveLevel.SpawnEnemy(game.ActiveLevel.RandomSpawnPoint(), -1, 1000, 300, 1);
         return (tower, game.ActiveLevel.GetLastEnemy());
