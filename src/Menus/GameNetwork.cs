@@ -455,6 +455,13 @@ namespace Menus
 
 		public void UnwireCallbacks()
 		{
+			// Leaving the session also closes the direct socket and, for a direct host, removes the
+			// port mapping that ConnectAsync asked for.
+			netManager.Stop();
+			if (IsHost && !useRelay)
+			{
+				_ = PortForwarder.DeleteMappingAsync(25565);
+			}
 			if (peerSession != null)
 			{
 				if (logHandler != null)

@@ -197,6 +197,10 @@ public class OnlineTests
                     .First(p => game.Grid.IsFree(p.X, p.Y) && !game.BuildingsByCell.ContainsKey(p));
                 client.SendObjectDamage(cell, StringTable.fH(), 2, 77, false, 0f);
                 Drive.Until(game, () => { client.Tick(); return game.BuildingsByCell.TryGetValue(cell, out var placed) && placed.Kind == StringTable.fH() && placed.CurrentIndex == 77; });
+
+                // Leaving the game (the pause menu's quit) closes the host's socket.
+                game.ResetGame();
+                Assert.False(listener.IsRunning);
             }
             finally
             {
