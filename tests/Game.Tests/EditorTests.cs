@@ -137,6 +137,13 @@ public class EditorTests
             Assert.Contains(Shown(list), m => m.Name == friend);
             Assert.False(File.Exists(dropped));
             Assert.NotNull(MapEditorSaveLoad.LoadMap(friend));
+            // One that the map's own file is newer than (left there when its removal failed) is
+            // not saved over the map again.
+            string stale = Path.Combine(MapEditorSaveLoad.MapsFolderPath, kept + ".evvabexmap");
+            File.WriteAllText(stale, JsonSerializer.Serialize(new CustomMapData { Name = kept, Author = "stale" }));
+            File.SetLastWriteTimeUtc(stale, DateTime.UtcNow.AddHours(-1));
+            list.Update(Drive.Elapsed(2), default, default, default);
+            Assert.NotEqual("stale", MapEditorSaveLoad.LoadMap(kept).Author);
 
             // From TMX without its file: the failed load is told and a blank map opens; Esc goes back.
             ClickAt(list, "_fromTmxButtonBounds");

@@ -128,8 +128,10 @@ namespace EvvaBex.MapEditor
                         {
                             if (file.EndsWith(".evvabexmap", StringComparison.OrdinalIgnoreCase))
                             {
-                                // Re-save as native .json and remove the imported file.
-                                if (SaveMap(mapData))
+                                // Re-save as native .json and remove the imported file. One that the
+                                // native file is already newer than (its removal failed before) is
+                                // not saved again over later edits.
+                                if (File.GetLastWriteTimeUtc(file) > File.GetLastWriteTimeUtc(GetMapFilePath(mapData.Name)) && SaveMap(mapData))
                                     try { File.Delete(file); } catch { }
                             }
                             entries.Add(new MapListEntry
