@@ -424,8 +424,7 @@ namespace Menus
             if (IsLocked(difficulty)) {
                 GameSession.GetInstance().Messages.Add(StringTable.TierLockedNotice());
                 // notifications and notificationsAge are parallel lists, so every notice adds an
-                // age of 0 at the same time. The final notice at the end of this method adds no
-                // age.
+                // age of 0 at the same time.
                 GameSession.GetInstance().MessageTimes.Add(0f);
                 return;
             }
@@ -442,6 +441,7 @@ namespace Menus
 
             SelectDifficulty(difficulty);
             GameSession.GetInstance().Messages.Add(StringTable.DifficultySetStart() + infoByDifficulty[difficulty].FontName + StringTable.DifficultySetEnd());
+            GameSession.GetInstance().MessageTimes.Add(0f);
         }
 
         /// <summary>
@@ -562,6 +562,7 @@ namespace Menus
             GameSession.GetInstance().Messages.Add(
                 StringTable.DifficultySetStart() + baseName + StringTable.OptionLevelJoin() + GetRomanNumeral(count)
                 + StringTable.TierNumberLabel() + tierNumber + StringTable.ClosingMark());
+            GameSession.GetInstance().MessageTimes.Add(0f);
         }
 
         /// <summary>
