@@ -137,6 +137,7 @@ public class EditorTests
             Assert.Contains(Shown(list), m => m.Name == friend);
             Assert.False(File.Exists(dropped));
             Assert.NotNull(MapEditorSaveLoad.LoadMap(friend));
+
             // One that the map's own file is newer than (left there when its removal failed) is
             // not saved over the map again.
             string stale = Path.Combine(MapEditorSaveLoad.MapsFolderPath, kept + ".evvabexmap");
